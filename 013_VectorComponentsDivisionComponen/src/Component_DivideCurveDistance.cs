@@ -1,0 +1,194 @@
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino;
+using Rhino.Geometry;
+using Rhino.Geometry.Intersect;
+using Rhino.Collections;
+using System.Drawing;
+using VectorComponents.My;
+
+namespace VectorComponents.DivisionComponents
+{
+    /// <summary>
+    /// Division of a curve with a preset distance between points.
+    /// </summary>
+    public class Component_DivideCurveDistance : GH_Component, IGH_InitCodeAware
+    {
+        /// <summary>
+        /// Initializes a new instance of the Component_DivideCurveDistance class.
+        /// </summary>
+        public Component_DivideCurveDistance() : base("Divide Distance", "DivDist", "Divide a curve with a preset distance between points", "Curve", "Division")
+        {
+        }
+
+
+        public void SetInitCode(string code)
+        {
+            // Routes an init code into input 1, the point distance.
+            AssignInitCodeToInputParameter(1, code);
+        }
+
+
+        /// <summary>
+        /// Registers all the input parameters for this component.
+        /// </summary>
+        protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
+        {
+            pManager.AddCurveParameter("Curve", "C", "Curve to divide", GH_ParamAccess.item);
+            pManager.AddNumberParameter("Distance", "D", "Distance between points", GH_ParamAccess.item);
+        }
+
+
+        /// <summary>
+        /// Registers all the output parameters for this component.
+        /// </summary>
+        protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
+        {
+            pManager.AddPointParameter("Points", "P", "Division points", GH_ParamAccess.list);
+            pManager.AddVectorParameter("Tangents", "T", "Tangent vectors at division points", GH_ParamAccess.list);
+            pManager.AddNumberParameter("Parameters", "t", "Parameter values at division points", GH_ParamAccess.list);
+        }
+
+
+        /// <summary>
+        /// This is the method that actually does the work.
+        /// </summary>
+        /// <param name="access">The access object is used to retrieve from inputs and store in outputs.</param>
+        protected override void SolveInstance(IGH_DataAccess access)
+        {
+            Curve crv = null;
+            double distance = double.NaN;
+
+            if (!(access.GetData(0, ref crv) && access.GetData(1, ref distance) && RhinoMath.IsValidDouble(distance)))
+                return;
+
+            double tolerance = GH_Component.DocumentTolerance();
+            // Distances below the document tolerance would make the sphere intersections
+            // meaningless, so they are rejected.
+            if (distance < tolerance)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Division distance too small");
+                return;
+            }
+
+            {
+                // withBlock is a copy of the domain; raising its T0 after each hit shrinks the
+                // search interval to the part of the curve not yet walked.
+                var withBlock = crv.Domain;
+                var ptlist = new List<GH_Point>();
+                var vectorlist = new List<GH_Vector>();
+                var numLlist = new List<GH_Number>();
+
+                var GH_Point_0 = new GH_Point(crv.PointAt(withBlock.T0));
+                var GH_Vector_0 = new GH_Vector(crv.TangentAt(withBlock.T0));
+                var GH_Number_0 = new GH_Number(withBlock.T0);
+                ptlist.Add(GH_Point_0);
+                vectorlist.Add(GH_Vector_0);
+                numLlist.Add(GH_Number_0);
+
+                // Intersections use a tolerance a hundred times finer than the document one,
+                // capped at 1e-7, for example 0.01 becomes 0.0001 then 1e-7.
+                tolerance = System.Math.Min(tolerance * 0.01d, 0.0000001d);
+
+                do
+                {
+                    // Get split point
+                    var sphere = new Sphere(crv.PointAt(withBlock.T0), distance);
+                    var srf = sphere.ToNurbsSurface();
+                    var events = Rhino.Geometry.Intersect.Intersection.CurveSurface(crv, withBlock, srf, tolerance, tolerance);
+                    // No crossing means the rest of the curve stays inside the sphere; the end
+                    // point is added only if it is nearly a full distance from the previous point.
+                    if (events is null || events.Count == 0)
+                    {
+                        double t1 = withBlock.Max;
+                        var pt = crv.PointAtEnd;
+                        var vec = crv.TangentAtEnd;
+                        if (ptlist.Last().Value.DistanceTo(pt) >= distance - 2d * tolerance)
+                        {
+                            var GH_Point_1 = new GH_Point(pt);
+                            var GH_Vector_1 = new GH_Vector(vec);
+                            var GH_Number_1 = new GH_Number(t1);
+                            ptlist.Add(GH_Point_1);
+                            vectorlist.Add(GH_Vector_1);
+                            numLlist.Add(GH_Number_1);
+                        }
+                        break;
+                    }
+
+                    double t0 = events[0].ParameterA;
+
+                    // The first hit may be the sphere centre itself, at the current start; then
+                    // the second hit is used, and the sequence stops if there is none.
+                    if (t0 <= withBlock.T0 + 1e-64)
+                    {
+                        if (events.Count > 1)
+                        {
+                            t0 = events[1].ParameterA;
+                            if (t0 > withBlock.T0 + 1e-64)
+                            {
+                                withBlock.T0 = t0;
+                            }
+                            else
+                            {
+                                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One of the distance divisions failed on the second attempt. Entire sequence aborted.");
+                                break;
+                            }
+                        }
+                        else
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "One of the distance divisions failed on the first attempt. Entire sequence aborted.");
+                            break;
+                        }
+                    }
+                    else
+                        withBlock.T0 = t0;
+
+                    var GH_Point_2 = new GH_Point(crv.PointAt(t0));
+                    var GH_Vector_2 = new GH_Vector(crv.TangentAt(t0));
+                    var GH_Number_2 = new GH_Number(t0);
+                    ptlist.Add(GH_Point_2);
+                    vectorlist.Add(GH_Vector_2);
+                    numLlist.Add(GH_Number_2);
+                }
+                while (!(crv.GetLength(withBlock) < distance - 2d * tolerance));
+
+                access.SetDataList(0, ptlist);
+                access.SetDataList(1, vectorlist);
+                access.SetDataList(2, numLlist);
+            }
+        }
+
+        public override GH_Exposure Exposure
+        {
+            get
+            {
+                return GH_Exposure.primary | GH_Exposure.obscure;
+            }
+        }
+        /// <summary>
+        /// Gets the unique ID for this component. Do not change this ID after release.
+        /// </summary>
+        public override Guid ComponentGuid
+        {
+            get
+            {
+                return new Guid("{1E531C08-9C80-46d6-8850-1B50D1DAE69F}");
+            }
+        }
+        /// <summary>
+        /// Provides an Icon for the component.
+        /// </summary>
+        protected override System.Drawing.Bitmap Icon
+        {
+            get
+            {
+                return My.Resources.Resources.DivideDistance_24x24;
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace RDK.Panels.Snapshots
+{
+  /// <summary>
+  /// Working copy of one snapshot client's name, category, Id and state while the dialog is open.
+  /// </summary>
+  class SnapShotUIItem
+  {
+    public string Name;
+    public string Category;
+    public Guid Id;
+    public eSnapshotClientState State;
+  }
+}

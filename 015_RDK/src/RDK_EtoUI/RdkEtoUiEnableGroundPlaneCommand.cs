@@ -1,0 +1,53 @@
+using System;
+using Rhino;
+using Rhino.Commands;
+using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
+using Rhino.UI;
+
+namespace RDK_EtoUI
+{
+    /// <summary>
+    /// Hidden, so the command is run by typing its name and does not appear in command lists.
+    /// </summary>
+    [CommandStyle(Style.Hidden)]
+    public class RdkEtoUiEnableGroundPlaneCommand : Command
+    {
+        internal static RdkEtoUiEnableGroundPlaneCommand Instance { get; private set; }
+        public RdkEtoUiEnableGroundPlaneCommand()
+        {
+            Instance = this;
+        }
+
+        #region Implementation
+
+        public override string EnglishName => "TestRdkShowEtoUiGroundPlane";
+
+
+        internal bool Use
+        {
+            get => Settings.GetBool(EnglishName, false);
+            private set => Settings.SetBool(EnglishName, value);
+        }
+        #endregion
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+
+            // Identifies the ground plane panel; it must match the id under which that panel is
+            // registered.
+            var panel_id = new System.Guid("C614CF46-B014-46C6-864D-353376F265E1");
+
+            // Opens the panel only when it is not already visible, so running the command again
+            // leaves a shown panel as it is.
+            var vis = Rhino.UI.Panels.IsPanelVisible(panel_id, true);
+            if (!vis)
+            {
+                Rhino.UI.Panels.OpenPanel(panel_id);
+            }
+            return Result.Success;
+        }
+
+    }
+}

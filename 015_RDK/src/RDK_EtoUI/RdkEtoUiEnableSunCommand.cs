@@ -1,0 +1,52 @@
+using System;
+using Rhino;
+using Rhino.Commands;
+using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
+using Rhino.UI;
+
+namespace RDK_EtoUI
+{
+    /// <summary>
+    /// Hidden, so the command is run by typing its name and does not appear in command lists.
+    /// </summary>
+    [CommandStyle(Style.Hidden)]
+    public class RdkEtoUiEnableSunCommand : Command
+    {
+        internal static RdkEtoUiEnableSunCommand Instance { get; private set; }
+        public RdkEtoUiEnableSunCommand()
+        {
+            Instance = this;
+        }
+
+        #region Implementation
+
+        public override string EnglishName => "TestRdkShowEtoUiSun";
+
+
+        internal bool Use
+        {
+            get => Settings.GetBool(EnglishName, false);
+            private set => Settings.SetBool(EnglishName, value);
+        }
+        #endregion
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+
+            // Identifies the sun panel; it must match the id under which that panel is registered.
+            var panel_id = new System.Guid("1C437599-6B33-406D-90EA-29A4C7796130");
+
+            // Opens the panel only when it is not already visible, so running the command again
+            // leaves a shown panel as it is.
+            var vis = Rhino.UI.Panels.IsPanelVisible(panel_id, true);
+            if (!vis)
+            {
+                Rhino.UI.Panels.OpenPanel(panel_id);
+            }
+            return Result.Success;
+        }
+
+    }
+}

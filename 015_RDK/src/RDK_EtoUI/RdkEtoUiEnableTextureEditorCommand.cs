@@ -1,0 +1,53 @@
+using System;
+using Rhino;
+using Rhino.Commands;
+using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
+using Rhino.UI;
+
+namespace RDK_EtoUI
+{
+    /// <summary>
+    /// Hidden, so the command is run by typing its name and does not appear in command lists.
+    /// </summary>
+    [CommandStyle(Style.Hidden)]
+    public class RdkEtoUiEnableTextureEditorCommand : Command
+    {
+        internal static RdkEtoUiEnableTextureEditorCommand Instance { get; private set; }
+        public RdkEtoUiEnableTextureEditorCommand()
+        {
+            Instance = this;
+        }
+
+        #region Implementation
+
+        public override string EnglishName => "TestRdkShowEtoUiTextureEditor";
+
+
+        internal bool Use
+        {
+            get => Settings.GetBool(EnglishName, false);
+            private set => Settings.SetBool(EnglishName, value);
+        }
+        #endregion
+
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+
+            // Identifies the texture editor panel; it must match the id under which that panel is
+            // registered.
+            var panel_id = new System.Guid("F4533335-0F28-488C-9686-8753FD3FB010");
+
+            // Opens the panel only when it is not already visible, so running the command again
+            // leaves a shown panel as it is.
+            var vis = Rhino.UI.Panels.IsPanelVisible(panel_id, true);
+            if (!vis)
+            {
+                Rhino.UI.Panels.OpenPanel(panel_id);
+            }
+            return Result.Success;
+        }
+
+    }
+}

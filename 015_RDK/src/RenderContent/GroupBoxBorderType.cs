@@ -1,0 +1,17 @@
+namespace RDK.RenderContent {
+    using Eto.Forms;
+    using Eto.Drawing;
+    using Rhino.UI;
+
+    using RDK.UI;
+
+    /// <summary>
+    /// Which side of a group box the border is placed on.
+    /// </summary>
+    enum GroupBoxBorderType {
+        Bottom,
+        Top,
+        Right,
+        Left
+    }
+}

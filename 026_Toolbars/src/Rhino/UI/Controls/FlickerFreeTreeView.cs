@@ -1,0 +1,27 @@
+using System.Windows.Forms;
+
+namespace Rhino.UI.Controls
+{
+  /// <summary>
+  /// Provides a non-flickering TreeView control
+  /// </summary>
+  internal class FlickerFreeTreeView : TreeView
+  {
+    protected override void WndProc(ref Message m)
+    {
+      // 0x14 is WM_ERASEBKGND; swallowing it skips the background erase that precedes each repaint
+      // and causes flicker.
+      if (0x14 == m.Msg)
+      {
+        //Message reveived to erase the background, we are double
+        //buffering our tree, no need to erase the background,
+        //thus reducing the flicker.
+        m.Msg = 0;
+        return;
+      }
+
+      //pass the message to base WndProc
+      base.WndProc(ref m);
+    }
+  }
+}
