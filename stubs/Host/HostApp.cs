@@ -1,0 +1,168 @@
+// The host program: does the host application's part and no more. It loads the parts from its own folder,
+// creates each plug-in once, calls its load hook, registers every command by English name and every file
+// plug-in's types, then runs command lines read from standard input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Rhino;
+using Rhino.Commands;
+using Rhino.PlugIns;
+
+namespace Host
+{
+  public static class HostApp
+  {
+    static bool g_loaded;
+    static readonly List<string> g_skipped = new List<string> { "HostSdk", "EtoHeadless", "Eto", "Host" };
+
+    /// <summary>File import and export types by extension (lower case, no dot).</summary>
+    internal static readonly Dictionary<string, (FileImportPlugIn PlugIn, int Index, string Description)> Importers = new Dictionary<string, (FileImportPlugIn, int, string)>();
+    internal static readonly Dictionary<string, (FileExportPlugIn PlugIn, int Index, string Description)> Exporters = new Dictionary<string, (FileExportPlugIn, int, string)>();
+
+    public static int Main(string[] args)
+    {
+      Load(Console.Out);
+      Run(Console.In, Console.Out);
+      return 0;
+    }
+
+    /// <summary>Loads every part assembly in the host's folder, once.</summary>
+    public static void Load(TextWriter output)
+    {
+      RhinoApp.Out = output;
+      if (g_loaded)
+        return;
+      g_loaded = true;
+      EtoHeadless.HeadlessPlatform.Start();
+      RhinoDoc.ActiveDoc = new RhinoDoc();
+      RhinoApp.Execute = Execute;
+      var folder = AppDomain.CurrentDomain.BaseDirectory;
+      var parts = new List<Assembly> { typeof(HostApp).Assembly };
+      foreach (var file in Directory.GetFiles(folder, "*.dll").OrderBy(f => f))
+      {
+        var assembly = Assembly.LoadFrom(file);
+        if (assembly.GetReferencedAssemblies().Any(a => a.Name == "HostSdk") && !g_skipped.Contains(assembly.GetName().Name))
+          parts.Add(assembly);
+      }
+      foreach (var assembly in parts)
+        LoadPart(assembly);
+    }
+
+    static void LoadPart(Assembly assembly)
+    {
+      Type[] types;
+      try { types = assembly.GetTypes(); }
+      catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+      PlugIn plugIn = null;
+      foreach (var type in types.Where(t => !t.IsAbstract && typeof(PlugIn).IsAssignableFrom(t)))
+      {
+        plugIn = (PlugIn)Activator.CreateInstance(type, true);
+        var message = "";
+        if (plugIn.Load(ref message) == LoadReturnCode.Success)
+        {
+          PlugIn.Loaded.Add(plugIn);
+          RegisterFileTypes(plugIn);
+        }
+        else
+          RhinoApp.WriteLine($"Unable to load {type.Name}: {message}");
+      }
+      foreach (var type in types.Where(t => !t.IsAbstract && typeof(Command).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
+      {
+        var command = (Command)Activator.CreateInstance(type);
+        command.PlugIn = plugIn;
+        Command.Registered[command.EnglishName] = command;
+      }
+    }
+
+    static void RegisterFileTypes(PlugIn plugIn)
+    {
+      var types = (plugIn as FileImportPlugIn)?.FileTypes(new Rhino.FileIO.FileReadOptions()) ?? (plugIn as FileExportPlugIn)?.FileTypes(new Rhino.FileIO.FileWriteOptions());
+      if (types == null)
+        return;
+      for (int i = 0; i < types.Types.Count; i++)
+        foreach (var extension in types.Types[i].Extensions)
+        {
+          var key = extension.TrimStart('.', '*').ToLowerInvariant();
+          if (plugIn is FileImportPlugIn importer)
+            Importers[key] = (importer, i, types.Types[i].Description);
+          else
+            Exporters[key] = ((FileExportPlugIn)plugIn, i, types.Types[i].Description);
+        }
+    }
+
+    /// <summary>Reads command lines until the input ends or Exit runs.</summary>
+    public static void Run(TextReader input, TextWriter output)
+    {
+      RhinoApp.In = input;
+      RhinoApp.Out = output;
+      HostCommands.ExitRequested = false;
+      while (!HostCommands.ExitRequested)
+      {
+        output.Write("Command: ");
+        var line = input.ReadLine();
+        if (line == null)
+          break;
+        output.WriteLine(line);
+        Execute(line);
+      }
+    }
+
+    /// <summary>
+    /// Runs one command line: its first word names the command (a leading '-' runs it scripted, a leading
+    /// '_' is ignored); the other words answer the command's first prompts.
+    /// </summary>
+    public static bool Execute(string line)
+    {
+      var words = SplitWords(line);
+      if (words.Count == 0)
+        return true;
+      var prefix = words[0].Length - words[0].TrimStart('!', '_', '-').Length;
+      var mode = words[0].Substring(0, prefix).Contains("-") ? RunMode.Scripted : RunMode.Interactive;
+      var name = words[0].Substring(prefix);
+      if (!Command.Registered.TryGetValue(name, out var command))
+      {
+        RhinoApp.WriteLine($"Unknown command: {name}");
+        return false;
+      }
+      RhinoApp.Pending.Clear();
+      foreach (var word in words.Skip(1))
+        RhinoApp.Pending.Enqueue(word);
+      Result rc;
+      try
+      {
+        rc = command.Run(RhinoDoc.ActiveDoc, mode);
+      }
+      catch (Exception e)
+      {
+        RhinoApp.WriteLine($"Command {command.EnglishName} failed: {e.GetType().FullName}: {e.Message}");
+        if (Environment.GetEnvironmentVariable("HOST_TRACE") != null)
+          RhinoApp.WriteLine(e.ToString());
+        rc = Result.Failure;
+      }
+      finally
+      {
+        RhinoApp.Pending.Clear();
+      }
+      if (rc != Result.Success && rc != Result.Nothing)
+        RhinoApp.WriteLine($"{command.EnglishName}: {rc}");
+      return rc == Result.Success || rc == Result.Nothing;
+    }
+
+    /// <summary>Splits on blanks; a word in double quotes may hold blanks.</summary>
+    static List<string> SplitWords(string line)
+    {
+      var words = new List<string>();
+      var parts = line.Split('"');
+      for (int i = 0; i < parts.Length; i++)
+      {
+        if (i % 2 == 1)
+          words.Add(parts[i]);
+        else
+          words.AddRange(parts[i].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+      }
+      return words;
+    }
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's object attributes.
+namespace Rhino.DocObjects
+{
+  public class ObjectAttributes
+  {
+    public string Name { get; set; }
+  }
+}

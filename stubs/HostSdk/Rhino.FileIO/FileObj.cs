@@ -1,0 +1,73 @@
+// Stand-in for the host SDK's OBJ reader: `v` and `f` lines into meshes, one mesh per OBJ object or group.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+
+namespace Rhino.FileIO
+{
+  public static class FileObj
+  {
+    public static bool Read(string filename, RhinoDoc doc, FileObjReadOptions options)
+    {
+      if (doc == null || !File.Exists(filename))
+        return false;
+      var points = new List<Point3d>();
+      var meshes = new List<(string Name, Mesh Mesh, Dictionary<int, int> Map)>();
+      string name = null;
+      var splitOn = options.UseObjObjects || options.UseObjGroupsAs == FileObjReadOptions.UseObjGsAs.ObjGroupsAsObjects ? "og" : "o";
+      foreach (var raw in File.ReadLines(filename))
+      {
+        var words = raw.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+          continue;
+        if (words[0] == "v" && words.Length >= 4)
+        {
+          double x = Number(words[1]), y = Number(words[2]), z = Number(words[3]);
+          points.Add(options.MapYtoZ ? new Point3d(x, -z, y) : new Point3d(x, y, z));
+        }
+        else if ((words[0] == "o" || words[0] == "g") && !options.MorphTargetOnly && splitOn.Contains(words[0]))
+        {
+          name = words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : null;
+          meshes.Add((name, new Mesh(), new Dictionary<int, int>()));
+        }
+        else if (words[0] == "f" && words.Length >= 4)
+        {
+          if (meshes.Count == 0)
+            meshes.Add((name, new Mesh(), new Dictionary<int, int>()));
+          var (_, mesh, map) = meshes[meshes.Count - 1];
+          var index = new List<int>();
+          for (int i = 1; i < words.Length; i++)
+          {
+            var n = int.Parse(words[i].Split('/')[0], CultureInfo.InvariantCulture);
+            n = n < 0 ? points.Count + n : n - 1;
+            if (n < 0 || n >= points.Count)
+              return false;
+            if (!map.TryGetValue(n, out var local))
+              map[n] = local = mesh.Vertices.Add(points[n]);
+            index.Add(local);
+          }
+          // Polygons of more than four corners become a fan of triangles.
+          if (index.Count == 4)
+            mesh.Faces.AddFace(index[0], index[1], index[2], index[3]);
+          else
+            for (int i = 1; i + 1 < index.Count; i++)
+              mesh.Faces.AddFace(index[0], index[i], index[i + 1]);
+        }
+      }
+      meshes.RemoveAll(m => m.Mesh.Faces.Count == 0);
+      if (options.ReverseGroupOrder)
+        meshes.Reverse();
+      foreach (var (meshName, mesh, _) in meshes)
+      {
+        mesh.Normals.ComputeNormals();
+        doc.Objects.AddMesh(mesh, new ObjectAttributes { Name = meshName });
+      }
+      return meshes.Count > 0;
+    }
+
+    static double Number(string word) => double.Parse(word, CultureInfo.InvariantCulture);
+  }
+}

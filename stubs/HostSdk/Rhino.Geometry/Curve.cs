@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's curve base: what closed forms can answer; kernel work answers as a failed call.
+namespace Rhino.Geometry
+{
+  public abstract class Curve : GeometryBase
+  {
+    public abstract Point3d PointAtStart { get; }
+
+    public abstract Point3d PointAtEnd { get; }
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's base of all geometry.
+namespace Rhino.Geometry
+{
+  public abstract class GeometryBase
+  {
+    public abstract bool Transform(Transform xform);
+  }
+}

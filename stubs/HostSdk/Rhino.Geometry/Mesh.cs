@@ -1,0 +1,49 @@
+// Stand-in for the host SDK's mesh: vertex, face, normal and colour lists.
+using Rhino.Geometry.Collections;
+
+namespace Rhino.Geometry
+{
+  public class Mesh : GeometryBase
+  {
+    public Mesh()
+    {
+      Vertices = new MeshVertexList();
+      Faces = new MeshFaceList();
+      Normals = new MeshVertexNormalList(this);
+      VertexColors = new MeshVertexColorList();
+    }
+
+    public MeshVertexList Vertices { get; }
+
+    public MeshFaceList Faces { get; }
+
+    public MeshVertexNormalList Normals { get; }
+
+    public MeshVertexColorList VertexColors { get; }
+
+    public void Append(Mesh other)
+    {
+      var offset = Vertices.Count;
+      foreach (var v in other.Vertices)
+        Vertices.Add(v);
+      foreach (var f in other.Faces)
+        Faces.AddFace(f.A + offset, f.B + offset, f.C + offset, f.D + offset);
+      if (Normals.Count == offset && other.Normals.Count == other.Vertices.Count)
+        Normals.AddRange(other.Normals);
+      if (VertexColors.Count == offset && other.VertexColors.Count == other.Vertices.Count)
+        VertexColors.AddRange(other.VertexColors);
+    }
+
+    public override bool Transform(Transform xform)
+    {
+      for (int i = 0; i < Vertices.Count; i++)
+      {
+        var p = xform * new Point3d(Vertices[i]);
+        Vertices[i] = new Point3f((float)p.X, (float)p.Y, (float)p.Z);
+      }
+      if (Normals.Count > 0)
+        Normals.ComputeNormals();
+      return true;
+    }
+  }
+}

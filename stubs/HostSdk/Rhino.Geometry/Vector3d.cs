@@ -1,0 +1,48 @@
+// Stand-in for the host SDK's 3-D vector (double precision).
+using System;
+
+namespace Rhino.Geometry
+{
+  public struct Vector3d
+  {
+    public double X, Y, Z;
+
+    public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
+
+    public static Vector3d Zero => new Vector3d(0, 0, 0);
+    public static Vector3d XAxis => new Vector3d(1, 0, 0);
+    public static Vector3d YAxis => new Vector3d(0, 1, 0);
+    public static Vector3d ZAxis => new Vector3d(0, 0, 1);
+
+    public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+
+    public bool IsZero => X == 0 && Y == 0 && Z == 0;
+
+    public bool Unitize()
+    {
+      var length = Length;
+      if (length == 0 || !RhinoMath.IsValidDouble(length))
+        return false;
+      X /= length; Y /= length; Z /= length;
+      return true;
+    }
+
+    public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
+
+    public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+    public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+    public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
+    public static Vector3d operator *(Vector3d a, double t) => new Vector3d(a.X * t, a.Y * t, a.Z * t);
+    public static Vector3d operator *(double t, Vector3d a) => a * t;
+    public static Vector3d operator /(Vector3d a, double t) => new Vector3d(a.X / t, a.Y / t, a.Z / t);
+    /// <summary>The dot product.</summary>
+    public static double operator *(Vector3d a, Vector3d b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+    public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
+    public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
+    public static implicit operator Vector3d(Vector3f v) => new Vector3d(v.X, v.Y, v.Z);
+
+    public override bool Equals(object obj) => obj is Vector3d v && v == this;
+    public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() * 7 ^ Z.GetHashCode() * 13;
+    public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
+  }
+}

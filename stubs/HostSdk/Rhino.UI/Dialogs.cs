@@ -1,0 +1,31 @@
+// Stand-in for the host SDK's stock dialogs: a message box prints on the command line and its answer is the next line.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.UI
+{
+  public static class Dialogs
+  {
+    static readonly Dictionary<ShowMessageButton, string[]> g_choices = new Dictionary<ShowMessageButton, string[]>
+    {
+      { ShowMessageButton.OK, new[] { "OK" } },
+      { ShowMessageButton.OKCancel, new[] { "OK", "Cancel" } },
+      { ShowMessageButton.AbortRetryIgnore, new[] { "Abort", "Retry", "Ignore" } },
+      { ShowMessageButton.YesNoCancel, new[] { "Yes", "No", "Cancel" } },
+      { ShowMessageButton.YesNo, new[] { "Yes", "No" } },
+      { ShowMessageButton.RetryCancel, new[] { "Retry", "Cancel" } },
+    };
+
+    public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
+    {
+      RhinoApp.WriteLine($"[{title}] {message}");
+      var choices = g_choices[buttons];
+      if (choices.Length == 1)
+        return ShowMessageResult.OK;
+      var answer = RhinoApp.ReadAnswer(string.Join("/", choices));
+      var picked = choices.FirstOrDefault(c => c.Equals(answer, StringComparison.OrdinalIgnoreCase));
+      return picked == null ? ShowMessageResult.Cancel : (ShowMessageResult)Enum.Parse(typeof(ShowMessageResult), picked);
+    }
+  }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the host SDK's Eto window extensions: window positions kept for the session.
+using System.Collections.Generic;
+using Eto.Drawing;
+using Eto.Forms;
+
+namespace Rhino.UI
+{
+  public static class EtoExtensions
+  {
+    static readonly Dictionary<string, Point> g_positions = new Dictionary<string, Point>();
+
+    public static void SavePosition(this Window window) => g_positions[window.GetType().FullName] = window.Location;
+
+    public static void RestorePosition(this Window window)
+    {
+      if (g_positions.TryGetValue(window.GetType().FullName, out var location))
+        window.Location = location;
+    }
+  }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host SDK's localization: the host runs in English, so each string is its own translation.
+namespace Rhino.UI
+{
+  public static class Localization
+  {
+    public static string LocalizeString(string english, int contextId) => english;
+
+    public static string LocalizeCommandOptionName(string english, int contextId) => english;
+
+    public static string LocalizeCommandOptionValue(string english, int contextId) => english;
+  }
+}

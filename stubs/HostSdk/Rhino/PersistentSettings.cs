@@ -1,0 +1,20 @@
+// Stand-in for the host SDK's persistent settings: kept in memory for the session.
+using System.Collections.Generic;
+
+namespace Rhino
+{
+  public class PersistentSettings
+  {
+    readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+    T Get<T>(string key, T defaultValue) => m_values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+
+    public bool GetBool(string key, bool defaultValue) => Get(key, defaultValue);
+
+    public void SetBool(string key, bool value) => m_values[key] = value;
+
+    public int GetInteger(string key, int defaultValue) => Get(key, defaultValue);
+
+    public void SetInteger(string key, int value) => m_values[key] = value;
+  }
+}

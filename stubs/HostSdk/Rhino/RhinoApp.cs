@@ -1,0 +1,45 @@
+// Stand-in for the host SDK's application object: the command line, read from and written to by the host program.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Rhino
+{
+  public static class RhinoApp
+  {
+    /// <summary>Where the command line reads its next line; the host program sets it.</summary>
+    internal static TextReader In = TextReader.Null;
+    internal static TextWriter Out = Console.Out;
+    /// <summary>Words a script gave ahead of the prompts that read them.</summary>
+    internal static readonly Queue<string> Pending = new Queue<string>();
+    /// <summary>Runs one command line; the host program sets it.</summary>
+    internal static Func<string, bool> Execute;
+
+    /// <summary>Prints a prompt and reads the answer: a scripted word first, else the next line; null at the end of input.</summary>
+    internal static string ReadAnswer(string prompt)
+    {
+      Out.Write(prompt + ": ");
+      string line = Pending.Count > 0 ? Pending.Dequeue() : In.ReadLine();
+      Out.WriteLine(line ?? "");
+      return line?.Trim();
+    }
+
+    public static void WriteLine(string message) => Out.WriteLine(message);
+
+    public static void WriteLine(string format, params object[] args) => Out.WriteLine(format, args);
+
+    public static void Write(string message) => Out.Write(message);
+
+    public static IntPtr MainWindowHandle() => IntPtr.Zero;
+
+    public static bool RunScript(string script, bool echo)
+    {
+      if (Execute == null)
+        return false;
+      var ok = true;
+      foreach (var line in script.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
+        ok &= Execute(line);
+      return ok;
+    }
+  }
+}

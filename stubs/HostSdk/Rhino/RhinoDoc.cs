@@ -1,0 +1,18 @@
+// Stand-in for the host SDK's document: its object table in memory.
+namespace Rhino
+{
+  public class RhinoDoc
+  {
+    public RhinoDoc(bool headless = false)
+    {
+      IsHeadless = headless;
+      Objects = new DocObjects.Tables.ObjectTable(this);
+    }
+
+    public static RhinoDoc ActiveDoc { get; internal set; }
+
+    public bool IsHeadless { get; }
+
+    public DocObjects.Tables.ObjectTable Objects { get; }
+  }
+}

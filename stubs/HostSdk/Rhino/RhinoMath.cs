@@ -1,0 +1,11 @@
+// Stand-in for the host SDK's math constants and checks.
+namespace Rhino
+{
+  public static class RhinoMath
+  {
+    public const double UnsetValue = -1.23432101234321e+308;
+    public const double ZeroTolerance = 2.3283064365386963e-10;
+
+    public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
+  }
+}
