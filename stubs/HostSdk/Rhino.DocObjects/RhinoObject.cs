@@ -16,5 +16,7 @@ namespace Rhino.DocObjects
     public Geometry.GeometryBase Geometry { get; internal set; }
 
     public ObjectAttributes Attributes { get; internal set; }
+
+    public ObjectType ObjectType => Geometry?.ObjectType ?? ObjectType.None;
   }
 }

@@ -6,5 +6,7 @@ namespace Rhino.Geometry
     public abstract Point3d PointAtStart { get; }
 
     public abstract Point3d PointAtEnd { get; }
+
+    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Curve;
   }
 }

@@ -4,5 +4,7 @@ namespace Rhino.Geometry
   public abstract class GeometryBase
   {
     public abstract bool Transform(Transform xform);
+
+    public virtual DocObjects.ObjectType ObjectType => DocObjects.ObjectType.None;
   }
 }

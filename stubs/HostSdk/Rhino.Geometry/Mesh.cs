@@ -34,6 +34,8 @@ namespace Rhino.Geometry
         VertexColors.AddRange(other.VertexColors);
     }
 
+    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Mesh;
+
     public override bool Transform(Transform xform)
     {
       for (int i = 0; i < Vertices.Count; i++)

@@ -7,6 +7,8 @@ namespace Rhino.Geometry
 
     public Point3d Location { get; set; }
 
+    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Point;
+
     public override bool Transform(Transform xform)
     {
       Location = xform * Location;

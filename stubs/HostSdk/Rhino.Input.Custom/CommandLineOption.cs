@@ -15,7 +15,10 @@ namespace Rhino.Input.Custom
 
     internal OptionToggle Toggle;
     internal string[] ListValues;
+    internal OptionInteger Integer;
+    internal OptionDouble Double;
 
-    internal string Shown => Toggle != null ? $"{EnglishName}={Toggle}" : ListValues != null ? $"{EnglishName}={ListValues[CurrentListOptionIndex]}" : EnglishName;
+    internal string Shown => Toggle != null ? $"{EnglishName}={Toggle}" : ListValues != null ? $"{EnglishName}={ListValues[CurrentListOptionIndex]}"
+      : Integer != null ? $"{EnglishName}={Integer}" : Double != null ? $"{EnglishName}={Double}" : EnglishName;
   }
 }

@@ -29,6 +29,12 @@ namespace Rhino.Input.Custom
     public int AddOptionList(string englishOptionName, IEnumerable<string> listValues, int listCurrentIndex) =>
       Add(new CommandLineOption(m_options.Count + 1, englishOptionName) { ListValues = listValues.ToArray(), CurrentListOptionIndex = listCurrentIndex });
 
+    public int AddOptionInteger(string englishName, ref OptionInteger intValue) =>
+      Add(new CommandLineOption(m_options.Count + 1, englishName) { Integer = intValue });
+
+    public int AddOptionDouble(string englishName, ref OptionDouble numberValue) =>
+      Add(new CommandLineOption(m_options.Count + 1, englishName) { Double = numberValue });
+
     int Add(CommandLineOption option)
     {
       m_options.Add(option);
@@ -79,6 +85,12 @@ namespace Rhino.Input.Custom
         var index = Array.FindIndex(option.ListValues, v => v.Equals(value, StringComparison.OrdinalIgnoreCase));
         if (index >= 0)
           option.CurrentListOptionIndex = index;
+      }
+      else if (option.Integer != null || option.Double != null)
+      {
+        value = value ?? RhinoApp.ReadAnswer($"{option.EnglishName} <{option.Shown.Substring(option.EnglishName.Length + 1)}>");
+        if (!(option.Integer?.TrySet(value) ?? option.Double.TrySet(value)))
+          RhinoApp.WriteLine($"{option.EnglishName}: \"{value}\" is not a valid value.");
       }
       m_option = option;
       return m_result = GetResult.Option;

@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's index of a part of an object (a mesh face, an edge, ...).
+namespace Rhino.Geometry
+{
+  public struct ComponentIndex
+  {
+    public static ComponentIndex Unset => new ComponentIndex { Index = -1 };
+
+    public int Index;
+  }
+}

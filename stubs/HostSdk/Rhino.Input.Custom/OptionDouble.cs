@@ -1,0 +1,34 @@
+// Stand-in for the host SDK's number command-line option, with optional limits.
+using System.Globalization;
+
+namespace Rhino.Input.Custom
+{
+  public class OptionDouble
+  {
+    public OptionDouble(double initialValue) : this(initialValue, double.MinValue, double.MaxValue) { }
+
+    public OptionDouble(double initialValue, double lowerLimit, double upperLimit)
+    {
+      CurrentValue = initialValue;
+      m_lower = lowerLimit;
+      m_upper = upperLimit;
+    }
+
+    public OptionDouble(double initialValue, bool setLowerLimit, double limit) : this(initialValue, setLowerLimit ? limit : double.MinValue, setLowerLimit ? double.MaxValue : limit) { }
+
+    readonly double m_lower, m_upper;
+
+    public double CurrentValue { get; set; }
+
+    /// <summary>Takes the value when it is a number within the limits.</summary>
+    internal bool TrySet(string text)
+    {
+      if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) || value < m_lower || value > m_upper)
+        return false;
+      CurrentValue = value;
+      return true;
+    }
+
+    public override string ToString() => CurrentValue.ToString(CultureInfo.InvariantCulture);
+  }
+}
