@@ -1,6 +1,4 @@
 using System;
-using Grasshopper.Kernel.Undo;
-using Grasshopper.Kernel.Undo.Actions;
 using Microsoft.VisualBasic.CompilerServices;
 
 using Grasshopper.Kernel;

@@ -5,7 +5,6 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Kernel.Special;
 using Rhino.Geometry;
 
 namespace MathComponents.DomainComponents

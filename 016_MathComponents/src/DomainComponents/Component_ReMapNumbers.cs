@@ -4,7 +4,6 @@ using System.Linq;
 
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Kernel.Special;
 using Rhino.Geometry;
 using Rhino;
 

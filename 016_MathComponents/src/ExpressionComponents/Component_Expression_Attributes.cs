@@ -6,10 +6,8 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
 using Grasshopper.Kernel.Expressions;
-using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Grasshopper.GUI;
-using Grasshopper.GUI.Gradient;
 using Grasshopper.GUI.Canvas;
 
 namespace MathComponents.ExpressionComponents

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Undo;
 using Rhino.Geometry;
 
 namespace MathComponents.TimeComponents

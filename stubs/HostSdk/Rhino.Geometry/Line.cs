@@ -12,5 +12,16 @@ namespace Rhino.Geometry
     public Vector3d Direction => To - From;
 
     public Point3d PointAt(double t) => From + (To - From) * t;
+
+    /// <summary>Distance to the closest point of the infinite line, or of the segment when limited.</summary>
+    public double DistanceTo(Point3d testPoint, bool limitToFiniteSegment)
+    {
+      var d = Direction;
+      double len2 = d * d;
+      double t = len2 == 0 ? 0 : ((testPoint - From) * d) / len2;
+      if (limitToFiniteSegment)
+        t = System.Math.Max(0, System.Math.Min(1, t));
+      return PointAt(t).DistanceTo(testPoint);
+    }
   }
 }

@@ -34,6 +34,8 @@ namespace Rhino.Geometry
 
     public double DistanceTo(Point3d other) => (this - other).Length;
 
+    public void Transform(Transform xform) => this = xform * this;
+
     public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
     public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
     public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);

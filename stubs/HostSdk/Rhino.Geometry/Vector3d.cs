@@ -9,6 +9,12 @@ namespace Rhino.Geometry
 
     public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
 
+    public Vector3d(Point3d point) { X = point.X; Y = point.Y; Z = point.Z; }
+
+    public void Transform(Transform xform) => this = xform * this;
+
+    public static Point3d operator +(Vector3d v, Point3d p) => p + v;
+
     public static Vector3d Zero => new Vector3d(0, 0, 0);
     public static Vector3d XAxis => new Vector3d(1, 0, 0);
     public static Vector3d YAxis => new Vector3d(0, 1, 0);

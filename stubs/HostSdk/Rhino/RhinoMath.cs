@@ -7,5 +7,8 @@ namespace Rhino
     public const double ZeroTolerance = 2.3283064365386963e-10;
 
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
+
+    public static double ToRadians(double degrees) => degrees * System.Math.PI / 180.0;
+    public static double ToDegrees(double radians) => radians * 180.0 / System.Math.PI;
   }
 }

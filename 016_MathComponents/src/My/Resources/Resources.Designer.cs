@@ -21,10 +21,17 @@ namespace MathComponents.My.Resources {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        /// <summary>Stands in for the missing .resx: every named image is a blank 24x24 bitmap made in code.</summary>
+        private sealed class PlaceholderResourceManager : global::System.Resources.ResourceManager {
+            public override object GetObject(string name, global::System.Globalization.CultureInfo culture) {
+                return new System.Drawing.Bitmap(24, 24);
+            }
+        }
+        
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("MathComponents.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new PlaceholderResourceManager(); // no .resx: every icon is a blank bitmap
                     resourceMan = temp;
                 }
                 return resourceMan;
