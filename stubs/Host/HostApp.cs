@@ -15,7 +15,8 @@ namespace Host
   public static class HostApp
   {
     static bool g_loaded;
-    static readonly List<string> g_skipped = new List<string> { "HostSdk", "EtoHeadless", "Eto", "Host" };
+    static readonly List<string> g_skipped = new List<string> { "HostSdk", "NodeEditorSdk", "EtoHeadless", "Eto", "Host" };
+    static readonly string[] g_sdks = { "HostSdk", "NodeEditorSdk" };
 
     /// <summary>File import and export types by extension (lower case, no dot).</summary>
     internal static readonly Dictionary<string, (FileImportPlugIn PlugIn, int Index, string Description)> Importers = new Dictionary<string, (FileImportPlugIn, int, string)>();
@@ -43,7 +44,7 @@ namespace Host
       foreach (var file in Directory.GetFiles(folder, "*.dll").OrderBy(f => f))
       {
         var assembly = Assembly.LoadFrom(file);
-        if (assembly.GetReferencedAssemblies().Any(a => a.Name == "HostSdk") && !g_skipped.Contains(assembly.GetName().Name))
+        if (assembly.GetReferencedAssemblies().Any(a => g_sdks.Contains(a.Name)) && !g_skipped.Contains(assembly.GetName().Name))
           parts.Add(assembly);
       }
       foreach (var assembly in parts)
@@ -74,6 +75,7 @@ namespace Host
         command.PlugIn = plugIn;
         Command.Registered[command.EnglishName] = command;
       }
+      Grasshopper.Instances.ComponentServer.LoadLibrary(assembly, types, RhinoApp.WriteLine);
     }
 
     static void RegisterFileTypes(PlugIn plugIn)

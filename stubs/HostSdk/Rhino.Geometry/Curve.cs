@@ -1,4 +1,7 @@
 // Stand-in for the host SDK's curve base: what closed forms can answer; kernel work answers as a failed call.
+using System;
+using System.Collections.Generic;
+
 namespace Rhino.Geometry
 {
   public abstract class Curve : GeometryBase
@@ -8,5 +11,116 @@ namespace Rhino.Geometry
     public abstract Point3d PointAtEnd { get; }
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Curve;
+
+    /// <summary>The parameter range; a curve the stand-in cannot evaluate has an unset domain.</summary>
+    public virtual Interval Domain { get => Interval.Unset; set { } }
+
+    public virtual bool IsValid => Domain.IsValid;
+
+    public virtual bool IsClosed => Domain.IsValid && PointAtStart.DistanceTo(PointAtEnd) <= RhinoMath.ZeroTolerance;
+
+    public virtual Point3d PointAt(double t) => Point3d.Unset;
+
+    /// <summary>The unit tangent; the zero vector where it can't be found.</summary>
+    public virtual Vector3d TangentAt(double t) => Vector3d.Zero;
+
+    public Vector3d TangentAtStart => TangentAt(Domain.T0);
+
+    public Vector3d TangentAtEnd => TangentAt(Domain.T1);
+
+    /// <summary>The curvature frame (X along the tangent, Y towards the centre of curvature); false where the curvature is zero or unknown.</summary>
+    public virtual bool FrameAt(double t, out Plane plane)
+    {
+      plane = Plane.Unset;
+      return false;
+    }
+
+    public double GetLength() => GetLength(Domain);
+
+    /// <summary>The length of the part of the curve over subdomain; 0 where it can't be found.</summary>
+    public virtual double GetLength(Interval subdomain) => 0;
+
+    /// <summary>The parameter at a length from the start of the curve.</summary>
+    public virtual bool LengthParameter(double segmentLength, out double t)
+    {
+      t = RhinoMath.UnsetValue;
+      return false;
+    }
+
+    /// <summary>The next parameter in (t0, t1) where the curve's continuity breaks.</summary>
+    public virtual bool GetNextDiscontinuity(Continuity continuityType, double t0, double t1, out double t)
+    {
+      t = RhinoMath.UnsetValue;
+      return false;
+    }
+
+    /// <summary>The parameter of the curve point closest to testPoint.</summary>
+    public virtual bool ClosestPoint(Point3d testPoint, out double t)
+    {
+      t = RhinoMath.UnsetValue;
+      return false;
+    }
+
+    public virtual Curve DuplicateCurve() => (Curve)MemberwiseClone();
+
+    public double[] DivideByCount(int segmentCount, bool includeEnds) => DivideByCount(segmentCount, includeEnds, out _);
+
+    /// <summary>
+    /// Parameters (and points) that cut the curve into segmentCount pieces of equal length; the end of a closed
+    /// curve is its start and is given once. Null when the count is below 1 or the curve can't be measured.
+    /// </summary>
+    public double[] DivideByCount(int segmentCount, bool includeEnds, out Point3d[] points)
+    {
+      points = null;
+      var length = GetLength();
+      if (segmentCount < 1 || !(length > 0))
+        return null;
+      var closed = IsClosed;
+      var first = includeEnds ? 0 : 1;
+      var last = includeEnds && !closed ? segmentCount : segmentCount - 1;
+      var t = new List<double>();
+      for (int i = first; i <= last; i++)
+      {
+        double ti = i == 0 ? Domain.T0 : i == segmentCount ? Domain.T1 : 0;
+        if (i > 0 && i < segmentCount && !LengthParameter(length * i / segmentCount, out ti))
+          return null;
+        t.Add(ti);
+      }
+      points = t.ConvertAll(PointAt).ToArray();
+      return t.ToArray();
+    }
+
+    /// <summary>Parameters at every segmentLength along the curve (the end only where a whole step reaches it); null when no step fits.</summary>
+    public double[] DivideByLength(double segmentLength, bool includeEnds)
+    {
+      var length = GetLength();
+      if (!(segmentLength > 0) || !(length > 0) || segmentLength > length)
+        return null;
+      var t = new List<double>();
+      if (includeEnds)
+        t.Add(Domain.T0);
+      var count = (int)Math.Floor(length / segmentLength * (1 + 1e-12));
+      for (int i = 1; i <= count; i++)
+      {
+        var s = segmentLength * i;
+        if (Math.Abs(s - length) <= length * 1e-12)
+        {
+          if (includeEnds && !IsClosed)
+            t.Add(Domain.T1);
+          break;
+        }
+        if (!LengthParameter(s, out var ti))
+          return null;
+        t.Add(ti);
+      }
+      return t.ToArray();
+    }
+
+    /// <summary>Deviation between two curves: kernel work, so it answers as a failed call.</summary>
+    public static bool GetDistancesBetweenCurves(Curve curveA, Curve curveB, double tolerance, out double maxDistance, out double maxDistanceParameterA, out double maxDistanceParameterB, out double minDistance, out double minDistanceParameterA, out double minDistanceParameterB)
+    {
+      maxDistance = maxDistanceParameterA = maxDistanceParameterB = minDistance = minDistanceParameterA = minDistanceParameterB = RhinoMath.UnsetValue;
+      return false;
+    }
   }
 }

@@ -27,6 +27,18 @@ namespace Rhino.Geometry
       return true;
     }
 
+    /// <summary>1 when parallel, -1 when antiparallel, 0 otherwise (within one degree).</summary>
+    public int IsParallelTo(Vector3d other) => IsParallelTo(other, Math.PI / 180);
+
+    public int IsParallelTo(Vector3d other, double angleTolerance)
+    {
+      var lengths = Length * other.Length;
+      if (lengths == 0)
+        return 0;
+      var cos = (this * other) / lengths;
+      return cos >= Math.Cos(angleTolerance) ? 1 : cos <= -Math.Cos(angleTolerance) ? -1 : 0;
+    }
+
     public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
 
     public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

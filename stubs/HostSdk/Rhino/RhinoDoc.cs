@@ -14,5 +14,10 @@ namespace Rhino
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
+
+    /// <summary>The model's absolute tolerance (a new document's default, in its units).</summary>
+    public double ModelAbsoluteTolerance { get; set; } = 0.001;
+
+    public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
   }
 }

@@ -1,0 +1,104 @@
+// The host's commands into the node editor stand-in: solve one component on typed values, list the components.
+using System.Linq;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Rhino;
+using Rhino.Commands;
+
+namespace Host
+{
+  /// <summary>Solve &lt;component name or nickname&gt; &lt;input&gt;=&lt;value&gt; …: one solution of a new component.</summary>
+  public class SolveCommand : Command
+  {
+    public override string EnglishName => "Solve";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var fromLine = RhinoApp.Pending.Count > 0;
+      var name = RhinoApp.ReadAnswer("Component to solve");
+      if (string.IsNullOrEmpty(name))
+        return Result.Cancel;
+      var proxy = Instances.ComponentServer.FindObjectByName(name);
+      if (!(proxy?.CreateInstance() is GH_Component component))
+      {
+        RhinoApp.WriteLine($"No component named \"{name}\".");
+        return Result.Failure;
+      }
+      foreach (var input in component.Params.Input)
+        input.ClearData();
+      while (!fromLine || RhinoApp.Pending.Count > 0)
+      {
+        var answer = RhinoApp.ReadAnswer("Input (name=value, Enter solves)");
+        if (string.IsNullOrEmpty(answer))
+          break;
+        var split = answer.IndexOf('=');
+        var index = split > 0 ? component.Params.IndexOfInputParam(answer.Substring(0, split).Trim()) : -1;
+        if (index < 0)
+        {
+          RhinoApp.WriteLine($"{component.Name} has no input \"{(split > 0 ? answer.Substring(0, split) : answer)}\"; its inputs: {string.Join(", ", component.Params.Input.Select(p => $"{p.Name} ({p.NickName})"))}.");
+          return Result.Failure;
+        }
+        var param = component.Params.Input[index];
+        param.ClearData();
+        var branches = ValueSyntax.Parse(answer.Substring(split + 1));
+        for (int b = 0; b < branches.Count; b++)
+        {
+          param.VolatileData.EnsurePath(new GH_Path(b));
+          foreach (var value in branches[b])
+            param.AddVolatileData(new GH_Path(b), -1, value);
+        }
+      }
+      component.ComputeData();
+      foreach (var output in component.Params.Output)
+      {
+        var data = output.VolatileData;
+        if (data.PathCount == 0)
+          RhinoApp.WriteLine($"{output.Name} ({output.NickName}): no data");
+        for (int b = 0; b < data.PathCount; b++)
+        {
+          var branch = data.get_Branch(b);
+          RhinoApp.WriteLine($"{output.Name} ({output.NickName}) {data.get_Path(b)}: {branch.Count} item(s)");
+          foreach (var item in branch)
+            RhinoApp.WriteLine("  " + ValueSyntax.Format(item));
+        }
+      }
+      foreach (var obj in component.Params.Input.Cast<IGH_ActiveObject>().Concat(new[] { component }))
+        foreach (var message in ((GH_ActiveObject)obj).AllRuntimeMessages())
+          RhinoApp.WriteLine($"{message.Key}: {message.Value}" + (obj == component ? "" : $" ({obj.Name})"));
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Lists the components of the loaded libraries, or the inputs and outputs of one.</summary>
+  public class ComponentsCommand : Command
+  {
+    public override string EnglishName => "Components";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var name = RhinoApp.Pending.Count > 0 ? RhinoApp.ReadAnswer("Component") : null;
+      if (!string.IsNullOrEmpty(name))
+      {
+        if (!(Instances.ComponentServer.FindObjectByName(name)?.CreateInstance() is GH_Component component))
+        {
+          RhinoApp.WriteLine($"No component named \"{name}\".");
+          return Result.Failure;
+        }
+        RhinoApp.WriteLine($"{component.Name} ({component.NickName}): {component.Description}");
+        foreach (var p in component.Params.Input)
+        {
+          p.CollectData();
+          var defaults = p.VolatileDataCount > 0 ? ", default " + string.Join(";", p.VolatileData.AllData(true)) : "";
+          RhinoApp.WriteLine($"  in  {p.Name} ({p.NickName}): {p.TypeName}, {p.Access}{(p.Optional ? ", optional" : "")}{defaults}");
+        }
+        foreach (var p in component.Params.Output)
+          RhinoApp.WriteLine($"  out {p.Name} ({p.NickName}): {p.TypeName}, {p.Access}");
+        return Result.Success;
+      }
+      foreach (var proxy in Instances.ComponentServer.ObjectProxies.OrderBy(p => p.Category).ThenBy(p => p.SubCategory).ThenBy(p => p.Name))
+        RhinoApp.WriteLine($"{proxy.Name} ({proxy.NickName}) {proxy.Category}/{proxy.SubCategory} [{proxy.Exposure}] from {proxy.Library.Name}");
+      return Result.Success;
+    }
+  }
+}

@@ -1,0 +1,47 @@
+// Stand-in for the host SDK's plane value: an origin and three orthonormal axes.
+using System;
+
+namespace Rhino.Geometry
+{
+  public struct Plane
+  {
+    public Point3d Origin;
+    public Vector3d XAxis, YAxis, ZAxis;
+
+    /// <summary>A plane through origin; the X axis along xDirection, the Y axis in the plane of both directions.</summary>
+    public Plane(Point3d origin, Vector3d xDirection, Vector3d yDirection)
+    {
+      Origin = origin;
+      XAxis = xDirection;
+      XAxis.Unitize();
+      YAxis = yDirection - XAxis * (yDirection * XAxis);
+      YAxis.Unitize();
+      ZAxis = Vector3d.CrossProduct(XAxis, YAxis);
+      ZAxis.Unitize();
+    }
+
+    /// <summary>A plane through origin square to normal.</summary>
+    public Plane(Point3d origin, Vector3d normal)
+    {
+      Origin = origin;
+      ZAxis = normal;
+      ZAxis.Unitize();
+      XAxis = Math.Abs(ZAxis.Z) < 0.9 ? Vector3d.CrossProduct(Vector3d.ZAxis, ZAxis) : Vector3d.CrossProduct(ZAxis, Vector3d.XAxis);
+      if (Math.Abs(ZAxis.Z) >= 0.9)
+        XAxis = Vector3d.CrossProduct(Vector3d.YAxis, ZAxis);
+      XAxis.Unitize();
+      YAxis = Vector3d.CrossProduct(ZAxis, XAxis);
+    }
+
+    public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
+    public static Plane Unset => new Plane { Origin = Point3d.Unset };
+
+    public bool IsValid => Origin.IsValid && XAxis.Length > 0 && YAxis.Length > 0 && ZAxis.Length > 0;
+
+    public Vector3d Normal => ZAxis;
+
+    public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
+
+    public override string ToString() => $"O({Origin}) Z({ZAxis})";
+  }
+}

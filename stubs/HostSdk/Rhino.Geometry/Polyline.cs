@@ -1,0 +1,39 @@
+// Stand-in for the host SDK's polyline value: a list of points joined by straight segments.
+using System.Collections.Generic;
+using Rhino.Collections;
+
+namespace Rhino.Geometry
+{
+  public class Polyline : Point3dList
+  {
+    public Polyline() { }
+
+    public Polyline(IEnumerable<Point3d> points) : base(points) { }
+
+    public int SegmentCount => System.Math.Max(Count - 1, 0);
+
+    public bool IsClosed => Count > 2 && this[0].DistanceTo(this[Count - 1]) <= RhinoMath.ZeroTolerance;
+
+    public double Length
+    {
+      get
+      {
+        double length = 0;
+        for (int i = 1; i < Count; i++)
+          length += this[i - 1].DistanceTo(this[i]);
+        return length;
+      }
+    }
+
+    /// <summary>The point at a parameter: segment i runs from i to i + 1.</summary>
+    public Point3d PointAt(double t)
+    {
+      if (Count == 0)
+        return Point3d.Unset;
+      var i = System.Math.Max(0, System.Math.Min(SegmentCount - 1, (int)System.Math.Floor(t)));
+      return Count == 1 ? this[0] : new Line(this[i], this[i + 1]).PointAt(t - i);
+    }
+
+    public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
+  }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the node editor's Number parameter: holds number values.
+using Grasshopper.Kernel.Types;
+
+namespace Grasshopper.Kernel.Parameters
+{
+  public class Param_Number : GH_PersistentParam<GH_Number>
+  {
+    public Param_Number() : base("Number", "Num", "Contains a collection of number values", "Params", "Primitive") { }
+
+    public override System.Guid ComponentGuid => new System.Guid("00000000-0000-4000-8000-00000000000a");
+  }
+}

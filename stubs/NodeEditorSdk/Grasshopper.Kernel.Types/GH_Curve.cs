@@ -1,0 +1,33 @@
+// Stand-in for the node editor's Curve goo, with its casts: curve.
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+  public class GH_Curve : GH_Goo<Curve>
+  {
+    public GH_Curve() { }
+
+    public GH_Curve(Curve curve) : base(curve) { }
+
+    public GH_Curve(GH_Curve other) : base(other) { }
+
+    public override bool IsValid => m_value != null && m_value.IsValid;
+
+    public override string TypeName => "Curve";
+
+    public override string TypeDescription => "A curve";
+
+    public override string ToString() => m_value == null ? "Null Curve" : $"{m_value.GetType().Name} {m_value.PointAtStart} to {m_value.PointAtEnd}";
+
+    public override bool CastFrom(object source)
+    {
+      var value = m_value;
+      if (!GH_Convert.ToCurve(source, ref value, GH_Conversion.Both))
+        return false;
+      m_value = value;
+      return true;
+    }
+
+    public override IGH_Goo Duplicate() => new GH_Curve(m_value?.DuplicateCurve());
+  }
+}

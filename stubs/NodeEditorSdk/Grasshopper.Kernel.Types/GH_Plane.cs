@@ -1,0 +1,34 @@
+// Stand-in for the node editor's Plane goo, with its casts: 3d plane.
+using System;
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+  public class GH_Plane : GH_Goo<Plane>
+  {
+    public GH_Plane() { }
+
+    public GH_Plane(Plane plane) : base(plane) { }
+
+    public GH_Plane(GH_Plane other) : base(other) { }
+
+    public override bool IsValid => m_value.IsValid;
+
+    public override string TypeName => "Plane";
+
+    public override string TypeDescription => "A 3D plane";
+
+    public override IGH_Goo Duplicate() => new GH_Plane(m_value);
+
+    public override string ToString() => FormattableString.Invariant($"O({m_value.Origin}) X({m_value.XAxis}) Y({m_value.YAxis}) Z({m_value.ZAxis})");
+
+    public override bool CastFrom(object source)
+    {
+      var value = m_value;
+      if (!GH_Convert.ToPlane(source, ref value, GH_Conversion.Both))
+        return false;
+      m_value = value;
+      return true;
+    }
+  }
+}

@@ -1,0 +1,87 @@
+// Stand-in for the node editor's input parameter manager: what a component's RegisterInputParams adds.
+using System.Drawing;
+using Grasshopper.Kernel.Parameters;
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel
+{
+  public abstract partial class GH_Component
+  {
+    public class GH_InputParamManager
+    {
+      readonly GH_Component m_owner;
+
+      internal GH_InputParamManager(GH_Component owner) { m_owner = owner; }
+
+      System.Collections.Generic.List<IGH_Param> List => m_owner.Params.Input;
+
+      public int ParamCount => List.Count;
+
+      public IGH_Param this[int index] => List[index];
+
+      /// <summary>Adds a parameter under the given names; its index.</summary>
+      public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
+      {
+        parameter.Name = name;
+        parameter.NickName = nickname;
+        parameter.Description = description;
+        parameter.Access = access;
+        List.Add(parameter);
+        return List.Count - 1;
+      }
+
+      public void AddParameter(IGH_Param parameter) => List.Add(parameter);
+
+      public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Number(), name, nickname, description, access);
+
+      public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => AddDefault(new Param_Number(), name, nickname, description, access, @default);
+
+      public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Integer(), name, nickname, description, access);
+
+      public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default) => AddDefault(new Param_Integer(), name, nickname, description, access, @default);
+
+      public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Boolean(), name, nickname, description, access);
+
+      public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default) => AddDefault(new Param_Boolean(), name, nickname, description, access, @default);
+
+      public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_String(), name, nickname, description, access);
+
+      public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access, string @default) => AddDefault(new Param_String(), name, nickname, description, access, @default);
+
+      public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Point(), name, nickname, description, access);
+
+      public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access, Point3d @default) => AddDefault(new Param_Point(), name, nickname, description, access, @default);
+
+      public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Vector(), name, nickname, description, access);
+
+      public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access, Vector3d @default) => AddDefault(new Param_Vector(), name, nickname, description, access, @default);
+
+      public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Plane(), name, nickname, description, access);
+
+      public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default) => AddDefault(new Param_Plane(), name, nickname, description, access, @default);
+
+      public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Line(), name, nickname, description, access);
+
+      public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access, Line @default) => AddDefault(new Param_Line(), name, nickname, description, access, @default);
+
+      public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Curve(), name, nickname, description, access);
+
+      public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Interval(), name, nickname, description, access);
+
+      public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) => AddDefault(new Param_Interval(), name, nickname, description, access, @default);
+
+      public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Colour(), name, nickname, description, access);
+
+      public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access, Color @default) => AddDefault(new Param_Colour(), name, nickname, description, access, @default);
+
+      public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_GenericObject(), name, nickname, description, access);
+
+      int AddDefault(IGH_PersistentParam parameter, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
+      {
+        var index = AddParameter(parameter, name, nickname, description, access);
+        parameter.SetPersistentData(defaults);
+        return index;
+      }
+    }
+  }
+}

@@ -1,0 +1,76 @@
+// Stand-in for the node editor's component base: registers its parameters when made, and solves as the editor
+// does: collects each input (persistent data when nothing else feeds it), warns on required inputs without
+// data, then runs SolveInstance once per iteration and keeps the runtime messages raised.
+using System;
+using System.Linq;
+using Rhino;
+
+namespace Grasshopper.Kernel
+{
+  public abstract partial class GH_Component : GH_ActiveObject, IGH_Component
+  {
+    protected GH_Component(string name, string nickname, string description, string category, string subCategory)
+      : base(name, nickname, description, category, subCategory)
+    {
+      RegisterInputParams(new GH_InputParamManager(this));
+      RegisterOutputParams(new GH_OutputParamManager(this));
+    }
+
+    public GH_ComponentParamServer Params { get; } = new GH_ComponentParamServer();
+
+    protected abstract void RegisterInputParams(GH_InputParamManager pManager);
+
+    protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
+
+    protected abstract void SolveInstance(IGH_DataAccess DA);
+
+    protected virtual void BeforeSolveInstance() { }
+
+    protected virtual void AfterSolveInstance() { }
+
+    /// <summary>The active document's absolute tolerance.</summary>
+    public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
+
+    public static double DocumentAngleTolerance() => RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
+
+    /// <summary>Puts an init code (text typed on the canvas) into an input's persistent data, cast by that input.</summary>
+    protected void AssignInitCodeToInputParameter(int index, string code)
+    {
+      if (index >= 0 && index < Params.Input.Count && Params.Input[index] is IGH_PersistentParam param)
+        param.SetPersistentData(code);
+    }
+
+    public void ComputeData()
+    {
+      ClearRuntimeMessages();
+      foreach (var output in Params.Output)
+        output.ClearData();
+      var missing = false;
+      foreach (var input in Params.Input)
+      {
+        input.CollectData();
+        if (!input.Optional && input.VolatileDataCount == 0)
+        {
+          AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Input parameter {input.NickName} failed to collect data");
+          missing = true;
+        }
+      }
+      if (missing)
+        return;
+      try
+      {
+        BeforeSolveInstance();
+        SolveAllIterations();
+        AfterSolveInstance();
+      }
+      catch (Exception e)
+      {
+        var inner = e is AggregateException a ? a.Flatten().InnerExceptions.First() : e;
+        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Solution exception:{inner.Message}");
+      }
+    }
+
+    /// <summary>One pass of SolveInstance over all iterations of the input data.</summary>
+    internal virtual void SolveAllIterations() => new GH_StructureIterator(this).Run(SolveInstance);
+  }
+}

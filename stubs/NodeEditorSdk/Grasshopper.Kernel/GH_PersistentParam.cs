@@ -1,0 +1,41 @@
+// Stand-in for the node editor's parameter with persistent data: values set on the parameter itself (its
+// default, or what a user typed) that it collects when nothing else feeds it.
+using System.Collections.Generic;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+
+namespace Grasshopper.Kernel
+{
+  public abstract class GH_PersistentParam<T> : GH_Param<T>, IGH_PersistentParam where T : class, IGH_Goo
+  {
+    protected GH_PersistentParam(string name, string nickname, string description, string category, string subcategory)
+      : base(name, nickname, description, category, subcategory, GH_ParamAccess.item) { }
+
+    public GH_Structure<T> PersistentData { get; } = new GH_Structure<T>();
+
+    public int PersistentDataCount => PersistentData.DataCount;
+
+    /// <summary>Replaces the persistent data by values cast to T, in one branch {0}; false if one fails to cast.</summary>
+    public bool SetPersistentData(params object[] values)
+    {
+      var cast = new List<T>();
+      foreach (var value in values)
+      {
+        var goo = Cast(value);
+        if (goo == null)
+          return false;
+        cast.Add(goo);
+      }
+      PersistentData.Clear();
+      PersistentData.AppendRange(cast, new GH_Path(0));
+      return true;
+    }
+
+    public override void CollectData()
+    {
+      if (VolatileData.IsEmpty && !PersistentData.IsEmpty)
+        foreach (var path in PersistentData.Paths)
+          VolatileData.AppendRange(PersistentData.get_Branch(path), path);
+    }
+  }
+}

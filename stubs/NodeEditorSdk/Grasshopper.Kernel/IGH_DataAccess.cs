@@ -1,0 +1,27 @@
+// Stand-in for the node editor's data access handed to SolveInstance: the current iteration's items, lists
+// or trees of the inputs, and the outputs to fill.
+using System.Collections;
+using System.Collections.Generic;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
+
+namespace Grasshopper.Kernel
+{
+  public interface IGH_DataAccess
+  {
+    int Iteration { get; }
+    bool GetData<T>(int index, ref T destination);
+    bool GetData<T>(string name, ref T destination);
+    bool GetDataList<T>(int index, List<T> list);
+    bool GetDataList<T>(string name, List<T> list);
+    bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
+    bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo;
+    bool SetData(int paramIndex, object data);
+    bool SetData(string paramName, object data);
+    bool SetDataList(int paramIndex, IEnumerable data);
+    bool SetDataList(string paramName, IEnumerable data);
+    bool SetDataTree(int paramIndex, IGH_DataTree tree);
+    bool SetDataTree(int paramIndex, IGH_Structure tree);
+    void AbortComponentSolution();
+  }
+}
