@@ -19,6 +19,11 @@ namespace Rhino.Commands
 
     public PlugIns.PlugIn PlugIn { get; internal set; }
 
+    PersistentSettings m_settings;
+
+    /// <summary>The command's settings, kept in its plug-in's settings.</summary>
+    public PersistentSettings Settings => PlugIn?.Settings.Child(EnglishName) ?? (m_settings ?? (m_settings = new PersistentSettings()));
+
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
     internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);

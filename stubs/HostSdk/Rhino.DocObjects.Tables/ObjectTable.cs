@@ -31,6 +31,20 @@ namespace Rhino.DocObjects.Tables
 
     public Guid AddLine(Point3d from, Point3d to) => Add(new LineCurve(from, to));
 
+    readonly HashSet<Guid> m_selected = new HashSet<Guid>();
+
+    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => m_selected.Contains(o.Id));
+
+    /// <summary>Selects or deselects the objects with these ids; answers how many changed.</summary>
+    public int Select(IEnumerable<Guid> objectIds, bool select)
+    {
+      var count = 0;
+      foreach (var id in objectIds)
+        if (FindId(id) != null && (select ? m_selected.Add(id) : m_selected.Remove(id)))
+          count++;
+      return count;
+    }
+
     public RhinoObject FindId(Guid id) => m_objects.Find(o => o.Id == id);
 
     public IEnumerator<RhinoObject> GetEnumerator() => m_objects.GetEnumerator();

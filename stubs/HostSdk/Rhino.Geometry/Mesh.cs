@@ -34,6 +34,11 @@ namespace Rhino.Geometry
         VertexColors.AddRange(other.VertexColors);
     }
 
+    /// <summary>Quad remeshing is kernel work: it answers null, as the host does when it fails.</summary>
+    public Mesh QuadRemesh(QuadRemeshParameters parameters) => null;
+
+    public Mesh QuadRemesh(QuadRemeshParameters parameters, System.Collections.Generic.IEnumerable<Curve> guideCurves) => null;
+
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Mesh;
 
     public override bool Transform(Transform xform)

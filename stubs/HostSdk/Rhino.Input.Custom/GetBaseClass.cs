@@ -47,6 +47,9 @@ namespace Rhino.Input.Custom
 
     public GetResult Result() => m_result;
 
+    /// <summary>Keeps the result a subclass got (e.g. objects picked), as Result() answers it.</summary>
+    internal GetResult SetResult(GetResult result) => m_result = result;
+
     public Commands.Result CommandResult()
     {
       switch (m_result)

@@ -11,6 +11,9 @@ namespace Rhino.UI
 
     public static void SavePosition(this Window window) => g_positions[window.GetType().FullName] = window.Location;
 
+    /// <summary>Shows the dialog over the host's window and answers the result its code set.</summary>
+    public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent) => dialog.ShowModal(parent);
+
     public static void RestorePosition(this Window window)
     {
       if (g_positions.TryGetValue(window.GetType().FullName, out var location))

@@ -16,5 +16,16 @@ namespace Rhino
     public int GetInteger(string key, int defaultValue) => Get(key, defaultValue);
 
     public void SetInteger(string key, int value) => m_values[key] = value;
+
+    public double GetDouble(string key, double defaultValue) => Get(key, defaultValue);
+
+    public void SetDouble(string key, double value) => m_values[key] = value;
+
+    public string GetString(string key, string defaultValue) => Get(key, defaultValue);
+
+    public void SetString(string key, string value) => m_values[key] = value;
+
+    /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
+    internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
   }
 }

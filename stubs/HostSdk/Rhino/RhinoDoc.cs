@@ -14,5 +14,7 @@ namespace Rhino
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
+
+    public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
   }
 }

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's options for making a SubD from a mesh.
+namespace Rhino.Geometry
+{
+  public class SubDCreationOptions
+  {
+    public bool InterpolateMeshVertices { get; set; }
+  }
+}
