@@ -19,5 +19,7 @@ namespace Rhino
     public double ModelAbsoluteTolerance { get; set; } = 0.001;
 
     public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
+
+    public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
   }
 }
