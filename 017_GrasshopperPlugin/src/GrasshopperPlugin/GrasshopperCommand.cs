@@ -280,7 +280,8 @@ namespace GrasshopperPlugin
         script.HideEditor();
       }
       var io = new GH_DocumentIO();
-      io.Open(file);
+      if (!io.Open(file))
+        return Result.Failure;
       // The global solution switch is forced on just for this solve and then restored, so the
       // user's enabled or disabled setting is kept.
       var old = GH_Document.EnableSolutions;

@@ -159,7 +159,8 @@ namespace GrasshopperPlugin
         _writeFileHook = OnSaveCurrentFileHook;
         // Pin the callback so the runtime never collects it while it's wired to the native crash handler.
         _crashProcHandle = GCHandle.Alloc(_writeFileHook);
-        GhNativeMethods.RHC_SetGrasshopperCrashCallback(_writeFileHook);
+        if (Rhino.Runtime.HostUtils.RunningOnOSX) // the native entry point exists only in the Mac host
+          GhNativeMethods.RHC_SetGrasshopperCrashCallback(_writeFileHook);
       }
       return rc;
     }

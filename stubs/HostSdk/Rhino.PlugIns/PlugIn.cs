@@ -20,6 +20,13 @@ namespace Rhino.PlugIns
 
     internal LoadReturnCode Load(ref string errorMessage) => OnLoad(ref errorMessage);
 
+    protected virtual void OnShutdown() { }
+
+    public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
+
+    /// <summary>The object the plug-in offers to scripts; null when it offers none.</summary>
+    public virtual object GetPlugInObject() => null;
+
     protected virtual void ResetMessageBoxes() { }
 
     internal void ResetMessages() => ResetMessageBoxes();

@@ -17,6 +17,13 @@ namespace Rhino.UI
       { ShowMessageButton.RetryCancel, new[] { "Retry", "Cancel" } },
     };
 
+    /// <summary>A text dialog: prints its title and text.</summary>
+    public static void ShowTextDialog(string message, string title)
+    {
+      RhinoApp.WriteLine($"[{title}]");
+      RhinoApp.WriteLine(message);
+    }
+
     public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
     {
       RhinoApp.WriteLine($"[{title}] {message}");

@@ -1,8 +1,10 @@
-// Stand-in for the host SDK's localized command names: the host runs in English, so a name is its own translation.
+// Stand-in for the host SDK's localized strings: the host runs in English, so a string is its own translation.
 namespace Rhino.UI
 {
   public static class LOC
   {
     public static string COMMANDNAME(string english) => english;
+
+    public static string STR(string english) => english;
   }
 }

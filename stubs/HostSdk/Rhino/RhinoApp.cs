@@ -32,6 +32,13 @@ namespace Rhino
 
     public static IntPtr MainWindowHandle() => IntPtr.Zero;
 
+    public static Version Version => typeof(RhinoApp).Assembly.GetName().Version;
+
+    /// <summary>False: this host has a command line a user types into.</summary>
+    public static bool IsRunningHeadless => false;
+
+    public static bool IsClosing => false;
+
     public static bool RunScript(string script, bool echo)
     {
       if (Execute == null)

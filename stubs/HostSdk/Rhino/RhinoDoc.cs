@@ -7,7 +7,22 @@ namespace Rhino
     {
       IsHeadless = headless;
       Objects = new DocObjects.Tables.ObjectTable(this);
+      RuntimeSerialNumber = ++g_lastSerialNumber;
     }
+
+    static uint g_lastSerialNumber;
+
+    public uint RuntimeSerialNumber { get; }
+
+    /// <summary>Whether the document is open for work (this host has no documents that are being loaded or closed).</summary>
+    public bool IsAvailable => true;
+
+    /// <summary>The open documents: this host has one, the active one.</summary>
+    public static RhinoDoc[] OpenDocuments() => ActiveDoc == null ? new RhinoDoc[0] : new[] { ActiveDoc };
+
+    public static event System.EventHandler<DocumentEventArgs> CloseDocument;
+
+    public static event System.EventHandler<DocumentEventArgs> ActiveDocumentChanged;
 
     public static RhinoDoc ActiveDoc { get; internal set; }
 

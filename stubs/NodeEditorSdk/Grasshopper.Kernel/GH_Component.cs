@@ -14,7 +14,10 @@ namespace Grasshopper.Kernel
     {
       RegisterInputParams(new GH_InputParamManager(this));
       RegisterOutputParams(new GH_OutputParamManager(this));
+      CreateAttributes();
     }
+
+    public override void CreateAttributes() => m_attributes = new Attributes.GH_ComponentAttributes(this);
 
     public GH_ComponentParamServer Params { get; } = new GH_ComponentParamServer();
 

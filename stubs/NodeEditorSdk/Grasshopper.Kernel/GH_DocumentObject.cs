@@ -31,6 +31,17 @@ namespace Grasshopper.Kernel
 
     public Bitmap Icon_24x24 => Icon;
 
+    protected IGH_Attributes m_attributes;
+
+    public IGH_Attributes Attributes
+    {
+      get => m_attributes;
+      set => m_attributes = value;
+    }
+
+    /// <summary>Makes the object's canvas attributes.</summary>
+    public virtual void CreateAttributes() { }
+
     public override string ToString() => $"{Name} ({NickName})";
   }
 }

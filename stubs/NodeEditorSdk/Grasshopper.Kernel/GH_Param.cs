@@ -13,7 +13,10 @@ namespace Grasshopper.Kernel
       : base(name, nickname, description, category, subcategory)
     {
       Access = access;
+      CreateAttributes();
     }
+
+    public override void CreateAttributes() => m_attributes = new Attributes.GH_FloatingParamAttributes(this);
 
     public GH_ParamAccess Access { get; set; }
 

@@ -14,5 +14,7 @@ namespace Grasshopper.Kernel
     Guid InstanceGuid { get; }
     GH_Exposure Exposure { get; }
     System.Drawing.Bitmap Icon_24x24 { get; }
+    IGH_Attributes Attributes { get; set; }
+    void CreateAttributes();
   }
 }

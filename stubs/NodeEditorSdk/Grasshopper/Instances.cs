@@ -1,4 +1,7 @@
-// Stand-in for the node editor's global instances.
+// Stand-in for the node editor's global instances: the component server, the editor window, its canvas, the
+// open documents and the settings.
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 
 namespace Grasshopper
@@ -6,5 +9,49 @@ namespace Grasshopper
   public static class Instances
   {
     public static GH_ComponentServer ComponentServer { get; } = new GH_ComponentServer();
+
+    public static GH_DocumentServer DocumentServer { get; } = new GH_DocumentServer();
+
+    public static GH_SettingsServer Settings { get; } = new GH_SettingsServer();
+
+    /// <summary>The editor window; null until the editor is loaded.</summary>
+    public static GH_DocumentEditor DocumentEditor { get; internal set; }
+
+    /// <summary>The canvas of the editor window; null until the editor is loaded.</summary>
+    public static GH_Canvas ActiveCanvas { get; internal set; }
+
+    public static bool AutoShowBanner { get; set; } = true;
+
+    public static bool AutoHideBanner { get; set; } = true;
+
+    /// <summary>Whether the libraries are to be loaded one at a time, each on the user's say.</summary>
+    public static bool LoadOneByOne { get; set; }
+
+    /// <summary>Whether the editor's library is loaded (GH_PluginUtil.LoadGrasshopper).</summary>
+    internal static bool IsLoaded { get; set; }
+
+    /// <summary>Makes the editor window and its canvas (with a new empty document) if there is none yet.</summary>
+    internal static GH_DocumentEditor LoadEditor()
+    {
+      if (DocumentEditor != null)
+        return DocumentEditor;
+      IsLoaded = true;
+      DocumentEditor = new GH_DocumentEditor();
+      ActiveCanvas = new GH_Canvas();
+      var document = new GH_Document();
+      DocumentServer.AddDocument(document);
+      ActiveCanvas.Document = document;
+      return DocumentEditor;
+    }
+
+    /// <summary>Closes the editor window and drops its canvas and documents.</summary>
+    internal static void UnloadEditor()
+    {
+      DocumentEditor?.CloseForReal();
+      DocumentEditor = null;
+      ActiveCanvas = null;
+      foreach (var document in DocumentServer.AllDocuments)
+        DocumentServer.RemoveDocument(document);
+    }
   }
 }

@@ -1,0 +1,35 @@
+// Stand-in for the host SDK's file settings: the file search paths (the current folder, then those added).
+using System.Collections.Generic;
+using System.IO;
+
+namespace Rhino.ApplicationSettings
+{
+  public static class FileSettings
+  {
+    static readonly List<string> g_searchPaths = new List<string>();
+
+    public static string[] GetSearchPaths() => g_searchPaths.ToArray();
+
+    public static int AddSearchPath(string folder, int index)
+    {
+      g_searchPaths.Insert(index < 0 || index > g_searchPaths.Count ? g_searchPaths.Count : index, folder);
+      return g_searchPaths.IndexOf(folder);
+    }
+
+    /// <summary>The full path of a file found as given, or by name in the search paths; null when not found.</summary>
+    public static string FindFile(string fileName)
+    {
+      if (string.IsNullOrEmpty(fileName))
+        return null;
+      if (File.Exists(fileName))
+        return Path.GetFullPath(fileName);
+      foreach (var folder in g_searchPaths)
+      {
+        var path = Path.Combine(folder, Path.GetFileName(fileName));
+        if (File.Exists(path))
+          return path;
+      }
+      return null;
+    }
+  }
+}

@@ -1,0 +1,62 @@
+// Stand-in for the node editor's document: its objects in memory; a solution solves each component in turn on
+// the data it holds (the stand-in has no wires between objects).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino;
+
+namespace Grasshopper.Kernel
+{
+  public class GH_Document : IDisposable
+  {
+    readonly List<IGH_DocumentObject> m_objects = new List<IGH_DocumentObject>();
+
+    /// <summary>The editor-wide switch for solutions.</summary>
+    public static bool EnableSolutions { get; set; } = true;
+
+    public GH_Document()
+    {
+      RhinoDocument = RhinoDoc.ActiveDoc;
+    }
+
+    public bool Enabled { get; set; } = true;
+
+    public bool RaiseEvents { get; set; } = true;
+
+    public string FilePath { get; set; }
+
+    public bool IsModified { get; set; }
+
+    /// <summary>The host document this editor document belongs to.</summary>
+    public RhinoDoc RhinoDocument { get; set; }
+
+    public IList<IGH_DocumentObject> Objects => m_objects.AsReadOnly();
+
+    public int ObjectCount => m_objects.Count;
+
+    public bool AddObject(IGH_DocumentObject obj, bool update)
+    {
+      if (obj == null || m_objects.Contains(obj))
+        return false;
+      m_objects.Add(obj);
+      IsModified = true;
+      return true;
+    }
+
+    /// <summary>The active objects that are not locked (disabled).</summary>
+    public List<IGH_ActiveObject> EnabledObjects() => m_objects.OfType<IGH_ActiveObject>().Where(o => !(o is GH_ActiveObject a && a.Locked)).ToList();
+
+    /// <summary>Solves every enabled component when solutions are on and the document is enabled.</summary>
+    public void NewSolution(bool expireAllObjects) => NewSolution(expireAllObjects, GH_SolutionMode.Default);
+
+    public void NewSolution(bool expireAllObjects, GH_SolutionMode mode)
+    {
+      if (!EnableSolutions || !Enabled)
+        return;
+      foreach (var component in EnabledObjects().OfType<IGH_Component>())
+        component.ComputeData();
+    }
+
+    public void Dispose() => m_objects.Clear();
+  }
+}
