@@ -19,8 +19,11 @@ namespace Host
       var name = RhinoApp.ReadAnswer("Component to solve");
       if (string.IsNullOrEmpty(name))
         return Result.Cancel;
-      var proxy = Instances.ComponentServer.FindObjectByName(name);
-      if (!(proxy?.CreateInstance() is GH_Component component))
+      // Where several components share the name, the first whose inputs take every name on the line.
+      var given = RhinoApp.Pending.Where(w => w.IndexOf('=') > 0).Select(w => w.Substring(0, w.IndexOf('=')).Trim()).ToList();
+      var candidates = Instances.ComponentServer.FindObjectsByName(name).Select(p => p.CreateInstance()).OfType<GH_Component>().ToList();
+      var component = candidates.FirstOrDefault(c => given.All(g => c.Params.IndexOfInputParam(g) >= 0)) ?? candidates.FirstOrDefault();
+      if (component == null)
       {
         RhinoApp.WriteLine($"No component named \"{name}\".");
         return Result.Failure;

@@ -12,10 +12,10 @@ namespace MathComponents.ExpressionComponents
     /// The expression input of the Evaluate and F1..F8 components: text, which a double-click on
     /// the component opens in the expression editor.
     /// </summary>
-    public class ExpressionParameter : GH_Param<GH_String>
+    public class ExpressionParameter : GH_PersistentParam<GH_String>
     {
         public ExpressionParameter()
-            : base(new GH_InstanceDescription("Expression", "F", "Expression text", "Params", "Primitive"))
+            : base("Expression", "F", "Expression text", "Params", "Primitive")
         {
         }
 

@@ -71,7 +71,7 @@ namespace MathComponents.ExpressionComponents
             return true;
         }
 
-        public override bool CastTo<T>(ref T target)
+        public override bool CastTo<T>(out T target)
         {
             // Succeeds only when T can hold a GH_Variant, such as GH_Variant or object. The target
             // then receives the stored Value, which is null when IsValid is false.
@@ -82,6 +82,7 @@ namespace MathComponents.ExpressionComponents
             }
             else
             {
+                target = default(T);
                 return false;
             }
         }

@@ -34,6 +34,12 @@ namespace Rhino.Geometry
 
     public bool IncludesParameter(double t) => t >= Min && t <= Max;
 
+    /// <summary>Strict: the end values themselves are not included.</summary>
+    public bool IncludesParameter(double t, bool strict) => strict ? t > Min && t < Max : IncludesParameter(t);
+
+    /// <summary>Swaps and negates the ends: [a, b] becomes [-b, -a].</summary>
+    public void Reverse() { var t = T0; T0 = -T1; T1 = -t; }
+
     public void MakeIncreasing() { if (T0 > T1) { var t = T0; T0 = T1; T1 = t; } }
 
     public void Swap() { var t = T0; T0 = T1; T1 = t; }

@@ -3,7 +3,7 @@ using System;
 
 namespace Grasshopper.GUI
 {
-  public class GH_DocumentEditor
+  public class GH_DocumentEditor : System.Windows.Forms.IWin32Window
   {
     public bool Visible { get; set; }
 

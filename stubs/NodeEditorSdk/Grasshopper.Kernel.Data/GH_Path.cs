@@ -28,6 +28,27 @@ namespace Grasshopper.Kernel.Data
 
     public GH_Path AppendElement(int element) => new GH_Path(m_indices.Concat(new[] { element }).ToArray());
 
+    public GH_Path PrependElement(int element) => new GH_Path(new[] { element }.Concat(m_indices).ToArray());
+
+    public bool IsValid => Valid;
+
+    /// <summary>Reads "{0;1;2}" (braces optional); false when the text is no path.</summary>
+    public bool FromString(string text)
+    {
+      if (text == null)
+        return false;
+      text = text.Trim().TrimStart('{').TrimEnd('}').Trim();
+      if (text.Length == 0)
+        return false;
+      var parts = text.Split(';', ',');
+      var values = new int[parts.Length];
+      for (int i = 0; i < parts.Length; i++)
+        if (!int.TryParse(parts[i].Trim(), out values[i]))
+          return false;
+      m_indices = values;
+      return true;
+    }
+
     public GH_Path CullElement() => new GH_Path(m_indices.Take(Math.Max(0, m_indices.Length - 1)).ToArray());
 
     /// <summary>Adds offset to the element at index.</summary>

@@ -80,6 +80,43 @@ namespace Grasshopper.Kernel.Data
 
     public void Clear() => m_data.Clear();
 
+    public bool PathExists(GH_Path path) => m_data.ContainsKey(path);
+
+    public bool RemovePath(GH_Path path) => m_data.Remove(path);
+
+    public List<T> get_DataList(GH_Path path) => get_Branch(path);
+
+    public List<T> get_DataList(int index) => get_Branch(index);
+
+    /// <summary>The first item of the tree (the first non-null one when skipNulls).</summary>
+    public T FirstItem(bool skipNulls) => AllData(skipNulls).FirstOrDefault();
+
+    public T get_FirstItem(bool skipNulls) => FirstItem(skipNulls);
+
+    /// <summary>All items of all branches, in path order.</summary>
+    public List<T> FlattenData() => AllData(false).ToList();
+
+    /// <summary>Inserts an item at an index of a branch (made when missing), filling a gap with nulls.</summary>
+    public void Insert(T data, GH_Path path, int index)
+    {
+      var branch = EnsurePath(path);
+      while (branch.Count < index)
+        branch.Add(default);
+      branch.Insert(index, data);
+    }
+
+    /// <summary>Appends every branch of another tree to the branch of the same path.</summary>
+    public void MergeStructure(GH_Structure<T> other)
+    {
+      foreach (var path in other.Paths)
+        EnsurePath(path).AddRange(other.get_Branch(path));
+    }
+
+    /// <summary>A copy with each item duplicated.</summary>
+    public GH_Structure<T> Duplicate() => new GH_Structure<T>(this, false);
+
+    public GH_Structure<T> ShallowDuplicate() => new GH_Structure<T>(this, true);
+
     public override string ToString() => $"{DataCount} item(s) in {PathCount} branch(es)";
   }
 }

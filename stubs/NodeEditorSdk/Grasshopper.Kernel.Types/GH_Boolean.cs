@@ -2,7 +2,7 @@
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Boolean : GH_Goo<bool>
+  public class GH_Boolean : GH_QuickCastValue<bool>
   {
     public GH_Boolean() { }
 
@@ -19,6 +19,10 @@ namespace Grasshopper.Kernel.Types
     public override IGH_Goo Duplicate() => new GH_Boolean(m_value);
 
     public override string ToString() => m_value ? "True" : "False";
+
+    public override GH_QuickCastType QC_Type => GH_QuickCastType.@bool;
+    public override double QC_Num() => m_value ? 1 : 0;
+    public override bool QC_Bool() => m_value;
 
     public override bool CastFrom(object source)
     {

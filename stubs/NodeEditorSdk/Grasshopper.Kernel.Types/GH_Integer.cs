@@ -2,7 +2,7 @@
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Integer : GH_Goo<int>
+  public class GH_Integer : GH_QuickCastValue<int>
   {
     public GH_Integer() { }
 
@@ -19,6 +19,11 @@ namespace Grasshopper.Kernel.Types
     public override IGH_Goo Duplicate() => new GH_Integer(m_value);
 
     public override string ToString() => m_value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+    public override GH_QuickCastType QC_Type => GH_QuickCastType.@int;
+    public override double QC_Num() => m_value;
+    public override int QC_Int() => m_value;
+    public override int QC_CompareTo(IGH_QuickCast other) => other.QC_Type == GH_QuickCastType.@int ? m_value.CompareTo(other.QC_Int()) : base.QC_CompareTo(other);
 
     public override bool CastFrom(object source)
     {

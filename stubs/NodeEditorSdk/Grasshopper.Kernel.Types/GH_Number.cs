@@ -2,7 +2,7 @@
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Number : GH_Goo<double>
+  public class GH_Number : GH_QuickCastValue<double>
   {
     public GH_Number() { }
 
@@ -18,7 +18,12 @@ namespace Grasshopper.Kernel.Types
 
     public override IGH_Goo Duplicate() => new GH_Number(m_value);
 
+    public GH_Number DuplicateNumber() => new GH_Number(m_value);
+
     public override string ToString() => m_value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+    public override GH_QuickCastType QC_Type => GH_QuickCastType.num;
+    public override double QC_Num() => m_value;
 
     public override bool CastFrom(object source)
     {

@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Point : GH_Goo<Point3d>
+  public class GH_Point : GH_QuickCastValue<Point3d>
   {
     public GH_Point() { }
 
@@ -20,6 +20,21 @@ namespace Grasshopper.Kernel.Types
     public override IGH_Goo Duplicate() => new GH_Point(m_value);
 
     public override string ToString() => m_value.ToString();
+
+    public override GH_QuickCastType QC_Type => GH_QuickCastType.pt;
+    public override double QC_Num() => ((Vector3d)m_value).Length;
+    public override int QC_Hash() => m_value.GetHashCode();
+    public override double QC_Distance(IGH_QuickCast other) => m_value.DistanceTo(other.QC_Pt());
+    public override int QC_CompareTo(IGH_QuickCast other)
+    {
+      var o = other.QC_Pt();
+      int c = m_value.X.CompareTo(o.X);
+      if (c == 0) c = m_value.Y.CompareTo(o.Y);
+      return c != 0 ? c : m_value.Z.CompareTo(o.Z);
+    }
+    public override Point3d QC_Pt() => m_value;
+    public override Vector3d QC_Vec() => (Vector3d)m_value;
+    public override Complex QC_Complex() => new Complex(m_value.X, m_value.Y);
 
     public override bool CastFrom(object source)
     {

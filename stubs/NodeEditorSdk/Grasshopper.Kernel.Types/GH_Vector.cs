@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Vector : GH_Goo<Vector3d>
+  public class GH_Vector : GH_QuickCastValue<Vector3d>
   {
     public GH_Vector() { }
 
@@ -20,6 +20,21 @@ namespace Grasshopper.Kernel.Types
     public override IGH_Goo Duplicate() => new GH_Vector(m_value);
 
     public override string ToString() => m_value.ToString();
+
+    public override GH_QuickCastType QC_Type => GH_QuickCastType.vec;
+    public override double QC_Num() => m_value.Length;
+    public override int QC_Hash() => m_value.GetHashCode();
+    public override double QC_Distance(IGH_QuickCast other) => (m_value - other.QC_Vec()).Length;
+    public override int QC_CompareTo(IGH_QuickCast other)
+    {
+      var o = other.QC_Vec();
+      int c = m_value.X.CompareTo(o.X);
+      if (c == 0) c = m_value.Y.CompareTo(o.Y);
+      return c != 0 ? c : m_value.Z.CompareTo(o.Z);
+    }
+    public override Point3d QC_Pt() => new Point3d(m_value.X, m_value.Y, m_value.Z);
+    public override Vector3d QC_Vec() => m_value;
+    public override Complex QC_Complex() => new Complex(m_value.X, m_value.Y);
 
     public override bool CastFrom(object source)
     {

@@ -14,6 +14,8 @@ namespace Grasshopper.Kernel
 
     public bool Locked { get; set; }
 
+    public bool Hidden { get; set; }
+
     /// <summary>The highest level of the messages raised (Blank when none).</summary>
     public GH_RuntimeMessageLevel RuntimeMessageLevel
     {

@@ -15,6 +15,8 @@ namespace Grasshopper.Kernel
     public virtual string AuthorName => string.Empty;
     public virtual string AuthorContact => string.Empty;
     public virtual string Version => (Assembly ?? GetType().Assembly).GetName().Version?.ToString() ?? string.Empty;
+
+    public virtual GH_LibraryLicense License => GH_LibraryLicense.unset;
     public virtual string AssemblyVersion => (Assembly ?? GetType().Assembly).GetName().Version?.ToString() ?? string.Empty;
 
     /// <summary>The library's assembly (set by the component server when it loads the library).</summary>

@@ -1,5 +1,10 @@
 // Stand-in for the node editor's attributes base: the owner, its pivot and bounds on the canvas.
+using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
+using GH_IO.Serialization;
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
 
 namespace Grasshopper.Kernel
 {
@@ -14,5 +19,53 @@ namespace Grasshopper.Kernel
     public virtual PointF Pivot { get; set; }
 
     public virtual RectangleF Bounds { get; set; }
+
+    public bool Selected { get; set; }
+
+    public virtual bool AllowMessageBalloon => true;
+    public virtual bool HasInputGrip => true;
+    public virtual bool HasOutputGrip => true;
+    public virtual PointF InputGrip => new PointF(Bounds.Left, (Bounds.Top + Bounds.Bottom) / 2);
+    public virtual PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
+
+    public void ExpireLayout() { }
+    public void PerformLayout() => Layout();
+    protected virtual void Layout()
+    {
+      if (Bounds.IsEmpty)
+        Bounds = new RectangleF(Pivot.X - 25, Pivot.Y - 10, 50, 20);
+    }
+
+    public void RenderToCanvas(GH_Canvas canvas, GH_CanvasChannel channel, Graphics graphics) => Render(canvas, graphics, channel);
+
+    protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
+    {
+      if (channel != GH_CanvasChannel.Objects)
+        return;
+      var capsule = GH_Capsule.CreateCapsule(Bounds, GH_Palette.Normal);
+      capsule.Render(graphics, Selected, false, false);
+      capsule.Dispose();
+    }
+
+    public virtual void AppendToAttributeTree(List<IGH_Attributes> attributes) => attributes.Add(this);
+
+    public virtual bool IsPickRegion(PointF point) => Bounds.Contains(point);
+    public virtual bool IsPickRegion(RectangleF box, GH_PickBox method) => method == GH_PickBox.Window ? box.Contains(Bounds) : box.IntersectsWith(Bounds);
+
+    public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+    public virtual GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+    public virtual GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+    public virtual GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
+    public virtual GH_ObjectResponse RespondToKeyDown(GH_Canvas sender, KeyEventArgs e) => GH_ObjectResponse.Ignore;
+
+    public virtual void SetupTooltip(PointF canvasPoint, GH_TooltipDisplayEventArgs e)
+    {
+      e.Title = Owner.Name;
+      e.Text = Owner.Description;
+    }
+
+    public virtual bool Write(GH_IWriter writer) => true;
+    public virtual bool Read(GH_IReader reader) => true;
+
   }
 }

@@ -76,6 +76,24 @@ namespace Grasshopper.Kernel
 
       public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_GenericObject(), name, nickname, description, access);
 
+      public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, System.Collections.Generic.IEnumerable<double> @default) => AddDefault(new Param_Number(), name, nickname, description, access, System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<object>(@default)));
+
+      public int AddInterval2DParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Interval2D(), name, nickname, description, access);
+
+      public int AddTimeParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Time(), name, nickname, description, access);
+
+      public int AddTimeParameter(string name, string nickname, string description, GH_ParamAccess access, System.DateTime @default) => AddDefault(new Param_Time(), name, nickname, description, access, @default);
+
+      public int AddComplexNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Complex(), name, nickname, description, access);
+
+      public int AddMatrixParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Matrix(), name, nickname, description, access);
+
+      public int AddPathParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_StructurePath(), name, nickname, description, access);
+
+      public int AddCultureParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Culture(), name, nickname, description, access);
+
+      public int AddCultureParameter(string name, string nickname, string description, GH_ParamAccess access, System.Globalization.CultureInfo @default) => AddDefault(new Param_Culture(), name, nickname, description, access, @default);
+
       int AddDefault(IGH_PersistentParam parameter, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
       {
         var index = AddParameter(parameter, name, nickname, description, access);

@@ -55,6 +55,16 @@ namespace Grasshopper.Kernel
       public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Colour(), name, nickname, description, access);
 
       public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_GenericObject(), name, nickname, description, access);
+
+      public int AddInterval2DParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Interval2D(), name, nickname, description, access);
+
+      public int AddTimeParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Time(), name, nickname, description, access);
+
+      public int AddComplexNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Complex(), name, nickname, description, access);
+
+      public int AddMatrixParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Matrix(), name, nickname, description, access);
+
+      public int AddPathParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_StructurePath(), name, nickname, description, access);
     }
   }
 }

@@ -37,10 +37,25 @@ namespace Grasshopper.Kernel
     public static double DocumentAngleTolerance() => RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
 
     /// <summary>Puts an init code (text typed on the canvas) into an input's persistent data, cast by that input.</summary>
-    protected void AssignInitCodeToInputParameter(int index, string code)
+    protected bool AssignInitCodeToInputParameter(int index, string code)
     {
       if (index >= 0 && index < Params.Input.Count && Params.Input[index] is IGH_PersistentParam param)
-        param.SetPersistentData(code);
+        return param.SetPersistentData(code);
+      return false;
+    }
+
+    /// <summary>The line shown under the component.</summary>
+    public string Message { get; set; }
+
+    protected virtual string HelpDescription => Description;
+
+    protected virtual void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu) { }
+
+    public override bool AppendMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+    {
+      Menu_AppendObjectName(menu);
+      AppendAdditionalComponentMenuItems(menu);
+      return true;
     }
 
     public void ComputeData()

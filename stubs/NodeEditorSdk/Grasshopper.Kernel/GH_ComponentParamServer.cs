@@ -1,11 +1,82 @@
 // Stand-in for the node editor's holder of a component's input and output parameters.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Grasshopper.Kernel
 {
-  public class GH_ComponentParamServer
+  public class GH_ComponentParamServer : IEnumerable<IGH_Param>
   {
+    public interface IGH_SyncObject { }
+
+    class SyncObject : IGH_SyncObject
+    {
+      public List<IGH_Param> Input, Output;
+    }
+
+    public event EventHandler<GH_ParamServerEventArgs> ParameterChanged;
+    public event EventHandler<GH_ParamServerEventArgs> ParameterNickNameChanged;
+    public event EventHandler<GH_ParamServerEventArgs> ParameterSourcesChanged;
+
+    /// <summary>Reports a change of a parameter to the listeners, as the editor does when a user edits it.</summary>
+    public void RaiseParameterChanged(IGH_Param param, GH_ObjectEventType type)
+    {
+      var side = Input.Contains(param) ? GH_ParameterSide.Input : GH_ParameterSide.Output;
+      var index = side == GH_ParameterSide.Input ? Input.IndexOf(param) : Output.IndexOf(param);
+      var e = new GH_ParamServerEventArgs(side, index, param, new GH_ObjectChangedEventArgs(param, type));
+      ParameterChanged?.Invoke(this, e);
+      if (type == GH_ObjectEventType.NickName)
+        ParameterNickNameChanged?.Invoke(this, e);
+      if (type == GH_ObjectEventType.Sources)
+        ParameterSourcesChanged?.Invoke(this, e);
+    }
+
+    public bool RegisterInputParam(IGH_Param param) => RegisterInputParam(param, Input.Count);
+
+    public bool RegisterInputParam(IGH_Param param, int index)
+    {
+      Input.Insert(Math.Max(0, Math.Min(index, Input.Count)), param);
+      return true;
+    }
+
+    public bool RegisterOutputParam(IGH_Param param) => RegisterOutputParam(param, Output.Count);
+
+    public bool RegisterOutputParam(IGH_Param param, int index)
+    {
+      Output.Insert(Math.Max(0, Math.Min(index, Output.Count)), param);
+      return true;
+    }
+
+    public bool UnregisterInputParameter(IGH_Param param) => Input.Remove(param);
+    public bool UnregisterInputParameter(IGH_Param param, bool isolate) => Input.Remove(param);
+    public bool UnregisterOutputParameter(IGH_Param param) => Output.Remove(param);
+    public bool UnregisterOutputParameter(IGH_Param param, bool isolate) => Output.Remove(param);
+
+    public IGH_SyncObject EmitSyncObject() => new SyncObject { Input = Input.ToList(), Output = Output.ToList() };
+
+    public void Sync(IGH_SyncObject sync) { }
+
+    public void OnParametersChanged() { }
+
+    /// <summary>The first letter of the pool (then letter and number) that no parameter has as nickname.</summary>
+    public static string InventUniqueNickname(string pool, IEnumerable<IGH_Param> existing) => InventUniqueNickname(pool, existing.Select(p => p.NickName));
+
+    public static string InventUniqueNickname(string pool, IEnumerable<string> existing)
+    {
+      var used = new HashSet<string>(existing.Where(n => n != null), StringComparer.OrdinalIgnoreCase);
+      for (int round = 0; ; round++)
+        foreach (char c in pool)
+        {
+          string name = round == 0 ? c.ToString() : c.ToString() + round;
+          if (!used.Contains(name))
+            return name;
+        }
+    }
+
+    public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
     public List<IGH_Param> Input { get; } = new List<IGH_Param>();
 
     public List<IGH_Param> Output { get; } = new List<IGH_Param>();

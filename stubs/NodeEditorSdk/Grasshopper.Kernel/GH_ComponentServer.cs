@@ -49,11 +49,17 @@ namespace Grasshopper.Kernel
       return true;
     }
 
-    /// <summary>The proxy of a component by name or nickname (exact first, then ignoring case).</summary>
-    public IGH_ObjectProxy FindObjectByName(string name)
+    /// <summary>The proxy of a component by name or nickname (exact first, then ignoring case); objects shown in the toolbar before hidden (obsolete) ones.</summary>
+    public IGH_ObjectProxy FindObjectByName(string name) => FindObjectsByName(name).FirstOrDefault();
+
+    /// <summary>Every proxy with this name or nickname: exact names, exact nicknames, then either ignoring case; shown objects before hidden ones.</summary>
+    public List<IGH_ObjectProxy> FindObjectsByName(string name)
     {
-      return m_proxies.FirstOrDefault(p => p.Name == name || p.NickName == name)
-        ?? m_proxies.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.NickName, name, StringComparison.OrdinalIgnoreCase));
+      var ignoreCase = StringComparer.OrdinalIgnoreCase;
+      return m_proxies.Where(p => ignoreCase.Equals(p.Name, name) || ignoreCase.Equals(p.NickName, name))
+        .OrderBy(p => p.Name == name ? 0 : p.NickName == name ? 1 : 2)
+        .ThenBy(p => p.Exposure == GH_Exposure.hidden)
+        .ToList();
     }
 
     public IGH_ObjectProxy EmitObjectProxy(Guid id) => m_proxies.FirstOrDefault(p => p.Guid == id);

@@ -5,6 +5,9 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using Grasshopper.Kernel.Expressions;
+using Grasshopper.Kernel.Data;
+using System.Text;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 
@@ -204,5 +207,377 @@ namespace Grasshopper.Kernel
       }
       return false;
     }
+
+    #region times
+    // A pure time is a time of day on 0001-01-01 whose tick count ends in the marker 2; a
+    // duration ends in 1. Anything else is a date.
+    const long TimeMarker = 2;
+    const long DurationMarker = 1;
+
+    public static DateTime CreatePureTime(DateTime time)
+    {
+      long ticks = time.TimeOfDay.Ticks;
+      return new DateTime(ticks - ticks % 10 + TimeMarker);
+    }
+
+    public static DateTime CreatePureTime(int hour, int minute, int second)
+    {
+      return CreatePureTime(new DateTime(1, 1, 1, hour, minute, second));
+    }
+
+    public static DateTime CreatePureDate(DateTime date) => date.Date;
+
+    public static GH_TimeKind GetTimeKind(DateTime a, DateTime b)
+    {
+      if (a.Ticks < TimeSpan.TicksPerDay && b.Ticks < TimeSpan.TicksPerDay)
+      {
+        if (a.Ticks % 10 == TimeMarker && b.Ticks % 10 == TimeMarker)
+          return GH_TimeKind.Time;
+        if (a.Ticks % 10 == DurationMarker && b.Ticks % 10 == DurationMarker)
+          return GH_TimeKind.Duration;
+      }
+      return GH_TimeKind.Date;
+    }
+
+    public static bool StringToDate(string text, ref DateTime date)
+    {
+      if (string.IsNullOrWhiteSpace(text))
+        return false;
+      DateTime d;
+      if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out d)
+        && !DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces, out d))
+        return false;
+      date = d;
+      return true;
+    }
+
+    public static bool StringToTime(string text, ref DateTime time)
+    {
+      if (string.IsNullOrWhiteSpace(text))
+        return false;
+      TimeSpan span;
+      if (TimeSpan.TryParse(text.Trim(), CultureInfo.InvariantCulture, out span) && span.Ticks >= 0 && span.Ticks < TimeSpan.TicksPerDay)
+      {
+        time = CreatePureTime(new DateTime(span.Ticks));
+        return true;
+      }
+      DateTime d = default(DateTime);
+      if (!StringToDate(text, ref d))
+        return false;
+      time = CreatePureTime(d);
+      return true;
+    }
+    #endregion
+
+    #region text
+    /// <summary>Makes a nickname usable as an expression variable: letters, digits and underscores only.</summary>
+    public static string ToVariableName(string name)
+    {
+      if (string.IsNullOrEmpty(name))
+        return string.Empty;
+      var sb = new StringBuilder();
+      foreach (char c in name.Trim())
+        sb.Append(char.IsLetterOrDigit(c) || c == '_' ? c : '_');
+      return sb.ToString();
+    }
+
+    public static string ToPlural(string name)
+    {
+      if (string.IsNullOrEmpty(name)) return name;
+      if (name.EndsWith("s") || name.EndsWith("x")) return name + "es";
+      if (name.EndsWith("y") && name.Length > 1 && "aeiou".IndexOf(name[name.Length - 2]) < 0) return name.Substring(0, name.Length - 1) + "ies";
+      return name + "s";
+    }
+
+    /// <summary>Evaluates text as an expression; null when it does not parse.</summary>
+    public static GH_Variant ParseExpression(string text, bool rewrite)
+    {
+      if (text == null)
+        return null;
+      try
+      {
+        if (rewrite)
+          text = GH_ExpressionSyntaxWriter.RewriteAll(text);
+        var parser = new GH_ExpressionParser(false);
+        var v = parser.Evaluate(text);
+        return v == null || v.Type == GH_VariantType.invalid ? null : v;
+      }
+      catch (Exception)
+      {
+        return null;
+      }
+    }
+
+    public static GH_Variant ToVariant(object source)
+    {
+      if (source is IGH_Goo goo && !(source is IGH_QuickCast) && !(goo is GH_ObjectWrapper))
+      {
+        if (goo.GetType().Name == "VariantType" || goo.ScriptVariable() is GH_Variant)
+          return ((GH_Variant)goo.ScriptVariable())?.Duplicate();
+      }
+      if (source is GH_ObjectWrapper w)
+        source = w.Value;
+      switch (source)
+      {
+        case null: return null;
+        case GH_Variant v: return v.Duplicate();
+        case GH_Boolean b: return new GH_Variant(b.Value);
+        case GH_Integer i: return new GH_Variant(i.Value);
+        case GH_Number n: return new GH_Variant(n.Value);
+        case GH_ComplexNumber c: return new GH_Variant(c.Value);
+        case GH_String s: return new GH_Variant(s.Value);
+        case GH_Point p: return new GH_Variant(p.Value);
+        case GH_Vector v: return new GH_Variant(v.Value);
+        case IGH_QuickCast q: return new GH_Variant(q.QC_Text());
+        case bool b: return new GH_Variant(b);
+        case int i: return new GH_Variant(i);
+        case double d: return new GH_Variant(d);
+        case Complex c: return new GH_Variant(c);
+        case string s: return new GH_Variant(s);
+        case Point3d p: return new GH_Variant(p);
+        case Vector3d v: return new GH_Variant(v);
+        case Plane pl: return new GH_Variant(pl);
+      }
+      return null;
+    }
+    #endregion
+
+    #region drawing
+    public static Rectangle ToRectangle(RectangleF rec) => new Rectangle((int)Math.Round(rec.X), (int)Math.Round(rec.Y), (int)Math.Round(rec.Width), (int)Math.Round(rec.Height));
+    public static System.Drawing.Point ToPoint(PointF pt) => new System.Drawing.Point((int)Math.Round(pt.X), (int)Math.Round(pt.Y));
+    public static PointF ToPointF(Point3d pt) => new PointF((float)pt.X, (float)pt.Y);
+    public static PointF ToPointF(System.Drawing.Point pt) => new PointF(pt.X, pt.Y);
+    #endregion
+
+    #region casts used by the goo types and the data access
+    internal static bool TryDouble(object source, out double value)
+    {
+      value = 0;
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case double d: value = d; return true;
+        case int i: value = i; return true;
+        case float f: value = f; return true;
+        case long l: value = l; return true;
+        case bool b: value = b ? 1 : 0; return true;
+        case IGH_QuickCast q when q.QC_Type != GH_QuickCastType.text && q.QC_Type != GH_QuickCastType.matrix && q.QC_Type != GH_QuickCastType.col:
+          value = q.QC_Num(); return true;
+        case Rhino.Geometry.Matrix m when m.RowCount == 1 && m.ColumnCount == 1: value = m[0, 0]; return true;
+        case string s:
+          if (double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return true;
+          var v = ParseExpression(s, true);
+          if (v != null && v.IsNumeric) { value = v._Double; return true; }
+          return false;
+      }
+      return false;
+    }
+
+    internal static bool TryInt32(object source, out int value)
+    {
+      value = 0;
+      double d;
+      if (UnwrapValue(source) is int i) { value = i; return true; }
+      if (!TryDouble(source, out d) || double.IsNaN(d) || d > int.MaxValue || d < int.MinValue)
+        return false;
+      value = (int)Math.Round(d);
+      return true;
+    }
+
+    internal static bool TryBoolean(object source, out bool value)
+    {
+      value = false;
+      source = UnwrapValue(source);
+      if (source is bool b) { value = b; return true; }
+      if (source is string s)
+      {
+        switch (s.Trim().ToLowerInvariant())
+        {
+          case "true": case "yes": case "y": case "t": value = true; return true;
+          case "false": case "no": case "n": case "f": value = false; return true;
+        }
+        var v = ParseExpression(s, true);
+        if (v != null && v.Type == GH_VariantType.@bool) { value = v._Bool; return true; }
+      }
+      double d;
+      if (TryDouble(source, out d)) { value = d != 0; return true; }
+      return false;
+    }
+
+    internal static bool TryString(object source, out string value)
+    {
+      value = null;
+      if (source is GH_Variant gv) { value = gv.ToString(); return true; }
+      source = UnwrapValue(source);
+      if (source == null) return false;
+      if (source is IGH_QuickCast q) { value = q.QC_Text(); return true; }
+      if (source is IGH_Goo goo) { value = goo.ToString(); return true; }
+      value = source is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : source.ToString();
+      return true;
+    }
+
+    internal static bool TryColour(object source, out Color value)
+    {
+      value = Color.Empty;
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case Color c: value = c; return true;
+        case GH_Colour gc: value = gc.Value; return true;
+        case int i: value = Color.FromArgb(255, ClampByte(i), ClampByte(i), ClampByte(i)); return true;
+        case double d: int g = ClampByte((int)Math.Round(d)); value = Color.FromArgb(255, g, g, g); return true;
+        case Point3d p: value = Color.FromArgb(255, ClampByte((int)p.X), ClampByte((int)p.Y), ClampByte((int)p.Z)); return true;
+        case string s:
+          s = s.Trim();
+          var parts = s.Split(',');
+          if (parts.Length == 3 || parts.Length == 4)
+          {
+            var n = new int[parts.Length];
+            for (int k = 0; k < parts.Length; k++)
+              if (!int.TryParse(parts[k].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out n[k])) return false;
+            value = parts.Length == 3 ? Color.FromArgb(255, ClampByte(n[0]), ClampByte(n[1]), ClampByte(n[2])) : Color.FromArgb(ClampByte(n[3]), ClampByte(n[0]), ClampByte(n[1]), ClampByte(n[2]));
+            return true;
+          }
+          var named = Color.FromName(s);
+          if (named.IsKnownColor) { value = named; return true; }
+          if (s.StartsWith("#"))
+          {
+            try { value = ColorTranslator.FromHtml(s); return true; } catch (Exception) { return false; }
+          }
+          return false;
+      }
+      return false;
+    }
+
+    internal static bool TryInterval(object source, out Interval value)
+    {
+      value = Interval.Unset;
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case Interval i: value = i; return true;
+        case string s:
+          var t = s.Split(new[] { " To ", " to ", "," }, StringSplitOptions.None);
+          double a, b;
+          if (t.Length == 2 && TryDouble(t[0].Trim(), out a) && TryDouble(t[1].Trim(), out b)) { value = new Interval(a, b); return true; }
+          if (t.Length == 1 && TryDouble(s, out a)) { value = new Interval(0, a); return true; }
+          return false;
+        case IGH_QuickCast q when q.QC_Type == GH_QuickCastType.interval: value = q.QC_Interval(); return true;
+      }
+      double d;
+      if (TryDouble(source, out d)) { value = new Interval(0, d); return true; }
+      return false;
+    }
+
+    internal static bool TryComplex(object source, out Complex value)
+    {
+      value = Complex.Zero;
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case Complex c: value = c; return true;
+        case string s:
+          var v = ParseExpression(s, true);
+          if (v == null) return false;
+          if (v.Type == GH_VariantType.complex) { value = v._Complex; return true; }
+          if (v.IsNumeric) { value = new Complex(v._Double, 0); return true; }
+          return false;
+      }
+      double d;
+      if (TryDouble(source, out d)) { value = new Complex(d, 0); return true; }
+      return false;
+    }
+
+    internal static bool TryMatrix(object source, out Rhino.Geometry.Matrix value)
+    {
+      value = null;
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case Rhino.Geometry.Matrix m: value = m; return true;
+        case Transform x: value = new Rhino.Geometry.Matrix(x); return true;
+      }
+      double d;
+      if (TryDouble(source, out d)) { value = new Rhino.Geometry.Matrix(1, 1); value[0, 0] = d; return true; }
+      return false;
+    }
+
+    internal static bool TryPoint(object source, out Point3d value)
+    {
+      value = Point3d.Unset;
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case Point3d p: value = p; return true;
+        case Vector3d v: value = new Point3d(v.X, v.Y, v.Z); return true;
+        case Plane pl: value = pl.Origin; return true;
+        case string s:
+          var t = s.Trim().Trim('{', '}', '(', ')').Split(',');
+          double x, y, z = 0;
+          if ((t.Length == 2 || t.Length == 3) && double.TryParse(t[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && double.TryParse(t[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y)
+            && (t.Length == 2 || double.TryParse(t[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z)))
+          { value = new Point3d(x, y, z); return true; }
+          return false;
+      }
+      return false;
+    }
+
+    internal static bool TryVector(object source, out Vector3d value)
+    {
+      value = Vector3d.Zero;
+      source = UnwrapValue(source);
+      if (source is Vector3d v) { value = v; return true; }
+      Point3d p;
+      if (TryPoint(source, out p)) { value = new Vector3d(p.X, p.Y, p.Z); return true; }
+      return false;
+    }
+
+    internal static bool TryTime(object source, out DateTime value)
+    {
+      value = default(DateTime);
+      source = UnwrapValue(source);
+      switch (source)
+      {
+        case DateTime t: value = t; return true;
+        case string s: return StringToDate(s, ref value) || StringToTime(s, ref value);
+      }
+      return false;
+    }
+
+    /// <summary>Writes a value into a target of type Q when Q can hold it, or a primitive Q that the value reads as.</summary>
+    internal static bool CastValue<T, Q>(T value, out Q target)
+    {
+      target = default(Q);
+      if (value is Q direct) { target = direct; return true; }
+      object result = null;
+      var q = typeof(Q);
+      if (q == typeof(double)) { double d; if (TryDouble(value, out d)) result = d; }
+      else if (q == typeof(int)) { int i; if (TryInt32(value, out i)) result = i; }
+      else if (q == typeof(bool)) { bool b; if (TryBoolean(value, out b)) result = b; }
+      else if (q == typeof(string)) { string s; if (TryString(value, out s)) result = s; }
+      else if (q == typeof(Color)) { Color c; if (TryColour(value, out c)) result = c; }
+      else if (q == typeof(Interval)) { Interval i; if (TryInterval(value, out i)) result = i; }
+      else if (q == typeof(Complex)) { Complex c; if (TryComplex(value, out c)) result = c; }
+      else if (q == typeof(Point3d)) { Point3d p; if (TryPoint(value, out p)) result = p; }
+      else if (q == typeof(Vector3d)) { Vector3d v; if (TryVector(value, out v)) result = v; }
+      else if (q == typeof(DateTime)) { DateTime t; if (TryTime(value, out t)) result = t; }
+      else if (q == typeof(Rhino.Geometry.Matrix)) { Rhino.Geometry.Matrix m; if (TryMatrix(value, out m)) result = m; }
+      if (result == null)
+        return false;
+      target = (Q)result;
+      return true;
+    }
+
+    static object UnwrapValue(object source)
+    {
+      if (source is IGH_Goo goo)
+        source = goo.ScriptVariable();
+      if (source is GH_Variant variant)
+        return variant.Raw;
+      return source;
+    }
+
+    static int ClampByte(int v) => Math.Max(0, Math.Min(255, v));
+    #endregion
   }
 }

@@ -58,5 +58,10 @@ namespace Grasshopper.Kernel
     }
 
     public void Dispose() => m_objects.Clear();
+
+    /// <summary>Names of the undo records made (the stand-in keeps no undo states).</summary>
+    public List<string> UndoRecords { get; } = new List<string>();
+
+    public Expressions.GH_ExpressionParser CreateExpressionParser() => new Expressions.GH_ExpressionParser();
   }
 }

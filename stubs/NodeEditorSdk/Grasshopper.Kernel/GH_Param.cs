@@ -1,5 +1,6 @@
 // Stand-in for the node editor's typed parameter: every value put in is cast to T through T's own CastFrom.
 using System;
+using System.Collections.Generic;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
@@ -7,7 +8,7 @@ namespace Grasshopper.Kernel
 {
   public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param where T : class, IGH_Goo
   {
-    readonly GH_Structure<T> m_data = new GH_Structure<T>();
+    protected readonly GH_Structure<T> m_data = new GH_Structure<T>();
 
     protected GH_Param(string name, string nickname, string description, string category, string subcategory, GH_ParamAccess access)
       : base(name, nickname, description, category, subcategory)
@@ -15,6 +16,18 @@ namespace Grasshopper.Kernel
       Access = access;
       CreateAttributes();
     }
+
+    protected GH_Param(GH_InstanceDescription tag) : this(tag, GH_ParamAccess.item) { }
+
+    protected GH_Param(GH_InstanceDescription tag, GH_ParamAccess access)
+      : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, access) { }
+
+    public bool MutableNickName { get; set; } = true;
+
+    /// <summary>The parameters that feed this one (the stand-in's editor makes no wires).</summary>
+    public IList<IGH_Param> Sources { get; } = new List<IGH_Param>();
+
+    public int SourceCount => Sources.Count;
 
     public override void CreateAttributes() => m_attributes = new Attributes.GH_FloatingParamAttributes(this);
 
@@ -35,7 +48,7 @@ namespace Grasshopper.Kernel
     protected virtual T InstantiateT() => typeof(T).IsAbstract || typeof(T).GetConstructor(Type.EmptyTypes) == null ? null : (T)Activator.CreateInstance(typeof(T));
 
     /// <summary>data as T: itself, or a new T cast from it; null (and an error on this parameter) where no cast applies.</summary>
-    public T Cast(object data)
+    public virtual T Cast(object data)
     {
       if (data is T goo)
         return goo;
@@ -67,7 +80,14 @@ namespace Grasshopper.Kernel
       ClearRuntimeMessages();
     }
 
-    public virtual void CollectData() { }
+    public virtual void CollectData()
+    {
+      if (m_data.IsEmpty)
+        CollectVolatileData_Custom();
+    }
+
+    /// <summary>Where a parameter makes its own data (a clock, a calendar).</summary>
+    protected virtual void CollectVolatileData_Custom() { }
 
     public override string ToString() => $"{Name} ({NickName}): {TypeName} {Access}";
   }

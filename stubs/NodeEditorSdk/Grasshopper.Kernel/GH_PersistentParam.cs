@@ -31,6 +31,8 @@ namespace Grasshopper.Kernel
       return true;
     }
 
+    protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
+
     public override void CollectData()
     {
       if (VolatileData.IsEmpty && !PersistentData.IsEmpty)

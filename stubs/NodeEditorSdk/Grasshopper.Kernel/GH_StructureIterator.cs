@@ -179,5 +179,11 @@ namespace Grasshopper.Kernel
     }
 
     public void AbortComponentSolution() => m_abort = true;
+
+    public GH_Path ParameterTargetPath(int paramIndex) => paramIndex >= 0 && paramIndex < Outputs.Count ? OutputPath(Outputs[paramIndex]) : m_path;
+
+    public void DisableGapLogic() { }
+
+    public void DisableGapLogic(int paramIndex) { }
   }
 }

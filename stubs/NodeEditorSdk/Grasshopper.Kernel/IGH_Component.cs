@@ -4,6 +4,9 @@ namespace Grasshopper.Kernel
   public interface IGH_Component : IGH_ActiveObject
   {
     GH_ComponentParamServer Params { get; }
+    string Message { get; set; }
+    bool Locked { get; set; }
+    bool Hidden { get; set; }
     void ComputeData();
   }
 }

@@ -23,5 +23,10 @@ namespace Grasshopper.Kernel
     bool SetDataTree(int paramIndex, IGH_DataTree tree);
     bool SetDataTree(int paramIndex, IGH_Structure tree);
     void AbortComponentSolution();
+    /// <summary>The path the current iteration writes to on an output.</summary>
+    GH_Path ParameterTargetPath(int paramIndex);
+    /// <summary>Asks not to fill skipped iterations with empty branches (the stand-in's solver makes none).</summary>
+    void DisableGapLogic();
+    void DisableGapLogic(int paramIndex);
   }
 }

@@ -16,5 +16,8 @@ namespace Grasshopper.Kernel
     System.Drawing.Bitmap Icon_24x24 { get; }
     IGH_Attributes Attributes { get; set; }
     void CreateAttributes();
+    void ExpireSolution(bool recompute);
+    GH_Document OnPingDocument();
+    void RecordUndoEvent(string name);
   }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the node editor's parameter interface: a typed slot of a component holding a data tree of goo.
 using System;
+using System.Collections.Generic;
 using Grasshopper.Kernel.Data;
 
 namespace Grasshopper.Kernel
@@ -8,6 +9,9 @@ namespace Grasshopper.Kernel
   {
     GH_ParamAccess Access { get; set; }
     bool Optional { get; set; }
+    bool MutableNickName { get; set; }
+    IList<IGH_Param> Sources { get; }
+    int SourceCount { get; }
     Type Type { get; }
     string TypeName { get; }
     IGH_Structure VolatileData { get; }

@@ -20,6 +20,8 @@ namespace Grasshopper
     /// <summary>The canvas of the editor window; null until the editor is loaded.</summary>
     public static GH_Canvas ActiveCanvas { get; internal set; }
 
+    public static void InvalidateCanvas() { }
+
     public static bool AutoShowBanner { get; set; } = true;
 
     public static bool AutoHideBanner { get; set; } = true;

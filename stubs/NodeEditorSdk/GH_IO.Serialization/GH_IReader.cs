@@ -1,0 +1,18 @@
+// Stand-in for the node editor file format's reader interface: named values of a chunk.
+using System;
+
+namespace GH_IO.Serialization
+{
+  public interface GH_IReader
+  {
+    bool ItemExists(string name);
+    string GetString(string name);
+    bool GetBoolean(string name);
+    int GetInt32(string name);
+    decimal GetDecimal(string name);
+    DateTime GetDate(string name);
+    bool TryGetString(string name, ref string value);
+    bool TryGetBoolean(string name, ref bool value);
+    bool TryGetInt32(string name, ref int value);
+  }
+}

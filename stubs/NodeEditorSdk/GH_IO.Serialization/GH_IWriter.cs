@@ -1,0 +1,14 @@
+// Stand-in for the node editor file format's writer interface: named values of a chunk.
+using System;
+
+namespace GH_IO.Serialization
+{
+  public interface GH_IWriter
+  {
+    void SetString(string name, string value);
+    void SetBoolean(string name, bool value);
+    void SetInt32(string name, int value);
+    void SetDecimal(string name, decimal value);
+    void SetDate(string name, DateTime value);
+  }
+}

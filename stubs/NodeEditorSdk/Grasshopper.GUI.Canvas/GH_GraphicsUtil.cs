@@ -1,0 +1,62 @@
+// Stand-in for the node editor SDK's drawing helpers (plain GDI+).
+using System;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+
+namespace Grasshopper.GUI.Canvas
+{
+  public static class GH_GraphicsUtil
+  {
+    public static float UiScale => 1f;
+
+    /// <summary>Blends from a to b as t goes from t0 to t1 (clamped).</summary>
+    public static int BlendInteger(double t0, double t1, int a, int b, double t)
+    {
+      if (t <= t0) return a;
+      if (t >= t1) return b;
+      return (int)Math.Round(a + (b - a) * (t - t0) / (t1 - t0));
+    }
+
+    public static PointF BoxClosestPoint(PointF point, RectangleF box)
+      => new PointF(Math.Max(box.Left, Math.Min(box.Right, point.X)), Math.Max(box.Top, Math.Min(box.Bottom, point.Y)));
+
+    public static double Distance(PointF a, PointF b)
+    {
+      double dx = a.X - b.X, dy = a.Y - b.Y;
+      return Math.Sqrt(dx * dx + dy * dy);
+    }
+
+    public static void RenderCenteredText(Graphics graphics, string text, Font font, Color colour, PointF location)
+    {
+      using (var brush = new SolidBrush(colour))
+        graphics.DrawString(text, font, brush, location, GH_TextRenderingConstants.CenterCenter);
+    }
+
+    public static void ShadowRectangle(Graphics graphics, Rectangle rec, int radius, int alpha) => ShadowRectangle(graphics, rec, radius, Color.FromArgb(Clamp(alpha), Color.Black));
+
+    public static void ShadowRectangle(Graphics graphics, Rectangle rec, int radius, Color colour)
+    {
+      for (int i = radius; i > 0; i--)
+        using (var pen = new Pen(Color.FromArgb(Clamp(colour.A * (radius - i + 1) / (radius + 1)), colour)))
+          graphics.DrawRectangle(pen, Rectangle.Inflate(rec, i, i));
+    }
+
+    public static void ShadowHorizontal(Graphics graphics, float left, float right, float y, float depth, bool up, int alpha)
+    {
+      if (right <= left || depth <= 0) return;
+      var rec = up ? new RectangleF(left, y - depth, right - left, depth) : new RectangleF(left, y, right - left, depth);
+      using (var brush = new LinearGradientBrush(rec, Color.FromArgb(Clamp(alpha), Color.Black), Color.Transparent, up ? 270f : 90f))
+        graphics.FillRectangle(brush, rec);
+    }
+
+    public static void ShadowVertical(Graphics graphics, float x, float top, float bottom, float depth, bool left, int alpha)
+    {
+      if (bottom <= top || depth <= 0) return;
+      var rec = left ? new RectangleF(x - depth, top, depth, bottom - top) : new RectangleF(x, top, depth, bottom - top);
+      using (var brush = new LinearGradientBrush(rec, Color.FromArgb(Clamp(alpha), Color.Black), Color.Transparent, left ? 180f : 0f))
+        graphics.FillRectangle(brush, rec);
+    }
+
+    static int Clamp(int v) => Math.Max(0, Math.Min(255, v));
+  }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the node editor SDK's legacy variable-parameter side.
+namespace Grasshopper.Kernel
+{
+  public enum GH_VarParamSide { Input, Output }
+}
