@@ -14,7 +14,7 @@ namespace Grasshopper.Kernel.Expressions
   /// Syntax: numbers (2, 2.5, 1e3, 2i for imaginary), "text", variables, constants (pi, e, phi, true,
   /// false), operators ^ (power, right-associative), * / % \ (modulus, integer division), + - &amp;
   /// (concatenation), comparisons &lt; &gt; &lt;= &gt;= = == != &lt;&gt;, and/or/xor/not, and functions
-  /// such as sin, cos, sqrt, abs, log, ln, exp, round, floor, ceiling, min, max, if.
+  /// such as sin, cos, sqrt, abs, log, ln, exp, round, floor, ceiling, min, max, if, format.
   /// </summary>
   public class GH_ExpressionParser
   {
@@ -38,7 +38,7 @@ namespace Grasshopper.Kernel.Expressions
       "sin", "cos", "tan", "asin", "acos", "atan", "sec", "csc", "cot", "sinh", "cosh", "tanh", "sqrt", "abs",
       "exp", "ln", "log", "round", "floor", "ceiling", "ceil", "trunc", "sign", "min", "max", "if", "pow", "mod",
       "frac", "fact", "sqr", "cube", "sinc", "atan2", "real", "imaginary", "conjugate", "arg", "modulus", "len",
-      "upper", "lower", "trim", "point", "vector", "degrees", "radians",
+      "upper", "lower", "trim", "point", "vector", "degrees", "radians", "format",
     };
 
     static readonly HashSet<string> WordOperators = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "and", "or", "xor", "not", "mod" };
@@ -553,6 +553,11 @@ namespace Grasshopper.Kernel.Expressions
         return best;
       }
       if (name == "if") { Need(3); return args[0]._Bool ? args[1] : args[2]; }
+      if (name == "format")
+      {
+        if (args.Length == 0) throw new ArgumentException("format needs a format text");
+        return new GH_Variant(string.Format(CultureInfo.InvariantCulture, args[0].ToString(), args.Skip(1).Select(a => (object)a.ToString()).ToArray()));
+      }
       if (name == "pow") { Need(2); return Binary("^", args[0], args[1]); }
       if (name == "mod") { Need(2); return Binary("%", args[0], args[1]); }
       if (name == "atan2") { Need(2); return Number(Math.Atan2(args[0]._Double, args[1]._Double)); }

@@ -7,6 +7,8 @@ namespace Grasshopper.Kernel.Parameters
   {
     public Param_GenericObject() : base("Generic Data", "Gen", "Contains a collection of generic values", "Params", "Primitive") { }
 
+    public override string TypeName => "Generic Data";
+
     /// <summary>Inputs that read angles: the user may switch them to degrees.</summary>
     public bool AngleParameter { get; set; }
     public bool UseDegrees { get; set; }

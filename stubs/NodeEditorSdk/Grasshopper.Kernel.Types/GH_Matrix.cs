@@ -16,7 +16,7 @@ namespace Grasshopper.Kernel.Types
     public override string TypeName => "Matrix";
     public override string TypeDescription => "A matrix of numbers";
     public override IGH_Goo Duplicate() => new GH_Matrix(CloneMatrix(m_value));
-    public override string ToString() => m_value == null ? "Null matrix" : $"Matrix ({m_value.RowCount}×{m_value.ColumnCount})";
+    public override string ToString() => m_value == null ? "Null matrix" : $"Matrix ({m_value.RowCount}×{m_value.ColumnCount}) [{QC_Text().Replace(";", "; ")}]";
     public override GH_QuickCastType QC_Type => GH_QuickCastType.matrix;
     public override double QC_Num()
     {

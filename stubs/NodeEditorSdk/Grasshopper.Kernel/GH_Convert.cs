@@ -496,6 +496,23 @@ namespace Grasshopper.Kernel
       {
         case Rhino.Geometry.Matrix m: value = m; return true;
         case Transform x: value = new Rhino.Geometry.Matrix(x); return true;
+        case string s when s.IndexOf(',') >= 0 || s.IndexOf(';') >= 0:
+          // Rows split by ';', columns by ',' (brackets around it optional): "(1,2;3,4)".
+          var rows = s.Trim().Trim('(', ')', '[', ']', '{', '}').Split(';');
+          var cells = rows.Select(r => r.Split(',')).ToList();
+          if (cells.Any(r => r.Length != cells[0].Length))
+            return false;
+          var mat = new Rhino.Geometry.Matrix(cells.Count, cells[0].Length);
+          for (int r = 0; r < cells.Count; r++)
+            for (int c = 0; c < cells[0].Length; c++)
+            {
+              double v;
+              if (!double.TryParse(cells[r][c].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out v))
+                return false;
+              mat[r, c] = v;
+            }
+          value = mat;
+          return true;
       }
       double d;
       if (TryDouble(source, out d)) { value = new Rhino.Geometry.Matrix(1, 1); value[0, 0] = d; return true; }
@@ -539,7 +556,15 @@ namespace Grasshopper.Kernel
       switch (source)
       {
         case DateTime t: value = t; return true;
-        case string s: return StringToDate(s, ref value) || StringToTime(s, ref value);
+        case string s:
+          // "08:30" is a pure time of day; anything else that reads as a date is a date.
+          TimeSpan span;
+          if (TimeSpan.TryParse(s.Trim(), CultureInfo.InvariantCulture, out span) && span.Ticks >= 0 && span.Ticks < TimeSpan.TicksPerDay)
+          {
+            value = CreatePureTime(new DateTime(span.Ticks));
+            return true;
+          }
+          return StringToDate(s, ref value);
       }
       return false;
     }
