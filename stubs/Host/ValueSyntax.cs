@@ -1,6 +1,6 @@
 // The host's syntax for values typed on its command line (see README): branches split by '|', items by ';'
 // (outside parentheses); an item is a number, an integer, true/false, a point x,y,z, line(a;b),
-// polyline(a;b;…), interval(a,b), rgb(r,g,b), or else text.
+// polyline(a;b;…), interval(a,b), rgb(r,g,b), complex(re,im), matrix(a,b;c,d), or else text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -60,6 +60,20 @@ namespace Host
             if (bounds.Length == 2 && double.TryParse(bounds[0], NumberStyles.Float, Invariant, out var a) && double.TryParse(bounds[1], NumberStyles.Float, Invariant, out var b))
               return new Interval(a, b);
             break;
+          case "complex":
+            var parts = inner.Split(',');
+            if (parts.Length == 2 && double.TryParse(parts[0], NumberStyles.Float, Invariant, out var re) && double.TryParse(parts[1], NumberStyles.Float, Invariant, out var im))
+              return new Grasshopper.Kernel.Types.Complex(re, im);
+            break;
+          case "matrix":
+            var rows = Split(inner, ';').Select(r => r.Split(',')).ToList();
+            if (rows.Any(r => r.Length != rows[0].Length || r.Any(c => !double.TryParse(c, NumberStyles.Float, Invariant, out _))))
+              break;
+            var matrix = new Matrix(rows.Count, rows[0].Length);
+            for (int r = 0; r < rows.Count; r++)
+              for (int c = 0; c < rows[r].Length; c++)
+                matrix[r, c] = double.Parse(rows[r][c], NumberStyles.Float, Invariant);
+            return matrix;
           case "rgb":
             var rgb = inner.Split(',');
             if (rgb.Length == 3 && rgb.All(c => int.TryParse(c, out var v) && v >= 0 && v <= 255))

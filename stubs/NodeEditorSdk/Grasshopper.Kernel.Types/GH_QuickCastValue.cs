@@ -18,7 +18,7 @@ namespace Grasshopper.Kernel.Types
     public virtual double QC_Distance(IGH_QuickCast other) => Math.Abs(QC_Num() - other.QC_Num());
     public virtual int QC_CompareTo(IGH_QuickCast other) => QC_Num().CompareTo(other.QC_Num());
     public virtual bool QC_Bool() => QC_Num() != 0;
-    public virtual int QC_Int() => Convert.ToInt32(Math.Round(QC_Num()));
+    public virtual int QC_Int() => Convert.ToInt32(Math.Round(QC_Num(), MidpointRounding.AwayFromZero));
     public abstract double QC_Num();
     public virtual string QC_Text() => ToString();
     public virtual Color QC_Col()
