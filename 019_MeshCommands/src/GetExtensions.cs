@@ -7,7 +7,7 @@ using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using Rhino.PersistentSettings;
+using static Rhino.PersistentSettings;
 using Rhino.UI;
 using static Rhino.Input.Custom.CommandLineOption;
 
@@ -132,13 +132,13 @@ namespace MeshCommands
       return Rhino.Commands.Result.Success;
     }
 
-    public static void AppendTeleranceOptions(GetObject go)
+    public static void AppendTeleranceOptions(this GetObject go)
     {
       // A coefficient of exactly 1 shows as Literal (index 1), anything else as Auto (index 0).
       CurrentToleranceListValue = Intersection.MeshIntersectionsTolerancesCoefficient == 1 ? 1 : 0;
       CurrentToleranceResultIndex = go.AddOptionList(Localization.LocalizeCommandOptionName("Tolerance", 23), new[] { Localization.LocalizeCommandOptionValue("Auto", 27), Localization.LocalizeCommandOptionValue("Literal", 28) }, CurrentToleranceListValue);
     }
-    public static void AppendCoplanarOptions(GetObject go, bool resultCanBeMesh)
+    public static void AppendCoplanarOptions(this GetObject go, bool resultCanBeMesh = false)
     {
       CurrentCoplanarResultCanBeMesh = resultCanBeMesh;
       if(resultCanBeMesh)
@@ -146,7 +146,7 @@ namespace MeshCommands
       else
         CurrentCoplanarResultIndex = go.AddOptionList(Localization.LocalizeCommandOptionName("CoplanarFaces", 25), new[] { Localization.LocalizeCommandOptionValue("Drop", 32), Localization.LocalizeCommandOptionValue("Keep", 34) }, Math.Min(CurrentCoplanarResult, 1));
     }
-    public static void AppendSplitBoundaryOptions(GetObject go)
+    public static void AppendSplitBoundaryOptions(this GetObject go)
     {
       CreateNgonsOptionObject = new OptionToggle(CreateNgonsIsOn, Localization.LocalizeCommandOptionName("No", 44), Localization.LocalizeCommandOptionName("Yes", 45));
       CreateNgonsOptionIndex = go.AddOptionToggle(Localization.LocalizeCommandOptionName("CreateNgons", 46), ref CreateNgonsOptionObject);
@@ -154,22 +154,22 @@ namespace MeshCommands
       DiscardUnsplitMeshesOptionObject = new OptionToggle(DiscardUnsplitMeshesIsOn, Localization.LocalizeCommandOptionValue("No", 48), Localization.LocalizeCommandOptionValue("Yes", 49));
       DiscardUnsplitMeshesIndex = go.AddOptionToggle(Localization.LocalizeCommandOptionName("DiscardUnsplitMeshes", 46), ref DiscardUnsplitMeshesOptionObject);
     }
-    public static void AppendAllOptions(GetObject go, bool resultIsOnlyMesh, bool supportsSplitBoundary = false)
+    public static void AppendAllOptions(this GetObject go, bool add_degeneracy_options, bool add_collapse_extremities = false)
     {
       // The indexes are reset so an index left over from an earlier command cannot match an option
       // of this one.
       CurrentCoplanarResultIndex = -1;
       CurrentToleranceResultIndex = -1;
       AppendTeleranceOptions(go);
-      AppendCoplanarOptions(go, resultIsOnlyMesh);
-      if (supportsSplitBoundary) AppendSplitBoundaryOptions(go);
+      AppendCoplanarOptions(go, add_degeneracy_options);
+      if (add_collapse_extremities) AppendSplitBoundaryOptions(go);
     }
-    public static bool AwaitResult(GetObject go, int min, Func<int, int, bool> other = null, int maxAmount = 0)
+    public static bool AwaitResult(this GetObject go, int minimumCount, Func<int, int, bool> changeCallback = null, int maxAmount = 0)
     {
       GetResult res;
       while (true)
       {
-        res = go.GetMultiple(min, maxAmount);
+        res = go.GetMultiple(minimumCount, maxAmount);
         if (res == GetResult.Option)
         {
           if (go.OptionIndex() == CurrentToleranceResultIndex)
@@ -186,11 +186,11 @@ namespace MeshCommands
             CreateNgonsIsOn = CreateNgonsOptionObject.CurrentValue;
           else if (go.OptionIndex() == DiscardUnsplitMeshesIndex)
             DiscardUnsplitMeshesIsOn = DiscardUnsplitMeshesOptionObject.CurrentValue;
-          else if (other is not null)
+          else if (changeCallback is not null)
           {
             // A callback returning false ends the loop; the result is then judged by what the
             // getter holds.
-            if (!other(go.OptionIndex(), go.Option()?.CurrentListOptionIndex ?? -1))
+            if (!changeCallback(go.OptionIndex(), go.Option()?.CurrentListOptionIndex ?? -1))
               break;
           }
           else throw new InvalidOperationException("Unexpected list value");
@@ -202,8 +202,22 @@ namespace MeshCommands
       }
       return go.Result() == GetResult.Object && go.ObjectCount > 0;
     }
+    /// <summary>
+    /// Awaits at least one object picked at the prompt (when <paramref name="allowPointSelection"/>) or
+    /// preselected; options of this file are handled as above and other options keep the prompt going.
+    /// A preselected set is handed to <paramref name="pre_selected"/>, which returns false to stop.
+    /// </summary>
+    public static bool AwaitResult(this GetObject go, bool allowPointSelection, Func<int, int, bool> pre_selected = null)
+    {
+      go.EnablePostSelect(allowPointSelection);
+      if (!go.AwaitResult(1, (index, listIndex) => true))
+        return false;
+      if (go.ObjectsWerePreselected && pre_selected is not null)
+        return pre_selected(go.OptionIndex(), go.Option()?.CurrentListOptionIndex ?? -1);
+      return true;
+    }
 
-    public static Mesh ExtractMeshFromObject(RhinoObject rhinoObject, Rhino.Geometry.BoundingBox? box = null, Vector3d? vector = null, MeshingParameters p = null)
+    public static Mesh ExtractMeshFromObject(this RhinoObject rhinoObject, Rhino.Geometry.BoundingBox? box = null, Vector3d? vector = null, MeshingParameters p = null)
     {
       if (rhinoObject is null)
         return null;
@@ -246,7 +260,7 @@ namespace MeshCommands
     /// <summary>
     /// Determines the actual tolerance for mesh operations.
     /// </summary>
-    internal static double GetAdmendedTolerance(Rhino.RhinoDoc doc)
+    internal static double GetAdmendedTolerance(this Rhino.RhinoDoc doc)
     {
       if (doc is null) return double.NaN;
       var tol = doc.ModelAbsoluteTolerance;
@@ -265,7 +279,7 @@ namespace MeshCommands
     /// <param name="modified"><b>Optional</b>. Should be the same length as <paramref name="meshes" />;
     /// it is set to true for those meshes that are replaced. The <paramref name="extrameshes" /> parameter is ignored.</param>
     /// <returns>**False** if the <paramref name="meshes" /> needed a cleanup.</returns>
-    internal static bool CheckAndPerformAmendements(System.Collections.Generic.IList<Mesh> meshes, double tolerance, System.Collections.Generic.IList<Mesh> extrameshes = null, bool[] modified = null)
+    internal static bool CheckAndPerformAmendements(this System.Collections.Generic.IList<Mesh> meshes, double tolerance, System.Collections.Generic.IList<Mesh> extrameshes = null, bool[] modified = null)
     {
       // Merging at a changed tolerance is offered only when Auto is active and its coefficient
       // differs from 1.

@@ -272,5 +272,12 @@ namespace MeshCommands
       left = right;
       right = temp;
     }
+
+    /// <summary>Reverses the faces from first up to (not including) last.</summary>
+    unsafe static void Reverse(MeshFace* first, MeshFace* last)
+    {
+      while (first < --last)
+        Swap(ref *first++, ref *last);
+    }
   }
 }

@@ -19,6 +19,9 @@ namespace Rhino.Commands
 
     public PlugIns.PlugIn PlugIn { get; internal set; }
 
+    /// <summary>The command's own settings, in memory.</summary>
+    public PersistentSettings Settings { get; } = new PersistentSettings();
+
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
     internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);

@@ -4,5 +4,10 @@ namespace Rhino.Display
   public class RhinoView
   {
     public string Title { get; set; } = "Perspective";
+
+    public RhinoViewport ActiveViewport { get; } = new RhinoViewport();
+
+    /// <summary>Capturing is drawing, which this host does not do.</summary>
+    public System.Drawing.Bitmap CaptureToBitmap(System.Drawing.Size size) => null;
   }
 }

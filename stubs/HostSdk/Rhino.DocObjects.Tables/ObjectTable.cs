@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Rhino.DocObjects.Tables
@@ -20,7 +21,7 @@ namespace Rhino.DocObjects.Tables
     {
       if (geometry == null)
         return Guid.Empty;
-      var obj = new RhinoObject(geometry, attributes);
+      var obj = new RhinoObject(geometry, attributes) { Document = Document };
       m_objects.Add(obj);
       return obj.Id;
     }
@@ -32,6 +33,28 @@ namespace Rhino.DocObjects.Tables
     public Guid AddLine(Point3d from, Point3d to) => Add(new LineCurve(from, to));
 
     public RhinoObject FindId(Guid id) => m_objects.Find(o => o.Id == id);
+
+    public Guid AddMesh(Mesh mesh, ObjectAttributes attributes, HistoryRecord history, bool reference, bool requireValidMesh) =>
+      requireValidMesh && !(mesh?.IsValidWithLog(out _) ?? false) ? Guid.Empty : Add(mesh, attributes);
+
+    public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
+
+    public Guid AddPolyline(Polyline polyline, ObjectAttributes attributes = null) => polyline == null || polyline.Count < 2 ? Guid.Empty : Add(new PolylineCurve(polyline), attributes);
+
+    public bool Select(Guid id) => FindId(id)?.Select(true) == 1;
+
+    public int UnselectAll()
+    {
+      var selected = m_objects.FindAll(o => o.IsSelected);
+      selected.ForEach(o => o.Select(false));
+      return selected.Count;
+    }
+
+    public bool Delete(Guid id, bool quiet) => m_objects.RemoveAll(o => o.Id == id) > 0;
+
+    public bool Delete(ObjRef objref, bool quiet) => Delete(objref.ObjectId, quiet);
+
+    public int Delete(IEnumerable<Guid> ids, bool quiet) => ids.Count(id => Delete(id, quiet));
 
     public IEnumerator<RhinoObject> GetEnumerator() => m_objects.GetEnumerator();
 

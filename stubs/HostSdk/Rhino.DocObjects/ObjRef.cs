@@ -22,6 +22,9 @@ namespace Rhino.DocObjects
 
     public Curve Curve() => Geometry() as Curve;
 
+    /// <summary>Picks are made on the command line; the view is the document's active one.</summary>
+    public Display.RhinoView SelectionView() => m_object?.Document?.Views.ActiveView;
+
     public void Dispose() { }
   }
 }

@@ -4,5 +4,11 @@ namespace Rhino.DocObjects
   public class ObjectAttributes
   {
     public string Name { get; set; }
+
+    public int LayerIndex { get; set; }
+
+    public System.Guid ObjectId { get; set; }
+
+    public ObjectAttributes Duplicate() => (ObjectAttributes)MemberwiseClone();
   }
 }

@@ -12,5 +12,28 @@ namespace Rhino.Geometry.Collections
     }
 
     public int Add(Point3d point) => Add(point.X, point.Y, point.Z);
+
+    /// <summary>Setting the count adds vertices at the origin or drops the last ones.</summary>
+    public new int Count
+    {
+      get => base.Count;
+      set
+      {
+        if (value < base.Count)
+          RemoveRange(value, base.Count - value);
+        while (base.Count < value)
+          base.Add(new Point3f());
+      }
+    }
+
+    public bool UseDoublePrecisionVertices { get; set; }
+
+    public Point3d Point3dAt(int index) => this[index];
+
+    public bool SetVertex(int index, Point3d vertex)
+    {
+      this[index] = new Point3f((float)vertex.X, (float)vertex.Y, (float)vertex.Z);
+      return true;
+    }
   }
 }

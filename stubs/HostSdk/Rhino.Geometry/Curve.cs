@@ -8,5 +8,8 @@ namespace Rhino.Geometry
     public abstract Point3d PointAtEnd { get; }
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Curve;
+
+    /// <summary>Answered by the curve kinds that have a closed form.</summary>
+    public virtual bool IsLinear(double tolerance) => false;
   }
 }

@@ -13,6 +13,8 @@ namespace Rhino.Geometry
 
     public override Point3d PointAtEnd => Line.To;
 
+    public override bool IsLinear(double tolerance) => true;
+
     public override bool Transform(Transform xform)
     {
       Line = new Line(xform * Line.From, xform * Line.To);

@@ -1,4 +1,8 @@
 // Stand-in for the host SDK's mesh: vertex, face, normal and colour lists.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using Rhino.Geometry.Collections;
 
 namespace Rhino.Geometry
@@ -47,5 +51,273 @@ namespace Rhino.Geometry
         Normals.ComputeNormals();
       return true;
     }
+
+    public void Append(IEnumerable<Mesh> meshes)
+    {
+      foreach (var mesh in meshes)
+        Append(mesh);
+    }
+
+    public Mesh DuplicateMesh()
+    {
+      var copy = new Mesh();
+      copy.Append(this);
+      return copy;
+    }
+
+    public void Dispose() { }
+
+    public BoundingBox GetBoundingBox(bool accurate)
+    {
+      var box = BoundingBox.Empty;
+      foreach (var v in Vertices)
+        box.Union(v);
+      return box;
+    }
+
+    public MeshUnsafeLock GetUnsafeLock(bool writable) => new MeshUnsafeLock();
+
+    /// <summary>Every face has distinct vertex indices within the vertex list.</summary>
+    public bool IsValidWithLog(out string log)
+    {
+      log = Vertices.Count == 0 ? "Mesh has no vertices." : Faces.Count == 0 ? "Mesh has no faces." : "";
+      for (int i = 0; i < Faces.Count && log.Length == 0; i++)
+      {
+        var corners = Corners(Faces[i]);
+        if (corners.Any(v => v < 0 || v >= Vertices.Count) || corners.Distinct().Count() < corners.Length)
+          log = $"Face {i} has invalid vertex indices.";
+      }
+      return log.Length == 0;
+    }
+
+    static int[] Corners(MeshFace f) => f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C };
+
+    Vector3d FaceNormal(MeshFace f)
+    {
+      Point3d a = Vertices[f.A], b = Vertices[f.B], c = Vertices[f.C], d = Vertices[f.D];
+      var n = Vector3d.CrossProduct(c - a, f.IsQuad ? d - b : c - b);
+      n.Unitize();
+      return n;
+    }
+
+    /// <summary>
+    /// Gives each vertex one copy per fan of faces around it whose neighbours (across an edge at the
+    /// vertex) meet at no more than the angle; sharper edges thus get separate vertices on each side.
+    /// </summary>
+    public void Unweld(double angleToleranceRadians, bool modifyNormals)
+    {
+      var corners = Faces.Select(Corners).ToList();
+      var normals = Faces.Select(FaceNormal).ToList();
+      var around = Enumerable.Range(0, Vertices.Count).Select(_ => new List<int>()).ToArray();
+      for (int f = 0; f < corners.Count; f++)
+        foreach (var v in corners[f].Distinct())
+          around[v].Add(f);
+      // The corners before and after vertex v in face f.
+      IEnumerable<int> Beside(int f, int v)
+      {
+        var c = corners[f];
+        var i = Array.IndexOf(c, v);
+        return new[] { c[(i + c.Length - 1) % c.Length], c[(i + 1) % c.Length] };
+      }
+      var colors = VertexColors.Count == Vertices.Count;
+      for (int v = 0; v < around.Length; v++)
+      {
+        var faces = around[v];
+        var group = faces.Select((_, i) => i).ToArray();
+        int Root(int i) => group[i] == i ? i : group[i] = Root(group[i]);
+        for (int i = 0; i < faces.Count; i++)
+          for (int j = i + 1; j < faces.Count; j++)
+            if (Beside(faces[i], v).Intersect(Beside(faces[j], v)).Any()
+              && Math.Acos(Math.Max(-1, Math.Min(1, normals[faces[i]] * normals[faces[j]]))) <= angleToleranceRadians)
+              group[Root(i)] = Root(j);
+        var copies = new Dictionary<int, int>();
+        for (int i = 0; i < faces.Count; i++)
+        {
+          var root = Root(i);
+          if (root == Root(0))
+            continue;
+          if (!copies.TryGetValue(root, out var copy))
+          {
+            copies[root] = copy = Vertices.Count;
+            Vertices.Add(Vertices[v]);
+            if (colors)
+              VertexColors.Add(VertexColors[v]);
+          }
+          var c = corners[faces[i]];
+          for (int k = 0; k < c.Length; k++)
+            if (c[k] == v)
+              c[k] = copy;
+        }
+      }
+      for (int f = 0; f < corners.Count; f++)
+      {
+        var c = corners[f];
+        Faces[f] = c.Length == 4 ? new MeshFace(c[0], c[1], c[2], c[3]) : new MeshFace(c[0], c[1], c[2]);
+      }
+      if (modifyNormals || Normals.Count > 0)
+        Normals.ComputeNormals();
+    }
+
+    /// <summary>
+    /// The faces the lines close. The line ends are merged within the tolerance into vertices; a face is
+    /// a cycle of 3 to <paramref name="maxFaceValence"/> lines that lies in a plane within the tolerance,
+    /// has no line across it and no other vertex inside it. Neighbouring faces are turned to agree;
+    /// faces of more than four sides are fanned into triangles. Null when no face is found.
+    /// </summary>
+    public static Mesh CreateFromLines(Curve[] lines, int maxFaceValence, double tolerance)
+    {
+      var points = new List<Point3d>();
+      int VertexAt(Point3d p)
+      {
+        var i = points.FindIndex(q => q.DistanceTo(p) <= tolerance);
+        if (i < 0)
+          points.Add(p);
+        return i < 0 ? points.Count - 1 : i;
+      }
+      var edges = new HashSet<(int, int)>();
+      foreach (var line in lines.Where(l => l != null))
+      {
+        int a = VertexAt(line.PointAtStart), b = VertexAt(line.PointAtEnd);
+        if (a != b)
+          edges.Add((Math.Min(a, b), Math.Max(a, b)));
+      }
+      var adjacent = points.Select(_ => new HashSet<int>()).ToArray();
+      foreach (var (a, b) in edges)
+      {
+        adjacent[a].Add(b);
+        adjacent[b].Add(a);
+      }
+      bool IsFace(List<int> cycle)
+      {
+        var normal = Vector3d.Zero;
+        var center = Point3d.Origin;
+        for (int i = 0; i < cycle.Count; i++)
+        {
+          Point3d p = points[cycle[i]], q = points[cycle[(i + 1) % cycle.Count]];
+          normal += new Vector3d((p.Y - q.Y) * (p.Z + q.Z), (p.Z - q.Z) * (p.X + q.X), (p.X - q.X) * (p.Y + q.Y));
+          center += p / cycle.Count;
+        }
+        if (!normal.Unitize() || cycle.Any(i => Math.Abs((points[i] - center) * normal) > tolerance))
+          return false;
+        var x = points[cycle[0]] - center;
+        x.Unitize();
+        var y = Vector3d.CrossProduct(normal, x);
+        bool Inside(Point3d p)
+        {
+          var inside = false;
+          for (int i = 0, j = cycle.Count - 1; i < cycle.Count; j = i++)
+          {
+            Vector3d a = points[cycle[i]] - p, b = points[cycle[j]] - p;
+            if ((a * y > 0) != (b * y > 0) && 0 < (a * x) + (b * x - a * x) * (a * y) / (a * y - b * y))
+              inside = !inside;
+          }
+          return inside;
+        }
+        return !Enumerable.Range(0, points.Count).Any(i => !cycle.Contains(i) && Math.Abs((points[i] - center) * normal) <= tolerance && Inside(points[i]));
+      }
+      // Chordless cycles, each found once: from its lowest vertex, towards the lower of its neighbours.
+      var cycles = new List<int[]>();
+      var path = new List<int>();
+      void Walk(int start)
+      {
+        foreach (var next in adjacent[path[path.Count - 1]])
+        {
+          if (next <= start || path.Contains(next) || path.Skip(1).Take(path.Count - 2).Any(v => adjacent[v].Contains(next)))
+            continue;
+          path.Add(next);
+          if (path.Count >= 3 && adjacent[next].Contains(start))
+          {
+            if (path[1] < next && IsFace(path))
+              cycles.Add(path.ToArray());
+          }
+          else if (path.Count < maxFaceValence)
+            Walk(start);
+          path.RemoveAt(path.Count - 1);
+        }
+      }
+      for (int s = 0; s < points.Count; s++)
+      {
+        path.Add(s);
+        Walk(s);
+        path.Clear();
+      }
+      if (cycles.Count == 0)
+        return null;
+      // A face whose neighbour runs along a shared line the same way is reversed.
+      var turned = new bool[cycles.Count];
+      var seen = new bool[cycles.Count];
+      IEnumerable<(int, int)> Sides(int f) => cycles[f].Select((v, i) => (v, cycles[f][(i + 1) % cycles[f].Length]));
+      for (int first = 0; first < cycles.Count; first++)
+      {
+        if (seen[first])
+          continue;
+        seen[first] = true;
+        var queue = new Queue<int>(new[] { first });
+        while (queue.Count > 0)
+        {
+          var f = queue.Dequeue();
+          if (turned[f])
+            Array.Reverse(cycles[f]);
+          var sides = new HashSet<(int, int)>(Sides(f));
+          for (int g = 0; g < cycles.Count; g++)
+          {
+            if (seen[g])
+              continue;
+            var along = Sides(g).Count(sides.Contains);
+            var against = Sides(g).Count(e => sides.Contains((e.Item2, e.Item1)));
+            if (along + against == 0)
+              continue;
+            seen[g] = true;
+            turned[g] = along > 0;
+            queue.Enqueue(g);
+          }
+        }
+      }
+      var mesh = new Mesh();
+      var index = new Dictionary<int, int>();
+      int MeshVertex(int v)
+      {
+        if (!index.TryGetValue(v, out var i))
+          index[v] = i = mesh.Vertices.Add(points[v]);
+        return i;
+      }
+      foreach (var cycle in cycles)
+      {
+        var c = cycle.Select(MeshVertex).ToArray();
+        if (c.Length == 4)
+          mesh.Faces.AddFace(c[0], c[1], c[2], c[3]);
+        else
+          for (int i = 1; i + 1 < c.Length; i++)
+            mesh.Faces.AddFace(c[0], c[i], c[i + 1]);
+      }
+      mesh.Normals.ComputeNormals();
+      return mesh;
+    }
+
+    // The host kernel's work: intersections, splits, clean-up, pulling and extrusion answer as the kernel
+    // does when it finds nothing or fails.
+
+    public bool GetSelfIntersections(double tolerance, out Polyline[] perforations, bool overlapsPolylines, out Polyline[] overlapsPolylinesResult,
+      bool overlapsMesh, out Mesh overlapsMeshResult, FileIO.TextLog textLog, CancellationToken cancel, IProgress<double> progress)
+    {
+      perforations = null;
+      overlapsPolylinesResult = null;
+      overlapsMeshResult = null;
+      return false;
+    }
+
+    public Mesh[] Split(IEnumerable<Mesh> meshes, double tolerance, bool splitAtCoplanar, bool createNgons, FileIO.TextLog textLog,
+      CancellationToken cancel, IProgress<double> progress) => null;
+
+    public PolylineCurve PullCurve(Curve curve, double tolerance) => null;
+
+    public Mesh[] SplitWithProjectedPolylines(IEnumerable<PolylineCurve> curves, double tolerance, FileIO.TextLog textLog,
+      CancellationToken cancel, IProgress<double> progress) => null;
+
+    public static bool RequireIterativeCleanup(IEnumerable<Mesh> meshes, double tolerance) => false;
+
+    public static Mesh[] CreateFromIterativeCleanup(IEnumerable<Mesh> meshes, double tolerance) => null;
+
+    public static Mesh CreateFromCurveExtrusion(Curve curve, Vector3d direction, MeshingParameters parameters, BoundingBox boundingBox) => null;
   }
 }

@@ -34,10 +34,13 @@ namespace Rhino.Geometry
 
     public double DistanceTo(Point3d other) => (this - other).Length;
 
+    public double DistanceToSquared(Point3d other) => (this - other) * (this - other);
+
     public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
     public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
     public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
     public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+    public static Point3d operator -(Point3d p) => new Point3d(-p.X, -p.Y, -p.Z);
     public static Point3d operator *(Point3d p, double t) => new Point3d(p.X * t, p.Y * t, p.Z * t);
     public static Point3d operator *(double t, Point3d p) => p * t;
     public static Point3d operator /(Point3d p, double t) => new Point3d(p.X / t, p.Y / t, p.Z / t);

@@ -9,6 +9,9 @@ namespace Rhino.Geometry
 
     public Point3f(float x, float y, float z) { X = x; Y = y; Z = z; }
 
+    public static Point3f operator +(Point3f a, Point3f b) => new Point3f(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+    public static explicit operator Vector3f(Point3f p) => new Vector3f(p.X, p.Y, p.Z);
+
     public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
   }
 }

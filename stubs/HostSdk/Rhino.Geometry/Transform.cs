@@ -14,6 +14,14 @@ namespace Rhino.Geometry
       return xform;
     }
 
+    public static Transform Scale(Point3d anchor, double scaleFactor)
+    {
+      var xform = Identity;
+      xform.M00 = xform.M11 = xform.M22 = scaleFactor;
+      xform.M03 = anchor.X * (1 - scaleFactor); xform.M13 = anchor.Y * (1 - scaleFactor); xform.M23 = anchor.Z * (1 - scaleFactor);
+      return xform;
+    }
+
     public static Point3d operator *(Transform m, Point3d p)
     {
       var w = m.M30 * p.X + m.M31 * p.Y + m.M32 * p.Z + m.M33;

@@ -6,5 +6,16 @@ namespace Rhino.Geometry
     public float X, Y, Z;
 
     public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
+
+    public bool Unitize()
+    {
+      var length = System.Math.Sqrt(X * X + Y * Y + Z * Z);
+      if (length == 0 || !RhinoMath.IsValidDouble(length))
+        return false;
+      X = (float)(X / length); Y = (float)(Y / length); Z = (float)(Z / length);
+      return true;
+    }
+
+    public static Vector3f operator +(Vector3f a, Vector3f b) => new Vector3f(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
   }
 }

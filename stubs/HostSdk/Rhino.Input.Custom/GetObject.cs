@@ -20,6 +20,10 @@ namespace Rhino.Input.Custom
 
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
     public void EnablePostSelect(bool enable) { }
+    public void DisablePreSelect() { }
+
+    /// <summary>Objects are picked at the prompt here; the host has no selection to start from.</summary>
+    public bool ObjectsWerePreselected => false;
     public void EnableUnselectObjectsOnExit(bool enable) { }
     public void EnableClearObjectsOnEntry(bool enable) { }
     public void EnablePressEnterWhenDonePrompt(bool enable) { }

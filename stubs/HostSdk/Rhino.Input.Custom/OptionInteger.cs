@@ -26,5 +26,7 @@ namespace Rhino.Input.Custom
     }
 
     public override string ToString() => CurrentValue.ToString();
+
+    public void Dispose() { }
   }
 }

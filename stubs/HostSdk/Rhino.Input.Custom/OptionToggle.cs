@@ -17,5 +17,7 @@ namespace Rhino.Input.Custom
     internal string OnValue { get; }
 
     public override string ToString() => CurrentValue ? OnValue : OffValue;
+
+    public void Dispose() { }
   }
 }

@@ -16,5 +16,11 @@ namespace Rhino
     public int GetInteger(string key, int defaultValue) => Get(key, defaultValue);
 
     public void SetInteger(string key, int value) => m_values[key] = value;
+
+    /// <summary>The stored value clamped to the limits, or the default.</summary>
+    public int GetInteger(string key, int defaultValue, int lowerBound, int upperBound) => System.Math.Max(lowerBound, System.Math.Min(upperBound, GetInteger(key, defaultValue)));
+
+    /// <summary>The application's own settings.</summary>
+    public static PersistentSettings RhinoAppSettings { get; } = new PersistentSettings();
   }
 }

@@ -30,7 +30,18 @@ namespace Rhino
 
     public static void Write(string message) => Out.Write(message);
 
+    public static void Write(string format, params object[] args) => Out.Write(format, args);
+
     public static IntPtr MainWindowHandle() => IntPtr.Zero;
+
+    public static Version Version => typeof(RhinoApp).Assembly.GetName().Version;
+
+    public static string VersionControlRevision => "";
+
+    /// <summary>No licence: no user name, no organization.</summary>
+    public static string LicenseUserName => "";
+
+    public static string LicenseUserOrganization => "";
 
     public static bool RunScript(string script, bool echo)
     {

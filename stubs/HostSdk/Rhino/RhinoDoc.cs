@@ -14,5 +14,11 @@ namespace Rhino
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
+
+    public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
+
+    public double ModelAbsoluteTolerance { get; set; } = 0.01;
+
+    public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
 }

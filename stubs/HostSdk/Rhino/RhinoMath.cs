@@ -6,6 +6,8 @@ namespace Rhino
     public const double UnsetValue = -1.23432101234321e+308;
     public const double ZeroTolerance = 2.3283064365386963e-10;
 
+    public static double ToRadians(double degrees) => degrees * System.Math.PI / 180;
+
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
   }
 }

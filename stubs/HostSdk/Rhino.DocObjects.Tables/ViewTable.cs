@@ -1,0 +1,12 @@
+// Stand-in for the host SDK's view table: one view, which draws nothing.
+using Rhino.Display;
+
+namespace Rhino.DocObjects.Tables
+{
+  public class ViewTable
+  {
+    public RhinoView ActiveView { get; } = new RhinoView();
+
+    public void Redraw() { }
+  }
+}

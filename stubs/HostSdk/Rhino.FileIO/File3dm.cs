@@ -1,0 +1,15 @@
+// Stand-in for the host SDK's model file: its tables in memory. Writing the host's own model format is
+// the host's work, so Write answers as a failed write.
+namespace Rhino.FileIO
+{
+  public class File3dm
+  {
+    public File3dmLayerTable AllLayers { get; } = new File3dmLayerTable();
+
+    public File3dmObjectTable Objects { get; } = new File3dmObjectTable();
+
+    public File3dmNotes Notes { get; } = new File3dmNotes();
+
+    public bool Write(string path, File3dmWriteOptions options) => false;
+  }
+}
