@@ -197,10 +197,19 @@ namespace MeshCommands
           continue;
         }
         else if (res != GetResult.Object)
-          return false;
+          return ClearOptionIndexes(false);
         break;
       }
-      return go.Result() == GetResult.Object && go.ObjectCount > 0;
+      return ClearOptionIndexes(go.Result() == GetResult.Object && go.ObjectCount > 0);
+    }
+    /// <summary>
+    /// The option indexes belong to the getter they were added to; they are cleared when it is done, so
+    /// that a later getter's options (with other indexes) are not taken for them.
+    /// </summary>
+    static bool ClearOptionIndexes(bool result)
+    {
+      CurrentToleranceResultIndex = CurrentCoplanarResultIndex = CreateNgonsOptionIndex = DiscardUnsplitMeshesIndex = -1;
+      return result;
     }
     /// <summary>
     /// Awaits at least one object picked at the prompt (when <paramref name="allowPointSelection"/>) or

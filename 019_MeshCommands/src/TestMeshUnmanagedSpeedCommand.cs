@@ -276,7 +276,7 @@ namespace MeshCommands
     /// <summary>Reverses the faces from first up to (not including) last.</summary>
     unsafe static void Reverse(MeshFace* first, MeshFace* last)
     {
-      while (first < --last)
+      while (first != last && first != --last)
         Swap(ref *first++, ref *last);
     }
   }

@@ -66,7 +66,7 @@ namespace Rhino.Input.Custom
         {
           m_objects.Clear();
           m_objects.AddRange(accepted.Select(o => new ObjRef(o)));
-          return GetResult.Object;
+          return SetResult(GetResult.Object);
         }
         RhinoApp.WriteLine(maximumNumber > 0 && accepted.Count > maximumNumber ? $"Pick at most {maximumNumber} object(s)." : $"Pick at least {Math.Max(minimumNumber, 1)} object(s).");
       }
