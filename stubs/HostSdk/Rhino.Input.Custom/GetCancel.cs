@@ -24,7 +24,7 @@ namespace Rhino.Input.Custom
 
     public Commands.Result WaitAll(Task[] tasks, RhinoDoc doc)
     {
-      if (!Task.WaitAll(tasks.Where(t => t != null).ToArray(), 1000))
+      if (!Task.WaitAll(tasks.Where(t => t != null).ToArray(), 2000))
       {
         SetCommandPrompt(ProgressMessage);
         AcceptNothing(true);
