@@ -19,8 +19,10 @@ namespace Rhino.Commands
 
     public PlugIns.PlugIn PlugIn { get; internal set; }
 
-    /// <summary>The command's own settings, in memory.</summary>
-    public PersistentSettings Settings { get; } = new PersistentSettings();
+    PersistentSettings m_settings;
+
+    /// <summary>The command's settings, kept in its plug-in's settings.</summary>
+    public PersistentSettings Settings => PlugIn?.Settings.Child(EnglishName) ?? (m_settings ?? (m_settings = new PersistentSettings()));
 
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's view table: one view, which draws nothing.
+// Stand-in for the host SDK's view table: one view; this host draws nothing, so a redraw does nothing.
 using Rhino.Display;
 
 namespace Rhino.DocObjects.Tables

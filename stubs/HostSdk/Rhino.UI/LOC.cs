@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's localization shorthand: the host runs in English.
+// Stand-in for the host SDK's localized command names: the host runs in English, so a name is its own translation.
 namespace Rhino.UI
 {
   public static class LOC
