@@ -21,7 +21,5 @@ namespace Rhino.FileIO
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
 
     public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
-
-    public int Count => m_objects.Count;
   }
 }

@@ -3,10 +3,8 @@ namespace Rhino.Geometry
 {
   public enum MeshType
   {
-    Default = 0,
     Render = 1,
     Analysis = 2,
-    Preview = 3,
-    Any = 4
+    Preview = 3
   }
 }
