@@ -1,10 +1,27 @@
-// Stand-in for the host SDK's one-call prompts: each prints its prompt and reads the answer from the command line.
+// Stand-in for the host SDK's one-call prompts, made of the prompt classes or reading the command line.
 using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Input.Custom;
 
 namespace Rhino.Input
 {
   public static class RhinoGet
   {
+    public static Result GetOneObject(string prompt, bool acceptNothing, ObjectType filter, out ObjRef rhObject)
+    {
+      rhObject = null;
+      using (var go = new GetObject())
+      {
+        go.SetCommandPrompt(prompt);
+        go.AcceptNothing(acceptNothing);
+        go.GeometryFilter = filter;
+        if (go.Get() != GetResult.Object)
+          return go.CommandResult();
+        rhObject = go.Object(0);
+        return Result.Success;
+      }
+    }
+
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
     {

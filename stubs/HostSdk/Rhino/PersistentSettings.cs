@@ -17,6 +17,12 @@ namespace Rhino
 
     public void SetInteger(string key, int value) => m_values[key] = value;
 
+    /// <summary>The stored value clamped to the limits, or the default.</summary>
+    public int GetInteger(string key, int defaultValue, int lowerBound, int upperBound) => System.Math.Max(lowerBound, System.Math.Min(upperBound, GetInteger(key, defaultValue)));
+
+    /// <summary>The application's own settings.</summary>
+    public static PersistentSettings RhinoAppSettings { get; } = new PersistentSettings();
+
     public double GetDouble(string key, double defaultValue) => Get(key, defaultValue);
 
     public void SetDouble(string key, double value) => m_values[key] = value;

@@ -30,11 +30,12 @@ namespace Rhino
 
     public DocObjects.Tables.ObjectTable Objects { get; }
 
-    /// <summary>The model's absolute tolerance (a new document's default, in its units).</summary>
-    public double ModelAbsoluteTolerance { get; set; } = 0.001;
-
     public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
 
     public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
+
+    public double ModelAbsoluteTolerance { get; set; } = 0.01;
+
+    public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
 }

@@ -32,7 +32,7 @@ namespace Grasshopper.Kernel
     protected virtual void AfterSolveInstance() { }
 
     /// <summary>The active document's absolute tolerance.</summary>
-    public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
+    public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.01;
 
     public static double DocumentAngleTolerance() => RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
 
