@@ -1,6 +1,6 @@
 // The host's syntax for values typed on its command line (see README): branches split by '|', items by ';'
 // (outside parentheses); an item is a number, an integer, true/false, a point x,y,z, line(a;b),
-// polyline(a;b;…), interval(a,b), rgb(r,g,b), or else text.
+// polyline(a;b;…), circle(centre;radius), arc(start;interior;end), interval(a,b), rgb(r,g,b), or else text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -55,6 +55,10 @@ namespace Host
             return new LineCurve(points[0], points[1]);
           case "polyline" when points.Count >= 2 && points.All(p => p.IsValid):
             return new PolylineCurve(points);
+          case "circle" when points.Count == 2 && points[0].IsValid && double.TryParse(Split(inner, ';')[1], NumberStyles.Float, Invariant, out var radius):
+            return new ArcCurve(new Circle(points[0], radius));
+          case "arc" when points.Count == 3 && points.All(p => p.IsValid):
+            return new ArcCurve(new Arc(points[0], points[1], points[2]));
           case "interval":
             var bounds = inner.Split(',', ';');
             if (bounds.Length == 2 && double.TryParse(bounds[0], NumberStyles.Float, Invariant, out var a) && double.TryParse(bounds[1], NumberStyles.Float, Invariant, out var b))

@@ -79,5 +79,16 @@ namespace Tests.NodeEditor
       Assert.Contains("Points (P) {0}: 3 item(s)\n  0,0,0\n  10,0,0\n  10,10,0\n", HostSession.Run($"Solve DivideDev {Polyline} N=2"));
       Assert.Contains("Error: Count must be larger than one", HostSession.Run($"Solve DivideDev {Line} N=1"));
     }
+
+    [Fact]
+    public void ClosedCurvesGiveTheirSeamOnceAndArcsDivideByAngle()
+    {
+      var circle = HostSession.Run("Solve Divide C=circle(0,0,0;10) N=4");
+      Assert.Contains("Points (P) {0}: 4 item(s)\n  10,0,0\n", circle);
+      Assert.Contains("Parameters (t) {0}: 4 item(s)\n  0\n  1.5707963267949\n  3.14159265358979\n  4.71238898038469\n", circle);
+      // Chords of 10 on a circle of radius 10 are sixths of it: a half circle holds three, ending on its end.
+      var arc = HostSession.Run("Solve DivDist C=arc(10,0,0;0,10,0;-10,0,0) D=10");
+      Assert.Contains("Points (P) {0}: 4 item(s)\n  10,0,0\n  5,8.66025403784439,0\n  -5,8.66025403784439,0\n  -10,", arc);
+    }
   }
 }

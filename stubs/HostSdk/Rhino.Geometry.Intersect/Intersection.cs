@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's intersections: only closed forms (a line or polyline against a sphere's
+// Stand-in for the host SDK's intersections: only closed forms (a line, polyline or arc against a sphere's
 // surface) are computed; the rest (mesh-mesh intersection…) is the host kernel's work, so it answers as the
 // kernel does when it finds nothing. Its settings are kept in memory.
 using System;
@@ -40,6 +40,8 @@ namespace Rhino.Geometry.Intersect
     {
       if (curve == null || !(surface is NurbsSurface nurbs) || !nurbs.TryGetSphere(out var sphere))
         return null;
+      if (curve is ArcCurve arcCurve)
+        return ArcSphere(arcCurve.Arc, curveDomain, sphere, tolerance);
       Point3d[] vertices;
       if (curve is LineCurve)
         vertices = new[] { curve.PointAtStart, curve.PointAtEnd };
@@ -73,6 +75,36 @@ namespace Rhino.Geometry.Intersect
           var point = a + d * s;
           events.Add(new IntersectionEvent { ParameterA = t, PointA = point, PointB = point });
         }
+      }
+      events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
+      return new CurveIntersections(events);
+    }
+
+    /// <summary>Where an arc meets a sphere: the sphere cuts the arc's plane in a circle, which meets the arc's circle in up to two points.</summary>
+    static CurveIntersections ArcSphere(Arc arc, Interval curveDomain, Sphere sphere, double tolerance)
+    {
+      var events = new List<IntersectionEvent>();
+      var plane = arc.Plane;
+      var d = (sphere.Center - plane.Origin) * plane.ZAxis;
+      if (!arc.IsValid || Math.Abs(d) > sphere.Radius)
+        return new CurveIntersections(events);
+      var center = sphere.Center - plane.ZAxis * d;
+      var radius = Math.Sqrt(sphere.Radius * sphere.Radius - d * d);
+      var u = center - plane.Origin;
+      var distance = u.Length;
+      if (distance == 0 || distance > arc.Radius + radius || distance < Math.Abs(arc.Radius - radius))
+        return new CurveIntersections(events);
+      u = u / distance;
+      var a = (arc.Radius * arc.Radius - radius * radius + distance * distance) / (2 * distance);
+      var h = Math.Sqrt(Math.Max(0, arc.Radius * arc.Radius - a * a));
+      var across = Vector3d.CrossProduct(plane.ZAxis, u);
+      foreach (var point in h == 0 ? new[] { plane.Origin + u * a } : new[] { plane.Origin + u * a + across * h, plane.Origin + u * a - across * h })
+      {
+        var t = arc.ClosestParameter(point);
+        if (arc.PointAt(t).DistanceTo(point) > tolerance || t < curveDomain.Min - tolerance || t > curveDomain.Max + tolerance)
+          continue;
+        if (!events.Exists(e => Math.Abs(e.ParameterA - t) <= 1e-12))
+          events.Add(new IntersectionEvent { ParameterA = t, PointA = point, PointB = point });
       }
       events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
       return new CurveIntersections(events);

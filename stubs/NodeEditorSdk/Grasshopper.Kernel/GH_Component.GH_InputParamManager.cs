@@ -68,6 +68,14 @@ namespace Grasshopper.Kernel
 
       public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Interval(), name, nickname, description, access);
 
+      public int AddCircleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Circle(), name, nickname, description, access);
+
+      public int AddCircleParameter(string name, string nickname, string description, GH_ParamAccess access, Circle @default) => AddDefault(new Param_Circle(), name, nickname, description, access, @default);
+
+      public int AddArcParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Arc(), name, nickname, description, access);
+
+      public int AddArcParameter(string name, string nickname, string description, GH_ParamAccess access, Arc @default) => AddDefault(new Param_Arc(), name, nickname, description, access, @default);
+
       public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default) => AddDefault(new Param_Interval(), name, nickname, description, access, @default);
 
       public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Colour(), name, nickname, description, access);

@@ -52,6 +52,10 @@ namespace Grasshopper.Kernel
 
       public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Interval(), name, nickname, description, access);
 
+      public int AddCircleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Circle(), name, nickname, description, access);
+
+      public int AddArcParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Arc(), name, nickname, description, access);
+
       public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Colour(), name, nickname, description, access);
 
       public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_GenericObject(), name, nickname, description, access);

@@ -154,6 +154,33 @@ namespace Grasshopper.Kernel
         case Curve c when Primary(conversion): target = c; return true;
         case Line l when Secondary(conversion): target = new LineCurve(l); return true;
         case Polyline p when Secondary(conversion): target = new PolylineCurve(p); return true;
+        case Circle c when Secondary(conversion) && c.IsValid: target = new ArcCurve(c); return true;
+        case Arc a when Secondary(conversion) && a.IsValid: target = new ArcCurve(a); return true;
+      }
+      return false;
+    }
+
+    public static bool ToCircle(object data, out Circle target, GH_Conversion conversion)
+    {
+      target = Circle.Unset;
+      data = Unwrap(data);
+      switch (data)
+      {
+        case Circle c when Primary(conversion): target = c; return true;
+        case ArcCurve a when Secondary(conversion) && a.IsClosed: target = new Circle(a.Arc.Plane, a.Arc.Radius); return true;
+      }
+      return false;
+    }
+
+    public static bool ToArc(object data, out Arc target, GH_Conversion conversion)
+    {
+      target = Arc.Unset;
+      data = Unwrap(data);
+      switch (data)
+      {
+        case Arc a when Primary(conversion): target = a; return true;
+        case Circle c when Secondary(conversion) && c.IsValid: target = new Arc(c, 2 * Math.PI); return true;
+        case ArcCurve a when Secondary(conversion): target = a.Arc; return true;
       }
       return false;
     }

@@ -1,0 +1,58 @@
+// Stand-in for the host SDK's arc curve: an arc over the domain [0, angle].
+using System;
+
+namespace Rhino.Geometry
+{
+  public class ArcCurve : Curve
+  {
+    public ArcCurve(Arc arc) { Arc = arc; }
+
+    public Arc Arc { get; private set; }
+
+    public override Point3d PointAtStart => Arc.StartPoint;
+
+    public override Point3d PointAtEnd => Arc.EndPoint;
+
+    public override Interval Domain { get => Arc.IsValid ? new Interval(0, Arc.Angle) : Interval.Unset; set { } }
+
+    public override Point3d PointAt(double t) => Arc.PointAt(t);
+
+    public ArcCurve(Circle circle) : this(new Arc(circle, 2 * Math.PI)) { }
+
+    public override Vector3d TangentAt(double t) => Arc.TangentAt(t);
+
+    double Clamp(double t) => Math.Max(0, Math.Min(Arc.Angle, t));
+
+    public override double GetLength(Interval subdomain) => Arc.IsValid ? Arc.Radius * Math.Abs(Clamp(subdomain.T1) - Clamp(subdomain.T0)) : 0;
+
+    public override bool LengthParameter(double segmentLength, out double t)
+    {
+      t = Arc.IsValid ? Clamp(segmentLength / Arc.Radius) : RhinoMath.UnsetValue;
+      return Arc.IsValid;
+    }
+
+    /// <summary>X along the tangent, Y towards the centre.</summary>
+    public override bool FrameAt(double t, out Plane plane)
+    {
+      plane = Plane.Unset;
+      if (!Arc.IsValid)
+        return false;
+      var point = Arc.PointAt(t);
+      plane = new Plane(point, Arc.TangentAt(t), Arc.Center - point);
+      return true;
+    }
+
+    public override bool ClosestPoint(Point3d testPoint, out double t)
+    {
+      t = Arc.IsValid ? Arc.ClosestParameter(testPoint) : RhinoMath.UnsetValue;
+      return Arc.IsValid;
+    }
+
+    /// <summary>Moves the start, middle and end points (right for moves, turns and uniform scales).</summary>
+    public override bool Transform(Transform xform)
+    {
+      Arc = new Arc(xform * Arc.StartPoint, xform * Arc.MidPoint, xform * Arc.EndPoint);
+      return Arc.IsValid;
+    }
+  }
+}
