@@ -53,11 +53,13 @@ namespace Tests.NodeEditor
     public void HostValuesGoThroughTheInputsCast()
     {
       // "5" arrives as an integer and the Length input takes it as a number; "abc" fails its cast and the input stays empty.
-      var output = HostSession.Run("Solve DivLength C=line(0,0,0;10,0,0) L=5", "Solve DivLength C=line(0,0,0;10,0,0) L=abc", "Solve Divide C=3,4,5");
+      var output = HostSession.Run("Solve DivLength C=line(0,0,0;10,0,0) L=5", "Solve DivLength C=line(0,0,0;10,0,0) L=abc", "Solve Divide C=3,4,5", "Solve Divide C=line(0,0,0;10,0,0) N=many");
       Assert.Contains("Points (P) {0}: 3 item(s)\n  0,0,0\n  5,0,0\n  10,0,0\n", output);
       Assert.Contains("Error: Data conversion failed from String to Number (Length)", output);
       Assert.Contains("Warning: Input parameter L failed to collect data", output);
       Assert.Contains("Error: Data conversion failed from Point3d to Curve (Curve)", output);
+      // A value that fails its cast does not fall back on the input's default (a count of 10).
+      Assert.Contains("Error: Data conversion failed from String to Integer (Count)\nWarning: Input parameter N failed to collect data", output);
     }
   }
 }

@@ -31,9 +31,10 @@ namespace Grasshopper.Kernel
       return true;
     }
 
+    /// <summary>Takes the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
     public override void CollectData()
     {
-      if (VolatileData.IsEmpty && !PersistentData.IsEmpty)
+      if (VolatileData.PathCount == 0 && !PersistentData.IsEmpty)
         foreach (var path in PersistentData.Paths)
           VolatileData.AppendRange(PersistentData.get_Branch(path), path);
     }
