@@ -48,6 +48,9 @@ namespace EtoHeadless
       }
       if (name.StartsWith("get_") && args.Length == 0 && m_values.TryGetValue(name.Substring(4), out var value))
         return value;
+      // Controls are enabled until the code disables them.
+      if (name == "get_Enabled")
+        return true;
       var type = method.ReturnType;
       return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }

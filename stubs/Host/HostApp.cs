@@ -100,6 +100,7 @@ namespace Host
       HostCommands.ExitRequested = false;
       while (!HostCommands.ExitRequested)
       {
+        RhinoApp.OnIdle();
         output.Write("Command: ");
         var line = input.ReadLine();
         if (line == null)
@@ -116,6 +117,9 @@ namespace Host
     public static bool Execute(string line)
     {
       var words = SplitWords(line);
+      // A macro's "!" (cancel what runs; nothing runs between lines here) and "_NoEcho" only steer the command line.
+      while (words.Count > 0 && (words[0] == "!" || words[0].TrimStart('_').Equals("NoEcho", StringComparison.OrdinalIgnoreCase)))
+        words.RemoveAt(0);
       if (words.Count == 0)
         return true;
       var prefix = words[0].Length - words[0].TrimStart('!', '_', '-').Length;
@@ -132,7 +136,8 @@ namespace Host
       Result rc;
       try
       {
-        rc = command.Run(RhinoDoc.ActiveDoc, mode);
+        // A click in a panel is no command: it runs off the command stack.
+        rc = command is HostCommands.IUserAction ? command.Run(RhinoDoc.ActiveDoc, mode) : command.RunOnStack(RhinoDoc.ActiveDoc, mode);
       }
       catch (Exception e)
       {

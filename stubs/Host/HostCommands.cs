@@ -1,19 +1,48 @@
 // The host's own few commands: what a user needs to make input, see output and move files through the
 // registered file plug-ins.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Rhino;
 using Rhino.Commands;
+using Rhino.DocObjects;
 using Rhino.FileIO;
 using Rhino.Geometry;
+using Rhino.Input;
+using Rhino.Input.Custom;
 using Rhino.PlugIns;
+using Rhino.UI;
 
 namespace Host
 {
   static class HostCommands
   {
     internal static bool ExitRequested;
+
+    /// <summary>A command that is the user's click or gesture in a panel, not a command: it runs off the command stack.</summary>
+    internal interface IUserAction { }
+
+    /// <summary>Closes the active document and makes a new, empty one active.</summary>
+    internal static RhinoDoc NewDocument()
+    {
+      RhinoDoc.ActiveDoc?.Close();
+      return RhinoDoc.ActiveDoc = new RhinoDoc();
+    }
+
+    /// <summary>One line about an object: its geometry type, name, what it is, and whether it is hidden or locked.</summary>
+    internal static string Describe(RhinoObject obj)
+    {
+      var text = obj is InstanceObject instance ? $"block \"{instance.InstanceDefinition?.Name}\" at {instance.InstanceXform * Point3d.Origin}"
+        : obj.Geometry is Mesh mesh ? $"{mesh.Vertices.Count} vertices, {mesh.Faces.Count} faces"
+        : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
+        : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}" : "";
+      var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
+      return $"{(obj is InstanceObject ? "Instance" : obj.Geometry.GetType().Name)} \"{obj.Attributes.Name}\" {text}{mode}";
+    }
+
+    /// <summary>Reads a point typed as x,y,z; null when the answer is no point.</summary>
+    internal static Point3d? AskPoint(string prompt) => Point3d.TryParse(RhinoApp.ReadAnswer(prompt), out var point) ? point : (Point3d?)null;
 
     /// <summary>The answer to a file name prompt, and its extension (lower case, no dot).</summary>
     internal static string AskFileName(string prompt, out string extension)
@@ -39,7 +68,7 @@ namespace Host
         return Result.Failure;
       }
       if (open)
-        RhinoDoc.ActiveDoc = doc = new RhinoDoc();
+        doc = HostCommands.NewDocument();
       var before = doc.Objects.Count;
       var options = new FileReadOptions { BatchMode = mode == RunMode.Scripted, ImportMode = !open, OpenMode = open };
       if (!importer.PlugIn.Read(name, importer.Index, doc, options))
@@ -131,12 +160,7 @@ namespace Host
     {
       var index = 0;
       foreach (var obj in doc.Objects)
-      {
-        var text = obj.Geometry is Mesh mesh ? $"{mesh.Vertices.Count} vertices, {mesh.Faces.Count} faces"
-          : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
-          : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}" : "";
-        RhinoApp.WriteLine($"{index++}: {obj.Geometry.GetType().Name} \"{obj.Attributes.Name}\" {text}");
-      }
+        RhinoApp.WriteLine($"{index++}: {HostCommands.Describe(obj)}");
       RhinoApp.WriteLine($"{doc.Objects.Count} object(s).");
       return Result.Success;
     }
@@ -183,6 +207,132 @@ namespace Host
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       HostCommands.ExitRequested = true;
+      return Result.Success;
+    }
+  }
+
+  public class NewCommand : Command
+  {
+    public override string EnglishName => "New";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      HostCommands.NewDocument();
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Makes a block of the objects picked and puts an instance of it in their place.</summary>
+  public class BlockCommand : Command
+  {
+    public override string EnglishName => "Block";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new GetObject();
+      go.SetCommandPrompt("Select objects to define block");
+      if (go.GetMultiple(1, 0) != GetResult.Object)
+        return go.CommandResult();
+      var basePoint = HostCommands.AskPoint("Block base point");
+      var name = basePoint == null ? null : RhinoApp.ReadAnswer("Block definition name");
+      if (string.IsNullOrEmpty(name))
+        return Result.Cancel;
+      var objects = go.Objects().Select(o => o.Object()).ToList();
+      var index = doc.InstanceDefinitions.Add(name, "", basePoint.Value, objects.Select(o => o.DuplicateGeometry()), objects.Select(o => o.Attributes));
+      if (index < 0)
+      {
+        RhinoApp.WriteLine($"Block \"{name}\" was not made: the name is taken.");
+        return Result.Failure;
+      }
+      foreach (var obj in objects)
+        doc.Objects.Delete(obj, true, true);
+      doc.Objects.AddInstanceObject(index, Transform.Translation(basePoint.Value - Point3d.Origin));
+      RhinoApp.WriteLine($"Block \"{name}\" made of {objects.Count} object(s).");
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Places an instance of a block: at a point, scaled by one factor or by x,y,z factors.</summary>
+  public class InsertCommand : Command
+  {
+    public override string EnglishName => "Insert";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var idef = doc.InstanceDefinitions.Find(RhinoApp.ReadAnswer("Block name") ?? "");
+      if (idef == null)
+      {
+        RhinoApp.WriteLine("No such block.");
+        return Result.Failure;
+      }
+      var point = HostCommands.AskPoint("Insertion point");
+      if (point == null)
+        return Result.Cancel;
+      var scale = RhinoApp.ReadAnswer("Scale <1>") ?? "";
+      var factors = Point3d.TryParse(scale, out var xyz) ? xyz
+        : double.TryParse(scale.Length == 0 ? "1" : scale, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? new Point3d(s, s, s) : Point3d.Unset;
+      if (!factors.IsValid || factors.X * factors.Y * factors.Z == 0)
+        return Result.Cancel;
+      var xform = Transform.Translation(point.Value - Point3d.Origin);
+      xform.M00 = factors.X; xform.M11 = factors.Y; xform.M22 = factors.Z;
+      doc.Objects.AddInstanceObject(idef.Index, xform);
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Lists the document's blocks, each with its objects and how many instances place it.</summary>
+  public class BlocksCommand : Command
+  {
+    public override string EnglishName => "Blocks";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      foreach (var idef in doc.InstanceDefinitions)
+      {
+        var instances = doc.Objects.OfType<InstanceObject>().Count(o => o.InstanceDefinition == idef);
+        RhinoApp.WriteLine($"Block \"{idef.Name}\": {idef.GetObjects().Length} object(s), {instances} instance(s)");
+        foreach (var obj in idef.GetObjects())
+          RhinoApp.WriteLine("  " + HostCommands.Describe(obj));
+      }
+      return Result.Success;
+    }
+  }
+
+  /// <summary>A click on a button of an open panel, found by its text; a disabled button does nothing.</summary>
+  public class PressCommand : Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Press";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var text = RhinoApp.ReadAnswer("Button") ?? "";
+      foreach (var panel in Panels.Open.Select(p => p.Panel).OfType<Eto.Forms.Container>())
+      {
+        var button = panel.Children.OfType<Eto.Forms.Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+        if (button == null)
+          continue;
+        if (!button.Enabled || !panel.Enabled)
+        {
+          RhinoApp.WriteLine($"\"{text}\" is disabled.");
+          return Result.Nothing;
+        }
+        button.PerformClick();
+        return Result.Success;
+      }
+      RhinoApp.WriteLine($"No open panel has a \"{text}\" button.");
+      return Result.Failure;
+    }
+  }
+
+  /// <summary>Closes an open panel by its caption.</summary>
+  public class ClosePanelCommand : Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "ClosePanel";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var caption = RhinoApp.ReadAnswer("Panel") ?? "";
+      var open = Panels.Open.FirstOrDefault(p => string.Equals(p.Caption, caption, StringComparison.OrdinalIgnoreCase));
+      if (open.Panel == null)
+      {
+        RhinoApp.WriteLine($"No \"{caption}\" panel is open.");
+        return Result.Failure;
+      }
+      Panels.ClosePanel(open.Id);
       return Result.Success;
     }
   }

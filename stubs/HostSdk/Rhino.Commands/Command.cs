@@ -24,5 +24,36 @@ namespace Rhino.Commands
     internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);
 
     public static bool IsCommand(string name) => Registered.ContainsKey(name);
+
+    /// <summary>The ids of the running commands, the first started first.</summary>
+    internal static readonly List<Guid> Stack = new List<Guid>();
+
+    public static Guid[] GetCommandStack() => Stack.ToArray();
+
+    public static bool InCommand() => Stack.Count > 0;
+
+    public static event EventHandler<CommandEventArgs> BeginCommand;
+    public static event EventHandler<CommandEventArgs> EndCommand;
+    public static event EventHandler<UndoRedoEventArgs> UndoRedo;
+
+    /// <summary>Runs the command as the host does: on the command stack, between its begin and end events.</summary>
+    internal Result RunOnStack(RhinoDoc doc, RunMode mode)
+    {
+      Stack.Add(Id);
+      var result = Result.Failure;
+      try
+      {
+        BeginCommand?.Invoke(this, new CommandEventArgs(this, doc, result));
+        result = Run(doc, mode);
+      }
+      finally
+      {
+        EndCommand?.Invoke(this, new CommandEventArgs(this, doc, result));
+        Stack.RemoveAt(Stack.Count - 1);
+      }
+      return result;
+    }
+
+    internal static void OnUndoRedo(UndoRedoEventArgs e) => UndoRedo?.Invoke(null, e);
   }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the host SDK's object table: the document's objects as an in-memory list.
+// Stand-in for the host SDK's object table: the document's objects as an in-memory list, with its events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Rhino.DocObjects.Tables
@@ -16,14 +17,23 @@ namespace Rhino.DocObjects.Tables
 
     public int Count => m_objects.Count;
 
+    /// <summary>Adds an object made from the geometry, with a copy of the attributes.</summary>
     public Guid Add(GeometryBase geometry, ObjectAttributes attributes = null)
     {
       if (geometry == null)
         return Guid.Empty;
-      var obj = new RhinoObject(geometry, attributes);
+      var obj = MakeObject(geometry, attributes?.Duplicate());
+      obj.Document = Document;
       m_objects.Add(obj);
+      Document.OnAddObject(obj);
       return obj.Id;
     }
+
+    /// <summary>The object the geometry makes: a block instance, a hatch or a plain object.</summary>
+    internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
+      geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
+      : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
+      : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
 
@@ -31,7 +41,67 @@ namespace Rhino.DocObjects.Tables
 
     public Guid AddLine(Point3d from, Point3d to) => Add(new LineCurve(from, to));
 
-    public RhinoObject FindId(Guid id) => m_objects.Find(o => o.Id == id);
+    /// <summary>Adds an instance of the block at <paramref name="instanceDefinitionIndex"/>.</summary>
+    public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes = null)
+    {
+      var idef = Document.InstanceDefinitions[instanceDefinitionIndex];
+      if (idef == null || idef.IsDeleted)
+        return Guid.Empty;
+      return Add(new InstanceReferenceGeometry(idef.Id, instanceXform), attributes);
+    }
+
+    /// <summary>A model object or an object of a block definition, by id.</summary>
+    public RhinoObject FindId(Guid id) => m_objects.Find(o => o.Id == id) ?? Document.InstanceDefinitions.FindObject(id);
+
+    public RhinoObject Find(Guid id) => FindId(id);
+
+    public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
+      m_objects.Where(o => o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects).ToArray();
+
+    public bool Hide(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Hidden, o => !o.IsHidden);
+
+    public bool Show(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Normal, o => o.IsHidden);
+
+    public bool Lock(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Locked, o => o.IsNormal);
+
+    public bool Unlock(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Normal, o => o.IsLocked);
+
+    bool SetMode(RhinoObject obj, ObjectMode mode, Func<RhinoObject, bool> allowed)
+    {
+      if (obj == null || !m_objects.Contains(obj) || !allowed(obj))
+        return false;
+      obj.Attributes.Mode = mode;
+      Document.OnModifyAttributes(obj);
+      return true;
+    }
+
+    public bool Delete(ObjRef objref, bool quiet, bool ignoreModes) => Delete(objref?.Object(), quiet, ignoreModes);
+
+    /// <summary>Removes a model object; a hidden or locked one only when <paramref name="ignoreModes"/> is set.</summary>
+    public bool Delete(RhinoObject obj, bool quiet, bool ignoreModes)
+    {
+      if (obj == null || !m_objects.Contains(obj) || (!ignoreModes && !obj.IsNormal))
+        return false;
+      m_objects.Remove(obj);
+      Document.OnDeleteObject(obj);
+      return true;
+    }
+
+    /// <summary>Moves an object in place, or adds a moved copy (with a copy of its attributes) and returns the copy's id.</summary>
+    public Guid Transform(Guid objectId, Transform xform, bool deleteOriginal)
+    {
+      var obj = FindId(objectId);
+      var geometry = obj?.DuplicateGeometry();
+      if (geometry == null || !geometry.Transform(xform))
+        return Guid.Empty;
+      if (deleteOriginal && m_objects.Contains(obj))
+      {
+        obj.Geometry = geometry;
+        Document.OnReplaceObject();
+        return obj.Id;
+      }
+      return Add(geometry, obj.Attributes);
+    }
 
     public IEnumerator<RhinoObject> GetEnumerator() => m_objects.GetEnumerator();
 

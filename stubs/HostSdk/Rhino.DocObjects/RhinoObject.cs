@@ -1,22 +1,56 @@
-// Stand-in for the host SDK's document object: its geometry, attributes and id.
+// Stand-in for the host SDK's document object: its geometry, attributes and id, its document and its
+// hidden/locked state (kept in its attributes' mode).
 using System;
 
 namespace Rhino.DocObjects
 {
   public class RhinoObject
   {
+    static uint g_next_runtime_serial_number = 1;
+
     internal RhinoObject(Geometry.GeometryBase geometry, ObjectAttributes attributes)
     {
       Geometry = geometry;
       Attributes = attributes ?? new ObjectAttributes();
     }
 
-    public Guid Id { get; } = Guid.NewGuid();
+    public Guid Id { get; internal set; } = Guid.NewGuid();
 
     public Geometry.GeometryBase Geometry { get; internal set; }
 
     public ObjectAttributes Attributes { get; internal set; }
 
     public ObjectType ObjectType => Geometry?.ObjectType ?? ObjectType.None;
+
+    public RhinoDoc Document { get; internal set; }
+
+    public uint RuntimeSerialNumber { get; } = g_next_runtime_serial_number++;
+
+    /// <summary>The runtime serial number the next object made will get.</summary>
+    public static uint NextRuntimeSerialNumber => g_next_runtime_serial_number;
+
+    public bool IsHidden => Attributes.Mode == ObjectMode.Hidden;
+
+    public bool IsLocked => Attributes.Mode == ObjectMode.Locked;
+
+    public bool IsNormal => Attributes.Mode == ObjectMode.Normal;
+
+    public bool Visible => Attributes.Visible;
+
+    public bool IsSelected { get; private set; }
+
+    /// <summary>Selects or unselects; returns 1 when the object is selectable, else 0.</summary>
+    public int Select(bool on)
+    {
+      if (on && !IsNormal)
+        return 0;
+      IsSelected = on;
+      return 1;
+    }
+
+    /// <summary>Changes to the object's geometry and attributes are live here, so there is nothing left to commit.</summary>
+    public bool CommitChanges() => Document != null;
+
+    public Geometry.GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
   }
 }

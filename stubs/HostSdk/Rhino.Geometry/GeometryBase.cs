@@ -1,10 +1,15 @@
 // Stand-in for the host SDK's base of all geometry.
 namespace Rhino.Geometry
 {
-  public abstract class GeometryBase
+  public abstract class GeometryBase : System.IDisposable
   {
     public abstract bool Transform(Transform xform);
 
     public virtual DocObjects.ObjectType ObjectType => DocObjects.ObjectType.None;
+
+    /// <summary>A copy; geometry made of values copies them, geometry holding lists overrides this.</summary>
+    public virtual GeometryBase Duplicate() => (GeometryBase)MemberwiseClone();
+
+    public void Dispose() { }
   }
 }

@@ -36,6 +36,13 @@ namespace Rhino.Geometry
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Mesh;
 
+    public override GeometryBase Duplicate()
+    {
+      var copy = new Mesh();
+      copy.Append(this);
+      return copy;
+    }
+
     public override bool Transform(Transform xform)
     {
       for (int i = 0; i < Vertices.Count; i++)

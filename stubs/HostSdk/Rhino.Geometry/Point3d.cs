@@ -32,6 +32,8 @@ namespace Rhino.Geometry
       return true;
     }
 
+    public void Transform(Transform xform) => this = xform * this;
+
     public double DistanceTo(Point3d other) => (this - other).Length;
 
     public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);

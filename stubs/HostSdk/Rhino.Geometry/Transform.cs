@@ -14,6 +14,90 @@ namespace Rhino.Geometry
       return xform;
     }
 
+    public double this[int row, int column]
+    {
+      get
+      {
+        switch (row * 4 + column)
+        {
+          case 0: return M00; case 1: return M01; case 2: return M02; case 3: return M03;
+          case 4: return M10; case 5: return M11; case 6: return M12; case 7: return M13;
+          case 8: return M20; case 9: return M21; case 10: return M22; case 11: return M23;
+          case 12: return M30; case 13: return M31; case 14: return M32; default: return M33;
+        }
+      }
+      set
+      {
+        switch (row * 4 + column)
+        {
+          case 0: M00 = value; break; case 1: M01 = value; break; case 2: M02 = value; break; case 3: M03 = value; break;
+          case 4: M10 = value; break; case 5: M11 = value; break; case 6: M12 = value; break; case 7: M13 = value; break;
+          case 8: M20 = value; break; case 9: M21 = value; break; case 10: M22 = value; break; case 11: M23 = value; break;
+          case 12: M30 = value; break; case 13: M31 = value; break; case 14: M32 = value; break; default: M33 = value; break;
+        }
+      }
+    }
+
+    /// <summary>The matrix product: <paramref name="b"/> applies first.</summary>
+    public static Transform operator *(Transform a, Transform b)
+    {
+      var product = new Transform();
+      for (int i = 0; i < 4; i++)
+        for (int j = 0; j < 4; j++)
+          product[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
+      return product;
+    }
+
+    /// <summary>The inverse by Gauss-Jordan elimination with partial pivoting; false when the matrix is singular.</summary>
+    public bool TryGetInverse(out Transform inverse)
+    {
+      var a = this;
+      inverse = Identity;
+      for (int c = 0; c < 4; c++)
+      {
+        var pivot = c;
+        for (int r = c + 1; r < 4; r++)
+          if (System.Math.Abs(a[r, c]) > System.Math.Abs(a[pivot, c]))
+            pivot = r;
+        if (System.Math.Abs(a[pivot, c]) < RhinoMath.ZeroTolerance)
+          return false;
+        for (int j = 0; j < 4; j++)
+        {
+          var t = a[c, j]; a[c, j] = a[pivot, j]; a[pivot, j] = t;
+          t = inverse[c, j]; inverse[c, j] = inverse[pivot, j]; inverse[pivot, j] = t;
+        }
+        var d = a[c, c];
+        for (int j = 0; j < 4; j++) { a[c, j] /= d; inverse[c, j] /= d; }
+        for (int r = 0; r < 4; r++)
+        {
+          if (r == c) continue;
+          var f = a[r, c];
+          for (int j = 0; j < 4; j++) { a[r, j] -= f * a[c, j]; inverse[r, j] -= f * inverse[c, j]; }
+        }
+      }
+      return true;
+    }
+
+    /// <summary>
+    /// A similarity keeps shapes: an affine map whose linear part has orthogonal columns of equal length. Its
+    /// determinant's sign tells whether it keeps or reverses orientation.
+    /// </summary>
+    public TransformSimilarityType SimilarityType
+    {
+      get
+      {
+        if (M30 != 0 || M31 != 0 || M32 != 0 || M33 != 1)
+          return TransformSimilarityType.NotSimilarity;
+        var x = new Vector3d(M00, M10, M20); var y = new Vector3d(M01, M11, M21); var z = new Vector3d(M02, M12, M22);
+        var l = x.Length;
+        var tol = 1e-9 * (1 + l);
+        if (l == 0 || System.Math.Abs(y.Length - l) > tol || System.Math.Abs(z.Length - l) > tol
+            || System.Math.Abs(x * y) > tol * l || System.Math.Abs(y * z) > tol * l || System.Math.Abs(z * x) > tol * l)
+          return TransformSimilarityType.NotSimilarity;
+        return Vector3d.CrossProduct(x, y) * z > 0 ? TransformSimilarityType.OrientationPreserving : TransformSimilarityType.OrientationReversing;
+      }
+    }
+
     public static Point3d operator *(Transform m, Point3d p)
     {
       var w = m.M30 * p.X + m.M31 * p.Y + m.M32 * p.Z + m.M33;

@@ -18,6 +18,8 @@ namespace Rhino.Geometry
 
     public bool IsZero => X == 0 && Y == 0 && Z == 0;
 
+    public void Transform(Transform transformation) => this = transformation * this;
+
     public bool Unitize()
     {
       var length = Length;

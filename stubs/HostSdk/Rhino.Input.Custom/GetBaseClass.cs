@@ -47,6 +47,8 @@ namespace Rhino.Input.Custom
 
     public GetResult Result() => m_result;
 
+    internal GetResult SetResult(GetResult result) => m_result = result;
+
     public Commands.Result CommandResult()
     {
       switch (m_result)

@@ -17,6 +17,7 @@ namespace Rhino.Input.Custom
     public bool SubObjectSelect { get; set; } = true;
     public bool GroupSelect { get; set; }
     public bool DeselectAllBeforePostSelect { get; set; } = true;
+    public bool ReferenceObjectSelect { get; set; } = true;
 
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
     public void EnablePostSelect(bool enable) { }
@@ -55,14 +56,15 @@ namespace Rhino.Input.Custom
           else
             RhinoApp.WriteLine($"\"{word}\" is no object number.");
         }
-        var accepted = picked.Distinct().Where(o => (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset))).ToList();
+        // Hidden and locked objects can't be picked.
+        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset))).ToList();
         if (accepted.Count < picked.Count)
           RhinoApp.WriteLine($"{picked.Count - accepted.Count} object(s) not accepted.");
         if (accepted.Count >= Math.Max(minimumNumber, 1) && (maximumNumber <= 0 || accepted.Count <= maximumNumber))
         {
           m_objects.Clear();
           m_objects.AddRange(accepted.Select(o => new ObjRef(o)));
-          return GetResult.Object;
+          return SetResult(GetResult.Object);
         }
         RhinoApp.WriteLine(maximumNumber > 0 && accepted.Count > maximumNumber ? $"Pick at most {maximumNumber} object(s)." : $"Pick at least {Math.Max(minimumNumber, 1)} object(s).");
       }

@@ -23,5 +23,18 @@ namespace Rhino.PlugIns
     protected virtual void ResetMessageBoxes() { }
 
     internal void ResetMessages() => ResetMessageBoxes();
+
+    /// <summary>Whether the plug-in has data of its own to save with the document.</summary>
+    protected virtual bool ShouldCallWriteDocument(FileIO.FileWriteOptions options) => false;
+
+    protected virtual void WriteDocument(RhinoDoc doc, FileIO.BinaryArchiveWriter archive, FileIO.FileWriteOptions options) { }
+
+    protected virtual void ReadDocument(RhinoDoc doc, FileIO.BinaryArchiveReader archive, FileIO.FileReadOptions options) { }
+
+    internal bool CallShouldWriteDocument(FileIO.FileWriteOptions options) => ShouldCallWriteDocument(options);
+
+    internal void CallWriteDocument(RhinoDoc doc, FileIO.BinaryArchiveWriter archive, FileIO.FileWriteOptions options) => WriteDocument(doc, archive, options);
+
+    internal void CallReadDocument(RhinoDoc doc, FileIO.BinaryArchiveReader archive, FileIO.FileReadOptions options) => ReadDocument(doc, archive, options);
   }
 }

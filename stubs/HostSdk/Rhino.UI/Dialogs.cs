@@ -17,6 +17,9 @@ namespace Rhino.UI
       { ShowMessageButton.RetryCancel, new[] { "Retry", "Cancel" } },
     };
 
+    public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon,
+      ShowMessageDefaultButton defaultButton, ShowMessageOptions options, ShowMessageMode mode) => ShowMessage(message, title, buttons, icon);
+
     public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
     {
       RhinoApp.WriteLine($"[{title}] {message}");

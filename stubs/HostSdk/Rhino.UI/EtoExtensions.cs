@@ -11,6 +11,9 @@ namespace Rhino.UI
 
     public static void SavePosition(this Window window) => g_positions[window.GetType().FullName] = window.Location;
 
+    /// <summary>The host runs in English, so localizing changes nothing; the saved position comes back.</summary>
+    public static void LocalizeAndRestore(this Window window) => window.RestorePosition();
+
     public static void RestorePosition(this Window window)
     {
       if (g_positions.TryGetValue(window.GetType().FullName, out var location))

@@ -5,6 +5,8 @@ namespace Rhino.UI
   {
     public static string LocalizeString(string english, int contextId) => english;
 
+    public static string LocalizeString(string english, object assemblyOrObject, int contextId) => english;
+
     public static string LocalizeCommandOptionName(string english, int contextId) => english;
 
     public static string LocalizeCommandOptionValue(string english, int contextId) => english;

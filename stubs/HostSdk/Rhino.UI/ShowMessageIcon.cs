@@ -7,6 +7,7 @@ namespace Rhino.UI
     Error = 0x10,
     Question = 0x20,
     Warning = 0x30,
+    Exclamation = 0x30,
     Information = 0x40
   }
 }

@@ -32,6 +32,19 @@ namespace Rhino
 
     public static IntPtr MainWindowHandle() => IntPtr.Zero;
 
+    /// <summary>The prompt shown while no command runs; empty gives the plain "Command".</summary>
+    internal static string CommandPrompt = "";
+
+    public static void SetCommandPrompt(string prompt) => CommandPrompt = prompt ?? "";
+
+    /// <summary>There is no main window to focus here.</summary>
+    public static void SetFocusToMainWindow() { }
+
+    /// <summary>Raised by the host when it waits for the next command line.</summary>
+    public static event EventHandler Idle;
+
+    internal static void OnIdle() => Idle?.Invoke(null, EventArgs.Empty);
+
     public static bool RunScript(string script, bool echo)
     {
       if (Execute == null)

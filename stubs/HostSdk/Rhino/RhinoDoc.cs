@@ -1,18 +1,129 @@
-// Stand-in for the host SDK's document: its object table in memory.
+// Stand-in for the host SDK's document: its object and block tables in memory, its undo records and events.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
 namespace Rhino
 {
   public class RhinoDoc
   {
+    static uint g_next_serial_number = 1;
+    static readonly Dictionary<uint, RhinoDoc> g_open = new Dictionary<uint, RhinoDoc>();
+    static RhinoDoc g_active;
+
     public RhinoDoc(bool headless = false)
     {
       IsHeadless = headless;
+      RuntimeSerialNumber = g_next_serial_number++;
+      g_open[RuntimeSerialNumber] = this;
       Objects = new DocObjects.Tables.ObjectTable(this);
+      InstanceDefinitions = new DocObjects.Tables.InstanceDefinitionTable(this);
     }
 
-    public static RhinoDoc ActiveDoc { get; internal set; }
+    public static RhinoDoc ActiveDoc
+    {
+      get => g_active;
+      internal set
+      {
+        if (g_active == value)
+          return;
+        g_active = value;
+        ActiveDocumentChanged?.Invoke(null, new DocumentEventArgs(value));
+      }
+    }
 
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
+
+    public DocObjects.Tables.InstanceDefinitionTable InstanceDefinitions { get; }
+
+    public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
+
+    public DocObjects.Tables.DimStyleTable DimStyles { get; } = new DocObjects.Tables.DimStyleTable();
+
+    public uint RuntimeSerialNumber { get; }
+
+    /// <summary>The document's file name without its folder; null while it is untitled.</summary>
+    public string Name { get; internal set; }
+
+    public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => g_open.TryGetValue(serialNumber, out var doc) ? doc : null;
+
+    /// <summary>Reads a file into a new document; the host sets it (null: no reader).</summary>
+    internal static System.Func<string, RhinoDoc> OpenFile;
+
+    /// <summary>The document of the file: an open one, or one read through the host; null when it can't be read.</summary>
+    public static RhinoDoc Open(string filePath, out bool wasAlreadyOpen)
+    {
+      var open = System.Linq.Enumerable.FirstOrDefault(g_open.Values, d => d.Path != null && string.Equals(System.IO.Path.GetFullPath(d.Path), System.IO.Path.GetFullPath(filePath), System.StringComparison.OrdinalIgnoreCase));
+      wasAlreadyOpen = open != null;
+      return open ?? OpenFile?.Invoke(filePath);
+    }
+
+    /// <summary>The file the document was read from or saved to; null while it is untitled.</summary>
+    public string Path { get; internal set; }
+
+    /// <summary>The full path of a file that exists, else null.</summary>
+    public string FindFile(string fileName) => !string.IsNullOrEmpty(fileName) && File.Exists(fileName) ? System.IO.Path.GetFullPath(fileName) : null;
+
+    #region undo records
+    uint m_next_undo_serial_number = 1;
+    uint m_open_undo_record;
+    internal readonly List<(uint SerialNumber, string Description)> UndoRecords = new List<(uint, string)>();
+
+    public uint NextUndoRecordSerialNumber => m_next_undo_serial_number;
+
+    /// <summary>Opens a record and returns its serial number; 0 while another record is open.</summary>
+    public uint BeginUndoRecord(string description)
+    {
+      if (m_open_undo_record != 0)
+        return 0;
+      m_open_undo_record = m_next_undo_serial_number++;
+      UndoRecords.Add((m_open_undo_record, description));
+      return m_open_undo_record;
+    }
+
+    public bool EndUndoRecord(uint undoRecordSerialNumber)
+    {
+      if (undoRecordSerialNumber == 0 || undoRecordSerialNumber != m_open_undo_record)
+        return false;
+      m_open_undo_record = 0;
+      return true;
+    }
+
+    /// <summary>Drops the records from the given serial number on.</summary>
+    public bool ClearUndoRecords(uint undoSerialNumber, bool purgeDeletedObjects)
+    {
+      UndoRecords.RemoveAll(r => r.SerialNumber >= undoSerialNumber);
+      return true;
+    }
+    #endregion
+
+    #region events
+    public static event EventHandler<DocumentEventArgs> CloseDocument;
+    public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
+    public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
+    public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
+    public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
+    public static event EventHandler<DocObjects.RhinoReplaceObjectEventArgs> ReplaceRhinoObject;
+    public static event EventHandler<DocObjects.RhinoModifyObjectAttributesEventArgs> ModifyObjectAttributes;
+
+    internal void OnAddObject(DocObjects.RhinoObject obj) => AddRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
+    internal void OnDeleteObject(DocObjects.RhinoObject obj) => DeleteRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
+    internal void OnReplaceObject() => ReplaceRhinoObject?.Invoke(this, new DocObjects.RhinoReplaceObjectEventArgs(this));
+    internal void OnModifyAttributes(DocObjects.RhinoObject obj) => ModifyObjectAttributes?.Invoke(this, new DocObjects.RhinoModifyObjectAttributesEventArgs(this, obj));
+
+    /// <summary>The host closes the document: its close event runs and it is no longer found by serial number.</summary>
+    internal void Close()
+    {
+      CloseDocument?.Invoke(this, new DocumentEventArgs(this));
+      g_open.Remove(RuntimeSerialNumber);
+      if (g_active == this)
+        g_active = null;
+    }
+
+    /// <summary>The host has read a file into this document.</summary>
+    internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
+    #endregion
   }
 }

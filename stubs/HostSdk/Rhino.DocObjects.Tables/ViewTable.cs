@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's view table: this host draws nothing, so a redraw does nothing.
+namespace Rhino.DocObjects.Tables
+{
+  public class ViewTable
+  {
+    internal ViewTable() { }
+
+    public void Redraw() { }
+  }
+}

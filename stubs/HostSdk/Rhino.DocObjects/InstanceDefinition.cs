@@ -1,0 +1,57 @@
+// Stand-in for the host SDK's instance definition (block): a named list of objects kept apart from the model.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.DocObjects
+{
+  public class InstanceDefinition
+  {
+    internal readonly List<RhinoObject> Objects = new List<RhinoObject>();
+
+    internal InstanceDefinition(RhinoDoc doc, int index) { Document = doc; Index = index; }
+
+    internal RhinoDoc Document { get; }
+
+    public Guid Id { get; internal set; } = Guid.NewGuid();
+
+    public int Index { get; }
+
+    public string Name { get; internal set; }
+
+    public string Description { get; internal set; }
+
+    public InstanceDefinitionUpdateType UpdateType { get; internal set; } = InstanceDefinitionUpdateType.Static;
+
+    public string SourceArchive { get; internal set; }
+
+    public bool IsDeleted { get; internal set; }
+
+    public RhinoObject[] GetObjects() => Objects.ToArray();
+
+    /// <summary>
+    /// How deep the definition at <paramref name="otherIdefIndex"/> is nested in this one: 1 when one of
+    /// this definition's objects is an instance of it, 2 one level further down, and so on; 0 when unused.
+    /// </summary>
+    public int UsesDefinition(int otherIdefIndex)
+    {
+      var depth = 0;
+      var level = new List<InstanceDefinition> { this };
+      var seen = new HashSet<InstanceDefinition>();
+      while (level.Count > 0)
+      {
+        depth++;
+        var next = new List<InstanceDefinition>();
+        foreach (var idef in level.Where(seen.Add))
+          foreach (var nested in idef.Objects.OfType<InstanceObject>().Select(o => o.InstanceDefinition).Where(d => d != null))
+          {
+            if (nested.Index == otherIdefIndex)
+              return depth;
+            next.Add(nested);
+          }
+        level = next;
+      }
+      return 0;
+    }
+  }
+}

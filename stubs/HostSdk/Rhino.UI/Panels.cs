@@ -1,0 +1,65 @@
+// Stand-in for the host SDK's panels: registered panel types, made for the active document when shown (under the
+// headless Eto platform they draw nothing) and closed again with the Closed event.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.UI
+{
+  public static class Panels
+  {
+    public enum FloatPanelMode
+    {
+      Show,
+      Hide,
+      Toggle
+    }
+
+    static readonly Dictionary<Guid, (Type Type, string Caption)> g_registered = new Dictionary<Guid, (Type, string)>();
+    /// <summary>The panels that are open, with the document each was made for.</summary>
+    internal static readonly List<(Guid Id, uint DocumentSerialNumber, object Panel, string Caption)> Open = new List<(Guid, uint, object, string)>();
+
+    public static event EventHandler<PanelEventArgs> Closed;
+
+    public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon) =>
+      g_registered[panelType.GUID] = (panelType, caption);
+
+    public static bool FloatPanel(Guid panelTypeId, FloatPanelMode mode)
+    {
+      var open = IsPanelVisible(panelTypeId);
+      if (mode == FloatPanelMode.Hide || (mode == FloatPanelMode.Toggle && open))
+        return ClosePanel(panelTypeId);
+      return open || OpenPanel(panelTypeId);
+    }
+
+    public static bool IsPanelVisible(Guid panelId) => Open.Any(p => p.Id == panelId);
+
+    /// <summary>Makes the panel for the active document (its constructor takes the document's serial number, or nothing).</summary>
+    public static bool OpenPanel(Guid panelId)
+    {
+      if (!g_registered.TryGetValue(panelId, out var registered))
+        return false;
+      if (IsPanelVisible(panelId))
+        return true;
+      var serialNumber = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
+      var panel = registered.Type.GetConstructor(new[] { typeof(uint) }) != null
+        ? Activator.CreateInstance(registered.Type, serialNumber)
+        : Activator.CreateInstance(registered.Type);
+      Open.Add((panelId, serialNumber, panel, registered.Caption));
+      return true;
+    }
+
+    public static bool ClosePanel(Type panelType) => ClosePanel(panelType.GUID);
+
+    public static bool ClosePanel(Guid panelId)
+    {
+      var closing = Open.Where(p => p.Id == panelId).ToList();
+      foreach (var panel in closing)
+      {
+        Open.Remove(panel);
+        Closed?.Invoke(null, new PanelEventArgs(panel.Id, panel.DocumentSerialNumber));
+      }
+      return closing.Count > 0;
+    }
+  }
+}
