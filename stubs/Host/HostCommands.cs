@@ -301,7 +301,7 @@ namespace Host
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var text = RhinoApp.ReadAnswer("Button") ?? "";
-      foreach (var panel in Panels.Open.Select(p => p.Panel).OfType<Eto.Forms.Container>())
+      foreach (var panel in Panels.Open.Where(p => p.DocumentSerialNumber == doc.RuntimeSerialNumber).Select(p => p.Panel).OfType<Eto.Forms.Container>())
       {
         var button = panel.Children.OfType<Eto.Forms.Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
@@ -311,7 +311,8 @@ namespace Host
           RhinoApp.WriteLine($"\"{text}\" is disabled.");
           return Result.Nothing;
         }
-        button.PerformClick();
+        // What a platform does on a click: it calls the button's click callback.
+        ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick(button, EventArgs.Empty);
         return Result.Success;
       }
       RhinoApp.WriteLine($"No open panel has a \"{text}\" button.");
@@ -326,7 +327,7 @@ namespace Host
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var caption = RhinoApp.ReadAnswer("Panel") ?? "";
-      var open = Panels.Open.FirstOrDefault(p => string.Equals(p.Caption, caption, StringComparison.OrdinalIgnoreCase));
+      var open = Panels.Open.FirstOrDefault(p => p.DocumentSerialNumber == doc.RuntimeSerialNumber && string.Equals(p.Caption, caption, StringComparison.OrdinalIgnoreCase));
       if (open.Panel == null)
       {
         RhinoApp.WriteLine($"No \"{caption}\" panel is open.");

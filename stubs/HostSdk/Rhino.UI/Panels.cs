@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's panels: registered panel types, made for the active document when shown (under the
-// headless Eto platform they draw nothing) and closed again with the Closed event.
+// headless Eto platform they draw nothing) and closed again with the Closed event. Each document has its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +32,9 @@ namespace Rhino.UI
       return open || OpenPanel(panelTypeId);
     }
 
-    public static bool IsPanelVisible(Guid panelId) => Open.Any(p => p.Id == panelId);
+    static uint ActiveSerialNumber => RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
+
+    public static bool IsPanelVisible(Guid panelId) => Open.Any(p => p.Id == panelId && p.DocumentSerialNumber == ActiveSerialNumber);
 
     /// <summary>Makes the panel for the active document (its constructor takes the document's serial number, or nothing).</summary>
     public static bool OpenPanel(Guid panelId)
@@ -41,7 +43,7 @@ namespace Rhino.UI
         return false;
       if (IsPanelVisible(panelId))
         return true;
-      var serialNumber = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
+      var serialNumber = ActiveSerialNumber;
       var panel = registered.Type.GetConstructor(new[] { typeof(uint) }) != null
         ? Activator.CreateInstance(registered.Type, serialNumber)
         : Activator.CreateInstance(registered.Type);
@@ -53,7 +55,7 @@ namespace Rhino.UI
 
     public static bool ClosePanel(Guid panelId)
     {
-      var closing = Open.Where(p => p.Id == panelId).ToList();
+      var closing = Open.Where(p => p.Id == panelId && p.DocumentSerialNumber == ActiveSerialNumber).ToList();
       foreach (var panel in closing)
       {
         Open.Remove(panel);
@@ -61,5 +63,8 @@ namespace Rhino.UI
       }
       return closing.Count > 0;
     }
+
+    /// <summary>A closed document's panels go with it.</summary>
+    internal static void OnDocumentClosed(uint documentSerialNumber) => Open.RemoveAll(p => p.DocumentSerialNumber == documentSerialNumber);
   }
 }

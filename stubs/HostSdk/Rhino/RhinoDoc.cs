@@ -117,6 +117,7 @@ namespace Rhino
     internal void Close()
     {
       CloseDocument?.Invoke(this, new DocumentEventArgs(this));
+      UI.Panels.OnDocumentClosed(RuntimeSerialNumber);
       g_open.Remove(RuntimeSerialNumber);
       if (g_active == this)
         g_active = null;
