@@ -5,16 +5,21 @@ namespace Rhino.DocObjects
   {
     public string Name { get; set; }
 
+    public int LayerIndex { get; set; }
+
+    public System.Guid ObjectId { get; set; }
+
     public ObjectMode Mode { get; set; }
 
     public bool Visible => Mode != ObjectMode.Hidden;
 
-    public Custom.UserDataList UserData { get; } = new Custom.UserDataList();
+    public Custom.UserDataList UserData { get; private set; } = new Custom.UserDataList();
 
     /// <summary>A copy, with copies of the user data.</summary>
     public ObjectAttributes Duplicate()
     {
-      var copy = new ObjectAttributes { Name = Name, Mode = Mode };
+      var copy = (ObjectAttributes)MemberwiseClone();
+      copy.UserData = new Custom.UserDataList();
       UserData.CopyTo(copy.UserData);
       return copy;
     }

@@ -37,7 +37,10 @@ namespace Rhino.DocObjects
 
     public bool Visible => Attributes.Visible;
 
-    public bool IsSelected { get; private set; }
+    public bool IsSelected { get; internal set; }
+
+    /// <summary>This host keeps no groups.</summary>
+    public int GroupCount => 0;
 
     /// <summary>Selects or unselects; returns 1 when the object is selectable, else 0.</summary>
     public int Select(bool on)
@@ -52,5 +55,12 @@ namespace Rhino.DocObjects
     public bool CommitChanges() => Document != null;
 
     public Geometry.GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
+
+    /// <summary>Meshes of surfaces and breps are the host kernel's work: none are kept or made here.</summary>
+    public Rhino.Geometry.Mesh[] GetMeshes(Rhino.Geometry.MeshType meshType) => new Rhino.Geometry.Mesh[0];
+
+    public int CreateMeshes(Rhino.Geometry.MeshType meshType, Rhino.Geometry.MeshingParameters parameters, bool ignoreCustomParameters) => 0;
+
+    public Rhino.Geometry.MeshingParameters GetRenderMeshParameters() => Rhino.Geometry.MeshingParameters.Default;
   }
 }

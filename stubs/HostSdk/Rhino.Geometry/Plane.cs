@@ -1,22 +1,28 @@
-// Stand-in for the host SDK's plane: an origin and two unit axes (Z is their cross product).
+// Stand-in for the host SDK's plane: origin and axes.
 namespace Rhino.Geometry
 {
   public struct Plane
   {
     public Point3d Origin;
-    public Vector3d XAxis;
-    public Vector3d YAxis;
+    public Vector3d XAxis, YAxis, ZAxis;
+
+    public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
+
+    public Vector3d Normal => ZAxis;
 
     public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
 
+    /// <summary>Moves the origin and turns the axes (kept unit length) with the transform.</summary>
     public bool Transform(Transform xform)
     {
       var x = Origin + XAxis;
       var y = Origin + YAxis;
+      var z = Origin + ZAxis;
       Origin = xform * Origin;
       XAxis = xform * x - Origin;
       YAxis = xform * y - Origin;
-      return XAxis.Unitize() && YAxis.Unitize();
+      ZAxis = xform * z - Origin;
+      return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
     }
   }
 }

@@ -14,6 +14,14 @@ namespace Rhino.Geometry
       return xform;
     }
 
+    public static Transform Scale(Point3d anchor, double scaleFactor)
+    {
+      var xform = Identity;
+      xform.M00 = xform.M11 = xform.M22 = scaleFactor;
+      xform.M03 = anchor.X * (1 - scaleFactor); xform.M13 = anchor.Y * (1 - scaleFactor); xform.M23 = anchor.Z * (1 - scaleFactor);
+      return xform;
+    }
+
     public double this[int row, int column]
     {
       get

@@ -1,8 +1,28 @@
-// Stand-in for the host SDK's stock prompts: a file dialog reads the file name from the command line.
+// Stand-in for the host SDK's one-call prompts, made of the prompt classes; a file dialog reads the file name from
+// the command line.
+using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Input.Custom;
+
 namespace Rhino.Input
 {
   public static class RhinoGet
   {
+    public static Result GetOneObject(string prompt, bool acceptNothing, ObjectType filter, out ObjRef rhObject)
+    {
+      rhObject = null;
+      using (var go = new GetObject())
+      {
+        go.SetCommandPrompt(prompt);
+        go.AcceptNothing(acceptNothing);
+        go.GeometryFilter = filter;
+        if (go.Get() != GetResult.Object)
+          return go.CommandResult();
+        rhObject = go.Object(0);
+        return Result.Success;
+      }
+    }
+
     /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
     public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
     {

@@ -14,6 +14,9 @@ namespace Rhino.UI
     /// <summary>The host runs in English, so localizing changes nothing; the saved position comes back.</summary>
     public static void LocalizeAndRestore(this Window window) => window.RestorePosition();
 
+    /// <summary>Shows the dialog over the host's window and answers the result its code set.</summary>
+    public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent) => dialog.ShowModal(parent);
+
     public static void RestorePosition(this Window window)
     {
       if (g_positions.TryGetValue(window.GetType().FullName, out var location))

@@ -30,6 +30,8 @@ namespace Rhino
 
     public static void Write(string message) => Out.Write(message);
 
+    public static void Write(string format, params object[] args) => Out.Write(format, args);
+
     public static IntPtr MainWindowHandle() => IntPtr.Zero;
 
     /// <summary>The prompt shown while no command runs; empty gives the plain "Command".</summary>
@@ -44,6 +46,15 @@ namespace Rhino
     public static event EventHandler Idle;
 
     internal static void OnIdle() => Idle?.Invoke(null, EventArgs.Empty);
+
+    public static Version Version => typeof(RhinoApp).Assembly.GetName().Version;
+
+    public static string VersionControlRevision => "";
+
+    /// <summary>No licence: no user name, no organization.</summary>
+    public static string LicenseUserName => "";
+
+    public static string LicenseUserOrganization => "";
 
     public static bool RunScript(string script, bool echo)
     {

@@ -126,5 +126,9 @@ namespace Rhino
     /// <summary>The host has read a file into this document.</summary>
     internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
     #endregion
+
+    public double ModelAbsoluteTolerance { get; set; } = 0.01;
+
+    public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
 }

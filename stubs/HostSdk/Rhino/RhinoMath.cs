@@ -8,6 +8,8 @@ namespace Rhino
     /// <summary>The square root of the double's machine epsilon (2^-52).</summary>
     public const double SqrtEpsilon = 1.490116119384765625e-8;
 
+    public static double ToRadians(double degrees) => degrees * System.Math.PI / 180;
+
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
   }
 }
