@@ -57,6 +57,18 @@ namespace Host
       var name = AskFileName(prompt, out var extension);
       if (name == null)
         return Result.Cancel;
+      if (open && extension == HostDocument.Extension && File.Exists(name))
+      {
+        doc = NewDocument();
+        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
+        {
+          RhinoApp.WriteLine($"{name} is no document this host wrote.");
+          return Result.Failure;
+        }
+        RhinoApp.WriteLine($"{doc.Objects.Count} object(s) read from {name}.");
+        doc.OnEndOpen(name, false, false);
+        return Result.Success;
+      }
       if (!HostApp.Importers.TryGetValue(extension, out var importer))
       {
         RhinoApp.WriteLine($"No file type is registered for \".{extension}\".");
@@ -77,6 +89,7 @@ namespace Host
         return Result.Failure;
       }
       RhinoApp.WriteLine($"{importer.Description}: {doc.Objects.Count - before} object(s) read from {name}.");
+      doc.OnEndOpen(name, !open, false);
       return Result.Success;
     }
 
@@ -85,6 +98,12 @@ namespace Host
       var name = AskFileName(prompt, out var extension);
       if (name == null)
         return Result.Cancel;
+      if (extension == HostDocument.Extension)
+      {
+        var written = HostDocument.Write(doc, name);
+        RhinoApp.WriteLine(written ? $"Document saved as {name}." : $"{name} was not written.");
+        return written ? Result.Success : Result.Failure;
+      }
       if (!HostApp.Exporters.TryGetValue(extension, out var exporter))
       {
         RhinoApp.WriteLine($"No file type is registered for \".{extension}\".");

@@ -92,5 +92,15 @@ namespace Tests.BlockEdit
       Assert.DoesNotContain("(locked)", After(output, "List"));
       Assert.DoesNotContain("(hidden)", After(output, "List"));
     }
+  
+    [Fact]
+    public void SavingAndReopeningDuringAnEditResumesIt()
+    {
+      var file = System.IO.Path.Combine(HostSession.Folder(), "edit.hostdoc");
+      var output = Run("BlockEdit 0", "Press \"Add Object...\"", "2", $"SaveAs \"{file}\"", "New", $"Open \"{file}\"", "List", "Press Apply", "Blocks");
+      // The hidden instance, the locked context and the copies come back tagged, and the panel's Apply still works.
+      Assert.Contains("0: Instance \"\" block \"Outer\" at 1,0,0 (hidden)\n1: Instance \"\" block \"Outer\" at 10,0,0 (locked)", output);
+      Assert.Contains("Block \"Outer\": 3 object(s), 2 instance(s)", output);
+    }
   }
 }

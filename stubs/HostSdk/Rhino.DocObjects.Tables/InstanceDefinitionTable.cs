@@ -52,6 +52,15 @@ namespace Rhino.DocObjects.Tables
       return true;
     }
 
+    /// <summary>Puts back a definition read from a file, with its id and objects.</summary>
+    internal void AddRead(InstanceDefinition idef, IEnumerable<RhinoObject> objects)
+    {
+      idef.Objects.AddRange(objects);
+      m_definitions.Add(idef);
+    }
+
+    internal InstanceDefinition NewDefinition() => new InstanceDefinition(Document, m_definitions.Count);
+
     public InstanceDefinition Find(string instanceDefinitionName) =>
       m_definitions.FirstOrDefault(d => !d.IsDeleted && string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
 

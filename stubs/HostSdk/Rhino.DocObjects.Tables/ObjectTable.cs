@@ -29,6 +29,13 @@ namespace Rhino.DocObjects.Tables
       return obj.Id;
     }
 
+    /// <summary>Puts back an object read from a file, with its id and attributes.</summary>
+    internal void AddRead(RhinoObject obj)
+    {
+      m_objects.Add(obj);
+      Document.OnAddObject(obj);
+    }
+
     /// <summary>The object the geometry makes: a block instance, a hatch or a plain object.</summary>
     internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)

@@ -22,6 +22,8 @@ namespace Rhino.Geometry
       return m_points.All(p => { var v = p - PointAtStart; return (v - d * (v * d)).Length <= tolerance; });
     }
 
+    public override GeometryBase Duplicate() => new PolylineCurve(m_points);
+
     public override bool Transform(Transform xform)
     {
       for (int i = 0; i < m_points.Count; i++)
