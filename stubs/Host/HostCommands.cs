@@ -230,6 +230,19 @@ namespace Host
     }
   }
 
+  /// <summary>Undoes the last command that changed the document.</summary>
+  [CommandStyle(Style.NotUndoable)]
+  public class UndoCommand : Command
+  {
+    public override string EnglishName => "Undo";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var undone = doc.Undo();
+      RhinoApp.WriteLine(undone == null ? "Nothing to undo." : $"Undoing {undone}.");
+      return undone == null ? Result.Nothing : Result.Success;
+    }
+  }
+
   public class NewCommand : Command
   {
     public override string EnglishName => "New";

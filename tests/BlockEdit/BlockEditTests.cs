@@ -102,5 +102,15 @@ namespace Tests.BlockEdit
       Assert.Contains("0: Instance \"\" block \"Outer\" at 1,0,0 (hidden)\n1: Instance \"\" block \"Outer\" at 10,0,0 (locked)", output);
       Assert.Contains("Block \"Outer\": 3 object(s), 2 instance(s)", output);
     }
+  
+    [Fact]
+    public void UndoKeepsTheEditUntilItGoesPastItsStart()
+    {
+      var output = Run("BlockEdit 0", "Press \"Add Object...\"", "2", "Undo", "List", "Undo", "List");
+      // Undoing the added object leaves the edit running; undoing the BlockEdit command itself aborts it.
+      Assert.Contains("Undoing BlockEditAddObjects.\nCommand: List\n0: Instance \"\" block \"Outer\" at 1,0,0 (hidden)", output);
+      Assert.Contains("Aborting BlockEdit, undoing past the initial BlockEdit command.", output);
+      Assert.Contains("Command: List\n0: Instance \"\" block \"Outer\" at 1,0,0\n1: Instance \"\" block \"Outer\" at 10,0,0\n2: LineCurve \"\" 7,7,0 to 8,8,0\n3 object(s).", After(output, "List"));
+    }
   }
 }

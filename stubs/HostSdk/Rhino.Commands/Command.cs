@@ -44,6 +44,9 @@ namespace Rhino.Commands
     /// <summary>Runs the command as the host does: on the command stack, between its begin and end events.</summary>
     internal Result RunOnStack(RhinoDoc doc, RunMode mode)
     {
+      // The outermost command keeps an undo record of what it changes, unless its style says it is not undoable.
+      var style = (CommandStyleAttribute)Attribute.GetCustomAttribute(GetType(), typeof(CommandStyleAttribute));
+      var undo = Stack.Count == 0 && doc != null && (style == null || (style.Styles & Style.NotUndoable) == 0) ? doc.BeginUndoRecord(EnglishName) : 0;
       Stack.Add(Id);
       var result = Result.Failure;
       try
@@ -55,6 +58,7 @@ namespace Rhino.Commands
       {
         EndCommand?.Invoke(this, new CommandEventArgs(this, doc, result));
         Stack.RemoveAt(Stack.Count - 1);
+        doc?.EndUndoRecord(undo);
       }
       return result;
     }

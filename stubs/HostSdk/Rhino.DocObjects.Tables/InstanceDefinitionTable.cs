@@ -31,6 +31,7 @@ namespace Rhino.DocObjects.Tables
       if (!SetObjects(idef, geometry.Select(g => { g.Transform(Transform.Translation(Point3d.Origin - basePoint)); return g; }), attributes))
         return -1;
       m_definitions.Add(idef);
+      Document.OnChanged();
       return idef.Index;
     }
 
@@ -41,6 +42,7 @@ namespace Rhino.DocObjects.Tables
       if (geometryList.Count == 0 || geometryList.Any(g => g == null))
         return false;
       idef.Objects.Clear();
+      Document.OnChanged();
       for (int i = 0; i < geometryList.Count; i++)
       {
         var attributesCopy = (i < attributeList.Count ? attributeList[i] : null)?.Duplicate() ?? new ObjectAttributes();
@@ -50,6 +52,17 @@ namespace Rhino.DocObjects.Tables
         idef.Objects.Add(obj);
       }
       return true;
+    }
+
+    /// <summary>Every definition, the deleted ones too.</summary>
+    internal IEnumerable<InstanceDefinition> All => m_definitions;
+
+    /// <summary>Undo puts back the definitions a record kept.</summary>
+    internal void Restore(IEnumerable<InstanceDefinition> definitions)
+    {
+      var kept = definitions.ToList();
+      m_definitions.Clear();
+      m_definitions.AddRange(kept);
     }
 
     /// <summary>Puts back a definition read from a file, with its id and objects.</summary>
@@ -78,6 +91,7 @@ namespace Rhino.DocObjects.Tables
         return false;
       idef.Name = newName;
       idef.Description = newDescription;
+      Document.OnChanged();
       return true;
     }
 
@@ -95,6 +109,7 @@ namespace Rhino.DocObjects.Tables
         return false;
       idef.SourceArchive = string.IsNullOrEmpty(sourceArchive?.FullPath) ? null : sourceArchive.FullPath;
       idef.UpdateType = updateType;
+      Document.OnChanged();
       return true;
     }
 
@@ -105,6 +120,7 @@ namespace Rhino.DocObjects.Tables
         return false;
       definition.SourceArchive = null;
       definition.UpdateType = InstanceDefinitionUpdateType.Static;
+      Document.OnChanged();
       return true;
     }
 

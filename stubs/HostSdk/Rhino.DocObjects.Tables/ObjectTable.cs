@@ -29,6 +29,14 @@ namespace Rhino.DocObjects.Tables
       return obj.Id;
     }
 
+    /// <summary>Undo puts back the objects a record kept.</summary>
+    internal void Restore(IEnumerable<RhinoObject> objects)
+    {
+      var kept = objects.ToList();
+      m_objects.Clear();
+      m_objects.AddRange(kept);
+    }
+
     /// <summary>Puts back an object read from a file, with its id and attributes.</summary>
     internal void AddRead(RhinoObject obj)
     {

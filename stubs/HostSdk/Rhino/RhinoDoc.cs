@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace Rhino
 {
@@ -67,35 +68,86 @@ namespace Rhino
     public string FindFile(string fileName) => !string.IsNullOrEmpty(fileName) && File.Exists(fileName) ? System.IO.Path.GetFullPath(fileName) : null;
 
     #region undo records
+    /// <summary>A record: the document as it was when the record began, put back by undo.</summary>
+    sealed class UndoRecord
+    {
+      public uint SerialNumber;
+      public string Description;
+      public int ChangeCount;
+      public List<(DocObjects.RhinoObject Object, Geometry.GeometryBase Geometry, DocObjects.ObjectAttributes Attributes)> Objects;
+      public List<(DocObjects.InstanceDefinition Definition, string Name, string Description, DocObjects.InstanceDefinitionUpdateType UpdateType, string SourceArchive, DocObjects.RhinoObject[] Objects)> Definitions;
+    }
+
     uint m_next_undo_serial_number = 1;
     uint m_open_undo_record;
-    internal readonly List<(uint SerialNumber, string Description)> UndoRecords = new List<(uint, string)>();
+    int m_change_count;
+    readonly List<UndoRecord> m_undo_records = new List<UndoRecord>();
+
+    /// <summary>Counts every change of the document's tables, so a record that saw none is dropped.</summary>
+    internal void OnChanged() => m_change_count++;
 
     public uint NextUndoRecordSerialNumber => m_next_undo_serial_number;
 
-    /// <summary>Opens a record and returns its serial number; 0 while another record is open.</summary>
+    /// <summary>Opens a record and returns its serial number; 0 while another record (e.g. the running command's) is open.</summary>
     public uint BeginUndoRecord(string description)
     {
       if (m_open_undo_record != 0)
         return 0;
       m_open_undo_record = m_next_undo_serial_number++;
-      UndoRecords.Add((m_open_undo_record, description));
+      m_undo_records.Add(new UndoRecord
+      {
+        SerialNumber = m_open_undo_record,
+        Description = description,
+        ChangeCount = m_change_count,
+        Objects = Objects.Select(o => (o, o.DuplicateGeometry(), o.Attributes.Duplicate())).ToList(),
+        Definitions = InstanceDefinitions.All.Select(d => (d, d.Name, d.Description, d.UpdateType, d.SourceArchive, d.GetObjects())).ToList()
+      });
       return m_open_undo_record;
     }
 
+    /// <summary>Closes the open record; a record that saw no change is dropped.</summary>
     public bool EndUndoRecord(uint undoRecordSerialNumber)
     {
       if (undoRecordSerialNumber == 0 || undoRecordSerialNumber != m_open_undo_record)
         return false;
       m_open_undo_record = 0;
+      m_undo_records.RemoveAll(r => r.SerialNumber == undoRecordSerialNumber && r.ChangeCount == m_change_count);
       return true;
     }
 
     /// <summary>Drops the records from the given serial number on.</summary>
     public bool ClearUndoRecords(uint undoSerialNumber, bool purgeDeletedObjects)
     {
-      UndoRecords.RemoveAll(r => r.SerialNumber >= undoSerialNumber);
+      m_undo_records.RemoveAll(r => r.SerialNumber >= undoSerialNumber);
       return true;
+    }
+
+    /// <summary>Undoes the last closed record: the undo event runs, then the document is put back as the record began.</summary>
+    internal string Undo()
+    {
+      var record = m_undo_records.LastOrDefault(r => r.SerialNumber != m_open_undo_record);
+      if (record == null)
+        return null;
+      Commands.Command.OnUndoRedo(new Commands.UndoRedoEventArgs(record.SerialNumber, true));
+      m_undo_records.Remove(record);
+      foreach (var (obj, geometry, attributes) in record.Objects)
+      {
+        obj.Geometry = geometry;
+        obj.Attributes = attributes;
+      }
+      Objects.Restore(record.Objects.Select(o => o.Object));
+      foreach (var d in record.Definitions)
+      {
+        d.Definition.Name = d.Name;
+        d.Definition.Description = d.Description;
+        d.Definition.UpdateType = d.UpdateType;
+        d.Definition.SourceArchive = d.SourceArchive;
+        d.Definition.Objects.Clear();
+        d.Definition.Objects.AddRange(d.Objects);
+      }
+      InstanceDefinitions.Restore(record.Definitions.Select(d => d.Definition));
+      OnChanged();
+      return record.Description;
     }
     #endregion
 
@@ -108,10 +160,29 @@ namespace Rhino
     public static event EventHandler<DocObjects.RhinoReplaceObjectEventArgs> ReplaceRhinoObject;
     public static event EventHandler<DocObjects.RhinoModifyObjectAttributesEventArgs> ModifyObjectAttributes;
 
-    internal void OnAddObject(DocObjects.RhinoObject obj) => AddRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
-    internal void OnDeleteObject(DocObjects.RhinoObject obj) => DeleteRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
-    internal void OnReplaceObject() => ReplaceRhinoObject?.Invoke(this, new DocObjects.RhinoReplaceObjectEventArgs(this));
-    internal void OnModifyAttributes(DocObjects.RhinoObject obj) => ModifyObjectAttributes?.Invoke(this, new DocObjects.RhinoModifyObjectAttributesEventArgs(this, obj));
+    internal void OnAddObject(DocObjects.RhinoObject obj)
+    {
+      OnChanged();
+      AddRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
+    }
+
+    internal void OnDeleteObject(DocObjects.RhinoObject obj)
+    {
+      OnChanged();
+      DeleteRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
+    }
+
+    internal void OnReplaceObject()
+    {
+      OnChanged();
+      ReplaceRhinoObject?.Invoke(this, new DocObjects.RhinoReplaceObjectEventArgs(this));
+    }
+
+    internal void OnModifyAttributes(DocObjects.RhinoObject obj)
+    {
+      OnChanged();
+      ModifyObjectAttributes?.Invoke(this, new DocObjects.RhinoModifyObjectAttributesEventArgs(this, obj));
+    }
 
     /// <summary>The host closes the document: its close event runs and it is no longer found by serial number.</summary>
     internal void Close()
