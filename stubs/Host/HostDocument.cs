@@ -66,7 +66,7 @@ namespace Host
         archive.WriteGuid(obj.Id);
         archive.WriteString(obj.Attributes.Name);
         archive.WriteInt((int)obj.Attributes.Mode);
-        var userData = obj.Attributes.UserData.Where(u => u.ShouldWrite).ToList();
+        var userData = obj.Attributes.UserData.ToList();
         archive.WriteInt(userData.Count);
         foreach (var data in userData)
         {

@@ -8,8 +8,6 @@ namespace Rhino.DocObjects.Custom
 
     internal void DuplicateFrom(UserData source) => OnDuplicate(source);
 
-    public virtual bool ShouldWrite => true;
-
     protected virtual bool Write(FileIO.BinaryArchiveWriter archive) => false;
 
     protected virtual bool Read(FileIO.BinaryArchiveReader archive) => false;
