@@ -43,5 +43,18 @@ namespace Rhino.Geometry
     public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
 
     public override string ToString() => $"O({Origin}) Z({ZAxis})";
+
+    /// <summary>Moves the origin and turns the axes (kept unit length) with the transform.</summary>
+    public bool Transform(Transform xform)
+    {
+      var x = Origin + XAxis;
+      var y = Origin + YAxis;
+      var z = Origin + ZAxis;
+      Origin = xform * Origin;
+      XAxis = xform * x - Origin;
+      YAxis = xform * y - Origin;
+      ZAxis = xform * z - Origin;
+      return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
+    }
   }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's one-call prompts, made of the prompt classes or reading the command line.
+// Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
+// the command line.
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;
@@ -32,6 +33,13 @@ namespace Rhino.Input
         return acceptNothing ? Result.Nothing : Result.Cancel;
       outputString = answer;
       return Result.Success;
+    }
+
+    /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
+    public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
+    {
+      var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultName) ? title : $"{title} <{defaultName}>");
+      return string.IsNullOrEmpty(answer) || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase) ? null : answer;
     }
   }
 }

@@ -1,40 +1,212 @@
-// Stand-in for the host SDK's document: its object table in memory.
+// Stand-in for the host SDK's document: its object and block tables in memory, its undo records and events.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
 namespace Rhino
 {
   public class RhinoDoc
   {
+    static uint g_next_serial_number = 1;
+    static readonly Dictionary<uint, RhinoDoc> g_open = new Dictionary<uint, RhinoDoc>();
+    static RhinoDoc g_active;
+
     public RhinoDoc(bool headless = false)
     {
       IsHeadless = headless;
+      RuntimeSerialNumber = g_next_serial_number++;
+      g_open[RuntimeSerialNumber] = this;
       Objects = new DocObjects.Tables.ObjectTable(this);
-      RuntimeSerialNumber = ++g_lastSerialNumber;
+      InstanceDefinitions = new DocObjects.Tables.InstanceDefinitionTable(this);
     }
 
-    static uint g_lastSerialNumber;
-
-    public uint RuntimeSerialNumber { get; }
-
-    /// <summary>Whether the document is open for work (this host has no documents that are being loaded or closed).</summary>
-    public bool IsAvailable => true;
-
-    /// <summary>The open documents: this host has one, the active one.</summary>
-    public static RhinoDoc[] OpenDocuments() => ActiveDoc == null ? new RhinoDoc[0] : new[] { ActiveDoc };
-
-    public static event System.EventHandler<DocumentEventArgs> CloseDocument;
-
-    public static event System.EventHandler<DocumentEventArgs> ActiveDocumentChanged;
-
-    public static RhinoDoc ActiveDoc { get; internal set; }
+    public static RhinoDoc ActiveDoc
+    {
+      get => g_active;
+      internal set
+      {
+        if (g_active == value)
+          return;
+        g_active = value;
+        ActiveDocumentChanged?.Invoke(null, new DocumentEventArgs(value));
+      }
+    }
 
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
 
-    public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
+    public DocObjects.Tables.InstanceDefinitionTable InstanceDefinitions { get; }
 
     public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
 
+    public DocObjects.Tables.DimStyleTable DimStyles { get; } = new DocObjects.Tables.DimStyleTable();
+
+    public uint RuntimeSerialNumber { get; }
+
+    /// <summary>The document's file name without its folder; null while it is untitled.</summary>
+    public string Name { get; internal set; }
+
+    /// <summary>Whether the document is open for work (this host has no documents that are being loaded or closed).</summary>
+    public bool IsAvailable => true;
+
+    /// <summary>The documents open in this session.</summary>
+    public static RhinoDoc[] OpenDocuments() => g_open.Values.ToArray();
+
+    public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => g_open.TryGetValue(serialNumber, out var doc) ? doc : null;
+
+    /// <summary>Reads a file into a new document; the host sets it (null: no reader).</summary>
+    internal static System.Func<string, RhinoDoc> OpenFile;
+
+    /// <summary>The document of the file: an open one, or one read through the host; null when it can't be read.</summary>
+    public static RhinoDoc Open(string filePath, out bool wasAlreadyOpen)
+    {
+      var open = System.Linq.Enumerable.FirstOrDefault(g_open.Values, d => d.Path != null && string.Equals(System.IO.Path.GetFullPath(d.Path), System.IO.Path.GetFullPath(filePath), System.StringComparison.OrdinalIgnoreCase));
+      wasAlreadyOpen = open != null;
+      return open ?? OpenFile?.Invoke(filePath);
+    }
+
+    /// <summary>The file the document was read from or saved to; null while it is untitled.</summary>
+    public string Path { get; internal set; }
+
+    /// <summary>The full path of a file that exists, else null.</summary>
+    public string FindFile(string fileName) => !string.IsNullOrEmpty(fileName) && File.Exists(fileName) ? System.IO.Path.GetFullPath(fileName) : null;
+
+    #region undo records
+    /// <summary>A record: the document as it was when the record began, put back by undo.</summary>
+    sealed class UndoRecord
+    {
+      public uint SerialNumber;
+      public string Description;
+      public int ChangeCount;
+      public List<(DocObjects.RhinoObject Object, Geometry.GeometryBase Geometry, DocObjects.ObjectAttributes Attributes)> Objects;
+      public List<(DocObjects.InstanceDefinition Definition, string Name, string Description, DocObjects.InstanceDefinitionUpdateType UpdateType, string SourceArchive, DocObjects.RhinoObject[] Objects)> Definitions;
+    }
+
+    uint m_next_undo_serial_number = 1;
+    uint m_open_undo_record;
+    int m_change_count;
+    readonly List<UndoRecord> m_undo_records = new List<UndoRecord>();
+
+    /// <summary>Counts every change of the document's tables, so a record that saw none is dropped.</summary>
+    internal void OnChanged() => m_change_count++;
+
+    public uint NextUndoRecordSerialNumber => m_next_undo_serial_number;
+
+    /// <summary>Opens a record and returns its serial number; 0 while another record (e.g. the running command's) is open.</summary>
+    public uint BeginUndoRecord(string description)
+    {
+      if (m_open_undo_record != 0)
+        return 0;
+      m_open_undo_record = m_next_undo_serial_number++;
+      m_undo_records.Add(new UndoRecord
+      {
+        SerialNumber = m_open_undo_record,
+        Description = description,
+        ChangeCount = m_change_count,
+        Objects = Objects.Select(o => (o, o.DuplicateGeometry(), o.Attributes.Duplicate())).ToList(),
+        Definitions = InstanceDefinitions.All.Select(d => (d, d.Name, d.Description, d.UpdateType, d.SourceArchive, d.GetObjects())).ToList()
+      });
+      return m_open_undo_record;
+    }
+
+    /// <summary>Closes the open record; a record that saw no change is dropped.</summary>
+    public bool EndUndoRecord(uint undoRecordSerialNumber)
+    {
+      if (undoRecordSerialNumber == 0 || undoRecordSerialNumber != m_open_undo_record)
+        return false;
+      m_open_undo_record = 0;
+      m_undo_records.RemoveAll(r => r.SerialNumber == undoRecordSerialNumber && r.ChangeCount == m_change_count);
+      return true;
+    }
+
+    /// <summary>Drops the records from the given serial number on.</summary>
+    public bool ClearUndoRecords(uint undoSerialNumber, bool purgeDeletedObjects)
+    {
+      m_undo_records.RemoveAll(r => r.SerialNumber >= undoSerialNumber);
+      return true;
+    }
+
+    /// <summary>Undoes the last closed record: the undo event runs, then the document is put back as the record began.</summary>
+    internal string Undo()
+    {
+      var record = m_undo_records.LastOrDefault(r => r.SerialNumber != m_open_undo_record);
+      if (record == null)
+        return null;
+      Commands.Command.OnUndoRedo(new Commands.UndoRedoEventArgs(record.SerialNumber, true));
+      m_undo_records.Remove(record);
+      foreach (var (obj, geometry, attributes) in record.Objects)
+      {
+        obj.Geometry = geometry;
+        obj.Attributes = attributes;
+      }
+      Objects.Restore(record.Objects.Select(o => o.Object));
+      foreach (var d in record.Definitions)
+      {
+        d.Definition.Name = d.Name;
+        d.Definition.Description = d.Description;
+        d.Definition.UpdateType = d.UpdateType;
+        d.Definition.SourceArchive = d.SourceArchive;
+        d.Definition.Objects.Clear();
+        d.Definition.Objects.AddRange(d.Objects);
+      }
+      InstanceDefinitions.Restore(record.Definitions.Select(d => d.Definition));
+      OnChanged();
+      return record.Description;
+    }
+    #endregion
+
+    #region events
+    public static event EventHandler<DocumentEventArgs> CloseDocument;
+    public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
+    public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
+    public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
+    public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
+    public static event EventHandler<DocObjects.RhinoReplaceObjectEventArgs> ReplaceRhinoObject;
+    public static event EventHandler<DocObjects.RhinoModifyObjectAttributesEventArgs> ModifyObjectAttributes;
+
+    internal void OnAddObject(DocObjects.RhinoObject obj)
+    {
+      OnChanged();
+      AddRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
+    }
+
+    internal void OnDeleteObject(DocObjects.RhinoObject obj)
+    {
+      OnChanged();
+      DeleteRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
+    }
+
+    internal void OnReplaceObject()
+    {
+      OnChanged();
+      ReplaceRhinoObject?.Invoke(this, new DocObjects.RhinoReplaceObjectEventArgs(this));
+    }
+
+    internal void OnModifyAttributes(DocObjects.RhinoObject obj)
+    {
+      OnChanged();
+      ModifyObjectAttributes?.Invoke(this, new DocObjects.RhinoModifyObjectAttributesEventArgs(this, obj));
+    }
+
+    /// <summary>The host closes the document: its close event runs and it is no longer found by serial number.</summary>
+    internal void Close()
+    {
+      CloseDocument?.Invoke(this, new DocumentEventArgs(this));
+      UI.Panels.OnDocumentClosed(RuntimeSerialNumber);
+      g_open.Remove(RuntimeSerialNumber);
+      if (g_active == this)
+        g_active = null;
+    }
+
+    /// <summary>The host has read a file into this document.</summary>
+    internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
+    #endregion
+
     public double ModelAbsoluteTolerance { get; set; } = 0.01;
+
+    public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
 
     public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
