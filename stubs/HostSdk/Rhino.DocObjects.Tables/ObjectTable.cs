@@ -1,7 +1,8 @@
-// Stand-in for the host SDK's object table: the document's objects as an in-memory list.
+// Stand-in for the host SDK's object table: the document's objects as an in-memory list, with its events.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Rhino.DocObjects.Tables
@@ -16,20 +17,106 @@ namespace Rhino.DocObjects.Tables
 
     public int Count => m_objects.Count;
 
+    /// <summary>Adds an object made from the geometry, with a copy of the attributes.</summary>
     public Guid Add(GeometryBase geometry, ObjectAttributes attributes = null)
     {
       if (geometry == null)
         return Guid.Empty;
-      var obj = new RhinoObject(geometry, attributes);
+      var obj = MakeObject(geometry, attributes?.Duplicate());
+      obj.Document = Document;
       m_objects.Add(obj);
+      Document.OnAddObject(obj);
       return obj.Id;
     }
+
+    /// <summary>Undo puts back the objects a record kept.</summary>
+    internal void Restore(IEnumerable<RhinoObject> objects)
+    {
+      var kept = objects.ToList();
+      m_objects.Clear();
+      m_objects.AddRange(kept);
+    }
+
+    /// <summary>Puts back an object read from a file, with its id and attributes.</summary>
+    internal void AddRead(RhinoObject obj)
+    {
+      m_objects.Add(obj);
+      Document.OnAddObject(obj);
+    }
+
+    /// <summary>The object the geometry makes: a block instance, a hatch or a plain object.</summary>
+    internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
+      geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
+      : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
+      : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
 
     public Guid AddPoint(Point3d point) => Add(new Point(point));
 
     public Guid AddLine(Point3d from, Point3d to) => Add(new LineCurve(from, to));
+
+    /// <summary>Adds an instance of the block at <paramref name="instanceDefinitionIndex"/>.</summary>
+    public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes = null)
+    {
+      var idef = Document.InstanceDefinitions[instanceDefinitionIndex];
+      if (idef == null || idef.IsDeleted)
+        return Guid.Empty;
+      return Add(new InstanceReferenceGeometry(idef.Id, instanceXform), attributes);
+    }
+
+    /// <summary>A model object or an object of a block definition, by id.</summary>
+    public RhinoObject FindId(Guid id) => m_objects.Find(o => o.Id == id) ?? Document.InstanceDefinitions.FindObject(id);
+
+    public RhinoObject Find(Guid id) => FindId(id);
+
+    public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
+      m_objects.Where(o => o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects).ToArray();
+
+    public bool Hide(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Hidden, o => !o.IsHidden);
+
+    public bool Show(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Normal, o => o.IsHidden);
+
+    public bool Lock(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Locked, o => o.IsNormal);
+
+    public bool Unlock(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Normal, o => o.IsLocked);
+
+    bool SetMode(RhinoObject obj, ObjectMode mode, Func<RhinoObject, bool> allowed)
+    {
+      if (obj == null || !m_objects.Contains(obj) || !allowed(obj))
+        return false;
+      obj.Attributes.Mode = mode;
+      Document.OnModifyAttributes(obj);
+      return true;
+    }
+
+    public bool Delete(ObjRef objref, bool quiet, bool ignoreModes) => Delete(objref?.Object(), quiet, ignoreModes);
+
+    /// <summary>Removes a model object; a hidden or locked one only when <paramref name="ignoreModes"/> is set.</summary>
+    public bool Delete(RhinoObject obj, bool quiet, bool ignoreModes)
+    {
+      if (obj == null || !m_objects.Contains(obj) || (!ignoreModes && !obj.IsNormal))
+        return false;
+      m_objects.Remove(obj);
+      Document.OnDeleteObject(obj);
+      return true;
+    }
+
+    /// <summary>Moves an object in place, or adds a moved copy (with a copy of its attributes) and returns the copy's id.</summary>
+    public Guid Transform(Guid objectId, Transform xform, bool deleteOriginal)
+    {
+      var obj = FindId(objectId);
+      var geometry = obj?.DuplicateGeometry();
+      if (geometry == null || !geometry.Transform(xform))
+        return Guid.Empty;
+      if (deleteOriginal && m_objects.Contains(obj))
+      {
+        obj.Geometry = geometry;
+        Document.OnReplaceObject();
+        return obj.Id;
+      }
+      return Add(geometry, obj.Attributes);
+    }
 
     readonly HashSet<Guid> m_selected = new HashSet<Guid>();
 
@@ -45,7 +132,27 @@ namespace Rhino.DocObjects.Tables
       return count;
     }
 
-    public RhinoObject FindId(Guid id) => m_objects.Find(o => o.Id == id);
+    public Guid AddMesh(Mesh mesh, ObjectAttributes attributes, HistoryRecord history, bool reference, bool requireValidMesh) =>
+      requireValidMesh && !(mesh?.IsValidWithLog(out _) ?? false) ? Guid.Empty : Add(mesh, attributes);
+
+    public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
+
+    public Guid AddPolyline(Polyline polyline, ObjectAttributes attributes = null) => polyline == null || polyline.Count < 2 ? Guid.Empty : Add(new PolylineCurve(polyline), attributes);
+
+    public bool Select(Guid id) => FindId(id)?.Select(true) == 1;
+
+    public int UnselectAll()
+    {
+      var selected = m_objects.FindAll(o => o.IsSelected);
+      selected.ForEach(o => o.Select(false));
+      return selected.Count;
+    }
+
+    public bool Delete(Guid id, bool quiet) => m_objects.RemoveAll(o => o.Id == id) > 0;
+
+    public bool Delete(ObjRef objref, bool quiet) => Delete(objref.ObjectId, quiet);
+
+    public int Delete(IEnumerable<Guid> ids, bool quiet) => ids.Count(id => Delete(id, quiet));
 
     public IEnumerator<RhinoObject> GetEnumerator() => m_objects.GetEnumerator();
 

@@ -61,7 +61,7 @@ namespace Rhino.Geometry
       return false;
     }
 
-    public virtual Curve DuplicateCurve() => (Curve)MemberwiseClone();
+    public Curve DuplicateCurve() => (Curve)Duplicate();
 
     public double[] DivideByCount(int segmentCount, bool includeEnds) => DivideByCount(segmentCount, includeEnds, out _);
 
@@ -122,5 +122,8 @@ namespace Rhino.Geometry
       maxDistance = maxDistanceParameterA = maxDistanceParameterB = minDistance = minDistanceParameterA = minDistanceParameterB = RhinoMath.UnsetValue;
       return false;
     }
+
+    /// <summary>Answered by the curve kinds that have a closed form.</summary>
+    public virtual bool IsLinear(double tolerance) => false;
   }
 }

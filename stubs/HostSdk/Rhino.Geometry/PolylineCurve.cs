@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's polyline curve: segment i spans the parameters [i, i + 1].
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Geometry
 {
@@ -113,7 +114,16 @@ namespace Rhino.Geometry
       return m_points.Count > 1;
     }
 
-    public override Curve DuplicateCurve() => new PolylineCurve(m_points);
+    /// <summary>True when every point lies within the tolerance of the line through the ends.</summary>
+    public override bool IsLinear(double tolerance)
+    {
+      var d = PointAtEnd - PointAtStart;
+      if (!d.Unitize())
+        return false;
+      return m_points.All(p => { var v = p - PointAtStart; return (v - d * (v * d)).Length <= tolerance; });
+    }
+
+    public override GeometryBase Duplicate() => new PolylineCurve(m_points);
 
     public override bool Transform(Transform xform)
     {

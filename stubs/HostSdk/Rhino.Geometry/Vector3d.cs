@@ -11,8 +11,6 @@ namespace Rhino.Geometry
 
     public Vector3d(Point3d point) { X = point.X; Y = point.Y; Z = point.Z; }
 
-    public void Transform(Transform xform) => this = xform * this;
-
     public static Point3d operator +(Vector3d v, Point3d p) => p + v;
 
     public static Vector3d Zero => new Vector3d(0, 0, 0);
@@ -23,6 +21,8 @@ namespace Rhino.Geometry
     public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 
     public bool IsZero => X == 0 && Y == 0 && Z == 0;
+
+    public void Transform(Transform transformation) => this = transformation * this;
 
     public bool Unitize()
     {

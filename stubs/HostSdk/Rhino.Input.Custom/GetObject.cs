@@ -17,9 +17,14 @@ namespace Rhino.Input.Custom
     public bool SubObjectSelect { get; set; } = true;
     public bool GroupSelect { get; set; }
     public bool DeselectAllBeforePostSelect { get; set; } = true;
+    public bool ReferenceObjectSelect { get; set; } = true;
 
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
     public void EnablePostSelect(bool enable) { }
+    public void DisablePreSelect() { }
+
+    /// <summary>Objects are picked at the prompt here; the host has no selection to start from.</summary>
+    public bool ObjectsWerePreselected => false;
     public void EnableUnselectObjectsOnExit(bool enable) { }
     public void EnableClearObjectsOnEntry(bool enable) { }
     public void EnablePressEnterWhenDonePrompt(bool enable) { }
@@ -55,7 +60,8 @@ namespace Rhino.Input.Custom
           else
             RhinoApp.WriteLine($"\"{word}\" is no object number.");
         }
-        var accepted = picked.Distinct().Where(o => (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset))).ToList();
+        // Hidden and locked objects can't be picked.
+        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset))).ToList();
         if (accepted.Count < picked.Count)
           RhinoApp.WriteLine($"{picked.Count - accepted.Count} object(s) not accepted.");
         if (accepted.Count >= Math.Max(minimumNumber, 1) && (maximumNumber <= 0 || accepted.Count <= maximumNumber))

@@ -1,10 +1,28 @@
-// Stand-in for the host SDK's one-call prompts: each prints its prompt and reads the answer from the command line.
+// Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
+// the command line.
 using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Input.Custom;
 
 namespace Rhino.Input
 {
   public static class RhinoGet
   {
+    public static Result GetOneObject(string prompt, bool acceptNothing, ObjectType filter, out ObjRef rhObject)
+    {
+      rhObject = null;
+      using (var go = new GetObject())
+      {
+        go.SetCommandPrompt(prompt);
+        go.AcceptNothing(acceptNothing);
+        go.GeometryFilter = filter;
+        if (go.Get() != GetResult.Object)
+          return go.CommandResult();
+        rhObject = go.Object(0);
+        return Result.Success;
+      }
+    }
+
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
     {
@@ -15,6 +33,13 @@ namespace Rhino.Input
         return acceptNothing ? Result.Nothing : Result.Cancel;
       outputString = answer;
       return Result.Success;
+    }
+
+    /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
+    public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
+    {
+      var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultName) ? title : $"{title} <{defaultName}>");
+      return string.IsNullOrEmpty(answer) || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase) ? null : answer;
     }
   }
 }

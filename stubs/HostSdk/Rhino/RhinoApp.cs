@@ -30,7 +30,22 @@ namespace Rhino
 
     public static void Write(string message) => Out.Write(message);
 
+    public static void Write(string format, params object[] args) => Out.Write(format, args);
+
     public static IntPtr MainWindowHandle() => IntPtr.Zero;
+
+    /// <summary>The prompt shown while no command runs; empty gives the plain "Command".</summary>
+    internal static string CommandPrompt = "";
+
+    public static void SetCommandPrompt(string prompt) => CommandPrompt = prompt ?? "";
+
+    /// <summary>There is no main window to focus here.</summary>
+    public static void SetFocusToMainWindow() { }
+
+    /// <summary>Raised by the host when it waits for the next command line.</summary>
+    public static event EventHandler Idle;
+
+    internal static void OnIdle() => Idle?.Invoke(null, EventArgs.Empty);
 
     public static Version Version => typeof(RhinoApp).Assembly.GetName().Version;
 
@@ -38,6 +53,13 @@ namespace Rhino
     public static bool IsRunningHeadless => false;
 
     public static bool IsClosing => false;
+
+    public static string VersionControlRevision => "";
+
+    /// <summary>No licence: no user name, no organization.</summary>
+    public static string LicenseUserName => "";
+
+    public static string LicenseUserOrganization => "";
 
     public static bool RunScript(string script, bool echo)
     {

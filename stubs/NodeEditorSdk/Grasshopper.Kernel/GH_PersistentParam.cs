@@ -33,9 +33,10 @@ namespace Grasshopper.Kernel
 
     protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
 
+    /// <summary>Takes the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
     public override void CollectData()
     {
-      if (VolatileData.IsEmpty && !PersistentData.IsEmpty)
+      if (VolatileData.PathCount == 0 && !PersistentData.IsEmpty)
         foreach (var path in PersistentData.Paths)
           VolatileData.AppendRange(PersistentData.get_Branch(path), path);
     }
