@@ -119,7 +119,7 @@ namespace Grasshopper.Kernel.Expressions
     public GH_Variant Evaluate(Queue<GH_ParserSymbol> symbols)
     {
       if (symbols == null)
-        throw new ArgumentNullException(nameof(symbols));
+        throw new FormatException("The expression could not be parsed");
       var stack = new Stack<GH_Variant>();
       foreach (var s in symbols)
       {
