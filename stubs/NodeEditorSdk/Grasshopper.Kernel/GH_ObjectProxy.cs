@@ -26,6 +26,12 @@ namespace Grasshopper.Kernel
     public Type Type { get; }
     public GH_AssemblyInfo Library { get; }
 
-    public IGH_DocumentObject CreateInstance() => (IGH_DocumentObject)Activator.CreateInstance(Type);
+    /// <summary>A new object; one with variable parameters gets its parameters maintained, as the editor does when it is placed.</summary>
+    public IGH_DocumentObject CreateInstance()
+    {
+      var obj = (IGH_DocumentObject)Activator.CreateInstance(Type);
+      (obj as IGH_VariableParameterComponent)?.VariableParameterMaintenance();
+      return obj;
+    }
   }
 }
