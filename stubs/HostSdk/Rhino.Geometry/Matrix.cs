@@ -12,17 +12,9 @@ namespace Rhino.Geometry
       m_items = new double[rowCount, columnCount];
     }
 
-    public Matrix(Transform xform) : this(4, 4)
-    {
-      double[] v = { xform.M00, xform.M01, xform.M02, xform.M03, xform.M10, xform.M11, xform.M12, xform.M13, xform.M20, xform.M21, xform.M22, xform.M23, xform.M30, xform.M31, xform.M32, xform.M33 };
-      for (int i = 0; i < 16; i++)
-        m_items[i / 4, i % 4] = v[i];
-    }
-
     public int RowCount => m_items.GetLength(0);
     public int ColumnCount => m_items.GetLength(1);
-    public bool IsSquare => RowCount == ColumnCount && RowCount > 0;
-    public bool IsValid => RowCount > 0 && ColumnCount > 0;
+    bool IsSquare => RowCount == ColumnCount && RowCount > 0;
 
     public double this[int row, int column]
     {
@@ -37,19 +29,10 @@ namespace Rhino.Geometry
       return m;
     }
 
-    public void Zero() => Array.Clear(m_items, 0, m_items.Length);
-
     public void SetDiagonal(double value)
     {
       for (int i = 0; i < Math.Min(RowCount, ColumnCount); i++)
         m_items[i, i] = value;
-    }
-
-    public void Scale(double s)
-    {
-      for (int r = 0; r < RowCount; r++)
-        for (int c = 0; c < ColumnCount; c++)
-          m_items[r, c] *= s;
     }
 
     /// <summary>Transposes in place.</summary>

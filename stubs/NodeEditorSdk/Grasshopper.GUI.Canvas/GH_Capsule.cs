@@ -22,8 +22,7 @@ namespace Grasshopper.GUI.Canvas
     public RectangleF Box { get; }
     public GH_Palette Palette { get; set; }
     public GH_CapsuleRenderEngine RenderEngine { get; }
-    public bool JaggedLeft { get; private set; }
-    public bool JaggedRight { get; private set; }
+    bool m_jaggedLeft, m_jaggedRight;
 
     public void AddInputGrip(float y) => m_inputs.Add(y);
     public void AddOutputGrip(float y) => m_outputs.Add(y);
@@ -31,8 +30,8 @@ namespace Grasshopper.GUI.Canvas
 
     public void SetJaggedEdges(bool left, bool right)
     {
-      JaggedLeft = left;
-      JaggedRight = right;
+      m_jaggedLeft = left;
+      m_jaggedRight = right;
     }
 
     public void Render(Graphics graphics, bool selected, bool locked, bool hidden)

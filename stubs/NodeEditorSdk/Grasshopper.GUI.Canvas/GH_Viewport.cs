@@ -7,7 +7,7 @@ namespace Grasshopper.GUI.Canvas
   {
     public float Zoom { get; set; } = 1f;
     public float ZoomInverse => 1f / Zoom;
-    public RectangleF VisibleRegion { get; set; } = new RectangleF(-10000, -10000, 20000, 20000);
+    internal RectangleF VisibleRegion { get; set; } = new RectangleF(-10000, -10000, 20000, 20000);
 
     /// <summary>True when the rectangle, grown by padding, meets the visible region.</summary>
     public bool IsVisible(ref RectangleF rec, float padding)

@@ -15,8 +15,7 @@ namespace Grasshopper.GUI.HTML
       m_header = header;
     }
 
-    // Indexed-property accessors, as the callers spell them.
-    public string get_Content(int row, int column) => m_content[row, column];
+    // The indexed-property setter, as its callers spell it.
     public void set_Content(int row, int column, string value) => m_content[row, column] = value;
 
     public string FormatHtml()

@@ -67,8 +67,6 @@ namespace Grasshopper.Kernel.Expressions
         throw new ArgumentException($"\"{name}\" is not a valid variable name");
       m_variables[name] = value ?? new GH_Variant();
     }
-
-    public void ClearVariables() => m_variables.Clear();
     #endregion
 
     #region caching and evaluation

@@ -119,7 +119,7 @@ namespace Grasshopper.Kernel.Expressions
       }
     }
 
-    public Vector3d _Vector
+    internal Vector3d _Vector
     {
       get
       {

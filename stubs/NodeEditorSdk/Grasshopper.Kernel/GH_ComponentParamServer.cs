@@ -18,19 +18,6 @@ namespace Grasshopper.Kernel
     public event EventHandler<GH_ParamServerEventArgs> ParameterNickNameChanged;
     public event EventHandler<GH_ParamServerEventArgs> ParameterSourcesChanged;
 
-    /// <summary>Reports a change of a parameter to the listeners, as the editor does when a user edits it.</summary>
-    public void RaiseParameterChanged(IGH_Param param, GH_ObjectEventType type)
-    {
-      var side = Input.Contains(param) ? GH_ParameterSide.Input : GH_ParameterSide.Output;
-      var index = side == GH_ParameterSide.Input ? Input.IndexOf(param) : Output.IndexOf(param);
-      var e = new GH_ParamServerEventArgs(side, index, param, new GH_ObjectChangedEventArgs(param, type));
-      ParameterChanged?.Invoke(this, e);
-      if (type == GH_ObjectEventType.NickName)
-        ParameterNickNameChanged?.Invoke(this, e);
-      if (type == GH_ObjectEventType.Sources)
-        ParameterSourcesChanged?.Invoke(this, e);
-    }
-
     public bool RegisterInputParam(IGH_Param param) => RegisterInputParam(param, Input.Count);
 
     public bool RegisterInputParam(IGH_Param param, int index)

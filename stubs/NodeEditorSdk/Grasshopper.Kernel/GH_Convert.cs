@@ -522,7 +522,6 @@ namespace Grasshopper.Kernel
       switch (source)
       {
         case Rhino.Geometry.Matrix m: value = m; return true;
-        case Transform x: value = new Rhino.Geometry.Matrix(x); return true;
         case string s when s.IndexOf(',') >= 0 || s.IndexOf(';') >= 0:
           // Rows split by ';', columns by ',' (brackets around it optional): "(1,2;3,4)".
           var rows = s.Trim().Trim('(', ')', '[', ']', '{', '}').Split(';');
