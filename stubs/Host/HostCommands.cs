@@ -166,6 +166,38 @@ namespace Host
     }
   }
 
+  public class PolylineCommand : Command
+  {
+    public override string EnglishName => "Polyline";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var points = new System.Collections.Generic.List<Point3d>();
+      while (Point3d.TryParse(RhinoApp.ReadAnswer(points.Count < 2 ? "Next point of polyline" : "Next point of polyline. Press Enter when done"), out var point))
+        points.Add(point);
+      if (points.Count < 2)
+        return Result.Cancel;
+      doc.Objects.Add(new PolylineCurve(points));
+      return Result.Success;
+    }
+  }
+
+  public class TextCommand : Command
+  {
+    public override string EnglishName => "Text";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      if (!Point3d.TryParse(RhinoApp.ReadAnswer("Start point of text"), out var at))
+        return Result.Cancel;
+      if (!double.TryParse(RhinoApp.ReadAnswer("Text height"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var height) || height <= 0)
+        return Result.Cancel;
+      var text = RhinoApp.ReadAnswer("Text");
+      if (string.IsNullOrEmpty(text))
+        return Result.Cancel;
+      doc.Objects.Add(new TextEntity { PlainText = text, Plane = new Plane(at, Vector3d.XAxis, Vector3d.YAxis), TextHeight = height });
+      return Result.Success;
+    }
+  }
+
   public class CommandsCommand : Command
   {
     public override string EnglishName => "Commands";

@@ -38,7 +38,9 @@ namespace ExportPDF
       }
 
       // The advanced setting is an integer, and only exactly 1 turns on optional content groups.
-      var bpdf = UnsafeNativeMethods.CRhAdvancedSettings_GetInt(Rhino.Runtime.AdvancedSetting.ExportPdfLayersAsOcgGroups);
+      // A host process without this entry point (any but the macOS host) has not set it.
+      var bpdf = 0;
+      try { bpdf = UnsafeNativeMethods.CRhAdvancedSettings_GetInt(Rhino.Runtime.AdvancedSetting.ExportPdfLayersAsOcgGroups); } catch (System.EntryPointNotFoundException) { }
       pdfDocWriter.LayersAsOptionalContentGroups = 1 == bpdf;
 
       var data = PrintDialogUi.EtoExportPdf(doc.RuntimeSerialNumber, Settings, options.WriteSelectedObjectsOnly);
@@ -122,7 +124,7 @@ namespace ExportPDF
           return WriteFileResult.Failure;
         }
 
-        var bpdf = UnsafeNativeMethods.CRhAdvancedSettings_GetInt(Rhino.Runtime.AdvancedSetting.ExportPdfLayersAsOcgGroups);
+        try { UnsafeNativeMethods.CRhAdvancedSettings_GetInt(Rhino.Runtime.AdvancedSetting.ExportPdfLayersAsOcgGroups); } catch (System.EntryPointNotFoundException) { }
         // Optional content groups are always off here, whatever the advanced setting.
         pdfDocWriter.LayersAsOptionalContentGroups = false;
         pdfDocWriter.AddPage(setting);

@@ -32,8 +32,10 @@ namespace ExportPDF
           // Search for the right font
           string psName = rhinoFont.PostScriptName;
           IntPtr str = sw.NonConstPointer;
-          UnsafeNativeMethods.ON_Font_GetFontPath(platformFont, str);
-          string sFontPath = sw.ToString();
+          // Off macOS there is no NSFont to ask: the host gives the face's file itself.
+          if (platformFont != IntPtr.Zero)
+            UnsafeNativeMethods.ON_Font_GetFontPath(platformFont, str);
+          string sFontPath = platformFont != IntPtr.Zero ? sw.ToString() : rhinoFont.FilePath;
 
           // Actually create the font
           try

@@ -4,5 +4,7 @@ namespace Rhino.Display
   public class RhinoView
   {
     public string Title { get; set; } = "Perspective";
+
+    public RhinoViewport MainViewport { get; internal set; } = new RhinoViewport();
   }
 }

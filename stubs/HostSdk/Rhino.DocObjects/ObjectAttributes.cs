@@ -4,5 +4,7 @@ namespace Rhino.DocObjects
   public class ObjectAttributes
   {
     public string Name { get; set; }
+
+    public int LayerIndex { get; set; }
   }
 }

@@ -8,5 +8,11 @@ namespace Rhino.Geometry
     public abstract Point3d PointAtEnd { get; }
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Curve;
+
+    /// <summary>The turning sense of a closed planar curve; Undefined where the stand-in can't tell.</summary>
+    public virtual CurveOrientation ClosedCurveOrientation() => CurveOrientation.Undefined;
+
+    /// <summary>Reverses the curve's direction; false where the stand-in can't.</summary>
+    public virtual bool Reverse() => false;
   }
 }

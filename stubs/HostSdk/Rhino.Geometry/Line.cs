@@ -12,5 +12,19 @@ namespace Rhino.Geometry
     public Vector3d Direction => To - From;
 
     public Point3d PointAt(double t) => From + (To - From) * t;
+
+    public double FromX { get => From.X; set => From.X = value; }
+    public double FromY { get => From.Y; set => From.Y = value; }
+    public double FromZ { get => From.Z; set => From.Z = value; }
+    public double ToX { get => To.X; set => To.X = value; }
+    public double ToY { get => To.Y; set => To.Y = value; }
+    public double ToZ { get => To.Z; set => To.Z = value; }
+
+    public bool Transform(Transform xform)
+    {
+      From = xform * From;
+      To = xform * To;
+      return true;
+    }
   }
 }

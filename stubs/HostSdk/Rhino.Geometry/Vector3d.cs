@@ -27,6 +27,17 @@ namespace Rhino.Geometry
       return true;
     }
 
+    /// <summary>Turns the vector by angleRadians about rotationAxis (right hand rule).</summary>
+    public bool Rotate(double angleRadians, Vector3d rotationAxis)
+    {
+      var k = rotationAxis;
+      if (!k.Unitize())
+        return false;
+      double c = Math.Cos(angleRadians), s = Math.Sin(angleRadians);
+      this = this * c + CrossProduct(k, this) * s + k * ((k * this) * (1 - c));
+      return true;
+    }
+
     public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
 
     public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

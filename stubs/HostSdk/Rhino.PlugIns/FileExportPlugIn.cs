@@ -14,7 +14,15 @@ namespace Rhino.PlugIns
 
     internal FileTypeList FileTypes(FileWriteOptions options) => AddFileTypes(options);
 
-    internal WriteFileResult Write(string filename, int index, RhinoDoc doc, FileWriteOptions options) => WriteFile(filename, index, doc, options);
+    internal WriteFileResult Write(string filename, int index, RhinoDoc doc, FileWriteOptions options)
+    {
+      Writing = options;
+      try { return WriteFile(filename, index, doc, options); }
+      finally { Writing = null; }
+    }
+
+    /// <summary>The options of the export now running, for the dialogs it opens; null between exports.</summary>
+    internal static FileWriteOptions Writing;
 
     internal void OptionsDialog(string description, string extension) => DisplayOptionsDialog(IntPtr.Zero, description, extension);
   }

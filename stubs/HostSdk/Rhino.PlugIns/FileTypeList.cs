@@ -7,6 +7,10 @@ namespace Rhino.PlugIns
   {
     internal readonly List<(string Description, string[] Extensions, bool ShowOptionsButton)> Types = new List<(string, string[], bool)>();
 
+    public FileTypeList() { }
+
+    public FileTypeList(string description, string extension) { AddFileType(description, extension); }
+
     public int AddFileType(string description, string extension, bool showOptionsButtonInFileDialog = false) =>
       AddFileType(description, new[] { extension }, showOptionsButtonInFileDialog);
 

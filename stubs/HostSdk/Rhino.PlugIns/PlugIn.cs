@@ -22,6 +22,9 @@ namespace Rhino.PlugIns
 
     protected virtual void ResetMessageBoxes() { }
 
+    /// <summary>The object a plug-in hands to the host and to other plug-ins; null when it has none.</summary>
+    public virtual object GetPlugInObject() => null;
+
     internal void ResetMessages() => ResetMessageBoxes();
   }
 }

@@ -6,5 +6,21 @@ namespace Rhino.Runtime
     public static bool RunningOnOSX => false;
 
     public static bool RunningOnWindows => false;
+
+    static readonly System.Collections.Generic.Dictionary<string, System.EventHandler<NamedParametersEventArgs>> g_namedCallbacks =
+      new System.Collections.Generic.Dictionary<string, System.EventHandler<NamedParametersEventArgs>>();
+
+    public static void RegisterNamedCallback(string name, System.EventHandler<NamedParametersEventArgs> callback) => g_namedCallbacks[name] = callback;
+
+    public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
+
+    /// <summary>Runs a named callback; false when none is registered under the name.</summary>
+    public static bool ExecuteNamedCallback(string name, NamedParametersEventArgs args)
+    {
+      if (!g_namedCallbacks.TryGetValue(name, out var callback))
+        return false;
+      callback(null, args);
+      return true;
+    }
   }
 }

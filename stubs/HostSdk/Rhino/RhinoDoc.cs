@@ -7,7 +7,23 @@ namespace Rhino
     {
       IsHeadless = headless;
       Objects = new DocObjects.Tables.ObjectTable(this);
+      RuntimeSerialNumber = ++g_lastSerialNumber;
+      g_documents[RuntimeSerialNumber] = new System.WeakReference<RhinoDoc>(this);
+      Views = new DocObjects.Tables.ViewTable(this);
     }
+
+    static uint g_lastSerialNumber;
+    static readonly System.Collections.Generic.Dictionary<uint, System.WeakReference<RhinoDoc>> g_documents = new System.Collections.Generic.Dictionary<uint, System.WeakReference<RhinoDoc>>();
+
+    /// <summary>The document's number for this session.</summary>
+    public uint RuntimeSerialNumber { get; }
+
+    public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) =>
+      g_documents.TryGetValue(serialNumber, out var doc) && doc.TryGetTarget(out var target) ? target : null;
+
+    public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
+
+    public DocObjects.Tables.ViewTable Views { get; }
 
     public static RhinoDoc ActiveDoc { get; internal set; }
 

@@ -7,5 +7,22 @@ namespace Rhino
     public const double ZeroTolerance = 2.3283064365386963e-10;
 
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
+
+    /// <summary>How many of the "to" units make one "from" unit; 1 where either has no length (None).</summary>
+    public static double UnitScale(UnitSystem from, UnitSystem to) => MetersPer(from) / MetersPer(to);
+
+    static double MetersPer(UnitSystem units)
+    {
+      switch (units)
+      {
+        case UnitSystem.Millimeters: return 0.001;
+        case UnitSystem.Centimeters: return 0.01;
+        case UnitSystem.Meters: return 1;
+        case UnitSystem.Inches: return 0.0254;
+        case UnitSystem.Feet: return 0.3048;
+        case UnitSystem.PrinterPoints: return 0.0254 / 72;
+        default: return 1;
+      }
+    }
   }
 }

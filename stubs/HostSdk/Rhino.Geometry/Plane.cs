@@ -1,0 +1,23 @@
+// Stand-in for the host SDK's plane value: an origin and three orthonormal axes.
+namespace Rhino.Geometry
+{
+  public struct Plane
+  {
+    public Point3d Origin;
+    public Vector3d XAxis, YAxis, ZAxis;
+
+    /// <summary>A plane through origin; the X axis along xDirection, the Y axis in the plane of both directions.</summary>
+    public Plane(Point3d origin, Vector3d xDirection, Vector3d yDirection)
+    {
+      Origin = origin;
+      XAxis = xDirection;
+      XAxis.Unitize();
+      YAxis = yDirection - XAxis * (yDirection * XAxis);
+      YAxis.Unitize();
+      ZAxis = Vector3d.CrossProduct(XAxis, YAxis);
+      ZAxis.Unitize();
+    }
+
+    public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
+  }
+}

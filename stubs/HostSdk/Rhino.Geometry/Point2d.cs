@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's 2-D point value.
+namespace Rhino.Geometry
+{
+  public struct Point2d
+  {
+    public double X, Y;
+
+    public Point2d(double x, double y) { X = x; Y = y; }
+  }
+}

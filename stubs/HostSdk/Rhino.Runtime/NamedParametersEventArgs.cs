@@ -1,0 +1,28 @@
+// Stand-in for the host SDK's named-callback arguments: values by name.
+using System.Collections.Generic;
+
+namespace Rhino.Runtime
+{
+  public class NamedParametersEventArgs : System.EventArgs
+  {
+    readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+    public void Set(string name, int value) => m_values[name] = value;
+
+    public void Set(string name, uint value) => m_values[name] = value;
+
+    public bool TryGetInt(string name, out int value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is int;
+      value = found ? (int)v : 0;
+      return found;
+    }
+
+    public bool TryGetUnsignedInt(string name, out uint value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is uint;
+      value = found ? (uint)v : 0;
+      return found;
+    }
+  }
+}
