@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's viewport: a parallel projection along the camera's axes (a plan view), the window's
-// size in pixels, and zoom to the extents of the document's objects.
+// size in pixels, and zoom to the extents of the document's objects; its construction plane is the world's XY plane.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -10,7 +10,13 @@ namespace Rhino.Display
 {
   public class RhinoViewport
   {
-    readonly RhinoDoc m_doc;
+    Geometry.Plane m_plane = Geometry.Plane.WorldXY;
+
+    public Geometry.Plane ConstructionPlane() => m_plane;
+
+    /// <summary>The document whose objects ZoomExtents fits.</summary>
+    internal RhinoDoc Document { get; set; }
+
     Size m_size = new Size(1000, 1000);
     Point3d m_target = Point3d.Origin;
     Vector3d m_x = Vector3d.XAxis, m_y = Vector3d.YAxis, m_z = Vector3d.ZAxis;
@@ -20,11 +26,10 @@ namespace Rhino.Display
     /// <summary>A top view of the world origin.</summary>
     public RhinoViewport() { }
 
-    internal RhinoViewport(RhinoDoc doc) { m_doc = doc; }
-
     internal RhinoViewport(RhinoViewport other)
     {
-      m_doc = other.m_doc;
+      Document = other.Document;
+      m_plane = other.m_plane;
       m_size = other.m_size;
       m_target = other.m_target;
       m_x = other.m_x;
@@ -59,7 +64,7 @@ namespace Rhino.Display
     public bool ZoomExtents()
     {
       double u0 = double.MaxValue, v0 = double.MaxValue, u1 = double.MinValue, v1 = double.MinValue;
-      foreach (var obj in (IEnumerable<RhinoObject>)m_doc?.Objects ?? new RhinoObject[0])
+      foreach (var obj in (IEnumerable<RhinoObject>)Document?.Objects ?? new RhinoObject[0])
         foreach (var p in ModelPoints(obj.Geometry))
         {
           var d = p - Point3d.Origin;

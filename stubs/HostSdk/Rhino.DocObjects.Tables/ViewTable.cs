@@ -1,13 +1,19 @@
-// Stand-in for the host SDK's view table: a document has one view, "Top", a plan view of the world XY plane.
+// Stand-in for the host SDK's view table: one view, "Top", a plan view of the world XY plane; this host draws
+// nothing, so a redraw does nothing.
+using Rhino.Display;
+
 namespace Rhino.DocObjects.Tables
 {
   public class ViewTable
   {
     internal ViewTable(RhinoDoc doc)
     {
-      ActiveView = new Display.RhinoView { Title = "Top", MainViewport = new Display.RhinoViewport(doc) };
+      ActiveView.Title = "Top";
+      ActiveView.ActiveViewport.Document = doc;
     }
 
-    public Display.RhinoView ActiveView { get; set; }
+    public RhinoView ActiveView { get; } = new RhinoView();
+
+    public void Redraw() { }
   }
 }

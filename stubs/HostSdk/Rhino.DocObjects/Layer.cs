@@ -1,13 +1,18 @@
-// Stand-in for the host SDK's layer: its name, place in the table and parent.
+// Stand-in for the host SDK's layer: its name, colour, visibility, place in the table and parent.
 using System;
+using System.Drawing;
 
 namespace Rhino.DocObjects
 {
   public class Layer
   {
-    public Guid Id { get; } = Guid.NewGuid();
-
     public string Name { get; set; }
+
+    public Color Color { get; set; }
+
+    public bool IsVisible { get; set; } = true;
+
+    public Guid Id { get; } = Guid.NewGuid();
 
     public int Index { get; internal set; } = -1;
 

@@ -6,5 +6,9 @@ namespace Rhino.DocObjects
     public string Name { get; set; }
 
     public int LayerIndex { get; set; }
+
+    public System.Guid ObjectId { get; set; }
+
+    public ObjectAttributes Duplicate() => (ObjectAttributes)MemberwiseClone();
   }
 }

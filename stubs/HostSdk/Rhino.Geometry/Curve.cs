@@ -14,5 +14,8 @@ namespace Rhino.Geometry
 
     /// <summary>Reverses the curve's direction; false where the stand-in can't.</summary>
     public virtual bool Reverse() => false;
+
+    /// <summary>Answered by the curve kinds that have a closed form.</summary>
+    public virtual bool IsLinear(double tolerance) => false;
   }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's plane value: an origin and three orthonormal axes.
+// Stand-in for the host SDK's plane: origin and axes.
 namespace Rhino.Geometry
 {
   public struct Plane
@@ -18,6 +18,8 @@ namespace Rhino.Geometry
       ZAxis.Unitize();
     }
 
-    public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
+    public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
+
+    public Vector3d Normal => ZAxis;
   }
 }

@@ -1,21 +1,30 @@
 // Stand-in for the host SDK's polyline curve: its points joined by straight segments.
-using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Geometry
 {
   public class PolylineCurve : Curve
   {
-    readonly List<Point3d> m_points;
+    readonly Polyline m_points;
 
-    public PolylineCurve(IEnumerable<Point3d> points) { m_points = new List<Point3d>(points); }
+    public PolylineCurve(System.Collections.Generic.IEnumerable<Point3d> points) { m_points = new Polyline(points); }
 
     public int PointCount => m_points.Count;
 
     public Point3d Point(int index) => m_points[index];
 
-    public override Point3d PointAtStart => m_points.Count > 0 ? m_points[0] : Point3d.Unset;
+    public override Point3d PointAtStart => m_points[0];
 
-    public override Point3d PointAtEnd => m_points.Count > 0 ? m_points[m_points.Count - 1] : Point3d.Unset;
+    public override Point3d PointAtEnd => m_points[m_points.Count - 1];
+
+    /// <summary>True when every point lies within the tolerance of the line through the ends.</summary>
+    public override bool IsLinear(double tolerance)
+    {
+      var d = PointAtEnd - PointAtStart;
+      if (!d.Unitize())
+        return false;
+      return m_points.All(p => { var v = p - PointAtStart; return (v - d * (v * d)).Length <= tolerance; });
+    }
 
     public override bool Transform(Transform xform)
     {

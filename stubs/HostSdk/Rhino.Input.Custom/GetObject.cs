@@ -20,6 +20,10 @@ namespace Rhino.Input.Custom
 
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
     public void EnablePostSelect(bool enable) { }
+    public void DisablePreSelect() { }
+
+    /// <summary>Objects are picked at the prompt here; the host has no selection to start from.</summary>
+    public bool ObjectsWerePreselected => false;
     public void EnableUnselectObjectsOnExit(bool enable) { }
     public void EnableClearObjectsOnEntry(bool enable) { }
     public void EnablePressEnterWhenDonePrompt(bool enable) { }
@@ -62,7 +66,7 @@ namespace Rhino.Input.Custom
         {
           m_objects.Clear();
           m_objects.AddRange(accepted.Select(o => new ObjRef(o)));
-          return GetResult.Object;
+          return SetResult(GetResult.Object);
         }
         RhinoApp.WriteLine(maximumNumber > 0 && accepted.Count > maximumNumber ? $"Pick at most {maximumNumber} object(s)." : $"Pick at least {Math.Max(minimumNumber, 1)} object(s).");
       }

@@ -23,12 +23,16 @@ namespace Rhino
 
     public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
 
-    public DocObjects.Tables.ViewTable Views { get; }
-
     public static RhinoDoc ActiveDoc { get; internal set; }
 
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
+
+    public DocObjects.Tables.ViewTable Views { get; }
+
+    public double ModelAbsoluteTolerance { get; set; } = 0.01;
+
+    public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
 }
