@@ -48,35 +48,32 @@ namespace Tests.ExportPdf
       Regex.Match(pdf, @"/MediaBox\[0 0 ([\d.]+) ([\d.]+)\]").Groups.Cast<Group>().Skip(1).Select(g => double.Parse(g.Value, CultureInfo.InvariantCulture)).ToArray();
 
     [Fact]
-    public void ScriptedExportWithDefaultOptionsDrawsTheDocumentOnALetterPage()
+    public void ScriptedExportDrawsTheDocumentOnAPageOfTheSizeAndScaleAsked()
     {
       var folder = HostSession.Folder();
-      var file = Path.Combine(folder, "house.pdf");
-      var output = HostSession.Run(Document(folder).Concat(new[] { $"-Export \"{file}\"", "" }).ToArray());
+      var letter = Path.Combine(folder, "letter.pdf");
+      var a4 = Path.Combine(folder, "a4.pdf");
+      var output = HostSession.Run(Document(folder).Concat(new[]
+      {
+        $"-Export \"{letter}\"", "",
+        $"-Export \"{a4}\" PageSize=A4 Orientation=Landscape Dpi=150 Scale=2", "",
+      }).ToArray());
       Assert.Contains("Export PDF options ( PageSize=Letter Orientation=Portrait Dpi=300 Scale=0 )", output);
       Assert.Contains("Saving view info to pdf  Top", output);
-      Assert.Contains("writing " + file + ": Success.", output);
-      var pdf = Pdf(file);
+      Assert.Contains("writing " + letter + ": Success.", output);
+      Assert.Contains("writing " + a4 + ": Success.", output);
+
+      var pdf = Pdf(letter);
       Assert.StartsWith("%PDF-", pdf);
       Assert.Equal(new[] { 612.0, 792.0 }, MediaBox(pdf));
-      // The line, the polyline and the mesh's six edges (the shared one once) are stroked; the point is a filled dot; the text is set in
-      // an embedded TrueType font.
+      // The line, the polyline and the mesh's six edges (the shared one once) are stroked; the point is a filled dot;
+      // the text is set in an embedded TrueType font.
       Assert.Equal(8, Regex.Matches(pdf, @"\bl\nS\n").Count);
       Assert.Contains("f*", pdf);
       Assert.Contains("Tj", pdf);
       Assert.Contains("/FontFile2", pdf);
-    }
 
-    [Fact]
-    public void PageSizeOrientationAndScaleOptionsSizeThePageAndTheDrawing()
-    {
-      var folder = HostSession.Folder();
-      var file = Path.Combine(folder, "a4.pdf");
-      // The options last for the session: the second export puts them back to the defaults.
-      var output = HostSession.Run(Document(folder).Concat(new[] { $"-Export \"{file}\" PageSize=A4 Orientation=Landscape Dpi=150 Scale=2", "",
-        $"-Export \"{file}.2.pdf\" PageSize=Letter Orientation=Portrait Dpi=300 Scale=0", "" }).ToArray());
-      Assert.Contains("writing " + file + ": Success.", output);
-      var pdf = Pdf(file);
+      pdf = Pdf(a4);
       Assert.Equal(new[] { 841.92, 595.2 }, MediaBox(pdf));
       // At 2 page millimetres per model unit the 40 unit line is 80 mm long (the mesh's 10 unit edges 20 mm).
       var length = Regex.Matches(pdf, @"([\d.]+) ([\d.]+) m\n([\d.]+) \2 l\nS\n").Cast<Match>()
@@ -85,27 +82,21 @@ namespace Tests.ExportPdf
     }
 
     [Fact]
-    public void ExportOfAnEmptyDocumentWritesABlankPage()
+    public void AnEmptyDocumentGivesABlankPageAndAFolderThatIsNotThereFailsTheExport()
     {
       var folder = HostSession.Folder();
-      var file = Path.Combine(folder, "empty.pdf");
-      var output = HostSession.Run(EmptyDocument(folder), "", $"-Export \"{file}\"", "");
-      Assert.Contains("writing " + file + ": Success.", output);
-      var pdf = Pdf(file);
+      var empty = Path.Combine(folder, "empty.pdf");
+      var missing = Path.Combine(folder, "missing", "empty.pdf");
+      var output = HostSession.Run(EmptyDocument(folder), "", $"-Export \"{empty}\"", "", $"-Export \"{missing}\"", "", "List");
+      Assert.Contains("writing " + empty + ": Success.", output);
+      var pdf = Pdf(empty);
       Assert.Contains("/Count 1", pdf);
       Assert.DoesNotContain("l\nS\n", pdf);
-    }
-
-    [Fact]
-    public void ExportToAFolderThatIsNotThereFailsAndTheHostGoesOn()
-    {
-      var folder = HostSession.Folder();
-      var file = Path.Combine(folder, "missing", "house.pdf");
-      var output = HostSession.Run(Document(folder).Concat(new[] { $"-Export \"{file}\"", "", "List" }).ToArray());
+      // Saving throws; the plug-in lets it through to the host, which reports it and goes on.
       Assert.Contains("Command Export failed: System.IO.DirectoryNotFoundException", output);
       Assert.Contains("Export: Failure", output);
-      Assert.Contains("5 object(s).", output);
-      Assert.False(File.Exists(file));
+      Assert.Contains("0 object(s).", output);
+      Assert.False(File.Exists(missing));
     }
 
     [Fact]
