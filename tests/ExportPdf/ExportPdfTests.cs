@@ -18,7 +18,8 @@ namespace Tests.ExportPdf
     {
       var obj = Path.Combine(folder, "house.obj");
       File.WriteAllText(obj, "v 0 0 0\nv 10 0 0\nv 10 10 0\nv 0 10 0\nv 5 15 0\no house\nf 1 2 3 4\nf 4 3 5\n");
-      return new[] { $"-Open \"{obj}\"", "", "Line 0,0,0 40,0,0", "Polyline 0,20,0 10,30,0 20,20,0", "", "Point 20,-10,0", "Text 0,-5,0 3 HelloPDF" };
+      // The OBJ options last for the session: Y stays Y.
+      return new[] { $"-Open \"{obj}\"", "MapYtoZ=No", "", "Line 0,0,0 40,0,0", "Polyline 0,20,0 10,30,0 20,20,0", "", "Point 20,-10,0", "Text 0,-5,0 3 HelloPDF" };
     }
 
     static string EmptyDocument(string folder)
@@ -119,6 +120,10 @@ namespace Tests.ExportPdf
       writer.DrawPolyline(1, new[] { new PointF(100, 100), new PointF(700, 100), new PointF(400, 900), new PointF(100, 100) }, Color.Red, Color.Black, 5);
       writer.DrawText(1, "Blank page", 100, 1000, 12, new Rhino.DocObjects.Font("DejaVu Sans"), Color.Blue, Color.Empty, 0, 0,
         Rhino.DocObjects.TextHorizontalAlignment.Left, Rhino.DocObjects.TextVerticalAlignment.Bottom);
+      var bitmap = new Bitmap(40, 20);
+      using (var g = Graphics.FromImage(bitmap))
+        g.Clear(Color.Green);
+      writer.DrawBitmap(1, bitmap, 500, 500, 200, 100, 0);
       var stream = new MemoryStream();
       writer.Write(stream);
       var file = Path.Combine(HostSession.Folder(), "blank.pdf");
@@ -128,6 +133,9 @@ namespace Tests.ExportPdf
       // Dots become points (72 per inch): the triangle's corners at 100 dpi, filled red and stroked.
       Assert.Contains("72 720 m\n504 720 l\n288 144 l\n72 720 l\nh\nB\n", pdf.Replace("h\nB*", "h\nB"));
       Assert.Contains("Tj", pdf);
+      // The bitmap, re-encoded as JPEG, is drawn 2 by 1 inches.
+      Assert.Contains("/Filter/DCTDecode", pdf);
+      Assert.Matches(@"144 0 0 72 360 360 cm /I\d+ Do", pdf);
     }
 
     [Fact]
