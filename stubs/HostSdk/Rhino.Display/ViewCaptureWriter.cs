@@ -22,16 +22,8 @@ namespace Rhino.Display
       public bool Dashed { get; set; }
     }
 
-    protected ViewCaptureWriter(double dpi, Size pageSize)
-    {
-      Dpi = dpi;
-      PageSize = pageSize;
-    }
-
-    internal double Dpi { get; }
-
-    /// <summary>The page in points.</summary>
-    internal Size PageSize { get; }
+    /// <summary>pageSize is in points; Draw takes the page and its resolution from the capture settings.</summary>
+    protected ViewCaptureWriter(double dpi, Size pageSize) { }
 
     protected abstract void DrawPath(PathPoint[] points, Pen pen, Color brushColor);
 

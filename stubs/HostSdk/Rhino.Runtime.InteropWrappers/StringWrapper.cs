@@ -12,7 +12,7 @@ namespace Rhino.Runtime.InteropWrappers
 
     public IntPtr NonConstPointer => GCHandle.ToIntPtr(m_handle);
 
-    public string Value { get; set; } = "";
+    internal string Value { get; set; } = "";
 
     public override string ToString() => Value;
 

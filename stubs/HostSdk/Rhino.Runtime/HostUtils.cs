@@ -13,14 +13,5 @@ namespace Rhino.Runtime
     public static void RegisterNamedCallback(string name, System.EventHandler<NamedParametersEventArgs> callback) => g_namedCallbacks[name] = callback;
 
     public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
-
-    /// <summary>Runs a named callback; false when none is registered under the name.</summary>
-    public static bool ExecuteNamedCallback(string name, NamedParametersEventArgs args)
-    {
-      if (!g_namedCallbacks.TryGetValue(name, out var callback))
-        return false;
-      callback(null, args);
-      return true;
-    }
   }
 }

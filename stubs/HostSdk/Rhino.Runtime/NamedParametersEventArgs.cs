@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's named-callback arguments: values by name.
+// Stand-in for the host SDK's named-callback arguments: values by name (nothing in this host sends any).
 using System.Collections.Generic;
 
 namespace Rhino.Runtime
@@ -6,10 +6,6 @@ namespace Rhino.Runtime
   public class NamedParametersEventArgs : System.EventArgs
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-
-    public void Set(string name, int value) => m_values[name] = value;
-
-    public void Set(string name, uint value) => m_values[name] = value;
 
     public bool TryGetInt(string name, out int value)
     {

@@ -1,11 +1,9 @@
-// Stand-in for Xfinium.Pdf's radial shading between two circles.
+// Stand-in for Xfinium.Pdf's radial shading from a point (a circle of radius 0) out to a circle.
 namespace Xfinium.Pdf.Graphics
 {
   public class PdfRadialShading : PdfShading
   {
     public PdfPoint StartCircleCenter { get; set; }
-
-    public double StartCircleRadius { get; set; }
 
     public PdfPoint EndCircleCenter { get; set; }
 
@@ -14,6 +12,6 @@ namespace Xfinium.Pdf.Graphics
     internal override int ShadingType => 3;
 
     internal override double[] Coords(double pageHeight) =>
-      new[] { StartCircleCenter.X, pageHeight - StartCircleCenter.Y, StartCircleRadius, EndCircleCenter.X, pageHeight - EndCircleCenter.Y, EndCircleRadius };
+      new[] { StartCircleCenter.X, pageHeight - StartCircleCenter.Y, 0, EndCircleCenter.X, pageHeight - EndCircleCenter.Y, EndCircleRadius };
   }
 }

@@ -1,19 +1,13 @@
-// Stand-in for Xfinium.Pdf's rectangle: left, top, width and height in points.
+// Stand-in for Xfinium.Pdf's rectangle, in points; a page's media box starts at 0, 0, so only its size is kept.
 namespace Xfinium.Pdf.Graphics
 {
   public class PdfStandardRectangle
   {
     public PdfStandardRectangle(double left, double top, double width, double height)
     {
-      Left = left;
-      Top = top;
       Width = width;
       Height = height;
     }
-
-    public double Left { get; }
-
-    public double Top { get; }
 
     public double Width { get; }
 

@@ -21,7 +21,7 @@ namespace Xfinium.Pdf
     /// <summary>The page's box in points; set it before drawing starts.</summary>
     public PdfStandardRectangle MediaBox
     {
-      get => m_mediaBox ?? new PdfStandardRectangle(0, 0, Page.Width.Point, Page.Height.Point);
+      get => m_mediaBox;
       set
       {
         m_mediaBox = value;
