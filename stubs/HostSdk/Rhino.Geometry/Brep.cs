@@ -1,10 +1,12 @@
-// Stand-in for the host SDK's boundary representation (surfaces joined at their edges): kernel work this host does not do.
+// Stand-in for the host SDK's boundary representation; its work is the kernel's, which answers as a failed call.
 namespace Rhino.Geometry
 {
   public class Brep : GeometryBase
   {
-    public override bool Transform(Transform xform) => false;
+    Brep() { }
 
-    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Brep;
+    public void Flip() { }
+
+    public override bool Transform(Transform xform) => false;
   }
 }

@@ -3,10 +3,13 @@ namespace Rhino.Geometry
 {
   public abstract class GeometryBase : System.IDisposable
   {
-    public void Dispose() { }
-
     public abstract bool Transform(Transform xform);
 
     public virtual DocObjects.ObjectType ObjectType => DocObjects.ObjectType.None;
+
+    /// <summary>A copy; geometry made of values copies them, geometry holding lists overrides this.</summary>
+    public virtual GeometryBase Duplicate() => (GeometryBase)MemberwiseClone();
+
+    public void Dispose() { }
   }
 }

@@ -1,9 +1,19 @@
-// Stand-in for the host SDK's hatch. Its boundary curves and pattern lines come from the kernel, which this host
-// does not have: it answers as the kernel does when it fails, with none.
+// Stand-in for the host SDK's hatch; nothing in this host makes hatches. Moving its pattern, its boundary curves
+// and its pattern lines are kernel work: answered as the kernel does when it fails, with none.
 namespace Rhino.Geometry
 {
   public class Hatch : GeometryBase
   {
+    Hatch() { }
+
+    public Point3d BasePoint { get; set; }
+
+    public double PatternRotation { get; set; }
+
+    public Plane Plane { get; set; }
+
+    public void ScalePattern(Transform xform) { }
+
     public override bool Transform(Transform xform) => false;
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Hatch;

@@ -21,5 +21,20 @@ namespace Rhino.Geometry
     public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
 
     public Vector3d Normal => ZAxis;
+
+    public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
+
+    /// <summary>Moves the origin and turns the axes (kept unit length) with the transform.</summary>
+    public bool Transform(Transform xform)
+    {
+      var x = Origin + XAxis;
+      var y = Origin + YAxis;
+      var z = Origin + ZAxis;
+      Origin = xform * Origin;
+      XAxis = xform * x - Origin;
+      YAxis = xform * y - Origin;
+      ZAxis = xform * z - Origin;
+      return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
+    }
   }
 }

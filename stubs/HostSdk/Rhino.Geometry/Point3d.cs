@@ -32,6 +32,8 @@ namespace Rhino.Geometry
       return true;
     }
 
+    public void Transform(Transform xform) => this = xform * this;
+
     public double DistanceTo(Point3d other) => (this - other).Length;
 
     public double DistanceToSquared(Point3d other) => (this - other) * (this - other);

@@ -1,8 +1,13 @@
-// Stand-in for the host SDK's text object: a line of text on a plane, its height in model units, and its font.
+// Stand-in for the host SDK's text: a line of text on a plane, its height in model units, and its font. Moving it
+// moves its plane; placing it by a dimension style is kernel work, answered as a failed call.
+using System;
+
 namespace Rhino.Geometry
 {
   public class TextEntity : GeometryBase
   {
+    public Guid DimensionStyleId { get; set; }
+
     public string PlainText { get; set; } = "";
 
     public Plane Plane { get; set; } = Plane.WorldXY;
@@ -12,6 +17,8 @@ namespace Rhino.Geometry
     public DocObjects.Font Font { get; set; } = new DocObjects.Font("DejaVu Sans");
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Annotation;
+
+    public bool Transform(Transform transform, DocObjects.DimensionStyle style) => false;
 
     public override bool Transform(Transform xform)
     {

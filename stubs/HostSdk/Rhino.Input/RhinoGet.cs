@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's one-call prompts, made of the prompt classes.
+// Stand-in for the host SDK's one-call prompts, made of the prompt classes; a file dialog reads the file name from
+// the command line.
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;
@@ -20,6 +21,13 @@ namespace Rhino.Input
         rhObject = go.Object(0);
         return Result.Success;
       }
+    }
+
+    /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
+    public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
+    {
+      var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultName) ? title : $"{title} <{defaultName}>");
+      return string.IsNullOrEmpty(answer) || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase) ? null : answer;
     }
   }
 }

@@ -11,6 +11,9 @@ namespace Rhino.UI
 
     public static void SavePosition(this Window window) => g_positions[window.GetType().FullName] = window.Location;
 
+    /// <summary>The host runs in English, so localizing changes nothing; the saved position comes back.</summary>
+    public static void LocalizeAndRestore(this Window window) => window.RestorePosition();
+
     /// <summary>Shows the dialog over the host's window and answers the result its code set.</summary>
     public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent) => dialog.ShowModal(parent);
 
