@@ -60,17 +60,18 @@ namespace Rhino.Display
       return true;
     }
 
-    /// <summary>Shows all of the document's objects, with a twentieth of the window to spare at each side; false when there are none.</summary>
+    /// <summary>Shows all of the document's visible objects, with a twentieth of the window to spare at each side; false when there are none.</summary>
     public bool ZoomExtents()
     {
       double u0 = double.MaxValue, v0 = double.MaxValue, u1 = double.MinValue, v1 = double.MinValue;
       foreach (var obj in (IEnumerable<RhinoObject>)Document?.Objects ?? new RhinoObject[0])
-        foreach (var p in ModelPoints(obj.Geometry))
-        {
-          var d = p - Point3d.Origin;
-          u0 = Math.Min(u0, d * m_x); u1 = Math.Max(u1, d * m_x);
-          v0 = Math.Min(v0, d * m_y); v1 = Math.Max(v1, d * m_y);
-        }
+        if (obj.Visible && Document.Layers.FindIndex(obj.Attributes.LayerIndex)?.IsVisible != false)
+          foreach (var p in ModelPoints(obj.Geometry))
+          {
+            var d = p - Point3d.Origin;
+            u0 = Math.Min(u0, d * m_x); u1 = Math.Max(u1, d * m_x);
+            v0 = Math.Min(v0, d * m_y); v1 = Math.Max(v1, d * m_y);
+          }
       if (u0 > u1)
         return false;
       var center = (u0 + u1) / 2 * m_x + (v0 + v1) / 2 * m_y;

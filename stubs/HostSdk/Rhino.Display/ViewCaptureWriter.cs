@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's view capture writer: Draw projects the document's objects through the captured
 // viewport onto the page (in points, y down) and hands them to the writer's draw hooks: curves and mesh edges as
-// paths, points as dots, text as screen text, each between the pipeline's PreDrawObject and PostDrawObject events.
+// paths, points as dots, text as screen text, each between the pipeline's PreDrawObject and PostDrawObject events
+// (visible objects only; with "selected only", the selected ones).
 // What the host's display would add beyond that (shaded surfaces, hatches, images, grid) is not drawn.
 using System;
 using System.Collections.Generic;
@@ -85,6 +86,9 @@ namespace Rhino.Display
       var pipeline = new DisplayPipeline(viewport);
       foreach (var obj in doc.Objects)
       {
+        // Hidden objects and objects on hidden layers are not drawn; with "selected only", neither are the others.
+        if (!obj.Visible || doc.Layers.FindIndex(obj.Attributes.LayerIndex)?.IsVisible == false || (settings.DrawSelectedObjectsOnly && !obj.IsSelected))
+          continue;
         var e = new DrawObjectEventArgs(pipeline, obj, doc);
         DisplayPipeline.OnPreDrawObject(e);
         switch (obj.Geometry)
