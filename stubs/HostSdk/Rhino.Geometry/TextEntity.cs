@@ -1,16 +1,32 @@
-// Stand-in for the host SDK's text; nothing in this host makes text, and placing it is kernel work.
+// Stand-in for the host SDK's text: a line of text on a plane, its height in model units, and its font. Moving it
+// moves its plane; placing it by a dimension style is kernel work, answered as a failed call.
 using System;
 
 namespace Rhino.Geometry
 {
   public class TextEntity : GeometryBase
   {
-    TextEntity() { }
-
     public Guid DimensionStyleId { get; set; }
+
+    public string PlainText { get; set; } = "";
+
+    public Plane Plane { get; set; } = Plane.WorldXY;
+
+    public double TextHeight { get; set; } = 1;
+
+    public DocObjects.Font Font { get; set; } = new DocObjects.Font("DejaVu Sans");
+
+    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Annotation;
 
     public bool Transform(Transform transform, DocObjects.DimensionStyle style) => false;
 
-    public override bool Transform(Transform xform) => false;
+    public override bool Transform(Transform xform)
+    {
+      var plane = Plane;
+      var x = xform * (plane.Origin + plane.XAxis) - xform * plane.Origin;
+      var y = xform * (plane.Origin + plane.YAxis) - xform * plane.Origin;
+      Plane = new Plane(xform * plane.Origin, x, y);
+      return true;
+    }
   }
 }
