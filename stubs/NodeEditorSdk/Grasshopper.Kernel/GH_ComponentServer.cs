@@ -15,6 +15,11 @@ namespace Grasshopper.Kernel
 
     public List<IGH_ObjectProxy> ObjectProxies => m_proxies.ToList();
 
+    readonly List<IGH_UpgradeObject> m_upgraders = new List<IGH_UpgradeObject>();
+
+    /// <summary>The upgraders of the loaded libraries (each swaps an old object, by its guid, for a new one).</summary>
+    public List<IGH_UpgradeObject> Upgraders => m_upgraders.ToList();
+
     /// <summary>
     /// Loads a component library: its assembly-info class (if any) and a proxy for each public, non-abstract
     /// document object type with a default constructor. A type whose constructor throws is reported and left
@@ -32,6 +37,8 @@ namespace Grasshopper.Kernel
       var info = infoType != null ? (GH_AssemblyInfo)Activator.CreateInstance(infoType) : new GH_AssemblyInfoStub();
       info.Assembly = assembly;
       m_libraries.Add(info);
+      foreach (var type in types.Where(t => t.IsPublic && !t.IsAbstract && typeof(IGH_UpgradeObject).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null))
+        m_upgraders.Add((IGH_UpgradeObject)Activator.CreateInstance(type));
       foreach (var type in objectTypes)
       {
         try
