@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's layer.
+// Stand-in for the host SDK's layer: its name, colour, visibility, place in the table and parent.
+using System;
 using System.Drawing;
 
 namespace Rhino.DocObjects
@@ -10,5 +11,13 @@ namespace Rhino.DocObjects
     public Color Color { get; set; }
 
     public bool IsVisible { get; set; } = true;
+
+    public Guid Id { get; } = Guid.NewGuid();
+
+    public int Index { get; internal set; } = -1;
+
+    public int SortIndex { get; set; }
+
+    public Guid ParentLayerId { get; set; }
   }
 }

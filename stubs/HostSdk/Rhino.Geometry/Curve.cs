@@ -123,6 +123,12 @@ namespace Rhino.Geometry
       return false;
     }
 
+    /// <summary>The turning sense of a closed planar curve; Undefined where the stand-in can't tell.</summary>
+    public virtual CurveOrientation ClosedCurveOrientation() => CurveOrientation.Undefined;
+
+    /// <summary>Reverses the curve's direction; false where the stand-in can't.</summary>
+    public virtual bool Reverse() => false;
+
     /// <summary>Answered by the curve kinds that have a closed form.</summary>
     public virtual bool IsLinear(double tolerance) => false;
   }
