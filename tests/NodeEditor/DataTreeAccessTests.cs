@@ -36,7 +36,6 @@ namespace Tests.NodeEditor
       tree.Append(new GH_Integer(2), new GH_Path(0, 10));
       tree.Append(new GH_Integer(0), new GH_Path(0));
       Assert.Equal("{0} {0;2} {0;10} {1}", string.Join(" ", tree.Paths));
-      tree.Flatten();
       Assert.Equal("0 1 2 3", string.Join(" ", tree.AllData(true)));
     }
   }

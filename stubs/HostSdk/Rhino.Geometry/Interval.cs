@@ -22,7 +22,6 @@ namespace Rhino.Geometry
     public double Mid => 0.5 * (T0 + T1);
     public double Length => T1 - T0;
     public bool IsValid => RhinoMath.IsValidDouble(T0) && RhinoMath.IsValidDouble(T1);
-    public bool IsIncreasing => T0 < T1;
     public bool IsDecreasing => T0 > T1;
     public bool IsSingleton => T0 == T1;
 
@@ -35,8 +34,6 @@ namespace Rhino.Geometry
     public bool IncludesParameter(double t) => t >= Min && t <= Max;
 
     public void MakeIncreasing() { if (T0 > T1) { var t = T0; T0 = T1; T1 = t; } }
-
-    public void Swap() { var t = T0; T0 = T1; T1 = t; }
 
     public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
     public static bool operator !=(Interval a, Interval b) => !(a == b);

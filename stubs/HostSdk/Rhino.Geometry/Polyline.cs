@@ -33,7 +33,5 @@ namespace Rhino.Geometry
       var i = System.Math.Max(0, System.Math.Min(SegmentCount - 1, (int)System.Math.Floor(t)));
       return Count == 1 ? this[0] : new Line(this[i], this[i + 1]).PointAt(t - i);
     }
-
-    public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
   }
 }

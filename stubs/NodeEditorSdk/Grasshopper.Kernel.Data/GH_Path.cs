@@ -28,8 +28,6 @@ namespace Grasshopper.Kernel.Data
 
     public GH_Path AppendElement(int element) => new GH_Path(m_indices.Concat(new[] { element }).ToArray());
 
-    public GH_Path CullElement() => new GH_Path(m_indices.Take(Math.Max(0, m_indices.Length - 1)).ToArray());
-
     /// <summary>Adds offset to the element at index.</summary>
     public GH_Path Increment(int index) => Increment(index, 1);
 

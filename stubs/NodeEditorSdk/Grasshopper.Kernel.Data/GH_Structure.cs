@@ -68,16 +68,6 @@ namespace Grasshopper.Kernel.Data
 
     IEnumerable<IGH_Goo> IGH_Structure.AllData(bool skipNulls) => AllData(skipNulls).Cast<IGH_Goo>();
 
-    /// <summary>All items in one branch {0}, in path order.</summary>
-    public void Flatten() => Flatten(new GH_Path(0));
-
-    public void Flatten(GH_Path path)
-    {
-      var all = AllData(false).ToList();
-      m_data.Clear();
-      m_data[path] = all;
-    }
-
     public void Clear() => m_data.Clear();
 
     public override string ToString() => $"{DataCount} item(s) in {PathCount} branch(es)";

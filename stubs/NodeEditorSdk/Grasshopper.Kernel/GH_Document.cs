@@ -34,15 +34,6 @@ namespace Grasshopper.Kernel
 
     public int ObjectCount => m_objects.Count;
 
-    public bool AddObject(IGH_DocumentObject obj, bool update)
-    {
-      if (obj == null || m_objects.Contains(obj))
-        return false;
-      m_objects.Add(obj);
-      IsModified = true;
-      return true;
-    }
-
     /// <summary>The active objects that are not locked (disabled).</summary>
     public List<IGH_ActiveObject> EnabledObjects() => m_objects.OfType<IGH_ActiveObject>().Where(o => !(o is GH_ActiveObject a && a.Locked)).ToList();
 

@@ -12,8 +12,6 @@ namespace Grasshopper.Plugin
 
     public void DisableBanner() => Instances.AutoShowBanner = false;
 
-    public void EnableBanner() => Instances.AutoShowBanner = true;
-
     public void LoadEditor() => Instances.LoadEditor();
 
     public void ShowEditor() => Instances.LoadEditor().Visible = true;
