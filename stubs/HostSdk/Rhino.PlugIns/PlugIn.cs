@@ -24,10 +24,10 @@ namespace Rhino.PlugIns
 
     public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
 
-    /// <summary>The object the plug-in offers to scripts; null when it offers none.</summary>
-    public virtual object GetPlugInObject() => null;
-
     protected virtual void ResetMessageBoxes() { }
+
+    /// <summary>The object a plug-in hands to the host and to other plug-ins; null when it has none.</summary>
+    public virtual object GetPlugInObject() => null;
 
     internal void ResetMessages() => ResetMessageBoxes();
 

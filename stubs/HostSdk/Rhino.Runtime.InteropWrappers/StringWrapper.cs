@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's native string holder: native code would fill it; here it holds what was set (no native host string exists to read).
+// Stand-in for the host SDK's native string holder: native code would fill it; here it holds what was set.
 using System;
 using System.Runtime.InteropServices;
 
@@ -16,13 +16,13 @@ namespace Rhino.Runtime.InteropWrappers
 
     public override string ToString() => Value;
 
+    /// <summary>The text of the holder a pointer of this host points to; null for a null pointer.</summary>
+    public static string GetStringFromPointer(IntPtr pConstON_wString) => pConstON_wString == IntPtr.Zero ? null : (GCHandle.FromIntPtr(pConstON_wString).Target as StringWrapper)?.Value;
+
     public void Dispose()
     {
       if (m_handle.IsAllocated)
         m_handle.Free();
     }
-
-    /// <summary>The text of a native host string; null, since no native host string exists here.</summary>
-    public static string GetStringFromPointer(IntPtr pConstON_wString) => null;
   }
 }
