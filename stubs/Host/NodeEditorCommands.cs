@@ -20,7 +20,7 @@ namespace Host
       if (string.IsNullOrEmpty(name))
         return Result.Cancel;
       // Where several components share the name, the first whose inputs take every name on the line.
-      var given = RhinoApp.Pending.Where(w => w.IndexOf('=') > 0).Select(w => w.Substring(0, w.IndexOf('=')).Trim()).ToList();
+      var given = RhinoApp.Pending.Where(w => w.IndexOf('=') > 0 && !w.StartsWith("init:")).Select(w => w.Substring(0, w.IndexOf('=')).Trim()).ToList();
       var candidates = Instances.ComponentServer.FindObjectsByName(name).Select(p => p.CreateInstance()).OfType<GH_Component>().ToList();
       var component = candidates.FirstOrDefault(c => given.All(g => c.Params.IndexOfInputParam(g) >= 0)) ?? candidates.FirstOrDefault();
       if (component == null)
@@ -35,6 +35,12 @@ namespace Host
         var answer = RhinoApp.ReadAnswer("Input (name=value, Enter solves)");
         if (string.IsNullOrEmpty(answer))
           break;
+        // "init:<code>" is the text a user types where the component is placed (its init code).
+        if (answer.StartsWith("init:") && component is IGH_InitCodeAware initCodeAware)
+        {
+          initCodeAware.SetInitCode(answer.Substring(5));
+          continue;
+        }
         var split = answer.IndexOf('=');
         var index = split > 0 ? component.Params.IndexOfInputParam(answer.Substring(0, split).Trim()) : -1;
         if (index < 0)

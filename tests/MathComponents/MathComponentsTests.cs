@@ -103,10 +103,11 @@ namespace Tests.MathComponents
     }
 
     [Fact]
-    public void EvaluateComputesAnExpressionAndReportsDivisionByZero()
+    public void ExpressionsComputeAndReportDivisionByZero()
     {
-      var output = HostSession.Run("Solve Evaluate F=x^2+1 x=3", "Solve Evaluate F=1/x x=0");
+      var output = HostSession.Run("Solve Evaluate F=x^2+1 x=3", "Solve Expression \"init:f(x)=x^2+1\" x=3", "Solve Evaluate F=1/x x=0");
       Assert.Contains("Result (r) {0}: 1 item(s)\n  10\n", output);
+      Assert.Contains("Result (R) {0}: 1 item(s)\n  10\n", output);
       Assert.Contains("Error: Expression generated an error for (x, y): Division by zero", output);
     }
 
