@@ -42,156 +42,163 @@ namespace TriangulationComponents.My.Resources {
             }
         }
         
+        /// <summary>
+        ///   The part ships no .resx, so every icon is a blank 24x24 placeholder bitmap made here.
+        /// </summary>
+        private static global::System.Drawing.Bitmap Placeholder(string name) {
+            return new global::System.Drawing.Bitmap(24, 24);
+        }
+        
         internal static global::System.Drawing.Bitmap Connectivity_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Connectivity_24x24", resourceCulture);
+                object obj = Placeholder("Connectivity_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap ConvexHull_24x24 {
             get {
-                object obj = ResourceManager.GetObject("ConvexHull_24x24", resourceCulture);
+                object obj = Placeholder("ConvexHull_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Delaunay_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Delaunay_24x24", resourceCulture);
+                object obj = Placeholder("Delaunay_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap FacetDome_24x24 {
             get {
-                object obj = ResourceManager.GetObject("FacetDome_24x24", resourceCulture);
+                object obj = Placeholder("FacetDome_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Isovist_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Isovist_24x24", resourceCulture);
+                object obj = Placeholder("Isovist_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap IsovistSample_24x24 {
             get {
-                object obj = ResourceManager.GetObject("IsovistSample_24x24", resourceCulture);
+                object obj = Placeholder("IsovistSample_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap MeshSmooth_24x24 {
             get {
-                object obj = ResourceManager.GetObject("MeshSmooth_24x24", resourceCulture);
+                object obj = Placeholder("MeshSmooth_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap MetaBall_24x24 {
             get {
-                object obj = ResourceManager.GetObject("MetaBall_24x24", resourceCulture);
+                object obj = Placeholder("MetaBall_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap MetaBallEx_24x24 {
             get {
-                object obj = ResourceManager.GetObject("MetaBallEx_24x24", resourceCulture);
+                object obj = Placeholder("MetaBallEx_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap MetaBallPoint_24x24 {
             get {
-                object obj = ResourceManager.GetObject("MetaBallPoint_24x24", resourceCulture);
+                object obj = Placeholder("MetaBallPoint_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap OcTree_24x24 {
             get {
-                object obj = ResourceManager.GetObject("OcTree_24x24", resourceCulture);
+                object obj = Placeholder("OcTree_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap ProjectPoint_24x24 {
             get {
-                object obj = ResourceManager.GetObject("ProjectPoint_24x24", resourceCulture);
+                object obj = Placeholder("ProjectPoint_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Proximity2D_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Proximity2D_24x24", resourceCulture);
+                object obj = Placeholder("Proximity2D_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Proximity3D_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Proximity3D_24x24", resourceCulture);
+                object obj = Placeholder("Proximity3D_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap QuadTree_24x24 {
             get {
-                object obj = ResourceManager.GetObject("QuadTree_24x24", resourceCulture);
+                object obj = Placeholder("QuadTree_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap SphereFit_24x24 {
             get {
-                object obj = ResourceManager.GetObject("SphereFit_24x24", resourceCulture);
+                object obj = Placeholder("SphereFit_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Substrate_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Substrate_24x24", resourceCulture);
+                object obj = Placeholder("Substrate_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap TriangulationComponentsLibrary {
             get {
-                object obj = ResourceManager.GetObject("TriangulationComponentsLibrary", resourceCulture);
+                object obj = Placeholder("TriangulationComponentsLibrary");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Voronoi_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Voronoi_24x24", resourceCulture);
+                object obj = Placeholder("Voronoi_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Voronoi3D_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Voronoi3D_24x24", resourceCulture);
+                object obj = Placeholder("Voronoi3D_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap Voronoi3DCell_24x24 {
             get {
-                object obj = ResourceManager.GetObject("Voronoi3DCell_24x24", resourceCulture);
+                object obj = Placeholder("Voronoi3DCell_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
         
         internal static global::System.Drawing.Bitmap VoronoiRecursive_24x24 {
             get {
-                object obj = ResourceManager.GetObject("VoronoiRecursive_24x24", resourceCulture);
+                object obj = Placeholder("VoronoiRecursive_24x24");
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
