@@ -16,5 +16,10 @@ namespace Rhino
     public DocObjects.Tables.ObjectTable Objects { get; }
 
     public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
+
+    /// <summary>The model's absolute tolerance (a new document's default, in its units).</summary>
+    public double ModelAbsoluteTolerance { get; set; } = 0.001;
+
+    public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
   }
 }
