@@ -208,7 +208,7 @@ namespace TriangulationComponents
       Transform map = Rhino.Geometry.Transform.ChangeBasis(Plane.WorldXY, planes[index]);
 
       // Compute voronoi cell of this point
-      Polyline bounds = Component_PlanarVoronoi_OBSOLETE.BoxPlaneBoundary(box, plane);
+      Node2List bounds = Component_PlanarVoronoi_OBSOLETE.BoxPlaneBoundary(box, plane);
       Grasshopper.Kernel.Geometry.Voronoi.Cell2 cell = new Grasshopper.Kernel.Geometry.Voronoi.Cell2(new Node2(0.0, 0.0), bounds.InternalList);
 
       for (int boundaryIndex = 0; boundaryIndex < planes.Count; boundaryIndex++)

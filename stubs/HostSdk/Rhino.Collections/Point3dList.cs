@@ -9,5 +9,20 @@ namespace Rhino.Collections
     public Point3dList() { }
 
     public Point3dList(IEnumerable<Point3d> points) : base(points) { }
+
+    public Point3dList(int initialCapacity) : base(initialCapacity) { }
+
+    public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));
+
+    public BoundingBox BoundingBox
+    {
+      get
+      {
+        var box = BoundingBox.Empty;
+        foreach (var p in this)
+          box.Union(p);
+        return box;
+      }
+    }
   }
 }

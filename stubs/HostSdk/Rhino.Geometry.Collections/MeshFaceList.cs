@@ -14,5 +14,15 @@ namespace Rhino.Geometry.Collections
       Add(face);
       return Count - 1;
     }
+
+    /// <summary>Sets the triangle at index; an index one past the end appends.</summary>
+    public bool SetFace(int index, int a, int b, int c)
+    {
+      if (index == Count)
+        Add(new MeshFace(a, b, c));
+      else
+        this[index] = new MeshFace(a, b, c);
+      return true;
+    }
   }
 }

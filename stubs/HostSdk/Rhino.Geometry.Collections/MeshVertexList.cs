@@ -12,5 +12,32 @@ namespace Rhino.Geometry.Collections
     }
 
     public int Add(Point3d point) => Add(point.X, point.Y, point.Z);
+
+    internal Mesh Owner;
+
+    /// <summary>Sets the vertex at index; an index one past the end appends.</summary>
+    public bool SetVertex(int index, Point3d vertex)
+    {
+      var p = new Point3f((float)vertex.X, (float)vertex.Y, (float)vertex.Z);
+      if (index == Count)
+        Add(p);
+      else
+        this[index] = p;
+      return true;
+    }
+
+    public Point3d[] ToPoint3dArray() => ConvertAll(v => new Point3d(v)).ToArray();
+
+    /// <summary>The vertices that share an edge with the vertex at index.</summary>
+    public int[] GetConnectedVertices(int index)
+    {
+      var rc = new List<int>();
+      if (Owner != null)
+        foreach (var edge in Owner.EdgeUse().Keys)
+          if (edge.Item1 == index || edge.Item2 == index)
+            rc.Add(edge.Item1 == index ? edge.Item2 : edge.Item1);
+      rc.Sort();
+      return rc.ToArray();
+    }
   }
 }

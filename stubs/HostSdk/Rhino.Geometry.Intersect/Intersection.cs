@@ -1,7 +1,9 @@
 // Stand-in for the host SDK's intersections: only closed forms (a line or polyline against a sphere's
-// surface) are computed; the rest is kernel work and answers null.
+// surface, lines and polylines against each other, a line against a plane, two planes, a segment against a
+// mesh's faces) are computed; the rest is kernel work and answers null or false.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Rhino.Geometry.Intersect
@@ -49,6 +51,150 @@ namespace Rhino.Geometry.Intersect
       }
       events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
       return new CurveIntersections(events);
+    }
+
+    /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
+    public static bool LinePlane(Line line, Plane plane, out double lineParameter)
+    {
+      lineParameter = RhinoMath.UnsetValue;
+      var d = line.Direction;
+      var denominator = d * plane.ZAxis;
+      if (!plane.IsValid || Math.Abs(denominator) <= RhinoMath.ZeroTolerance * Math.Max(1.0, d.Length))
+        return false;
+      lineParameter = ((plane.Origin - line.From) * plane.ZAxis) / denominator;
+      return true;
+    }
+
+    /// <summary>The line where two planes meet (through the point nearest planeA's origin); false when parallel.</summary>
+    public static bool PlanePlane(Plane planeA, Plane planeB, out Line intersectionLine)
+    {
+      intersectionLine = new Line(Point3d.Unset, Point3d.Unset);
+      var direction = Vector3d.CrossProduct(planeA.ZAxis, planeB.ZAxis);
+      if (!planeA.IsValid || !planeB.IsValid || direction.Length <= RhinoMath.SqrtEpsilon)
+        return false;
+      direction.Unitize();
+      // The direction in planeA square to the line, then where it reaches planeB.
+      var across = Vector3d.CrossProduct(direction, planeA.ZAxis);
+      double t;
+      if (!LinePlane(new Line(planeA.Origin, planeA.Origin + across), planeB, out t))
+        return false;
+      var point = planeA.Origin + across * t;
+      intersectionLine = new Line(point, point + direction);
+      return true;
+    }
+
+    /// <summary>
+    /// Where two line or polyline curves meet (within tolerance), in order along curveA; null for
+    /// other curves (kernel work).
+    /// </summary>
+    public static CurveIntersections CurveCurve(Curve curveA, Curve curveB, double tolerance, double overlapTolerance)
+    {
+      var a = Segments(curveA);
+      var b = Segments(curveB);
+      if (a == null || b == null)
+        return null;
+      var events = new List<IntersectionEvent>();
+      for (int i = 0; i < a.Count; i++)
+      {
+        for (int j = 0; j < b.Count; j++)
+        {
+          double s, t;
+          if (!ClosestParameters(a[i], b[j], out s, out t))
+            continue;
+          Point3d pa = a[i].PointAt(s), pb = b[j].PointAt(t);
+          if (pa.DistanceTo(pb) > tolerance)
+            continue;
+          double ta = curveA is LineCurve ? curveA.Domain.ParameterAt(s) : i + s;
+          double tb = curveB is LineCurve ? curveB.Domain.ParameterAt(t) : j + t;
+          if (events.Exists(e => e.PointA.DistanceTo(pa) <= tolerance))
+            continue;
+          events.Add(new IntersectionEvent { ParameterA = ta, ParameterB = tb, PointA = pa, PointB = pb });
+        }
+      }
+      events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
+      return new CurveIntersections(events);
+    }
+
+    private static List<Line> Segments(Curve curve)
+    {
+      if (curve is LineCurve line)
+        return new List<Line> { line.Line };
+      if (curve is PolylineCurve polyline)
+      {
+        var points = polyline.ToPolyline();
+        var rc = new List<Line>();
+        for (int i = 1; i < points.Count; i++)
+          rc.Add(new Line(points[i - 1], points[i]));
+        return rc;
+      }
+      return null;
+    }
+
+    /// <summary>The parameters (0 to 1) of the nearest points of two segments; false when parallel.</summary>
+    private static bool ClosestParameters(Line a, Line b, out double s, out double t)
+    {
+      s = t = 0;
+      Vector3d u = a.Direction, v = b.Direction, w = a.From - b.From;
+      double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w;
+      double d = uu * vv - uv * uv;
+      if (uu == 0 || vv == 0 || d <= 1e-12 * uu * vv)
+        return false;
+      s = Math.Max(0, Math.Min(1, (uv * vw - vv * uw) / d));
+      t = Math.Max(0, Math.Min(1, (uv * s + vw) / vv));
+      s = Math.Max(0, Math.Min(1, (uv * t - uw) / uu));
+      return true;
+    }
+
+    /// <summary>Where the segment passes through the mesh's faces (quads as two triangles), in order along the line.</summary>
+    public static Point3d[] MeshLine(Mesh mesh, Line line, out int[] faceIds)
+    {
+      var hits = new List<KeyValuePair<double, int>>();
+      for (int f = 0; f < mesh.Faces.Count; f++)
+      {
+        var face = mesh.Faces[f];
+        var corners = face.IsQuad ? new[] { face.A, face.B, face.C, face.A, face.C, face.D } : new[] { face.A, face.B, face.C };
+        for (int k = 0; k < corners.Length; k += 3)
+        {
+          double t;
+          if (LineTriangle(line, mesh.Vertices[corners[k]], mesh.Vertices[corners[k + 1]], mesh.Vertices[corners[k + 2]], out t))
+          {
+            hits.Add(new KeyValuePair<double, int>(t, f));
+            break;
+          }
+        }
+      }
+      hits.Sort((x, y) => x.Key.CompareTo(y.Key));
+      faceIds = hits.Select(h => h.Value).ToArray();
+      return hits.Select(h => line.PointAt(h.Key)).ToArray();
+    }
+
+    /// <summary>Möller–Trumbore: the segment parameter (0 to 1) where it crosses the triangle.</summary>
+    private static bool LineTriangle(Line line, Point3d p0, Point3d p1, Point3d p2, out double t)
+    {
+      t = 0;
+      Vector3d d = line.Direction, e1 = p1 - p0, e2 = p2 - p0;
+      var h = Vector3d.CrossProduct(d, e2);
+      double a = e1 * h;
+      if (Math.Abs(a) <= 1e-14)
+        return false;
+      Vector3d s = line.From - p0;
+      double u = (s * h) / a;
+      if (u < 0 || u > 1)
+        return false;
+      var q = Vector3d.CrossProduct(s, e1);
+      double v = (d * q) / a;
+      if (v < 0 || u + v > 1)
+        return false;
+      t = (e2 * q) / a;
+      return t >= 0 && t <= 1;
+    }
+
+    /// <summary>A curve against a brep is the modelling kernel's work: answers as a failed call.</summary>
+    public static bool CurveBrep(Curve curve, Brep brep, double tolerance, out Curve[] overlapCurves, out Point3d[] intersectionPoints)
+    {
+      overlapCurves = null;
+      intersectionPoints = null;
+      return false;
     }
   }
 }

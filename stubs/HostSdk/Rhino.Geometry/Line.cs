@@ -12,5 +12,23 @@ namespace Rhino.Geometry
     public Vector3d Direction => To - From;
 
     public Point3d PointAt(double t) => From + (To - From) * t;
+
+    /// <summary>A line from a start point along a direction (to start + direction).</summary>
+    public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
+
+    public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
+
+    /// <summary>Both ends set and apart.</summary>
+    public bool IsValid => From.IsValid && To.IsValid && From != To;
+
+    public Vector3d UnitTangent
+    {
+      get
+      {
+        var d = Direction;
+        d.Unitize();
+        return d;
+      }
+    }
   }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the host SDK's mesh: vertex, face, normal and colour lists.
+using System.Collections.Generic;
 using Rhino.Geometry.Collections;
 
 namespace Rhino.Geometry
@@ -7,7 +8,7 @@ namespace Rhino.Geometry
   {
     public Mesh()
     {
-      Vertices = new MeshVertexList();
+      Vertices = new MeshVertexList { Owner = this };
       Faces = new MeshFaceList();
       Normals = new MeshVertexNormalList(this);
       VertexColors = new MeshVertexColorList();
@@ -51,6 +52,34 @@ namespace Rhino.Geometry
       if (Normals.Count > 0)
         Normals.ComputeNormals();
       return true;
+    }
+
+    /// <summary>The edges (vertex pairs, lower index first) with the number of faces that use each.</summary>
+    internal Dictionary<(int, int), int> EdgeUse()
+    {
+      var use = new Dictionary<(int, int), int>();
+      foreach (var f in Faces)
+      {
+        var corners = f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C };
+        for (int i = 0; i < corners.Length; i++)
+        {
+          int a = corners[i], b = corners[(i + 1) % corners.Length];
+          var key = a < b ? (a, b) : (b, a);
+          use.TryGetValue(key, out var n);
+          use[key] = n + 1;
+        }
+      }
+      return use;
+    }
+
+    /// <summary>For each vertex, whether it lies on a naked edge (an edge of one face only).</summary>
+    public bool[] GetNakedEdgePointStatus()
+    {
+      var naked = new bool[Vertices.Count];
+      foreach (var edge in EdgeUse())
+        if (edge.Value == 1)
+          naked[edge.Key.Item1] = naked[edge.Key.Item2] = true;
+      return naked;
     }
   }
 }

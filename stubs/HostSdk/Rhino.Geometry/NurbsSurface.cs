@@ -16,5 +16,37 @@ namespace Rhino.Geometry
     }
 
     public override bool Transform(Transform xform) => false;
+
+    /// <summary>On a sphere's form: u is the longitude (0 to 2π), v the latitude (-π/2 to π/2).</summary>
+    public Point3d PointAt(double u, double v)
+    {
+      if (!TryGetSphere(out var s))
+        return Point3d.Unset;
+      return s.Center + new Vector3d(System.Math.Cos(v) * System.Math.Cos(u), System.Math.Cos(v) * System.Math.Sin(u), System.Math.Sin(v)) * s.Radius;
+    }
+
+    /// <summary>On a sphere's form: the outward unit normal at (u, v).</summary>
+    public Vector3d NormalAt(double u, double v)
+    {
+      if (!TryGetSphere(out var s))
+        return Vector3d.Unset;
+      return new Vector3d(System.Math.Cos(v) * System.Math.Cos(u), System.Math.Cos(v) * System.Math.Sin(u), System.Math.Sin(v));
+    }
+
+    /// <summary>On a sphere's form: the parameters of the point nearest testPoint; false at the centre or on other surfaces.</summary>
+    public bool ClosestPoint(Point3d testPoint, out double u, out double v)
+    {
+      u = v = RhinoMath.UnsetValue;
+      if (!TryGetSphere(out var s))
+        return false;
+      var d = testPoint - s.Center;
+      if (d.Length <= RhinoMath.ZeroTolerance)
+        return false;
+      u = System.Math.Atan2(d.Y, d.X);
+      if (u < 0)
+        u += 2 * System.Math.PI;
+      v = System.Math.Asin(System.Math.Max(-1.0, System.Math.Min(1.0, d.Z / d.Length)));
+      return true;
+    }
   }
 }

@@ -43,5 +43,24 @@ namespace Rhino.Geometry
     public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
 
     public override string ToString() => $"O({Origin}) Z({ZAxis})";
+
+    /// <summary>The plane coordinates of the point's projection onto the plane.</summary>
+    public bool ClosestParameter(Point3d testPoint, out double s, out double t)
+    {
+      var d = testPoint - Origin;
+      s = d * XAxis;
+      t = d * YAxis;
+      return IsValid;
+    }
+
+    /// <summary>Moves the origin and turns the axes by the transform.</summary>
+    public bool Transform(Transform xform)
+    {
+      if (!IsValid)
+        return false;
+      var origin = xform * Origin;
+      this = new Plane(origin, (xform * (Origin + XAxis)) - origin, (xform * (Origin + YAxis)) - origin);
+      return IsValid;
+    }
   }
 }

@@ -49,5 +49,7 @@ namespace Rhino.Geometry
     public override bool Equals(object obj) => obj is Point3d p && p == this;
     public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() * 7 ^ Z.GetHashCode() * 13;
     public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
+
+    public void Transform(Transform xform) => this = xform * this;
   }
 }

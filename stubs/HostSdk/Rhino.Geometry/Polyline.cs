@@ -35,5 +35,28 @@ namespace Rhino.Geometry
     }
 
     public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
+
+    public void Transform(Transform xform)
+    {
+      for (int i = 0; i < Count; i++)
+        this[i] = xform * this[i];
+    }
+
+    /// <summary>Removes points that make segments shorter than the distance (keeping the ends); how many went.</summary>
+    public int DeleteShortSegments(double tolerance)
+    {
+      int removed = 0;
+      for (int i = 1; i < Count && Count > 2; )
+      {
+        if (this[i - 1].DistanceTo(this[i]) < tolerance)
+        {
+          RemoveAt(i == Count - 1 ? i - 1 : i);
+          removed++;
+        }
+        else
+          i++;
+      }
+      return removed;
+    }
   }
 }

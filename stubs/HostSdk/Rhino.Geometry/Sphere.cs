@@ -12,5 +12,60 @@ namespace Rhino.Geometry
 
     /// <summary>The sphere's exact rational form: a surface that knows the sphere it represents.</summary>
     public NurbsSurface ToNurbsSurface() => IsValid ? new NurbsSurface(this) : null;
+
+    /// <summary>
+    /// The least-squares sphere x² + y² + z² + Dx + Ey + Fz + G = 0 through the points; not valid when fewer
+    /// than four points or points on one plane or line leave it open.
+    /// </summary>
+    public static Sphere FitSphereToPoints(System.Collections.Generic.IEnumerable<Point3d> points)
+    {
+      var list = new System.Collections.Generic.List<Point3d>(points);
+      var unset = new Sphere(Point3d.Unset, RhinoMath.UnsetValue);
+      if (list.Count < 4)
+        return unset;
+      // Centred on the mean, so the normal equations stay well conditioned far from the origin.
+      var c = Point3d.Origin;
+      foreach (var p in list)
+        c += p;
+      c /= list.Count;
+      var a = new double[4, 5];
+      double scale = 0;
+      foreach (var p in list)
+      {
+        double x = p.X - c.X, y = p.Y - c.Y, z = p.Z - c.Z;
+        double[] row = { x, y, z, 1, -(x * x + y * y + z * z) };
+        for (int i = 0; i < 4; i++)
+          for (int j = 0; j < 5; j++)
+            a[i, j] += row[i] * row[j];
+        scale = System.Math.Max(scale, x * x + y * y + z * z);
+      }
+      for (int col = 0; col < 4; col++)
+      {
+        int pivot = col;
+        for (int r = col + 1; r < 4; r++)
+          if (System.Math.Abs(a[r, col]) > System.Math.Abs(a[pivot, col]))
+            pivot = r;
+        if (System.Math.Abs(a[pivot, col]) <= 1e-12 * System.Math.Max(1.0, scale * scale) * list.Count)
+          return unset;
+        for (int j = 0; j < 5; j++)
+        {
+          var t = a[col, j]; a[col, j] = a[pivot, j]; a[pivot, j] = t;
+        }
+        for (int r = 0; r < 4; r++)
+        {
+          if (r == col)
+            continue;
+          var f = a[r, col] / a[col, col];
+          for (int j = col; j < 5; j++)
+            a[r, j] -= f * a[col, j];
+        }
+      }
+      double d = a[0, 4] / a[0, 0], e = a[1, 4] / a[1, 1], g = a[2, 4] / a[2, 2], h = a[3, 4] / a[3, 3];
+      var center = new Point3d(-d / 2, -e / 2, -g / 2);
+      var r2 = (d * d + e * e + g * g) / 4 - h;
+      if (!(r2 > 0))
+        return unset;
+      return new Sphere(center + (Vector3d)c, System.Math.Sqrt(r2));
+    }
   }
 }

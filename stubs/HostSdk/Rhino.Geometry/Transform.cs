@@ -25,5 +25,45 @@ namespace Rhino.Geometry
 
     public static Vector3d operator *(Transform m, Vector3d v) =>
       new Vector3d(m.M00 * v.X + m.M01 * v.Y + m.M02 * v.Z, m.M10 * v.X + m.M11 * v.Y + m.M12 * v.Z, m.M20 * v.X + m.M21 * v.Y + m.M22 * v.Z);
+
+    /// <summary>A matrix of unset values: no transform yet.</summary>
+    public static Transform Unset => new Transform
+    {
+      M00 = RhinoMath.UnsetValue, M01 = RhinoMath.UnsetValue, M02 = RhinoMath.UnsetValue, M03 = RhinoMath.UnsetValue,
+      M10 = RhinoMath.UnsetValue, M11 = RhinoMath.UnsetValue, M12 = RhinoMath.UnsetValue, M13 = RhinoMath.UnsetValue,
+      M20 = RhinoMath.UnsetValue, M21 = RhinoMath.UnsetValue, M22 = RhinoMath.UnsetValue, M23 = RhinoMath.UnsetValue,
+      M30 = RhinoMath.UnsetValue, M31 = RhinoMath.UnsetValue, M32 = RhinoMath.UnsetValue, M33 = RhinoMath.UnsetValue,
+    };
+
+    /// <summary>Maps coordinates relative to plane0 to coordinates relative to plane1 (same points, other frame).</summary>
+    public static Transform ChangeBasis(Plane plane0, Plane plane1)
+    {
+      Vector3d[] from = { plane0.XAxis, plane0.YAxis, plane0.ZAxis }, to = { plane1.XAxis, plane1.YAxis, plane1.ZAxis };
+      var shift = plane0.Origin - plane1.Origin;
+      var xform = Identity;
+      double[] m = new double[12];
+      for (int i = 0; i < 3; i++)
+      {
+        for (int j = 0; j < 3; j++)
+          m[i * 4 + j] = to[i] * from[j];
+        m[i * 4 + 3] = to[i] * shift;
+      }
+      xform.M00 = m[0]; xform.M01 = m[1]; xform.M02 = m[2]; xform.M03 = m[3];
+      xform.M10 = m[4]; xform.M11 = m[5]; xform.M12 = m[6]; xform.M13 = m[7];
+      xform.M20 = m[8]; xform.M21 = m[9]; xform.M22 = m[10]; xform.M23 = m[11];
+      return xform;
+    }
+
+    /// <summary>Moves points straight onto the plane (along its normal).</summary>
+    public static Transform PlanarProjection(Plane plane)
+    {
+      var n = plane.ZAxis;
+      var d = (Vector3d)plane.Origin * n;
+      var xform = Identity;
+      xform.M00 = 1 - n.X * n.X; xform.M01 = -n.X * n.Y; xform.M02 = -n.X * n.Z; xform.M03 = d * n.X;
+      xform.M10 = -n.Y * n.X; xform.M11 = 1 - n.Y * n.Y; xform.M12 = -n.Y * n.Z; xform.M13 = d * n.Y;
+      xform.M20 = -n.Z * n.X; xform.M21 = -n.Z * n.Y; xform.M22 = 1 - n.Z * n.Z; xform.M23 = d * n.Z;
+      return xform;
+    }
   }
 }

@@ -56,5 +56,9 @@ namespace Rhino.Geometry
     public override bool Equals(object obj) => obj is Vector3d v && v == this;
     public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() * 7 ^ Z.GetHashCode() * 13;
     public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
+
+    public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
+
+    public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
   }
 }

@@ -7,5 +7,7 @@ namespace Rhino
     public const double ZeroTolerance = 2.3283064365386963e-10;
 
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
+
+    public const double SqrtEpsilon = 1.490116119385e-8;
   }
 }

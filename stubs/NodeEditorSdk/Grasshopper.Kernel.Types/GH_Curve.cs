@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Curve : GH_Goo<Curve>
+  public class GH_Curve : GH_Goo<Curve>, IGH_GeometricGoo
   {
     public GH_Curve() { }
 
@@ -17,7 +17,25 @@ namespace Grasshopper.Kernel.Types
 
     public override string TypeDescription => "A curve";
 
-    public override string ToString() => m_value == null ? "Null Curve" : $"{m_value.GetType().Name} {m_value.PointAtStart} to {m_value.PointAtEnd}";
+    public override string ToString() => m_value == null ? "Null Curve" : m_value is PolylineCurve polyline ? "PolylineCurve " + string.Join(" ", polyline.ToPolyline()) : $"{m_value.GetType().Name} {m_value.PointAtStart} to {m_value.PointAtEnd}";
+
+    /// <summary>The box of a line's or polyline's points; other curves' extent is the kernel's to find: empty.</summary>
+    public BoundingBox Boundingbox
+    {
+      get
+      {
+        var box = BoundingBox.Empty;
+        if (m_value is LineCurve line)
+        {
+          box.Union(line.Line.From);
+          box.Union(line.Line.To);
+        }
+        else if (m_value is PolylineCurve polyline)
+          foreach (var p in polyline.ToPolyline())
+            box.Union(p);
+        return box;
+      }
+    }
 
     public override bool CastFrom(object source)
     {

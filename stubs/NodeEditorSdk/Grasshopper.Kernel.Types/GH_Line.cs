@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Line : GH_Goo<Line>
+  public class GH_Line : GH_Goo<Line>, IGH_GeometricGoo
   {
     public GH_Line() { }
 
@@ -16,6 +16,17 @@ namespace Grasshopper.Kernel.Types
     public override string TypeName => "Line";
 
     public override string TypeDescription => "A straight line segment";
+
+    public BoundingBox Boundingbox
+    {
+      get
+      {
+        var box = BoundingBox.Empty;
+        box.Union(m_value.From);
+        box.Union(m_value.To);
+        return box;
+      }
+    }
 
     public override IGH_Goo Duplicate() => new GH_Line(m_value);
 

@@ -4,7 +4,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Plane : GH_Goo<Plane>
+  public class GH_Plane : GH_Goo<Plane>, IGH_GeometricGoo
   {
     public GH_Plane() { }
 
@@ -17,6 +17,9 @@ namespace Grasshopper.Kernel.Types
     public override string TypeName => "Plane";
 
     public override string TypeDescription => "A 3D plane";
+
+    /// <summary>A plane has no extent: the box of its origin.</summary>
+    public BoundingBox Boundingbox => m_value.IsValid ? new BoundingBox(m_value.Origin, m_value.Origin) : BoundingBox.Empty;
 
     public override IGH_Goo Duplicate() => new GH_Plane(m_value);
 

@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-  public class GH_Point : GH_Goo<Point3d>
+  public class GH_Point : GH_Goo<Point3d>, IGH_GeometricGoo
   {
     public GH_Point() { }
 
@@ -16,6 +16,8 @@ namespace Grasshopper.Kernel.Types
     public override string TypeName => "Point";
 
     public override string TypeDescription => "A 3D point";
+
+    public BoundingBox Boundingbox => m_value.IsValid ? new BoundingBox(m_value, m_value) : BoundingBox.Empty;
 
     public override IGH_Goo Duplicate() => new GH_Point(m_value);
 

@@ -14,6 +14,7 @@ namespace Grasshopper.Kernel
     public virtual Guid Id => (Assembly ?? GetType().Assembly).ManifestModule.ModuleVersionId;
     public virtual string AuthorName => string.Empty;
     public virtual string AuthorContact => string.Empty;
+    public virtual GH_LibraryLicense License => GH_LibraryLicense.unset;
     public virtual string Version => (Assembly ?? GetType().Assembly).GetName().Version?.ToString() ?? string.Empty;
     public virtual string AssemblyVersion => (Assembly ?? GetType().Assembly).GetName().Version?.ToString() ?? string.Empty;
 

@@ -76,6 +76,16 @@ namespace Grasshopper.Kernel
 
       public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_GenericObject(), name, nickname, description, access);
 
+      public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Box(), name, nickname, description, access);
+
+      public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Rectangle(), name, nickname, description, access);
+
+      public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access, Rectangle3d @default) => AddDefault(new Param_Rectangle(), name, nickname, description, access, @default);
+
+      public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
+
+      public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
+
       int AddDefault(IGH_PersistentParam parameter, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
       {
         var index = AddParameter(parameter, name, nickname, description, access);

@@ -28,6 +28,22 @@ namespace Grasshopper.Kernel
 
     protected virtual void AfterSolveInstance() { }
 
+    /// <summary>The text shown under the component on the canvas.</summary>
+    public string Message { get; set; }
+
+    /// <summary>Items the component adds to its context menu.</summary>
+    protected virtual void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu) { }
+
+    /// <summary>Drops the outputs; solves again on the inputs it has when recompute is set.</summary>
+    public void ExpireSolution(bool recompute)
+    {
+      if (recompute)
+        ComputeData();
+      else
+        foreach (var output in Params.Output)
+          output.ClearData();
+    }
+
     /// <summary>The active document's absolute tolerance.</summary>
     public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
 

@@ -158,6 +158,39 @@ namespace Grasshopper.Kernel
       return false;
     }
 
+    public static bool ToBox(object data, ref Box target, GH_Conversion conversion)
+    {
+      data = Unwrap(data);
+      switch (data)
+      {
+        case Box b when Primary(conversion): target = b; return true;
+        case BoundingBox bb when Secondary(conversion) && bb.IsValid: target = new Box(bb); return true;
+      }
+      return false;
+    }
+
+    public static bool ToRectangle3d(object data, ref Rectangle3d target, GH_Conversion conversion)
+    {
+      data = Unwrap(data);
+      if (data is Rectangle3d r && Primary(conversion))
+      {
+        target = r;
+        return true;
+      }
+      return false;
+    }
+
+    public static bool ToMesh(object data, ref Mesh target, GH_Conversion conversion)
+    {
+      data = Unwrap(data);
+      if (data is Mesh m && Primary(conversion))
+      {
+        target = m;
+        return true;
+      }
+      return false;
+    }
+
     public static bool ToInterval(object data, ref Interval target, GH_Conversion conversion)
     {
       data = Unwrap(data);

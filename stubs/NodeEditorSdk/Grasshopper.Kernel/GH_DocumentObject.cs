@@ -32,5 +32,21 @@ namespace Grasshopper.Kernel
     public Bitmap Icon_24x24 => Icon;
 
     public override string ToString() => $"{Name} ({NickName})";
+
+    /// <summary>Adds an item to a context menu: its text, click handler, and whether it is enabled and checked.</summary>
+    public static System.Windows.Forms.ToolStripMenuItem Menu_AppendItem(System.Windows.Forms.ToolStrip menu, string text, EventHandler click, bool enabled, bool @checked)
+    {
+      var item = new System.Windows.Forms.ToolStripMenuItem(text) { Enabled = enabled, Checked = @checked };
+      if (click != null)
+        item.Click += click;
+      menu.Items.Add(item);
+      return item;
+    }
+
+    /// <summary>Writes the object's own items into a saved definition.</summary>
+    public virtual bool Write(GH_IO.Serialization.GH_IWriter writer) => true;
+
+    /// <summary>Reads the object's own items back from a saved definition.</summary>
+    public virtual bool Read(GH_IO.Serialization.GH_IReader reader) => true;
   }
 }

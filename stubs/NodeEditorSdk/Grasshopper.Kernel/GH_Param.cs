@@ -19,6 +19,8 @@ namespace Grasshopper.Kernel
 
     public bool Optional { get; set; }
 
+    public bool MutableNickName { get; set; } = true;
+
     public Type Type => typeof(T);
 
     public virtual string TypeName => InstantiateT()?.TypeName ?? typeof(T).Name;
@@ -32,7 +34,7 @@ namespace Grasshopper.Kernel
     protected virtual T InstantiateT() => typeof(T).IsAbstract || typeof(T).GetConstructor(Type.EmptyTypes) == null ? null : (T)Activator.CreateInstance(typeof(T));
 
     /// <summary>data as T: itself, or a new T cast from it; null (and an error on this parameter) where no cast applies.</summary>
-    public T Cast(object data)
+    public virtual T Cast(object data)
     {
       if (data is T goo)
         return goo;

@@ -163,8 +163,11 @@ namespace Grasshopper.Kernel
       if (paramIndex < 0 || paramIndex >= Outputs.Count || tree == null)
         return false;
       foreach (var path in tree.Paths)
+      {
+        Outputs[paramIndex].VolatileData.EnsurePath(path);
         foreach (var item in tree.Branch(path))
           Outputs[paramIndex].AddVolatileData(path, -1, item);
+      }
       return true;
     }
 
@@ -179,5 +182,13 @@ namespace Grasshopper.Kernel
     }
 
     public void AbortComponentSolution() => m_abort = true;
+
+    public GH_Path ParameterTargetPath(int paramIndex) => paramIndex >= 0 && paramIndex < Outputs.Count ? OutputPath(Outputs[paramIndex]) : m_path;
+
+    public int Util_CountNullRefs<T>(List<T> L) => L == null ? 0 : L.Count(item => item == null);
+
+    public int Util_CountNonNullRefs<T>(List<T> L) => L == null ? 0 : L.Count(item => item != null);
+
+    public List<T> Util_RemoveNullRefs<T>(List<T> L) => L == null ? new List<T>() : L.Where(item => item != null).ToList();
   }
 }

@@ -23,5 +23,11 @@ namespace Grasshopper.Kernel
     bool SetDataTree(int paramIndex, IGH_DataTree tree);
     bool SetDataTree(int paramIndex, IGH_Structure tree);
     void AbortComponentSolution();
+    /// <summary>The path the current iteration's data go to in an output.</summary>
+    GH_Path ParameterTargetPath(int paramIndex);
+    int Util_CountNullRefs<T>(List<T> L);
+    int Util_CountNonNullRefs<T>(List<T> L);
+    /// <summary>A copy of the list without its nulls.</summary>
+    List<T> Util_RemoveNullRefs<T>(List<T> L);
   }
 }

@@ -8,6 +8,8 @@ namespace Grasshopper.Kernel
   {
     GH_ParamAccess Access { get; set; }
     bool Optional { get; set; }
+    /// <summary>Whether a user may rename the parameter.</summary>
+    bool MutableNickName { get; set; }
     Type Type { get; }
     string TypeName { get; }
     IGH_Structure VolatileData { get; }

@@ -1,0 +1,53 @@
+// Stand-in for the host SDK's poly curve: curves joined end to end; segment i spans the domain [i, i + 1].
+using System.Collections.Generic;
+
+namespace Rhino.Geometry
+{
+  public class PolyCurve : Curve
+  {
+    readonly List<Curve> m_segments = new List<Curve>();
+
+    public int SegmentCount => m_segments.Count;
+
+    public Curve SegmentCurve(int index) => m_segments[index];
+
+    public bool Append(Curve curve)
+    {
+      if (curve == null)
+        return false;
+      m_segments.Add(curve.DuplicateCurve());
+      return true;
+    }
+
+    public override Point3d PointAtStart => m_segments.Count > 0 ? m_segments[0].PointAtStart : Point3d.Unset;
+
+    public override Point3d PointAtEnd => m_segments.Count > 0 ? m_segments[m_segments.Count - 1].PointAtEnd : Point3d.Unset;
+
+    public override Interval Domain { get => m_segments.Count > 0 ? new Interval(0, m_segments.Count) : Interval.Unset; set { } }
+
+    public override Point3d PointAt(double t)
+    {
+      if (m_segments.Count == 0)
+        return Point3d.Unset;
+      var i = System.Math.Max(0, System.Math.Min(m_segments.Count - 1, (int)System.Math.Floor(t)));
+      var segment = m_segments[i];
+      return segment.PointAt(segment.Domain.ParameterAt(t - i));
+    }
+
+    public override Curve DuplicateCurve()
+    {
+      var copy = new PolyCurve();
+      foreach (var segment in m_segments)
+        copy.Append(segment);
+      return copy;
+    }
+
+    public override bool Transform(Transform xform)
+    {
+      var ok = true;
+      foreach (var segment in m_segments)
+        ok &= segment.Transform(xform);
+      return ok;
+    }
+  }
+}

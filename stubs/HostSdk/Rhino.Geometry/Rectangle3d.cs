@@ -1,0 +1,30 @@
+// Stand-in for the host SDK's rectangle value: a plane and two intervals along its axes.
+using System;
+
+namespace Rhino.Geometry
+{
+  public struct Rectangle3d
+  {
+    public Plane Plane;
+    public Interval X, Y;
+
+    public Rectangle3d(Plane plane, Interval width, Interval height)
+    {
+      Plane = plane; X = width; Y = height;
+    }
+
+    public static Rectangle3d Unset => new Rectangle3d(Plane.Unset, Interval.Unset, Interval.Unset);
+
+    public bool IsValid => Plane.IsValid && X.IsValid && Y.IsValid;
+
+    public double Width => Math.Abs(X.Length);
+
+    public double Height => Math.Abs(Y.Length);
+
+    /// <summary>Corners counter-clockwise from (X.T0, Y.T0).</summary>
+    public Point3d Corner(int index) =>
+      Plane.PointAt(index == 1 || index == 2 ? X.T1 : X.T0, index >= 2 ? Y.T1 : Y.T0);
+
+    public override string ToString() => FormattableString.Invariant($"Rectangle {Corner(0)} to {Corner(2)}");
+  }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the node editor's Brep goo, with its casts: brep.
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+  public class GH_Brep : GH_Goo<Brep>, IGH_GeometricGoo
+  {
+    public GH_Brep() { }
+
+    public GH_Brep(Brep brep) : base(brep) { }
+
+    public GH_Brep(GH_Brep other) : base(other) { }
+
+    public override bool IsValid => m_value != null;
+
+    public override string TypeName => "Brep";
+
+    public override string TypeDescription => "A boundary representation";
+
+    /// <summary>A brep's extent is the kernel's to find: empty.</summary>
+    public BoundingBox Boundingbox => BoundingBox.Empty;
+
+    public override IGH_Goo Duplicate() => new GH_Brep(m_value);
+
+    public override string ToString() => m_value == null ? "Null Brep" : "Brep";
+
+    public override bool CastFrom(object source)
+    {
+      if (!((source is IGH_Goo goo ? goo.ScriptVariable() : source) is Brep brep))
+        return false;
+      m_value = brep;
+      return true;
+    }
+  }
+}

@@ -1,0 +1,52 @@
+// Stand-in for the node editor's Mesh goo, with its casts: mesh.
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+  public class GH_Mesh : GH_Goo<Mesh>, IGH_GeometricGoo
+  {
+    public GH_Mesh() { }
+
+    public GH_Mesh(Mesh mesh) : base(mesh) { }
+
+    public GH_Mesh(GH_Mesh other) : base(other) { }
+
+    public override bool IsValid => m_value != null && m_value.Vertices.Count > 0 && m_value.Faces.Count > 0;
+
+    public override string TypeName => "Mesh";
+
+    public override string TypeDescription => "A polygon mesh";
+
+    public BoundingBox Boundingbox
+    {
+      get
+      {
+        var box = BoundingBox.Empty;
+        if (m_value != null)
+          foreach (var v in m_value.Vertices)
+            box.Union(new Point3d(v));
+        return box;
+      }
+    }
+
+    public override IGH_Goo Duplicate()
+    {
+      if (m_value == null)
+        return new GH_Mesh();
+      var copy = new Mesh();
+      copy.Append(m_value);
+      return new GH_Mesh(copy);
+    }
+
+    public override string ToString() => m_value == null ? "Null Mesh" : $"Mesh ({m_value.Vertices.Count} vertices, {m_value.Faces.Count} faces)";
+
+    public override bool CastFrom(object source)
+    {
+      var value = m_value;
+      if (!GH_Convert.ToMesh(source, ref value, GH_Conversion.Both))
+        return false;
+      m_value = value;
+      return true;
+    }
+  }
+}

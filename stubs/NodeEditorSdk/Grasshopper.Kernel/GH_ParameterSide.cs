@@ -1,0 +1,9 @@
+// Stand-in for the node editor's side of a component: inputs or outputs.
+namespace Grasshopper.Kernel
+{
+  public enum GH_ParameterSide
+  {
+    Input,
+    Output,
+  }
+}
