@@ -1,6 +1,7 @@
 // The host's syntax for values typed on its command line (see README): branches split by '|', items by ';'
 // (outside parentheses); an item is a number, an integer, true/false, a point x,y,z, line(a;b),
-// polyline(a;b;…), interval(a,b), rgb(r,g,b), or else text.
+// polyline(a;b;…), interval(a,b), rgb(r,g,b), plane(origin[;x axis;y axis]), box(corner;corner),
+// rectangle(corner;corner) (parallel to world XY), mesh(vertex;…;f a,b,c[,d];…), or else text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -55,6 +56,19 @@ namespace Host
             return new LineCurve(points[0], points[1]);
           case "polyline" when points.Count >= 2 && points.All(p => p.IsValid):
             return new PolylineCurve(points);
+          case "plane" when points.Count == 1 && points[0].IsValid:
+            return new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis);
+          case "plane" when points.Count == 3 && points.All(p => p.IsValid):
+            return new Plane(points[0], (Vector3d)points[1], (Vector3d)points[2]);
+          case "box" when points.Count == 2 && points.All(p => p.IsValid):
+            var box = BoundingBox.Empty;
+            box.Union(points[0]);
+            box.Union(points[1]);
+            return new Box(box);
+          case "rectangle" when points.Count == 2 && points.All(p => p.IsValid):
+            return new Rectangle3d(new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis), new Interval(0, points[1].X - points[0].X), new Interval(0, points[1].Y - points[0].Y));
+          case "mesh":
+            return Mesh(Split(inner, ';')) ?? (object)text;
           case "interval":
             var bounds = inner.Split(',', ';');
             if (bounds.Length == 2 && double.TryParse(bounds[0], NumberStyles.Float, Invariant, out var a) && double.TryParse(bounds[1], NumberStyles.Float, Invariant, out var b))
@@ -77,6 +91,28 @@ namespace Host
       if (Point3d.TryParse(text, out var point))
         return point;
       return text;
+    }
+
+    /// <summary>A mesh from its vertices (x,y,z) and faces (f a,b,c or f a,b,c,d, vertex indices); null when one is wrong.</summary>
+    static Mesh Mesh(List<string> items)
+    {
+      var mesh = new Mesh();
+      foreach (var item in items)
+      {
+        if (item.StartsWith("f"))
+        {
+          var corners = item.Substring(1).Split(',').Select(c => int.TryParse(c.Trim(), out var i) ? i : -1).ToArray();
+          if ((corners.Length != 3 && corners.Length != 4) || corners.Any(i => i < 0 || i >= mesh.Vertices.Count))
+            return null;
+          mesh.Faces.AddFace(corners[0], corners[1], corners[2], corners[corners.Length - 1]);
+        }
+        else if (Point3d.TryParse(item, out var vertex))
+          mesh.Vertices.Add(vertex);
+        else
+          return null;
+      }
+      mesh.Normals.ComputeNormals();
+      return mesh;
     }
 
     /// <summary>A value as the output lists it.</summary>

@@ -17,7 +17,7 @@ namespace Grasshopper.Kernel.Types
 
     public override string TypeDescription => "A curve";
 
-    public override string ToString() => m_value == null ? "Null Curve" : m_value is PolylineCurve polyline ? "PolylineCurve " + string.Join(" ", polyline.ToPolyline()) : $"{m_value.GetType().Name} {m_value.PointAtStart} to {m_value.PointAtEnd}";
+    public override string ToString() => m_value == null ? "Null Curve" : m_value is PolylineCurve polyline ? "PolylineCurve " + string.Join(" ", polyline.ToPolyline()) : m_value is PolyCurve poly ? $"PolyCurve of {poly.SegmentCount} segments {poly.PointAtStart} to {poly.PointAtEnd}" : $"{m_value.GetType().Name} {m_value.PointAtStart} to {m_value.PointAtEnd}";
 
     /// <summary>The box of a line's or polyline's points; other curves' extent is the kernel's to find: empty.</summary>
     public BoundingBox Boundingbox

@@ -1,4 +1,5 @@
 // Stand-in for the node editor's Mesh goo, with its casts: mesh.
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
@@ -38,7 +39,10 @@ namespace Grasshopper.Kernel.Types
       return new GH_Mesh(copy);
     }
 
-    public override string ToString() => m_value == null ? "Null Mesh" : $"Mesh ({m_value.Vertices.Count} vertices, {m_value.Faces.Count} faces)";
+    /// <summary>The counts, then the vertices and the faces (as vertex indices).</summary>
+    public override string ToString() => m_value == null ? "Null Mesh" :
+      $"Mesh ({m_value.Vertices.Count} vertices, {m_value.Faces.Count} faces) v {string.Join("; ", m_value.Vertices.Select(v => new Point3d(v)))}"
+      + $" f {string.Join("; ", m_value.Faces.Select(f => f.IsQuad ? $"{f.A},{f.B},{f.C},{f.D}" : $"{f.A},{f.B},{f.C}"))}";
 
     public override bool CastFrom(object source)
     {

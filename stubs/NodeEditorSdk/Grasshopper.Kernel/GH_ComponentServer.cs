@@ -49,11 +49,16 @@ namespace Grasshopper.Kernel
       return true;
     }
 
-    /// <summary>The proxy of a component by name or nickname (exact first, then ignoring case).</summary>
+    /// <summary>
+    /// The proxy of a component by name or nickname (exact first, then ignoring case; a shown component before a
+    /// hidden one of the same name), or by its id.
+    /// </summary>
     public IGH_ObjectProxy FindObjectByName(string name)
     {
-      return m_proxies.FirstOrDefault(p => p.Name == name || p.NickName == name)
-        ?? m_proxies.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.NickName, name, StringComparison.OrdinalIgnoreCase));
+      var proxies = m_proxies.OrderBy(p => (p.Exposure & GH_Exposure.hidden) == GH_Exposure.hidden).ToList();
+      return proxies.FirstOrDefault(p => p.Name == name || p.NickName == name)
+        ?? proxies.FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.NickName, name, StringComparison.OrdinalIgnoreCase))
+        ?? (Guid.TryParse(name, out var id) ? EmitObjectProxy(id) : null);
     }
 
     public IGH_ObjectProxy EmitObjectProxy(Guid id) => m_proxies.FirstOrDefault(p => p.Guid == id);
