@@ -13,6 +13,23 @@ namespace Rhino.Geometry.Collections
 
     public int Add(Point3d point) => Add(point.X, point.Y, point.Z);
 
+    /// <summary>Setting the count adds vertices at the origin or drops the last ones.</summary>
+    public new int Count
+    {
+      get => base.Count;
+      set
+      {
+        if (value < base.Count)
+          RemoveRange(value, base.Count - value);
+        while (base.Count < value)
+          base.Add(new Point3f());
+      }
+    }
+
+    public bool UseDoublePrecisionVertices { get; set; }
+
+    public Point3d Point3dAt(int index) => this[index];
+
     internal Mesh Owner;
 
     /// <summary>Sets the vertex at index; an index one past the end appends.</summary>

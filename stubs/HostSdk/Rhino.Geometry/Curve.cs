@@ -122,5 +122,8 @@ namespace Rhino.Geometry
       maxDistance = maxDistanceParameterA = maxDistanceParameterB = minDistance = minDistanceParameterA = minDistanceParameterB = RhinoMath.UnsetValue;
       return false;
     }
+
+    /// <summary>Answered by the curve kinds that have a closed form.</summary>
+    public virtual bool IsLinear(double tolerance) => false;
   }
 }

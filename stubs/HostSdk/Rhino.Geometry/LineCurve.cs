@@ -49,6 +49,8 @@ namespace Rhino.Geometry
       return true;
     }
 
+    public override bool IsLinear(double tolerance) => true;
+
     public override bool Transform(Transform xform)
     {
       Line = new Line(xform * Line.From, xform * Line.To);

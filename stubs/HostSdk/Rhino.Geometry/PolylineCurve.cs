@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's polyline curve: segment i spans the parameters [i, i + 1].
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Geometry
 {
@@ -111,6 +112,15 @@ namespace Rhino.Geometry
         }
       }
       return m_points.Count > 1;
+    }
+
+    /// <summary>True when every point lies within the tolerance of the line through the ends.</summary>
+    public override bool IsLinear(double tolerance)
+    {
+      var d = PointAtEnd - PointAtStart;
+      if (!d.Unitize())
+        return false;
+      return m_points.All(p => { var v = p - PointAtStart; return (v - d * (v * d)).Length <= tolerance; });
     }
 
     public override Curve DuplicateCurve() => new PolylineCurve(m_points);

@@ -14,7 +14,10 @@ namespace Grasshopper.Kernel
     {
       RegisterInputParams(new GH_InputParamManager(this));
       RegisterOutputParams(new GH_OutputParamManager(this));
+      CreateAttributes();
     }
+
+    public override void CreateAttributes() => m_attributes = new Attributes.GH_ComponentAttributes(this);
 
     public GH_ComponentParamServer Params { get; } = new GH_ComponentParamServer();
 
@@ -45,7 +48,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>The active document's absolute tolerance.</summary>
-    public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.001;
+    public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.01;
 
     public static double DocumentAngleTolerance() => RhinoDoc.ActiveDoc?.ModelAngleToleranceRadians ?? Math.PI / 180;
 
