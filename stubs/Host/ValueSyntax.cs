@@ -1,7 +1,8 @@
 // The host's syntax for values typed on its command line (see README): branches split by '|', items by ';'
 // (outside parentheses); an item is a number, an integer, true/false, a point x,y,z, line(a;b),
-// polyline(a;b;…), interval(a,b), rgb(r,g,b), plane(origin[;x axis;y axis]), box(corner;corner),
-// rectangle(corner;corner) (parallel to world XY), mesh(vertex;…;f a,b,c[,d];…), or else text.
+// polyline(a;b;…), circle(centre;radius), arc(start;interior;end), interval(a,b), rgb(r,g,b),
+// plane(origin[;x axis;y axis]), box(corner;corner), rectangle(corner;corner) (parallel to world XY),
+// mesh(vertex;…;f a,b,c[,d];…), or else text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -69,6 +70,10 @@ namespace Host
             return new Rectangle3d(new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis), new Interval(0, points[1].X - points[0].X), new Interval(0, points[1].Y - points[0].Y));
           case "mesh":
             return Mesh(Split(inner, ';')) ?? (object)text;
+          case "circle" when points.Count == 2 && points[0].IsValid && double.TryParse(Split(inner, ';')[1], NumberStyles.Float, Invariant, out var radius):
+            return new ArcCurve(new Circle(points[0], radius));
+          case "arc" when points.Count == 3 && points.All(p => p.IsValid):
+            return new ArcCurve(new Arc(points[0], points[1], points[2]));
           case "interval":
             var bounds = inner.Split(',', ';');
             if (bounds.Length == 2 && double.TryParse(bounds[0], NumberStyles.Float, Invariant, out var a) && double.TryParse(bounds[1], NumberStyles.Float, Invariant, out var b))

@@ -30,6 +30,33 @@ namespace Rhino.Geometry
         Angle += 2 * Math.PI;
     }
 
+    /// <summary>The arc along a circle from its start over angleRadians.</summary>
+    public Arc(Circle circle, double angleRadians)
+    {
+      Plane = circle.Plane;
+      Radius = circle.Radius;
+      Angle = angleRadians;
+    }
+
+    public static Arc Unset => new Arc { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue, Angle = RhinoMath.UnsetValue };
+
+    public double Length => Radius * Angle;
+
+    /// <summary>The unit tangent at an angle from the start.</summary>
+    public Vector3d TangentAt(double t) => Plane.XAxis * -Math.Sin(t) + Plane.YAxis * Math.Cos(t);
+
+    /// <summary>The angle (in [0, Angle]) of the arc point closest to testPoint.</summary>
+    public double ClosestParameter(Point3d testPoint)
+    {
+      var v = testPoint - Plane.Origin;
+      var t = Math.Atan2(v * Plane.YAxis, v * Plane.XAxis);
+      if (t < 0)
+        t += 2 * Math.PI;
+      if (t <= Angle)
+        return t;
+      return testPoint.DistanceTo(StartPoint) <= testPoint.DistanceTo(EndPoint) ? 0 : Angle;
+    }
+
     public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0 && Angle > 0;
 
     public Point3d Center => Plane.Origin;
