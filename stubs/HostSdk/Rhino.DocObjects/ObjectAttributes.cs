@@ -9,6 +9,22 @@ namespace Rhino.DocObjects
 
     public System.Guid ObjectId { get; set; }
 
-    public ObjectAttributes Duplicate() => (ObjectAttributes)MemberwiseClone();
+    public ObjectMode Mode { get; set; }
+
+    public bool Visible => Mode != ObjectMode.Hidden;
+
+    public Custom.UserDataList UserData { get; private set; } = new Custom.UserDataList();
+
+    /// <summary>A copy, with copies of the user data.</summary>
+    public ObjectAttributes Duplicate()
+    {
+      var copy = (ObjectAttributes)MemberwiseClone();
+      copy.UserData = new Custom.UserDataList();
+      UserData.CopyTo(copy.UserData);
+      return copy;
+    }
+
+    /// <summary>Attributes carry nothing placed in space here, so moving them changes nothing.</summary>
+    public bool Transform(Geometry.Transform xform) => true;
   }
 }

@@ -9,6 +9,8 @@ namespace Rhino.Geometry
 
     public Brep CapPlanarHoles(double tolerance) => null;
 
+    public void Flip() { }
+
     public override bool Transform(Transform xform) => false;
   }
 }

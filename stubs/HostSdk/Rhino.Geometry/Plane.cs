@@ -53,14 +53,17 @@ namespace Rhino.Geometry
       return IsValid;
     }
 
-    /// <summary>Moves the origin and turns the axes by the transform.</summary>
+    /// <summary>Moves the origin and turns the axes (kept unit length) with the transform.</summary>
     public bool Transform(Transform xform)
     {
-      if (!IsValid)
-        return false;
-      var origin = xform * Origin;
-      this = new Plane(origin, (xform * (Origin + XAxis)) - origin, (xform * (Origin + YAxis)) - origin);
-      return IsValid;
+      var x = Origin + XAxis;
+      var y = Origin + YAxis;
+      var z = Origin + ZAxis;
+      Origin = xform * Origin;
+      XAxis = xform * x - Origin;
+      YAxis = xform * y - Origin;
+      ZAxis = xform * z - Origin;
+      return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
     }
   }
 }

@@ -32,6 +32,8 @@ namespace Rhino.Geometry
       return true;
     }
 
+    public void Transform(Transform xform) => this = xform * this;
+
     public double DistanceTo(Point3d other) => (this - other).Length;
 
     public double DistanceToSquared(Point3d other) => (this - other) * (this - other);
@@ -52,7 +54,5 @@ namespace Rhino.Geometry
     public override bool Equals(object obj) => obj is Point3d p && p == this;
     public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() * 7 ^ Z.GetHashCode() * 13;
     public override string ToString() => FormattableString.Invariant($"{X},{Y},{Z}");
-
-    public void Transform(Transform xform) => this = xform * this;
   }
 }

@@ -125,6 +125,8 @@ namespace Rhino.Geometry
 
     public override Curve DuplicateCurve() => new PolylineCurve(m_points);
 
+    public override GeometryBase Duplicate() => new PolylineCurve(m_points);
+
     public override bool Transform(Transform xform)
     {
       for (int i = 0; i < m_points.Count; i++)

@@ -24,6 +24,9 @@ namespace Rhino.UI
       RhinoApp.WriteLine(message);
     }
 
+    public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon,
+      ShowMessageDefaultButton defaultButton, ShowMessageOptions options, ShowMessageMode mode) => ShowMessage(message, title, buttons, icon);
+
     public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
     {
       RhinoApp.WriteLine($"[{title}] {message}");
