@@ -10,6 +10,5 @@ namespace Rhino.Geometry.Intersect
     public Point3d PointA { get; internal set; }
     public Point3d PointB { get; internal set; }
     public double ParameterA { get; internal set; }
-    public double ParameterB { get; internal set; }
   }
 }

@@ -9,8 +9,6 @@ namespace Rhino.Geometry
 
     public int SegmentCount => m_segments.Count;
 
-    public Curve SegmentCurve(int index) => m_segments[index];
-
     public bool Append(Curve curve)
     {
       if (curve == null)

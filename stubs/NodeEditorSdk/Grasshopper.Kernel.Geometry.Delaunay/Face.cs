@@ -5,7 +5,7 @@ namespace Grasshopper.Kernel.Geometry.Delaunay
   {
     public int A, B, C;
 
-    public Face(int a, int b, int c)
+    internal Face(int a, int b, int c)
     {
       A = a; B = b; C = c;
     }

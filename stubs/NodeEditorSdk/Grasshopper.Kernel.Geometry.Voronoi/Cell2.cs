@@ -9,7 +9,7 @@ namespace Grasshopper.Kernel.Geometry.Voronoi
   public class Cell2
   {
     /// <summary>The site.</summary>
-    public Node2 M;
+    internal Node2 M;
 
     /// <summary>The corners of the cell.</summary>
     public List<Node2> C;

@@ -17,8 +17,8 @@ namespace Grasshopper.Kernel.Geometry
       x_min = x0; x_max = x1; y_min = y0; y_max = y1;
     }
 
-    public double x_mid => 0.5 * (x_min + x_max);
-    public double y_mid => 0.5 * (y_min + y_max);
+    internal double x_mid => 0.5 * (x_min + x_max);
+    internal double y_mid => 0.5 * (y_min + y_max);
 
     /// <summary>Squared distance from (x, y) to this leaf's rectangle (0 inside).</summary>
     internal double DistanceSquared(double x, double y)

@@ -17,11 +17,11 @@ namespace Grasshopper.Kernel.Geometry
       IndexList = new List<int>();
     }
 
-    public Node3 Node { get; }
-    public int Index { get; }
-    public int Maximum { get; }
-    public double MinRadius { get; }
-    public double MaxRadius { get; }
+    internal Node3 Node { get; }
+    internal int Index { get; }
+    internal int Maximum { get; }
+    internal double MinRadius { get; }
+    internal double MaxRadius { get; }
 
     /// <summary>Indices of the nodes found, nearest first.</summary>
     public List<int> IndexList { get; }
