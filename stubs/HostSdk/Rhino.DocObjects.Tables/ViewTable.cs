@@ -1,10 +1,17 @@
-// Stand-in for the host SDK's view table: one view; this host draws nothing, so a redraw does nothing.
+// Stand-in for the host SDK's view table: one view, "Top", a plan view of the world XY plane; this host draws
+// nothing, so a redraw does nothing.
 using Rhino.Display;
 
 namespace Rhino.DocObjects.Tables
 {
   public class ViewTable
   {
+    internal ViewTable(RhinoDoc doc)
+    {
+      ActiveView.Title = "Top";
+      ActiveView.ActiveViewport.Document = doc;
+    }
+
     public RhinoView ActiveView { get; } = new RhinoView();
 
     public void Redraw() { }

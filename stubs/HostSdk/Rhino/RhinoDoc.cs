@@ -19,7 +19,10 @@ namespace Rhino
       g_open[RuntimeSerialNumber] = this;
       Objects = new DocObjects.Tables.ObjectTable(this);
       InstanceDefinitions = new DocObjects.Tables.InstanceDefinitionTable(this);
+      Views = new DocObjects.Tables.ViewTable(this);
     }
+
+    public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
 
     public static RhinoDoc ActiveDoc
     {
@@ -47,7 +50,7 @@ namespace Rhino
 
     public DocObjects.Tables.InstanceDefinitionTable InstanceDefinitions { get; }
 
-    public DocObjects.Tables.ViewTable Views { get; } = new DocObjects.Tables.ViewTable();
+    public DocObjects.Tables.ViewTable Views { get; }
 
     public DocObjects.Tables.DimStyleTable DimStyles { get; } = new DocObjects.Tables.DimStyleTable();
 
