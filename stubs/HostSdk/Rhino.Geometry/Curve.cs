@@ -61,7 +61,7 @@ namespace Rhino.Geometry
       return false;
     }
 
-    public virtual Curve DuplicateCurve() => (Curve)MemberwiseClone();
+    public Curve DuplicateCurve() => (Curve)Duplicate();
 
     public double[] DivideByCount(int segmentCount, bool includeEnds) => DivideByCount(segmentCount, includeEnds, out _);
 

@@ -32,7 +32,7 @@ namespace Rhino.Geometry
       return segment.PointAt(segment.Domain.ParameterAt(t - i));
     }
 
-    public override Curve DuplicateCurve()
+    public override GeometryBase Duplicate()
     {
       var copy = new PolyCurve();
       foreach (var segment in m_segments)

@@ -123,8 +123,6 @@ namespace Rhino.Geometry
       return m_points.All(p => { var v = p - PointAtStart; return (v - d * (v * d)).Length <= tolerance; });
     }
 
-    public override Curve DuplicateCurve() => new PolylineCurve(m_points);
-
     public override GeometryBase Duplicate() => new PolylineCurve(m_points);
 
     public override bool Transform(Transform xform)

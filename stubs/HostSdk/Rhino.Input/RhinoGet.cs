@@ -1,5 +1,5 @@
-// Stand-in for the host SDK's one-call prompts, made of the prompt classes or reading the command line; a file
-// dialog reads the file name from the command line.
+// Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
+// the command line.
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;

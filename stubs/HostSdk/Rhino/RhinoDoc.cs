@@ -36,17 +36,9 @@ namespace Rhino
       }
     }
 
-    /// <summary>Whether the document is open for work (this host has no documents that are being loaded or closed).</summary>
-    public bool IsAvailable => true;
-
-    /// <summary>The open documents.</summary>
-    public static RhinoDoc[] OpenDocuments() => g_open.Values.ToArray();
-
     public bool IsHeadless { get; }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
-
-    public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
 
     public DocObjects.Tables.InstanceDefinitionTable InstanceDefinitions { get; }
 
@@ -58,6 +50,12 @@ namespace Rhino
 
     /// <summary>The document's file name without its folder; null while it is untitled.</summary>
     public string Name { get; internal set; }
+
+    /// <summary>Whether the document is open for work (this host has no documents that are being loaded or closed).</summary>
+    public bool IsAvailable => true;
+
+    /// <summary>The documents open in this session.</summary>
+    public static RhinoDoc[] OpenDocuments() => g_open.Values.ToArray();
 
     public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => g_open.TryGetValue(serialNumber, out var doc) ? doc : null;
 
@@ -208,6 +206,8 @@ namespace Rhino
     /// <summary>The host has read a file into this document.</summary>
     internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
     #endregion
+
+    public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
 
     public double ModelAbsoluteTolerance { get; set; } = 0.01;
 
