@@ -13,6 +13,24 @@ namespace Rhino.Geometry
 
     public Point3d PointAt(double t) => From + (To - From) * t;
 
+    /// <summary>A line from a start point along a direction (to start + direction).</summary>
+    public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
+
+    public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
+
+    /// <summary>Both ends set and apart.</summary>
+    public bool IsValid => From.IsValid && To.IsValid && From != To;
+
+    public Vector3d UnitTangent
+    {
+      get
+      {
+        var d = Direction;
+        d.Unitize();
+        return d;
+      }
+    }
+
     public double FromX { get => From.X; set => From.X = value; }
     public double FromY { get => From.Y; set => From.Y = value; }
     public double FromZ { get => From.Z; set => From.Z = value; }

@@ -207,9 +207,9 @@ namespace Rhino
     internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
     #endregion
 
-    public double ModelAbsoluteTolerance { get; set; } = 0.01;
-
     public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
+
+    public double ModelAbsoluteTolerance { get; set; } = 0.01;
 
     public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
