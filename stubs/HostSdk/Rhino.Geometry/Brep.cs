@@ -5,6 +5,10 @@ namespace Rhino.Geometry
   {
     Brep() { }
 
+    public bool IsSolid => false;
+
+    public Brep CapPlanarHoles(double tolerance) => null;
+
     public void Flip() { }
 
     public override bool Transform(Transform xform) => false;

@@ -44,6 +44,15 @@ namespace Rhino.Geometry
 
     public override string ToString() => $"O({Origin}) Z({ZAxis})";
 
+    /// <summary>The plane coordinates of the point's projection onto the plane.</summary>
+    public bool ClosestParameter(Point3d testPoint, out double s, out double t)
+    {
+      var d = testPoint - Origin;
+      s = d * XAxis;
+      t = d * YAxis;
+      return IsValid;
+    }
+
     /// <summary>Moves the origin and turns the axes (kept unit length) with the transform.</summary>
     public bool Transform(Transform xform)
     {

@@ -1,4 +1,4 @@
-// Stand-in for the node editor file format's reader interface: named values of a chunk.
+// Stand-in for the node editor file format's reader interface: named values of a chunk a component reads back from a saved definition.
 using System;
 
 namespace GH_IO.Serialization

@@ -1,4 +1,4 @@
-// Stand-in for the node editor file format's writer interface: named values of a chunk.
+// Stand-in for the node editor file format's writer interface: named values of a chunk a component writes into a saved definition.
 using System;
 
 namespace GH_IO.Serialization

@@ -69,6 +69,17 @@ namespace Grasshopper.Kernel
       public int AddMatrixParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Matrix(), name, nickname, description, access);
 
       public int AddPathParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_StructurePath(), name, nickname, description, access);
+
+      public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Box(), name, nickname, description, access);
+
+      public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
+
+      public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Brep(), name, nickname, description, access);
+
+      public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Surface(), name, nickname, description, access);
+
+      /// <summary>Hides the output's preview on the canvas (there is none here).</summary>
+      public void HideParameter(int index) { }
     }
   }
 }

@@ -31,6 +31,17 @@ namespace Grasshopper.Kernel
 
     protected virtual void AfterSolveInstance() { }
 
+    /// <summary>Tells the listeners, drops the outputs; solves again on the inputs it has when recompute is set.</summary>
+    public override void ExpireSolution(bool recompute)
+    {
+      base.ExpireSolution(recompute);
+      if (recompute)
+        ComputeData();
+      else
+        foreach (var output in Params.Output)
+          output.ClearData();
+    }
+
     /// <summary>The active document's absolute tolerance.</summary>
     public static double DocumentTolerance() => RhinoDoc.ActiveDoc?.ModelAbsoluteTolerance ?? 0.01;
 

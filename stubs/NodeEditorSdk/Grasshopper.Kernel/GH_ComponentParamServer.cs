@@ -26,14 +26,6 @@ namespace Grasshopper.Kernel
       return true;
     }
 
-    public bool RegisterOutputParam(IGH_Param param) => RegisterOutputParam(param, Output.Count);
-
-    public bool RegisterOutputParam(IGH_Param param, int index)
-    {
-      Output.Insert(Math.Max(0, Math.Min(index, Output.Count)), param);
-      return true;
-    }
-
     public bool UnregisterInputParameter(IGH_Param param) => Input.Remove(param);
     public bool UnregisterInputParameter(IGH_Param param, bool isolate) => Input.Remove(param);
     public bool UnregisterOutputParameter(IGH_Param param) => Output.Remove(param);
@@ -71,6 +63,17 @@ namespace Grasshopper.Kernel
     public int IndexOfInputParam(string name) => IndexOf(Input, name);
 
     public int IndexOfOutputParam(string name) => IndexOf(Output, name);
+
+    public bool RegisterOutputParam(IGH_Param new_param) => RegisterOutputParam(new_param, Output.Count);
+
+    /// <summary>Inserts an output at index (at the end when index is past it).</summary>
+    public bool RegisterOutputParam(IGH_Param new_param, int index)
+    {
+      if (new_param == null || Output.Contains(new_param))
+        return false;
+      Output.Insert(index < 0 || index > Output.Count ? Output.Count : index, new_param);
+      return true;
+    }
 
     /// <summary>The index of a parameter by its name or nickname (exact first, then ignoring case); -1 when none.</summary>
     static int IndexOf(List<IGH_Param> list, string name)

@@ -56,17 +56,20 @@ namespace Grasshopper.Kernel
       return true;
     }
 
-    /// <summary>The proxy of a component by name or nickname (exact first, then ignoring case); objects shown in the toolbar before hidden (obsolete) ones.</summary>
+    /// <summary>The proxy of a component by name or nickname (exact first, then ignoring case; a shown component before a hidden one of the same name), or by its id.</summary>
     public IGH_ObjectProxy FindObjectByName(string name) => FindObjectsByName(name).FirstOrDefault();
 
-    /// <summary>Every proxy with this name or nickname: exact names, exact nicknames, then either ignoring case; shown objects before hidden ones.</summary>
+    /// <summary>Every proxy with this name or nickname: exact names, exact nicknames, then either ignoring case; shown objects before hidden ones. Failing that, the proxy whose id the text is.</summary>
     public List<IGH_ObjectProxy> FindObjectsByName(string name)
     {
       var ignoreCase = StringComparer.OrdinalIgnoreCase;
-      return m_proxies.Where(p => ignoreCase.Equals(p.Name, name) || ignoreCase.Equals(p.NickName, name))
+      var found = m_proxies.Where(p => ignoreCase.Equals(p.Name, name) || ignoreCase.Equals(p.NickName, name))
         .OrderBy(p => p.Name == name ? 0 : p.NickName == name ? 1 : 2)
         .ThenBy(p => p.Exposure == GH_Exposure.hidden)
         .ToList();
+      if (found.Count == 0 && Guid.TryParse(name, out var id) && EmitObjectProxy(id) is IGH_ObjectProxy proxy)
+        found.Add(proxy);
+      return found;
     }
 
     public IGH_ObjectProxy EmitObjectProxy(Guid id) => m_proxies.FirstOrDefault(p => p.Guid == id);

@@ -3,7 +3,7 @@ using System.Text;
 
 namespace Grasshopper.Kernel
 {
-  public class GH_StringPattern
+  public class GH_StringPattern : IGH_ParamNameConstructor
   {
     readonly string m_pool;
     readonly int m_maxLength;

@@ -1,8 +1,8 @@
-// Stand-in for the node editor SDK's legacy variable-parameter manager: names added parameters from its pattern.
+// Stand-in for the node editor SDK's legacy variable-parameter manager: keeps the naming scheme of added parameters it is handed.
 namespace Grasshopper.Kernel
 {
   public class GH_VariableParameterManager
   {
-    public GH_StringPattern NameConstructor { get; set; }
+    public IGH_ParamNameConstructor NameConstructor { get; set; }
   }
 }

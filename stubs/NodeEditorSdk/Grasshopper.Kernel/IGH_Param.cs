@@ -9,6 +9,7 @@ namespace Grasshopper.Kernel
   {
     GH_ParamAccess Access { get; set; }
     bool Optional { get; set; }
+    /// <summary>Whether a user may rename the parameter.</summary>
     bool MutableNickName { get; set; }
     IList<IGH_Param> Sources { get; }
     int SourceCount { get; }
