@@ -194,8 +194,8 @@ namespace Tests.Triangulation
     {
       var output = HostSession.Run("Solve \"Project Point\" P=0,0,10 \"G=mesh(-1,-1,0;1,-1,0;1,1,0;-1,1,0;f 0,1,2,3);plane(0,0,5)\"");
       Assert.Contains("Point (P) {0}: 1 item(s)\n  0,0,5\nIndex (I) {0}: 1 item(s)\n  1\n", output);
-      Assert.Contains("Point (P) {0}: 1 item(s)\n  <null>\nIndex (I) {0}: 1 item(s)\n  -1\n", HostSession.Run("Solve Project P=0,0,10 \"G=line(5,-1,5;5,1,5)\""));
-      Assert.Contains("Error: Projection direction vector must not be zero-length", HostSession.Run("Solve Project P=0,0,10 D=0,0,0 \"G=plane(0,0,5)\""));
+      Assert.Contains("Point (P) {0}: 1 item(s)\n  <null>\nIndex (I) {0}: 1 item(s)\n  -1\n", HostSession.Run("Solve \"Project Point\" P=0,0,10 \"G=line(5,-1,5;5,1,5)\""));
+      Assert.Contains("Error: Projection direction vector must not be zero-length", HostSession.Run("Solve \"Project Point\" P=0,0,10 D=0,0,0 \"G=plane(0,0,5)\""));
     }
 
     [Fact]

@@ -39,5 +39,26 @@ namespace Rhino.Geometry
     }
 
     public override string ToString() => FormattableString.Invariant($"Box {PointAt(0, 0, 0)} to {PointAt(1, 1, 1)}");
+
+    public static Box Unset => new Box(Plane.Unset, Interval.Unset, Interval.Unset, Interval.Unset);
+
+    /// <summary>The bottom corners counter-clockwise, then the top ones.</summary>
+    public Point3d[] GetCorners() => new[]
+    {
+      PointAt(0, 0, 0), PointAt(1, 0, 0), PointAt(1, 1, 0), PointAt(0, 1, 0),
+      PointAt(0, 0, 1), PointAt(1, 0, 1), PointAt(1, 1, 1), PointAt(0, 1, 1),
+    };
+
+    /// <summary>A box stays a box under similarities only (its plane moves, its sizes scale); false otherwise.</summary>
+    public bool Transform(Transform xform)
+    {
+      if (xform.SimilarityType == TransformSimilarityType.NotSimilarity)
+        return false;
+      var s = (xform * Vector3d.XAxis).Length;
+      X = new Interval(X.T0 * s, X.T1 * s); Y = new Interval(Y.T0 * s, Y.T1 * s); Z = new Interval(Z.T0 * s, Z.T1 * s);
+      return Plane.Transform(xform);
+    }
+
+    public Point3d Center => PointAt(0.5, 0.5, 0.5);
   }
 }

@@ -55,5 +55,15 @@ namespace Rhino.Geometry
       To = xform * To;
       return true;
     }
+
+    public Point3d ClosestPoint(Point3d testPoint, bool limitToFiniteSegment)
+    {
+      var d = Direction;
+      var l2 = d * d;
+      var t = l2 > 0 ? ((testPoint - From) * d) / l2 : 0;
+      if (limitToFiniteSegment)
+        t = System.Math.Max(0, System.Math.Min(1, t));
+      return PointAt(t);
+    }
   }
 }

@@ -65,5 +65,19 @@ namespace Rhino.Geometry
       ZAxis = xform * z - Origin;
       return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
     }
+
+    public static Plane WorldYZ => new Plane(Point3d.Origin, Vector3d.YAxis, Vector3d.ZAxis);
+
+    public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
+
+    public static bool operator !=(Plane a, Plane b) => !(a == b);
+
+    public override bool Equals(object obj) => obj is Plane p && p == this;
+
+    public override int GetHashCode() => Origin.GetHashCode() ^ ZAxis.GetHashCode();
+
+    public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
+
+    public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis);
   }
 }

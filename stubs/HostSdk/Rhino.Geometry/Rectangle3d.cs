@@ -26,5 +26,21 @@ namespace Rhino.Geometry
       Plane.PointAt(index == 1 || index == 2 ? X.T1 : X.T0, index >= 2 ? Y.T1 : Y.T0);
 
     public override string ToString() => FormattableString.Invariant($"Rectangle {Corner(0)} to {Corner(2)}");
+
+    public Rectangle3d(Plane plane, double width, double height) : this(plane, new Interval(0, width), new Interval(0, height)) { }
+
+    public double Area => Width * Height;
+
+    public Point3d Center => Plane.PointAt(X.Mid, Y.Mid);
+
+    /// <summary>A rectangle stays one under similarities only (its plane moves, its sizes scale); false otherwise.</summary>
+    public bool Transform(Transform xform)
+    {
+      if (xform.SimilarityType == TransformSimilarityType.NotSimilarity)
+        return false;
+      var s = (xform * Vector3d.XAxis).Length;
+      X = new Interval(X.T0 * s, X.T1 * s); Y = new Interval(Y.T0 * s, Y.T1 * s);
+      return Plane.Transform(xform);
+    }
   }
 }

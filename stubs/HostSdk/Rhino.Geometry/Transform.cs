@@ -157,5 +157,85 @@ namespace Rhino.Geometry
       xform.M20 = -n.Z * n.X; xform.M21 = -n.Z * n.Y; xform.M22 = 1 - n.Z * n.Z; xform.M23 = d * n.Z;
       return xform;
     }
+
+    /// <summary>A turn by angleRadians about the axis through center (right-hand rule).</summary>
+    public static Transform Rotation(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter)
+    {
+      var a = rotationAxis;
+      if (!a.Unitize())
+        return Identity;
+      double c = System.Math.Cos(angleRadians), s = System.Math.Sin(angleRadians), t = 1 - c;
+      var r = Identity;
+      r.M00 = t * a.X * a.X + c; r.M01 = t * a.X * a.Y - s * a.Z; r.M02 = t * a.X * a.Z + s * a.Y;
+      r.M10 = t * a.X * a.Y + s * a.Z; r.M11 = t * a.Y * a.Y + c; r.M12 = t * a.Y * a.Z - s * a.X;
+      r.M20 = t * a.X * a.Z - s * a.Y; r.M21 = t * a.Y * a.Z + s * a.X; r.M22 = t * a.Z * a.Z + c;
+      return Translation((Vector3d)rotationCenter) * r * Translation(-(Vector3d)rotationCenter);
+    }
+
+    /// <summary>The turn about center that takes the start direction onto the end direction.</summary>
+    public static Transform Rotation(Vector3d startDirection, Vector3d endDirection, Point3d rotationCenter)
+    {
+      var a = startDirection; var b = endDirection;
+      if (!a.Unitize() || !b.Unitize())
+        return Identity;
+      var axis = Vector3d.CrossProduct(a, b);
+      var angle = System.Math.Atan2(axis.Length, a * b);
+      if (axis.Length < 1e-12)
+      {
+        if (a * b > 0)
+          return Identity;
+        axis = new Plane(rotationCenter, a).XAxis;
+      }
+      return Rotation(angle, axis, rotationCenter);
+    }
+
+    /// <summary>Takes the first plane's frame onto the second's.</summary>
+    public static Transform PlaneToPlane(Plane plane0, Plane plane1) => ChangeBasis(plane1, Plane.WorldXY) * ChangeBasis(Plane.WorldXY, plane0);
+
+    /// <summary>Scales by separate factors along the plane's axes, about its origin.</summary>
+    public static Transform Scale(Plane plane, double xScaleFactor, double yScaleFactor, double zScaleFactor)
+    {
+      var s = Identity;
+      s.M00 = xScaleFactor; s.M11 = yScaleFactor; s.M22 = zScaleFactor;
+      return ChangeBasis(plane, Plane.WorldXY) * s * ChangeBasis(Plane.WorldXY, plane);
+    }
+
+    /// <summary>The reflection in the plane.</summary>
+    public static Transform Mirror(Plane mirrorPlane)
+    {
+      var n = mirrorPlane.ZAxis;
+      var d = 2 * ((Vector3d)mirrorPlane.Origin * n);
+      var m = Identity;
+      m.M00 = 1 - 2 * n.X * n.X; m.M01 = -2 * n.X * n.Y; m.M02 = -2 * n.X * n.Z; m.M03 = d * n.X;
+      m.M10 = -2 * n.Y * n.X; m.M11 = 1 - 2 * n.Y * n.Y; m.M12 = -2 * n.Y * n.Z; m.M13 = d * n.Y;
+      m.M20 = -2 * n.Z * n.X; m.M21 = -2 * n.Z * n.Y; m.M22 = 1 - 2 * n.Z * n.Z; m.M23 = d * n.Z;
+      return m;
+    }
+
+    /// <summary>The linear map about the plane's origin that takes its X, Y and Z axes onto x, y and z.</summary>
+    public static Transform Shear(Plane plane, Vector3d x, Vector3d y, Vector3d z)
+    {
+      Vector3d[] from = { plane.XAxis, plane.YAxis, plane.ZAxis }, to = { x, y, z };
+      double C(Vector3d v, int k) => k == 0 ? v.X : k == 1 ? v.Y : v.Z;
+      var l = Identity;
+      for (int i = 0; i < 3; i++)
+        for (int j = 0; j < 3; j++)
+          l[i, j] = C(to[0], i) * C(from[0], j) + C(to[1], i) * C(from[1], j) + C(to[2], i) * C(from[2], j);
+      return Translation((Vector3d)plane.Origin) * l * Translation(-(Vector3d)plane.Origin);
+    }
+
+    /// <summary>Maps coordinates in the basis X0, Y0, Z0 to coordinates in the basis X1, Y1, Z1 (unit matrix when singular).</summary>
+    public static Transform ChangeBasis(Vector3d initialBasisX, Vector3d initialBasisY, Vector3d initialBasisZ, Vector3d finalBasisX, Vector3d finalBasisY, Vector3d finalBasisZ)
+    {
+      var f = Identity;
+      f.M00 = finalBasisX.X; f.M01 = finalBasisY.X; f.M02 = finalBasisZ.X;
+      f.M10 = finalBasisX.Y; f.M11 = finalBasisY.Y; f.M12 = finalBasisZ.Y;
+      f.M20 = finalBasisX.Z; f.M21 = finalBasisY.Z; f.M22 = finalBasisZ.Z;
+      var i = Identity;
+      i.M00 = initialBasisX.X; i.M01 = initialBasisY.X; i.M02 = initialBasisZ.X;
+      i.M10 = initialBasisX.Y; i.M11 = initialBasisY.Y; i.M12 = initialBasisZ.Y;
+      i.M20 = initialBasisX.Z; i.M21 = initialBasisY.Z; i.M22 = initialBasisZ.Z;
+      return f.TryGetInverse(out var fi) ? fi * i : Identity;
+    }
   }
 }

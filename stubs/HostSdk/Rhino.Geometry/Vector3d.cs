@@ -77,5 +77,23 @@ namespace Rhino.Geometry
     public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
+
+    public void Reverse() => this = -this;
+
+    /// <summary>The angle (0 to pi) between two vectors; unset when either is zero.</summary>
+    public static double VectorAngle(Vector3d a, Vector3d b)
+    {
+      if (!a.Unitize() || !b.Unitize())
+        return RhinoMath.UnsetValue;
+      return Math.Acos(Math.Max(-1, Math.Min(1, a * b)));
+    }
+
+    public bool IsPerpendicularTo(Vector3d other, double angleTolerance)
+    {
+      var a = this; var b = other;
+      if (!a.Unitize() || !b.Unitize())
+        return false;
+      return Math.Abs(a * b) <= Math.Sin(angleTolerance);
+    }
   }
 }

@@ -6,6 +6,9 @@ namespace Rhino
     public const double UnsetValue = -1.23432101234321e+308;
     public const double ZeroTolerance = 2.3283064365386963e-10;
     /// <summary>The square root of the double's machine epsilon (2^-52).</summary>
+    public const double HalfPI = System.Math.PI / 2;
+    public const double TwoPI = System.Math.PI * 2;
+
     public const double SqrtEpsilon = 1.490116119384765625e-8;
 
     public static double ToRadians(double degrees) => degrees * System.Math.PI / 180;

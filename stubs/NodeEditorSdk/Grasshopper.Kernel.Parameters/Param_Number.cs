@@ -7,6 +7,9 @@ namespace Grasshopper.Kernel.Parameters
   {
     public Param_Number() : base("Number", "Num", "Contains a collection of number values", "Params", "Primitive") { }
 
+    /// <summary>Whether the user set this angle input to take degrees.</summary>
+    public bool UseDegrees { get; set; }
+
     public override System.Guid ComponentGuid => new System.Guid("00000000-0000-4000-8000-00000000000a");
   }
 }

@@ -41,5 +41,15 @@ namespace Grasshopper.Kernel.Types
       m_value = value;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Box(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform)
+    {
+      var box = m_value;
+      return box.Transform(xform) ? new GH_Box(box) : null;
+    }
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

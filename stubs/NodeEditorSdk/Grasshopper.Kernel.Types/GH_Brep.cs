@@ -31,5 +31,11 @@ namespace Grasshopper.Kernel.Types
       m_value = brep;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Brep((Brep)m_value?.Duplicate());
+
+    public IGH_GeometricGoo Transform(Transform xform) => m_value != null && m_value.Transform(xform) ? this : null;
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

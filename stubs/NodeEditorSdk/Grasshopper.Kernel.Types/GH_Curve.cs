@@ -47,5 +47,11 @@ namespace Grasshopper.Kernel.Types
     }
 
     public override IGH_Goo Duplicate() => new GH_Curve(m_value?.DuplicateCurve());
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Curve(m_value?.DuplicateCurve());
+
+    public IGH_GeometricGoo Transform(Transform xform) => m_value != null && m_value.Transform(xform) ? this : null;
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

@@ -51,5 +51,15 @@ namespace Grasshopper.Kernel.Types
       }
       return base.CastTo(out target);
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Line(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform)
+    {
+      var line = m_value;
+      return line.Transform(xform) ? new GH_Line(line) : null;
+    }
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

@@ -52,5 +52,11 @@ namespace Grasshopper.Kernel.Types
       m_value = value;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Mesh(m_value?.DuplicateMesh());
+
+    public IGH_GeometricGoo Transform(Transform xform) => m_value != null && m_value.Transform(xform) ? this : null;
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

@@ -33,5 +33,15 @@ namespace Grasshopper.Kernel.Types
       m_value = value;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Plane(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform)
+    {
+      var plane = m_value;
+      return plane.Transform(xform) ? new GH_Plane(plane) : null;
+    }
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

@@ -56,5 +56,11 @@ namespace Grasshopper.Kernel.Types
       }
       return base.CastTo(out target);
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Point(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform) => new GH_Point(xform * m_value);
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

@@ -41,5 +41,15 @@ namespace Grasshopper.Kernel.Types
       m_value = value;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Rectangle(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform)
+    {
+      var rectangle = m_value;
+      return rectangle.Transform(xform) ? new GH_Rectangle(rectangle) : null;
+    }
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

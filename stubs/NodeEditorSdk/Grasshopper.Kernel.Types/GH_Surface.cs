@@ -54,5 +54,11 @@ namespace Grasshopper.Kernel.Types
       }
       return false;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Surface((Surface)m_value?.Duplicate());
+
+    public IGH_GeometricGoo Transform(Transform xform) => m_value != null && m_value.Transform(xform) ? this : null;
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
   }
 }

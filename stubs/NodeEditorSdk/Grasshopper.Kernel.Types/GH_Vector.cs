@@ -11,6 +11,8 @@ namespace Grasshopper.Kernel.Types
 
     public GH_Vector(GH_Vector other) : base(other) { }
 
+    public GH_Vector DuplicateVector() => new GH_Vector(m_value);
+
     public override bool IsValid => Rhino.RhinoMath.IsValidDouble(m_value.X) && Rhino.RhinoMath.IsValidDouble(m_value.Y) && Rhino.RhinoMath.IsValidDouble(m_value.Z);
 
     public override string TypeName => "Vector";

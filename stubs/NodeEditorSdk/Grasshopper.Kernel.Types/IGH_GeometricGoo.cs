@@ -1,4 +1,5 @@
-// Stand-in for the node editor's geometric goo interface: a goo that holds geometry and knows its bounding box.
+// Stand-in for the node editor's geometric goo interface: a goo that holds geometry, knows its bounding box and
+// transforms a copy of itself.
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
@@ -6,5 +7,13 @@ namespace Grasshopper.Kernel.Types
   public interface IGH_GeometricGoo : IGH_Goo
   {
     BoundingBox Boundingbox { get; }
+
+    /// <summary>A copy whose geometry can be changed without touching this one.</summary>
+    IGH_GeometricGoo DuplicateGeometry();
+
+    /// <summary>The geometry moved by the transform; null where the geometry cannot take it.</summary>
+    IGH_GeometricGoo Transform(Transform xform);
+
+    BoundingBox GetBoundingBox(Transform xform);
   }
 }

@@ -96,6 +96,8 @@ namespace Grasshopper.Kernel
 
       public int AddMatrixParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Matrix(), name, nickname, description, access);
 
+      public int AddTransformParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Transform(), name, nickname, description, access);
+
       public int AddPathParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_StructurePath(), name, nickname, description, access);
 
       public int AddCultureParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Culture(), name, nickname, description, access);
@@ -103,6 +105,11 @@ namespace Grasshopper.Kernel
       public int AddCultureParameter(string name, string nickname, string description, GH_ParamAccess access, System.Globalization.CultureInfo @default) => AddDefault(new Param_Culture(), name, nickname, description, access, @default);
 
       public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Box(), name, nickname, description, access);
+
+      public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access, Box @default) => AddDefault(new Param_Box(), name, nickname, description, access, @default);
+
+      /// <summary>A number parameter for an angle, in radians unless the user switches it to degrees.</summary>
+      public int AddAngleParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => AddDefault(new Param_Number(), name, nickname, description, access, @default);
 
       public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Rectangle(), name, nickname, description, access);
 

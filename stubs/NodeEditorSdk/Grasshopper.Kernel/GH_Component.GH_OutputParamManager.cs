@@ -68,9 +68,13 @@ namespace Grasshopper.Kernel
 
       public int AddMatrixParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Matrix(), name, nickname, description, access);
 
+      public int AddTransformParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Transform(), name, nickname, description, access);
+
       public int AddPathParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_StructurePath(), name, nickname, description, access);
 
       public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Box(), name, nickname, description, access);
+
+      public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
 
       public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
 
