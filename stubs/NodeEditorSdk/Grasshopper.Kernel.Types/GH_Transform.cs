@@ -1,6 +1,8 @@
 // Stand-in for the node editor's transform goo: a list of fragments, its matrix their product (the first applies
 // first), cached until ClearCaches.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using Grasshopper.Kernel.Types.Transforms;
 using Rhino.Geometry;
 
@@ -71,6 +73,12 @@ namespace Grasshopper.Kernel.Types
       return false;
     }
 
-    public override string ToString() => m_compound.Count == 1 ? $"{m_compound[0].GetType().Name} Transform" : $"Compound Transform ({m_compound.Count})";
+    /// <summary>The kind of transform and its matrix, rows split by ';'.</summary>
+    public override string ToString()
+    {
+      var m = Value;
+      var rows = string.Join(";", Enumerable.Range(0, 4).Select(r => FormattableString.Invariant($"{m[r, 0]:0.###},{m[r, 1]:0.###},{m[r, 2]:0.###},{m[r, 3]:0.###}")));
+      return (m_compound.Count == 1 ? $"{m_compound[0].GetType().Name} Transform" : $"Compound Transform ({m_compound.Count})") + $" ({rows})";
+    }
   }
 }

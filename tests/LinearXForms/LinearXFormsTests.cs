@@ -1,0 +1,38 @@
+using Xunit;
+
+namespace Tests.LinearXForms
+{
+  /// <summary>Part 028's transform components, each group solved from the host's Solve line on values made here, with one mistake each checks for.</summary>
+  public class LinearXFormsTests
+  {
+    [Fact]
+    public void EuclideanMovesAndRotatesAPoint()
+    {
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  1,2,8\nTransform (X) {0}: 1 item(s)\n  Translation Transform (1,0,0,0;0,1,0,0;0,0,1,5;0,0,0,1)\n",
+        HostSession.Run("Solve Move G=1,2,3 T=0,0,5"));
+      // 90° about world Z (angles in radians): x goes to y.
+      Assert.Contains("Rotation Transform (0,-1,0,0;1,0,0,0;0,0,1,0;0,0,0,1)", HostSession.Run("Solve Rotate G=1,0,0 A=1.5707963267948966"));
+      Assert.Contains("Error: Data conversion failed from String to Vector (Motion)", HostSession.Run("Solve Move G=1,2,3 T=abc"));
+    }
+
+    [Fact]
+    public void AffineScalesAndProjectsAPoint()
+    {
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  6,6,6\n", HostSession.Run("Solve Scale G=2,2,2 C=0,0,0 F=3"));
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  1,2,0\n", HostSession.Run("Solve Project G=1,2,3"));
+      Assert.Contains("Error: Cannot scale with factor zero", HostSession.Run("Solve Scale G=1,1,1 F=0"));
+    }
+
+    [Fact]
+    public void ArraysCopyAPointLinearlyRectangularlyAndPolarly()
+    {
+      Assert.Contains("Geometry (G) {0}: 3 item(s)\n  0,0,0\n  5,0,0\n  10,0,0\n", HostSession.Run("Solve ArrLinear G=0,0,0 D=5,0,0 N=3"));
+      Assert.Contains("Geometry (G) {0}: 4 item(s)\n  0,0,0\n  10,0,0\n  0,5,0\n  10,5,0\n", HostSession.Run("Solve ArrRec G=0,0,0 X=2 Y=2"));
+      var polar = HostSession.Run("Solve ArrPolar G=10,0,0 N=4");
+      Assert.Contains("Geometry (G) {0}: 4 item(s)\n  10,0,0\n", polar);
+      Assert.Contains("Rotation Transform (-1,0,0,0;0,-1,0,0;0,0,1,0;0,0,0,1)", polar);
+      // A negative count is not checked by the component: the list capacity throws.
+      Assert.Contains("Error: Solution exception:Non-negative number required.", HostSession.Run("Solve ArrLinear G=0,0,0 N=-1"));
+    }
+  }
+}
