@@ -34,5 +34,25 @@ namespace Tests.LinearXForms
       // A negative count is not checked by the component: the list capacity throws.
       Assert.Contains("Error: Solution exception:Non-negative number required.", HostSession.Run("Solve ArrLinear G=0,0,0 N=-1"));
     }
+
+    [Fact]
+    public void TriangleMappingScalesOneTriangleOntoAnother()
+    {
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  2,2,0\n",
+        HostSession.Run("Solve \"Triangle Mapping\" G=1,1,0 \"S=polyline(0,0,0;1,0,0;0,1,0;0,0,0)\" \"T=polyline(0,0,0;2,0,0;0,2,0;0,0,0)\""));
+      Assert.Contains("Error: Source curve must be a triangular polyline",
+        HostSession.Run("Solve \"Triangle Mapping\" G=1,1,0 \"S=polyline(0,0,0;1,0,0;1,1,0;0,1,0;0,0,0)\" \"T=polyline(0,0,0;2,0,0;0,2,0;0,0,0)\""));
+    }
+
+    [Fact]
+    public void TrigSolvesATriangleAndCircumcentreMeetsTheBisectors()
+    {
+      // 30° and 90° with C = 2: the third angle is 60°, the sides 2/√3 and 4/√3.
+      var trig = HostSession.Run("Solve Trig α=0.5235987755982988 β=1.5707963267948966 C=2");
+      Assert.Contains("Gamma (γ) {0}: 1 item(s)\n  1.0471975511966\nA length (A) {0}: 1 item(s)\n  1.15470053837925\nB length (B) {0}: 1 item(s)\n  2.3094010767585\n", trig);
+      Assert.Contains("Circumcentre (C) {0}: 1 item(s)\n  2,1,0\n", HostSession.Run("Solve Circumcentre A=0,0,0 B=4,0,0 C=1,3,0"));
+      // Three points on one line make no triangle: nothing comes out.
+      Assert.Contains("Circumcentre (C): no data", HostSession.Run("Solve Circumcentre A=0,0,0 B=1,0,0 C=2,0,0"));
+    }
   }
 }

@@ -3,6 +3,7 @@ using Rhino.Geometry;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel.Attributes;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using Grasshopper.GUI;
 
 namespace XformComponents

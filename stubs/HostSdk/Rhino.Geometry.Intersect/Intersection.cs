@@ -113,6 +113,20 @@ namespace Rhino.Geometry.Intersect
     }
 
     /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
+    /// <summary>The parameters of the closest points of two infinite lines; false when they are parallel.</summary>
+    public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
+    {
+      a = b = 0;
+      Vector3d u = lineA.Direction, v = lineB.Direction, w = lineA.From - lineB.From;
+      double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w;
+      var d = uu * vv - uv * uv;
+      if (uu == 0 || vv == 0 || Math.Abs(d) <= 1e-12 * uu * vv)
+        return false;
+      a = (uv * vw - vv * uw) / d;
+      b = (uu * vw - uv * uw) / d;
+      return true;
+    }
+
     public static bool LinePlane(Line line, Plane plane, out double lineParameter)
     {
       lineParameter = RhinoMath.UnsetValue;

@@ -131,5 +131,15 @@ namespace Rhino.Geometry
 
     /// <summary>Answered by the curve kinds that have a closed form.</summary>
     public virtual bool IsLinear(double tolerance) => false;
+
+    /// <summary>The points of a polyline or line curve; false (and null) for any other curve.</summary>
+    public bool TryGetPolyline(out Polyline polyline)
+    {
+      polyline = this is PolylineCurve p ? p.ToPolyline() : this is LineCurve l ? new Polyline(new[] { l.Line.From, l.Line.To }) : null;
+      return polyline != null;
+    }
+
+    /// <summary>Rotation-minimizing frames are kernel work: null, as the host answers when it fails.</summary>
+    public Plane[] GetPerpendicularFrames(System.Collections.Generic.IEnumerable<double> parameters) => null;
   }
 }

@@ -79,5 +79,12 @@ namespace Rhino.Geometry
     public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
 
     public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis);
+
+    /// <summary>The plane through three points: origin, a point on the X axis, a point in the plane.</summary>
+    public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin)
+    {
+      if (ZAxis.Length == 0 || double.IsNaN(ZAxis.X))
+        this = Unset;
+    }
   }
 }

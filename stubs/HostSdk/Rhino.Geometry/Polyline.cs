@@ -58,5 +58,10 @@ namespace Rhino.Geometry
       }
       return removed;
     }
+
+    /// <summary>Merges the ends of segments shorter than the tolerance; how many went.</summary>
+    public int CollapseShortSegments(double tolerance) => DeleteShortSegments(tolerance);
+
+    public Line SegmentAt(int index) => index < 0 || index >= SegmentCount ? Line.Unset : new Line(this[index], this[index + 1]);
   }
 }

@@ -95,5 +95,7 @@ namespace Rhino.Geometry
         return false;
       return Math.Abs(a * b) <= Math.Sin(angleTolerance);
     }
+
+    public Vector3d(Vector3d vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
   }
 }

@@ -16,7 +16,9 @@ namespace Grasshopper.GUI.Canvas
     public System.Windows.Forms.Cursor Cursor { get; set; }
 
     /// <summary>Alpha (0–255) of details that fade out when zoomed out.</summary>
-    public static float ZoomFadeLow { get; set; } = 255f;
+    public static int ZoomFadeLow { get; set; } = 255;
+
+    public GH_Painter Painter { get; } = new GH_Painter();
 
     public void Invalidate() { }
 

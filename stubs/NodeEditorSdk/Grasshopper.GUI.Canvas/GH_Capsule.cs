@@ -19,12 +19,15 @@ namespace Grasshopper.GUI.Canvas
 
     public static GH_Capsule CreateCapsule(RectangleF box, GH_Palette palette) => new GH_Capsule(box, palette);
 
+    public static GH_Capsule CreateCapsule(RectangleF box, GH_Palette palette, int radius, int highlight) => new GH_Capsule(box, palette);
+
     public RectangleF Box { get; }
     public GH_Palette Palette { get; set; }
     public GH_CapsuleRenderEngine RenderEngine { get; }
     bool m_jaggedLeft, m_jaggedRight;
 
     public void AddInputGrip(float y) => m_inputs.Add(y);
+    public void AddInputGrip(PointF point) => m_inputs.Add(point.Y);
     public void AddOutputGrip(float y) => m_outputs.Add(y);
     public void AddOutputGrip(PointF point) => m_outputs.Add(point.Y);
 

@@ -9,6 +9,8 @@ namespace Grasshopper.GUI.Canvas
     public static Font StandardAdjusted => Standard;
     public static Font Console { get; } = new Font(FontFamily.GenericMonospace, 8f);
     public static Font ConsoleAdjusted => Console;
+    public static Font ConsoleSmall { get; } = new Font(FontFamily.GenericMonospace, 6f);
+    public static Font ConsoleSmallAdjusted => ConsoleSmall;
 
     public static Font NewFont(FontFamily family, float size) => new Font(family, size);
     public static Font NewFont(Font font, FontStyle style) => new Font(font, style);

@@ -52,6 +52,18 @@ namespace Grasshopper.Kernel.Attributes
       return bounds;
     }
 
+    /// <summary>The component's capsule with its parameters' nicknames.</summary>
+    protected void RenderComponentCapsule(GH_Canvas canvas, Graphics graphics, bool drawComponentBaseBox, bool drawComponentNameBox, bool drawJaggedEdges, bool drawParameterGrips, bool drawParameterNames, bool drawZuiElements)
+    {
+      using (var capsule = GH_Capsule.CreateCapsule(Bounds, GH_Palette.Normal))
+      {
+        if (drawComponentBaseBox)
+          capsule.Render(graphics, Selected, Owner.Locked, false);
+      }
+      if (drawParameterNames)
+        RenderComponentParameters(canvas, graphics, Owner, GH_CapsuleRenderEngine.GetImpliedStyle(GH_Palette.Normal, Selected, Owner.Locked, false));
+    }
+
     public static void RenderComponentParameters(GH_Canvas canvas, Graphics graphics, IGH_Component owner, GH_PaletteStyle style)
     {
       using (var brush = new SolidBrush(style.Text))

@@ -108,5 +108,8 @@ namespace Grasshopper.Kernel.Data
     public GH_Structure<T> ShallowDuplicate() => new GH_Structure<T>(this, true);
 
     public override string ToString() => $"{DataCount} item(s) in {PathCount} branch(es)";
+
+    /// <summary>Every item, branch by branch.</summary>
+    public IEnumerator<T> GetEnumerator() => AllData(false).GetEnumerator();
   }
 }

@@ -28,7 +28,7 @@ namespace Grasshopper.Kernel
     public virtual PointF InputGrip => new PointF(Bounds.Left, (Bounds.Top + Bounds.Bottom) / 2);
     public virtual PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
 
-    public void ExpireLayout() { }
+    public virtual void ExpireLayout() { }
     public void PerformLayout() => Layout();
     protected virtual void Layout()
     {
@@ -46,6 +46,9 @@ namespace Grasshopper.Kernel
       capsule.Render(graphics, Selected, false, false);
       capsule.Dispose();
     }
+
+    /// <summary>The stand-in's editor makes no wires: nothing to draw.</summary>
+    protected void RenderIncomingWires(GH_Painter painter, IEnumerable<IGH_Param> sources, GH_ParamWireDisplay style) { }
 
     public virtual void AppendToAttributeTree(List<IGH_Attributes> attributes) => attributes.Add(this);
 

@@ -108,6 +108,8 @@ namespace Grasshopper.Kernel
 
       public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access, Box @default) => AddDefault(new Param_Box(), name, nickname, description, access, @default);
 
+      public int AddAngleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Number(), name, nickname, description, access);
+
       /// <summary>A number parameter for an angle, in radians unless the user switches it to degrees.</summary>
       public int AddAngleParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => AddDefault(new Param_Number(), name, nickname, description, access, @default);
 

@@ -29,6 +29,22 @@ namespace Grasshopper.Kernel
 
     public int SourceCount => Sources.Count;
 
+    public GH_ParamWireDisplay WireDisplay { get; set; }
+
+    protected void Menu_AppendWireDisplay(System.Windows.Forms.ToolStripDropDown menu)
+    {
+      var item = Menu_AppendItem(menu, "Wire Display");
+      foreach (GH_ParamWireDisplay style in Enum.GetValues(typeof(GH_ParamWireDisplay)))
+      {
+        var display = style;
+        var sub = new System.Windows.Forms.ToolStripMenuItem(style.ToString(), null, (s, e) => WireDisplay = display) { Checked = WireDisplay == style };
+        item.DropDownItems.Add(sub);
+      }
+    }
+
+    protected void Menu_AppendDisconnectWires(System.Windows.Forms.ToolStripDropDown menu) =>
+      Menu_AppendItem(menu, "Disconnect", (s, e) => Sources.Clear(), SourceCount > 0);
+
     public override void CreateAttributes() => m_attributes = new Attributes.GH_FloatingParamAttributes(this);
 
     public GH_ParamAccess Access { get; set; }
@@ -82,8 +98,37 @@ namespace Grasshopper.Kernel
 
     public virtual void CollectData()
     {
-      if (m_data.IsEmpty)
+      if (SourceCount > 0)
+        CollectVolatileData_FromSources();
+      else if (m_data.IsEmpty)
         CollectVolatileData_Custom();
+    }
+
+    /// <summary>Takes every source's data, branch by branch, through this parameter's cast.</summary>
+    protected virtual void CollectVolatileData_FromSources()
+    {
+      m_data.Clear();
+      foreach (var source in Sources)
+      {
+        var data = source.VolatileData;
+        for (int b = 0; b < data.PathCount; b++)
+        {
+          var path = data.get_Path(b);
+          m_data.EnsurePath(path);
+          foreach (var item in data.get_Branch(b))
+            AddVolatileData(path, -1, item);
+        }
+      }
+    }
+
+    /// <summary>Where a parameter adds its own items to its context menu.</summary>
+    public virtual void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu) { }
+
+    public override bool AppendMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+    {
+      Menu_AppendObjectName(menu);
+      AppendAdditionalMenuItems(menu);
+      return true;
     }
 
     /// <summary>Where a parameter makes its own data (a clock, a calendar).</summary>
