@@ -54,5 +54,16 @@ namespace Tests.LinearXForms
       // Three points on one line make no triangle: nothing comes out.
       Assert.Contains("Circumcentre (C): no data", HostSession.Run("Solve Circumcentre A=0,0,0 B=1,0,0 C=2,0,0"));
     }
+
+    [Fact]
+    public void QuadRemeshSettingsAreMadeAndTheRemeshAnswersAsTheKernelWhenItFails()
+    {
+      Assert.Contains("Settings (S) {0}: 1 item(s)\n  Target:500, Size:0%, Adaptive:No\n", HostSession.Run("Solve QRSettings Tc=500"));
+      Assert.Contains("Warning: Target count must be positive.", HostSession.Run("Solve QRSettings Tc=-5"));
+      // A whole number is taken as settings with that target count; the remesher (kernel work) gives no mesh.
+      Assert.Contains("Quad result (Q) {0}: 1 item(s)\n  <null>\n", HostSession.Run("Solve \"Quad Remesh\" \"M=mesh(0,0,0;1,0,0;1,1,0;f 0,1,2)\" S=200"));
+      // The clash search is kernel work too: no clashes.
+      Assert.Contains("Clash Count (N) {0}: 1 item(s)\n  0\n", HostSession.Run("Solve Clash \"A=mesh(0,0,0;1,0,0;1,1,0;f 0,1,2)\" \"B=mesh(0,0,0;1,0,0;1,1,0;f 0,1,2)\""));
+    }
   }
 }

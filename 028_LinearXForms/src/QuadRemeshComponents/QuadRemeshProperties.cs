@@ -69,8 +69,9 @@ namespace QuadRemeshComponents
             return false;
         }
 
-        public override bool CastTo<Q>(ref Q target)
+        public override bool CastTo<Q>(out Q target)
         {
+            target = default;
             // The check is "Q is assignable from the parameters type", so casting to object or to
             // QuadRemeshParameters itself both succeed.
             if (typeof(Q).IsAssignableFrom(typeof(QuadRemeshParameters)))

@@ -39,6 +39,13 @@ namespace Rhino.Geometry
     }
 
     /// <summary>Quad remeshing is kernel work: it answers null, as the host does when it fails.</summary>
+    /// <summary>Clears the vertex normals and computes them again from the faces.</summary>
+    public void RebuildNormals()
+    {
+      Normals.Clear();
+      Normals.ComputeNormals();
+    }
+
     public Mesh QuadRemesh(QuadRemeshParameters parameters) => null;
 
     public Mesh QuadRemesh(QuadRemeshParameters parameters, System.Collections.Generic.IEnumerable<Curve> guideCurves) => null;

@@ -10,6 +10,7 @@ namespace GH_IO.Serialization
     bool GetBoolean(string name);
     int GetInt32(string name);
     decimal GetDecimal(string name);
+    double GetDouble(string name);
     DateTime GetDate(string name);
     bool TryGetString(string name, ref string value);
     bool TryGetBoolean(string name, ref bool value);

@@ -9,6 +9,7 @@ namespace GH_IO.Serialization
     void SetBoolean(string name, bool value);
     void SetInt32(string name, int value);
     void SetDecimal(string name, decimal value);
+    void SetDouble(string name, double value);
     void SetDate(string name, DateTime value);
   }
 }

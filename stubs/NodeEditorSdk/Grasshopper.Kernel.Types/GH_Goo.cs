@@ -48,6 +48,11 @@ namespace Grasshopper.Kernel.Types
 
     public virtual object ScriptVariable() => m_value;
 
+    /// <summary>Definition files can't be written or read here: a goo keeps nothing.</summary>
+    public virtual bool Write(GH_IO.Serialization.GH_IWriter writer) => true;
+
+    public virtual bool Read(GH_IO.Serialization.GH_IReader reader) => true;
+
     public abstract override string ToString();
   }
 }

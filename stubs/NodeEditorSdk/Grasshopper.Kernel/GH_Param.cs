@@ -68,6 +68,9 @@ namespace Grasshopper.Kernel
     {
       if (data is T goo)
         return goo;
+      var preferred = PreferredCast(data);
+      if (preferred != null)
+        return preferred;
       var target = InstantiateT();
       if (target != null && target.CastFrom(data))
         return target;
@@ -77,6 +80,9 @@ namespace Grasshopper.Kernel
       AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {from} to {TypeName}");
       return null;
     }
+
+    /// <summary>A parameter's own cast, tried before T's CastFrom; null where it has none.</summary>
+    protected virtual T PreferredCast(object data) => null;
 
     public void AddVolatileData(GH_Path path, int index, object data)
     {

@@ -33,6 +33,11 @@ namespace Grasshopper.Kernel
 
     protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
 
+    /// <summary>What a user picks in the host for one value or several; the stand-in's editor has no picking.</summary>
+    protected virtual GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
+
+    protected virtual GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
+
     /// <summary>Takes the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
     public override void CollectData()
     {
