@@ -69,5 +69,12 @@ namespace Rhino.Geometry
     public Point3d MidPoint => PointAt(Angle / 2);
 
     public Point3d EndPoint => PointAt(Angle);
+
+    /// <summary>The stand-in's arcs start at angle 0 of their plane.</summary>
+    public double StartAngle => 0;
+
+    public double EndAngle => Angle;
+
+    public Interval AngleDomain => new Interval(StartAngle, EndAngle);
   }
 }

@@ -65,5 +65,15 @@ namespace Rhino.Geometry
         t = System.Math.Max(0, System.Math.Min(1, t));
       return PointAt(t);
     }
+
+    public Line(double x0, double y0, double z0, double x1, double y1, double z1) { From = new Point3d(x0, y0, z0); To = new Point3d(x1, y1, z1); }
+
+    /// <summary>The parameter (0 at From, 1 at To) of the point of the infinite line nearest the test point.</summary>
+    public double ClosestParameter(Point3d testPoint)
+    {
+      var d = Direction;
+      var l2 = d * d;
+      return l2 > 0 ? ((testPoint - From) * d) / l2 : 0;
+    }
   }
 }

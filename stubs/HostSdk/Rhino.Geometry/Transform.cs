@@ -237,5 +237,11 @@ namespace Rhino.Geometry
       i.M20 = initialBasisX.Z; i.M21 = initialBasisY.Z; i.M22 = initialBasisZ.Z;
       return f.TryGetInverse(out var fi) ? fi * i : Identity;
     }
+
+    /// <summary>The diagonal matrix: the value on the diagonal, zero elsewhere.</summary>
+    public Transform(double diagonalValue) : this()
+    {
+      M00 = M11 = M22 = M33 = diagonalValue;
+    }
   }
 }

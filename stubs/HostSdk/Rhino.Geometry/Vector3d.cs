@@ -97,5 +97,15 @@ namespace Rhino.Geometry
     }
 
     public Vector3d(Vector3d vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
+
+    /// <summary>The angle (0 to 2 pi) turning a onto b counter-clockwise about the plane's normal, both seen in the plane.</summary>
+    public static double VectorAngle(Vector3d a, Vector3d b, Plane plane)
+    {
+      double ax = a * plane.XAxis, ay = a * plane.YAxis, bx = b * plane.XAxis, by = b * plane.YAxis;
+      if ((ax == 0 && ay == 0) || (bx == 0 && by == 0))
+        return RhinoMath.UnsetValue;
+      var angle = Math.Atan2(by, bx) - Math.Atan2(ay, ax);
+      return angle < 0 ? angle + 2 * Math.PI : angle;
+    }
   }
 }

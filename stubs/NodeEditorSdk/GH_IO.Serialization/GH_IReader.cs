@@ -6,6 +6,7 @@ namespace GH_IO.Serialization
   public interface GH_IReader
   {
     bool ItemExists(string name);
+    bool ChunkExists(string name, int index);
     string GetString(string name);
     bool GetBoolean(string name);
     int GetInt32(string name);

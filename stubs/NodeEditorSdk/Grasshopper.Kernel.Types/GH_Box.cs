@@ -51,5 +51,8 @@ namespace Grasshopper.Kernel.Types
     }
 
     public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    /// <summary>A morphed box is no box: refitting it is kernel work.</summary>
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph) => null;
   }
 }

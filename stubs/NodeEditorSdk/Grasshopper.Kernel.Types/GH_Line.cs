@@ -61,5 +61,8 @@ namespace Grasshopper.Kernel.Types
     }
 
     public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    /// <summary>A morphed line is no line: refitting it is kernel work.</summary>
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph) => null;
   }
 }

@@ -43,5 +43,11 @@ namespace Grasshopper.Kernel.Types
     }
 
     public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph)
+    {
+      var plane = m_value;
+      return xmorph.Morph(ref plane) ? new GH_Plane(plane) : null;
+    }
   }
 }

@@ -62,5 +62,11 @@ namespace Grasshopper.Kernel.Types
     public IGH_GeometricGoo Transform(Transform xform) => new GH_Point(xform * m_value);
 
     public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph)
+    {
+      var point = new Point(m_value);
+      return xmorph.Morph(point) ? new GH_Point(point.Location) : null;
+    }
   }
 }

@@ -60,5 +60,7 @@ namespace Grasshopper.Kernel.Types
     public IGH_GeometricGoo Transform(Transform xform) => m_value != null && m_value.Transform(xform) ? this : null;
 
     public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph) => m_value != null && xmorph.Morph(m_value) ? this : null;
   }
 }

@@ -15,5 +15,8 @@ namespace Grasshopper.Kernel.Types
     IGH_GeometricGoo Transform(Transform xform);
 
     BoundingBox GetBoundingBox(Transform xform);
+
+    /// <summary>The geometry deformed by the morph; null where the geometry cannot take it.</summary>
+    IGH_GeometricGoo Morph(SpaceMorph xmorph);
   }
 }
