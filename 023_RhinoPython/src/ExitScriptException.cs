@@ -5,7 +5,6 @@ using Microsoft.Win32;
 using Microsoft.Scripting.Hosting;
 using Microsoft.Scripting;
 using RhinoPython;
-using Rhino.Runtime.InProcess;
 using Rhino.Runtime;
 using Eto.Drawing;
 

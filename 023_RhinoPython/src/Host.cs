@@ -371,8 +371,7 @@ namespace RhinoPython
           // Setup the engine and ironpython options.
           ScriptRuntimeSetup script_runtime_setup = Python.CreateRuntimeSetup(null);
           IDictionary<string, object> options = script_runtime_setup.Options;
-          // New division makes 1/2 give 0.5 rather than 0.
-          options.Add("DivisionOptions", PythonDivisionOptions.New);
+          // IronPython 3 always divides truly (1/2 gives 0.5); it has no "DivisionOptions" to set.
           if (UseFrames)
             options.Add("Frames", true);
 

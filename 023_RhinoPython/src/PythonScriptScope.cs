@@ -9,7 +9,6 @@ using Rhino.Runtime;
 using Rhino.PlugIns;
 using Microsoft.Win32;
 using System.Collections.ObjectModel;
-using Rhino.Runtime.InProcess;
 
 namespace RhinoPython
 {

@@ -11,6 +11,19 @@ namespace Rhino.Geometry
 
     public Point3d(Point3f point) : this(point.X, point.Y, point.Z) { }
 
+    /// <summary>0 is X, 1 is Y, 2 is Z.</summary>
+    public double this[int index]
+    {
+      get => index == 0 ? X : index == 1 ? Y : index == 2 ? Z : throw new IndexOutOfRangeException();
+      set
+      {
+        if (index == 0) X = value;
+        else if (index == 1) Y = value;
+        else if (index == 2) Z = value;
+        else throw new IndexOutOfRangeException();
+      }
+    }
+
     public static Point3d Origin => new Point3d(0, 0, 0);
 
     public static Point3d Unset => new Point3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);

@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's plug-in base: the host creates each plug-in class once and calls its load hook.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.PlugIns
 {
@@ -8,7 +9,41 @@ namespace Rhino.PlugIns
   {
     internal static readonly List<PlugIn> Loaded = new List<PlugIn>();
 
-    protected PlugIn() { }
+    static readonly List<PlugIn> g_created = new List<PlugIn>();
+
+    protected PlugIn() { g_created.Add(this); }
+
+    /// <summary>
+    /// The id of the plug-in known by that name: its assembly's name, or its class name less "PlugIn"
+    /// (e.g. "IronPython" for IronPythonPlugIn); empty when there is none.
+    /// </summary>
+    public static Guid IdFromName(string pluginName) =>
+      g_created.FirstOrDefault(p => string.Equals(p.Name, pluginName, StringComparison.OrdinalIgnoreCase) ||
+        string.Equals(p.GetType().Name, pluginName + "PlugIn", StringComparison.OrdinalIgnoreCase))?.Id ?? Guid.Empty;
+
+    /// <summary>The plug-in the host created with that id; null when there is none.</summary>
+    public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
+
+    /// <summary>
+    /// The plug-in's own settings folder, made when asked: HostData/Plug-ins/&lt;name&gt;/settings beside the host
+    /// program (or under HOST_DATA when set).
+    /// </summary>
+    public string SettingsDirectory
+    {
+      get
+      {
+        var root = Environment.GetEnvironmentVariable("HOST_DATA") ?? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
+        var folder = System.IO.Path.Combine(root, "Plug-ins", Name, "settings");
+        System.IO.Directory.CreateDirectory(folder);
+        return folder;
+      }
+    }
+
+    /// <summary>The plug-in's command classes are registered by the host; a plug-in adds run-time ones here.</summary>
+    protected virtual void CreateCommands() { }
+
+    /// <summary>The plug-in's commands registered with the host.</summary>
+    public Commands.Command[] GetCommands() => Commands.Command.Registered.Values.Where(c => c.PlugIn == this).ToArray();
 
     public Guid Id => GetType().GUID;
 
@@ -18,7 +53,11 @@ namespace Rhino.PlugIns
 
     protected virtual LoadReturnCode OnLoad(ref string errorMessage) => LoadReturnCode.Success;
 
-    internal LoadReturnCode Load(ref string errorMessage) => OnLoad(ref errorMessage);
+    internal LoadReturnCode Load(ref string errorMessage)
+    {
+      CreateCommands();
+      return OnLoad(ref errorMessage);
+    }
 
     protected virtual void OnShutdown() { }
 

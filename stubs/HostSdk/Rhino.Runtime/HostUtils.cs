@@ -12,6 +12,24 @@ namespace Rhino.Runtime
 
     public static void RegisterNamedCallback(string name, System.EventHandler<NamedParametersEventArgs> callback) => g_namedCallbacks[name] = callback;
 
+    /// <summary>Reports an exception on the command line.</summary>
+    public static void ExceptionReport(System.Exception ex) => RhinoApp.WriteLine($"{ex.GetType().FullName}: {ex.Message}");
+
+    /// <summary>Debug strings go nowhere unless HOST_TRACE is set.</summary>
+    public static void DebugString(string msg)
+    {
+      if (System.Environment.GetEnvironmentVariable("HOST_TRACE") != null)
+        RhinoApp.WriteLine(msg);
+    }
+
+    /// <summary>Registers a command made at run time under its English name, as the host registers command classes.</summary>
+    public static bool RegisterDynamicCommand(PlugIns.PlugIn plugIn, Commands.Command command)
+    {
+      command.PlugIn = plugIn;
+      Commands.Command.Registered[command.EnglishName] = command;
+      return true;
+    }
+
     public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
   }
 }

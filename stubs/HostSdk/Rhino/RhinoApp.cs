@@ -61,6 +61,12 @@ namespace Rhino
 
     public static string LicenseUserOrganization => "";
 
+    /// <summary>The host has no escape key: a prompt's escape is the answer `Cancel`. Never raised.</summary>
+    public static event EventHandler EscapeKeyPressed;
+
+    /// <summary>There is no message queue to pump here.</summary>
+    public static void Wait() { }
+
     public static bool RunScript(string script, bool echo)
     {
       if (Execute == null)

@@ -164,6 +164,8 @@ namespace Rhino
     public static event EventHandler<DocumentEventArgs> CloseDocument;
     public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
     public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
+    public static event EventHandler<DocumentEventArgs> BeginOpenDocument;
+    public static event EventHandler<DocumentEventArgs> NewDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
     public static event EventHandler<DocObjects.RhinoReplaceObjectEventArgs> ReplaceRhinoObject;

@@ -1,0 +1,20 @@
+// Stand-in for the host SDK's text prompt: the answer is the next line as typed.
+namespace Rhino.Input.Custom
+{
+  public class GetString : GetBaseClass
+  {
+    string m_string = "";
+
+    public string StringResult() => m_string;
+
+    /// <summary>The whole line, blanks and all; an empty line is nothing, `Cancel` or the end of input cancels.</summary>
+    public GetResult GetLiteralString()
+    {
+      var rc = Ask(out var answer);
+      if (rc != GetResult.NoResult)
+        return rc;
+      m_string = answer;
+      return SetResult(GetResult.String);
+    }
+  }
+}
