@@ -72,8 +72,8 @@ namespace RhinoDLR_Python
       var local_dict = frame.f_locals as PythonDictionary;
       if (null == local_dict) return collection;
 
-      var keys = local_dict.keys();
-      var values = local_dict.values();
+      var keys = local_dict.Keys.ToList();
+      var values = local_dict.Values.ToList();
       for (int i = 0; i < keys.Count; i++)
       {
         var str = keys[i].ToString();
@@ -113,7 +113,7 @@ namespace RhinoDLR_Python
 
           last_level = data_point.Item1;
 
-          if (data_point.Item2.Value is List list && list.Count > 0)
+          if (data_point.Item2.Value is PythonList list && list.Count > 0)
           {
             tgi = item;
             foreach (object child in list)

@@ -1,4 +1,3 @@
-using ScriptEditor.UI;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +6,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.PlugIns;
-using ScriptEditor;
 using ScriptEditor.Model;
 
 namespace RhinoDLR_Python

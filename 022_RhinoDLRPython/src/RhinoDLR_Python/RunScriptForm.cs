@@ -1,6 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
-using RhinoDLR_Python.UI;
+using UI;
 using RhinoPythonHost;
 using System;
 using System.IO;
@@ -80,10 +80,10 @@ namespace RhinoDLR_Python
 
     private void BuildFunction(IronPython.Runtime.PythonFunction func, ModuleItem parent)
     {
-      var fullname = string.Format("{0}.{1}", parent.Path, func.func_name);
+      var fullname = string.Format("{0}.{1}", parent.Path, func.__name__);
       var item = new ModuleItem
       {
-        Name = func.func_name,
+        Name = func.__name__,
         Path = fullname,
         Type = ModuleItemType.Function,
         Parent = parent,
@@ -315,7 +315,7 @@ namespace RhinoDLR_Python
         else
           statement = "dir(" + item.Path + ")";
 
-        if (m_scope.EvaluateExpression(statement) is IronPython.Runtime.List attr)
+        if (m_scope.EvaluateExpression(statement) is IronPython.Runtime.PythonList attr)
         {
           for (int i = 0; i < attr.Count; i++)
           {

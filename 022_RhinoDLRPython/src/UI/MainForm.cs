@@ -17,6 +17,8 @@ using Rhino.UI;
 using Rhino.UI.CodeEditor;
 using RhinoDLR_Python;
 using UI.ViewModels;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
+using EditorConfig = Rhino.UI.CodeEditor.EditorConfig;
 
 namespace UI
 {

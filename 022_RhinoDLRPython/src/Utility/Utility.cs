@@ -15,7 +15,6 @@ using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.Render;
 using ScriptEditor.Model;
-using ScriptEditor.ViewModels;
 
 
 namespace Utility

@@ -15,7 +15,7 @@ namespace Rhino.Commands
 
     public virtual string LocalName => EnglishName;
 
-    public Guid Id => GetType().GUID;
+    public virtual Guid Id => GetType().GUID;
 
     public PlugIns.PlugIn PlugIn { get; internal set; }
 
@@ -29,6 +29,10 @@ namespace Rhino.Commands
     internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);
 
     public static bool IsCommand(string name) => Registered.ContainsKey(name);
+
+    /// <summary>A name the command line can run: a letter, then letters, digits or underscores.</summary>
+    public static bool IsValidCommandName(string name) =>
+      !string.IsNullOrEmpty(name) && char.IsLetter(name[0]) && System.Linq.Enumerable.All(name, c => char.IsLetterOrDigit(c) || c == '_');
 
     /// <summary>The ids of the running commands, the first started first.</summary>
     internal static readonly List<Guid> Stack = new List<Guid>();

@@ -19,6 +19,9 @@ namespace Rhino.Input.Custom
 
     public void AcceptNothing(bool enable) => m_acceptNothing = enable;
 
+    /// <summary>No command runs inside a prompt here.</summary>
+    public void EnableTransparentCommands(bool enable) { }
+
     public void ClearCommandOptions() => m_options.Clear();
 
     public int AddOption(string englishName) => Add(new CommandLineOption(m_options.Count + 1, englishName));

@@ -38,6 +38,20 @@ namespace Rhino.Input
       return Result.Success;
     }
 
+    /// <summary>A whole number; an empty answer keeps the given one when acceptNothing.</summary>
+    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber)
+    {
+      using (var gi = new GetInteger())
+      {
+        gi.SetCommandPrompt(prompt);
+        gi.AcceptNothing(acceptNothing);
+        if (gi.Get() != GetResult.Number)
+          return gi.CommandResult();
+        outputNumber = gi.Number();
+        return Result.Success;
+      }
+    }
+
     /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
     public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
     {

@@ -24,16 +24,12 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 
-    /// <summary>
-    /// The plug-in's own settings folder, made when asked: HostData/Plug-ins/&lt;name&gt;/settings beside the host
-    /// program (or under HOST_DATA when set).
-    /// </summary>
+    /// <summary>The plug-in's own settings folder, made when asked: HostData/Plug-ins/&lt;name&gt;/settings beside the host program.</summary>
     public string SettingsDirectory
     {
       get
       {
-        var root = Environment.GetEnvironmentVariable("HOST_DATA") ?? System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
-        var folder = System.IO.Path.Combine(root, "Plug-ins", Name, "settings");
+        var folder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Plug-ins", Name, "settings");
         System.IO.Directory.CreateDirectory(folder);
         return folder;
       }
@@ -48,6 +44,8 @@ namespace Rhino.PlugIns
     public Guid Id => GetType().GUID;
 
     public string Name => GetType().Assembly.GetName().Name;
+
+    public System.Reflection.Assembly Assembly => GetType().Assembly;
 
     public PersistentSettings Settings { get; } = new PersistentSettings();
 

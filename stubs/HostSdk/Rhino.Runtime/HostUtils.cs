@@ -7,6 +7,9 @@ namespace Rhino.Runtime
 
     public static bool RunningOnWindows => false;
 
+    /// <summary>This host has no dark mode.</summary>
+    public static bool RunningInDarkMode => false;
+
     static readonly System.Collections.Generic.Dictionary<string, System.EventHandler<NamedParametersEventArgs>> g_namedCallbacks =
       new System.Collections.Generic.Dictionary<string, System.EventHandler<NamedParametersEventArgs>>();
 

@@ -31,6 +31,21 @@ namespace Rhino
 
     public void SetString(string key, string value) => m_values[key] = value;
 
+    bool TryGet<T>(string key, out T value)
+    {
+      var found = m_values.TryGetValue(key, out var v) && v is T;
+      value = found ? (T)v : default(T);
+      return found;
+    }
+
+    public bool TryGetBool(string key, out bool value) => TryGet(key, out value);
+
+    public bool TryGetInteger(string key, out int value) => TryGet(key, out value);
+
+    public bool TryGetString(string key, out string value) => TryGet(key, out value);
+
+    public void DeleteItem(string key) => m_values.Remove(key);
+
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
   }

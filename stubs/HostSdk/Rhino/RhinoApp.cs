@@ -64,6 +64,12 @@ namespace Rhino
     /// <summary>The host has no escape key: a prompt's escape is the answer `Cancel`. Never raised.</summary>
     public static event EventHandler EscapeKeyPressed;
 
+    /// <summary>Typed keys answer the next prompt (an empty string with a return accepts it).</summary>
+    public static void SendKeystrokes(string characters, bool appendReturn) => Pending.Enqueue(characters);
+
+    /// <summary>Closes the host: runs its Exit command.</summary>
+    public static void Exit() => Execute?.Invoke("Exit");
+
     /// <summary>There is no message queue to pump here.</summary>
     public static void Wait() { }
 

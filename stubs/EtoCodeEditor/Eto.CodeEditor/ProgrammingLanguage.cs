@@ -1,0 +1,8 @@
+// Stand-in for Eto.CodeEditor's language choice.
+namespace Eto.CodeEditor
+{
+  public enum ProgrammingLanguage
+  {
+    Python
+  }
+}

@@ -1,0 +1,38 @@
+using Xunit;
+
+namespace Tests.Python
+{
+  /// <summary>
+  /// Parts 022 and 023: the Python plug-in loads, registers its commands and a command of each `*_cmd.py` script
+  /// under HostData/Plug-ins/PythonPlugins/&lt;package&gt;/dev, which runs in IronPython.
+  /// </summary>
+  public class PythonPlugInTests
+  {
+    [Fact]
+    public void PlugInLoadsAndRegistersItsCommandsAndTheScriptCommands()
+    {
+      var output = HostSession.Run("Commands");
+      Assert.Contains("EditPythonScript (RhinoDLR_Python)", output);
+      Assert.Contains("StartAtomEditorListener (RhinoDLR_Python)", output);
+      Assert.Contains("TestRhinoPythonSettings (RhinoDLR_Python)", output);
+      Assert.Contains("AddPyPoint (RhinoDLR_Python)", output);
+      Assert.Contains("BrokenPy (RhinoDLR_Python)", output);
+    }
+
+    [Fact]
+    public void ScriptCommandAddsAPointAndPrintsThroughIronPython()
+    {
+      var output = HostSession.Run("New", "AddPyPoint", "List");
+      Assert.Contains("interactive: True half of 7: 3.5 objects: 1", output);
+      Assert.Contains("0: Point \"\" 1,2,3", output);
+    }
+
+    [Fact]
+    public void ScriptWithASyntaxErrorIsReportedAndTheHostGoesOn()
+    {
+      var output = HostSession.Run("New", "BrokenPy", "Point 4,5,6", "List");
+      Assert.Contains("SyntaxErrorException: invalid syntax", output);
+      Assert.Contains("0: Point \"\" 4,5,6", output);
+    }
+  }
+}

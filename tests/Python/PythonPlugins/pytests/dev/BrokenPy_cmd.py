@@ -1,0 +1,2 @@
+def RunCommand(is_interactive)
+    return 0
