@@ -24,6 +24,7 @@ namespace EtoHeadless
           Add(type, () => create.Invoke(null, null));
         }
       }
+      Add<Eto.Drawing.Fonts.IHandler>(() => new HeadlessFonts());
     }
 
     /// <summary>Starts the Eto application on this platform, once.</summary>

@@ -24,10 +24,12 @@ namespace Host
     internal interface IUserAction { }
 
     /// <summary>Closes the active document and makes a new, empty one active.</summary>
-    internal static RhinoDoc NewDocument()
+    internal static RhinoDoc NewDocument(bool opening = false)
     {
       RhinoDoc.ActiveDoc?.Close();
-      return RhinoDoc.ActiveDoc = new RhinoDoc();
+      var doc = RhinoDoc.ActiveDoc = new RhinoDoc();
+      doc.OnNewOrBeginOpen(opening);
+      return doc;
     }
 
     /// <summary>One line about an object: its geometry type, name, what it is, and whether it is hidden or locked.</summary>
@@ -59,7 +61,7 @@ namespace Host
         return Result.Cancel;
       if (open && extension == HostDocument.Extension && File.Exists(name))
       {
-        doc = NewDocument();
+        doc = NewDocument(true);
         if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
         {
           RhinoApp.WriteLine($"{name} is no document this host wrote.");
@@ -80,7 +82,7 @@ namespace Host
         return Result.Failure;
       }
       if (open)
-        doc = HostCommands.NewDocument();
+        doc = HostCommands.NewDocument(true);
       var before = doc.Objects.Count;
       var options = new FileReadOptions { BatchMode = mode == RunMode.Scripted, ImportMode = !open, OpenMode = open };
       if (!importer.PlugIn.Read(name, importer.Index, doc, options))

@@ -34,5 +34,21 @@ namespace Tests.Python
       Assert.Contains("SyntaxErrorException: invalid syntax", output);
       Assert.Contains("0: Point \"\" 4,5,6", output);
     }
+
+    [Fact]
+    public void EditorWindowIsBuiltHeadless()
+    {
+      var output = HostSession.Run("EditPythonScript");
+      Assert.DoesNotContain("failed", output);
+      Assert.DoesNotContain("EditPythonScript: Failure", output);
+    }
+
+    [Fact]
+    public void ListenerPortOutsideTheTcpRangeIsRefused()
+    {
+      var output = HostSession.Run("SetAtomEditorListenerPort 70000");
+      Assert.Contains("70000 is an invalid port number", output);
+      Assert.Contains("SetAtomEditorListenerPort: Failure", output);
+    }
   }
 }

@@ -205,6 +205,9 @@ namespace Rhino
         g_active = null;
     }
 
+    /// <summary>The host made this document new, or to open a file into.</summary>
+    internal void OnNewOrBeginOpen(bool opening) => (opening ? BeginOpenDocument : NewDocument)?.Invoke(this, new DocumentEventArgs(this));
+
     /// <summary>The host has read a file into this document.</summary>
     internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
     #endregion
