@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's Python scripting object: the base a Python plug-in's scripting object derives
-// from (its GetPlugInObject() hands one out); the host holds the script context, the scope's work is the subclass's.
+// from; Create asks the loaded plug-ins for one (their GetPlugInObject()). The scope's work is the subclass's.
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +7,15 @@ namespace Rhino.Runtime
 {
   public abstract class PythonScript
   {
+    /// <summary>A new scripting object from the first loaded plug-in that hands one out; null when none does.</summary>
+    public static PythonScript Create()
+    {
+      foreach (var plugIn in PlugIns.PlugIn.Loaded)
+        if (plugIn.GetPlugInObject() is PythonScript script)
+          return script;
+      return null;
+    }
+
     /// <summary>Where the script's printed text goes; null writes to the command line.</summary>
     public Action<string> Output { get; set; }
 
