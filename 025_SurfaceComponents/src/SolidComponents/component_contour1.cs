@@ -260,7 +260,7 @@ namespace SurfaceComponents.SolidComponents
             if (shape is GH_Brep) return Contour(((GH_Brep)shape).Value, plane);
             // Typed goo is handled directly. Other geometry is tried as Brep first, then as mesh.
             // Anything else throws.
-            if (shape is GH_Surface) return Contour(((GH_Surface)shape).Value, plane);
+            if (shape is GH_Surface) return Contour(Brep.CreateFromSurface(((GH_Surface)shape).Value), plane);
             if (shape is GH_Mesh) return Contour((((GH_Mesh)shape).Value), plane);
 
             Brep brep = null;

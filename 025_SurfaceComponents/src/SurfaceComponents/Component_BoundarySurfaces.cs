@@ -209,7 +209,7 @@ namespace SurfaceComponents.SurfaceComponents
                 nodes.Append(new Node2(u, v));
             }
 
-            if (!ConvexHull.Solver.Compute(nodes, list2))
+            if (!Grasshopper.Kernel.Geometry.ConvexHull.Solver.Compute(nodes, list2))
             {
                 return default;
             }

@@ -109,9 +109,9 @@ namespace SurfaceComponents.SurfaceComponents
             return false;
         }
 
-        public bool CastTo<T>(ref T target)
+        public bool CastTo<T>(out T target)
         {
-            return false;
+            target = default; return false;
         }
 
         public IGH_Goo Duplicate()

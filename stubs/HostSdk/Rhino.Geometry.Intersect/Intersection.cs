@@ -254,5 +254,172 @@ namespace Rhino.Geometry.Intersect
       intersectionPoints = null;
       return false;
     }
+  
+    /// <summary>A brep against a plane is the kernel's work: answers as a failed call.</summary>
+    public static bool BrepPlane(Brep brep, Plane plane, double tolerance, out Curve[] intersectionCurves, out Point3d[] intersectionPoints)
+    {
+      intersectionCurves = null;
+      intersectionPoints = null;
+      return false;
+    }
+
+    /// <summary>The ray parameter (in lengths of its direction) of the nearest face it hits (quads as two triangles); negative when it hits none.</summary>
+    public static double MeshRay(Mesh mesh, Ray3d ray)
+    {
+      double best = -1;
+      Vector3d d = ray.Direction;
+      for (int f = 0; mesh != null && f < mesh.Faces.Count; f++)
+      {
+        var face = mesh.Faces[f];
+        var corners = face.IsQuad ? new[] { face.A, face.B, face.C, face.A, face.C, face.D } : new[] { face.A, face.B, face.C };
+        for (int k = 0; k < corners.Length; k += 3)
+        {
+          Point3d p0 = mesh.Vertices[corners[k]];
+          Vector3d e1 = (Point3d)mesh.Vertices[corners[k + 1]] - p0, e2 = (Point3d)mesh.Vertices[corners[k + 2]] - p0;
+          var h = Vector3d.CrossProduct(d, e2);
+          double a = e1 * h;
+          if (Math.Abs(a) <= 1e-14)
+            continue;
+          Vector3d s = ray.Position - p0;
+          double u = (s * h) / a;
+          var q = Vector3d.CrossProduct(s, e1);
+          double v = (d * q) / a, t = (e2 * q) / a;
+          if (u >= 0 && v >= 0 && u + v <= 1 && t >= 0 && (best < 0 || t < best))
+            best = t;
+        }
+      }
+      return best;
+    }
+
+    /// <summary>
+    /// The mesh's section by the plane: each face (a convex triangle or quad) that the plane crosses gives a
+    /// segment, and segments sharing an edge crossing or a vertex are chained into polylines (closed ones repeat
+    /// their first point). Faces lying in the plane give nothing. Null when the plane misses the mesh.
+    /// </summary>
+    public static Polyline[] MeshPlane(Mesh mesh, Plane plane)
+    {
+      if (mesh == null || !plane.IsValid)
+        return null;
+      var distance = mesh.Vertices.Select(v => plane.DistanceTo(v)).ToArray();
+      var points = new Dictionary<string, Point3d>();
+      var segments = new List<string[]>();
+      string Crossing(int i, int j)
+      {
+        if (distance[i] == 0)
+          return Vertex(i);
+        int a = Math.Min(i, j), b = Math.Max(i, j);
+        var key = $"e{a},{b}";
+        if (!points.ContainsKey(key))
+        {
+          Point3d pa = mesh.Vertices[a], pb = mesh.Vertices[b];
+          points[key] = pa + (pb - pa) * (distance[a] / (distance[a] - distance[b]));
+        }
+        return key;
+      }
+      string Vertex(int i)
+      {
+        points[$"v{i}"] = mesh.Vertices[i];
+        return $"v{i}";
+      }
+      foreach (var face in mesh.Faces)
+      {
+        var corners = face.IsQuad ? new[] { face.A, face.B, face.C, face.D } : new[] { face.A, face.B, face.C };
+        var cut = new List<string>();
+        for (int k = 0; k < corners.Length; k++)
+        {
+          int i = corners[k], j = corners[(k + 1) % corners.Length];
+          if (distance[i] == 0)
+            cut.Add(Vertex(i));
+          else if (distance[i] * distance[j] < 0)
+            cut.Add(Crossing(i, j));
+        }
+        cut = cut.Distinct().ToList();
+        if (cut.Count == 2)
+          segments.Add(cut.ToArray());
+      }
+      var used = new bool[segments.Count];
+      var ends = new Dictionary<string, List<int>>();
+      for (int s = 0; s < segments.Count; s++)
+        foreach (var key in segments[s])
+        {
+          if (!ends.TryGetValue(key, out var list))
+            ends[key] = list = new List<int>();
+          list.Add(s);
+        }
+      var result = new List<Polyline>();
+      // Open chains start at an end only one segment touches; what is left are closed loops.
+      var starts = Enumerable.Range(0, segments.Count).OrderBy(s => segments[s].Any(k => ends[k].Count == 1) ? 0 : 1).ToList();
+      foreach (var first in starts)
+      {
+        if (used[first])
+          continue;
+        used[first] = true;
+        var from = ends[segments[first][0]].Count == 1 ? segments[first][0] : segments[first][1];
+        var chain = new List<string> { from == segments[first][0] ? segments[first][0] : segments[first][1] };
+        var next = from == segments[first][0] ? segments[first][1] : segments[first][0];
+        chain.Add(next);
+        while (true)
+        {
+          int s = ends[next].FirstOrDefault(o => !used[o]);
+          if (ends[next].All(o => used[o]))
+            break;
+          used[s] = true;
+          next = segments[s][0] == next ? segments[s][1] : segments[s][0];
+          chain.Add(next);
+        }
+        result.Add(new Polyline(chain.Select(k => points[k])));
+      }
+      return result.Count == 0 ? null : result.ToArray();
+    }
+
+    /// <summary>
+    /// Where a line, polyline or arc curve meets the plane (points within tolerance of it count), in curve
+    /// parameter order; null on other curves (kernel work).
+    /// </summary>
+    public static CurveIntersections CurvePlane(Curve curve, Plane plane, double tolerance)
+    {
+      var parameters = new List<double>();
+      if (curve is ArcCurve arcCurve && arcCurve.Arc.IsValid)
+      {
+        var arc = arcCurve.Arc;
+        double c = plane.DistanceTo(arc.Center), a = arc.Radius * (arc.Plane.XAxis * plane.ZAxis), b = arc.Radius * (arc.Plane.YAxis * plane.ZAxis);
+        double r = Math.Sqrt(a * a + b * b);
+        if (r <= RhinoMath.ZeroTolerance || Math.Abs(c) > r + tolerance)
+          return new CurveIntersections(new List<IntersectionEvent>());
+        double phi = Math.Atan2(b, a), spread = Math.Acos(Math.Max(-1, Math.Min(1, -c / r)));
+        foreach (var t0 in new[] { phi - spread, phi + spread })
+          for (int turn = -2; turn <= 2; turn++)
+          {
+            double t = t0 + turn * 2 * Math.PI;
+            if (t >= -1e-12 && t <= arc.Angle + 1e-12 && !parameters.Any(p => Math.Abs(p - t) < 1e-9 || Math.Abs(Math.Abs(p - t) - 2 * Math.PI) < 1e-9))
+              parameters.Add(Math.Max(0, Math.Min(arc.Angle, t)));
+          }
+      }
+      else if (curve.TryGetPolyline(out var points))
+      {
+        var domain = curve.Domain;
+        for (int i = 0; i + 1 < points.Count; i++)
+        {
+          double d0 = plane.DistanceTo(points[i]), d1 = plane.DistanceTo(points[i + 1]);
+          var local = new List<double>();
+          if (Math.Abs(d0) <= tolerance)
+            local.Add(0);
+          if (Math.Abs(d1) <= tolerance)
+            local.Add(1);
+          if (local.Count == 0 && d0 * d1 < 0)
+            local.Add(d0 / (d0 - d1));
+          foreach (var s in local)
+          {
+            double t = curve is LineCurve ? domain.T0 + s * (domain.T1 - domain.T0) : i + s;
+            if (!parameters.Any(p => Math.Abs(p - t) < 1e-12))
+              parameters.Add(t);
+          }
+        }
+      }
+      else
+        return null;
+      parameters.Sort();
+      return new CurveIntersections(parameters.Select(t => new IntersectionEvent { PointA = curve.PointAt(t), PointB = curve.PointAt(t), ParameterA = t }).ToList());
+    }
   }
 }

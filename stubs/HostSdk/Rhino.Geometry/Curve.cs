@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's curve base: what closed forms can answer; kernel work answers as a failed call.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Geometry
 {
@@ -131,5 +132,75 @@ namespace Rhino.Geometry
 
     /// <summary>Answered by the curve kinds that have a closed form.</summary>
     public virtual bool IsLinear(double tolerance) => false;
+  
+    /// <summary>The points of a line or polyline curve; false on other curves.</summary>
+    public bool TryGetPolyline(out Polyline polyline)
+    {
+      if (this is LineCurve line)
+        polyline = new Polyline(new[] { line.Line.From, line.Line.To });
+      else if (this is PolylineCurve poly)
+        polyline = poly.ToPolyline();
+      else
+        polyline = null;
+      return polyline != null;
+    }
+
+    /// <summary>
+    /// An arc's own plane; for a polyline the plane through its points (normal by Newell's sum, so a closed one
+    /// keeps its winding) when every point lies within tolerance of it; false on a line, points on one line and
+    /// other curves.
+    /// </summary>
+    public bool TryGetPlane(out Plane plane, double tolerance)
+    {
+      plane = Plane.Unset;
+      if (this is ArcCurve arc)
+      {
+        plane = arc.Arc.Plane;
+        return arc.Arc.IsValid;
+      }
+      if (!TryGetPolyline(out var points) || points.Count < 3)
+        return false;
+      var centre = new Point3d(points.Average(p => p.X), points.Average(p => p.Y), points.Average(p => p.Z));
+      var normal = Vector3d.Zero;
+      for (int i = 0; i < points.Count; i++)
+      {
+        Vector3d a = points[i] - centre, b = points[(i + 1) % points.Count] - centre;
+        normal += Vector3d.CrossProduct(a, b);
+      }
+      if (normal.Length <= RhinoMath.ZeroTolerance)
+        return false;
+      var candidate = new Plane(centre, normal);
+      if (points.Any(p => Math.Abs(candidate.DistanceTo(p)) > tolerance))
+        return false;
+      plane = candidate;
+      return true;
+    }
+
+    /// <summary>The box of a line, polyline or arc (an arc's includes its extremes on each axis); empty on other curves.</summary>
+    public BoundingBox GetBoundingBox(bool accurate)
+    {
+      var box = BoundingBox.Empty;
+      if (TryGetPolyline(out var points))
+        foreach (var p in points)
+          box.Union(p);
+      else if (this is ArcCurve curve && curve.Arc.IsValid)
+      {
+        var arc = curve.Arc;
+        box.Union(arc.StartPoint);
+        box.Union(arc.EndPoint);
+        var axes = new[] { new Vector3d(1, 0, 0), new Vector3d(0, 1, 0), new Vector3d(0, 0, 1) };
+        foreach (var axis in axes)
+        {
+          double t = Math.Atan2(arc.Plane.YAxis * axis, arc.Plane.XAxis * axis);
+          foreach (var extreme in new[] { t, t + Math.PI, t + 2 * Math.PI, t - Math.PI })
+            if (extreme >= 0 && extreme <= arc.Angle)
+              box.Union(arc.PointAt(extreme));
+        }
+      }
+      return box;
+    }
+
+    /// <summary>Joining curves end to end is the kernel's work: answers as a failed call (nothing joined).</summary>
+    public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance) => new Curve[0];
   }
 }

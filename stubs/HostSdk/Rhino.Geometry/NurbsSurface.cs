@@ -48,5 +48,12 @@ namespace Rhino.Geometry
       v = System.Math.Asin(System.Math.Max(-1.0, System.Math.Min(1.0, d.Z / d.Length)));
       return true;
     }
+  
+    /// <summary>Ruled, fitted and interpolated surfaces are control-point work: they answer as failed calls.</summary>
+    public static NurbsSurface CreateRuledSurface(Curve curveA, Curve curveB) => null;
+
+    public static NurbsSurface CreateFromPoints(System.Collections.Generic.IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree) => null;
+
+    public static NurbsSurface CreateThroughPoints(System.Collections.Generic.IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree, bool uClosed, bool vClosed) => null;
   }
 }

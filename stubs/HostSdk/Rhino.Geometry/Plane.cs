@@ -65,5 +65,8 @@ namespace Rhino.Geometry
       ZAxis = xform * z - Origin;
       return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
     }
+  
+    /// <summary>Signed distance along the normal (positive above the plane).</summary>
+    public double DistanceTo(Point3d testPoint) => (testPoint - Origin) * ZAxis / ZAxis.Length;
   }
 }

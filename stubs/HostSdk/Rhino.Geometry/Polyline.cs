@@ -58,5 +58,34 @@ namespace Rhino.Geometry
       }
       return removed;
     }
+  
+    /// <summary>Removes, one at a time, the inner vertex (any vertex of a closed polyline) that lies nearest the line through its neighbours while that distance is within tolerance; returns how many went.</summary>
+    public int ReduceSegments(double tolerance)
+    {
+      bool closed = IsClosed;
+      int removed = 0;
+      while (Count > (closed ? 4 : 2))
+      {
+        int n = closed ? Count - 1 : Count, best = -1;
+        double bestDistance = tolerance;
+        for (int i = closed ? 0 : 1; i < (closed ? n : n - 1); i++)
+        {
+          var a = this[(i - 1 + n) % n];
+          var d = new Line(a, this[(i + 1) % n]).DistanceTo(this[i], false);
+          if (d <= bestDistance)
+          {
+            bestDistance = d;
+            best = i;
+          }
+        }
+        if (best < 0)
+          break;
+        RemoveAt(best);
+        if (closed && best == 0)
+          this[Count - 1] = this[0];
+        removed++;
+      }
+      return removed;
+    }
   }
 }

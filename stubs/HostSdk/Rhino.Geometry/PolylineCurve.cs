@@ -15,7 +15,7 @@ namespace Rhino.Geometry
 
     public Point3d Point(int index) => m_points[index];
 
-    public bool TryGetPolyline(out Polyline polyline)
+    public new bool TryGetPolyline(out Polyline polyline)
     {
       polyline = new Polyline(m_points);
       return true;

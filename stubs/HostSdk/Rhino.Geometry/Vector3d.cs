@@ -77,5 +77,19 @@ namespace Rhino.Geometry
     public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
+  
+    public Vector3d(Vector3f vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
+
+    /// <summary>True when every coordinate is within 1e-12 of zero.</summary>
+    public bool IsTiny() => IsTiny(1e-12);
+
+    public bool IsTiny(double tolerance) => Math.Abs(X) <= tolerance && Math.Abs(Y) <= tolerance && Math.Abs(Z) <= tolerance;
+
+    /// <summary>Flips the vector in place.</summary>
+    public bool Reverse()
+    {
+      X = -X; Y = -Y; Z = -Z;
+      return true;
+    }
   }
 }

@@ -9,6 +9,7 @@ namespace GH_IO.Serialization
     string GetString(string name);
     bool GetBoolean(string name);
     int GetInt32(string name);
+    double GetDouble(string name);
     decimal GetDecimal(string name);
     DateTime GetDate(string name);
     bool TryGetString(string name, ref string value);

@@ -8,6 +8,7 @@ namespace GH_IO.Serialization
     void SetString(string name, string value);
     void SetBoolean(string name, bool value);
     void SetInt32(string name, int value);
+    void SetDouble(string name, double value);
     void SetDecimal(string name, decimal value);
     void SetDate(string name, DateTime value);
   }

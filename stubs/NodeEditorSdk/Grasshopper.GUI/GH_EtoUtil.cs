@@ -4,5 +4,7 @@ namespace Grasshopper.GUI
   public static class GH_EtoUtil
   {
     public static void CenterFormOnScreen(object form, bool ownedByEditor) { }
+
+    public static void CenterFormOnCursor(object form, bool ownedByEditor) { }
   }
 }

@@ -75,5 +75,8 @@ namespace Grasshopper.Kernel.Data
 
     public static bool operator ==(GH_Path a, GH_Path b) => a is null ? b is null : a.Equals(b);
     public static bool operator !=(GH_Path a, GH_Path b) => !(a == b);
+  
+    /// <summary>The path without its first element (a path of one element stays as it is).</summary>
+    public GH_Path CullFirstElement() => m_indices.Length > 1 ? new GH_Path(m_indices.Skip(1).ToArray()) : new GH_Path(this);
   }
 }

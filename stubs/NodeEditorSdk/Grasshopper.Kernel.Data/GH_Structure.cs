@@ -64,6 +64,12 @@ namespace Grasshopper.Kernel.Data
       return branch != null && index >= 0 && index < branch.Count ? branch[index] : default;
     }
 
+    /// <summary>The index-th item counting through all branches in path order.</summary>
+    public T get_DataItem(int index) => AllData(false).ElementAtOrDefault(index);
+
+    /// <summary>Every item, branch by branch in path order.</summary>
+    public IEnumerator<T> GetEnumerator() => AllData(false).GetEnumerator();
+
     public IEnumerable<T> AllData(bool skipNulls) => m_data.Values.SelectMany(b => b).Where(item => !skipNulls || item != null);
 
     IEnumerable<IGH_Goo> IGH_Structure.AllData(bool skipNulls) => AllData(skipNulls).Cast<IGH_Goo>();

@@ -210,6 +210,18 @@ namespace Grasshopper.Kernel
       return false;
     }
 
+    /// <summary>Breps are the kernel's (the stand-in makes none): only a brep already given converts.</summary>
+    public static bool ToBrep(object data, ref Brep target, GH_Conversion conversion)
+    {
+      data = Unwrap(data);
+      if (data is Brep b && Primary(conversion))
+      {
+        target = b;
+        return true;
+      }
+      return false;
+    }
+
     public static bool ToMesh(object data, ref Mesh target, GH_Conversion conversion)
     {
       data = Unwrap(data);

@@ -32,6 +32,9 @@ namespace Grasshopper.Kernel
 
     public virtual GH_Exposure Exposure => GH_Exposure.primary;
 
+    /// <summary>Further words the editor's search finds the object by.</summary>
+    public virtual System.Collections.Generic.IEnumerable<string> Keywords => null;
+
     protected GH_DocumentObject(GH_InstanceDescription tag)
       : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory) { }
 

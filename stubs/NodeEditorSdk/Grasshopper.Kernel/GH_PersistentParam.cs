@@ -33,6 +33,18 @@ namespace Grasshopper.Kernel
 
     protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
 
+    /// <summary>The prompts for one value and for many (the editor's "Set one/Set multiple" menu items).</summary>
+    protected virtual GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
+
+    protected virtual GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
+
+    /// <summary>The context menu's items for setting values; null means the editor's own.</summary>
+    protected virtual System.Windows.Forms.ToolStripMenuItem Menu_CustomSingleValueItem() => null;
+
+    protected virtual System.Windows.Forms.ToolStripMenuItem Menu_CustomMultiValueItem() => null;
+
+    protected virtual void Menu_AppendPromptMore(System.Windows.Forms.ToolStripDropDown menu) { }
+
     /// <summary>Takes the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
     public override void CollectData()
     {

@@ -17,6 +17,9 @@ namespace Grasshopper
     /// <summary>The editor window; null until the editor is loaded.</summary>
     public static GH_DocumentEditor DocumentEditor { get; internal set; }
 
+    /// <summary>The editor window as an Eto parent for dialogs; the stand-in's editor is no Eto window, so none.</summary>
+    public static Eto.Forms.Window EtoDocumentEditor => null;
+
     /// <summary>The canvas of the editor window; null until the editor is loaded.</summary>
     public static GH_Canvas ActiveCanvas { get; internal set; }
 

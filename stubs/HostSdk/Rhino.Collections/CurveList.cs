@@ -1,0 +1,7 @@
+// Stand-in for the host SDK's list of curves: a plain list.
+namespace Rhino.Collections
+{
+  public class CurveList : RhinoList<Geometry.Curve>
+  {
+  }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the host SDK's kinds of loft end conditions.
+namespace Rhino.Geometry
+{
+  public enum LoftEnds
+  {
+  }
+}
