@@ -6,7 +6,6 @@ using GH_IO.Serialization;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Special;
 using Rhino;
 
 namespace FieldComponents

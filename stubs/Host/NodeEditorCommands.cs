@@ -72,6 +72,9 @@ namespace Host
             RhinoApp.WriteLine("  " + ValueSyntax.Format(item));
         }
       }
+      // What the component previews in the viewports (which draw nothing here): the box around it.
+      if (component.ClippingBox.IsValid)
+        RhinoApp.WriteLine($"Preview: {component.ClippingBox.Min} to {component.ClippingBox.Max}");
       foreach (var obj in component.Params.Input.Cast<IGH_ActiveObject>().Concat(new[] { component }))
         foreach (var message in ((GH_ActiveObject)obj).AllRuntimeMessages())
           RhinoApp.WriteLine($"{message.Key}: {message.Value}" + (obj == component ? "" : $" ({obj.Name})"));

@@ -2,7 +2,7 @@
 // (outside parentheses); an item is a number, an integer, true/false, a point x,y,z, line(a;b),
 // polyline(a;b;…), circle(centre;radius), arc(start;interior;end), interval(a,b), rgb(r,g,b), complex(re,im),
 // matrix(a,b;c,d), plane(origin[;x axis;y axis]), box(corner;corner), rectangle(corner;corner) (parallel to world XY),
-// mesh(vertex;…;f a,b,c[,d];…), or else text.
+// mesh(vertex;…;f a,b,c[,d];…), field(x,y,z,charge;…) (a field of point charges), or else text.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -93,6 +93,17 @@ namespace Host
               for (int c = 0; c < rows[r].Length; c++)
                 matrix[r, c] = double.Parse(rows[r][c], NumberStyles.Float, Invariant);
             return matrix;
+          case "field":
+            var charges = new List<Grasshopper.Kernel.Types.IGH_FieldElement>();
+            foreach (var charge in Split(inner, ';'))
+            {
+              var c = charge.Split(',');
+              if (c.Length != 4 || c.Any(v => !double.TryParse(v, NumberStyles.Float, Invariant, out _)))
+                return text;
+              var v4 = c.Select(v => double.Parse(v, NumberStyles.Float, Invariant)).ToArray();
+              charges.Add(new Grasshopper.Kernel.Types.GH_PointCharge(new Point3d(v4[0], v4[1], v4[2]), v4[3]));
+            }
+            return new Grasshopper.Kernel.Types.GH_Field(charges);
           case "rgb":
             var rgb = inner.Split(',');
             if (rgb.Length == 3 && rgb.All(c => int.TryParse(c, out var v) && v >= 0 && v <= 255))

@@ -19,6 +19,13 @@ namespace FieldComponents.Properties {
         internal Resources() {
         }
         
+        /// <summary>Stands in for the missing .resx: every named image is a blank 24x24 bitmap made in code.</summary>
+        private sealed class PlaceholderResourceManager : global::System.Resources.ResourceManager {
+            public override object GetObject(string name, global::System.Globalization.CultureInfo culture) {
+                return new System.Drawing.Bitmap(24, 24);
+            }
+        }
+        
         /// <summary>
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
@@ -26,7 +33,7 @@ namespace FieldComponents.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("FieldComponents.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new PlaceholderResourceManager(); // no .resx: every icon is a blank bitmap
                     resourceMan = temp;
                 }
                 return resourceMan;

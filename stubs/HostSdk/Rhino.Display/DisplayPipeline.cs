@@ -19,5 +19,13 @@ namespace Rhino.Display
     internal static void OnPostDrawObject(DrawObjectEventArgs e) => PostDrawObject?.Invoke(null, e);
 
     public void Flush() { }
+  
+    // This host draws no viewports: the drawing calls draw nothing.
+    public void DrawMeshFalseColors(Geometry.Mesh mesh) { }
+
+    public void DrawLineArrow(Geometry.Line line, System.Drawing.Color color, int thickness, double size) { }
+
+    public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, Enum style, System.Drawing.Color strokeColor, System.Drawing.Color fillColor,
+      float radius, float strokeWidth, float secondarySize, float rotationRadians, bool diameterIsInPixels) { }
   }
 }

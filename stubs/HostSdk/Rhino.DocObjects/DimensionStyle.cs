@@ -3,6 +3,6 @@ namespace Rhino.DocObjects
 {
   public class DimensionStyle
   {
-    internal DimensionStyle() { }
+    public DimensionStyle() { }
   }
 }

@@ -46,5 +46,25 @@ namespace Rhino.DocObjects
         return "";
       }
     }
+  
+    public Font(string familyName, FontWeight weight, FontStyle style, bool underlined, bool strikethrough) : this(familyName)
+    {
+      Bold = weight == FontWeight.Bold;
+      Italic = style == FontStyle.Italic;
+      Underlined = underlined;
+      Strikeout = strikethrough;
+    }
+
+    public enum FontStyle
+    {
+      Upright,
+      Italic
+    }
+
+    public enum FontWeight
+    {
+      Normal,
+      Bold
+    }
   }
 }

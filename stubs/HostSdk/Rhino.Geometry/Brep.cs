@@ -23,5 +23,23 @@ namespace Rhino.Geometry
   
     /// <summary>A brep of a surface is the kernel's work: answers as a failed call.</summary>
     public static Brep CreateFromSurface(Surface surface) => null;
+  
+    /// <summary>The box of a brep is the kernel's (the stand-in makes none): empty.</summary>
+    public BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Empty;
+
+    public Brep DuplicateBrep() => (Brep)Duplicate();
+
+    public bool ClosestPoint(Point3d testPoint, out Point3d closestPoint, out ComponentIndex ci, out double s, out double t, double maximumDistance, out Vector3d normal)
+    {
+      closestPoint = Point3d.Unset;
+      ci = default;
+      s = t = RhinoMath.UnsetValue;
+      normal = Vector3d.Unset;
+      return false;
+    }
+
+    public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner) => new Curve[0];
+
+    public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance) => null;
   }
 }

@@ -202,5 +202,17 @@ namespace Rhino.Geometry
 
     /// <summary>Joining curves end to end is the kernel's work: answers as a failed call (nothing joined).</summary>
     public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance) => new Curve[0];
+  
+    /// <summary>Perpendicular frames and trims are kernel work here: they answer as failed calls.</summary>
+    public virtual bool PerpendicularFrameAt(double t, out Plane plane)
+    {
+      plane = Plane.Unset;
+      return false;
+    }
+
+    public Curve Trim(Interval subdomain) => null;
+
+    /// <summary>The parameter at a fraction s (0 to 1) of the curve's length.</summary>
+    public bool NormalizedLengthParameter(double s, out double t) => LengthParameter(s * GetLength(), out t);
   }
 }

@@ -11,5 +11,7 @@ namespace Rhino.Geometry
     public virtual GeometryBase Duplicate() => (GeometryBase)MemberwiseClone();
 
     public void Dispose() { }
+
+    public bool Translate(Vector3d translationVector) => Transform(Geometry.Transform.Translation(translationVector));
   }
 }

@@ -55,5 +55,24 @@ namespace Rhino.Geometry
       To = xform * To;
       return true;
     }
+  
+    public BoundingBox BoundingBox
+    {
+      get
+      {
+        var box = BoundingBox.Empty;
+        box.Union(From);
+        box.Union(To);
+        return box;
+      }
+    }
+  
+    /// <summary>The parameter (0 at From, 1 at To) of the point on the infinite line nearest testPoint.</summary>
+    public double ClosestParameter(Point3d testPoint)
+    {
+      var d = Direction;
+      double dd = d * d;
+      return dd == 0 ? 0 : ((testPoint - From) * d) / dd;
+    }
   }
 }

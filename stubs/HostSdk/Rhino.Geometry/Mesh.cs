@@ -359,5 +359,10 @@ namespace Rhino.Geometry
           naked[edge.Key.Item1] = naked[edge.Key.Item2] = true;
       return naked;
     }
+  
+    /// <summary>The mesh point nearest a test point is not computed here: null, as the kernel answers when it finds none.</summary>
+    public MeshPoint ClosestMeshPoint(Point3d testPoint, double maximumDistance) => null;
+
+    public Vector3d NormalAt(MeshPoint meshPoint) => Vector3d.Unset;
   }
 }

@@ -26,7 +26,7 @@ namespace Rhino.Geometry
     }
 
     /// <summary>On a sphere's form: the outward unit normal at (u, v).</summary>
-    public Vector3d NormalAt(double u, double v)
+    public override Vector3d NormalAt(double u, double v)
     {
       if (!TryGetSphere(out var s))
         return Vector3d.Unset;
@@ -34,7 +34,7 @@ namespace Rhino.Geometry
     }
 
     /// <summary>On a sphere's form: the parameters of the point nearest testPoint; false at the centre or on other surfaces.</summary>
-    public bool ClosestPoint(Point3d testPoint, out double u, out double v)
+    public override bool ClosestPoint(Point3d testPoint, out double u, out double v)
     {
       u = v = RhinoMath.UnsetValue;
       if (!TryGetSphere(out var s))

@@ -26,5 +26,7 @@ namespace Rhino.Geometry
       Plane.PointAt(index == 1 || index == 2 ? X.T1 : X.T0, index >= 2 ? Y.T1 : Y.T0);
 
     public override string ToString() => FormattableString.Invariant($"Rectangle {Corner(0)} to {Corner(2)}");
+  
+    public Point3d Center => Plane.PointAt(X.ParameterAt(0.5), Y.ParameterAt(0.5));
   }
 }

@@ -11,5 +11,8 @@ namespace Rhino.Geometry
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.SubD;
 
     public override bool Transform(Transform xform) => false;
+  
+    /// <summary>A brep of a SubD is the kernel's work: answers as a failed call.</summary>
+    public Brep ToBrep() => null;
   }
 }

@@ -4,5 +4,19 @@ namespace Rhino.Geometry
   public abstract class Surface : GeometryBase
   {
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Surface;
+  
+    /// <summary>Surface evaluation is the kernel's work, except on the closed forms a derived surface knows.</summary>
+    public virtual bool ClosestPoint(Point3d testPoint, out double u, out double v)
+    {
+      u = v = RhinoMath.UnsetValue;
+      return false;
+    }
+
+    public virtual Vector3d NormalAt(double u, double v) => Vector3d.Unset;
+
+    public Brep ToBrep() => Brep.CreateFromSurface(this);
+
+    /// <summary>Extruding a curve is the kernel's work: answers as a failed call.</summary>
+    public static Surface CreateExtrusion(Curve profile, Vector3d direction) => null;
   }
 }

@@ -28,5 +28,8 @@ namespace Rhino.Geometry
       Plane = new Plane(xform * plane.Origin, x, y);
       return true;
     }
+  
+    /// <summary>Letter outlines as surfaces come from the host's text engine and kernel: answers as a failed call.</summary>
+    public Brep[] CreateSurfaces(DocObjects.DimensionStyle dimStyle, double scale, double smallCapsScale) => null;
   }
 }

@@ -157,5 +157,37 @@ namespace Rhino.Geometry
       xform.M20 = -n.Z * n.X; xform.M21 = -n.Z * n.Y; xform.M22 = 1 - n.Z * n.Z; xform.M23 = d * n.Z;
       return xform;
     }
+  
+    /// <summary>Moves what lies in plane0 onto plane1: a point's coordinates on plane0's axes become its coordinates on plane1's.</summary>
+    public static Transform PlaneToPlane(Plane plane0, Plane plane1)
+    {
+      Vector3d[] from = { plane0.XAxis, plane0.YAxis, plane0.ZAxis }, to = { plane1.XAxis, plane1.YAxis, plane1.ZAxis };
+      var xform = Identity;
+      for (int r = 0; r < 3; r++)
+      {
+        double shift = new[] { plane1.Origin.X, plane1.Origin.Y, plane1.Origin.Z }[r];
+        for (int c = 0; c < 3; c++)
+        {
+          double m = 0;
+          for (int i = 0; i < 3; i++)
+            m += new[] { to[i].X, to[i].Y, to[i].Z }[r] * new[] { from[i].X, from[i].Y, from[i].Z }[c];
+          xform[r, c] = m;
+          shift -= m * new[] { plane0.Origin.X, plane0.Origin.Y, plane0.Origin.Z }[c];
+        }
+        xform[r, 3] = shift;
+      }
+      return xform;
+    }
+  
+    /// <summary>Scales by x, y and z factors along the plane's axes, about its origin.</summary>
+    public static Transform Scale(Plane plane, double xScaleFactor, double yScaleFactor, double zScaleFactor) =>
+      ChangeBasis(Plane.WorldXY, plane) * Scale3(xScaleFactor, yScaleFactor, zScaleFactor) * ChangeBasis(plane, Plane.WorldXY);
+
+    static Transform Scale3(double x, double y, double z)
+    {
+      var xform = Identity;
+      xform.M00 = x; xform.M11 = y; xform.M22 = z;
+      return xform;
+    }
   }
 }

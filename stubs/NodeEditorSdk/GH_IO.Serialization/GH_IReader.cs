@@ -10,6 +10,8 @@ namespace GH_IO.Serialization
     bool GetBoolean(string name);
     int GetInt32(string name);
     double GetDouble(string name);
+    float GetSingle(string name);
+    System.Drawing.Color GetDrawingColor(string name);
     decimal GetDecimal(string name);
     DateTime GetDate(string name);
     bool TryGetString(string name, ref string value);

@@ -9,6 +9,8 @@ namespace GH_IO.Serialization
     void SetBoolean(string name, bool value);
     void SetInt32(string name, int value);
     void SetDouble(string name, double value);
+    void SetSingle(string name, float value);
+    void SetDrawingColor(string name, System.Drawing.Color value);
     void SetDecimal(string name, decimal value);
     void SetDate(string name, DateTime value);
   }

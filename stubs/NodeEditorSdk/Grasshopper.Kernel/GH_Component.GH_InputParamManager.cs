@@ -108,6 +108,11 @@ namespace Grasshopper.Kernel
 
       public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access, Rectangle3d @default) => AddDefault(new Param_Rectangle(), name, nickname, description, access, @default);
 
+      public int AddFieldParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Field(), name, nickname, description, access);
+
+      /// <summary>A number parameter for angles (radians unless its UseDegrees is on).</summary>
+      public int AddAngleParameter(string name, string nickname, string description, GH_ParamAccess access, double @default) => AddDefault(new Param_Number(), name, nickname, description, access, @default);
+
       public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
 
       public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);

@@ -29,6 +29,14 @@ namespace Grasshopper.Kernel
 
     protected virtual void BeforeSolveInstance() { }
 
+    /// <summary>The box of what the component previews; the stand-in previews nothing.</summary>
+    public virtual Rhino.Geometry.BoundingBox ClippingBox => Rhino.Geometry.BoundingBox.Empty;
+
+    /// <summary>Draws the component's preview; the stand-in draws no viewports, so nothing calls it.</summary>
+    public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
+
+    public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
+
     protected virtual void AfterSolveInstance() { }
 
     /// <summary>Tells the listeners, drops the outputs; solves again on the inputs it has when recompute is set.</summary>

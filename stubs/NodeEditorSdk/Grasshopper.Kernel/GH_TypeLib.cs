@@ -7,6 +7,8 @@ namespace Grasshopper.Kernel
   public static class GH_TypeLib
   {
     public static readonly Type t_gh_bool = typeof(GH_Boolean);
+    public static readonly Type t_string = typeof(string);
+    public static readonly Type t_gh_string = typeof(GH_String);
     public static readonly Type t_gh_int = typeof(GH_Integer);
     public static readonly Type t_gh_number = typeof(GH_Number);
     public static readonly Type t_gh_complexnumber = typeof(GH_ComplexNumber);

@@ -2,12 +2,20 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using Grasshopper.GUI.Canvas;
 
-namespace Grasshopper.GUI.Canvas
+namespace Grasshopper.GUI
 {
   public static class GH_GraphicsUtil
   {
     public static float UiScale => 1f;
+
+    /// <summary>The colour with its red, green and blue scaled by factor (clamped to 0..255), alpha kept.</summary>
+    public static Color ScaleColour(Color colour, double factor)
+    {
+      int Scale(int c) => Math.Max(0, Math.Min(255, (int)Math.Round(c * factor)));
+      return Color.FromArgb(colour.A, Scale(colour.R), Scale(colour.G), Scale(colour.B));
+    }
 
     /// <summary>Blends from a to b as t goes from t0 to t1 (clamped).</summary>
     public static int BlendInteger(double t0, double t1, int a, int b, double t)
