@@ -18,7 +18,8 @@ namespace Tests.LinearXForms
     [Fact]
     public void AffineScalesAndProjectsAPoint()
     {
-      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  6,6,6\n", HostSession.Run("Solve Scale G=2,2,2 C=0,0,0 F=3"));
+      // About a centre off the origin: (6,0,0) is 1 from (5,0,0), twice that after.
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  7,0,0\n", HostSession.Run("Solve Scale G=6,0,0 C=5,0,0 F=2"));
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  1,2,0\n", HostSession.Run("Solve Project G=1,2,3"));
       Assert.Contains("Error: Cannot scale with factor zero", HostSession.Run("Solve Scale G=1,1,1 F=0"));
     }

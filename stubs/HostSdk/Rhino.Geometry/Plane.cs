@@ -86,5 +86,8 @@ namespace Rhino.Geometry
       if (ZAxis.Length == 0 || double.IsNaN(ZAxis.X))
         this = Unset;
     }
+  
+    /// <summary>Signed distance along the normal (positive above the plane).</summary>
+    public double DistanceTo(Point3d testPoint) => (testPoint - Origin) * ZAxis / ZAxis.Length;
   }
 }

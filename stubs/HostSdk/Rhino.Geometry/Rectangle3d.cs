@@ -31,8 +31,6 @@ namespace Rhino.Geometry
 
     public double Area => Width * Height;
 
-    public Point3d Center => Plane.PointAt(X.Mid, Y.Mid);
-
     /// <summary>A rectangle stays one under similarities only (its plane moves, its sizes scale); false otherwise.</summary>
     public bool Transform(Transform xform)
     {
@@ -42,5 +40,7 @@ namespace Rhino.Geometry
       X = new Interval(X.T0 * s, X.T1 * s); Y = new Interval(Y.T0 * s, Y.T1 * s);
       return Plane.Transform(xform);
     }
+  
+    public Point3d Center => Plane.PointAt(X.ParameterAt(0.5), Y.ParameterAt(0.5));
   }
 }

@@ -189,17 +189,6 @@ namespace Rhino.Geometry
       return Rotation(angle, axis, rotationCenter);
     }
 
-    /// <summary>Takes the first plane's frame onto the second's.</summary>
-    public static Transform PlaneToPlane(Plane plane0, Plane plane1) => ChangeBasis(plane1, Plane.WorldXY) * ChangeBasis(Plane.WorldXY, plane0);
-
-    /// <summary>Scales by separate factors along the plane's axes, about its origin.</summary>
-    public static Transform Scale(Plane plane, double xScaleFactor, double yScaleFactor, double zScaleFactor)
-    {
-      var s = Identity;
-      s.M00 = xScaleFactor; s.M11 = yScaleFactor; s.M22 = zScaleFactor;
-      return ChangeBasis(plane, Plane.WorldXY) * s * ChangeBasis(Plane.WorldXY, plane);
-    }
-
     /// <summary>The reflection in the plane.</summary>
     public static Transform Mirror(Plane mirrorPlane)
     {
@@ -242,6 +231,38 @@ namespace Rhino.Geometry
     public Transform(double diagonalValue) : this()
     {
       M00 = M11 = M22 = M33 = diagonalValue;
+    }
+  
+    /// <summary>Moves what lies in plane0 onto plane1: a point's coordinates on plane0's axes become its coordinates on plane1's.</summary>
+    public static Transform PlaneToPlane(Plane plane0, Plane plane1)
+    {
+      Vector3d[] from = { plane0.XAxis, plane0.YAxis, plane0.ZAxis }, to = { plane1.XAxis, plane1.YAxis, plane1.ZAxis };
+      var xform = Identity;
+      for (int r = 0; r < 3; r++)
+      {
+        double shift = new[] { plane1.Origin.X, plane1.Origin.Y, plane1.Origin.Z }[r];
+        for (int c = 0; c < 3; c++)
+        {
+          double m = 0;
+          for (int i = 0; i < 3; i++)
+            m += new[] { to[i].X, to[i].Y, to[i].Z }[r] * new[] { from[i].X, from[i].Y, from[i].Z }[c];
+          xform[r, c] = m;
+          shift -= m * new[] { plane0.Origin.X, plane0.Origin.Y, plane0.Origin.Z }[c];
+        }
+        xform[r, 3] = shift;
+      }
+      return xform;
+    }
+  
+    /// <summary>Scales by x, y and z factors along the plane's axes, about its origin.</summary>
+    public static Transform Scale(Plane plane, double xScaleFactor, double yScaleFactor, double zScaleFactor) =>
+      ChangeBasis(plane, Plane.WorldXY) * Scale3(xScaleFactor, yScaleFactor, zScaleFactor) * ChangeBasis(Plane.WorldXY, plane);
+
+    static Transform Scale3(double x, double y, double z)
+    {
+      var xform = Identity;
+      xform.M00 = x; xform.M11 = y; xform.M22 = z;
+      return xform;
     }
   }
 }

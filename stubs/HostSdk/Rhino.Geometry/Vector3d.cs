@@ -78,8 +78,6 @@ namespace Rhino.Geometry
 
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
 
-    public void Reverse() => this = -this;
-
     /// <summary>The angle (0 to pi) between two vectors; unset when either is zero.</summary>
     public static double VectorAngle(Vector3d a, Vector3d b)
     {
@@ -106,6 +104,20 @@ namespace Rhino.Geometry
         return RhinoMath.UnsetValue;
       var angle = Math.Atan2(by, bx) - Math.Atan2(ay, ax);
       return angle < 0 ? angle + 2 * Math.PI : angle;
+    }
+  
+    public Vector3d(Vector3f vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
+
+    /// <summary>True when every coordinate is within 1e-12 of zero.</summary>
+    public bool IsTiny() => IsTiny(1e-12);
+
+    public bool IsTiny(double tolerance) => Math.Abs(X) <= tolerance && Math.Abs(Y) <= tolerance && Math.Abs(Z) <= tolerance;
+
+    /// <summary>Flips the vector in place.</summary>
+    public bool Reverse()
+    {
+      X = -X; Y = -Y; Z = -Z;
+      return true;
     }
   }
 }

@@ -23,6 +23,9 @@ namespace Rhino.Input
       }
     }
 
+    /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
+    public static bool InGet(RhinoDoc doc) => false;
+
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
     {
@@ -33,6 +36,20 @@ namespace Rhino.Input
         return acceptNothing ? Result.Nothing : Result.Cancel;
       outputString = answer;
       return Result.Success;
+    }
+
+    /// <summary>A whole number; an empty answer keeps the given one when acceptNothing.</summary>
+    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber)
+    {
+      using (var gi = new GetInteger())
+      {
+        gi.SetCommandPrompt(prompt);
+        gi.AcceptNothing(acceptNothing);
+        if (gi.Get() != GetResult.Number)
+          return gi.CommandResult();
+        outputNumber = gi.Number();
+        return Result.Success;
+      }
     }
 
     /// <summary>The name typed, or null when the answer is empty or cancels.</summary>

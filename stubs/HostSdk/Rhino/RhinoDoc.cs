@@ -164,6 +164,8 @@ namespace Rhino
     public static event EventHandler<DocumentEventArgs> CloseDocument;
     public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
     public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
+    public static event EventHandler<DocumentEventArgs> BeginOpenDocument;
+    public static event EventHandler<DocumentEventArgs> NewDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
     public static event EventHandler<DocObjects.RhinoReplaceObjectEventArgs> ReplaceRhinoObject;
@@ -202,6 +204,9 @@ namespace Rhino
       if (g_active == this)
         g_active = null;
     }
+
+    /// <summary>The host made this document new, or to open a file into.</summary>
+    internal void OnNewOrBeginOpen(bool opening) => (opening ? BeginOpenDocument : NewDocument)?.Invoke(this, new DocumentEventArgs(this));
 
     /// <summary>The host has read a file into this document.</summary>
     internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));

@@ -10,8 +10,10 @@ namespace GH_IO.Serialization
     string GetString(string name);
     bool GetBoolean(string name);
     int GetInt32(string name);
-    decimal GetDecimal(string name);
     double GetDouble(string name);
+    float GetSingle(string name);
+    System.Drawing.Color GetDrawingColor(string name);
+    decimal GetDecimal(string name);
     DateTime GetDate(string name);
     bool TryGetString(string name, ref string value);
     bool TryGetBoolean(string name, ref bool value);

@@ -1,5 +1,9 @@
-// Stand-in for the node editor's answer of a value picked in the host.
+// Stand-in for the node editor's answer of a parameter's prompt for values.
 namespace Grasshopper.Kernel
 {
-  public enum GH_GetterResult { success, cancel }
+  public enum GH_GetterResult
+  {
+    accept,
+    cancel
+  }
 }

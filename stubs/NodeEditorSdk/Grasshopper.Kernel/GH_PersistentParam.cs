@@ -33,10 +33,17 @@ namespace Grasshopper.Kernel
 
     protected GH_PersistentParam(GH_InstanceDescription tag) : base(tag) { }
 
-    /// <summary>What a user picks in the host for one value or several; the stand-in's editor has no picking.</summary>
+    /// <summary>The prompts for one value and for many (the editor's "Set one/Set multiple" menu items).</summary>
     protected virtual GH_GetterResult Prompt_Singular(ref T value) => GH_GetterResult.cancel;
 
     protected virtual GH_GetterResult Prompt_Plural(ref List<T> values) => GH_GetterResult.cancel;
+
+    /// <summary>The context menu's items for setting values; null means the editor's own.</summary>
+    protected virtual System.Windows.Forms.ToolStripMenuItem Menu_CustomSingleValueItem() => null;
+
+    protected virtual System.Windows.Forms.ToolStripMenuItem Menu_CustomMultiValueItem() => null;
+
+    protected virtual void Menu_AppendPromptMore(System.Windows.Forms.ToolStripDropDown menu) { }
 
     /// <summary>Takes the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
     public override void CollectData()
