@@ -80,5 +80,13 @@ namespace Tests.LinearXForms
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  <null>\n", HostSession.Run("Solve Twist G=1,0,5 X=line(0,0,0;0,0,10)"));
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  1,0,5\n", HostSession.Run("Solve Twist G=1,0,5 X=line(0,0,0;0,0,10) R=true"));
     }
+
+    [Fact]
+    public void HiddenRandomExDrawsSeededIntegersBetweenTheLimits()
+    {
+      // The upper limit is exclusive: between 5 and 6 only 5 comes out.
+      Assert.Contains("Values (V) {0}: 3 item(s)\n  5\n  5\n  5\n", HostSession.Run("Solve RandomEx L0=5 L1=6 N=3"));
+      Assert.Equal(HostSession.Run("Solve RandomEx S=4"), HostSession.Run("Solve RandomEx S=4"));
+    }
   }
 }

@@ -29,6 +29,33 @@ namespace Grasshopper.Kernel
 
     public int SourceCount => Sources.Count;
 
+    public IList<IGH_Param> Recipients { get; } = new List<IGH_Param>();
+
+    public GH_DataMapping DataMapping { get; set; }
+
+    /// <summary>Wires a source into this parameter (and this one into the source's recipients).</summary>
+    public void AddSource(IGH_Param source)
+    {
+      Sources.Add(source);
+      source.Recipients.Add(this);
+    }
+
+    public void RemoveSource(IGH_Param source)
+    {
+      Sources.Remove(source);
+      source.Recipients.Remove(this);
+    }
+
+    public void ReplaceSource(IGH_Param oldSource, IGH_Param newSource)
+    {
+      var index = Sources.IndexOf(oldSource);
+      if (index < 0)
+        return;
+      RemoveSource(oldSource);
+      Sources.Insert(index, newSource);
+      newSource.Recipients.Add(this);
+    }
+
     public GH_ParamWireDisplay WireDisplay { get; set; }
 
     protected void Menu_AppendWireDisplay(System.Windows.Forms.ToolStripDropDown menu)

@@ -12,6 +12,13 @@ namespace Grasshopper.Kernel
     /// <summary>Whether a user may rename the parameter.</summary>
     bool MutableNickName { get; set; }
     IList<IGH_Param> Sources { get; }
+    /// <summary>The parameters this one feeds.</summary>
+    IList<IGH_Param> Recipients { get; }
+    void AddSource(IGH_Param source);
+    void RemoveSource(IGH_Param source);
+    void ReplaceSource(IGH_Param oldSource, IGH_Param newSource);
+    GH_DataMapping DataMapping { get; set; }
+    bool Locked { get; set; }
     int SourceCount { get; }
     Type Type { get; }
     string TypeName { get; }
