@@ -39,6 +39,11 @@ namespace Rhino.Geometry
     }
 
     /// <summary>Quad remeshing is kernel work: it answers null, as the host does when it fails.</summary>
+    /// <summary>Meshing a SubD's limit surface or a box is kernel work: null, as the host answers when it fails.</summary>
+    public static Mesh CreateFromSubD(SubD subd, int displayDensity) => null;
+
+    public static Mesh CreateFromBox(Box box, int xCount, int yCount, int zCount) => null;
+
     /// <summary>Clears the vertex normals and computes them again from the faces.</summary>
     public void RebuildNormals()
     {

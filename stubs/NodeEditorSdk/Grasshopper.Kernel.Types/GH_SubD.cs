@@ -1,4 +1,4 @@
-// Stand-in for the node editor's SubD goo.
+// Stand-in for the node editor's SubD goo: wraps a SubD (none can be made here: SubD creation is kernel work).
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
@@ -16,6 +16,14 @@ namespace Grasshopper.Kernel.Types
     public override string TypeDescription => "A subdivision surface";
 
     public override IGH_Goo Duplicate() => new GH_SubD(m_value);
+
+    public override bool CastFrom(object source)
+    {
+      if (!(source is SubD subd))
+        return false;
+      m_value = subd;
+      return true;
+    }
 
     public override string ToString() => m_value == null ? "Null SubD" : "SubD";
   }
