@@ -88,5 +88,13 @@ namespace Tests.LinearXForms
       Assert.Contains("Values (V) {0}: 3 item(s)\n  5\n  5\n  5\n", HostSession.Run("Solve RandomEx L0=5 L1=6 N=3"));
       Assert.Equal(HostSession.Run("Solve RandomEx S=4"), HostSession.Run("Solve RandomEx S=4"));
     }
+
+    [Fact]
+    public void SubDNodesAnswerAsTheKernelWhenItFails()
+    {
+      // Making a SubD is kernel work: no SubD, so nothing downstream has one to take.
+      Assert.Contains("SubD (S) {0}: 1 item(s)\n  <null>\n", HostSession.Run("Solve \"SubD from Mesh\" \"M=mesh(0,0,0;1,0,0;1,1,0;f 0,1,2)\""));
+      Assert.Contains("Warning: Input parameter S failed to collect data", HostSession.Run("Solve \"Mesh from SubD\""));
+    }
   }
 }

@@ -44,6 +44,26 @@ namespace Rhino.Geometry
 
     public static Mesh CreateFromBox(Box box, int xCount, int yCount, int zCount) => null;
 
+    /// <summary>The SubD's control net as a mesh: its vertices, its triangles and quads (other faces fanned); null without a SubD.</summary>
+    public static Mesh CreateFromSubDControlNet(SubD subd)
+    {
+      if (subd == null)
+        return null;
+      var mesh = new Mesh();
+      var index = new Dictionary<SubDVertex, int>();
+      for (var v = subd.Vertices.First; v != null; v = v.Next)
+        index[v] = mesh.Vertices.Add(v.ControlNetPoint);
+      foreach (var face in subd.Faces)
+      {
+        if (face.VertexCount == 4)
+          mesh.Faces.AddFace(index[face.VertexAt(0)], index[face.VertexAt(1)], index[face.VertexAt(2)], index[face.VertexAt(3)]);
+        else
+          for (int i = 1; i + 1 < face.VertexCount; i++)
+            mesh.Faces.AddFace(index[face.VertexAt(0)], index[face.VertexAt(i)], index[face.VertexAt(i + 1)]);
+      }
+      return mesh;
+    }
+
     /// <summary>Clears the vertex normals and computes them again from the faces.</summary>
     public void RebuildNormals()
     {

@@ -11,6 +11,13 @@ namespace Rhino.Geometry
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.SubD;
 
     public override bool Transform(Transform xform) => false;
+
+    /// <summary>The control net's vertices, edges and faces (empty: no SubD is made here).</summary>
+    public Collections.SubDVertexList Vertices { get; } = new Collections.SubDVertexList();
+
+    public Collections.SubDEdgeList Edges { get; } = new Collections.SubDEdgeList();
+
+    public Collections.SubDFaceList Faces { get; } = new Collections.SubDFaceList();
   
     /// <summary>A brep of a SubD is the kernel's work: answers as a failed call.</summary>
     public Brep ToBrep() => null;

@@ -1,0 +1,22 @@
+// Stand-in for the host SDK's SubD face: its edges and vertices in order.
+using System.Collections.Generic;
+
+namespace Rhino.Geometry
+{
+  public class SubDFace
+  {
+    internal readonly List<SubDEdge> m_edges = new List<SubDEdge>();
+    internal readonly List<SubDVertex> m_vertices = new List<SubDVertex>();
+
+    public int EdgeCount => m_edges.Count;
+
+    public int VertexCount => m_vertices.Count;
+
+    public SubDEdge EdgeAt(int index) => m_edges[index];
+
+    public SubDVertex VertexAt(int index) => m_vertices[index];
+
+    /// <summary>The limit surface is kernel work: unset, as the host answers when it fails.</summary>
+    public Point3d LimitSurfaceCenterPoint => Point3d.Unset;
+  }
+}
