@@ -14,6 +14,16 @@ namespace Rhino.Collections
 
     public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));
 
+    public void Transform(Transform xform)
+    {
+      for (int i = 0; i < Count; i++)
+      {
+        var p = this[i];
+        p.Transform(xform);
+        this[i] = p;
+      }
+    }
+
     public BoundingBox BoundingBox
     {
       get

@@ -25,6 +25,8 @@ namespace Rhino.Display
 
     public void DrawLineArrow(Geometry.Line line, System.Drawing.Color color, int thickness, double size) { }
 
+    public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color, int thickness) { }
+
     public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, Enum style, System.Drawing.Color strokeColor, System.Drawing.Color fillColor,
       float radius, float strokeWidth, float secondarySize, float rotationRadians, bool diameterIsInPixels) { }
   }

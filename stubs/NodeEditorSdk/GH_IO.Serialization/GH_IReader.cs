@@ -18,5 +18,8 @@ namespace GH_IO.Serialization
     bool TryGetString(string name, ref string value);
     bool TryGetBoolean(string name, ref bool value);
     bool TryGetInt32(string name, ref int value);
+    GH_IReader FindChunk(string name);
+    GH_IO.Types.GH_Point3D GetPoint3D(string name, int index);
+    void AddMessage(string message, GH_Message_Type type);
   }
 }

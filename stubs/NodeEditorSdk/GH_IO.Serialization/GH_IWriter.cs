@@ -13,5 +13,7 @@ namespace GH_IO.Serialization
     void SetDrawingColor(string name, System.Drawing.Color value);
     void SetDecimal(string name, decimal value);
     void SetDate(string name, DateTime value);
+    GH_IWriter CreateChunk(string name);
+    void SetPoint3D(string name, int index, GH_IO.Types.GH_Point3D value);
   }
 }

@@ -11,6 +11,8 @@ namespace Grasshopper.Kernel.Types
 
     public GH_Box(GH_Box other) : base(other) { }
 
+    public GH_Box(BoundingBox box) : base(new Box(box)) { }
+
     public override bool IsValid => m_value.IsValid;
 
     public override string TypeName => "Box";

@@ -188,6 +188,16 @@ namespace Grasshopper.Kernel
       return false;
     }
 
+    /// <summary>A box goo of whatever ToBox takes.</summary>
+    public static bool ToGHBox(object data, GH_Conversion conversion, ref GH_Box target)
+    {
+      var box = Box.Unset;
+      if (!ToBox(data, ref box, conversion))
+        return false;
+      target = new GH_Box(box);
+      return true;
+    }
+
     public static bool ToBox(object data, ref Box target, GH_Conversion conversion)
     {
       data = Unwrap(data);
