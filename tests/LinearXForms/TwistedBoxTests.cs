@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests.LinearXForms
 {
-  /// <summary>Part 028's twisted-box nodes: a box target is cast to a twisted box and points are mapped into it trilinearly.</summary>
+  /// <summary>Part 028's twisted-box and surface-morph nodes: a box target is cast to a twisted box and points are mapped into it trilinearly; surface nodes stop where no surface comes in.</summary>
   public class TwistedBoxTests
   {
     [Fact]
@@ -11,6 +11,15 @@ namespace Tests.LinearXForms
       // (1,1,1) is the middle of the 2×2×2 reference: it lands in the middle of the 4×2×6 target.
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  2,1,3\n", HostSession.Run("Solve \"Box Morph\" G=1,1,1 R=box(0,0,0;2,2,2) T=box(0,0,0;4,2,6)"));
       Assert.Contains("Error: Cannot morph from a degenerate box", HostSession.Run("Solve \"Box Morph\" G=1,1,1 R=box(0,0,0;2,2,0) T=box(0,0,0;4,2,6)"));
+    }
+
+    [Fact]
+    public void SurfaceBoxesAndMorphsGetNoSurfaceFromAPoint()
+    {
+      // No typed value makes a surface here (surfaces are kernel work): the nodes stop at their inputs.
+      var blend = HostSession.Run("Solve \"Blend Box\" Sa=0,0,0 Da=interval(0,1) Sb=0,0,1 Db=interval(0,1)");
+      Assert.Contains("Twisted Box (B): no data\nError: Data conversion failed from Point3d to Surface (Surface A)", blend);
+      Assert.Contains("Geometry (G): no data\nError: Data conversion failed from Point3d to Surface (Surface)", HostSession.Run("Solve Splop G=1,1,1 S=0,0,0"));
     }
   }
 }

@@ -38,6 +38,14 @@ namespace Rhino.Geometry
       return false;
     }
 
+    /// <summary>Closest points on a brep are the kernel's work: unset, as a failed call.</summary>
+    public Point3d ClosestPoint(Point3d testPoint) => Point3d.Unset;
+
+    /// <summary>The stand-in knows no brep topology: a brep has no faces it could hand out.</summary>
+    public Collections.BrepFaceList Faces { get; } = new Collections.BrepFaceList();
+
+    public bool IsValid => Faces.Count > 0;
+
     public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner) => new Curve[0];
 
     public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance) => null;

@@ -6,5 +6,7 @@ namespace Rhino.Geometry
     public static ComponentIndex Unset => new ComponentIndex { Index = -1 };
 
     public int Index;
+
+    public ComponentIndexType ComponentIndexType;
   }
 }

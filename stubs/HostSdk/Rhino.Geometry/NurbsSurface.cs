@@ -18,7 +18,7 @@ namespace Rhino.Geometry
     public override bool Transform(Transform xform) => false;
 
     /// <summary>On a sphere's form: u is the longitude (0 to 2π), v the latitude (-π/2 to π/2).</summary>
-    public Point3d PointAt(double u, double v)
+    public override Point3d PointAt(double u, double v)
     {
       if (!TryGetSphere(out var s))
         return Point3d.Unset;

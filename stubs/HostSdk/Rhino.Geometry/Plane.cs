@@ -53,6 +53,14 @@ namespace Rhino.Geometry
       return IsValid;
     }
 
+    /// <summary>The point's coordinates along the plane's axes, measured from its origin.</summary>
+    public bool RemapToPlaneSpace(Point3d ptSample, out Point3d ptPlane)
+    {
+      var d = ptSample - Origin;
+      ptPlane = new Point3d(d * XAxis, d * YAxis, d * ZAxis);
+      return IsValid;
+    }
+
     /// <summary>Moves the origin and turns the axes (kept unit length) with the transform.</summary>
     public bool Transform(Transform xform)
     {

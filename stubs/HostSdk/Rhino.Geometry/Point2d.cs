@@ -6,5 +6,7 @@ namespace Rhino.Geometry
     public double X, Y;
 
     public Point2d(double x, double y) { X = x; Y = y; }
+
+    public Point2d(Point3d point) { X = point.X; Y = point.Y; }
   }
 }

@@ -14,6 +14,14 @@ namespace Rhino.Geometry
 
     public virtual Vector3d NormalAt(double u, double v) => Vector3d.Unset;
 
+    public virtual Point3d PointAt(double u, double v) => Point3d.Unset;
+
+    public virtual bool FrameAt(double u, double v, out Plane frame)
+    {
+      frame = Plane.Unset;
+      return false;
+    }
+
     public Brep ToBrep() => Brep.CreateFromSurface(this);
 
     /// <summary>Extruding a curve is the kernel's work: answers as a failed call.</summary>

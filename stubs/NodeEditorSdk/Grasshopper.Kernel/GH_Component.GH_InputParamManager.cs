@@ -104,6 +104,8 @@ namespace Grasshopper.Kernel
 
       public int AddCultureParameter(string name, string nickname, string description, GH_ParamAccess access, System.Globalization.CultureInfo @default) => AddDefault(new Param_Culture(), name, nickname, description, access, @default);
 
+      public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Surface(), name, nickname, description, access);
+
       public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Box(), name, nickname, description, access);
 
       public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access, Box @default) => AddDefault(new Param_Box(), name, nickname, description, access, @default);
