@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests.LinearXForms
 {
-  /// <summary>Part 028's twisted-box and surface-morph nodes: a box target is cast to a twisted box and points are mapped into it trilinearly; surface nodes stop where no surface comes in.</summary>
+  /// <summary>Part 028's twisted-box surface-morph and point-deform nodes: a box target is cast to a twisted box and points are mapped into it trilinearly; surface nodes stop where no surface comes in.</summary>
   public class TwistedBoxTests
   {
     [Fact]
@@ -20,6 +20,14 @@ namespace Tests.LinearXForms
       var blend = HostSession.Run("Solve \"Blend Box\" Sa=0,0,0 Da=interval(0,1) Sb=0,0,1 Db=interval(0,1)");
       Assert.Contains("Twisted Box (B): no data\nError: Data conversion failed from Point3d to Surface (Surface A)", blend);
       Assert.Contains("Geometry (G): no data\nError: Data conversion failed from Point3d to Surface (Surface)", HostSession.Run("Solve Splop G=1,1,1 S=0,0,0"));
+    }
+
+    [Fact]
+    public void PointDeformMovesTheMatchingMeshVertexAndRefusesUnpairedPoints()
+    {
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  Mesh (4 vertices, 1 faces) v 0,0,0; 1,0,0; 1,1,2; 0,1,0 f 0,1,2,3\n",
+        HostSession.Run("Solve \"Point Deform\" \"G=mesh(0,0,0;1,0,0;1,1,0;0,1,0;f 0,1,2,3)\" P=1,1,0 M=0,0,2"));
+      Assert.Contains("Error: You must supply equal numbers of points and motion vectors", HostSession.Run("Solve \"Point Deform\" G=1,0,0 \"P=1,0,0;2,0,0\" M=0,0,2"));
     }
   }
 }

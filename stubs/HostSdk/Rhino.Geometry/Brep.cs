@@ -38,6 +38,9 @@ namespace Rhino.Geometry
       return false;
     }
 
+    /// <summary>Trimming a surface with a face's trims is kernel work: null, as a failed call.</summary>
+    public static Brep CopyTrimCurves(BrepFace trimSource, Surface surfaceSource, double tolerance) => null;
+
     /// <summary>Closest points on a brep are the kernel's work: unset, as a failed call.</summary>
     public Point3d ClosestPoint(Point3d testPoint) => Point3d.Unset;
 

@@ -9,5 +9,8 @@ namespace Rhino.Geometry
 
     /// <summary>Copying the underlying surface is kernel work: null, as a failed call.</summary>
     public Surface DuplicateSurface() => null;
+
+    /// <summary>Converting a face to NURBS is kernel work: null, as a failed call.</summary>
+    public NurbsSurface ToNurbsSurface() => null;
   }
 }

@@ -11,6 +11,9 @@ namespace Rhino.Geometry
 
     public abstract Point3d PointAtEnd { get; }
 
+    /// <summary>Converting a curve to NURBS is kernel work: null, as a failed call.</summary>
+    public NurbsCurve ToNurbsCurve() => null;
+
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Curve;
 
     /// <summary>The parameter range; a curve the stand-in cannot evaluate has an unset domain.</summary>

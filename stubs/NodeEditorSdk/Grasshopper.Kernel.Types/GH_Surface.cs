@@ -12,6 +12,11 @@ namespace Grasshopper.Kernel.Types
 
     public GH_Surface(GH_Surface other) : base(other) { }
 
+    /// <summary>The single face of the brep (the stand-in's breps have none: no surface).</summary>
+    public GH_Surface(Brep brep) : base(brep != null && brep.Faces.Count == 1 ? brep.Faces[0] : null) { }
+
+    public BrepFace Face => m_value as BrepFace;
+
     public override bool IsValid => m_value != null;
 
     public override string TypeName => "Surface";
