@@ -41,6 +41,12 @@ namespace Host
           initCodeAware.SetInitCode(answer.Substring(5));
           continue;
         }
+        // A script component keeps the user's code in its ScriptSource, which its script editor sets.
+        if (answer.StartsWith("init:") && component.GetType().GetProperty("ScriptSource")?.GetValue(component) is object source)
+        {
+          source.GetType().GetProperty("ScriptCode").SetValue(source, answer.Substring(5));
+          continue;
+        }
         var split = answer.IndexOf('=');
         var index = split > 0 ? component.Params.IndexOfInputParam(answer.Substring(0, split).Trim()) : -1;
         if (index < 0)

@@ -4,7 +4,6 @@ using Eto.Drawing;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Base;
 using Grasshopper;
-using Grasshopper.Documentation;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 

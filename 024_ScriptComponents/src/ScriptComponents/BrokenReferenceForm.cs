@@ -1,7 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using Grasshopper;
-using Grasshopper.Documentation;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Base;
 using Grasshopper.GUI.Canvas;

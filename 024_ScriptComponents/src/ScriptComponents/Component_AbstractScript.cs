@@ -16,7 +16,7 @@ using Grasshopper.Kernel.Expressions;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Rhino;
-using ScriptComponents.GUI.Script.Cs;
+using GUI.Script.Cs;
 using Rhino.Geometry;
 using Rhino.Runtime;
 

@@ -17,7 +17,6 @@ using Grasshopper.GUI.HTML;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Parameters.Hints;
 using Microsoft.CodeAnalysis;
@@ -25,7 +24,7 @@ using Microsoft.CodeAnalysis.CSharp;
 using System.Collections.Concurrent;
 using System.Collections.Immutable;
 using System.Runtime.InteropServices;
-using ScriptComponents.GUI.Script.Cs;
+using GUI.Script.Cs;
 
 namespace ScriptComponents
 {

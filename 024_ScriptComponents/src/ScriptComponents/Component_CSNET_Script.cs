@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using GH_IO.Serialization;
-using GH_IO.Types;
 
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.CodeAnalysis;

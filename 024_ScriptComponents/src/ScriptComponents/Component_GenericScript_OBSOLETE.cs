@@ -21,8 +21,11 @@ using System.Runtime.InteropServices;
 using GH_IO.Serialization;
 
 using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI.Script;
-using ScriptComponents.GUI.Script.Cs;
+using GUI.Script.Cs;
+using GH_ScriptEditor = GUI.Script.Cs.GH_ScriptEditor;
+using GH_CodeBlocks = GUI.Script.Cs.GH_CodeBlocks;
 
 using Rhino.Runtime;
 

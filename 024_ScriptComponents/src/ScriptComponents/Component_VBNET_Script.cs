@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Drawing;
+using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
 using Grasshopper.Kernel.Parameters;
@@ -17,7 +18,7 @@ using Grasshopper.GUI.HTML;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.VisualBasic;
 
-using ScriptComponents.GUI.Script;
+using GUI.Script;
 
 namespace ScriptComponents
 {

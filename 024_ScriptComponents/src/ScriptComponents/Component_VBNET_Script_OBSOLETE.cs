@@ -435,11 +435,11 @@ namespace ScriptComponents
       }
     }
 
-    protected override ScriptComponents.GUI.Script.Cs.GH_ScriptLanguage Language
+    protected override GUI.Script.Cs.GH_ScriptLanguage Language
     {
       get
       {
-        return ScriptComponents.GUI.Script.Cs.GH_ScriptLanguage.VB;
+        return GUI.Script.Cs.GH_ScriptLanguage.VB;
       }
     }
   }

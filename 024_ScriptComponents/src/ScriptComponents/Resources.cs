@@ -13,11 +13,12 @@ namespace ScriptComponents
         /// <summary>
         /// The stream is not disposed because a Bitmap needs its stream open for its whole
         /// lifetime. The caller owns the returned Bitmap and should dispose it. A name with no
-        /// matching resource makes construction throw.
+        /// matching resource (the part's images are absent) gives a blank 24x24 bitmap.
         /// </summary>
         static Bitmap BitmapResource(string name)
         {
-            return new Bitmap(typeof(Resources).Assembly.GetManifestResourceStream(name));
+            var stream = typeof(Resources).Assembly.GetManifestResourceStream(name);
+            return stream == null ? new Bitmap(24, 24) : new Bitmap(stream);
         }
         /// <summary>
         /// Text is decoded as UTF-8. A byte order mark at the start is detected and skipped by

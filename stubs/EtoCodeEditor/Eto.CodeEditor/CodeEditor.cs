@@ -135,6 +135,20 @@ namespace Eto.CodeEditor
 
     public void ClearHighlights() => m_highlights.Clear();
 
+    /// <summary>The call-tip signatures last given; a call tip is showing while there are some.</summary>
+    public IList<string> CallTipSignatures { get; private set; }
+
+    public bool CallTipIsActive => CallTipSignatures != null && CallTipSignatures.Count > 0;
+
+    public void ResetCallTipsAndSignatures(IEnumerable<string> signatures) => CallTipSignatures = signatures?.ToList();
+
+    /// <summary>A closing parenthesis closes the call tip; other keys leave it.</summary>
+    public void KeyPressedInCallTips(char key)
+    {
+      if (key == ')')
+        CallTipSignatures = null;
+    }
+
     /// <summary>Replaces the text from start to end (exclusive).</summary>
     public void ReplaceTarget(string text, int start, int end) => Text = Text.Substring(0, start) + text + Text.Substring(end);
   }

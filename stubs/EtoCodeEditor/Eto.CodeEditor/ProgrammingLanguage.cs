@@ -3,6 +3,7 @@ namespace Eto.CodeEditor
 {
   public enum ProgrammingLanguage
   {
-    Python
+    Python,
+    CSharp
   }
 }

@@ -19,6 +19,9 @@ namespace Rhino.Runtime
         g_folders.Add(folder);
     }
 
+    /// <summary>Looks for missing assemblies also in the folder of this file.</summary>
+    public static void AddSearchFile(string file) => AddSearchFolder(Path.GetDirectoryName(Path.GetFullPath(file)));
+
     static Assembly Resolve(object sender, ResolveEventArgs args)
     {
       var name = new AssemblyName(args.Name).Name + ".dll";

@@ -7,6 +7,8 @@ namespace Rhino.Runtime
 
     public static bool RunningOnWindows => false;
 
+    public static bool RunningInMono => System.Type.GetType("Mono.Runtime") != null;
+
     /// <summary>This host has no dark mode.</summary>
     public static bool RunningInDarkMode => false;
 

@@ -17,6 +17,9 @@ namespace Rhino.UI
     /// <summary>Shows the dialog over the host's window and answers the result its code set.</summary>
     public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent) => dialog.ShowModal(parent);
 
+    /// <summary>The same font as an Eto font.</summary>
+    public static Eto.Drawing.Font ToEto(this System.Drawing.Font font) => font == null ? null : new Eto.Drawing.Font(font.Name, font.SizeInPoints);
+
     public static void RestorePosition(this Window window)
     {
       if (g_positions.TryGetValue(window.GetType().FullName, out var location))

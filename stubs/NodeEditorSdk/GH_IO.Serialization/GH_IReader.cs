@@ -17,5 +17,10 @@ namespace GH_IO.Serialization
     bool TryGetString(string name, ref string value);
     bool TryGetBoolean(string name, ref bool value);
     bool TryGetInt32(string name, ref int value);
+    string GetString(string name, int index);
+    System.Drawing.Point GetDrawingPoint(string name);
+    bool ChunkExists(string name);
+    GH_IReader FindChunk(string name);
+    GH_Archive Archive { get; }
   }
 }

@@ -13,5 +13,7 @@ namespace GH_IO.Serialization
     void SetDrawingColor(string name, System.Drawing.Color value);
     void SetDecimal(string name, decimal value);
     void SetDate(string name, DateTime value);
+    void SetString(string name, int index, string value);
+    void SetDrawingPoint(string name, System.Drawing.Point value);
   }
 }

@@ -65,6 +65,20 @@ namespace Grasshopper.GUI
         graphics.FillRectangle(brush, rec);
     }
 
+    /// <summary>Draws the icon centred in the box.</summary>
+    public static void RenderIcon(Graphics graphics, RectangleF box, Image icon)
+    {
+      if (icon == null) return;
+      graphics.DrawImage(icon, box.X + (box.Width - icon.Width) / 2f, box.Y + (box.Height - icon.Height) / 2f, icon.Width, icon.Height);
+    }
+
+    /// <summary>A translucent highlight around the box.</summary>
+    public static void RenderHighlightBox(Graphics graphics, Rectangle box, int radius)
+    {
+      using (var brush = new SolidBrush(Color.FromArgb(60, Color.White)))
+        graphics.FillRectangle(brush, Rectangle.Inflate(box, radius, radius));
+    }
+
     static int Clamp(int v) => Math.Max(0, Math.Min(255, v));
   }
 }

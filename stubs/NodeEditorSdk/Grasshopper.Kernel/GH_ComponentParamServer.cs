@@ -14,7 +14,9 @@ namespace Grasshopper.Kernel
       public List<IGH_Param> Input, Output;
     }
 
-    public event EventHandler<GH_ParamServerEventArgs> ParameterChanged;
+    public delegate void ParameterChangedEventHandler(object sender, GH_ParamServerEventArgs e);
+
+    public event ParameterChangedEventHandler ParameterChanged;
     public event EventHandler<GH_ParamServerEventArgs> ParameterNickNameChanged;
     public event EventHandler<GH_ParamServerEventArgs> ParameterSourcesChanged;
 
@@ -50,6 +52,21 @@ namespace Grasshopper.Kernel
           if (!used.Contains(name))
             return name;
         }
+    }
+
+    /// <summary>Writes what identifies a parameter for a hash: its type, nickname, access and (Full, AllData) its name, flags and hint.</summary>
+    public static void WriteParamHashData(System.IO.BinaryWriter writer, IGH_Param param, GH_ParamHashFields fields)
+    {
+      writer.Write(param.GetType().FullName);
+      writer.Write(param.NickName ?? "");
+      writer.Write((int)param.Access);
+      if (fields == GH_ParamHashFields.Full || fields == GH_ParamHashFields.AllData)
+      {
+        writer.Write(param.Name ?? "");
+        writer.Write(param.Optional);
+        if (param is Parameters.Param_ScriptVariable variable)
+          writer.Write(variable.TypeHint?.HintID.ToString() ?? "");
+      }
     }
 
     public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();

@@ -342,6 +342,18 @@ namespace Grasshopper.Kernel
     #endregion
 
     #region text
+    /// <summary>The SHA-1 hash of the stream's bytes, as a Guid (its first 16 bytes).</summary>
+    public static Guid ToSHA_Hash(System.IO.Stream stream)
+    {
+      stream.Position = 0;
+      using (var sha = System.Security.Cryptography.SHA1.Create())
+      {
+        var bytes = new byte[16];
+        Array.Copy(sha.ComputeHash(stream), bytes, 16);
+        return new Guid(bytes);
+      }
+    }
+
     /// <summary>Makes a nickname usable as an expression variable: letters, digits and underscores only.</summary>
     public static string ToVariableName(string name)
     {

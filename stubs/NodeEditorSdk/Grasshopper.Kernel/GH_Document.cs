@@ -30,6 +30,15 @@ namespace Grasshopper.Kernel
     /// <summary>The host document this editor document belongs to.</summary>
     public RhinoDoc RhinoDocument { get; set; }
 
+    public Guid DocumentID { get; } = Guid.NewGuid();
+
+    public event EventHandler<GH_DocObjectEventArgs> ObjectsAdded;
+
+    public event EventHandler<GH_DocObjectEventArgs> ObjectsDeleted;
+
+    /// <summary>The object of this document with that instance id (topLevel: the stand-in has no nested objects), or null.</summary>
+    public IGH_DocumentObject FindObject(Guid id, bool topLevel) => m_objects.FirstOrDefault(o => o.InstanceGuid == id);
+
     public IList<IGH_DocumentObject> Objects => m_objects.AsReadOnly();
 
     public int ObjectCount => m_objects.Count;

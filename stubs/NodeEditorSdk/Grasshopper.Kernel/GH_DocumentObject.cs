@@ -72,6 +72,13 @@ namespace Grasshopper.Kernel
 
     public void TriggerAutoSave() { }
 
+    public void TriggerAutoSave(GH_AutoSaveTrigger trigger) { }
+
+    public delegate void ObjectChangedEventHandler(IGH_DocumentObject sender, GH_ObjectChangedEventArgs e);
+
+    /// <summary>Raised when the object changes (nickname, hint, …).</summary>
+    public event ObjectChangedEventHandler ObjectChanged;
+
     /// <summary>Drops cached icons so the next draw asks Icon again.</summary>
     protected void DestroyIconCache() { }
 
@@ -105,6 +112,18 @@ namespace Grasshopper.Kernel
         NickName = reader.GetString("NickName");
       return true;
     }
+
+    /// <summary>The text shown as the object's description.</summary>
+    public virtual string InstanceDescription => Description;
+
+    /// <summary>Called when the object is placed into a document.</summary>
+    public virtual void AddedToDocument(GH_Document document) { }
+
+    /// <summary>Called when the object is taken out of a document.</summary>
+    public virtual void RemovedFromDocument(GH_Document document) { }
+
+    /// <summary>The object's help page (HTML).</summary>
+    protected virtual string HtmlHelp_Source() => null;
 
     /// <summary>Fills the object's context menu.</summary>
     public virtual bool AppendMenuItems(ToolStripDropDown menu)
@@ -140,6 +159,21 @@ namespace Grasshopper.Kernel
       var item = new GH_MenuTextBox { Text = text, Enabled = enabled };
       if (keydown != null) item.KeyDown += (s, e) => keydown(item, e);
       if (textchanged != null) item.TextChanged += (s, e) => textchanged(item, item.Text);
+      menu?.Items.Add(item);
+      return item;
+    }
+
+    public static GH_MenuTextBox Menu_AppendTextItem(ToolStrip menu, string text, GH_MenuTextBox.KeyDownEventHandler keydown, GH_MenuTextBox.TextChangedEventHandler textchanged, bool enabled, int width, bool lockOnFocus)
+    {
+      var item = Menu_AppendTextItem(menu, text, keydown, textchanged, enabled);
+      item.Width = width;
+      return item;
+    }
+
+    /// <summary>Hosts a control as a menu item.</summary>
+    public static ToolStripControlHost Menu_AppendCustomItem(ToolStrip menu, Control control)
+    {
+      var item = new ToolStripControlHost(control);
       menu?.Items.Add(item);
       return item;
     }

@@ -8,6 +8,18 @@ namespace Grasshopper.Kernel
   {
     readonly List<GH_Document> m_documents = new List<GH_Document>();
 
+    public delegate void DocumentAddedEventHandler(GH_DocumentServer sender, GH_Document doc);
+
+    public delegate void DocumentRemovedEventHandler(GH_DocumentServer sender, GH_Document doc);
+
+    public event DocumentAddedEventHandler DocumentAdded;
+
+    public event DocumentRemovedEventHandler DocumentRemoved;
+
+    public int DocumentCount => m_documents.Count;
+
+    public GH_Document get_Document(int index) => m_documents[index];
+
     public IEnumerable<GH_Document> AllDocuments => m_documents.ToList();
 
     public int AllDocumentCount => m_documents.Count;
@@ -15,12 +27,16 @@ namespace Grasshopper.Kernel
     public void AddDocument(GH_Document document)
     {
       if (document != null && !m_documents.Contains(document))
+      {
         m_documents.Add(document);
+        DocumentAdded?.Invoke(this, document);
+      }
     }
 
     public void RemoveDocument(GH_Document document)
     {
-      m_documents.Remove(document);
+      if (m_documents.Remove(document))
+        DocumentRemoved?.Invoke(this, document);
       if (Instances.ActiveCanvas?.Document == document)
         Instances.ActiveCanvas.Document = null;
     }

@@ -13,5 +13,8 @@ namespace Grasshopper.Kernel
 
     public IGH_DocumentObject Sender { get; }
     public GH_ObjectEventType Type { get; }
+
+    /// <summary>What a Custom change is, by name.</summary>
+    public string CustomType { get; set; }
   }
 }

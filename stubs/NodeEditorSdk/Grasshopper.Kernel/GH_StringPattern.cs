@@ -5,11 +5,22 @@ namespace Grasshopper.Kernel
 {
   public class GH_StringPattern : IGH_ParamNameConstructor
   {
-    readonly string m_pool;
-    readonly int m_maxLength;
+    string m_pool;
+    int m_maxLength;
     long m_index;
 
     public GH_StringPattern(string pool) : this(pool, 8) { }
+
+    public GH_StringPattern() : this("A") { }
+
+    /// <summary>How many characters a name may stack.</summary>
+    public int StackDepth
+    {
+      get => m_maxLength;
+      set => m_maxLength = value;
+    }
+
+    public void SetCharPool(string pool) => m_pool = string.IsNullOrEmpty(pool) ? "A" : pool;
 
     public GH_StringPattern(string pool, int maxLength)
     {

@@ -23,6 +23,11 @@ namespace Grasshopper
     /// <summary>The canvas of the editor window; null until the editor is loaded.</summary>
     public static GH_Canvas ActiveCanvas { get; internal set; }
 
+    /// <summary>The host's active document.</summary>
+    public static Rhino.RhinoDoc ActiveRhinoDoc => Rhino.RhinoDoc.ActiveDoc;
+
+    public static GH_CursorServer CursorServer { get; } = new GH_CursorServer();
+
     public static void InvalidateCanvas() { }
 
     public static bool AutoShowBanner { get; set; } = true;

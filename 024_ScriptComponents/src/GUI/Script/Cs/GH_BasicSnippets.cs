@@ -3,11 +3,9 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Grasshopper;
-using Grasshopper.Documentation;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Special;
 
 namespace GUI.Script.Cs
 {

@@ -4,6 +4,8 @@ using System.Windows.Forms;
 
 using Grasshopper;
 using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
+using static Eto.Forms.WinFormsHelpers;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Expressions;
 

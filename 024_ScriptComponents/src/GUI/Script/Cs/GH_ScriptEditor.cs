@@ -2,6 +2,7 @@ using Eto.CodeEditor;
 using Eto.Forms;
 using Grasshopper;
 using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI.MRU;
 using Grasshopper.Kernel;
 using Grasshopper.My.Resources;
@@ -453,7 +454,7 @@ namespace GUI.Script.Cs
             var parent = RestoreCacheLabel.ToSwf(false);
             // The menu opens at the cursor, in coordinates relative to the Windows Forms control
             // behind the link.
-            menu.Show(parent, parent.PointToClient(Cursor.Position));
+            menu.Show(parent, parent.PointToClient(System.Windows.Forms.Cursor.Position));
         }
 
         private void CacheMenuItemClicked(object sender, string path)

@@ -1,0 +1,41 @@
+using Xunit;
+
+namespace Tests.ScriptComponents
+{
+  /// <summary>Part 024's script components, solved from the host's Solve line: the user's code (handed in as
+  /// init:&lt;code&gt;) is compiled with Roslyn at run time, loaded and run per solve.</summary>
+  public class ScriptComponentsTests
+  {
+    [Fact]
+    public void CSharpScriptCompilesAndRunsTheUsersCode()
+    {
+      var output = HostSession.Run("Solve C# \"init:A = (int)x + (int)y;\" x=2 y=3");
+      Assert.Contains("A (A) {0}: 1 item(s)\n  5\n", output);
+      Assert.DoesNotContain("Error", output);
+    }
+
+    [Fact]
+    public void CSharpCompileErrorShowsTheComponentsOwnMessage()
+    {
+      // Inputs without a type hint are objects, which C# does not add.
+      var output = HostSession.Run("Solve C# \"init:A = x + y;\" x=2 y=3");
+      Assert.Contains("out (out) {0}: 1 item(s)\n  Error (CS0019): Operator '+' cannot be applied to operands of type 'object' and 'object' (line ", output);
+      Assert.Contains("Error: Error (CS0019): Operator '+' cannot be applied to operands of type 'object' and 'object'", output);
+      Assert.Contains("A (A): no data", output);
+    }
+
+    [Fact]
+    public void VBScriptCompilesAndRunsTheUsersCodeLateBound()
+    {
+      Assert.Contains("A (A) {0}: 1 item(s)\n  5\n", HostSession.Run("Solve VB \"init:A = x + y\" x=2 y=3"));
+    }
+
+    [Fact]
+    public void AScriptWithoutCodeWarnsAndGivesNothing()
+    {
+      var output = HostSession.Run("Solve C# x=2 y=3");
+      Assert.Contains("Warning: No code supplied", output);
+      Assert.Contains("A (A): no data", output);
+    }
+  }
+}
