@@ -1,3 +1,6 @@
+/* Serves both C# script components. Roslyn (shown one): lines 1-3 are one comment, it fills the imports below. *{F1E9C364-7C5C}/
+#define OBSOLETE_CODEDOM
+//*/ // CodeDom (hidden obsolete one): line 1 is a closed comment, so it defines OBSOLETE_CODEDOM and skips the Roslyn imports.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +13,9 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
+#if !OBSOLETE_CODEDOM
 {D3221BB2-BFB4}
+#endif
 
 /// <summary>
 /// The class the C# script component compiles: RunScript holds the user's code.
@@ -18,9 +23,9 @@ using Grasshopper.Kernel.Types;
 public class Script_Instance : IGH_ScriptInstance
 {
   /// <summary>The host document, the component and the iteration this run belongs to.</summary>
-  private RhinoDoc RhinoDocument;
-  private IGH_Component Component;
-  private int Iteration;
+  protected RhinoDoc RhinoDocument;
+  protected IGH_Component Component;
+  protected int Iteration;
   private readonly List<string> __out = new List<string>();
 
   /// <summary>Writes a line to the out output.</summary>

@@ -41,10 +41,13 @@ namespace Host
           initCodeAware.SetInitCode(answer.Substring(5));
           continue;
         }
-        // A script component keeps the user's code in its ScriptSource, which its script editor sets.
-        if (answer.StartsWith("init:") && component.GetType().GetProperty("ScriptSource")?.GetValue(component) is object source)
+        // A script component reads the user's code from its saved chunk ("ScriptSource"), as when a definition opens.
+        if (answer.StartsWith("init:"))
         {
-          source.GetType().GetProperty("ScriptCode").SetValue(source, answer.Substring(5));
+          var chunk = new GH_IO.Serialization.GH_LooseChunk("Component");
+          component.Write(chunk);
+          chunk.SetString("ScriptSource", answer.Substring(5));
+          component.Read(chunk);
           continue;
         }
         var split = answer.IndexOf('=');

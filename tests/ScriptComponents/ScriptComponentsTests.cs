@@ -1,3 +1,7 @@
+using System.Linq;
+using GH_IO.Serialization;
+using Grasshopper;
+using Grasshopper.Kernel;
 using Xunit;
 
 namespace Tests.ScriptComponents
@@ -28,6 +32,35 @@ namespace Tests.ScriptComponents
     public void VBScriptCompilesAndRunsTheUsersCodeLateBound()
     {
       Assert.Contains("A (A) {0}: 1 item(s)\n  5\n", HostSession.Run("Solve VB \"init:A = x + y\" x=2 y=3"));
+    }
+
+    [Fact]
+    public void ObsoleteCSharpScriptCompilesThroughCodeDom()
+    {
+      // The hidden old component (opened from old files) compiles with the framework's CodeDom provider: Mono's mcs.
+      var output = HostSession.Run("Solve {F5E3456B-DCFC-4faa-AC4E-7804CB75EE6D} \"init:A = (int)x + (int)y;\" x=2 y=3");
+      Assert.Contains("Result A (A) {0}: 1 item(s)\n  5\n", output);
+      Assert.DoesNotContain("Error", output);
+    }
+
+    [Fact]
+    public void UpgradersSwapTheObsoleteComponentsForNewOnesKeepingTheCode()
+    {
+      HostSession.Run();
+      var upgraders = Instances.ComponentServer.Upgraders.Where(u => u.GetType().Assembly.GetName().Name == "ScriptComponents").ToList();
+      Assert.Equal(2, upgraders.Count);
+      foreach (var upgrader in upgraders)
+      {
+        var old = (GH_DocumentObject)Instances.ComponentServer.EmitObject(upgrader.UpgradeFrom);
+        var saved = new GH_LooseChunk("Component");
+        saved.SetString("ScriptSource", "A = x");
+        old.Read(saved);
+        var upgraded = upgrader.Upgrade(old, new GH_Document());
+        Assert.Equal(upgrader.UpgradeTo, upgraded.ComponentGuid);
+        var written = new GH_LooseChunk("Component");
+        ((GH_DocumentObject)upgraded).Write(written);
+        Assert.Equal("A = x", written.GetString("ScriptSource"));
+      }
     }
 
     [Fact]
