@@ -55,6 +55,18 @@ namespace Rhino.Geometry
       To = xform * To;
       return true;
     }
+
+    public Point3d ClosestPoint(Point3d testPoint, bool limitToFiniteSegment)
+    {
+      var d = Direction;
+      var l2 = d * d;
+      var t = l2 > 0 ? ((testPoint - From) * d) / l2 : 0;
+      if (limitToFiniteSegment)
+        t = System.Math.Max(0, System.Math.Min(1, t));
+      return PointAt(t);
+    }
+
+    public Line(double x0, double y0, double z0, double x1, double y1, double z1) { From = new Point3d(x0, y0, z0); To = new Point3d(x1, y1, z1); }
   
     public BoundingBox BoundingBox
     {
