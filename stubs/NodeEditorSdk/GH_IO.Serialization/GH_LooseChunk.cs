@@ -46,6 +46,7 @@ namespace GH_IO.Serialization
     public bool TryGetBoolean(string name, ref bool value) => TryGet(name, ref value);
     public bool TryGetInt32(string name, ref int value) => TryGet(name, ref value);
     public bool ChunkExists(string name) => m_chunks.ContainsKey(name);
+    public bool ChunkExists(string name, int index) => m_chunks.ContainsKey(Key(name, index));
     public GH_IReader FindChunk(string name) => m_chunks.TryGetValue(name, out var chunk) ? chunk : null;
 
     public void SetString(string name, string value) => m_items[name] = value;
