@@ -56,6 +56,7 @@ namespace Host
       Type[] types;
       try { types = assembly.GetTypes(); }
       catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+      types = types.Where(Loads).ToArray();
       PlugIn plugIn = null;
       foreach (var type in types.Where(t => !t.IsAbstract && typeof(PlugIn).IsAssignableFrom(t)))
       {
@@ -76,6 +77,20 @@ namespace Host
         Command.Registered[command.EnglishName] = command;
       }
       Grasshopper.Instances.ComponentServer.LoadLibrary(assembly, types, RhinoApp.WriteLine);
+    }
+
+    /// <summary>False for a type whose base or fields need an assembly this host lacks (WPF under Mono).</summary>
+    static bool Loads(Type type)
+    {
+      try
+      {
+        typeof(PlugIn).IsAssignableFrom(type);
+        return true;
+      }
+      catch (TypeLoadException)
+      {
+        return false;
+      }
     }
 
     static void RegisterFileTypes(PlugIn plugIn)

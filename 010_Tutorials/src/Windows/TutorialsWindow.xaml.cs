@@ -3,6 +3,7 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Tutorials.ViewModels;
 using Rhino.UI;
+using Localization = Rhino.UI.Localization;
 
 namespace Tutorials.Windows
 {

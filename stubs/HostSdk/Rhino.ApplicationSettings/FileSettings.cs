@@ -8,6 +8,9 @@ namespace Rhino.ApplicationSettings
   {
     static readonly List<string> g_searchPaths = new List<string>();
 
+    /// <summary>The user's local data folder: HostData beside the host program.</summary>
+    public static string LocalProfileDataFolder => Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "HostData");
+
     public static string[] GetSearchPaths() => g_searchPaths.ToArray();
 
     public static int AddSearchPath(string folder, int index)

@@ -10,6 +10,8 @@ namespace Rhino.Runtime.InteropWrappers
 
     public StringWrapper() { m_handle = GCHandle.Alloc(this); }
 
+    public StringWrapper(string s) : this() { Value = s ?? ""; }
+
     public IntPtr NonConstPointer => GCHandle.ToIntPtr(m_handle);
 
     internal string Value { get; set; } = "";

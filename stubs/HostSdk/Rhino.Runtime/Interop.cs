@@ -14,5 +14,11 @@ namespace Rhino.Runtime
     internal static object FromPointer(IntPtr pointer) => pointer == IntPtr.Zero ? null : GCHandle.FromIntPtr(pointer).Target;
 
     public static IntPtr NSFontFromFont(DocObjects.Font font) => IntPtr.Zero;
+
+    public static IntPtr NativeGeometryConstPointer(Geometry.GeometryBase geometry) =>
+      geometry == null ? IntPtr.Zero : GCHandle.ToIntPtr(GCHandle.Alloc(geometry, GCHandleType.Weak));
+
+    /// <summary>The geometry behind a pointer from NativeGeometryConstPointer; null for any other.</summary>
+    public static Geometry.GeometryBase CreateFromNativePointer(IntPtr pGeometry) => FromPointer(pGeometry) as Geometry.GeometryBase;
   }
 }

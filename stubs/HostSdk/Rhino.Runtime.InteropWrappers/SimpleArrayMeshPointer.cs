@@ -1,0 +1,27 @@
+// Stand-in for the host SDK's native mesh array: native code would fill it; here it holds what was given.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace Rhino.Runtime.InteropWrappers
+{
+  public class SimpleArrayMeshPointer : IDisposable
+  {
+    readonly List<Rhino.Geometry.Mesh> m_items = new List<Rhino.Geometry.Mesh>();
+    GCHandle m_handle;
+
+    public SimpleArrayMeshPointer() { m_handle = GCHandle.Alloc(this); }
+
+    public IntPtr ConstPointer() => GCHandle.ToIntPtr(m_handle);
+
+    public IntPtr NonConstPointer() => GCHandle.ToIntPtr(m_handle);
+
+    public Rhino.Geometry.Mesh[] ToNonConstArray() => m_items.ToArray();
+
+    public void Dispose()
+    {
+      if (m_handle.IsAllocated)
+        m_handle.Free();
+    }
+  }
+}

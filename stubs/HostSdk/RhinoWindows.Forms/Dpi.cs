@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's screen scale: this host has no screen, so it reports the unscaled 100 percent.
+namespace RhinoWindows.Forms
+{
+  public static class Dpi
+  {
+    public static int DpiScale() => 100;
+  }
+}
