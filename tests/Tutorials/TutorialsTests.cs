@@ -10,9 +10,9 @@ namespace Tests.Tutorials
     {
       var output = HostSession.Run("New", "Commands", "TutorialsOld", "Point 1,2,3", "List");
       Assert.Contains("TutorialsOld (Tutorials)", output);
-      // Its view-model is a WPF one, which Mono cannot load: the host reports it and runs the next command.
+      // Its view-model keeps a cache of WPF icons, which Mono cannot load: the host reports it and runs the next command.
       Assert.Contains("Command TutorialsOld failed: System.TypeLoadException", output);
-      Assert.Contains("PresentationFramework", output);
+      Assert.Contains("Tutorials.FileIcons", output);
       Assert.Contains("TutorialsOld: Failure", output);
       Assert.Contains("1 object(s).", output);
     }

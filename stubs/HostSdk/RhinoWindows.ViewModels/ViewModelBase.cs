@@ -15,8 +15,15 @@ namespace RhinoWindows.ViewModels
   {
     public event PropertyChangedEventHandler PropertyChanged;
 
+    // Kept as object so that a view-model loads where WPF does not (Mono); only showing a window needs it.
+    object m_window;
+
     /// <summary>The window showing this view-model; null while none is open.</summary>
-    public Window Window { get; private set; }
+    public Window Window
+    {
+      get { return (Window)m_window; }
+      private set { m_window = value; }
+    }
 
     public ICommand OK => new DelegateCommand(() => Close(true));
 
