@@ -1,22 +1,18 @@
-// Stand-in for the host SDK's native brep array: native code would fill it; here it holds what was given.
+// Stand-in for the host SDK's native brep array: native code would fill it; none runs here, so it stays empty.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Rhino.Runtime.InteropWrappers
 {
   public class SimpleArrayBrepPointer : IDisposable
   {
-    readonly List<Rhino.Geometry.Brep> m_items = new List<Rhino.Geometry.Brep>();
     GCHandle m_handle;
 
     public SimpleArrayBrepPointer() { m_handle = GCHandle.Alloc(this); }
 
-    public IntPtr ConstPointer() => GCHandle.ToIntPtr(m_handle);
-
     public IntPtr NonConstPointer() => GCHandle.ToIntPtr(m_handle);
 
-    public Rhino.Geometry.Brep[] ToNonConstArray() => m_items.ToArray();
+    public Rhino.Geometry.Brep[] ToNonConstArray() => new Rhino.Geometry.Brep[0];
 
     public void Dispose()
     {

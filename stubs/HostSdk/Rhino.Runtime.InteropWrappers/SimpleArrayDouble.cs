@@ -1,22 +1,18 @@
-// Stand-in for the host SDK's native number array: native code would fill it; here it holds what was given.
+// Stand-in for the host SDK's native number array: native code would fill it; none runs here, so it stays empty.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Rhino.Runtime.InteropWrappers
 {
   public class SimpleArrayDouble : IDisposable
   {
-    readonly List<double> m_items = new List<double>();
     GCHandle m_handle;
 
     public SimpleArrayDouble() { m_handle = GCHandle.Alloc(this); }
 
-    public IntPtr ConstPointer() => GCHandle.ToIntPtr(m_handle);
-
     public IntPtr NonConstPointer() => GCHandle.ToIntPtr(m_handle);
 
-    public double[] ToArray() => m_items.ToArray();
+    public double[] ToArray() => new double[0];
 
     public void Dispose()
     {

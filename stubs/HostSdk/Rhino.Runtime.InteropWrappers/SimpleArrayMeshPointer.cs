@@ -1,22 +1,18 @@
-// Stand-in for the host SDK's native mesh array: native code would fill it; here it holds what was given.
+// Stand-in for the host SDK's native mesh array: native code would fill it; none runs here, so it stays empty.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Rhino.Runtime.InteropWrappers
 {
   public class SimpleArrayMeshPointer : IDisposable
   {
-    readonly List<Rhino.Geometry.Mesh> m_items = new List<Rhino.Geometry.Mesh>();
     GCHandle m_handle;
 
     public SimpleArrayMeshPointer() { m_handle = GCHandle.Alloc(this); }
 
-    public IntPtr ConstPointer() => GCHandle.ToIntPtr(m_handle);
-
     public IntPtr NonConstPointer() => GCHandle.ToIntPtr(m_handle);
 
-    public Rhino.Geometry.Mesh[] ToNonConstArray() => m_items.ToArray();
+    public Rhino.Geometry.Mesh[] ToNonConstArray() => new Rhino.Geometry.Mesh[0];
 
     public void Dispose()
     {

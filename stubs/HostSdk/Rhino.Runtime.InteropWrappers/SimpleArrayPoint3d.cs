@@ -1,22 +1,18 @@
-// Stand-in for the host SDK's native point array: native code would fill it; here it holds what was given.
+// Stand-in for the host SDK's native point array: native code would fill it; none runs here, so it stays empty.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Rhino.Runtime.InteropWrappers
 {
   public class SimpleArrayPoint3d : IDisposable
   {
-    readonly List<Rhino.Geometry.Point3d> m_items = new List<Rhino.Geometry.Point3d>();
     GCHandle m_handle;
 
     public SimpleArrayPoint3d() { m_handle = GCHandle.Alloc(this); }
 
-    public IntPtr ConstPointer() => GCHandle.ToIntPtr(m_handle);
-
     public IntPtr NonConstPointer() => GCHandle.ToIntPtr(m_handle);
 
-    public Rhino.Geometry.Point3d[] ToArray() => m_items.ToArray();
+    public Rhino.Geometry.Point3d[] ToArray() => new Rhino.Geometry.Point3d[0];
 
     public void Dispose()
     {
