@@ -214,5 +214,8 @@ namespace Rhino.Geometry
 
     /// <summary>The parameter at a fraction s (0 to 1) of the curve's length.</summary>
     public bool NormalizedLengthParameter(double s, out double t) => LengthParameter(s * GetLength(), out t);
+
+    /// <summary>Rotation-minimizing frames are kernel work: null, as the host answers when it fails.</summary>
+    public Plane[] GetPerpendicularFrames(System.Collections.Generic.IEnumerable<double> parameters) => null;
   }
 }

@@ -65,6 +65,27 @@ namespace Rhino.Geometry
       ZAxis = xform * z - Origin;
       return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
     }
+
+    public static Plane WorldYZ => new Plane(Point3d.Origin, Vector3d.YAxis, Vector3d.ZAxis);
+
+    public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
+
+    public static bool operator !=(Plane a, Plane b) => !(a == b);
+
+    public override bool Equals(object obj) => obj is Plane p && p == this;
+
+    public override int GetHashCode() => Origin.GetHashCode() ^ ZAxis.GetHashCode();
+
+    public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
+
+    public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis);
+
+    /// <summary>The plane through three points: origin, a point on the X axis, a point in the plane.</summary>
+    public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin)
+    {
+      if (ZAxis.Length == 0 || double.IsNaN(ZAxis.X))
+        this = Unset;
+    }
   
     /// <summary>Signed distance along the normal (positive above the plane).</summary>
     public double DistanceTo(Point3d testPoint) => (testPoint - Origin) * ZAxis / ZAxis.Length;

@@ -58,6 +58,11 @@ namespace Rhino.Geometry
       }
       return removed;
     }
+
+    /// <summary>Merges the ends of segments shorter than the tolerance; how many went.</summary>
+    public int CollapseShortSegments(double tolerance) => DeleteShortSegments(tolerance);
+
+    public Line SegmentAt(int index) => index < 0 || index >= SegmentCount ? Line.Unset : new Line(this[index], this[index + 1]);
   
     /// <summary>Removes, one at a time, the inner vertex (any vertex of a closed polyline) that lies nearest the line through its neighbours while that distance is within tolerance; returns how many went.</summary>
     public int ReduceSegments(double tolerance)

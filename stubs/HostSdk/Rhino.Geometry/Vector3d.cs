@@ -77,6 +77,34 @@ namespace Rhino.Geometry
     public static Vector3d Unset => new Vector3d(RhinoMath.UnsetValue, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
+
+    /// <summary>The angle (0 to pi) between two vectors; unset when either is zero.</summary>
+    public static double VectorAngle(Vector3d a, Vector3d b)
+    {
+      if (!a.Unitize() || !b.Unitize())
+        return RhinoMath.UnsetValue;
+      return Math.Acos(Math.Max(-1, Math.Min(1, a * b)));
+    }
+
+    public bool IsPerpendicularTo(Vector3d other, double angleTolerance)
+    {
+      var a = this; var b = other;
+      if (!a.Unitize() || !b.Unitize())
+        return false;
+      return Math.Abs(a * b) <= Math.Sin(angleTolerance);
+    }
+
+    public Vector3d(Vector3d vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
+
+    /// <summary>The angle (0 to 2 pi) turning a onto b counter-clockwise about the plane's normal, both seen in the plane.</summary>
+    public static double VectorAngle(Vector3d a, Vector3d b, Plane plane)
+    {
+      double ax = a * plane.XAxis, ay = a * plane.YAxis, bx = b * plane.XAxis, by = b * plane.YAxis;
+      if ((ax == 0 && ay == 0) || (bx == 0 && by == 0))
+        return RhinoMath.UnsetValue;
+      var angle = Math.Atan2(by, bx) - Math.Atan2(ay, ax);
+      return angle < 0 ? angle + 2 * Math.PI : angle;
+    }
   
     public Vector3d(Vector3f vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
 

@@ -41,5 +41,18 @@ namespace Grasshopper.Kernel.Types
       m_value = value;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Rectangle(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform)
+    {
+      var rectangle = m_value;
+      return rectangle.Transform(xform) ? new GH_Rectangle(rectangle) : null;
+    }
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    /// <summary>A morphed rectangle is no rectangle: refitting it is kernel work.</summary>
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph) => null;
   }
 }
