@@ -41,6 +41,15 @@ namespace Host
           initCodeAware.SetInitCode(answer.Substring(5));
           continue;
         }
+        // A script component reads the user's code from its saved chunk ("ScriptSource"), as when a definition opens.
+        if (answer.StartsWith("init:"))
+        {
+          var chunk = new GH_IO.Serialization.GH_LooseChunk("Component");
+          component.Write(chunk);
+          chunk.SetString("ScriptSource", answer.Substring(5));
+          component.Read(chunk);
+          continue;
+        }
         var split = answer.IndexOf('=');
         var index = split > 0 ? component.Params.IndexOfInputParam(answer.Substring(0, split).Trim()) : -1;
         if (index < 0)

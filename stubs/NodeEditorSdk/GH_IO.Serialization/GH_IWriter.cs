@@ -13,6 +13,8 @@ namespace GH_IO.Serialization
     void SetDrawingColor(string name, System.Drawing.Color value);
     void SetDecimal(string name, decimal value);
     void SetDate(string name, DateTime value);
+    void SetString(string name, int index, string value);
+    void SetDrawingPoint(string name, System.Drawing.Point value);
     GH_IWriter CreateChunk(string name);
     void SetPoint3D(string name, int index, GH_IO.Types.GH_Point3D value);
   }
