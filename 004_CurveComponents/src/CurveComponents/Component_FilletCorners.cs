@@ -4,7 +4,6 @@ using System.Linq;
 
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Grasshopper.Kernel.Parameters.Hints;
 
 namespace CurveComponents
 {

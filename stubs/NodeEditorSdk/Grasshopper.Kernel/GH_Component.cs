@@ -39,6 +39,16 @@ namespace Grasshopper.Kernel
 
     protected virtual void AfterSolveInstance() { }
 
+    /// <summary>Drops the outputs' data before a solution.</summary>
+    public virtual void ClearData()
+    {
+      foreach (var output in Params.Output)
+        output.ClearData();
+    }
+
+    /// <summary>Bakes the component's own geometry; the stand-in's components keep none of their own to bake.</summary>
+    public virtual void BakeGeometry(RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, System.Collections.Generic.List<Guid> obj_ids) { }
+
     /// <summary>Tells the listeners, drops the outputs; solves again on the inputs it has when recompute is set.</summary>
     public override void ExpireSolution(bool recompute)
     {
@@ -80,8 +90,7 @@ namespace Grasshopper.Kernel
     public void ComputeData()
     {
       ClearRuntimeMessages();
-      foreach (var output in Params.Output)
-        output.ClearData();
+      ClearData();
       var missing = false;
       foreach (var input in Params.Input)
       {

@@ -26,7 +26,7 @@ namespace CurveComponents.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("CurveComponents.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new BlankIcons(); // the .resx and its images are not in the repo
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -44,6 +44,13 @@ namespace CurveComponents.Properties {
             }
             set {
                 resourceCulture = value;
+            }
+        }
+        
+        /// <summary>Hands out a blank 24x24 icon for every image the absent .resx named.</summary>
+        private class BlankIcons : global::System.Resources.ResourceManager {
+            public override object GetObject(string name, global::System.Globalization.CultureInfo culture) {
+                return new global::System.Drawing.Bitmap(24, 24);
             }
         }
         
