@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Grasshopper.Kernel;
+using Rhino;
 using Rhino.Geometry;
 
 namespace CurveComponents

@@ -1,5 +1,6 @@
 using System;
 using Grasshopper.Kernel;
+using Rhino;
 using Rhino.Geometry;
 
 namespace CurveComponents

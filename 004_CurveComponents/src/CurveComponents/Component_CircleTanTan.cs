@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 
+using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Grasshopper.Kernel;

@@ -112,6 +112,34 @@ namespace Rhino.Geometry.Intersect
       return new CurveIntersections(events);
     }
 
+    /// <summary>The parameters of the closest points of two (infinite) lines; false when parallel.</summary>
+    public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
+    {
+      a = b = RhinoMath.UnsetValue;
+      Vector3d u = lineA.Direction, v = lineB.Direction, w = lineA.From - lineB.From;
+      double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w, det = uu * vv - uv * uv;
+      if (uu <= 0 || vv <= 0 || det <= RhinoMath.ZeroTolerance * uu * vv)
+        return false;
+      a = (uv * vw - vv * uw) / det;
+      b = (uu * vw - uv * uw) / det;
+      return true;
+    }
+
+    /// <summary>As LineLine, the parameters limited to the segments when finiteSegments; false when parallel or when the points lie further apart than a positive tolerance.</summary>
+    public static bool LineLine(Line lineA, Line lineB, out double a, out double b, double tolerance, bool finiteSegments)
+    {
+      if (!LineLine(lineA, lineB, out a, out b))
+        return false;
+      if (finiteSegments)
+      {
+        a = Math.Max(0, Math.Min(1, a));
+        b = lineB.ClosestParameter(lineA.PointAt(a));
+        b = Math.Max(0, Math.Min(1, b));
+        a = Math.Max(0, Math.Min(1, lineA.ClosestParameter(lineB.PointAt(b))));
+      }
+      return !(tolerance > 0) || lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= tolerance;
+    }
+
     /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
     public static bool LinePlane(Line line, Plane plane, out double lineParameter)
     {

@@ -38,6 +38,32 @@ namespace Rhino.Geometry
       Angle = angleRadians;
     }
 
+    /// <summary>The arc from startPoint, leaving it along tangentStart, to endPoint; unset when the end lies on the tangent line.</summary>
+    public Arc(Point3d startPoint, Vector3d tangentStart, Point3d endPoint)
+    {
+      this = Unset;
+      if (Circle.TryTangentPlane(startPoint, tangentStart, endPoint, out var plane, out var radius))
+      {
+        Plane = plane;
+        Radius = radius;
+        var e = endPoint - plane.Origin;
+        Angle = Math.Atan2(e * plane.YAxis, e * plane.XAxis);
+        if (Angle <= 0)
+          Angle += 2 * Math.PI;
+      }
+    }
+
+    /// <summary>The angles the arc spans (its plane's X axis at 0); setting it turns the start to T0.</summary>
+    public Interval AngleDomain
+    {
+      get => new Interval(0, Angle);
+      set
+      {
+        Plane = new Plane(Plane.Origin, Plane.XAxis * Math.Cos(value.T0) + Plane.YAxis * Math.Sin(value.T0), Plane.YAxis * Math.Cos(value.T0) - Plane.XAxis * Math.Sin(value.T0));
+        Angle = value.T1 - value.T0;
+      }
+    }
+
     public static Arc Unset => new Arc { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue, Angle = RhinoMath.UnsetValue };
 
     public double Length => Radius * Angle;

@@ -21,6 +21,20 @@ namespace Rhino.Geometry
 
     public override Vector3d TangentAt(double t) => Arc.TangentAt(t);
 
+    public override int Degree => 2;
+
+    /// <summary>The k-th derivative of centre + r (cos t X + sin t Y) is r (cos(t + k pi/2) X + sin(t + k pi/2) Y).</summary>
+    public override Vector3d[] DerivativeAt(double t, int derivativeCount)
+    {
+      if (!Arc.IsValid)
+        return null;
+      var d = new Vector3d[derivativeCount + 1];
+      d[0] = new Vector3d(PointAt(t));
+      for (int k = 1; k <= derivativeCount; k++)
+        d[k] = (Arc.Plane.XAxis * Math.Cos(t + k * Math.PI / 2) + Arc.Plane.YAxis * Math.Sin(t + k * Math.PI / 2)) * Arc.Radius;
+      return d;
+    }
+
     double Clamp(double t) => Math.Max(0, Math.Min(Arc.Angle, t));
 
     public override double GetLength(Interval subdomain) => Arc.IsValid ? Arc.Radius * Math.Abs(Clamp(subdomain.T1) - Clamp(subdomain.T0)) : 0;

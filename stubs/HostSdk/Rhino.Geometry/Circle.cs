@@ -13,11 +13,61 @@ namespace Rhino.Geometry
     /// <summary>A circle in the world XY plane moved to center.</summary>
     public Circle(Point3d center, double radius) : this(new Plane(center, Vector3d.XAxis, Vector3d.YAxis), radius) { }
 
+    /// <summary>The circle through three points; unset when they lie on one line.</summary>
+    public Circle(Point3d point1, Point3d point2, Point3d point3) : this(Plane.Unset, RhinoMath.UnsetValue)
+    {
+      var arc = new Arc(point1, point2, point3);
+      if (arc.IsValid)
+      {
+        Plane = arc.Plane;
+        Radius = arc.Radius;
+      }
+    }
+
+    /// <summary>The circle through startPoint, tangent there to tangentAtP, and through pointOnCircle (starting at startPoint).</summary>
+    public Circle(Point3d startPoint, Vector3d tangentAtP, Point3d pointOnCircle) : this(Plane.Unset, RhinoMath.UnsetValue)
+    {
+      if (TryTangentPlane(startPoint, tangentAtP, pointOnCircle, out var plane, out var radius))
+      {
+        Plane = plane;
+        Radius = radius;
+      }
+    }
+
+    /// <summary>The plane (centre, X towards start, Y along the tangent) and radius of the circle through start with that tangent and through end.</summary>
+    internal static bool TryTangentPlane(Point3d start, Vector3d tangent, Point3d end, out Plane plane, out double radius)
+    {
+      plane = Plane.Unset;
+      radius = RhinoMath.UnsetValue;
+      var t = tangent;
+      var d = end - start;
+      if (!t.Unitize())
+        return false;
+      var y = d - t * (d * t);
+      if (y.Length <= RhinoMath.ZeroTolerance * Math.Max(1, d.Length))
+        return false;
+      y.Unitize();
+      radius = (d * d) / (2 * (d * y));
+      var center = start + y * radius;
+      plane = new Plane(center, -y, t);
+      return true;
+    }
+
+    public Vector3d Normal => Plane.ZAxis;
+
+    /// <summary>The point of the circle closest to testPoint (its start when testPoint is on the axis).</summary>
+    public Point3d ClosestPoint(Point3d testPoint)
+    {
+      var v = testPoint - Plane.Origin;
+      v -= Plane.ZAxis * (v * Plane.ZAxis);
+      return v.Unitize() ? Plane.Origin + v * Radius : PointAt(0);
+    }
+
     public static Circle Unset => new Circle { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue };
 
     public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0;
 
-    public Point3d Center => Plane.Origin;
+    public Point3d Center { get => Plane.Origin; set => Plane.Origin = value; }
 
     public double Circumference => 2 * Math.PI * Radius;
 

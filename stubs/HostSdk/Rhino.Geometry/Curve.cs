@@ -212,6 +212,94 @@ namespace Rhino.Geometry
 
     public Curve Trim(Interval subdomain) => null;
 
+    /// <summary>The point at a fraction s (0 to 1) of the curve's length; unset where the length can't be found.</summary>
+    public Point3d PointAtNormalizedLength(double s) => NormalizedLengthParameter(s, out var t) ? PointAt(t) : Point3d.Unset;
+
+    /// <summary>The point (as a vector) and its first derivativeCount derivatives; null where the stand-in has no closed form.</summary>
+    public virtual Vector3d[] DerivativeAt(double t, int derivativeCount) => null;
+
+    public Vector3d[] DerivativeAt(double t, int derivativeCount, CurveEvaluationSide side) => DerivativeAt(t, derivativeCount);
+
+    /// <summary>The curvature vector (towards the centre, length 1/radius) from the first two derivatives; unset where they can't be found.</summary>
+    public Vector3d CurvatureAt(double t)
+    {
+      var d = DerivativeAt(t, 2);
+      if (d == null || d[1].IsZero)
+        return Vector3d.Unset;
+      var d1 = d[1];
+      var l2 = d1 * d1;
+      return (d[2] - d1 * ((d1 * d[2]) / l2)) / l2;
+    }
+
+    /// <summary>No curve with a closed form here is periodic in the NURBS sense.</summary>
+    public virtual bool IsPeriodic => false;
+
+    /// <summary>The polynomial degree: 1 for lines and polylines, 2 for arcs; 0 where unknown.</summary>
+    public virtual int Degree => 0;
+
+    /// <summary>The NURBS form is kernel work: null, as a failed conversion.</summary>
+    public NurbsCurve ToNurbsCurve() => null;
+
+    /// <summary>Rebuilding, fitting and simplifying are kernel work: null, as failed calls.</summary>
+    public NurbsCurve Rebuild(int pointCount, int degree, bool preserveTangents) => null;
+
+    public Curve Fit(int degree, double fitTolerance, double angleTolerance) => null;
+
+    public Curve Simplify(CurveSimplifyOptions options, double distanceTolerance, double angleToleranceRadians) => null;
+
+    /// <summary>Closest points between two free curves are kernel work: false, as a failed call.</summary>
+    public bool ClosestPoints(Curve otherCurve, out Point3d pointOnThisCurve, out Point3d pointOnOtherCurve)
+    {
+      pointOnThisCurve = pointOnOtherCurve = Point3d.Unset;
+      return false;
+    }
+
+    /// <summary>
+    /// Joins lines and polylines whose ends meet within tolerance into polylines (turning them round when
+    /// preserveDirection is off); other curves are kernel work and come back as they were, unjoined.
+    /// </summary>
+    public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance, bool preserveDirection)
+    {
+      var result = new List<Curve>();
+      var chains = new List<List<Point3d>>();
+      foreach (var curve in inputCurves)
+      {
+        if (curve == null)
+          continue;
+        if (curve.TryGetPolyline(out var points))
+          chains.Add(new List<Point3d>(points));
+        else
+          result.Add(curve.DuplicateCurve());
+      }
+      bool joined = true;
+      while (joined)
+      {
+        joined = false;
+        for (int i = 0; i < chains.Count && !joined; i++)
+          for (int j = 0; j < chains.Count && !joined; j++)
+          {
+            if (i == j)
+              continue;
+            List<Point3d> a = chains[i], b = chains[j];
+            if (a[0].DistanceTo(a[a.Count - 1]) <= joinTolerance && a.Count > 2)
+              break;
+            var flip = false;
+            if (a[a.Count - 1].DistanceTo(b[0]) <= joinTolerance) { }
+            else if (!preserveDirection && a[a.Count - 1].DistanceTo(b[b.Count - 1]) <= joinTolerance)
+              flip = true;
+            else
+              continue;
+            if (flip)
+              b.Reverse();
+            a.AddRange(b.Skip(1));
+            chains.RemoveAt(j);
+            joined = true;
+          }
+      }
+      result.InsertRange(0, chains.Select(c => (Curve)new PolylineCurve(c)));
+      return result.ToArray();
+    }
+
     /// <summary>The parameter at a fraction s (0 to 1) of the curve's length.</summary>
     public bool NormalizedLengthParameter(double s, out double t) => LengthParameter(s * GetLength(), out t);
   }

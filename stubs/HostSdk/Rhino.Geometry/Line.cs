@@ -68,6 +68,15 @@ namespace Rhino.Geometry
     }
   
     /// <summary>The parameter (0 at From, 1 at To) of the point on the infinite line nearest testPoint.</summary>
+    /// <summary>The point of the line (or of the segment, when limited) closest to testPoint.</summary>
+    public Point3d ClosestPoint(Point3d testPoint, bool limitToFiniteSegment)
+    {
+      var t = ClosestParameter(testPoint);
+      if (limitToFiniteSegment)
+        t = System.Math.Max(0, System.Math.Min(1, t));
+      return PointAt(t);
+    }
+
     public double ClosestParameter(Point3d testPoint)
     {
       var d = Direction;

@@ -51,6 +51,17 @@ namespace Rhino.Geometry
 
     public override bool IsLinear(double tolerance) => true;
 
+    public override int Degree => 1;
+
+    public override Vector3d[] DerivativeAt(double t, int derivativeCount)
+    {
+      var d = new Vector3d[derivativeCount + 1];
+      d[0] = new Vector3d(PointAt(t));
+      if (derivativeCount > 0)
+        d[1] = Line.Direction / m_domain.Length;
+      return d;
+    }
+
     public override bool Transform(Transform xform)
     {
       Line = new Line(xform * Line.From, xform * Line.To);

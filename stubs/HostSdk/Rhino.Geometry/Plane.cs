@@ -42,6 +42,17 @@ namespace Rhino.Geometry
 
     public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
 
+    public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
+
+    public static bool operator !=(Plane a, Plane b) => !(a == b);
+
+    public override bool Equals(object obj) => obj is Plane p && p == this;
+
+    public override int GetHashCode() => Origin.GetHashCode() ^ ZAxis.GetHashCode();
+
+    /// <summary>The point of the plane closest to testPoint.</summary>
+    public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis / (ZAxis * ZAxis));
+
     public override string ToString() => $"O({Origin}) Z({ZAxis})";
 
     /// <summary>The plane coordinates of the point's projection onto the plane.</summary>

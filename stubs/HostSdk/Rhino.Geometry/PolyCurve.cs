@@ -32,6 +32,14 @@ namespace Rhino.Geometry
       return segment.PointAt(segment.Domain.ParameterAt(t - i));
     }
 
+    public Curve SegmentCurve(int index) => index >= 0 && index < m_segments.Count ? m_segments[index] : null;
+
+    /// <summary>Copies of the segments.</summary>
+    public Curve[] Explode() => m_segments.ConvertAll(s => s.DuplicateCurve()).ToArray();
+
+    /// <summary>Segments here are never poly curves themselves: nothing to flatten.</summary>
+    public bool RemoveNesting() => false;
+
     public override GeometryBase Duplicate()
     {
       var copy = new PolyCurve();

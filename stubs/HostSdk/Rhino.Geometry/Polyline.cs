@@ -34,6 +34,19 @@ namespace Rhino.Geometry
       return Count == 1 ? this[0] : new Line(this[i], this[i + 1]).PointAt(t - i);
     }
 
+    public Polyline(int initialCapacity) : base(initialCapacity) { }
+
+    /// <summary>Segment index as a line; an unset line past the ends.</summary>
+    public Line SegmentAt(int index) => index >= 0 && index < SegmentCount ? new Line(this[index], this[index + 1]) : Line.Unset;
+
+    public Line[] GetSegments()
+    {
+      var segments = new Line[SegmentCount];
+      for (int i = 0; i < segments.Length; i++)
+        segments[i] = SegmentAt(i);
+      return segments;
+    }
+
     public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
 
     public void Transform(Transform xform)

@@ -125,6 +125,23 @@ namespace Rhino.Geometry
 
     public override GeometryBase Duplicate() => new PolylineCurve(m_points);
 
+    public override int Degree => 1;
+
+    /// <summary>Segment i spans [i, i + 1]: the first derivative is the segment itself (the one ending at t at an inner vertex).</summary>
+    public override Vector3d[] DerivativeAt(double t, int derivativeCount)
+    {
+      if (m_points.Count < 2)
+        return null;
+      var i = Math.Max(0, Math.Min(m_points.SegmentCount - 1, (int)Math.Floor(t)));
+      var d = new Vector3d[derivativeCount + 1];
+      d[0] = new Vector3d(PointAt(t));
+      if (derivativeCount > 0)
+        d[1] = m_points[i + 1] - m_points[i];
+      return d;
+    }
+
+    public int SpanCount => m_points.SegmentCount;
+
     public override bool Transform(Transform xform)
     {
       for (int i = 0; i < m_points.Count; i++)

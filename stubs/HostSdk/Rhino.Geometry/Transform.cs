@@ -128,6 +128,22 @@ namespace Rhino.Geometry
     };
 
     /// <summary>Maps coordinates relative to plane0 to coordinates relative to plane1 (same points, other frame).</summary>
+    /// <summary>A turn by angleRadians about an axis through center (right hand).</summary>
+    public static Transform Rotation(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter)
+    {
+      var k = rotationAxis;
+      if (!k.Unitize())
+        return Identity;
+      double c = System.Math.Cos(angleRadians), s = System.Math.Sin(angleRadians), v = 1 - c;
+      var r = Identity;
+      r.M00 = c + k.X * k.X * v; r.M01 = k.X * k.Y * v - k.Z * s; r.M02 = k.X * k.Z * v + k.Y * s;
+      r.M10 = k.Y * k.X * v + k.Z * s; r.M11 = c + k.Y * k.Y * v; r.M12 = k.Y * k.Z * v - k.X * s;
+      r.M20 = k.Z * k.X * v - k.Y * s; r.M21 = k.Z * k.Y * v + k.X * s; r.M22 = c + k.Z * k.Z * v;
+      var moved = r * rotationCenter;
+      r.M03 = rotationCenter.X - moved.X; r.M13 = rotationCenter.Y - moved.Y; r.M23 = rotationCenter.Z - moved.Z;
+      return r;
+    }
+
     public static Transform ChangeBasis(Plane plane0, Plane plane1)
     {
       Vector3d[] from = { plane0.XAxis, plane0.YAxis, plane0.ZAxis }, to = { plane1.XAxis, plane1.YAxis, plane1.ZAxis };

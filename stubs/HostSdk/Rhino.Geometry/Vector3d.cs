@@ -56,6 +56,31 @@ namespace Rhino.Geometry
       return true;
     }
 
+    /// <summary>The angle between two vectors (0 to pi); unset when either is zero.</summary>
+    public static double VectorAngle(Vector3d a, Vector3d b)
+    {
+      if (!a.Unitize() || !b.Unitize())
+        return RhinoMath.UnsetValue;
+      return Math.Acos(Math.Max(-1, Math.Min(1, a * b)));
+    }
+
+    /// <summary>Sets this vector to one perpendicular to other (of the same length as other); false on a zero vector.</summary>
+    public bool PerpendicularTo(Vector3d other)
+    {
+      if (other.IsZero)
+        return false;
+      double ax = Math.Abs(other.X), ay = Math.Abs(other.Y), az = Math.Abs(other.Z);
+      if (ax <= ay && ax <= az)
+        this = new Vector3d(0, -other.Z, other.Y);
+      else if (ay <= az)
+        this = new Vector3d(-other.Z, 0, other.X);
+      else
+        this = new Vector3d(-other.Y, other.X, 0);
+      return true;
+    }
+
+    public double SquareLength => X * X + Y * Y + Z * Z;
+
     public static Vector3d CrossProduct(Vector3d a, Vector3d b) => new Vector3d(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
 
     public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

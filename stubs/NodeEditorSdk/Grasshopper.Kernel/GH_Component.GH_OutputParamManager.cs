@@ -78,6 +78,10 @@ namespace Grasshopper.Kernel
 
       public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Surface(), name, nickname, description, access);
 
+      public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
+
+      public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Rectangle(), name, nickname, description, access);
+
       /// <summary>Hides the output's preview on the canvas (there is none here).</summary>
       public void HideParameter(int index) { }
     }

@@ -25,6 +25,9 @@ namespace Grasshopper
 
     public static void InvalidateCanvas() { }
 
+    /// <summary>The host's active document.</summary>
+    public static Rhino.RhinoDoc ActiveRhinoDoc => Rhino.RhinoDoc.ActiveDoc;
+
     public static bool AutoShowBanner { get; set; } = true;
 
     public static bool AutoHideBanner { get; set; } = true;
