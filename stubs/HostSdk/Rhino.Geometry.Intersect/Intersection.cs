@@ -192,14 +192,19 @@ namespace Rhino.Geometry.Intersect
           if (pa.DistanceTo(pb) > tolerance)
             continue;
           double ta = curveA is LineCurve ? curveA.Domain.ParameterAt(s) : i + s;
+          double tb = curveB is LineCurve ? curveB.Domain.ParameterAt(t) : j + t;
           if (events.Exists(e => e.PointA.DistanceTo(pa) <= tolerance))
             continue;
-          events.Add(new IntersectionEvent { ParameterA = ta, PointA = pa, PointB = pb });
+          events.Add(new IntersectionEvent { ParameterA = ta, ParameterB = tb, PointA = pa, PointB = pb });
         }
       }
       events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
       return new CurveIntersections(events);
     }
+
+    /// <summary>Self-intersections: none for lines and arcs; for polylines, kernel work here (null, as a failed call).</summary>
+    public static CurveIntersections CurveSelf(Curve curve, double tolerance) =>
+      curve is LineCurve || curve is ArcCurve ? new CurveIntersections(new List<IntersectionEvent>()) : null;
 
     private static List<Line> Segments(Curve curve)
     {

@@ -64,6 +64,17 @@ namespace Rhino.Geometry
       }
     }
 
+    /// <summary>The arc in plane around its origin, from its X axis over angleRadians.</summary>
+    public Arc(Plane plane, double radius, double angleRadians)
+    {
+      Plane = plane;
+      Radius = radius;
+      Angle = angleRadians;
+    }
+
+    /// <summary>The stand-in keeps every arc's start on its plane's X axis.</summary>
+    public double StartAngle => 0;
+
     public static Arc Unset => new Arc { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue, Angle = RhinoMath.UnsetValue };
 
     public double Length => Radius * Angle;

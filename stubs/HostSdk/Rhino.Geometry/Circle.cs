@@ -63,6 +63,12 @@ namespace Rhino.Geometry
       return v.Unitize() ? Plane.Origin + v * Radius : PointAt(0);
     }
 
+    /// <summary>A circle in plane moved to center.</summary>
+    public Circle(Plane plane, Point3d center, double radius) : this(plane, radius) { Plane.Origin = center; }
+
+    /// <summary>Circles tangent to two free curves are kernel work: unset, as a failed fit.</summary>
+    public static Circle TryFitCircleTT(Curve c1, Curve c2, double t1, double t2) => Unset;
+
     public static Circle Unset => new Circle { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue };
 
     public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0;

@@ -212,6 +212,47 @@ namespace Rhino.Geometry
 
     public Curve Trim(Interval subdomain) => null;
 
+    /// <summary>Interpolating through points is NURBS work: null, as a failed call.</summary>
+    public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots) => null;
+
+    public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots, Vector3d startTangent, Vector3d endTangent) => null;
+
+    /// <summary>Lines, arcs and polylines in a plane (or along a line) are planar; other curves answer false.</summary>
+    public bool IsPlanar() => IsPlanar(RhinoMath.ZeroTolerance);
+
+    public bool IsPlanar(double tolerance) => this is LineCurve || this is ArcCurve || IsLinear(tolerance) || TryGetPlane(out _, tolerance);
+
+    /// <summary>
+    /// Whether a closed polyline or a circle, seen in plane, holds testPoint (even-odd rule on the polygon);
+    /// Unset on open curves and curves the stand-in has no closed form for.
+    /// </summary>
+    public PointContainment Contains(Point3d testPoint, Plane plane, double tolerance)
+    {
+      if (!IsClosed || !plane.IsValid)
+        return PointContainment.Unset;
+      plane.ClosestParameter(testPoint, out var u, out var v);
+      if (this is ArcCurve arc && arc.Arc.IsValid)
+      {
+        plane.ClosestParameter(arc.Arc.Center, out var cu, out var cv);
+        var d = Math.Sqrt((u - cu) * (u - cu) + (v - cv) * (v - cv));
+        return Math.Abs(d - arc.Arc.Radius) <= tolerance ? PointContainment.Coincident : d < arc.Arc.Radius ? PointContainment.Inside : PointContainment.Outside;
+      }
+      if (!TryGetPolyline(out var points))
+        return PointContainment.Unset;
+      var inside = false;
+      for (int i = 0; i + 1 < points.Count; i++)
+      {
+        plane.ClosestParameter(points[i], out var ax, out var ay);
+        plane.ClosestParameter(points[i + 1], out var bx, out var by);
+        var segment = new Line(new Point3d(ax, ay, 0), new Point3d(bx, by, 0));
+        if (segment.DistanceTo(new Point3d(u, v, 0), true) <= tolerance)
+          return PointContainment.Coincident;
+        if ((ay > v) != (by > v) && u < ax + (v - ay) * (bx - ax) / (by - ay))
+          inside = !inside;
+      }
+      return inside ? PointContainment.Inside : PointContainment.Outside;
+    }
+
     /// <summary>The point at a fraction s (0 to 1) of the curve's length; unset where the length can't be found.</summary>
     public Point3d PointAtNormalizedLength(double s) => NormalizedLengthParameter(s, out var t) ? PointAt(t) : Point3d.Unset;
 

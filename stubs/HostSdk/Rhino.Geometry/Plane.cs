@@ -53,6 +53,25 @@ namespace Rhino.Geometry
     /// <summary>The point of the plane closest to testPoint.</summary>
     public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis / (ZAxis * ZAxis));
 
+    public double OriginX { get => Origin.X; set => Origin.X = value; }
+    public double OriginY { get => Origin.Y; set => Origin.Y = value; }
+    public double OriginZ { get => Origin.Z; set => Origin.Z = value; }
+
+    public bool Translate(Vector3d delta)
+    {
+      Origin += delta;
+      return true;
+    }
+
+    /// <summary>Swaps the X and Y axes, turning the normal round.</summary>
+    public void Flip()
+    {
+      var x = XAxis;
+      XAxis = YAxis;
+      YAxis = x;
+      ZAxis = -ZAxis;
+    }
+
     public override string ToString() => $"O({Origin}) Z({ZAxis})";
 
     /// <summary>The plane coordinates of the point's projection onto the plane.</summary>

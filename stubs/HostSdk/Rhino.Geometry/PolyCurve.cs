@@ -17,6 +17,10 @@ namespace Rhino.Geometry
       return true;
     }
 
+    public bool Append(Line line) => Append(new LineCurve(line));
+
+    public bool Append(Arc arc) => Append(new ArcCurve(arc));
+
     public override Point3d PointAtStart => m_segments.Count > 0 ? m_segments[0].PointAtStart : Point3d.Unset;
 
     public override Point3d PointAtEnd => m_segments.Count > 0 ? m_segments[m_segments.Count - 1].PointAtEnd : Point3d.Unset;
@@ -39,6 +43,22 @@ namespace Rhino.Geometry
 
     /// <summary>Segments here are never poly curves themselves: nothing to flatten.</summary>
     public bool RemoveNesting() => false;
+
+    /// <summary>The sum of each segment's length over the part of subdomain it spans.</summary>
+    public override double GetLength(Interval subdomain)
+    {
+      double t0 = System.Math.Min(subdomain.T0, subdomain.T1), t1 = System.Math.Max(subdomain.T0, subdomain.T1), length = 0;
+      for (int i = 0; i < m_segments.Count; i++)
+      {
+        double a = System.Math.Max(t0, i), b = System.Math.Min(t1, i + 1);
+        if (b > a)
+        {
+          var domain = m_segments[i].Domain;
+          length += m_segments[i].GetLength(new Interval(domain.ParameterAt(a - i), domain.ParameterAt(b - i)));
+        }
+      }
+      return length;
+    }
 
     public override GeometryBase Duplicate()
     {

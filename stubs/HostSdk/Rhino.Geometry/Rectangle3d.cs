@@ -27,6 +27,34 @@ namespace Rhino.Geometry
 
     public override string ToString() => FormattableString.Invariant($"Rectangle {Corner(0)} to {Corner(2)}");
   
+    public double Circumference => 2 * (Width + Height);
+
+    /// <summary>The rectangle on a closed four-sided polyline: origin at its first corner, X along its first side; its deviation from the polyline is how far the third and fourth corners lie off.</summary>
+    public static Rectangle3d CreateFromPolyline(System.Collections.Generic.IEnumerable<Point3d> polyline, out double deviation, out double angleDeviation)
+    {
+      deviation = angleDeviation = 0;
+      var p = new System.Collections.Generic.List<Point3d>(polyline);
+      if (p.Count == 5 && p[0].DistanceTo(p[4]) <= RhinoMath.ZeroTolerance)
+        p.RemoveAt(4);
+      if (p.Count != 4)
+        return Unset;
+      Vector3d x = p[1] - p[0], y = p[3] - p[0];
+      double w = x.Length;
+      if (!x.Unitize())
+        return Unset;
+      y -= x * (y * x);
+      double h = y.Length;
+      if (!y.Unitize())
+        return Unset;
+      var plane = new Plane(p[0], x, y);
+      var rect = new Rectangle3d(plane, new Interval(0, w), new Interval(0, h));
+      deviation = Math.Max(rect.Corner(2).DistanceTo(p[2]), rect.Corner(3).DistanceTo(p[3]));
+      angleDeviation = Math.Abs(Vector3d.VectorAngle(p[1] - p[0], p[3] - p[0]) - Math.PI / 2);
+      return rect;
+    }
+
+    public static Rectangle3d CreateFromPolyline(System.Collections.Generic.IEnumerable<Point3d> polyline) => CreateFromPolyline(polyline, out _, out _);
+
     public Point3d Center => Plane.PointAt(X.ParameterAt(0.5), Y.ParameterAt(0.5));
   }
 }

@@ -3,6 +3,10 @@ namespace Rhino
 {
   public static class RhinoMath
   {
+    public const double TwoPI = 2 * System.Math.PI;
+
+    public const double HalfPI = System.Math.PI / 2;
+
     public const double UnsetValue = -1.23432101234321e+308;
     public const double ZeroTolerance = 2.3283064365386963e-10;
     /// <summary>The square root of the double's machine epsilon (2^-52).</summary>
