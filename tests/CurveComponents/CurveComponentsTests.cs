@@ -1,0 +1,73 @@
+using System.Linq;
+using Xunit;
+
+namespace Tests.CurveComponents
+{
+  /// <summary>Part 004's components, a group (subcategory) at a time, solved from the host's Solve line on curves made here, with one mistake each group checks for.</summary>
+  public class CurveComponentsTests
+  {
+    const string Square = "polyline(0,0,0;4,0,0;4,4,0;0,4,0;0,0,0)";
+
+    [Fact]
+    public void TheLibraryLoadsThroughItsInfoClass()
+    {
+      var list = HostSession.Run("Components");
+      Assert.Contains("Circle 3Pt (Circle) Curve/Primitive [secondary] from Curve Components", list);
+      Assert.Contains("Curve | Curve (CCX) Intersect/Physical [primary] from Curve Components", list);
+    }
+
+    [Fact]
+    public void PrimitivesMakeCirclesAndFilletedPolygons()
+    {
+      Assert.Contains("Circle (C) {0}: 1 item(s)\n  Circle (C:5,5,0 R:7.07106781186548)\n",
+        HostSession.Run("Solve \"Circle 3Pt\" A=0,0,0 B=10,0,0 C=0,10,0"));
+      // A 4x2 rectangle with corners of radius 0.5: 8 of straight sides and a whole circle of radius 0.5.
+      Assert.Contains("Length (L) {0}: 1 item(s)\n  11.1415926535898\n",
+        HostSession.Run("Solve Rectangle P=plane(0,0,0) X=interval(0,4) Y=interval(0,2) R=0.5"));
+      Assert.Contains("Warning: Polygon must have at least 3 sides", HostSession.Run("Solve Polygon S=2"));
+    }
+
+    [Fact]
+    public void AnalysisMeasuresCurvatureAndContainment()
+    {
+      // A circle of radius 5 curves by 1/5 towards its centre.
+      Assert.Contains("Curvature (K) {0}: 1 item(s)\n  -0.108060461173628,-0.168294196961579,0\n",
+        HostSession.Run("Solve Curvature C=circle(0,0,0;5) t=1"));
+      var inside = HostSession.Run($"Solve \"Point In Curve\" P=1,1,0 C={Square}");
+      var onEdge = HostSession.Run($"Solve \"Point In Curve\" P=4,2,0 C={Square}");
+      Assert.Contains("Relationship (R) {0}: 1 item(s)\n  2\n", inside);
+      Assert.Contains("Relationship (R) {0}: 1 item(s)\n  1\n", onEdge);
+      Assert.Contains("Warning: Length factor cannot be smaller than zero.",
+        HostSession.Run("Solve \"Evaluate Length\" C=line(0,0,0;10,0,0) L=-1 N=false"));
+    }
+
+    [Fact]
+    public void SplinesAreKernelWorkAndAnswerNoCurve()
+    {
+      var run = HostSession.Run("Solve Interpolate \"V=0,0,0;1,1,0;2,0,0\"");
+      Assert.Contains("Curve (C): no data", run);
+      Assert.Contains("Warning: Curve degree must be higher than zero",
+        HostSession.Run("Solve Interpolate \"V=0,0,0;1,1,0;2,0,0\" D=0"));
+    }
+
+    [Fact]
+    public void UtilJoinsLinesIntoOnePolylineTurningTheSecondRoundAndReducesIt()
+    {
+      Assert.Contains("Curves (C) {0}: 1 item(s)\n  PolylineCurve 10,10,0 10,0,0 0,0,0\n",
+        HostSession.Run("Solve \"Join Curves\" \"C=line(10,10,0;10,0,0);line(0,0,0;10,0,0)\""));
+      Assert.Contains("Polyline (P) {0}: 1 item(s)\n  PolylineCurve 0,0,0 10,0,0\n",
+        HostSession.Run("Solve Reduce P=polyline(0,0,0;5,0.1,0;10,0,0) T=1"));
+      Assert.Contains("Error: Input curve is not a polyline", HostSession.Run("Solve Reduce P=circle(0,0,0;5)"));
+    }
+
+    [Fact]
+    public void IntersectFindsWhereLinesCross()
+    {
+      var run = HostSession.Run("Solve \"Multiple Curves\" \"C=line(0,0,0;10,0,0);line(5,-5,0;5,5,0);line(0,2,0;10,2,0)\"");
+      Assert.Contains("Points (P) {0}: 2 item(s)\n  5,0,0\n  5,2,0\n", run);
+      Assert.Contains("Param A (tA) {0}: 2 item(s)\n  5\n  7\n", run);
+      // A circle against a line is free-form curve work the kernel does: the stand-in finds nothing.
+      Assert.Contains("Points (P): no data", HostSession.Run("Solve \"Curve | Curve\" A=circle(0,0,0;5) B=line(-10,0,0;10,0,0)"));
+    }
+  }
+}
