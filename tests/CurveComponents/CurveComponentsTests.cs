@@ -51,12 +51,15 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
-    public void UtilJoinsLinesIntoOnePolylineTurningTheSecondRoundAndReducesIt()
+    public void UtilJoinsLinesIntoOnePolylineTurningTheSecondRoundReducesAndSmoothsIt()
     {
       Assert.Contains("Curves (C) {0}: 1 item(s)\n  PolylineCurve 10,10,0 10,0,0 0,0,0\n",
         HostSession.Run("Solve \"Join Curves\" \"C=line(10,10,0;10,0,0);line(0,0,0;10,0,0)\""));
       Assert.Contains("Polyline (P) {0}: 1 item(s)\n  PolylineCurve 0,0,0 10,0,0\n",
         HostSession.Run("Solve Reduce P=polyline(0,0,0;5,0.1,0;10,0,0) T=1"));
+      // Halfway towards the middle of its neighbours (0,0,0 and 10,0,0).
+      Assert.Contains("Polyline (P) {0}: 1 item(s)\n  PolylineCurve 0,0,0 5,2.5,0 10,0,0\n",
+        HostSession.Run("Solve \"Smooth Polyline\" P=polyline(0,0,0;5,5,0;10,0,0) S=0.5 T=1"));
       Assert.Contains("Error: Input curve is not a polyline", HostSession.Run("Solve Reduce P=circle(0,0,0;5)"));
     }
 

@@ -75,6 +75,9 @@ namespace Rhino.Geometry
     /// <summary>The stand-in keeps every arc's start on its plane's X axis.</summary>
     public double StartAngle => 0;
 
+    /// <summary>The arc along a circle over an interval of angles from the circle's X axis.</summary>
+    public Arc(Circle circle, Interval angleIntervalRadians) : this(circle, angleIntervalRadians.Length) { AngleDomain = angleIntervalRadians; }
+
     public static Arc Unset => new Arc { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue, Angle = RhinoMath.UnsetValue };
 
     public double Length => Radius * Angle;

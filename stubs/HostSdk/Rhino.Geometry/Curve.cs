@@ -212,6 +212,20 @@ namespace Rhino.Geometry
 
     public Curve Trim(Interval subdomain) => null;
 
+    public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
+
+    /// <summary>Trims, extensions and fillets between curves are kernel work: they answer as failed calls.</summary>
+    public Curve Trim(double t0, double t1) => Trim(new Interval(t0, t1));
+
+    public Curve Extend(CurveEnd side, double length, CurveExtensionStyle style) => null;
+
+    public static bool GetFilletPoints(Curve curve0, Curve curve1, double radius, double t0Base, double t1Base, out double t0, out double t1, out Plane filletPlane)
+    {
+      t0 = t1 = RhinoMath.UnsetValue;
+      filletPlane = Plane.Unset;
+      return false;
+    }
+
     /// <summary>Interpolating through points is NURBS work: null, as a failed call.</summary>
     public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots) => null;
 

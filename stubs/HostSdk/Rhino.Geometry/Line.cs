@@ -27,6 +27,8 @@ namespace Rhino.Geometry
     /// <summary>A line from a start point along a direction (to start + direction).</summary>
     public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
 
+    public Line(double x0, double y0, double z0, double x1, double y1, double z1) : this(new Point3d(x0, y0, z0), new Point3d(x1, y1, z1)) { }
+
     public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
     /// <summary>Both ends set and apart.</summary>

@@ -47,6 +47,49 @@ namespace Rhino.Geometry
       return segments;
     }
 
+    public Point3d First => this[0];
+
+    public Point3d Last => this[Count - 1];
+
+    /// <summary>Moves each inner vertex (every vertex of a closed polyline) by amount towards the middle of its neighbours.</summary>
+    public bool Smooth(double amount)
+    {
+      if (Count < 3)
+        return false;
+      var closed = IsClosed;
+      var old = ToArray();
+      int n = closed ? Count - 1 : Count;
+      for (int i = 0; i < n; i++)
+      {
+        if (!closed && (i == 0 || i == n - 1))
+          continue;
+        Point3d prev = old[(i - 1 + n) % n], next = old[(i + 1) % n];
+        this[i] = old[i] + ((new Vector3d(prev) + new Vector3d(next)) * 0.5 - new Vector3d(old[i])) * amount;
+      }
+      if (closed)
+        this[Count - 1] = this[0];
+      return true;
+    }
+
+    /// <summary>Collapses each segment shorter than tolerance into one vertex (at its middle; an open polyline keeps its ends); returns how many went.</summary>
+    public int CollapseShortSegments(double tolerance)
+    {
+      int collapsed = 0;
+      for (int i = 0; i + 1 < Count && Count > 2; )
+      {
+        if (this[i].DistanceTo(this[i + 1]) >= tolerance)
+        {
+          i++;
+          continue;
+        }
+        var keep = i == 0 ? this[0] : i + 1 == Count - 1 ? this[i + 1] : this[i] + (this[i + 1] - this[i]) * 0.5;
+        this[i] = keep;
+        RemoveAt(i + 1);
+        collapsed++;
+      }
+      return collapsed;
+    }
+
     public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
 
     public void Transform(Transform xform)

@@ -17,6 +17,9 @@ namespace Rhino.Geometry
     public Brep ToBrep() => Brep.CreateFromSurface(this);
 
     /// <summary>Extruding a curve is the kernel's work: answers as a failed call.</summary>
+    /// <summary>Geodesics on a surface are kernel work: null, as a failed call.</summary>
+    public Curve ShortPath(Point2d start, Point2d end, double tolerance) => null;
+
     public static Surface CreateExtrusion(Curve profile, Vector3d direction) => null;
   }
 }

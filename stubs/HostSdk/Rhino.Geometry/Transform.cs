@@ -144,6 +144,22 @@ namespace Rhino.Geometry
       return r;
     }
 
+    /// <summary>The turn about center that takes startDirection onto endDirection.</summary>
+    public static Transform Rotation(Vector3d startDirection, Vector3d endDirection, Point3d rotationCenter)
+    {
+      if (!startDirection.Unitize() || !endDirection.Unitize())
+        return Identity;
+      var axis = Vector3d.CrossProduct(startDirection, endDirection);
+      var angle = Vector3d.VectorAngle(startDirection, endDirection);
+      if (axis.Length <= RhinoMath.ZeroTolerance)
+      {
+        if (angle < 1)
+          return Identity;
+        axis.PerpendicularTo(startDirection);
+      }
+      return Rotation(angle, axis, rotationCenter);
+    }
+
     public static Transform ChangeBasis(Plane plane0, Plane plane1)
     {
       Vector3d[] from = { plane0.XAxis, plane0.YAxis, plane0.ZAxis }, to = { plane1.XAxis, plane1.YAxis, plane1.ZAxis };

@@ -115,6 +115,8 @@ namespace Grasshopper.Kernel
 
       public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
 
+      public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Surface(), name, nickname, description, access);
+
       public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
 
       int AddDefault(IGH_PersistentParam parameter, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
