@@ -24,6 +24,8 @@ namespace Tests.CurveComponents
       // A 4x2 rectangle with corners of radius 0.5: 8 of straight sides and a whole circle of radius 0.5.
       Assert.Contains("Length (L) {0}: 1 item(s)\n  11.1415926535898\n",
         HostSession.Run("Solve Rectangle P=plane(0,0,0) X=interval(0,4) Y=interval(0,2) R=0.5"));
+      // The least-squares line, spanning the points' projections.
+      Assert.Contains("Line (L) {0}: 1 item(s)\n  0,0,0 to 3,3,0\n", HostSession.Run("Solve \"Fit Line\" \"P=0,0,0;1,1,0;2,2,0;3,3,0\""));
       Assert.Contains("Warning: Polygon must have at least 3 sides", HostSession.Run("Solve Polygon S=2"));
     }
 

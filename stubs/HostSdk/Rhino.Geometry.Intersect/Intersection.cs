@@ -206,6 +206,23 @@ namespace Rhino.Geometry.Intersect
     public static CurveIntersections CurveSelf(Curve curve, double tolerance) =>
       curve is LineCurve || curve is ArcCurve ? new CurveIntersections(new List<IntersectionEvent>()) : null;
 
+    /// <summary>Where a plane cuts a sphere: the circle (in a plane parallel to it, centred on the sphere's foot), a touching point (a circle of radius 0) or none.</summary>
+    public static PlaneSphereIntersection PlaneSphere(Plane plane, Sphere sphere, out Circle intersectionCircle)
+    {
+      intersectionCircle = Circle.Unset;
+      if (!plane.IsValid || !sphere.IsValid)
+        return PlaneSphereIntersection.None;
+      var foot = plane.ClosestPoint(sphere.Center);
+      var d = foot.DistanceTo(sphere.Center);
+      if (d > sphere.Radius + RhinoMath.ZeroTolerance)
+        return PlaneSphereIntersection.None;
+      var moved = plane;
+      moved.Origin = foot;
+      var r = Math.Sqrt(Math.Max(0, sphere.Radius * sphere.Radius - d * d));
+      intersectionCircle = new Circle(moved, r);
+      return r <= RhinoMath.ZeroTolerance ? PlaneSphereIntersection.Point : PlaneSphereIntersection.Circle;
+    }
+
     private static List<Line> Segments(Curve curve)
     {
       if (curve is LineCurve line)

@@ -29,6 +29,17 @@ namespace Rhino.Geometry
 
     public Line(double x0, double y0, double z0, double x1, double y1, double z1) : this(new Point3d(x0, y0, z0), new Point3d(x1, y1, z1)) { }
 
+    /// <summary>The least-squares line through the centroid along the points' greatest spread; false for fewer than two distinct points.</summary>
+    public static bool TryFitLineToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Line fitLine)
+    {
+      fitLine = Unset;
+      var list = new System.Collections.Generic.List<Point3d>(points);
+      if (list.Count < 2 || !Plane.PrincipalAxes(list, out var centroid, out var axes, out var spread) || !(spread[0] > 0))
+        return false;
+      fitLine = new Line(centroid, centroid + axes[0]);
+      return true;
+    }
+
     public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
     /// <summary>Both ends set and apart.</summary>

@@ -72,6 +72,93 @@ namespace Rhino.Geometry
       ZAxis = -ZAxis;
     }
 
+    public static PlaneFitResult FitPlaneToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Plane plane) => FitPlaneToPoints(points, out plane, out _);
+
+    /// <summary>
+    /// The least-squares plane through the centroid (normal along the points' least spread); Inconclusive
+    /// when the points lie on one line, Failure for fewer than three distinct points.
+    /// </summary>
+    public static PlaneFitResult FitPlaneToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Plane plane, out double maximumDeviation)
+    {
+      plane = Unset;
+      maximumDeviation = RhinoMath.UnsetValue;
+      var list = new System.Collections.Generic.List<Point3d>(points);
+      if (list.Count < 3 || !PrincipalAxes(list, out var centroid, out var axes, out var spread) || spread[0] <= 0)
+        return PlaneFitResult.Failure;
+      plane = new Plane(centroid, axes[0], axes[1]);
+      var fitted = plane;
+      maximumDeviation = 0;
+      foreach (var p in list)
+        maximumDeviation = Math.Max(maximumDeviation, Math.Abs(fitted.DistanceTo(p)));
+      return spread[1] <= RhinoMath.SqrtEpsilon * spread[0] ? PlaneFitResult.Inconclusive : PlaneFitResult.Success;
+    }
+
+    /// <summary>The centroid, and the unit axes of the points' spread (eigenvectors of their covariance by Jacobi turns), most spread first.</summary>
+    internal static bool PrincipalAxes(System.Collections.Generic.IList<Point3d> points, out Point3d centroid, out Vector3d[] axes, out double[] spread)
+    {
+      centroid = Point3d.Unset;
+      axes = null;
+      spread = null;
+      if (points.Count == 0)
+        return false;
+      double cx = 0, cy = 0, cz = 0;
+      foreach (var p in points) { cx += p.X; cy += p.Y; cz += p.Z; }
+      centroid = new Point3d(cx / points.Count, cy / points.Count, cz / points.Count);
+      var a = new double[3, 3];
+      foreach (var p in points)
+      {
+        var d = new[] { p.X - centroid.X, p.Y - centroid.Y, p.Z - centroid.Z };
+        for (int i = 0; i < 3; i++)
+          for (int j = 0; j < 3; j++)
+            a[i, j] += d[i] * d[j];
+      }
+      var v = new double[3, 3] { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
+      for (int sweep = 0; sweep < 50; sweep++)
+      {
+        double off = Math.Abs(a[0, 1]) + Math.Abs(a[0, 2]) + Math.Abs(a[1, 2]);
+        if (off <= 1e-30)
+          break;
+        for (int p = 0; p < 2; p++)
+          for (int q = p + 1; q < 3; q++)
+          {
+            if (a[p, q] == 0)
+              continue;
+            double theta = (a[q, q] - a[p, p]) / (2 * a[p, q]);
+            double t = Math.Sign(theta == 0 ? 1 : theta) / (Math.Abs(theta) + Math.Sqrt(theta * theta + 1));
+            double c = 1 / Math.Sqrt(t * t + 1), s = t * c;
+            for (int k = 0; k < 3; k++)
+            {
+              double akp = a[k, p], akq = a[k, q];
+              a[k, p] = c * akp - s * akq;
+              a[k, q] = s * akp + c * akq;
+            }
+            for (int k = 0; k < 3; k++)
+            {
+              double apk = a[p, k], aqk = a[q, k];
+              a[p, k] = c * apk - s * aqk;
+              a[q, k] = s * apk + c * aqk;
+            }
+            for (int k = 0; k < 3; k++)
+            {
+              double vkp = v[k, p], vkq = v[k, q];
+              v[k, p] = c * vkp - s * vkq;
+              v[k, q] = s * vkp + c * vkq;
+            }
+          }
+      }
+      var order = new System.Collections.Generic.List<int> { 0, 1, 2 };
+      var eigen = new[] { a[0, 0], a[1, 1], a[2, 2] };
+      order.Sort((i, j) => eigen[j].CompareTo(eigen[i]));
+      axes = new Vector3d[3];
+      spread = new double[3];
+      for (int k = 0; k < 3; k++)
+      {
+        axes[k] = new Vector3d(v[0, order[k]], v[1, order[k]], v[2, order[k]]);
+        spread[k] = Math.Max(0, eigen[order[k]]);
+      }
+      return true;
+    }
+
     public override string ToString() => $"O({Origin}) Z({ZAxis})";
 
     /// <summary>The plane coordinates of the point's projection onto the plane.</summary>
