@@ -19,6 +19,11 @@ namespace Rhino.Display
     internal static void OnPostDrawObject(DrawObjectEventArgs e) => PostDrawObject?.Invoke(null, e);
 
     public void Flush() { }
+
+    /// <summary>Viewports draw nothing here.</summary>
+    public void DrawLines(System.Collections.Generic.IEnumerable<Geometry.Line> lines, System.Drawing.Color color) { }
+
+    public void DrawDot(Geometry.Point3d worldPosition, string text) { }
   
     // This host draws no viewports: the drawing calls draw nothing.
     public void DrawMeshFalseColors(Geometry.Mesh mesh) { }

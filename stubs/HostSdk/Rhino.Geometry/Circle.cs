@@ -67,6 +67,8 @@ namespace Rhino.Geometry
     public Circle(Plane plane, Point3d center, double radius) : this(plane, radius) { Plane.Origin = center; }
 
     /// <summary>Circles tangent to two free curves are kernel work: unset, as a failed fit.</summary>
+    public static Circle TryFitCircleTTT(Curve c1, Curve c2, Curve c3, double t1, double t2, double t3) => Unset;
+
     public static Circle TryFitCircleTT(Curve c1, Curve c2, double t1, double t2) => Unset;
 
     public static Circle Unset => new Circle { Plane = Plane.Unset, Radius = RhinoMath.UnsetValue };

@@ -212,6 +212,21 @@ namespace Rhino.Geometry
 
     public Curve Trim(Interval subdomain) => null;
 
+    /// <summary>The parameter of the closest point when it lies within maximumDistance (0: any distance).</summary>
+    public bool ClosestPoint(Point3d testPoint, out double t, double maximumDistance) =>
+      ClosestPoint(testPoint, out t) && (maximumDistance <= 0 || PointAt(t).DistanceTo(testPoint) <= maximumDistance);
+
+    /// <summary>Closest points between a curve and other geometry are kernel work: false, as a failed call.</summary>
+    public bool ClosestPoints(IEnumerable<GeometryBase> geometry, out Point3d pointOnCurve, out Point3d pointOnObject, out int whichGeometry)
+    {
+      pointOnCurve = pointOnObject = Point3d.Unset;
+      whichGeometry = -1;
+      return false;
+    }
+
+    /// <summary>Approximating a curve by a polyline within tolerances is kernel work: null, as a failed call.</summary>
+    public PolylineCurve ToPolyline(int mainSegmentCount, int subSegmentCount, double maxAngleRadians, double maxChordLengthRatio, double maxAspectRatio, double tolerance, double minimumLength, double maximumLength, bool keepStartPoint) => null;
+
     public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
 
     /// <summary>Trims, extensions and fillets between curves are kernel work: they answer as failed calls.</summary>

@@ -40,6 +40,37 @@ namespace Rhino.Geometry
       return true;
     }
 
+    /// <summary>Moves the ends of the (infinite) line to where it enters and leaves box; false when it misses the box.</summary>
+    public bool ExtendThroughBox(BoundingBox box)
+    {
+      var d = Direction;
+      if (!box.IsValid || d.IsZero)
+        return false;
+      double t0 = double.NegativeInfinity, t1 = double.PositiveInfinity;
+      var o = new[] { From.X, From.Y, From.Z };
+      var v = new[] { d.X, d.Y, d.Z };
+      var lo = new[] { box.Min.X, box.Min.Y, box.Min.Z };
+      var hi = new[] { box.Max.X, box.Max.Y, box.Max.Z };
+      for (int i = 0; i < 3; i++)
+      {
+        if (v[i] == 0)
+        {
+          if (o[i] < lo[i] || o[i] > hi[i])
+            return false;
+          continue;
+        }
+        double a = (lo[i] - o[i]) / v[i], b = (hi[i] - o[i]) / v[i];
+        t0 = System.Math.Max(t0, System.Math.Min(a, b));
+        t1 = System.Math.Min(t1, System.Math.Max(a, b));
+      }
+      if (t0 > t1)
+        return false;
+      var from = PointAt(t0);
+      To = PointAt(t1);
+      From = from;
+      return true;
+    }
+
     public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
     /// <summary>Both ends set and apart.</summary>

@@ -5,6 +5,13 @@ namespace Rhino.Geometry
   {
     NurbsCurve() { }
 
+    /// <summary>Making a NURBS curve is kernel work: null, as a failed call.</summary>
+    public static NurbsCurve Create(bool periodic, int degree, System.Collections.Generic.IEnumerable<Point3d> points) => null;
+
+    public Collections.NurbsCurvePointList Points { get; } = new Collections.NurbsCurvePointList();
+
+    public Collections.NurbsCurveKnotList Knots { get; } = new Collections.NurbsCurveKnotList();
+
     public override Point3d PointAtStart => Point3d.Unset;
 
     public override Point3d PointAtEnd => Point3d.Unset;

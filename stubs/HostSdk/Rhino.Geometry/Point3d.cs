@@ -11,6 +11,8 @@ namespace Rhino.Geometry
 
     public Point3d(Point3f point) : this(point.X, point.Y, point.Z) { }
 
+    public Point3d(Vector3d vector) : this(vector.X, vector.Y, vector.Z) { }
+
     /// <summary>0 is X, 1 is Y, 2 is Z.</summary>
     public double this[int index]
     {

@@ -149,6 +149,19 @@ namespace Grasshopper.Kernel
       return false;
     }
 
+    /// <summary>The geometry a goo holds (points as point objects, lines, circles and arcs as curves); null for other data.</summary>
+    public static GeometryBase ToGeometryBase(object data)
+    {
+      var raw = Unwrap(data);
+      switch (raw)
+      {
+        case GeometryBase geometry: return geometry;
+        case Point3d point: return new Rhino.Geometry.Point(point);
+      }
+      Curve curve = null;
+      return ToCurve(raw, ref curve, GH_Conversion.Both) ? curve : null;
+    }
+
     public static bool ToCurve(object data, ref Curve target, GH_Conversion conversion)
     {
       data = Unwrap(data);

@@ -14,6 +14,9 @@ namespace Grasshopper.Kernel
     /// <summary>The editor-wide switch for solutions.</summary>
     public static bool EnableSolutions { get; set; } = true;
 
+    /// <summary>Whether the user is pressing Escape to stop a solution; the host reads no keyboard, so never.</summary>
+    public static bool IsEscapeKeyDown() => false;
+
     public GH_Document()
     {
       RhinoDocument = RhinoDoc.ActiveDoc;
