@@ -71,6 +71,17 @@ namespace Rhino.Geometry
       return true;
     }
 
+    /// <summary>As ExtendThroughBox, then longer by additionalLength at each end.</summary>
+    public bool ExtendThroughBox(BoundingBox box, double additionalLength)
+    {
+      if (!ExtendThroughBox(box))
+        return false;
+      var d = UnitTangent * additionalLength;
+      From -= d;
+      To += d;
+      return true;
+    }
+
     public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
     /// <summary>Both ends set and apart.</summary>

@@ -33,6 +33,9 @@ namespace Rhino.Geometry
       YAxis = Vector3d.CrossProduct(ZAxis, XAxis);
     }
 
+    /// <summary>The plane at origin with X towards xPoint and Y towards yPoint (made square to X).</summary>
+    public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin) { }
+
     public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
     public static Plane Unset => new Plane { Origin = Point3d.Unset };
 

@@ -160,6 +160,28 @@ namespace Rhino.Geometry
       return Rotation(angle, axis, rotationCenter);
     }
 
+    /// <summary>The linear map about plane's origin taking its X, Y, Z axes onto x, y, z.</summary>
+    public static Transform Shear(Plane plane, Vector3d x, Vector3d y, Vector3d z)
+    {
+      Vector3d X = plane.XAxis, Y = plane.YAxis, Z = plane.ZAxis;
+      var m = Identity;
+      var cols = new[] { x, y, z };
+      var axes = new[] { X, Y, Z };
+      for (int i = 0; i < 3; i++)
+        for (int j = 0; j < 3; j++)
+        {
+          double sum = 0;
+          for (int k = 0; k < 3; k++)
+            sum += Component(cols[k], i) * Component(axes[k], j);
+          m[i, j] = sum;
+        }
+      var moved = m * plane.Origin;
+      m.M03 = plane.Origin.X - moved.X; m.M13 = plane.Origin.Y - moved.Y; m.M23 = plane.Origin.Z - moved.Z;
+      return m;
+    }
+
+    static double Component(Vector3d v, int i) => i == 0 ? v.X : i == 1 ? v.Y : v.Z;
+
     public static Transform ChangeBasis(Plane plane0, Plane plane1)
     {
       Vector3d[] from = { plane0.XAxis, plane0.YAxis, plane0.ZAxis }, to = { plane1.XAxis, plane1.YAxis, plane1.ZAxis };
