@@ -66,6 +66,16 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void OffsetPolylineMovesEachEdgeInAndFlagsAnOffsetPastTheMiddle()
+    {
+      var near = HostSession.Run($"Solve \"Offset Polyline\" \"P=polyline(0,0,0;10,0,0;10,10,0;0,10,0;0,0,0)\" D=1");
+      Assert.Contains("Offset (O) {0}: 1 item(s)\n  PolylineCurve 1,1,0 9,1,0 9,9,0 1,9,0 1,1,0\nValid (V) {0}: 1 item(s)\n  True\n", near);
+      // Six in from each side of a 10 square crosses the middle: the edges come too close to the square.
+      var far = HostSession.Run($"Solve \"Offset Polyline\" \"P=polyline(0,0,0;10,0,0;10,10,0;0,10,0;0,0,0)\" D=6");
+      Assert.Contains("Valid (V) {0}: 1 item(s)\n  False\n", far);
+    }
+
+    [Fact]
     public void IntersectFindsWhereLinesCross()
     {
       var run = HostSession.Run("Solve \"Multiple Curves\" \"C=line(0,0,0;10,0,0);line(5,-5,0;5,5,0);line(0,2,0;10,2,0)\"");

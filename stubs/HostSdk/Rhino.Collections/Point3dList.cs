@@ -14,6 +14,22 @@ namespace Rhino.Collections
 
     public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));
 
+    /// <summary>The points' Z coordinates, to read and set by index.</summary>
+    public CoordinateAccess Z => new CoordinateAccess(this);
+
+    public class CoordinateAccess
+    {
+      readonly Point3dList m_list;
+
+      internal CoordinateAccess(Point3dList list) { m_list = list; }
+
+      public double this[int index]
+      {
+        get => m_list[index].Z;
+        set { var p = m_list[index]; p.Z = value; m_list[index] = p; }
+      }
+    }
+
     public BoundingBox BoundingBox
     {
       get

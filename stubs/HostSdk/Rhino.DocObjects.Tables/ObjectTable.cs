@@ -137,6 +137,10 @@ namespace Rhino.DocObjects.Tables
 
     public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
 
+    public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
+
+    public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
+
     public Guid AddPolyline(Polyline polyline, ObjectAttributes attributes = null) => polyline == null || polyline.Count < 2 ? Guid.Empty : Add(new PolylineCurve(polyline), attributes);
 
     public bool Select(Guid id) => FindId(id)?.Select(true) == 1;

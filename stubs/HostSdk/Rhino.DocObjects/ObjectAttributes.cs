@@ -16,6 +16,12 @@ namespace Rhino.DocObjects
     public Custom.UserDataList UserData { get; private set; } = new Custom.UserDataList();
 
     /// <summary>A copy, with copies of the user data.</summary>
+    public ObjectColorSource ColorSource { get; set; }
+
+    public System.Drawing.Color ObjectColor { get; set; } = System.Drawing.Color.Black;
+
+    public void Dispose() { }
+
     public ObjectAttributes Duplicate()
     {
       var copy = (ObjectAttributes)MemberwiseClone();

@@ -125,7 +125,7 @@ namespace Rhino.Geometry.Intersect
       return true;
     }
 
-    /// <summary>As LineLine, the parameters limited to the segments when finiteSegments; false when parallel or when the points lie further apart than a positive tolerance.</summary>
+    /// <summary>As LineLine, the parameters limited to the segments when finiteSegments; false when parallel or when the points lie further apart than tolerance (0: when they do not meet).</summary>
     public static bool LineLine(Line lineA, Line lineB, out double a, out double b, double tolerance, bool finiteSegments)
     {
       if (!LineLine(lineA, lineB, out a, out b))
@@ -137,7 +137,7 @@ namespace Rhino.Geometry.Intersect
         b = Math.Max(0, Math.Min(1, b));
         a = Math.Max(0, Math.Min(1, lineA.ClosestParameter(lineB.PointAt(b))));
       }
-      return !(tolerance > 0) || lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= tolerance;
+      return lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= Math.Max(tolerance, RhinoMath.SqrtEpsilon);
     }
 
     /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
