@@ -112,19 +112,6 @@ namespace Rhino.Geometry.Intersect
       return new CurveIntersections(events);
     }
 
-    /// <summary>The parameters of the closest points of two (infinite) lines; false when parallel.</summary>
-    public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
-    {
-      a = b = RhinoMath.UnsetValue;
-      Vector3d u = lineA.Direction, v = lineB.Direction, w = lineA.From - lineB.From;
-      double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w, det = uu * vv - uv * uv;
-      if (uu <= 0 || vv <= 0 || det <= RhinoMath.ZeroTolerance * uu * vv)
-        return false;
-      a = (uv * vw - vv * uw) / det;
-      b = (uu * vw - uv * uw) / det;
-      return true;
-    }
-
     /// <summary>As LineLine, the parameters limited to the segments when finiteSegments; false when parallel or when the points lie further apart than tolerance (0: when they do not meet).</summary>
     public static bool LineLine(Line lineA, Line lineB, out double a, out double b, double tolerance, bool finiteSegments)
     {
@@ -138,6 +125,20 @@ namespace Rhino.Geometry.Intersect
         a = Math.Max(0, Math.Min(1, lineA.ClosestParameter(lineB.PointAt(b))));
       }
       return lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= Math.Max(tolerance, RhinoMath.SqrtEpsilon);
+    }
+
+    /// <summary>The parameters of the closest points of two infinite lines; false when they are parallel.</summary>
+    public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
+    {
+      a = b = 0;
+      Vector3d u = lineA.Direction, v = lineB.Direction, w = lineA.From - lineB.From;
+      double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w;
+      var d = uu * vv - uv * uv;
+      if (uu == 0 || vv == 0 || Math.Abs(d) <= 1e-12 * uu * vv)
+        return false;
+      a = (uv * vw - vv * uw) / d;
+      b = (uu * vw - uv * uw) / d;
+      return true;
     }
 
     /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>

@@ -72,9 +72,6 @@ namespace Rhino.Geometry
       Angle = angleRadians;
     }
 
-    /// <summary>The stand-in keeps every arc's start on its plane's X axis.</summary>
-    public double StartAngle => 0;
-
     /// <summary>The arc along a circle over an interval of angles from the circle's X axis.</summary>
     public Arc(Circle circle, Interval angleIntervalRadians) : this(circle, angleIntervalRadians.Length) { AngleDomain = angleIntervalRadians; }
 
@@ -109,5 +106,11 @@ namespace Rhino.Geometry
     public Point3d MidPoint => PointAt(Angle / 2);
 
     public Point3d EndPoint => PointAt(Angle);
+
+    /// <summary>The stand-in's arcs start at angle 0 of their plane.</summary>
+    public double StartAngle => 0;
+
+    public double EndAngle => Angle;
+
   }
 }

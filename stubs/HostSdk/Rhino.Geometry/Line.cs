@@ -27,8 +27,6 @@ namespace Rhino.Geometry
     /// <summary>A line from a start point along a direction (to start + direction).</summary>
     public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
 
-    public Line(double x0, double y0, double z0, double x1, double y1, double z1) : this(new Point3d(x0, y0, z0), new Point3d(x1, y1, z1)) { }
-
     /// <summary>The least-squares line through the centroid along the points' greatest spread; false for fewer than two distinct points.</summary>
     public static bool TryFitLineToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Line fitLine)
     {
@@ -110,6 +108,18 @@ namespace Rhino.Geometry
       To = xform * To;
       return true;
     }
+
+    public Point3d ClosestPoint(Point3d testPoint, bool limitToFiniteSegment)
+    {
+      var d = Direction;
+      var l2 = d * d;
+      var t = l2 > 0 ? ((testPoint - From) * d) / l2 : 0;
+      if (limitToFiniteSegment)
+        t = System.Math.Max(0, System.Math.Min(1, t));
+      return PointAt(t);
+    }
+
+    public Line(double x0, double y0, double z0, double x1, double y1, double z1) { From = new Point3d(x0, y0, z0); To = new Point3d(x1, y1, z1); }
   
     public BoundingBox BoundingBox
     {
@@ -123,15 +133,6 @@ namespace Rhino.Geometry
     }
   
     /// <summary>The parameter (0 at From, 1 at To) of the point on the infinite line nearest testPoint.</summary>
-    /// <summary>The point of the line (or of the segment, when limited) closest to testPoint.</summary>
-    public Point3d ClosestPoint(Point3d testPoint, bool limitToFiniteSegment)
-    {
-      var t = ClosestParameter(testPoint);
-      if (limitToFiniteSegment)
-        t = System.Math.Max(0, System.Math.Min(1, t));
-      return PointAt(t);
-    }
-
     public double ClosestParameter(Point3d testPoint)
     {
       var d = Direction;

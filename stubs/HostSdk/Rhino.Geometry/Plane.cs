@@ -33,9 +33,6 @@ namespace Rhino.Geometry
       YAxis = Vector3d.CrossProduct(ZAxis, XAxis);
     }
 
-    /// <summary>The plane at origin with X towards xPoint and Y towards yPoint (made square to X).</summary>
-    public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin) { }
-
     public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
     public static Plane Unset => new Plane { Origin = Point3d.Unset };
 
@@ -44,17 +41,6 @@ namespace Rhino.Geometry
     public Vector3d Normal => ZAxis;
 
     public Point3d PointAt(double u, double v) => Origin + XAxis * u + YAxis * v;
-
-    public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
-
-    public static bool operator !=(Plane a, Plane b) => !(a == b);
-
-    public override bool Equals(object obj) => obj is Plane p && p == this;
-
-    public override int GetHashCode() => Origin.GetHashCode() ^ ZAxis.GetHashCode();
-
-    /// <summary>The point of the plane closest to testPoint.</summary>
-    public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis / (ZAxis * ZAxis));
 
     public double OriginX { get => Origin.X; set => Origin.X = value; }
     public double OriginY { get => Origin.Y; set => Origin.Y = value; }
@@ -184,6 +170,27 @@ namespace Rhino.Geometry
       YAxis = xform * y - Origin;
       ZAxis = xform * z - Origin;
       return XAxis.Unitize() && YAxis.Unitize() && ZAxis.Unitize();
+    }
+
+    public static Plane WorldYZ => new Plane(Point3d.Origin, Vector3d.YAxis, Vector3d.ZAxis);
+
+    public static bool operator ==(Plane a, Plane b) => a.Origin == b.Origin && a.XAxis == b.XAxis && a.YAxis == b.YAxis && a.ZAxis == b.ZAxis;
+
+    public static bool operator !=(Plane a, Plane b) => !(a == b);
+
+    public override bool Equals(object obj) => obj is Plane p && p == this;
+
+    public override int GetHashCode() => Origin.GetHashCode() ^ ZAxis.GetHashCode();
+
+    public Point3d PointAt(double u, double v, double w) => Origin + XAxis * u + YAxis * v + ZAxis * w;
+
+    public Point3d ClosestPoint(Point3d testPoint) => testPoint - ZAxis * ((testPoint - Origin) * ZAxis);
+
+    /// <summary>The plane through three points: origin, a point on the X axis, a point in the plane.</summary>
+    public Plane(Point3d origin, Point3d xPoint, Point3d yPoint) : this(origin, xPoint - origin, yPoint - origin)
+    {
+      if (ZAxis.Length == 0 || double.IsNaN(ZAxis.X))
+        this = Unset;
     }
   
     /// <summary>Signed distance along the normal (positive above the plane).</summary>

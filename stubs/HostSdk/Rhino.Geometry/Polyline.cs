@@ -36,9 +36,6 @@ namespace Rhino.Geometry
 
     public Polyline(int initialCapacity) : base(initialCapacity) { }
 
-    /// <summary>Segment index as a line; an unset line past the ends.</summary>
-    public Line SegmentAt(int index) => index >= 0 && index < SegmentCount ? new Line(this[index], this[index + 1]) : Line.Unset;
-
     public Line[] GetSegments()
     {
       var segments = new Line[SegmentCount];
@@ -71,25 +68,6 @@ namespace Rhino.Geometry
       return true;
     }
 
-    /// <summary>Collapses each segment shorter than tolerance into one vertex (at its middle; an open polyline keeps its ends); returns how many went.</summary>
-    public int CollapseShortSegments(double tolerance)
-    {
-      int collapsed = 0;
-      for (int i = 0; i + 1 < Count && Count > 2; )
-      {
-        if (this[i].DistanceTo(this[i + 1]) >= tolerance)
-        {
-          i++;
-          continue;
-        }
-        var keep = i == 0 ? this[0] : i + 1 == Count - 1 ? this[i + 1] : this[i] + (this[i + 1] - this[i]) * 0.5;
-        this[i] = keep;
-        RemoveAt(i + 1);
-        collapsed++;
-      }
-      return collapsed;
-    }
-
     public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
 
     public void Transform(Transform xform)
@@ -114,6 +92,11 @@ namespace Rhino.Geometry
       }
       return removed;
     }
+
+    /// <summary>Merges the ends of segments shorter than the tolerance; how many went.</summary>
+    public int CollapseShortSegments(double tolerance) => DeleteShortSegments(tolerance);
+
+    public Line SegmentAt(int index) => index < 0 || index >= SegmentCount ? Line.Unset : new Line(this[index], this[index + 1]);
   
     /// <summary>Removes, one at a time, the inner vertex (any vertex of a closed polyline) that lies nearest the line through its neighbours while that distance is within tolerance; returns how many went.</summary>
     public int ReduceSegments(double tolerance)

@@ -41,5 +41,18 @@ namespace Grasshopper.Kernel.Types
       m_value = value;
       return true;
     }
+
+    public IGH_GeometricGoo DuplicateGeometry() => new GH_Box(m_value);
+
+    public IGH_GeometricGoo Transform(Transform xform)
+    {
+      var box = m_value;
+      return box.Transform(xform) ? new GH_Box(box) : null;
+    }
+
+    public BoundingBox GetBoundingBox(Transform xform) => DuplicateGeometry().Transform(xform)?.Boundingbox ?? BoundingBox.Empty;
+
+    /// <summary>A morphed box is no box: refitting it is kernel work.</summary>
+    public IGH_GeometricGoo Morph(SpaceMorph xmorph) => null;
   }
 }

@@ -29,6 +29,49 @@ namespace Grasshopper.Kernel
 
     public int SourceCount => Sources.Count;
 
+    public IList<IGH_Param> Recipients { get; } = new List<IGH_Param>();
+
+    public GH_DataMapping DataMapping { get; set; }
+
+    /// <summary>Wires a source into this parameter (and this one into the source's recipients).</summary>
+    public void AddSource(IGH_Param source)
+    {
+      Sources.Add(source);
+      source.Recipients.Add(this);
+    }
+
+    public void RemoveSource(IGH_Param source)
+    {
+      Sources.Remove(source);
+      source.Recipients.Remove(this);
+    }
+
+    public void ReplaceSource(IGH_Param oldSource, IGH_Param newSource)
+    {
+      var index = Sources.IndexOf(oldSource);
+      if (index < 0)
+        return;
+      RemoveSource(oldSource);
+      Sources.Insert(index, newSource);
+      newSource.Recipients.Add(this);
+    }
+
+    public GH_ParamWireDisplay WireDisplay { get; set; }
+
+    protected void Menu_AppendWireDisplay(System.Windows.Forms.ToolStripDropDown menu)
+    {
+      var item = Menu_AppendItem(menu, "Wire Display");
+      foreach (GH_ParamWireDisplay style in Enum.GetValues(typeof(GH_ParamWireDisplay)))
+      {
+        var display = style;
+        var sub = new System.Windows.Forms.ToolStripMenuItem(style.ToString(), null, (s, e) => WireDisplay = display) { Checked = WireDisplay == style };
+        item.DropDownItems.Add(sub);
+      }
+    }
+
+    protected void Menu_AppendDisconnectWires(System.Windows.Forms.ToolStripDropDown menu) =>
+      Menu_AppendItem(menu, "Disconnect", (s, e) => Sources.Clear(), SourceCount > 0);
+
     public override void CreateAttributes() => m_attributes = new Attributes.GH_FloatingParamAttributes(this);
 
     public GH_ParamAccess Access { get; set; }
@@ -52,6 +95,9 @@ namespace Grasshopper.Kernel
     {
       if (data is T goo)
         return goo;
+      var preferred = PreferredCast(data);
+      if (preferred != null)
+        return preferred;
       var target = InstantiateT();
       if (target != null && target.CastFrom(data))
         return target;
@@ -61,6 +107,9 @@ namespace Grasshopper.Kernel
       AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"Data conversion failed from {from} to {TypeName}");
       return null;
     }
+
+    /// <summary>A parameter's own cast, tried before T's CastFrom; null where it has none.</summary>
+    protected virtual T PreferredCast(object data) => null;
 
     public void AddVolatileData(GH_Path path, int index, object data)
     {
@@ -82,8 +131,37 @@ namespace Grasshopper.Kernel
 
     public virtual void CollectData()
     {
-      if (m_data.IsEmpty)
+      if (SourceCount > 0)
+        CollectVolatileData_FromSources();
+      else if (m_data.IsEmpty)
         CollectVolatileData_Custom();
+    }
+
+    /// <summary>Takes every source's data, branch by branch, through this parameter's cast.</summary>
+    protected virtual void CollectVolatileData_FromSources()
+    {
+      m_data.Clear();
+      foreach (var source in Sources)
+      {
+        var data = source.VolatileData;
+        for (int b = 0; b < data.PathCount; b++)
+        {
+          var path = data.get_Path(b);
+          m_data.EnsurePath(path);
+          foreach (var item in data.get_Branch(b))
+            AddVolatileData(path, -1, item);
+        }
+      }
+    }
+
+    /// <summary>Where a parameter adds its own items to its context menu.</summary>
+    public virtual void AppendAdditionalMenuItems(System.Windows.Forms.ToolStripDropDown menu) { }
+
+    public override bool AppendMenuItems(System.Windows.Forms.ToolStripDropDown menu)
+    {
+      Menu_AppendObjectName(menu);
+      AppendAdditionalMenuItems(menu);
+      return true;
     }
 
     /// <summary>Where a parameter makes its own data (a clock, a calendar).</summary>

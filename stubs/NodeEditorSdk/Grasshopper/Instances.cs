@@ -23,10 +23,12 @@ namespace Grasshopper
     /// <summary>The canvas of the editor window; null until the editor is loaded.</summary>
     public static GH_Canvas ActiveCanvas { get; internal set; }
 
-    public static void InvalidateCanvas() { }
-
     /// <summary>The host's active document.</summary>
     public static Rhino.RhinoDoc ActiveRhinoDoc => Rhino.RhinoDoc.ActiveDoc;
+
+    public static GH_CursorServer CursorServer { get; } = new GH_CursorServer();
+
+    public static void InvalidateCanvas() { }
 
     public static bool AutoShowBanner { get; set; } = true;
 
