@@ -138,6 +138,9 @@ namespace Rhino.DocObjects.Tables
     public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
 
     public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
+    public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
+
+    public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
 
     public Guid AddPolyline(Polyline polyline, ObjectAttributes attributes = null) => polyline == null || polyline.Count < 2 ? Guid.Empty : Add(new PolylineCurve(polyline), attributes);
 

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's NURBS curve control point list.
+// Stand-in for the host SDK's control points of a NURBS curve, kept in memory.
 using System.Collections.Generic;
 
 namespace Rhino.Geometry.Collections
@@ -7,14 +7,11 @@ namespace Rhino.Geometry.Collections
   {
     readonly List<ControlPoint> m_points = new List<ControlPoint>();
 
-    internal NurbsCurvePointList() { }
-
     public int Count => m_points.Count;
 
-    public ControlPoint this[int index]
-    {
-      get => m_points[index];
-      set => m_points[index] = value;
-    }
+    public ControlPoint this[int index] { get => m_points[index]; set => m_points[index] = value; }
+
+    /// <summary>The control points' locations in order.</summary>
+    public Polyline ControlPolygon() => new Polyline(m_points.ConvertAll(p => p.Location));
   }
 }

@@ -112,7 +112,21 @@ namespace Rhino.Geometry.Intersect
       return new CurveIntersections(events);
     }
 
-    /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
+    /// <summary>As LineLine, the parameters limited to the segments when finiteSegments; false when parallel or when the points lie further apart than tolerance (0: when they do not meet).</summary>
+    public static bool LineLine(Line lineA, Line lineB, out double a, out double b, double tolerance, bool finiteSegments)
+    {
+      if (!LineLine(lineA, lineB, out a, out b))
+        return false;
+      if (finiteSegments)
+      {
+        a = Math.Max(0, Math.Min(1, a));
+        b = lineB.ClosestParameter(lineA.PointAt(a));
+        b = Math.Max(0, Math.Min(1, b));
+        a = Math.Max(0, Math.Min(1, lineA.ClosestParameter(lineB.PointAt(b))));
+      }
+      return lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= Math.Max(tolerance, RhinoMath.SqrtEpsilon);
+    }
+
     /// <summary>The parameters of the closest points of two infinite lines; false when they are parallel.</summary>
     public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
     {
@@ -127,6 +141,7 @@ namespace Rhino.Geometry.Intersect
       return true;
     }
 
+    /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
     public static bool LinePlane(Line line, Plane plane, out double lineParameter)
     {
       lineParameter = RhinoMath.UnsetValue;
@@ -178,13 +193,35 @@ namespace Rhino.Geometry.Intersect
           if (pa.DistanceTo(pb) > tolerance)
             continue;
           double ta = curveA is LineCurve ? curveA.Domain.ParameterAt(s) : i + s;
+          double tb = curveB is LineCurve ? curveB.Domain.ParameterAt(t) : j + t;
           if (events.Exists(e => e.PointA.DistanceTo(pa) <= tolerance))
             continue;
-          events.Add(new IntersectionEvent { ParameterA = ta, PointA = pa, PointB = pb });
+          events.Add(new IntersectionEvent { ParameterA = ta, ParameterB = tb, PointA = pa, PointB = pb });
         }
       }
       events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
       return new CurveIntersections(events);
+    }
+
+    /// <summary>Self-intersections: none for lines and arcs; for polylines, kernel work here (null, as a failed call).</summary>
+    public static CurveIntersections CurveSelf(Curve curve, double tolerance) =>
+      curve is LineCurve || curve is ArcCurve ? new CurveIntersections(new List<IntersectionEvent>()) : null;
+
+    /// <summary>Where a plane cuts a sphere: the circle (in a plane parallel to it, centred on the sphere's foot), a touching point (a circle of radius 0) or none.</summary>
+    public static PlaneSphereIntersection PlaneSphere(Plane plane, Sphere sphere, out Circle intersectionCircle)
+    {
+      intersectionCircle = Circle.Unset;
+      if (!plane.IsValid || !sphere.IsValid)
+        return PlaneSphereIntersection.None;
+      var foot = plane.ClosestPoint(sphere.Center);
+      var d = foot.DistanceTo(sphere.Center);
+      if (d > sphere.Radius + RhinoMath.ZeroTolerance)
+        return PlaneSphereIntersection.None;
+      var moved = plane;
+      moved.Origin = foot;
+      var r = Math.Sqrt(Math.Max(0, sphere.Radius * sphere.Radius - d * d));
+      intersectionCircle = new Circle(moved, r);
+      return r <= RhinoMath.ZeroTolerance ? PlaneSphereIntersection.Point : PlaneSphereIntersection.Circle;
     }
 
     private static List<Line> Segments(Curve curve)

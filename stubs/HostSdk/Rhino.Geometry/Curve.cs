@@ -215,6 +215,161 @@ namespace Rhino.Geometry
 
     public Curve Trim(Interval subdomain) => null;
 
+    /// <summary>The parameter of the closest point when it lies within maximumDistance (0: any distance).</summary>
+    public bool ClosestPoint(Point3d testPoint, out double t, double maximumDistance) =>
+      ClosestPoint(testPoint, out t) && (maximumDistance <= 0 || PointAt(t).DistanceTo(testPoint) <= maximumDistance);
+
+    /// <summary>Closest points between a curve and other geometry are kernel work: false, as a failed call.</summary>
+    public bool ClosestPoints(IEnumerable<GeometryBase> geometry, out Point3d pointOnCurve, out Point3d pointOnObject, out int whichGeometry)
+    {
+      pointOnCurve = pointOnObject = Point3d.Unset;
+      whichGeometry = -1;
+      return false;
+    }
+
+    /// <summary>Approximating a curve by a polyline within tolerances is kernel work: null, as a failed call.</summary>
+    public PolylineCurve ToPolyline(int mainSegmentCount, int subSegmentCount, double maxAngleRadians, double maxChordLengthRatio, double maxAspectRatio, double tolerance, double minimumLength, double maximumLength, bool keepStartPoint) => null;
+
+    public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
+
+    /// <summary>Trims, extensions and fillets between curves are kernel work: they answer as failed calls.</summary>
+    public Curve Trim(double t0, double t1) => Trim(new Interval(t0, t1));
+
+    public Curve Extend(CurveEnd side, double length, CurveExtensionStyle style) => null;
+
+    public static bool GetFilletPoints(Curve curve0, Curve curve1, double radius, double t0Base, double t1Base, out double t0, out double t1, out Plane filletPlane)
+    {
+      t0 = t1 = RhinoMath.UnsetValue;
+      filletPlane = Plane.Unset;
+      return false;
+    }
+
+    /// <summary>Interpolating through points is NURBS work: null, as a failed call.</summary>
+    public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots) => null;
+
+    public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots, Vector3d startTangent, Vector3d endTangent) => null;
+
+    /// <summary>Lines, arcs and polylines in a plane (or along a line) are planar; other curves answer false.</summary>
+    public bool IsPlanar() => IsPlanar(RhinoMath.ZeroTolerance);
+
+    public bool IsPlanar(double tolerance) => this is LineCurve || this is ArcCurve || IsLinear(tolerance) || TryGetPlane(out _, tolerance);
+
+    /// <summary>
+    /// Whether a closed polyline or a circle, seen in plane, holds testPoint (even-odd rule on the polygon);
+    /// Unset on open curves and curves the stand-in has no closed form for.
+    /// </summary>
+    public PointContainment Contains(Point3d testPoint, Plane plane, double tolerance)
+    {
+      if (!IsClosed || !plane.IsValid)
+        return PointContainment.Unset;
+      plane.ClosestParameter(testPoint, out var u, out var v);
+      if (this is ArcCurve arc && arc.Arc.IsValid)
+      {
+        plane.ClosestParameter(arc.Arc.Center, out var cu, out var cv);
+        var d = Math.Sqrt((u - cu) * (u - cu) + (v - cv) * (v - cv));
+        return Math.Abs(d - arc.Arc.Radius) <= tolerance ? PointContainment.Coincident : d < arc.Arc.Radius ? PointContainment.Inside : PointContainment.Outside;
+      }
+      if (!TryGetPolyline(out var points))
+        return PointContainment.Unset;
+      var inside = false;
+      for (int i = 0; i + 1 < points.Count; i++)
+      {
+        plane.ClosestParameter(points[i], out var ax, out var ay);
+        plane.ClosestParameter(points[i + 1], out var bx, out var by);
+        var segment = new Line(new Point3d(ax, ay, 0), new Point3d(bx, by, 0));
+        if (segment.DistanceTo(new Point3d(u, v, 0), true) <= tolerance)
+          return PointContainment.Coincident;
+        if ((ay > v) != (by > v) && u < ax + (v - ay) * (bx - ax) / (by - ay))
+          inside = !inside;
+      }
+      return inside ? PointContainment.Inside : PointContainment.Outside;
+    }
+
+    /// <summary>The point at a fraction s (0 to 1) of the curve's length; unset where the length can't be found.</summary>
+    public Point3d PointAtNormalizedLength(double s) => NormalizedLengthParameter(s, out var t) ? PointAt(t) : Point3d.Unset;
+
+    /// <summary>The point (as a vector) and its first derivativeCount derivatives; null where the stand-in has no closed form.</summary>
+    public virtual Vector3d[] DerivativeAt(double t, int derivativeCount) => null;
+
+    public Vector3d[] DerivativeAt(double t, int derivativeCount, CurveEvaluationSide side) => DerivativeAt(t, derivativeCount);
+
+    /// <summary>The curvature vector (towards the centre, length 1/radius) from the first two derivatives; unset where they can't be found.</summary>
+    public Vector3d CurvatureAt(double t)
+    {
+      var d = DerivativeAt(t, 2);
+      if (d == null || d[1].IsZero)
+        return Vector3d.Unset;
+      var d1 = d[1];
+      var l2 = d1 * d1;
+      return (d[2] - d1 * ((d1 * d[2]) / l2)) / l2;
+    }
+
+    /// <summary>No curve with a closed form here is periodic in the NURBS sense.</summary>
+    public virtual bool IsPeriodic => false;
+
+    /// <summary>The polynomial degree: 1 for lines and polylines, 2 for arcs; 0 where unknown.</summary>
+    public virtual int Degree => 0;
+
+    /// <summary>Rebuilding, fitting and simplifying are kernel work: null, as failed calls.</summary>
+    public NurbsCurve Rebuild(int pointCount, int degree, bool preserveTangents) => null;
+
+    public Curve Fit(int degree, double fitTolerance, double angleTolerance) => null;
+
+    public Curve Simplify(CurveSimplifyOptions options, double distanceTolerance, double angleToleranceRadians) => null;
+
+    /// <summary>Closest points between two free curves are kernel work: false, as a failed call.</summary>
+    public bool ClosestPoints(Curve otherCurve, out Point3d pointOnThisCurve, out Point3d pointOnOtherCurve)
+    {
+      pointOnThisCurve = pointOnOtherCurve = Point3d.Unset;
+      return false;
+    }
+
+    /// <summary>
+    /// Joins lines and polylines whose ends meet within tolerance into polylines (turning them round when
+    /// preserveDirection is off); other curves are kernel work and come back as they were, unjoined.
+    /// </summary>
+    public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance, bool preserveDirection)
+    {
+      var result = new List<Curve>();
+      var chains = new List<List<Point3d>>();
+      foreach (var curve in inputCurves)
+      {
+        if (curve == null)
+          continue;
+        if (curve.TryGetPolyline(out var points))
+          chains.Add(new List<Point3d>(points));
+        else
+          result.Add(curve.DuplicateCurve());
+      }
+      bool joined = true;
+      while (joined)
+      {
+        joined = false;
+        for (int i = 0; i < chains.Count && !joined; i++)
+          for (int j = 0; j < chains.Count && !joined; j++)
+          {
+            if (i == j)
+              continue;
+            List<Point3d> a = chains[i], b = chains[j];
+            if (a[0].DistanceTo(a[a.Count - 1]) <= joinTolerance && a.Count > 2)
+              break;
+            var flip = false;
+            if (a[a.Count - 1].DistanceTo(b[0]) <= joinTolerance) { }
+            else if (!preserveDirection && a[a.Count - 1].DistanceTo(b[b.Count - 1]) <= joinTolerance)
+              flip = true;
+            else
+              continue;
+            if (flip)
+              b.Reverse();
+            a.AddRange(b.Skip(1));
+            chains.RemoveAt(j);
+            joined = true;
+          }
+      }
+      result.InsertRange(0, chains.Select(c => (Curve)new PolylineCurve(c)));
+      return result.ToArray();
+    }
+
     /// <summary>The parameter at a fraction s (0 to 1) of the curve's length.</summary>
     public bool NormalizedLengthParameter(double s, out double t) => LengthParameter(s * GetLength(), out t);
 

@@ -27,6 +27,59 @@ namespace Rhino.Geometry
     /// <summary>A line from a start point along a direction (to start + direction).</summary>
     public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
 
+    /// <summary>The least-squares line through the centroid along the points' greatest spread; false for fewer than two distinct points.</summary>
+    public static bool TryFitLineToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Line fitLine)
+    {
+      fitLine = Unset;
+      var list = new System.Collections.Generic.List<Point3d>(points);
+      if (list.Count < 2 || !Plane.PrincipalAxes(list, out var centroid, out var axes, out var spread) || !(spread[0] > 0))
+        return false;
+      fitLine = new Line(centroid, centroid + axes[0]);
+      return true;
+    }
+
+    /// <summary>Moves the ends of the (infinite) line to where it enters and leaves box; false when it misses the box.</summary>
+    public bool ExtendThroughBox(BoundingBox box)
+    {
+      var d = Direction;
+      if (!box.IsValid || d.IsZero)
+        return false;
+      double t0 = double.NegativeInfinity, t1 = double.PositiveInfinity;
+      var o = new[] { From.X, From.Y, From.Z };
+      var v = new[] { d.X, d.Y, d.Z };
+      var lo = new[] { box.Min.X, box.Min.Y, box.Min.Z };
+      var hi = new[] { box.Max.X, box.Max.Y, box.Max.Z };
+      for (int i = 0; i < 3; i++)
+      {
+        if (v[i] == 0)
+        {
+          if (o[i] < lo[i] || o[i] > hi[i])
+            return false;
+          continue;
+        }
+        double a = (lo[i] - o[i]) / v[i], b = (hi[i] - o[i]) / v[i];
+        t0 = System.Math.Max(t0, System.Math.Min(a, b));
+        t1 = System.Math.Min(t1, System.Math.Max(a, b));
+      }
+      if (t0 > t1)
+        return false;
+      var from = PointAt(t0);
+      To = PointAt(t1);
+      From = from;
+      return true;
+    }
+
+    /// <summary>As ExtendThroughBox, then longer by additionalLength at each end.</summary>
+    public bool ExtendThroughBox(BoundingBox box, double additionalLength)
+    {
+      if (!ExtendThroughBox(box))
+        return false;
+      var d = UnitTangent * additionalLength;
+      From -= d;
+      To += d;
+      return true;
+    }
+
     public static Line Unset => new Line(Point3d.Unset, Point3d.Unset);
 
     /// <summary>Both ends set and apart.</summary>

@@ -1,12 +1,16 @@
-// Stand-in for the host SDK's NURBS curve: the stand-in makes none (converting curves to NURBS is kernel work), so
-// it is only a type the callers name.
+// Stand-in for the host SDK's NURBS curve: NURBS evaluation is kernel work, so nothing here makes one.
 namespace Rhino.Geometry
 {
   public class NurbsCurve : Curve
   {
     NurbsCurve() { }
 
+    /// <summary>Making a NURBS curve is kernel work: null, as a failed call.</summary>
+    public static NurbsCurve Create(bool periodic, int degree, System.Collections.Generic.IEnumerable<Point3d> points) => null;
+
     public Collections.NurbsCurvePointList Points { get; } = new Collections.NurbsCurvePointList();
+
+    public Collections.NurbsCurveKnotList Knots { get; } = new Collections.NurbsCurveKnotList();
 
     public override Point3d PointAtStart => Point3d.Unset;
 

@@ -34,6 +34,40 @@ namespace Rhino.Geometry
       return Count == 1 ? this[0] : new Line(this[i], this[i + 1]).PointAt(t - i);
     }
 
+    public Polyline(int initialCapacity) : base(initialCapacity) { }
+
+    public Line[] GetSegments()
+    {
+      var segments = new Line[SegmentCount];
+      for (int i = 0; i < segments.Length; i++)
+        segments[i] = SegmentAt(i);
+      return segments;
+    }
+
+    public Point3d First => this[0];
+
+    public Point3d Last => this[Count - 1];
+
+    /// <summary>Moves each inner vertex (every vertex of a closed polyline) by amount towards the middle of its neighbours.</summary>
+    public bool Smooth(double amount)
+    {
+      if (Count < 3)
+        return false;
+      var closed = IsClosed;
+      var old = ToArray();
+      int n = closed ? Count - 1 : Count;
+      for (int i = 0; i < n; i++)
+      {
+        if (!closed && (i == 0 || i == n - 1))
+          continue;
+        Point3d prev = old[(i - 1 + n) % n], next = old[(i + 1) % n];
+        this[i] = old[i] + ((new Vector3d(prev) + new Vector3d(next)) * 0.5 - new Vector3d(old[i])) * amount;
+      }
+      if (closed)
+        this[Count - 1] = this[0];
+      return true;
+    }
+
     public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
 
     public void Transform(Transform xform)
