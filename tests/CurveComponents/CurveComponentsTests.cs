@@ -30,6 +30,20 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void BiArcsJoinTwoTangentsAndClosePolyArcs()
+    {
+      // From the origin heading +X to 10,4,0 heading +X: an S of two arcs of equal radius.
+      var s = HostSession.Run("Solve BiArc S=0,0,0 Ts=1,0,0 E=10,4,0 Te=1,0,0");
+      Assert.Contains("First arc (A1) {0}: 1 item(s)\n  Arc (C:0,7.25,0 R:7.25 A:0.76101275422473)\n", s);
+      Assert.Contains("PolyCurve of 2 segments 0,0,0 to 10,4,0\n", s);
+      // Opposite tangents along the chord leave no bi-arc.
+      Assert.Contains("Error: BiArc could not be fitted", HostSession.Run("Solve BiArc S=0,0,0 Ts=1,0,0 E=10,0,0 Te=-1,0,0"));
+      // Closing a polyarc appends the bi-arc from its end back to its start.
+      Assert.Contains("PolyCurve of 3 segments 0,0,0 to 0,-3.06161699786838E-16,0\n",
+        HostSession.Run("Solve PolyArc \"V=0,0,0;5,5,0;10,0,0\" T=0,1,0 C=true"));
+    }
+
+    [Fact]
     public void AnalysisMeasuresCurvatureAndContainment()
     {
       // A circle of radius 5 curves by 1/5 towards its centre.

@@ -10,6 +10,10 @@ namespace Rhino.Collections
 
     public Point3dList(IEnumerable<Point3d> points) : base(points) { }
 
+    public Point3d First => Count > 0 ? this[0] : Point3d.Unset;
+
+    public Point3d Last => Count > 0 ? this[Count - 1] : Point3d.Unset;
+
     public Point3dList(int initialCapacity) : base(initialCapacity) { }
 
     public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));

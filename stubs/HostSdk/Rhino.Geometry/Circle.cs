@@ -10,6 +10,9 @@ namespace Rhino.Geometry
 
     public Circle(Plane plane, double radius) { Plane = plane; Radius = radius; }
 
+    /// <summary>The circle an arc lies on.</summary>
+    public Circle(Arc arc) : this(arc.Plane, arc.Radius) { }
+
     /// <summary>A circle in the world XY plane moved to center.</summary>
     public Circle(Point3d center, double radius) : this(new Plane(center, Vector3d.XAxis, Vector3d.YAxis), radius) { }
 

@@ -250,6 +250,9 @@ namespace Rhino.Geometry
     public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots, Vector3d startTangent, Vector3d endTangent) => null;
 
     /// <summary>Lines, arcs and polylines in a plane (or along a line) are planar; other curves answer false.</summary>
+
+    /// <summary>Arc curves are arcs; other curves answer false.</summary>
+    public bool IsArc() => this is ArcCurve;
     public bool IsPlanar() => IsPlanar(RhinoMath.ZeroTolerance);
 
     public bool IsPlanar(double tolerance) => this is LineCurve || this is ArcCurve || IsLinear(tolerance) || TryGetPlane(out _, tolerance);

@@ -36,6 +36,15 @@ namespace Rhino.Geometry
       return segment.PointAt(segment.Domain.ParameterAt(t - i));
     }
 
+    public override Vector3d TangentAt(double t)
+    {
+      if (m_segments.Count == 0)
+        return Vector3d.Unset;
+      var i = System.Math.Max(0, System.Math.Min(m_segments.Count - 1, (int)System.Math.Floor(t)));
+      var segment = m_segments[i];
+      return segment.TangentAt(segment.Domain.ParameterAt(t - i));
+    }
+
     public Curve SegmentCurve(int index) => index >= 0 && index < m_segments.Count ? m_segments[index] : null;
 
     /// <summary>Copies of the segments.</summary>
