@@ -44,6 +44,18 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void TrimmingShattersCurvesAtTheRegionsEdgeAcrossTheSeam()
+    {
+      var line = HostSession.Run($"Solve \"Trim with Region\" C=line(-2,2,0;6,2,0) R={Square}");
+      Assert.Contains("Inside (Ci) {0}: 1 item(s)\n  LineCurve 0,2,0 to 4,2,0\n", line);
+      Assert.Contains("Outside (Co) {0}: 2 item(s)\n  LineCurve -2,2,0 to 0,2,0\n  LineCurve 4,2,0 to 6,2,0\n", line);
+      // A closed curve cut twice gives two pieces; the outside one runs across the seam.
+      var closed = HostSession.Run($"Solve \"Trim with Region\" C={Square} R=polyline(2,-1,0;6,-1,0;6,5,0;2,5,0;2,-1,0) P=plane(0,0,0)");
+      Assert.Contains("Inside (Ci) {0}: 1 item(s)\n  PolylineCurve 2,0,0 4,0,0 4,4,0 2,4,0\n", closed);
+      Assert.Contains("Outside (Co) {0}: 1 item(s)\n  PolylineCurve 2,4,0 0,4,0 0,0,0 2,0,0\n", closed);
+    }
+
+    [Fact]
     public void AnalysisMeasuresCurvatureAndContainment()
     {
       // A circle of radius 5 curves by 1/5 towards its centre.

@@ -44,6 +44,9 @@ namespace Rhino.Geometry
     /// <summary>Closest points on a brep are the kernel's work: unset, as a failed call.</summary>
     public Point3d ClosestPoint(Point3d testPoint) => Point3d.Unset;
 
+    /// <summary>Point containment is the kernel's work: answers as a failed test.</summary>
+    public bool IsPointInside(Point3d point, double tolerance, bool strictlyIn) => false;
+
     /// <summary>The stand-in knows no brep topology: a brep has no faces it could hand out.</summary>
     public Collections.BrepFaceList Faces { get; } = new Collections.BrepFaceList();
 

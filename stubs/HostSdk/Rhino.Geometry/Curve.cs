@@ -310,6 +310,9 @@ namespace Rhino.Geometry
     /// <summary>No curve with a closed form here is periodic in the NURBS sense.</summary>
     public virtual bool IsPeriodic => false;
 
+    /// <summary>Lines and arcs are one span; polylines one per segment.</summary>
+    public virtual int SpanCount => 1;
+
     /// <summary>The polynomial degree: 1 for lines and polylines, 2 for arcs; 0 where unknown.</summary>
     public virtual int Degree => 0;
 

@@ -140,7 +140,7 @@ namespace Rhino.Geometry
       return d;
     }
 
-    public int SpanCount => m_points.SegmentCount;
+    public override int SpanCount => m_points.SegmentCount;
 
     public override bool Transform(Transform xform)
     {

@@ -123,6 +123,8 @@ namespace Grasshopper.Kernel
 
       public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Mesh(), name, nickname, description, access);
 
+      public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Brep(), name, nickname, description, access);
+
       public int AddSubDParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_SubD(), name, nickname, description, access);
 
       public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
