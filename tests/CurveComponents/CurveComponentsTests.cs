@@ -56,6 +56,13 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void CurveLineIntersectionListsEachCrossingOfAClosedCurve()
+    {
+      Assert.Contains("Params (t) {0}: 2 item(s)\n  0.5\n  2.5\nCount (N) {0}: 1 item(s)\n  2\n",
+        HostSession.Run($"Solve \"Curve | Line\" C={Square} L=line(2,-1,0;2,5,0)"));
+    }
+
+    [Fact]
     public void AnalysisMeasuresCurvatureAndContainment()
     {
       // A circle of radius 5 curves by 1/5 towards its centre.
