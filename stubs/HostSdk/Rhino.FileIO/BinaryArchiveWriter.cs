@@ -57,8 +57,6 @@ namespace Rhino.FileIO
 
     public void WriteUInt(uint value) { using (var w = Out) w.Write(value); }
 
-    public void WriteDouble(double value) { using (var w = Out) w.Write(value); }
-
     public void WriteString(string value)
     {
       using (var w = Out)

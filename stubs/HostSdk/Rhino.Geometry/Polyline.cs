@@ -68,8 +68,6 @@ namespace Rhino.Geometry
       return true;
     }
 
-    public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
-
     public void Transform(Transform xform)
     {
       for (int i = 0; i < Count; i++)

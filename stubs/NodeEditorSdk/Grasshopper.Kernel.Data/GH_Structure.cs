@@ -111,8 +111,6 @@ namespace Grasshopper.Kernel.Data
     /// <summary>A copy with each item duplicated.</summary>
     public GH_Structure<T> Duplicate() => new GH_Structure<T>(this, false);
 
-    public GH_Structure<T> ShallowDuplicate() => new GH_Structure<T>(this, true);
-
     public override string ToString() => $"{DataCount} item(s) in {PathCount} branch(es)";
   }
 }

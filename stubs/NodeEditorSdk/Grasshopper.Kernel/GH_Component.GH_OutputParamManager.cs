@@ -15,8 +15,6 @@ namespace Grasshopper.Kernel
 
       System.Collections.Generic.List<IGH_Param> List => m_owner.Params.Output;
 
-      public int ParamCount => List.Count;
-
       public IGH_Param this[int index] => List[index];
 
       /// <summary>Adds a parameter under the given names; its index.</summary>
