@@ -59,6 +59,14 @@ namespace Rhino.PlugIns
 
     protected virtual void OnShutdown() { }
 
+    /// <summary>The plug-in adds its pages to the host's options dialog.</summary>
+    protected virtual void OptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) { }
+
+    internal void AddOptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) => OptionsDialogPages(pages);
+
+    /// <summary>Raised when the plug-in's settings are saved; this host keeps settings in memory and saves none.</summary>
+    public event EventHandler<PersistentSettingsSavedEventArgs> SettingsSaved;
+
     public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
 
     protected virtual void ResetMessageBoxes() { }

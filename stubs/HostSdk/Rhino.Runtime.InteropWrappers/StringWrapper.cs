@@ -21,6 +21,13 @@ namespace Rhino.Runtime.InteropWrappers
     /// <summary>The text of the holder a pointer of this host points to; null for a null pointer.</summary>
     public static string GetStringFromPointer(IntPtr pConstON_wString) => pConstON_wString == IntPtr.Zero ? null : (GCHandle.FromIntPtr(pConstON_wString).Target as StringWrapper)?.Value;
 
+    /// <summary>Puts the text into the holder a pointer of this host points to; a null pointer is passed over.</summary>
+    public static void SetStringOnPointer(IntPtr pString, string s)
+    {
+      if (pString != IntPtr.Zero && GCHandle.FromIntPtr(pString).Target is StringWrapper wrapper)
+        wrapper.Value = s ?? "";
+    }
+
     public void Dispose()
     {
       if (m_handle.IsAllocated)

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's notification buttons: which button of a notification was clicked.
+namespace Rhino.Runtime.Notifications
+{
+  public enum ButtonType
+  {
+    Confirm
+  }
+}
