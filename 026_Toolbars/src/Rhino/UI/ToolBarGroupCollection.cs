@@ -7,6 +7,7 @@ using Rhino.Collections;
 using Rhino.UI.Generic;
 using Rhino.UI.XML;
 using Toolbars;
+using ToolBar = Toolbars.ToolBar;
 
 namespace Rhino.UI
 {

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
-using Rhino.UI.Controls.Internal.Utilities;
+using static Rhino.UI.Controls.Internal.Utilities;
 using Toolbars;
 using Rhino;
 using RhinoWindows.Controls;

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using Rhino.UI.Controls.Internal;
 using Toolbars;
+using ToolBar = Toolbars.ToolBar;
 
 namespace Rhino.UI.Controls
 {

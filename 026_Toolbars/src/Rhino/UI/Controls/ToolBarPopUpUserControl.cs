@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Rhino.Runtime;
 using MIROZO.WinForms;
 using Toolbars;
+using ToolBar = Toolbars.ToolBar;
 using System.Linq;
 
 namespace Rhino.UI.Controls
