@@ -627,6 +627,51 @@ namespace TelteRa.CloudZoo
             }
         }
 
+        /// <summary>
+        /// Gets a lease for productId: a valid one already held is handed back unless refresh is
+        /// set; otherwise, after a sign-in when none is stored (loginPrompt asks the user first, and
+        /// a no cancels), getGroupId chooses the group (null: the user's own licences) and the
+        /// server is asked. Only a lease that passes IsValid is stored and returned.
+        /// </summary>
+        public async Task<Tuple<LeaseToken, OAuth2Token, OpenIDConnectToken>> GetLeaseAsync(CancellationToken cancelToken, IProgress<ProgressInfo> progress, Func<CancellationToken, Task<bool>> loginPrompt, Func<CancellationToken, Func<Task<OpenIDConnectToken>>, Task<string>> getGroupId, Guid productId, bool refresh)
+        {
+            var data = _data.GetData() ?? new CloudZooData();
+            if (!refresh && data.Oauth2Token != null && data.OpenIdToken != null && data.LeaseTokens.TryGetValue(productId, out var heldToken)
+                && heldToken.IsValid && heldToken.Version == Version && heldToken.State != LeaseToken.LeaseState.RemotelyVoided)
+            {
+                return Tuple.Create(heldToken, data.Oauth2Token, data.OpenIdToken);
+            }
+
+            if (data.Oauth2Token == null || data.Oauth2Token.IsExpired || data.OpenIdToken == null)
+            {
+                if (!await loginPrompt(cancelToken).ConfigureAwait(false))
+                    throw new OperationCanceledException(cancelToken);
+                await LoginAsync(cancelToken, progress).ConfigureAwait(false);
+            }
+
+            var groupId = await getGroupId(cancelToken, () => UpdateOpenIDConnectTokenAsync(cancelToken, progress)).ConfigureAwait(false);
+
+            await _eventHandle.WaitAsync(cancelToken).ConfigureAwait(false);
+            try
+            {
+                progress?.Report(new ProgressInfo(ProgressState.GettingLease));
+
+                data = _data.GetData() ?? new CloudZooData();
+                if (data.Oauth2Token == null || data.OpenIdToken == null || data.Oauth2Token.IsExpired) throw new TelteRaCloudZooMissingAuthTokenException();
+
+                var leaseToken = await _GetLeaseTokenAsync(cancelToken, data.Oauth2Token, productId, groupId).ConfigureAwait(false);
+                if (!leaseToken.IsValid) throw new TelteRaCloudZooInvalidLeaseTokenException();
+
+                data.LeaseTokens[leaseToken.ProductId] = leaseToken;
+                _data.SetData(data);
+                return Tuple.Create(leaseToken, data.Oauth2Token, data.OpenIdToken);
+            }
+            finally
+            {
+                _eventHandle.Set();
+            }
+        }
+
         public async Task VoidLeaseAsync(CancellationToken cancelToken, IProgress<ProgressInfo> progress, Guid productId)
         {
             await _eventHandle.WaitAsync(cancelToken).ConfigureAwait(false);

@@ -5,7 +5,7 @@ using Rhino.UI;
 
 namespace TelteRa.CloudZoo
 {
-  public enum CloudZooVersion { v0 = 0, v1 = 1 }
+  public enum CloudZooVersion { v0 = 0, v1 = 1, Release = v1 }
   public class LeaseToken
   {
     public enum LeaseState
@@ -108,21 +108,21 @@ namespace TelteRa.CloudZoo
     }
 
     /// <summary>
-    /// With compareLastUpdateAttempt false, tokens that differ only in their last failure id still
+    /// With ignoreVolatileFields false, tokens that differ only in their last failure id still
     /// compare equal.
     /// </summary>
-    public bool Equals(Object obj, bool compareLastUpdateAttempt)
+    public bool Equals(Object obj, bool ignoreVolatileFields)
     {
       var otherLeaseToken = obj as LeaseToken;
-      if (compareLastUpdateAttempt)
-        compareLastUpdateAttempt = otherLeaseToken != null && Object.Equals(otherLeaseToken.LastUpdateFailureId, LastUpdateFailureId);
+      if (ignoreVolatileFields)
+        ignoreVolatileFields = otherLeaseToken != null && Object.Equals(otherLeaseToken.LastUpdateFailureId, LastUpdateFailureId);
       else
-        compareLastUpdateAttempt = true;
+        ignoreVolatileFields = true;
       return
         otherLeaseToken != null &&
         Object.Equals(otherLeaseToken.Version, Version) &&
         Object.Equals(otherLeaseToken.RawToken, RawToken) &&
-        compareLastUpdateAttempt;
+        ignoreVolatileFields;
     }
 
     /// <summary>

@@ -11,7 +11,9 @@ namespace TelteRa.CloudZoo
     VoidingLease,
     VoidingLeases,
     LoggingOut,
-    Other
+    Other,
+    Info,
+    InProgress
   }
 
   /// <summary>

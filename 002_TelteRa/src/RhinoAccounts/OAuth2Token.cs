@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Rhino.Runtime.RhinoAccounts;
 
 namespace TelteRa.RhinoAccounts
 {
@@ -9,7 +10,7 @@ namespace TelteRa.RhinoAccounts
     /// Represents an OAuth2 access token. OAuth2 Access tokens are used to make
     /// requests to Rhino Accounts.
     /// </summary>
-    public class OAuth2Token
+    public class OAuth2Token : IOAuth2Token
     {
         /// <summary>
         /// Used by Json.NET when restoring a saved token; the parameter names must keep matching
@@ -21,6 +22,14 @@ namespace TelteRa.RhinoAccounts
             Exp = exp;
             Scope = scope;
             RawToken = rawToken;
+        }
+
+        /// <summary>
+        /// From a token reply: the lifetime in seconds from now and the space-separated scopes.
+        /// </summary>
+        public OAuth2Token(string rawToken, int expiresIn, string scope)
+            : this(rawToken, DateTime.UtcNow.AddSeconds(expiresIn), scope.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+        {
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using Jose;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Rhino.Runtime.RhinoAccounts;
 
 namespace TelteRa.RhinoAccounts
 {
@@ -12,7 +13,7 @@ namespace TelteRa.RhinoAccounts
     /// Encapsulates an OpenID Connect token, used for authentication with Rhino Accounts
     /// and other TelteRa online services.
     /// </summary>
-    public class OpenIDConnectToken
+    public class OpenIDConnectToken : IOpenIDConnectToken
     {
         public class RhinoAccountsGroup
         {

@@ -28,6 +28,7 @@ using Rhino.Runtime;
 using Rhino.Runtime.RhinoAccounts;
 using Rhino.UI;
 using Rhino.UI.Runtime;
+using HostUtils = Rhino.Runtime.HostUtils;
 
 namespace TelteRa.RhinoAccounts
 {
@@ -154,7 +155,7 @@ namespace TelteRa.RhinoAccounts
     /// Keys that are null or empty, and keys without values, are skipped; a key with several values
     /// is written once per value, with keys and values percent-escaped.
     /// </summary>
-    private static string _ToQueryString(NameValueCollection nvc)
+    internal static string _ToQueryString(NameValueCollection nvc)
     {
       var sb = new StringBuilder();
 

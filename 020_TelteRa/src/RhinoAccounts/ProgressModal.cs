@@ -3,7 +3,7 @@ using Eto.Forms;
 using Rhino.UI;
 using Rhino.Resources;
 using System;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 
 namespace TelteRa.RhinoAccounts
 {

@@ -11,6 +11,9 @@ namespace Rhino.ApplicationSettings
     /// <summary>The user's local data folder: HostData beside the host program.</summary>
     public static string LocalProfileDataFolder => Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "HostData");
 
+    /// <summary>The host's data folder (the user's and the machine's are the same HostData folder here), made when missing.</summary>
+    public static string GetDataFolder(bool currentUser) => Directory.CreateDirectory(LocalProfileDataFolder).FullName;
+
     public static string[] GetSearchPaths() => g_searchPaths.ToArray();
 
     public static int AddSearchPath(string folder, int index)

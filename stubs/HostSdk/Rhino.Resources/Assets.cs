@@ -5,11 +5,18 @@ namespace Rhino.Resources
   {
     public static class Rhino
     {
+      /// <summary>The resource id of an icon named at run time: its name.</summary>
+      public static string RuntimeResourceId(string name) => name;
+
       public static class Eto
       {
         public static class Icons
         {
           public static global::Eto.Drawing.Icon Get(string resourceId) => null;
+
+          public static global::Eto.Drawing.Icon TryGet(string resourceId) => null;
+
+          public static global::Eto.Drawing.Icon TryGet(string resourceId, global::Eto.Drawing.Size size) => null;
         }
       }
     }

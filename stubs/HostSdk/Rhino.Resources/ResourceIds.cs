@@ -6,5 +6,59 @@ namespace Rhino.Resources
     public const string StartDebuggingIco = "StartDebuggingIco";
 
     public const string StartWithoutDebugingIco = "StartWithoutDebugingIco";
+
+    public const string LicenseDiscovery_anotherKeyPng = "LicenseDiscovery_anotherKeyPng";
+
+    public const string LicenseDiscovery_assignToAccountPng = "LicenseDiscovery_assignToAccountPng";
+
+    public const string LicenseDiscovery_assignToComputerPng = "LicenseDiscovery_assignToComputerPng";
+
+    public const string LicenseDiscovery_emailIconPng = "LicenseDiscovery_emailIconPng";
+
+    public const string LicenseDiscovery_emailPng = "LicenseDiscovery_emailPng";
+
+    public const string LicenseDiscovery_enterAnotherKey2xPng = "LicenseDiscovery_enterAnotherKey2xPng";
+
+    public const string LicenseDiscovery_enterLicenseKeyPng = "LicenseDiscovery_enterLicenseKeyPng";
+
+    public const string LicenseDiscovery_enterPreviousLicenseKeyPng = "LicenseDiscovery_enterPreviousLicenseKeyPng";
+
+    public const string LicenseDiscovery_errorIconPng = "LicenseDiscovery_errorIconPng";
+
+    public const string LicenseDiscovery_genericErrorIconPng = "LicenseDiscovery_genericErrorIconPng";
+
+    public const string LicenseDiscovery_licenseFoundPng = "LicenseDiscovery_licenseFoundPng";
+
+    public const string LicenseDiscovery_licenseInUsePng = "LicenseDiscovery_licenseInUsePng";
+
+    public const string LicenseDiscovery_loginPng = "LicenseDiscovery_loginPng";
+
+    public const string LicenseDiscovery_logoutPng = "LicenseDiscovery_logoutPng";
+
+    public const string LicenseDiscovery_notFoundPng = "LicenseDiscovery_notFoundPng";
+
+    public const string LicenseDiscovery_previousLicenseArrowPng = "LicenseDiscovery_previousLicenseArrowPng";
+
+    public const string LicenseDiscovery_readyToAssignPng = "LicenseDiscovery_readyToAssignPng";
+
+    public const string LicenseDiscovery_readyToMovePng = "LicenseDiscovery_readyToMovePng";
+
+    public const string LicenseDiscovery_readyToValidatePng = "LicenseDiscovery_readyToValidatePng";
+
+    public const string LicenseDiscovery_removeLicenseKeyPng = "LicenseDiscovery_removeLicenseKeyPng";
+
+    public const string LicenseDiscovery_searchingPng = "LicenseDiscovery_searchingPng";
+
+    public const string LicenseDiscovery_sendemailPng = "LicenseDiscovery_sendemailPng";
+
+    public const string LicenseDiscovery_validationSuccessPng = "LicenseDiscovery_validationSuccessPng";
+
+    public const string LicenseDiscovery_wrongEmailPng = "LicenseDiscovery_wrongEmailPng";
+
+    public const string LicenseDiscovery_zooIconPng = "LicenseDiscovery_zooIconPng";
+
+    public const string LicenseDiscovery_zooPng = "LicenseDiscovery_zooPng";
+
+    public const string QuestionPng = "QuestionPng";
   }
 }

@@ -36,5 +36,27 @@ namespace Rhino.Runtime
     }
 
     public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
+
+    /// <summary>This process is the host.</summary>
+    public static bool RunningInRhino => true;
+
+    public static string DeviceName => System.Environment.MachineName;
+
+    /// <summary>The id of this device, made once and kept beside the host.</summary>
+    public static System.Guid DeviceId => StoredId("deviceid.txt");
+
+    /// <summary>"client": a desktop installation, not a server one.</summary>
+    public static string OperatingSystemInstallationType => "client";
+
+    /// <summary>A Guid kept in a file of the host's data folder, made the first time it is asked for.</summary>
+    internal static System.Guid StoredId(string fileName)
+    {
+      var path = System.IO.Path.Combine(ApplicationSettings.FileSettings.GetDataFolder(false), fileName);
+      if (System.IO.File.Exists(path) && System.Guid.TryParse(System.IO.File.ReadAllText(path), out var id))
+        return id;
+      id = System.Guid.NewGuid();
+      System.IO.File.WriteAllText(path, id.ToString());
+      return id;
+    }
   }
 }

@@ -6,5 +6,7 @@ namespace Rhino.UI.Runtime
     public static PlatformServiceProvider Service => null;
 
     public abstract Eto.Forms.Window GetEtoWindow(System.IntPtr windowHandle);
+
+    public abstract void BringCurrentProcessToForeground();
   }
 }

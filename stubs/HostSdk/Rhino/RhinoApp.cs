@@ -54,6 +54,9 @@ namespace Rhino
 
     public static bool IsClosing => false;
 
+    /// <summary>False when the administrator's policy value DisableInternetAccess under HKEY_LOCAL_MACHINE\Software\TelteRa is not 0.</summary>
+    public static bool IsInternetAccessAllowed => !(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\TelteRa")?.GetValue("DisableInternetAccess") is object value && Convert.ToInt32(value) != 0);
+
     public static string VersionControlRevision => "";
 
     /// <summary>No licence: no user name, no organization.</summary>
