@@ -32,6 +32,8 @@ namespace Rhino.Display
 
     public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color, int thickness) { }
 
+    public void DrawLine(Geometry.Line line, System.Drawing.Color color, int thickness) { }
+
     public void DrawMarker(Geometry.Point3d tip, Geometry.Vector3d direction, System.Drawing.Color color, int thickness, double size, double rotation) { }
 
     public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, Enum style, System.Drawing.Color strokeColor, System.Drawing.Color fillColor,

@@ -44,10 +44,11 @@ namespace Rhino.DocObjects.Tables
       Document.OnAddObject(obj);
     }
 
-    /// <summary>The object the geometry makes: a block instance, a hatch or a plain object.</summary>
+    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh or a plain object.</summary>
     internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
+      : geometry is Mesh mesh ? new MeshObject(mesh, attributes)
       : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
@@ -160,6 +161,19 @@ namespace Rhino.DocObjects.Tables
     public int Delete(IEnumerable<Guid> ids, bool quiet) => ids.Count(id => Delete(id, quiet));
 
     public IEnumerator<RhinoObject> GetEnumerator() => m_objects.GetEnumerator();
+
+    public IEnumerable<T> GetObjectsByType<T>() where T : RhinoObject => m_objects.OfType<T>().ToList();
+
+    /// <summary>Sets the object's texture mapping on a mapping channel; false when the document holds no such object.</summary>
+    public bool ModifyTextureMapping(Guid objId, int channel, Render.TextureMapping mapping)
+    {
+      var obj = FindId(objId);
+      if (obj == null || mapping == null)
+        return false;
+      lock (obj.TextureMappings)
+        obj.TextureMappings[channel] = mapping;
+      return true;
+    }
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }

@@ -18,6 +18,9 @@ namespace Rhino.DocObjects
 
     public Geometry.GeometryBase Geometry { get; internal set; }
 
+    /// <summary>The texture mapping on each mapping channel.</summary>
+    internal System.Collections.Generic.Dictionary<int, Render.TextureMapping> TextureMappings { get; } = new System.Collections.Generic.Dictionary<int, Render.TextureMapping>();
+
     public ObjectAttributes Attributes { get; internal set; }
 
     public ObjectType ObjectType => Geometry?.ObjectType ?? ObjectType.None;

@@ -141,6 +141,21 @@ namespace Rhino.Geometry.Intersect
       return true;
     }
 
+    /// <summary>Where the (infinite) line meets the sphere: two points, one where it touches (both the same), or none (both unset).</summary>
+    public static LineSphereIntersection LineSphere(Line line, Sphere sphere, out Point3d intersectionPoint1, out Point3d intersectionPoint2)
+    {
+      intersectionPoint1 = intersectionPoint2 = Point3d.Unset;
+      var d = line.Direction;
+      var foot = line.PointAt(line.ClosestParameter(sphere.Center));
+      var h2 = sphere.Radius * sphere.Radius - foot.DistanceTo(sphere.Center) * foot.DistanceTo(sphere.Center);
+      if (!sphere.IsValid || !d.Unitize() || h2 < -RhinoMath.ZeroTolerance)
+        return LineSphereIntersection.None;
+      var h = Math.Sqrt(Math.Max(0, h2));
+      intersectionPoint1 = foot - d * h;
+      intersectionPoint2 = foot + d * h;
+      return h <= RhinoMath.ZeroTolerance ? LineSphereIntersection.Single : LineSphereIntersection.Multiple;
+    }
+
     /// <summary>The parameter on the (infinite) line where it meets the plane; false when parallel.</summary>
     public static bool LinePlane(Line line, Plane plane, out double lineParameter)
     {

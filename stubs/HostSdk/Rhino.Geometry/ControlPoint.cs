@@ -8,5 +8,7 @@ namespace Rhino.Geometry
     public Point3d Location { get; set; }
 
     public double Weight { get; set; }
+
+    public double X => Location.X;
   }
 }

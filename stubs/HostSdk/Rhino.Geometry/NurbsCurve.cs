@@ -17,5 +17,8 @@ namespace Rhino.Geometry
     public override Point3d PointAtEnd => Point3d.Unset;
 
     public override bool Transform(Transform xform) => false;
+
+    /// <summary>Degree elevation is kernel work: false, as a failed call.</summary>
+    public bool IncreaseDegree(int desiredDegree) => false;
   }
 }

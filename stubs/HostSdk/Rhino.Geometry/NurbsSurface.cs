@@ -19,6 +19,8 @@ namespace Rhino.Geometry
 
     public Collections.NurbsSurfacePointList Points { get; } = new Collections.NurbsSurfacePointList();
 
+    public Collections.NurbsSurfaceKnotList KnotsU { get; } = new Collections.NurbsSurfaceKnotList();
+
     /// <summary>On a sphere's form: u is the longitude (0 to 2π), v the latitude (-π/2 to π/2).</summary>
     public override Point3d PointAt(double u, double v)
     {

@@ -29,6 +29,14 @@ namespace Rhino.Geometry
 
     public Rectangle3d(Plane plane, double width, double height) : this(plane, new Interval(0, width), new Interval(0, height)) { }
 
+    /// <summary>The rectangle in the plane spanning two corners, each taken at its projection onto the plane.</summary>
+    public Rectangle3d(Plane plane, Point3d cornerA, Point3d cornerB)
+    {
+      plane.ClosestParameter(cornerA, out var x0, out var y0);
+      plane.ClosestParameter(cornerB, out var x1, out var y1);
+      Plane = plane; X = new Interval(x0, x1); Y = new Interval(y0, y1);
+    }
+
     public double Area => Width * Height;
 
     /// <summary>A rectangle stays one under similarities only (its plane moves, its sizes scale); false otherwise.</summary>

@@ -10,6 +10,13 @@ namespace Rhino.Geometry
 
     public bool IsValid => Center.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0;
 
+    /// <summary>The point of the sphere's surface nearest testPoint; unset at the centre, where every point is as near.</summary>
+    public Point3d ClosestPoint(Point3d testPoint)
+    {
+      var d = testPoint - Center;
+      return d.Unitize() ? Center + d * Radius : Point3d.Unset;
+    }
+
     /// <summary>The sphere's exact rational form: a surface that knows the sphere it represents.</summary>
     public NurbsSurface ToNurbsSurface() => IsValid ? new NurbsSurface(this) : null;
 

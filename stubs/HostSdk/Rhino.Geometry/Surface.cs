@@ -29,5 +29,8 @@ namespace Rhino.Geometry
     public Curve ShortPath(Point2d start, Point2d end, double tolerance) => null;
 
     public static Surface CreateExtrusion(Curve profile, Vector3d direction) => null;
+
+    /// <summary>Rebuilding to NURBS of given degrees and point counts is kernel work: null, as a failed call.</summary>
+    public NurbsSurface Rebuild(int uDegree, int vDegree, int uPointCount, int vPointCount) => null;
   }
 }

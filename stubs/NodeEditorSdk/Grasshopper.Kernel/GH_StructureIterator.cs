@@ -194,5 +194,7 @@ namespace Grasshopper.Kernel
     public int Util_CountNonNullRefs<T>(List<T> L) => L == null ? 0 : L.Count(item => item != null);
 
     public List<T> Util_RemoveNullRefs<T>(List<T> L) => L == null ? new List<T>() : L.Where(item => item != null).ToList();
+
+    public bool Util_EnsureNonNullCount<T>(List<T> L, int N) => Util_CountNonNullRefs(L) >= N;
   }
 }

@@ -29,6 +29,8 @@ namespace Grasshopper.Kernel
     int Util_CountNonNullRefs<T>(List<T> L);
     /// <summary>A copy of the list without its nulls.</summary>
     List<T> Util_RemoveNullRefs<T>(List<T> L);
+    /// <summary>Whether the list holds at least N items that are not null.</summary>
+    bool Util_EnsureNonNullCount<T>(List<T> L, int N);
     /// <summary>Asks not to fill skipped iterations with empty branches (the stand-in's solver makes none).</summary>
     void DisableGapLogic();
     void DisableGapLogic(int paramIndex);
