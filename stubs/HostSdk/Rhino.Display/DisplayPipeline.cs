@@ -34,6 +34,12 @@ namespace Rhino.Display
 
     public void DrawLine(Geometry.Line line, System.Drawing.Color color, int thickness) { }
 
+    public void DrawArc(Geometry.Arc arc, System.Drawing.Color color, int thickness) { }
+
+    public void DrawPolygon(System.Collections.Generic.IEnumerable<Geometry.Point3d> polygon, System.Drawing.Color color, bool filled) { }
+
+    public void Draw3dText(Text3d text, System.Drawing.Color color) { }
+
     public void DrawMarker(Geometry.Point3d tip, Geometry.Vector3d direction, System.Drawing.Color color, int thickness, double size, double rotation) { }
 
     public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, Enum style, System.Drawing.Color strokeColor, System.Drawing.Color fillColor,

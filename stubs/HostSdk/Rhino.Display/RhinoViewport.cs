@@ -44,6 +44,15 @@ namespace Rhino.Display
       set => m_size = value;
     }
 
+    /// <summary>The stand-in's views are parallel projections.</summary>
+    public bool IsParallelProjection => true;
+
+    /// <summary>The camera looks down the view's Z axis.</summary>
+    public Vector3d CameraDirection => -m_z;
+
+    /// <summary>The camera stands on the view's Z axis, as far above the target as the window is wide.</summary>
+    public Point3d CameraLocation => m_target + m_z * m_width;
+
     /// <summary>The model height the window shows.</summary>
     double Height => m_size.Width > 0 ? m_width * m_size.Height / m_size.Width : m_width;
 

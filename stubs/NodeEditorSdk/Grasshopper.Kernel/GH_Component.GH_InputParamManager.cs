@@ -127,6 +127,9 @@ namespace Grasshopper.Kernel
 
       public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
 
+      /// <summary>Hides the input's preview on the canvas (there is none here).</summary>
+      public void HideParameter(int index) { }
+
       int AddDefault(IGH_PersistentParam parameter, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
       {
         var index = AddParameter(parameter, name, nickname, description, access);

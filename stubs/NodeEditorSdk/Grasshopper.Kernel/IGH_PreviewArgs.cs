@@ -7,6 +7,7 @@ namespace Grasshopper.Kernel
   public interface IGH_PreviewArgs
   {
     DisplayPipeline Display { get; }
+    RhinoViewport Viewport { get; }
     Color WireColour { get; }
     Color WireColour_Selected { get; }
   }

@@ -1,0 +1,23 @@
+using Xunit;
+
+namespace Tests.CurveComponents
+{
+  /// <summary>Part 004's Display nodes (dimensions, hatches, Make2D), solved from the host's Solve line.</summary>
+  public class DisplayComponentsTests
+  {
+    [Fact]
+    public void DimensionsLayOutTheirTextInsideOrBeyondAndCheckTheirFactor()
+    {
+      // A 10 long line holds its text and arrows in its middle; on a 1 long one the dimension line runs 1.5 past each end.
+      var lines = HostSession.Run("Solve \"Line Dimension\" \"L=line(0,0,0;10,0,0);line(0,0,0;1,0,0)\"");
+      Assert.Contains("Preview: -1.5,", lines);
+      Assert.Contains(" to 10,", lines);
+      // Offset 2 from the points, the text centred on the dimension line.
+      Assert.Contains("Preview: 0,0,0 to 10,2.", HostSession.Run("Solve \"Aligned Dimension\" A=0,0,0 B=10,0,0 O=2"));
+      // The reflex angle goes round the other side of the square corner: three quarters of a circle through A, arrows 0.25 wide.
+      Assert.Contains("Preview: -4,-4,0 to 4.25,4.25,0", HostSession.Run("Solve \"Angular Dimension\" C=0,0,0 A=4,0,0 B=0,3,0 R=true"));
+      Assert.Contains("Warning: Dimension length factor may not be zero or negative",
+        HostSession.Run("Solve \"Angular Dimensions (Mesh)\" \"M=mesh(0,0,0;4,0,0;4,3,0;0,3,0;f 0,1,2;f 0,2,3)\" F=0"));
+    }
+  }
+}
