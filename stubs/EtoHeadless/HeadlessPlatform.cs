@@ -25,6 +25,8 @@ namespace EtoHeadless
         }
       }
       Add<Eto.Drawing.Fonts.IHandler>(() => new HeadlessFonts());
+      // A message box is no widget: it shows nothing, and its answer is none of its buttons.
+      Add<Eto.Forms.MessageBox.IHandler>(() => DispatchProxy.Create<Eto.Forms.MessageBox.IHandler, HandlerProxy>());
     }
 
     /// <summary>Starts the Eto application on this platform, once.</summary>

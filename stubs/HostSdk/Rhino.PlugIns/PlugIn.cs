@@ -41,7 +41,9 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in's commands registered with the host.</summary>
     public Commands.Command[] GetCommands() => Commands.Command.Registered.Values.Where(c => c.PlugIn == this).ToArray();
 
-    public Guid Id => GetType().GUID;
+    /// <summary>Its assembly's GUID, as the host takes it: the assembly's Guid attribute, or one made from the assembly's name where it has none.</summary>
+    public Guid Id => Assembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).FirstOrDefault() is System.Runtime.InteropServices.GuidAttribute guid
+      ? new Guid(guid.Value) : new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(Name)));
 
     public string Name => GetType().Assembly.GetName().Name;
 
