@@ -1,7 +1,7 @@
 // The host's syntax for values typed on its command line (see README): branches split by '|', items by ';'
 // (outside parentheses); an item is a number, an integer, true/false, a point x,y,z, line(a;b),
 // polyline(a;b;…), circle(centre;radius), arc(start;interior;end), interval(a,b), rgb(r,g,b), complex(re,im),
-// matrix(a,b;c,d), plane(origin[;x axis;y axis]), box(corner;corner), rectangle(corner;corner) (parallel to world XY),
+// matrix(a,b;c,d), transform(4 rows of 4, split by ';'), plane(origin[;x axis;y axis]), box(corner;corner), rectangle(corner;corner) (parallel to world XY),
 // mesh(vertex;…;f a,b,c[,d];…), field(x,y,z,charge;…) (a field of point charges), or else text.
 using System;
 using System.Collections.Generic;
@@ -85,6 +85,7 @@ namespace Host
               return new Grasshopper.Kernel.Types.Complex(re, im);
             break;
           case "matrix":
+          case "transform":
             var rows = Split(inner, ';').Select(r => r.Split(',')).ToList();
             if (rows.Any(r => r.Length != rows[0].Length || r.Any(c => !double.TryParse(c, NumberStyles.Float, Invariant, out _))))
               break;
@@ -92,7 +93,15 @@ namespace Host
             for (int r = 0; r < rows.Count; r++)
               for (int c = 0; c < rows[r].Length; c++)
                 matrix[r, c] = double.Parse(rows[r][c], NumberStyles.Float, Invariant);
-            return matrix;
+            if (kind == "matrix")
+              return matrix;
+            if (rows.Count != 4 || rows[0].Length != 4)
+              break;
+            var xform = new Transform();
+            for (int r = 0; r < 4; r++)
+              for (int c = 0; c < 4; c++)
+                xform[r, c] = matrix[r, c];
+            return xform;
           case "field":
             var charges = new List<Grasshopper.Kernel.Types.IGH_FieldElement>();
             foreach (var charge in Split(inner, ';'))

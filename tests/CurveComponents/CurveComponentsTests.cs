@@ -44,6 +44,14 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void ArcSedTurnsFromTheStartTangentToTheEnd()
+    {
+      var arc = HostSession.Run("Solve \"Arc SED\" S=0,0,0 E=10,0,0 D=0,1,0");
+      Assert.Contains("Arc (A) {0}: 1 item(s)\n  ArcCurve 0,0,0 to 10,", arc);
+      Assert.Contains("Radius (R) {0}: 1 item(s)\n  5\n", arc);
+    }
+
+    [Fact]
     public void TrimmingShattersCurvesAtTheRegionsEdgeAcrossTheSeam()
     {
       var line = HostSession.Run($"Solve \"Trim with Region\" C=line(-2,2,0;6,2,0) R={Square}");

@@ -57,9 +57,10 @@ namespace Tests.ExportPdf
       var output = HostSession.Run(Document(folder).Concat(new[]
       {
         $"-Export \"{letter}\"", "",
-        $"-Export \"{a4}\" PageSize=A4 Orientation=Landscape Dpi=150 Scale=2", "",
+        $"-Export \"{a4}\" PageSize=B5 PageSize=A4 Orientation=Landscape Dpi=150 Scale=2", "",
       }).ToArray());
       Assert.Contains("Export PDF options ( PageSize=Letter Orientation=Portrait Dpi=300 Scale=0 )", output);
+      Assert.Contains("PageSize: \"B5\" is not a valid value.", output);
       Assert.Contains("Saving view info to pdf  Top", output);
       Assert.Contains("writing " + letter + ": Success.", output);
       Assert.Contains("writing " + a4 + ": Success.", output);

@@ -21,7 +21,18 @@ namespace Tests.LinearXForms
       // About a centre off the origin: (6,0,0) is 1 from (5,0,0), twice that after.
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  7,0,0\n", HostSession.Run("Solve Scale G=6,0,0 C=5,0,0 F=2"));
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  1,2,0\n", HostSession.Run("Solve Project G=1,2,3"));
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  LineCurve 0,0,0 to 5,0,0\n", HostSession.Run("Solve Project G=line(0,0,3;5,0,7)"));
       Assert.Contains("Error: Cannot scale with factor zero", HostSession.Run("Solve Scale G=1,1,1 F=0"));
+    }
+
+    [Fact]
+    public void UtilCompoundsInvertsAndAppliesTransforms()
+    {
+      const string move = "transform(1,0,0,5;0,1,0,0;0,0,1,0;0,0,0,1)", scale = "transform(2,0,0,0;0,2,0,0;0,0,2,0;0,0,0,1)";
+      // The first transform applies first: moved by 5, then doubled.
+      Assert.Contains("Compound Transform (2) (2,0,0,10;0,2,0,0;0,0,2,0;0,0,0,1)", HostSession.Run($"Solve Compound T={move};{scale}"));
+      Assert.Contains("(0.5,0,0,0;0,0.5,0,0;0,0,0.5,0;0,0,0,1)", HostSession.Run($"Solve Inverse T={scale}"));
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  6,2,3\n", HostSession.Run($"Solve Transform G=1,2,3 T={move}"));
     }
 
     [Fact]

@@ -62,6 +62,12 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void TransposeMatrixTurnsRowsIntoColumns()
+    {
+      Assert.Contains("Matrix (3×2) [1,4; 2,5; 3,6]", HostSession.Run("Solve \"Transpose Matrix\" M=matrix(1,2,3;4,5,6)"));
+    }
+
+    [Fact]
     public void AdditionAddsAndDivisionByZeroIsAnError()
     {
       var output = HostSession.Run("Solve Addition A=2 B=3", "Solve Division A=1 B=0");

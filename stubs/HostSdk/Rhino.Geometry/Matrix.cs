@@ -5,7 +5,7 @@ namespace Rhino.Geometry
 {
   public class Matrix
   {
-    readonly double[,] m_items;
+    double[,] m_items;
 
     public Matrix(int rowCount, int columnCount)
     {
@@ -42,9 +42,7 @@ namespace Rhino.Geometry
       for (int r = 0; r < RowCount; r++)
         for (int c = 0; c < ColumnCount; c++)
           t[c, r] = m_items[r, c];
-      if (RowCount != ColumnCount)
-        return false;
-      Array.Copy(t, m_items, t.Length);
+      m_items = t;
       return true;
     }
 

@@ -91,6 +91,8 @@ namespace Rhino.Input.Custom
         var index = Array.FindIndex(option.ListValues, v => v.Equals(value, StringComparison.OrdinalIgnoreCase));
         if (index >= 0)
           option.CurrentListOptionIndex = index;
+        else
+          RhinoApp.WriteLine($"{option.EnglishName}: \"{value}\" is not a valid value.");
       }
       else if (option.Integer != null || option.Double != null)
       {

@@ -13,7 +13,7 @@ namespace Grasshopper.Kernel.Parameters
     public bool AngleParameter { get; set; }
     public bool UseDegrees { get; set; }
 
-    /// <summary>Goo stays as it is; a plain value is wrapped in its own goo (a number in a Number, …), anything else in an object wrapper.</summary>
+    /// <summary>Goo stays as it is; a plain value is wrapped in its own goo (a number in a Number, …), geometry in the goo the Geometry parameter gives, anything else in an object wrapper.</summary>
     public override IGH_Goo Cast(object data)
     {
       switch (data)
@@ -33,7 +33,7 @@ namespace Grasshopper.Kernel.Parameters
         case System.DateTime t: return new GH_Time(t);
         case Data.GH_Path path: return new GH_StructurePath(path);
       }
-      return new GH_ObjectWrapper(data);
+      return (IGH_Goo)Param_Geometry.Geometry(data) ?? new GH_ObjectWrapper(data);
     }
 
     public override System.Guid ComponentGuid => new System.Guid("00000000-0000-4000-8000-000000000015");

@@ -12,7 +12,10 @@ namespace Grasshopper.Kernel.Parameters
 
     public override string TypeName => "Geometry";
 
-    public override IGH_GeometricGoo Cast(object data)
+    public override IGH_GeometricGoo Cast(object data) => Geometry(data) ?? base.Cast(data);
+
+    /// <summary>The geometry goo of a value's own kind (an arc as its arc curve); null when it is no geometry.</summary>
+    internal static IGH_GeometricGoo Geometry(object data)
     {
       if (data is IGH_GeometricGoo geometry)
         return geometry;
@@ -20,6 +23,7 @@ namespace Grasshopper.Kernel.Parameters
       {
         case Point3d p: return new GH_Point(p);
         case Line l: return new GH_Line(l);
+        case Arc a: return new GH_Curve(new ArcCurve(a));
         case Curve c: return new GH_Curve(c);
         case Plane pl: return new GH_Plane(pl);
         case Box b: return new GH_Box(b);
@@ -28,7 +32,7 @@ namespace Grasshopper.Kernel.Parameters
         case Brep b: return new GH_Brep(b);
         case Surface s: return new GH_Surface(s);
       }
-      return base.Cast(data);
+      return null;
     }
   }
 }
