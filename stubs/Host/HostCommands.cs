@@ -38,7 +38,9 @@ namespace Host
       var text = obj is InstanceObject instance ? $"block \"{instance.InstanceDefinition?.Name}\" at {instance.InstanceXform * Point3d.Origin}"
         : obj.Geometry is Mesh mesh ? $"{mesh.Vertices.Count} vertices, {mesh.Faces.Count} faces"
         : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
-        : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}" : "";
+        : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"
+        : obj.Geometry is Hatch hatch ? $"pattern \"{obj.Document?.HatchPatterns[hatch.PatternIndex]?.Name}\" {hatch.GetBoundingBox(true).Min} to {hatch.GetBoundingBox(true).Max}, {hatch.Get3dCurves(false).Length} hole(s)"
+        : obj.Geometry is TextEntity entity ? $"\"{entity.PlainText}\" at {entity.Plane.Origin}" : "";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
       return $"{(obj is InstanceObject ? "Instance" : obj.Geometry.GetType().Name)} \"{obj.Attributes.Name}\" {text}{mode}";
     }

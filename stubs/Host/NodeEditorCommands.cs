@@ -30,11 +30,18 @@ namespace Host
       }
       foreach (var input in component.Params.Input)
         input.ClearData();
+      var bake = false;
       while (!fromLine || RhinoApp.Pending.Count > 0)
       {
         var answer = RhinoApp.ReadAnswer("Input (name=value, Enter solves)");
         if (string.IsNullOrEmpty(answer))
           break;
+        // "bake": after the solution, what the component previews goes into the document, as the editor's Bake does.
+        if (answer == "bake")
+        {
+          bake = true;
+          continue;
+        }
         // "init:<code>" is the text a user types where the component is placed (its init code).
         if (answer.StartsWith("init:") && component is IGH_InitCodeAware initCodeAware)
         {
@@ -87,6 +94,12 @@ namespace Host
       foreach (var obj in component.Params.Input.Cast<IGH_ActiveObject>().Concat(new[] { component }))
         foreach (var message in ((GH_ActiveObject)obj).AllRuntimeMessages())
           RhinoApp.WriteLine($"{message.Key}: {message.Value}" + (obj == component ? "" : $" ({obj.Name})"));
+      if (bake)
+      {
+        var ids = new System.Collections.Generic.List<System.Guid>();
+        component.BakeGeometry(doc, null, ids);
+        RhinoApp.WriteLine($"Baked {ids.Count} object(s).");
+      }
       return Result.Success;
     }
   }

@@ -40,6 +40,8 @@ namespace Rhino.Display
 
     public void Draw3dText(Text3d text, System.Drawing.Color color) { }
 
+    public void DrawHatch(Geometry.Hatch hatch, System.Drawing.Color hatchColor, System.Drawing.Color boundaryColor) { }
+
     public void DrawMarker(Geometry.Point3d tip, Geometry.Vector3d direction, System.Drawing.Color color, int thickness, double size, double rotation) { }
 
     public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, Enum style, System.Drawing.Color strokeColor, System.Drawing.Color fillColor,

@@ -138,6 +138,8 @@ namespace Rhino.DocObjects.Tables
 
     public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
 
+    public Guid AddHatch(Hatch hatch, ObjectAttributes attributes) => Add(hatch, attributes);
+
     public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
     public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
 

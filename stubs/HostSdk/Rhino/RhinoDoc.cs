@@ -46,6 +46,8 @@ namespace Rhino
 
     public DocObjects.Tables.DimStyleTable DimStyles { get; } = new DocObjects.Tables.DimStyleTable();
 
+    public DocObjects.Tables.HatchPatternTable HatchPatterns { get; } = new DocObjects.Tables.HatchPatternTable();
+
     public uint RuntimeSerialNumber { get; }
 
     /// <summary>The document's file name without its folder; null while it is untitled.</summary>

@@ -7,7 +7,7 @@ namespace Grasshopper.Kernel
 {
   public abstract partial class GH_Component
   {
-    public class GH_InputParamManager
+    public class GH_InputParamManager : GH_ParamManager
     {
       readonly GH_Component m_owner;
 
@@ -15,7 +15,7 @@ namespace Grasshopper.Kernel
 
       System.Collections.Generic.List<IGH_Param> List => m_owner.Params.Input;
 
-      public IGH_Param this[int index] => List[index];
+      public override IGH_Param this[int index] => List[index];
 
       /// <summary>Adds a parameter under the given names; its index.</summary>
       public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
