@@ -85,6 +85,18 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void AnalysisCutsAPolylineAtItsKinksAndTellsTheSideOfALine()
+    {
+      // Segments 1, 5 and 2 long: each kink is found from the tangents on either side.
+      var segments = HostSession.Run("Solve \"Segment Lengths\" C=polyline(0,0,0;1,0,0;1,5,0;3,5,0)");
+      Assert.Contains("Shortest Length (Sl) {0}: 1 item(s)\n  1\n", segments);
+      Assert.Contains("Longest Length (Ll) {0}: 1 item(s)\n  5\nLongest Domain (Ld) {0}: 1 item(s)\n  1 To 2\n", segments);
+      // A line gives its own plane: left of it is -1, right +1.
+      Assert.Contains("Side (S) {0}: 1 item(s)\n  -1\n", HostSession.Run("Solve \"Curve Side\" C=line(0,0,0;10,0,0) P=5,3,0"));
+      Assert.Contains("Side (S) {0}: 1 item(s)\n  1\n", HostSession.Run("Solve \"Curve Side\" C=line(0,0,0;10,0,0) P=5,-3,0"));
+    }
+
+    [Fact]
     public void SplinesAreKernelWorkAndAnswerNoCurve()
     {
       var run = HostSession.Run("Solve Interpolate \"V=0,0,0;1,1,0;2,0,0\"");

@@ -59,8 +59,8 @@ namespace Tests.Triangulation
       // From 20 points on the cells are cut along the Delaunay neighbours: a 5x5 grid gives unit squares.
       var grid = string.Join(";", Enumerable.Range(0, 25).Select(i => $"{i % 5},{i / 5},0"));
       Assert.Contains("\n  PolylineCurve 1.5,1.5,0 2.5,1.5,0 2.5,2.5,0 1.5,2.5,0 1.5,1.5,0\n", HostSession.Run($"Solve Voronoi \"P={grid}\""));
-      // A radius rounds each of the four corners of every cell: four arcs and four sides.
-      Assert.Contains("PolyCurve of 8 segments -1,-0.5,0 to -1,-0.5,0", HostSession.Run("Solve Voronoi \"P=0,0,0;2,0,0;2,2,0;0,2,0\" R=0.5 \"B=rectangle(-1,-1,0;3,3,0)\""));
+      // A radius limits each cell to that distance from its point: four sides cut short, joined by four arcs.
+      Assert.Contains("PolyCurve of 8 segments -0.66332495807108,-1,0 to -0.66332495807108,-1,0", HostSession.Run("Solve Voronoi \"P=0,0,0;2,0,0;2,2,0;0,2,0\" R=1.2 \"B=rectangle(-1,-1,0;3,3,0)\""));
       var duplicate = HostSession.Run("Solve Voronoi \"P=0,0,0;2,0,0;2,0,0\" \"Pl=plane(0,0,0)\"");
       Assert.Contains("Cells (C) {0}: 3 item(s)\n  PolylineCurve -2,2,0 -2,-2,0 1,-2,0 1,2,0 -2,2,0\n  PolylineCurve 4,-2,0 4,2,0 1,2,0 1,-2,0 4,-2,0\n  <null>\n", duplicate);
       Assert.Contains("Warning: 1 duplicate points were found. They will be ignored during the solution.", duplicate);

@@ -62,10 +62,12 @@ namespace Rhino.Geometry
       return Arc.IsValid;
     }
 
-    /// <summary>Moves the start, middle and end points (right for moves, turns and uniform scales).</summary>
+    /// <summary>Moves the centre and the circle's points at angles 0 and a quarter turn (right for moves, turns, mirrors and uniform scales; a whole circle too).</summary>
     public override bool Transform(Transform xform)
     {
-      Arc = new Arc(xform * Arc.StartPoint, xform * Arc.MidPoint, xform * Arc.EndPoint);
+      var centre = xform * Arc.Center;
+      var start = xform * Arc.StartPoint;
+      Arc = new Arc(new Circle(new Plane(centre, start - centre, xform * Arc.PointAt(Math.PI / 2) - centre), start.DistanceTo(centre)), Arc.Angle);
       return Arc.IsValid;
     }
   }

@@ -149,9 +149,9 @@ namespace Rhino.Geometry
     }
 
     /// <summary>
-    /// An arc's own plane; for a polyline the plane through its points (normal by Newell's sum, so a closed one
-    /// keeps its winding) when every point lies within tolerance of it; false on a line, points on one line and
-    /// other curves.
+    /// An arc's own plane; for a line (or points on one line) the plane through it nearest to world XY (world X
+    /// where it is vertical); for a polyline the plane through its points (normal by Newell's sum, so a closed one
+    /// keeps its winding) when every point lies within tolerance of it; false on other curves.
     /// </summary>
     public bool TryGetPlane(out Plane plane, double tolerance)
     {
@@ -160,6 +160,15 @@ namespace Rhino.Geometry
       {
         plane = arc.Arc.Plane;
         return arc.Arc.IsValid;
+      }
+      var along = PointAtEnd - PointAtStart;
+      if (along.Length > RhinoMath.ZeroTolerance && IsLinear(RhinoMath.ZeroTolerance))
+      {
+        var across = Vector3d.CrossProduct(Vector3d.ZAxis, along);
+        if (across.Length <= RhinoMath.ZeroTolerance * along.Length)
+          across = Vector3d.CrossProduct(Vector3d.XAxis, along);
+        plane = new Plane(PointAtStart, along, across);
+        return true;
       }
       if (!TryGetPolyline(out var points) || points.Count < 3)
         return false;
@@ -294,7 +303,8 @@ namespace Rhino.Geometry
     /// <summary>The point (as a vector) and its first derivativeCount derivatives; null where the stand-in has no closed form.</summary>
     public virtual Vector3d[] DerivativeAt(double t, int derivativeCount) => null;
 
-    public Vector3d[] DerivativeAt(double t, int derivativeCount, CurveEvaluationSide side) => DerivativeAt(t, derivativeCount);
+    /// <summary>As DerivativeAt; at a kink the side tells which piece the derivatives are taken from.</summary>
+    public virtual Vector3d[] DerivativeAt(double t, int derivativeCount, CurveEvaluationSide side) => DerivativeAt(t, derivativeCount);
 
     /// <summary>The curvature vector (towards the centre, length 1/radius) from the first two derivatives; unset where they can't be found.</summary>
     public Vector3d CurvatureAt(double t)
@@ -363,6 +373,8 @@ namespace Rhino.Geometry
             if (a[a.Count - 1].DistanceTo(b[0]) <= joinTolerance) { }
             else if (!preserveDirection && a[a.Count - 1].DistanceTo(b[b.Count - 1]) <= joinTolerance)
               flip = true;
+            else if (!preserveDirection && a[0].DistanceTo(b[0]) <= joinTolerance)
+              a.Reverse();
             else
               continue;
             if (flip)

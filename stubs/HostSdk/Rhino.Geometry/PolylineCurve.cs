@@ -127,7 +127,7 @@ namespace Rhino.Geometry
 
     public override int Degree => 1;
 
-    /// <summary>Segment i spans [i, i + 1]: the first derivative is the segment itself (the one ending at t at an inner vertex).</summary>
+    /// <summary>Segment i spans [i, i + 1]: the first derivative is the segment itself (at an inner vertex the one starting there).</summary>
     public override Vector3d[] DerivativeAt(double t, int derivativeCount)
     {
       if (m_points.Count < 2)
@@ -137,6 +137,15 @@ namespace Rhino.Geometry
       d[0] = new Vector3d(PointAt(t));
       if (derivativeCount > 0)
         d[1] = m_points[i + 1] - m_points[i];
+      return d;
+    }
+
+    /// <summary>Below an inner vertex the derivatives are the segment's that ends there.</summary>
+    public override Vector3d[] DerivativeAt(double t, int derivativeCount, CurveEvaluationSide side)
+    {
+      var d = DerivativeAt(t, derivativeCount);
+      if (d != null && derivativeCount > 0 && side == CurveEvaluationSide.Below && t > 0 && t < m_points.SegmentCount && t == Math.Floor(t))
+        d[1] = m_points[(int)t] - m_points[(int)t - 1];
       return d;
     }
 

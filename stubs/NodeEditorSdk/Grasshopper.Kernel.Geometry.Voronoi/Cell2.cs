@@ -53,49 +53,46 @@ namespace Grasshopper.Kernel.Geometry.Voronoi
     }
 
     /// <summary>
-    /// The outline with every corner rounded by an arc of the radius (smaller where the sides are too
-    /// short to hold it), closed, in the plane z = 0; null when the cell has fewer than three corners.
+    /// The cell limited to its radius: the parts of the outline within radius of the site, joined by arcs of the
+    /// circle of that radius round the site where the outline lies further out (the whole circle where all of it
+    /// does); closed, in the plane z = 0; null when the cell has fewer than three corners.
     /// </summary>
     public PolyCurve ToPolyCurve(double radius)
     {
-      if (C.Count < 3)
+      if (C.Count < 3 || !(radius > 0))
         return null;
-      int n = C.Count;
-      var starts = new Point3d[n];
-      var ends = new Point3d[n];
-      var arcs = new Arc?[n];
-      for (int i = 0; i < n; i++)
+      var centre = new Point3d(M.x, M.y, 0);
+      var pieces = new List<Line>();
+      for (int i = 0; i < C.Count; i++)
       {
-        var p = new Point3d(C[i].x, C[i].y, 0);
-        var a = new Point3d(C[(i + n - 1) % n].x, C[(i + n - 1) % n].y, 0);
-        var b = new Point3d(C[(i + 1) % n].x, C[(i + 1) % n].y, 0);
-        Vector3d u = a - p, w = b - p;
-        double lu = u.Length, lw = w.Length;
-        starts[i] = ends[i] = p;
-        if (radius <= 0 || lu == 0 || lw == 0)
+        // |a + s d - centre|^2 = radius^2: the side's part inside the circle is s in [s0, s1] within [0, 1].
+        var a = new Point3d(C[i].x, C[i].y, 0);
+        var d = new Point3d(C[(i + 1) % C.Count].x, C[(i + 1) % C.Count].y, 0) - a;
+        var f = a - centre;
+        double qa = d * d, qb = 2 * (f * d), qc = f * f - radius * radius;
+        var disc = qb * qb - 4 * qa * qc;
+        if (qa == 0 || disc <= 0)
           continue;
-        u /= lu;
-        w /= lw;
-        double half = 0.5 * Math.Acos(Math.Max(-1.0, Math.Min(1.0, u * w)));
-        if (half <= 0 || half >= 0.5 * Math.PI - 1e-12)
-          continue;
-        // The arc touches both sides at distance d from the corner; no more than half of either side.
-        double d = Math.Min(radius / Math.Tan(half), 0.5 * Math.Min(lu, lw));
-        double r = d * Math.Tan(half);
-        var bisector = u + w;
-        bisector.Unitize();
-        starts[i] = p + u * d;
-        ends[i] = p + w * d;
-        arcs[i] = new Arc(starts[i], p + bisector * (r / Math.Sin(half) - r), ends[i]);
+        double s0 = Math.Max(0, (-qb - Math.Sqrt(disc)) / (2 * qa)), s1 = Math.Min(1, (-qb + Math.Sqrt(disc)) / (2 * qa));
+        if (s1 > s0)
+          pieces.Add(new Line(a + d * s0, a + d * s1));
       }
+      var turn = Enumerable.Range(0, C.Count).Sum(i => C[i].x * C[(i + 1) % C.Count].y - C[(i + 1) % C.Count].x * C[i].y) < 0 ? -1 : 1;
       var rc = new PolyCurve();
-      for (int i = 0; i < n; i++)
+      if (pieces.Count == 0)
+        rc.Append(new ArcCurve(new Circle(centre, radius)));
+      for (int i = 0; i < pieces.Count; i++)
       {
-        if (arcs[i].HasValue && arcs[i].Value.IsValid)
-          rc.Append(new ArcCurve(arcs[i].Value));
-        int j = (i + 1) % n;
-        if (ends[i].DistanceTo(starts[j]) > 0)
-          rc.Append(new LineCurve(ends[i], starts[j]));
+        rc.Append(pieces[i]);
+        Point3d from = pieces[i].To, to = pieces[(i + 1) % pieces.Count].From;
+        if (from.DistanceTo(to) <= Rhino.RhinoMath.ZeroTolerance * radius)
+          continue;
+        // Round the site the way the outline runs.
+        double a0 = Math.Atan2(from.Y - centre.Y, from.X - centre.X), sweep = Math.Atan2(to.Y - centre.Y, to.X - centre.X) - a0;
+        if (sweep * turn <= 0)
+          sweep += turn * 2 * Math.PI;
+        var mid = a0 + 0.5 * sweep;
+        rc.Append(new Arc(from, centre + new Vector3d(radius * Math.Cos(mid), radius * Math.Sin(mid), 0), to));
       }
       return rc;
     }
