@@ -26,6 +26,8 @@ using Grasshopper.GUI.Script;
 using GUI.Script.Cs;
 using GH_ScriptEditor = GUI.Script.Cs.GH_ScriptEditor;
 using GH_CodeBlocks = GUI.Script.Cs.GH_CodeBlocks;
+using GH_ScriptLanguage = GUI.Script.Cs.GH_ScriptLanguage;
+using GH_CustomReference = GUI.Script.Cs.GH_CustomReference;
 
 using Rhino.Runtime;
 

@@ -4,7 +4,7 @@ using Rhino.Geometry;
 
 namespace Rhino.Collections
 {
-  public class Point3dList : List<Point3d>
+  public class Point3dList : RhinoList<Point3d>
   {
     public Point3dList() { }
 

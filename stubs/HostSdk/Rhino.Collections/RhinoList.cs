@@ -5,5 +5,10 @@ namespace Rhino.Collections
 {
   public class RhinoList<T> : List<T>
   {
+    public RhinoList() { }
+
+    public RhinoList(IEnumerable<T> collection) : base(collection) { }
+
+    public RhinoList(int initialCapacity) : base(initialCapacity) { }
   }
 }

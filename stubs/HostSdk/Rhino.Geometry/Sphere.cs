@@ -6,7 +6,25 @@ namespace Rhino.Geometry
     public Point3d Center;
     public double Radius;
 
-    public Sphere(Point3d center, double radius) { Center = center; Radius = radius; }
+    Plane m_axes;
+
+    public Sphere(Point3d center, double radius) { Center = center; Radius = radius; m_axes = Plane.WorldXY; }
+
+    /// <summary>The plane through the centre that holds the equator (world XY axes unless set).</summary>
+    public Plane EquitorialPlane
+    {
+      get
+      {
+        var plane = m_axes.IsValid ? m_axes : Plane.WorldXY;
+        plane.Origin = Center;
+        return plane;
+      }
+      set
+      {
+        m_axes = value;
+        Center = value.Origin;
+      }
+    }
 
     public bool IsValid => Center.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0;
 

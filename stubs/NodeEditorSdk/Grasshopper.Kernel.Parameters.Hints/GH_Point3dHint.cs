@@ -12,7 +12,8 @@ namespace Grasshopper.Kernel.Parameters.Hints
 
     public bool Cast(object data, out object target)
     {
-      if (GH_Convert.ToPoint3d(data, out Point3d value, GH_Conversion.Both)) { target = value; return true; }
+      var value = Point3d.Unset;
+      if (GH_Convert.ToPoint3d(data, ref value, GH_Conversion.Both)) { target = value; return true; }
       target = null;
       return false;
     }

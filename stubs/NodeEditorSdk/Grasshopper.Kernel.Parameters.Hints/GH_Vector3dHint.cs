@@ -12,7 +12,8 @@ namespace Grasshopper.Kernel.Parameters.Hints
 
     public bool Cast(object data, out object target)
     {
-      if (GH_Convert.ToVector3d(data, out Vector3d value, GH_Conversion.Both)) { target = value; return true; }
+      var value = Vector3d.Zero;
+      if (GH_Convert.ToVector3d(data, ref value, GH_Conversion.Both)) { target = value; return true; }
       target = null;
       return false;
     }

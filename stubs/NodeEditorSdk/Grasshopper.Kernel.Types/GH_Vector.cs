@@ -40,7 +40,8 @@ namespace Grasshopper.Kernel.Types
 
     public override bool CastFrom(object source)
     {
-      if (!GH_Convert.ToVector3d(source, out var value, GH_Conversion.Both))
+      var value = m_value;
+      if (!GH_Convert.ToVector3d(source, ref value, GH_Conversion.Both))
         return false;
       m_value = value;
       return true;

@@ -89,9 +89,8 @@ namespace Grasshopper.Kernel
     /// <summary>Parses "x,y,z" (or "x,y"), optionally in braces or parentheses.</summary>
     static bool ParseTriple(string text, out Point3d point) => Point3d.TryParse(text.Trim().Trim('{', '}', '(', ')', '[', ']').Replace(" ", ""), out point);
 
-    public static bool ToPoint3d(object data, out Point3d target, GH_Conversion conversion)
+    public static bool ToPoint3d(object data, ref Point3d target, GH_Conversion conversion)
     {
-      target = Point3d.Unset;
       data = Unwrap(data);
       switch (data)
       {
@@ -105,9 +104,8 @@ namespace Grasshopper.Kernel
       return false;
     }
 
-    public static bool ToVector3d(object data, out Vector3d target, GH_Conversion conversion)
+    public static bool ToVector3d(object data, ref Vector3d target, GH_Conversion conversion)
     {
-      target = Vector3d.Zero;
       data = Unwrap(data);
       switch (data)
       {
@@ -240,6 +238,18 @@ namespace Grasshopper.Kernel
       if (data is Brep b && Primary(conversion))
       {
         target = b;
+        return true;
+      }
+      return false;
+    }
+
+    /// <summary>Surfaces are the kernel's (the stand-in makes none): only a surface already given converts.</summary>
+    public static bool ToSurface(object data, ref Surface target, GH_Conversion conversion)
+    {
+      data = Unwrap(data);
+      if (data is Surface s && Primary(conversion))
+      {
+        target = s;
         return true;
       }
       return false;

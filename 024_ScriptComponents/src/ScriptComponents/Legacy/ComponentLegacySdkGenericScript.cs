@@ -19,6 +19,7 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI.Script;
 
 namespace ScriptComponents.Legacy

@@ -1,0 +1,7 @@
+// Stand-in for the host SDK's legacy wrapper interface: a surface (converted through Rhino.Runtime.Interop).
+namespace MIROZO.OpenNURBS
+{
+  public interface IOnSurface
+  {
+  }
+}
