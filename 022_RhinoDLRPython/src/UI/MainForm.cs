@@ -18,6 +18,7 @@ using Rhino.UI.CodeEditor;
 using RhinoDLR_Python;
 using UI.ViewModels;
 using OpenFileDialog = Eto.Forms.OpenFileDialog;
+using Fonts = Eto.Drawing.Fonts;
 using EditorConfig = Rhino.UI.CodeEditor.EditorConfig;
 
 namespace UI

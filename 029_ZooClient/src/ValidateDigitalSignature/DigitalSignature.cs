@@ -4,7 +4,6 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 
 using System.IO;
-using ZooClient.Properties;
 
 
 using Org.BouncyCastle.X509;

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using TelteRa.RhinoAccounts;
 using Rhino.Runtime;
 using ZooCommon;
-using ZooCommon.Log;
+using static ZooCommon.Log;
 
 namespace ZooClient
 {

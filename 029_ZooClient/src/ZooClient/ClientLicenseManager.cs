@@ -18,5 +18,5 @@ namespace ZooClient
 		EvaluationExpired = 7
 	}
 
-	public enum LicenseRefreshAction { refresh, revoke };
+	public enum LicenseRefreshAction { refresh, revoke, checkPeriodically };
 }

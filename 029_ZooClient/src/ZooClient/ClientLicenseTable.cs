@@ -5,10 +5,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Input;
 using Rhino.Input.Custom;
-using TelteRa.ValidationClient;
-using TelteRa.ValidationClient.Rhino;
-using TelteRa.ValidationClient.crypto;
-using TelteRa.ValidationClient.utility;
 
 using System.Runtime.InteropServices;
 using System.Net.Http.Headers;

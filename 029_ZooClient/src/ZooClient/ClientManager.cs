@@ -34,6 +34,9 @@ using Dialogs = ValidationClient.UI.Dialogs;
 using Localization = Rhino.UI.Localization;
 using Notification = Rhino.Runtime.Notifications.Notification;
 using Timer = System.Timers.Timer;
+using ProgressState = TelteRa.CloudZoo.ProgressState;
+using LicenseCapabilities = Rhino.PlugIns.LicenseCapabilities;
+using RhinoAccountsGroup = TelteRa.RhinoAccounts.OpenIDConnectToken.RhinoAccountsGroup;
 
 namespace ZooClient
 {
@@ -63,7 +66,7 @@ namespace ZooClient
       m_culture_info = new ZooCultureInfo();
       try
       {
-        m_culture_info.SetCulture(ApplicationSettings.AppearanceSettings.LanguageIdentifier);
+        m_culture_info.SetCulture(Rhino.ApplicationSettings.AppearanceSettings.LanguageIdentifier);
       }
       catch
       {
@@ -95,7 +98,7 @@ namespace ZooClient
       }
 
       string folder = ZooClientSettings.LicenseFolder();
-      var productId = ZooClient.RhinoBuildConstants.LICENSE_GUID_THIS_VERSION;
+      var productId = RhinoBuildConstants.LICENSE_GUID_THIS_VERSION;
       m_cloud_zoo_manager = new CloudZooManager(Path.Combine(folder, "cloudzoo.json"), cloudZooVersion, useLocalhost, new[] { productId }, preLoginToken, !Settings.GetBool("CloudZooPlainText", false));
       m_cloud_zoo_callbacks = new System.Collections.Concurrent.ConcurrentDictionary<System.Guid, Rhino.PlugIns.OnLeaseChangedDelegate>();
       m_cloud_zoo_manager.OnLeaseChanged += (object sender, OnLeaseChangedArgs e) =>
@@ -185,7 +188,7 @@ namespace ZooClient
       if (HostUtils.RunningOnWindows && !m_rhino_initialized)
         return;
 
-      var build_type = ZooClient.RhinoBuildConstants.LICENSE_GUID_THIS_VERSION;
+      var build_type = RhinoBuildConstants.LICENSE_GUID_THIS_VERSION;
       ZooLicense current_license = m_license_table.FirstOrDefault(c => c.Header.ProductId == build_type);
       if (current_license != null && current_license.IsStandalone() && !string.IsNullOrEmpty(current_license.Data.ValidationCode))
       {
@@ -383,7 +386,7 @@ namespace ZooClient
       if (leaseToken.GroupId != null)
         if (OIDToken.AllGroups.ContainsKey(leaseToken.GroupId))
           groupName = OIDToken.AllGroups[leaseToken.GroupId].Name;
-      return new LicenseLease(leaseToken.ProductId.ToString(), groupName, leaseToken.GroupId, OIDToken.Name, leaseToken.BorrowerId, leaseToken.ProductTitle, leaseToken.ProductVersion, leaseToken.ProductType, leaseToken.Id, leaseToken.Iat ?? 0, leaseToken.Exp ?? 0, leaseToken.RenewableUntil ?? 0);
+      return new LicenseLease(leaseToken.ProductId.ToString(), groupName, leaseToken.GroupId, OIDToken.Name, leaseToken.BorrowerId, leaseToken.ProductTitle, leaseToken.ProductVersion, leaseToken.ProductType, leaseToken.Id, leaseToken.Iat ?? default, leaseToken.Exp ?? default, leaseToken.RenewableUntil ?? default);
     }
 
 

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Rhino;
 using Rhino.DocObjects;
-using Rhino.PersistentSettings;
+using static Rhino.PersistentSettings;
 using Rhino.Runtime;
 using ZooCommon;
 

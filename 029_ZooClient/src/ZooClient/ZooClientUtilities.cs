@@ -10,7 +10,7 @@ using Rhino.PlugIns;
 using Rhino.Runtime;
 using Rhino.UI;
 using ZooCommon;
-using ZooCommon.Log;
+using static ZooCommon.Log;
 using ValidationClient.UI.Models;
 
 namespace ZooClient

@@ -24,6 +24,12 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 
+    static readonly Dictionary<Guid, PersistentSettings> g_settings = new Dictionary<Guid, PersistentSettings>();
+
+    /// <summary>The settings of the plug-in (or of the host, by its id) with that id, kept for the session.</summary>
+    public static PersistentSettings GetPluginSettings(Guid pluginId, bool load) =>
+      Find(pluginId)?.Settings ?? (g_settings.TryGetValue(pluginId, out var settings) ? settings : g_settings[pluginId] = new PersistentSettings());
+
     /// <summary>The plug-in's own settings folder, made when asked: HostData/Plug-ins/&lt;name&gt;/settings beside the host program.</summary>
     public string SettingsDirectory
     {

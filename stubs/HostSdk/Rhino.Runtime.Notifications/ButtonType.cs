@@ -3,6 +3,8 @@ namespace Rhino.Runtime.Notifications
 {
   public enum ButtonType
   {
-    Confirm
+    Confirm,
+    OK = Confirm,
+    Cancel
   }
 }

@@ -20,6 +20,8 @@ namespace Rhino.Runtime
     /// <summary>Reports an exception on the command line.</summary>
     public static void ExceptionReport(System.Exception ex) => RhinoApp.WriteLine($"{ex.GetType().FullName}: {ex.Message}");
 
+    public static void ExceptionReport(string source, System.Exception ex) => RhinoApp.WriteLine($"{source}: {ex.GetType().FullName}: {ex.Message}");
+
     /// <summary>Debug strings go nowhere unless HOST_TRACE is set.</summary>
     public static void DebugString(string msg)
     {
@@ -36,6 +38,12 @@ namespace Rhino.Runtime
     }
 
     public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
+
+    /// <summary>A desktop host, not a server one.</summary>
+    public static bool RunningOnServer => false;
+
+    /// <summary>This computer's serial number: the machine id the system keeps (empty when it keeps none).</summary>
+    public static string ComputerSerialNumber => System.IO.File.Exists("/etc/machine-id") ? System.IO.File.ReadAllText("/etc/machine-id").Trim() : "";
 
     /// <summary>This process is the host.</summary>
     public static bool RunningInRhino => true;

@@ -5,6 +5,7 @@ namespace Rhino.UI
   {
     ApplicationModal = 0,
     SystemModal = 0x1000,
-    TaskModal = 0x2000
+    TaskModal = 0x2000,
+    Modal = ApplicationModal
   }
 }

@@ -9,6 +9,11 @@ namespace Rhino
 
     T Get<T>(string key, T defaultValue) => m_values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
 
+    readonly Dictionary<string, PersistentSettings> m_children = new Dictionary<string, PersistentSettings>();
+
+    /// <summary>The child settings of that name, made when missing.</summary>
+    public PersistentSettings AddChild(string key) => m_children.TryGetValue(key, out var child) ? child : m_children[key] = new PersistentSettings();
+
     public bool GetBool(string key, bool defaultValue) => Get(key, defaultValue);
 
     public void SetBool(string key, bool value) => m_values[key] = value;

@@ -54,6 +54,40 @@ namespace Rhino
 
     public static bool IsClosing => false;
 
+    /// <summary>The host's own product id.</summary>
+    public static Guid CurrentRhinoId { get; } = new Guid("4F3D2A61-7C15-4E0B-9B8A-2D6E51C0A7F3");
+
+    /// <summary>Raised once the host has loaded its parts, before it reads the first command line.</summary>
+    public static event EventHandler Initialized;
+
+    /// <summary>Raised when the host closes (Exit, or the end of input).</summary>
+    public static event EventHandler Closing;
+
+    internal static void OnInitialized() => Initialized?.Invoke(null, EventArgs.Empty);
+
+    internal static void OnClosing() => Closing?.Invoke(null, EventArgs.Empty);
+
+    /// <summary>Asks for the host's licence again; the host program sets it.</summary>
+    internal static Func<bool> RefreshLicense;
+
+    /// <summary>Lets the user choose the host's licence; the host program sets it.</summary>
+    internal static Func<bool> AskForLicense;
+
+    public static bool RefreshRhinoLicense() => RefreshLicense?.Invoke() ?? false;
+
+    public static bool AskUserForRhinoLicense(bool standalone, object parent) => AskForLicense?.Invoke() ?? false;
+
+    /// <summary>This host has no signed-in account of its own.</summary>
+    public static string LoggedInUserName => "";
+
+    /// <summary>No build date: a developer build.</summary>
+    public static DateTime BuildDate => DateTime.MinValue;
+
+    public static int ExeServiceRelease => 0;
+
+    /// <summary>One thread runs everything here: the action runs at once.</summary>
+    public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
+
     /// <summary>False when the administrator's policy value DisableInternetAccess under HKEY_LOCAL_MACHINE\Software\TelteRa is not 0.</summary>
     public static bool IsInternetAccessAllowed => !(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\TelteRa")?.GetValue("DisableInternetAccess") is object value && Convert.ToInt32(value) != 0);
 
@@ -72,6 +106,9 @@ namespace Rhino
 
     /// <summary>Closes the host: runs its Exit command.</summary>
     public static void Exit() => Execute?.Invoke("Exit");
+
+    /// <summary>Closes the host; this host has no unsaved documents to ask about.</summary>
+    public static void Exit(bool allowCancel) => Exit();
 
     /// <summary>There is no message queue to pump here.</summary>
     public static void Wait() { }

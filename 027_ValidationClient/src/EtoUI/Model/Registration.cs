@@ -6,7 +6,7 @@ using System.Net.Mail;
 using System.Reflection;
 using Rhino;
 using Rhino.ApplicationSettings;
-using Rhino.PersistentSettings;
+using static Rhino.PersistentSettings;
 using Rhino.Runtime;
 using Rhino.UI;
 using ValidationClient.UI.Models;
@@ -269,7 +269,7 @@ namespace EtoUI.Model
 
       // With SkipRegistration only the validation and device fields are sent.
       if ( !licenseUiModel.SkipRegistration ) {
-        vals.Add( "locale", ApplicationSettings.AppearanceSettings.LanguageIdentifier.ToString() );
+        vals.Add( "locale", Rhino.ApplicationSettings.AppearanceSettings.LanguageIdentifier.ToString() );
         vals.Add( "name", Name );
         vals.Add( "name_pronounce", PhoneticName );
         vals.Add( "organization", Organization );

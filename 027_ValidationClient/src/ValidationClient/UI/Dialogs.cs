@@ -79,7 +79,7 @@ namespace ValidationClient.UI
           // SelectLicense starts the wizard.
           if (((uiModel.ZooClientParameters.Capabilities & ZooCommon.ZooClientParameters.PlugInCapabilities.Discoverability) == ZooCommon.ZooClientParameters.PlugInCapabilities.Discoverability))
           {
-            if (uiModel.LicenseDiscoveryStatus is ZooCommon.Discovery.LicenseDiscoveryStatus results)
+            if (uiModel.LicenseDiscoveryStatus is LicenseDiscoveryStatus results)
             {
               if (results.Data?.UnassignedLicenseFound ?? false)
               {

@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using Rhino;
 using Rhino.ApplicationSettings;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Runtime;
 using Rhino.UI;
 using System;

@@ -1,7 +1,7 @@
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.UI;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.ViewModels;

@@ -1,6 +1,6 @@
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using System;
 using System.Linq;
 using System.Net.Mail;

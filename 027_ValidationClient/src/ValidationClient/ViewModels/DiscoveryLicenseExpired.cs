@@ -1,9 +1,10 @@
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.PlugIns;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Resources;
 using Rhino.UI;
+using Fonts = Rhino.UI.Fonts;
 using System;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.ViewModels;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.UI;
 
 using Newtonsoft.Json;

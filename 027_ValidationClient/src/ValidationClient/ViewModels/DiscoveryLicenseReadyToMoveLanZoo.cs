@@ -4,9 +4,10 @@ using ValidationClient.Views;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Runtime;
 using Rhino.UI;
+using Fonts = Rhino.UI.Fonts;
 using static Rhino.UI.Localization;
 
 using System.Linq;

@@ -4,9 +4,10 @@ using ValidationClient.Views;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 using Rhino.Runtime;
 using Rhino.UI;
+using Dialogs = Rhino.UI.Dialogs;
 using static Rhino.UI.Localization;
 
 using System;

@@ -13,7 +13,6 @@ using TelteRa.Network;
 using Rhino.PlugIns;
 using Rhino.Resources;
 using Rhino.UI;
-using Rhino.UI.Controls;
 
 namespace ValidationClient.ViewModels
 {

@@ -1,10 +1,9 @@
-using ZooCommon.Discovery;
 using System;
 using System.Linq;
 using Eto.Forms;
 using Eto.Drawing;
 using Rhino.PlugIns;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Resources;
 using Rhino.UI;
 using System.Threading.Tasks;

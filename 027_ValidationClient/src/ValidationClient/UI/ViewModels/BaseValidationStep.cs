@@ -6,10 +6,9 @@ using System;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
-using ValidationClient.Interop.ViewModels;
 using ValidationClient.UI.Models;
 using ValidationClient.ViewModels;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Resources;
 using System.Windows.Input;
 using System.Collections.Generic;
@@ -228,7 +227,7 @@ namespace ValidationClient.UI.ViewModels
           ShowMessageOptions.TopMost;
 
         // Removing requires confirming with OK; any other answer leaves everything unchanged.
-        if (Dialogs.ShowMessage(
+        if (Rhino.UI.Dialogs.ShowMessage(
           null,
           string.Format(Localization.LocalizeString("This will logout and remove your license from '{0}'", 509), HostUtils.DeviceName),
           Localization.LocalizeString("Warning", 510),

@@ -2,11 +2,10 @@ using System;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
-using Rhino.PersistentSettings;
+using static Rhino.PersistentSettings;
 using Rhino.Resources;
 using Rhino.Runtime;
 using Rhino.UI;
-using Rhino.UI.Controls;
 using ValidationClient.UI.Models;
 
 namespace ValidationClient.UI.ViewModels

@@ -3,7 +3,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.PlugIns;
 using Rhino.UI;
-using Rhino.UI.Controls;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.Views;
 using ValidationClient.ViewModels;

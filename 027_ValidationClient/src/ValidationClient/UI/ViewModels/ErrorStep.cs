@@ -3,7 +3,6 @@ using Eto.Forms;
 using Rhino;
 using Rhino.Display;
 using Rhino.UI;
-using Rhino.UI.Controls;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.Views;
 using ValidationClient.ViewModels;

@@ -7,6 +7,7 @@ using Rhino.Runtime;
 using System;
 using ValidationClient.UI.Models;
 using Rhino.UI;
+using Fonts = Rhino.UI.Fonts;
 using Rhino.PlugIns;
 using Rhino.DocObjects;
 

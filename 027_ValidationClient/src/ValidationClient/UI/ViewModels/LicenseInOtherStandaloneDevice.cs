@@ -6,6 +6,7 @@ using Eto.Forms;
 using Rhino.Runtime;
 using ValidationClient.UI.Models;
 using Rhino.UI;
+using Fonts = Rhino.UI.Fonts;
 using Rhino.PlugIns;
 using Rhino.DocObjects;
 

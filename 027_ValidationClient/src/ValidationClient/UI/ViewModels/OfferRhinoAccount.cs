@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Rhino;
 using Rhino.Resources;
 using Rhino.UI;
-using ValidationClient.Properties;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.Views;
 #if SERVER

@@ -1,6 +1,6 @@
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 using Rhino.UI;
 using ValidationClient.UI.Views;
 #if SERVER

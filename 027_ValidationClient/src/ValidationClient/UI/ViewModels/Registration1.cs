@@ -2,7 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 using Rhino.UI;
 using ValidationClient.UI.Views;
 #if SERVER

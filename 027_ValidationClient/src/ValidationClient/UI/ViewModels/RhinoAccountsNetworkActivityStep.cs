@@ -8,7 +8,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using Newtonsoft.Json.Linq;
 using Rhino.UI;
-using Rhino.UI.Controls;
 using ValidationClient;
 using Rhino.Resources;
 using ValidationClient.UI.Models;
@@ -158,11 +157,11 @@ namespace ValidationClient.UI.ViewModels
             new TableLayout {
               Rows = 
               {
-                new TableRow{
+                new TableRow(
                   null,
                   browserDidntOpenButton,
                   null
-                }
+                )
               }
             },
             URLLabel

@@ -1,8 +1,7 @@
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 using Rhino.UI;
-using ValidationClient.Properties;
 using ValidationClient.UI.Views;
 #if SERVER
 using ValidationServer.UI;

@@ -2,9 +2,10 @@ using System.Diagnostics;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 using Rhino.UI;
 using ValidationClient.UI.Views;
+using ValidationClient.Views;
 #if SERVER
 using ValidationServer.UI;
 #else

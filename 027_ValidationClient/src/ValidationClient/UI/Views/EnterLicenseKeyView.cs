@@ -7,7 +7,6 @@ using Eto.Forms;
 using Rhino.UI;
 using Panel = Eto.Forms.Panel;
 using ValidationClient.UI.ViewModels;
-using ValidationClient.UI.Startup;
 using ValidationClient.UI.Models;
 using ValidationClient.Views;
 using Rhino.PlugIns;

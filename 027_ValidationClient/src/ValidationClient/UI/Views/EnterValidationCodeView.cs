@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.UI;
-using ValidationClient.UI.Startup;
 using ValidationClient.UI.ViewModels;
 using ValidationClient.Views;
 

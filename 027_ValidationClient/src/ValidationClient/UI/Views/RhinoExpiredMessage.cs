@@ -5,8 +5,6 @@ using Eto.Forms;
 using Rhino;
 using Rhino.Runtime;
 using Rhino.UI;
-using Rhino.UI.Controls;
-using ValidationClient.Properties;
 using ValidationClient.Views;
 
 namespace ValidationClient.UI.Views

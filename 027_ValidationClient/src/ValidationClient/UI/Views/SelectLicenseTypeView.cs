@@ -2,14 +2,12 @@ using System;
 using Rhino.UI;
 using ValidationClient.UI.ViewModels;
 using Eto.Forms;
-using Rhino.Runtime.InProcess;
-using Sdk;
 using Rhino.PlugIns;
+using LicenseCapabilities = Rhino.PlugIns.LicenseCapabilities;
 using ValidationClient.UI.Models;
 using ZooCommon;
 using Rhino;
 using Eto.Drawing;
-using ValidationClient.Properties;
 using ValidationClient.Views;
 
 namespace ValidationClient.UI.Views

@@ -4,7 +4,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using ValidationClient.UI.Models;
 using Rhino.Resources;
-using ValidationClient.Properties;
 
 namespace ValidationClient.UI.Views
 {

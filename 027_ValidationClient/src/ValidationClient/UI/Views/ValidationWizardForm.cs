@@ -4,6 +4,9 @@ using Rhino.UI;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using TelteRa.RhinoAccounts;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.ViewModels;
 using ValidationClient.ViewModels;
@@ -156,6 +159,23 @@ namespace ValidationClient.UI.Views
     public void Hide()
     {
       Visible = false;
+    }
+
+    public async Task<Uri> LoginAndRunRedirectUriActionAsync(Func<Uri, Tuple<OpenIDConnectToken, OAuth2Token>, CancellationToken, Task<Uri>> redirectUriFn, CancellationToken cancelToken)
+    {
+      if (UiModel.CloudZooLoginAsyncWithRedirect == null)
+        return null;
+      Uri uri = null;
+      await UiModel.CloudZooLoginAsyncWithRedirect(cancelToken, new Progress<Tuple<string, string>>(), async (redirectUri, tokens, token) => uri = await redirectUriFn(redirectUri, tokens, token), true);
+      return uri;
+    }
+
+    public async Task<Uri> LoginAndOpenWebUriAsync(Uri uri, CancellationToken cancelToken, Action<Tuple<string, string>> progress)
+    {
+      if (uri == null || UiModel.CloudZooLoginAsyncWithRedirect == null)
+        return null;
+      await UiModel.CloudZooLoginAsyncWithRedirect(cancelToken, new Progress<Tuple<string, string>>(progress), (redirectUri, tokens, token) => Task.FromResult(uri), false);
+      return uri;
     }
 
     public void Push(BaseValidationStep step)
