@@ -26,6 +26,8 @@ namespace Tests.CurveComponents
         HostSession.Run("Solve Rectangle P=plane(0,0,0) X=interval(0,4) Y=interval(0,2) R=0.5"));
       // The least-squares line, spanning the points' projections.
       Assert.Contains("Line (L) {0}: 1 item(s)\n  0,0,0 to 3,3,0\n", HostSession.Run("Solve \"Fit Line\" \"P=0,0,0;1,1,0;2,2,0;3,3,0\""));
+      // Four or more points: the fitted sphere cut by the fitted plane, here the points' own circle off world XY.
+      Assert.Contains("Radius (R) {0}: 1 item(s)\n  5\n", HostSession.Run("Solve \"Circle Fit\" \"P=1,5,3;1,0,8;1,-5,3;1,0,-2\""));
       Assert.Contains("Warning: Polygon must have at least 3 sides", HostSession.Run("Solve Polygon S=2"));
     }
 
@@ -68,6 +70,8 @@ namespace Tests.CurveComponents
     {
       Assert.Contains("Params (t) {0}: 2 item(s)\n  0.5\n  2.5\nCount (N) {0}: 1 item(s)\n  2\n",
         HostSession.Run($"Solve \"Curve | Line\" C={Square} L=line(2,-1,0;2,5,0)"));
+      Assert.Contains("Points (P) {0}: 2 item(s)\n  5,0,0\n  -5,",
+        HostSession.Run("Solve \"Curve | Line\" C=circle(0,0,0;5) L=line(-10,0,0;10,0,0)"));
     }
 
     [Fact]
@@ -134,8 +138,8 @@ namespace Tests.CurveComponents
       var run = HostSession.Run("Solve \"Multiple Curves\" \"C=line(0,0,0;10,0,0);line(5,-5,0;5,5,0);line(0,2,0;10,2,0)\"");
       Assert.Contains("Points (P) {0}: 2 item(s)\n  5,0,0\n  5,2,0\n", run);
       Assert.Contains("Param A (tA) {0}: 2 item(s)\n  5\n  7\n", run);
-      // A circle against a line is free-form curve work the kernel does: the stand-in finds nothing.
-      Assert.Contains("Points (P): no data", HostSession.Run("Solve \"Curve | Curve\" A=circle(0,0,0;5) B=line(-10,0,0;10,0,0)"));
+      // Two circles in one plane cross where their radical line meets them.
+      Assert.Contains("Points (P) {0}: 2 item(s)\n  3,4,0\n  3,-4,0\n", HostSession.Run("Solve \"Curve | Curve\" A=circle(0,0,0;5) B=circle(6,0,0;5)"));
     }
   }
 }

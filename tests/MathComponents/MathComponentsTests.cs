@@ -126,6 +126,14 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void DateRangeStepsBetweenTwoDatesAndRefusesADateWithATime()
+    {
+      Assert.Contains("Range (R) {0}: 3 item(s)\n  2020-01-01 00:00:00\n  2020-01-03 00:00:00\n  2020-01-05 00:00:00\n",
+        HostSession.Run("Solve \"Date Range\" A=2020-01-01 B=2020-01-05 N=3"));
+      Assert.Contains("Error: Interpolation requires both A and B to represent pure times", HostSession.Run("Solve \"Date Range\" A=2020-01-01 B=10:00"));
+    }
+
+    [Fact]
     public void ColourRgbMakesRedAndClampsAChannelAbove255()
     {
       var output = HostSession.Run("Solve \"Colour RGB\" R=255 G=0 B=0", "Solve \"Colour HSL\" H=0.3333333 S=1 L=0.5", "Solve \"Colour RGB\" R=300 G=0 B=0");

@@ -186,7 +186,7 @@ namespace Tests.Triangulation
       var output = HostSession.Run("Solve \"Sphere Fit\" \"P=1,0,0;-1,0,0;0,1,0;0,-1,0;0,0,1\"");
       Assert.Contains("Radius (R) {0}: 1 item(s)\n  1\n", output);
       Assert.Contains("Sphere (S) {0}: 1 item(s)\n  Sphere surface, centre 0,0,", output);
-      Assert.Contains("Error: Sphere could not be fitted", HostSession.Run("Solve SFit \"P=0,0,0;1,0,0;0,1,0;1,1,0\""));
+      Assert.Contains("Error: Sphere could not be fitted", HostSession.Run("Solve SFit \"P=0,0,0;1,0,0;2,0,0;3,0,0\""));
     }
 
     [Fact]

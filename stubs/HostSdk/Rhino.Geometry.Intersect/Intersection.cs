@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's intersections: only closed forms (a line, polyline or arc against a sphere's
-// surface, lines and polylines against each other, a line against a plane, two planes, a segment against a
+// surface, lines, polylines and arcs against each other, a line against a plane, two planes, a segment against a
 // mesh's faces) are computed; the rest (mesh-mesh intersection…) is the host kernel's work, so it answers as
 // the kernel does when it finds nothing. Its settings are kept in memory.
 using System;
@@ -187,7 +187,7 @@ namespace Rhino.Geometry.Intersect
     }
 
     /// <summary>
-    /// Where two line or polyline curves meet (within tolerance), in order along curveA; null for
+    /// Where two line, polyline or arc curves meet (within tolerance), in order along curveA; null for
     /// other curves (kernel work).
     /// </summary>
     public static CurveIntersections CurveCurve(Curve curveA, Curve curveB, double tolerance, double overlapTolerance)
@@ -195,7 +195,7 @@ namespace Rhino.Geometry.Intersect
       var a = Segments(curveA);
       var b = Segments(curveB);
       if (a == null || b == null)
-        return null;
+        return ArcCurve(curveA, curveB, tolerance);
       var events = new List<IntersectionEvent>();
       for (int i = 0; i < a.Count; i++)
       {
@@ -216,6 +216,86 @@ namespace Rhino.Geometry.Intersect
       }
       events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
       return new CurveIntersections(events);
+    }
+
+    /// <summary>
+    /// Where an arc meets a line, polyline or arc: the points where each piece's line or circle meets the other's
+    /// (the line where two arcs' planes meet stands for the tilted one), kept where both curves come within
+    /// tolerance; null for other curves.
+    /// </summary>
+    static CurveIntersections ArcCurve(Curve curveA, Curve curveB, double tolerance)
+    {
+      List<object> Pieces(Curve curve) => curve is ArcCurve arc && arc.Arc.IsValid ? new List<object> { arc.Arc } : Segments(curve)?.Cast<object>().ToList();
+      var a = Pieces(curveA);
+      var b = Pieces(curveB);
+      if (a == null || b == null)
+        return null;
+      var candidates = new List<Point3d>();
+      foreach (var pa in a)
+        foreach (var pb in b)
+        {
+          if (pa is Arc arcA && pb is Arc arcB)
+          {
+            var d = (arcB.Center - arcA.Center) * arcA.Plane.ZAxis;
+            if (Vector3d.CrossProduct(arcA.Plane.ZAxis, arcB.Plane.ZAxis).Length > RhinoMath.SqrtEpsilon)
+            {
+              if (PlanePlane(arcA.Plane, arcB.Plane, out var meet))
+                candidates.AddRange(LineCircle(meet, arcA, tolerance));
+            }
+            else if (Math.Abs(d) <= tolerance)
+              candidates.AddRange(CircleCircle(arcA, arcB, tolerance));
+          }
+          else if (pa is Arc arc)
+            candidates.AddRange(LineCircle((Line)pb, arc, tolerance));
+          else
+            candidates.AddRange(LineCircle((Line)pa, (Arc)pb, tolerance));
+        }
+      var events = new List<IntersectionEvent>();
+      foreach (var point in candidates)
+      {
+        if (!curveA.ClosestPoint(point, out var ta) || !curveB.ClosestPoint(point, out var tb))
+          continue;
+        Point3d pa = curveA.PointAt(ta), pb = curveB.PointAt(tb);
+        if (pa.DistanceTo(point) > tolerance || pb.DistanceTo(point) > tolerance || events.Exists(e => e.PointA.DistanceTo(pa) <= tolerance))
+          continue;
+        events.Add(new IntersectionEvent { ParameterA = ta, ParameterB = tb, PointA = pa, PointB = pb });
+      }
+      events.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
+      return new CurveIntersections(events);
+    }
+
+    /// <summary>Where the (infinite) line meets the arc's circle: where it crosses the circle's plane, or in the plane its one or two points on the circle.</summary>
+    static IEnumerable<Point3d> LineCircle(Line line, Arc arc, double tolerance)
+    {
+      var n = arc.Plane.ZAxis;
+      var d = line.Direction;
+      if (Math.Abs(d * n) > RhinoMath.SqrtEpsilon * d.Length)
+        return new[] { line.PointAt(((arc.Center - line.From) * n) / (d * n)) };
+      if (d.Length == 0 || Math.Abs((line.From - arc.Center) * n) > tolerance)
+        return new Point3d[0];
+      var foot = line.PointAt(((arc.Center - line.From) * d) / (d * d));
+      var h = foot.DistanceTo(arc.Center);
+      if (h > arc.Radius + tolerance)
+        return new Point3d[0];
+      var half = d * (Math.Sqrt(Math.Max(0, arc.Radius * arc.Radius - h * h)) / d.Length);
+      return half.Length <= tolerance / 2 ? new[] { foot } : new[] { foot - half, foot + half };
+    }
+
+    /// <summary>Where two circles in one plane meet: one or two points, none when they are apart, nested or share their centre.</summary>
+    static IEnumerable<Point3d> CircleCircle(Arc a, Arc b, double tolerance)
+    {
+      var plane = a.Plane;
+      var u = b.Center - a.Center;
+      u -= plane.ZAxis * (u * plane.ZAxis);
+      var distance = u.Length;
+      if (distance <= tolerance || distance > a.Radius + b.Radius + tolerance || distance < Math.Abs(a.Radius - b.Radius) - tolerance)
+        return new Point3d[0];
+      u /= distance;
+      var along = (a.Radius * a.Radius - b.Radius * b.Radius + distance * distance) / (2 * distance);
+      var h = Math.Sqrt(Math.Max(0, a.Radius * a.Radius - along * along));
+      var across = Vector3d.CrossProduct(plane.ZAxis, u);
+      var foot = a.Center + u * along;
+      return h <= tolerance / 2 ? new[] { foot } : new[] { foot + across * h, foot - across * h };
     }
 
     /// <summary>Self-intersections: none for lines and arcs; for polylines, kernel work here (null, as a failed call).</summary>

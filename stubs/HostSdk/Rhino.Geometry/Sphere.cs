@@ -40,7 +40,8 @@ namespace Rhino.Geometry
 
     /// <summary>
     /// The least-squares sphere x² + y² + z² + Dx + Ey + Fz + G = 0 through the points; not valid when fewer
-    /// than four points or points on one plane or line leave it open.
+    /// than four points or points on one line leave it open. Points on one plane leave one direction open: of
+    /// the spheres through their least-squares circle it is the smallest.
     /// </summary>
     public static Sphere FitSphereToPoints(System.Collections.Generic.IEnumerable<Point3d> points)
     {
@@ -64,30 +65,45 @@ namespace Rhino.Geometry
             a[i, j] += row[i] * row[j];
         scale = System.Math.Max(scale, x * x + y * y + z * z);
       }
+      var solution = new double[4];
+      var rowOf = new[] { -1, -1, -1, -1 };
+      int rank = 0;
       for (int col = 0; col < 4; col++)
       {
-        int pivot = col;
-        for (int r = col + 1; r < 4; r++)
+        int pivot = rank;
+        for (int r = rank + 1; r < 4; r++)
           if (System.Math.Abs(a[r, col]) > System.Math.Abs(a[pivot, col]))
             pivot = r;
         if (System.Math.Abs(a[pivot, col]) <= 1e-12 * System.Math.Max(1.0, scale * scale) * list.Count)
-          return unset;
+          continue;
         for (int j = 0; j < 5; j++)
         {
-          var t = a[col, j]; a[col, j] = a[pivot, j]; a[pivot, j] = t;
+          var t = a[rank, j]; a[rank, j] = a[pivot, j]; a[pivot, j] = t;
         }
         for (int r = 0; r < 4; r++)
         {
-          if (r == col)
+          if (r == rank)
             continue;
-          var f = a[r, col] / a[col, col];
+          var f = a[r, col] / a[rank, col];
           for (int j = col; j < 5; j++)
-            a[r, j] -= f * a[col, j];
+            a[r, j] -= f * a[rank, j];
         }
+        rowOf[col] = rank++;
       }
-      double d = a[0, 4] / a[0, 0], e = a[1, 4] / a[1, 1], g = a[2, 4] / a[2, 2], h = a[3, 4] / a[3, 3];
+      if (rank < 3)
+        return unset;
+      for (int col = 0; col < 4; col++)
+        solution[col] = rowOf[col] < 0 ? 0 : a[rowOf[col], 4] / a[rowOf[col], col];
+      double d = solution[0], e = solution[1], g = solution[2], h = solution[3];
       var center = new Point3d(-d / 2, -e / 2, -g / 2);
       var r2 = (d * d + e * e + g * g) / 4 - h;
+      if (rank == 3 && Plane.FitPlaneToPoints(list, out var plane) != PlaneFitResult.Failure)
+      {
+        // Of the spheres through the points' circle, the smallest: centred in their plane.
+        var foot = plane.ClosestPoint(center + (Vector3d)c) - (Vector3d)c;
+        r2 -= center.DistanceTo(foot) * center.DistanceTo(foot);
+        center = foot;
+      }
       if (!(r2 > 0))
         return unset;
       return new Sphere(center + (Vector3d)c, System.Math.Sqrt(r2));

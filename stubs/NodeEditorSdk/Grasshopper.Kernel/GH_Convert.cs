@@ -332,16 +332,12 @@ namespace Grasshopper.Kernel
 
     public static DateTime CreatePureDate(DateTime date) => date.Date;
 
+    /// <summary>The pair's common kind: two pure times, two durations or two dates; Date where a date meets a time or duration.</summary>
     public static GH_TimeKind GetTimeKind(DateTime a, DateTime b)
     {
-      if (a.Ticks < TimeSpan.TicksPerDay && b.Ticks < TimeSpan.TicksPerDay)
-      {
-        if (a.Ticks % 10 == TimeMarker && b.Ticks % 10 == TimeMarker)
-          return GH_TimeKind.Time;
-        if (a.Ticks % 10 == DurationMarker && b.Ticks % 10 == DurationMarker)
-          return GH_TimeKind.Duration;
-      }
-      return GH_TimeKind.Date;
+      GH_TimeKind Kind(DateTime t) => t.Ticks >= TimeSpan.TicksPerDay ? GH_TimeKind.Dates
+        : t.Ticks % 10 == TimeMarker ? GH_TimeKind.Time : t.Ticks % 10 == DurationMarker ? GH_TimeKind.Duration : GH_TimeKind.Dates;
+      return Kind(a) == Kind(b) ? Kind(a) : GH_TimeKind.Date;
     }
 
     public static bool StringToDate(string text, ref DateTime date)
