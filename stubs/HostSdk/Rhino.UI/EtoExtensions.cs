@@ -20,6 +20,19 @@ namespace Rhino.UI
     /// <summary>The same font as an Eto font.</summary>
     public static Eto.Drawing.Font ToEto(this System.Drawing.Font font) => font == null ? null : new Eto.Drawing.Font(font.Name, font.SizeInPoints);
 
+    /// <summary>The same image as an Eto bitmap (handed over as PNG).</summary>
+    public static Eto.Drawing.Bitmap ToEto(this System.Drawing.Bitmap bitmap)
+    {
+      if (bitmap == null)
+        return null;
+      using (var stream = new System.IO.MemoryStream())
+      {
+        bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+        stream.Position = 0;
+        return new Eto.Drawing.Bitmap(stream);
+      }
+    }
+
     public static void RestorePosition(this Window window)
     {
       if (g_positions.TryGetValue(window.GetType().FullName, out var location))
