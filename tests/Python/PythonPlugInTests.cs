@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace Tests.Python
@@ -20,18 +22,33 @@ namespace Tests.Python
     }
 
     [Fact]
-    public void ScriptCommandAddsAPointAndPrintsThroughIronPython()
+    public void ScriptCommandAddsAPointToTheScriptContextsDocumentThroughIronPython()
     {
       var output = HostSession.Run("New", "AddPyPoint", "List");
+      Assert.DoesNotContain("Failed loading the scriptcontext module", output);
       Assert.Contains("interactive: True half of 7: 3.5 objects: 1", output);
       Assert.Contains("0: Point \"\" 1,2,3", output);
+    }
+
+    [Fact]
+    public void ChangedScriptIsReloadedOnTheNextRun()
+    {
+      var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Plug-ins", "PythonPlugins", "pytests", "dev", "ReloadPy_cmd.py");
+      File.WriteAllText(script, "def RunCommand(is_interactive):\n    print('first version')\n    return 0\n");
+      var first = HostSession.Run("ReloadPy");
+      File.WriteAllText(script, "def RunCommand(is_interactive):\n    print('second version')\n    return 0\n");
+      File.SetLastWriteTime(script, DateTime.Now.AddMinutes(1));
+      var second = HostSession.Run("ReloadPy");
+      Assert.Contains("first version", first);
+      Assert.Contains("second version", second);
     }
 
     [Fact]
     public void ScriptWithASyntaxErrorIsReportedAndTheHostGoesOn()
     {
       var output = HostSession.Run("New", "BrokenPy", "Point 4,5,6", "List");
-      Assert.Contains("SyntaxErrorException: invalid syntax", output);
+      Assert.Contains("BrokenPy_cmd.py\", line 1", output);
+      Assert.Contains("SyntaxError: invalid syntax", output);
       Assert.Contains("0: Point \"\" 4,5,6", output);
     }
 

@@ -78,7 +78,7 @@ namespace RhinoDLR_Python
           expression = $"{scriptname}.RunCommand(False)";
         string script = "";
         if (bReload)
-          script += "reload (" + scriptname + ")\n";
+          script += "import clr\nclr.AddReference('IronPython')\nfrom IronPython.Runtime import Importer\nImporter.ReloadModule(" + scriptname + ")\n";
         if (bImport || bReload)
           script += "import " + scriptname;
         object result = m_scriptscope.EvaluateExpression(script, expression);

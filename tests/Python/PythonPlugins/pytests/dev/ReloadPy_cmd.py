@@ -1,0 +1,3 @@
+def RunCommand(is_interactive):
+    print("first version")
+    return 0
