@@ -7,7 +7,7 @@ namespace Grasshopper.Kernel
 {
   public abstract partial class GH_Component
   {
-    public class GH_InputParamManager
+    public class GH_InputParamManager : GH_ParamManager
     {
       readonly GH_Component m_owner;
 
@@ -15,7 +15,7 @@ namespace Grasshopper.Kernel
 
       System.Collections.Generic.List<IGH_Param> List => m_owner.Params.Input;
 
-      public IGH_Param this[int index] => List[index];
+      public override IGH_Param this[int index] => List[index];
 
       /// <summary>Adds a parameter under the given names; its index.</summary>
       public int AddParameter(IGH_Param parameter, string name, string nickname, string description, GH_ParamAccess access)
@@ -126,6 +126,9 @@ namespace Grasshopper.Kernel
       public int AddSubDParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_SubD(), name, nickname, description, access);
 
       public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Geometry(), name, nickname, description, access);
+
+      /// <summary>Hides the input's preview on the canvas (there is none here).</summary>
+      public void HideParameter(int index) { }
 
       int AddDefault(IGH_PersistentParam parameter, string name, string nickname, string description, GH_ParamAccess access, params object[] defaults)
       {
