@@ -41,9 +41,29 @@ namespace EtoHeadless
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
+    /// <summary>Set while no modal dialog of this handler is shown.</summary>
+    readonly System.Threading.ManualResetEventSlim m_closed = new System.Threading.ManualResetEventSlim(true);
+
     protected override object Invoke(MethodInfo method, object[] args)
     {
       var name = method.Name;
+      // The application runs what is handed to its user-interface thread: there is one thread here, so at once.
+      if ((name == "Invoke" || name == "AsyncInvoke") && args.Length == 1 && args[0] is Action action && method.DeclaringType == typeof(Eto.Forms.Application.IHandler))
+      {
+        action();
+        return null;
+      }
+      // A modal dialog stays up while its own code closes it (work it shows the progress of), for two seconds at most;
+      // one the code leaves open is closed then, as a user who does not wait would.
+      if (name == "ShowModal" && typeof(Eto.Forms.Dialog.IHandler).IsAssignableFrom(method.DeclaringType))
+      {
+        m_closed.Reset();
+        m_closed.Wait(TimeSpan.FromSeconds(2));
+        m_closed.Set();
+        return null;
+      }
+      if (name == "Close" && args.Length == 0)
+        m_closed.Set();
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];
@@ -55,6 +75,9 @@ namespace EtoHeadless
       if (name == "get_Enabled")
         return true;
       var type = method.ReturnType;
+      // Every window is on the one screen there is (it has no size).
+      if (type == typeof(Eto.Forms.Screen))
+        return m_values[name.StartsWith("get_") ? name.Substring(4) : name] = new Eto.Forms.Screen();
       return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }
   }

@@ -26,6 +26,7 @@ namespace Host
     {
       Load(Console.Out);
       Run(Console.In, Console.Out);
+      RhinoApp.OnClosing();
       return 0;
     }
 
@@ -49,14 +50,22 @@ namespace Host
       }
       foreach (var assembly in parts)
         LoadPart(assembly);
+      HostLicense.Load(parts.SelectMany(LoadableTypes));
+      RhinoApp.OnInitialized();
     }
 
-    static void LoadPart(Assembly assembly)
+    /// <summary>The types of a part that load here.</summary>
+    static Type[] LoadableTypes(Assembly assembly)
     {
       Type[] types;
       try { types = assembly.GetTypes(); }
       catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-      types = types.Where(Loads).ToArray();
+      return types.Where(Loads).ToArray();
+    }
+
+    static void LoadPart(Assembly assembly)
+    {
+      var types = LoadableTypes(assembly);
       PlugIn plugIn = null;
       foreach (var type in types.Where(t => !t.IsAbstract && typeof(PlugIn).IsAssignableFrom(t)))
       {
