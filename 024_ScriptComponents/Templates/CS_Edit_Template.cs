@@ -1,5 +1,3 @@
-{D3221BB2-BFB4}
-{F1E9C364-7C5C}
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,21 +8,17 @@ using Rhino.Geometry;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Types;
-
+using Grasshopper.Kernel.Types;{F1E9C364-7C5C}
+{D3221BB2-BFB4}
+{290F0A8E-C2E7}
 public class Script_Instance : IGH_ScriptInstance
 {
   private void RunScript({C5D44693-359B})
-  {
-{290F0A8E-C2E7}
+  {{5A4F9E75-052F}
 {661C96CD-DE31}
-{5A4F9E75-052F}
-  }
+  }{A212044D-CBBF}
 
-  // <Custom additional code>
-{A212044D-CBBF}
+  // <Custom additional code> {9B9317FF-34AE}
 {5EFBB44A-673A}
-{9B9317FF-34AE}
-  // </Custom additional code>
+  // </Custom additional code> {D62AA8D4-DA59}
 }
-{D62AA8D4-DA59}

@@ -1,6 +1,9 @@
-/* Serves both C# script components. Roslyn (shown one): lines 1-3 are one comment, it fills the imports below. *{F1E9C364-7C5C}/
+// Serves both C# script components. Only the hidden obsolete one (CodeDom) fills the start of the line after #if false
+// (with its imports or nothing), so only it reads that line's #else and defines OBSOLETE_CODEDOM; the Roslyn one does not.
+#if false
+{F1E9C364-7C5C}#else
 #define OBSOLETE_CODEDOM
-//*/ // CodeDom (hidden obsolete one): line 1 is a closed comment, so it defines OBSOLETE_CODEDOM and skips the Roslyn imports.
+#endif
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +16,9 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
-#if !OBSOLETE_CODEDOM
+#if OBSOLETE_CODEDOM
+{F1E9C364-7C5C}
+#else
 {D3221BB2-BFB4}
 #endif
 

@@ -1026,9 +1026,9 @@ namespace ScriptComponents
 			GH_CodeBlocks blocks = new GH_CodeBlocks();
 			bool editable = true;
 			bool captureUsing = false;
-			// Tags are matched only at the end of a trimmed line. Lines after a Start tag are
-			// read-only until the matching End tag. The Start line itself stays in the preceding
-			// editable run, and the End line opens the next editable run.
+			// Tags are matched only at the end of a trimmed line. GH_CodeBlocks.Add takes a read-only
+			// flag, so lines after a Start tag are editable until the matching End tag. The Start
+			// line itself stays in the preceding read-only run, and the End line opens the next one.
 			for (int i = 0; i < lines.Count; i++)
 			{
 				var thisLine = lines[i].TrimEnd();
