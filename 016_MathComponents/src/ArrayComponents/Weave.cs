@@ -243,7 +243,7 @@ namespace MathComponents.ArrayComponents
             return generic;
         }
 
-        public void ManagerConstructed(GH_VarParamSide side, GH_VariableParameterManager manager)
+        public void ManagerConstructed(GH_VarParamSide side, Grasshopper.GUI.GH_VariableParameterManager manager)
         {
         }
 

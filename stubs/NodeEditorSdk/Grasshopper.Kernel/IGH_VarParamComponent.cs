@@ -7,7 +7,7 @@ namespace Grasshopper.Kernel
     bool IsInputVariable { get; }
     bool IsOutputVariable { get; }
     IGH_Param ConstructVariable(GH_VarParamEventArgs e);
-    void ManagerConstructed(GH_VarParamSide side, GH_VariableParameterManager manager);
+    void ManagerConstructed(GH_VarParamSide side, GUI.GH_VariableParameterManager manager);
     void ParametersModified(GH_VarParamSide side);
   }
 }

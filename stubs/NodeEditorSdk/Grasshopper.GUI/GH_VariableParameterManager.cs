@@ -1,8 +1,8 @@
 // Stand-in for the node editor SDK's legacy variable-parameter manager: keeps the naming scheme of added parameters it is handed.
-namespace Grasshopper.Kernel
+namespace Grasshopper.GUI
 {
   public class GH_VariableParameterManager
   {
-    public IGH_ParamNameConstructor NameConstructor { get; set; }
+    public Kernel.IGH_ParamNameConstructor NameConstructor { get; set; }
   }
 }
