@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Linq;
 
 using Rhino.Geometry;
+using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Rhino.UI;

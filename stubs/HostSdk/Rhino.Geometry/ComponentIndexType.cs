@@ -4,5 +4,7 @@ namespace Rhino.Geometry
   public enum ComponentIndexType
   {
     BrepFace,
+    ExtrusionSurface,
+    ExtrusionProfile,
   }
 }

@@ -18,6 +18,8 @@ namespace GH_IO.Serialization
     bool TryGetString(string name, ref string value);
     bool TryGetBoolean(string name, ref bool value);
     bool TryGetInt32(string name, ref int value);
+    bool TryGetInt64(string name, ref long value);
+    GH_IReader FindChunk(string name, int index);
     string GetString(string name, int index);
     System.Drawing.Point GetDrawingPoint(string name);
     bool ChunkExists(string name);

@@ -8,6 +8,8 @@ namespace GH_IO.Serialization
     void SetString(string name, string value);
     void SetBoolean(string name, bool value);
     void SetInt32(string name, int value);
+    void SetInt64(string name, long value);
+    GH_IWriter CreateChunk(string name, int index);
     void SetDouble(string name, double value);
     void SetSingle(string name, float value);
     void SetDrawingColor(string name, System.Drawing.Color value);

@@ -45,6 +45,8 @@ namespace GH_IO.Serialization
     public bool TryGetString(string name, ref string value) => TryGet(name, ref value);
     public bool TryGetBoolean(string name, ref bool value) => TryGet(name, ref value);
     public bool TryGetInt32(string name, ref int value) => TryGet(name, ref value);
+    public bool TryGetInt64(string name, ref long value) => TryGet(name, ref value);
+    public GH_IReader FindChunk(string name, int index) => m_chunks.TryGetValue(Key(name, index), out var chunk) ? chunk : null;
     public bool ChunkExists(string name) => m_chunks.ContainsKey(name);
     public bool ChunkExists(string name, int index) => m_chunks.ContainsKey(Key(name, index));
     public GH_IReader FindChunk(string name) => m_chunks.TryGetValue(name, out var chunk) ? chunk : null;
@@ -56,6 +58,7 @@ namespace GH_IO.Serialization
     public void SetString(string name, int index, string value) => m_items[Key(name, index)] = value;
     public void SetBoolean(string name, bool value) => m_items[name] = value;
     public void SetInt32(string name, int value) => m_items[name] = value;
+    public void SetInt64(string name, long value) => m_items[name] = value;
     public void SetDouble(string name, double value) => m_items[name] = value;
     public void SetSingle(string name, float value) => m_items[name] = value;
     public void SetDrawingColor(string name, System.Drawing.Color value) => m_items[name] = value;
@@ -68,6 +71,13 @@ namespace GH_IO.Serialization
     {
       var chunk = new GH_LooseChunk(name);
       m_chunks[name] = chunk;
+      return chunk;
+    }
+
+    public GH_IWriter CreateChunk(string name, int index)
+    {
+      var chunk = new GH_LooseChunk(name);
+      m_chunks[Key(name, index)] = chunk;
       return chunk;
     }
   }

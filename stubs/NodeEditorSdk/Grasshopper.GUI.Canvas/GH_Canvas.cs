@@ -18,6 +18,8 @@ namespace Grasshopper.GUI.Canvas
     /// <summary>Alpha (0–255) of details that fade out when zoomed out.</summary>
     public static int ZoomFadeLow { get; set; } = 255;
 
+    public static int ZoomFadeMedium { get; set; } = 255;
+
     public GH_Painter Painter { get; } = new GH_Painter();
 
     public void Invalidate() { }

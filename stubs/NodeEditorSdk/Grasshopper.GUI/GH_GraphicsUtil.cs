@@ -25,6 +25,32 @@ namespace Grasshopper.GUI
       return (int)Math.Round(a + (b - a) * (t - t0) / (t1 - t0));
     }
 
+    /// <summary>Appends the circular arc from start, leaving it along startTangent, to end (a line where they are in line).</summary>
+    public static void AppendArc(PointF start, PointF end, SizeF startTangent, GraphicsPath path)
+    {
+      double tl = Math.Sqrt(startTangent.Width * startTangent.Width + startTangent.Height * startTangent.Height);
+      double tx = startTangent.Width / tl, ty = startTangent.Height / tl, dx = end.X - start.X, dy = end.Y - start.Y;
+      // The centre lies square to the tangent, on the side of the end.
+      double nx = -ty, ny = tx, along = nx * dx + ny * dy;
+      if (along < 0)
+      {
+        nx = -nx; ny = -ny; along = -along;
+      }
+      if (tl == 0 || along <= 1e-6)
+      {
+        path.AddLine(start, end);
+        return;
+      }
+      double r = (dx * dx + dy * dy) / (2 * along), cx = start.X + nx * r, cy = start.Y + ny * r;
+      double a0 = Math.Atan2(start.Y - cy, start.X - cx) * 180 / Math.PI, a1 = Math.Atan2(end.Y - cy, end.X - cx) * 180 / Math.PI;
+      // Angles grow clockwise on screen (y down); the tangent tells which way the arc turns.
+      var clockwise = (start.X - cx) * ty - (start.Y - cy) * tx > 0;
+      var sweep = clockwise ? a1 - a0 : a0 - a1;
+      while (sweep <= 0)
+        sweep += 360;
+      path.AddArc((float)(cx - r), (float)(cy - r), (float)(2 * r), (float)(2 * r), (float)a0, (float)(clockwise ? sweep : -sweep));
+    }
+
     public static PointF BoxClosestPoint(PointF point, RectangleF box)
       => new PointF(Math.Max(box.Left, Math.Min(box.Right, point.X)), Math.Max(box.Top, Math.Min(box.Bottom, point.Y)));
 

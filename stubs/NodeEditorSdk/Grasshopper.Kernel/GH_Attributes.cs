@@ -1,6 +1,7 @@
 // Stand-in for the node editor's attributes base: the owner, its pivot and bounds on the canvas.
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using GH_IO.Serialization;
 using Grasshopper.GUI;
@@ -54,6 +55,20 @@ namespace Grasshopper.Kernel
 
     public virtual bool IsPickRegion(PointF point) => Bounds.Contains(point);
     public virtual bool IsPickRegion(RectangleF box, GH_PickBox method) => method == GH_PickBox.Window ? box.Contains(Bounds) : box.IntersectsWith(Bounds);
+
+    /// <summary>Whether the box picks the shape: holds all of it (window), or also crosses its outline or lies in it (crossing).</summary>
+    protected static bool SolvePathBoxPick(System.Drawing.Drawing2D.GraphicsPath path, RectangleF box, float flatness, GH_PickBox method)
+    {
+      using (var flat = (System.Drawing.Drawing2D.GraphicsPath)path.Clone())
+      {
+        flat.Flatten(null, flatness);
+        var points = flat.PathPoints;
+        if (method == GH_PickBox.Window)
+          return points.All(box.Contains);
+        return points.Any(box.Contains) || flat.IsVisible(box.X, box.Y) || flat.IsVisible(box.Right, box.Bottom)
+          || flat.IsVisible(box.Right, box.Y) || flat.IsVisible(box.X, box.Bottom);
+      }
+    }
 
     public virtual GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
     public virtual GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;

@@ -76,6 +76,9 @@ namespace Grasshopper.Kernel
 
     public IGH_DocumentObject EmitObject(Guid id) => EmitObjectProxy(id)?.CreateInstance();
 
+    /// <summary>The icon of the object with that id; the editor's own objects' icons are not here: blank 24×24.</summary>
+    public System.Drawing.Bitmap EmitObjectIcon(Guid id) => EmitObject(id)?.Icon_24x24 ?? new System.Drawing.Bitmap(24, 24);
+
     /// <summary>The library that holds the component type with this id; null when none does.</summary>
     public GH_AssemblyInfo FindAssemblyByObject(Guid id) => EmitObjectProxy(id)?.Library;
   }

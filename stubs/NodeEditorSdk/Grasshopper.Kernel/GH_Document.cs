@@ -65,6 +65,8 @@ namespace Grasshopper.Kernel
     /// <summary>Names of the undo records made (the stand-in keeps no undo states).</summary>
     public List<string> UndoRecords { get; } = new List<string>();
 
+    public GH_UndoUtil UndoUtil => new GH_UndoUtil(this);
+
     public Expressions.GH_ExpressionParser CreateExpressionParser() => new Expressions.GH_ExpressionParser();
   }
 }

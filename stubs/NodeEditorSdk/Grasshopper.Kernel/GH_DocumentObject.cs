@@ -9,22 +9,10 @@ using Grasshopper.GUI;
 
 namespace Grasshopper.Kernel
 {
-  public abstract class GH_DocumentObject : IGH_DocumentObject
+  public abstract class GH_DocumentObject : GH_InstanceDescription, IGH_DocumentObject
   {
     protected GH_DocumentObject(string name, string nickname, string description, string category, string subCategory)
-    {
-      Name = name;
-      NickName = nickname;
-      Description = description;
-      Category = category;
-      SubCategory = subCategory;
-    }
-
-    public string Name { get; set; }
-    public string NickName { get; set; }
-    public string Description { get; set; }
-    public string Category { get; set; }
-    public string SubCategory { get; set; }
+      : base(name, nickname, description, category, subCategory) { }
 
     public abstract Guid ComponentGuid { get; }
 
@@ -35,7 +23,7 @@ namespace Grasshopper.Kernel
     /// <summary>Further words the editor's search finds the object by.</summary>
     public virtual System.Collections.Generic.IEnumerable<string> Keywords => null;
 
-    protected GH_DocumentObject(GH_InstanceDescription tag)
+    protected GH_DocumentObject(IGH_InstanceDescription tag)
       : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory) { }
 
     protected virtual Bitmap Internal_Icon_24x24 => null;
@@ -179,6 +167,23 @@ namespace Grasshopper.Kernel
     }
 
     public void Menu_AppendObjectName(ToolStripDropDown menu) => Menu_AppendTextItem(menu, NickName, null, null, true);
+
+    /// <summary>Shows or hides a previewing object's preview.</summary>
+    public void Menu_AppendPreviewItem(ToolStripDropDown menu)
+    {
+      if (this is IGH_PreviewObject preview)
+        Menu_AppendItem(menu, "Preview", (s, e) => preview.Hidden = !preview.Hidden, true, !preview.Hidden);
+    }
+
+    /// <summary>Turns an active object on or off (locked).</summary>
+    public void Menu_AppendEnableItem(ToolStripDropDown menu)
+    {
+      if (this is GH_ActiveObject active)
+        Menu_AppendItem(menu, "Enabled", (s, e) => active.Locked = !active.Locked, true, !active.Locked);
+    }
+
+    /// <summary>The object's help; this host shows no help pages.</summary>
+    public void Menu_AppendObjectHelp(ToolStripDropDown menu) => Menu_AppendItem(menu, "Help…", null, false);
 
     public override string ToString() => $"{Name} ({NickName})";
   }

@@ -1,7 +1,7 @@
 // Stand-in for the node editor SDK's object description: name, nickname, description, category, subcategory.
 namespace Grasshopper.Kernel
 {
-  public class GH_InstanceDescription
+  public class GH_InstanceDescription : IGH_InstanceDescription
   {
     public GH_InstanceDescription() { }
 

@@ -8,7 +8,7 @@ namespace Grasshopper.Kernel
 {
   public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param where T : class, IGH_Goo
   {
-    protected readonly GH_Structure<T> m_data = new GH_Structure<T>();
+    protected GH_Structure<T> m_data = new GH_Structure<T>();
 
     protected GH_Param(string name, string nickname, string description, string category, string subcategory, GH_ParamAccess access)
       : base(name, nickname, description, category, subcategory)
@@ -17,9 +17,9 @@ namespace Grasshopper.Kernel
       CreateAttributes();
     }
 
-    protected GH_Param(GH_InstanceDescription tag) : this(tag, GH_ParamAccess.item) { }
+    protected GH_Param(IGH_InstanceDescription tag) : this(tag, GH_ParamAccess.item) { }
 
-    protected GH_Param(GH_InstanceDescription tag, GH_ParamAccess access)
+    protected GH_Param(IGH_InstanceDescription tag, GH_ParamAccess access)
       : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, access) { }
 
     public bool MutableNickName { get; set; } = true;
@@ -68,6 +68,19 @@ namespace Grasshopper.Kernel
         item.DropDownItems.Add(sub);
       }
     }
+
+    /// <summary>The box around the previewable data (this host draws no previews).</summary>
+    protected Rhino.Geometry.BoundingBox Preview_ComputeClippingBox()
+    {
+      var box = Rhino.Geometry.BoundingBox.Empty;
+      foreach (var goo in m_data.AllData(true))
+        box.Union(goo is IGH_PreviewData preview ? preview.ClippingBox : goo is IGH_GeometricGoo geometric ? geometric.Boundingbox : Rhino.Geometry.BoundingBox.Empty);
+      return box;
+    }
+
+    protected void Preview_DrawWires(IGH_PreviewArgs args) { }
+
+    protected void Preview_DrawMeshes(IGH_PreviewArgs args) { }
 
     protected void Menu_AppendDisconnectWires(System.Windows.Forms.ToolStripDropDown menu) =>
       Menu_AppendItem(menu, "Disconnect", (s, e) => Sources.Clear(), SourceCount > 0);

@@ -12,6 +12,9 @@ namespace Grasshopper
 
     public static GH_DocumentServer DocumentServer { get; } = new GH_DocumentServer();
 
+    /// <summary>The editor's bake icon; its icons are not here: blank.</summary>
+    public static System.Drawing.Bitmap BakeIcon24 => new System.Drawing.Bitmap(24, 24);
+
     public static GH_SettingsServer Settings { get; } = new GH_SettingsServer();
 
     /// <summary>The editor window; null until the editor is loaded.</summary>
