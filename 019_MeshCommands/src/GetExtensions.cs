@@ -164,7 +164,8 @@ namespace MeshCommands
       AppendCoplanarOptions(go, add_degeneracy_options);
       if (add_collapse_extremities) AppendSplitBoundaryOptions(go);
     }
-    public static bool AwaitResult(this GetObject go, int minimumCount, Func<int, int, bool> changeCallback = null, int maxAmount = 0)
+    /// <summary>Awaits the objects; true when the prompt ends with at least <paramref name="minimumObjectCount"/> of them picked.</summary>
+    public static bool AwaitResult(this GetObject go, int minimumCount, Func<int, int, bool> changeCallback = null, int maxAmount = 0, int minimumObjectCount = 1)
     {
       GetResult res;
       while (true)
@@ -200,7 +201,7 @@ namespace MeshCommands
           return ClearOptionIndexes(false);
         break;
       }
-      return ClearOptionIndexes(go.Result() == GetResult.Object && go.ObjectCount > 0);
+      return ClearOptionIndexes(go.Result() == GetResult.Object && go.ObjectCount >= minimumObjectCount);
     }
     /// <summary>
     /// The option indexes belong to the getter they were added to; they are cleared when it is done, so

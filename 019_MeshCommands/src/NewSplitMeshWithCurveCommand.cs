@@ -106,7 +106,7 @@ namespace MeshCommands
             // for pulling.
             gm.AppendTeleranceOptions();
 
-            if (!gm.AwaitResult(minimumCount: 1, changeCallback: null, maxAmount: 1))
+            if (!gm.AwaitResult(minimumCount: 1, changeCallback: null, minimumObjectCount: 1))
                 return Result.Cancel;
             // Only the first selected mesh is used even though group selection is on.
             mesh = gm.Object(0)?.Mesh();
@@ -128,8 +128,9 @@ namespace MeshCommands
             gs.SetCommandPrompt(Localization.LocalizeString("Select curve to split:", 20));
             gs.AppendTeleranceOptions();
 
-            // maxAmount 0 lets any number of curves be picked; at least one is needed.
-            if (!gs.AwaitResult(minimumCount: 1, changeCallback: null, maxAmount: 0)) // wait for curve selection
+            // minimumObjectCount 0 means the prompt can finish with no curves, which leaves
+            // pulled_curves empty.
+            if (!gs.AwaitResult(minimumCount: 1, changeCallback: null, minimumObjectCount: 0)) // wait for curve selection
                 return Result.Cancel;
 
             // We aim to be robust against multiple objects select ing for both curves and meshes.

@@ -111,7 +111,9 @@ namespace Tests.MeshCommands
     [Fact]
     public void SplitWithCurveAndPullCurveFindNothingToAdd()
     {
-      var output = Run(TwoMeshes(), new[] { "Line 0,0,0 1,1,0", "NewMeshSplitWithCurve", "0", "1", "2", "TestPullCurveToMesh", "Tolerance=Literal", "0", "2", "List" });
+      // Of several meshes picked, the first is used.
+      var output = Run(TwoMeshes(), new[] { "Line 0,0,0 1,1,0", "NewMeshSplitWithCurve", "0 1", "1", "2", "TestPullCurveToMesh", "Tolerance=Literal", "0", "2", "List" });
+      Assert.DoesNotContain("Pick at most", output);
       Assert.Contains("1 object(s) not accepted.", output);
       Assert.Contains("Select mesh to pull curves to and then use to split: ( Tolerance=Literal ): 0", output);
       Assert.Contains("3 object(s).", output);
