@@ -2,10 +2,10 @@
 
 using System;
 using System.Runtime.InteropServices;
-using Commands.Commands.ShowBlockProperties;
+using static Commands.Commands.ShowBlockProperties;
 using Rhino;
 using Rhino.Runtime.InteropWrappers;
-using Commands.Commands.InsertCommand;
+using static Commands.Commands.InsertCommand;
 using Commands.UI.AnnotationStyles;
 using Rhino.Geometry;
 

@@ -14,7 +14,7 @@ namespace Commands
     namespace EdgeContinuity
     {
 [System.Runtime.InteropServices.Guid("F7CDA9C5-A66C-4AE6-87B5-89C24254E3B3")]
-public class EdgeContinuityPanel : Rhino.UI.Controls.AnalysisDisplayPanel
+public class EdgeContinuityPanel : AnalysisDisplayPanel
 {
   public EdgeContinuityPanel()
     : base(Rhino.Display.VisualAnalysisMode.RhinoEdgeContinuityAlalysisModeId)

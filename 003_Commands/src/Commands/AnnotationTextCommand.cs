@@ -6,6 +6,7 @@ using Rhino.Geometry;
 using Rhino.UI;
 
 using AnnotationsUI;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands
 {

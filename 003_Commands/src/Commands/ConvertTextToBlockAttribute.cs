@@ -10,6 +10,7 @@ using Rhino.Input.Custom;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands
 {

@@ -10,6 +10,7 @@ using Rhino.Commands;
 using Rhino.PlugIns;
 using Rhino.Runtime;
 using Rhino.UI;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands;
 

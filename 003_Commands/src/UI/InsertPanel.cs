@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Commands.ViewModels;
-using Commands.Commands.InsertCommandArguments;
+using static Commands.Commands.InsertCommandArguments;
 using Bind = Eto.Forms.Binding;
 
 namespace Commands.UI

@@ -30,6 +30,8 @@ namespace Rhino.Display
 
     public void DrawLineArrow(Geometry.Line line, System.Drawing.Color color, int thickness, double size) { }
 
+    public void DrawPoint(Geometry.Point3d point) { }
+
     public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color, int thickness) { }
 
     public void DrawMarker(Geometry.Point3d tip, Geometry.Vector3d direction, System.Drawing.Color color, int thickness, double size, double rotation) { }

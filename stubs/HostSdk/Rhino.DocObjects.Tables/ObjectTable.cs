@@ -118,17 +118,18 @@ namespace Rhino.DocObjects.Tables
       return Add(geometry, obj.Attributes);
     }
 
-    readonly HashSet<Guid> m_selected = new HashSet<Guid>();
-
-    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => m_selected.Contains(o.Id));
+    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected);
 
     /// <summary>Selects or deselects the objects with these ids; answers how many changed.</summary>
     public int Select(IEnumerable<Guid> objectIds, bool select)
     {
       var count = 0;
       foreach (var id in objectIds)
-        if (FindId(id) != null && (select ? m_selected.Add(id) : m_selected.Remove(id)))
+      {
+        var obj = FindId(id);
+        if (obj != null && obj.IsSelected != select && obj.Select(select) == 1)
           count++;
+      }
       return count;
     }
 
@@ -137,7 +138,7 @@ namespace Rhino.DocObjects.Tables
 
     public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
 
-    public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
+    public Guid AddBrep(Brep brep, ObjectAttributes attributes = null) => Add(brep, attributes);
     public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
 
     public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
@@ -157,10 +158,45 @@ namespace Rhino.DocObjects.Tables
 
     public bool Delete(ObjRef objref, bool quiet) => Delete(objref.ObjectId, quiet);
 
+    /// <summary>Removes a normal object (not a hidden or locked one).</summary>
+    public bool Delete(RhinoObject obj) => Delete(obj, true, false);
+
     public int Delete(IEnumerable<Guid> ids, bool quiet) => ids.Count(id => Delete(id, quiet));
 
     public IEnumerator<RhinoObject> GetEnumerator() => m_objects.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+    /// <summary>Gives the object a copy of the attributes; false for an object not in the table.</summary>
+    public bool ModifyAttributes(RhinoObject obj, ObjectAttributes newAttributes, bool quiet)
+    {
+      if (obj == null || newAttributes == null || !m_objects.Contains(obj))
+        return false;
+      obj.Attributes = newAttributes.Duplicate();
+      Document.OnModifyAttributes(obj);
+      return true;
+    }
+
+    /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
+    public bool Replace(Guid objectId, Polyline polyline) => polyline != null && polyline.Count >= 2 && Replace(FindId(objectId), new PolylineCurve(polyline));
+
+    bool Replace(RhinoObject obj, GeometryBase geometry)
+    {
+      if (obj == null || geometry == null || !m_objects.Contains(obj))
+        return false;
+      obj.Geometry = geometry;
+      Document.OnReplaceObject();
+      return true;
+    }
+
+    /// <summary>Adds a point object for each point; answers their ids.</summary>
+    public Guid[] AddPoints(IEnumerable<Point3d> points) => points.Select(AddPoint).ToArray();
+
+    public Guid AddPointCloud(IEnumerable<Point3d> points) => Add(new PointCloud(points));
+
+    /// <summary>A SubD only the kernel makes: a null one adds nothing.</summary>
+    public Guid AddSubD(SubD subD) => Add(subD);
+
+    public Guid AddExtrusion(Extrusion extrusion) => Add(extrusion);
   }
 }

@@ -15,5 +15,8 @@ namespace Rhino.DocObjects.Tables
     public RhinoView ActiveView { get; } = new RhinoView();
 
     public void Redraw() { }
+
+    /// <summary>Whether the views redraw; no view draws here, so it is only kept.</summary>
+    public bool RedrawEnabled { get; set; } = true;
   }
 }

@@ -26,5 +26,7 @@ namespace Rhino.DocObjects
     public Display.RhinoView SelectionView() => m_object?.Document?.Views.ActiveView;
 
     public void Dispose() { }
+
+    public Brep Brep() => Geometry() as Brep;
   }
 }

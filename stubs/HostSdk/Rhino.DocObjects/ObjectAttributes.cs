@@ -22,9 +22,33 @@ namespace Rhino.DocObjects
 
     public void Dispose() { }
 
+    System.Collections.Specialized.NameValueCollection m_userStrings = new System.Collections.Specialized.NameValueCollection();
+
+    /// <summary>The value kept under the key, or null.</summary>
+    public string GetUserString(string key) => key == null ? null : m_userStrings[key];
+
+    /// <summary>Keeps the value under the key; a null value removes the key. False for an empty key.</summary>
+    public bool SetUserString(string key, string value)
+    {
+      if (string.IsNullOrEmpty(key))
+        return false;
+      if (value == null)
+        m_userStrings.Remove(key);
+      else
+        m_userStrings[key] = value;
+      return true;
+    }
+
+    /// <summary>A copy of every key and value.</summary>
+    public System.Collections.Specialized.NameValueCollection GetUserStrings() => new System.Collections.Specialized.NameValueCollection(m_userStrings);
+
+    /// <summary>The object's place in the draw order; 0 draws in the default order.</summary>
+    public int DisplayOrder { get; set; }
+
     public ObjectAttributes Duplicate()
     {
       var copy = (ObjectAttributes)MemberwiseClone();
+      copy.m_userStrings = new System.Collections.Specialized.NameValueCollection(m_userStrings);
       copy.UserData = new Custom.UserDataList();
       UserData.CopyTo(copy.UserData);
       return copy;

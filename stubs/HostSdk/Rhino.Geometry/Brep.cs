@@ -25,7 +25,7 @@ namespace Rhino.Geometry
     public static Brep CreateFromSurface(Surface surface) => null;
   
     /// <summary>The box of a brep is the kernel's (the stand-in makes none): empty.</summary>
-    public BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Empty;
+    public override BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Empty;
 
     public Brep DuplicateBrep() => (Brep)Duplicate();
 
@@ -55,5 +55,14 @@ namespace Rhino.Geometry
     public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner) => new Curve[0];
 
     public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance) => null;
+
+    /// <summary>Breps of cylinders and planar booleans are kernel work: null, as the host answers when they fail.</summary>
+    public static Brep CreateFromCylinder(Cylinder cylinder, bool capBottom, bool capTop) => null;
+
+    public static Brep[] CreatePlanarUnion(System.Collections.Generic.IEnumerable<Brep> breps, Plane plane, double tolerance) => null;
+
+    public static Brep[] CreatePlanarIntersection(Brep brep0, Brep brep1, Plane plane, double tolerance) => null;
+
+    public static Brep[] CreatePlanarDifference(Brep brep0, Brep brep1, Plane plane, double tolerance) => null;
   }
 }

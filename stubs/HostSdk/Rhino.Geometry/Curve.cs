@@ -180,7 +180,7 @@ namespace Rhino.Geometry
     }
 
     /// <summary>The box of a line, polyline or arc (an arc's includes its extremes on each axis); empty on other curves.</summary>
-    public BoundingBox GetBoundingBox(bool accurate)
+    public override BoundingBox GetBoundingBox(bool accurate)
     {
       var box = BoundingBox.Empty;
       if (TryGetPolyline(out var points))

@@ -5,6 +5,9 @@ namespace Rhino.Geometry
   {
     public abstract bool Transform(Transform xform);
 
+    /// <summary>The box around the geometry; empty where its extent is the kernel's to find.</summary>
+    public virtual BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Empty;
+
     public virtual DocObjects.ObjectType ObjectType => DocObjects.ObjectType.None;
 
     /// <summary>A copy; geometry made of values copies them, geometry holding lists overrides this.</summary>

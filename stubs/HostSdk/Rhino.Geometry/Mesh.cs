@@ -44,6 +44,78 @@ namespace Rhino.Geometry
 
     public static Mesh CreateFromBox(Box box, int xCount, int yCount, int zCount) => null;
 
+    /// <summary>
+    /// A box of quads from its 8 corners (bottom 0-3, top 4-7, each counter-clockwise): each side split into the
+    /// counts along its edges, the vertices along shared edges welded; null for fewer than 8 corners or a count below 1.
+    /// </summary>
+    public static Mesh CreateFromBox(IEnumerable<Point3d> corners, int xCount, int yCount, int zCount)
+    {
+      var c = corners?.ToArray();
+      if (c == null || c.Length < 8 || xCount < 1 || yCount < 1 || zCount < 1)
+        return null;
+      var mesh = new Mesh();
+      var index = new Dictionary<(int, int, int), int>();
+      var n = new[] { xCount, yCount, zCount };
+      // Trilinear point of lattice cell (i, j, k).
+      Point3d At(int i, int j, int k)
+      {
+        double u = (double)i / xCount, v = (double)j / yCount, w = (double)k / zCount;
+        var bottom = (1 - v) * ((1 - u) * c[0] + u * c[1]) + v * ((1 - u) * c[3] + u * c[2]);
+        var top = (1 - v) * ((1 - u) * c[4] + u * c[5]) + v * ((1 - u) * c[7] + u * c[6]);
+        return (1 - w) * bottom + w * top;
+      }
+      int Vertex(int[] ijk)
+      {
+        var key = (ijk[0], ijk[1], ijk[2]);
+        if (!index.TryGetValue(key, out var vi))
+          index[key] = vi = mesh.Vertices.Add(At(ijk[0], ijk[1], ijk[2]));
+        return vi;
+      }
+      // Each pair of sides across axis a: the other two axes b, c span its grid; faces wind outwards.
+      for (int a = 0; a < 3; a++)
+      {
+        int b = (a + 1) % 3, e = (a + 2) % 3;
+        foreach (var side in new[] { 0, n[a] })
+          for (int i = 0; i < n[b]; i++)
+            for (int j = 0; j < n[e]; j++)
+            {
+              var corner = new int[4];
+              var steps = new[] { (0, 0), (1, 0), (1, 1), (0, 1) };
+              for (int q = 0; q < 4; q++)
+              {
+                var ijk = new int[3];
+                ijk[a] = side;
+                ijk[b] = i + steps[q].Item1;
+                ijk[e] = j + steps[q].Item2;
+                corner[q] = Vertex(ijk);
+              }
+              if (side == 0)
+                mesh.Faces.AddFace(corner[0], corner[3], corner[2], corner[1]);
+              else
+                mesh.Faces.AddFace(corner[0], corner[1], corner[2], corner[3]);
+            }
+      }
+      return mesh;
+    }
+
+    /// <summary>A grid of quads over the plane's x and y intervals, the counts of faces along each.</summary>
+    public static Mesh CreateFromPlane(Plane plane, Interval xInterval, Interval yInterval, int xCount, int yCount)
+    {
+      if (!plane.IsValid || xCount < 1 || yCount < 1 || xInterval.Length == 0 || yInterval.Length == 0)
+        return null;
+      var mesh = new Mesh();
+      for (int j = 0; j <= yCount; j++)
+        for (int i = 0; i <= xCount; i++)
+          mesh.Vertices.Add(plane.PointAt(xInterval.ParameterAt((double)i / xCount), yInterval.ParameterAt((double)j / yCount)));
+      for (int j = 0; j < yCount; j++)
+        for (int i = 0; i < xCount; i++)
+        {
+          var v = j * (xCount + 1) + i;
+          mesh.Faces.AddFace(v, v + 1, v + xCount + 2, v + xCount + 1);
+        }
+      return mesh;
+    }
+
     /// <summary>The SubD's control net as a mesh: its vertices, its triangles and quads (other faces fanned); null without a SubD.</summary>
     public static Mesh CreateFromSubDControlNet(SubD subd)
     {
@@ -111,7 +183,7 @@ namespace Rhino.Geometry
 
     public void Dispose() { }
 
-    public BoundingBox GetBoundingBox(bool accurate)
+    public override BoundingBox GetBoundingBox(bool accurate)
     {
       var box = BoundingBox.Empty;
       foreach (var v in Vertices)
@@ -396,5 +468,10 @@ namespace Rhino.Geometry
     public MeshPoint ClosestMeshPoint(Point3d testPoint, double maximumDistance) => null;
 
     public Vector3d NormalAt(MeshPoint meshPoint) => Vector3d.Unset;
+
+    /// <summary>Meshing cones, tori and spheres is left to the kernel here: null, as the host answers when it fails.</summary>
+    public static Mesh CreateFromCone(Cone cone, int vertical, int around, bool solid, bool quadCaps) => null;
+
+    public static Mesh CreateFromTorus(Torus torus, int vertical, int around) => null;
   }
 }

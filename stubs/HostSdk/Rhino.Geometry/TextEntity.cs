@@ -10,6 +10,13 @@ namespace Rhino.Geometry
 
     public string PlainText { get; set; } = "";
 
+    /// <summary>The text as formatted; this host keeps no formatting, so it is the plain text.</summary>
+    public string RichText
+    {
+      get => PlainText;
+      set => PlainText = value ?? "";
+    }
+
     public Plane Plane { get; set; } = Plane.WorldXY;
 
     public double TextHeight { get; set; } = 1;

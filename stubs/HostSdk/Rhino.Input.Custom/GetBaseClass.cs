@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rhino.UI;
 
 namespace Rhino.Input.Custom
 {
@@ -37,6 +38,15 @@ namespace Rhino.Input.Custom
 
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue) =>
       Add(new CommandLineOption(m_options.Count + 1, englishName) { Double = numberValue });
+
+    public int AddOptionList(LocalizeStringPair optionName, IEnumerable<LocalizeStringPair> listValues, int listCurrentIndex) =>
+      AddOptionList(optionName.English, listValues.Select(v => v.English), listCurrentIndex);
+
+    public int AddOptionToggle(LocalizeStringPair optionName, ref OptionToggle toggleValue) => AddOptionToggle(optionName.English, ref toggleValue);
+
+    public int AddOptionInteger(LocalizeStringPair optionName, ref OptionInteger intValue) => AddOptionInteger(optionName.English, ref intValue);
+
+    public int AddOptionDouble(LocalizeStringPair optionName, ref OptionDouble numberValue) => AddOptionDouble(optionName.English, ref numberValue);
 
     int Add(CommandLineOption option)
     {

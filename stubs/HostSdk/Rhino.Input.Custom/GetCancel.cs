@@ -20,10 +20,14 @@ namespace Rhino.Input.Custom
 
     public IProgress<double> Progress => m_progress;
 
+    /// <summary>Raised on the waiting thread for each task once it has completed, in the order given.</summary>
+    public event EventHandler<TaskCompleteEventArgs> TaskCompleted;
+
     public Commands.Result Wait(Task task, RhinoDoc doc) => WaitAll(new[] { task }, doc);
 
-    public Commands.Result WaitAll(Task[] tasks, RhinoDoc doc)
+    public Commands.Result WaitAll(System.Collections.Generic.IEnumerable<Task> taskList, RhinoDoc doc)
     {
+      var tasks = taskList.ToArray();
       if (!Task.WaitAll(tasks.Where(t => t != null).ToArray(), 2000))
       {
         SetCommandPrompt(ProgressMessage);
@@ -33,6 +37,15 @@ namespace Rhino.Input.Custom
       }
       try { Task.WaitAll(tasks.Where(t => t != null).ToArray()); }
       catch (AggregateException e) when (e.InnerExceptions.All(x => x is OperationCanceledException)) { }
+      var redraw = false;
+      foreach (var task in tasks.Where(t => t != null))
+      {
+        var args = new TaskCompleteEventArgs(task, doc);
+        TaskCompleted?.Invoke(this, args);
+        redraw |= args.Redraw;
+      }
+      if (redraw)
+        doc?.Views.Redraw();
       if (ProgressReporting && m_progress.Reported)
         RhinoApp.WriteLine($"{ProgressMessage} {m_progress.Value:P0}");
       return m_source.IsCancellationRequested ? SetCommandResult(GetResult.Cancel) : SetCommandResult(GetResult.NoResult);

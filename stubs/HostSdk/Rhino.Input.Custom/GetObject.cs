@@ -29,6 +29,9 @@ namespace Rhino.Input.Custom
     public void EnableClearObjectsOnEntry(bool enable) { }
     public void EnablePressEnterWhenDonePrompt(bool enable) { }
 
+    /// <summary>A subclass's own test of each picked object.</summary>
+    public virtual bool CustomGeometryFilter(RhinoObject rhObject, GeometryBase geometry, ComponentIndex componentIndex) => true;
+
     public void SetCustomGeometryFilter(GetObjectGeometryFilter filter) => m_filter = filter;
 
     public void ClearObjects() => m_objects.Clear();
@@ -61,7 +64,7 @@ namespace Rhino.Input.Custom
             RhinoApp.WriteLine($"\"{word}\" is no object number.");
         }
         // Hidden and locked objects can't be picked.
-        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset))).ToList();
+        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset)) && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset)).ToList();
         if (accepted.Count < picked.Count)
           RhinoApp.WriteLine($"{picked.Count - accepted.Count} object(s) not accepted.");
         if (accepted.Count >= Math.Max(minimumNumber, 1) && (maximumNumber <= 0 || accepted.Count <= maximumNumber))

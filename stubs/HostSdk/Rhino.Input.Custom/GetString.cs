@@ -16,5 +16,8 @@ namespace Rhino.Input.Custom
       m_string = answer;
       return SetResult(GetResult.String);
     }
+
+    /// <summary>A string typed on the command line (options answer as options).</summary>
+    public GetResult Get() => GetLiteralString();
   }
 }

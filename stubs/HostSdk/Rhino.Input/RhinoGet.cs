@@ -1,5 +1,6 @@
 // Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
 // the command line.
+using System;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;
@@ -57,6 +58,175 @@ namespace Rhino.Input
     {
       var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultName) ? title : $"{title} <{defaultName}>");
       return string.IsNullOrEmpty(answer) || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase) ? null : answer;
+    }
+      /// <summary>
+    /// Two corners of a rectangle parallel to the world XY plane (at the first corner's height), with XCount and
+    /// YCount options whose values stay at least the given minimums; the corners come counter-clockwise from the first.
+    /// A second corner that makes no rectangle (same x or y) is asked again.
+    /// </summary>
+    public static Result GetRectangleWithCounts(int minimumXCount, ref int xCount, int minimumYCount, ref int yCount, out Geometry.Point3d[] corners)
+    {
+      corners = null;
+      var counts = new[] { new OptionInteger(xCount, minimumXCount, int.MaxValue), new OptionInteger(yCount, minimumYCount, int.MaxValue) };
+      var rc = GetCorner("First corner of rectangle", counts, out var first);
+      if (rc == Result.Success)
+      {
+        while ((rc = GetCorner("Other corner", counts, out var other)) == Result.Success)
+        {
+          if (other.X != first.X && other.Y != first.Y)
+          {
+            corners = new[] { first, new Geometry.Point3d(other.X, first.Y, first.Z), new Geometry.Point3d(other.X, other.Y, first.Z), new Geometry.Point3d(first.X, other.Y, first.Z) };
+            break;
+          }
+          RhinoApp.WriteLine("The corners make no rectangle.");
+        }
+      }
+      xCount = counts[0].CurrentValue;
+      yCount = counts[1].CurrentValue;
+      return rc;
+    }
+
+    /// <summary>A rectangle as GetRectangleWithCounts, then its height (a non-zero number): the box's 8 corners, bottom then top.</summary>
+    public static Result GetBoxWithCounts(int minimumXCount, ref int xCount, int minimumYCount, ref int yCount, int minimumZCount, ref int zCount, out Geometry.Point3d[] corners)
+    {
+      corners = null;
+      var rc = GetRectangleWithCounts(minimumXCount, ref xCount, minimumYCount, ref yCount, out var bottom);
+      if (rc != Result.Success)
+        return rc;
+      var zOption = new OptionInteger(zCount, minimumZCount, int.MaxValue);
+      using (var gn = new GetNumber())
+      {
+        gn.SetCommandPrompt("Height");
+        gn.AddOptionInteger("ZCount", ref zOption);
+        while (true)
+        {
+          var got = gn.Get();
+          if (got == GetResult.Option)
+            continue;
+          if (got != GetResult.Number)
+            return gn.CommandResult();
+          if (gn.Number() != 0)
+            break;
+          RhinoApp.WriteLine("The height must not be zero.");
+        }
+        zCount = zOption.CurrentValue;
+        var up = new Geometry.Vector3d(0, 0, gn.Number());
+        corners = new[] { bottom[0], bottom[1], bottom[2], bottom[3], bottom[0] + up, bottom[1] + up, bottom[2] + up, bottom[3] + up };
+        return Result.Success;
+      }
+    }
+
+    static Result GetCorner(string prompt, OptionInteger[] counts, out Geometry.Point3d corner)
+    {
+      corner = Geometry.Point3d.Unset;
+      using (var gp = new GetPoint())
+      {
+        gp.SetCommandPrompt(prompt);
+        gp.AddOptionInteger("XCount", ref counts[0]);
+        gp.AddOptionInteger("YCount", ref counts[1]);
+        GetResult got;
+        while ((got = gp.Get()) == GetResult.Option) { }
+        if (got != GetResult.Point)
+          return gp.CommandResult();
+        corner = gp.Point();
+        return Result.Success;
+      }
+    }
+
+    /// <summary>A point typed as x,y,z; an empty answer is taken only when acceptNothing.</summary>
+    public static Result GetPoint(string prompt, bool acceptNothing, out Geometry.Point3d point)
+    {
+      point = Geometry.Point3d.Unset;
+      using (var gp = new GetPoint())
+      {
+        gp.SetCommandPrompt(prompt);
+        gp.AcceptNothing(acceptNothing);
+        if (gp.Get() != GetResult.Point)
+          return gp.CommandResult();
+        point = gp.Point();
+        return Result.Success;
+      }
+    }
+
+    /// <summary>Objects picked by their numbers in the host's List.</summary>
+    public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
+    {
+      rhObjects = null;
+      using (var go = new GetObject())
+      {
+        go.SetCommandPrompt(prompt);
+        go.AcceptNothing(acceptNothing);
+        go.GeometryFilter = filter;
+        if (go.GetMultiple(1, 0) != GetResult.Object)
+          return go.CommandResult();
+        rhObjects = go.Objects();
+        return Result.Success;
+      }
+    }
+
+    /// <summary>
+    /// A regular polygon parallel to the world XY plane: its centre (options NumSides and Inscribed), then a corner
+    /// (inscribed) or an edge's midpoint (circumscribed) as a point, or the radius as a number (the first corner or
+    /// midpoint then lies along the world x axis). The polyline is closed: its last point repeats the first.
+    /// </summary>
+    public static Result GetPolygon(ref int numberSides, ref bool inscribed, out Geometry.Polyline polyline)
+    {
+      polyline = null;
+      var sides = new OptionInteger(numberSides, 3, int.MaxValue);
+      var mode = new OptionToggle(inscribed, "Circumscribed", "Inscribed");
+      using (var gp = new GetPoint())
+      {
+        GetResult got;
+        while (true)
+        {
+          gp.SetCommandPrompt(mode.CurrentValue ? "Center of inscribed polygon" : "Center of circumscribed polygon");
+          gp.ClearCommandOptions();
+          gp.AddOptionInteger("NumSides", ref sides);
+          gp.AddOptionToggle("Inscribed", ref mode);
+          if ((got = gp.Get()) != GetResult.Option)
+            break;
+        }
+        numberSides = sides.CurrentValue;
+        inscribed = mode.CurrentValue;
+        if (got != GetResult.Point)
+          return gp.CommandResult();
+        var center = gp.Point();
+        gp.ClearCommandOptions();
+        gp.SetCommandPrompt(inscribed ? "Corner of polygon (or radius)" : "Midpoint of edge (or radius)");
+        gp.AcceptNumber(true, false);
+        Geometry.Vector3d toFirst;
+        while (true)
+        {
+          got = gp.Get();
+          if (got == GetResult.Number && gp.Number() > 0)
+            toFirst = new Geometry.Vector3d(gp.Number(), 0, 0);
+          else if (got == GetResult.Point)
+            toFirst = new Geometry.Vector3d(gp.Point().X - center.X, gp.Point().Y - center.Y, 0);
+          else if (got == GetResult.Number)
+            continue;
+          else
+            return gp.CommandResult();
+          if (toFirst.Length > 0)
+            break;
+          RhinoApp.WriteLine("The polygon's radius must be above zero.");
+        }
+        var n = numberSides;
+        var radius = toFirst.Length;
+        var start = Math.Atan2(toFirst.Y, toFirst.X);
+        if (!inscribed)
+        {
+          // The point given is an edge's midpoint: the corners lie half a step to either side, farther out.
+          radius /= Math.Cos(Math.PI / n);
+          start -= Math.PI / n;
+        }
+        polyline = new Geometry.Polyline();
+        for (int i = 0; i <= n; i++)
+        {
+          var angle = start + 2 * Math.PI * (i % n) / n;
+          polyline.Add(new Geometry.Point3d(center.X + radius * Math.Cos(angle), center.Y + radius * Math.Sin(angle), center.Z));
+        }
+        return Result.Success;
+      }
     }
   }
 }

@@ -20,5 +20,12 @@ namespace Rhino.Runtime
       value = found ? (uint)v : 0;
       return found;
     }
+
+    public bool TryGetRhinoObjects(string name, out DocObjects.RhinoObject[] value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is DocObjects.RhinoObject[];
+      value = found ? (DocObjects.RhinoObject[])v : null;
+      return found;
+    }
   }
 }

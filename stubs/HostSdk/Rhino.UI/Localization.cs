@@ -7,8 +7,8 @@ namespace Rhino.UI
 
     public static string LocalizeString(string english, object assemblyOrObject, int contextId) => english;
 
-    public static string LocalizeCommandOptionName(string english, int contextId) => english;
+    public static LocalizeStringPair LocalizeCommandOptionName(string english, int contextId) => new LocalizeStringPair(english, english);
 
-    public static string LocalizeCommandOptionValue(string english, int contextId) => english;
+    public static LocalizeStringPair LocalizeCommandOptionValue(string english, int contextId) => new LocalizeStringPair(english, english);
   }
 }

@@ -82,5 +82,31 @@ namespace Rhino
         ok &= Execute(line);
       return ok;
     }
+
+    /// <summary>
+    /// The text with each field %&lt;…&gt;% evaluated for the object: UserText("object" or "", key) and UserText("block", key)
+    /// give the object's user string under the key, ObjectName() its name; a field this host cannot evaluate gives ####.
+    /// </summary>
+    public static string ParseTextField(string formula, DocObjects.RhinoObject obj, DocObjects.RhinoObject topParentObject)
+    {
+      if (formula == null)
+        return null;
+      return System.Text.RegularExpressions.Regex.Replace(formula, "%<\\s*(?<name>\\w+)\\s*\\((?<args>[^)]*)\\)\\s*>%", m =>
+      {
+        var args = new System.Collections.Generic.List<string>();
+        foreach (System.Text.RegularExpressions.Match a in System.Text.RegularExpressions.Regex.Matches(m.Groups["args"].Value, "\"([^\"]*)\""))
+          args.Add(a.Groups[1].Value);
+        var owner = topParentObject ?? obj;
+        switch (m.Groups["name"].Value)
+        {
+          case "UserText" when args.Count >= 2 && (args[0] == "" || args[0] == "object" || args[0] == "block"):
+            return owner?.Attributes.GetUserString(args[1]) ?? (args.Count > 3 ? args[3] : "");
+          case "ObjectName":
+            return owner?.Attributes.Name ?? "";
+          default:
+            return "####";
+        }
+      });
+    }
   }
 }

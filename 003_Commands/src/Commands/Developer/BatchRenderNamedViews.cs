@@ -4,6 +4,7 @@ using Rhino.Commands;
 using Rhino.Input.Custom;
 using Rhino.UI;
 using System.IO;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Eto.Forms;
 using System.Text.RegularExpressions;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

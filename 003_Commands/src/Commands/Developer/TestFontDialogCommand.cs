@@ -5,6 +5,7 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

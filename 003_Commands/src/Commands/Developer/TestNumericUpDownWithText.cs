@@ -7,6 +7,7 @@ using Rhino.Commands;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -4,6 +4,7 @@ using Rhino.Commands;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.UI;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -8,6 +8,8 @@ using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
+using Command = Rhino.Commands.Command;
+using Style = Rhino.Commands.Style;
 
 namespace Commands.Commands.Developer
 {

@@ -2,6 +2,7 @@ using Eto.Forms;
 using Rhino.Commands;
 using Rhino.Geometry;
 using System;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

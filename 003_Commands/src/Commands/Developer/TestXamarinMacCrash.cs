@@ -2,6 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Commands;
 using System.Threading.Tasks;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

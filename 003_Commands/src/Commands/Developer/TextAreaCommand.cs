@@ -9,6 +9,7 @@ using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
 using System.Runtime.CompilerServices;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

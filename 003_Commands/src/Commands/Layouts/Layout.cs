@@ -13,6 +13,8 @@ using System.Collections.Specialized;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Linq.Expressions;
+using Command = Rhino.Commands.Command;
+using Font = Eto.Drawing.Font;
 
 namespace Commands.Commands.Layouts
 {

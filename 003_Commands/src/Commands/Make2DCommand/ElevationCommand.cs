@@ -14,6 +14,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Make2DCommand
 {

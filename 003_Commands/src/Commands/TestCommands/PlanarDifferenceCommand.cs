@@ -9,6 +9,7 @@ using Rhino.UI;
 namespace Commands.Commands.TestCommands
 {
 using System;
+using Command = Rhino.Commands.Command;
   public class PlanarDifferenceCommand : Command
   {
     public override string EnglishName => LOC.COMMANDNAME("PlanarDifference");

@@ -10,6 +10,7 @@ using Rhino.Input;
 using Rhino.PlugIns;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.TestCommands
 {

@@ -5,6 +5,7 @@ using Rhino.Commands;
 using Rhino.Runtime;
 using Eto.Forms;
 using Eto.Drawing;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.TestCommands
 {

@@ -8,6 +8,7 @@ using Rhino.Input;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.TestCommands
 {

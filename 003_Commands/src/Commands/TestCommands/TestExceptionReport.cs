@@ -3,6 +3,7 @@ using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Runtime;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.TestCommands
 {

@@ -6,6 +6,7 @@ using Rhino.UI;
 using Eto.Drawing;
 using Eto.Forms;
 using Eto.Serialization.Xaml;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.TestCommands
 {

@@ -1,6 +1,7 @@
 using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.UI.AnnotationStyles
 {

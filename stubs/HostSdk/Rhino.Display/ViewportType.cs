@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's kinds of viewport.
+namespace Rhino.Display
+{
+  public enum ViewportType
+  {
+    StandardModelingViewport,
+    PageViewMainViewport,
+    DetailViewport
+  }
+}

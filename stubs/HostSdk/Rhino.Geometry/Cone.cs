@@ -1,0 +1,26 @@
+// Stand-in for the host SDK's cone: a plane at the apex whose z axis points to the base, a height and a base radius.
+// Its brep is kernel work: null, as the host answers when it fails.
+namespace Rhino.Geometry
+{
+  public struct Cone
+  {
+    public Cone(Plane plane, double height, double radius)
+    {
+      Plane = plane;
+      Height = height;
+      Radius = radius;
+    }
+
+    public static Cone Unset => new Cone(Plane.Unset, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
+
+    public Plane Plane { get; set; }
+
+    public double Height { get; set; }
+
+    public double Radius { get; set; }
+
+    public bool IsValid => Plane.IsValid && Height != 0 && RhinoMath.IsValidDouble(Height) && Radius > 0 && RhinoMath.IsValidDouble(Radius);
+
+    public Brep ToBrep(bool capBottom) => null;
+  }
+}
