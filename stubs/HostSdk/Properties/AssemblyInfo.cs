@@ -2,3 +2,4 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Host")]
 // The host's internal native API (UnsafeNativeMethods) is visible to the parts that call it, as the host makes it.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Commands")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Toolbars")]

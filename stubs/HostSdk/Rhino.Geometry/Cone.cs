@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's cone: a plane at the apex whose z axis points to the base, a height and a base radius.
+// Stand-in for the host SDK's cone value: a plane (apex at the origin, axis along Z), a height and a base radius.
 // Its brep is kernel work: null, as the host answers when it fails.
 namespace Rhino.Geometry
 {
@@ -13,11 +13,11 @@ namespace Rhino.Geometry
 
     public static Cone Unset => new Cone(Plane.Unset, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
-    public Plane Plane { get; set; }
+    public Plane Plane { get; }
 
-    public double Height { get; set; }
+    public double Height { get; }
 
-    public double Radius { get; set; }
+    public double Radius { get; }
 
     public bool IsValid => Plane.IsValid && Height != 0 && RhinoMath.IsValidDouble(Height) && Radius > 0 && RhinoMath.IsValidDouble(Radius);
 

@@ -1,23 +1,20 @@
-// Stand-in for the host SDK's cylinder: a base circle and a height along its plane's z axis.
+// Stand-in for the host SDK's cylinder value: a base circle and two heights along the circle's normal.
 namespace Rhino.Geometry
 {
   public struct Cylinder
   {
+    /// <summary>From the circle's plane up to height.</summary>
     public Cylinder(Circle baseCircle, double height)
     {
-      BasePlane = baseCircle.Plane;
-      Radius = baseCircle.Radius;
-      TotalHeight = height;
+      BaseCircle = baseCircle;
+      Height1 = 0;
+      Height2 = height;
     }
 
-    public static Cylinder Unset => new Cylinder { Radius = RhinoMath.UnsetValue };
+    public Circle BaseCircle { get; }
 
-    public Plane BasePlane { get; set; }
+    public double Height1 { get; set; }
 
-    public double Radius { get; set; }
-
-    public double TotalHeight { get; set; }
-
-    public bool IsValid => BasePlane.IsValid && Radius > 0 && RhinoMath.IsValidDouble(Radius) && TotalHeight != 0;
+    public double Height2 { get; set; }
   }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's torus: a base plane, the radius of its centre circle and of its tube.
+// Stand-in for the host SDK's torus value: a plane (origin at the centre) and its two radii.
 namespace Rhino.Geometry
 {
   public struct Torus
@@ -10,12 +10,10 @@ namespace Rhino.Geometry
       MinorRadius = minorRadius;
     }
 
-    public static Torus Unset => new Torus(Plane.Unset, RhinoMath.UnsetValue, RhinoMath.UnsetValue);
+    public Plane Plane { get; }
 
-    public Plane Plane { get; set; }
+    public double MajorRadius { get; }
 
-    public double MajorRadius { get; set; }
-
-    public double MinorRadius { get; set; }
+    public double MinorRadius { get; }
   }
 }

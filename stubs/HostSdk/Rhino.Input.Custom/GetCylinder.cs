@@ -20,7 +20,7 @@ namespace Rhino.Input.Custom
 
     public Commands.Result Get(out Cylinder cylinder)
     {
-      cylinder = Cylinder.Unset;
+      cylinder = default;
       var rc = AskPoint("Base of cylinder", out var center);
       if (rc != Commands.Result.Success)
         return rc;
@@ -33,7 +33,9 @@ namespace Rhino.Input.Custom
         return rc;
       Height = height;
       var circle = new Circle(BasePlane(center), InDiameterMode ? size / 2 : size);
-      cylinder = BothSidesOption ? new Cylinder(new Circle(BasePlane(center + new Vector3d(0, 0, -height)), circle.Radius), 2 * height) : new Cylinder(circle, height);
+      cylinder = new Cylinder(circle, height);
+      if (BothSidesOption)
+        cylinder.Height1 = -height;
       return Commands.Result.Success;
     }
 

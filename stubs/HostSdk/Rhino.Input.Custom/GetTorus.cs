@@ -19,7 +19,7 @@ namespace Rhino.Input.Custom
 
     public Commands.Result GetMesh(ref int verticalFaces, ref int aroundFaces, out Torus torus)
     {
-      torus = Torus.Unset;
+      torus = default;
       Counts = new[] { new OptionInteger(verticalFaces, VerticalDirectionMinimumCount, int.MaxValue), new OptionInteger(aroundFaces, AroundDirectionMinimumCount, int.MaxValue) };
       var rc = AskPoint("Center of torus", out var center);
       verticalFaces = Counts[0].CurrentValue;

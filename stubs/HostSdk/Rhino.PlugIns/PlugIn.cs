@@ -41,7 +41,9 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in's commands registered with the host.</summary>
     public Commands.Command[] GetCommands() => Commands.Command.Registered.Values.Where(c => c.PlugIn == this).ToArray();
 
-    public Guid Id => GetType().GUID;
+    /// <summary>Its assembly's GUID, as the host takes it: the assembly's Guid attribute, or one made from the assembly's name where it has none.</summary>
+    public Guid Id => Assembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).FirstOrDefault() is System.Runtime.InteropServices.GuidAttribute guid
+      ? new Guid(guid.Value) : new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(Name)));
 
     public string Name => GetType().Assembly.GetName().Name;
 
@@ -58,6 +60,14 @@ namespace Rhino.PlugIns
     }
 
     protected virtual void OnShutdown() { }
+
+    /// <summary>The plug-in adds its pages to the host's options dialog.</summary>
+    protected virtual void OptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) { }
+
+    internal void AddOptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) => OptionsDialogPages(pages);
+
+    /// <summary>Raised when the plug-in's settings are saved; this host keeps settings in memory and saves none.</summary>
+    public event EventHandler<PersistentSettingsSavedEventArgs> SettingsSaved;
 
     public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
 
