@@ -1,4 +1,5 @@
 // Stand-in for the host SDK's assembly: the host program reaches the hooks the real host calls.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Host")]
-// Part 026 calls the host's internal native API (UnsafeNativeMethods).
+// The host's internal native API (UnsafeNativeMethods) is visible to the parts that call it, as the host makes it.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Commands")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Toolbars")]
