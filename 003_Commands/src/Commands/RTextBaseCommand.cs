@@ -49,8 +49,8 @@ namespace Commands.Commands
         // The saved font name falls back to the current style's family name when nothing has been
         // stored yet.
         current_dimstyle.Font = new Rhino.DocObjects.Font(base.Settings.GetString("TextObjectFont", current_dimstyle.Font.FamilyName));
-        string text = base.Settings.GetString("TextObjectString", "Rhino");
-        m_text_object_text = Rhino.Geometry.TextEntity.Create(text, Rhino.Geometry.Plane.WorldXY, current_dimstyle, false, 0, text_rotation_radians);
+        string text_object_string = base.Settings.GetString("TextObjectString", "Rhino");
+        m_text_object_text = Rhino.Geometry.TextEntity.Create(text_object_string, Rhino.Geometry.Plane.WorldXY, current_dimstyle, false, 0, text_rotation_radians);
       }
 
       if (m_text_entity == null)

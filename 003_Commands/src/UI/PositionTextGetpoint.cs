@@ -62,7 +62,7 @@ namespace Commands.UI
 
       // make sure we got the point okay
       var result = CommandResult();
-      if (result == Result.Success)
+      if (result == Rhino.Commands.Result.Success)
       {
         //get the text rotation before transform.
         var r = m_text.TextRotationRadians;

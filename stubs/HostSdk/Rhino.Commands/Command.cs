@@ -26,6 +26,9 @@ namespace Rhino.Commands
 
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
+    /// <summary>Updates what a history record made when its input changed; this host replays no history.</summary>
+    protected virtual bool ReplayHistory(DocObjects.ReplayHistoryData replayData) => false;
+
     internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);
 
     public static bool IsCommand(string name) => Registered.ContainsKey(name);

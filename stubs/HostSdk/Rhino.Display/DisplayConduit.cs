@@ -6,6 +6,9 @@ namespace Rhino.Display
   {
     public bool Enabled { get; set; }
 
+    /// <summary>The space (model or layout page) whose views the conduit draws in.</summary>
+    public DocObjects.ActiveSpace SpaceFilter { get; set; }
+
     protected virtual void CalculateBoundingBox(CalculateBoundingBoxEventArgs e) { }
 
     protected virtual void PreDrawObject(DrawObjectEventArgs e) { }

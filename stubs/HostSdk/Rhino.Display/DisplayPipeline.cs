@@ -20,6 +20,37 @@ namespace Rhino.Display
 
     public void Flush() { }
 
+    /// <summary>The attributes the pipeline draws with.</summary>
+    public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
+
+    readonly System.Collections.Generic.Stack<Geometry.Transform> m_model_transforms = new System.Collections.Generic.Stack<Geometry.Transform>();
+
+    public void PushModelTransform(Geometry.Transform xform) => m_model_transforms.Push(xform);
+
+    public void PopModelTransform()
+    {
+      if (m_model_transforms.Count > 0)
+        m_model_transforms.Pop();
+    }
+
+    public void DrawCurve(Geometry.Curve curve, System.Drawing.Color color) { }
+
+    public void DrawBrepWires(Geometry.Brep brep, System.Drawing.Color color) { }
+
+    public void DrawExtrusionWires(Geometry.Extrusion extrusion, System.Drawing.Color color) { }
+
+    public void DrawDottedLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color) { }
+
+    public void DrawDottedPolyline(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, System.Drawing.Color color, bool close) { }
+
+    public void DrawPoint(Geometry.Point3d point, PointStyle style, int radius, System.Drawing.Color color) { }
+
+    public void DrawAnnotation(Geometry.AnnotationBase annotation, System.Drawing.Color color) { }
+
+    public void DrawAnnotationArrowhead(Geometry.Arrowhead arrowhead, Geometry.Transform xform, System.Drawing.Color color) { }
+
+    public void DrawText(Geometry.TextEntity text, System.Drawing.Color color, Geometry.Transform xform) { }
+
     /// <summary>Viewports draw nothing here.</summary>
     public void DrawLines(System.Collections.Generic.IEnumerable<Geometry.Line> lines, System.Drawing.Color color) { }
 

@@ -93,6 +93,39 @@ namespace Rhino.Display
       return true;
     }
 
+    /// <summary>A model view (this host has no layouts).</summary>
+    public ViewportType ViewportType => ViewportType.StandardModelingViewport;
+
+    /// <summary>Looks at the point from where the camera is, keeping the view's direction and width.</summary>
+    public bool SetCameraTarget(Point3d targetLocation, bool updateCameraLocation)
+    {
+      if (!targetLocation.IsValid)
+        return false;
+      m_target = targetLocation;
+      return true;
+    }
+
+    /// <summary>Shows the box, with a twentieth of the window to spare at each side; false for an empty box.</summary>
+    public bool ZoomBoundingBox(BoundingBox box)
+    {
+      if (!box.IsValid)
+        return false;
+      double u0 = double.MaxValue, v0 = double.MaxValue, u1 = double.MinValue, v1 = double.MinValue;
+      foreach (var p in box.GetCorners())
+      {
+        var d = p - Point3d.Origin;
+        u0 = Math.Min(u0, d * m_x); u1 = Math.Max(u1, d * m_x);
+        v0 = Math.Min(v0, d * m_y); v1 = Math.Max(v1, d * m_y);
+      }
+      var depth = (m_target - Point3d.Origin) * m_z;
+      m_target = Point3d.Origin + (u0 + u1) / 2 * m_x + (v0 + v1) / 2 * m_y + depth * m_z;
+      var aspect = m_size.Width > 0 && m_size.Height > 0 ? (double)m_size.Width / m_size.Height : 1;
+      var width = Math.Max(u1 - u0, (v1 - v0) * aspect);
+      if (width > 0)
+        m_width = width * 1.1;
+      return true;
+    }
+
     /// <summary>World to screen (pixels, y down, depth in z); other pairs are not computed here and give a zero matrix.</summary>
     public Transform GetTransform(CoordinateSystem sourceSystem, CoordinateSystem destinationSystem)
     {

@@ -13,6 +13,11 @@ namespace Rhino.DocObjects.Tables
 
     public int Count => m_layers.Count;
 
+    /// <summary>The layer new objects go on: the first until another is made current.</summary>
+    public int CurrentLayerIndex { get; set; }
+
+    public Layer CurrentLayer => FindIndex(CurrentLayerIndex);
+
     public int Add(Layer layer)
     {
       layer.Index = m_layers.Count;

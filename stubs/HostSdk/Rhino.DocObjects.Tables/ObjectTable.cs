@@ -17,6 +17,8 @@ namespace Rhino.DocObjects.Tables
 
     public int Count => m_objects.Count;
 
+    internal bool Contains(RhinoObject obj) => m_objects.Contains(obj);
+
     /// <summary>Adds an object made from the geometry, with a copy of the attributes.</summary>
     public Guid Add(GeometryBase geometry, ObjectAttributes attributes = null)
     {
@@ -49,6 +51,13 @@ namespace Rhino.DocObjects.Tables
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
       : geometry is Mesh mesh ? new MeshObject(mesh, attributes)
+      : geometry is TextEntity text ? new TextObject(text, attributes)
+      : geometry is Leader leader ? new LeaderObject(leader, attributes)
+      : geometry is LinearDimension linear ? new LinearDimensionObject(linear, attributes)
+      : geometry is AngularDimension angular ? new AngularDimensionObject(angular, attributes)
+      : geometry is RadialDimension radial ? new RadialDimensionObject(radial, attributes)
+      : geometry is OrdinateDimension ordinate ? new OrdinateDimensionObject(ordinate, attributes)
+      : geometry is TextDot dot ? new TextDotObject(dot, attributes)
       : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
@@ -196,6 +205,10 @@ namespace Rhino.DocObjects.Tables
     /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
     public bool Replace(Guid objectId, Polyline polyline) => polyline != null && polyline.Count >= 2 && Replace(FindId(objectId), new PolylineCurve(polyline));
 
+    public bool Replace(Guid objectId, TextEntity text) => Replace(FindId(objectId), text);
+
+    public bool Replace(ObjRef objref, Leader leader) => Replace(objref?.Object(), leader);
+
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))
@@ -214,5 +227,19 @@ namespace Rhino.DocObjects.Tables
     public Guid AddSubD(SubD subD) => Add(subD);
 
     public Guid AddExtrusion(Extrusion extrusion) => Add(extrusion);
+
+    public Guid AddExtrusion(Extrusion extrusion, ObjectAttributes attributes) => Add(extrusion, attributes);
+
+    public Guid AddText(TextEntity text, ObjectAttributes attributes = null) => Add(text, attributes);
+
+    /// <summary>Adds the leader; this host keeps no history, so the record is not kept.</summary>
+    public Guid AddLeader(Leader leader, ObjectAttributes attributes, HistoryRecord history, bool reference) => Add(leader, attributes);
+
+    /// <summary>The objects the filter's modes and types take.</summary>
+    public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) =>
+      FindByFilter(settings).Where(o => (o.ObjectType & settings.ObjectTypeFilter) != 0).ToList();
+
+    /// <summary>The object with that runtime serial number; null when there is none.</summary>
+    public RhinoObject Find(uint runtimeSerialNumber) => m_objects.Find(o => o.RuntimeSerialNumber == runtimeSerialNumber);
   }
 }

@@ -19,6 +19,11 @@ namespace Rhino.DocObjects
 
     public bool Strikeout { get; set; }
 
+    /// <summary>The name of the face's quartet (regular, bold, italic, bold italic): its family.</summary>
+    public string QuartetName => FamilyName;
+
+    public string FamilyPlusFaceName => LogfontName;
+
     /// <summary>The family and style as the operating system's font lists name them.</summary>
     public string LogfontName => FamilyName + (Bold ? " Bold" : "") + (Italic ? " Italic" : "");
 

@@ -12,6 +12,24 @@ namespace Rhino.DocObjects
 
     public ObjRef(Guid id) : this(RhinoDoc.ActiveDoc?.Objects.FindId(id)) { }
 
+    public ObjRef(RhinoDoc doc, Guid id) : this(doc?.Objects.FindId(id)) { }
+
+    /// <summary>Objects are picked whole here (by their numbers), never a part of one.</summary>
+    public ComponentIndex GeometryComponentIndex => ComponentIndex.Unset;
+
+    /// <summary>The curve picked and the parameter of the pick point; picks here have no point, so none.</summary>
+    public Curve CurveParameter(out double parameter)
+    {
+      parameter = RhinoMath.UnsetValue;
+      return null;
+    }
+
+    /// <summary>The block definition the picked object is a part of; objects are picked in the model here, so none.</summary>
+    public InstanceDefinition InstanceDefinitionPart() => null;
+
+    /// <summary>The detail view the object was picked through; views here have no details, so 0.</summary>
+    public uint SelectionViewDetailSerialNumber() => 0;
+
     public Guid ObjectId => m_object?.Id ?? Guid.Empty;
 
     public RhinoObject Object() => m_object;

@@ -45,6 +45,15 @@ namespace Rhino.DocObjects
     /// <summary>The object's place in the draw order; 0 draws in the default order.</summary>
     public int DisplayOrder { get; set; }
 
+    int[] m_groups = new int[0];
+
+    /// <summary>Puts the object in the group with that index (once).</summary>
+    public void AddToGroup(int groupIndex)
+    {
+      if (groupIndex >= 0 && System.Array.IndexOf(m_groups, groupIndex) < 0)
+        m_groups = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(m_groups, groupIndex));
+    }
+
     public ObjectAttributes Duplicate()
     {
       var copy = (ObjectAttributes)MemberwiseClone();

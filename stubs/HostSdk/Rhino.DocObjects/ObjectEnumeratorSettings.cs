@@ -9,5 +9,6 @@ namespace Rhino.DocObjects
     public bool DeletedObjects { get; set; }
     public bool ActiveObjects { get; set; } = true;
     public bool ReferenceObjects { get; set; } = true;
+    public ObjectType ObjectTypeFilter { get; set; } = ObjectType.AnyObject;
   }
 }

@@ -42,6 +42,13 @@ namespace Rhino.DocObjects
 
     public bool IsSelected { get; internal set; }
 
+    /// <summary>Whether the object belongs to a block definition (not to the model).</summary>
+    public bool IsInstanceDefinitionGeometry => Document?.InstanceDefinitions.FindObject(Id) == this && !Document.Objects.Contains(this);
+
+    /// <summary>The object with that runtime serial number in an open document; null when there is none.</summary>
+    public static RhinoObject FromRuntimeSerialNumber(uint serialNumber) =>
+      System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(RhinoDoc.OpenDocuments(), d => d.Objects.Find(serialNumber)), o => o != null);
+
     /// <summary>This host keeps no groups.</summary>
     public int GroupCount => 0;
 

@@ -8,5 +8,8 @@ namespace Rhino.Geometry
     public int Index;
 
     public ComponentIndexType ComponentIndexType;
+
+    /// <summary>True for the index of no part (the whole object).</summary>
+    public bool IsUnset() => Index == -1;
   }
 }

@@ -10,5 +10,7 @@ namespace Rhino.Geometry
     public double Weight { get; set; }
 
     public double X => Location.X;
+
+    public static explicit operator ControlPoint(Point3d point) => new ControlPoint(point, 1);
   }
 }

@@ -1,9 +1,24 @@
-// Stand-in for the host SDK's NURBS curve: NURBS evaluation is kernel work, so nothing here makes one.
+// Stand-in for the host SDK's NURBS curve: NURBS evaluation is kernel work, so it is only a holder of its degree,
+// control points and knots, which evaluates nothing.
 namespace Rhino.Geometry
 {
   public class NurbsCurve : Curve
   {
     NurbsCurve() { }
+
+    /// <summary>A curve of the degree with that many control points at the origin, weights 1.</summary>
+    public NurbsCurve(int degree, int pointCount)
+    {
+      m_degree = degree;
+      for (int i = 0; i < pointCount; i++)
+        Points.Add(new ControlPoint(Point3d.Origin, 1));
+      Knots.Order = degree + 1;
+      Knots.PointCount = () => Points.Count;
+    }
+
+    readonly int m_degree;
+
+    public override int Degree => m_degree;
 
     /// <summary>Making a NURBS curve is kernel work: null, as a failed call.</summary>
     public static NurbsCurve Create(bool periodic, int degree, System.Collections.Generic.IEnumerable<Point3d> points) => null;

@@ -33,6 +33,8 @@ namespace Rhino.Geometry
       YAxis = Vector3d.CrossProduct(ZAxis, XAxis);
     }
 
+    public Plane(Plane other) : this(other.Origin, other.XAxis, other.YAxis) { }
+
     public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
     public static Plane Unset => new Plane { Origin = Point3d.Unset };
 

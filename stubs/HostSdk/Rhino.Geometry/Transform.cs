@@ -159,6 +159,11 @@ namespace Rhino.Geometry
     }
 
     /// <summary>A turn by angleRadians about the axis through center (right-hand rule).</summary>
+    public static Transform Multiply(Transform a, Transform b) => a * b;
+
+    /// <summary>The rotation by the angle whose sine and cosine are given.</summary>
+    public static Transform Rotation(double sinAngle, double cosAngle, Vector3d rotationAxis, Point3d rotationCenter) => Rotation(System.Math.Atan2(sinAngle, cosAngle), rotationAxis, rotationCenter);
+
     public static Transform Rotation(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter)
     {
       var a = rotationAxis;

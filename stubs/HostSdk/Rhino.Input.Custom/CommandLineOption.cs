@@ -17,8 +17,16 @@ namespace Rhino.Input.Custom
     internal string[] ListValues;
     internal OptionInteger Integer;
     internal OptionDouble Double;
+    internal OptionColor Color;
+    internal bool Hidden;
+    /// <summary>An option that shows a value (its name=value); picking it answers with the value typed after it.</summary>
+    internal string Value;
+
+    /// <summary>The value typed with an option that shows a value (Name=Value); empty when none was typed.</summary>
+    public string StringOptionValue { get; internal set; } = "";
 
     internal string Shown => Toggle != null ? $"{EnglishName}={Toggle}" : ListValues != null ? $"{EnglishName}={ListValues[CurrentListOptionIndex]}"
-      : Integer != null ? $"{EnglishName}={Integer}" : Double != null ? $"{EnglishName}={Double}" : EnglishName;
+      : Integer != null ? $"{EnglishName}={Integer}" : Double != null ? $"{EnglishName}={Double}" : Color != null ? $"{EnglishName}={Color}"
+      : Value != null ? $"{EnglishName}={Value}" : EnglishName;
   }
 }

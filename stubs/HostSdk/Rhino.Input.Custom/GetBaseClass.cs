@@ -39,6 +39,18 @@ namespace Rhino.Input.Custom
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue) =>
       Add(new CommandLineOption(m_options.Count + 1, englishName) { Double = numberValue });
 
+    public int AddOption(string englishOptionName, string englishOptionValue) =>
+      Add(new CommandLineOption(m_options.Count + 1, englishOptionName) { Value = englishOptionValue ?? "" });
+
+    public int AddOption(LocalizeStringPair optionName, LocalizeStringPair optionValue) => AddOption(optionName.English, optionValue?.English);
+
+    /// <summary>A hidden option is not shown in the prompt, but answers when typed.</summary>
+    public int AddOption(LocalizeStringPair optionName, LocalizeStringPair optionValue, bool hiddenOption) =>
+      Add(new CommandLineOption(m_options.Count + 1, optionName.English) { Value = optionValue?.English ?? "", Hidden = hiddenOption });
+
+    public int AddOptionColor(LocalizeStringPair optionName, ref OptionColor colorValue) =>
+      Add(new CommandLineOption(m_options.Count + 1, optionName.English) { Color = colorValue });
+
     public int AddOptionList(LocalizeStringPair optionName, IEnumerable<LocalizeStringPair> listValues, int listCurrentIndex) =>
       AddOptionList(optionName.English, listValues.Select(v => v.English), listCurrentIndex);
 
@@ -77,11 +89,11 @@ namespace Rhino.Input.Custom
     /// Prints the prompt, reads the answer and handles it when it is an option, "nothing" or a cancel.
     /// Anything else is handed back to the subclass in <paramref name="answer"/> with NoResult.
     /// </summary>
-    internal GetResult Ask(out string answer)
+    internal GetResult Ask(out string answer, string defaultValue = null)
     {
       m_option = null;
-      var shown = m_options.Count > 0 ? $" ( {string.Join(" ", m_options.Select(o => o.Shown))} )" : "";
-      answer = RhinoApp.ReadAnswer(m_prompt + shown);
+      var shown = m_options.Any(o => !o.Hidden) ? $" ( {string.Join(" ", m_options.Where(o => !o.Hidden).Select(o => o.Shown))} )" : "";
+      answer = RhinoApp.ReadAnswer(m_prompt + (defaultValue == null ? "" : $" <{defaultValue}>") + shown);
       if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) || answer.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (answer.Length == 0)
@@ -104,6 +116,14 @@ namespace Rhino.Input.Custom
         else
           RhinoApp.WriteLine($"{option.EnglishName}: \"{value}\" is not a valid value.");
       }
+      else if (option.Color != null)
+      {
+        value = value ?? RhinoApp.ReadAnswer($"{option.EnglishName} <{option.Color}>");
+        if (!option.Color.TrySet(value))
+          RhinoApp.WriteLine($"{option.EnglishName}: \"{value}\" is not a valid value.");
+      }
+      else if (option.Value != null)
+        option.StringOptionValue = value ?? "";
       else if (option.Integer != null || option.Double != null)
       {
         value = value ?? RhinoApp.ReadAnswer($"{option.EnglishName} <{option.Shown.Substring(option.EnglishName.Length + 1)}>");

@@ -19,6 +19,16 @@ namespace Rhino.Input.Custom
     public bool DeselectAllBeforePostSelect { get; set; } = true;
     public bool ReferenceObjectSelect { get; set; } = true;
 
+    /// <summary>Takes only curves that are closed (or open); other objects pass by their type.</summary>
+    public GeometryAttributeFilter GeometryAttributeFilter { get; set; }
+
+    /// <summary>Picks through a layout's details; this host has no layouts.</summary>
+    public bool InactiveDetailPickEnabled { get; set; }
+
+    bool AttributesAccepted(GeometryBase geometry) => !(geometry is Curve curve) || GeometryAttributeFilter == 0
+      || ((GeometryAttributeFilter & GeometryAttributeFilter.ClosedCurve) != 0 && curve.IsClosed)
+      || ((GeometryAttributeFilter & GeometryAttributeFilter.OpenCurve) != 0 && !curve.IsClosed);
+
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
     public void EnablePostSelect(bool enable) { }
     public void DisablePreSelect() { }
@@ -64,7 +74,7 @@ namespace Rhino.Input.Custom
             RhinoApp.WriteLine($"\"{word}\" is no object number.");
         }
         // Hidden and locked objects can't be picked.
-        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset)) && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset)).ToList();
+        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && AttributesAccepted(o.Geometry) && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset)) && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset)).ToList();
         if (accepted.Count < picked.Count)
           RhinoApp.WriteLine($"{picked.Count - accepted.Count} object(s) not accepted.");
         if (accepted.Count >= Math.Max(minimumNumber, 1) && (maximumNumber <= 0 || accepted.Count <= maximumNumber))

@@ -62,13 +62,69 @@ namespace Rhino.Input.Custom
           m_number = number;
           return SetResult(GetResult.Number);
         }
-        if (Point3d.TryParse(answer, out m_point) && m_acceptPoint)
+        if (Point3d.TryParse(answer, out m_point) && m_acceptPoint && ApplyConstraint())
           return SetResult(GetResult.Point);
         RhinoApp.WriteLine(m_acceptPoint ? $"\"{answer}\" is no point; type x,y,z." : $"\"{answer}\" is no number.");
       }
     }
 
     public Point3d Point() => m_point;
+
+    Plane? m_constraint_plane;
+    Curve m_constraint_curve;
+    double m_curve_parameter = RhinoMath.UnsetValue;
+
+    /// <summary>Points typed are moved onto the plane (to their closest point on it).</summary>
+    public bool Constrain(Plane plane, bool allowElevator)
+    {
+      m_constraint_plane = plane;
+      m_constraint_curve = null;
+      return plane.IsValid;
+    }
+
+    /// <summary>Points typed are moved onto the curve (to their closest point on it).</summary>
+    public bool Constrain(Curve curve, bool allowPickingPointOffObject)
+    {
+      m_constraint_curve = curve;
+      m_constraint_plane = null;
+      return curve != null;
+    }
+
+    /// <summary>The plane points are constrained to: the constraint plane, else the view's construction plane.</summary>
+    public bool GetPlanarConstraint(ref Display.RhinoViewport vp, out Plane plane)
+    {
+      plane = m_constraint_plane ?? vp?.ConstructionPlane() ?? Plane.WorldXY;
+      return true;
+    }
+
+    /// <summary>The object the point snapped to; points are typed here, so none.</summary>
+    public DocObjects.ObjRef PointOnObject() => null;
+
+    /// <summary>The constraint curve and the point's parameter on it; null when the point is on no curve.</summary>
+    public Curve PointOnCurve(out double t)
+    {
+      t = m_curve_parameter;
+      return m_constraint_curve != null && RhinoMath.IsValidDouble(t) ? m_constraint_curve : null;
+    }
+
+    /// <summary>The colour the prompt's feedback draws in.</summary>
+    public System.Drawing.Color DynamicDrawColor { get; set; } = ApplicationSettings.AppearanceSettings.FeedbackColor;
+
+    /// <summary>The typed point, moved onto the constraint; false when it can't be.</summary>
+    bool ApplyConstraint()
+    {
+      m_curve_parameter = RhinoMath.UnsetValue;
+      if (m_constraint_plane != null)
+        m_point = m_constraint_plane.Value.ClosestPoint(m_point);
+      else if (m_constraint_curve != null)
+      {
+        if (!m_constraint_curve.ClosestPoint(m_point, out var t))
+          return false;
+        m_curve_parameter = t;
+        m_point = m_constraint_curve.PointAt(t);
+      }
+      return true;
+    }
 
     /// <summary>Raised as the mouse moves over a view; there is no mouse here.</summary>
     public event System.EventHandler<GetPointMouseEventArgs> MouseMove;

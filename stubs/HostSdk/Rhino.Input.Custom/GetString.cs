@@ -7,10 +7,25 @@ namespace Rhino.Input.Custom
 
     public string StringResult() => m_string;
 
+    string m_default;
+
+    /// <summary>The string an empty answer gives (GetResult.String); shown in the prompt.</summary>
+    public void SetDefaultString(string defaultValue) => m_default = defaultValue;
+
+    /// <summary>Typed text prompts take no undo here.</summary>
+    public void AcceptUndo(bool enable) { }
+
     /// <summary>The whole line, blanks and all; an empty line is nothing, `Cancel` or the end of input cancels.</summary>
     public GetResult GetLiteralString()
     {
-      var rc = Ask(out var answer);
+      if (m_default != null)
+        AcceptNothing(true);
+      var rc = Ask(out var answer, m_default);
+      if (rc == GetResult.Nothing && m_default != null)
+      {
+        m_string = m_default;
+        return SetResult(GetResult.String);
+      }
       if (rc != GetResult.NoResult)
         return rc;
       m_string = answer;

@@ -6,5 +6,8 @@ namespace Rhino.Runtime
   public static class Analytics
   {
     public static Guid UserId => HostUtils.StoredId("userid.txt");
+
+    /// <summary>Usage facts go to the maker's analytics service, which is not rebuilt here: nothing is sent.</summary>
+    public static void Send(string category, string action) { }
   }
 }

@@ -17,6 +17,8 @@ namespace Rhino.UI
     /// <summary>Shows the dialog over the host's window and answers the result its code set.</summary>
     public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent) => dialog.ShowModal(parent);
 
+    public static Eto.Drawing.Color ToEto(this System.Drawing.Color color) => Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
+
     /// <summary>The same font as an Eto font.</summary>
     public static Eto.Drawing.Font ToEto(this System.Drawing.Font font) => font == null ? null : new Eto.Drawing.Font(font.Name, font.SizeInPoints);
 

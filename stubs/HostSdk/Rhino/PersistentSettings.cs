@@ -1,4 +1,5 @@
 // Stand-in for the host SDK's persistent settings: kept in memory for the session.
+using System;
 using System.Collections.Generic;
 
 namespace Rhino
@@ -50,6 +51,10 @@ namespace Rhino
     public bool TryGetString(string key, out string value) => TryGet(key, out value);
 
     public void DeleteItem(string key) => m_values.Remove(key);
+
+    public T GetEnumValue<T>(string key, T defaultValue) where T : struct, IConvertible => Get(key, defaultValue);
+
+    public void SetEnumValue<T>(string key, T value) where T : struct, IConvertible => m_values[key] = value;
 
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());

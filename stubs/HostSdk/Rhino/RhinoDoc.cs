@@ -48,6 +48,8 @@ namespace Rhino
 
     public DocObjects.Tables.HatchPatternTable HatchPatterns { get; } = new DocObjects.Tables.HatchPatternTable();
 
+    public DocObjects.Tables.GroupTable Groups { get; } = new DocObjects.Tables.GroupTable();
+
     public uint RuntimeSerialNumber { get; }
 
     /// <summary>The document's file name without its folder; null while it is untitled.</summary>
