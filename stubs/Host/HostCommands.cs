@@ -289,6 +289,85 @@ namespace Host
     }
   }
 
+  /// <summary>Selects every normal object that is not selected and unselects the selected ones.</summary>
+  public class InvertCommand : Command
+  {
+    public override string EnglishName => "Invert";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      foreach (var obj in doc.Objects.Where(o => o.IsNormal).ToList())
+        obj.Select(!obj.IsSelected);
+      return Result.Success;
+    }
+  }
+
+  /// <summary>
+  /// Hide and Lock put the selected objects in that mode, Show and Unlock put them back to normal: all of them, or,
+  /// when a set name follows the command's name, those the same name hid or locked.
+  /// </summary>
+  public abstract class ObjectModeCommand : Command
+  {
+    static readonly System.Collections.Generic.Dictionary<(uint, string, ObjectMode), System.Collections.Generic.List<Guid>> g_sets =
+      new System.Collections.Generic.Dictionary<(uint, string, ObjectMode), System.Collections.Generic.List<Guid>>();
+
+    protected abstract ObjectMode Mode { get; }
+
+    protected abstract bool Setting { get; }
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var name = RhinoApp.Pending.Count > 0 ? RhinoApp.Pending.Dequeue() : "";
+      var key = (doc.RuntimeSerialNumber, name, Mode);
+      if (Setting)
+      {
+        var picked = doc.Objects.Where(o => o.IsSelected).ToList();
+        foreach (var obj in picked)
+          obj.Select(false);
+        var changed = picked.Where(o => Mode == ObjectMode.Hidden ? doc.Objects.Hide(o, true) : doc.Objects.Lock(o, true)).Select(o => o.Id).ToList();
+        if (name.Length > 0)
+          g_sets[key] = changed;
+        return Result.Success;
+      }
+      var ids = name.Length == 0 ? doc.Objects.Where(o => o.Attributes.Mode == Mode).Select(o => o.Id).ToList()
+        : g_sets.TryGetValue(key, out var set) ? set : new System.Collections.Generic.List<Guid>();
+      foreach (var obj in ids.Select(doc.Objects.FindId).Where(o => o != null))
+        if (Mode == ObjectMode.Hidden)
+          doc.Objects.Show(obj, true);
+        else
+          doc.Objects.Unlock(obj, true);
+      g_sets.Remove(key);
+      return Result.Success;
+    }
+  }
+
+  public class HideCommand : ObjectModeCommand
+  {
+    public override string EnglishName => "Hide";
+    protected override ObjectMode Mode => ObjectMode.Hidden;
+    protected override bool Setting => true;
+  }
+
+  public class ShowCommand : ObjectModeCommand
+  {
+    public override string EnglishName => "Show";
+    protected override ObjectMode Mode => ObjectMode.Hidden;
+    protected override bool Setting => false;
+  }
+
+  public class LockCommand : ObjectModeCommand
+  {
+    public override string EnglishName => "Lock";
+    protected override ObjectMode Mode => ObjectMode.Locked;
+    protected override bool Setting => true;
+  }
+
+  public class UnlockCommand : ObjectModeCommand
+  {
+    public override string EnglishName => "Unlock";
+    protected override ObjectMode Mode => ObjectMode.Locked;
+    protected override bool Setting => false;
+  }
+
   /// <summary>Makes a block of the objects picked and puts an instance of it in their place.</summary>
   public class BlockCommand : Command
   {

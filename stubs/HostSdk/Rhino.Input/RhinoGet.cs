@@ -116,6 +116,10 @@ namespace Rhino.Input
       }
     }
 
+    /// <summary>The vector turned about the world z axis; no turn gives it back exactly.</summary>
+    static Geometry.Vector3d Rotated(Geometry.Vector3d v, double angle) =>
+      angle == 0 ? v : new Geometry.Vector3d(v.X * Math.Cos(angle) - v.Y * Math.Sin(angle), v.X * Math.Sin(angle) + v.Y * Math.Cos(angle), v.Z);
+
     static Result GetCorner(string prompt, OptionInteger[] counts, out Geometry.Point3d corner)
     {
       corner = Geometry.Point3d.Unset;
@@ -211,20 +215,14 @@ namespace Rhino.Input
           RhinoApp.WriteLine("The polygon's radius must be above zero.");
         }
         var n = numberSides;
-        var radius = toFirst.Length;
-        var start = Math.Atan2(toFirst.Y, toFirst.X);
         if (!inscribed)
         {
           // The point given is an edge's midpoint: the corners lie half a step to either side, farther out.
-          radius /= Math.Cos(Math.PI / n);
-          start -= Math.PI / n;
+          toFirst = Rotated(toFirst, -Math.PI / n) / Math.Cos(Math.PI / n);
         }
         polyline = new Geometry.Polyline();
         for (int i = 0; i <= n; i++)
-        {
-          var angle = start + 2 * Math.PI * (i % n) / n;
-          polyline.Add(new Geometry.Point3d(center.X + radius * Math.Cos(angle), center.Y + radius * Math.Sin(angle), center.Z));
-        }
+          polyline.Add(center + Rotated(toFirst, 2 * Math.PI * (i % n) / n));
         return Result.Success;
       }
     }

@@ -1,0 +1,55 @@
+using Xunit;
+
+namespace Tests.Commands
+{
+  /// <summary>Part 003 (the command set) through the host's command line, on objects made with its own and the host's commands.</summary>
+  public class CommandsTests
+  {
+    [Fact]
+    public void PrimitivesLandWithTheSizesTypedAndKernelShapesFail()
+    {
+      var output = HostSession.Run("New",
+        "Points", "0,0,0", "1,0,0", "Undo", "2,0,0", "",
+        "Polygon", "NumSides=4", "0,0,0", "0,2,0",
+        "MeshPlane", "XCount=4", "YCount=3", "0,0,0", "4,3,0",
+        "MeshBox", "XCount=2", "YCount=1", "0,0,0", "2,1,0", "ZCount=1", "1",
+        "MeshPlane", "0,0,0", "4,0,0", "Cancel",
+        "Cylinder", "0,0,0", "2", "5",
+        "SubDBox", "0,0,0", "1,1,0", "1",
+        "List");
+      // Undo took back the second point.
+      Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 2,0,0\n", output);
+      // A square inscribed in a circle of radius 2, its first corner towards 0,2,0, closed.
+      Assert.Contains("2: PolylineCurve \"\" 0,2,0 to 0,2,0\n", output);
+      Assert.Contains("3: Mesh \"\" 20 vertices, 12 faces\n", output);
+      // A 2x1x1 box of quads: 2(2*1 + 1*1 + 1*2) faces, its lattice points on the surface.
+      Assert.Contains("4: Mesh \"\" 12 vertices, 10 faces\n5 object(s).", output);
+      Assert.Contains("The corners make no rectangle.", output);
+      Assert.Contains("Cylinder: Failure", output);
+      Assert.Contains("SubDBox: Failure", output);
+    }
+
+    [Fact]
+    public void IsolateHidesTheRestAndBlocksGetUniformScaleAndTheirAttributeKeys()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Point 2,0,0",
+        "Isolate", "0", "List", "Unisolate", "IsolateLock", "1 2", "List", "UnisolateLock", "Isolate", "all",
+        "New", "Point 0,0,0", "Text", "0,1,0", "1", "%<UserText(\"block\",\"Part\",\"Part number?\",\"P-1\")>%", "Block 0,1 0,0,0 Tag",
+        "Insert Tag 10,0,0 1,2,1", "Insert Tag 20,0,0 2",
+        "BlockResetScale", "1 2", "BlockResetScale", "0 1 2",
+        "AddMissingBlockAttributeKeys", "0 1", "AddMissingBlockAttributeKeys", "0 1 2",
+        "SelKeyValue", "Part", "P-1", "SelKey", "Nothing");
+      Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 1,0,0 (hidden)\n2: Point \"\" 2,0,0 (hidden)\n", output);
+      Assert.Contains("0: Point \"\" 0,0,0 (locked)\n1: Point \"\" 1,0,0\n2: Point \"\" 2,0,0\n", output);
+      Assert.Contains("Unable to isolate, all objects were selected.", output);
+      // The stretched and the doubled instance go back to scale one; then all three are at one.
+      Assert.Contains("2 Blocks rescaled to one", output);
+      Assert.Contains("3 Blocks already scaled to one and not changed", output);
+      // The block's text field gives the key Part, with its default as the value.
+      Assert.Contains("2 Field keys added", output);
+      Assert.Contains("One field key added", output);
+      Assert.Contains("Enter text value: P-1\n3 objects added to selection.", output);
+      Assert.Contains("Enter text key: Nothing\n0 objects added to selection.", output);
+    }
+  }
+}
