@@ -74,6 +74,14 @@ namespace Tests.BlockEdit
     }
 
     [Fact]
+    public void ClosingThePanelOfAnEditAfterAnAppliedOneStillCancels()
+    {
+      var before = Between(Run("List", "Exit"), "List", "Exit");
+      var output = Run("BlockEdit 0", "Press Apply", "BlockEdit 0", "ClosePanel \"Block Edit\"", "List", "Exit");
+      Assert.Equal(before, Between(output, "List", "Exit"));
+    }
+
+    [Fact]
     public void ClosingThePanelCancelsAndLeavesTheDocumentAsBefore()
     {
       var before = Between(Run("List", "Blocks", "Exit"), "List", "Exit");

@@ -162,6 +162,8 @@ namespace BlockEdit.UI
       // in order.
       editor.BlockEditFormClosing(OkButtonClosed);
       editor.BlockEditFormClosed(OkButtonClosed);
+      // The docked panel stays open after Apply: the next edit in it starts as not applied.
+      m_ok_button_closed = false;
 
       AttchToTree(null);
       EnableControls(false);
