@@ -38,6 +38,9 @@ namespace Host
         return;
       g_loaded = true;
       EtoHeadless.HeadlessPlatform.Start();
+      RhinoApp.Revision = typeof(HostApp).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "VersionControlRevision")?.Value ?? "";
+      // The host's own panels.
+      Rhino.UI.Panels.RegisterPanel(null, typeof(Rhino.UI.DialogPanels.TutorialsPanel), "Tutorials", null);
       RhinoDoc.ActiveDoc = new RhinoDoc();
       RhinoApp.Execute = Execute;
       var folder = AppDomain.CurrentDomain.BaseDirectory;

@@ -21,6 +21,13 @@ namespace Rhino.Runtime
       return found;
     }
 
+    public bool TryGetString(string name, out string value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is string;
+      value = found ? (string)v : null;
+      return found;
+    }
+
     public bool TryGetRhinoObjects(string name, out DocObjects.RhinoObject[] value)
     {
       var found = m_values.TryGetValue(name, out var v) && v is DocObjects.RhinoObject[];

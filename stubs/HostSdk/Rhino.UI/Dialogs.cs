@@ -31,6 +31,14 @@ namespace Rhino.UI
 
     public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon) => ShowMessage(message, title, buttons, icon);
 
+    /// <summary>The about dialog, the host's own (true) or its SDK's (false): prints its title and the version.</summary>
+    public static void ShowAboutDialog(bool useRhinoStyle)
+    {
+      var sdk = typeof(Dialogs).Assembly.GetName();
+      ShowTextDialog(useRhinoStyle ? $"Version {RhinoApp.Version}, {(RhinoApp.BuildDate == DateTime.MinValue ? "developer build" : RhinoApp.BuildDate.ToString("d"))}"
+        : $"{sdk.Name} {sdk.Version}, .NET runtime {Environment.Version}", useRhinoStyle ? "About" : "About the SDK");
+    }
+
     /// <summary>There is no splash screen here.</summary>
     public static void KillSplash() { }
 

@@ -91,7 +91,10 @@ namespace Rhino
     /// <summary>False when the administrator's policy value DisableInternetAccess under HKEY_LOCAL_MACHINE\Software\TelteRa is not 0.</summary>
     public static bool IsInternetAccessAllowed => !(Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\TelteRa")?.GetValue("DisableInternetAccess") is object value && Convert.ToInt32(value) != 0);
 
-    public static string VersionControlRevision => "";
+    /// <summary>The commit the host was built from; the host program sets it (empty when its build knew none).</summary>
+    internal static string Revision = "";
+
+    public static string VersionControlRevision => Revision;
 
     /// <summary>No licence: no user name, no organization.</summary>
     public static string LicenseUserName => "";
