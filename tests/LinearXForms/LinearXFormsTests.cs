@@ -63,6 +63,8 @@ namespace Tests.LinearXForms
       var trig = HostSession.Run("Solve Trig α=0.5235987755982988 β=1.5707963267948966 C=2");
       Assert.Contains("Gamma (γ) {0}: 1 item(s)\n  1.0471975511966\nA length (A) {0}: 1 item(s)\n  1.15470053837925\nB length (B) {0}: 1 item(s)\n  2.3094010767585\n", trig);
       Assert.Contains("Circumcentre (C) {0}: 1 item(s)\n  2,1,0\n", HostSession.Run("Solve Circumcentre A=0,0,0 B=4,0,0 C=1,3,0"));
+      // In a right triangle a bisector runs parallel to a leg: it meets only the hypotenuse, at its middle.
+      Assert.Contains("Circumcentre (C) {0}: 1 item(s)\n  1,1,0\n", HostSession.Run("Solve Circumcentre A=0,0,0 B=2,0,0 C=0,2,0"));
       // Three points on one line make no triangle: nothing comes out.
       Assert.Contains("Circumcentre (C): no data", HostSession.Run("Solve Circumcentre A=0,0,0 B=1,0,0 C=2,0,0"));
     }

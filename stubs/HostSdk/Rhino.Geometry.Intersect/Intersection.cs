@@ -127,10 +127,10 @@ namespace Rhino.Geometry.Intersect
       return lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= Math.Max(tolerance, RhinoMath.SqrtEpsilon);
     }
 
-    /// <summary>The parameters of the closest points of two infinite lines; false when they are parallel.</summary>
+    /// <summary>The parameters of the closest points of two infinite lines; false (both parameters unset) when they are parallel.</summary>
     public static bool LineLine(Line lineA, Line lineB, out double a, out double b)
     {
-      a = b = 0;
+      a = b = RhinoMath.UnsetValue;
       Vector3d u = lineA.Direction, v = lineB.Direction, w = lineA.From - lineB.From;
       double uu = u * u, uv = u * v, vv = v * v, uw = u * w, vw = v * w;
       var d = uu * vv - uv * uv;
