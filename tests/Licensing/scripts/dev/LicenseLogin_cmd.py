@@ -1,0 +1,5 @@
+import Rhino
+
+def RunCommand(is_interactive):
+    print("login: %s" % Rhino.PlugIns.LicenseUtils.LoginToCloudZoo())
+    return 0

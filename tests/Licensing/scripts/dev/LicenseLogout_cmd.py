@@ -1,0 +1,5 @@
+import Rhino
+
+def RunCommand(is_interactive):
+    print("logout: %s" % Rhino.PlugIns.LicenseUtils.LogoutOfCloudZoo())
+    return 0
