@@ -30,5 +30,32 @@ namespace Rhino.UI.Forms
     }
 
     public bool ShowHelpButton { get; set; }
+
+    /// <summary>Which of its buttons the dialog shows.</summary>
+    public enum ShowButtons
+    {
+      OK = 1,
+      Cancel = 2,
+      OKCancel = 3
+    }
+
+    public ShowButtons Buttons
+    {
+      get => (DefaultButton.Visible ? ShowButtons.OK : 0) | (AbortButton.Visible ? ShowButtons.Cancel : 0);
+      set
+      {
+        DefaultButton.Visible = (value & ShowButtons.OK) != 0;
+        AbortButton.Visible = (value & ShowButtons.Cancel) != 0;
+      }
+    }
+
+    /// <summary>Raised when its help button is pressed.</summary>
+    public event System.EventHandler HelpButtonClick;
+
+    /// <summary>Whether the default button has the focus when the dialog shows (no focus here).</summary>
+    public bool FocusDefaultButtonOnLoad { get; set; }
+
+    /// <summary>Whether bindings update their view model as they change (they always do here).</summary>
+    public bool UpdateSourceOnApply { get; set; }
   }
 }
