@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using Rhino;
 using Rhino.PlugIns;
+using Rhino.UI;
 
 namespace Commands
 {
@@ -24,6 +27,27 @@ namespace Commands
 
     /// <summary>Set once a package install or removal needs the application to restart.</summary>
     internal static bool PackageManagerApplicationRestartRequired { get; set; }
+
+    /// <summary>The part's options pages: the licences and the plug-in manager.</summary>
+    protected override void OptionsDialogPages(List<OptionsDialogPage> pages)
+    {
+      ViewModels.LicenseOptionsViewModel.OptionsDialogPages(pages);
+      pages.Add(new UI.PluginManagerPage());
+    }
+
+    /// <summary>The part's document properties pages: the earth location and the document's user text.</summary>
+    protected override void DocumentPropertiesDialogPages(RhinoDoc doc, List<OptionsDialogPage> pages)
+    {
+      UI.EarthLocationOptionsDialogPage.DocumentPropertiesDialogPages(doc, pages);
+      pages.Add(new UI.UserStringsDocumentOptionsPage(doc));
+    }
+
+    /// <summary>The part's object properties pages: the objects' user text and the test annotation page.</summary>
+    protected override void ObjectPropertiesPages(ObjectPropertiesPageCollection collection)
+    {
+      collection.Add(new UI.UserStringsObjectPropertiesPage());
+      collection.Add(new UI.TestTextEditPropertiesPage());
+    }
 
     /// <summary>The page image of that name (e.g. "licenses.png"): blank, as the part has no resources.</summary>
     internal static Image GetImage(string name) => new Bitmap(16, 16);

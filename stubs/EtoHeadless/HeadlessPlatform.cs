@@ -29,12 +29,6 @@ namespace EtoHeadless
       Add<Eto.Forms.MessageBox.IHandler>(() => DispatchProxy.Create<Eto.Forms.MessageBox.IHandler, HandlerProxy>());
     }
 
-    /// <summary>
-    /// The host's part while a modal dialog shows (the dialog, and whether it has closed): the user works in it until it
-    /// closes. Where the host sets none, the dialog waits for its own code to close it, two seconds at most.
-    /// </summary>
-    public static Action<Eto.Forms.Dialog, Func<bool>> WorkInModal;
-
     /// <summary>Starts the Eto application on this platform, once.</summary>
     public static void Start()
     {
@@ -50,13 +44,6 @@ namespace EtoHeadless
     /// <summary>Set while no modal dialog of this handler is shown.</summary>
     readonly System.Threading.ManualResetEventSlim m_closed = new System.Threading.ManualResetEventSlim(true);
 
-    /// <summary>Raises the window's Closed event, as a platform does when a shown window closes.</summary>
-    void OnClosed()
-    {
-      if (m_values.TryGetValue("Widget", out var widget) && widget is Eto.Forms.Window window)
-        ((Eto.Forms.Window.ICallback)((ICallbackSource)window).Callback).OnClosed(window, EventArgs.Empty);
-    }
-
     protected override object Invoke(MethodInfo method, object[] args)
     {
       var name = method.Name;
@@ -66,29 +53,17 @@ namespace EtoHeadless
         action();
         return null;
       }
-      // A modal dialog stays up while the host's user works in it, or else while its own code closes it (work it shows
-      // the progress of), for two seconds at most; one left open is closed then, as a user who does not wait would.
+      // A modal dialog stays up while its own code closes it (work it shows the progress of), for two seconds at most;
+      // one the code leaves open is closed then, as a user who does not wait would.
       if (name == "ShowModal" && typeof(Eto.Forms.Dialog.IHandler).IsAssignableFrom(method.DeclaringType))
       {
         m_closed.Reset();
-        var dialog = m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Dialog : null;
-        if (HeadlessPlatform.WorkInModal != null && dialog != null)
-          HeadlessPlatform.WorkInModal(dialog, () => m_closed.IsSet);
-        else
-          m_closed.Wait(TimeSpan.FromSeconds(2));
-        if (!m_closed.IsSet)
-          dialog?.Close();
+        m_closed.Wait(TimeSpan.FromSeconds(2));
         m_closed.Set();
         return null;
       }
       if (name == "Close" && args.Length == 0)
-      {
-        // A modal dialog that closes raises its Closed event.
-        var shown = !m_closed.IsSet;
         m_closed.Set();
-        if (shown)
-          OnClosed();
-      }
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

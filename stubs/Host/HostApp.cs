@@ -53,7 +53,6 @@ namespace Host
       }
       foreach (var assembly in parts)
         LoadPart(assembly);
-      EtoWindows.Start();
       HostLicense.Load(parts.SelectMany(LoadableTypes));
       RhinoApp.OnInitialized();
     }
@@ -125,7 +124,7 @@ namespace Host
     /// <summary>Reads command lines until the input ends or Exit runs.</summary>
     public static void Run(TextReader input, TextWriter output)
     {
-      RhinoApp.In = input = new LineReader(input);
+      RhinoApp.In = input;
       RhinoApp.Out = output;
       HostCommands.ExitRequested = false;
       while (!HostCommands.ExitRequested)

@@ -18,5 +18,7 @@ namespace Rhino.Display
     protected virtual void PostDrawObjects(DrawEventArgs e) { }
 
     protected virtual void DrawOverlay(DrawEventArgs e) { }
+
+    protected virtual void ObjectCulling(CullObjectEventArgs e) { }
   }
 }

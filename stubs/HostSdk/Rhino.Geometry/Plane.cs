@@ -33,6 +33,9 @@ namespace Rhino.Geometry
       YAxis = Vector3d.CrossProduct(ZAxis, XAxis);
     }
 
+    /// <summary>Turns the plane about the axis through the centre.</summary>
+    public bool Rotate(double angle, Vector3d axis, Point3d centerOfRotation) => Transform(Geometry.Transform.Rotation(angle, axis, centerOfRotation));
+
     public Plane(Plane other) : this(other.Origin, other.XAxis, other.YAxis) { }
 
     public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);

@@ -96,6 +96,14 @@ namespace Rhino.Geometry
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
 
     /// <summary>The angle (0 to pi) between two vectors; unset when either is zero.</summary>
+    /// <summary>The angle from a to b turning about the normal (0 to 2π), both seen in the plane of the normal.</summary>
+    public static double VectorAngle(Vector3d a, Vector3d b, Vector3d normal)
+    {
+      var plane = new Plane(Point3d.Origin, normal);
+      var angle = System.Math.Atan2(b * plane.YAxis, b * plane.XAxis) - System.Math.Atan2(a * plane.YAxis, a * plane.XAxis);
+      return angle < 0 ? angle + 2 * System.Math.PI : angle;
+    }
+
     public static double VectorAngle(Vector3d a, Vector3d b)
     {
       if (!a.Unitize() || !b.Unitize())

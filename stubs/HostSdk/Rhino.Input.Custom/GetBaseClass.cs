@@ -89,11 +89,16 @@ namespace Rhino.Input.Custom
     /// Prints the prompt, reads the answer and handles it when it is an option, "nothing" or a cancel.
     /// Anything else is handed back to the subclass in <paramref name="answer"/> with NoResult.
     /// </summary>
-    internal GetResult Ask(out string answer, string defaultValue = null)
+    internal string DefaultString { get; private set; }
+
+    /// <summary>The default the prompt shows (what an empty answer means to the caller).</summary>
+    public void SetDefaultString(string defaultValue) => DefaultString = defaultValue;
+
+    internal GetResult Ask(out string answer)
     {
       m_option = null;
       var shown = m_options.Any(o => !o.Hidden) ? $" ( {string.Join(" ", m_options.Where(o => !o.Hidden).Select(o => o.Shown))} )" : "";
-      answer = RhinoApp.ReadAnswer(m_prompt + (defaultValue == null ? "" : $" <{defaultValue}>") + shown);
+      answer = RhinoApp.ReadAnswer(m_prompt + (DefaultString == null ? "" : $" <{DefaultString}>") + shown);
       if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) || answer.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (answer.Length == 0)

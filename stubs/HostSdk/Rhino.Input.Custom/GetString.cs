@@ -7,23 +7,19 @@ namespace Rhino.Input.Custom
 
     public string StringResult() => m_string;
 
-    string m_default;
-
-    /// <summary>The string an empty answer gives (GetResult.String); shown in the prompt.</summary>
-    public void SetDefaultString(string defaultValue) => m_default = defaultValue;
-
     /// <summary>Typed text prompts take no undo here.</summary>
     public void AcceptUndo(bool enable) { }
 
     /// <summary>The whole line, blanks and all; an empty line is nothing, `Cancel` or the end of input cancels.</summary>
     public GetResult GetLiteralString()
     {
-      if (m_default != null)
+      // With a default string, an empty answer is that string.
+      if (DefaultString != null)
         AcceptNothing(true);
-      var rc = Ask(out var answer, m_default);
-      if (rc == GetResult.Nothing && m_default != null)
+      var rc = Ask(out var answer);
+      if (rc == GetResult.Nothing && DefaultString != null)
       {
-        m_string = m_default;
+        m_string = DefaultString;
         return SetResult(GetResult.String);
       }
       if (rc != GetResult.NoResult)

@@ -24,6 +24,25 @@ namespace Rhino.Input
       }
     }
 
+    /// <summary>A yes/no answer: the off or on word (or the prompt's option of that name); an empty answer keeps the value when acceptNothing.</summary>
+    public static Result GetBool(string prompt, bool acceptNothing, string offPrompt, string onPrompt, ref bool boolValue)
+    {
+      while (true)
+      {
+        var answer = RhinoApp.ReadAnswer($"{prompt} <{(boolValue ? onPrompt : offPrompt)}> ( {offPrompt} {onPrompt} )");
+        if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+          return Result.Cancel;
+        if (answer.Length == 0)
+          return acceptNothing ? Result.Nothing : Result.Cancel;
+        if (answer.Equals(offPrompt, StringComparison.OrdinalIgnoreCase) || answer.Equals(onPrompt, StringComparison.OrdinalIgnoreCase))
+        {
+          boolValue = answer.Equals(onPrompt, StringComparison.OrdinalIgnoreCase);
+          return Result.Success;
+        }
+        RhinoApp.WriteLine($"\"{answer}\" is neither {offPrompt} nor {onPrompt}.");
+      }
+    }
+
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
 

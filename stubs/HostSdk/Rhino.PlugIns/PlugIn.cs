@@ -21,6 +21,17 @@ namespace Rhino.PlugIns
       g_created.FirstOrDefault(p => string.Equals(p.Name, pluginName, StringComparison.OrdinalIgnoreCase) ||
         string.Equals(p.GetType().Name, pluginName + "PlugIn", StringComparison.OrdinalIgnoreCase))?.Id ?? Guid.Empty;
 
+    /// <summary>The plug-ins the host has (those it created), by id, with their names.</summary>
+    public static Dictionary<Guid, string> GetInstalledPlugIns() => g_created.GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.First().Name);
+
+    /// <summary>Whether the host has the plug-in, whether it loaded, and whether it is load protected (none is here).</summary>
+    public static bool PlugInExists(Guid id, out bool loaded, out bool loadProtected)
+    {
+      loaded = Loaded.Any(p => p.Id == id);
+      loadProtected = false;
+      return g_created.Any(p => p.Id == id);
+    }
+
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 
@@ -66,6 +77,51 @@ namespace Rhino.PlugIns
     }
 
     protected virtual void OnShutdown() { }
+
+    public static string[] GetInstalledPlugInNames() => GetInstalledPlugIns().Values.ToArray();
+
+    /// <summary>What the host knows of the plug-in with that id; null when it has none.</summary>
+    public static PlugInInfo GetPlugInInfo(Guid pluginId) => Find(pluginId) is PlugIn plugIn ? new PlugInInfo(plugIn) : null;
+
+    static readonly HashSet<Guid> g_load_protected = new HashSet<Guid>();
+
+    /// <summary>Keeps whether the plug-in loads (true) or is kept from loading at the next start (false).</summary>
+    public static void SetLoadProtection(Guid pluginId, bool loadSilently)
+    {
+      if (loadSilently)
+        g_load_protected.Remove(pluginId);
+      else
+        g_load_protected.Add(pluginId);
+    }
+
+    /// <summary>Whether the plug-in is kept from loading; false for a plug-in the host does not have.</summary>
+    public static bool GetLoadProtection(Guid pluginId, out bool loadSilently)
+    {
+      loadSilently = !g_load_protected.Contains(pluginId);
+      return Find(pluginId) != null;
+    }
+
+    internal static bool IsLoadProtected(Guid pluginId) => g_load_protected.Contains(pluginId);
+
+    /// <summary>The host loads its plug-ins from its own folder at start; one given by a path later is not loaded.</summary>
+    public static LoadPlugInResult LoadPlugIn(string path, out Guid plugInId)
+    {
+      plugInId = Guid.Empty;
+      return LoadPlugInResult.ErrorUnknown;
+    }
+
+    /// <summary>Loads the plug-in with that id: true when it is loaded (the host loads its plug-ins at start).</summary>
+    public static bool LoadPlugIn(Guid pluginId, bool loadQuietly, bool forceLoad) => Loaded.Any(p => p.Id == pluginId);
+
+    /// <summary>The plug-in adds its pages to the host's document properties dialog.</summary>
+    protected virtual void DocumentPropertiesDialogPages(RhinoDoc doc, System.Collections.Generic.List<UI.OptionsDialogPage> pages) { }
+
+    internal void AddDocumentPropertiesDialogPages(RhinoDoc doc, System.Collections.Generic.List<UI.OptionsDialogPage> pages) => DocumentPropertiesDialogPages(doc, pages);
+
+    /// <summary>The plug-in adds its pages to the host's object properties panel.</summary>
+    protected virtual void ObjectPropertiesPages(UI.ObjectPropertiesPageCollection collection) { }
+
+    internal void AddObjectPropertiesPages(UI.ObjectPropertiesPageCollection collection) => ObjectPropertiesPages(collection);
 
     /// <summary>The plug-in adds its pages to the host's options dialog.</summary>
     protected virtual void OptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) { }

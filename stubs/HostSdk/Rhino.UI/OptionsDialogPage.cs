@@ -23,6 +23,17 @@ namespace Rhino.UI
 
     public virtual bool ShowDefaultsButton => false;
 
+    public virtual bool ShowApplyButton => false;
+
+    /// <summary>The page's image in the dialog's list of pages; none by default.</summary>
+    public virtual System.Drawing.Image PageImage => null;
+
+    /// <summary>Called as the page is shown (true) or left (false); false keeps it from being left.</summary>
+    public virtual bool OnActivate(bool active) => true;
+
+    /// <summary>Called with the native window a Windows Forms page is put in; Eto pages have none here.</summary>
+    public virtual void OnCreateParent(System.IntPtr hwndParent) { }
+
     public virtual bool OnApply() => true;
 
     public virtual void OnCancel() { }

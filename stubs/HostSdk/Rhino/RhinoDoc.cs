@@ -50,6 +50,24 @@ namespace Rhino
 
     public DocObjects.Tables.GroupTable Groups { get; } = new DocObjects.Tables.GroupTable();
 
+    DocObjects.EarthAnchorPoint m_earth_anchor_point = new DocObjects.EarthAnchorPoint();
+
+    /// <summary>A copy of the document's earth anchor point; setting it keeps a copy.</summary>
+    public DocObjects.EarthAnchorPoint EarthAnchorPoint
+    {
+      get => m_earth_anchor_point.Duplicate();
+      set
+      {
+        if (value == null)
+          return;
+        m_earth_anchor_point = value.Duplicate();
+        OnChanged();
+      }
+    }
+
+    /// <summary>The document's user text: keys with their values.</summary>
+    public DocObjects.Tables.StringTable Strings { get; } = new DocObjects.Tables.StringTable();
+
     public uint RuntimeSerialNumber { get; }
 
     /// <summary>The document's file name without its folder; null while it is untitled.</summary>

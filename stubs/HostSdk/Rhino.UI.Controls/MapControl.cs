@@ -1,0 +1,43 @@
+// Stand-in for the host SDK's world map control: a point on the map by latitude and longitude (degrees), changed by
+// code or a click; it draws nothing here.
+using System;
+using Eto.Forms;
+
+namespace Rhino.UI.Controls
+{
+  public class MapControl : Drawable
+  {
+    double m_latitude, m_longitude;
+
+    public double Latitude
+    {
+      get => m_latitude;
+      set => Set(value, m_longitude);
+    }
+
+    public double Longitude
+    {
+      get => m_longitude;
+      set => Set(m_latitude, value);
+    }
+
+    public event EventHandler ValueChanged;
+
+    void Set(double latitude, double longitude)
+    {
+      if (latitude == m_latitude && longitude == m_longitude)
+        return;
+      m_latitude = Math.Max(-90, Math.Min(90, latitude));
+      m_longitude = Math.Max(-180, Math.Min(180, longitude));
+      ValueChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    /// <summary>Scrolls the map to show the point; the map draws nothing here.</summary>
+    public void AutoScroll() { }
+
+    public void AutoScroll(double latitude, double longitude) { }
+
+    /// <summary>Marks the nearest city on the map; the map draws nothing here.</summary>
+    public void SetNearest(double latitude, double longitude) { }
+  }
+}
