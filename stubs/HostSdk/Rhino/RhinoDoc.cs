@@ -20,6 +20,7 @@ namespace Rhino
       Objects = new DocObjects.Tables.ObjectTable(this);
       InstanceDefinitions = new DocObjects.Tables.InstanceDefinitionTable(this);
       Views = new DocObjects.Tables.ViewTable(this);
+      Linetypes = new DocObjects.Tables.LinetypeTable(this);
     }
 
     public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
@@ -49,6 +50,8 @@ namespace Rhino
     public DocObjects.Tables.HatchPatternTable HatchPatterns { get; } = new DocObjects.Tables.HatchPatternTable();
 
     public DocObjects.Tables.GroupTable Groups { get; } = new DocObjects.Tables.GroupTable();
+
+    public DocObjects.Tables.LinetypeTable Linetypes { get; }
 
     DocObjects.EarthAnchorPoint m_earth_anchor_point = new DocObjects.EarthAnchorPoint();
 

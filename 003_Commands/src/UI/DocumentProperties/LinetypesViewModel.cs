@@ -15,7 +15,6 @@ using Rhino.FileIO;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Forms;
-using Localization = Rhino.UI.Localization;
 
 namespace Commands.UI.DocumentProperties
 {
