@@ -21,8 +21,16 @@ namespace Host
         return Result.Cancel;
       // Where several components share the name, the first whose inputs take every name on the line.
       var given = RhinoApp.Pending.Where(w => w.IndexOf('=') > 0 && !w.StartsWith("init:")).Select(w => w.Substring(0, w.IndexOf('=')).Trim()).ToList();
-      var candidates = Instances.ComponentServer.FindObjectsByName(name).Select(p => p.CreateInstance()).OfType<GH_Component>().ToList();
+      var found = Instances.ComponentServer.FindObjectsByName(name).Select(p => p.CreateInstance()).ToList();
+      var candidates = found.OfType<GH_Component>().ToList();
       var component = candidates.FirstOrDefault(c => given.All(g => c.Params.IndexOfInputParam(g) >= 0)) ?? candidates.FirstOrDefault();
+      // A contextual parameter is played as the player plays a definition: it asks for its values.
+      if (component == null && found.OfType<IGH_ContextualParameter>().FirstOrDefault() is IGH_Param contextual)
+      {
+        var played = Play(contextual, doc, mode);
+        PrintData(contextual);
+        return played;
+      }
       if (component == null)
       {
         RhinoApp.WriteLine($"No component named \"{name}\".");
@@ -31,6 +39,7 @@ namespace Host
       foreach (var input in component.Params.Input)
         input.ClearData();
       var bake = false;
+      var play = false;
       while (!fromLine || RhinoApp.Pending.Count > 0)
       {
         var answer = RhinoApp.ReadAnswer("Input (name=value, Enter solves)");
@@ -40,6 +49,26 @@ namespace Host
         if (answer == "bake")
         {
           bake = true;
+          continue;
+        }
+        // "play": solved as the player plays a definition (what context printers hold is printed, what context bakers hold is baked).
+        if (answer == "play")
+        {
+          play = true;
+          continue;
+        }
+        // "menu:<item>": a click on that item of the component's context menu.
+        if (answer.StartsWith("menu:"))
+        {
+          var menu = new System.Windows.Forms.ToolStripDropDown();
+          component.AppendMenuItems(menu);
+          var item = MenuItems(menu.Items).FirstOrDefault(i => i.Text == answer.Substring(5));
+          if (item == null)
+          {
+            RhinoApp.WriteLine($"{component.Name} has no menu item \"{answer.Substring(5)}\".");
+            return Result.Failure;
+          }
+          item.PerformClick();
           continue;
         }
         // "init:<code>" is the text a user types where the component is placed (its init code).
@@ -74,20 +103,12 @@ namespace Host
             param.AddVolatileData(new GH_Path(b), -1, value);
         }
       }
-      component.ComputeData();
+      if (play)
+        Play(component, doc, mode);
+      else
+        component.ComputeData();
       foreach (var output in component.Params.Output)
-      {
-        var data = output.VolatileData;
-        if (data.PathCount == 0)
-          RhinoApp.WriteLine($"{output.Name} ({output.NickName}): no data");
-        for (int b = 0; b < data.PathCount; b++)
-        {
-          var branch = data.get_Branch(b);
-          RhinoApp.WriteLine($"{output.Name} ({output.NickName}) {data.get_Path(b)}: {branch.Count} item(s)");
-          foreach (var item in branch)
-            RhinoApp.WriteLine("  " + ValueSyntax.Format(item));
-        }
-      }
+        PrintData(output);
       // What the component previews in the viewports (which draw nothing here): the box around it.
       if (component.ClippingBox.IsValid)
         RhinoApp.WriteLine($"Preview: {component.ClippingBox.Min} to {component.ClippingBox.Max}");
@@ -102,6 +123,32 @@ namespace Host
       }
       return Result.Success;
     }
+
+    /// <summary>Plays the object alone in a new editor document, as the GrasshopperPlayer command plays a definition.</summary>
+    Result Play(IGH_DocumentObject obj, RhinoDoc doc, RunMode mode)
+    {
+      var document = new GH_Document();
+      document.AddObject(obj, false);
+      return new Grasshopper.Plugin.GH_RhinoScriptInterface().RunAsCommand(document, this, doc, mode);
+    }
+
+    static void PrintData(IGH_Param param)
+    {
+      var data = param.VolatileData;
+      if (data.PathCount == 0)
+        RhinoApp.WriteLine($"{param.Name} ({param.NickName}): no data");
+      for (int b = 0; b < data.PathCount; b++)
+      {
+        var branch = data.get_Branch(b);
+        RhinoApp.WriteLine($"{param.Name} ({param.NickName}) {data.get_Path(b)}: {branch.Count} item(s)");
+        foreach (var item in branch)
+          RhinoApp.WriteLine("  " + ValueSyntax.Format(item));
+      }
+    }
+
+    /// <summary>The items of a menu and of the menus they drop down.</summary>
+    static System.Collections.Generic.IEnumerable<System.Windows.Forms.ToolStripItem> MenuItems(System.Windows.Forms.ToolStripItemCollection items) =>
+      items.Cast<System.Windows.Forms.ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is System.Windows.Forms.ToolStripDropDownItem d ? MenuItems(d.DropDownItems) : Enumerable.Empty<System.Windows.Forms.ToolStripItem>()));
   }
 
   /// <summary>Lists the components of the loaded libraries, or the inputs and outputs of one.</summary>

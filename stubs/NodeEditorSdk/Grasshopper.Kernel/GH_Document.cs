@@ -44,18 +44,39 @@ namespace Grasshopper.Kernel
 
     public IList<IGH_DocumentObject> Objects => m_objects.AsReadOnly();
 
+    /// <summary>Places the object in this document (update: solve it straight away).</summary>
+    public bool AddObject(IGH_DocumentObject docObject, bool update)
+    {
+      if (docObject == null || m_objects.Contains(docObject))
+        return false;
+      m_objects.Add(docObject);
+      if (docObject is GH_DocumentObject documentObject)
+      {
+        documentObject.m_document = this;
+        documentObject.AddedToDocument(this);
+      }
+      if (update)
+        NewSolution(false);
+      return true;
+    }
+
     public int ObjectCount => m_objects.Count;
 
     /// <summary>The active objects that are not locked (disabled).</summary>
     public List<IGH_ActiveObject> EnabledObjects() => m_objects.OfType<IGH_ActiveObject>().Where(o => !(o is GH_ActiveObject a && a.Locked)).ToList();
 
-    /// <summary>Solves every enabled component when solutions are on and the document is enabled.</summary>
+    /// <summary>Collects every enabled parameter's data anew and solves every enabled component, when solutions are on and the document is enabled.</summary>
     public void NewSolution(bool expireAllObjects) => NewSolution(expireAllObjects, GH_SolutionMode.Default);
 
     public void NewSolution(bool expireAllObjects, GH_SolutionMode mode)
     {
       if (!EnableSolutions || !Enabled)
         return;
+      foreach (var param in EnabledObjects().OfType<IGH_Param>())
+      {
+        param.ClearData();
+        param.CollectData();
+      }
       foreach (var component in EnabledObjects().OfType<IGH_Component>())
         component.ComputeData();
     }

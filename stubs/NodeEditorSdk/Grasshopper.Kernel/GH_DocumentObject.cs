@@ -50,7 +50,7 @@ namespace Grasshopper.Kernel
 
     public virtual void ExpirePreview(bool redraw) { }
 
-    GH_Document m_document;
+    internal GH_Document m_document;
 
     /// <summary>The document this object belongs to (a document of its own when none holds it).</summary>
     public GH_Document OnPingDocument() => m_document ?? (m_document = Instances.DocumentServer.AllDocuments.FirstOrDefault(d => d.Objects.Contains(this)) ?? new GH_Document());

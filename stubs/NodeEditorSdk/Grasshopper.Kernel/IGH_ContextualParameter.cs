@@ -3,5 +3,7 @@ namespace Grasshopper.Kernel
 {
   public interface IGH_ContextualParameter
   {
+    /// <summary>Asks for the parameter's values in the context (on the command line); false when none were given.</summary>
+    bool AutoAssignContextualData(GH_ParameterContext context);
   }
 }
