@@ -113,6 +113,8 @@ namespace Host
               charges.Add(new Grasshopper.Kernel.Types.GH_PointCharge(new Point3d(v4[0], v4[1], v4[2]), v4[3]));
             }
             return new Grasshopper.Kernel.Types.GH_Field(charges);
+          case "view" when Rhino.RhinoDoc.ActiveDoc?.Views.Find(inner.Trim(), false) is Rhino.Display.RhinoView view:
+            return new Rhino.DocObjects.ViewportInfo(view.MainViewport);
           case "rgb":
             var rgb = inner.Split(',');
             if (rgb.Length == 3 && rgb.All(c => int.TryParse(c, out var v) && v >= 0 && v <= 255))

@@ -36,5 +36,20 @@ namespace Tests.CurveComponents
         "2: Hatch \"\" pattern \"Squares\" -2,-2,0 to 2,2,0, 0 hole(s)\n", run);
       Assert.Contains("Error: Scale value may not be less than 1e-6", HostSession.Run("Solve \"Pattern Hatch\" B=circle(0,0,0;2) S=0"));
     }
+
+    [Fact]
+    public void Make2DViewsComeFromRectanglesCamerasAndTheDocumentsViewsAndTheDrawingIsKernelWork()
+    {
+      Assert.Contains("View (V) {0}: 2 item(s)\n  Parallel view from 2,1,0 along 0,0,1\n  Parallel view from 1,1,5 along 0,0,1\n",
+        HostSession.Run("Solve \"Make2D Parallel View\" \"P=rectangle(0,0,0;4,2,0);rectangle(0,0,5;2,2,5)\""));
+      Assert.Contains("Error: Camera point too close to frame.", HostSession.Run("Solve \"Make2D Perspective View\" C=2,1,0.05 F=rectangle(0,0,0;4,2,0)"));
+      var named = HostSession.Run("Solve \"Make2D Rhino View\" \"N=Top;Front\"");
+      Assert.Contains("View (V) {0}: 1 item(s)\n  Parallel view from 0,0,100 along 0,0,-1\n", named);
+      Assert.Contains("Warning: A view with the name 'Front' could not be found.", named);
+      // A new Make2D waits for its Compute (here its Automatic menu item); a point is refused and the drawing is the kernel's.
+      Assert.DoesNotContain("Error", HostSession.Run("Solve Make2D G=line(0,0,0;1,1,1) V=view(Top)"));
+      Assert.Contains("Warning: Geometry of type Point is not supported for hidden line drawings.\nError: Hidden line drawing failed to compute.",
+        HostSession.Run("Solve Make2D \"G=line(0,0,0;1,1,1);1,2,3\" V=view(Top) menu:Automatic"));
+    }
   }
 }

@@ -53,6 +53,14 @@ namespace Rhino.Display
     /// <summary>The camera stands on the view's Z axis, as far above the target as the window is wide.</summary>
     public Point3d CameraLocation => m_target + m_z * m_width;
 
+    /// <summary>The view's up direction.</summary>
+    internal Vector3d CameraUp => m_y;
+
+    /// <summary>The model width and height the window shows.</summary>
+    internal double FrustumWidth => m_width;
+
+    internal double FrustumHeight => Height;
+
     /// <summary>The model height the window shows.</summary>
     double Height => m_size.Width > 0 ? m_width * m_size.Height / m_size.Width : m_width;
 

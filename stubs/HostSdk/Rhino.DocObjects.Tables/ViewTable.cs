@@ -16,6 +16,10 @@ namespace Rhino.DocObjects.Tables
 
     public void Redraw() { }
 
+    /// <summary>The view whose main viewport has that title; null when there is none.</summary>
+    public RhinoView Find(string mainViewportTitle, bool compareCaseSensitive) =>
+      string.Equals(ActiveView.Title, mainViewportTitle, compareCaseSensitive ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase) ? ActiveView : null;
+
     /// <summary>Whether the views redraw; no view draws here, so it is only kept.</summary>
     public bool RedrawEnabled { get; set; } = true;
   }

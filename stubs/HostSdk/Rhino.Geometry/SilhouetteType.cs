@@ -14,6 +14,10 @@ namespace Rhino.Geometry
     NonSilhouetteTangent = 64,
     NonSilhouetteSeam = 128,
     SectionCut = 256,
-    DraftCurve = 512
+    DraftCurve = 512,
+    OuterCrease = 1024,
+    OuterTangent = 2048,
+    Seam = 4096,
+    IntersectionCurve = 8192,
   }
 }

@@ -48,6 +48,8 @@ namespace Rhino
 
     public DocObjects.Tables.HatchPatternTable HatchPatterns { get; } = new DocObjects.Tables.HatchPatternTable();
 
+    public DocObjects.Tables.NamedViewTable NamedViews { get; } = new DocObjects.Tables.NamedViewTable();
+
     public uint RuntimeSerialNumber { get; }
 
     /// <summary>The document's file name without its folder; null while it is untitled.</summary>

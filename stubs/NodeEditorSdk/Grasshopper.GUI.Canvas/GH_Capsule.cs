@@ -21,6 +21,13 @@ namespace Grasshopper.GUI.Canvas
 
     public static GH_Capsule CreateCapsule(RectangleF box, GH_Palette palette, int radius, int highlight) => new GH_Capsule(box, palette);
 
+    /// <summary>A capsule with a text centred in textbox.</summary>
+    public static GH_Capsule CreateTextCapsule(RectangleF box, RectangleF textbox, GH_Palette palette, string text) =>
+      new GH_Capsule(box, palette) { m_text = text, m_textBox = textbox };
+
+    string m_text;
+    RectangleF m_textBox;
+
     public RectangleF Box { get; }
     public GH_Palette Palette { get; set; }
     public GH_CapsuleRenderEngine RenderEngine { get; }
@@ -50,6 +57,9 @@ namespace Grasshopper.GUI.Canvas
         GH_CapsuleRenderEngine.RenderInputGrip(graphics, 1f, new PointF(Box.Left, y), true);
       foreach (var y in m_outputs)
         GH_CapsuleRenderEngine.RenderOutputGrip(graphics, 1f, new PointF(Box.Right, y), true);
+      if (m_text != null)
+        Grasshopper.GUI.GH_GraphicsUtil.RenderCenteredText(graphics, m_text, GH_FontServer.StandardAdjusted, style.Text,
+          new PointF(m_textBox.X + m_textBox.Width / 2, m_textBox.Y + m_textBox.Height / 2));
     }
 
     public void Dispose() { }

@@ -30,6 +30,8 @@ namespace Grasshopper.Kernel
     public virtual PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
 
     public virtual void ExpireLayout() { }
+
+    public IGH_Attributes GetTopLevel => this;
     public void PerformLayout() => Layout();
     protected virtual void Layout()
     {

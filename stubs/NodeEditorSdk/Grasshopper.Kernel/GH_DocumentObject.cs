@@ -50,6 +50,9 @@ namespace Grasshopper.Kernel
 
     public virtual void ExpirePreview(bool redraw) { }
 
+    /// <summary>Asks the canvas to draw the object again (nothing is drawn here).</summary>
+    public void OnDisplayExpired(bool redraw) { }
+
     internal GH_Document m_document;
 
     /// <summary>The document this object belongs to (a document of its own when none holds it).</summary>

@@ -10,6 +10,8 @@ namespace Grasshopper.Kernel
     PointF Pivot { get; set; }
     RectangleF Bounds { get; set; }
     bool Selected { get; set; }
+    /// <summary>The attributes of the object on the canvas these belong to (the stand-in's attributes are all top level).</summary>
+    IGH_Attributes GetTopLevel { get; }
     PointF InputGrip { get; }
     PointF OutputGrip { get; }
     void AppendToAttributeTree(List<IGH_Attributes> attributes);

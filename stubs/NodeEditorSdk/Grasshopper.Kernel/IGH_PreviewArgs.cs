@@ -10,5 +10,6 @@ namespace Grasshopper.Kernel
     RhinoViewport Viewport { get; }
     Color WireColour { get; }
     Color WireColour_Selected { get; }
+    int DefaultCurveThickness { get; }
   }
 }
