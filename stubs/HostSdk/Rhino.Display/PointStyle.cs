@@ -6,6 +6,7 @@ namespace Rhino.Display
     Simple,
     ControlPoint,
     ActivePoint,
-    RoundActivePoint
+    RoundActivePoint,
+    X,
   }
 }

@@ -39,6 +39,15 @@ namespace Rhino.UI
         : $"{sdk.Name} {sdk.Version}, .NET runtime {Environment.Version}", useRhinoStyle ? "About" : "About the SDK");
     }
 
+    /// <summary>An edit box: prints its title and message, reads the text from the next line (an empty line keeps the given text); Cancel or the end of input cancels.</summary>
+    public static bool ShowEditBox(string title, string message, string defaultText, bool multiline, out string text)
+    {
+      RhinoApp.WriteLine($"[{title}] {message}");
+      var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultText) ? "Text" : $"Text <{defaultText}>");
+      text = string.IsNullOrEmpty(answer) ? defaultText : answer;
+      return answer != null && !answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase);
+    }
+
     /// <summary>There is no splash screen here.</summary>
     public static void KillSplash() { }
 

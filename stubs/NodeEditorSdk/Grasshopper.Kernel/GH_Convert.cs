@@ -160,6 +160,13 @@ namespace Grasshopper.Kernel
       return ToCurve(raw, ref curve, GH_Conversion.Both) ? curve : null;
     }
 
+    /// <summary>The value in the geometry goo of its own kind (a point object as a point); null when it is no geometry.</summary>
+    public static IGH_GeometricGoo ToGeometricGoo(object data) =>
+      Unwrap(data) is Rhino.Geometry.Point point ? new GH_Point(point.Location) : Parameters.Param_Geometry.Geometry(data);
+
+    /// <summary>The referenced object's geometry in the goo of its kind.</summary>
+    public static IGH_GeometricGoo ObjRefToGeometry(Rhino.DocObjects.ObjRef objref) => ToGeometricGoo(objref?.Geometry());
+
     public static bool ToCurve(object data, ref Curve target, GH_Conversion conversion)
     {
       data = Unwrap(data);
