@@ -71,6 +71,8 @@ namespace Rhino
     /// <summary>The document's user text: keys with their values.</summary>
     public DocObjects.Tables.StringTable Strings { get; } = new DocObjects.Tables.StringTable();
 
+    public DocObjects.Tables.NamedViewTable NamedViews { get; } = new DocObjects.Tables.NamedViewTable();
+
     public uint RuntimeSerialNumber { get; }
 
     /// <summary>The document's file name without its folder; null while it is untitled.</summary>
