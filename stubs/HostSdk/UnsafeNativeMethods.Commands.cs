@@ -94,4 +94,10 @@ internal static partial class UnsafeNativeMethods
 
   /// <summary>The host would open the downloaded file; this host is handed no protocol URLs, so nothing calls it.</summary>
   internal static void RHC_RhOpenFileFromProtocolHandler(string verb, string fileName) { }
+
+  /// <summary>The linetype page's scripted form is the host's native work: nothing is done (Result.Nothing).</summary>
+  internal static int RHC_RhDocPropsLinetypeRunScript(uint docSerialNumber) => (int)Rhino.Commands.Result.Nothing;
+
+  /// <summary>The hatch page's scripted form is the host's native work: nothing is done (Result.Nothing).</summary>
+  internal static int RHC_RhDocPropsHatchPatternRunScript(uint docSerialNumber) => (int)Rhino.Commands.Result.Nothing;
 }

@@ -19,6 +19,8 @@ namespace Rhino.DocObjects.Tables
 
     internal bool Contains(RhinoObject obj) => m_objects.Contains(obj);
 
+    public RhinoObject[] FindByObjectType(ObjectType typeFilter) => m_objects.Where(o => (o.ObjectType & typeFilter) != 0).ToArray();
+
     /// <summary>Adds an object made from the geometry, with a copy of the attributes.</summary>
     public Guid Add(GeometryBase geometry, ObjectAttributes attributes = null)
     {

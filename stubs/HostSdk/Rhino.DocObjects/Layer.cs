@@ -19,5 +19,8 @@ namespace Rhino.DocObjects
     public int SortIndex { get; set; }
 
     public Guid ParentLayerId { get; set; }
+
+    /// <summary>The linetype of the layer's objects; -1 is Continuous.</summary>
+    public int LinetypeIndex { get; set; } = -1;
   }
 }

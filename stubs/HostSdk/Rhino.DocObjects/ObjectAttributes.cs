@@ -7,6 +7,9 @@ namespace Rhino.DocObjects
 
     public int LayerIndex { get; set; }
 
+    /// <summary>The object's own linetype; -1 is Continuous.</summary>
+    public int LinetypeIndex { get; set; } = -1;
+
     public System.Guid ObjectId { get; set; }
 
     public ObjectMode Mode { get; set; }

@@ -34,17 +34,16 @@ namespace Rhino.UI.Forms
     /// <summary>Which of its buttons the dialog shows.</summary>
     public enum ShowButtons
     {
-      OK = 1,
-      Cancel = 2,
-      OKCancel = 3
+      Ok = 1,
+      Cancel = 2
     }
 
     public ShowButtons Buttons
     {
-      get => (DefaultButton.Visible ? ShowButtons.OK : 0) | (AbortButton.Visible ? ShowButtons.Cancel : 0);
+      get => (DefaultButton.Visible ? ShowButtons.Ok : 0) | (AbortButton.Visible ? ShowButtons.Cancel : 0);
       set
       {
-        DefaultButton.Visible = (value & ShowButtons.OK) != 0;
+        DefaultButton.Visible = (value & ShowButtons.Ok) != 0;
         AbortButton.Visible = (value & ShowButtons.Cancel) != 0;
       }
     }

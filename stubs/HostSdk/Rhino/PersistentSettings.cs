@@ -52,6 +52,9 @@ namespace Rhino
 
     public void DeleteItem(string key) => m_values.Remove(key);
 
+    /// <summary>The settings of the plug-in (or of the host, by its id).</summary>
+    public static PersistentSettings FromPlugInId(Guid pluginId) => PlugIns.PlugIn.GetPluginSettings(pluginId, false);
+
     public T GetEnumValue<T>(string key, T defaultValue) where T : struct, IConvertible => Get(key, defaultValue);
 
     public void SetEnumValue<T>(string key, T value) where T : struct, IConvertible => m_values[key] = value;

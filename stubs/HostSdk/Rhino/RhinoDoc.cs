@@ -53,6 +53,14 @@ namespace Rhino
 
     public DocObjects.Tables.LinetypeTable Linetypes { get; }
 
+    /// <summary>Whether hatches in model space are scaled by the page views' scales; kept as set.</summary>
+    public bool ModelSpaceHatchScalingEnabled { get; set; }
+
+    public double ModelSpaceHatchScale { get; set; } = 1;
+
+    /// <summary>Changes are kept in undo records while this is on (the host's commands always record here).</summary>
+    public bool UndoRecordingEnabled { get; set; } = true;
+
     DocObjects.EarthAnchorPoint m_earth_anchor_point = new DocObjects.EarthAnchorPoint();
 
     /// <summary>A copy of the document's earth anchor point; setting it keeps a copy.</summary>
