@@ -1,0 +1,20 @@
+// Stand-in for the host SDK's options of a block to insert: the block's id and name, one per block of a document.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.UI.ViewModels
+{
+  public class InsertInstanceOptions
+  {
+    public Guid BlockId { get; set; }
+
+    public string BlockName { get; set; }
+
+    /// <summary>The document's blocks, one each.</summary>
+    public static IList<InsertInstanceOptions> FromDocument(RhinoDoc doc) =>
+      doc?.InstanceDefinitions.All.Where(d => !d.IsDeleted).Select(d => new InsertInstanceOptions { BlockId = d.Id, BlockName = d.Name }).ToList() ?? new List<InsertInstanceOptions>();
+
+    public override string ToString() => BlockName ?? "";
+  }
+}
