@@ -296,7 +296,7 @@ namespace Host
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       foreach (var obj in doc.Objects.Where(o => o.IsNormal).ToList())
-        obj.Select(!obj.IsSelected);
+        obj.Select(obj.IsSelected(false) == 0);
       return Result.Success;
     }
   }
@@ -320,7 +320,7 @@ namespace Host
       var key = (doc.RuntimeSerialNumber, name, Mode);
       if (Setting)
       {
-        var picked = doc.Objects.Where(o => o.IsSelected).ToList();
+        var picked = doc.Objects.Where(o => o.IsSelected(false) > 0).ToList();
         foreach (var obj in picked)
           obj.Select(false);
         var changed = picked.Where(o => Mode == ObjectMode.Hidden ? doc.Objects.Hide(o, true) : doc.Objects.Lock(o, true)).Select(o => o.Id).ToList();

@@ -100,4 +100,8 @@ internal static partial class UnsafeNativeMethods
 
   /// <summary>The hatch page's scripted form is the host's native work: nothing is done (Result.Nothing).</summary>
   internal static int RHC_RhDocPropsHatchPatternRunScript(uint docSerialNumber) => (int)Rhino.Commands.Result.Nothing;
+
+  /// <summary>The host would select the listed objects (through the named callback a plug-in registered); nothing is selected here: 0.</summary>
+  internal static int RHC_RhSeletObjectList(uint docSerialNumber, IntPtr objectIdList, bool select, bool persistentSelect, bool ignoreGripsState,
+    bool ignoreLayerLocking, bool ignoreLayerVisibility, bool ignoreHistory, bool includeSubObjects) => 0;
 }

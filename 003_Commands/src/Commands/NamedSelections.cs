@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Commands.Properties;
 using Commands.UI;
 using Commands.ViewModels;
 using Rhino;

@@ -1112,7 +1112,7 @@ namespace Commands.ViewModels
       ro.Attributes.UserData.Add(data);
     }
 
-    public void CreateNamedSectionButtonClick(string selectionName, RunMode mode, bool replaceExisting, Control parent)
+    public void CreateNamedSectionButtonClick(string selectionName, RunMode mode, bool replaceExisting, Control parent = null)
     {
       var rdoc = RhinoDoc.FromRuntimeSerialNumber(DocumentRuntimeSerial);
       if (DocumentRuntimeSerial == 0)

@@ -29,9 +29,16 @@ namespace Rhino.Commands
     /// <summary>Updates what a history record made when its input changed; this host replays no history.</summary>
     protected virtual bool ReplayHistory(DocObjects.ReplayHistoryData replayData) => false;
 
-    internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);
+    internal virtual Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);
 
     public static bool IsCommand(string name) => Registered.ContainsKey(name);
+
+    /// <summary>The id of the last command that ran; empty before any has.</summary>
+    public static Guid LastCommandId { get; private set; }
+
+    /// <summary>The English name of the registered command with that id; null when there is none.</summary>
+    public static string LookupCommandName(Guid commandId, bool englishName) =>
+      System.Linq.Enumerable.FirstOrDefault(Registered.Values, c => c.Id == commandId)?.EnglishName;
 
     /// <summary>A name the command line can run: a letter, then letters, digits or underscores.</summary>
     public static bool IsValidCommandName(string name) =>
@@ -65,6 +72,7 @@ namespace Rhino.Commands
       {
         EndCommand?.Invoke(this, new CommandEventArgs(this, doc, result));
         Stack.RemoveAt(Stack.Count - 1);
+        LastCommandId = Id;
         doc?.EndUndoRecord(undo);
       }
       return result;

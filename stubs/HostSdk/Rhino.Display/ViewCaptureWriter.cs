@@ -87,7 +87,7 @@ namespace Rhino.Display
       foreach (var obj in doc.Objects)
       {
         // Hidden objects and objects on hidden layers are not drawn; with "selected only", neither are the others.
-        if (!obj.Visible || doc.Layers.FindIndex(obj.Attributes.LayerIndex)?.IsVisible == false || (settings.DrawSelectedObjectsOnly && !obj.IsSelected))
+        if (!obj.Visible || doc.Layers.FindIndex(obj.Attributes.LayerIndex)?.IsVisible == false || (settings.DrawSelectedObjectsOnly && obj.IsSelected(false) == 0))
           continue;
         var e = new DrawObjectEventArgs(pipeline, obj, doc);
         DisplayPipeline.OnPreDrawObject(e);

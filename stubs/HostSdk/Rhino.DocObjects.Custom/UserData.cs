@@ -1,8 +1,10 @@
 // Stand-in for the host SDK's user data: a plug-in's own data carried by an object's attributes.
 namespace Rhino.DocObjects.Custom
 {
-  public abstract class UserData
+  public abstract class UserData : System.IDisposable
   {
+    public void Dispose() { }
+
     /// <summary>Called on a new instance when the attributes holding <paramref name="source"/> are copied.</summary>
     protected virtual void OnDuplicate(UserData source) { }
 

@@ -124,13 +124,13 @@ namespace Rhino.DocObjects.Tables
       if (deleteOriginal && m_objects.Contains(obj))
       {
         obj.Geometry = geometry;
-        Document.OnReplaceObject();
+        Document.OnReplaceObject(obj);
         return obj.Id;
       }
       return Add(geometry, obj.Attributes);
     }
 
-    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected);
+    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected(false) > 0);
 
     /// <summary>Selects or deselects the objects with these ids; answers how many changed.</summary>
     public int Select(IEnumerable<Guid> objectIds, bool select)
@@ -139,7 +139,7 @@ namespace Rhino.DocObjects.Tables
       foreach (var id in objectIds)
       {
         var obj = FindId(id);
-        if (obj != null && obj.IsSelected != select && obj.Select(select) == 1)
+        if (obj != null && (obj.IsSelected(false) > 0) != select && obj.Select(select) == 1)
           count++;
       }
       return count;
@@ -163,7 +163,7 @@ namespace Rhino.DocObjects.Tables
 
     public int UnselectAll()
     {
-      var selected = m_objects.FindAll(o => o.IsSelected);
+      var selected = m_objects.FindAll(o => o.IsSelected(false) > 0);
       selected.ForEach(o => o.Select(false));
       return selected.Count;
     }
@@ -216,7 +216,7 @@ namespace Rhino.DocObjects.Tables
       if (obj == null || geometry == null || !m_objects.Contains(obj))
         return false;
       obj.Geometry = geometry;
-      Document.OnReplaceObject();
+      Document.OnReplaceObject(obj);
       return true;
     }
 

@@ -18,6 +18,8 @@ namespace Rhino.DocObjects
 
     public Custom.UserDataList UserData { get; private set; } = new Custom.UserDataList();
 
+    public bool HasUserData => UserData.Count > 0;
+
     /// <summary>A copy, with copies of the user data.</summary>
     public ObjectColorSource ColorSource { get; set; }
 

@@ -10,5 +10,8 @@ namespace Rhino.DocObjects
     public bool ActiveObjects { get; set; } = true;
     public bool ReferenceObjects { get; set; } = true;
     public ObjectType ObjectTypeFilter { get; set; } = ObjectType.AnyObject;
+    /// <summary>Grips and lights are listed too when asked; this host has neither.</summary>
+    public bool IncludeGrips { get; set; }
+    public bool IncludeLights { get; set; }
   }
 }

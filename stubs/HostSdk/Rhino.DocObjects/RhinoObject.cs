@@ -40,7 +40,53 @@ namespace Rhino.DocObjects
 
     public bool Visible => Attributes.Visible;
 
-    public bool IsSelected { get; internal set; }
+    /// <summary>Objects the document holds are not deleted (deleting removes them from it).</summary>
+    public bool IsDeleted => Document != null && !Document.Objects.Contains(this) && !IsInstanceDefinitionGeometry;
+
+    /// <summary>What the object is, in a word or two (plural when asked): "curve", "meshes", …</summary>
+    public string ShortDescription(bool plural)
+    {
+      var name = ObjectType == ObjectType.Annotation ? "annotation" : ObjectType == ObjectType.TextDot ? "text dot" : ObjectType == ObjectType.InstanceReference ? "block instance"
+        : ObjectType == ObjectType.PointSet ? "point cloud" : ObjectType.ToString().ToLowerInvariant();
+      return plural ? (name.EndsWith("h") ? name + "es" : name + "s") : name;
+    }
+
+    /// <summary>The object's grips; this host shows none.</summary>
+    public GripObject[] GetGrips() => new GripObject[0];
+
+    /// <summary>The object's parts as objects (a polysurface's faces); kernel work here: none.</summary>
+    public RhinoObject[] GetSubObjects() => null;
+
+    /// <summary>This host shows no control-point grips: turning them on keeps nothing.</summary>
+    public bool GripsOn
+    {
+      get => false;
+      set { }
+    }
+
+    /// <summary>Whether the whole object is selected.</summary>
+    internal bool Selected { get; set; }
+
+    /// <summary>The parts of the object selected (mesh faces, edges, vertices), in the order they were.</summary>
+    internal System.Collections.Generic.List<Geometry.ComponentIndex> SelectedSubObjects { get; } = new System.Collections.Generic.List<Geometry.ComponentIndex>();
+
+    /// <summary>0: not selected; 2: selected (persistently, as this host keeps every selection); 3: only parts of it selected (when asked).</summary>
+    public int IsSelected(bool checkSubObjects) => Selected ? 2 : checkSubObjects && SelectedSubObjects.Count > 0 ? 3 : 0;
+
+    /// <summary>The parts of the object that are selected; null when none is.</summary>
+    public Geometry.ComponentIndex[] GetSelectedSubObjects() => SelectedSubObjects.Count > 0 ? SelectedSubObjects.ToArray() : null;
+
+    /// <summary>Selects or unselects a part of the object: 2 when it is then selected, else 0 (also for a hidden or locked object).</summary>
+    public int SelectSubObject(Geometry.ComponentIndex componentIndex, bool select, bool syncHighlight, bool persistentSelect)
+    {
+      if (!IsNormal || componentIndex.Index < 0)
+        return 0;
+      SelectedSubObjects.Remove(componentIndex);
+      if (!select)
+        return 0;
+      SelectedSubObjects.Add(componentIndex);
+      return 2;
+    }
 
     /// <summary>Whether the object belongs to a block definition (not to the model).</summary>
     public bool IsInstanceDefinitionGeometry => Document?.InstanceDefinitions.FindObject(Id) == this && !Document.Objects.Contains(this);
@@ -57,7 +103,9 @@ namespace Rhino.DocObjects
     {
       if (on && !IsNormal)
         return 0;
-      IsSelected = on;
+      Selected = on;
+      if (!on)
+        SelectedSubObjects.Clear();
       return 1;
     }
 

@@ -8,5 +8,7 @@ namespace Rhino.DocObjects
     internal RhinoObjectEventArgs(RhinoObject obj) { TheObject = obj; }
 
     public RhinoObject TheObject { get; }
+
+    public Guid ObjectId => TheObject?.Id ?? Guid.Empty;
   }
 }

@@ -5,8 +5,14 @@ namespace Rhino.DocObjects
 {
   public class RhinoReplaceObjectEventArgs : EventArgs
   {
-    internal RhinoReplaceObjectEventArgs(RhinoDoc doc) { Document = doc; }
+    internal RhinoReplaceObjectEventArgs(RhinoDoc doc, RhinoObject obj)
+    {
+      Document = doc;
+      ObjectId = obj?.Id ?? Guid.Empty;
+    }
 
     public RhinoDoc Document { get; }
+
+    public Guid ObjectId { get; }
   }
 }

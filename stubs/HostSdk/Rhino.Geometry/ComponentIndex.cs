@@ -9,6 +9,12 @@ namespace Rhino.Geometry
 
     public ComponentIndexType ComponentIndexType;
 
+    public ComponentIndex(ComponentIndexType type, int index)
+    {
+      ComponentIndexType = type;
+      Index = index;
+    }
+
     /// <summary>True for the index of no part (the whole object).</summary>
     public bool IsUnset() => Index == -1;
   }

@@ -6,5 +6,8 @@ namespace Rhino.Geometry
     BrepFace,
     ExtrusionSurface,
     ExtrusionProfile,
+    SubdVertex,
+    SubdEdge,
+    SubdFace,
   }
 }

@@ -6,6 +6,9 @@ namespace Rhino.Geometry
   {
     public static SubD CreateFromMesh(Mesh mesh) => null;
 
+    /// <summary>The SubD's face, edge or vertex at the index; kernel work here: none.</summary>
+    public SubDComponent ComponentFromComponentIndex(ComponentIndex componentIndex) => null;
+
     public static SubD CreateFromMesh(Mesh mesh, SubDCreationOptions options) => null;
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.SubD;

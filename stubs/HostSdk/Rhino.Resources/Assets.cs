@@ -18,6 +18,19 @@ namespace Rhino.Resources
 
           public static global::Eto.Drawing.Icon TryGet(string resourceId, global::Eto.Drawing.Size size) => null;
         }
+
+        public static class Bitmaps
+        {
+          public static global::Eto.Drawing.Bitmap TryGet(string resourceId) => null;
+        }
+      }
+
+      public static class SystemDrawing
+      {
+        public static class Icons
+        {
+          public static System.Drawing.Icon TryGet(string resourceId) => null;
+        }
       }
     }
   }

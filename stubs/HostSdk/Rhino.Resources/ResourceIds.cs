@@ -5,6 +5,10 @@ namespace Rhino.Resources
   {
     public const string StartDebuggingIco = "StartDebuggingIco";
 
+    public const string NamedSelectionsIco = "NamedSelectionsIco";
+
+    public const string NamedSelectionsObjectPng = "NamedSelectionsObjectPng";
+
     public const string StartWithoutDebugingIco = "StartWithoutDebugingIco";
 
     public const string LicenseDiscovery_anotherKeyPng = "LicenseDiscovery_anotherKeyPng";

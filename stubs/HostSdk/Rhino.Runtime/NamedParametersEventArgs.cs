@@ -21,6 +21,16 @@ namespace Rhino.Runtime
       return found;
     }
 
+    public bool TryGetBool(string name, out bool value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is bool;
+      value = found && (bool)v;
+      return found;
+    }
+
+    /// <summary>Keeps a value under the name for the sender to read back.</summary>
+    public void Set(string name, int value) => m_values[name] = value;
+
     public bool TryGetString(string name, out string value)
     {
       var found = m_values.TryGetValue(name, out var v) && v is string;

@@ -24,6 +24,10 @@ namespace Rhino.UI
     public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon) =>
       g_registered[panelType.GUID] = (panelType, caption);
 
+    /// <summary>Registers the panel; each document has its own here, whatever the kind.</summary>
+    public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon, PanelType panelKind) =>
+      RegisterPanel(plugin, panelType, caption, icon);
+
     public static bool FloatPanel(Guid panelTypeId, FloatPanelMode mode)
     {
       var open = IsPanelVisible(panelTypeId);
@@ -33,6 +37,9 @@ namespace Rhino.UI
     }
 
     static uint ActiveSerialNumber => RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
+
+    /// <summary>Whether the panel is open; every open panel is its container's current tab here.</summary>
+    public static bool IsPanelVisible(Guid panelId, bool isSelectedTab) => IsPanelVisible(panelId);
 
     public static bool IsPanelVisible(Guid panelId) => Open.Any(p => p.Id == panelId && p.DocumentSerialNumber == ActiveSerialNumber);
 

@@ -21,6 +21,7 @@ namespace Rhino
       InstanceDefinitions = new DocObjects.Tables.InstanceDefinitionTable(this);
       Views = new DocObjects.Tables.ViewTable(this);
       Linetypes = new DocObjects.Tables.LinetypeTable(this);
+      RuntimeData = new RuntimeDocumentDataTable(this);
     }
 
     public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
@@ -52,6 +53,15 @@ namespace Rhino
     public DocObjects.Tables.GroupTable Groups { get; } = new DocObjects.Tables.GroupTable();
 
     public DocObjects.Tables.LinetypeTable Linetypes { get; }
+
+    /// <summary>Data plug-ins keep with the document while it is open (not saved with it).</summary>
+    public RuntimeDocumentDataTable RuntimeData { get; }
+
+    /// <summary>Whether the document has changes not saved; the host clears it when it saves.</summary>
+    public bool Modified { get; set; }
+
+    /// <summary>The document stays open: a caller's wrapper of it has nothing to let go of here.</summary>
+    public void Dispose() { }
 
     /// <summary>Whether hatches in model space are scaled by the page views' scales; kept as set.</summary>
     public bool ModelSpaceHatchScalingEnabled { get; set; }
@@ -199,7 +209,9 @@ namespace Rhino
     public static event EventHandler<DocumentEventArgs> CloseDocument;
     public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
     public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
-    public static event EventHandler<DocumentEventArgs> BeginOpenDocument;
+    public static event EventHandler<DocumentOpenEventArgs> BeginOpenDocument;
+    public static event EventHandler<DocumentSaveEventArgs> BeginSaveDocument;
+    public static event EventHandler<DocObjects.RhinoObjectEventArgs> UndeleteRhinoObject;
     public static event EventHandler<DocumentEventArgs> NewDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
@@ -218,10 +230,10 @@ namespace Rhino
       DeleteRhinoObject?.Invoke(this, new DocObjects.RhinoObjectEventArgs(obj));
     }
 
-    internal void OnReplaceObject()
+    internal void OnReplaceObject(DocObjects.RhinoObject obj)
     {
       OnChanged();
-      ReplaceRhinoObject?.Invoke(this, new DocObjects.RhinoReplaceObjectEventArgs(this));
+      ReplaceRhinoObject?.Invoke(this, new DocObjects.RhinoReplaceObjectEventArgs(this, obj));
     }
 
     internal void OnModifyAttributes(DocObjects.RhinoObject obj)
@@ -241,7 +253,16 @@ namespace Rhino
     }
 
     /// <summary>The host made this document new, or to open a file into.</summary>
-    internal void OnNewOrBeginOpen(bool opening) => (opening ? BeginOpenDocument : NewDocument)?.Invoke(this, new DocumentEventArgs(this));
+    internal void OnNewOrBeginOpen(bool opening)
+    {
+      if (opening)
+        BeginOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, null, false, false));
+      else
+        NewDocument?.Invoke(this, new DocumentEventArgs(this));
+    }
+
+    /// <summary>The host is about to save the document to the file.</summary>
+    internal void OnBeginSave(string fileName) => BeginSaveDocument?.Invoke(this, new DocumentSaveEventArgs(this, fileName));
 
     /// <summary>The host has read a file into this document.</summary>
     internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
