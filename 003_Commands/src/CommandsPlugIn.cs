@@ -28,6 +28,13 @@ namespace Commands
     /// <summary>Set once a package install or removal needs the application to restart.</summary>
     internal static bool PackageManagerApplicationRestartRequired { get; set; }
 
+    /// <summary>Registers the part's panels that no command registers: the macro editor.</summary>
+    protected override LoadReturnCode OnLoad(ref string errorMessage)
+    {
+      Panels.RegisterPanel(this, typeof(Commands.MacroEditorCommand.MacroEditorPanel), Localization.LocalizeString("Macro Editor", 653), null);
+      return LoadReturnCode.Success;
+    }
+
     /// <summary>The part's options pages: the licences and the plug-in manager.</summary>
     protected override void OptionsDialogPages(List<OptionsDialogPage> pages)
     {

@@ -33,6 +33,9 @@ namespace Rhino.Commands
 
     public static bool IsCommand(string name) => Registered.ContainsKey(name);
 
+    /// <summary>Shows the command's help; this host has no help to show.</summary>
+    public static void DisplayHelp(Guid commandId) { }
+
     /// <summary>The id of the last command that ran; empty before any has.</summary>
     public static Guid LastCommandId { get; private set; }
 

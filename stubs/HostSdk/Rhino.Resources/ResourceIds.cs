@@ -7,6 +7,8 @@ namespace Rhino.Resources
 
     public const string NamedSelectionsIco = "NamedSelectionsIco";
 
+    public const string HelpPng = "HelpPng";
+
     public const string NamedSelectionsObjectPng = "NamedSelectionsObjectPng";
 
     public const string StartWithoutDebugingIco = "StartWithoutDebugingIco";

@@ -118,6 +118,9 @@ namespace Rhino
     /// <summary>There is no message queue to pump here.</summary>
     public static void Wait() { }
 
+    /// <summary>Runs a macro as a menu item or toolbar button does: its lines as command lines.</summary>
+    public static bool RunMenuScript(string script) => RunScript(script, true);
+
     public static bool RunScript(string script, bool echo)
     {
       if (Execute == null)

@@ -5,10 +5,10 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino;
 
-using UI = Rhino.UI;
-
 namespace Commands.Commands.MacroEditorCommand
 {
+    using UI = Rhino.UI;
+
     /// <summary>
     /// The Guid identifies the command, and DoHelp looks up help by it.
     /// </summary>

@@ -1,11 +1,11 @@
 using System;
 using Eto.Drawing;
 using Eto.Forms;
-using UI = Rhino.UI;
 using Rhino.UI.Controls;
 
 namespace Commands.Commands.MacroEditorCommand
 {
+  using UI = Rhino.UI;
 	/// <summary>
 	/// This Guid is the panel id returned by PanelId, which the command uses to open, close and
 	/// test the panel. Changing it detaches the command from the panel.
