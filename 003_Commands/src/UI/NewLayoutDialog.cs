@@ -9,7 +9,6 @@ using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Forms;
 using ContentAlignment = System.Drawing.ContentAlignment;
-using Localization = Rhino.UI.Localization;
 using Commands.ViewModels;
 
 namespace Commands.UI

@@ -20,6 +20,9 @@ namespace Rhino.Display
 
     public void Flush() { }
 
+    /// <summary>Whether the pipeline draws a prompt's dynamic feedback; it draws nothing here.</summary>
+    public bool IsDynamicDisplay => false;
+
     /// <summary>The attributes the pipeline draws with.</summary>
     public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
 

@@ -1,5 +1,7 @@
 // Stand-in for the host SDK's view: this host draws nothing on screen, so a view is its name and its viewport;
 // a capture to a bitmap draws the document through the viewport as the page capture does (ViewCaptureWriter).
+// Views are made, renamed, made active and closed by their document's view table, which raises the view events.
+using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
@@ -7,6 +9,44 @@ namespace Rhino.Display
 {
   public class RhinoView
   {
+    static uint g_next_serial_number = 1;
+    static readonly System.Collections.Generic.List<RhinoView> g_views = new System.Collections.Generic.List<RhinoView>();
+
+    internal RhinoView() { g_views.Add(this); }
+
+    public uint RuntimeSerialNumber { get; } = g_next_serial_number++;
+
+    public RhinoDoc Document => ActiveViewport.Document;
+
+    /// <summary>The view with that serial number, while it is open; null otherwise.</summary>
+    public static RhinoView FromRuntimeSerialNumber(uint serialNumber) => g_views.Find(v => v.RuntimeSerialNumber == serialNumber);
+
+    /// <summary>The pipeline the view draws with (it draws nothing here).</summary>
+    public DisplayPipeline DisplayPipeline => m_pipeline ?? (m_pipeline = new DisplayPipeline(ActiveViewport));
+    DisplayPipeline m_pipeline;
+
+    public void Redraw() { }
+
+    public static event EventHandler<ViewEventArgs> Create;
+    public static event EventHandler<ViewEventArgs> Modified;
+    public static event EventHandler<ViewEventArgs> Rename;
+    public static event EventHandler<ViewEventArgs> SetActive;
+    public static event EventHandler<ViewEventArgs> Destroy;
+
+    internal void OnCreate() => Create?.Invoke(this, new ViewEventArgs(this));
+
+    internal void OnModified() => Modified?.Invoke(this, new ViewEventArgs(this));
+
+    internal void OnRename() => Rename?.Invoke(this, new ViewEventArgs(this));
+
+    internal void OnSetActive() => SetActive?.Invoke(this, new ViewEventArgs(this));
+
+    internal void OnDestroy()
+    {
+      g_views.Remove(this);
+      Destroy?.Invoke(this, new ViewEventArgs(this));
+    }
+
     public string Title { get; set; } = "Perspective";
 
     public RhinoViewport ActiveViewport { get; } = new RhinoViewport();

@@ -14,6 +14,8 @@ namespace Rhino.Display
 
     public Geometry.Plane ConstructionPlane() => m_plane;
 
+    public Guid Id { get; } = Guid.NewGuid();
+
     /// <summary>The document whose objects ZoomExtents fits.</summary>
     internal RhinoDoc Document { get; set; }
 

@@ -30,5 +30,10 @@ namespace Rhino.DocObjects.Tables
     }
 
     public void Delete(string key) => m_strings.RemoveAll(p => p.Key == key);
+
+    /// <summary>A value of a section: kept under the key "section\\entry".</summary>
+    public string GetValue(string section, string entry) => GetValue(section + "\\" + entry);
+
+    public string SetString(string section, string entry, string value) => SetString(section + "\\" + entry, value);
   }
 }

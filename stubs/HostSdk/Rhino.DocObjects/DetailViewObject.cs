@@ -5,6 +5,9 @@ namespace Rhino.DocObjects
   {
     internal DetailViewObject(Geometry.GeometryBase geometry, ObjectAttributes attributes) : base(geometry, attributes) { }
 
+    /// <summary>The detail's viewport onto the model.</summary>
+    public Display.RhinoViewport Viewport { get; } = new Display.RhinoViewport();
+
     /// <summary>Model to page transform of the detail.</summary>
     public Rhino.Geometry.Transform WorldToPageTransform { get; internal set; } = Rhino.Geometry.Transform.Identity;
   }

@@ -12,6 +12,8 @@ namespace Rhino.DocObjects
 
     public bool IsVisible { get; set; } = true;
 
+    public bool IsLocked { get; set; }
+
     public Guid Id { get; } = Guid.NewGuid();
 
     public int Index { get; internal set; } = -1;

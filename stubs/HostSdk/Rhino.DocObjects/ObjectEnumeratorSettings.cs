@@ -12,6 +12,7 @@ namespace Rhino.DocObjects
     public ObjectType ObjectTypeFilter { get; set; } = ObjectType.AnyObject;
     /// <summary>Grips and lights are listed too when asked; this host has neither.</summary>
     public bool IncludeGrips { get; set; }
+    public bool SelectedObjectsFilter { get; set; }
     public bool IncludeLights { get; set; }
   }
 }

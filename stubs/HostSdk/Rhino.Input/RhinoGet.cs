@@ -43,6 +43,9 @@ namespace Rhino.Input
       }
     }
 
+    /// <summary>False: no point prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
+    public static bool InGetPoint(RhinoDoc doc) => false;
+
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
 

@@ -9,6 +9,44 @@ namespace Rhino.Resources
 
     public const string HelpPng = "HelpPng";
 
+    public const string CopyGrayPng = "CopyGrayPng";
+
+    public const string CopyPng = "CopyPng";
+
+    public const string DeleteGrayPng = "DeleteGrayPng";
+
+    public const string DeletePng = "DeletePng";
+
+    public const string ExportPng = "ExportPng";
+
+    public const string GearGrayPng = "GearGrayPng";
+
+    public const string GearWhitePng = "GearWhitePng";
+
+    public const string ImportPng = "ImportPng";
+
+    public const string LayerStateManagerIco = "LayerStateManagerIco";
+
+    public const string LayerstatePng = "LayerstatePng";
+
+    public const string LayoutPng = "LayoutPng";
+
+    public const string NewPng = "NewPng";
+
+    public const string PluginSortDownGrayPng = "PluginSortDownGrayPng";
+
+    public const string PluginSortDownPng = "PluginSortDownPng";
+
+    public const string PluginSortUpGrayPng = "PluginSortUpGrayPng";
+
+    public const string PluginSortUpPng = "PluginSortUpPng";
+
+    public const string PrintPng = "PrintPng";
+
+    public const string RestoreGrayPng = "RestoreGrayPng";
+
+    public const string RestorePng = "RestorePng";
+
     public const string NamedSelectionsObjectPng = "NamedSelectionsObjectPng";
 
     public const string StartWithoutDebugingIco = "StartWithoutDebugingIco";

@@ -31,6 +31,17 @@ namespace Rhino.Runtime
     /// <summary>Keeps a value under the name for the sender to read back.</summary>
     public void Set(string name, int value) => m_values[name] = value;
 
+    public void Set(string name, double value) => m_values[name] = value;
+
+    public void Set(string name, string value) => m_values[name] = value;
+
+    public bool TryGetDouble(string name, out double value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is double;
+      value = found ? (double)v : 0;
+      return found;
+    }
+
     public bool TryGetString(string name, out string value)
     {
       var found = m_values.TryGetValue(name, out var v) && v is string;

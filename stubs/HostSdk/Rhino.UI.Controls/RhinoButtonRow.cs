@@ -4,19 +4,26 @@ using Eto.Forms;
 
 namespace Rhino.UI.Controls
 {
-  public class RhinoButtonRow : Panel
+  public class RhinoButtonRow : StackLayout
   {
-    readonly StackLayout m_row = new StackLayout { Orientation = Orientation.Horizontal, Spacing = 4 };
-
-    public RhinoButtonRow() { Content = m_row; }
+    public RhinoButtonRow()
+    {
+      Orientation = Orientation.Horizontal;
+      Spacing = 4;
+    }
 
     public Button AddButton(Button button)
     {
-      m_row.Items.Add(button);
+      Items.Add(button);
       return button;
     }
 
+    /// <summary>A button with the tool tip (its image is bound later).</summary>
+    public Button AddButton(string toolTip) => AddButton(new Button { Text = toolTip, ToolTip = toolTip });
+
     /// <summary>A button showing the host's image of that resource id (none here), with the tool tip.</summary>
-    public Button AddButton(string imageResourceId, string toolTip) => AddButton(new Button { Text = toolTip, ToolTip = toolTip });
+    public Button AddButton(string imageResourceId, string toolTip) => AddButton(toolTip);
+
+    public Button AddButton(Eto.Drawing.Image image, string toolTip) => AddButton(new Button { Image = image, Text = toolTip, ToolTip = toolTip });
   }
 }

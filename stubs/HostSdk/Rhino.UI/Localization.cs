@@ -7,6 +7,15 @@ namespace Rhino.UI
 
     public static string LocalizeString(string english, object assemblyOrObject, int contextId) => english;
 
+    /// <summary>The unit's name: its English name, lower case (capitalized when asked), singular or plural, or its abbreviation.</summary>
+    public static string UnitSystemName(UnitSystem units, bool capitalize, bool singular, bool abbreviate)
+    {
+      var name = abbreviate ? (units == UnitSystem.Millimeters ? "mm" : units == UnitSystem.Centimeters ? "cm" : units == UnitSystem.Meters ? "m"
+        : units == UnitSystem.Inches ? "in" : units == UnitSystem.Feet ? "ft" : units.ToString().ToLowerInvariant())
+        : singular ? units.ToString().ToLowerInvariant().TrimEnd('s') : units.ToString().ToLowerInvariant();
+      return capitalize && name.Length > 0 ? char.ToUpperInvariant(name[0]) + name.Substring(1) : name;
+    }
+
     /// <summary>The number in decimal form with that many decimal places (and the unit's name when asked).</summary>
     public static string FormatNumber(double x, UnitSystem units, DistanceDisplayMode mode, int precision, bool appendUnitSystemName) =>
       x.ToString("F" + System.Math.Max(0, precision), System.Globalization.CultureInfo.InvariantCulture) + (appendUnitSystemName ? " " + units.ToString().ToLowerInvariant() : "");

@@ -55,6 +55,10 @@ namespace Rhino
     /// <summary>The settings of the plug-in (or of the host, by its id).</summary>
     public static PersistentSettings FromPlugInId(Guid pluginId) => PlugIns.PlugIn.GetPluginSettings(pluginId, false);
 
+    public uint GetUnsignedInteger(string key, uint defaultValue) => Get(key, defaultValue);
+
+    public void SetUnsignedInteger(string key, uint value) => m_values[key] = value;
+
     public T GetEnumValue<T>(string key, T defaultValue) where T : struct, IConvertible => Get(key, defaultValue);
 
     public void SetEnumValue<T>(string key, T value) where T : struct, IConvertible => m_values[key] = value;

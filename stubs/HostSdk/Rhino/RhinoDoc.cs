@@ -22,6 +22,7 @@ namespace Rhino
       Views = new DocObjects.Tables.ViewTable(this);
       Linetypes = new DocObjects.Tables.LinetypeTable(this);
       RuntimeData = new RuntimeDocumentDataTable(this);
+      NamedLayerStates = new DocObjects.Tables.NamedLayerStateTable(this);
     }
 
     public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
@@ -54,6 +55,8 @@ namespace Rhino
 
     public DocObjects.Tables.LinetypeTable Linetypes { get; }
 
+    public DocObjects.Tables.NamedLayerStateTable NamedLayerStates { get; }
+
     /// <summary>Data plug-ins keep with the document while it is open (not saved with it).</summary>
     public RuntimeDocumentDataTable RuntimeData { get; }
 
@@ -65,6 +68,9 @@ namespace Rhino
 
     /// <summary>Whether hatches in model space are scaled by the page views' scales; kept as set.</summary>
     public bool ModelSpaceHatchScalingEnabled { get; set; }
+
+    /// <summary>The unit of layout pages.</summary>
+    public UnitSystem PageUnitSystem { get; set; } = UnitSystem.Millimeters;
 
     public double ModelSpaceHatchScale { get; set; } = 1;
 
@@ -130,6 +136,7 @@ namespace Rhino
       public int ChangeCount;
       public List<(DocObjects.RhinoObject Object, Geometry.GeometryBase Geometry, DocObjects.ObjectAttributes Attributes)> Objects;
       public List<(DocObjects.InstanceDefinition Definition, string Name, string Description, DocObjects.InstanceDefinitionUpdateType UpdateType, string SourceArchive, DocObjects.RhinoObject[] Objects)> Definitions;
+      public List<(string Description, EventHandler<Commands.CustomUndoEventArgs> Handler, object Tag)> CustomEvents = new List<(string, EventHandler<Commands.CustomUndoEventArgs>, object)>();
     }
 
     uint m_next_undo_serial_number = 1;
@@ -157,6 +164,17 @@ namespace Rhino
         Definitions = InstanceDefinitions.All.Select(d => (d, d.Name, d.Description, d.UpdateType, d.SourceArchive, d.GetObjects())).ToList()
       });
       return m_open_undo_record;
+    }
+
+    /// <summary>Adds an undo of a plug-in's own change to the open record (the running command's); false when none is open.</summary>
+    public bool AddCustomUndoEvent(string description, EventHandler<Commands.CustomUndoEventArgs> handler, object tag = null)
+    {
+      var record = m_undo_records.LastOrDefault(r => r.SerialNumber == m_open_undo_record);
+      if (m_open_undo_record == 0 || record == null || handler == null)
+        return false;
+      record.CustomEvents.Add((description, handler, tag));
+      OnChanged();
+      return true;
     }
 
     /// <summary>Closes the open record; a record that saw no change is dropped.</summary>
@@ -200,6 +218,9 @@ namespace Rhino
         d.Definition.Objects.AddRange(d.Objects);
       }
       InstanceDefinitions.Restore(record.Definitions.Select(d => d.Definition));
+      // A plug-in's own changes are undone by the handlers it added to the record, the last added first.
+      foreach (var (description, handler, tag) in Enumerable.Reverse(record.CustomEvents))
+        handler(this, new Commands.CustomUndoEventArgs(this, description, false, tag));
       OnChanged();
       return record.Description;
     }
@@ -212,6 +233,8 @@ namespace Rhino
     public static event EventHandler<DocumentOpenEventArgs> BeginOpenDocument;
     public static event EventHandler<DocumentSaveEventArgs> BeginSaveDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> UndeleteRhinoObject;
+    /// <summary>Raised when a document's properties change (no host command changes them here).</summary>
+    public static event EventHandler<DocumentEventArgs> DocumentPropertiesChanged;
     public static event EventHandler<DocumentEventArgs> NewDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;

@@ -18,6 +18,10 @@ namespace Rhino
     public static double ToDegrees(double radians) => radians * 180.0 / System.Math.PI;
 
     /// <summary>How many of the "to" units make one "from" unit; 1 where either has no length (None).</summary>
+    public static int Clamp(int value, int bound1, int bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
+
+    public static double Clamp(double value, double bound1, double bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
+
     public static double UnitScale(UnitSystem from, UnitSystem to) => MetersPer(from) / MetersPer(to);
 
     static double MetersPer(UnitSystem units)

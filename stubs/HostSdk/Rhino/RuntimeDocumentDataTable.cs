@@ -20,5 +20,7 @@ namespace Rhino
     }
 
     public object GetValue(object key, Func<RhinoDoc, object> newT) => GetValue<object>(key, newT);
+
+    public bool TryGetValue(object key, out object value) => m_values.TryGetValue(key, out value);
   }
 }

@@ -8,7 +8,7 @@ namespace Commands.Commands.LayerStateManager
     {
         private readonly List<CheckBox> m_controls = new List<CheckBox>();
 
-        public void SetSiblings(IEnumerable<CheckBox> controls)
+        public void SetSiblings(params CheckBox[] controls)
         {
             if (controls == null)
             {
