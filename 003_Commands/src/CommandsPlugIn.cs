@@ -28,10 +28,11 @@ namespace Commands
     /// <summary>Set once a package install or removal needs the application to restart.</summary>
     internal static bool PackageManagerApplicationRestartRequired { get; set; }
 
-    /// <summary>Registers the part's panels that no command registers: the macro editor.</summary>
+    /// <summary>Registers the part's panels that no command registers: the macro editor and the layouts.</summary>
     protected override LoadReturnCode OnLoad(ref string errorMessage)
     {
       Panels.RegisterPanel(this, typeof(Commands.MacroEditorCommand.MacroEditorPanel), Localization.LocalizeString("Macro Editor", 653), null);
+      Panels.RegisterPanel(this, typeof(Commands.Layouts.LayoutsPanel), Localization.LocalizeString("Layouts", 1619), null, PanelType.PerDoc);
       return LoadReturnCode.Success;
     }
 

@@ -5,6 +5,9 @@ namespace Rhino.ApplicationSettings
   {
     public static int LanguageIdentifier => 1033;
 
+    /// <summary>The colour new layers get.</summary>
+    public static System.Drawing.Color DefaultLayerColor { get; set; } = System.Drawing.Color.Black;
+
     /// <summary>The colour prompts draw their feedback in.</summary>
     public static System.Drawing.Color FeedbackColor { get; set; } = System.Drawing.Color.Black;
   }

@@ -38,6 +38,16 @@ namespace Rhino.Display
 
     public void DrawCurve(Geometry.Curve curve, System.Drawing.Color color) { }
 
+    public void DrawPoint(Geometry.Point3d point, System.Drawing.Color color) { }
+
+    public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
+
+    public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color) { }
+
+    public void DrawArrow(Geometry.Line line, System.Drawing.Color color) { }
+
+    public void DrawArc(Geometry.Arc arc, System.Drawing.Color color) { }
+
     public void DrawBrepWires(Geometry.Brep brep, System.Drawing.Color color) { }
 
     public void DrawExtrusionWires(Geometry.Extrusion extrusion, System.Drawing.Color color) { }

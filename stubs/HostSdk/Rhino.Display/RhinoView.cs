@@ -12,7 +12,11 @@ namespace Rhino.Display
     static uint g_next_serial_number = 1;
     static readonly System.Collections.Generic.List<RhinoView> g_views = new System.Collections.Generic.List<RhinoView>();
 
-    internal RhinoView() { g_views.Add(this); }
+    internal RhinoView()
+    {
+      Title = "Perspective";
+      g_views.Add(this);
+    }
 
     public uint RuntimeSerialNumber { get; } = g_next_serial_number++;
 
@@ -47,7 +51,12 @@ namespace Rhino.Display
       Destroy?.Invoke(this, new ViewEventArgs(this));
     }
 
-    public string Title { get; set; } = "Perspective";
+    /// <summary>The view's title, which is its viewport's name.</summary>
+    public string Title
+    {
+      get => ActiveViewport.Name;
+      set => ActiveViewport.Name = value ?? "";
+    }
 
     public RhinoViewport ActiveViewport { get; } = new RhinoViewport();
 

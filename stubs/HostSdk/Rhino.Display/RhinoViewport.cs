@@ -16,6 +16,23 @@ namespace Rhino.Display
 
     public Guid Id { get; } = Guid.NewGuid();
 
+    /// <summary>The viewport's name: its view's title.</summary>
+    public string Name { get; internal set; } = "";
+
+    public bool IsPerspectiveProjection => !IsParallelProjection;
+
+    /// <summary>The camera's Z axis (pointing back, against the direction it looks).</summary>
+    public Vector3d CameraZ => m_z;
+
+    /// <summary>The corners of the window's rectangle at the near plane: left-bottom, right-bottom, left-top, right-top.</summary>
+    public Point3d[] GetNearRect()
+    {
+      var center = CameraLocation;
+      var x = m_x * (m_width / 2);
+      var y = m_y * (Height / 2);
+      return new[] { center - x - y, center + x - y, center - x + y, center + x + y };
+    }
+
     /// <summary>The document whose objects ZoomExtents fits.</summary>
     internal RhinoDoc Document { get; set; }
 

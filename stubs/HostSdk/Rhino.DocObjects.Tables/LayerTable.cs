@@ -18,8 +18,15 @@ namespace Rhino.DocObjects.Tables
 
     public Layer CurrentLayer => FindIndex(CurrentLayerIndex);
 
+    public Layer this[int index] => FindIndex(index);
+
+    /// <summary>The index of the layer with that full path (compared ignoring case); notFoundReturnValue when there is none.</summary>
+    public int FindByFullPath(string layerPath, int notFoundReturnValue) =>
+      m_layers.Find(l => string.Equals(l.FullPath, layerPath, StringComparison.OrdinalIgnoreCase))?.Index ?? notFoundReturnValue;
+
     public int Add(Layer layer)
     {
+      layer.Table = this;
       layer.Index = m_layers.Count;
       layer.SortIndex = layer.Index;
       m_layers.Add(layer);

@@ -26,6 +26,9 @@ namespace Rhino.DocObjects.Tables
     /// <summary>The linetype at the index; -1 is Continuous.</summary>
     public Linetype FindIndex(int index) => index == -1 ? m_continuous : index >= 0 && index < m_linetypes.Count ? m_linetypes[index] : null;
 
+    /// <summary>The index of the linetype of that name; -1 when there is none.</summary>
+    public int Find(string name) => FindName(name)?.Index ?? -1;
+
     public Linetype FindName(string name) => m_linetypes.Find(l => !l.IsDeleted && string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase));
 
     /// <summary>Adds a copy of the linetype under a name no other has; its index, or -1.</summary>

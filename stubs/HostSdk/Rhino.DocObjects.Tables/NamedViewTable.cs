@@ -1,11 +1,12 @@
 // Stand-in for the host SDK's named view table: the document's named views as an in-memory list (no host command
 // saves one, so it stays empty).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Rhino.DocObjects.Tables
 {
-  public class NamedViewTable
+  public class NamedViewTable : IEnumerable<ViewInfo>
   {
     readonly List<ViewInfo> m_views = new List<ViewInfo>();
 
@@ -15,5 +16,9 @@ namespace Rhino.DocObjects.Tables
     public int FindByName(string name) => m_views.FindIndex(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));
 
     public ViewInfo this[int index] => m_views[index];
+
+    public IEnumerator<ViewInfo> GetEnumerator() => m_views.GetEnumerator();
+
+    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 }

@@ -181,6 +181,8 @@ namespace Rhino.DocObjects.Tables
 
     public IEnumerable<T> GetObjectsByType<T>() where T : RhinoObject => m_objects.OfType<T>().ToList();
 
+    public IEnumerable<T> GetObjectsByType<T>(ObjectEnumeratorSettings settings) where T : RhinoObject => FindByFilter(settings).OfType<T>().ToList();
+
     /// <summary>Sets the object's texture mapping on a mapping channel; false when the document holds no such object.</summary>
     public bool ModifyTextureMapping(Guid objId, int channel, Render.TextureMapping mapping)
     {

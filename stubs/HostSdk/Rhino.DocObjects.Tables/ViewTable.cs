@@ -7,7 +7,7 @@ using Rhino.Display;
 
 namespace Rhino.DocObjects.Tables
 {
-  public class ViewTable
+  public class ViewTable : IEnumerable<RhinoView>
   {
     readonly List<RhinoView> m_views = new List<RhinoView>();
     readonly RhinoDoc m_doc;
@@ -42,6 +42,14 @@ namespace Rhino.DocObjects.Tables
 
     /// <summary>Whether the views redraw; no view draws here, so it is only kept.</summary>
     public bool RedrawEnabled { get; set; } = true;
+
+    /// <summary>The model views (standard views) and the layouts (page views) asked for.</summary>
+    public RhinoView[] GetViewList(bool includeStandardViews, bool includePageViews) =>
+      m_views.Where(v => v is RhinoPageView ? includePageViews : includeStandardViews).ToArray();
+
+    public IEnumerator<RhinoView> GetEnumerator() => m_views.GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     /// <summary>The document's layouts, in page order.</summary>
     public RhinoPageView[] GetPageViews() => m_views.OfType<RhinoPageView>().OrderBy(p => p.PageNumber).ToArray();

@@ -107,6 +107,32 @@ namespace Rhino.DocObjects
       return zOk && yOk;
     }
 
+    public System.Guid Id { get; } = System.Guid.NewGuid();
+
+    public Vector3d CameraZ
+    {
+      get
+      {
+        GetCameraFrame(out _, out _, out _, out var z);
+        return z;
+      }
+    }
+
+    /// <summary>Camera to world and world to camera; other pairs are not computed here and give a zero matrix.</summary>
+    public Transform GetXform(CoordinateSystem sourceSystem, CoordinateSystem destinationSystem)
+    {
+      GetCameraFrame(out var location, out var x, out var y, out var z);
+      var toWorld = Transform.Identity;
+      toWorld.M00 = x.X; toWorld.M01 = y.X; toWorld.M02 = z.X; toWorld.M03 = location.X;
+      toWorld.M10 = x.Y; toWorld.M11 = y.Y; toWorld.M12 = z.Y; toWorld.M13 = location.Y;
+      toWorld.M20 = x.Z; toWorld.M21 = y.Z; toWorld.M22 = z.Z; toWorld.M23 = location.Z;
+      if (sourceSystem == CoordinateSystem.Camera && destinationSystem == CoordinateSystem.World)
+        return toWorld;
+      if (sourceSystem == CoordinateSystem.World && destinationSystem == CoordinateSystem.Camera && toWorld.TryGetInverse(out var toCamera))
+        return toCamera;
+      return new Transform();
+    }
+
     /// <summary>The near rectangle's corners: left-bottom, right-bottom, left-top, right-top.</summary>
     public Point3d[] GetNearPlaneCorners() => PlaneCorners(m_near);
 

@@ -64,6 +64,9 @@ namespace Rhino.Geometry
       }
     }
 
+    /// <summary>The arc in the plane around the centre, from the plane's X axis over angleRadians.</summary>
+    public Arc(Plane plane, Point3d center, double radius, double angleRadians) : this(new Plane(center, plane.XAxis, plane.YAxis), radius, angleRadians) { }
+
     /// <summary>The arc in plane around its origin, from its X axis over angleRadians.</summary>
     public Arc(Plane plane, double radius, double angleRadians)
     {

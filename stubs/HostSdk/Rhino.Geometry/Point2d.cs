@@ -7,6 +7,8 @@ namespace Rhino.Geometry
 
     public Point2d(double x, double y) { X = x; Y = y; }
 
+    public static Point2d Origin => new Point2d(0, 0);
+
     public Point2d(Point3d point) { X = point.X; Y = point.Y; }
   }
 }

@@ -54,6 +54,9 @@ namespace Rhino.Input.Custom
 
     public GetResult Get() => GetMultiple(1, 1);
 
+    /// <summary>The view the objects were picked in: the active view (picks are typed here).</summary>
+    public Display.RhinoView View() => RhinoDoc.ActiveDoc?.Views.ActiveView;
+
     public GetResult GetMultiple(int minimumNumber, int maximumNumber)
     {
       while (true)

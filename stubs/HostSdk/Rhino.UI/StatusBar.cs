@@ -22,5 +22,8 @@ namespace Rhino.UI
     }
 
     public static void HideProgressMeter() => g_position = g_lower;
+
+    /// <summary>Shows a distance in the status bar's distance pane (it draws nothing here).</summary>
+    public static void SetDistancePane(double distance) { }
   }
 }

@@ -435,7 +435,7 @@ namespace Commands.Commands.Make2DCommand
             return Result.Cancel;
           }
         }
-        else if (outputModel.LayoutStyle == LayoutStyle.CurrentView)
+        else if (outputModel.LayoutStyle == LayoutStyle.View)
         {
           var vp = new ViewportInfo(projectedView.ActiveViewport);
           if (vp.IsParallelProjection)

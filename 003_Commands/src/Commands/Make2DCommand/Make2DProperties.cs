@@ -555,9 +555,9 @@ namespace Commands.Commands.Make2DCommand
         /// </summary>
         public static Dictionary<OutputProperties, string> OutputPropertiesLabels = new Dictionary<OutputProperties, string>
         {
-            { Make2DCommand.OutputProperties.FromInputObjects, Localization.LocalizeString("From input objects", g_assembly, 109) },
-            { Make2DCommand.OutputProperties.ByOutputLayers, Localization.LocalizeString("By output layers", g_assembly, 110) },
-            { Make2DCommand.OutputProperties.MaintainSourceLayers, Localization.LocalizeString("Maintain source layers", g_assembly, 111) },
+            { OutputProperties.FromInputObjects, Localization.LocalizeString("From input objects", g_assembly, 109) },
+            { OutputProperties.ByOutputLayers, Localization.LocalizeString("By output layers", g_assembly, 110) },
+            { OutputProperties.MaintainSourceLayers, Localization.LocalizeString("Maintain source layers", g_assembly, 111) },
         };
 
         /// <summary>
