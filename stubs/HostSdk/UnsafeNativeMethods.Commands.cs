@@ -104,4 +104,7 @@ internal static partial class UnsafeNativeMethods
   /// <summary>The host would select the listed objects (through the named callback a plug-in registered); nothing is selected here: 0.</summary>
   internal static int RHC_RhSeletObjectList(uint docSerialNumber, IntPtr objectIdList, bool select, bool persistentSelect, bool ignoreGripsState,
     bool ignoreLayerLocking, bool ignoreLayerVisibility, bool ignoreHistory, bool includeSubObjects) => 0;
+
+  /// <summary>The host would ask plug-ins not to autosave during a tiled capture; nothing autosaves here.</summary>
+  internal static void RHC_RegisterAutosaveForTiledCapture(bool on) { }
 }

@@ -4,5 +4,8 @@ namespace Rhino.Display
   public class DisplayPipelineAttributes
   {
     public bool ShowSurfaceEdges { get; set; }
+
+    /// <summary>The realtime renderer the display mode runs; none here.</summary>
+    public System.Guid RealtimeDisplayId => System.Guid.Empty;
   }
 }

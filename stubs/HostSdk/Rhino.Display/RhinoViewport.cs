@@ -21,6 +21,18 @@ namespace Rhino.Display
 
     public bool IsPerspectiveProjection => !IsParallelProjection;
 
+    /// <summary>Looks as the viewport information's camera does (its frame; the view keeps its width).</summary>
+    public bool SetViewProjection(ViewportInfo projection, bool updateTargetLocation)
+    {
+      if (projection == null || !projection.GetCameraFrame(out var location, out var x, out var y, out var z))
+        return false;
+      m_x = x;
+      m_y = y;
+      m_z = z;
+      m_target = location - z * m_width;
+      return true;
+    }
+
     /// <summary>The camera's Z axis (pointing back, against the direction it looks).</summary>
     public Vector3d CameraZ => m_z;
 

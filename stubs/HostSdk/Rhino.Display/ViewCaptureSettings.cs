@@ -45,7 +45,13 @@ namespace Rhino.Display
     }
 
     /// <summary>Captures a copy of the viewport as it is now.</summary>
-    public void SetViewport(RhinoViewport viewport) => Viewport = viewport == null ? null : new RhinoViewport(viewport);
+    /// <summary>Captures through a copy of the viewport; a capture of no document yet takes the viewport's.</summary>
+    public void SetViewport(RhinoViewport viewport)
+    {
+      Viewport = viewport == null ? null : new RhinoViewport(viewport);
+      if (Document == null)
+        Document = viewport?.Document;
+    }
 
     public void SetModelScaleToFit(bool scaleToFit) => ScaleToFit = scaleToFit;
   }

@@ -19,6 +19,18 @@ namespace Rhino.DocObjects.Tables
 
     internal bool Contains(RhinoObject obj) => m_objects.Contains(obj);
 
+    /// <summary>The box of the visible objects.</summary>
+    public BoundingBox BoundingBox
+    {
+      get
+      {
+        var box = BoundingBox.Empty;
+        foreach (var obj in m_objects.Where(o => o.Visible))
+          box.Union(obj.Geometry.GetBoundingBox(true));
+        return box;
+      }
+    }
+
     public RhinoObject[] FindByObjectType(ObjectType typeFilter) => m_objects.Where(o => (o.ObjectType & typeFilter) != 0).ToArray();
 
     /// <summary>Adds an object made from the geometry, with a copy of the attributes.</summary>

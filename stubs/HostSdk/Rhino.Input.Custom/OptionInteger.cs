@@ -12,6 +12,8 @@ namespace Rhino.Input.Custom
       m_upper = upperLimit;
     }
 
+    public OptionInteger(int initialValue, bool setLowerLimit, int limit) : this(initialValue, setLowerLimit ? limit : int.MinValue, setLowerLimit ? int.MaxValue : limit) { }
+
     readonly int m_lower, m_upper;
 
     public int CurrentValue { get; set; }

@@ -76,6 +76,22 @@ namespace Rhino.Input
     }
 
     /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
+    /// <summary>The kinds of image file a save dialog offers.</summary>
+    [Flags]
+    public enum BitmapFileTypes
+    {
+      bmp = 1,
+      jpg = 2,
+      pcx = 4,
+      png = 8,
+      tif = 16,
+      tga = 32
+    }
+
+    /// <summary>An image file's name, read from the command line as other file names are.</summary>
+    public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent, BitmapFileTypes fileTypes) =>
+      GetFileName(mode, defaultName, title, parent);
+
     public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
     {
       var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultName) ? title : $"{title} <{defaultName}>");

@@ -35,6 +35,13 @@ namespace Rhino.Runtime
 
     public void Set(string name, string value) => m_values[name] = value;
 
+    public bool TryGetViewport(string name, out DocObjects.ViewportInfo viewport)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is DocObjects.ViewportInfo;
+      viewport = found ? (DocObjects.ViewportInfo)v : null;
+      return found;
+    }
+
     public bool TryGetDouble(string name, out double value)
     {
       var found = m_values.TryGetValue(name, out var v) && v is double;

@@ -55,6 +55,9 @@ namespace Rhino
 
     public DocObjects.Tables.LinetypeTable Linetypes { get; }
 
+    /// <summary>The document's render settings (kept as set).</summary>
+    public Render.RenderSettings RenderSettings { get; } = new Render.RenderSettings();
+
     public DocObjects.Tables.NamedLayerStateTable NamedLayerStates { get; }
 
     /// <summary>Data plug-ins keep with the document while it is open (not saved with it).</summary>

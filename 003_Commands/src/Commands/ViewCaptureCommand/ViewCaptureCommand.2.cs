@@ -11,7 +11,6 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Render;
 using Color = System.Drawing.Color;
-using PersistentSettings = Rhino.Commands.PersistentSettings;
 
 namespace Commands.Commands.ViewCaptureCommand
 {

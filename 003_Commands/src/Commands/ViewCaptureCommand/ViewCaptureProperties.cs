@@ -77,7 +77,7 @@ namespace Commands.Commands.ViewCaptureCommand
     /// converts the stored size from the constructor's default unit into the stored unit. Property
     /// order therefore matters.
     /// </summary>
-    public static ViewCaptureProperties FromSettings(Rhino.PersistentSettings settings, RhinoView[] viewsNames, System.Drawing.Bitmap previewImage, bool update)
+    public static ViewCaptureProperties FromSettings(Rhino.PersistentSettings settings, RhinoView[] viewsNames, System.Drawing.Bitmap previewImage = null, bool update = false)
     {
       ViewCaptureProperties properties = new ViewCaptureProperties(viewsNames, previewImage, update)
       {

@@ -68,7 +68,7 @@ namespace Commands.Commands.ViewCaptureCommand
 
             // Size is taken from the viewport when asked for, and also on the first scripted run
             // so a script starts from real numbers.
-            if (model.ResolutionSource == Resolutions.CurrentViewportSize || mode == RunMode.Scripted && !scripted_res_set)
+            if (model.ResolutionSource == Resolutions.Viewport || mode == RunMode.Scripted && !scripted_res_set)
             {
                 if (mode == RunMode.Scripted)
                     scripted_res_set = true;
