@@ -26,7 +26,7 @@ namespace Commands.UI
     {
       yield return new BooleanCellType
       {
-        ItemBinding = Binding.Property((EditOptionsViewModel.SettingValue m) => m.BoolValue),
+        ItemBinding = Binding.Property((EditOptionsViewModel.SettingValue m) => m.BoolValue).Convert(v => (bool?)v, v => v ?? false),
       };
       yield return new ColorCellType
       {

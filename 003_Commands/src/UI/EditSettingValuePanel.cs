@@ -8,7 +8,6 @@ using Rhino.Resources;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
-using Rhino.Workspace;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -63,6 +63,24 @@ namespace Commands.UI
         /// Showing the dialog happens in the constructor, and settings are saved only when the
         /// dialog returns Success.
         /// </summary>
+        /// <summary>
+        /// Shows the export dialog and answers the capture settings it made, to be written as SVG; null when it is
+        /// cancelled. Written from its caller (TestSVGEtoExport), as EtoExportPdf without the file of its own.
+        /// </summary>
+        public static ViewCaptureSettings EtoExportSvg(uint documentRuntimeSerialNumber, Rhino.PersistentSettings settings)
+        {
+            var dialog = new CommandDialog
+            {
+                MinimumSize = new Size(800,600),
+                Size = new Size(800,600),
+                Resizable = true,
+                Padding = new Padding(0,0),
+                Title = Localization.LocalizeString("Export SVG", 1587),
+                Content = new MainBody(documentRuntimeSerialNumber, settings)
+            };
+            return dialog.ShowModal(RhinoEtoApp.MainWindow) == Rhino.Commands.Result.Success ? MainBody.ViewModel.Vcs : null;
+        }
+
         public PrintDialogUi(uint documentRuntimeSerialNumber, Rhino.PersistentSettings settings)
         {
             var dialog = new CommandDialog

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
-using Commands.Internal;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino;

@@ -14,6 +14,7 @@ namespace Rhino.Display
 
     internal RhinoView()
     {
+      ActiveViewport.ParentView = this;
       Title = "Perspective";
       g_views.Add(this);
     }
@@ -63,6 +64,9 @@ namespace Rhino.Display
     /// <summary>A view has one viewport: the active one.</summary>
     public RhinoViewport MainViewport => ActiveViewport;
 
+    /// <summary>The id of the active viewport.</summary>
+    public Guid ActiveViewportID => ActiveViewport.Id;
+
     /// <summary>The view's drawing (scaled to fit, on white) in a bitmap of that size; null when there is nothing to capture.</summary>
     public Bitmap CaptureToBitmap(Size size)
     {
@@ -81,7 +85,7 @@ namespace Rhino.Display
     }
 
     /// <summary>Draws the capture's paths, dots and text with GDI+ (at 72 dpi a page point is a pixel).</summary>
-    class BitmapWriter : ViewCaptureWriter
+    internal class BitmapWriter : ViewCaptureWriter
     {
       readonly Graphics m_graphics;
 

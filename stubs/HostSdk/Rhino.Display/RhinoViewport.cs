@@ -57,9 +57,11 @@ namespace Rhino.Display
     /// <summary>A top view of the world origin.</summary>
     public RhinoViewport() { }
 
-    internal RhinoViewport(RhinoViewport other)
+    /// <summary>A copy of the viewport (of the same view).</summary>
+    public RhinoViewport(RhinoViewport other)
     {
       Document = other.Document;
+      ParentView = other.ParentView;
       m_plane = other.m_plane;
       m_size = other.m_size;
       m_target = other.m_target;
@@ -209,5 +211,11 @@ namespace Rhino.Display
           break;
       }
     }
+
+    /// <summary>The view the viewport belongs to.</summary>
+    public RhinoView ParentView { get; internal set; }
+
+    /// <summary>Whether the camera looks square onto the construction plane (parallel projection along its Z axis).</summary>
+    public bool IsPlanView => IsParallelProjection && m_z.IsParallelTo(m_plane.ZAxis) != 0;
   }
 }

@@ -40,6 +40,24 @@ namespace Rhino.Display
       return bitmap;
     }
 
+    /// <summary>The capture's page as a bitmap (its media size in dots, on white); null when the settings are not valid.</summary>
+    public static Bitmap CaptureToBitmap(ViewCaptureSettings settings)
+    {
+      if (settings == null || !settings.IsValid)
+        return null;
+      var size = settings.MediaSize;
+      var bitmap = new Bitmap(size.Width, size.Height);
+      using (var graphics = Graphics.FromImage(bitmap))
+      {
+        graphics.Clear(Color.White);
+        // The writer draws in page points.
+        var scale = (float)(settings.Resolution / 72);
+        graphics.ScaleTransform(scale, scale);
+        new RhinoView.BitmapWriter(graphics, size).Draw(Runtime.Interop.NativeNonConstPointer(settings), settings.Document);
+      }
+      return bitmap;
+    }
+
     /// <summary>The capture's page as an SVG document (size in points); null when the settings are not valid.</summary>
     public static XmlDocument CaptureToSvg(ViewCaptureSettings settings)
     {

@@ -1,7 +1,7 @@
 // Stand-in for the host SDK's view capture writer: Draw projects the document's objects through the captured
 // viewport onto the page (in points, y down) and hands them to the writer's draw hooks: curves and mesh edges as
 // paths, points as dots, text as screen text, each between the pipeline's PreDrawObject and PostDrawObject events
-// (visible objects only; with "selected only", the selected ones).
+// (visible objects only; with "selected only", the selected ones; without locked objects, the unlocked ones).
 // What the host's display would add beyond that (shaded surfaces, hatches, images, grid) is not drawn.
 using System;
 using System.Collections.Generic;
@@ -88,6 +88,9 @@ namespace Rhino.Display
       {
         // Hidden objects and objects on hidden layers are not drawn; with "selected only", neither are the others.
         if (!obj.Visible || doc.Layers.FindIndex(obj.Attributes.LayerIndex)?.IsVisible == false || (settings.DrawSelectedObjectsOnly && obj.IsSelected(false) == 0))
+          continue;
+        // Without locked objects, neither locked objects nor objects on locked layers are drawn.
+        if (!settings.DrawLockedObjects && (obj.IsLocked || doc.Layers.FindIndex(obj.Attributes.LayerIndex)?.IsLocked == true))
           continue;
         var e = new DrawObjectEventArgs(pipeline, obj, doc);
         DisplayPipeline.OnPreDrawObject(e);

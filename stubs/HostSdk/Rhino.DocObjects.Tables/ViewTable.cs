@@ -47,6 +47,12 @@ namespace Rhino.DocObjects.Tables
     public RhinoView[] GetViewList(bool includeStandardViews, bool includePageViews) =>
       m_views.Where(v => v is RhinoPageView ? includePageViews : includeStandardViews).ToArray();
 
+    /// <summary>The model views (not the layouts).</summary>
+    public RhinoView[] GetStandardRhinoViews() => GetViewList(true, false);
+
+    /// <summary>The view with a viewport of that id; null when there is none.</summary>
+    public RhinoView Find(Guid mainViewportId) => m_views.FirstOrDefault(v => v.ActiveViewportID == mainViewportId);
+
     public IEnumerator<RhinoView> GetEnumerator() => m_views.GetEnumerator();
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

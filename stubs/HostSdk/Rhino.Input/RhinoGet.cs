@@ -190,6 +190,30 @@ namespace Rhino.Input
       }
     }
 
+    /// <summary>The part of the capture's view to print, picked as two corners: the capture's own copy of the viewport
+    /// is zoomed to show that window (the document's view is left as it is); a window of no area fails.</summary>
+    public static Result GetPrintWindow(ref Display.ViewCaptureSettings settings)
+    {
+      if (settings?.Viewport == null)
+        return Result.Failure;
+      var rc = GetPoint("First corner of print window", false, out var first);
+      if (rc != Result.Success)
+        return rc;
+      rc = GetPoint("Other corner of print window", false, out var second);
+      if (rc != Result.Success)
+        return rc;
+      var toScreen = settings.Viewport.GetTransform(DocObjects.CoordinateSystem.World, DocObjects.CoordinateSystem.Screen);
+      Geometry.Point3d a = toScreen * first, b = toScreen * second;
+      if (Math.Abs(a.X - b.X) < 1 || Math.Abs(a.Y - b.Y) < 1)
+      {
+        RhinoApp.WriteLine("The print window has no area.");
+        return Result.Failure;
+      }
+      settings.Viewport.ZoomBoundingBox(new Geometry.BoundingBox(new[] { first, second }));
+      settings.SetModelScaleToFit(true);
+      return Result.Success;
+    }
+
     /// <summary>Objects picked by their numbers in the host's List.</summary>
     public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
     {

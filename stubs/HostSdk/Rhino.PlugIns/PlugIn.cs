@@ -131,6 +131,16 @@ namespace Rhino.PlugIns
     /// <summary>Raised when the plug-in's settings are saved; this host keeps settings in memory and saves none.</summary>
     public event EventHandler<PersistentSettingsSavedEventArgs> SettingsSaved;
 
+    /// <summary>Writes the settings waiting to be saved; this host keeps settings in memory, so none wait.</summary>
+    public static void FlushSettingsSavedQueue() { }
+
+    /// <summary>Tells each loaded plug-in its settings were saved (by this host), so it can read them again.</summary>
+    public static void RaiseOnPlugInSettingsSavedEvent()
+    {
+      foreach (var plugIn in Loaded.ToList())
+        plugIn.SettingsSaved?.Invoke(plugIn, new PersistentSettingsSavedEventArgs(plugIn.Settings, true));
+    }
+
     public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
 
     protected virtual void ResetMessageBoxes() { }

@@ -56,5 +56,8 @@ namespace Rhino.UI.Forms
 
     /// <summary>Whether bindings update their view model as they change (they always do here).</summary>
     public bool UpdateSourceOnApply { get; set; }
+
+    /// <summary>Whether the dialog keeps its position for the next time it opens.</summary>
+    public bool SavePosition { get; set; }
   }
 }

@@ -48,6 +48,29 @@ namespace Rhino.UI
       return answer != null && !answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase);
     }
 
+    /// <summary>The colour dialog: reads the colour from the next line as red,green,blue (0 to 255, with alpha first
+    /// as alpha,red,green,blue when allowed); an empty line keeps the colour; Cancel or the end of input cancels.</summary>
+    public static bool ShowColorDialog(ref Display.Color4f color, bool allowAlpha)
+    {
+      while (true)
+      {
+        var current = $"{(int)System.Math.Round(color.R * 255)},{(int)System.Math.Round(color.G * 255)},{(int)System.Math.Round(color.B * 255)}";
+        var answer = RhinoApp.ReadAnswer($"[Select Color] {(allowAlpha ? "Alpha,red,green,blue or red,green,blue" : "Red,green,blue")} <{current}>");
+        if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+          return false;
+        if (answer.Length == 0)
+          return true;
+        var parts = answer.Split(',').Select(p => int.TryParse(p.Trim(), out var v) && v >= 0 && v <= 255 ? v : -1).ToArray();
+        if ((parts.Length == 3 || (parts.Length == 4 && allowAlpha)) && parts.All(v => v >= 0))
+        {
+          var argb = parts.Length == 4 ? parts : new[] { (int)System.Math.Round(color.A * 255) }.Concat(parts).ToArray();
+          color = new Display.Color4f(argb[1] / 255f, argb[2] / 255f, argb[3] / 255f, argb[0] / 255f);
+          return true;
+        }
+        RhinoApp.WriteLine($"\"{answer}\" is not a colour.");
+      }
+    }
+
     /// <summary>There is no splash screen here.</summary>
     public static void KillSplash() { }
 

@@ -17,6 +17,10 @@ namespace Rhino.UI
     /// <summary>Shows the dialog over the host's window and answers the result its code set.</summary>
     public static T ShowSemiModal<T>(this Dialog<T> dialog, RhinoDoc doc, Window parent) => dialog.ShowModal(parent);
 
+    public static Display.Color4f ToColor4f(this Eto.Drawing.Color color) => new Display.Color4f(color.R, color.G, color.B, color.A);
+
+    public static Eto.Drawing.Color ToEto(this Display.Color4f color) => new Eto.Drawing.Color(color.R, color.G, color.B, color.A);
+
     public static Eto.Drawing.Color ToEto(this System.Drawing.Color color) => Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
 
     /// <summary>The same font as an Eto font.</summary>
@@ -34,6 +38,12 @@ namespace Rhino.UI
         return new Eto.Drawing.Bitmap(stream);
       }
     }
+
+    /// <summary>A dialog's pick button: the dialog would step aside while the user picks; the picks are typed here, so the handler just runs.</summary>
+    public static void PushPickButton(this Control control, System.EventHandler<System.EventArgs> handler) => handler(control, System.EventArgs.Empty);
+
+    /// <summary>Shows the modeless form over the document's window.</summary>
+    public static void Show(this Form form, RhinoDoc doc) => form.Show();
 
     public static void RestorePosition(this Window window)
     {

@@ -11,6 +11,9 @@ namespace Rhino.UI
 
     public static Font HeadingFont => new Font(Default.FontFamily, Default.Size * 1.5f);
 
+    /// <summary>The regular user-interface font.</summary>
+    public static Font NormalFont => Default;
+
     public static Font BoldHeadingFont => new Font(Default.FontFamily, Default.Size * 1.5f, FontStyle.Bold);
   }
 }

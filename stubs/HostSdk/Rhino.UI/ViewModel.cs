@@ -9,6 +9,9 @@ namespace Rhino.UI
   {
     public event PropertyChangedEventHandler PropertyChanged;
 
+    /// <summary>Whether the dialog or page showing the view model may close (its values are acceptable); yes by default.</summary>
+    public virtual bool OkToClose(object parent) => true;
+
     protected void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     /// <summary>Sets the field and raises PropertyChanged when the value changes; true when it changed.</summary>

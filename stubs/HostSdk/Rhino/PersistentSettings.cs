@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's persistent settings: kept in memory for the session.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino
 {
@@ -8,7 +9,21 @@ namespace Rhino
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
-    T Get<T>(string key, T defaultValue) => m_values.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
+    readonly Dictionary<string, object> m_defaults = new Dictionary<string, object>();
+
+    /// <summary>The stored value (a value kept as text, as the advanced settings grid writes it, read back as the asked type),
+    /// or the default; the default asked for is remembered as the setting's default and type.</summary>
+    T Get<T>(string key, T defaultValue)
+    {
+      m_defaults[key] = defaultValue;
+      if (!m_values.TryGetValue(key, out var v))
+        return defaultValue;
+      if (v is T t)
+        return t;
+      if (typeof(T) == typeof(string) && !(v is PersistentSettings))
+        return (T)(object)PersistentSettingsConverter.ToString(v);
+      return v is string text && PersistentSettingsConverter.TryParse(text, typeof(T), out var parsed) ? (T)parsed : defaultValue;
+    }
 
     readonly Dictionary<string, PersistentSettings> m_children = new Dictionary<string, PersistentSettings>();
 
@@ -43,16 +58,69 @@ namespace Rhino
 
     bool TryGet<T>(string key, out T value)
     {
-      var found = m_values.TryGetValue(key, out var v) && v is T;
-      value = found ? (T)v : default(T);
-      return found;
+      value = default(T);
+      if (!m_values.TryGetValue(key, out var v) || v is PersistentSettings)
+        return false;
+      if (v is T t)
+      {
+        value = t;
+        return true;
+      }
+      if (typeof(T) == typeof(string))
+      {
+        value = (T)(object)PersistentSettingsConverter.ToString(v);
+        return true;
+      }
+      if (!(v is string text) || !PersistentSettingsConverter.TryParse(text, typeof(T), out var parsed))
+        return false;
+      value = (T)parsed;
+      return true;
     }
 
     public bool TryGetBool(string key, out bool value) => TryGet(key, out value);
 
     public bool TryGetInteger(string key, out int value) => TryGet(key, out value);
 
+    /// <summary>The value as text, whatever its type (the form the advanced settings grid shows and edits).</summary>
     public bool TryGetString(string key, out string value) => TryGet(key, out value);
+
+    /// <summary>The value as text; a key with no value throws, as the host's does.</summary>
+    public string GetString(string key) => TryGetString(key, out var value) ? value : throw new KeyNotFoundException(key);
+
+    /// <summary>The keys of the values kept here (not of child settings).</summary>
+    public ICollection<string> Keys => m_values.Where(kv => !(kv.Value is PersistentSettings)).Select(kv => kv.Key).ToList();
+
+    /// <summary>The keys of the child settings.</summary>
+    public ICollection<string> ChildKeys => m_children.Keys.Concat(m_values.Where(kv => kv.Value is PersistentSettings).Select(kv => kv.Key)).ToList();
+
+    public bool TryGetChild(string key, out PersistentSettings value)
+    {
+      value = m_children.TryGetValue(key, out var child) ? child : m_values.TryGetValue(key, out var v) ? v as PersistentSettings : null;
+      return value != null;
+    }
+
+    public PersistentSettings GetChild(string key) => TryGetChild(key, out var child) ? child : throw new KeyNotFoundException(key);
+
+    /// <summary>Child settings are hidden from the settings grid only when their owner says so; none does here.</summary>
+    public bool HiddenFromUserInterface { get; internal set; }
+
+    /// <summary>The type of the default the setting was last read with, else of its stored value.</summary>
+    public Type GetSettingType(string key) =>
+      m_defaults.TryGetValue(key, out var d) && d != null ? d.GetType() : m_values.TryGetValue(key, out var v) ? v?.GetType() : null;
+
+    /// <summary>No setting is read-only here: the host's read-only settings come from its own registry of defaults.</summary>
+    public bool GetSettingIsReadOnly(string key) => false;
+
+    /// <summary>No setting is hidden here: the host's hidden settings come from its own registry of defaults.</summary>
+    public bool GetSettingIsHiddenFromUserInterface(string key) => false;
+
+    /// <summary>The default the setting was last read with, as text.</summary>
+    public bool TryGetDefault(string key, out string value)
+    {
+      var found = m_defaults.TryGetValue(key, out var d);
+      value = found ? PersistentSettingsConverter.ToString(d) : null;
+      return found;
+    }
 
     public void DeleteItem(string key) => m_values.Remove(key);
 

@@ -75,6 +75,9 @@ namespace Rhino
     /// <summary>The unit of layout pages.</summary>
     public UnitSystem PageUnitSystem { get; set; } = UnitSystem.Millimeters;
 
+    /// <summary>The units of the model's lengths.</summary>
+    public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Millimeters;
+
     public double ModelSpaceHatchScale { get; set; } = 1;
 
     /// <summary>Changes are kept in undo records while this is on (the host's commands always record here).</summary>

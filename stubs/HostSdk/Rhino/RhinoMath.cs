@@ -30,10 +30,13 @@ namespace Rhino
       {
         case UnitSystem.Millimeters: return 0.001;
         case UnitSystem.Centimeters: return 0.01;
+        case UnitSystem.Decimeters: return 0.1;
         case UnitSystem.Meters: return 1;
         case UnitSystem.Inches: return 0.0254;
         case UnitSystem.Feet: return 0.3048;
+        case UnitSystem.Yards: return 0.9144;
         case UnitSystem.PrinterPoints: return 0.0254 / 72;
+        case UnitSystem.PrinterPicas: return 0.0254 / 6;
         default: return 1;
       }
     }

@@ -9,6 +9,9 @@ namespace Rhino
     Meters = 4,
     Inches = 8,
     Feet = 9,
+    Decimeters = 14,
+    Yards = 19,
     PrinterPoints = 22,
+    PrinterPicas = 23,
   }
 }

@@ -22,7 +22,7 @@ namespace Commands.Commands.TestCommands
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
             // Opens the PDF export dialog for this document, passing the command settings along.
-            Rhino.UI.Forms.PrintDialogUi.EtoExportPdf(doc.RuntimeSerialNumber, Settings);
+            global::Commands.UI.PrintDialogUi.EtoExportPdf(doc.RuntimeSerialNumber, Settings);
             return Success;
         }
     }

@@ -23,7 +23,7 @@ namespace Commands.Commands.TestCommands
         {
             // The print dialog object is only constructed and not shown here, and success is
             // returned.
-            var options = new Rhino.UI.Forms.PrintDialogUi(doc.RuntimeSerialNumber, Settings);
+            var options = new global::Commands.UI.PrintDialogUi(doc.RuntimeSerialNumber, Settings);
             return Success;
         }
     }

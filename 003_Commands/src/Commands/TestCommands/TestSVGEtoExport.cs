@@ -40,7 +40,7 @@ namespace Commands.Commands.TestCommands
           if (result != Eto.Forms.DialogResult.Ok)
               return Result.Cancel;
 
-          var capture_settings = PrintDialogUi.EtoExportSvg(doc.RuntimeSerialNumber, Settings);
+          var capture_settings = global::Commands.UI.PrintDialogUi.EtoExportSvg(doc.RuntimeSerialNumber, Settings);
           // A null from the settings dialog means it was cancelled.
           if (null == capture_settings)
               return Result.Cancel;
