@@ -255,6 +255,9 @@ namespace Rhino.DocObjects.Tables
     public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) =>
       FindByFilter(settings).Where(o => (o.ObjectType & settings.ObjectTypeFilter) != 0).ToList();
 
+    /// <summary>The normal and locked objects of those types (as the default filter with the type set).</summary>
+    public IEnumerable<RhinoObject> GetObjectList(ObjectType typeFilter) => GetObjectList(new ObjectEnumeratorSettings { ObjectTypeFilter = typeFilter });
+
     /// <summary>The object with that runtime serial number; null when there is none.</summary>
     public RhinoObject Find(uint runtimeSerialNumber) => m_objects.Find(o => o.RuntimeSerialNumber == runtimeSerialNumber);
   }

@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace Rhino.DocObjects
 {
-  public class DimensionStyle
+  public class DimensionStyle : IDisposable
   {
     public enum ArrowType
     {
@@ -255,16 +255,16 @@ namespace Rhino.DocObjects
       LeaderLandingLength *= scale; CentermarkSize *= scale; MaskOffset *= scale;
     }
 
-    /// <summary>Takes every value of the other style but its name, id and index.</summary>
+    /// <summary>Takes every value of the other style but its name, id, index, parent and deletion.</summary>
     public void CopyFrom(DimensionStyle source)
     {
       if (source == null)
         return;
-      var (name, id, index) = (Name, Id, Index);
+      var (name, id, index, deleted, parent) = (Name, Id, Index, IsDeleted, ParentId);
       foreach (var property in typeof(DimensionStyle).GetProperties())
         if (property.CanRead && property.GetSetMethod(true) != null && property.GetIndexParameters().Length == 0)
           property.SetValue(this, property.GetValue(source));
-      (Name, Id, Index) = (name, id, index);
+      (Name, Id, Index, IsDeleted, ParentId) = (name, id, index, deleted, parent);
     }
 
     /// <summary>A picture of the style's annotations: blank here, as nothing draws annotations.</summary>
@@ -272,11 +272,36 @@ namespace Rhino.DocObjects
 
     public void Dispose() { }
 
+    /// <summary>The table the style is in; none until added to a document's.</summary>
+    internal Tables.DimStyleTable Table { get; set; }
+
+    /// <summary>Whether the style is a document's (in its style table).</summary>
+    public bool IsDocumentControlled => Table != null;
+
+    public bool IsDeleted { get; internal set; }
+
+    /// <summary>The style a child style overrides (a style of one annotation's own changes); empty for a style of the table.</summary>
+    public Guid ParentId { get; internal set; }
+
+    public bool IsChild => ParentId != Guid.Empty;
+
+    /// <summary>A copy under a new name, id and parent (not in a table).</summary>
+    public DimensionStyle Duplicate(string newName, Guid newId, Guid newParentId)
+    {
+      var copy = Duplicate();
+      copy.Name = newName ?? "";
+      copy.Id = newId;
+      copy.ParentId = newParentId;
+      return copy;
+    }
+
     public DimensionStyle Duplicate()
     {
       var copy = (DimensionStyle)MemberwiseClone();
       copy.Id = Guid.NewGuid();
       copy.Index = -1;
+      copy.Table = null;
+      copy.IsDeleted = false;
       return copy;
     }
   }

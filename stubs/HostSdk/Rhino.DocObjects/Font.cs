@@ -60,6 +60,10 @@ namespace Rhino.DocObjects
       Strikeout = strikethrough;
     }
 
+    public FontStyle Style => Italic ? FontStyle.Italic : FontStyle.Upright;
+
+    public FontWeight Weight => Bold ? FontWeight.Bold : FontWeight.Normal;
+
     public enum FontStyle
     {
       Upright,

@@ -27,6 +27,12 @@ namespace Rhino.DocObjects
 
     public bool IsDeleted { get; internal set; }
 
+    /// <summary>Whether the definition comes from a reference (worksession) model; none does here.</summary>
+    public bool IsReference => false;
+
+    /// <summary>Whether the definition is a placeholder for a missing linked file: a linked one whose file is gone.</summary>
+    public bool IsTenuous => UpdateType == InstanceDefinitionUpdateType.Linked && !string.IsNullOrEmpty(SourceArchive) && !System.IO.File.Exists(SourceArchive);
+
     public RhinoObject[] GetObjects() => Objects.ToArray();
 
     /// <summary>

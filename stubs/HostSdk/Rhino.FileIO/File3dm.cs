@@ -1,5 +1,5 @@
-// Stand-in for the host SDK's model file: its tables in memory. Writing the host's own model format is
-// the host's work, so Write answers as a failed write.
+// Stand-in for the host SDK's model file: its tables in memory. Writing and reading the host's own model format is
+// the host's work, so Write answers as a failed write and reading a file's styles as a file that could not be read.
 namespace Rhino.FileIO
 {
   public class File3dm
@@ -11,5 +11,8 @@ namespace Rhino.FileIO
     public File3dmNotes Notes { get; } = new File3dmNotes();
 
     public bool Write(string path, File3dmWriteOptions options) => false;
+
+    /// <summary>The annotation styles of a model file; null: model files are not read here.</summary>
+    public static DocObjects.DimensionStyle[] ReadDimensionStyles(string path) => null;
   }
 }

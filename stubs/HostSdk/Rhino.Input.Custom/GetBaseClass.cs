@@ -94,6 +94,9 @@ namespace Rhino.Input.Custom
     /// <summary>The default the prompt shows (what an empty answer means to the caller).</summary>
     public void SetDefaultString(string defaultValue) => DefaultString = defaultValue;
 
+    /// <summary>The default shown in angle brackets after the prompt.</summary>
+    public void SetCommandPromptDefault(string defaultValue) => DefaultString = defaultValue;
+
     internal GetResult Ask(out string answer)
     {
       m_option = null;

@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
 // the command line.
 using System;
+using System.Linq;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;
@@ -212,6 +213,13 @@ namespace Rhino.Input
       settings.Viewport.ZoomBoundingBox(new Geometry.BoundingBox(new[] { first, second }));
       settings.SetModelScaleToFit(true);
       return Result.Success;
+    }
+
+    /// <summary>The text as a command option name: only its letters, digits and underscores (null when none is left).</summary>
+    public static string StringToCommandOptionName(string stringToConvert)
+    {
+      var name = new string((stringToConvert ?? "").Where(c => char.IsLetterOrDigit(c) || c == '_').ToArray());
+      return name.Length > 0 ? name : null;
     }
 
     /// <summary>Objects picked by their numbers in the host's List.</summary>

@@ -15,6 +15,11 @@ namespace Rhino.UI.Annotations
 
     public static bool QuartetNameIsInstalled(string quartetName) => FontFamily.Families.Any(f => string.Equals(f.Name, quartetName, System.StringComparison.OrdinalIgnoreCase));
 
+    /// <summary>The annotation font of the installed family of that name, bold and italic as asked.</summary>
+    public static DocObjects.Font RhinoFont(string quartetName, bool bold, bool italic) =>
+      new DocObjects.Font(quartetName, bold ? DocObjects.Font.FontWeight.Bold : DocObjects.Font.FontWeight.Normal,
+        italic ? DocObjects.Font.FontStyle.Italic : DocObjects.Font.FontStyle.Upright, false, false);
+
     /// <summary>The host's default annotation font: the sans-serif family installed here.</summary>
     public static DocObjects.Font DefaultRhinoFont => new DocObjects.Font(FontFamily.GenericSansSerif.Name);
   }

@@ -9,6 +9,9 @@ namespace Rhino.UI.ViewModels
 {
   public abstract class AnnotationViewModel : ViewModel
   {
+    /// <summary>The marker after the name of a font that is not installed.</summary>
+    public static string NotInstalledString => "(not installed)";
+
     readonly AnnotationBase m_annotation;
     readonly AnnotationObjectBase[] m_objects = new AnnotationObjectBase[0];
     readonly List<GeometryBase> m_originals = new List<GeometryBase>();

@@ -27,6 +27,8 @@ namespace Rhino.UI
     public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon,
       ShowMessageDefaultButton defaultButton, ShowMessageOptions options, ShowMessageMode mode) => ShowMessage(message, title, buttons, icon);
 
+    public static ShowMessageResult ShowMessage(object parent, string message, string title) => ShowMessage(message, title, ShowMessageButton.OK, ShowMessageIcon.None);
+
     public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons) => ShowMessage(message, title, buttons, ShowMessageIcon.None);
 
     public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon) => ShowMessage(message, title, buttons, icon);

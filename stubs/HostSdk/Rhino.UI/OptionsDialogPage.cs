@@ -11,7 +11,46 @@ namespace Rhino.UI
       EnglishPageTitle = englishPageTitle;
     }
 
-    public string EnglishPageTitle { get; }
+    public string EnglishPageTitle { get; private set; }
+
+    /// <summary>Renames the page in the dialog's list of pages.</summary>
+    public void SetEnglishPageTitle(string newPageTitle) => EnglishPageTitle = newPageTitle ?? "";
+
+    /// <summary>The page this one is shown beneath; none for a top page.</summary>
+    internal OptionsDialogPage Parent { get; private set; }
+
+    /// <summary>Adds a page beneath this one.</summary>
+    public void AddChildPage(OptionsDialogPage pageToAdd)
+    {
+      if (pageToAdd == null || Children.Contains(pageToAdd))
+        return;
+      pageToAdd.Parent = this;
+      Children.Add(pageToAdd);
+    }
+
+    /// <summary>Takes the page out of its parent's pages; false for a top page.</summary>
+    public bool RemovePage()
+    {
+      if (Parent == null || !Parent.Children.Remove(this))
+        return false;
+      Parent = null;
+      return true;
+    }
+
+    /// <summary>Raised by MakeActivePage: the host's dialog showing the page's family turns to that page.</summary>
+    internal static event System.EventHandler ActivePageRequested;
+
+    /// <summary>Makes this page the one the dialog shows.</summary>
+    public void MakeActivePage() => ActivePageRequested?.Invoke(this, System.EventArgs.Empty);
+
+    /// <summary>Whether the page's title shows in bold in the dialog's list of pages.</summary>
+    public bool NavigationTextIsBold { get; set; }
+
+    /// <summary>Whether the page has changes not yet applied (its title shows marked in the list of pages).</summary>
+    public bool Modified { get; set; }
+
+    /// <summary>The window the host shows the page in, while it does.</summary>
+    internal Eto.Forms.Window HostWindow { get; set; }
 
     public virtual string LocalPageTitle => EnglishPageTitle;
 

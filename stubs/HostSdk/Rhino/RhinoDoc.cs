@@ -20,6 +20,7 @@ namespace Rhino
       Objects = new DocObjects.Tables.ObjectTable(this);
       InstanceDefinitions = new DocObjects.Tables.InstanceDefinitionTable(this);
       Views = new DocObjects.Tables.ViewTable(this);
+      DimStyles = new DocObjects.Tables.DimStyleTable(this);
       Linetypes = new DocObjects.Tables.LinetypeTable(this);
       RuntimeData = new RuntimeDocumentDataTable(this);
       NamedLayerStates = new DocObjects.Tables.NamedLayerStateTable(this);
@@ -47,7 +48,18 @@ namespace Rhino
 
     public DocObjects.Tables.ViewTable Views { get; }
 
-    public DocObjects.Tables.DimStyleTable DimStyles { get; } = new DocObjects.Tables.DimStyleTable();
+    public DocObjects.Tables.DimStyleTable DimStyles { get; }
+
+    /// <summary>Raised when a document's annotation style table changes (a style added, deleted, modified or made current).</summary>
+    public static event EventHandler<DocObjects.Tables.DimStyleTableEventArgs> DimensionStyleTableEvent;
+
+    internal void OnDimensionStyleTableEvent(DocObjects.Tables.DimStyleTableEventArgs e) => DimensionStyleTableEvent?.Invoke(this, e);
+
+    /// <summary>Whether model-space annotations are scaled by the view's scale.</summary>
+    public bool ModelSpaceAnnotationScalingEnabled { get; set; } = true;
+
+    /// <summary>Whether annotations in layout details are scaled by the detail's scale.</summary>
+    public bool LayoutSpaceAnnotationScalingEnabled { get; set; } = true;
 
     public DocObjects.Tables.HatchPatternTable HatchPatterns { get; } = new DocObjects.Tables.HatchPatternTable();
 

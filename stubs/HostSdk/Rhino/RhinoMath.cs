@@ -22,6 +22,9 @@ namespace Rhino
 
     public static double Clamp(double value, double bound1, double bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
 
+    /// <summary>Whether the numbers differ by at most epsilon.</summary>
+    public static bool EpsilonEquals(double x, double y, double epsilon) => System.Math.Abs(x - y) <= epsilon;
+
     public static double UnitScale(UnitSystem from, UnitSystem to) => MetersPer(from) / MetersPer(to);
 
     static double MetersPer(UnitSystem units)

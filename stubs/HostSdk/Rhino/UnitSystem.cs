@@ -9,6 +9,7 @@ namespace Rhino
     Meters = 4,
     Inches = 8,
     Feet = 9,
+    CustomUnits = 11,
     Decimeters = 14,
     Yards = 19,
     PrinterPoints = 22,

@@ -85,8 +85,8 @@ namespace Commands.UI.AnnotationStyles
             Editable = false,
           }
         },
-      }
-      .BindDataContext(c => c.SelectedItems, (ChooseStylesViewModel m) =>  m.Styles);
+      };
+      grid.BindDataContext(c => c.SelectedItems, (ChooseStylesViewModel m) =>  m.Styles);
       return grid;
     }
 

@@ -48,8 +48,8 @@ namespace Commands.UI.AnnotationStyles
         using (var dlg = new YesNoDialog(
           message,
           caption,
-          multiple_choice: multiple_choice,
-          choice_only: false))
+          includeAll: multiple_choice,
+          includeCancel: true))
         {
           dlg.ShowModal(parent);
           switch (dlg.Result)

@@ -14,7 +14,6 @@ using Rhino.UI.Controls;
 
 using Commands.UI.AnnotationStyles;
 using Rhino.DocObjects.Tables;
-using Rhino.UI.Controls.PropertyEditors;
 
 namespace Commands.UI.AnnotationStyles
 {

@@ -48,6 +48,9 @@ namespace Commands.UI.AnnotationStyles
     /// <summary>
     /// Every stepper gets the shared edit width and allows at most 12 decimal places.
     /// </summary>
+    /// <summary>A stepper of three decimal places stepping by a tenth.</summary>
+    protected NumericUpDownWithUnitParsing NewNumericStepper() => NewNumericStepper(3, 0.1);
+
     protected NumericUpDownWithUnitParsing NewNumericStepper(int decimalPlaces, double increment) => new NumericUpDownWithUnitParsing(true)
     {
       DecimalPlaces = decimalPlaces,

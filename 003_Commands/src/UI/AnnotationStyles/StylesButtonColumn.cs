@@ -28,7 +28,7 @@ namespace Commands.UI.AnnotationStyles
 
     public StylesButtonColumn()
     {
-      Padding = Padding.Empty;
+      Padding = Eto.Drawing.Padding.Empty;
       Spacing = StandardLayout.Spacing.Height;
 
       // On Windows, New and Delete are separate buttons; elsewhere they are one add/remove

@@ -69,7 +69,7 @@ namespace Commands.UI.AnnotationStyles
           cur_index = i;
         i++;
       }
-      go.AddOptionList(new LocalizeStringPair(nameof(CurrentStyle), Localization.LocalizeString("CurrentStyle", 1761)), list, cur_index);
+      go.AddOptionList(new LocalizeStringPair("CurrentStyle", Localization.LocalizeString("CurrentStyle", 1761)), list, cur_index);
 
       go.SetCommandPromptDefault(doc.DimStyles.Current?.Name ?? "");
       go.SetCommandPrompt(Localization.LocalizeString("Current style ", 1261));

@@ -10,7 +10,6 @@ using Rhino.Collections;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.DocObjects;
-using Rhino.UI.Controls.PropertyEditors;
 using Rhino.DocObjects.Tables;
 
 namespace Commands.UI.AnnotationStyles

@@ -3,7 +3,6 @@ using Eto.Forms;
 using Rhino.UI;
 using Rhino.UI.Annotations;
 using Rhino.UI.Controls;
-using Rhino.UI.Experimental.Controls;
 
 namespace Commands.UI.AnnotationStyles
 {

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's bordered panel: a panel with a border of a thickness (not drawn here).
+namespace Rhino.UI.Controls
+{
+  public class PanelWithBorder : Eto.Forms.Panel
+  {
+    public int BorderThickness { get; set; } = 1;
+  }
+}
