@@ -43,11 +43,12 @@ namespace Commands
       pages.Add(new UI.PluginManagerPage());
     }
 
-    /// <summary>The part's document properties pages: the earth location, linetypes, hatches and the document's user text.</summary>
+    /// <summary>The part's document properties pages: the earth location, linetypes, hatches, annotation styles and the document's user text.</summary>
     protected override void DocumentPropertiesDialogPages(RhinoDoc doc, List<OptionsDialogPage> pages)
     {
       UI.EarthLocationOptionsDialogPage.DocumentPropertiesDialogPages(doc, pages);
       UI.DocumentProperties.DocumentPropertiesHost.AddPages(doc, pages);
+      pages.Add(new UI.AnnotationStyles.StylesOptionsDialogPage(doc));
       pages.Add(new UI.UserStringsDocumentOptionsPage(doc));
     }
 

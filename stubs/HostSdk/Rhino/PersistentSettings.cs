@@ -84,11 +84,13 @@ namespace Rhino
     /// <summary>The value as text, whatever its type (the form the advanced settings grid shows and edits).</summary>
     public bool TryGetString(string key, out string value) => TryGet(key, out value);
 
-    /// <summary>The value as text; a key with no value throws, as the host's does.</summary>
-    public string GetString(string key) => TryGetString(key, out var value) ? value : throw new KeyNotFoundException(key);
+    /// <summary>The value as text (the default's when only read with a default); a key of neither throws, as the host's does.</summary>
+    public string GetString(string key) => TryGetString(key, out var value) ? value
+      : m_defaults.TryGetValue(key, out var d) && !(d is PersistentSettings) ? PersistentSettingsConverter.ToString(d) : throw new KeyNotFoundException(key);
 
-    /// <summary>The keys of the values kept here (not of child settings).</summary>
-    public ICollection<string> Keys => m_values.Where(kv => !(kv.Value is PersistentSettings)).Select(kv => kv.Key).ToList();
+    /// <summary>The keys of the values kept here and of those read with a default (not of child settings).</summary>
+    public ICollection<string> Keys => m_values.Where(kv => !(kv.Value is PersistentSettings)).Select(kv => kv.Key)
+      .Union(m_defaults.Where(kv => !(kv.Value is PersistentSettings) && !(m_values.TryGetValue(kv.Key, out var v) && v is PersistentSettings)).Select(kv => kv.Key)).ToList();
 
     /// <summary>The keys of the child settings.</summary>
     public ICollection<string> ChildKeys => m_children.Keys.Concat(m_values.Where(kv => kv.Value is PersistentSettings).Select(kv => kv.Key)).ToList();
