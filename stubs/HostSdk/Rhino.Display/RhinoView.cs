@@ -64,6 +64,9 @@ namespace Rhino.Display
     /// <summary>A view has one viewport: the active one.</summary>
     public RhinoViewport MainViewport => ActiveViewport;
 
+    /// <summary>The realtime display mode the view runs; none here (views draw wireframes).</summary>
+    public Render.RealtimeDisplayMode RealtimeDisplayMode => null;
+
     /// <summary>The id of the active viewport.</summary>
     public Guid ActiveViewportID => ActiveViewport.Id;
 

@@ -217,5 +217,49 @@ namespace Rhino.Display
 
     /// <summary>Whether the camera looks square onto the construction plane (parallel projection along its Z axis).</summary>
     public bool IsPlanView => IsParallelProjection && m_z.IsParallelTo(m_plane.ZAxis) != 0;
+  
+    /// <summary>The mode the viewport draws in (wireframe: the only one here); setting no mode keeps it.</summary>
+    public DisplayModeDescription DisplayMode
+    {
+      get => m_display_mode;
+      set => m_display_mode = value ?? m_display_mode;
+    }
+    DisplayModeDescription m_display_mode = DisplayModeDescription.Wireframe;
+
+    /// <summary>Moves the camera there, looking at the target (the camera stays as far from the target as the window is wide).</summary>
+    public void SetCameraLocation(Point3d cameraLocation, bool updateTargetLocation)
+    {
+      var toCamera = cameraLocation - m_target;
+      if (!cameraLocation.IsValid || toCamera.IsZero)
+        return;
+      if (updateTargetLocation)
+        m_target = cameraLocation - m_z * m_width;
+      else
+        LookAlong(-toCamera);
+    }
+
+    /// <summary>Turns the camera to look along the direction (from the target when it is kept, else from where the camera is).</summary>
+    public void SetCameraDirection(Vector3d cameraDirection, bool updateTargetLocation)
+    {
+      if (!cameraDirection.IsValid || cameraDirection.IsZero)
+        return;
+      var location = CameraLocation;
+      LookAlong(cameraDirection);
+      if (!updateTargetLocation)
+        m_target = location - m_z * m_width;
+    }
+
+    /// <summary>Points the view's Z axis against the direction, with the world's Z axis up where it can be.</summary>
+    void LookAlong(Vector3d direction)
+    {
+      var z = -direction;
+      z.Unitize();
+      var up = Math.Abs(z * Vector3d.ZAxis) > 0.999 ? Vector3d.YAxis : Vector3d.ZAxis;
+      var x = Vector3d.CrossProduct(up, z);
+      x.Unitize();
+      var y = Vector3d.CrossProduct(z, x);
+      y.Unitize();
+      (m_x, m_y, m_z) = (x, y, z);
+    }
   }
 }

@@ -97,6 +97,10 @@ namespace Rhino.DocObjects.Tables
     public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
       m_objects.Where(o => o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects).ToArray();
 
+    public bool Hide(ObjRef objref, bool ignoreLayerMode) => Hide(objref?.Object(), ignoreLayerMode);
+
+    public bool Show(ObjRef objref, bool ignoreLayerMode) => Show(objref?.Object(), ignoreLayerMode);
+
     public bool Hide(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Hidden, o => !o.IsHidden);
 
     public bool Show(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Normal, o => o.IsHidden);

@@ -75,15 +75,7 @@ namespace Rhino.Input.Custom
     /// <summary>Keeps the result a subclass got (e.g. objects picked), as Result() answers it.</summary>
     internal GetResult SetResult(GetResult result) => m_result = result;
 
-    public Commands.Result CommandResult()
-    {
-      switch (m_result)
-      {
-        case GetResult.Cancel: return Commands.Result.Cancel;
-        case GetResult.Nothing: return Commands.Result.Nothing;
-        default: return Commands.Result.Success;
-      }
-    }
+    public Commands.Result CommandResult() => m_result == GetResult.Cancel ? Commands.Result.Cancel : Commands.Result.Success;
 
     /// <summary>
     /// Prints the prompt, reads the answer and handles it when it is an option, "nothing" or a cancel.

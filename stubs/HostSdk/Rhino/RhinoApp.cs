@@ -131,6 +131,10 @@ namespace Rhino
       return ok;
     }
 
+    /// <summary>Runs the script in the document of that serial number (the host has the one active document); false for another.</summary>
+    public static bool RunScript(uint documentSerialNumber, string script, bool echo) =>
+      RhinoDoc.ActiveDoc?.RuntimeSerialNumber == documentSerialNumber && RunScript(script, echo);
+
     /// <summary>
     /// The text with each field %&lt;…&gt;% evaluated for the object: UserText("object" or "", key) and UserText("block", key)
     /// give the object's user string under the key, ObjectName() its name; a field this host cannot evaluate gives ####.

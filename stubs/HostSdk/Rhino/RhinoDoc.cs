@@ -70,6 +70,12 @@ namespace Rhino
     /// <summary>The document's render settings (kept as set).</summary>
     public Render.RenderSettings RenderSettings { get; } = new Render.RenderSettings();
 
+    /// <summary>The document's lights and sun.</summary>
+    public DocObjects.Tables.LightTable Lights { get; } = new DocObjects.Tables.LightTable();
+
+    /// <summary>The document's animation: what RecordAnimation records (none set in a new document).</summary>
+    public DocObjects.AnimationProperties AnimationProperties { get; set; } = new DocObjects.AnimationProperties();
+
     public DocObjects.Tables.NamedLayerStateTable NamedLayerStates { get; }
 
     /// <summary>Data plug-ins keep with the document while it is open (not saved with it).</summary>

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's realtime (progressive rendering) display mode of a view; no view here runs one.
+namespace Rhino.Render
+{
+  public abstract class RealtimeDisplayMode
+  {
+    public bool Paused { get; set; }
+  }
+}
