@@ -249,6 +249,17 @@ namespace Rhino.Display
         m_target = location - m_z * m_width;
     }
 
+    /// <summary>Takes the projection's camera and width (a named view restored into the viewport); false for one with no frame.</summary>
+    internal bool SetProjection(ViewportInfo projection)
+    {
+      if (projection == null || !projection.GetCameraFrame(out var location, out var x, out var y, out var z) || projection.FrustumWidth <= 0)
+        return false;
+      (m_x, m_y, m_z) = (x, y, z);
+      m_width = projection.FrustumWidth;
+      m_target = location - m_z * m_width;
+      return true;
+    }
+
     /// <summary>Points the view's Z axis against the direction, with the world's Z axis up where it can be.</summary>
     void LookAlong(Vector3d direction)
     {

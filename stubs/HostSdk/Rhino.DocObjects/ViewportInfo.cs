@@ -109,6 +109,9 @@ namespace Rhino.DocObjects
 
     public System.Guid Id { get; } = System.Guid.NewGuid();
 
+    /// <summary>The width of the model the projection shows.</summary>
+    internal double FrustumWidth => m_right - m_left;
+
     public Vector3d CameraZ
     {
       get

@@ -1,0 +1,136 @@
+// The host's view commands, named views and render window. Zoom Extents fits the active view to the visible objects.
+// NamedView saves the active view's projection under a name, or restores a
+// saved one into the active view. Render draws the active view (as the host draws it: wireframe, on white) at its size
+// into the render window, which SaveRenderWindowAs writes to an image file (its type from the extension) and
+// CloseRenderWindow closes.
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using Rhino;
+using Rhino.Commands;
+using Rhino.DocObjects;
+
+namespace Host
+{
+  public class ZoomCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "Zoom";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var how = RhinoApp.ReadAnswer("Zoom ( Extents )");
+      if (!"Extents".Equals(how, StringComparison.OrdinalIgnoreCase))
+        return Result.Cancel;
+      if (doc.Views.ActiveView.ActiveViewport.ZoomExtents())
+        return Result.Success;
+      RhinoApp.WriteLine("There is nothing to zoom to.");
+      return Result.Nothing;
+    }
+  }
+
+  public class NamedViewCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "NamedView";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var action = RhinoApp.ReadAnswer("Named view ( Save Restore )");
+      var save = "Save".Equals(action, StringComparison.OrdinalIgnoreCase);
+      if (!save && !"Restore".Equals(action, StringComparison.OrdinalIgnoreCase))
+        return Result.Cancel;
+      var name = RhinoApp.ReadAnswer(save ? "Name of view to save" : "Name of view to restore");
+      if (string.IsNullOrWhiteSpace(name) || name.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+        return Result.Cancel;
+      var view = doc.Views.ActiveView;
+      if (save)
+      {
+        doc.NamedViews.Add(name, new ViewportInfo(view.ActiveViewport));
+        RhinoApp.WriteLine($"Named view \"{name}\" saved.");
+        return Result.Success;
+      }
+      var index = doc.NamedViews.FindByName(name);
+      if (index < 0)
+      {
+        RhinoApp.WriteLine($"No named view \"{name}\".");
+        return Result.Failure;
+      }
+      return view.ActiveViewport.SetProjection(doc.NamedViews[index].Viewport) ? Result.Success : Result.Failure;
+    }
+  }
+
+  /// <summary>The render window's image, while it is open.</summary>
+  static class RenderWindow
+  {
+    internal static Bitmap Image;
+  }
+
+  public class RenderCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "Render";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var view = doc.Views.ActiveView;
+      var image = view?.CaptureToBitmap(view.ActiveViewport.Size);
+      if (image == null)
+        return Result.Failure;
+      RenderWindow.Image?.Dispose();
+      RenderWindow.Image = image;
+      RhinoApp.WriteLine($"Rendered the {view.Title} view: {image.Width} x {image.Height}.");
+      return Result.Success;
+    }
+  }
+
+  public class SaveRenderWindowAsCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "SaveRenderWindowAs";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var name = RhinoApp.ReadAnswer("Save render window as");
+      if (string.IsNullOrWhiteSpace(name) || name.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+        return Result.Cancel;
+      if (RenderWindow.Image == null)
+      {
+        RhinoApp.WriteLine("No render window is open.");
+        return Result.Failure;
+      }
+      ImageFormat format;
+      switch (Path.GetExtension(name).ToLowerInvariant())
+      {
+        case ".jpg":
+        case ".jpeg": format = ImageFormat.Jpeg; break;
+        case ".bmp": format = ImageFormat.Bmp; break;
+        case ".tif":
+        case ".tiff": format = ImageFormat.Tiff; break;
+        default: format = ImageFormat.Png; break;
+      }
+      try
+      {
+        RenderWindow.Image.Save(name, format);
+      }
+      catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is System.Runtime.InteropServices.ExternalException)
+      {
+        RhinoApp.WriteLine($"Unable to save \"{name}\": {e.Message}");
+        return Result.Failure;
+      }
+      RhinoApp.WriteLine($"Render window saved as {name}");
+      return Result.Success;
+    }
+  }
+
+  public class CloseRenderWindowCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "CloseRenderWindow";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      if (RenderWindow.Image == null)
+        return Result.Nothing;
+      RenderWindow.Image.Dispose();
+      RenderWindow.Image = null;
+      return Result.Success;
+    }
+  }
+}
