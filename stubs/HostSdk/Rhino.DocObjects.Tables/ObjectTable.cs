@@ -38,7 +38,8 @@ namespace Rhino.DocObjects.Tables
     {
       if (geometry == null)
         return Guid.Empty;
-      var obj = MakeObject(geometry, attributes?.Duplicate());
+      // The document keeps a copy, as the host's does: the caller's geometry stays its own.
+      var obj = MakeObject(geometry.Duplicate(), attributes?.Duplicate());
       obj.Document = Document;
       m_objects.Add(obj);
       Document.OnAddObject(obj);
@@ -233,7 +234,7 @@ namespace Rhino.DocObjects.Tables
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))
         return false;
-      obj.Geometry = geometry;
+      obj.Geometry = geometry.Duplicate();
       Document.OnReplaceObject(obj);
       return true;
     }

@@ -1,0 +1,58 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Commands
+{
+  /// <summary>Part 003's drawing and output commands (issue 14) through the host's command line.</summary>
+  public class DrawingTests
+  {
+    [Fact]
+    public void CapturesOfTheViewAreWrittenAndHiddenLineDrawingsFail()
+    {
+      var folder = HostSession.Folder();
+      var image = Path.Combine(folder, "top.png");
+      var output = HostSession.Run("New", "Line", "0,0,0", "10,5,0", "Line", "0,0,0", "0,5,3",
+        "-ViewCaptureToFile", image, "",
+        "-ViewCaptureToFile", "",
+        "Invert", "CopySvgToClipboard",
+        "-Make2D", "0", "", "",
+        "-Make2D", "");
+      Assert.Contains("Image successfully saved as " + image, output);
+      Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
+      // The selected lines go to the clipboard as SVG paths.
+      var svg = System.Windows.Forms.Clipboard.GetData("image/x-inkscape-svg") as Stream;
+      Assert.NotNull(svg);
+      var text = new StreamReader(svg).ReadToEnd();
+      Assert.Contains("<svg", text);
+      Assert.Equal(2, text.Split(new[] { "<path" }, System.StringSplitOptions.None).Length - 1);
+      // The hidden-line drawing is the kernel's work: Make2D takes its input and reports the failure.
+      Assert.Contains("Unable to compute the hidden line drawing.", output);
+      Assert.Contains("Make2D: Cancel", output);
+    }
+
+    [Fact]
+    public void NamedViewsRenderToOneImageEachAndAFlythroughRecordsItsFrames()
+    {
+      var folder = HostSession.Folder();
+      var frames = Path.Combine(folder, "frames");
+      var output = HostSession.Run("New", "Line", "0,0,0", "10,5,0", "NamedView Save Plan", "Zoom Extents", "NamedView Save Fitted",
+        "-BatchRenderNamedViews", folder,
+        "-RecordAnimation",
+        "Polyline", "0,0,2", "10,0,2", "10,10,3", "",
+        "SetFlythroughAnimation", "1", "3", "Walk",
+        "-RecordAnimation", "TargetFolder", frames, "");
+      Assert.Contains("Render window saved as " + Path.Combine(folder, "Plan.png"), output);
+      Assert.Contains("Render window saved as " + Path.Combine(folder, "Fitted.png"), output);
+      // Fitting the view changed what the second view shows.
+      Assert.NotEqual(File.ReadAllBytes(Path.Combine(folder, "Plan.png")), File.ReadAllBytes(Path.Combine(folder, "Fitted.png")));
+      Assert.Contains("No animation is currently set. There is nothing to record", output);
+      Assert.Contains("HTML file written to:\n" + Path.Combine(frames, "Walk.html"), output);
+      var recorded = Directory.GetFiles(frames, "Walk_*.png").Select(Path.GetFileName).OrderBy(f => f).ToArray();
+      Assert.Equal(new[] { "Walk_00000.png", "Walk_00001.png", "Walk_00002.png" }, recorded);
+      // The camera moves along the path: the line is seen from elsewhere in each frame.
+      Assert.NotEqual(File.ReadAllBytes(Path.Combine(frames, recorded[0])), File.ReadAllBytes(Path.Combine(frames, recorded[2])));
+      Assert.Contains("Walk_00002.png", File.ReadAllText(Path.Combine(frames, "Walk.html")));
+    }
+  }
+}
