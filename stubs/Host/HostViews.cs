@@ -1,4 +1,6 @@
 // The host's view commands, named views and render window. Zoom Extents fits the active view to the visible objects.
+// Layout adds a layout (a page view) of a name and page size and makes it the active view; Layouts opens the layouts
+// panel a plug-in registered.
 // NamedView saves the active view's projection under a name, or restores a
 // saved one into the active view. Render draws the active view (as the host draws it: wireframe, on white) at its size
 // into the render window, which SaveRenderWindowAs writes to an image file (its type from the extension) and
@@ -26,6 +28,52 @@ namespace Host
         return Result.Success;
       RhinoApp.WriteLine("There is nothing to zoom to.");
       return Result.Nothing;
+    }
+  }
+
+  public class LayoutCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "Layout";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var name = RhinoApp.ReadAnswer($"Layout name <Page {doc.Views.GetPageViews().Length + 1}>");
+      if (name == null || name.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+        return Result.Cancel;
+      double width = 297, height = 210;
+      foreach (var (prompt, set) in new (string, Action<double>)[] { ("Page width", v => width = v), ("Page height", v => height = v) })
+      {
+        var answer = RhinoApp.ReadAnswer($"{prompt} <{(prompt == "Page width" ? width : height)}>");
+        if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+          return Result.Cancel;
+        if (answer.Length == 0)
+          continue;
+        if (!double.TryParse(answer, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var value) || value <= 0)
+        {
+          RhinoApp.WriteLine($"\"{answer}\" is no page size.");
+          return Result.Failure;
+        }
+        set(value);
+      }
+      var page = doc.Views.AddPageView(name, width, height);
+      RhinoApp.WriteLine($"Layout \"{page.PageName}\" ({width} x {height}) added.");
+      return Result.Success;
+    }
+  }
+
+  public class LayoutsCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "Layouts";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var id = Rhino.UI.Panels.RegisteredPanelId("Layouts");
+      if (id == Guid.Empty)
+      {
+        RhinoApp.WriteLine("No plug-in registered a layouts panel.");
+        return Result.Failure;
+      }
+      return Rhino.UI.Panels.OpenPanel(id) ? Result.Success : Result.Failure;
     }
   }
 

@@ -36,9 +36,6 @@ namespace Rhino.Display
 
     public double PageHeight { get; set; }
 
-    /// <summary>The id of the viewport being worked in: the page's own.</summary>
-    public Guid ActiveViewportID => ActiveViewport.Id;
-
     /// <summary>A picture of the page: blank here, as nothing draws pages.</summary>
     public Bitmap GetPreviewImage(Size size, bool grayScale) => new Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
 

@@ -21,6 +21,10 @@ namespace Rhino.UI
 
     public static event EventHandler<PanelEventArgs> Closed;
 
+    /// <summary>The id of the panel registered under that caption (ignoring case); empty when there is none.</summary>
+    internal static Guid RegisteredPanelId(string caption) =>
+      g_registered.FirstOrDefault(r => string.Equals(r.Value.Caption, caption, StringComparison.OrdinalIgnoreCase)).Key;
+
     public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon) =>
       g_registered[panelType.GUID] = (panelType, caption);
 
