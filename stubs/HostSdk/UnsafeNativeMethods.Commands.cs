@@ -94,4 +94,11 @@ internal static partial class UnsafeNativeMethods
 
   /// <summary>The host would open the downloaded file; this host is handed no protocol URLs, so nothing calls it.</summary>
   internal static void RHC_RhOpenFileFromProtocolHandler(string verb, string fileName) { }
+
+  /// <summary>The closest point on a surface is the kernel's: false, the parameters left as they were.</summary>
+  internal static bool ON_Surface_GetClosestPoint(IntPtr constSurface, Rhino.Geometry.Point3d testPoint, ref double u, ref double v) => false;
+
+  /// <summary>Fitting a curve to a surface is the kernel's: no curve made (0).</summary>
+  internal static int RHC_RhFitCurveToSurface(IntPtr constSurface, IntPtr constCurve, Rhino.Geometry.Vector3d projectionDirection, IntPtr constKnots,
+    double tolerance, bool bezier, IntPtr curves, ref double maximumDeviation) => 0;
 }

@@ -287,10 +287,10 @@ namespace Commands.Commands
                 ExtractMeshPart ? 2 : (SelectFacesBy ? 1 : 0), Mode
             );
 
-            // With a non-interactive run mode, the connected-faces commands open the panel after
-            // the command line succeeds. The mesh-part commands never open it.
-            var result = viewModel.CommandLine(RunMode.Interactive == mode);
-            if (Result.Success == result && !ExtractMeshPart && RunMode.Interactive != mode)
+            // Run interactively, the connected-faces commands open the panel after the command
+            // line succeeds. The mesh-part commands never open it.
+            var result = viewModel.CommandLine(RunMode.Scripted == mode);
+            if (Result.Success == result && !ExtractMeshPart && RunMode.Interactive == mode)
                 result = viewModel.Dialog();
 
             // Highlights are cleared before the result check, so they go away on cancel or failure

@@ -298,7 +298,7 @@ namespace Commands.Commands
     /// </summary>
     public Rhino.Commands.Result CommandLine()
     {
-      Rhino.Commands.Result rc = Rhino.Commands.Result.Nothing;
+      Rhino.Commands.Result rc = Rhino.Commands.Result.Success;
 
       bool bOption1 = (CommandMode.Border == Mode);
       // Select and collapse modes do not offer the border and copy options.
@@ -307,7 +307,7 @@ namespace Commands.Commands
       Rhino.Input.Custom.GetOption go = new Rhino.Input.Custom.GetOption();
       go.AcceptNothing(true);
       go.AcceptNumber(true, false);
-      while (rc == Rhino.Commands.Result.Nothing)
+      while (rc == Rhino.Commands.Result.Success)
       {
         go.ClearCommandOptions();
         go.SetCommandPrompt(Localization.LocalizeString("Change option or press Enter to accept", 240));
@@ -336,7 +336,7 @@ namespace Commands.Commands
 
         Rhino.Input.GetResult res = go.Get();
         rc = go.CommandResult();
-        if (rc != Rhino.Commands.Result.Nothing)
+        if (rc != Rhino.Commands.Result.Success)
           continue;
         if (Rhino.Input.GetResult.Option == res)
         {
@@ -374,7 +374,7 @@ namespace Commands.Commands
           continue;
         }
 
-        // Enter or Escape ends the loop and keeps rc, which is still Nothing in this case.
+        // Enter ends the loop and keeps rc, which is Success.
         if (Rhino.Input.GetResult.Nothing == res || Rhino.Input.GetResult.Cancel == res)
           break;
       }

@@ -53,7 +53,7 @@ namespace Commands.Commands
           continue;
         }
         rc = gp.CommandResult();
-        if (rc != Result.Success)
+        if (rc != Result.Success || gp.Result() == GetResult.Nothing)
           break;
 
         gp.SetCommandPrompt(Localization.LocalizeString("Location of point object. Press Enter when done", 595));

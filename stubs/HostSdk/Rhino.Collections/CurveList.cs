@@ -3,5 +3,8 @@ namespace Rhino.Collections
 {
   public class CurveList : RhinoList<Geometry.Curve>
   {
+    public CurveList() { }
+
+    public CurveList(int initialCapacity) : base(initialCapacity) { }
   }
 }

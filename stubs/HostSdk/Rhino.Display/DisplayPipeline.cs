@@ -32,6 +32,13 @@ namespace Rhino.Display
 
     public void DrawPoint(Geometry.Point3d point) { }
 
+    public void DrawPoint(Geometry.Point3d point, PointStyle style, float radius, System.Drawing.Color color) { }
+
+    public void DrawMeshWires(Geometry.Mesh mesh, System.Drawing.Color color) { }
+
+    /// <summary>The attributes of the display mode drawing; the host's defaults here.</summary>
+    public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
+
     public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color, int thickness) { }
 
     public void DrawLine(Geometry.Line line, System.Drawing.Color color, int thickness) { }

@@ -5,6 +5,15 @@ namespace Rhino.Display
 {
   public class DrawEventArgs : EventArgs
   {
+    internal DrawEventArgs() { }
+
+    internal DrawEventArgs(DisplayPipeline display, RhinoDoc doc)
+    {
+      Display = display;
+      Viewport = display?.Viewport;
+      RhinoDoc = doc;
+    }
+
     public DisplayPipeline Display { get; }
 
     public RhinoViewport Viewport { get; }

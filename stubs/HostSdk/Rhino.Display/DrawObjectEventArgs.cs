@@ -1,21 +1,16 @@
 // Stand-in for the host SDK's arguments of the object draw events.
-using System;
-
 namespace Rhino.Display
 {
-  public class DrawObjectEventArgs : EventArgs
+  public class DrawObjectEventArgs : DrawEventArgs
   {
-    internal DrawObjectEventArgs(DisplayPipeline display, DocObjects.RhinoObject rhinoObject, RhinoDoc doc)
+    internal DrawObjectEventArgs(DisplayPipeline display, DocObjects.RhinoObject rhinoObject, RhinoDoc doc) : base(display, doc)
     {
-      Display = display;
       RhinoObject = rhinoObject;
-      RhinoDoc = doc;
     }
-
-    public DisplayPipeline Display { get; }
 
     public DocObjects.RhinoObject RhinoObject { get; }
 
-    public RhinoDoc RhinoDoc { get; }
+    /// <summary>Set false, the object is not drawn (a handler draws something in its place).</summary>
+    public bool DrawObject { get; set; } = true;
   }
 }

@@ -50,6 +50,9 @@ namespace Rhino.Display
     /// <summary>The camera looks down the view's Z axis.</summary>
     public Vector3d CameraDirection => -m_z;
 
+    /// <summary>The camera's Z axis (from the target towards the camera).</summary>
+    public Vector3d CameraZ => m_z;
+
     /// <summary>The camera stands on the view's Z axis, as far above the target as the window is wide.</summary>
     public Point3d CameraLocation => m_target + m_z * m_width;
 

@@ -72,7 +72,10 @@ namespace Rhino.DocObjects.Tables
     public RhinoObject Find(Guid id) => FindId(id);
 
     public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
-      m_objects.Where(o => o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects).ToArray();
+      m_objects.Where(o => (o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects)
+        && (!filter.SelectedObjectsFilter || o.IsSelected) && (o.ObjectType & filter.ObjectTypeFilter) != 0).ToArray();
+
+    public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) => FindByFilter(settings);
 
     public bool Hide(RhinoObject obj, bool ignoreLayerMode) => SetMode(obj, ObjectMode.Hidden, o => !o.IsHidden);
 
@@ -119,7 +122,7 @@ namespace Rhino.DocObjects.Tables
       return Add(geometry, obj.Attributes);
     }
 
-    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected);
+    public RhinoObject[] GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected).ToArray();
 
     /// <summary>Selects or deselects the objects with these ids; answers how many changed.</summary>
     public int Select(IEnumerable<Guid> objectIds, bool select)
@@ -149,6 +152,12 @@ namespace Rhino.DocObjects.Tables
     public Guid AddPolyline(Polyline polyline, ObjectAttributes attributes = null) => polyline == null || polyline.Count < 2 ? Guid.Empty : Add(new PolylineCurve(polyline), attributes);
 
     public bool Select(Guid id) => FindId(id)?.Select(true) == 1;
+
+    public bool Select(Guid objectId, bool select) => FindId(objectId)?.Select(select) == 1;
+
+    public int Select(IEnumerable<ObjRef> objRefs) => Select(objRefs, true);
+
+    public int Select(IEnumerable<ObjRef> objRefs, bool select) => Select(objRefs.Select(r => r.ObjectId), select);
 
     public int UnselectAll()
     {
@@ -195,6 +204,12 @@ namespace Rhino.DocObjects.Tables
 
     /// <summary>Puts new geometry in place of the object's, keeping its id and attributes.</summary>
     public bool Replace(Guid objectId, Polyline polyline) => polyline != null && polyline.Count >= 2 && Replace(FindId(objectId), new PolylineCurve(polyline));
+
+    public bool Replace(Guid objectId, Mesh mesh) => Replace(FindId(objectId), mesh);
+
+    public bool Replace(ObjRef objref, Mesh mesh) => Replace(objref?.Object(), mesh);
+
+    public bool Replace(ObjRef objref, PointCloud pointcloud) => Replace(objref?.Object(), pointcloud);
 
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {

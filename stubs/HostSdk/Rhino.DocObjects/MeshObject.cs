@@ -4,5 +4,7 @@ namespace Rhino.DocObjects
   public class MeshObject : RhinoObject
   {
     internal MeshObject(Geometry.Mesh mesh, ObjectAttributes attributes) : base(mesh, attributes) { }
+
+    public Geometry.Mesh MeshGeometry => Geometry as Geometry.Mesh;
   }
 }

@@ -10,13 +10,20 @@ namespace Rhino.DocObjects
 
     public ObjRef(RhinoObject rhinoObject) { m_object = rhinoObject; }
 
+    /// <summary>A reference to a part of the object (a mesh face, edge or vertex).</summary>
+    internal ObjRef(RhinoObject rhinoObject, ComponentIndex part) : this(rhinoObject) { GeometryComponentIndex = part; }
+
+    /// <summary>The part picked; unset where the whole object is.</summary>
+    public ComponentIndex GeometryComponentIndex { get; } = ComponentIndex.Unset;
+
     public ObjRef(Guid id) : this(RhinoDoc.ActiveDoc?.Objects.FindId(id)) { }
 
     public Guid ObjectId => m_object?.Id ?? Guid.Empty;
 
     public RhinoObject Object() => m_object;
 
-    public GeometryBase Geometry() => m_object?.Geometry;
+    /// <summary>A copy of the object's geometry: changing it leaves the document's object as it is, as in the host.</summary>
+    public GeometryBase Geometry() => m_object?.Geometry?.Duplicate();
 
     public Mesh Mesh() => Geometry() as Mesh;
 
@@ -28,5 +35,10 @@ namespace Rhino.DocObjects
     public void Dispose() { }
 
     public Brep Brep() => Geometry() as Brep;
+
+    public PointCloud PointCloud() => Geometry() as PointCloud;
+
+    /// <summary>No brep edge is picked on this host's command line: null.</summary>
+    public BrepEdge Edge() => null;
   }
 }

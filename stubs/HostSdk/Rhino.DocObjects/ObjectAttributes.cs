@@ -20,6 +20,10 @@ namespace Rhino.DocObjects
 
     public System.Drawing.Color ObjectColor { get; set; } = System.Drawing.Color.Black;
 
+    /// <summary>The colour the object draws with: its own, or its layer's (material and parent colours are the layer's here).</summary>
+    public System.Drawing.Color DrawColor(RhinoDoc document) =>
+      ColorSource == ObjectColorSource.ColorFromObject ? ObjectColor : document?.Layers.FindIndex(LayerIndex)?.Color ?? System.Drawing.Color.Black;
+
     public void Dispose() { }
 
     System.Collections.Specialized.NameValueCollection m_userStrings = new System.Collections.Specialized.NameValueCollection();

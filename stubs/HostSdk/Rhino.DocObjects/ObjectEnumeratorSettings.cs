@@ -9,5 +9,7 @@ namespace Rhino.DocObjects
     public bool DeletedObjects { get; set; }
     public bool ActiveObjects { get; set; } = true;
     public bool ReferenceObjects { get; set; } = true;
+    public bool SelectedObjectsFilter { get; set; }
+    public ObjectType ObjectTypeFilter { get; set; } = ObjectType.AnyObject;
   }
 }

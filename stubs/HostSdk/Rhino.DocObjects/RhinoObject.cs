@@ -45,13 +45,48 @@ namespace Rhino.DocObjects
     /// <summary>This host keeps no groups.</summary>
     public int GroupCount => 0;
 
-    /// <summary>Selects or unselects; returns 1 when the object is selectable, else 0.</summary>
+    /// <summary>Selects or unselects; returns 1 when the object is selectable, else 0. Unselecting drops its parts' selection too.</summary>
     public int Select(bool on)
     {
       if (on && !IsNormal)
         return 0;
       IsSelected = on;
+      if (!on)
+        SelectedSubObjects.Clear();
       return 1;
+    }
+
+    /// <summary>The parts of the object selected (mesh faces, edges, vertices), in the order they were.</summary>
+    internal System.Collections.Generic.List<Geometry.ComponentIndex> SelectedSubObjects { get; } = new System.Collections.Generic.List<Geometry.ComponentIndex>();
+
+    /// <summary>
+    /// Selects or unselects a part of the object: 2 when it is then selected (persistently, as this host keeps every
+    /// selection), 0 when not; a part the object lacks (or a hidden or locked object) gives 0 and nothing changes.
+    /// </summary>
+    public int SelectSubObject(Geometry.ComponentIndex componentIndex, bool select, bool syncHighlight, bool persistentSelect)
+    {
+      var mesh = Geometry as Geometry.Mesh;
+      var count = mesh == null ? 0 : componentIndex.ComponentIndexType == Rhino.Geometry.ComponentIndexType.MeshFace ? mesh.Faces.Count
+        : componentIndex.ComponentIndexType == Rhino.Geometry.ComponentIndexType.MeshTopologyEdge ? mesh.TopologyEdges.Count
+        : componentIndex.ComponentIndexType == Rhino.Geometry.ComponentIndexType.MeshTopologyVertex ? mesh.TopologyVertices.Count
+        : componentIndex.ComponentIndexType == Rhino.Geometry.ComponentIndexType.MeshVertex ? mesh.Vertices.Count : 0;
+      if (!IsNormal || componentIndex.Index < 0 || componentIndex.Index >= count)
+        return 0;
+      SelectedSubObjects.Remove(componentIndex);
+      if (!select)
+        return 0;
+      SelectedSubObjects.Add(componentIndex);
+      return 2;
+    }
+
+    /// <summary>Objects are from this document (no linked or worksession files here).</summary>
+    public bool IsReference => false;
+
+    /// <summary>This host shows no control-point grips: turning them on keeps nothing.</summary>
+    public bool GripsOn
+    {
+      get => false;
+      set { }
     }
 
     /// <summary>Changes to the object's geometry and attributes are live here, so there is nothing left to commit.</summary>

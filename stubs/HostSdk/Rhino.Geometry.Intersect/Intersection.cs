@@ -37,6 +37,10 @@ namespace Rhino.Geometry.Intersect
       return value;
     }
 
+    /// <summary>Points where the curve meets the surface, over its whole domain.</summary>
+    public static CurveIntersections CurveSurface(Curve curve, Surface surface, double tolerance, double overlapTolerance) =>
+      CurveSurface(curve, curve?.Domain ?? Interval.Unset, surface, tolerance, overlapTolerance);
+
     /// <summary>Points where the curve, within curveDomain, meets the surface; null where the stand-in can't tell.</summary>
     public static CurveIntersections CurveSurface(Curve curve, Interval curveDomain, Surface surface, double tolerance, double overlapTolerance)
     {

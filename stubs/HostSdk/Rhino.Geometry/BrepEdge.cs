@@ -10,5 +10,8 @@ namespace Rhino.Geometry
     public override Point3d PointAtEnd => Point3d.Unset;
 
     public override bool Transform(Transform xform) => false;
+
+    /// <summary>The brep the edge belongs to.</summary>
+    public Brep Brep { get; internal set; }
   }
 }

@@ -16,8 +16,20 @@ namespace Rhino.Geometry
     /// <summary>Planarity of a face is the kernel's evaluation: false, as a failed call.</summary>
     public bool IsPlanar() => false;
 
-    /// <summary>The face's parameter domain in a direction (0 u, 1 v); the kernel's, none here.</summary>
-    public Interval Domain(int direction) => Interval.Unset;
+    /// <summary>Whether the face's normal runs against its surface's; the stand-in's faces never are.</summary>
+    public bool OrientationIsReversed => false;
+
+    /// <summary>The face's trimming loops; topology is the kernel's, none here.</summary>
+    public Collections.BrepLoopList Loops { get; } = new Collections.BrepLoopList();
+
+    /// <summary>Refitting a trimmed face along an edge is kernel work: no surfaces, as a failed call.</summary>
+    public NurbsSurface[] RefitTrim(BrepEdge edge, System.Collections.Generic.IEnumerable<double> knots, double tolerance, bool bSections, ref double fitQuality) => new NurbsSurface[0];
+
+    /// <summary>The surface the face trims; the kernel's, none here.</summary>
+    public Surface UnderlyingSurface() => null;
+
+    /// <summary>Copying a face into a brep of its own is kernel work: null, as a failed call.</summary>
+    public Brep DuplicateFace(bool duplicateMeshes) => null;
 
     /// <summary>Evaluation is kernel work: false, as a failed call.</summary>
     public bool Evaluate(double u, double v, int numberDerivatives, out Point3d point, out Vector3d[] derivatives)

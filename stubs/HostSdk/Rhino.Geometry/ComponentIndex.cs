@@ -8,5 +8,14 @@ namespace Rhino.Geometry
     public int Index;
 
     public ComponentIndexType ComponentIndexType;
+
+    public ComponentIndex(ComponentIndexType type, int index)
+    {
+      ComponentIndexType = type;
+      Index = index;
+    }
+
+    /// <summary>True for the index of no part (the whole object).</summary>
+    public bool IsUnset() => ComponentIndexType == ComponentIndexType.InvalidType && Index == -1;
   }
 }

@@ -1,10 +1,16 @@
-// Stand-in for the host SDK's kind of an object's part (only the kinds callers name).
+// Stand-in for the host SDK's kind of an object's part (only the kinds callers name; InvalidType for none).
 namespace Rhino.Geometry
 {
   public enum ComponentIndexType
   {
+    InvalidType,
     BrepFace,
     ExtrusionSurface,
     ExtrusionProfile,
+    MeshVertex,
+    MeshTopologyVertex,
+    MeshTopologyEdge,
+    MeshFace,
+    MeshNgon,
   }
 }

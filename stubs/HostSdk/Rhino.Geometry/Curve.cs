@@ -212,8 +212,8 @@ namespace Rhino.Geometry
       return box;
     }
 
-    /// <summary>Joining curves end to end is the kernel's work: answers as a failed call (nothing joined).</summary>
-    public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance) => new Curve[0];
+    /// <summary>Joins as the overload below does, turning curves round where that joins them.</summary>
+    public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance) => JoinCurves(inputCurves, joinTolerance, false);
   
     /// <summary>Perpendicular frames and trims are kernel work here: they answer as failed calls.</summary>
     public virtual bool PerpendicularFrameAt(double t, out Plane plane)

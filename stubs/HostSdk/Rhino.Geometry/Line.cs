@@ -9,6 +9,9 @@ namespace Rhino.Geometry
 
     public double Length => From.DistanceTo(To);
 
+    /// <summary>NURBS forms are the kernel's (the stand-in NURBS curve holds no control points): null.</summary>
+    public NurbsCurve ToNurbsCurve() => null;
+
     public Vector3d Direction => To - From;
 
     public Point3d PointAt(double t) => From + (To - From) * t;

@@ -12,8 +12,9 @@ namespace Rhino.Geometry
     public Mesh()
     {
       Vertices = new MeshVertexList { Owner = this };
-      Faces = new MeshFaceList();
+      Faces = new MeshFaceList { Owner = this };
       Normals = new MeshVertexNormalList(this);
+      FaceNormals = new MeshFaceNormalList(this);
       VertexColors = new MeshVertexColorList();
     }
 
@@ -24,6 +25,240 @@ namespace Rhino.Geometry
     public MeshVertexNormalList Normals { get; }
 
     public MeshVertexColorList VertexColors { get; }
+
+    public MeshFaceNormalList FaceNormals { get; }
+
+    /// <summary>This host's meshes keep no n-gons: the list is always empty.</summary>
+    public MeshNgonList Ngons { get; } = new MeshNgonList();
+
+    Point3f[] m_topologyVertices;
+    MeshFace[] m_topologyFaces;
+    MeshTopologyVertexList m_topologyVertexList;
+    MeshTopologyEdgeList m_topologyEdgeList;
+
+    /// <summary>The topology of the vertices and faces as they are now; made again after they change.</summary>
+    void UpdateTopology()
+    {
+      if (m_topologyVertexList != null && Vertices.SequenceEqual(m_topologyVertices) && Faces.SequenceEqual(m_topologyFaces))
+        return;
+      m_topologyVertices = Vertices.ToArray();
+      m_topologyFaces = Faces.ToArray();
+      m_topologyVertexList = new MeshTopologyVertexList(this);
+      m_topologyEdgeList = new MeshTopologyEdgeList(this, m_topologyVertexList);
+    }
+
+    public MeshTopologyVertexList TopologyVertices
+    {
+      get
+      {
+        UpdateTopology();
+        return m_topologyVertexList;
+      }
+    }
+
+    public MeshTopologyEdgeList TopologyEdges
+    {
+      get
+      {
+        UpdateTopology();
+        return m_topologyEdgeList;
+      }
+    }
+
+    public bool IsValid => IsValidWithLog(out _);
+
+    /// <summary>Makes this mesh a copy of the other.</summary>
+    public void CopyFrom(Mesh other)
+    {
+      Vertices.Clear();
+      Faces.Clear();
+      Normals.Clear();
+      VertexColors.Clear();
+      FaceNormals.Clear();
+      Append(other);
+      FaceNormals.AddRange(other.FaceNormals);
+    }
+
+    /// <summary>Turns the faces round (their corners the other way) and the normals asked for to the other side.</summary>
+    public void Flip(bool vertexNormals, bool faceNormals, bool faceOrientation)
+    {
+      if (faceOrientation)
+        for (int i = 0; i < Faces.Count; i++)
+        {
+          var f = Faces[i];
+          Faces[i] = f.IsQuad ? new MeshFace(f.A, f.D, f.C, f.B) : new MeshFace(f.A, f.C, f.B);
+        }
+      if (vertexNormals)
+        for (int i = 0; i < Normals.Count; i++)
+          Normals[i] = new Vector3f(-Normals[i].X, -Normals[i].Y, -Normals[i].Z);
+      if (faceNormals)
+        for (int i = 0; i < FaceNormals.Count; i++)
+          FaceNormals[i] = new Vector3f(-FaceNormals[i].X, -FaceNormals[i].Y, -FaceNormals[i].Z);
+    }
+
+    /// <summary>One mesh for each set of faces joined through shared sides; the mesh itself when it is one piece.</summary>
+    public Mesh[] SplitDisjointPieces()
+    {
+      var pieces = new List<Mesh>();
+      var taken = new bool[Faces.Count];
+      for (int f = 0; f < Faces.Count; f++)
+      {
+        if (taken[f])
+          continue;
+        var faces = Faces.GetConnectedFaces(f);
+        foreach (var i in faces)
+          taken[i] = true;
+        var piece = DuplicateMesh();
+        piece.Faces.DeleteFaces(Enumerable.Range(0, Faces.Count).Except(faces));
+        pieces.Add(piece);
+      }
+      return pieces.ToArray();
+    }
+
+    /// <summary>Drops the vertices no face uses, with their normals and colours, and renumbers the faces.</summary>
+    internal void Compact()
+    {
+      var used = new bool[Vertices.Count];
+      foreach (var f in Faces)
+        used[f.A] = used[f.B] = used[f.C] = used[f.D] = true;
+      var index = new int[Vertices.Count];
+      var next = 0;
+      for (int i = 0; i < Vertices.Count; i++)
+        index[i] = used[i] ? next++ : -1;
+      if (next == Vertices.Count)
+        return;
+      for (int i = 0; i < Faces.Count; i++)
+      {
+        var f = Faces[i];
+        Faces[i] = new MeshFace(index[f.A], index[f.B], index[f.C], index[f.D]);
+      }
+      bool normals = Normals.Count == Vertices.Count, colors = VertexColors.Count == Vertices.Count;
+      for (int i = Vertices.Count - 1; i >= 0; i--)
+        if (!used[i])
+        {
+          Vertices.RemoveAt(i);
+          if (normals)
+            Normals.RemoveAt(i);
+          if (colors)
+            VertexColors.RemoveAt(i);
+        }
+    }
+
+    /// <summary>
+    /// Collapses the faces the test picks: the vertices of each group of picked faces that touch move together
+    /// to the group's centre and are welded there; faces left with fewer than three corners go. The number of
+    /// faces removed.
+    /// </summary>
+    int CollapseFaces(Func<int, bool> picked) => Collapse(Enumerable.Range(0, Faces.Count).Where(picked).Select(f => Corners(Faces[f])));
+
+    /// <summary>Welds each group of vertex sets that share a location into one vertex at their centre; the faces removed.</summary>
+    int Collapse(IEnumerable<int[]> sets)
+    {
+      var topology = TopologyVertices;
+      var group = Enumerable.Range(0, topology.Count).ToArray();
+      int Root(int i) => group[i] == i ? i : group[i] = Root(group[i]);
+      var any = false;
+      foreach (var set in sets)
+        foreach (var v in set)
+        {
+          group[Root(topology.TopologyVertexIndex(v))] = Root(topology.TopologyVertexIndex(set[0]));
+          any = true;
+        }
+      if (!any)
+        return 0;
+      var members = Enumerable.Range(0, Vertices.Count).GroupBy(v => Root(topology.TopologyVertexIndex(v))).Where(g => g.Select(topology.TopologyVertexIndex).Distinct().Count() > 1);
+      var weld = Enumerable.Range(0, Vertices.Count).ToArray();
+      foreach (var g in members)
+      {
+        var locations = g.Select(topology.TopologyVertexIndex).Distinct().Select(t => new Point3d(topology[t])).ToList();
+        var center = new Point3d(locations.Average(p => p.X), locations.Average(p => p.Y), locations.Average(p => p.Z));
+        foreach (var v in g)
+        {
+          weld[v] = g.First();
+          Vertices[v] = new Point3f((float)center.X, (float)center.Y, (float)center.Z);
+        }
+      }
+      for (int i = 0; i < Faces.Count; i++)
+      {
+        var f = Faces[i];
+        Faces[i] = new MeshFace(weld[f.A], weld[f.B], weld[f.C], weld[f.D]);
+      }
+      var removed = Faces.CullDegenerateFaces();
+      Compact();
+      FaceNormals.Clear();
+      if (Normals.Count > 0)
+        Normals.ComputeNormals();
+      return removed;
+    }
+
+    /// <summary>Collapses the faces whose area is above greaterThanArea and below lessThanArea.</summary>
+    public int CollapseFacesByArea(double lessThanArea, double greaterThanArea) => CollapseFaces(f =>
+    {
+      var area = FaceArea(Faces[f]);
+      return area < lessThanArea && area > greaterThanArea;
+    });
+
+    /// <summary>Collapses the faces whose aspect ratio (longest over shortest side) is above the ratio.</summary>
+    public int CollapseFacesByByAspectRatio(double aspectRatio) => CollapseFaces(f => Faces.GetFaceAspectRatio(f) > aspectRatio);
+
+    /// <summary>Collapses the sides shorter than the length (longer, with greaterThan) into their middle points.</summary>
+    public int CollapseFacesByEdgeLength(bool greaterThan, double edgeLength)
+    {
+      var edges = TopologyEdges;
+      var topology = TopologyVertices;
+      return Collapse(Enumerable.Range(0, edges.Count).Where(e => greaterThan ? edges.EdgeLine(e).Length > edgeLength : edges.EdgeLine(e).Length < edgeLength)
+        .Select(e => new[] { topology.MeshVertexIndices(edges.GetTopologyVertices(e).I)[0], topology.MeshVertexIndices(edges.GetTopologyVertices(e).J)[0] }).ToList());
+    }
+
+    double FaceArea(MeshFace f)
+    {
+      Point3d a = Vertices[f.A], b = Vertices[f.B], c = Vertices[f.C], d = Vertices[f.D];
+      return (Vector3d.CrossProduct(b - a, c - a).Length + (f.IsQuad ? Vector3d.CrossProduct(c - a, d - a).Length : 0)) / 2;
+    }
+
+    /// <summary>
+    /// A copy whose vertices move the distance along their normals (along the direction, when one is given);
+    /// solidified, the original faces turned round and walls along the open sides join the two.
+    /// </summary>
+    public Mesh Offset(double distance, bool solidify) => Offset(distance, solidify, Vector3d.Zero);
+
+    public Mesh Offset(double distance, bool solidify, Vector3d direction)
+    {
+      if (!IsValid)
+        return null;
+      var offset = DuplicateMesh();
+      offset.Normals.ComputeNormals();
+      for (int i = 0; i < offset.Vertices.Count; i++)
+      {
+        var n = direction.IsZero ? new Vector3d(offset.Normals[i].X, offset.Normals[i].Y, offset.Normals[i].Z) : direction;
+        n.Unitize();
+        offset.Vertices.SetVertex(i, new Point3d(Vertices[i]) + distance * n);
+      }
+      if (!solidify)
+        return offset;
+      var count = Vertices.Count;
+      var back = DuplicateMesh();
+      back.Flip(true, true, true);
+      offset.Append(back);
+      foreach (var edge in EdgeUse().Where(e => e.Value == 1).Select(e => e.Key))
+      {
+        // The wall runs along the open side the way the face that has it does.
+        var face = Faces.First(f => Sides(f).Contains(edge) || Sides(f).Contains((edge.Item2, edge.Item1)));
+        var (a, b) = Sides(face).Contains(edge) ? edge : (edge.Item2, edge.Item1);
+        offset.Faces.AddFace(b, a, a + count, b + count);
+      }
+      offset.Normals.ComputeNormals();
+      return offset;
+    }
+
+    static IEnumerable<(int, int)> Sides(MeshFace f)
+    {
+      var c = Corners(f);
+      return c.Select((v, i) => (v, c[(i + 1) % c.Length]));
+    }
+
+    /// <summary>Reducing the face count is the mesh kernel's work: false, as the host answers when it fails, the mesh left as it was.</summary>
+    public bool Reduce(ReduceMeshParameters parameters, bool threaded) => false;
 
     public void Append(Mesh other)
     {
@@ -208,7 +443,7 @@ namespace Rhino.Geometry
 
     static int[] Corners(MeshFace f) => f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C };
 
-    Vector3d FaceNormal(MeshFace f)
+    internal Vector3d FaceNormal(MeshFace f)
     {
       Point3d a = Vertices[f.A], b = Vertices[f.B], c = Vertices[f.C], d = Vertices[f.D];
       var n = Vector3d.CrossProduct(c - a, f.IsQuad ? d - b : c - b);

@@ -1,4 +1,5 @@
 // Stand-in for the host SDK's point cloud: its points.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -17,6 +18,18 @@ namespace Rhino.Geometry
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.PointSet;
 
     public override GeometryBase Duplicate() => new PointCloud(m_points);
+
+    public bool IsValid => m_points.Count > 0;
+
+    /// <summary>A cloud of that many of the points, picked at random (all of them when there are no more).</summary>
+    public PointCloud GetRandomSubsample(uint numberOfPoints, System.Threading.CancellationToken cancelToken, IProgress<double> progress)
+    {
+      var random = new Random();
+      var kept = m_points.OrderBy(p => random.Next()).Take((int)Math.Min(numberOfPoints, (uint)m_points.Count)).ToList();
+      cancelToken.ThrowIfCancellationRequested();
+      progress?.Report(1);
+      return new PointCloud(kept);
+    }
 
     public override bool Transform(Transform xform)
     {

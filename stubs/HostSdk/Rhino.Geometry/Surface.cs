@@ -16,6 +16,14 @@ namespace Rhino.Geometry
 
     public virtual Point3d PointAt(double u, double v) => Point3d.Unset;
 
+    /// <summary>The spans and their parameters in a direction are the kernel's: none here.</summary>
+    public virtual int SpanCount(int direction) => 0;
+
+    public virtual double[] GetSpanVector(int direction) => new double[0];
+
+    /// <summary>The parameter domain in a direction (0 u, 1 v); the kernel's, unset here.</summary>
+    public virtual Interval Domain(int direction) => Interval.Unset;
+
     public virtual bool FrameAt(double u, double v, out Plane frame)
     {
       frame = Plane.Unset;

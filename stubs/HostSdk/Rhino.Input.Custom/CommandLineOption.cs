@@ -17,8 +17,9 @@ namespace Rhino.Input.Custom
     internal string[] ListValues;
     internal OptionInteger Integer;
     internal OptionDouble Double;
+    internal string Value, Prompt;
 
     internal string Shown => Toggle != null ? $"{EnglishName}={Toggle}" : ListValues != null ? $"{EnglishName}={ListValues[CurrentListOptionIndex]}"
-      : Integer != null ? $"{EnglishName}={Integer}" : Double != null ? $"{EnglishName}={Double}" : EnglishName;
+      : Integer != null ? $"{EnglishName}={Integer}" : Double != null ? $"{EnglishName}={Double}" : Value != null ? $"{EnglishName}={Value}" : EnglishName;
   }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's prompt base: the prompt and its options print on the host's command line,
 // and the answer is the next line. An option answers by its name, `Name=Value` or the name and then the
-// value; an empty line is "nothing"; `Cancel`, `Escape` or the end of input cancels.
+// value; an empty line is "nothing" (or the default number, where numbers are taken); `Cancel`, `Escape` or the end
+// of input cancels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,14 +12,53 @@ namespace Rhino.Input.Custom
   public abstract class GetBaseClass : IDisposable
   {
     readonly List<CommandLineOption> m_options = new List<CommandLineOption>();
-    string m_prompt = "";
-    bool m_acceptNothing;
+    string m_prompt = "", m_promptDefault = "";
+    bool m_acceptNothing, m_acceptNumber, m_acceptZero, m_hasDefaultNumber;
+    double m_number;
     CommandLineOption m_option;
     GetResult m_result = GetResult.NoResult;
 
     public void SetCommandPrompt(string prompt) => m_prompt = prompt;
 
+    /// <summary>The default shown in angle brackets after the prompt.</summary>
+    public void SetCommandPromptDefault(string defaultValue) => m_promptDefault = defaultValue ?? "";
+
+    /// <summary>With numbers accepted, a number typed is the answer (GetResult.Number); zero only when acceptZero.</summary>
+    public void AcceptNumber(bool enable, bool acceptZero)
+    {
+      m_acceptNumber = enable;
+      m_acceptZero = acceptZero;
+    }
+
+    /// <summary>Where numbers are taken, an empty answer gives this number.</summary>
+    public void SetDefaultNumber(double defaultNumber)
+    {
+      m_number = defaultNumber;
+      m_hasDefaultNumber = true;
+    }
+
+    public double Number() => m_number;
+
+    /// <summary>Takes the answer as the number when numbers are accepted and it is one.</summary>
+    internal bool TakeNumber(string answer)
+    {
+      if (!m_acceptNumber || !double.TryParse(answer, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var number)
+        || (number == 0 && !m_acceptZero))
+        return false;
+      m_number = number;
+      return true;
+    }
+
+    /// <summary>The number a number prompt read.</summary>
+    internal double NumberValue
+    {
+      set => m_number = value;
+    }
+
     public void AcceptNothing(bool enable) => m_acceptNothing = enable;
+
+    /// <summary>Text that is no option is no answer at prompts other than text prompts here, whatever is set.</summary>
+    public void AcceptString(bool enable) { }
 
     /// <summary>No command runs inside a prompt here.</summary>
     public void EnableTransparentCommands(bool enable) { }
@@ -26,6 +66,12 @@ namespace Rhino.Input.Custom
     public void ClearCommandOptions() => m_options.Clear();
 
     public int AddOption(string englishName) => Add(new CommandLineOption(m_options.Count + 1, englishName));
+
+    /// <summary>An option shown with its value (Name=Value); picking it is the caller's to act on.</summary>
+    public int AddOption(string englishName, string englishValue) => Add(new CommandLineOption(m_options.Count + 1, englishName) { Value = englishValue });
+
+    public int AddOptionInteger(string englishName, ref OptionInteger intValue, string prompt) =>
+      Add(new CommandLineOption(m_options.Count + 1, englishName) { Integer = intValue, Prompt = prompt });
 
     public int AddOptionToggle(string englishName, ref OptionToggle toggleValue) =>
       Add(new CommandLineOption(m_options.Count + 1, englishName) { Toggle = toggleValue });
@@ -63,15 +109,8 @@ namespace Rhino.Input.Custom
     /// <summary>Keeps the result a subclass got (e.g. objects picked), as Result() answers it.</summary>
     internal GetResult SetResult(GetResult result) => m_result = result;
 
-    public Commands.Result CommandResult()
-    {
-      switch (m_result)
-      {
-        case GetResult.Cancel: return Commands.Result.Cancel;
-        case GetResult.Nothing: return Commands.Result.Nothing;
-        default: return Commands.Result.Success;
-      }
-    }
+    /// <summary>Cancel for a cancelled prompt; any answer, Enter (nothing) too, is a success the caller goes on from.</summary>
+    public Commands.Result CommandResult() => m_result == GetResult.Cancel ? Commands.Result.Cancel : Commands.Result.Success;
 
     /// <summary>
     /// Prints the prompt, reads the answer and handles it when it is an option, "nothing" or a cancel.
@@ -81,11 +120,12 @@ namespace Rhino.Input.Custom
     {
       m_option = null;
       var shown = m_options.Count > 0 ? $" ( {string.Join(" ", m_options.Select(o => o.Shown))} )" : "";
-      answer = RhinoApp.ReadAnswer(m_prompt + shown);
+      var promptDefault = m_promptDefault.Length > 0 ? $" <{m_promptDefault}>" : "";
+      answer = RhinoApp.ReadAnswer(m_prompt + promptDefault + shown);
       if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) || answer.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (answer.Length == 0)
-        return m_result = m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
+        return m_result = m_acceptNumber && m_hasDefaultNumber ? GetResult.Number : m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
       var text = answer;
       var eq = text.IndexOf('=');
       var name = eq < 0 ? text : text.Substring(0, eq).Trim();
@@ -106,7 +146,7 @@ namespace Rhino.Input.Custom
       }
       else if (option.Integer != null || option.Double != null)
       {
-        value = value ?? RhinoApp.ReadAnswer($"{option.EnglishName} <{option.Shown.Substring(option.EnglishName.Length + 1)}>");
+        value = value ?? RhinoApp.ReadAnswer($"{option.Prompt ?? option.EnglishName} <{option.Shown.Substring(option.EnglishName.Length + 1)}>");
         if (!(option.Integer?.TrySet(value) ?? option.Double.TrySet(value)))
           RhinoApp.WriteLine($"{option.EnglishName}: \"{value}\" is not a valid value.");
       }

@@ -4,8 +4,13 @@ namespace Rhino.Input.Custom
   public class GetInteger : GetBaseClass
   {
     int m_number;
+    int m_lower = int.MinValue, m_upper = int.MaxValue;
 
-    public int Number() => m_number;
+    public new int Number() => m_number;
+
+    public void SetLowerLimit(int lowerLimit, bool strictlyGreaterThan) => m_lower = strictlyGreaterThan ? lowerLimit + 1 : lowerLimit;
+
+    public void SetUpperLimit(int upperLimit, bool strictlyLessThan) => m_upper = strictlyLessThan ? upperLimit - 1 : upperLimit;
 
     public GetResult Get()
     {
@@ -14,9 +19,15 @@ namespace Rhino.Input.Custom
         var rc = Ask(out var answer);
         if (rc != GetResult.NoResult)
           return rc;
-        if (int.TryParse(answer, out m_number))
+        if (!int.TryParse(answer, out var number))
+          RhinoApp.WriteLine("Type a whole number.");
+        else if (number < m_lower || number > m_upper)
+          RhinoApp.WriteLine("The number is out of range.");
+        else
+        {
+          m_number = number;
           return SetResult(GetResult.Number);
-        RhinoApp.WriteLine("Type a whole number.");
+        }
       }
     }
   }

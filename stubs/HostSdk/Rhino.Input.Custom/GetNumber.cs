@@ -5,13 +5,8 @@ namespace Rhino.Input.Custom
 {
   public class GetNumber : GetBaseClass
   {
-    double m_number;
     double m_lower = double.MinValue, m_upper = double.MaxValue;
     bool m_strictLower, m_strictUpper;
-
-    public double Number() => m_number;
-
-    public void SetDefaultNumber(double defaultNumber) => m_number = defaultNumber;
 
     public void SetLowerLimit(double lowerLimit, bool strictlyGreaterThan)
     {
@@ -38,7 +33,7 @@ namespace Rhino.Input.Custom
           RhinoApp.WriteLine("The number is out of range.");
         else
         {
-          m_number = value;
+          NumberValue = value;
           return SetResult(GetResult.Number);
         }
       }

@@ -1,5 +1,7 @@
 // Stand-in for the host SDK's object prompt: objects are picked by their numbers in the host's `List`,
 // separated by blanks or commas (`all` picks every object), filtered by type and by the custom filter.
+// A part of a mesh is picked as object:part, the part a face `f`, a topology edge `e` or a topology vertex
+// `v` and its index (`2:f5` is face 5 of object 2), where the filter takes that kind of part.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +16,7 @@ namespace Rhino.Input.Custom
     GetObjectGeometryFilter m_filter;
 
     public ObjectType GeometryFilter { get; set; } = ObjectType.AnyObject;
+    public GeometryAttributeFilter GeometryAttributeFilter { get; set; }
     public bool SubObjectSelect { get; set; } = true;
     public bool GroupSelect { get; set; }
     public bool DeselectAllBeforePostSelect { get; set; } = true;
@@ -44,6 +47,34 @@ namespace Rhino.Input.Custom
 
     public GetResult Get() => GetMultiple(1, 1);
 
+    static readonly (char Letter, ComponentIndexType Type, ObjectType Filter)[] g_parts =
+    {
+      ('f', ComponentIndexType.MeshFace, ObjectType.MeshFace),
+      ('e', ComponentIndexType.MeshTopologyEdge, ObjectType.MeshEdge),
+      ('v', ComponentIndexType.MeshTopologyVertex, ObjectType.MeshVertex),
+    };
+
+    /// <summary>Reads a mesh part (`f5`, `e2`, `v0`) that the object has.</summary>
+    static bool TryPart(RhinoObject obj, string text, out ComponentIndex part)
+    {
+      part = ComponentIndex.Unset;
+      var kind = g_parts.FirstOrDefault(k => text.Length > 1 && k.Letter == char.ToLowerInvariant(text[0]));
+      if (!(obj.Geometry is Mesh mesh) || kind.Letter == 0 || !int.TryParse(text.Substring(1), out var index) || index < 0)
+        return false;
+      var count = kind.Type == ComponentIndexType.MeshFace ? mesh.Faces.Count : kind.Type == ComponentIndexType.MeshTopologyEdge ? mesh.TopologyEdges.Count : mesh.TopologyVertices.Count;
+      part = new ComponentIndex(kind.Type, index);
+      return index < count;
+    }
+
+    /// <summary>The object's type, or the part's where a part is picked.</summary>
+    static ObjectType PickType(RhinoObject obj, ComponentIndex part) =>
+      part.IsUnset() ? obj.ObjectType : g_parts.First(k => k.Type == part.ComponentIndexType).Filter;
+
+    /// <summary>Closed and open curves as the attribute filter asks; the parts of surfaces it names are not picked here.</summary>
+    bool HasAttributes(GeometryBase geometry) =>
+      GeometryAttributeFilter == 0 || geometry is Curve curve
+        && ((GeometryAttributeFilter & GeometryAttributeFilter.ClosedCurve) != 0 && curve.IsClosed || (GeometryAttributeFilter & GeometryAttributeFilter.OpenCurve) != 0 && !curve.IsClosed);
+
     public GetResult GetMultiple(int minimumNumber, int maximumNumber)
     {
       while (true)
@@ -53,24 +84,29 @@ namespace Rhino.Input.Custom
           return rc;
         var doc = RhinoDoc.ActiveDoc;
         var all = doc.Objects.ToList();
-        var picked = new List<RhinoObject>();
+        if (TakeNumber(answer))
+          return SetResult(GetResult.Number);
+        var picked = new List<(RhinoObject Object, ComponentIndex Part)>();
         foreach (var word in answer.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries))
         {
+          var part = ComponentIndex.Unset;
+          var number = word.Split(':')[0];
           if (word.Equals("all", StringComparison.OrdinalIgnoreCase))
-            picked.AddRange(all);
-          else if (int.TryParse(word, out var i) && i >= 0 && i < all.Count)
-            picked.Add(all[i]);
+            picked.AddRange(all.Select(o => (o, part)));
+          else if (int.TryParse(number, out var i) && i >= 0 && i < all.Count && (number == word || TryPart(all[i], word.Substring(number.Length + 1), out part)))
+            picked.Add((all[i], part));
           else
             RhinoApp.WriteLine($"\"{word}\" is no object number.");
         }
         // Hidden and locked objects can't be picked.
-        var accepted = picked.Distinct().Where(o => o.IsNormal && (o.ObjectType & GeometryFilter) != 0 && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset)) && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset)).ToList();
+        var accepted = picked.Distinct().Where(p => p.Object.IsNormal && (PickType(p.Object, p.Part) & GeometryFilter) != 0 && HasAttributes(p.Object.Geometry)
+          && (m_filter == null || m_filter(p.Object, p.Object.Geometry, p.Part)) && CustomGeometryFilter(p.Object, p.Object.Geometry, p.Part)).ToList();
         if (accepted.Count < picked.Count)
           RhinoApp.WriteLine($"{picked.Count - accepted.Count} object(s) not accepted.");
         if (accepted.Count >= Math.Max(minimumNumber, 1) && (maximumNumber <= 0 || accepted.Count <= maximumNumber))
         {
           m_objects.Clear();
-          m_objects.AddRange(accepted.Select(o => new ObjRef(o)));
+          m_objects.AddRange(accepted.Select(p => new ObjRef(p.Object, p.Part)));
           return SetResult(GetResult.Object);
         }
         RhinoApp.WriteLine(maximumNumber > 0 && accepted.Count > maximumNumber ? $"Pick at most {maximumNumber} object(s)." : $"Pick at least {Math.Max(minimumNumber, 1)} object(s).");

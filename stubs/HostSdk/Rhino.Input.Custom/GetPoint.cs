@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's point prompt: the answer is a point typed as x,y,z (or x,y).
+// Stand-in for the host SDK's point prompt: the answer is a point typed as x,y,z (or x,y), moved onto the
+// constraint set (a line, a plane, a curve where its closest point is known, a distance from the base point).
 using Rhino.Geometry;
 
 namespace Rhino.Input.Custom
@@ -12,18 +13,10 @@ namespace Rhino.Input.Custom
 
     public void EnableDrawLineFromPoint(bool enable) { }
 
-    bool m_acceptUndo, m_acceptNumber, m_acceptZero, m_acceptPoint = true;
-    double m_number;
+    bool m_acceptUndo, m_acceptPoint = true;
 
     /// <summary>With undo accepted, the answer `Undo` gives GetResult.Undo.</summary>
     public void AcceptUndo(bool enable) => m_acceptUndo = enable;
-
-    /// <summary>With numbers accepted, a number typed is the answer (GetResult.Number); zero only when acceptZero.</summary>
-    public void AcceptNumber(bool enable, bool acceptZero)
-    {
-      m_acceptNumber = enable;
-      m_acceptZero = acceptZero;
-    }
 
     /// <summary>Points are taken unless turned off (a prompt that wants a number only).</summary>
     public void AcceptPoint(bool enable) => m_acceptPoint = enable;
@@ -31,12 +24,39 @@ namespace Rhino.Input.Custom
     /// <summary>An empty answer ends the input (GetResult.Nothing).</summary>
     public void AcceptEnterWhenDone(bool enable) => AcceptNothing(enable);
 
-    public void SetDefaultNumber(double defaultNumber) => m_number = defaultNumber;
+    Point3d m_basePoint = Point3d.Unset;
+    System.Func<Point3d, Point3d> m_constraint = p => p;
+    double m_distance = RhinoMath.UnsetValue;
 
-    public double Number() => m_number;
+    /// <summary>The point distances are measured from; this host draws no rubber band from it.</summary>
+    public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) => m_basePoint = basePoint;
 
-    /// <summary>The point distances and rubber bands are measured from; this host draws none.</summary>
-    public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) { }
+    /// <summary>Points go to the nearest point of the infinite line.</summary>
+    public bool Constrain(Line line)
+    {
+      m_constraint = p => line.ClosestPoint(p, false);
+      return line.IsValid;
+    }
+
+    /// <summary>Points go to the plane (projected straight onto it).</summary>
+    public bool Constrain(Plane plane, bool allowElevator)
+    {
+      m_constraint = p => plane.ClosestPoint(p);
+      return plane.IsValid;
+    }
+
+    /// <summary>Points go to the nearest point of the curve, where that is known (else they stay where typed).</summary>
+    public bool Constrain(Curve curve, bool allowPickingPointOffObject)
+    {
+      m_constraint = p => curve != null && curve.ClosestPoint(p, out var t) ? curve.PointAt(t) : p;
+      return curve != null;
+    }
+
+    /// <summary>Points go to that distance from the base point, in the direction typed.</summary>
+    public void ConstrainDistanceFromBasePoint(double distance) => m_distance = distance;
+
+    /// <summary>Points are typed, never snapped onto an object: no object.</summary>
+    public DocObjects.ObjRef PointOnObject() => null;
 
     /// <summary>Object snaps to the point; nothing snaps here, points are typed.</summary>
     public void AddSnapPoint(Point3d point) { }
@@ -56,14 +76,19 @@ namespace Rhino.Input.Custom
           return rc;
         if (m_acceptUndo && answer.Equals("Undo", System.StringComparison.OrdinalIgnoreCase))
           return SetResult(GetResult.Undo);
-        if (m_acceptNumber && double.TryParse(answer, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var number)
-          && (number != 0 || m_acceptZero))
-        {
-          m_number = number;
+        if (TakeNumber(answer))
           return SetResult(GetResult.Number);
-        }
         if (Point3d.TryParse(answer, out m_point) && m_acceptPoint)
+        {
+          m_point = m_constraint(m_point);
+          if (m_distance != RhinoMath.UnsetValue && m_basePoint.IsValid && m_point != m_basePoint)
+          {
+            var direction = m_point - m_basePoint;
+            direction.Unitize();
+            m_point = m_basePoint + m_distance * direction;
+          }
           return SetResult(GetResult.Point);
+        }
         RhinoApp.WriteLine(m_acceptPoint ? $"\"{answer}\" is no point; type x,y,z." : $"\"{answer}\" is no number.");
       }
     }

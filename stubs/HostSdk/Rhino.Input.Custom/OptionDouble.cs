@@ -10,8 +10,9 @@ namespace Rhino.Input.Custom
     public OptionDouble(double initialValue, double lowerLimit, double upperLimit)
     {
       CurrentValue = initialValue;
-      m_lower = lowerLimit;
-      m_upper = upperLimit;
+      // An unset limit is no limit.
+      m_lower = lowerLimit == RhinoMath.UnsetValue ? double.MinValue : lowerLimit;
+      m_upper = upperLimit == RhinoMath.UnsetValue ? double.MaxValue : upperLimit;
     }
 
     public OptionDouble(double initialValue, bool setLowerLimit, double limit) : this(initialValue, setLowerLimit ? limit : double.MinValue, setLowerLimit ? double.MaxValue : limit) { }

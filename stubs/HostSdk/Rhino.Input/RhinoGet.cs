@@ -18,7 +18,7 @@ namespace Rhino.Input
         go.AcceptNothing(acceptNothing);
         go.GeometryFilter = filter;
         if (go.Get() != GetResult.Object)
-          return go.CommandResult();
+          return go.Result() == GetResult.Nothing ? Result.Nothing : go.CommandResult();
         rhObject = go.Object(0);
         return Result.Success;
       }
@@ -47,7 +47,7 @@ namespace Rhino.Input
         gi.SetCommandPrompt(prompt);
         gi.AcceptNothing(acceptNothing);
         if (gi.Get() != GetResult.Number)
-          return gi.CommandResult();
+          return gi.Result() == GetResult.Nothing ? Result.Nothing : gi.CommandResult();
         outputNumber = gi.Number();
         return Result.Success;
       }
@@ -146,7 +146,7 @@ namespace Rhino.Input
         gp.SetCommandPrompt(prompt);
         gp.AcceptNothing(acceptNothing);
         if (gp.Get() != GetResult.Point)
-          return gp.CommandResult();
+          return gp.Result() == GetResult.Nothing ? Result.Nothing : gp.CommandResult();
         point = gp.Point();
         return Result.Success;
       }
@@ -162,7 +162,7 @@ namespace Rhino.Input
         go.AcceptNothing(acceptNothing);
         go.GeometryFilter = filter;
         if (go.GetMultiple(1, 0) != GetResult.Object)
-          return go.CommandResult();
+          return go.Result() == GetResult.Nothing ? Result.Nothing : go.CommandResult();
         rhObjects = go.Objects();
         return Result.Success;
       }

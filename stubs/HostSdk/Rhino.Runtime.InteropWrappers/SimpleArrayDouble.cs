@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's native number array: native code would fill it; none runs here, so it stays empty.
+// Stand-in for the host SDK's native number array: it holds the numbers it was made with; native code would fill
+// it, none runs here.
 using System;
 using System.Runtime.InteropServices;
 
@@ -7,12 +8,17 @@ namespace Rhino.Runtime.InteropWrappers
   public class SimpleArrayDouble : IDisposable
   {
     GCHandle m_handle;
+    readonly double[] m_values = new double[0];
 
     public SimpleArrayDouble() { m_handle = GCHandle.Alloc(this); }
 
+    public SimpleArrayDouble(System.Collections.Generic.IEnumerable<double> values) : this() { m_values = System.Linq.Enumerable.ToArray(values); }
+
     public IntPtr NonConstPointer() => GCHandle.ToIntPtr(m_handle);
 
-    public double[] ToArray() => new double[0];
+    public IntPtr ConstPointer() => NonConstPointer();
+
+    public double[] ToArray() => (double[])m_values.Clone();
 
     public void Dispose()
     {

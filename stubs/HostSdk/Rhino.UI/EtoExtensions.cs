@@ -33,6 +33,9 @@ namespace Rhino.UI
       }
     }
 
+    /// <summary>A dialog's pick button: the dialog would step aside while the user picks; the picks are typed here, so the handler just runs.</summary>
+    public static void PushPickButton(this Control control, System.EventHandler<System.EventArgs> handler) => handler(control, System.EventArgs.Empty);
+
     public static void RestorePosition(this Window window)
     {
       if (g_positions.TryGetValue(window.GetType().FullName, out var location))

@@ -32,6 +32,10 @@ namespace Rhino
 
     public void SetDouble(string key, double value) => m_values[key] = value;
 
+    public Geometry.Point3d GetPoint3d(string key, Geometry.Point3d defaultValue) => Get(key, defaultValue);
+
+    public void SetPoint3d(string key, Geometry.Point3d value) => m_values[key] = value;
+
     public string GetString(string key, string defaultValue) => Get(key, defaultValue);
 
     public void SetString(string key, string value) => m_values[key] = value;

@@ -39,6 +39,8 @@ namespace Rhino
 
     public static void SetCommandPrompt(string prompt) => CommandPrompt = prompt ?? "";
 
+    public static void SetCommandPromptMessage(string prompt) => SetCommandPrompt(prompt);
+
     /// <summary>There is no main window to focus here.</summary>
     public static void SetFocusToMainWindow() { }
 

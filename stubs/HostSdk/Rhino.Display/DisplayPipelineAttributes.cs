@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's display mode attributes: the point size and style a display mode draws with.
+namespace Rhino.Display
+{
+  public class DisplayPipelineAttributes
+  {
+    public float PointRadius { get; set; } = 3;
+
+    public PointStyle PointStyle { get; set; } = PointStyle.ControlPoint;
+  }
+}

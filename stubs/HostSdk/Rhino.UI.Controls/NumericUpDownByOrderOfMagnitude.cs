@@ -1,0 +1,9 @@
+// Stand-in for the host SDK's stepper of increments: a numeric stepper whose value starts at the base value set
+// (a user steps it by orders of magnitude; no one steps it here).
+namespace Rhino.UI.Controls
+{
+  public class NumericUpDownByOrderOfMagnitude : Eto.Forms.NumericStepper
+  {
+    public void SetBaseValue(double value) => Value = value;
+  }
+}

@@ -1,0 +1,80 @@
+using System.IO;
+using Xunit;
+
+namespace Tests.Commands
+{
+  /// <summary>Part 003's mesh tools through the host's command line, on imported meshes whose faces differ in area, shape and direction.</summary>
+  public class CommandsMeshTests
+  {
+    /// <summary>
+    /// Mesh 0 "Main": a unit square (area 1), a 2x1 rectangle (area 2, aspect 2), a thin triangle (area 0.1, sides under
+    /// 0.6), a unit square standing up (normal -X) on the rectangle's far side and, apart, a right triangle (area 0.5).
+    /// Mesh 1 "Second": two unit squares side by side, 10 up.
+    /// </summary>
+    static string[] Import()
+    {
+      var obj = Path.Combine(HostSession.Folder(), "faces.obj");
+      File.WriteAllText(obj, "o Main\nv 0 0 0\nv 1 0 0\nv 3 0 0\nv 0 1 0\nv 1 1 0\nv 3 1 0\nv 0.5 1.2 0\nv 3 1 1\nv 3 0 1\nv 0 0 5\nv 1 0 5\nv 0 1 5\n"
+        + "f 1 2 5 4\nf 2 3 6 5\nf 4 5 7\nf 3 9 8 6\nf 10 11 12\n"
+        + "o Second\nv 0 0 10\nv 1 0 10\nv 2 0 10\nv 0 1 10\nv 1 1 10\nv 2 1 10\nf 13 14 17 16\nf 14 15 18 17\n");
+      return new[] { "New", $"-Import \"{obj}\"", "" };
+    }
+
+    static string[] Lines(params string[][] parts) => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(parts, p => p));
+
+    [Fact]
+    public void FacesPickedByAreaAspectRatioEdgeLengthAndDirectionAreExtractedCollapsedOrOutlined()
+    {
+      var output = HostSession.Run(Lines(Import(), new[] {
+        // Area 0.9 to 1.1: the two unit squares of Main.
+        "-ExtractMeshFacesByArea 0", "SelectFacesLargerThan", "0.9", "SelectFacesSmallerThan", "1.1", "", "List",
+        // Both squares of Second have aspect ratio 1: none over 1.5 to collapse.
+        "-CollapseMeshFacesByAspectRatio 1", "AspectRatio", "1.5", "",
+        // What is left of Main: the rectangle (a side of 2), the thin triangle and the one apart.
+        "-ExtractMeshFacesByEdgeLength 0", "SelectFaces=LongerThanEdgeLength", "EdgeLength=1.5", "",
+        "-CollapseMeshFacesByEdgeLength 0", "EdgeLength=0.6", "", "List",
+        // Facing the top view's camera within 89 degrees: both squares of Second, outlined as one closed polyline.
+        "-ExtractMeshFacesByDraftAngle 1", "StartAngleFromCameraDir=0", "EndAngleFromCameraDir=89", "BorderOnly=Yes", "", "List" }));
+      Assert.Contains("Extracted 2 faces.\nCommand: List\n0: Mesh \"Main\" 9 vertices, 3 faces\n1: Mesh \"Second\" 6 vertices, 2 faces\n2: Mesh \"Main\" 8 vertices, 2 faces\n", output);
+      Assert.Contains("CollapseMeshFacesByAspectRatio: Failure", output);
+      Assert.Contains("Extracted 1 face.", output);
+      // The thin triangle's short sides fold it into one point: the triangle apart is left.
+      Assert.Contains("Collapsed 1 face.\nCommand: List\n0: Mesh \"Main\" 3 vertices, 1 faces\n", output);
+      Assert.Contains("4: PolylineCurve \"Second\" 1,1,10 to 1,1,10\n5 object(s).", output);
+    }
+    [Fact]
+    public void ConnectedFacesMeshPartsAndEdgesAreFoundThroughTheMeshTopology()
+    {
+      var output = HostSession.Run(Lines(Import(), new[] {
+        // From the unit square, across sides where the normals part by under 10 degrees: the flat three of Main.
+        "-ExtractConnectedMeshFaces", "AngleBetween=10", "SelectFacesBy=LessThan", "0:f0", "",
+        // Left in Main: the standing square (face 0) and the triangle apart (face 1), a part of its own.
+        "-ExtractMeshPart", "0:f1", "", "-ExtractMeshPart", "",
+        // Second's two squares meet at 0 degrees along one side.
+        "-ExtractMeshEdges 1", "ExtractBy=BreakAngle", "GreaterThanAngle", "0", "LessThanAngle", "0", "JoinResults=No", "", "List" }));
+      Assert.Contains("Extracted 3 faces.", output);
+      Assert.Contains("Extracted 1 face.", output);
+      Assert.Contains("ExtractMeshPart: Cancel", output);
+      Assert.Contains("0: Mesh \"Main\" 4 vertices, 1 faces\n1: Mesh \"Second\" 6 vertices, 2 faces\n2: Mesh \"Main\" 7 vertices, 3 faces\n"
+        + "3: Mesh \"Main\" 3 vertices, 1 faces\n4: LineCurve \"Second\" 1,0,10 to 1,1,10\n5 object(s).", output);
+    }
+
+    [Fact]
+    public void TrianglesPairIntoQuadsBentQuadsSplitAndOffsetsAreSolid()
+    {
+      var obj = Path.Combine(HostSession.Folder(), "quads.obj");
+      // "Tris": two unit squares, each split into two triangles; "Bent": two quads, one corner of the first 0.5 up, of the second 0.1 up.
+      File.WriteAllText(obj, "o Tris\nv 0 0 0\nv 1 0 0\nv 2 0 0\nv 0 1 0\nv 1 1 0\nv 2 1 0\nf 1 2 5\nf 1 5 4\nf 2 3 6\nf 2 6 5\n"
+        + "o Bent\nv 0 0 3\nv 1 0 3\nv 1 1 3\nv 0 1 3.5\nv 2 0 3\nv 2 1 3.1\nf 7 8 9 10\nf 8 11 12 9\n");
+      var output = HostSession.Run("New", $"-Import \"{obj}\"", "",
+        "-QuadrangulateMesh 0,1", "Planarity=5", "Rectangularity=2", "",
+        // Only the first quad of Bent leaves its plane by more than 0.1.
+        "-TriangulateNonPlanarQuads 1", "SelectBy=Distance", "Distance", "0.1", "",
+        "-ReduceMesh 0", "ReductionPercentage=50", "",
+        "-OffsetMesh 0", "Solid=Yes", "BothSides=No", "2", "", "List");
+      // A solid offset of two quads: both sides and a wall along each of the six open sides.
+      Assert.Contains("0: Mesh \"Tris\" 6 vertices, 2 faces\n1: Mesh \"Bent\" 6 vertices, 3 faces\n2: Mesh \"Tris\" 12 vertices, 10 faces\n", output);
+      Assert.Contains("The mesh could not be reduced.", output);
+    }
+  }
+}
