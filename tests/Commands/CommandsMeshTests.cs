@@ -22,6 +22,9 @@ namespace Tests.Commands
 
     static string[] Lines(params string[][] parts) => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(parts, p => p));
 
+    /// <summary>What the last List printed.</summary>
+    static string LastList(string output) => output.Substring(output.LastIndexOf("Command: List\n") + 14).Split(new[] { "Command:" }, System.StringSplitOptions.None)[0];
+
     [Fact]
     public void FacesPickedByAreaAspectRatioEdgeLengthAndDirectionAreExtractedCollapsedOrOutlined()
     {
@@ -40,7 +43,7 @@ namespace Tests.Commands
       Assert.Contains("Extracted 1 face.", output);
       // The thin triangle's short sides fold it into one point: the triangle apart is left.
       Assert.Contains("Collapsed 1 face.\nCommand: List\n0: Mesh \"Main\" 3 vertices, 1 faces\n", output);
-      Assert.Contains("4: PolylineCurve \"Second\" 1,1,10 to 1,1,10\n5 object(s).", output);
+      Assert.EndsWith("4: PolylineCurve \"Second\" 1,1,10 to 1,1,10\n5 object(s).\n", LastList(output));
     }
     [Fact]
     public void ConnectedFacesMeshPartsAndEdgesAreFoundThroughTheMeshTopology()
@@ -55,8 +58,8 @@ namespace Tests.Commands
       Assert.Contains("Extracted 3 faces.", output);
       Assert.Contains("Extracted 1 face.", output);
       Assert.Contains("ExtractMeshPart: Cancel", output);
-      Assert.Contains("0: Mesh \"Main\" 4 vertices, 1 faces\n1: Mesh \"Second\" 6 vertices, 2 faces\n2: Mesh \"Main\" 7 vertices, 3 faces\n"
-        + "3: Mesh \"Main\" 3 vertices, 1 faces\n4: LineCurve \"Second\" 1,0,10 to 1,1,10\n5 object(s).", output);
+      Assert.Equal("0: Mesh \"Main\" 4 vertices, 1 faces\n1: Mesh \"Second\" 6 vertices, 2 faces\n2: Mesh \"Main\" 7 vertices, 3 faces\n"
+        + "3: Mesh \"Main\" 3 vertices, 1 faces\n4: LineCurve \"Second\" 1,0,10 to 1,1,10\n5 object(s).\n", LastList(output));
     }
 
     [Fact]
