@@ -17,7 +17,7 @@ namespace Tests.Commands
       File.WriteAllText(obj, "o Main\nv 0 0 0\nv 1 0 0\nv 3 0 0\nv 0 1 0\nv 1 1 0\nv 3 1 0\nv 0.5 1.2 0\nv 3 1 1\nv 3 0 1\nv 0 0 5\nv 1 0 5\nv 0 1 5\n"
         + "f 1 2 5 4\nf 2 3 6 5\nf 4 5 7\nf 3 9 8 6\nf 10 11 12\n"
         + "o Second\nv 0 0 10\nv 1 0 10\nv 2 0 10\nv 0 1 10\nv 1 1 10\nv 2 1 10\nf 13 14 17 16\nf 14 15 18 17\n");
-      return new[] { "New", $"-Import \"{obj}\"", "" };
+      return new[] { "New", $"-Import \"{obj}\"", "MapYtoZ=No", "" };
     }
 
     static string[] Lines(params string[][] parts) => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(parts, p => p));
@@ -69,7 +69,7 @@ namespace Tests.Commands
       // "Tris": two unit squares, each split into two triangles; "Bent": two quads, one corner of the first 0.5 up, of the second 0.1 up.
       File.WriteAllText(obj, "o Tris\nv 0 0 0\nv 1 0 0\nv 2 0 0\nv 0 1 0\nv 1 1 0\nv 2 1 0\nf 1 2 5\nf 1 5 4\nf 2 3 6\nf 2 6 5\n"
         + "o Bent\nv 0 0 3\nv 1 0 3\nv 1 1 3\nv 0 1 3.5\nv 2 0 3\nv 2 1 3.1\nf 7 8 9 10\nf 8 11 12 9\n");
-      var output = HostSession.Run("New", $"-Import \"{obj}\"", "",
+      var output = HostSession.Run("New", $"-Import \"{obj}\"", "MapYtoZ=No", "",
         "-QuadrangulateMesh 0,1", "Planarity=5", "Rectangularity=2", "",
         // Only the first quad of Bent leaves its plane by more than 0.1.
         "-TriangulateNonPlanarQuads 1", "SelectBy=Distance", "Distance", "0.1", "",
