@@ -23,9 +23,6 @@ namespace Rhino.Display
     /// <summary>Whether the pipeline draws a prompt's dynamic feedback; it draws nothing here.</summary>
     public bool IsDynamicDisplay => false;
 
-    /// <summary>The attributes the pipeline draws with.</summary>
-    public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
-
     readonly System.Collections.Generic.Stack<Geometry.Transform> m_model_transforms = new System.Collections.Generic.Stack<Geometry.Transform>();
 
     public void PushModelTransform(Geometry.Transform xform) => m_model_transforms.Push(xform);
@@ -75,6 +72,13 @@ namespace Rhino.Display
     public void DrawLineArrow(Geometry.Line line, System.Drawing.Color color, int thickness, double size) { }
 
     public void DrawPoint(Geometry.Point3d point) { }
+
+    public void DrawPoint(Geometry.Point3d point, PointStyle style, float radius, System.Drawing.Color color) { }
+
+    public void DrawMeshWires(Geometry.Mesh mesh, System.Drawing.Color color) { }
+
+    /// <summary>The attributes of the display mode drawing; the host's defaults here.</summary>
+    public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
 
     public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color, int thickness) { }
 

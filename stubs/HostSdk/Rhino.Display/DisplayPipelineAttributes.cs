@@ -1,8 +1,13 @@
-// Stand-in for the host SDK's display attributes of a pipeline: what it draws, kept as set.
+// Stand-in for the host SDK's display mode attributes: the point size and style a display mode draws with, and what else it
+// draws, kept as set.
 namespace Rhino.Display
 {
   public class DisplayPipelineAttributes
   {
+    public float PointRadius { get; set; } = 3;
+
+    public PointStyle PointStyle { get; set; } = PointStyle.ControlPoint;
+
     public bool ShowSurfaceEdges { get; set; }
 
     /// <summary>The realtime renderer the display mode runs; none here.</summary>

@@ -33,9 +33,6 @@ namespace Rhino.Display
       return true;
     }
 
-    /// <summary>The camera's Z axis (pointing back, against the direction it looks).</summary>
-    public Vector3d CameraZ => m_z;
-
     /// <summary>The corners of the window's rectangle at the near plane: left-bottom, right-bottom, left-top, right-top.</summary>
     public Point3d[] GetNearRect()
     {
@@ -82,6 +79,9 @@ namespace Rhino.Display
 
     /// <summary>The camera looks down the view's Z axis.</summary>
     public Vector3d CameraDirection => -m_z;
+
+    /// <summary>The camera's Z axis (from the target towards the camera).</summary>
+    public Vector3d CameraZ => m_z;
 
     /// <summary>The camera stands on the view's Z axis, as far above the target as the window is wide.</summary>
     public Point3d CameraLocation => m_target + m_z * m_width;

@@ -96,7 +96,10 @@ namespace Rhino.DocObjects.Tables
     public RhinoObject Find(Guid id) => FindId(id);
 
     public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
-      m_objects.Where(o => o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects).ToArray();
+      m_objects.Where(o => (o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects)
+        && (!filter.SelectedObjectsFilter || o.IsSelected(false) > 0) && (o.ObjectType & filter.ObjectTypeFilter) != 0).ToArray();
+
+    public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) => FindByFilter(settings);
 
     public bool Hide(ObjRef objref, bool ignoreLayerMode) => Hide(objref?.Object(), ignoreLayerMode);
 
@@ -147,7 +150,7 @@ namespace Rhino.DocObjects.Tables
       return Add(geometry, obj.Attributes);
     }
 
-    public IEnumerable<RhinoObject> GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected(false) > 0);
+    public RhinoObject[] GetSelectedObjects(bool includeLights, bool includeGrips) => m_objects.FindAll(o => o.IsSelected(false) > 0).ToArray();
 
     /// <summary>Selects or deselects the objects with these ids; answers how many changed.</summary>
     public int Select(IEnumerable<Guid> objectIds, bool select)
@@ -177,6 +180,12 @@ namespace Rhino.DocObjects.Tables
     public Guid AddPolyline(Polyline polyline, ObjectAttributes attributes = null) => polyline == null || polyline.Count < 2 ? Guid.Empty : Add(new PolylineCurve(polyline), attributes);
 
     public bool Select(Guid id) => FindId(id)?.Select(true) == 1;
+
+    public bool Select(Guid objectId, bool select) => FindId(objectId)?.Select(select) == 1;
+
+    public int Select(IEnumerable<ObjRef> objRefs) => Select(objRefs, true);
+
+    public int Select(IEnumerable<ObjRef> objRefs, bool select) => Select(objRefs.Select(r => r.ObjectId), select);
 
     public int UnselectAll()
     {
@@ -230,6 +239,12 @@ namespace Rhino.DocObjects.Tables
 
     public bool Replace(ObjRef objref, Leader leader) => Replace(objref?.Object(), leader);
 
+    public bool Replace(Guid objectId, Mesh mesh) => Replace(FindId(objectId), mesh);
+
+    public bool Replace(ObjRef objref, Mesh mesh) => Replace(objref?.Object(), mesh);
+
+    public bool Replace(ObjRef objref, PointCloud pointcloud) => Replace(objref?.Object(), pointcloud);
+
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))
@@ -255,10 +270,6 @@ namespace Rhino.DocObjects.Tables
 
     /// <summary>Adds the leader; this host keeps no history, so the record is not kept.</summary>
     public Guid AddLeader(Leader leader, ObjectAttributes attributes, HistoryRecord history, bool reference) => Add(leader, attributes);
-
-    /// <summary>The objects the filter's modes and types take.</summary>
-    public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) =>
-      FindByFilter(settings).Where(o => (o.ObjectType & settings.ObjectTypeFilter) != 0).ToList();
 
     /// <summary>The normal and locked objects of those types (as the default filter with the type set).</summary>
     public IEnumerable<RhinoObject> GetObjectList(ObjectType typeFilter) => GetObjectList(new ObjectEnumeratorSettings { ObjectTypeFilter = typeFilter });

@@ -10,12 +10,15 @@ namespace Rhino.DocObjects
 
     public ObjRef(RhinoObject rhinoObject) { m_object = rhinoObject; }
 
+    /// <summary>A reference to a part of the object (a mesh face, edge or vertex).</summary>
+    internal ObjRef(RhinoObject rhinoObject, ComponentIndex part) : this(rhinoObject) { GeometryComponentIndex = part; }
+
+    /// <summary>The part picked; unset where the whole object is.</summary>
+    public ComponentIndex GeometryComponentIndex { get; } = ComponentIndex.Unset;
+
     public ObjRef(Guid id) : this(RhinoDoc.ActiveDoc?.Objects.FindId(id)) { }
 
     public ObjRef(RhinoDoc doc, Guid id) : this(doc?.Objects.FindId(id)) { }
-
-    /// <summary>Objects are picked whole here (by their numbers), never a part of one.</summary>
-    public ComponentIndex GeometryComponentIndex => ComponentIndex.Unset;
 
     /// <summary>The curve picked and the parameter of the pick point; picks here have no point, so none.</summary>
     public Curve CurveParameter(out double parameter)
@@ -34,7 +37,8 @@ namespace Rhino.DocObjects
 
     public RhinoObject Object() => m_object;
 
-    public GeometryBase Geometry() => m_object?.Geometry;
+    /// <summary>A copy of the object's geometry: changing it leaves the document's object as it is, as in the host.</summary>
+    public GeometryBase Geometry() => m_object?.Geometry?.Duplicate();
 
     public Mesh Mesh() => Geometry() as Mesh;
 
@@ -46,5 +50,10 @@ namespace Rhino.DocObjects
     public void Dispose() { }
 
     public Brep Brep() => Geometry() as Brep;
+
+    public PointCloud PointCloud() => Geometry() as PointCloud;
+
+    /// <summary>No brep edge is picked on this host's command line: null.</summary>
+    public BrepEdge Edge() => null;
   }
 }

@@ -16,6 +16,6 @@ namespace Rhino.Geometry
     }
 
     /// <summary>True for the index of no part (the whole object).</summary>
-    public bool IsUnset() => Index == -1;
+    public bool IsUnset() => ComponentIndexType == ComponentIndexType.InvalidType && Index == -1;
   }
 }

@@ -20,7 +20,7 @@ namespace Rhino.Input.Custom
     internal OptionColor Color;
     internal bool Hidden;
     /// <summary>An option that shows a value (its name=value); picking it answers with the value typed after it.</summary>
-    internal string Value;
+    internal string Value, Prompt;
 
     /// <summary>The value typed with an option that shows a value (Name=Value); empty when none was typed.</summary>
     public string StringOptionValue { get; internal set; } = "";

@@ -19,7 +19,7 @@ namespace Rhino.Input
         go.AcceptNothing(acceptNothing);
         go.GeometryFilter = filter;
         if (go.Get() != GetResult.Object)
-          return go.CommandResult();
+          return go.Result() == GetResult.Nothing ? Result.Nothing : go.CommandResult();
         rhObject = go.Object(0);
         return Result.Success;
       }
@@ -70,7 +70,7 @@ namespace Rhino.Input
         gi.SetCommandPrompt(prompt);
         gi.AcceptNothing(acceptNothing);
         if (gi.Get() != GetResult.Number)
-          return gi.CommandResult();
+          return gi.Result() == GetResult.Nothing ? Result.Nothing : gi.CommandResult();
         outputNumber = gi.Number();
         return Result.Success;
       }
@@ -185,7 +185,7 @@ namespace Rhino.Input
         gp.SetCommandPrompt(prompt);
         gp.AcceptNothing(acceptNothing);
         if (gp.Get() != GetResult.Point)
-          return gp.CommandResult();
+          return gp.Result() == GetResult.Nothing ? Result.Nothing : gp.CommandResult();
         point = gp.Point();
         return Result.Success;
       }
@@ -232,7 +232,7 @@ namespace Rhino.Input
         go.AcceptNothing(acceptNothing);
         go.GeometryFilter = filter;
         if (go.GetMultiple(1, 0) != GetResult.Object)
-          return go.CommandResult();
+          return go.Result() == GetResult.Nothing ? Result.Nothing : go.CommandResult();
         rhObjects = go.Objects();
         return Result.Success;
       }
