@@ -34,7 +34,7 @@ namespace Tests.Commands
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Point 2,0,0",
         "Isolate", "0", "List", "Unisolate", "IsolateLock", "1 2", "List", "UnisolateLock", "Isolate", "all",
-        "New", "Point 0,0,0", "Text", "0,1,0", "1", "%<UserText(\"block\",\"Part\",\"Part number?\",\"P-1\")>%", "Block 0,1 0,0,0 Tag",
+        "New", "Point 0,0,0", "-Text", "Height=1", "%<UserText(\"block\",\"Part\",\"Part number?\",\"P-1\")>%", "0,1,0", "Block 0,1 0,0,0 Tag",
         "Insert Tag 10,0,0 1,2,1", "Insert Tag 20,0,0 2",
         "BlockResetScale", "1 2", "BlockResetScale", "0 1 2",
         "AddMissingBlockAttributeKeys", "0 1", "AddMissingBlockAttributeKeys", "0 1 2",

@@ -19,7 +19,7 @@ namespace Tests.ExportPdf
       var obj = Path.Combine(folder, "house.obj");
       File.WriteAllText(obj, "v 0 0 0\nv 10 0 0\nv 10 10 0\nv 0 10 0\nv 5 15 0\no house\nf 1 2 3 4\nf 4 3 5\n");
       // The OBJ options last for the session: Y stays Y.
-      return new[] { $"-Open \"{obj}\"", "MapYtoZ=No", "", "Line 0,0,0 40,0,0", "Polyline 0,20,0 10,30,0 20,20,0", "", "Point 20,-10,0", "Text 0,-5,0 3 HelloPDF" };
+      return new[] { $"-Open \"{obj}\"", "MapYtoZ=No", "", "Line 0,0,0 40,0,0", "Polyline 0,20,0 10,30,0 20,20,0", "", "Point 20,-10,0", "-Text Height=3 HelloPDF 0,-5,0" };
     }
 
     static string EmptyDocument(string folder)
