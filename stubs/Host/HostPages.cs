@@ -43,7 +43,7 @@ namespace Host
       if (answer == null || answer.Trim().Equals("Cancel", StringComparison.OrdinalIgnoreCase))
         return Result.Cancel;
       // A macro's "_" before the title asks for the English title.
-      var title = answer.Trim().TrimStart('_');
+      var title = answer.Trim().Trim('"').TrimStart('_');
       if (title.Length == 0)
       {
         List("Options", options);

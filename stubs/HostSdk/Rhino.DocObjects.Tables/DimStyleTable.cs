@@ -45,12 +45,15 @@ namespace Rhino.DocObjects.Tables
       return style;
     }
 
-    /// <summary>"Default 01", "Default 02", …: the first such name no style has.</summary>
+    /// <summary>The current style's name (without a number it ends in) and "01", "02", …: the first such name no style has.</summary>
     public string GetUnusedStyleName()
     {
+      var stem = System.Text.RegularExpressions.Regex.Replace(Current?.Name ?? "", @" \d+$", "");
+      if (stem.Length == 0)
+        stem = "Style";
       for (var i = 1; ; i++)
       {
-        var name = $"{Current?.Name ?? "Style"} {i:00}";
+        var name = $"{stem} {i:00}";
         if (FindName(name) == null)
           return name;
       }
