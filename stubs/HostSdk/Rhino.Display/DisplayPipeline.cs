@@ -34,6 +34,8 @@ namespace Rhino.Display
 
     public void DrawPoint(Geometry.Point3d point, PointStyle style, float radius, System.Drawing.Color color) { }
 
+    public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, PointStyle style, int radius, System.Drawing.Color color) { }
+
     public void DrawMeshWires(Geometry.Mesh mesh, System.Drawing.Color color) { }
 
     /// <summary>The attributes of the display mode drawing; the host's defaults here.</summary>

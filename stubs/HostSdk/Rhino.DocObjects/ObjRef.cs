@@ -29,6 +29,8 @@ namespace Rhino.DocObjects
 
     public Curve Curve() => Geometry() as Curve;
 
+    public Surface Surface() => Geometry() as Surface;
+
     /// <summary>Picks are made on the command line; the view is the document's active one.</summary>
     public Display.RhinoView SelectionView() => m_object?.Document?.Views.ActiveView;
 

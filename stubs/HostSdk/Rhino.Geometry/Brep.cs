@@ -52,6 +52,16 @@ namespace Rhino.Geometry
 
     public bool IsValid => Faces.Count > 0;
 
+    /// <summary>The stand-in knows no brep topology: a brep has no edges it could hand out.</summary>
+    public Collections.BrepEdgeList Edges { get; } = new Collections.BrepEdgeList();
+
+    /// <summary>The faces, edges and vertices the point lies on; topology is the kernel's: none, as a failed call.</summary>
+    public bool FindCoincidentBrepComponents(Point3d point, double tolerance, out int[] faces, out int[] edges, out int[] vertices)
+    {
+      faces = edges = vertices = new int[0];
+      return false;
+    }
+
     public Curve[] DuplicateNakedEdgeCurves(bool nakedOuter, bool nakedInner) => new Curve[0];
 
     public static Brep[] JoinBreps(System.Collections.Generic.IEnumerable<Brep> brepsToJoin, double tolerance) => null;

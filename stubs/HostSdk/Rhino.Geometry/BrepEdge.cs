@@ -13,5 +13,14 @@ namespace Rhino.Geometry
 
     /// <summary>The brep the edge belongs to.</summary>
     public Brep Brep { get; internal set; }
+
+    /// <summary>The edge's index in its brep's edge list.</summary>
+    public int EdgeIndex { get; internal set; }
+
+    /// <summary>The indices of the faces meeting at the edge; topology is the kernel's, none here.</summary>
+    public int[] AdjacentFaces() => new int[0];
+
+    /// <summary>How the faces meet at a point of the edge is kernel work: unknown, as a failed call.</summary>
+    public Concavity ConcavityAt(double t, double tolerance) => Concavity.None;
   }
 }

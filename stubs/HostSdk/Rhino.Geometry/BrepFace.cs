@@ -7,6 +7,9 @@ namespace Rhino.Geometry
 
     public override bool Transform(Transform xform) => false;
 
+    /// <summary>The indices of the edges bounding the face; topology is the kernel's, none here.</summary>
+    public int[] AdjacentEdges() => new int[0];
+
     /// <summary>Copying the underlying surface is kernel work: null, as a failed call.</summary>
     public Surface DuplicateSurface() => null;
 

@@ -16,5 +16,7 @@ namespace Rhino.Geometry
     public void Dispose() { }
 
     public bool Translate(Vector3d translationVector) => Transform(Geometry.Transform.Translation(translationVector));
+
+    public bool Translate(double x, double y, double z) => Translate(new Vector3d(x, y, z));
   }
 }

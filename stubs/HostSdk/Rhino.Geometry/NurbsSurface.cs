@@ -56,6 +56,8 @@ namespace Rhino.Geometry
     /// <summary>Ruled, fitted and interpolated surfaces are control-point work: they answer as failed calls.</summary>
     public static NurbsSurface CreateRuledSurface(Curve curveA, Curve curveB) => null;
 
+    public static NurbsSurface CreateFromCorners(Point3d corner1, Point3d corner2, Point3d corner3, Point3d corner4) => null;
+
     public static NurbsSurface CreateFromPoints(System.Collections.Generic.IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree) => null;
 
     public static NurbsSurface CreateThroughPoints(System.Collections.Generic.IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree, bool uClosed, bool vClosed) => null;

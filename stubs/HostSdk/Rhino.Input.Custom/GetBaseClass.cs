@@ -70,6 +70,9 @@ namespace Rhino.Input.Custom
     /// <summary>An option shown with its value (Name=Value); picking it is the caller's to act on.</summary>
     public int AddOption(string englishName, string englishValue) => Add(new CommandLineOption(m_options.Count + 1, englishName) { Value = englishValue });
 
+    /// <summary>As AddOption(name, value); a hidden option is listed here too.</summary>
+    public int AddOption(string englishOption, string englishOptionValue, bool hiddenOption) => AddOption(englishOption, englishOptionValue);
+
     public int AddOptionInteger(string englishName, ref OptionInteger intValue, string prompt) =>
       Add(new CommandLineOption(m_options.Count + 1, englishName) { Integer = intValue, Prompt = prompt });
 

@@ -12,11 +12,23 @@ namespace Rhino.Input.Custom
 
     public void SetUpperLimit(int upperLimit, bool strictlyLessThan) => m_upper = strictlyLessThan ? upperLimit - 1 : upperLimit;
 
+    bool m_hasDefault;
+
+    /// <summary>An empty answer gives this number (shown after the prompt).</summary>
+    public void SetDefaultInteger(int defaultValue)
+    {
+      m_number = defaultValue;
+      m_hasDefault = true;
+      SetCommandPromptDefault(defaultValue.ToString());
+    }
+
     public GetResult Get()
     {
       while (true)
       {
         var rc = Ask(out var answer);
+        if (m_hasDefault && answer?.Length == 0)
+          return SetResult(GetResult.Number);
         if (rc != GetResult.NoResult)
           return rc;
         if (!int.TryParse(answer, out var number))

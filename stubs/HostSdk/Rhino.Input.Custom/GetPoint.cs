@@ -61,6 +61,11 @@ namespace Rhino.Input.Custom
     /// <summary>Object snaps to the point; nothing snaps here, points are typed.</summary>
     public void AddSnapPoint(Point3d point) { }
 
+    public void AddSnapPoints(Point3d[] points) { }
+
+    /// <summary>Whether the views redraw whole while the point is picked; no view draws here.</summary>
+    public bool FullFrameRedrawDuringGet { get; set; }
+
     /// <summary>The views keep no prompt feedback to clear here.</summary>
     public void EnableNoRedrawOnExit(bool noRedraw) { }
 

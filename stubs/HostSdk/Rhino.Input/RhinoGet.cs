@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
 // the command line.
 using System;
+using System.Linq;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;
@@ -26,6 +27,13 @@ namespace Rhino.Input
 
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
+
+    /// <summary>The text as an option name (letters, digits and underscores, starting with a letter); null when none is left.</summary>
+    public static string StringToCommandOptionName(string stringToConvert)
+    {
+      var name = new string((stringToConvert ?? "").Where(c => char.IsLetterOrDigit(c) || c == '_').ToArray());
+      return name.Length > 0 && char.IsLetter(name[0]) ? name : null;
+    }
 
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)

@@ -11,5 +11,8 @@ namespace Grasshopper.Kernel.Parameters
   
     /// <summary>Whether an angle parameter's values are degrees (turned on from the editor's menu); off here.</summary>
     public bool UseDegrees { get; set; }
+
+    /// <summary>Whether the number is an angle (its menu then offers degrees).</summary>
+    public bool AngleParameter { get; set; }
   }
 }
