@@ -50,6 +50,13 @@ namespace Rhino.Input
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
 
+    /// <summary>The text as an option name (letters, digits and underscores, starting with a letter); null when none is left.</summary>
+    public static string StringToCommandOptionName(string stringToConvert)
+    {
+      var name = new string((stringToConvert ?? "").Where(c => char.IsLetterOrDigit(c) || c == '_').ToArray());
+      return name.Length > 0 && char.IsLetter(name[0]) ? name : null;
+    }
+
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
     {
@@ -213,13 +220,6 @@ namespace Rhino.Input
       settings.Viewport.ZoomBoundingBox(new Geometry.BoundingBox(new[] { first, second }));
       settings.SetModelScaleToFit(true);
       return Result.Success;
-    }
-
-    /// <summary>The text as a command option name: only its letters, digits and underscores (null when none is left).</summary>
-    public static string StringToCommandOptionName(string stringToConvert)
-    {
-      var name = new string((stringToConvert ?? "").Where(c => char.IsLetterOrDigit(c) || c == '_').ToArray());
-      return name.Length > 0 ? name : null;
     }
 
     /// <summary>Objects picked by their numbers in the host's List.</summary>
