@@ -18,16 +18,23 @@ namespace EtoHeadless
     {
       foreach (var type in typeof(Platform).Assembly.GetTypes())
       {
-        if (type.IsInterface && type.IsNested && !type.ContainsGenericParameters && typeof(Widget.IHandler).IsAssignableFrom(type))
+        // Widgets' handlers and the shared ones (system colours, icon frames, ...), which widgets reach too.
+        if (type.IsInterface && type.IsNested && !type.ContainsGenericParameters && (typeof(Widget.IHandler).IsAssignableFrom(type) || type.Name == "IHandler"))
         {
           var create = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create)).MakeGenericMethod(type, typeof(HandlerProxy));
           Add(type, () => create.Invoke(null, null));
         }
       }
       Add<Eto.Drawing.Fonts.IHandler>(() => new HeadlessFonts());
-      // A message box is no widget: it shows nothing, and its answer is none of its buttons.
+      // A message box is no widget: it shows its text (HeadlessPlatform.ShowMessage), and its answer is none of its buttons.
       Add<Eto.Forms.MessageBox.IHandler>(() => DispatchProxy.Create<Eto.Forms.MessageBox.IHandler, HandlerProxy>());
     }
+
+    /// <summary>Shows a message box's caption and text; the host sets it.</summary>
+    public static Action<string, string> ShowMessage;
+
+    /// <summary>Takes the user's clicks in a modal dialog while it is open (until the function says it closed); the host sets it.</summary>
+    public static Action<Eto.Forms.Window, Func<bool>> ModalLoop;
 
     /// <summary>Starts the Eto application on this platform, once.</summary>
     public static void Start()
@@ -53,15 +60,25 @@ namespace EtoHeadless
         action();
         return null;
       }
-      // A modal dialog stays up while its own code closes it (work it shows the progress of), for two seconds at most;
-      // one the code leaves open is closed then, as a user who does not wait would.
+      // A modal dialog, once loaded as a platform loads a window it shows, stays up while its own code closes it (work it
+      // shows the progress of), for two seconds at most; then the user's clicks in it are read (HeadlessPlatform.ModalLoop),
+      // and one the code leaves open is closed, as a user who does not wait would.
       if (name == "ShowModal" && typeof(Eto.Forms.Dialog.IHandler).IsAssignableFrom(method.DeclaringType))
       {
         m_closed.Reset();
+        var dialog = m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null;
+        // What a platform calls once it shows the window (Eto lets its platforms reach it; Eto loaded the window already).
+        var control = typeof(Eto.Forms.Control);
+        if (dialog != null && !(bool)control.GetProperty("IsLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog))
+          control.GetMethod("TriggerLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { EventArgs.Empty });
         m_closed.Wait(TimeSpan.FromSeconds(2));
+        if (!m_closed.IsSet && dialog != null)
+          HeadlessPlatform.ModalLoop?.Invoke(dialog, () => m_closed.IsSet);
         m_closed.Set();
         return null;
       }
+      if (name == "ShowDialog" && method.DeclaringType == typeof(Eto.Forms.MessageBox.IHandler))
+        HeadlessPlatform.ShowMessage?.Invoke(m_values.TryGetValue("Caption", out var caption) ? caption as string : null, m_values.TryGetValue("Text", out var text) ? text as string : null);
       if (name == "Close" && args.Length == 0)
         m_closed.Set();
       if (name.StartsWith("set_") && args.Length == 1)
@@ -71,8 +88,8 @@ namespace EtoHeadless
       }
       if (name.StartsWith("get_") && args.Length == 0 && m_values.TryGetValue(name.Substring(4), out var value))
         return value;
-      // Controls are enabled until the code disables them.
-      if (name == "get_Enabled")
+      // Controls are enabled and visible until the code disables or hides them.
+      if (name == "get_Enabled" || name == "get_Visible")
         return true;
       var type = method.ReturnType;
       // Every window is on the one screen there is (it has no size).

@@ -38,6 +38,8 @@ namespace Host
         return;
       g_loaded = true;
       EtoHeadless.HeadlessPlatform.Start();
+      EtoHeadless.HeadlessPlatform.ModalLoop = HostDialogs.ModalLoop;
+      EtoHeadless.HeadlessPlatform.ShowMessage = (caption, text) => RhinoApp.WriteLine(string.IsNullOrEmpty(caption) ? text : $"[{caption}] {text}");
       RhinoApp.Revision = typeof(HostApp).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "VersionControlRevision")?.Value ?? "";
       // The host's own panels.
       Rhino.UI.Panels.RegisterPanel(null, typeof(Rhino.UI.DialogPanels.TutorialsPanel), "Tutorials", null);
@@ -124,14 +126,15 @@ namespace Host
     /// <summary>Reads command lines until the input ends or Exit runs.</summary>
     public static void Run(TextReader input, TextWriter output)
     {
-      RhinoApp.In = input;
+      var reader = new HostDialogs.LineReader(input);
+      RhinoApp.In = reader;
       RhinoApp.Out = output;
       HostCommands.ExitRequested = false;
       while (!HostCommands.ExitRequested)
       {
         RhinoApp.OnIdle();
         output.Write("Command: ");
-        var line = input.ReadLine();
+        var line = reader.ReadLine();
         if (line == null)
           break;
         output.WriteLine(line);

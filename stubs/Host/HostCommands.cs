@@ -441,16 +441,26 @@ namespace Host
     }
   }
 
-  /// <summary>A click on a button of an open panel, found by its text; a disabled button does nothing.</summary>
+  /// <summary>
+  /// A click on a button or check box of the open modal dialog or an open panel, found by its text (a disabled one does
+  /// nothing; a check box toggles), or on a tab of a tab control, which selects its page.
+  /// </summary>
   public class PressCommand : Command, HostCommands.IUserAction
   {
     public override string EnglishName => "Press";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var text = RhinoApp.ReadAnswer("Button") ?? "";
-      foreach (var panel in Panels.Open.Where(p => p.DocumentSerialNumber == doc.RuntimeSerialNumber).Select(p => p.Panel).OfType<Eto.Forms.Container>())
+      foreach (var panel in HostDialogs.Visible().Select(p => p.Control).OfType<Eto.Forms.Container>())
       {
-        var button = panel.Children.OfType<Eto.Forms.Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+        var tabs = HostDialogs.Shown(panel).OfType<Eto.Forms.TabControl>().FirstOrDefault(t => t.Pages.Any(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase)));
+        if (tabs != null)
+        {
+          tabs.SelectedIndex = tabs.Pages.IndexOf(tabs.Pages.First(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase)));
+          ((Eto.Forms.TabControl.ICallback)((Eto.ICallbackSource)tabs).Callback).OnSelectedIndexChanged(tabs, EventArgs.Empty);
+          return Result.Success;
+        }
+        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)
@@ -458,8 +468,14 @@ namespace Host
           RhinoApp.WriteLine($"\"{text}\" is disabled.");
           return Result.Nothing;
         }
-        // What a platform does on a click: it calls the button's click callback.
-        ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick(button, EventArgs.Empty);
+        // What a platform does on a click: it calls the button's click callback, or toggles the check box and calls its callback.
+        if (button is Eto.Forms.CheckBox check)
+        {
+          check.Checked = check.Checked != true;
+          ((Eto.Forms.CheckBox.ICallback)((Eto.ICallbackSource)check).Callback).OnCheckedChanged(check, EventArgs.Empty);
+        }
+        else
+          ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick((Eto.Forms.Button)button, EventArgs.Empty);
         return Result.Success;
       }
       RhinoApp.WriteLine($"No open panel has a \"{text}\" button.");

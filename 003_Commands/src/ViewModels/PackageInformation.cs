@@ -25,8 +25,8 @@ namespace Commands.ViewModels
     /// <summary>
     /// Each instance loads its own copy of the badge icons.
     /// </summary>
-    private Icon _icon_installed = Icon.FromResource("Commands.Resources.checkmark.png", null);
-    private Icon _icon_update_available = Icon.FromResource("Commands.Resources.package-update.png", null);
+    private Icon _icon_installed = Icon.FromResource("Commands.Resources.checkmark.png", (System.Reflection.Assembly)null);
+    private Icon _icon_update_available = Icon.FromResource("Commands.Resources.package-update.png", (System.Reflection.Assembly)null);
     #endregion Private Backing Fields
 
     public PackageInformation(Yak.Package package, Yak.Version[] versions, Icon ico, bool showPre, string installedVersion = null)

@@ -4,6 +4,7 @@ namespace Rhino.Commands
   public enum RunMode
   {
     Interactive = 0,
-    Scripted = 1
+    Scripted = 1,
+    Script = Scripted
   }
 }

@@ -26,9 +26,35 @@ namespace Rhino.PlugIns
 
     static readonly Dictionary<Guid, PersistentSettings> g_settings = new Dictionary<Guid, PersistentSettings>();
 
-    /// <summary>The settings of the plug-in (or of the host, by its id) with that id, kept for the session.</summary>
+    /// <summary>The settings of the plug-in (or of the host, by its id: the application's own) with that id, kept for the session.</summary>
     public static PersistentSettings GetPluginSettings(Guid pluginId, bool load) =>
-      Find(pluginId)?.Settings ?? (g_settings.TryGetValue(pluginId, out var settings) ? settings : g_settings[pluginId] = new PersistentSettings());
+      Find(pluginId)?.Settings ?? (pluginId == RhinoApp.CurrentRhinoId ? PersistentSettings.RhinoAppSettings
+        : g_settings.TryGetValue(pluginId, out var settings) ? settings : g_settings[pluginId] = new PersistentSettings());
+
+    /// <summary>The settings of the plug-in's command of that name (its Command.Settings).</summary>
+    public PersistentSettings CommandSettings(string name) => Settings.Child(name);
+
+    /// <summary>Raised when a document holds data of a plug-in the host does not have (this host reads no such data).</summary>
+    public static event EventHandler<UnknownUserDataEventArgs> UnknownUserData;
+
+    /// <summary>Loads a plug-in file as the host loads its parts; the host program sets it.</summary>
+    internal static Func<string, Guid> LoadFile;
+
+    /// <summary>Loads the plug-in file (a .NET assembly) and registers its plug-in and commands; false when it can't be loaded.</summary>
+    public static bool LoadPlugIn(string path, out Guid plugInId)
+    {
+      plugInId = Guid.Empty;
+      try
+      {
+        plugInId = LoadFile?.Invoke(path) ?? Guid.Empty;
+        return plugInId != Guid.Empty;
+      }
+      catch (Exception e) when (e is BadImageFormatException || e is System.IO.IOException)
+      {
+        RhinoApp.WriteLine($"Unable to load plug-in {path}: {e.Message}");
+        return false;
+      }
+    }
 
     /// <summary>The plug-in's own settings folder, made when asked: HostData/Plug-ins/&lt;name&gt;/settings beside the host program.</summary>
     public string SettingsDirectory

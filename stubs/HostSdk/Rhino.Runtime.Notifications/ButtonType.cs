@@ -5,6 +5,7 @@ namespace Rhino.Runtime.Notifications
   {
     Confirm,
     OK = Confirm,
+    Accept = Confirm,
     Cancel
   }
 }

@@ -13,7 +13,9 @@ namespace Rhino.Runtime.Notifications
       Info,
       Warning,
       Critical,
-      Emergency
+      Emergency,
+      Message,
+      Error
     }
 
     readonly Dictionary<string, string> m_metadata = new Dictionary<string, string>();

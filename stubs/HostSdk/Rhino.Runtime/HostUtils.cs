@@ -50,6 +50,10 @@ namespace Rhino.Runtime
 
     public static string DeviceName => System.Environment.MachineName;
 
+    /// <summary>Where packages are installed: HostData/Packages, or HostData/Packages (Debug) while the package manager's UseDebugFolder option is on.</summary>
+    public static string AutoInstallPlugInFolder(bool currentUser) =>
+      System.IO.Path.Combine(ApplicationSettings.FileSettings.GetDataFolder(currentUser), ApplicationSettings.PackageManagerSettings.UseDebugFolder ? "Packages (Debug)" : "Packages");
+
     /// <summary>The id of this device, made once and kept beside the host.</summary>
     public static System.Guid DeviceId => StoredId("deviceid.txt");
 

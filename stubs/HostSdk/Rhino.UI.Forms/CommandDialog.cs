@@ -30,5 +30,8 @@ namespace Rhino.UI.Forms
     }
 
     public bool ShowHelpButton { get; set; }
+
+    /// <summary>Whether the dialog keeps its position for the next time it opens.</summary>
+    public bool SavePosition { get; set; }
   }
 }

@@ -210,10 +210,21 @@ namespace Rhino
     }
 
     /// <summary>The host made this document new, or to open a file into.</summary>
-    internal void OnNewOrBeginOpen(bool opening) => (opening ? BeginOpenDocument : NewDocument)?.Invoke(this, new DocumentEventArgs(this));
+    internal void OnNewOrBeginOpen(bool opening)
+    {
+      IsCreating = opening;
+      (opening ? BeginOpenDocument : NewDocument)?.Invoke(this, new DocumentEventArgs(this));
+    }
+
+    /// <summary>True while the document is being read (between the start and the end of its opening).</summary>
+    public bool IsCreating { get; private set; }
 
     /// <summary>The host has read a file into this document.</summary>
-    internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
+    internal void OnEndOpen(string fileName, bool merge, bool reference)
+    {
+      IsCreating = false;
+      EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
+    }
     #endregion
 
     public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;

@@ -125,7 +125,7 @@ namespace Commands.Commands.Developer
         if (btnType == ButtonType.Accept)
         {
           notify.HideModal();
-          var mgr = new PackageManager(settings, null, true);
+          var mgr = new UI.PackageManager(settings, null, true);
         }
       };
 

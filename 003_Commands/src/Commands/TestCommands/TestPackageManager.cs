@@ -24,7 +24,7 @@ namespace Commands.Commands.TestCommands
         {
             // The dialog is only constructed and never shown here, and the command reports success
             // either way.
-            var dlg = new PackageManager(Settings);
+            var dlg = new UI.PackageManager(Settings);
             return Success;
         }
     }

@@ -1,0 +1,157 @@
+// The host's modal dialogs: while one is open the user's clicks in it are read from the command line (the lines that
+// are user actions: Press, Look, ClosePanel); any other line closes it, as a user who moves on, and is read next.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Eto.Forms;
+using Rhino;
+using Rhino.Commands;
+using Rhino.UI;
+
+namespace Host
+{
+  static class HostDialogs
+  {
+    /// <summary>The modal dialogs open, the last shown on top.</summary>
+    internal static readonly Stack<Window> Modals = new Stack<Window>();
+
+    /// <summary>Command lines with one line that can be put back, for the next reader.</summary>
+    internal class LineReader : TextReader
+    {
+      readonly TextReader m_input;
+      string m_back;
+
+      public LineReader(TextReader input) { m_input = input; }
+
+      public override string ReadLine()
+      {
+        var line = m_back ?? m_input.ReadLine();
+        m_back = null;
+        return line;
+      }
+
+      public void PutBack(string line) => m_back = line;
+    }
+
+    internal static void ModalLoop(Window dialog, Func<bool> closed)
+    {
+      var reader = RhinoApp.In as LineReader;
+      Modals.Push(dialog);
+      try
+      {
+        while (!closed() && reader != null)
+        {
+          RhinoApp.Write($"{dialog.Title}: ");
+          var line = reader.ReadLine();
+          if (line == null)
+            break;
+          var name = line.Trim().Split(' ').FirstOrDefault() ?? "";
+          if (!(Rhino.Commands.Command.Registered.TryGetValue(name, out var command) && command is HostCommands.IUserAction))
+          {
+            RhinoApp.WriteLine("");
+            reader.PutBack(line);
+            break;
+          }
+          RhinoApp.WriteLine(line);
+          HostApp.Execute(line);
+        }
+      }
+      finally
+      {
+        Modals.Pop();
+      }
+    }
+
+    /// <summary>The windows and panels a user sees: the top modal dialog, else the active document's open panels.</summary>
+    internal static IEnumerable<(string Caption, Control Control)> Visible()
+    {
+      if (Modals.Count > 0)
+        return new[] { (Modals.Peek().Title, (Control)Modals.Peek()) };
+      var serialNumber = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
+      return Panels.Open.Where(p => p.DocumentSerialNumber == serialNumber && p.Panel is Control).Select(p => (p.Caption, (Control)p.Panel));
+    }
+
+    /// <summary>The control and those it shows, in layout order: only the selected page of a tab control, nothing hidden.</summary>
+    internal static IEnumerable<Control> Shown(Control control)
+    {
+      if (control == null || !control.Visible)
+        yield break;
+      yield return control;
+      var children = control is TabControl tabs ? tabs.Pages.Where(p => tabs.Pages.IndexOf(p) == tabs.SelectedIndex).Cast<Control>()
+        : (control as Container)?.Controls ?? Enumerable.Empty<Control>();
+      foreach (var child in children)
+        foreach (var shown in Shown(child))
+          yield return shown;
+    }
+
+    /// <summary>What a control shows, in one line; null for one that shows no text.</summary>
+    internal static string Describe(Control control)
+    {
+      switch (control)
+      {
+        case Button button:
+          return $"[{button.Text}]" + (button.Enabled ? "" : " (disabled)");
+        case LinkButton link:
+          return string.IsNullOrEmpty(link.Text) ? null : $"<{link.Text}>";
+        case CheckBox check:
+          return $"[{(check.Checked == true ? "x" : " ")}] {check.Text}";
+        case TextBox box:
+          return $"{(string.IsNullOrEmpty(box.PlaceholderText) ? "Text" : box.PlaceholderText)}: {box.Text}";
+        case TextArea area:
+          return string.IsNullOrEmpty(area.Text) ? null : area.Text;
+        case Label label:
+          return string.IsNullOrEmpty(label.Text) ? null : label.Text;
+        case DropDown list:
+          return list.SelectedValue == null ? null : $"({list.ItemTextBinding?.GetValue(list.SelectedValue) ?? list.SelectedValue}) of {list.DataStore?.Count() ?? 0}";
+        case TabControl tabs:
+          return string.Join(" ", tabs.Pages.Select((p, i) => i == tabs.SelectedIndex ? $"[{p.Text}]" : p.Text));
+        case GridView grid:
+          return string.Concat((grid.DataStore ?? Enumerable.Empty<object>()).Select((item, row) => "  " + string.Join(" | ", grid.Columns.Select(c => Cell(grid, c.DataCell, row, item)).Where(t => !string.IsNullOrEmpty(t))) + "\n"))
+            + $"  {grid.DataStore?.Count() ?? 0} row(s)";
+        default:
+          return null;
+      }
+    }
+
+    /// <summary>What a grid's cell shows for an item: a custom cell's control bound to it, or the cell's bound text.</summary>
+    static string Cell(GridView grid, Cell cell, int row, object item)
+    {
+      switch (cell)
+      {
+        case CustomCell custom when custom.CreateCell != null:
+          var control = custom.CreateCell(new CellEventArgs(grid, cell, row, item, CellStates.None));
+          control.DataContext = item;
+          return string.Join(" | ", Shown(control).Select(Describe).Where(t => t != null));
+        case TextBoxCell text:
+          return text.Binding?.GetValue(item);
+        case CheckBoxCell check:
+          return check.Binding?.GetValue(item) == true ? "[x]" : "[ ]";
+        default:
+          return null;
+      }
+    }
+  }
+
+  /// <summary>Prints what the open modal dialog (else each open panel) shows: its texts, fields, buttons and grid rows.</summary>
+  public class LookCommand : Rhino.Commands.Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Look";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var shown = HostDialogs.Visible().ToList();
+      if (shown.Count == 0)
+      {
+        RhinoApp.WriteLine("No dialog or panel is open.");
+        return Result.Nothing;
+      }
+      foreach (var (caption, control) in shown)
+      {
+        RhinoApp.WriteLine($"[{caption}]");
+        foreach (var text in HostDialogs.Shown(control).Select(HostDialogs.Describe).Where(t => t != null))
+          RhinoApp.WriteLine(text);
+      }
+      return Result.Success;
+    }
+  }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the host SDK's data-context binding helpers on Eto controls (declared in Eto.Forms, where the files find
+// them): a binding with the context's type named and the value type left to the properties, and one with default values
+// and no mode (two-way).
+using System;
+using System.Linq.Expressions;
+
+namespace Eto.Forms
+{
+  public static class DataContextBindingExtensions
+  {
+    public static DualBinding<object> BindDataContext<TWidget, TContext>(this TWidget control, Expression<Func<TWidget, object>> controlProperty,
+      Expression<Func<TContext, object>> contextProperty, DualBindingMode mode, object defaultValue = null) where TWidget : IBindable =>
+      control.BindDataContext(Binding.Property(controlProperty), Binding.Property(contextProperty), mode, defaultValue, defaultValue);
+
+    public static DualBinding<TValue> BindDataContext<TWidget, TContext, TValue>(this TWidget control, Expression<Func<TWidget, TValue>> controlProperty,
+      Expression<Func<TContext, TValue>> contextProperty, TValue defaultControlValue, TValue defaultContextValue) where TWidget : IBindable =>
+      control.BindDataContext(controlProperty, contextProperty, DualBindingMode.TwoWay, defaultControlValue, defaultContextValue);
+  }
+}
