@@ -30,6 +30,9 @@ namespace EtoHeadless
       Add<Eto.Forms.MessageBox.IHandler>(() => DispatchProxy.Create<Eto.Forms.MessageBox.IHandler, HandlerProxy>());
     }
 
+    /// <summary>The modeless windows open (shown and not closed).</summary>
+    public static readonly List<Eto.Forms.Window> Windows = new List<Eto.Forms.Window>();
+
     /// <summary>Shows a message box's caption and text; the host sets it.</summary>
     public static Action<string, string> ShowMessage;
 
@@ -79,8 +82,15 @@ namespace EtoHeadless
       }
       if (name == "ShowDialog" && method.DeclaringType == typeof(Eto.Forms.MessageBox.IHandler))
         HeadlessPlatform.ShowMessage?.Invoke(m_values.TryGetValue("Caption", out var caption) ? caption as string : null, m_values.TryGetValue("Text", out var text) ? text as string : null);
+      // A modeless window is open from Show to Close (HeadlessPlatform.Windows).
+      if (name == "Show" && m_values.TryGetValue("Widget", out var shown) && shown is Eto.Forms.Window window && !HeadlessPlatform.Windows.Contains(window))
+        HeadlessPlatform.Windows.Add(window);
       if (name == "Close" && args.Length == 0)
+      {
         m_closed.Set();
+        if (m_values.TryGetValue("Widget", out var closing) && closing is Eto.Forms.Window open)
+          HeadlessPlatform.Windows.Remove(open);
+      }
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

@@ -24,6 +24,9 @@ namespace Host
 
     public static int Main(string[] args)
     {
+      // A part's thread that throws ends that thread; the host reports it and goes on (Host.exe.config keeps the process).
+      AppDomain.CurrentDomain.UnhandledException += (sender, e) =>
+        RhinoApp.WriteLine($"Unhandled exception in a thread: {e.ExceptionObject.GetType().FullName}: {(e.ExceptionObject as Exception)?.Message}");
       Load(Console.Out);
       Run(Console.In, Console.Out);
       RhinoApp.OnClosing();
@@ -127,6 +130,7 @@ namespace Host
     public static void Run(TextReader input, TextWriter output)
     {
       var reader = new HostDialogs.LineReader(input);
+      HostDialogs.CommandLineThread = System.Threading.Thread.CurrentThread;
       RhinoApp.In = reader;
       RhinoApp.Out = output;
       HostCommands.ExitRequested = false;

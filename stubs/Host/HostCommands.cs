@@ -24,11 +24,11 @@ namespace Host
     internal interface IUserAction { }
 
     /// <summary>Closes the active document and makes a new, empty one active.</summary>
-    internal static RhinoDoc NewDocument(bool opening = false)
+    internal static RhinoDoc NewDocument(bool opening = false, string fileName = null)
     {
       RhinoDoc.ActiveDoc?.Close();
       var doc = RhinoDoc.ActiveDoc = new RhinoDoc();
-      doc.OnNewOrBeginOpen(opening);
+      doc.OnNewOrBeginOpen(opening, fileName);
       return doc;
     }
 
@@ -63,7 +63,7 @@ namespace Host
         return Result.Cancel;
       if (open && extension == HostDocument.Extension && File.Exists(name))
       {
-        doc = NewDocument(true);
+        doc = NewDocument(true, name);
         if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
         {
           RhinoApp.WriteLine($"{name} is no document this host wrote.");
@@ -84,7 +84,7 @@ namespace Host
         return Result.Failure;
       }
       if (open)
-        doc = HostCommands.NewDocument(true);
+        doc = HostCommands.NewDocument(true, name);
       var before = doc.Objects.Count;
       var options = new FileReadOptions { BatchMode = mode == RunMode.Scripted, ImportMode = !open, OpenMode = open };
       if (!importer.PlugIn.Read(name, importer.Index, doc, options))

@@ -34,9 +34,12 @@ namespace Host
       public void PutBack(string line) => m_back = line;
     }
 
+    /// <summary>The thread that reads the command line; only its dialogs take the user's clicks.</summary>
+    internal static System.Threading.Thread CommandLineThread;
+
     internal static void ModalLoop(Window dialog, Func<bool> closed)
     {
-      var reader = RhinoApp.In as LineReader;
+      var reader = System.Threading.Thread.CurrentThread == CommandLineThread ? RhinoApp.In as LineReader : null;
       Modals.Push(dialog);
       try
       {
@@ -63,13 +66,14 @@ namespace Host
       }
     }
 
-    /// <summary>The windows and panels a user sees: the top modal dialog, else the active document's open panels.</summary>
+    /// <summary>The windows and panels a user sees: the top modal dialog, else the active document's open panels and the open windows.</summary>
     internal static IEnumerable<(string Caption, Control Control)> Visible()
     {
       if (Modals.Count > 0)
         return new[] { (Modals.Peek().Title, (Control)Modals.Peek()) };
       var serialNumber = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
-      return Panels.Open.Where(p => p.DocumentSerialNumber == serialNumber && p.Panel is Control).Select(p => (p.Caption, (Control)p.Panel));
+      return Panels.Open.Where(p => p.DocumentSerialNumber == serialNumber && p.Panel is Control).Select(p => (p.Caption, (Control)p.Panel))
+        .Concat(EtoHeadless.HeadlessPlatform.Windows.Select(w => (w.Title, (Control)w))).ToList();
     }
 
     /// <summary>The control and those it shows, in layout order: only the selected page of a tab control, nothing hidden.</summary>
@@ -98,6 +102,8 @@ namespace Host
           return $"[{(check.Checked == true ? "x" : " ")}] {check.Text}";
         case TextBox box:
           return $"{(string.IsNullOrEmpty(box.PlaceholderText) ? "Text" : box.PlaceholderText)}: {box.Text}";
+        case NumericStepper stepper:
+          return stepper.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         case TextArea area:
           return string.IsNullOrEmpty(area.Text) ? null : area.Text;
         case Label label:

@@ -11,6 +11,8 @@ namespace Rhino.Commands
     ScriptRunner = 2,
     Transparent = 4,
     DoNotRepeat = 8,
-    NotUndoable = 16
+    NotUndoable = 16,
+    /// <summary>A command for testing (this host registers it as any other).</summary>
+    TestCommand = 32
   }
 }

@@ -27,7 +27,7 @@ namespace Rhino.PlugIns
     static readonly Dictionary<Guid, PersistentSettings> g_settings = new Dictionary<Guid, PersistentSettings>();
 
     /// <summary>The settings of the plug-in (or of the host, by its id: the application's own) with that id, kept for the session.</summary>
-    public static PersistentSettings GetPluginSettings(Guid pluginId, bool load) =>
+    public static PersistentSettings GetPluginSettings(Guid pluginId, bool createIfMissing) =>
       Find(pluginId)?.Settings ?? (pluginId == RhinoApp.CurrentRhinoId ? PersistentSettings.RhinoAppSettings
         : g_settings.TryGetValue(pluginId, out var settings) ? settings : g_settings[pluginId] = new PersistentSettings());
 

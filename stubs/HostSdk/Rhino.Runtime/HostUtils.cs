@@ -1,4 +1,6 @@
 // Stand-in for the host SDK's host facts: this host runs under Mono on Linux, not macOS.
+using System.Linq;
+
 namespace Rhino.Runtime
 {
   public static class HostUtils
@@ -17,10 +19,33 @@ namespace Rhino.Runtime
 
     public static void RegisterNamedCallback(string name, System.EventHandler<NamedParametersEventArgs> callback) => g_namedCallbacks[name] = callback;
 
-    /// <summary>Reports an exception on the command line.</summary>
-    public static void ExceptionReport(System.Exception ex) => RhinoApp.WriteLine($"{ex.GetType().FullName}: {ex.Message}");
+    /// <summary>Reports an exception on the command line, and to the handlers of OnExceptionReport.</summary>
+    public static void ExceptionReport(System.Exception ex) => ExceptionReport(null, ex);
 
-    public static void ExceptionReport(string source, System.Exception ex) => RhinoApp.WriteLine($"{source}: {ex.GetType().FullName}: {ex.Message}");
+    public static void ExceptionReport(string source, System.Exception ex)
+    {
+      RhinoApp.WriteLine($"{(source == null ? "" : source + ": ")}{ex.GetType().FullName}: {ex.Message}");
+      OnExceptionReport?.Invoke(source, ex);
+    }
+
+    public delegate void ExceptionReportDelegate(object source, System.Exception ex);
+
+    /// <summary>Raised for each exception the host reports.</summary>
+    public static event ExceptionReportDelegate OnExceptionReport;
+
+    /// <summary>The name and version of the process the host runs in.</summary>
+    public static void GetCurrentProcessInfo(out string processName, out System.Version processVersion)
+    {
+      processName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
+      processVersion = RhinoApp.Version;
+    }
+
+    /// <summary>The system's name as it gives it (os-release's PRETTY_NAME where there is one).</summary>
+    public static string OperatingSystemProductName =>
+      (System.IO.File.Exists("/etc/os-release") ? System.IO.File.ReadAllLines("/etc/os-release").FirstOrDefault(l => l.StartsWith("PRETTY_NAME="))?.Substring(12).Trim('"') : null)
+      ?? System.Environment.OSVersion.VersionString;
+
+    public static string OperatingSystemVersion => System.Environment.OSVersion.Version.ToString();
 
     /// <summary>Debug strings go nowhere unless HOST_TRACE is set.</summary>
     public static void DebugString(string msg)

@@ -21,6 +21,16 @@ namespace Rhino.UI
       return true;
     }
 
+    /// <summary>Sets one coordinate of a point field and raises PropertyChanged when it changes; true when it changed.</summary>
+    protected bool SetPropertyX(double value, ref Geometry.Point3d field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) =>
+      SetProperty(new Geometry.Point3d(value, field.Y, field.Z), ref field, propertyName);
+
+    protected bool SetPropertyY(double value, ref Geometry.Point3d field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) =>
+      SetProperty(new Geometry.Point3d(field.X, value, field.Z), ref field, propertyName);
+
+    protected bool SetPropertyZ(double value, ref Geometry.Point3d field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) =>
+      SetProperty(new Geometry.Point3d(field.X, field.Y, value), ref field, propertyName);
+
     protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
     {
       var name = (property.Body as MemberExpression)?.Member.Name;

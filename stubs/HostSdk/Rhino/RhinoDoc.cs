@@ -168,7 +168,7 @@ namespace Rhino
     public static event EventHandler<DocumentEventArgs> CloseDocument;
     public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
     public static event EventHandler<DocumentEventArgs> ActiveDocumentChanged;
-    public static event EventHandler<DocumentEventArgs> BeginOpenDocument;
+    public static event EventHandler<DocumentOpenEventArgs> BeginOpenDocument;
     public static event EventHandler<DocumentEventArgs> NewDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
@@ -210,11 +210,18 @@ namespace Rhino
     }
 
     /// <summary>The host made this document new, or to open a file into.</summary>
-    internal void OnNewOrBeginOpen(bool opening)
+    internal void OnNewOrBeginOpen(bool opening, string fileName = null)
     {
       IsCreating = opening;
-      (opening ? BeginOpenDocument : NewDocument)?.Invoke(this, new DocumentEventArgs(this));
+      if (opening)
+        BeginOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, false, false));
+      else
+        NewDocument?.Invoke(this, new DocumentEventArgs(this));
     }
+
+    /// <summary>Reads the file as the host's Open (or, in import mode, Import) command does, scripted in batch mode.</summary>
+    public static bool ReadFile(string path, FileIO.FileReadOptions options) =>
+      RhinoApp.Execute?.Invoke($"{(options.BatchMode ? "-" : "")}{(options.ImportMode ? "Import" : "Open")} \"{path}\"") ?? false;
 
     /// <summary>True while the document is being read (between the start and the end of its opening).</summary>
     public bool IsCreating { get; private set; }
