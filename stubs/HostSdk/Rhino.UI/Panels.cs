@@ -24,6 +24,10 @@ namespace Rhino.UI
     public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon) =>
       g_registered[panelType.GUID] = (panelType, caption);
 
+    /// <summary>Registers the panel; each document gets its own here, whatever the kind.</summary>
+    public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon, PanelType type) =>
+      RegisterPanel(plugin, panelType, caption, icon);
+
     public static bool FloatPanel(Guid panelTypeId, FloatPanelMode mode)
     {
       var open = IsPanelVisible(panelTypeId);

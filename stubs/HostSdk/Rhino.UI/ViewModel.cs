@@ -9,6 +9,9 @@ namespace Rhino.UI
   {
     public event PropertyChangedEventHandler PropertyChanged;
 
+    /// <summary>The difference under which two values count as equal.</summary>
+    protected const double CompareEpsilon = RhinoMath.ZeroTolerance;
+
     protected void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     /// <summary>Sets the field and raises PropertyChanged when the value changes; true when it changed.</summary>

@@ -1,5 +1,8 @@
-// Stand-in for the host SDK's persistent settings: kept in memory for the session.
+// Stand-in for the host SDK's persistent settings: kept in memory for the session. The application's own hold its
+// options' defaults (Options/PackageManager/Sources: HostData/PackageSource beside the host, a folder of packages).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino
 {
@@ -26,7 +29,61 @@ namespace Rhino
     public int GetInteger(string key, int defaultValue, int lowerBound, int upperBound) => System.Math.Max(lowerBound, System.Math.Min(upperBound, GetInteger(key, defaultValue)));
 
     /// <summary>The application's own settings.</summary>
-    public static PersistentSettings RhinoAppSettings { get; } = new PersistentSettings();
+    public static PersistentSettings RhinoAppSettings { get; } = HostSettings();
+
+    static PersistentSettings HostSettings()
+    {
+      var settings = new PersistentSettings();
+      settings.AddChild("Options").AddChild("PackageManager").SetString("Sources", System.IO.Path.Combine(ApplicationSettings.FileSettings.LocalProfileDataFolder, "PackageSource"));
+      return settings;
+    }
+
+    /// <summary>The child settings of that name; KeyNotFoundException when there is none.</summary>
+    public PersistentSettings GetChild(string key) => m_children.TryGetValue(key, out var child) ? child : throw new KeyNotFoundException(key);
+
+    public bool TryGetChild(string key, out PersistentSettings child) => m_children.TryGetValue(key, out child);
+
+    /// <summary>The keys of the values kept (not of the child settings).</summary>
+    public ICollection<string> Keys => m_values.Where(v => !(v.Value is PersistentSettings)).Select(v => v.Key).ToList();
+
+    /// <summary>The type of the value kept under the key.</summary>
+    public bool TryGetSettingType(string key, out Type type)
+    {
+      type = m_values.TryGetValue(key, out var value) && !(value is PersistentSettings) ? value.GetType() : null;
+      return type != null;
+    }
+
+    /// <summary>The value kept under the key, as text; KeyNotFoundException when there is none.</summary>
+    public string GetString(string key) => m_values.TryGetValue(key, out var value) && !(value is PersistentSettings)
+      ? Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) : throw new KeyNotFoundException(key);
+
+    public string[] GetStringList(string key, string[] defaultValue) => Get(key, defaultValue);
+
+    public void SetStringList(string key, string[] value) => m_values[key] = value;
+
+    public KeyValuePair<string, string>[] GetStringDictionary(string key, KeyValuePair<string, string>[] defaultValue) => Get(key, defaultValue);
+
+    public void SetStringDictionary(string key, KeyValuePair<string, string>[] value) => m_values[key] = value;
+
+    public System.Drawing.Color GetColor(string key, System.Drawing.Color defaultValue) => Get(key, defaultValue);
+
+    public void SetColor(string key, System.Drawing.Color value) => m_values[key] = value;
+
+    public System.Drawing.Size GetSize(string key, System.Drawing.Size defaultValue) => Get(key, defaultValue);
+
+    public void SetSize(string key, System.Drawing.Size value) => m_values[key] = value;
+
+    public System.Drawing.Point GetPoint(string key, System.Drawing.Point defaultValue) => Get(key, defaultValue);
+
+    public void SetPoint(string key, System.Drawing.Point value) => m_values[key] = value;
+
+    public System.Drawing.Rectangle GetRectangle(string key, System.Drawing.Rectangle defaultValue) => Get(key, defaultValue);
+
+    public void SetRectangle(string key, System.Drawing.Rectangle value) => m_values[key] = value;
+
+    public Guid GetGuid(string key, Guid defaultValue) => Get(key, defaultValue);
+
+    public void SetGuid(string key, Guid value) => m_values[key] = value;
 
     public double GetDouble(string key, double defaultValue) => Get(key, defaultValue);
 

@@ -26,6 +26,8 @@ namespace Rhino
 
     public static void WriteLine(string message) => Out.WriteLine(message);
 
+    public static void WriteLine() => Out.WriteLine();
+
     public static void WriteLine(string format, params object[] args) => Out.WriteLine(format, args);
 
     public static void Write(string message) => Out.Write(message);

@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Tests.Commands
+{
+  /// <summary>Part 003's package manager over the package client, whose repository is the host's package source folder.</summary>
+  public class PackageManagerTests
+  {
+    static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
+
+    [Fact]
+    public void ItSearchesItsSourceFolderInstallsAndUninstalls()
+    {
+      var source = Path.Combine(Data, "PackageSource");
+      var package = Path.Combine(source, "Widget-" + Guid.NewGuid().ToString("N"));
+      var installed = Path.Combine(Data, "Packages", "Widget");
+      Directory.CreateDirectory(package);
+      File.WriteAllText(Path.Combine(package, "manifest.yml"), "name: Widget\nversion: 1.2.0\nauthors:\n- Ann\n- Bob\ndescription: Makes widgets\n");
+      try
+      {
+        var output = HostSession.Run("-PackageManager Search widg", "Look", "Press Install", "Press Cancel",
+          "-PackageManager Install " + Path.Combine(source, "none.yak"));
+        Assert.Contains("  Widget | Makes widgets | v1.2.0\n  1 row(s)\n", output);
+        Assert.Contains("Ann, Bob", output);
+        Assert.Contains("Installed Widget (1.2.0)", output);
+        Assert.True(File.Exists(Path.Combine(installed, "1.2.0", "manifest.yml")));
+        Assert.Contains("PackageManager: Failure", output);
+
+        output = HostSession.Run("-PackageManager Search widg", "Press Installed", "Look", "Press Uninstall", "Press Cancel");
+        Assert.Contains("Online [Installed]", output);
+        Assert.Contains("Uninstalled Widget", output);
+        Assert.False(Directory.Exists(installed));
+      }
+      finally
+      {
+        Directory.Delete(package, true);
+        if (Directory.Exists(installed))
+          Directory.Delete(installed, true);
+      }
+    }
+  }
+}
