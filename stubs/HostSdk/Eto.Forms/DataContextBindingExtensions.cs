@@ -8,6 +8,16 @@ namespace Eto.Forms
 {
   public static class DataContextBindingExtensions
   {
+    public static DualBinding<object> BindDataContext<TWidget, TContext>(this TWidget control, Expression<Func<TWidget, object>> controlProperty,
+      Expression<Func<TContext, object>> contextProperty, DualBindingMode mode, object defaultValue) where TWidget : IBindable =>
+      control.BindDataContext(Binding.Property(controlProperty), Binding.Property(contextProperty), mode, defaultValue, defaultValue);
+
+    /// <summary>The same with no default value (a form of its own, so that a call whose properties are both of type object
+    /// takes it rather than Eto's, which would need its defaults filled in).</summary>
+    public static DualBinding<object> BindDataContext<TWidget, TContext>(this TWidget control, Expression<Func<TWidget, object>> controlProperty,
+      Expression<Func<TContext, object>> contextProperty, DualBindingMode mode) where TWidget : IBindable =>
+      control.BindDataContext(controlProperty, contextProperty, mode, null);
+
     public static DualBinding<TValue> BindDataContext<TWidget, TContext, TValue>(this TWidget control, Expression<Func<TWidget, TValue>> controlProperty,
       Expression<Func<TContext, TValue>> contextProperty, TValue defaultControlValue, TValue defaultContextValue) where TWidget : IBindable =>
       control.BindDataContext(controlProperty, contextProperty, DualBindingMode.TwoWay, defaultControlValue, defaultContextValue);

@@ -5,6 +5,6 @@ namespace Rhino.Commands
   {
     Interactive = 0,
     Scripted = 1,
-    Script = 1
+    Script = Scripted
   }
 }

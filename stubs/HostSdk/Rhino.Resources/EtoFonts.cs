@@ -10,5 +10,10 @@ namespace Rhino.Resources
     public static Eto.Drawing.Font HeadingFont => Fonts.HeadingFont.ToEto();
 
     public static Eto.Drawing.Font BoldHeadingFont => Fonts.BoldHeadingFont.ToEto();
+
+    /// <summary>A quarter smaller than the default font.</summary>
+    public static Eto.Drawing.Font SmallFont => new Eto.Drawing.Font(Fonts.Default.Name, Fonts.Default.SizeInPoints * 3 / 4);
+
+    public static Eto.Drawing.Font GetUiFont(Fonts.Style style, Fonts.Size size) => Fonts.GetUiFont(style, size).ToEto();
   }
 }

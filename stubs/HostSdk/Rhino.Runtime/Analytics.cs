@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's analytics facts: the id of this user on this device, made once and kept beside the host.
+// Stand-in for the host SDK's analytics: the id of this user on this device, made once and kept beside the host; events
+// go to no analytics service (none here).
 using System;
 
 namespace Rhino.Runtime
@@ -7,7 +8,11 @@ namespace Rhino.Runtime
   {
     public static Guid UserId => HostUtils.StoredId("userid.txt");
 
-    /// <summary>Usage facts go to the maker's analytics service, which is not rebuilt here: nothing is sent.</summary>
+    /// <summary>This host has no analytics service: nothing is sent.</summary>
     public static void Send(string category, string action) { }
+
+    public static void Send(string category, string action, string label) { }
+
+    public static void Send(string category, string action, string label, uint value) { }
   }
 }

@@ -1,9 +1,9 @@
-// Stand-in for the host SDK's kinds of panel: one per document, or one shared by all.
+// Stand-in for the host SDK's panel kinds: one panel per document, or one for the whole application.
 namespace Rhino.UI
 {
   public enum PanelType
   {
-    PerDoc = 0,
-    System = 1
+    PerDoc,
+    System
   }
 }

@@ -12,6 +12,9 @@ namespace Rhino.UI
     /// <summary>Whether the dialog or page showing the view model may close (its values are acceptable); yes by default.</summary>
     public virtual bool OkToClose(object parent) => true;
 
+    /// <summary>The difference under which two values count as equal.</summary>
+    protected const double CompareEpsilon = RhinoMath.ZeroTolerance;
+
     protected void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
     /// <summary>Sets the field and raises PropertyChanged when the value changes; true when it changed.</summary>
@@ -23,6 +26,16 @@ namespace Rhino.UI
       RaisePropertyChanged(propertyName);
       return true;
     }
+
+    /// <summary>Sets one coordinate of a point field and raises PropertyChanged when it changes; true when it changed.</summary>
+    protected bool SetPropertyX(double value, ref Geometry.Point3d field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) =>
+      SetProperty(new Geometry.Point3d(value, field.Y, field.Z), ref field, propertyName);
+
+    protected bool SetPropertyY(double value, ref Geometry.Point3d field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) =>
+      SetProperty(new Geometry.Point3d(field.X, value, field.Z), ref field, propertyName);
+
+    protected bool SetPropertyZ(double value, ref Geometry.Point3d field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) =>
+      SetProperty(new Geometry.Point3d(field.X, field.Y, value), ref field, propertyName);
 
     protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
     {

@@ -88,7 +88,7 @@ namespace Rhino
       {
         case null: return string.Empty;
         case string text: return text;
-        case bool b: return b ? "true" : "false";
+        case bool b: return b.ToString(CultureInfo.InvariantCulture);
         case double d: return ToString(d);
         case float f: return f.ToString("R", CultureInfo.InvariantCulture);
         case Enum e: return Convert.ToInt64(e, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);

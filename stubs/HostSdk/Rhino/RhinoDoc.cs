@@ -300,10 +300,11 @@ namespace Rhino
     }
 
     /// <summary>The host made this document new, or to open a file into.</summary>
-    internal void OnNewOrBeginOpen(bool opening)
+    internal void OnNewOrBeginOpen(bool opening, string fileName = null)
     {
+      IsCreating = opening;
       if (opening)
-        BeginOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, null, false, false));
+        BeginOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, false, false));
       else
         NewDocument?.Invoke(this, new DocumentEventArgs(this));
     }
@@ -311,8 +312,19 @@ namespace Rhino
     /// <summary>The host is about to save the document to the file.</summary>
     internal void OnBeginSave(string fileName) => BeginSaveDocument?.Invoke(this, new DocumentSaveEventArgs(this, fileName));
 
+    /// <summary>Reads the file as the host's Open (or, in import mode, Import) command does, scripted in batch mode.</summary>
+    public static bool ReadFile(string path, FileIO.FileReadOptions options) =>
+      RhinoApp.Execute?.Invoke($"{(options.BatchMode ? "-" : "")}{(options.ImportMode ? "Import" : "Open")} \"{path}\"") ?? false;
+
+    /// <summary>True while the document is being read (between the start and the end of its opening).</summary>
+    public bool IsCreating { get; private set; }
+
     /// <summary>The host has read a file into this document.</summary>
-    internal void OnEndOpen(string fileName, bool merge, bool reference) => EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
+    internal void OnEndOpen(string fileName, bool merge, bool reference)
+    {
+      IsCreating = false;
+      EndOpenDocument?.Invoke(this, new DocumentOpenEventArgs(this, fileName, merge, reference));
+    }
     #endregion
 
     public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
