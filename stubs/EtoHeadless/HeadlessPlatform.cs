@@ -101,6 +101,11 @@ namespace EtoHeadless
       // Controls are enabled and visible until the code disables or hides them.
       if (name == "get_Enabled" || name == "get_Visible")
         return true;
+      // Containers pass their loading on to the controls they show, as a platform's do.
+      if (name == "get_RecurseToChildren")
+        return true;
+      if (name == "get_VisualControls")
+        return (m_values.TryGetValue("Widget", out var container) ? (container as Eto.Forms.Container)?.Controls : null) ?? new Eto.Forms.Control[0];
       var type = method.ReturnType;
       // Every window is on the one screen there is (it has no size).
       if (type == typeof(Eto.Forms.Screen))

@@ -40,7 +40,7 @@ namespace Host
         : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
         : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"
         : obj.Geometry is Hatch hatch ? $"pattern \"{obj.Document?.HatchPatterns[hatch.PatternIndex]?.Name}\" {hatch.GetBoundingBox(true).Min} to {hatch.GetBoundingBox(true).Max}, {hatch.Get3dCurves(false).Length} hole(s)"
-        : obj.Geometry is TextEntity entity ? $"\"{entity.PlainText}\" at {entity.Plane.Origin}" : "";
+        : obj.Geometry is AnnotationBase annotation ? $"\"{annotation.PlainText}\" at {annotation.Plane.Origin}" : "";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
       return $"{(obj is InstanceObject ? "Instance" : obj.Geometry.GetType().Name)} \"{obj.Attributes.Name}\" {text}{mode}";
     }

@@ -121,12 +121,17 @@ namespace Host
     }
 
     /// <summary>What a grid's cell shows for an item: a custom cell's control bound to it, or the cell's bound text.</summary>
-    static string Cell(GridView grid, Cell cell, int row, object item)
+    internal static string Cell(GridView grid, Cell cell, int row, object item)
     {
       switch (cell)
       {
-        case CustomCell custom when custom.CreateCell != null:
-          var control = custom.CreateCell(new CellEventArgs(grid, cell, row, item, CellStates.None));
+        case CustomCell custom:
+          // A custom cell makes its control with its CreateCell delegate, or (a cell class of its own) its OnCreateCell.
+          var args = new CellEventArgs(grid, cell, row, item, CellStates.None);
+          var control = custom.CreateCell != null ? custom.CreateCell(args)
+            : (Control)typeof(CustomCell).GetMethod("OnCreateCell", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(custom, new object[] { args });
+          if (control == null)
+            return null;
           control.DataContext = item;
           return string.Join(" | ", Shown(control).Select(Describe).Where(t => t != null));
         case TextBoxCell text:

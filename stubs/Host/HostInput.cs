@@ -1,7 +1,8 @@
 // A user's typing and picking in the open modal dialog (else the open panels), as Press is a click: Type puts text in
 // the field after a label of that text (or with that placeholder; an empty field name: the first field shown), Select
 // picks the item of a list, drop-down or combo box, or the grid row, that shows the text, and DoubleClick double-clicks
-// such a grid row. Each then tells the control's callbacks, as a platform does, so bindings and handlers follow.
+// such a grid row (in its last column, or the column of the header named after the row's text). Each then tells the
+// control's callbacks, as a platform does, so bindings and handlers follow.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +18,8 @@ namespace Host
     /// <summary>A label's text as a field name: without the colon and blanks it ends in.</summary>
     static string FieldName(string text) => (text ?? "").Trim().TrimEnd(':').Trim();
 
-    static bool IsField(Control control) => control is TextControl || control is NumericStepper || control is ComboBox;
+    /// <summary>A control a user types in (labels, buttons and check boxes show text too, but take none).</summary>
+    static bool IsField(Control control) => control is TextBox || control is TextArea || control is NumericStepper || control is ComboBox;
 
     /// <summary>The field after the label of that text, or with that placeholder; the first field for an empty name.</summary>
     internal static Control FindField(string name)
@@ -42,8 +44,8 @@ namespace Host
       return null;
     }
 
-    /// <summary>The text a list item or grid row shows.</summary>
-    internal static IEnumerable<string> Texts(Control control, object item)
+    /// <summary>The texts a list item or grid row shows (a grid's: each cell's, as Look prints them).</summary>
+    internal static IEnumerable<string> Texts(Control control, object item, int index)
     {
       switch (control)
       {
@@ -52,8 +54,8 @@ namespace Host
           break;
         case GridView grid:
           foreach (var column in grid.Columns)
-            if (column.DataCell is TextBoxCell cell)
-              yield return cell.Binding?.GetValue(item);
+            foreach (var text in (HostDialogs.Cell(grid, column.DataCell, index, item) ?? "").Split(new[] { " | " }, StringSplitOptions.None))
+              yield return text;
           break;
       }
     }
@@ -65,7 +67,8 @@ namespace Host
         foreach (var control in HostDialogs.Shown(root).Where(c => (c is ListControl || c is GridView) && c.Enabled))
         {
           var items = ((control as ListControl)?.DataStore ?? (control as GridView)?.DataStore ?? Enumerable.Empty<object>()).ToList();
-          var index = items.FindIndex(item => Texts(control, item).Any(t => string.Equals(t?.Trim(), text, StringComparison.OrdinalIgnoreCase)));
+          var index = Enumerable.Range(0, items.Count).Where(i => Texts(control, items[i], i).Any(t => string.Equals(t?.Trim(), text, StringComparison.OrdinalIgnoreCase)))
+            .DefaultIfEmpty(-1).First();
           if (index >= 0)
             return (control, index);
         }
@@ -139,6 +142,48 @@ namespace Host
       }
       RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a list.");
       return Result.Nothing;
+    }
+  }
+
+  public class DoubleClickCommand : Rhino.Commands.Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "DoubleClick";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var text = (RhinoApp.ReadAnswer("Row") ?? "").Trim();
+      var header = RhinoApp.Pending.Count > 0 ? RhinoApp.ReadAnswer("Column") : null;
+      var (control, index) = HostInput.FindItem(text);
+      if (!(control is GridView grid))
+      {
+        RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a grid.");
+        return Result.Nothing;
+      }
+      var column = header == null ? grid.Columns.LastOrDefault() : grid.Columns.FirstOrDefault(c => string.Equals(c.HeaderText, header, StringComparison.OrdinalIgnoreCase));
+      if (column == null)
+      {
+        RhinoApp.WriteLine($"The grid has no \"{header}\" column.");
+        return Result.Nothing;
+      }
+      var item = grid.DataStore.ElementAt(index);
+      grid.SelectedRows = new[] { index };
+      ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
+      // A custom cell shows a control of its own: the double click reaches that control (and what it shows).
+      if (column.DataCell is CustomCell custom)
+      {
+        var args = new CellEventArgs(grid, custom, index, item, CellStates.Selected);
+        var cell = custom.CreateCell != null ? custom.CreateCell(args)
+          : (Control)typeof(CustomCell).GetMethod("OnCreateCell", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(custom, new object[] { args });
+        if (cell != null)
+        {
+          cell.DataContext = item;
+          foreach (var shown in HostDialogs.Shown(cell).ToList())
+            ((Control.ICallback)((Eto.ICallbackSource)shown).Callback).OnMouseDoubleClick(shown, new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+        }
+      }
+      ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnCellDoubleClick(grid,
+        new GridCellMouseEventArgs(column, index, grid.Columns.IndexOf(column), item, MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+      return Result.Success;
     }
   }
 }

@@ -208,7 +208,6 @@ namespace Commands.UI
     protected override void OnLoadComplete(EventArgs e)
     {
       base.OnLoadComplete(e);
-
       if (DataContext is EditOptionsViewModel viewModel)
       {
         viewModel.OnLoad();
