@@ -208,6 +208,7 @@ namespace Commands.UI
     protected override void OnLoadComplete(EventArgs e)
     {
       base.OnLoadComplete(e);
+
       if (DataContext is EditOptionsViewModel viewModel)
       {
         viewModel.OnLoad();
