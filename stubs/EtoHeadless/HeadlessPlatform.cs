@@ -19,7 +19,7 @@ namespace EtoHeadless
       foreach (var type in typeof(Platform).Assembly.GetTypes())
       {
         // Widgets' handlers and the shared ones (system colours, icon frames, ...), which widgets reach too.
-        if (type.IsInterface && type.IsNested && !type.ContainsGenericParameters && (typeof(Widget.IHandler).IsAssignableFrom(type) || type.Name == "IHandler"))
+        if (type.IsInterface && type.IsNested && !type.ContainsGenericParameters && (typeof(Widget.IHandler).IsAssignableFrom(type) || type.Name.EndsWith("Handler")))
         {
           var create = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create)).MakeGenericMethod(type, typeof(HandlerProxy));
           Add(type, () => create.Invoke(null, null));
@@ -105,6 +105,8 @@ namespace EtoHeadless
       // Every window is on the one screen there is (it has no size).
       if (type == typeof(Eto.Forms.Screen))
         return m_values[name.StartsWith("get_") ? name.Substring(4) : name] = new Eto.Forms.Screen();
+      if (type == typeof(IEnumerable<Eto.Forms.Screen>))
+        return m_values[name.Substring(4)] = new[] { new Eto.Forms.Screen() };
       return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }
   }

@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace Tests.Commands
@@ -24,6 +25,18 @@ namespace Tests.Commands
       Assert.Contains("Command Press failed: System.NullReferenceException", output);
       Assert.Contains("Command Press failed: System.OverflowException", output);
       Assert.Contains("Waiting for pending finalizers ...\n... finished.", output);
+    }
+  
+    /// <summary>A strip whose middle triangle runs its shared edge the same way as its neighbour's: one face is turned.</summary>
+    [Fact]
+    public void UnifyNormalsTurnsTheFacesAgainstTheirNeighbours()
+    {
+      var obj = Path.Combine(HostSession.Folder(), "strip.obj");
+      File.WriteAllText(obj, "o strip\nv 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 2 0 0\nv 2 1 0\nf 1 2 3\nf 1 4 3\nf 2 5 6\n");
+      var output = HostSession.Run("New", "-Import " + obj, "", "TestTalveto_UMN 0", "TestTalveto_UMN 0", "TestTalveto_UMN", "");
+      Assert.Contains("Reversed the orientation of 1 faces.", output);
+      Assert.Contains("All face normals are already oriented in the same direction.", output);
+      Assert.Contains("TestTalveto_UMN: Cancel", output);
     }
   }
 }

@@ -32,6 +32,8 @@ namespace Rhino.Display
 
     public void DrawPoint(Geometry.Point3d point) { }
 
+    public void DrawCircle(Geometry.Circle circle, System.Drawing.Color color) { }
+
     public void DrawPoint(Geometry.Point3d point, PointStyle style, float radius, System.Drawing.Color color) { }
 
     public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, PointStyle style, int radius, System.Drawing.Color color) { }

@@ -27,6 +27,8 @@ namespace Rhino.DocObjects
 
     public Mesh Mesh() => Geometry() as Mesh;
 
+    public Point Point() => Geometry() as Point;
+
     public Curve Curve() => Geometry() as Curve;
 
     public Surface Surface() => Geometry() as Surface;

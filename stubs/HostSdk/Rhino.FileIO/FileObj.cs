@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's OBJ reader: `v` and `f` lines into meshes, one mesh per OBJ object or group.
+// Stand-in for the host SDK's OBJ reader and writer: `v` and `f` lines into meshes, one mesh per OBJ object or group,
+// and meshes out as `o`, `v` and `f` lines (no materials are written).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,31 @@ namespace Rhino.FileIO
 {
   public static class FileObj
   {
+    /// <summary>Writes the meshes, each an OBJ object (mesh1, mesh2, ...) of its vertices and faces (1-based, across the file).</summary>
+    public static PlugIns.WriteFileResult Write(string filename, Mesh[] meshes, FileObjWriteOptions options)
+    {
+      var lines = new List<string>();
+      var offset = 1;
+      for (int m = 0; m < meshes.Length; m++)
+      {
+        lines.Add($"o mesh{m + 1}");
+        foreach (var v in meshes[m].Vertices)
+          lines.Add(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}", v.X, v.Y, v.Z));
+        foreach (var f in meshes[m].Faces)
+          lines.Add(f.IsQuad ? $"f {f.A + offset} {f.B + offset} {f.C + offset} {f.D + offset}" : $"f {f.A + offset} {f.B + offset} {f.C + offset}");
+        offset += meshes[m].Vertices.Count;
+      }
+      try
+      {
+        File.WriteAllLines(filename, lines);
+        return PlugIns.WriteFileResult.Success;
+      }
+      catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+      {
+        return PlugIns.WriteFileResult.Failure;
+      }
+    }
+
     public static bool Read(string filename, RhinoDoc doc, FileObjReadOptions options)
     {
       if (doc == null || !File.Exists(filename))

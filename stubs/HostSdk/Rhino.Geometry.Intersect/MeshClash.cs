@@ -15,5 +15,7 @@ namespace Rhino.Geometry.Intersect
     public double ClashRadius { get; }
 
     public static MeshClash[] Search(IEnumerable<Mesh> setA, IEnumerable<Mesh> setB, double distance, int maxEventCount) => null;
+
+    public static MeshInterference[] Search(IEnumerable<DocObjects.MeshObject> meshesA, IEnumerable<DocObjects.MeshObject> meshesB, double distance) => null;
   }
 }

@@ -7,6 +7,22 @@ namespace Rhino.Geometry
 
     public bool IsSolid => false;
 
+    /// <summary>Manifoldness, region topology and orientation are kernel work: no brep here has them.</summary>
+    public bool IsManifold => false;
+
+    public bool HasRegionTopology => false;
+
+    public void DestroyRegionTopology() { }
+
+    public BrepRegion[] GetRegions() => new BrepRegion[0];
+
+    public BrepSolidOrientation SolidOrientation => BrepSolidOrientation.Unknown;
+
+    /// <summary>The geometry as a brep: a brep is its own; other geometry's brep form is kernel work (null).</summary>
+    public static Brep TryConvertBrep(GeometryBase geometry) => geometry as Brep;
+
+    public static Brep MergeBreps(System.Collections.Generic.IEnumerable<Brep> brepsToMerge, double tolerance) => null;
+
     public Brep CapPlanarHoles(double tolerance) => null;
 
     public void Flip() { }

@@ -214,6 +214,9 @@ namespace Rhino.Geometry
 
     /// <summary>Joins as the overload below does, turning curves round where that joins them.</summary>
     public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance) => JoinCurves(inputCurves, joinTolerance, false);
+
+    /// <summary>Boolean differences of planar closed curves are kernel work: none, as when the kernel fails.</summary>
+    public static Curve[] CreateBooleanDifference(Curve curveA, Curve curveB, double tolerance) => new Curve[0];
   
     /// <summary>Perpendicular frames and trims are kernel work here: they answer as failed calls.</summary>
     public virtual bool PerpendicularFrameAt(double t, out Plane plane)

@@ -10,6 +10,9 @@ namespace Rhino.Geometry
 
     public virtual DocObjects.ObjectType ObjectType => DocObjects.ObjectType.None;
 
+    /// <summary>Whether the geometry is a brep or has a brep form (breps only here: other forms are kernel work).</summary>
+    public bool HasBrepForm => this is Brep;
+
     /// <summary>A copy; geometry made of values copies them, geometry holding lists overrides this.</summary>
     public virtual GeometryBase Duplicate() => (GeometryBase)MemberwiseClone();
 

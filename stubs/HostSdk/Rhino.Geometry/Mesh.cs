@@ -277,6 +277,69 @@ namespace Rhino.Geometry
     /// <summary>Meshing a SubD's limit surface or a box is kernel work: null, as the host answers when it fails.</summary>
     public static Mesh CreateFromSubD(SubD subd, int displayDensity) => null;
 
+    /// <summary>A patch mesh through curves and points is kernel work: null, as when the kernel fails.</summary>
+    public static Mesh CreatePatch(Polyline outerBoundary, double angleToleranceRadians, Surface pullbackSurface, IEnumerable<Curve> innerBoundaryCurves,
+      IEnumerable<Curve> innerBothSideCurves, IEnumerable<Point3d> innerPoints, bool trimback, int divisions) => null;
+
+    /// <summary>
+    /// Turns faces so that every face of a connected piece runs its shared edges the other way round from its neighbours
+    /// (vertices at one place count as one, so an unwelded mesh is seen joined); the first face of each piece keeps its
+    /// direction. The number of faces turned.
+    /// </summary>
+    public int UnifyNormals()
+    {
+      var place = new Dictionary<Point3d, int>();
+      int At(int vertex) => place.TryGetValue(Vertices[vertex], out var p) ? p : place[Vertices[vertex]] = place.Count;
+      int[] Corners(MeshFace f) => (f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C }).Select(At).ToArray();
+      var faces = Enumerable.Range(0, Faces.Count).Select(i => Corners(Faces[i])).ToList();
+      var byEdge = new Dictionary<(int, int), List<int>>();
+      for (int i = 0; i < faces.Count; i++)
+        for (int k = 0; k < faces[i].Length; k++)
+        {
+          var a = faces[i][k];
+          var b = faces[i][(k + 1) % faces[i].Length];
+          var key = (Math.Min(a, b), Math.Max(a, b));
+          if (!byEdge.TryGetValue(key, out var list))
+            byEdge[key] = list = new List<int>();
+          list.Add(i);
+        }
+      var flipped = new bool[faces.Count];
+      var done = new bool[faces.Count];
+      bool Runs(int face, int a, int b) => Enumerable.Range(0, faces[face].Length).Any(k => faces[face][k] == a && faces[face][(k + 1) % faces[face].Length] == b) != flipped[face];
+      for (int start = 0; start < faces.Count; start++)
+      {
+        if (done[start])
+          continue;
+        done[start] = true;
+        var queue = new Queue<int>(new[] { start });
+        while (queue.Count > 0)
+        {
+          var f = queue.Dequeue();
+          for (int k = 0; k < faces[f].Length; k++)
+          {
+            int a = faces[f][k], b = faces[f][(k + 1) % faces[f].Length];
+            if (!Runs(f, a, b))
+              (a, b) = (b, a);
+            foreach (var g in byEdge[(Math.Min(a, b), Math.Max(a, b))].Where(g => !done[g]))
+            {
+              flipped[g] = Runs(g, a, b);
+              done[g] = true;
+              queue.Enqueue(g);
+            }
+          }
+        }
+      }
+      var count = 0;
+      for (int i = 0; i < faces.Count; i++)
+        if (flipped[i])
+        {
+          var f = Faces[i];
+          Faces[i] = f.IsQuad ? new MeshFace(f.A, f.D, f.C, f.B) : new MeshFace(f.A, f.C, f.B);
+          count++;
+        }
+      return count;
+    }
+
     public static Mesh CreateFromBox(Box box, int xCount, int yCount, int zCount) => null;
 
     /// <summary>

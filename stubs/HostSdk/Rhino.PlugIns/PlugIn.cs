@@ -24,6 +24,12 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 
+    /// <summary>The plug-in the host created from that assembly; null when there is none.</summary>
+    public static PlugIn Find(System.Reflection.Assembly pluginAssembly) => g_created.FirstOrDefault(p => p.Assembly == pluginAssembly);
+
+    /// <summary>The settings where the plug-in's windows keep their positions.</summary>
+    public PersistentSettings WindowPositionSettings { get; } = new PersistentSettings();
+
     static readonly Dictionary<Guid, PersistentSettings> g_settings = new Dictionary<Guid, PersistentSettings>();
 
     /// <summary>The settings of the plug-in (or of the host, by its id: the application's own) with that id, kept for the session.</summary>

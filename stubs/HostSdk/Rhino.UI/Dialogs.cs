@@ -48,6 +48,24 @@ namespace Rhino.UI
       return answer != null && !answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase);
     }
 
+    /// <summary>
+    /// A check list: prints the title, message and items (numbered, checked or not) and reads the numbers of the items to
+    /// check (an empty answer keeps them as they are; Cancel answers null). One check state per item.
+    /// </summary>
+    public static bool[] ShowCheckListBox(string title, string message, System.Collections.IList items, IList<bool> checkState)
+    {
+      RhinoApp.WriteLine($"[{title}] {message}");
+      for (int i = 0; i < items.Count; i++)
+        RhinoApp.WriteLine($"  {i}: [{(checkState[i] ? "x" : " ")}] {items[i]}");
+      var answer = RhinoApp.ReadAnswer("Items to check (numbers, Enter keeps them)");
+      if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+        return null;
+      if (answer.Length == 0)
+        return checkState.ToArray();
+      var picked = answer.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(w => int.TryParse(w, out var n) ? n : -1).ToList();
+      return Enumerable.Range(0, items.Count).Select(picked.Contains).ToArray();
+    }
+
     /// <summary>There is no splash screen here.</summary>
     public static void KillSplash() { }
 

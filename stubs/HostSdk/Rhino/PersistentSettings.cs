@@ -43,6 +43,8 @@ namespace Rhino
 
     public bool TryGetChild(string key, out PersistentSettings child) => m_children.TryGetValue(key, out child);
 
+    public ICollection<string> ChildKeys => m_children.Keys;
+
     /// <summary>The keys of the values kept (not of the child settings).</summary>
     public ICollection<string> Keys => m_values.Where(v => !(v.Value is PersistentSettings)).Select(v => v.Key).ToList();
 

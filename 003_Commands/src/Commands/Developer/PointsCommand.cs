@@ -25,7 +25,7 @@ namespace Commands.Commands.Developer
 
         public Result GetPoints(out Point3dList points)
         {
-            Result rc = Result.Failure;
+            Result rc = Rhino.Commands.Result.Failure;
             // Avoids an extra redraw when the get ends; the caller redraws once after adding the
             // objects.
             EnableNoRedrawOnExit(true);
@@ -37,7 +37,7 @@ namespace Commands.Commands.Developer
                 {
                     // Once one point is picked, Enter ends the loop as success; with no points the
                     // get's own result (such as cancel) is returned.
-                    if (rc != Result.Success) // If no points were picked
+                    if (rc != Rhino.Commands.Result.Success) // If no points were picked
                         rc = CommandResult(); // Return the result of the get
                     break;                    // Break the loop and return result
                 }
@@ -46,7 +46,7 @@ namespace Commands.Commands.Developer
                 // Enter is allowed only after the first pick, so an empty list cannot end as
                 // success.
                 AcceptNothing(true);
-                rc = Result.Success;
+                rc = Rhino.Commands.Result.Success;
             }
             // Returns the internal list itself, so the caller sees every accepted point.
             points = m_points;
