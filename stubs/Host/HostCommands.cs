@@ -32,16 +32,22 @@ namespace Host
       return doc;
     }
 
-    /// <summary>One line about an object: its geometry type, name, what it is, and whether it is hidden or locked.</summary>
+    /// <summary>
+    /// One line about an object: its geometry type, name, what it is, whether it is hidden or locked, and the parts
+    /// of it selected (mesh faces, edges, vertices).
+    /// </summary>
     internal static string Describe(RhinoObject obj)
     {
       var text = obj is InstanceObject instance ? $"block \"{instance.InstanceDefinition?.Name}\" at {instance.InstanceXform * Point3d.Origin}"
         : obj.Geometry is Mesh mesh ? $"{mesh.Vertices.Count} vertices, {mesh.Faces.Count} faces"
         : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
+        : obj.Geometry is PolylineCurve polyline ? $"{polyline.PointAtStart} to {polyline.PointAtEnd}, {polyline.PointCount} points"
         : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"
         : obj.Geometry is Hatch hatch ? $"pattern \"{obj.Document?.HatchPatterns[hatch.PatternIndex]?.Name}\" {hatch.GetBoundingBox(true).Min} to {hatch.GetBoundingBox(true).Max}, {hatch.Get3dCurves(false).Length} hole(s)"
         : obj.Geometry is TextEntity entity ? $"\"{entity.PlainText}\" at {entity.Plane.Origin}" : "";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
+      if (obj.SelectedSubObjects.Count > 0)
+        mode += $" (selected: {string.Join(", ", obj.SelectedSubObjects.Select(c => $"{c.ComponentIndexType} {c.Index}"))})";
       return $"{(obj is InstanceObject ? "Instance" : obj.Geometry.GetType().Name)} \"{obj.Attributes.Name}\" {text}{mode}";
     }
 

@@ -43,7 +43,7 @@ namespace Tests.Commands
       Assert.Contains("Extracted 1 face.", output);
       // The thin triangle's short sides fold it into one point: the triangle apart is left.
       Assert.Contains("Collapsed 1 face.\nCommand: List\n0: Mesh \"Main\" 3 vertices, 1 faces\n", output);
-      Assert.EndsWith("4: PolylineCurve \"Second\" 1,1,10 to 1,1,10\n5 object(s).\n", LastList(output));
+      Assert.EndsWith("4: PolylineCurve \"Second\" 1,1,10 to 1,1,10, 7 points\n5 object(s).\n", LastList(output));
     }
     [Fact]
     public void ConnectedFacesMeshPartsAndEdgesAreFoundThroughTheMeshTopology()
@@ -78,6 +78,24 @@ namespace Tests.Commands
       // A solid offset of two quads: both sides and a wall along each of the six open sides.
       Assert.Contains("0: Mesh \"Tris\" 6 vertices, 2 faces\n1: Mesh \"Bent\" 6 vertices, 3 faces\n2: Mesh \"Tris\" 12 vertices, 10 faces\n", output);
       Assert.Contains("The mesh could not be reduced.", output);
+    }
+    [Fact]
+    public void SelToolsSelectTheMeshPartsTheirExtractFormsWouldTake()
+    {
+      var output = HostSession.Run(Lines(Import(), new[] {
+        // The area of face 0 (1) plus and minus a tenth: the two unit squares.
+        "-SelMeshFacesByArea 0", "SetRangeFromFace", "0:f0", "", "List",
+        "-SelMeshEdges 1", "SelectBy=Unwelded", "", "List",
+        "-SelMeshFacesByDraftAngle 0", "StartAngleFromCameraDir=80", "EndAngleFromCameraDir=100", "", "List",
+        "-SelConnectedMeshFaces", "AngleBetween=10", "0:f1", "", "List",
+        "-SelMeshPart", "0:f4", "", "List" }));
+      var lists = output.Split(new[] { "Command: List\n" }, System.StringSplitOptions.None);
+      Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 0, MeshFace 3)\n", lists[1]);
+      // Second's six open sides; the side its squares share (edge 1) is welded.
+      Assert.Contains("1: Mesh \"Second\" 6 vertices, 2 faces (selected: MeshTopologyEdge 0, MeshTopologyEdge 2, MeshTopologyEdge 3, MeshTopologyEdge 4, MeshTopologyEdge 5, MeshTopologyEdge 6)\n", lists[2]);
+      Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 3)\n", lists[3]);
+      Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 0, MeshFace 1, MeshFace 2)\n", lists[4]);
+      Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 4)\n1: Mesh \"Second\" 6 vertices, 2 faces\n", lists[5]);
     }
   }
 }

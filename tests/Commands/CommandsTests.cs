@@ -20,7 +20,7 @@ namespace Tests.Commands
       // Undo took back the second point.
       Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 2,0,0\n", output);
       // A square inscribed in a circle of radius 2, its first corner towards 0,2,0, closed.
-      Assert.Contains("2: PolylineCurve \"\" 0,2,0 to 0,2,0\n", output);
+      Assert.Contains("2: PolylineCurve \"\" 0,2,0 to 0,2,0, 5 points\n", output);
       Assert.Contains("3: Mesh \"\" 20 vertices, 12 faces\n", output);
       // A 2x1x1 box of quads: 2(2*1 + 1*1 + 1*2) faces, its lattice points on the surface.
       Assert.Contains("4: Mesh \"\" 12 vertices, 10 faces\n5 object(s).", output);
@@ -50,6 +50,22 @@ namespace Tests.Commands
       Assert.Contains("One field key added", output);
       Assert.Contains("Enter text value: P-1\n3 objects added to selection.", output);
       Assert.Contains("Enter text key: Nothing\n0 objects added to selection.", output);
+    }
+    [Fact]
+    public void PolylinesLoseTheirInlinePointsAndSurfaceToolsFindNoSurfaceToWorkOn()
+    {
+      var output = HostSession.Run("New", "Polyline 0,0,0 1,0.01,0 2,0,0 3,0,0 3,2,0", "", "Polyline 0,0,1 1,1,1", "",
+        "ReducePolyline 0,1 0.1", "List",
+        "ClearDrawOrder 0,1", "ClearDrawOrder", "",
+        "MeshBox 0,0,0 2,2,0 1", "Silhouette 2", "",
+        "PlanarUnion 0,1", "", "PlanarDifference 2", "", "List");
+      // Within 0.1 of the line through its neighbours: 1,0.01,0 and 2,0,0 go.
+      Assert.Contains("0: PolylineCurve \"\" 0,0,0 to 3,2,0, 3 points\n1: PolylineCurve \"\" 0,0,1 to 1,1,1, 2 points\n", output);
+      Assert.Contains("ClearDrawOrder: Cancel", output);
+      // Silhouettes and planar booleans are kernel work: no curve is made, and no surface can be picked.
+      Assert.Contains("Select coplanar surfaces to union: 0,1\n2 object(s) not accepted.", output);
+      Assert.Contains("Creating silhouettes\n", output);
+      Assert.EndsWith("faces\n3 object(s).\nCommand: ", output);
     }
   }
 }

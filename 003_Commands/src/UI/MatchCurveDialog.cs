@@ -50,7 +50,7 @@ namespace Commands.UI
           // keeps all four.
           e.ShouldAdd = (int)e.Value != 0;
         };
-      continuityCtrl.SelectedValueBinding.BindDataContext<MatchCurveViewModel>(m => m.Continuous);
+      continuityCtrl.SelectedValueBinding.BindDataContext<MatchCurveViewModel>(m => m.Continuity);
       continuityCtrl.SelectedValueChanged += (sender, e)=>
       {
         // Merge is only enabled for curvature continuity, so it is re-evaluated on every
@@ -183,7 +183,7 @@ namespace Commands.UI
 
       // The merge checkbox is disabled, not cleared, so a checked merge keeps its value when
       // continuity drops below curvature.
-      m_merge_check.Enabled = NurbsCurve.NurbsCurveEndConditionType.Curvature == m.Continuous;
+      m_merge_check.Enabled = NurbsCurve.NurbsCurveEndConditionType.Curvature == m.Continuity;
     }
   }
 }

@@ -159,10 +159,12 @@ namespace Rhino.DocObjects.Tables
 
     public int Select(IEnumerable<ObjRef> objRefs, bool select) => Select(objRefs.Select(r => r.ObjectId), select);
 
+    /// <summary>Unselects every object and every selected part of one; answers how many objects were selected.</summary>
     public int UnselectAll()
     {
       var selected = m_objects.FindAll(o => o.IsSelected);
       selected.ForEach(o => o.Select(false));
+      m_objects.ForEach(o => o.SelectedSubObjects.Clear());
       return selected.Count;
     }
 

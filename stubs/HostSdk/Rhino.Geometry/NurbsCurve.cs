@@ -5,6 +5,15 @@ namespace Rhino.Geometry
   {
     NurbsCurve() { }
 
+    /// <summary>How an end of a curve is held when it is changed: none, its position, its tangent or its curvature too.</summary>
+    public enum NurbsCurveEndConditionType
+    {
+      None,
+      Position,
+      Tangency,
+      Curvature
+    }
+
     /// <summary>Making a NURBS curve is kernel work: null, as a failed call.</summary>
     public static NurbsCurve Create(bool periodic, int degree, System.Collections.Generic.IEnumerable<Point3d> points) => null;
 

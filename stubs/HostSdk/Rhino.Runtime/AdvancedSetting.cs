@@ -4,5 +4,6 @@ namespace Rhino.Runtime
   public enum AdvancedSetting
   {
     ExportPdfLayersAsOcgGroups,
+    EnableDraftAngleAnalysisModeAccents,
   }
 }

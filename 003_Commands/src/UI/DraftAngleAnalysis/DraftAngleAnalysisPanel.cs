@@ -14,7 +14,6 @@ using Rhino.Input.Custom;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using ApplicationSettings = Rhino.ApplicationSettings;
 using Rhino.DocObjects;
 using Rhino.Resources;
 
