@@ -7,8 +7,10 @@ namespace Rhino
     Millimeters = 2,
     Centimeters = 3,
     Meters = 4,
+    Kilometers = 5,
     Inches = 8,
     Feet = 9,
+    Miles = 10,
     PrinterPoints = 22,
   }
 }
