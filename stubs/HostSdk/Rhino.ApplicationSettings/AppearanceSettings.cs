@@ -9,5 +9,9 @@ namespace Rhino.ApplicationSettings
     public static System.Drawing.Color SelectedObjectColor { get; set; } = System.Drawing.Color.Yellow;
 
     public static System.Drawing.Color DefaultObjectColor { get; set; } = System.Drawing.Color.Black;
+
+    public static System.Drawing.Color FeedbackColor { get; set; } = System.Drawing.Color.Black;
+
+    public static System.Drawing.Color TrackingColor { get; set; } = System.Drawing.Color.White;
   }
 }

@@ -112,5 +112,15 @@ namespace Rhino.Geometry
 
     public double EndAngle => Angle;
 
+    /// <summary>Runs the arc the other way: the end becomes the start (its plane turns over).</summary>
+    public bool Reverse()
+    {
+      if (!IsValid)
+        return false;
+      double c = Math.Cos(Angle), s = Math.Sin(Angle);
+      Plane = new Plane(Plane.Origin, Plane.XAxis * c + Plane.YAxis * s, Plane.XAxis * s - Plane.YAxis * c);
+      return true;
+    }
+
   }
 }

@@ -8,5 +8,11 @@ namespace Rhino.Geometry
     public Point2d(double x, double y) { X = x; Y = y; }
 
     public Point2d(Point3d point) { X = point.X; Y = point.Y; }
+
+    public static Point2d Origin => new Point2d(0, 0);
+
+    public double DistanceTo(Point2d other) => System.Math.Sqrt((X - other.X) * (X - other.X) + (Y - other.Y) * (Y - other.Y));
+
+    public static Point2d operator *(Point2d point, double t) => new Point2d(point.X * t, point.Y * t);
   }
 }

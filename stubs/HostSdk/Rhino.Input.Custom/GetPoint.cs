@@ -48,9 +48,41 @@ namespace Rhino.Input.Custom
     /// <summary>Points go to the nearest point of the curve, where that is known (else they stay where typed).</summary>
     public bool Constrain(Curve curve, bool allowPickingPointOffObject)
     {
+      m_curve = curve;
       m_constraint = p => curve != null && curve.ClosestPoint(p, out var t) ? curve.PointAt(t) : p;
       return curve != null;
     }
+
+    Curve m_curve;
+
+    /// <summary>The curve the point is constrained to and the point's parameter on it; null when there is none.</summary>
+    public Curve PointOnCurve(out double t)
+    {
+      t = RhinoMath.UnsetValue;
+      return m_curve != null && m_point.IsValid && m_curve.ClosestPoint(m_point, out t) ? m_curve : null;
+    }
+
+    public void ClearConstraints()
+    {
+      m_curve = null;
+      m_constraint = p => p;
+      m_distance = RhinoMath.UnsetValue;
+    }
+
+    /// <summary>A point prompt keeps no default here (an empty answer is no point).</summary>
+    public void ClearDefault() { }
+
+    readonly System.Collections.Generic.List<Point3d> m_constructionPoints = new System.Collections.Generic.List<Point3d>();
+
+    /// <summary>Points object snaps would find (nothing snaps here: points are typed).</summary>
+    public void AddConstructionPoint(Point3d point) => m_constructionPoints.Add(point);
+
+    public void ClearConstructionPoints() => m_constructionPoints.Clear();
+
+    public Point3d[] GetConstructionPoints() => m_constructionPoints.ToArray();
+
+    /// <summary>The colour of the prompt's feedback (drawn by no view here).</summary>
+    public System.Drawing.Color DynamicDrawColor { get; set; } = ApplicationSettings.AppearanceSettings.FeedbackColor;
 
     /// <summary>Points go to that distance from the base point, in the direction typed.</summary>
     public void ConstrainDistanceFromBasePoint(double distance) => m_distance = distance;

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's status bar: its progress meter keeps its range and position (it draws nothing).
+// Stand-in for the host SDK's status bar: its progress meter and panes keep what they are given (it draws nothing).
 namespace Rhino.UI
 {
   public static class StatusBar
@@ -22,5 +22,12 @@ namespace Rhino.UI
     }
 
     public static void HideProgressMeter() => g_position = g_lower;
+
+    /// <summary>The distance and number panes keep the value shown last.</summary>
+    static double g_distance, g_number;
+
+    public static void SetDistancePane(double distance) => g_distance = distance;
+
+    public static void SetNumberPane(double number) => g_number = number;
   }
 }
