@@ -13,7 +13,8 @@ namespace Rhino.ApplicationSettings
     /// <summary>The colour new layers get.</summary>
     public static System.Drawing.Color DefaultLayerColor { get; set; } = System.Drawing.Color.Black;
 
-    /// <summary>The colour prompts draw their feedback in.</summary>
     public static System.Drawing.Color FeedbackColor { get; set; } = System.Drawing.Color.Black;
+
+    public static System.Drawing.Color TrackingColor { get; set; } = System.Drawing.Color.White;
   }
 }

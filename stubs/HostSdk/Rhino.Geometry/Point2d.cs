@@ -10,5 +10,9 @@ namespace Rhino.Geometry
     public static Point2d Origin => new Point2d(0, 0);
 
     public Point2d(Point3d point) { X = point.X; Y = point.Y; }
+
+    public double DistanceTo(Point2d other) => System.Math.Sqrt((X - other.X) * (X - other.X) + (Y - other.Y) * (Y - other.Y));
+
+    public static Point2d operator *(Point2d point, double t) => new Point2d(point.X * t, point.Y * t);
   }
 }

@@ -40,6 +40,26 @@ namespace Rhino.Input.Custom
       return line.IsValid;
     }
 
+    public void ClearConstraints()
+    {
+      m_constraint_curve = null;
+      m_constraint_plane = null;
+      m_constraint = p => p;
+      m_distance = RhinoMath.UnsetValue;
+    }
+
+    /// <summary>A point prompt keeps no default here (an empty answer is no point).</summary>
+    public void ClearDefault() { }
+
+    readonly System.Collections.Generic.List<Point3d> m_constructionPoints = new System.Collections.Generic.List<Point3d>();
+
+    /// <summary>Points object snaps would find (nothing snaps here: points are typed).</summary>
+    public void AddConstructionPoint(Point3d point) => m_constructionPoints.Add(point);
+
+    public void ClearConstructionPoints() => m_constructionPoints.Clear();
+
+    public Point3d[] GetConstructionPoints() => m_constructionPoints.ToArray();
+
 
     /// <summary>Points go to that distance from the base point, in the direction typed.</summary>
     public void ConstrainDistanceFromBasePoint(double distance) => m_distance = distance;

@@ -7,11 +7,13 @@ namespace Rhino
     Millimeters = 2,
     Centimeters = 3,
     Meters = 4,
+    Kilometers = 5,
     Inches = 8,
     Feet = 9,
     CustomUnits = 11,
     Decimeters = 14,
     Yards = 19,
+    Miles = 10,
     PrinterPoints = 22,
     PrinterPicas = 23,
   }
