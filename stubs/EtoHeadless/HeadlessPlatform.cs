@@ -39,6 +39,9 @@ namespace EtoHeadless
     /// <summary>Takes the user's clicks in a modal dialog while it is open (until the function says it closed); the host sets it.</summary>
     public static Action<Eto.Forms.Window, Func<bool>> ModalLoop;
 
+    /// <summary>Reads the file (or folder) name a file or folder dialog of that title is given; null or empty cancels it; the host sets it.</summary>
+    public static Func<string, string> AskFileName;
+
     /// <summary>Starts the Eto application on this platform, once.</summary>
     public static void Start()
     {
@@ -79,6 +82,16 @@ namespace EtoHeadless
           HeadlessPlatform.ModalLoop?.Invoke(dialog, () => m_closed.IsSet);
         m_closed.Set();
         return null;
+      }
+      // A file or folder dialog takes the name the user gives it (HeadlessPlatform.AskFileName): OK with a name, else Cancel.
+      if (name == "ShowDialog" && (this is Eto.Forms.FileDialog.IHandler || this is Eto.Forms.SelectFolderDialog.IHandler))
+      {
+        var title = m_values.TryGetValue("Title", out var dialogTitle) ? dialogTitle as string : null;
+        var picked = HeadlessPlatform.AskFileName?.Invoke(string.IsNullOrEmpty(title) ? (this is Eto.Forms.SelectFolderDialog.IHandler ? "Folder" : "File name") : title);
+        if (string.IsNullOrEmpty(picked))
+          return Eto.Forms.DialogResult.Cancel;
+        m_values[this is Eto.Forms.SelectFolderDialog.IHandler ? "Directory" : "FileName"] = picked;
+        return Eto.Forms.DialogResult.Ok;
       }
       if (name == "ShowDialog" && method.DeclaringType == typeof(Eto.Forms.MessageBox.IHandler))
         HeadlessPlatform.ShowMessage?.Invoke(m_values.TryGetValue("Caption", out var caption) ? caption as string : null, m_values.TryGetValue("Text", out var text) ? text as string : null);

@@ -42,6 +42,12 @@ namespace Host
       g_loaded = true;
       EtoHeadless.HeadlessPlatform.Start();
       EtoHeadless.HeadlessPlatform.ModalLoop = HostDialogs.ModalLoop;
+      // An Eto file or folder dialog reads its name on the command line (Cancel or an empty answer cancels it).
+      EtoHeadless.HeadlessPlatform.AskFileName = title =>
+      {
+        var answer = RhinoApp.ReadAnswer(title);
+        return answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) ? null : answer.Trim('"');
+      };
       EtoHeadless.HeadlessPlatform.ShowMessage = (caption, text) => RhinoApp.WriteLine(string.IsNullOrEmpty(caption) ? text : $"[{caption}] {text}");
       RhinoApp.Revision = typeof(HostApp).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "VersionControlRevision")?.Value ?? "";
       // The host's own panels.
