@@ -138,6 +138,8 @@ namespace Host
           return text.Binding?.GetValue(item);
         case CheckBoxCell check:
           return check.Binding?.GetValue(item) == true ? "[x]" : "[ ]";
+        case ImageTextCell imageText:
+          return imageText.TextBinding?.GetValue(item);
         default:
           return null;
       }

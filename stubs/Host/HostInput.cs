@@ -183,6 +183,10 @@ namespace Host
       }
       ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnCellDoubleClick(grid,
         new GridCellMouseEventArgs(column, index, grid.Columns.IndexOf(column), item, MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+      // The grid itself sees the double click and the button's release after it.
+      var gridCallback = (Control.ICallback)((Eto.ICallbackSource)grid).Callback;
+      gridCallback.OnMouseDoubleClick(grid, new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+      gridCallback.OnMouseUp(grid, new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
       return Result.Success;
     }
   }

@@ -1,6 +1,6 @@
 // The host's view commands, named views and render window. Zoom Extents fits the active view to the visible objects.
 // Layout adds a layout (a page view) of a name and page size and makes it the active view; Layouts opens the layouts
-// panel a plug-in registered.
+// panel a plug-in registered; Views lists the document's views and layouts, the active one marked.
 // NamedView saves the active view's projection under a name, or restores a
 // saved one into the active view. Render draws the active view (as the host draws it: wireframe, on white) at its size
 // into the render window, which SaveRenderWindowAs writes to an image file (its type from the extension) and
@@ -57,6 +57,18 @@ namespace Host
       }
       var page = doc.Views.AddPageView(name, width, height);
       RhinoApp.WriteLine($"Layout \"{page.PageName}\" ({width} x {height}) added.");
+      return Result.Success;
+    }
+  }
+
+  public class ViewsCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "Views";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      foreach (var view in doc.Views)
+        RhinoApp.WriteLine($"{view.Title}{(view is Rhino.Display.RhinoPageView ? " (layout)" : "")}{(view == doc.Views.ActiveView ? " (active)" : "")}");
       return Result.Success;
     }
   }
