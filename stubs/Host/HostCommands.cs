@@ -466,7 +466,9 @@ namespace Host
           ((Eto.Forms.TabControl.ICallback)((Eto.ICallbackSource)tabs).Callback).OnSelectedIndexChanged(tabs, EventArgs.Empty);
           return Result.Success;
         }
-        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text, text, StringComparison.OrdinalIgnoreCase));
+        // A button is found by its text, an image button (no text) by its tool tip.
+        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text, text, StringComparison.OrdinalIgnoreCase)
+          || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)

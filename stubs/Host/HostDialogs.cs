@@ -95,7 +95,8 @@ namespace Host
       switch (control)
       {
         case Button button:
-          return $"[{button.Text}]" + (button.Enabled ? "" : " (disabled)");
+          // An image button shows no text: its tool tip names it.
+          return $"[{(string.IsNullOrEmpty(button.Text) ? button.ToolTip : button.Text)}]" + (button.Enabled ? "" : " (disabled)");
         case LinkButton link:
           return string.IsNullOrEmpty(link.Text) ? null : $"<{link.Text}>";
         case CheckBox check:
