@@ -116,13 +116,35 @@ namespace Host
         case GridView grid:
           return string.Concat((grid.DataStore ?? Enumerable.Empty<object>()).Select((item, row) => "  " + string.Join(" | ", grid.Columns.Select(c => Cell(grid, c.DataCell, row, item)).Where(t => !string.IsNullOrEmpty(t))) + "\n"))
             + $"  {grid.DataStore?.Count() ?? 0} row(s)";
+        case TreeGridView tree:
+          // A tree grid's rows: its items, each expanded item's children indented beneath it.
+          var rows = TreeRows(tree).ToList();
+          return string.Concat(rows.Select((r, row) => "  " + new string(' ', 2 * r.Depth) + string.Join(" | ", tree.Columns.Select(c => Cell(tree, c.DataCell, row, r.Item)).Where(t => !string.IsNullOrEmpty(t))) + "\n"))
+            + $"  {rows.Count} row(s)";
         default:
           return null;
       }
     }
 
+    /// <summary>The rows a tree grid shows: its items in order, the children of the expanded ones after each.</summary>
+    internal static IEnumerable<(ITreeGridItem Item, int Depth)> TreeRows(TreeGridView tree)
+    {
+      IEnumerable<(ITreeGridItem, int)> Rows(ITreeGridStore<ITreeGridItem> store, int depth)
+      {
+        for (var i = 0; store != null && i < store.Count; i++)
+        {
+          var item = store[i];
+          yield return (item, depth);
+          if (item.Expanded && item is ITreeGridStore<ITreeGridItem> children)
+            foreach (var child in Rows(children, depth + 1))
+              yield return child;
+        }
+      }
+      return Rows(tree.DataStore, 0);
+    }
+
     /// <summary>What a grid's cell shows for an item: a custom cell's control bound to it, or the cell's bound text.</summary>
-    internal static string Cell(GridView grid, Cell cell, int row, object item)
+    internal static string Cell(Grid grid, Cell cell, int row, object item)
     {
       switch (cell)
       {

@@ -52,7 +52,7 @@ namespace Host
         case ListControl list:
           yield return list.ItemTextBinding?.GetValue(item) ?? item?.ToString();
           break;
-        case GridView grid:
+        case Grid grid:
           foreach (var column in grid.Columns)
             foreach (var text in (HostDialogs.Cell(grid, column.DataCell, index, item) ?? "").Split(new[] { " | " }, StringSplitOptions.None))
               yield return text;
@@ -60,13 +60,22 @@ namespace Host
       }
     }
 
+    /// <summary>Selects the tree grid's row (of the rows it shows) and tells the grid, as a platform does.</summary>
+    internal static void SelectTreeRow(TreeGridView tree, int index)
+    {
+      tree.SelectedRows = new[] { index };
+      tree.SelectedItem = HostDialogs.TreeRows(tree).ElementAt(index).Item;
+      ((Grid.ICallback)((Eto.ICallbackSource)tree).Callback).OnSelectionChanged(tree, EventArgs.Empty);
+    }
+
     /// <summary>The grid, list or drop-down shown that has an item showing the text, with the item's index.</summary>
     internal static (Control Control, int Index) FindItem(string text)
     {
       foreach (var (_, root) in HostDialogs.Visible())
-        foreach (var control in HostDialogs.Shown(root).Where(c => (c is ListControl || c is GridView) && c.Enabled))
+        foreach (var control in HostDialogs.Shown(root).Where(c => (c is ListControl || c is Grid) && c.Enabled))
         {
-          var items = ((control as ListControl)?.DataStore ?? (control as GridView)?.DataStore ?? Enumerable.Empty<object>()).ToList();
+          var items = control is TreeGridView tree ? HostDialogs.TreeRows(tree).Select(r => (object)r.Item).ToList()
+            : ((control as ListControl)?.DataStore ?? (control as GridView)?.DataStore ?? Enumerable.Empty<object>()).ToList();
           var index = Enumerable.Range(0, items.Count).Where(i => Texts(control, items[i], i).Any(t => string.Equals(t?.Trim(), text, StringComparison.OrdinalIgnoreCase)))
             .DefaultIfEmpty(-1).First();
           if (index >= 0)
@@ -139,6 +148,9 @@ namespace Host
           grid.SelectedRows = new[] { index };
           ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
           return Result.Success;
+        case TreeGridView tree:
+          HostInput.SelectTreeRow(tree, index);
+          return Result.Success;
       }
       RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a list.");
       return Result.Nothing;
@@ -154,7 +166,7 @@ namespace Host
       var text = (RhinoApp.ReadAnswer("Row") ?? "").Trim();
       var header = RhinoApp.Pending.Count > 0 ? RhinoApp.ReadAnswer("Column") : null;
       var (control, index) = HostInput.FindItem(text);
-      if (!(control is GridView grid))
+      if (!(control is Grid grid))
       {
         RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a grid.");
         return Result.Nothing;
@@ -165,9 +177,18 @@ namespace Host
         RhinoApp.WriteLine($"The grid has no \"{header}\" column.");
         return Result.Nothing;
       }
-      var item = grid.DataStore.ElementAt(index);
-      grid.SelectedRows = new[] { index };
-      ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
+      object item;
+      if (grid is TreeGridView tree)
+      {
+        item = HostDialogs.TreeRows(tree).ElementAt(index).Item;
+        HostInput.SelectTreeRow(tree, index);
+      }
+      else
+      {
+        item = ((GridView)grid).DataStore.ElementAt(index);
+        grid.SelectedRows = new[] { index };
+        ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
+      }
       // A custom cell shows a control of its own: the double click reaches that control (and what it shows).
       if (column.DataCell is CustomCell custom)
       {
