@@ -1,5 +1,6 @@
 // A user's typing and picking in the open modal dialog (else the open panels), as Press is a click: Type puts text in
-// the field after a label of that text (or with that placeholder; an empty field name: the first field shown), Select
+// the field after a label of that text (or with that placeholder; an empty field name: the first field shown; #n: the
+// n-th), Select
 // picks the item of a list, drop-down or combo box, or the grid row, that shows the text, and DoubleClick double-clicks
 // such a grid row (in its last column, or the column of the header named after the row's text). Each then tells the
 // control's callbacks, as a platform does, so bindings and handlers follow.
@@ -29,6 +30,9 @@ namespace Host
         var shown = HostDialogs.Shown(root).ToList();
         if (name.Length == 0)
           return shown.FirstOrDefault(c => IsField(c) && c.Enabled);
+        // "#2": the second field shown.
+        if (name.StartsWith("#") && int.TryParse(name.Substring(1), out var nth) && nth > 0)
+          return shown.Where(IsField).Skip(nth - 1).FirstOrDefault();
         for (var i = 0; i < shown.Count; i++)
         {
           if (shown[i] is TextBox box && string.Equals(FieldName(box.PlaceholderText), name, StringComparison.OrdinalIgnoreCase))

@@ -55,5 +55,42 @@ namespace Tests.Commands
       Assert.Contains("No page \"Nope\".", output);
       Assert.Contains("No object is selected: object properties pages show for the selected objects.", output);
     }
+
+    [Fact]
+    public void ThePanelsRunAMacroActivateALayoutAndSaveASelection()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0",
+        "MacroEditor", "Type \"\" \"Line 0,0,0 5,5,0\"", "Press Run", "Press Delete", "Look", "Press Run",
+        "Layout", "A", "", "", "Layout", "B", "", "", "Layouts", "DoubleClick A", "Views",
+        "NamedSelections", "Press \"Save Selection\"", "Invert", "Press \"Save Selection\"", "Type \"\" Pair", "Press OK", "Look",
+        "ClosePanel \"Macro Editor\"", "ClosePanel Layouts", "ClosePanel \"Named Selections\"", "List");
+      Assert.Contains("2: LineCurve \"\" 0,0,0 to 5,5,0\n", output);
+      // The text deleted, Run is disabled.
+      Assert.Contains("[Run] (disabled)\n[Delete] (disabled)\n", output);
+      Assert.Contains("\"Run\" is disabled.", output);
+      Assert.Contains("Top\nA (layout) (active)\nB (layout)\n", output);
+      Assert.Contains("No selected objects found", output);
+      Assert.Contains("[Save Selection]\n[Delete]\n  Pair | 3\n  1 row(s)\n", output);
+    }
+
+    [Fact]
+    public void ThePagesShowThePlugInsNoLicenceUserTextAndTheLocation()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Invert", "Point 5,5,5",
+        "Pages Licenses", "Look", "Press OK",
+        "Pages Plug-ins", "Look", "Press Cancel",
+        "Pages", "Attribute User Text", "Type #1 Part", "Type #2 P-7", "Press Add", "Look", "Press OK",
+        "Invert", "SelKey", "Part",
+        "Pages Location", "Type Latitude 47.5", "Press OK", "-Pages Location", "",
+        "Pages Location", "Type Latitude 12", "Press Cancel", "-Pages Location", "");
+      // The host's licence calls refuse here: no licence is listed as held.
+      Assert.Contains("[Options - Licenses]\n  0 row(s)\n", output);
+      Assert.Contains("  Commands | Yes | [x]\n", output);
+      Assert.Contains("  Part | P-7\n  1 row(s)\n", output);
+      // The two selected points got the key; the third did not.
+      Assert.Contains("Enter text key: Part\n2 objects added to selection.", output);
+      Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: Pages Location", output);
+      Assert.EndsWith("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: ", output);
+    }
   }
 }
