@@ -234,23 +234,6 @@ namespace Host
     }
   }
 
-  public class TextCommand : Command
-  {
-    public override string EnglishName => "Text";
-    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
-    {
-      if (!Point3d.TryParse(RhinoApp.ReadAnswer("Start point of text"), out var at))
-        return Result.Cancel;
-      if (!double.TryParse(RhinoApp.ReadAnswer("Text height"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var height) || height <= 0)
-        return Result.Cancel;
-      var text = RhinoApp.ReadAnswer("Text");
-      if (string.IsNullOrEmpty(text))
-        return Result.Cancel;
-      doc.Objects.Add(new TextEntity { PlainText = text, Plane = new Plane(at, Vector3d.XAxis, Vector3d.YAxis), TextHeight = height });
-      return Result.Success;
-    }
-  }
-
   public class CommandsCommand : Command
   {
     public override string EnglishName => "Commands";
