@@ -1,6 +1,6 @@
 // Stand-in for the host SDK's data-context binding helpers on Eto controls (declared in Eto.Forms, where the files find
-// them): a binding with the context's type named and the value type left to the properties, and one with default values
-// and no mode (two-way).
+// them): a binding with the context's type named and the value type left to the properties, one with default values
+// and no mode (two-way), and one that shows a context value converted (one way, to the control).
 using System;
 using System.Linq.Expressions;
 
@@ -15,5 +15,9 @@ namespace Eto.Forms
     public static DualBinding<TValue> BindDataContext<TWidget, TContext, TValue>(this TWidget control, Expression<Func<TWidget, TValue>> controlProperty,
       Expression<Func<TContext, TValue>> contextProperty, TValue defaultControlValue, TValue defaultContextValue) where TWidget : IBindable =>
       control.BindDataContext(controlProperty, contextProperty, DualBindingMode.TwoWay, defaultControlValue, defaultContextValue);
+
+    public static DualBinding<TValue> BindDataContext<TWidget, TContext, TSource, TValue>(this TWidget control, Expression<Func<TWidget, TValue>> controlProperty,
+      Expression<Func<TContext, TSource>> contextProperty, Func<TSource, TValue> convert) where TWidget : IBindable =>
+      control.BindDataContext(Binding.Property(controlProperty), Binding.Property(contextProperty).Convert(convert), DualBindingMode.OneWay);
   }
 }

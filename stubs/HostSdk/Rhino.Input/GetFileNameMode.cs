@@ -12,6 +12,7 @@ namespace Rhino.Input
     Save = 6,
     SaveSmall = 7,
     SaveTemplate = 8,
-    SaveImage = 9
+    SaveImage = 9,
+    Attach = 10
   }
 }

@@ -8,6 +8,14 @@ namespace Rhino.Resources
       /// <summary>The resource id of an icon named at run time: its name.</summary>
       public static string RuntimeResourceId(string name) => name;
 
+      public static class SystemDrawing
+      {
+        public static class Icons
+        {
+          public static System.Drawing.Icon TryGet(string resourceId) => null;
+        }
+      }
+
       public static class Eto
       {
         public static class Icons
@@ -17,6 +25,11 @@ namespace Rhino.Resources
           public static global::Eto.Drawing.Icon TryGet(string resourceId) => null;
 
           public static global::Eto.Drawing.Icon TryGet(string resourceId, global::Eto.Drawing.Size size) => null;
+        }
+
+        public static class Bitmaps
+        {
+          public static global::Eto.Drawing.Bitmap TryGet(string resourceId) => null;
         }
       }
     }

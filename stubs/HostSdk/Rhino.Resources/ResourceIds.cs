@@ -60,5 +60,19 @@ namespace Rhino.Resources
     public const string LicenseDiscovery_zooPng = "LicenseDiscovery_zooPng";
 
     public const string QuestionPng = "QuestionPng";
+
+    public const string BoxEditIco = "BoxEditIco";
+
+    public const string DraftAngleDarkPng = "DraftAngleDarkPng";
+
+    public const string DraftAnglePng = "DraftAnglePng";
+
+    public const string MeshRepairIco = "MeshRepairIco";
+
+    public const string MoveUVNIco = "MoveUVNIco";
+
+    public const string PointDeviationIco = "PointDeviationIco";
+
+    public const string TextFunctionPng = "TextFunctionPng";
   }
 }

@@ -238,6 +238,9 @@ namespace Rhino
 
     public double ModelAbsoluteTolerance { get; set; } = 0.01;
 
+    /// <summary>How many decimal places lengths are shown with.</summary>
+    public int DistanceDisplayPrecision { get; set; } = 3;
+
     public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
   }
 }
