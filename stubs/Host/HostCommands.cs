@@ -44,7 +44,8 @@ namespace Host
         : obj.Geometry is PolylineCurve polyline ? $"{polyline.PointAtStart} to {polyline.PointAtEnd}, {polyline.PointCount} points"
         : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"
         : obj.Geometry is Hatch hatch ? $"pattern \"{obj.Document?.HatchPatterns[hatch.PatternIndex]?.Name}\" {hatch.GetBoundingBox(true).Min} to {hatch.GetBoundingBox(true).Max}, {hatch.Get3dCurves(false).Length} hole(s)"
-        : obj.Geometry is TextEntity entity ? $"\"{entity.PlainText}\" at {entity.Plane.Origin}" : "";
+        : obj.Geometry is TextEntity entity ? $"\"{entity.PlainText}\" at {entity.Plane.Origin}"
+        : obj.Geometry is TextDot dot ? $"\"{dot.Text}\" at {dot.Point}, {dot.FontHeight} pixels high" : "";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
       if (obj.SelectedSubObjects.Count > 0)
         mode += $" (selected: {string.Join(", ", obj.SelectedSubObjects.Select(c => $"{c.ComponentIndexType} {c.Index}"))})";

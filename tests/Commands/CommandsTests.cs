@@ -87,5 +87,14 @@ namespace Tests.Commands
       // Only the instance placed through the dialogs took the attribute's value.
       Assert.Contains("Enter text value: P-1\n1 object added to selection.", output);
     }
+    [Fact]
+    public void DotsTakeTheirTextHeightAndSecondaryTextAtThePointPicked()
+    {
+      var output = HostSession.Run("New", "-Dot Height 20 Hello 1,2,3", "-Dot SecondaryText More DisplayText World 4,5,6",
+        "-Dot", "", "Dot", "Press OK", "7,7,7", "-Dot Cancel", "List");
+      Assert.Contains("0: TextDot \"\" \"Hello\" at 1,2,3, 20 pixels high\n1: TextDot \"\" \"World\" at 4,5,6, 14 pixels high\n"
+        + "2: TextDot \"\" \"\" at 7,7,7, 14 pixels high\n3 object(s).", output);
+      Assert.Contains("Text string ( Font Height SecondaryText ): Cancel\nDot: Cancel", output);
+    }
   }
 }

@@ -24,6 +24,8 @@ namespace Rhino.Display
     public void DrawLines(System.Collections.Generic.IEnumerable<Geometry.Line> lines, System.Drawing.Color color) { }
 
     public void DrawDot(Geometry.Point3d worldPosition, string text) { }
+
+    public void DrawDot(Geometry.TextDot dot, System.Drawing.Color fillColor, System.Drawing.Color textColor, System.Drawing.Color borderColor) { }
   
     // This host draws no viewports: the drawing calls draw nothing.
     public void DrawMeshFalseColors(Geometry.Mesh mesh) { }

@@ -6,5 +6,8 @@ namespace Rhino.Display
     public float PointRadius { get; set; } = 3;
 
     public PointStyle PointStyle { get; set; } = PointStyle.ControlPoint;
+
+    /// <summary>The colour objects are drawn with.</summary>
+    public System.Drawing.Color ObjectColor { get; set; } = System.Drawing.Color.Black;
   }
 }

@@ -49,6 +49,7 @@ namespace Rhino.DocObjects.Tables
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
       : geometry is Mesh mesh ? new MeshObject(mesh, attributes)
+      : geometry is TextDot dot ? new TextDotObject(dot, attributes)
       : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
@@ -212,6 +213,8 @@ namespace Rhino.DocObjects.Tables
     public bool Replace(ObjRef objref, Mesh mesh) => Replace(objref?.Object(), mesh);
 
     public bool Replace(ObjRef objref, PointCloud pointcloud) => Replace(objref?.Object(), pointcloud);
+
+    public bool Replace(ObjRef objref, TextDot dot) => Replace(objref?.Object(), dot);
 
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {

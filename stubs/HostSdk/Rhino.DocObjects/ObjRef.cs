@@ -42,6 +42,8 @@ namespace Rhino.DocObjects
 
     public PointCloud PointCloud() => Geometry() as PointCloud;
 
+    public TextDot TextDot() => Geometry() as TextDot;
+
     /// <summary>No brep edge is picked on this host's command line: null.</summary>
     public BrepEdge Edge() => null;
   }

@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's document object: its geometry, attributes and id, its document and its
 // hidden/locked state (kept in its attributes' mode).
 using System;
+using System.Linq;
 
 namespace Rhino.DocObjects
 {
@@ -28,6 +29,10 @@ namespace Rhino.DocObjects
     public RhinoDoc Document { get; internal set; }
 
     public uint RuntimeSerialNumber { get; } = g_next_runtime_serial_number++;
+
+    /// <summary>The object of an open document with that runtime serial number; null when none has it.</summary>
+    public static RhinoObject FromRuntimeSerialNumber(uint serialNumber) =>
+      RhinoDoc.OpenDocuments().SelectMany(d => d.Objects).FirstOrDefault(o => o.RuntimeSerialNumber == serialNumber);
 
     /// <summary>The runtime serial number the next object made will get.</summary>
     public static uint NextRuntimeSerialNumber => g_next_runtime_serial_number;

@@ -11,6 +11,14 @@ namespace Rhino.Geometry
 
     public Point3d Point { get; set; }
 
+    /// <summary>The text shown while the pointer is over the dot.</summary>
+    public string SecondaryText { get; set; }
+
+    /// <summary>The text's height in pixels.</summary>
+    public int FontHeight { get; set; } = 14;
+
+    public string FontFace { get; set; } = "Arial";
+
     public override bool Transform(Transform xform)
     {
       Point = xform * Point;

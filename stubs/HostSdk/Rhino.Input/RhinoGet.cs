@@ -48,10 +48,15 @@ namespace Rhino.Input
     }
 
     /// <summary>A whole number; an empty answer keeps the given one when acceptNothing.</summary>
-    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber)
+    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber) => GetInteger(prompt, acceptNothing, ref outputNumber, int.MinValue, int.MaxValue);
+
+    /// <summary>A whole number within the limits; an empty answer keeps the given one when acceptNothing.</summary>
+    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber, int lowerLimit, int upperLimit)
     {
       using (var gi = new GetInteger())
       {
+        gi.SetLowerLimit(lowerLimit, false);
+        gi.SetUpperLimit(upperLimit, false);
         gi.SetCommandPrompt(prompt);
         gi.AcceptNothing(acceptNothing);
         if (gi.Get() != GetResult.Number)

@@ -31,6 +31,9 @@ namespace Rhino.UI.Forms
 
     public bool ShowHelpButton { get; set; }
 
+    /// <summary>Whether the default button has the focus when the dialog shows (no focus here).</summary>
+    public bool FocusDefaultButtonOnLoad { get; set; }
+
     /// <summary>Whether the dialog keeps its position for the next time it opens.</summary>
     public bool SavePosition { get; set; }
   }
