@@ -16,6 +16,7 @@ namespace Tests.Commands
         "MeshPlane", "0,0,0", "4,0,0", "Cancel",
         "Cylinder", "0,0,0", "2", "5",
         "SubDBox", "0,0,0", "1,1,0", "1",
+        "SubDSphere Style=Uv 0,0,0 2", "SubDSphere 0,0,0 Cancel",
         "List");
       // Undo took back the second point.
       Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 2,0,0\n", output);
@@ -27,6 +28,8 @@ namespace Tests.Commands
       Assert.Contains("The corners make no rectangle.", output);
       Assert.Contains("Cylinder: Failure", output);
       Assert.Contains("SubDBox: Failure", output);
+      // The sphere's mesh is the kernel's: the command takes its centre and radius and adds nothing.
+      Assert.Contains("Radius of SubD sphere ( Style=Uv VerticalFaces=10 AroundFaces=10 ): Cancel\nSubDSphere: Cancel", output);
     }
 
     [Fact]

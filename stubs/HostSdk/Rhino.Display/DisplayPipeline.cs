@@ -42,6 +42,9 @@ namespace Rhino.Display
 
     public void DrawMeshWires(Geometry.Mesh mesh, System.Drawing.Color color) { }
 
+    /// <summary>The transform applied to what is drawn next (kept; nothing is drawn here).</summary>
+    public Geometry.Transform ModelTransform { get; set; } = Geometry.Transform.Identity;
+
     /// <summary>The attributes of the display mode drawing; the host's defaults here.</summary>
     public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
 

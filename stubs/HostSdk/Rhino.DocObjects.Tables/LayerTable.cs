@@ -23,6 +23,9 @@ namespace Rhino.DocObjects.Tables
 
     public Layer FindIndex(int index) => index >= 0 && index < m_layers.Count ? m_layers[index] : null;
 
+    /// <summary>The layer new objects go on: the first, "Default", here.</summary>
+    public Layer CurrentLayer => m_layers[0];
+
     public Layer FindId(Guid id) => m_layers.Find(l => l.Id == id);
 
     public IEnumerator<Layer> GetEnumerator() => m_layers.GetEnumerator();

@@ -771,5 +771,11 @@ namespace Rhino.Geometry
     public static Mesh CreateFromCone(Cone cone, int vertical, int around, bool solid, bool quadCaps) => null;
 
     public static Mesh CreateFromTorus(Torus torus, int vertical, int around) => null;
+
+    public static Mesh CreateFromSphere(Sphere sphere, int xCount, int yCount) => null;
+
+    public static Mesh CreateIcoSphere(Sphere sphere, int subdivisions) => null;
+
+    public static Mesh CreateQuadSphere(Sphere sphere, int subdivisions) => null;
   }
 }

@@ -21,6 +21,8 @@ namespace Rhino.Geometry
     }
 
     /// <summary>A plane through origin square to normal.</summary>
+    public Plane(Plane other) => this = other;
+
     public Plane(Point3d origin, Vector3d normal)
     {
       Origin = origin;

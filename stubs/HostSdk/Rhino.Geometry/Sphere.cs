@@ -10,6 +10,9 @@ namespace Rhino.Geometry
 
     public Sphere(Point3d center, double radius) { Center = center; Radius = radius; m_axes = Plane.WorldXY; }
 
+    /// <summary>The sphere about the plane's origin, its equator in the plane.</summary>
+    public Sphere(Plane equatorialPlane, double radius) { Center = equatorialPlane.Origin; Radius = radius; m_axes = equatorialPlane; }
+
     /// <summary>The plane through the centre that holds the equator (world XY axes unless set).</summary>
     public Plane EquitorialPlane
     {

@@ -1,9 +1,13 @@
 // Stand-in for the host SDK's 4x4 transformation matrix.
+using System.Linq;
 namespace Rhino.Geometry
 {
   public struct Transform
   {
     public double M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23, M30, M31, M32, M33;
+
+    /// <summary>Valid when every entry is a number.</summary>
+    public bool IsValid => new[] { M00, M01, M02, M03, M10, M11, M12, M13, M20, M21, M22, M23, M30, M31, M32, M33 }.All(RhinoMath.IsValidDouble);
 
     public static Transform Identity => new Transform { M00 = 1, M11 = 1, M22 = 1, M33 = 1 };
 

@@ -13,13 +13,13 @@ namespace Rhino.Input.Custom
 
     public void EnableDrawLineFromPoint(bool enable) { }
 
-    bool m_acceptUndo, m_acceptPoint = true;
+    bool m_acceptUndo;
 
     /// <summary>With undo accepted, the answer `Undo` gives GetResult.Undo.</summary>
     public void AcceptUndo(bool enable) => m_acceptUndo = enable;
 
-    /// <summary>Points are taken unless turned off (a prompt that wants a number only).</summary>
-    public void AcceptPoint(bool enable) => m_acceptPoint = enable;
+    /// <summary>A point prompt takes points whatever is set: the point is the answer it waits for.</summary>
+    public void AcceptPoint(bool enable) { }
 
     /// <summary>An empty answer ends the input (GetResult.Nothing).</summary>
     public void AcceptEnterWhenDone(bool enable) => AcceptNothing(enable);
@@ -115,7 +115,7 @@ namespace Rhino.Input.Custom
           return SetResult(GetResult.Undo);
         if (TakeNumber(answer))
           return SetResult(GetResult.Number);
-        if (Point3d.TryParse(answer, out m_point) && m_acceptPoint)
+        if (Point3d.TryParse(answer, out m_point))
         {
           m_point = m_constraint(m_point);
           if (m_distance != RhinoMath.UnsetValue && m_basePoint.IsValid && m_point != m_basePoint)
@@ -126,7 +126,7 @@ namespace Rhino.Input.Custom
           }
           return SetResult(GetResult.Point);
         }
-        RhinoApp.WriteLine(m_acceptPoint ? $"\"{answer}\" is no point; type x,y,z." : $"\"{answer}\" is no number.");
+        RhinoApp.WriteLine($"\"{answer}\" is no point; type x,y,z.");
       }
     }
 

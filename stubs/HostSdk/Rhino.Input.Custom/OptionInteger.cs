@@ -5,6 +5,8 @@ namespace Rhino.Input.Custom
   {
     public OptionInteger(int initialValue) : this(initialValue, int.MinValue, int.MaxValue) { }
 
+    public OptionInteger(int initialValue, bool setLowerLimit, int limit) : this(initialValue, setLowerLimit ? limit : int.MinValue, setLowerLimit ? int.MaxValue : limit) { }
+
     public OptionInteger(int initialValue, int lowerLimit, int upperLimit)
     {
       CurrentValue = initialValue;

@@ -28,6 +28,14 @@ namespace Rhino
     /// <summary>The stored value clamped to the limits, or the default.</summary>
     public int GetInteger(string key, int defaultValue, int lowerBound, int upperBound) => System.Math.Max(lowerBound, System.Math.Min(upperBound, GetInteger(key, defaultValue)));
 
+    /// <summary>The stored value kept on the side of the bound it names (at or above a lower one), or the default.</summary>
+    public int GetInteger(string key, int defaultValue, int bound, bool boundIsLower) =>
+      boundIsLower ? System.Math.Max(bound, GetInteger(key, defaultValue)) : System.Math.Min(bound, GetInteger(key, defaultValue));
+
+    public T GetEnumValue<T>(string key, T defaultValue) where T : struct => Get(key, defaultValue);
+
+    public void SetEnumValue<T>(string key, T value) where T : struct => m_values[key] = value;
+
     /// <summary>The application's own settings.</summary>
     public static PersistentSettings RhinoAppSettings { get; } = HostSettings();
 
