@@ -74,6 +74,8 @@ namespace EtoHeadless
         var control = typeof(Eto.Forms.Control);
         if (dialog != null && !(bool)control.GetProperty("IsLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog))
           control.GetMethod("TriggerLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { EventArgs.Empty });
+        if (dialog != null)
+          ((Eto.Forms.Control.ICallback)((ICallbackSource)dialog).Callback).OnShown(dialog, EventArgs.Empty);
         m_closed.Wait(TimeSpan.FromSeconds(2));
         if (!m_closed.IsSet && dialog != null)
           HeadlessPlatform.ModalLoop?.Invoke(dialog, () => m_closed.IsSet);

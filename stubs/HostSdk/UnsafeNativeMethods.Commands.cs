@@ -97,6 +97,9 @@ internal static partial class UnsafeNativeMethods
     }
   }
 
+  /// <summary>The host would forget its windows' positions at its next start; this host keeps none across starts.</summary>
+  internal static void CRhCommandsCallbacks_SetResetWindowPositions(bool reset) { }
+
   /// <summary>The host would open the downloaded file; this host is handed no protocol URLs, so nothing calls it.</summary>
   internal static void RHC_RhOpenFileFromProtocolHandler(string verb, string fileName) { }
 

@@ -54,6 +54,20 @@ namespace Rhino.Display
 
     public void DrawArc(Geometry.Arc arc, System.Drawing.Color color, int thickness) { }
 
+    public void DrawArc(Geometry.Arc arc, System.Drawing.Color color) { }
+
+    public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
+
+    public void DrawDottedLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color) { }
+
+    public void DrawCurve(Geometry.Curve curve, System.Drawing.Color color) { }
+
+    public void DrawCurvatureGraph(Geometry.Curve curve, System.Drawing.Color color) { }
+
+    public void DrawDirectionArrow(Geometry.Point3d location, Geometry.Vector3d direction, System.Drawing.Color color) { }
+
+    public void DrawActivePoint(Geometry.Point3d point) { }
+
     public void DrawPolygon(System.Collections.Generic.IEnumerable<Geometry.Point3d> polygon, System.Drawing.Color color, bool filled) { }
 
     public void Draw3dText(Text3d text, System.Drawing.Color color) { }

@@ -31,6 +31,14 @@ namespace Rhino.DocObjects
 
     public Curve Curve() => Geometry() as Curve;
 
+    /// <summary>The curve and the parameter of the point it was picked at (its start: points are typed, never picked on it here).</summary>
+    public Curve CurveParameter(out double parameter)
+    {
+      var curve = Curve();
+      parameter = curve?.Domain.Min ?? RhinoMath.UnsetValue;
+      return curve;
+    }
+
     public Surface Surface() => Geometry() as Surface;
 
     /// <summary>Picks are made on the command line; the view is the document's active one.</summary>

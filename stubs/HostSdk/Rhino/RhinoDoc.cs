@@ -223,6 +223,9 @@ namespace Rhino
     public static bool ReadFile(string path, FileIO.FileReadOptions options) =>
       RhinoApp.Execute?.Invoke($"{(options.BatchMode ? "-" : "")}{(options.ImportMode ? "Import" : "Open")} \"{path}\"") ?? false;
 
+    /// <summary>How the document's render meshes are made (kept; no meshes are made for display here).</summary>
+    public Geometry.MeshingParameterStyle MeshingParameterStyle { get; set; } = Geometry.MeshingParameterStyle.Fast;
+
     /// <summary>True while the document is being read (between the start and the end of its opening).</summary>
     public bool IsCreating { get; private set; }
 

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using Rhino;
 using Rhino.Commands;
+using Rhino.PlugIns;
 
 namespace Commands.Commands.TestCommands
 {
