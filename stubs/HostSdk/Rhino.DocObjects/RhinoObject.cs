@@ -84,6 +84,9 @@ namespace Rhino.DocObjects
       return 2;
     }
 
+    /// <summary>Writes what the object is (its kind, name and id) to the log.</summary>
+    public void Description(FileIO.TextLog textLog) => textLog?.Print($"{ObjectType} \"{Attributes.Name}\" {Id}");
+
     /// <summary>Objects are from this document (no linked or worksession files here).</summary>
     public bool IsReference => false;
 

@@ -79,6 +79,14 @@ namespace Rhino.Geometry.Collections
       return doomed.Count;
     }
 
+    /// <summary>Takes out each face on the same vertices as an earlier one; a mesh of those taken out (null for none).</summary>
+    public Mesh ExtractDuplicateFaces()
+    {
+      var seen = new HashSet<string>();
+      var doomed = Enumerable.Range(0, Count).Where(i => !seen.Add(string.Join(",", Corners(this[i]).Select(v => (Point3d)Owner.Vertices[v]).Select(p => p.ToString()).OrderBy(p => p)))).ToList();
+      return Owner.Extract(doomed);
+    }
+
     /// <summary>Removes the faces with fewer than three different corners (a quad with three becomes a triangle); the number removed.</summary>
     public int CullDegenerateFaces()
     {

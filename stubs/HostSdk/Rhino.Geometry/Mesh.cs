@@ -115,6 +115,29 @@ namespace Rhino.Geometry
       return pieces.ToArray();
     }
 
+    /// <summary>Moves the faces into a mesh of their own (null for none); they leave this one.</summary>
+    internal Mesh Extract(List<int> faces)
+    {
+      if (faces.Count == 0)
+        return null;
+      var extracted = DuplicateMesh();
+      extracted.Faces.DeleteFaces(Enumerable.Range(0, Faces.Count).Except(faces));
+      Faces.DeleteFaces(faces);
+      return extracted;
+    }
+
+    /// <summary>
+    /// Takes out the faces along sides of more than two faces (selective: all but the two first on each such side);
+    /// a mesh of those taken out, null for none.
+    /// </summary>
+    public Mesh ExtractNonManifoldEdges(bool selective)
+    {
+      var edges = TopologyEdges;
+      var faces = Enumerable.Range(0, edges.Count).Select(edges.GetConnectedFaces).Where(f => f.Length > 2)
+        .SelectMany(f => selective ? f.Skip(2) : f).Distinct().ToList();
+      return Extract(faces);
+    }
+
     /// <summary>Drops the vertices no face uses, with their normals and colours, and renumbers the faces.</summary>
     internal void Compact()
     {
@@ -255,6 +278,83 @@ namespace Rhino.Geometry
     {
       var c = Corners(f);
       return c.Select((v, i) => (v, c[(i + 1) % c.Length]));
+    }
+
+    /// <summary>
+    /// Counts the problems the parameters ask for: faces with under three corners apart, sides under a millionth of
+    /// the mesh's size, open sides (one face) and sides of more than two faces, faces on the corners of an earlier
+    /// one, pieces (when more than one), vertices no face uses, faces turned against the first of their piece
+    /// (the fewer of the two ways), and vertex normals of no or other than unit length. Self-intersection is the
+    /// kernel's (none found). True when any problem is found; a line for each goes to the log.
+    /// </summary>
+    public bool Check(FileIO.TextLog textLog, ref MeshCheckParameters parameters)
+    {
+      var topology = TopologyVertices;
+      var edges = TopologyEdges;
+      var size = GetBoundingBox(true).Diagonal.Length;
+      var corners = Enumerable.Range(0, Faces.Count).Select(f => Faces.GetTopologicalVertices(f, topology).Take(Faces[f].IsQuad ? 4 : 3).ToArray()).ToList();
+      int Count(bool check, System.Collections.Generic.IEnumerable<bool> found) => check ? found.Count(b => b) : 0;
+      parameters.DegenerateFaceCount = Count(parameters.CheckForDegenerateFaces, corners.Select(c => c.Distinct().Count() < 3 || FaceArea(Faces[corners.IndexOf(c)]) == 0));
+      parameters.ExtremelyShortEdgeCount = Count(parameters.CheckForExtremelyShortEdges, Enumerable.Range(0, edges.Count).Select(e => edges.EdgeLine(e).Length < 1e-6 * size));
+      parameters.NakedEdgeCount = Count(parameters.CheckForNakedEdges, Enumerable.Range(0, edges.Count).Select(e => edges.GetConnectedFaces(e).Length == 1));
+      parameters.NonManifoldEdgeCount = Count(parameters.CheckForNonManifoldEdges, Enumerable.Range(0, edges.Count).Select(e => edges.GetConnectedFaces(e).Length > 2));
+      var seen = new HashSet<string>();
+      parameters.DuplicateFaceCount = Count(parameters.CheckForDuplicateFaces, corners.Select(c => !seen.Add(string.Join(",", c.OrderBy(v => v)))));
+      var pieces = SplitDisjointPieces().Length;
+      parameters.DisjointMeshCount = parameters.CheckForDisjointMeshes && pieces > 1 ? pieces : 0;
+      var used = new bool[Vertices.Count];
+      foreach (var f in Faces)
+        used[f.A] = used[f.B] = used[f.C] = used[f.D] = true;
+      parameters.UnusedVertexCount = Count(parameters.CheckForUnusedVertices, used.Select(u => !u));
+      parameters.RandomFaceNormalCount = parameters.CheckForRandomFaceNormals ? TurnedFaces(corners) : 0;
+      parameters.ZeroLengthNormalCount = Count(parameters.CheckForBadNormals, Normals.Select(n => n.Length == 0));
+      parameters.NonUnitVectorNormalCount = Count(parameters.CheckForBadNormals, Normals.Select(n => n.Length != 0 && Math.Abs(n.Length - 1) > 1e-3));
+      parameters.VertexFaceNormalsDifferCount = 0;
+      parameters.SelfIntersectingPairsCount = 0;
+      parameters.InvalidNgonCount = 0;
+      var found = parameters.DegenerateFaceCount + parameters.ExtremelyShortEdgeCount + parameters.NakedEdgeCount + parameters.NonManifoldEdgeCount
+        + parameters.DuplicateFaceCount + parameters.DisjointMeshCount + parameters.UnusedVertexCount + parameters.RandomFaceNormalCount
+        + parameters.ZeroLengthNormalCount + parameters.NonUnitVectorNormalCount;
+      textLog?.Print(found > 0 ? $"Mesh has {found} problem(s).\n" : "Mesh has no problems.\n");
+      return found > 0 || Faces.Count == 0 || Vertices.Count == 0;
+    }
+
+    /// <summary>The faces of each piece that run a shared side the same way as a neighbour reached first: the fewer way.</summary>
+    int TurnedFaces(List<int[]> corners)
+    {
+      var sides = new Dictionary<(int, int), List<int>>();
+      for (int f = 0; f < corners.Count; f++)
+        for (int i = 0; i < corners[f].Length; i++)
+        {
+          int a = corners[f][i], b = corners[f][(i + 1) % corners[f].Length];
+          var key = a < b ? (a, b) : (b, a);
+          if (!sides.TryGetValue(key, out var list))
+            sides[key] = list = new List<int>();
+          list.Add(f);
+        }
+      bool SameWay(int f, int g, (int, int) side) => Array.IndexOf(corners[f], side.Item1) is int i && corners[f][(i + 1) % corners[f].Length] == side.Item2
+        == (Array.IndexOf(corners[g], side.Item1) is int j && corners[g][(j + 1) % corners[g].Length] == side.Item2);
+      var turned = new int[corners.Count];
+      var total = 0;
+      for (int start = 0; start < corners.Count; start++)
+      {
+        if (turned[start] != 0)
+          continue;
+        var piece = new List<int> { start };
+        turned[start] = 1;
+        for (int k = 0; k < piece.Count; k++)
+          foreach (var side in sides.Where(s => s.Value.Count == 2 && s.Value.Contains(piece[k])))
+          {
+            var other = side.Value[0] == piece[k] ? side.Value[1] : side.Value[0];
+            if (turned[other] != 0)
+              continue;
+            turned[other] = SameWay(piece[k], other, side.Key) ? -turned[piece[k]] : turned[piece[k]];
+            piece.Add(other);
+          }
+        var against = piece.Count(f => turned[f] < 0);
+        total += Math.Min(against, piece.Count - against);
+      }
+      return total;
     }
 
     /// <summary>Reducing the face count is the mesh kernel's work: false, as the host answers when it fails, the mesh left as it was.</summary>
