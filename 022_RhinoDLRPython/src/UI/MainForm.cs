@@ -18,6 +18,8 @@ using Rhino.UI.CodeEditor;
 using RhinoDLR_Python;
 using UI.ViewModels;
 using OpenFileDialog = Eto.Forms.OpenFileDialog;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
+using Fonts = Eto.Drawing.Fonts;
 using EditorConfig = Rhino.UI.CodeEditor.EditorConfig;
 
 namespace UI

@@ -218,7 +218,7 @@ namespace Toolbars
 
         e.Graphics.Clear(Parent.BackColor);
         if (mouseOverThisItem)
-          ButtonRenderer.DrawButton(e.Graphics, ClientRectangle, false, System.Windows.Forms.VisualStyles.PushButtonState.Hot);
+          System.Windows.Forms.ButtonRenderer.DrawButton(e.Graphics, ClientRectangle, false, System.Windows.Forms.VisualStyles.PushButtonState.Hot);
       }
     }
 

@@ -186,6 +186,18 @@ namespace Toolbars
     public const uint MF_BYCOMMAND = 0x0;
     public const uint MF_BYPOSITION = 0x400;
 
+    /// <summary>The menu flags by name.</summary>
+    public static class MF
+    {
+      public const uint BYPOSITION = MF_BYPOSITION;
+    }
+
+    /// <summary>Button control messages.</summary>
+    static class BCM
+    {
+      public const uint BCM_SETSHIELD = 0x160C;
+    }
+
     [DllImport("User32", SetLastError = true)]
     public extern static IntPtr LoadCursorFromFile(string fileName);
 

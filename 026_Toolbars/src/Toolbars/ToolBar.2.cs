@@ -54,6 +54,12 @@ namespace Toolbars
     System.Windows.Forms.VisualStyles.PushButtonState m_push_button_state = System.Windows.Forms.VisualStyles.PushButtonState.Normal;
 
     const ItemDisplayStyle DEFAULT_DISPLAY_STYLE = ItemDisplayStyle.Bitmap;
+
+    /// <summary>Link styles by their older names: a single button is an item with no linked toolbar.</summary>
+    internal static class eLinkStyle
+    {
+      internal const ToolbarItemLinkStyle SingleButton = ToolbarItemLinkStyle.Unlinked;
+    }
     #region constructors
     public ToolBarItem() : base()
     {
@@ -561,6 +567,11 @@ namespace Toolbars
           ItemModified(this, oldTB, tbToModify);
       }
       return rc;
+    }
+
+    public ToolBar this[int index]
+    {
+      get { return Item(index); }
     }
 
     public override String RuiTag

@@ -431,7 +431,7 @@ namespace Toolbars
         // changed.
         if (!value && null != EmbeddedToolBar)
         {
-          foreach (var tbi in EmbeddedToolBar)
+          foreach (ToolBarItem tbi in EmbeddedToolBar)
           {
             if (System.Windows.Forms.VisualStyles.PushButtonState.Normal != tbi.State)
             {

@@ -38,6 +38,14 @@ namespace Toolbars
       get { return 2 * RoundCornerRadius; }
     }
 
+    /// <summary>Tab shapes, by the display style (and so the height) they are drawn with.</summary>
+    internal enum TabStyle
+    {
+      HighNarrow = RuiSettings.ItemDisplayStyle.Bitmap,
+      WideShort = RuiSettings.ItemDisplayStyle.Text,
+      HighWide = RuiSettings.ItemDisplayStyle.BitmapAndText
+    }
+
     #region class ToolBarGroupControlItem
 
     /// <summary>
@@ -2065,7 +2073,7 @@ namespace Toolbars
     {
       try
       {
-        using (var rui_graphics = new Toolbars.Drawing.RuiGraphics(e.Graphics))
+        using (var rui_graphics = new RuiGraphics(e.Graphics))
         {
           var g = rui_graphics.Graphics;
 

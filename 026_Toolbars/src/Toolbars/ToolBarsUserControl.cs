@@ -453,7 +453,7 @@ namespace Toolbars
               Localization.LocalizeString("Save Rhino UI File", 229),
               MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
           if (DialogResult.Yes == res)
-            if (!rf.SaveFile(toolBarsSystemFile: true))
+            if (!rf.SaveFile(true))
             {
               res = DialogResult.Cancel;
               System.Windows.Forms.MessageBox.Show(this,
@@ -500,7 +500,7 @@ namespace Toolbars
                 Localization.LocalizeString("Save Rhino UI File", 233),
                 MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2);
             if (DialogResult.Yes == res)
-              if (!rf.SaveFile(toolBarsSystemFile: true))
+              if (!rf.SaveFile(true))
               {
                 res = DialogResult.Cancel;
                 System.Windows.Forms.MessageBox.Show(this,
@@ -543,7 +543,7 @@ namespace Toolbars
     {
       RuiFile rf = listBoxFiles.SelectedItem as RuiFile;
       if (null != rf)
-        rf.SaveFile(toolBarsSystemFile: true);
+        rf.SaveFile(true);
     }
 
     private void ToolStripMenuItemCFileSave_Click(object sender, EventArgs e)
@@ -563,7 +563,7 @@ namespace Toolbars
         return;
 
       // If saving fails, the list stays as it was.
-      if (!rf.SaveFile(rfname, toolBarsSystemFile: true))
+      if (!rf.SaveFile(rfname, true))
         return;
 
       // If the name is unchanged, the list entry stays. Otherwise it is removed and added again so
@@ -588,7 +588,7 @@ namespace Toolbars
       {
         RuiFile rf = RuiEnvironment.FileCollection.FileFrom(i);
         if (null != rf)
-          rf.SaveFile(toolBarsSystemFile: true);
+          rf.SaveFile(true);
       }
     }
 
@@ -698,8 +698,8 @@ namespace Toolbars
           // create a group holding the new toolbar
           var one = new List<ToolBar> { tb };
           ToolBarGroup g = rf.ToolBarGroups.ItemFrom(
-                rf.ToolBarGroups.NewToolBarGroup(isVisible: true, isFloating: false, includeToolBarList: one,
-                                        textString: string.Empty, useShowHide: false));
+                rf.ToolBarGroups.NewToolBarGroup(true, false, one,
+                                        string.Empty, false));
           if (null != g)
           {
             ToolBarGroupDockBar dockBar = g.DockBar;
@@ -844,7 +844,7 @@ namespace Toolbars
             rfImportSource = ConvertToolBarsToRuiFile.Convert(fileName, true, false, false);
           else if (!haveExistingRfiSource)
           {
-            rfImportSource = new RuiFile(isTempToolBarFileForRimOtherDocument: false);
+            rfImportSource = new RuiFile(false);
             rfImportSource.LoadFile(fileName, false, false);
           }
 
@@ -934,7 +934,7 @@ namespace Toolbars
           // insert all toolbars into a new file for export
           // Only export each toolbar once. Make a local list
           // and grab all the toolbars.
-          rfDest = new RuiFile(isTempToolBarFileForRimOtherDocument: false);
+          rfDest = new RuiFile(false);
           // Keyed by toolbar ID, so a toolbar shared by several selected groups is exported only
           // once.
           Dictionary<Guid, ToolBar> toolbars = new Dictionary<Guid, ToolBar>();
@@ -1020,7 +1020,7 @@ namespace Toolbars
 
               // Nothing is saved when no toolbar could be copied, so no file is written in that
               // case.
-              rfDest.SaveFile(dottbfilename, toolBarsSystemFile: true);
+              rfDest.SaveFile(dottbfilename, true);
             }
           }
         }

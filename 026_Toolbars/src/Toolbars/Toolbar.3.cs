@@ -13,6 +13,6 @@ namespace Toolbars
   /// <summary>
   /// Kinds of toolbar item.
   /// </summary>
-  internal enum ToolbarItemButtonType { Bitmap, Separator, Sticky, ComboBox };
+  internal enum ToolbarItemButtonType { Bitmap, Separator, Sticky, ComboBox, Button = Bitmap };
   internal enum TabLocationKey { Top = 0, Bottom = 1, Right = 2, Left = 3 }
 }

@@ -1,8 +1,41 @@
-// Stand-in for the host SDK's appearance settings: the host runs in English (United States, LCID 1033).
+// Stand-in for the host SDK's appearance settings: the host runs in English (United States, LCID 1033), with the
+// system's colours for its interface and the sidebar shown.
+using System.Drawing;
+
 namespace Rhino.ApplicationSettings
 {
   public static class AppearanceSettings
   {
     public static int LanguageIdentifier => 1033;
+
+    public static bool ShowSideBar { get; set; } = true;
+
+    public static Color ViewportBackgroundColor { get; set; } = Color.FromArgb(160, 160, 160);
+
+    /// <summary>The colour the interface paints a part with: the system colour for that use.</summary>
+    public static Color GetPaintColor(PaintColor whichColor)
+    {
+      switch (whichColor)
+      {
+        case PaintColor.HotStart:
+        case PaintColor.MouseOverControlStart:
+        case PaintColor.MouseOverControlEnd:
+          return SystemColors.ControlLight;
+        case PaintColor.MouseOverControlBorder:
+          return SystemColors.Highlight;
+        case PaintColor.PressedStart:
+        case PaintColor.PressedEnd:
+          return SystemColors.ControlDark;
+        case PaintColor.NormalBorder:
+        case PaintColor.PressedBorder:
+          return SystemColors.ControlDarkDark;
+        case PaintColor.ActiveViewportTitle:
+          return SystemColors.ActiveCaption;
+        case PaintColor.TextEnabled:
+          return SystemColors.ControlText;
+        default:
+          return SystemColors.Control;
+      }
+    }
   }
 }

@@ -11,6 +11,12 @@ namespace Rhino.ApplicationSettings
     /// <summary>The user's local data folder: HostData beside the host program.</summary>
     public static string LocalProfileDataFolder => Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "HostData");
 
+    /// <summary>The user's data folder (currentUser) or the machine's: both HostData beside the host program here.</summary>
+    public static string GetDataFolder(bool currentUser) => LocalProfileDataFolder;
+
+    /// <summary>The default toolbar file: UI/default.rui in the user's data folder.</summary>
+    public static string DefaultRuiFile => Path.Combine(GetDataFolder(true), "UI", "default.rui");
+
     public static string[] GetSearchPaths() => g_searchPaths.ToArray();
 
     public static int AddSearchPath(string folder, int index)

@@ -29,6 +29,9 @@ namespace Rhino.DocObjects
 
     public RhinoObject[] GetObjects() => Objects.ToArray();
 
+    /// <summary>A picture of the block drawn in a view: drawing views is the display pipeline's work, so none.</summary>
+    public System.Drawing.Bitmap CreatePreviewBitmap(Display.DefinedViewportProjection definedViewportProjection, System.Drawing.Size bitmapSize) => null;
+
     /// <summary>
     /// How deep the definition at <paramref name="otherIdefIndex"/> is nested in this one: 1 when one of
     /// this definition's objects is an instance of it, 2 one level further down, and so on; 0 when unused.

@@ -11,5 +11,8 @@ namespace Rhino.FileIO
     public File3dmNotes Notes { get; } = new File3dmNotes();
 
     public bool Write(string path, File3dmWriteOptions options) => false;
+
+    /// <summary>The preview image saved in a model file: reading the host's model format is the host's work, so none.</summary>
+    public static System.Drawing.Bitmap ReadPreviewImage(string path) => null;
   }
 }

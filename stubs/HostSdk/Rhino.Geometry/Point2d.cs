@@ -8,5 +8,11 @@ namespace Rhino.Geometry
     public Point2d(double x, double y) { X = x; Y = y; }
 
     public Point2d(Point3d point) { X = point.X; Y = point.Y; }
+
+    public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
+
+    public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
+
+    public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
   }
 }

@@ -19,6 +19,11 @@ namespace Rhino.Input.Custom
 
     public void AcceptNothing(bool enable) => m_acceptNothing = enable;
 
+    string m_default;
+
+    /// <summary>Shown in the prompt; an empty answer then accepts it (as "nothing", the caller keeps the default).</summary>
+    public void SetDefaultString(string defaultValue) => m_default = defaultValue;
+
     /// <summary>No command runs inside a prompt here.</summary>
     public void EnableTransparentCommands(bool enable) { }
 
@@ -71,11 +76,11 @@ namespace Rhino.Input.Custom
     {
       m_option = null;
       var shown = m_options.Count > 0 ? $" ( {string.Join(" ", m_options.Select(o => o.Shown))} )" : "";
-      answer = RhinoApp.ReadAnswer(m_prompt + shown);
+      answer = RhinoApp.ReadAnswer(m_prompt + (m_default == null ? "" : $" <{m_default}>") + shown);
       if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) || answer.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (answer.Length == 0)
-        return m_result = m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
+        return m_result = m_acceptNothing || m_default != null ? GetResult.Nothing : GetResult.Cancel;
       var text = answer;
       var eq = text.IndexOf('=');
       var name = eq < 0 ? text : text.Substring(0, eq).Trim();

@@ -26,6 +26,10 @@ namespace Rhino.Input
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
 
+    public static bool InGetPoint(RhinoDoc doc) => false;
+
+    public static bool InGetObject(RhinoDoc doc) => false;
+
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
     {

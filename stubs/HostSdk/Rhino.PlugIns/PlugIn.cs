@@ -21,6 +21,20 @@ namespace Rhino.PlugIns
       g_created.FirstOrDefault(p => string.Equals(p.Name, pluginName, StringComparison.OrdinalIgnoreCase) ||
         string.Equals(p.GetType().Name, pluginName + "PlugIn", StringComparison.OrdinalIgnoreCase))?.Id ?? Guid.Empty;
 
+    /// <summary>The plug-ins the host has (those it created), by id, with their names.</summary>
+    public static Dictionary<Guid, string> GetInstalledPlugIns() => g_created.GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.First().Name);
+
+    /// <summary>Whether the host has the plug-in, whether it loaded, and whether it is load protected (none is here).</summary>
+    public static bool PlugInExists(Guid id, out bool loaded, out bool loadProtected)
+    {
+      loaded = Loaded.Any(p => p.Id == id);
+      loadProtected = false;
+      return g_created.Any(p => p.Id == id);
+    }
+
+    /// <summary>The settings where the plug-in's windows keep their positions and sizes.</summary>
+    public PersistentSettings WindowPositionSettings { get; } = new PersistentSettings();
+
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 

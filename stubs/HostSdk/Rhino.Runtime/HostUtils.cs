@@ -20,6 +20,15 @@ namespace Rhino.Runtime
     /// <summary>Reports an exception on the command line.</summary>
     public static void ExceptionReport(System.Exception ex) => RhinoApp.WriteLine($"{ex.GetType().FullName}: {ex.Message}");
 
+    /// <summary>Reports an exception and where it was caught on the command line.</summary>
+    public static void ExceptionReport(string source, System.Exception ex) => RhinoApp.WriteLine($"{source}: {ex.GetType().FullName}: {ex.Message}");
+
+    /// <summary>The parts run inside the host program.</summary>
+    public static bool RunningInRhino => true;
+
+    /// <summary>Start-up timing marks go where debug strings go.</summary>
+    public static void RecordInitInstanceTime(string description) => DebugString(description);
+
     /// <summary>Debug strings go nowhere unless HOST_TRACE is set.</summary>
     public static void DebugString(string msg)
     {

@@ -17,6 +17,18 @@ namespace Rhino.UI
       { ShowMessageButton.RetryCancel, new[] { "Retry", "Cancel" } },
     };
 
+    /// <summary>The colour dialog: reads a colour typed as r,g,b (0 to 255); false when the answer is empty, Cancel or no colour.</summary>
+    public static bool ShowColorDialog(object parent, ref Display.Color4f color, bool allowAlpha)
+    {
+      var current = color.AsSystemColor();
+      var answer = RhinoApp.ReadAnswer($"Color <{current.R},{current.G},{current.B}>");
+      var parts = (answer ?? "").Split(',');
+      if (parts.Length != 3 || !parts.All(p => byte.TryParse(p.Trim(), out _)))
+        return false;
+      color = new Display.Color4f(System.Drawing.Color.FromArgb(current.A, byte.Parse(parts[0].Trim()), byte.Parse(parts[1].Trim()), byte.Parse(parts[2].Trim())));
+      return true;
+    }
+
     /// <summary>A text dialog: prints its title and text.</summary>
     public static void ShowTextDialog(string message, string title)
     {

@@ -12,6 +12,7 @@ namespace Rhino.UI
     public string InitialDirectory { get; set; }
     public bool MultiSelect { get; set; }
     public string FileName { get; set; }
+    public string DefaultExt { get; set; }
     public string[] FileNames { get; private set; } = new string[0];
 
     public bool ShowOpenDialog()

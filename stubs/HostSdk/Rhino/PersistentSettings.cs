@@ -1,5 +1,6 @@
 // Stand-in for the host SDK's persistent settings: kept in memory for the session.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino
 {
@@ -48,5 +49,61 @@ namespace Rhino
 
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
+
+    public PersistentSettings AddChild(string key) => Child(key);
+
+    public bool TryGetChild(string key, out PersistentSettings value) => TryGet(key, out value);
+
+    public void DeleteChild(string key)
+    {
+      if (m_values.TryGetValue(key, out var v) && v is PersistentSettings)
+        m_values.Remove(key);
+    }
+
+    /// <summary>The keys of the child settings.</summary>
+    public ICollection<string> ChildKeys => m_values.Where(pair => pair.Value is PersistentSettings).Select(pair => pair.Key).ToList();
+
+    /// <summary>The keys of the values (not of the child settings).</summary>
+    public ICollection<string> Keys => m_values.Where(pair => !(pair.Value is PersistentSettings)).Select(pair => pair.Key).ToList();
+
+    /// <summary>Whether the host's settings editor leaves these settings out; this host has no settings editor.</summary>
+    public bool HiddenFromUserInterface { get; set; }
+
+    /// <summary>Marks one setting for the host's settings editor to leave out; this host has no settings editor.</summary>
+    public void HideSettingFromUserInterface(string key) { }
+
+    /// <summary>The plug-in's default for a key: no defaults are given to this host, so none.</summary>
+    public bool TryGetDefault(string key, out int value) { value = 0; return false; }
+
+    public bool TryGetDefault(string key, out bool value) { value = false; return false; }
+
+    public bool TryGetDefault(string key, out string value) { value = null; return false; }
+
+    /// <summary>The stored value kept at or above the bound (lowerBound) or at or below it, or the default.</summary>
+    public int GetInteger(string key, int defaultValue, int bound, bool boundIsLower) => boundIsLower ? System.Math.Max(bound, GetInteger(key, defaultValue)) : System.Math.Min(bound, GetInteger(key, defaultValue));
+
+    public T GetEnumValue<T>(string key, T defaultValue) where T : struct, System.Enum => Get(key, defaultValue);
+
+    public void SetEnumValue<T>(string key, T value) where T : struct, System.Enum => m_values[key] = value;
+
+    public string[] GetStringList(string key, string[] defaultValue) => Get(key, defaultValue);
+
+    public bool TryGetStringList(string key, out string[] value) => TryGet(key, out value);
+
+    public void SetStringList(string key, string[] value) => m_values[key] = value;
+
+    public bool TryGetGuid(string key, out System.Guid value) => TryGet(key, out value);
+
+    public void SetGuid(string key, System.Guid value) => m_values[key] = value;
+
+    public System.Drawing.Point GetPoint(string key, System.Drawing.Point defaultValue) => Get(key, defaultValue);
+
+    public void SetPoint(string key, System.Drawing.Point value) => m_values[key] = value;
+
+    public System.Drawing.Size GetSize(string key, System.Drawing.Size defaultValue) => Get(key, defaultValue);
+
+    public bool TryGetColor(string key, out System.Drawing.Color value) => TryGet(key, out value);
+
+    public void SetColor(string key, System.Drawing.Color value) => m_values[key] = value;
   }
 }

@@ -73,6 +73,23 @@ namespace Rhino
     /// <summary>There is no message queue to pump here.</summary>
     public static void Wait() { }
 
+    /// <summary>The installed product's id: this host is no installed product, so none.</summary>
+    public static Guid CurrentRhinoId => Guid.Empty;
+
+    /// <summary>The host runs on one thread: its own.</summary>
+    public static bool InvokeRequired => false;
+
+    public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
+
+    /// <summary>False: a user types this host's command lines.</summary>
+    public static bool IsRunningAutomated => false;
+
+    /// <summary>Raised for the keys a user presses in the host's windows; this host has none, so it is never raised.</summary>
+    public static event KeyboardHookEvent KeyboardEvent;
+
+    /// <summary>A menu item's macro runs as a script.</summary>
+    public static bool RunMenuScript(string script) => RunScript(script, true);
+
     public static bool RunScript(string script, bool echo)
     {
       if (Execute == null)

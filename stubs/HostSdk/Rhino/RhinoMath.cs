@@ -11,6 +11,8 @@ namespace Rhino
 
     public const double SqrtEpsilon = 1.490116119384765625e-8;
 
+    public static int Clamp(int value, int bound1, int bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
+
     public static double ToRadians(double degrees) => degrees * System.Math.PI / 180;
 
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);

@@ -4,5 +4,8 @@ namespace RhinoWindows.Forms
   public static class Dpi
   {
     public static int DpiScale() => 100;
+
+    /// <summary>A length in pixels at the screen's scale.</summary>
+    public static int ScaleInt(int value) => value * DpiScale() / 100;
   }
 }

@@ -74,7 +74,7 @@ namespace Toolbars.Commands
                 }
               }
               sToolbarFolder += Path.DirectorySeparatorChar;
-              Size imgBmpSize = RhinoWindows.Controls.BitmapCollections.BitmapSize(Rhino.UI.Controls.RuiSettings.ToolBar);
+              Size imgBmpSize = BitmapCollections.BitmapSize(Rhino.UI.Controls.RuiSettings.ToolBar);
               using (Bitmap bmp = new Bitmap(imgBmpSize.Width + m_paddingL + m_paddingR,
                                              imgBmpSize.Height + m_paddingT + m_paddingB,
                                               System.Drawing.Imaging.PixelFormat.Format32bppArgb))

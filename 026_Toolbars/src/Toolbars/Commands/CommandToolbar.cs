@@ -6,7 +6,6 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using TelteRa.Windows.Rhino;
 
 using RhinoWindows.Controls;
 

@@ -4,6 +4,7 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.UI;
 using System.Windows.Forms;
+using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
 using Rhino.UI.Controls;
 using RhinoWindows.Controls;
 using System.Collections.Generic;

@@ -908,7 +908,7 @@ namespace Toolbars.MenuEditor
 
         foreach (Menu m in listMenus)
         {
-          Guid possibleMenuID = RuiFile.Menus.AddItem(m);
+          int possibleMenuID = RuiFile.Menus.AddItem(m);
           Menu addedMenu = RuiFile.Menus.ItemFrom(possibleMenuID);
           if (null != addedMenu)
             addedMenu.CreateMenu();

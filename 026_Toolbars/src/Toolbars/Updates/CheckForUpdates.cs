@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using Rhino;
 using Rhino.Runtime;
 using Rhino.UI;
+using ApplicationSettings = Rhino.ApplicationSettings;
 
 namespace Toolbars.Updates
 {

@@ -132,7 +132,7 @@ namespace Rhino.UI.Controls
     #endregion
     #region TAB
 
-    internal enum ItemDisplayStyle { Bitmap, Text, BitmapAndText }
+    internal enum ItemDisplayStyle { Bitmap, Text, BitmapAndText, None = -1 }
 
     /// <summary>
     /// Returns false and leaves outStyle unchanged when the node is null, the attribute is missing

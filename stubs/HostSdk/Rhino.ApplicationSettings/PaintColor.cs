@@ -1,0 +1,19 @@
+// Stand-in for the host SDK's interface paint colours, by use.
+namespace Rhino.ApplicationSettings
+{
+  public enum PaintColor
+  {
+    NormalStart,
+    NormalEnd,
+    NormalBorder,
+    HotStart,
+    PressedStart,
+    PressedEnd,
+    PressedBorder,
+    MouseOverControlStart,
+    MouseOverControlEnd,
+    MouseOverControlBorder,
+    ActiveViewportTitle,
+    TextEnabled
+  }
+}
