@@ -49,6 +49,8 @@ namespace Host
       }
       foreach (var assembly in parts)
         LoadPart(assembly);
+      WindowsForms.Start();
+      NativeToolBars.Start();
     }
 
     static void LoadPart(Assembly assembly)
@@ -129,7 +131,7 @@ namespace Host
 
     /// <summary>
     /// Runs one command line: its first word names the command (a leading '-' runs it scripted, a leading
-    /// '_' is ignored); the other words answer the command's first prompts.
+    /// '_' is ignored); the other words answer the command's first prompts (a leading '_' ignored too).
     /// </summary>
     public static bool Execute(string line)
     {
@@ -148,8 +150,9 @@ namespace Host
         return false;
       }
       RhinoApp.Pending.Clear();
+      // A macro's "_" before a word asks for the English name, which every name here is.
       foreach (var word in words.Skip(1))
-        RhinoApp.Pending.Enqueue(word);
+        RhinoApp.Pending.Enqueue(word.StartsWith("_") && word.Length > 1 ? word.Substring(1) : word);
       Result rc;
       try
       {

@@ -381,6 +381,9 @@ namespace Host
         ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick(button, EventArgs.Empty);
         return Result.Success;
       }
+      var clicked = WindowsForms.Press(text);
+      if (clicked != null)
+        return clicked.Value;
       RhinoApp.WriteLine($"No open panel has a \"{text}\" button.");
       return Result.Failure;
     }

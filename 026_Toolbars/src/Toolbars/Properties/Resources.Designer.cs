@@ -25,7 +25,7 @@ namespace Toolbars.Properties {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Toolbars.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new PlaceholderResourceManager();
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,0 +1,208 @@
+// The host's side of the parts' Windows Forms windows: a modal dialog a part shows takes the next command lines while
+// it is open (as a user works in it; the end of input closes it), and a user's clicks and typing reach the windows that
+// show: the top modal dialog while one is open, else the open forms, pop-ups and dock bars. A control is found by its
+// text or its name.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Rhino;
+using Rhino.Commands;
+
+namespace Host
+{
+  static class WindowsForms
+  {
+    static readonly HashSet<Form> g_answering = new HashSet<Form>();
+
+    internal static void Start() => Application.Idle += OnIdle;
+
+    static Form TopModal => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !f.IsDisposed);
+
+    static string Title(Control control) => !string.IsNullOrEmpty(control.Text) ? control.Text : !string.IsNullOrEmpty(control.Name) ? control.Name : control.GetType().Name;
+
+    /// <summary>While a modal dialog shows, its command lines are read here, until it closes.</summary>
+    static void OnIdle(object sender, EventArgs e)
+    {
+      var form = TopModal;
+      if (form == null || !g_answering.Add(form))
+        return;
+      try
+      {
+        // A message box draws its text: it is printed as the host prints its own messages.
+        var message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
+        RhinoApp.WriteLine(message == null ? $"Dialog \"{Title(form)}\"" : $"[{form.Text}] {message}");
+        while (form.Visible && !form.IsDisposed && form.DialogResult == DialogResult.None)
+        {
+          RhinoApp.Write($"{Title(form)}: ");
+          var line = RhinoApp.In.ReadLine();
+          if (line == null)
+          {
+            RhinoApp.WriteLine("");
+            form.Close();
+            break;
+          }
+          RhinoApp.WriteLine(line);
+          HostApp.Execute(line);
+        }
+      }
+      finally
+      {
+        g_answering.Remove(form);
+      }
+    }
+
+    /// <summary>The windows a user can work in now.</summary>
+    static IEnumerable<Control> Windows()
+    {
+      var modal = TopModal;
+      if (modal != null)
+        return new[] { modal };
+      return Application.OpenForms.Cast<Form>().Where(f => f.Visible).Cast<Control>()
+        .Concat(MIROZO.WinForms.PopupUserControl.Open.Select(p => p.Content))
+        .Concat(RhinoWindows.Controls.DockBar.Showing.Select(b => b.Content).Where(c => c != null));
+    }
+
+    static IEnumerable<Control> Descendants(Control control) => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+    static IEnumerable<ToolStripItem> Items(ToolStripItemCollection items) =>
+      items.Cast<ToolStripItem>().SelectMany(i => new[] { i }.Concat(i is ToolStripDropDownItem d ? Items(d.DropDownItems) : Enumerable.Empty<ToolStripItem>()));
+
+    static bool Named(string text, string name, string wanted) =>
+      string.Equals((text ?? "").Replace("&", ""), wanted, StringComparison.OrdinalIgnoreCase) || string.Equals(name, wanted, StringComparison.OrdinalIgnoreCase);
+
+    static Control FindControl(string wanted) =>
+      Windows().SelectMany(w => new[] { w }.Concat(Descendants(w))).FirstOrDefault(c => Named(c.Text, c.Name, wanted));
+
+    static ToolStripItem FindItem(string wanted) =>
+      Windows().SelectMany(w => new[] { w }.Concat(Descendants(w)))
+        .SelectMany(c => (c is ToolStrip strip ? Items(strip.Items) : Enumerable.Empty<ToolStripItem>()).Concat(c.ContextMenuStrip != null ? Items(c.ContextMenuStrip.Items) : Enumerable.Empty<ToolStripItem>()))
+        .FirstOrDefault(i => Named(i.Text, i.Name, wanted));
+
+    static void Invoke(Control control, string method, EventArgs e) =>
+      typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() == typeof(EventArgs) ? typeof(EventArgs) : typeof(MouseEventArgs) }, null).Invoke(control, new object[] { e });
+
+    /// <summary>A click on a button, box or menu item of a window; null when no window has it.</summary>
+    internal static Result? Press(string text)
+    {
+      var control = FindControl(text);
+      if (control != null)
+      {
+        if (!control.Enabled)
+        {
+          RhinoApp.WriteLine($"\"{text}\" is disabled.");
+          return Result.Nothing;
+        }
+        // What a click does: the control's click handling (a button sets its dialog result, a box toggles).
+        Invoke(control, "OnClick", EventArgs.Empty);
+        return Result.Success;
+      }
+      var item = FindItem(text);
+      if (item == null)
+        return null;
+      if (!item.Enabled)
+      {
+        RhinoApp.WriteLine($"\"{text}\" is disabled.");
+        return Result.Nothing;
+      }
+      item.PerformClick();
+      return Result.Success;
+    }
+
+    static Control Ask(string prompt)
+    {
+      var wanted = RhinoApp.ReadAnswer(prompt) ?? "";
+      var control = FindControl(wanted);
+      if (control == null)
+        RhinoApp.WriteLine($"No open window has a \"{wanted}\" control.");
+      return control;
+    }
+
+    /// <summary>Typing into a text box, combo box or number box (the text replaces what was there).</summary>
+    internal static Result Type()
+    {
+      var control = Ask("Control");
+      if (control == null)
+        return Result.Failure;
+      var text = RhinoApp.ReadAnswer("Text") ?? "";
+      if (control is NumericUpDown number)
+        number.Value = decimal.Parse(text, CultureInfo.InvariantCulture);
+      else
+        control.Text = text;
+      return Result.Success;
+    }
+
+    /// <summary>Picking an item of a list, combo box, list view or tree by its text.</summary>
+    internal static Result Select()
+    {
+      var control = Ask("Control");
+      if (control == null)
+        return Result.Failure;
+      var text = RhinoApp.ReadAnswer("Item") ?? "";
+      switch (control)
+      {
+        case ListBox list when Index(list.Items.Count, i => list.GetItemText(list.Items[i]), text) is int i:
+          list.SelectedIndex = i;
+          return Result.Success;
+        case ComboBox combo when Index(combo.Items.Count, i => combo.GetItemText(combo.Items[i]), text) is int i:
+          combo.SelectedIndex = i;
+          return Result.Success;
+        case ListView view when view.Items.Cast<ListViewItem>().FirstOrDefault(item => Named(item.Text, item.Name, text)) is ListViewItem item:
+          view.SelectedItems.Clear();
+          item.Selected = item.Focused = true;
+          return Result.Success;
+        case TreeView tree when Nodes(tree.Nodes).FirstOrDefault(node => Named(node.Text, node.Name, text)) is TreeNode node:
+          tree.SelectedNode = node;
+          return Result.Success;
+      }
+      RhinoApp.WriteLine($"\"{Title(control)}\" has no item \"{text}\".");
+      return Result.Failure;
+    }
+
+    static int? Index(int count, Func<int, string> text, string wanted) =>
+      Enumerable.Range(0, count).Select(i => (int?)i).FirstOrDefault(i => string.Equals(text(i.Value), wanted, StringComparison.OrdinalIgnoreCase));
+
+    static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
+
+    /// <summary>A mouse click at a point of a control (in its own coordinates), with the left or right button.</summary>
+    internal static Result Click()
+    {
+      var control = Ask("Control");
+      if (control == null)
+        return Result.Failure;
+      var words = (RhinoApp.ReadAnswer("Point (x,y)") ?? "").Split(',');
+      if (words.Length != 2 || !int.TryParse(words[0], out var x) || !int.TryParse(words[1], out var y))
+        return Result.Cancel;
+      var button = "Right".Equals(RhinoApp.ReadAnswer("Button <Left> ( Left Right )"), StringComparison.OrdinalIgnoreCase) ? MouseButtons.Right : MouseButtons.Left;
+      Cursor.Position = control.PointToScreen(new System.Drawing.Point(x, y));
+      Invoke(control, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
+      Invoke(control, "OnMouseDown", new MouseEventArgs(button, 1, x, y, 0));
+      Invoke(control, "OnMouseUp", new MouseEventArgs(button, 1, x, y, 0));
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Typing into a control of an open window.</summary>
+  public class TypeCommand : Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Type";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode) => WindowsForms.Type();
+  }
+
+  /// <summary>Picking an item of a list in an open window.</summary>
+  public class SelectCommand : Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Select";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode) => WindowsForms.Select();
+  }
+
+  /// <summary>A mouse click in a control of an open window.</summary>
+  public class ClickCommand : Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Click";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode) => WindowsForms.Click();
+  }
+}
