@@ -1,7 +1,7 @@
 // The host's side of the parts' Windows Forms windows: a modal dialog a part shows takes the next command lines while
 // it is open (as a user works in it; the end of input closes it), and a user's clicks and typing reach the windows that
 // show: the top modal dialog while one is open, else the open forms, pop-ups and dock bars. A control is found by its
-// text or its name.
+// text, its name or its kind (class name).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -18,7 +18,13 @@ namespace Host
   {
     static readonly HashSet<Form> g_answering = new HashSet<Form>();
 
-    internal static void Start() => Application.Idle += OnIdle;
+    internal static void Start()
+    {
+      Application.Idle += OnIdle;
+      // An error in a window's event (a paint, a click) is reported as the host reports a command's error; the
+      // window stays open.
+      Application.ThreadException += (sender, e) => Rhino.Runtime.HostUtils.ExceptionReport(e.Exception);
+    }
 
     static Form TopModal => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !f.IsDisposed);
 
@@ -55,8 +61,20 @@ namespace Host
       }
     }
 
+    /// <summary>Prints a control, its menu items and its children.</summary>
+    internal static void List(Control control, int depth)
+    {
+      var indent = new string(' ', 2 * depth);
+      RhinoApp.WriteLine($"{indent}{control.GetType().Name} {control.Name} \"{control.Text}\"{(control.Enabled ? "" : " (disabled)")}");
+      if (control is ToolStrip strip)
+        foreach (var item in Items(strip.Items))
+          RhinoApp.WriteLine($"{indent}  {item.GetType().Name} {item.Name} \"{item.Text}\"");
+      foreach (Control child in control.Controls)
+        List(child, depth + 1);
+    }
+
     /// <summary>The windows a user can work in now.</summary>
-    static IEnumerable<Control> Windows()
+    internal static IEnumerable<Control> Windows()
     {
       var modal = TopModal;
       if (modal != null)
@@ -75,7 +93,7 @@ namespace Host
       string.Equals((text ?? "").Replace("&", ""), wanted, StringComparison.OrdinalIgnoreCase) || string.Equals(name, wanted, StringComparison.OrdinalIgnoreCase);
 
     static Control FindControl(string wanted) =>
-      Windows().SelectMany(w => new[] { w }.Concat(Descendants(w))).FirstOrDefault(c => Named(c.Text, c.Name, wanted));
+      Windows().SelectMany(w => new[] { w }.Concat(Descendants(w))).FirstOrDefault(c => Named(c.Text, c.Name, wanted) || c.GetType().Name.Equals(wanted, StringComparison.OrdinalIgnoreCase));
 
     static ToolStripItem FindItem(string wanted) =>
       Windows().SelectMany(w => new[] { w }.Concat(Descendants(w)))
@@ -181,6 +199,18 @@ namespace Host
       Invoke(control, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
       Invoke(control, "OnMouseDown", new MouseEventArgs(button, 1, x, y, 0));
       Invoke(control, "OnMouseUp", new MouseEventArgs(button, 1, x, y, 0));
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Lists the controls of the windows a user can work in: each one's kind, name and text, indented by depth.</summary>
+  public class ControlsCommand : Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Controls";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      foreach (var window in WindowsForms.Windows())
+        WindowsForms.List(window, 0);
       return Result.Success;
     }
   }
