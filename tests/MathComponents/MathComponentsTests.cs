@@ -62,6 +62,12 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void TransposeMatrixTurnsRowsIntoColumns()
+    {
+      Assert.Contains("Matrix (3×2) [1,4; 2,5; 3,6]", HostSession.Run("Solve \"Transpose Matrix\" M=matrix(1,2,3;4,5,6)"));
+    }
+
+    [Fact]
     public void AdditionAddsAndDivisionByZeroIsAnError()
     {
       var output = HostSession.Run("Solve Addition A=2 B=3", "Solve Division A=1 B=0");
@@ -117,6 +123,14 @@ namespace Tests.MathComponents
       var output = HostSession.Run("Solve \"Construct Date\" Y=2024 M=2 D=29 h=1 m=2 s=3", "Solve \"Construct Date\" Y=2023 M=2 D=29");
       Assert.Contains("Date (D) {0}: 1 item(s)\n  2024-02-29 01:02:03\n", output);
       Assert.Contains("Error: 2023 is not a leap year.", output);
+    }
+
+    [Fact]
+    public void DateRangeStepsBetweenTwoDatesAndRefusesADateWithATime()
+    {
+      Assert.Contains("Range (R) {0}: 3 item(s)\n  2020-01-01 00:00:00\n  2020-01-03 00:00:00\n  2020-01-05 00:00:00\n",
+        HostSession.Run("Solve \"Date Range\" A=2020-01-01 B=2020-01-05 N=3"));
+      Assert.Contains("Error: Interpolation requires both A and B to represent pure times", HostSession.Run("Solve \"Date Range\" A=2020-01-01 B=10:00"));
     }
 
     [Fact]

@@ -38,6 +38,12 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 
+    static readonly Dictionary<Guid, PersistentSettings> g_settings = new Dictionary<Guid, PersistentSettings>();
+
+    /// <summary>The settings of the plug-in (or of the host, by its id) with that id, kept for the session.</summary>
+    public static PersistentSettings GetPluginSettings(Guid pluginId, bool load) =>
+      Find(pluginId)?.Settings ?? (g_settings.TryGetValue(pluginId, out var settings) ? settings : g_settings[pluginId] = new PersistentSettings());
+
     /// <summary>The plug-in's own settings folder, made when asked: HostData/Plug-ins/&lt;name&gt;/settings beside the host program.</summary>
     public string SettingsDirectory
     {
@@ -55,7 +61,9 @@ namespace Rhino.PlugIns
     /// <summary>The plug-in's commands registered with the host.</summary>
     public Commands.Command[] GetCommands() => Commands.Command.Registered.Values.Where(c => c.PlugIn == this).ToArray();
 
-    public Guid Id => GetType().GUID;
+    /// <summary>Its assembly's GUID, as the host takes it: the assembly's Guid attribute, or one made from the assembly's name where it has none.</summary>
+    public Guid Id => Assembly.GetCustomAttributes(typeof(System.Runtime.InteropServices.GuidAttribute), false).FirstOrDefault() is System.Runtime.InteropServices.GuidAttribute guid
+      ? new Guid(guid.Value) : new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(Name)));
 
     public string Name => GetType().Assembly.GetName().Name;
 

@@ -89,9 +89,8 @@ namespace Grasshopper.Kernel
     /// <summary>Parses "x,y,z" (or "x,y"), optionally in braces or parentheses.</summary>
     static bool ParseTriple(string text, out Point3d point) => Point3d.TryParse(text.Trim().Trim('{', '}', '(', ')', '[', ']').Replace(" ", ""), out point);
 
-    public static bool ToPoint3d(object data, out Point3d target, GH_Conversion conversion)
+    public static bool ToPoint3d(object data, ref Point3d target, GH_Conversion conversion)
     {
-      target = Point3d.Unset;
       data = Unwrap(data);
       switch (data)
       {
@@ -105,9 +104,8 @@ namespace Grasshopper.Kernel
       return false;
     }
 
-    public static bool ToVector3d(object data, out Vector3d target, GH_Conversion conversion)
+    public static bool ToVector3d(object data, ref Vector3d target, GH_Conversion conversion)
     {
-      target = Vector3d.Zero;
       data = Unwrap(data);
       switch (data)
       {
@@ -245,6 +243,18 @@ namespace Grasshopper.Kernel
       return false;
     }
 
+    /// <summary>Surfaces are the kernel's (the stand-in makes none): only a surface already given converts.</summary>
+    public static bool ToSurface(object data, ref Surface target, GH_Conversion conversion)
+    {
+      data = Unwrap(data);
+      if (data is Surface s && Primary(conversion))
+      {
+        target = s;
+        return true;
+      }
+      return false;
+    }
+
     public static bool ToMesh(object data, ref Mesh target, GH_Conversion conversion)
     {
       data = Unwrap(data);
@@ -322,16 +332,12 @@ namespace Grasshopper.Kernel
 
     public static DateTime CreatePureDate(DateTime date) => date.Date;
 
+    /// <summary>The pair's common kind: two pure times, two durations or two dates; Date where a date meets a time or duration.</summary>
     public static GH_TimeKind GetTimeKind(DateTime a, DateTime b)
     {
-      if (a.Ticks < TimeSpan.TicksPerDay && b.Ticks < TimeSpan.TicksPerDay)
-      {
-        if (a.Ticks % 10 == TimeMarker && b.Ticks % 10 == TimeMarker)
-          return GH_TimeKind.Time;
-        if (a.Ticks % 10 == DurationMarker && b.Ticks % 10 == DurationMarker)
-          return GH_TimeKind.Duration;
-      }
-      return GH_TimeKind.Date;
+      GH_TimeKind Kind(DateTime t) => t.Ticks >= TimeSpan.TicksPerDay ? GH_TimeKind.Dates
+        : t.Ticks % 10 == TimeMarker ? GH_TimeKind.Time : t.Ticks % 10 == DurationMarker ? GH_TimeKind.Duration : GH_TimeKind.Dates;
+      return Kind(a) == Kind(b) ? Kind(a) : GH_TimeKind.Date;
     }
 
     public static bool StringToDate(string text, ref DateTime date)
