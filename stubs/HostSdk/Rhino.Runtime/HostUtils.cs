@@ -23,9 +23,6 @@ namespace Rhino.Runtime
     /// <summary>Reports an exception and where it was caught on the command line.</summary>
     public static void ExceptionReport(string source, System.Exception ex) => RhinoApp.WriteLine($"{source}: {ex.GetType().FullName}: {ex.Message}");
 
-    /// <summary>The parts run inside the host program.</summary>
-    public static bool RunningInRhino => true;
-
     /// <summary>Start-up timing marks go where debug strings go.</summary>
     public static void RecordInitInstanceTime(string description) => DebugString(description);
 

@@ -55,18 +55,12 @@ namespace Rhino
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
 
-    public PersistentSettings AddChild(string key) => Child(key);
+    public bool TryGetChild(string key, out PersistentSettings value) => m_children.TryGetValue(key, out value);
 
-    public bool TryGetChild(string key, out PersistentSettings value) => TryGet(key, out value);
-
-    public void DeleteChild(string key)
-    {
-      if (m_values.TryGetValue(key, out var v) && v is PersistentSettings)
-        m_values.Remove(key);
-    }
+    public void DeleteChild(string key) => m_children.Remove(key);
 
     /// <summary>The keys of the child settings.</summary>
-    public ICollection<string> ChildKeys => m_values.Where(pair => pair.Value is PersistentSettings).Select(pair => pair.Key).ToList();
+    public ICollection<string> ChildKeys => m_children.Keys.ToList();
 
     /// <summary>The keys of the values (not of the child settings).</summary>
     public ICollection<string> Keys => m_values.Where(pair => !(pair.Value is PersistentSettings)).Select(pair => pair.Key).ToList();

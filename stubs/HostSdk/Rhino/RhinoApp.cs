@@ -113,13 +113,8 @@ namespace Rhino
     /// <summary>There is no message queue to pump here.</summary>
     public static void Wait() { }
 
-    /// <summary>The installed product's id: this host is no installed product, so none.</summary>
-    public static Guid CurrentRhinoId => Guid.Empty;
-
     /// <summary>The host runs on one thread: its own.</summary>
     public static bool InvokeRequired => false;
-
-    public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
 
     /// <summary>False: a user types this host's command lines.</summary>
     public static bool IsRunningAutomated => false;

@@ -50,7 +50,7 @@ namespace MIROZO.WinForms
     {
       get
       {
-        return Rhino.UI.Fonts.NormalFont;
+        return global::Rhino.UI.Fonts.NormalFont;
       }
     }
 
