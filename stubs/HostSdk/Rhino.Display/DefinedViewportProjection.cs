@@ -1,8 +1,16 @@
-// Stand-in for the host SDK's standard view projections.
+// Stand-in for the host SDK's named view projections.
 namespace Rhino.Display
 {
   public enum DefinedViewportProjection
   {
-    Perspective
+    None,
+    Top,
+    Bottom,
+    Left,
+    Right,
+    Front,
+    Back,
+    Perspective,
+    TwoPointPerspective
   }
 }
