@@ -7,9 +7,6 @@ namespace Rhino.Input.Custom
 
     public string StringResult() => m_string;
 
-    /// <summary>A word: the answer, unless it is an option, "nothing" or a cancel.</summary>
-    public GetResult Get() => GetLiteralString();
-
     /// <summary>The whole line, blanks and all; an empty line is nothing, `Cancel` or the end of input cancels.</summary>
     public GetResult GetLiteralString()
     {
