@@ -140,7 +140,7 @@ namespace Host
 
     /// <summary>
     /// Runs one command line: its first word names the command (a leading '-' runs it scripted, a leading
-    /// '_' is ignored); the other words answer the command's first prompts (a leading '_' ignored too).
+    /// '_' is ignored); the other words answer the command's first prompts.
     /// </summary>
     public static bool Execute(string line)
     {
@@ -159,9 +159,8 @@ namespace Host
         return false;
       }
       RhinoApp.Pending.Clear();
-      // A macro's "_" before a word asks for the English name, which every name here is.
       foreach (var word in words.Skip(1))
-        RhinoApp.Pending.Enqueue(word.StartsWith("_") && word.Length > 1 ? word.Substring(1) : word);
+        RhinoApp.Pending.Enqueue(word);
       Result rc;
       try
       {

@@ -21,7 +21,8 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var title = RhinoApp.ReadAnswer("Options page") ?? "";
+      // A macro's "_" before the title asks for the English title.
+      var title = (RhinoApp.ReadAnswer("Options page") ?? "").TrimStart('_');
       var pages = new List<OptionsDialogPage>();
       foreach (var plugIn in PlugIn.Loaded)
         plugIn.AddOptionsDialogPages(pages);

@@ -1,7 +1,7 @@
 // The host's side of the parts' Windows Forms windows: a modal dialog a part shows takes the next command lines while
-// it is open (as a user works in it; the end of input closes it), and a user's clicks and typing reach the windows that
-// show: the top modal dialog while one is open, else the open forms, pop-ups and dock bars. A control is found by its
-// text, its name or its kind (class name).
+// it is open (as a user works in it; the end of input closes it), a file or folder dialog reads the name it asks for,
+// and a user's clicks and typing reach the windows that show: the top modal dialog while one is open, else the open
+// forms, pop-ups and dock bars. A control is found by its text, its name or its kind (class name).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -38,6 +38,22 @@ namespace Host
         return;
       try
       {
+        // A file or folder dialog asks on the command line, as the host's own file dialogs do.
+        if (form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) is CommonDialog common && (common is FileDialog || common is FolderBrowserDialog))
+        {
+          var answer = RhinoApp.ReadAnswer(Title(form))?.Trim('"');
+          if (string.IsNullOrEmpty(answer) || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+            form.DialogResult = DialogResult.Cancel;
+          else
+          {
+            if (common is FileDialog file)
+              file.FileName = answer;
+            else
+              ((FolderBrowserDialog)common).SelectedPath = answer;
+            form.DialogResult = DialogResult.OK;
+          }
+          return;
+        }
         // A message box draws its text: it is printed as the host prints its own messages.
         var message = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string;
         RhinoApp.WriteLine(message == null ? $"Dialog \"{Title(form)}\"" : $"[{form.Text}] {message}");
