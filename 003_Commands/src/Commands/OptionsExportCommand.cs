@@ -5,6 +5,7 @@ using Rhino.Commands;
 using Rhino.Input.Custom;
 using Rhino.Runtime;
 using Rhino.UI;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
 
 namespace Commands.Commands
 {
