@@ -44,12 +44,15 @@ namespace Host
           var answer = RhinoApp.ReadAnswer(Title(form))?.Trim('"');
           if (string.IsNullOrEmpty(answer) || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
             form.DialogResult = DialogResult.Cancel;
+          else if (common is FileDialog)
+          {
+            // What a user does: the name typed into the dialog's name box, then its Open or Save button.
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(common)).Text = answer;
+            ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(common)).PerformClick();
+          }
           else
           {
-            if (common is FileDialog file)
-              file.FileName = answer;
-            else
-              ((FolderBrowserDialog)common).SelectedPath = answer;
+            ((FolderBrowserDialog)common).SelectedPath = answer;
             form.DialogResult = DialogResult.OK;
           }
           return;
@@ -59,6 +62,10 @@ namespace Host
         RhinoApp.WriteLine(message == null ? $"Dialog \"{Title(form)}\"" : $"[{form.Text}] {message}");
         while (form.Visible && !form.IsDisposed && form.DialogResult == DialogResult.None)
         {
+          // What the window posted for itself (a background task's end, a layout) runs before the next line.
+          Application.DoEvents();
+          System.Threading.Thread.Sleep(20);
+          Application.DoEvents();
           RhinoApp.Write($"{Title(form)}: ");
           var line = RhinoApp.In.ReadLine();
           if (line == null)

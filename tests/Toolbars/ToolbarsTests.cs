@@ -141,6 +141,123 @@ namespace Tests.Toolbars
     }
 
     [Fact]
+    public void PropertiesFormsShowAFilesCountsAndATabsName()
+    {
+      var file = Sample("props");
+      var output = Run(file, "OptionsPage Toolbars", "Select listBoxFiles props", "Press toolStripMenuItemFileProperties", "Controls", "Press buttonCancel",
+        "Press OK", "MacroLibrary", "Select listFiles props", "Press OK", "Press buttonCancel");
+      Assert.Contains("Dialog \"RuiFilePropertiesForm\"", output);
+      Assert.Contains("TextBox textBoxFileName \"" + file + "\"", output);
+      Assert.Contains("TextBox textBoxTBs \"2\"", output);
+    }
+
+    [Fact]
+    public void MenuEditorOpensFromTheOptionsPage()
+    {
+      var file = Sample("menus");
+      var output = Run(file, "OptionsPage Toolbars", "Select listBoxFiles menus", "Press toolStripMenuItemMenuEditor", "Press buttonOK", "Press OK");
+      Assert.Contains("Dialog \"MenuEditorFormEx\"", output);
+      Assert.Contains("MenuEditorFormEx: Press buttonOK\nButton: buttonOK\nOptions - Toolbars: Press OK", output);
+    }
+
+    [Fact]
+    public void FindDuplicateMacrosKeepsOneMacroOfAScript()
+    {
+      var file = Sample("dupes");
+      var defaultFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "UI", "default.rui");
+      // The form looks at the first open file only.
+      var output = HostSession.Run("-Toolbar Collection CloseAll", "", $"-Toolbar Collection Open {file}", "", "TestFindDuplicateMacros",
+        "Select listBox1 \"POINT 0,0,0\"", "Press buttonDefault", "Press buttonClose", "-Toolbar Collection Save dupes", "",
+        $"-Toolbar Collection Open {defaultFile}", "");
+      Assert.Contains("Dialog \"FindDuplicateMacrosForm\"", output);
+      Assert.Equal("Origin point|Diagonal line|Other diagonal", Texts(Xml(file), "/RhinoUI/macros/macro_item/text/locale_1033"));
+    }
+
+    [Fact]
+    public void ToolbarResetClosesTheFilesAndDeletesTheDefaultFile()
+    {
+      var defaultFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "UI", "default.rui");
+      var kept = File.ReadAllText(defaultFile);
+      var output = HostSession.Run("ToolbarReset", "Press Cancel", "ToolbarReset", "Press OK", "-Toolbar Collection List", "");
+      Assert.False(File.Exists(defaultFile));
+      File.WriteAllText(defaultFile, kept);
+      HostSession.Run($"-Toolbar Collection Open {defaultFile}", "");
+      Assert.Contains("ToolbarReset: Cancel", output);
+      Assert.Contains("[Toolbar Reset] You must restart rhino for the Toolbars to finish resetting.", output);
+      Assert.Contains("No open RUI files", output);
+    }
+
+    [Fact]
+    public void ExtractRuiBitmapsWritesAPngOfEachMacroBitmap()
+    {
+      var file = Sample("extract");
+      var folder = Path.GetDirectoryName(file);
+      Run(file, $"ExtractRuiBitmaps {folder} 1 1 1 1");
+      using (var png = new Bitmap(Path.Combine(folder, "extract", "Origin point.png")))
+        Assert.Equal(new Size(26, 26), png.Size);
+      Assert.Single(Directory.GetFiles(Path.Combine(folder, "extract")));
+    }
+
+    [Fact]
+    public void DocumentToolBarButtonsWritesButtonImagesAndPages()
+    {
+      var file = Sample("document");
+      var folder = Path.GetDirectoryName(file);
+      Run(file, $"DocumentToolBarButtons document {folder}");
+      Assert.True(File.Exists(Path.Combine(folder, "image", "Command_Icons", "Origin point.png")));
+      Assert.Contains("Origin point", File.ReadAllText(Path.Combine(folder, "HTML", "Origin point.html")));
+    }
+
+    [Fact]
+    public void TestMenuAssignBitmapsOpensItsFormAndEndsWithoutHostMenus()
+    {
+      var output = HostSession.Run("TestMenuAssignBitmaps", "Press buttonOK");
+      Assert.Contains("Dialog \"AssignRhinoMenuBitmaps\"", output);
+      Assert.Contains("System.Xml.XmlException: Invalid XML document. The document does not have a root element.", output);
+    }
+
+    [Fact]
+    public void TestRuiCreateLibraryFileSplitsTheMacrosIntoALibrary()
+    {
+      var file = Sample("library");
+      var target = Path.Combine(Path.GetDirectoryName(file), "split.rui");
+      HostSession.Run($"-TestRuiCreateLibraryFile {file} {target}");
+      Assert.Empty(Xml(target).SelectNodes("/RhinoUI/macros/macro_item"));
+      Assert.Equal(4, Xml(Path.ChangeExtension(target, ".rui_lib")).SelectNodes("/RhinoUI/macros/macro_item").Count);
+    }
+
+    [Fact]
+    public void TranslationFilesAreWrittenAndCombined()
+    {
+      var file = Sample("english");
+      var folder = Path.GetDirectoryName(file);
+      var output = HostSession.Run($"-TestRuiToEnglishXML {file} {Path.Combine(folder, "texts.rui")}",
+        $"-TestRuiCombineWithXML {file} {Path.Combine(folder, "combined.rui")}");
+      Assert.Contains("You must specify one or more language files", output);
+      var texts = Path.Combine(folder, "texts.xml");
+      Assert.Contains("English=\"Diagonal line\"", File.ReadAllText(texts));
+      File.WriteAllText(Path.Combine(folder, "english_1036.xml"), File.ReadAllText(texts).Replace("Localized=\"Diagonal line\"", "Localized=\"Ligne diagonale\""));
+      HostSession.Run($"-TestRuiCombineWithXML {file} {Path.Combine(folder, "combined.rui")}");
+      Assert.Equal("Ligne diagonale", Xml(Path.Combine(folder, "combined.rui")).SelectSingleNode("//macro_item[text/locale_1033='Diagonal line']/text/locale_1036").InnerText);
+    }
+
+    [Fact]
+    public void MacroStringsAreExtractedToAndImportedFromCsv()
+    {
+      var file = Sample("strings");
+      var csv = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), "TestExtractToolbarMacroStrings", "strings.csv");
+      var edited = Path.Combine(Path.GetDirectoryName(file), "strings.csv");
+      Run(file, "TestExtractToolbarMacroStrings");
+      Assert.Contains("\"62111111-2222-4333-8444-555555555555\",\"Diagonal line\",\"_Line 0,0,0 1,1,0\",\"Diagonal line\"", File.ReadAllText(csv));
+      File.WriteAllText(edited, File.ReadAllText(csv).Replace("\",\"Diagonal line\",\"\"", "\",\"Draws a diagonal\",\"\""));
+      File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "nofile.csv"), File.ReadAllText(edited));
+      var output = HostSession.Run($"TestImportToolbarMacroStrings {Path.Combine(Path.GetDirectoryName(file), "nofile.csv")}",
+        $"TestImportToolbarMacroStrings {edited}", "-Toolbar Collection Save strings", "");
+      Assert.Contains("Can't find tool bar file \"nofile\"", output);
+      Assert.Equal("Draws a diagonal", Xml(file).SelectSingleNode("//macro_item[text/locale_1033='Diagonal line']/tooltip/locale_1033").InnerText);
+    }
+
+    [Fact]
     public void ScriptedToolbarMakesOpensSavesAndClosesFiles()
     {
       var file = Sample("script");
