@@ -50,7 +50,10 @@ namespace Grasshopper.Kernel
 
     public virtual void ExpirePreview(bool redraw) { }
 
-    GH_Document m_document;
+    /// <summary>Asks the canvas to draw the object again (nothing is drawn here).</summary>
+    public void OnDisplayExpired(bool redraw) { }
+
+    internal GH_Document m_document;
 
     /// <summary>The document this object belongs to (a document of its own when none holds it).</summary>
     public GH_Document OnPingDocument() => m_document ?? (m_document = Instances.DocumentServer.AllDocuments.FirstOrDefault(d => d.Objects.Contains(this)) ?? new GH_Document());
