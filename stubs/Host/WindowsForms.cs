@@ -208,7 +208,7 @@ namespace Host
 
     static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
 
-    /// <summary>A mouse click at a point of a control (in its own coordinates), with the left or right button.</summary>
+    /// <summary>A mouse click at a point of a control (in its own coordinates), with the left or (a word after the point) right button.</summary>
     internal static Result Click()
     {
       var control = Ask("Control");
@@ -217,7 +217,8 @@ namespace Host
       var words = (RhinoApp.ReadAnswer("Point (x,y)") ?? "").Split(',');
       if (words.Length != 2 || !int.TryParse(words[0], out var x) || !int.TryParse(words[1], out var y))
         return Result.Cancel;
-      var button = "Right".Equals(RhinoApp.ReadAnswer("Button <Left> ( Left Right )"), StringComparison.OrdinalIgnoreCase) ? MouseButtons.Right : MouseButtons.Left;
+      // The button is a word after the point on the same line; the left one when none is given.
+      var button = RhinoApp.Pending.Count > 0 && "Right".Equals(RhinoApp.ReadAnswer("Button <Left> ( Left Right )"), StringComparison.OrdinalIgnoreCase) ? MouseButtons.Right : MouseButtons.Left;
       Cursor.Position = control.PointToScreen(new System.Drawing.Point(x, y));
       Invoke(control, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
       Invoke(control, "OnMouseDown", new MouseEventArgs(button, 1, x, y, 0));
