@@ -27,6 +27,17 @@ namespace Host
       Load(Console.Out);
       Run(Console.In, Console.Out);
       RhinoApp.OnClosing();
+      // The host closes: each plug-in's shutdown hook, as the host calls them; an error is reported.
+      foreach (var plugIn in PlugIn.Loaded)
+      {
+        try { plugIn.Shutdown(); }
+        catch (Exception e)
+        {
+          RhinoApp.WriteLine($"{plugIn.Name} failed to shut down: {e.GetType().FullName}: {e.Message}");
+          if (Environment.GetEnvironmentVariable("HOST_TRACE") != null)
+            RhinoApp.WriteLine(e.ToString());
+        }
+      }
       return 0;
     }
 

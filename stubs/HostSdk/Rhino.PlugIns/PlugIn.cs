@@ -81,6 +81,8 @@ namespace Rhino.PlugIns
 
     protected virtual void OnShutdown() { }
 
+    internal void Shutdown() => OnShutdown();
+
     /// <summary>The plug-in adds its pages to the host's options dialog.</summary>
     protected virtual void OptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) { }
 
