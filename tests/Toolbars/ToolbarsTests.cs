@@ -73,9 +73,12 @@ namespace Tests.Toolbars
     public void LoadingReadsTheDefaultFileAndAUserFile()
     {
       var file = Sample("load");
-      var output = Run(file, "-Toolbar Collection List", "");
+      var old = Path.Combine(Path.GetDirectoryName(file), "old.rui");
+      File.WriteAllText(old, File.ReadAllText(file).Replace("major_ver=\"3\"", "major_ver=\"1\""));
+      var output = Run(file, $"-Toolbar Collection Open {old}", "", "-Toolbar Collection List", "");
       Assert.Contains("\tdefault\t" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "UI", "default.rui"), output);
       Assert.Contains("\tload\t" + file, output);
+      Assert.Contains($"Error loading toolbar file \"{old}\".\nSystem.Exception: Invalid file version\nError reading file", output);
     }
 
     [Fact]
@@ -110,7 +113,9 @@ namespace Tests.Toolbars
     public void ToolbarButtonRunsItsMacroThroughTheHostScript()
     {
       var file = Sample("button");
-      var output = Run(file, "New", "ToolbarButton button \"Diagonal line\"", "ToolbarButton button Nope", "List");
+      var output = Run(file, "New", "MacroLibrary", "Select listFiles button", "Press OK", "Press buttonNew", "Type textBoxName Bad",
+        "Type textBoxScript _Nothing", "Press buttonOK", "ToolbarButton button \"Diagonal line\"", "ToolbarButton button Bad", "ToolbarButton button Nope", "List");
+      Assert.Contains("Macro: Bad\nUnknown command: Nothing", output);
       Assert.Contains("No macro \"Nope\" in \"button\".", output);
       Assert.Contains("0: LineCurve \"\" 0,0,0 to 1,1,0", output);
     }
