@@ -121,13 +121,16 @@ namespace Tests.Toolbars
     }
 
     [Fact]
-    public void RuiFileEditFormAddsAButtonToTheSelectedToolbar()
+    public void RuiFileEditFormAddsAButtonAndAMacro()
     {
       var file = Sample("edit");
       var output = Run(file, "OptionsPage Toolbars", "Select listBoxFiles edit", "Press toolStripMenuItemEditCollection",
-        "Select listViewToolBars Points", "Press toolStripButtonToolBarAddItem", "Press buttonClose", "Press OK", "-Toolbar Collection Save edit", "");
+        "Select listViewToolBars Points", "Press toolStripButtonToolBarAddItem",
+        "Press buttonNew", "Type textBoxName Browsed", "Type textBoxScript _List", "Select listBoxMacros \"Origin point\"",
+        "Press buttonClose", "Press OK", "-Toolbar Collection Save edit", "");
       Assert.Contains("Dialog \"RuiFileEditForm\"", output);
       Assert.Equal(2, Xml(file).SelectNodes("/RhinoUI/tool_bars/tool_bar[text/locale_1033='Points']/tool_bar_item").Count);
+      Assert.Equal("_List", Xml(file).SelectSingleNode("/RhinoUI/macros/macro_item[text/locale_1033='Browsed']/script").InnerText);
     }
 
     [Fact]
