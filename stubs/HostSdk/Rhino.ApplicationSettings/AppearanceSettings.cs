@@ -37,5 +37,9 @@ namespace Rhino.ApplicationSettings
           return SystemColors.Control;
       }
     }
+
+    public static System.Drawing.Color SelectedObjectColor { get; set; } = System.Drawing.Color.Yellow;
+
+    public static System.Drawing.Color DefaultObjectColor { get; set; } = System.Drawing.Color.Black;
   }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's one-call prompts, made of the prompt classes; a string or a file name is read from
 // the command line.
 using System;
+using System.Linq;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Input.Custom;
@@ -18,7 +19,7 @@ namespace Rhino.Input
         go.AcceptNothing(acceptNothing);
         go.GeometryFilter = filter;
         if (go.Get() != GetResult.Object)
-          return go.CommandResult();
+          return go.Result() == GetResult.Nothing ? Result.Nothing : go.CommandResult();
         rhObject = go.Object(0);
         return Result.Success;
       }
@@ -30,6 +31,13 @@ namespace Rhino.Input
     public static bool InGetPoint(RhinoDoc doc) => false;
 
     public static bool InGetObject(RhinoDoc doc) => false;
+
+    /// <summary>The text as an option name (letters, digits and underscores, starting with a letter); null when none is left.</summary>
+    public static string StringToCommandOptionName(string stringToConvert)
+    {
+      var name = new string((stringToConvert ?? "").Where(c => char.IsLetterOrDigit(c) || c == '_').ToArray());
+      return name.Length > 0 && char.IsLetter(name[0]) ? name : null;
+    }
 
     /// <summary>A line of text; an empty answer is taken only when acceptNothing (keeping the default), Cancel or the end of input cancels.</summary>
     public static Result GetString(string prompt, bool acceptNothing, ref string outputString)
@@ -51,7 +59,7 @@ namespace Rhino.Input
         gi.SetCommandPrompt(prompt);
         gi.AcceptNothing(acceptNothing);
         if (gi.Get() != GetResult.Number)
-          return gi.CommandResult();
+          return gi.Result() == GetResult.Nothing ? Result.Nothing : gi.CommandResult();
         outputNumber = gi.Number();
         return Result.Success;
       }
@@ -150,7 +158,7 @@ namespace Rhino.Input
         gp.SetCommandPrompt(prompt);
         gp.AcceptNothing(acceptNothing);
         if (gp.Get() != GetResult.Point)
-          return gp.CommandResult();
+          return gp.Result() == GetResult.Nothing ? Result.Nothing : gp.CommandResult();
         point = gp.Point();
         return Result.Success;
       }
@@ -166,7 +174,7 @@ namespace Rhino.Input
         go.AcceptNothing(acceptNothing);
         go.GeometryFilter = filter;
         if (go.GetMultiple(1, 0) != GetResult.Object)
-          return go.CommandResult();
+          return go.Result() == GetResult.Nothing ? Result.Nothing : go.CommandResult();
         rhObjects = go.Objects();
         return Result.Success;
       }
