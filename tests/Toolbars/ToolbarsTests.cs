@@ -58,7 +58,7 @@ namespace Tests.Toolbars
     }
 
     /// <summary>Runs the lines after opening the file (scripted Toolbar command).</summary>
-    static string Run(string file, params string[] lines) => HostSession.Run(new[] { $"-Toolbar Collection Open {file}", "" }.Concat(lines).ToArray());
+    static string Run(string file, params string[] lines) => HostSession.Run(new[] { $"-Toolbar Collection Open {file}", "", "" }.Concat(lines).ToArray());
 
     static XmlDocument Xml(string path)
     {
@@ -75,7 +75,7 @@ namespace Tests.Toolbars
       var file = Sample("load");
       var old = Path.Combine(Path.GetDirectoryName(file), "old.rui");
       File.WriteAllText(old, File.ReadAllText(file).Replace("major_ver=\"3\"", "major_ver=\"1\""));
-      var output = Run(file, $"-Toolbar Collection Open {old}", "", "-Toolbar Collection List", "");
+      var output = Run(file, $"-Toolbar Collection Open {old}", "", "", "-Toolbar Collection List", "", "");
       Assert.Contains("\tdefault\t" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "UI", "default.rui"), output);
       Assert.Contains("\tload\t" + file, output);
       Assert.Contains($"Error loading toolbar file \"{old}\".\nSystem.Exception: Invalid file version\nError reading file", output);
@@ -95,7 +95,7 @@ namespace Tests.Toolbars
     public void ShowToolbarShowsAToolbarByName()
     {
       var file = Sample("show");
-      var output = Run(file, "ShowToolbar show.Lines", "-Toolbar Group show Show Lines", "", "ShowToolbar Nope");
+      var output = Run(file, "ShowToolbar show.Lines", "-Toolbar Group show Show Lines", "", "", "", "ShowToolbar Nope");
       Assert.Contains("Show toolbar group \"Lines\"? <Yes>", output);
       Assert.Contains("Unable to locate toolbar Nope", output);
     }
@@ -127,7 +127,7 @@ namespace Tests.Toolbars
       var output = Run(file, "OptionsPage Toolbars", "Select listBoxFiles edit", "Press toolStripMenuItemEditCollection",
         "Select listViewToolBars Points", "Press toolStripButtonToolBarAddItem",
         "Press buttonNew", "Type textBoxName Browsed", "Type textBoxScript _List", "Select listBoxMacros \"Origin point\"",
-        "Press buttonClose", "Press OK", "-Toolbar Collection Save edit", "");
+        "Press buttonClose", "Press OK", "-Toolbar Collection Save edit", "", "");
       Assert.Contains("Dialog \"RuiFileEditForm\"", output);
       Assert.Equal(2, Xml(file).SelectNodes("/RhinoUI/tool_bars/tool_bar[text/locale_1033='Points']/tool_bar_item").Count);
       Assert.Equal("_List", Xml(file).SelectSingleNode("/RhinoUI/macros/macro_item[text/locale_1033='Browsed']/script").InnerText);
@@ -141,7 +141,7 @@ namespace Tests.Toolbars
       File.WriteAllBytes(image, Convert.FromBase64String(Png(24)));
       var output = Run(file, "MacroLibrary", "Select listFiles macros", "Press OK", "Press buttonNew", "Type textBoxName \"Grid point\"",
         "Type textBoxScript \"_Point 5,5,0\"", "Select listBoxMacros \"Diagonal line\"", "Press buttonBitmap", "Press importBitmapToolStripMenuItem", image,
-        "Press buttonOK", "Press buttonOK", "-Toolbar Collection Save macros", "");
+        "Press buttonOK", "Press buttonOK", "-Toolbar Collection Save macros", "", "");
       Assert.Contains("Dialog \"BitmapEditor\"", output);
       Assert.Equal("_Point 5,5,0", Xml(file).SelectSingleNode("/RhinoUI/macros/macro_item[text/locale_1033='Grid point']/script").InnerText);
       var macro = Xml(file).SelectSingleNode("/RhinoUI/macros/macro_item[text/locale_1033='Diagonal line']");
@@ -174,9 +174,9 @@ namespace Tests.Toolbars
       var file = Sample("dupes");
       var defaultFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "UI", "default.rui");
       // The form looks at the first open file only.
-      var output = HostSession.Run("-Toolbar Collection CloseAll", "", $"-Toolbar Collection Open {file}", "", "TestFindDuplicateMacros",
-        "Select listBox1 \"POINT 0,0,0\"", "Press buttonDefault", "Press buttonClose", "-Toolbar Collection Save dupes", "",
-        $"-Toolbar Collection Open {defaultFile}", "");
+      var output = HostSession.Run("-Toolbar Collection CloseAll", "", "", $"-Toolbar Collection Open {file}", "", "", "TestFindDuplicateMacros",
+        "Select listBox1 \"POINT 0,0,0\"", "Press buttonDefault", "Press buttonClose", "-Toolbar Collection Save dupes", "", "",
+        $"-Toolbar Collection Open {defaultFile}", "", "");
       Assert.Contains("Dialog \"FindDuplicateMacrosForm\"", output);
       Assert.Equal("Origin point|Diagonal line|Other diagonal", Texts(Xml(file), "/RhinoUI/macros/macro_item/text/locale_1033"));
     }
@@ -186,10 +186,10 @@ namespace Tests.Toolbars
     {
       var defaultFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "UI", "default.rui");
       var kept = File.ReadAllText(defaultFile);
-      var output = HostSession.Run("ToolbarReset", "Press Cancel", "ToolbarReset", "Press OK", "-Toolbar Collection List", "");
+      var output = HostSession.Run("ToolbarReset", "Press Cancel", "ToolbarReset", "Press OK", "-Toolbar Collection List", "", "");
       Assert.False(File.Exists(defaultFile));
       File.WriteAllText(defaultFile, kept);
-      HostSession.Run($"-Toolbar Collection Open {defaultFile}", "");
+      HostSession.Run($"-Toolbar Collection Open {defaultFile}", "", "");
       Assert.Contains("ToolbarReset: Cancel", output);
       Assert.Contains("[Toolbar Reset] You must restart rhino for the Toolbars to finish resetting.", output);
       Assert.Contains("No open RUI files", output);
@@ -260,7 +260,7 @@ namespace Tests.Toolbars
       File.WriteAllText(edited, File.ReadAllText(csv).Replace("\",\"Diagonal line\",\"\"", "\",\"Draws a diagonal\",\"\""));
       File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "nofile.csv"), File.ReadAllText(edited));
       var output = HostSession.Run($"TestImportToolbarMacroStrings {Path.Combine(Path.GetDirectoryName(file), "nofile.csv")}",
-        $"TestImportToolbarMacroStrings {edited}", "-Toolbar Collection Save strings", "");
+        $"TestImportToolbarMacroStrings {edited}", "-Toolbar Collection Save strings", "", "");
       Assert.Contains("Can't find tool bar file \"nofile\"", output);
       Assert.Equal("Draws a diagonal", Xml(file).SelectSingleNode("//macro_item[text/locale_1033='Diagonal line']/tooltip/locale_1033").InnerText);
     }
@@ -273,14 +273,14 @@ namespace Tests.Toolbars
       var copy = Path.Combine(folder, "scriptcopy.rui");
       File.WriteAllText(Path.Combine(folder, "taken.rui"), "");
       var output = Run(file,
-        $"-Toolbar Collection New {Path.Combine(folder, "taken.rui")}", "",
-        $"-Toolbar Collection Open {Path.Combine(folder, "missing.rui")}", "",
-        "-Toolbar Toolbar script New Extra", "",
-        "-Toolbar Toolbar script New Points", "",
-        "-Toolbar Group script New Tools", "",
-        $"-Toolbar Collection SaveAs script {copy}", "",
-        "-Toolbar Collection Close scriptcopy", "",
-        "-Toolbar Collection List", "");
+        $"-Toolbar Collection New {Path.Combine(folder, "taken.rui")}", "", "",
+        $"-Toolbar Collection Open {Path.Combine(folder, "missing.rui")}", "", "",
+        "-Toolbar Toolbar script New Extra", "", "",
+        "-Toolbar Toolbar script New Points", "", "",
+        "-Toolbar Group script New Tools", "", "",
+        $"-Toolbar Collection SaveAs script {copy}", "", "",
+        "-Toolbar Collection Close scriptcopy", "", "",
+        "-Toolbar Collection List", "", "");
       Assert.Contains("File name already in use", output);
       Assert.Contains("File not found", output);
       Assert.Contains("Name is currently in use, choose a different name", output);

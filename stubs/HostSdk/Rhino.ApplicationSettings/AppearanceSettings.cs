@@ -1,5 +1,5 @@
-// Stand-in for the host SDK's appearance settings: the host runs in English (United States, LCID 1033), with the
-// system's colours for its interface and the sidebar shown.
+// Stand-in for the host SDK's appearance settings: the host runs in English (United States, LCID 1033); object colours
+// are the host's defaults, kept for the session; the interface paints with the system's colours; the sidebar shows.
 using System.Drawing;
 
 namespace Rhino.ApplicationSettings
