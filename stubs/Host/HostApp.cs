@@ -24,6 +24,9 @@ namespace Host
 
     public static int Main(string[] args)
     {
+      // A part's thread that throws ends that thread; the host reports it and goes on (Host.exe.config keeps the process).
+      AppDomain.CurrentDomain.UnhandledException += (sender, e) =>
+        RhinoApp.WriteLine($"Unhandled exception in a thread: {e.ExceptionObject.GetType().FullName}: {(e.ExceptionObject as Exception)?.Message}");
       Load(Console.Out);
       Run(Console.In, Console.Out);
       RhinoApp.OnClosing();
@@ -49,6 +52,8 @@ namespace Host
         return;
       g_loaded = true;
       EtoHeadless.HeadlessPlatform.Start();
+      EtoHeadless.HeadlessPlatform.ModalLoop = HostDialogs.ModalLoop;
+      EtoHeadless.HeadlessPlatform.ShowMessage = (caption, text) => RhinoApp.WriteLine(string.IsNullOrEmpty(caption) ? text : $"[{caption}] {text}");
       RhinoApp.Revision = typeof(HostApp).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "VersionControlRevision")?.Value ?? "";
       // The host's own panels.
       Rhino.UI.Panels.RegisterPanel(null, typeof(Rhino.UI.DialogPanels.TutorialsPanel), "Tutorials", null);
@@ -137,14 +142,16 @@ namespace Host
     /// <summary>Reads command lines until the input ends or Exit runs.</summary>
     public static void Run(TextReader input, TextWriter output)
     {
-      RhinoApp.In = input;
+      var reader = new HostDialogs.LineReader(input);
+      HostDialogs.CommandLineThread = System.Threading.Thread.CurrentThread;
+      RhinoApp.In = reader;
       RhinoApp.Out = output;
       HostCommands.ExitRequested = false;
       while (!HostCommands.ExitRequested)
       {
         RhinoApp.OnIdle();
         output.Write("Command: ");
-        var line = input.ReadLine();
+        var line = reader.ReadLine();
         if (line == null)
           break;
         output.WriteLine(line);

@@ -24,24 +24,30 @@ namespace Host
     internal interface IUserAction { }
 
     /// <summary>Closes the active document and makes a new, empty one active.</summary>
-    internal static RhinoDoc NewDocument(bool opening = false)
+    internal static RhinoDoc NewDocument(bool opening = false, string fileName = null)
     {
       RhinoDoc.ActiveDoc?.Close();
       var doc = RhinoDoc.ActiveDoc = new RhinoDoc();
-      doc.OnNewOrBeginOpen(opening);
+      doc.OnNewOrBeginOpen(opening, fileName);
       return doc;
     }
 
-    /// <summary>One line about an object: its geometry type, name, what it is, and whether it is hidden or locked.</summary>
+    /// <summary>
+    /// One line about an object: its geometry type, name, what it is, whether it is hidden or locked, and the parts
+    /// of it selected (mesh faces, edges, vertices).
+    /// </summary>
     internal static string Describe(RhinoObject obj)
     {
       var text = obj is InstanceObject instance ? $"block \"{instance.InstanceDefinition?.Name}\" at {instance.InstanceXform * Point3d.Origin}"
         : obj.Geometry is Mesh mesh ? $"{mesh.Vertices.Count} vertices, {mesh.Faces.Count} faces"
         : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
+        : obj.Geometry is PolylineCurve polyline ? $"{polyline.PointAtStart} to {polyline.PointAtEnd}, {polyline.PointCount} points"
         : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"
         : obj.Geometry is Hatch hatch ? $"pattern \"{obj.Document?.HatchPatterns[hatch.PatternIndex]?.Name}\" {hatch.GetBoundingBox(true).Min} to {hatch.GetBoundingBox(true).Max}, {hatch.Get3dCurves(false).Length} hole(s)"
         : obj.Geometry is TextEntity entity ? $"\"{entity.PlainText}\" at {entity.Plane.Origin}" : "";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
+      if (obj.SelectedSubObjects.Count > 0)
+        mode += $" (selected: {string.Join(", ", obj.SelectedSubObjects.Select(c => $"{c.ComponentIndexType} {c.Index}"))})";
       return $"{(obj is InstanceObject ? "Instance" : obj.Geometry.GetType().Name)} \"{obj.Attributes.Name}\" {text}{mode}";
     }
 
@@ -63,7 +69,7 @@ namespace Host
         return Result.Cancel;
       if (open && extension == HostDocument.Extension && File.Exists(name))
       {
-        doc = NewDocument(true);
+        doc = NewDocument(true, name);
         if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
         {
           RhinoApp.WriteLine($"{name} is no document this host wrote.");
@@ -84,7 +90,7 @@ namespace Host
         return Result.Failure;
       }
       if (open)
-        doc = HostCommands.NewDocument(true);
+        doc = HostCommands.NewDocument(true, name);
       var before = doc.Objects.Count;
       var options = new FileReadOptions { BatchMode = mode == RunMode.Scripted, ImportMode = !open, OpenMode = open };
       if (!importer.PlugIn.Read(name, importer.Index, doc, options))
@@ -441,16 +447,26 @@ namespace Host
     }
   }
 
-  /// <summary>A click on a button of an open panel, found by its text; a disabled button does nothing.</summary>
+  /// <summary>
+  /// A click on a button or check box of the open modal dialog or an open panel, found by its text (a disabled one does
+  /// nothing; a check box toggles), or on a tab of a tab control, which selects its page.
+  /// </summary>
   public class PressCommand : Command, HostCommands.IUserAction
   {
     public override string EnglishName => "Press";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var text = RhinoApp.ReadAnswer("Button") ?? "";
-      foreach (var panel in Panels.Open.Where(p => p.DocumentSerialNumber == doc.RuntimeSerialNumber).Select(p => p.Panel).OfType<Eto.Forms.Container>())
+      foreach (var panel in HostDialogs.Visible().Select(p => p.Control).OfType<Eto.Forms.Container>())
       {
-        var button = panel.Children.OfType<Eto.Forms.Button>().FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+        var tabs = HostDialogs.Shown(panel).OfType<Eto.Forms.TabControl>().FirstOrDefault(t => t.Pages.Any(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase)));
+        if (tabs != null)
+        {
+          tabs.SelectedIndex = tabs.Pages.IndexOf(tabs.Pages.First(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase)));
+          ((Eto.Forms.TabControl.ICallback)((Eto.ICallbackSource)tabs).Callback).OnSelectedIndexChanged(tabs, EventArgs.Empty);
+          return Result.Success;
+        }
+        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)
@@ -458,8 +474,14 @@ namespace Host
           RhinoApp.WriteLine($"\"{text}\" is disabled.");
           return Result.Nothing;
         }
-        // What a platform does on a click: it calls the button's click callback.
-        ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick(button, EventArgs.Empty);
+        // What a platform does on a click: it calls the button's click callback, or toggles the check box and calls its callback.
+        if (button is Eto.Forms.CheckBox check)
+        {
+          check.Checked = check.Checked != true;
+          ((Eto.Forms.CheckBox.ICallback)((Eto.ICallbackSource)check).Callback).OnCheckedChanged(check, EventArgs.Empty);
+        }
+        else
+          ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick((Eto.Forms.Button)button, EventArgs.Empty);
         return Result.Success;
       }
       var clicked = WindowsForms.Press(text);
