@@ -11,6 +11,7 @@ using Rhino.PlugIns;
 using Rhino.Runtime;
 using Rhino.UI;
 using Command = Rhino.Commands.Command;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
 
 namespace Commands.Commands;
 

@@ -32,9 +32,6 @@ namespace Rhino.PlugIns
       return g_created.Any(p => p.Id == id);
     }
 
-    /// <summary>The settings where the plug-in's windows keep their positions and sizes.</summary>
-    public PersistentSettings WindowPositionSettings { get; } = new PersistentSettings();
-
     /// <summary>The plug-in the host created with that id; null when there is none.</summary>
     public static PlugIn Find(Guid pluginId) => g_created.FirstOrDefault(p => p.Id == pluginId);
 

@@ -117,15 +117,7 @@ namespace Rhino
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
 
-    public bool TryGetChild(string key, out PersistentSettings value) => m_children.TryGetValue(key, out value);
-
     public void DeleteChild(string key) => m_children.Remove(key);
-
-    /// <summary>The keys of the child settings.</summary>
-    public ICollection<string> ChildKeys => m_children.Keys.ToList();
-
-    /// <summary>The keys of the values (not of the child settings).</summary>
-    public ICollection<string> Keys => m_values.Where(pair => !(pair.Value is PersistentSettings)).Select(pair => pair.Key).ToList();
 
     /// <summary>Whether the host's settings editor leaves these settings out; this host has no settings editor.</summary>
     public bool HiddenFromUserInterface { get; set; }
@@ -147,24 +139,10 @@ namespace Rhino
 
     public void SetEnumValue<T>(string key, T value) where T : struct, System.Enum => m_values[key] = value;
 
-    public string[] GetStringList(string key, string[] defaultValue) => Get(key, defaultValue);
-
     public bool TryGetStringList(string key, out string[] value) => TryGet(key, out value);
-
-    public void SetStringList(string key, string[] value) => m_values[key] = value;
 
     public bool TryGetGuid(string key, out System.Guid value) => TryGet(key, out value);
 
-    public void SetGuid(string key, System.Guid value) => m_values[key] = value;
-
-    public System.Drawing.Point GetPoint(string key, System.Drawing.Point defaultValue) => Get(key, defaultValue);
-
-    public void SetPoint(string key, System.Drawing.Point value) => m_values[key] = value;
-
-    public System.Drawing.Size GetSize(string key, System.Drawing.Size defaultValue) => Get(key, defaultValue);
-
     public bool TryGetColor(string key, out System.Drawing.Color value) => TryGet(key, out value);
-
-    public void SetColor(string key, System.Drawing.Color value) => m_values[key] = value;
   }
 }
