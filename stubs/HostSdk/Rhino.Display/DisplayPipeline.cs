@@ -24,6 +24,8 @@ namespace Rhino.Display
     public void DrawLines(System.Collections.Generic.IEnumerable<Geometry.Line> lines, System.Drawing.Color color) { }
 
     public void DrawDot(Geometry.Point3d worldPosition, string text) { }
+
+    public void DrawDot(Geometry.TextDot dot, System.Drawing.Color fillColor, System.Drawing.Color textColor, System.Drawing.Color borderColor) { }
   
     // This host draws no viewports: the drawing calls draw nothing.
     public void DrawMeshFalseColors(Geometry.Mesh mesh) { }
@@ -39,6 +41,9 @@ namespace Rhino.Display
     public void DrawPoints(System.Collections.Generic.IEnumerable<Geometry.Point3d> points, PointStyle style, int radius, System.Drawing.Color color) { }
 
     public void DrawMeshWires(Geometry.Mesh mesh, System.Drawing.Color color) { }
+
+    /// <summary>The transform applied to what is drawn next (kept; nothing is drawn here).</summary>
+    public Geometry.Transform ModelTransform { get; set; } = Geometry.Transform.Identity;
 
     /// <summary>The attributes of the display mode drawing; the host's defaults here.</summary>
     public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();

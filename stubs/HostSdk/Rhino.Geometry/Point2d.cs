@@ -14,5 +14,11 @@ namespace Rhino.Geometry
     public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
 
     public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
+
+    public static Point2d Origin => new Point2d(0, 0);
+
+    public double DistanceTo(Point2d other) => System.Math.Sqrt((X - other.X) * (X - other.X) + (Y - other.Y) * (Y - other.Y));
+
+    public static Point2d operator *(Point2d point, double t) => new Point2d(point.X * t, point.Y * t);
   }
 }

@@ -13,13 +13,13 @@ namespace Rhino.Input.Custom
 
     public void EnableDrawLineFromPoint(bool enable) { }
 
-    bool m_acceptUndo, m_acceptPoint = true;
+    bool m_acceptUndo;
 
     /// <summary>With undo accepted, the answer `Undo` gives GetResult.Undo.</summary>
     public void AcceptUndo(bool enable) => m_acceptUndo = enable;
 
-    /// <summary>Points are taken unless turned off (a prompt that wants a number only).</summary>
-    public void AcceptPoint(bool enable) => m_acceptPoint = enable;
+    /// <summary>A point prompt takes points whatever is set: the point is the answer it waits for.</summary>
+    public void AcceptPoint(bool enable) { }
 
     /// <summary>An empty answer ends the input (GetResult.Nothing).</summary>
     public void AcceptEnterWhenDone(bool enable) => AcceptNothing(enable);
@@ -48,9 +48,41 @@ namespace Rhino.Input.Custom
     /// <summary>Points go to the nearest point of the curve, where that is known (else they stay where typed).</summary>
     public bool Constrain(Curve curve, bool allowPickingPointOffObject)
     {
+      m_curve = curve;
       m_constraint = p => curve != null && curve.ClosestPoint(p, out var t) ? curve.PointAt(t) : p;
       return curve != null;
     }
+
+    Curve m_curve;
+
+    /// <summary>The curve the point is constrained to and the point's parameter on it; null when there is none.</summary>
+    public Curve PointOnCurve(out double t)
+    {
+      t = RhinoMath.UnsetValue;
+      return m_curve != null && m_point.IsValid && m_curve.ClosestPoint(m_point, out t) ? m_curve : null;
+    }
+
+    public void ClearConstraints()
+    {
+      m_curve = null;
+      m_constraint = p => p;
+      m_distance = RhinoMath.UnsetValue;
+    }
+
+    /// <summary>A point prompt keeps no default here (an empty answer is no point).</summary>
+    public void ClearDefault() { }
+
+    readonly System.Collections.Generic.List<Point3d> m_constructionPoints = new System.Collections.Generic.List<Point3d>();
+
+    /// <summary>Points object snaps would find (nothing snaps here: points are typed).</summary>
+    public void AddConstructionPoint(Point3d point) => m_constructionPoints.Add(point);
+
+    public void ClearConstructionPoints() => m_constructionPoints.Clear();
+
+    public Point3d[] GetConstructionPoints() => m_constructionPoints.ToArray();
+
+    /// <summary>The colour of the prompt's feedback (drawn by no view here).</summary>
+    public System.Drawing.Color DynamicDrawColor { get; set; } = ApplicationSettings.AppearanceSettings.FeedbackColor;
 
     /// <summary>Points go to that distance from the base point, in the direction typed.</summary>
     public void ConstrainDistanceFromBasePoint(double distance) => m_distance = distance;
@@ -83,7 +115,7 @@ namespace Rhino.Input.Custom
           return SetResult(GetResult.Undo);
         if (TakeNumber(answer))
           return SetResult(GetResult.Number);
-        if (Point3d.TryParse(answer, out m_point) && m_acceptPoint)
+        if (Point3d.TryParse(answer, out m_point))
         {
           m_point = m_constraint(m_point);
           if (m_distance != RhinoMath.UnsetValue && m_basePoint.IsValid && m_point != m_basePoint)
@@ -94,7 +126,7 @@ namespace Rhino.Input.Custom
           }
           return SetResult(GetResult.Point);
         }
-        RhinoApp.WriteLine(m_acceptPoint ? $"\"{answer}\" is no point; type x,y,z." : $"\"{answer}\" is no number.");
+        RhinoApp.WriteLine($"\"{answer}\" is no point; type x,y,z.");
       }
     }
 
