@@ -20,6 +20,10 @@ namespace Host
 
     internal static void Start()
     {
+      // The host's command thread runs no Windows Forms message loop (a part's Eto dialog waits here without one), so
+      // the windows a part makes do not take over that thread's synchronization context: work awaited on it would
+      // wait for a loop that never runs.
+      WindowsFormsSynchronizationContext.AutoInstall = false;
       Application.Idle += OnIdle;
       // An error in a window's event (a paint, a click) is reported as the host reports a command's error; the
       // window stays open.
