@@ -14,6 +14,9 @@ namespace Rhino.ApplicationSettings
     /// <summary>The host's data folder (the user's and the machine's are the same HostData folder here), made when missing.</summary>
     public static string GetDataFolder(bool currentUser) => Directory.CreateDirectory(LocalProfileDataFolder).FullName;
 
+    /// <summary>The default toolbar file: UI/default.rui in the user's data folder.</summary>
+    public static string DefaultRuiFile => Path.Combine(GetDataFolder(true), "UI", "default.rui");
+
     public static string[] GetSearchPaths() => g_searchPaths.ToArray();
 
     public static int AddSearchPath(string folder, int index)

@@ -60,6 +60,15 @@ namespace Rhino.Input.Custom
     /// <summary>Text that is no option is no answer at prompts other than text prompts here, whatever is set.</summary>
     public void AcceptString(bool enable) { }
 
+    bool m_hasDefaultString;
+
+    /// <summary>Shown as the prompt's default; an empty answer then accepts it (as "nothing", the caller keeps the default).</summary>
+    public void SetDefaultString(string defaultValue)
+    {
+      SetCommandPromptDefault(defaultValue);
+      m_hasDefaultString = true;
+    }
+
     /// <summary>No command runs inside a prompt here.</summary>
     public void EnableTransparentCommands(bool enable) { }
 
@@ -128,7 +137,7 @@ namespace Rhino.Input.Custom
       if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) || answer.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (answer.Length == 0)
-        return m_result = m_acceptNumber && m_hasDefaultNumber ? GetResult.Number : m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
+        return m_result = m_acceptNumber && m_hasDefaultNumber ? GetResult.Number : m_acceptNothing || m_hasDefaultString ? GetResult.Nothing : GetResult.Cancel;
       var text = answer;
       var eq = text.IndexOf('=');
       var name = eq < 0 ? text : text.Substring(0, eq).Trim();

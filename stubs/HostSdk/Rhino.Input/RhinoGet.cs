@@ -28,6 +28,10 @@ namespace Rhino.Input
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
 
+    public static bool InGetPoint(RhinoDoc doc) => false;
+
+    public static bool InGetObject(RhinoDoc doc) => false;
+
     /// <summary>The text as an option name (letters, digits and underscores, starting with a letter); null when none is left.</summary>
     public static string StringToCommandOptionName(string stringToConvert)
     {

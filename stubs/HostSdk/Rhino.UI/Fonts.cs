@@ -28,5 +28,7 @@ namespace Rhino.UI
     public static Font HeadingFont => new Font(Default.FontFamily, Default.Size * 1.5f);
 
     public static Font BoldHeadingFont => new Font(Default.FontFamily, Default.Size * 1.5f, FontStyle.Bold);
+
+    public static Font NormalFont => Default;
   }
 }

@@ -124,5 +124,26 @@ namespace Rhino
 
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
+
+    public void DeleteChild(string key) => m_children.Remove(key);
+
+    /// <summary>Whether the host's settings editor leaves these settings out; this host has no settings editor.</summary>
+    public bool HiddenFromUserInterface { get; set; }
+
+    /// <summary>Marks one setting for the host's settings editor to leave out; this host has no settings editor.</summary>
+    public void HideSettingFromUserInterface(string key) { }
+
+    /// <summary>The plug-in's default for a key: no defaults are given to this host, so none.</summary>
+    public bool TryGetDefault(string key, out int value) { value = 0; return false; }
+
+    public bool TryGetDefault(string key, out bool value) { value = false; return false; }
+
+    public bool TryGetDefault(string key, out string value) { value = null; return false; }
+
+    public bool TryGetStringList(string key, out string[] value) => TryGet(key, out value);
+
+    public bool TryGetGuid(string key, out System.Guid value) => TryGet(key, out value);
+
+    public bool TryGetColor(string key, out System.Drawing.Color value) => TryGet(key, out value);
   }
 }
