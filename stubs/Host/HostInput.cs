@@ -1,9 +1,10 @@
 // A user's typing and picking in the open modal dialog (else the open panels), as Press is a click: Type puts text in
 // the field after a label of that text (or with that placeholder; an empty field name: the first field shown; #n: the
-// n-th), Select
-// picks the item of a list, drop-down or combo box, or the grid row, that shows the text, and DoubleClick double-clicks
-// such a grid row (in its last column, or the column of the header named after the row's text). Each then tells the
-// control's callbacks, as a platform does, so bindings and handlers follow.
+// n-th), Select picks the item of a list, drop-down or combo box, or the grid row (tree grids too), that shows the text,
+// and DoubleClick double-clicks such a grid row (in its last column, or the column of the header named after the row's
+// text). Each then tells the control's callbacks, as a platform does, so bindings and handlers follow. A field no Eto
+// dialog or panel has is looked for in the open Windows Forms windows (`Type <control> <text>`), as is the list of
+// `Select <control> <item>`.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -95,11 +96,15 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var name = Trim(RhinoApp.ReadAnswer("Field"));
+      var answer = RhinoApp.ReadAnswer("Field") ?? "";
+      var name = Trim(answer);
       var text = RhinoApp.ReadAnswer("Text") ?? "";
       var field = HostInput.FindField(name);
       if (field == null)
       {
+        // Not an Eto field: a control of an open Windows Forms window, by its text, name or kind.
+        if (WindowsForms.Windows().Any())
+          return WindowsForms.Type(WindowsForms.Find(answer), text);
         RhinoApp.WriteLine($"No open dialog or panel has a \"{name}\" field.");
         return Result.Nothing;
       }
@@ -141,6 +146,13 @@ namespace Host
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var text = (RhinoApp.ReadAnswer("Item") ?? "").Trim();
+      // Two words: the list (a Windows Forms control by its text, name or kind), then its item.
+      if (RhinoApp.Pending.Count > 0)
+      {
+        var wanted = text;
+        var item = (RhinoApp.ReadAnswer("Item") ?? "").Trim();
+        return WindowsForms.Select(WindowsForms.Find(wanted), item);
+      }
       var (control, index) = HostInput.FindItem(text);
       switch (control)
       {

@@ -5,6 +5,7 @@
 // applies each page of the family (a page that refuses keeps the dialog open), Cancel cancels them. A page's own
 // buttons are then pressed with Press while the dialog is open. Scripted ("-Pages"), an options or document properties
 // page runs its script instead. An object properties page shows for the selected objects (and is updated with them).
+// A page whose control is a Windows Forms control shows in the Windows Forms dialog OptionsPage shows it in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -98,6 +99,9 @@ namespace Host
     /// <summary>Shows an options or document properties page (and its family's pages, as they are made active) until OK or Cancel.</summary>
     static Result Show(string kind, OptionsDialogPage page)
     {
+      // A Windows Forms page shows in a Windows Forms dialog (as the OptionsPage command shows it).
+      if (page.PageControl is System.Windows.Forms.Control)
+        return OptionsPageCommand.Show(kind, page);
       var root = page;
       while (root.Parent != null)
         root = root.Parent;

@@ -16,6 +16,7 @@ namespace Tests.Commands
         "MeshPlane", "0,0,0", "4,0,0", "Cancel",
         "Cylinder", "0,0,0", "2", "5",
         "SubDBox", "0,0,0", "1,1,0", "1",
+        "SubDSphere Style=Uv 0,0,0 2", "SubDSphere 0,0,0 Cancel",
         "List");
       // Undo took back the second point.
       Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 2,0,0\n", output);
@@ -27,6 +28,8 @@ namespace Tests.Commands
       Assert.Contains("The corners make no rectangle.", output);
       Assert.Contains("Cylinder: Failure", output);
       Assert.Contains("SubDBox: Failure", output);
+      // The sphere's mesh is the kernel's: the command takes its centre and radius and adds nothing.
+      Assert.Contains("Radius of SubD sphere ( Style=Uv VerticalFaces=10 AroundFaces=10 ): Cancel\nSubDSphere: Cancel", output);
     }
 
     [Fact]
@@ -66,6 +69,15 @@ namespace Tests.Commands
       Assert.Contains("Select coplanar surfaces to union: 0,1\n2 object(s) not accepted.", output);
       Assert.Contains("Creating silhouettes\n", output);
       Assert.EndsWith("faces\n3 object(s).\nCommand: ", output);
+    }
+    [Fact]
+    public void DotsTakeTheirTextHeightAndSecondaryTextAtThePointPicked()
+    {
+      var output = HostSession.Run("New", "-Dot Height 20 Hello 1,2,3", "-Dot SecondaryText More DisplayText World 4,5,6",
+        "-Dot", "", "Dot", "Press OK", "7,7,7", "-Dot Cancel", "List");
+      Assert.Contains("0: TextDot \"\" \"Hello\" at 1,2,3, 20 pixels high\n1: TextDot \"\" \"World\" at 4,5,6, 14 pixels high\n"
+        + "2: TextDot \"\" \"\" at 7,7,7, 14 pixels high\n3 object(s).", output);
+      Assert.Contains("Text string ( Font Height SecondaryText ): Cancel\nDot: Cancel", output);
     }
   }
 }

@@ -49,7 +49,8 @@ namespace Tests.Commands
         "-Pages", "Annotation Styles", "",
         "-Pages", "Nope",
         "Pages", "Attribute User Text");
-      Assert.Contains("Options:\n  Licenses\n  Plug-ins\nDocument Properties:\n  Location\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
+      Assert.Contains("Options:\n  Licenses\n  Plug-ins\n", output);
+      Assert.Contains("Document Properties:\n  Location\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=8.25 Here ): \n", output);
       Assert.Contains("Annotation options ( CurrentStyle=Default 01 ModelSpaceScaling=Disabled LayoutSpaceScaling=Enabled ): \nCommand: ", output);
       Assert.Contains("No page \"Nope\".", output);

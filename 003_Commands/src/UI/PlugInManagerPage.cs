@@ -13,6 +13,7 @@ using System.Text;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
 
 
 namespace Commands.UI

@@ -5,6 +5,7 @@ using Rhino.FileIO;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
 
 namespace Commands.UI
 {

@@ -847,7 +847,7 @@ namespace Commands.ViewModels
         if (settings.GetSettingIsHiddenFromUserInterface(key))
           continue;
 
-        settings.TryGetDefault(key, out var defaultValue);
+        settings.TryGetDefault(key, out string defaultValue);
         var type = settings.GetSettingType(key);
         var value = settings.GetString(key);
         // A value stored in string-list format is shown as string[] whatever type the setting

@@ -65,6 +65,8 @@ namespace Rhino.Display
     public void DrawLines(System.Collections.Generic.IEnumerable<Geometry.Line> lines, System.Drawing.Color color) { }
 
     public void DrawDot(Geometry.Point3d worldPosition, string text) { }
+
+    public void DrawDot(Geometry.TextDot dot, System.Drawing.Color fillColor, System.Drawing.Color textColor, System.Drawing.Color borderColor) { }
   
     // This host draws no viewports: the drawing calls draw nothing.
     public void DrawMeshFalseColors(Geometry.Mesh mesh) { }
@@ -81,6 +83,9 @@ namespace Rhino.Display
 
     public void DrawMeshWires(Geometry.Mesh mesh, System.Drawing.Color color) { }
 
+    /// <summary>The transform applied to what is drawn next (kept; nothing is drawn here).</summary>
+    public Geometry.Transform ModelTransform { get; set; } = Geometry.Transform.Identity;
+
     /// <summary>The attributes of the display mode drawing; the host's defaults here.</summary>
     public DisplayPipelineAttributes DisplayPipelineAttributes { get; } = new DisplayPipelineAttributes();
 
@@ -89,6 +94,12 @@ namespace Rhino.Display
     public void DrawLine(Geometry.Line line, System.Drawing.Color color, int thickness) { }
 
     public void DrawArc(Geometry.Arc arc, System.Drawing.Color color, int thickness) { }
+
+    public void DrawCurvatureGraph(Geometry.Curve curve, System.Drawing.Color color) { }
+
+    public void DrawDirectionArrow(Geometry.Point3d location, Geometry.Vector3d direction, System.Drawing.Color color) { }
+
+    public void DrawActivePoint(Geometry.Point3d point) { }
 
     public void DrawPolygon(System.Collections.Generic.IEnumerable<Geometry.Point3d> polygon, System.Drawing.Color color, bool filled) { }
 

@@ -8,6 +8,9 @@ namespace Rhino.Display
 
     public PointStyle PointStyle { get; set; } = PointStyle.ControlPoint;
 
+    /// <summary>The colour objects are drawn with.</summary>
+    public System.Drawing.Color ObjectColor { get; set; } = System.Drawing.Color.Black;
+
     public bool ShowSurfaceEdges { get; set; }
 
     /// <summary>The realtime renderer the display mode runs; none here.</summary>

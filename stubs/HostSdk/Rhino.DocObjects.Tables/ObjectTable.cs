@@ -247,6 +247,8 @@ namespace Rhino.DocObjects.Tables
 
     public bool Replace(ObjRef objref, PointCloud pointcloud) => Replace(objref?.Object(), pointcloud);
 
+    public bool Replace(ObjRef objref, TextDot dot) => Replace(objref?.Object(), dot);
+
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))

@@ -20,13 +20,6 @@ namespace Rhino.DocObjects
 
     public ObjRef(RhinoDoc doc, Guid id) : this(doc?.Objects.FindId(id)) { }
 
-    /// <summary>The curve picked and the parameter of the pick point; picks here have no point, so none.</summary>
-    public Curve CurveParameter(out double parameter)
-    {
-      parameter = RhinoMath.UnsetValue;
-      return null;
-    }
-
     /// <summary>The block definition the picked object is a part of; objects are picked in the model here, so none.</summary>
     public InstanceDefinition InstanceDefinitionPart() => null;
 
@@ -46,6 +39,14 @@ namespace Rhino.DocObjects
 
     public Curve Curve() => Geometry() as Curve;
 
+    /// <summary>The curve and the parameter of the point it was picked at (its start: points are typed, never picked on it here).</summary>
+    public Curve CurveParameter(out double parameter)
+    {
+      var curve = Curve();
+      parameter = curve?.Domain.Min ?? RhinoMath.UnsetValue;
+      return curve;
+    }
+
     public Surface Surface() => Geometry() as Surface;
 
     /// <summary>Picks are made on the command line; the view is the document's active one.</summary>
@@ -56,6 +57,8 @@ namespace Rhino.DocObjects
     public Brep Brep() => Geometry() as Brep;
 
     public PointCloud PointCloud() => Geometry() as PointCloud;
+
+    public TextDot TextDot() => Geometry() as TextDot;
 
     /// <summary>No brep edge is picked on this host's command line: null.</summary>
     public BrepEdge Edge() => null;

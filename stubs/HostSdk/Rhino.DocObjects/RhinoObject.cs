@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's document object: its geometry, attributes and id, its document and its
 // hidden/locked state (kept in its attributes' mode).
 using System;
+using System.Linq;
 
 namespace Rhino.DocObjects
 {
@@ -28,6 +29,10 @@ namespace Rhino.DocObjects
     public RhinoDoc Document { get; internal set; }
 
     public uint RuntimeSerialNumber { get; } = g_next_runtime_serial_number++;
+
+    /// <summary>The object of an open document with that runtime serial number; null when none has it.</summary>
+    public static RhinoObject FromRuntimeSerialNumber(uint serialNumber) =>
+      RhinoDoc.OpenDocuments().SelectMany(d => d.Objects).FirstOrDefault(o => o.RuntimeSerialNumber == serialNumber);
 
     /// <summary>The runtime serial number the next object made will get.</summary>
     public static uint NextRuntimeSerialNumber => g_next_runtime_serial_number;
@@ -69,10 +74,6 @@ namespace Rhino.DocObjects
     /// <summary>Whether the object belongs to a block definition (not to the model).</summary>
     public bool IsInstanceDefinitionGeometry => Document?.InstanceDefinitions.FindObject(Id) == this && !Document.Objects.Contains(this);
 
-    /// <summary>The object with that runtime serial number in an open document; null when there is none.</summary>
-    public static RhinoObject FromRuntimeSerialNumber(uint serialNumber) =>
-      System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(RhinoDoc.OpenDocuments(), d => d.Objects.Find(serialNumber)), o => o != null);
-
     /// <summary>This host keeps no groups.</summary>
     public int GroupCount => 0;
 
@@ -109,6 +110,9 @@ namespace Rhino.DocObjects
       SelectedSubObjects.Add(componentIndex);
       return 2;
     }
+
+    /// <summary>Writes what the object is (its kind, name and id) to the log.</summary>
+    public void Description(FileIO.TextLog textLog) => textLog?.Print($"{ObjectType} \"{Attributes.Name}\" {Id}");
 
     /// <summary>Objects are from this document (no linked or worksession files here).</summary>
     public bool IsReference => false;

@@ -14,5 +14,8 @@ namespace Rhino.FileIO
 
     /// <summary>The annotation styles of a model file; null: model files are not read here.</summary>
     public static DocObjects.DimensionStyle[] ReadDimensionStyles(string path) => null;
+
+    /// <summary>The preview image saved in a model file: reading the host's model format is the host's work, so none.</summary>
+    public static System.Drawing.Bitmap ReadPreviewImage(string path) => null;
   }
 }

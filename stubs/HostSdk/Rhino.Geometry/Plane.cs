@@ -20,6 +20,8 @@ namespace Rhino.Geometry
       ZAxis.Unitize();
     }
 
+    public Plane(Plane other) => this = other;
+
     /// <summary>A plane through origin square to normal.</summary>
     public Plane(Point3d origin, Vector3d normal)
     {
@@ -36,7 +38,6 @@ namespace Rhino.Geometry
     /// <summary>Turns the plane about the axis through the centre.</summary>
     public bool Rotate(double angle, Vector3d axis, Point3d centerOfRotation) => Transform(Geometry.Transform.Rotation(angle, axis, centerOfRotation));
 
-    public Plane(Plane other) : this(other.Origin, other.XAxis, other.YAxis) { }
 
     public static Plane WorldXY => new Plane(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
     public static Plane Unset => new Plane { Origin = Point3d.Unset };

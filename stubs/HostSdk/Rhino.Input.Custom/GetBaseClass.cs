@@ -60,6 +60,16 @@ namespace Rhino.Input.Custom
     /// <summary>Text that is no option is no answer at prompts other than text prompts here, whatever is set.</summary>
     public void AcceptString(bool enable) { }
 
+    bool m_hasDefaultString;
+
+    /// <summary>Shown as the prompt's default; an empty answer then accepts it (as "nothing", the caller keeps the default).</summary>
+    public void SetDefaultString(string defaultValue)
+    {
+      SetCommandPromptDefault(defaultValue);
+      m_hasDefaultString = true;
+      DefaultString = defaultValue;
+    }
+
     /// <summary>No command runs inside a prompt here.</summary>
     public void EnableTransparentCommands(bool enable) { }
 
@@ -124,10 +134,8 @@ namespace Rhino.Input.Custom
     /// <summary>Cancel for a cancelled prompt; any answer, Enter (nothing) too, is a success the caller goes on from.</summary>
     public Commands.Result CommandResult() => m_result == GetResult.Cancel ? Commands.Result.Cancel : Commands.Result.Success;
 
+    /// <summary>The default string a text prompt answers an empty line with.</summary>
     internal string DefaultString { get; private set; }
-
-    /// <summary>The default the prompt shows (what an empty answer means to the caller).</summary>
-    public void SetDefaultString(string defaultValue) => DefaultString = defaultValue;
 
     /// <summary>
     /// Prints the prompt, reads the answer and handles it when it is an option, "nothing" or a cancel.
@@ -142,7 +150,7 @@ namespace Rhino.Input.Custom
       if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase) || answer.Equals("Escape", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (answer.Length == 0)
-        return m_result = m_acceptNumber && m_hasDefaultNumber ? GetResult.Number : m_acceptNothing ? GetResult.Nothing : GetResult.Cancel;
+        return m_result = m_acceptNumber && m_hasDefaultNumber ? GetResult.Number : m_acceptNothing || m_hasDefaultString ? GetResult.Nothing : GetResult.Cancel;
       var text = answer;
       var eq = text.IndexOf('=');
       var name = eq < 0 ? text : text.Substring(0, eq).Trim();

@@ -13,6 +13,7 @@ namespace Rhino.Input
     SaveSmall = 7,
     SaveTemplate = 8,
     SaveImage = 9,
+    Attach = 10,
     LoadPlugIn = 15
   }
 }

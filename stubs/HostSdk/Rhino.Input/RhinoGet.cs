@@ -50,6 +50,8 @@ namespace Rhino.Input
     /// <summary>False: no prompt is waiting when a caller asks (prompts here read their answer at once).</summary>
     public static bool InGet(RhinoDoc doc) => false;
 
+    public static bool InGetObject(RhinoDoc doc) => false;
+
     /// <summary>The text as an option name (letters, digits and underscores, starting with a letter); null when none is left.</summary>
     public static string StringToCommandOptionName(string stringToConvert)
     {
@@ -70,10 +72,15 @@ namespace Rhino.Input
     }
 
     /// <summary>A whole number; an empty answer keeps the given one when acceptNothing.</summary>
-    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber)
+    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber) => GetInteger(prompt, acceptNothing, ref outputNumber, int.MinValue, int.MaxValue);
+
+    /// <summary>A whole number within the limits; an empty answer keeps the given one when acceptNothing.</summary>
+    public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber, int lowerLimit, int upperLimit)
     {
       using (var gi = new GetInteger())
       {
+        gi.SetLowerLimit(lowerLimit, false);
+        gi.SetUpperLimit(upperLimit, false);
         gi.SetCommandPrompt(prompt);
         gi.AcceptNothing(acceptNothing);
         if (gi.Get() != GetResult.Number)

@@ -148,6 +148,8 @@ namespace Rhino.PlugIns
 
     internal void AddObjectPropertiesPages(UI.ObjectPropertiesPageCollection collection) => ObjectPropertiesPages(collection);
 
+    internal void Shutdown() => OnShutdown();
+
     /// <summary>The plug-in adds its pages to the host's options dialog.</summary>
     protected virtual void OptionsDialogPages(System.Collections.Generic.List<UI.OptionsDialogPage> pages) { }
 

@@ -47,6 +47,9 @@ namespace Rhino.Runtime
 
     public static string OperatingSystemVersion => System.Environment.OSVersion.Version.ToString();
 
+    /// <summary>Start-up timing marks go where debug strings go.</summary>
+    public static void RecordInitInstanceTime(string description) => DebugString(description);
+
     /// <summary>Debug strings go nowhere unless HOST_TRACE is set.</summary>
     public static void DebugString(string msg)
     {

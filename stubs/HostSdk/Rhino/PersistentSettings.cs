@@ -42,6 +42,14 @@ namespace Rhino
     /// <summary>The stored value clamped to the limits, or the default.</summary>
     public int GetInteger(string key, int defaultValue, int lowerBound, int upperBound) => System.Math.Max(lowerBound, System.Math.Min(upperBound, GetInteger(key, defaultValue)));
 
+    /// <summary>The stored value kept on the side of the bound it names (at or above a lower one), or the default.</summary>
+    public int GetInteger(string key, int defaultValue, int bound, bool boundIsLower) =>
+      boundIsLower ? System.Math.Max(bound, GetInteger(key, defaultValue)) : System.Math.Min(bound, GetInteger(key, defaultValue));
+
+    public T GetEnumValue<T>(string key, T defaultValue) where T : struct => Get(key, defaultValue);
+
+    public void SetEnumValue<T>(string key, T value) where T : struct => m_values[key] = value;
+
     /// <summary>The application's own settings.</summary>
     public static PersistentSettings RhinoAppSettings { get; } = HostSettings();
 
@@ -146,8 +154,6 @@ namespace Rhino
 
     public PersistentSettings GetChild(string key) => TryGetChild(key, out var child) ? child : throw new KeyNotFoundException(key);
 
-    /// <summary>Child settings are hidden from the settings grid only when their owner says so; none does here.</summary>
-    public bool HiddenFromUserInterface { get; internal set; }
 
     /// <summary>The type of the default the setting was last read with, else of its stored value.</summary>
     public Type GetSettingType(string key) =>
@@ -156,14 +162,31 @@ namespace Rhino
     /// <summary>No setting is read-only here: the host's read-only settings come from its own registry of defaults.</summary>
     public bool GetSettingIsReadOnly(string key) => false;
 
-    /// <summary>No setting is hidden here: the host's hidden settings come from its own registry of defaults.</summary>
-    public bool GetSettingIsHiddenFromUserInterface(string key) => false;
+    /// <summary>Whether the setting was marked for the settings editor to leave out.</summary>
+    public bool GetSettingIsHiddenFromUserInterface(string key) => m_hidden.Contains(key);
+
+    readonly HashSet<string> m_hidden = new HashSet<string>();
 
     /// <summary>The default the setting was last read with, as text.</summary>
     public bool TryGetDefault(string key, out string value)
     {
       var found = m_defaults.TryGetValue(key, out var d);
       value = found ? PersistentSettingsConverter.ToString(d) : null;
+      return found;
+    }
+
+    /// <summary>The default the setting was last read with, when it was one of that type.</summary>
+    public bool TryGetDefault(string key, out int value)
+    {
+      var found = m_defaults.TryGetValue(key, out var d) && d is int;
+      value = found ? (int)d : 0;
+      return found;
+    }
+
+    public bool TryGetDefault(string key, out bool value)
+    {
+      var found = m_defaults.TryGetValue(key, out var d) && d is bool;
+      value = found && (bool)d;
       return found;
     }
 
@@ -176,11 +199,22 @@ namespace Rhino
 
     public void SetUnsignedInteger(string key, uint value) => m_values[key] = value;
 
-    public T GetEnumValue<T>(string key, T defaultValue) where T : struct, IConvertible => Get(key, defaultValue);
-
-    public void SetEnumValue<T>(string key, T value) where T : struct, IConvertible => m_values[key] = value;
 
     /// <summary>The settings kept under a key (a command's, in its plug-in's settings), made when first asked.</summary>
     internal PersistentSettings Child(string key) => Get<PersistentSettings>(key, null) ?? (PersistentSettings)(m_values[key] = new PersistentSettings());
+
+    public void DeleteChild(string key) => m_children.Remove(key);
+
+    /// <summary>Whether the host's settings editor leaves these settings out; this host has no settings editor.</summary>
+    public bool HiddenFromUserInterface { get; set; }
+
+    /// <summary>Marks one setting for the host's settings editor (the advanced settings grid) to leave out.</summary>
+    public void HideSettingFromUserInterface(string key) => m_hidden.Add(key);
+
+    public bool TryGetStringList(string key, out string[] value) => TryGet(key, out value);
+
+    public bool TryGetGuid(string key, out System.Guid value) => TryGet(key, out value);
+
+    public bool TryGetColor(string key, out System.Drawing.Color value) => TryGet(key, out value);
   }
 }

@@ -11,20 +11,20 @@ namespace Rhino
 
     public const double SqrtEpsilon = 1.490116119384765625e-8;
 
+    public static int Clamp(int value, int bound1, int bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
+
     public static double ToRadians(double degrees) => degrees * System.Math.PI / 180;
 
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
 
     public static double ToDegrees(double radians) => radians * 180.0 / System.Math.PI;
 
-    /// <summary>How many of the "to" units make one "from" unit; 1 where either has no length (None).</summary>
-    public static int Clamp(int value, int bound1, int bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
-
     public static double Clamp(double value, double bound1, double bound2) => System.Math.Max(System.Math.Min(bound1, bound2), System.Math.Min(System.Math.Max(bound1, bound2), value));
 
     /// <summary>Whether the numbers differ by at most epsilon.</summary>
     public static bool EpsilonEquals(double x, double y, double epsilon) => System.Math.Abs(x - y) <= epsilon;
 
+    /// <summary>How many of the "to" units make one "from" unit; 1 where either has no length (None).</summary>
     public static double UnitScale(UnitSystem from, UnitSystem to) => MetersPer(from) / MetersPer(to);
 
     static double MetersPer(UnitSystem units)
