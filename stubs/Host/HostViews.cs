@@ -95,7 +95,8 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var action = RhinoApp.ReadAnswer("Named view ( Save Restore )");
+      // A macro's "_" before the option asks for the English one.
+      var action = RhinoApp.ReadAnswer("Named view ( Save Restore )")?.TrimStart('_');
       var save = "Save".Equals(action, StringComparison.OrdinalIgnoreCase);
       if (!save && !"Restore".Equals(action, StringComparison.OrdinalIgnoreCase))
         return Result.Cancel;

@@ -17,7 +17,9 @@ namespace Tests.Commands
         "-ViewCaptureToFile", "",
         "Invert", "CopySvgToClipboard",
         "-Make2D", "0", "", "",
-        "-Make2D", "");
+        "-Make2D", "",
+        // A new document: the next test finds the views as the host makes them.
+        "New");
       Assert.Contains("Image successfully saved as " + image, output);
       Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
       // The selected lines go to the clipboard as SVG paths.
@@ -41,7 +43,9 @@ namespace Tests.Commands
         "-RecordAnimation",
         "Polyline", "0,0,2", "10,0,2", "10,10,3", "",
         "SetFlythroughAnimation", "1", "3", "Walk",
-        "-RecordAnimation", "TargetFolder", frames, "");
+        "-RecordAnimation", "TargetFolder", frames, "",
+        // A new document: the next test finds the views as the host makes them (the flythrough moved the camera).
+        "New");
       Assert.Contains("Render window saved as " + Path.Combine(folder, "Plan.png"), output);
       Assert.Contains("Render window saved as " + Path.Combine(folder, "Fitted.png"), output);
       // Fitting the view changed what the second view shows.

@@ -64,7 +64,7 @@ namespace Tests.Commands
         "MacroEditor", "Type \"\" \"Line 0,0,0 5,5,0\"", "Press Run", "Press Delete", "Look", "Press Run",
         "Layout", "A", "", "", "Layout", "B", "", "", "Layouts", "DoubleClick A", "Views",
         "NamedSelections", "Press \"Save Selection\"", "Invert", "Press \"Save Selection\"", "Type \"\" Pair", "Press OK", "Look",
-        "ClosePanel \"Macro Editor\"", "ClosePanel Layouts", "ClosePanel \"Named Selections\"", "List");
+        "ClosePanel \"Macro Editor\"", "ClosePanel Layouts", "ClosePanel \"Named Selections\"", "List", "New");
       Assert.Contains("2: LineCurve \"\" 0,0,0 to 5,5,0\n", output);
       // The text deleted, Run is disabled.
       Assert.Contains("[Run] (disabled)\n[Delete] (disabled)\n", output);

@@ -21,11 +21,7 @@ namespace Rhino
       Out.Write(prompt + ": ");
       string line = Pending.Count > 0 ? Pending.Dequeue() : In.ReadLine();
       Out.WriteLine(line ?? "");
-      var answer = line?.Trim();
-      // A macro's words: "_Enter" presses Enter, "_Word" is the English word.
-      if (answer != null && answer.Length > 1 && answer[0] == '_' && char.IsLetter(answer[1]))
-        answer = answer.Equals("_Enter", StringComparison.OrdinalIgnoreCase) ? "" : answer.Substring(1);
-      return answer;
+      return line?.Trim();
     }
 
     public static void WriteLine(string message) => Out.WriteLine(message);
