@@ -387,33 +387,6 @@ namespace Host
     }
   }
 
-  /// <summary>Places an instance of a block: at a point, scaled by one factor or by x,y,z factors.</summary>
-  public class InsertCommand : Command
-  {
-    public override string EnglishName => "Insert";
-    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
-    {
-      var idef = doc.InstanceDefinitions.Find(RhinoApp.ReadAnswer("Block name") ?? "");
-      if (idef == null)
-      {
-        RhinoApp.WriteLine("No such block.");
-        return Result.Failure;
-      }
-      var point = HostCommands.AskPoint("Insertion point");
-      if (point == null)
-        return Result.Cancel;
-      var scale = RhinoApp.ReadAnswer("Scale <1>") ?? "";
-      var factors = Point3d.TryParse(scale, out var xyz) ? xyz
-        : double.TryParse(scale.Length == 0 ? "1" : scale, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? new Point3d(s, s, s) : Point3d.Unset;
-      if (!factors.IsValid || factors.X * factors.Y * factors.Z == 0)
-        return Result.Cancel;
-      var xform = Transform.Translation(point.Value - Point3d.Origin);
-      xform.M00 = factors.X; xform.M11 = factors.Y; xform.M22 = factors.Z;
-      doc.Objects.AddInstanceObject(idef.Index, xform);
-      return Result.Success;
-    }
-  }
-
   /// <summary>Lists the document's blocks, each with its objects and how many instances place it.</summary>
   public class BlocksCommand : Command
   {

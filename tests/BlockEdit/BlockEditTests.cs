@@ -13,7 +13,7 @@ namespace Tests.BlockEdit
     static string Run(params string[] lines) => HostSession.Run(new[]
     {
       "New", "Point 0,0,0", "Line 1,0,0 2,0,0", "Block 0,1 0,0,0 Inner", "Point 3,0,0", "Block 0,1 1,0,0 Outer",
-      "Insert Outer 10,0,0 1", "Line 7,7,0 8,8,0"
+      "-Insert Outer 10,0,0 1", "Line 7,7,0 8,8,0"
     }.Concat(lines).ToArray());
 
     static string After(string output, string line) => output.Substring(output.LastIndexOf("Command: " + line));
@@ -94,7 +94,7 @@ namespace Tests.BlockEdit
     [Fact]
     public void ANonUniformlyScaledInstanceIsRefused()
     {
-      var output = Run("Insert Outer 0,5,0 1,2,1", "-BlockEdit 3", "List");
+      var output = Run("-Insert Outer 0,5,0 1,2,1", "-BlockEdit 3", "List");
       Assert.Contains("Unable to edit non-uniformly scaled block instances", output);
       Assert.Contains("BlockEdit: Failure", output);
       Assert.DoesNotContain("(locked)", After(output, "List"));

@@ -38,7 +38,7 @@ namespace Tests.Commands
       var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Point 2,0,0",
         "Isolate", "0", "List", "Unisolate", "IsolateLock", "1 2", "List", "UnisolateLock", "Isolate", "all",
         "New", "Point 0,0,0", "-Text", "Height=1", "%<UserText(\"block\",\"Part\",\"Part number?\",\"P-1\")>%", "0,1,0", "Block 0,1 0,0,0 Tag",
-        "Insert Tag 10,0,0 1,2,1", "Insert Tag 20,0,0 2",
+        "-Insert Tag 10,0,0 1,2,1", "-Insert Tag 20,0,0 2",
         "BlockResetScale", "1 2", "BlockResetScale", "0 1 2",
         "AddMissingBlockAttributeKeys", "0 1", "AddMissingBlockAttributeKeys", "0 1 2",
         "SelKeyValue", "Part", "P-1", "SelKey", "Nothing");
@@ -69,6 +69,26 @@ namespace Tests.Commands
       Assert.Contains("Select coplanar surfaces to union: 0,1\n2 object(s) not accepted.", output);
       Assert.Contains("Creating silhouettes\n", output);
       Assert.EndsWith("faces\n3 object(s).\nCommand: ", output);
+    }
+    [Fact]
+    public void InsertPlacesTheBlockAsTypedOrThroughItsDialogAndRefusesWhatItCannotPlace()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "-Text", "Height=1", "%<UserText(\"block\",\"Part\",\"Part number?\",\"P-1\")>%", "0,1,0", "Block 0,1 0,0,0 Tag",
+        "-Insert Tag 10,0,0 1,2,1",
+        // The dialog (the last block inserted is chosen), then the block's attribute dialog, then the prompts the dialog leaves on.
+        "Insert", "Press OK", "Press OK", "40,0,0", "3",
+        "-Insert Nothing Cancel",
+        "-Insert InsertAs=Objects Tag 30,0,0 1",
+        "-Insert InsertAs=Block Tag 0,0,0 0",
+        "InsertBlock Nope",
+        "List", "SelKeyValue Part P-1");
+      Assert.Contains("0: Instance \"\" block \"Tag\" at 0,0,0\n1: Instance \"\" block \"Tag\" at 10,0,0\n2: Instance \"\" block \"Tag\" at 40,0,0\n"
+        + "3: Point \"\" 30,0,0\n4: TextEntity", output);
+      Assert.Contains("Block \"Nothing\" not found.", output);
+      Assert.Contains("A scale of zero makes no instance.\nInsert: Failure", output);
+      Assert.Contains("Unable to insert block Nope, it does not exist in the current model", output);
+      // Only the instance placed through the dialogs took the attribute's value.
+      Assert.Contains("Enter text value: P-1\n1 object added to selection.", output);
     }
     [Fact]
     public void DotsTakeTheirTextHeightAndSecondaryTextAtThePointPicked()

@@ -61,7 +61,7 @@ namespace Commands.UI
       top.Rows.Add(separator);
       top.Rows.Add(TableLayout.Horizontal(urlSep, urlButton).With(r => r.Spacing = RhinoLayout.Spacing(SpacingType)));
       top.Rows.Add(RhinoLayout.NewLabelSeparator(Localization.LocalizeString("Description:", 511)));
-      top.Rows.Add(new TableRow(new[] { description }) { ScaleHeight = true });
+      top.Rows.Add(new TableRow(description) { ScaleHeight = true });
       top.Rows.Add(new RhinoNestedTableLayout(SpacingType, new[] { panelRow }));
       top.Rows.Add(CreateOptions());
       Content = top;

@@ -58,5 +58,13 @@ namespace Rhino.UI.Controls
           return new Padding(8);
       }
     }
+
+    /// <summary>A caption with a line after it (the line draws nothing here).</summary>
+    public static LabelSeparator NewLabelSeparator(string text = null) => new LabelSeparator { Text = text };
+
+    public static Eto.Forms.Label NewLabel(string text) => new Eto.Forms.Label { Text = text };
+
+    /// <summary>The button with the host's open-file picture (none here).</summary>
+    public static ImageButton NewFileOpenImageButton() => new ImageButton();
   }
 }
