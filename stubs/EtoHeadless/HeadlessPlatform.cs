@@ -28,6 +28,9 @@ namespace EtoHeadless
       Add<Eto.Drawing.Fonts.IHandler>(() => new HeadlessFonts());
       // A message box is no widget: it shows its text (HeadlessPlatform.ShowMessage), and its answer is none of its buttons.
       Add<Eto.Forms.MessageBox.IHandler>(() => DispatchProxy.Create<Eto.Forms.MessageBox.IHandler, HandlerProxy>());
+      // There is one clipboard: what one Clipboard puts on it another reads back (it is not the system's clipboard).
+      var clipboard = DispatchProxy.Create<Eto.Forms.Clipboard.IHandler, HandlerProxy>();
+      Add<Eto.Forms.Clipboard.IHandler>(() => clipboard);
     }
 
     /// <summary>The modeless windows open (shown and not closed).</summary>

@@ -15,6 +15,7 @@ namespace Tests.Commands
       var output = HostSession.Run("New", "Line", "0,0,0", "10,5,0", "Line", "0,0,0", "0,5,3",
         "-ViewCaptureToFile", image, "",
         "-ViewCaptureToFile", "",
+        "-ViewCaptureToClipboard", "Width=320", "Height=200", "",
         "Invert", "CopySvgToClipboard",
         "-Make2D", "0", "", "",
         "-Make2D", "",
@@ -22,6 +23,8 @@ namespace Tests.Commands
         "New");
       Assert.Contains("Image successfully saved as " + image, output);
       Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
+      // The capture of the clipboard command is on Eto's clipboard (the headless platform keeps one).
+      Assert.NotNull(Eto.Forms.Clipboard.Instance.Image);
       // The selected lines go to the clipboard as SVG paths.
       var svg = System.Windows.Forms.Clipboard.GetData("image/x-inkscape-svg") as Stream;
       Assert.NotNull(svg);
