@@ -115,6 +115,11 @@ namespace Host
       }
       switch (field)
       {
+        // A number box that reads lengths takes the text as typed (its units are its own to read).
+        case Rhino.UI.Controls.NumericUpDownWithUnitParsing lengthBox:
+          lengthBox.Text = text;
+          ((NumericStepper.ICallback)((Eto.ICallbackSource)lengthBox).Callback).OnValueChanged(lengthBox, EventArgs.Empty);
+          break;
         case NumericStepper stepper:
           if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
           {

@@ -38,5 +38,52 @@ namespace Tests.Commands
       Assert.Contains("All face normals are already oriented in the same direction.", output);
       Assert.Contains("TestTalveto_UMN: Cancel", output);
     }
+
+    /// <summary>The text tests: text and an aligned dimension added, bold and italic set as RTF, RTF typed in, its first character read back.</summary>
+    [Fact]
+    public void TextTestsAddTextAndDimensionsAndFormatTheirRichText()
+    {
+      var output = HostSession.Run("New", "TestAddText", "TestRndAc", "List", "TestFirstChar", "0",
+        "TestBold", "0", "TestBold", "FormatType=Italic", "0", "TestFirstChar", "0",
+        "TestTextString", "0", "Type \"\" \"{\\rtf1{\\fonttbl{\\f0 Serif;}}\\f0\\ul Hello\\par World}\"", "Press Update", "Look", "Press Close", "TestFirstChar", "0");
+      // (1,1) to (110,120): the square root of 109² + 119².
+      Assert.Contains("2: LinearDimension \"\" \"161.38\" at 1,1,0", output);
+      // Plain text has no RTF: the style's defaults are printed and the command fails.
+      Assert.Contains("Facename: DejaVu Sans\nTestFirstChar: Failure", output);
+      Assert.Contains("Bold: yes\nItalic: yes\nUnderline: no\nFacename: Arial\n", output);
+      Assert.Contains("Plain text\nHello\nWorld\n", output);
+      Assert.Contains("Bold: no\nItalic: no\nUnderline: yes\nFacename: Serif\n", output);
+    }
+
+    /// <summary>The number box that reads lengths: a length typed in inches becomes millimetres; an expression it cannot read leaves the value.</summary>
+    [Fact]
+    public void NumberBoxReadsLengthsWithUnits()
+    {
+      var output = HostSession.Run("New", "TestNumericUpDownWithText", "Type #7 \"2 apples\"", "Look", "Type #7 3in", "Look", "Press OK");
+      Assert.Contains("Text=\n(varies)\n  Value=\n0.123456789012346\n", output);
+      Assert.Contains("Text=\n76.2000\n  Value=\n76.2\n", output);
+      Assert.Contains("Value changed(True)", output);
+    }
+
+    /// <summary>The block attributes picked are written as CSV, one row per block; a block with no attributes is not accepted.</summary>
+    [Fact]
+    public void BlockAttributesAreExportedAsCsv()
+    {
+      var csv = Path.Combine(HostSession.Folder(), "attributes");
+      var output = HostSession.Run("New", "-Text", "Height=1", "%<UserText(\"block\",\"Part\",\"Part number?\",\"P-1\")>%", "0,1,0", "Block 0 0,0,0 Tag",
+        "-Insert Tag 10,0,0 1", "-Insert Tag 20,0,0 2", "AddMissingBlockAttributeKeys", "0 1",
+        "TestExportBlockAttributes", "0 1", "", csv, "TestExportBlockAttributes", "2", "");
+      Assert.Contains("1 object(s) not accepted.", output);
+      Assert.Equal("\"BlockName\",\"Part\"\n\"Tag\",\"P-1\"\n\"Tag\",\"P-1\"\n", File.ReadAllText(csv + ".csv").Replace("\r", ""));
+    }
+
+    /// <summary>The UI settings panel opens from its command; the macOS crash test says it runs there only.</summary>
+    [Fact]
+    public void SettingsPanelOpensAndMacOnlyTestSaysSo()
+    {
+      var output = HostSession.Run("TestRhinoUiSettings", "Look", "TestXamarinMacCrash");
+      Assert.Contains("[Rhino UI Settings]\nStep update delay:\n", output);
+      Assert.Contains("TestXamarinMacCrash tests a macOS crash: it runs on macOS only.", output);
+    }
   }
 }

@@ -46,9 +46,12 @@ namespace Rhino.DocObjects.Tables
     }
 
     /// <summary>The current style's name (without a number it ends in) and "01", "02", …: the first such name no style has.</summary>
-    public string GetUnusedStyleName()
+    public string GetUnusedStyleName() => GetUnusedStyleName(Current?.Name);
+
+    /// <summary>The name (without a number it ends in) and "01", "02", …: the first such name no style has.</summary>
+    public string GetUnusedStyleName(string rootName)
     {
-      var stem = System.Text.RegularExpressions.Regex.Replace(Current?.Name ?? "", @" \d+$", "");
+      var stem = System.Text.RegularExpressions.Regex.Replace(rootName ?? "", @" \d+$", "");
       if (stem.Length == 0)
         stem = "Style";
       for (var i = 1; ; i++)

@@ -173,7 +173,7 @@ namespace Rhino.DocObjects.Tables
     public Guid AddHatch(Hatch hatch, ObjectAttributes attributes) => Add(hatch, attributes);
 
     public Guid AddBrep(Brep brep, ObjectAttributes attributes = null) => Add(brep, attributes);
-    public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
+    public Guid AddLine(Line line, ObjectAttributes attributes = null) => Add(new LineCurve(line), attributes);
 
     public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
 
@@ -248,6 +248,27 @@ namespace Rhino.DocObjects.Tables
     public bool Replace(ObjRef objref, PointCloud pointcloud) => Replace(objref?.Object(), pointcloud);
 
     public bool Replace(ObjRef objref, TextDot dot) => Replace(objref?.Object(), dot);
+
+    public bool Replace(ObjRef objref, Hatch hatch) => Replace(objref?.Object(), hatch);
+
+    public bool Replace(ObjRef objref, TextEntity text) => Replace(objref?.Object(), text);
+
+    /// <summary>The referenced object takes the given object's geometry (an object whose geometry was changed in place).</summary>
+    public bool Replace(ObjRef objref, RhinoObject obj) => Replace(objref?.Object(), obj?.Geometry);
+
+    public Guid AddLinearDimension(LinearDimension dimension) => Add(dimension);
+
+    /// <summary>Text on the plane in the current style, of that height, in the named font.</summary>
+    public Guid AddText(string text, Plane plane, double height, string fontName, bool bold, bool italic)
+    {
+      var entity = TextEntity.Create(text, plane, Document.DimStyles.Current, false, 0, 0);
+      entity.TextHeight = height;
+      entity.Font = new Font(fontName) { Bold = bold, Italic = italic };
+      return Add(entity);
+    }
+
+    /// <summary>A box is added as a brep, which is the kernel's to make: nothing is added (empty id).</summary>
+    public Guid AddBox(Box box) => AddBrep(Brep.CreateFromBox(box));
 
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {

@@ -285,6 +285,14 @@ namespace Rhino.DocObjects
 
     public bool IsChild => ParentId != Guid.Empty;
 
+    /// <summary>The values a child style can override of its parent's.</summary>
+    public enum Field { TextHeight }
+
+    int m_field_overrides;
+
+    /// <summary>Marks the value as this style's own, overriding its parent's.</summary>
+    public void SetFieldOverride(Field field) => m_field_overrides |= 1 << (int)field;
+
     /// <summary>A copy under a new name, id and parent (not in a table).</summary>
     public DimensionStyle Duplicate(string newName, Guid newId, Guid newParentId)
     {

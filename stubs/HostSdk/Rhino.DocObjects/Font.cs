@@ -1,7 +1,8 @@
-// Stand-in for the host SDK's font: a face by family name and style. FilePath is where this host (Linux) found the
+// Stand-in for the host SDK's font: a face by family name and style; the faces installed are fontconfig's. FilePath is where this host (Linux) found the
 // face's file through fontconfig: the macOS host finds it through its NSFont instead.
 using System;
 using System.Diagnostics;
+using System.Linq;
 
 namespace Rhino.DocObjects
 {
@@ -33,17 +34,29 @@ namespace Rhino.DocObjects
     /// <summary>The file holding the face; empty when no face is found.</summary>
     public string FilePath => Match("%{file}");
 
-    string Match(string format)
+    public string EnglishFamilyName => FamilyName;
+
+    /// <summary>The faces installed, as fontconfig lists them (each family's styles).</summary>
+    public static Font[] InstalledFonts() =>
+      FontConfig("fc-list", "--format \"%{family[0]}|%{style[0]}\\n\"").Split('\n').Where(line => line.Contains("|")).Distinct().Select(line =>
+      {
+        var style = line.Substring(line.IndexOf('|') + 1);
+        return new Font(line.Substring(0, line.IndexOf('|'))) { Bold = style.Contains("Bold"), Italic = style.Contains("Italic") || style.Contains("Oblique") };
+      }).OrderBy(f => f.FamilyName).ToArray();
+
+    string Match(string format) =>
+      FontConfig("fc-match", $"-f \"{format}\" \"{FamilyName}:weight={(Bold ? "bold" : "regular")}:slant={(Italic ? "italic" : "roman")}\"").Trim();
+
+    static string FontConfig(string program, string arguments)
     {
-      var pattern = FamilyName + ":weight=" + (Bold ? "bold" : "regular") + ":slant=" + (Italic ? "italic" : "roman");
       try
       {
-        var start = new ProcessStartInfo("fc-match", $"-f \"{format}\" \"{pattern}\"") { UseShellExecute = false, RedirectStandardOutput = true };
+        var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
         using (var process = Process.Start(start))
         {
           var output = process.StandardOutput.ReadToEnd();
           process.WaitForExit();
-          return process.ExitCode == 0 ? output.Trim() : "";
+          return process.ExitCode == 0 ? output : "";
         }
       }
       catch (Exception)

@@ -60,6 +60,14 @@ namespace Rhino.DocObjects
 
     public TextDot TextDot() => Geometry() as TextDot;
 
+    public Hatch Hatch() => Geometry() as Hatch;
+
+    /// <summary>No brep face is picked on this host's command line (no brep has faces here): null.</summary>
+    public BrepFace Face() => null;
+
+    /// <summary>No SubD face is picked on this host's command line (no SubD has faces here): null.</summary>
+    public SubDFace SubDFace() => null;
+
     /// <summary>No brep edge is picked on this host's command line: null.</summary>
     public BrepEdge Edge() => null;
   }

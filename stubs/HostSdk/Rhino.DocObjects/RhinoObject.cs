@@ -127,6 +127,9 @@ namespace Rhino.DocObjects
     /// <summary>Changes to the object's geometry and attributes are live here, so there is nothing left to commit.</summary>
     public bool CommitChanges() => Document != null;
 
+    /// <summary>This host keeps no construction history: a replace has none to copy.</summary>
+    public void SetCopyHistoryOnReplace(bool bCopy) { }
+
     public Geometry.GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
 
     /// <summary>Meshes of surfaces and breps are the host kernel's work: none are kept or made here.</summary>

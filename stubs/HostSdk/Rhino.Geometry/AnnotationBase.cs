@@ -1,8 +1,11 @@
 // Stand-in for the host SDK's annotation base (text, leaders, dimensions): its text as written (fields included) and as
 // shown (the fields this host evaluates: CurveLength and Area of a document object), its plane, style and height.
+// Its formatting is one run: its font's bold, italic and underline (RTF in and out).
 // Its width is the extent of the text's glyph outlines in Mono's GDI+ sans-serif face at its height.
 using System;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using Rhino.DocObjects;
 
 namespace Rhino.Geometry
@@ -27,11 +30,100 @@ namespace Rhino.Geometry
 
     internal virtual string Shown(string text) => Runtime.TextFields.Evaluate(text);
 
-    /// <summary>The text as formatted; this host keeps no formatting, so it is the text as written.</summary>
+    /// <summary>
+    /// The text as formatted: as written while its font is plain, else one RTF run in its font. Set to RTF, the text is
+    /// the run's and the font takes the first run's face, bold, italic and underline.
+    /// </summary>
     public string RichText
     {
-      get => m_text;
-      set => m_text = value ?? "";
+      get => Font.Bold || Font.Italic || Font.Underlined ? Rtf(m_text, Font.FamilyName, Font.Bold, Font.Italic, Font.Underlined) : m_text;
+      set
+      {
+        if (!ParseRtf(value, out var text, out var bold, out var italic, out var underlined, out var face))
+        {
+          m_text = value ?? "";
+          return;
+        }
+        m_text = text;
+        Font = new Font(face ?? Font.FamilyName) { Bold = bold, Italic = italic, Underlined = underlined };
+      }
+    }
+
+    public void SetRichText(string rtfText, DimensionStyle dimstyle) => RichText = rtfText;
+
+    /// <summary>The style the annotation names in the active document (its current style when it names none there).</summary>
+    public DimensionStyle DimensionStyle => RhinoDoc.ActiveDoc?.DimStyles.Find(DimensionStyleId, true) ?? RhinoDoc.ActiveDoc?.DimStyles.Current;
+
+    /// <summary>The text (RTF or plain) as RTF, its bold, italic and underline cleared or set as asked.</summary>
+    public static string FormatRtfString(string rtfIn, bool clearBold, bool setBold, bool clearItalic, bool setItalic, bool clearUnderline, bool setUnderline)
+    {
+      if (!ParseRtf(rtfIn, out var text, out var bold, out var italic, out var underlined, out var face))
+        text = rtfIn ?? "";
+      return Rtf(text, face, setBold || (bold && !clearBold), setItalic || (italic && !clearItalic), setUnderline || (underlined && !clearUnderline));
+    }
+
+    /// <summary>The bold, italic, underline and face of the RTF text's first character; false (all left as they are) for text that is no RTF.</summary>
+    public static bool FirstCharProperties(string rtfString, ref bool isBold, ref bool isItalic, ref bool isUnderlined, ref string facename)
+    {
+      if (!ParseRtf(rtfString, out _, out var bold, out var italic, out var underlined, out var face))
+        return false;
+      isBold = bold;
+      isItalic = italic;
+      isUnderlined = underlined;
+      facename = face ?? facename;
+      return true;
+    }
+
+    static string Rtf(string text, string face, bool bold, bool italic, bool underlined) =>
+      @"{\rtf1\deff0" + (face == null ? "" : @"{\fonttbl{\f0 " + face + ";}}\\f0") + (bold ? @"\b" : "") + (italic ? @"\i" : "") + (underlined ? @"\ul" : "") + " " +
+      text.Replace("\\", "\\\\").Replace("{", "\\{").Replace("}", "\\}").Replace("\n", "\\par ") + "}";
+
+    static readonly Regex g_control_word = new Regex(@"\G\\([a-z]+)(-?\d+)? ?");
+
+    /// <summary>An RTF text's characters and the formatting its first character has; false for text that is no RTF.</summary>
+    static bool ParseRtf(string rtf, out string text, out bool bold, out bool italic, out bool underlined, out string face)
+    {
+      text = null;
+      bold = italic = underlined = false;
+      face = null;
+      if (rtf == null || !rtf.TrimStart().StartsWith(@"{\rtf"))
+        return false;
+      var font = Regex.Match(rtf, @"\\fonttbl\s*\{\\f\d+[^ ;]* ([^;}]*);");
+      if (font.Success)
+        face = font.Groups[1].Value.Trim();
+      // The font, colour and ignorable tables are no text.
+      var body = Regex.Replace(rtf, @"\{\\(fonttbl|colortbl|\*)([^{}]|\{[^{}]*\})*\}", "");
+      var characters = new StringBuilder();
+      for (var i = 0; i < body.Length; i++)
+      {
+        var c = body[i];
+        if (c == '{' || c == '}' || c == '\r' || c == '\n')
+          continue;
+        if (c == '\\' && i + 1 < body.Length && "\\{}".IndexOf(body[i + 1]) >= 0)
+        {
+          characters.Append(body[++i]);
+          continue;
+        }
+        if (c != '\\')
+        {
+          characters.Append(c);
+          continue;
+        }
+        var word = g_control_word.Match(body, i);
+        i += Math.Max(word.Length, 1) - 1;
+        var on = !word.Groups[2].Success || word.Groups[2].Value != "0";
+        var first = characters.Length == 0;
+        switch (word.Groups[1].Value)
+        {
+          case "par": characters.Append('\n'); break;
+          case "b": if (first) bold = on; break;
+          case "i": if (first) italic = on; break;
+          case "ul": if (first) underlined = on; break;
+          case "ulnone": if (first) underlined = false; break;
+        }
+      }
+      text = characters.ToString();
+      return true;
     }
 
     public abstract AnnotationType AnnotationType { get; }
@@ -104,9 +196,10 @@ namespace Rhino.Geometry
         Font = new Font(facename) { Bold = Font.Bold, Italic = Font.Italic };
     }
 
-    public void SetBold(bool set) => Font.Bold = set;
+    /// <summary>A font of its own (a style's font may be shared), made bold or not.</summary>
+    public void SetBold(bool set) => Font = new Font(Font.FamilyName) { Bold = set, Italic = Font.Italic, Underlined = Font.Underlined };
 
-    public void SetItalic(bool set) => Font.Italic = set;
+    public void SetItalic(bool set) => Font = new Font(Font.FamilyName) { Bold = Font.Bold, Italic = set, Underlined = Font.Underlined };
 
     /// <summary>The scale annotations draw at in a view: the style's model-space scale (views have no page scale here).</summary>
     public static double GetDimensionScale(RhinoDoc doc, DimensionStyle dimstyle, Display.RhinoViewport vport) => dimstyle?.DimensionScale ?? 1;

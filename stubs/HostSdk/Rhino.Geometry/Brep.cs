@@ -29,6 +29,9 @@ namespace Rhino.Geometry
 
     public override bool Transform(Transform xform) => false;
   
+    /// <summary>A brep of a box is the kernel's to make: answers as a failed call.</summary>
+    public static Brep CreateFromBox(Box box) => null;
+
     /// <summary>Surfaces through corner points are the kernel's work: answers as a failed call.</summary>
     public static Brep CreateFromCornerPoints(Point3d corner1, Point3d corner2, Point3d corner3, double tolerance) => null;
 

@@ -8,6 +8,16 @@ namespace Rhino.Geometry
   {
     protected Dimension() { PlainText = "<>"; }
 
+    /// <summary>Where the text goes against the extension lines (Auto: where it fits).</summary>
+    public enum ForceText { Auto, Inside, Right, Left }
+
+    /// <summary>Whether the arrows go inside or outside the extension lines (Auto: where they fit).</summary>
+    public enum ForceArrow { Auto, Inside, Outside }
+
+    public ForceText ForceTextPosition { get; set; }
+
+    public ForceArrow ForceArrowPosition { get; set; }
+
     /// <summary>The text as written, "&lt;&gt;" standing for the measurement.</summary>
     public string PlainUserText => PlainTextWithFields;
 

@@ -10,6 +10,9 @@ namespace Rhino.Geometry
 
     public IEnumerable<HiddenLineDrawingSegment> Segments => new HiddenLineDrawingSegment[0];
 
+    /// <summary>The box of the drawing's curves (none here: empty).</summary>
+    public BoundingBox BoundingBox(bool includeHiddenCurves) => Geometry.BoundingBox.Empty;
+
     public static HiddenLineDrawing Compute(HiddenLineDrawingParameters parameters, bool multipleThreads) => null;
   }
 }

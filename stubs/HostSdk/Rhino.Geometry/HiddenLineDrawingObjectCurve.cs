@@ -8,5 +8,13 @@ namespace Rhino.Geometry
     public SilhouetteType SilhouetteType { get; private set; }
 
     public HiddenLineDrawingObject SourceObject { get; private set; }
+
+    public bool IsValid { get; private set; }
+
+    public bool IsProjecting { get; private set; }
+
+    public HiddenLineDrawingSegment[] Segments { get; private set; }
+
+    public ComponentIndex SourceObjectComponentIndex { get; private set; }
   }
 }

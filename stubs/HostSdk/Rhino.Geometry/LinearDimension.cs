@@ -10,6 +10,30 @@ namespace Rhino.Geometry
 
     public override AnnotationType AnnotationType => m_type;
 
+    public LinearDimension() { }
+
+    /// <summary>A rotated dimension along the plane's X axis between the extension points, its line through the point (plane coordinates).</summary>
+    public LinearDimension(Plane dimensionPlane, Point2d extensionLine1End, Point2d extensionLine2End, Point2d pointOnDimensionLine)
+    {
+      Plane = dimensionPlane;
+      m_ext1 = extensionLine1End;
+      m_ext2 = extensionLine2End;
+      m_line = pointOnDimensionLine;
+      m_type = AnnotationType.Rotated;
+      m_direction = dimensionPlane.XAxis;
+    }
+
+    /// <summary>Whether it measures along the line between its extension points (else along its direction).</summary>
+    public bool Aligned
+    {
+      get => m_type == AnnotationType.Aligned;
+      set
+      {
+        m_type = value ? AnnotationType.Aligned : AnnotationType.Rotated;
+        m_direction = value ? ExtensionLine2End - ExtensionLine1End : Plane.XAxis;
+      }
+    }
+
     public static LinearDimension Create(AnnotationType dimtype, DocObjects.DimensionStyle dimStyle, Plane plane, Vector3d horizontal, Point3d defpoint1, Point3d defpoint2, Point3d dimlinepoint, double rotationInPlane)
     {
       var dim = new LinearDimension { Plane = plane, m_type = dimtype == AnnotationType.Aligned ? AnnotationType.Aligned : AnnotationType.Rotated };

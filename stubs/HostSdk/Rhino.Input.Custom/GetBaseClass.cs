@@ -89,6 +89,10 @@ namespace Rhino.Input.Custom
     public int AddOptionToggle(string englishName, ref OptionToggle toggleValue) =>
       Add(new CommandLineOption(m_options.Count + 1, englishName) { Toggle = toggleValue });
 
+    /// <summary>A list option of the enum's names, on the current value.</summary>
+    public int AddOptionEnumList<T>(string englishOptionName, T defaultValue) where T : struct, System.Enum =>
+      AddOptionList(englishOptionName, System.Enum.GetNames(typeof(T)), System.Array.IndexOf(System.Enum.GetValues(typeof(T)), defaultValue));
+
     public int AddOptionList(string englishOptionName, IEnumerable<string> listValues, int listCurrentIndex) =>
       Add(new CommandLineOption(m_options.Count + 1, englishOptionName) { ListValues = listValues.ToArray(), CurrentListOptionIndex = listCurrentIndex });
 

@@ -1,9 +1,16 @@
-// Stand-in for the host SDK's number box that reads lengths with units: an Eto number stepper (units are not parsed
-// here) that can show a text in place of its number, e.g. where the selection's values vary.
+// Stand-in for the host SDK's number box that reads lengths with units: an Eto number stepper whose text is a length
+// (a number, an expression, or a unit name: "2in", "4'3-1/2\"") read into the active document's units, with a prefix
+// before its number, and a text it can show in place of its number, e.g. where the selection's values vary. Typed text
+// raises its text-changing events; no stepper arrow is clicked here, so its stepping events never fire.
+using System;
+using System.Globalization;
+
 namespace Rhino.UI.Controls
 {
   public class NumericUpDownWithUnitParsing : Eto.Forms.NumericStepper
   {
+    string m_text;
+
     public NumericUpDownWithUnitParsing(bool isModelLength) { }
 
     public NumericUpDownWithUnitParsing(bool useLengthParsing, bool showStepper = true)
@@ -16,8 +23,64 @@ namespace Rhino.UI.Controls
 
     public bool IsAlternateTextVisible { get; set; }
 
+    /// <summary>Whether a change of the value hides the alternate text.</summary>
+    public bool HideAlternateTextWhenValueChanges { get; set; }
+
     public NumericUpDownWithUnitParsingUpdateMode ValueUpdateMode { get; set; }
 
     public bool ShowStepper { get; set; } = true;
+
+    /// <summary>The text shown before the number.</summary>
+    public string Prefix { get; set; }
+
+    public Eto.Drawing.Color InvalidTextColor { get; set; }
+
+    public Eto.Drawing.Color AlternateTextColor { get; set; }
+
+    public Eto.Drawing.Color NumericTextColor { get; set; }
+
+    /// <summary>Whether Enter is taken by the box (it ends the typing) rather than the dialog.</summary>
+    public bool WantReturn { get; set; }
+
+    public event EventHandler<EventArgs> SteppingStarted;
+
+    public event EventHandler<EventArgs> SteppingDone;
+
+    public event EventHandler<EventArgs> TextChangingStarted;
+
+    public event EventHandler<EventArgs> TextChangingDone;
+
+    public event EventHandler<EventArgs> TextChanged;
+
+    /// <summary>Whether the text typed last is no length (it shows in InvalidTextColor; the value stays).</summary>
+    public bool IsTextInvalid { get; private set; }
+
+    /// <summary>
+    /// The text shown: the alternate text, the invalid text typed, or the number. Typed, a length is read in the active
+    /// document's units and becomes the value.
+    /// </summary>
+    public string Text
+    {
+      get => IsAlternateTextVisible ? AlternateText : IsTextInvalid ? m_text : Value.ToString("F" + DecimalPlaces, CultureInfo.InvariantCulture);
+      set
+      {
+        TextChangingStarted?.Invoke(this, EventArgs.Empty);
+        m_text = value ?? "";
+        var units = RhinoDoc.ActiveDoc?.ModelUnitSystem ?? UnitSystem.None;
+        var settings = new Input.StringParserSettings();
+        var parsedUnits = UnitSystem.None;
+        var parsed = Input.StringParser.ParseLengthExpession(m_text, 0, -1, settings, units, out var length, ref settings, ref parsedUnits);
+        IsTextInvalid = m_text.Trim().Length == 0 || parsed < m_text.TrimEnd().Length;
+        if (!IsTextInvalid)
+        {
+          var old = Value;
+          Value = length;
+          if (HideAlternateTextWhenValueChanges && Value != old)
+            IsAlternateTextVisible = false;
+        }
+        TextChanged?.Invoke(this, EventArgs.Empty);
+        TextChangingDone?.Invoke(this, EventArgs.Empty);
+      }
+    }
   }
 }

@@ -12,6 +12,9 @@ namespace Rhino.UI.ViewModels
     /// <summary>The marker after the name of a font that is not installed.</summary>
     public static string NotInstalledString => "(not installed)";
 
+    /// <summary>How a font picked while editing applies to the rich text (kept for the session).</summary>
+    public static RtfFontApplyModes RtfFontApplyMode { get; set; }
+
     readonly AnnotationBase m_annotation;
     readonly AnnotationObjectBase[] m_objects = new AnnotationObjectBase[0];
     readonly List<GeometryBase> m_originals = new List<GeometryBase>();

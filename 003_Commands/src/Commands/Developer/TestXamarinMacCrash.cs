@@ -13,6 +13,12 @@ namespace Commands.Commands.Developer
 
     protected override Result RunCommand(Rhino.RhinoDoc doc, RunMode mode)
     {
+      // A Xamarin.Mac crash: elsewhere its two loops would only spin.
+      if (!Rhino.Runtime.HostUtils.RunningOnOSX)
+      {
+        Rhino.RhinoApp.WriteLine($"{EnglishName} tests a macOS crash: it runs on macOS only.");
+        return Result.Nothing;
+      }
 
       // Both tasks capture this flag; closing the form clears it and ends both loops.
       bool isRunning = true;
@@ -30,7 +36,7 @@ namespace Commands.Commands.Developer
       form.Closed += (sender, e) => isRunning = false;
       var label = new Label();
       form.Content = new DynamicLayout
-      {
+      (
         new Label
         {
           Text = "Testing..."
@@ -39,7 +45,7 @@ namespace Commands.Commands.Developer
         {
           Content = label
         }
-      };
+      );
       form.Show();
 
       int count = 0;
