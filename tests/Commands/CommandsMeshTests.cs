@@ -97,5 +97,13 @@ namespace Tests.Commands
       Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 0, MeshFace 1, MeshFace 2)\n", lists[4]);
       Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 4)\n1: Mesh \"Second\" 6 vertices, 2 faces\n", lists[5]);
     }
+    [Fact]
+    public void MeshRepairOpensItsWizardPanelAndItsScriptedFormShowsHidesOrTogglesIt()
+    {
+      var output = HostSession.Run("New", "MeshRepair", "Look", "-MeshRepair Visible=No", "Look", "-MeshRepair Visible=Toggle", "Look", "-MeshRepair", "");
+      Assert.Contains("Command: Look\n[Mesh Repair]\nCheck a mesh to see what is wrong with it.\nCommand: -MeshRepair Visible=No", output);
+      Assert.Contains("Visible=No\nCommand: Look\nNo dialog or panel is open.", output);
+      Assert.Contains("Visible=Toggle\nCommand: Look\n[Mesh Repair]", output);
+    }
   }
 }

@@ -3,7 +3,6 @@ using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using Rhino.UI.Gumball;
 
 namespace Commands.Commands
 {

@@ -14,6 +14,10 @@ namespace Rhino.ApplicationSettings
     MouseOverControlEnd,
     MouseOverControlBorder,
     ActiveViewportTitle,
-    TextEnabled
+    TextEnabled,
+    TextDimmed,
+    PanelBackground,
+    PanelText,
+    EditBoxBackground
   }
 }

@@ -79,6 +79,11 @@ namespace Rhino.Geometry
     public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
     public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
     public static Vector3d operator *(Vector3d a, double t) => new Vector3d(a.X * t, a.Y * t, a.Z * t);
+
+    /// <summary>The dot product.</summary>
+    public static double Multiply(Vector3d vector1, Vector3d vector2) => vector1 * vector2;
+
+    public static Vector3d Multiply(double t, Vector3d vector) => vector * t;
     public static Vector3d operator *(double t, Vector3d a) => a * t;
     public static Vector3d operator /(Vector3d a, double t) => new Vector3d(a.X / t, a.Y / t, a.Z / t);
     /// <summary>The dot product.</summary>

@@ -45,6 +45,9 @@ namespace Rhino.UI.Controls
     }
 
     /// <summary>The space around the content of that kind of layout.</summary>
+    /// <summary>The same space on every side.</summary>
+    public static Padding Padding(int all) => new Padding(all);
+
     public static Padding Padding(PaddingType type = PaddingType.Default)
     {
       switch (type)
@@ -61,6 +64,8 @@ namespace Rhino.UI.Controls
 
     /// <summary>A caption with a line after it (the line draws nothing here).</summary>
     public static LabelSeparator NewLabelSeparator(string text = null) => new LabelSeparator { Text = text };
+
+    public static LabelSeparator NewLabelSeparator(string text, Eto.Forms.WrapMode wrap) => new LabelSeparator { Text = text, Wrap = wrap };
 
     public static Eto.Forms.Label NewLabel(string text) => new Eto.Forms.Label { Text = text };
 

@@ -3,6 +3,9 @@ namespace Rhino.UI
 {
   public static class Localization
   {
+    /// <summary>The text in the host's language: English here, so the text itself.</summary>
+    public static string Localize(this string english) => english;
+
     public static string LocalizeString(string english, int contextId) => english;
 
     public static string LocalizeString(string english, object assemblyOrObject, int contextId) => english;
