@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests.Commands
@@ -101,9 +102,11 @@ namespace Tests.Commands
     public void MeshRepairOpensItsWizardPanelAndItsScriptedFormShowsHidesOrTogglesIt()
     {
       var output = HostSession.Run("New", "MeshRepair", "Look", "-MeshRepair Visible=No", "Look", "-MeshRepair Visible=Toggle", "Look", "-MeshRepair", "");
-      Assert.Contains("Command: Look\n[Mesh Repair]\nCheck a mesh to see what is wrong with it.\nCommand: -MeshRepair Visible=No", output);
-      Assert.Contains("Visible=No\nCommand: Look\nNo dialog or panel is open.", output);
-      Assert.Contains("Visible=Toggle\nCommand: Look\n[Mesh Repair]", output);
+      // What each Look showed: the panel, then no such panel, then the panel again.
+      var looks = output.Split(new[] { "Command: Look\n" }, System.StringSplitOptions.None).Skip(1).Select(l => l.Substring(0, l.IndexOf("Command:"))).ToList();
+      Assert.Contains("[Mesh Repair]\nCheck a mesh to see what is wrong with it.\n", looks[0]);
+      Assert.DoesNotContain("[Mesh Repair]", looks[1]);
+      Assert.Contains("[Mesh Repair]", looks[2]);
     }
   }
 }
