@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests.Commands
@@ -96,6 +97,16 @@ namespace Tests.Commands
       Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 3)\n", lists[3]);
       Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 0, MeshFace 1, MeshFace 2)\n", lists[4]);
       Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 4)\n1: Mesh \"Second\" 6 vertices, 2 faces\n", lists[5]);
+    }
+    [Fact]
+    public void MeshRepairOpensItsWizardPanelAndItsScriptedFormShowsHidesOrTogglesIt()
+    {
+      var output = HostSession.Run("New", "MeshRepair", "Look", "-MeshRepair Visible=No", "Look", "-MeshRepair Visible=Toggle", "Look", "-MeshRepair", "");
+      // What each Look showed: the panel, then no such panel, then the panel again.
+      var looks = output.Split(new[] { "Command: Look\n" }, System.StringSplitOptions.None).Skip(1).Select(l => l.Substring(0, l.IndexOf("Command:"))).ToList();
+      Assert.Contains("[Mesh Repair]\nCheck a mesh to see what is wrong with it.\n", looks[0]);
+      Assert.DoesNotContain("[Mesh Repair]", looks[1]);
+      Assert.Contains("[Mesh Repair]", looks[2]);
     }
   }
 }
