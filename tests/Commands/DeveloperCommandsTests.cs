@@ -85,5 +85,24 @@ namespace Tests.Commands
       Assert.Contains("[Rhino UI Settings]\nStep update delay:\n", output);
       Assert.Contains("TestXamarinMacCrash tests a macOS crash: it runs on macOS only.", output);
     }
+
+    /// <summary>Per-face colours are for brep and SubD faces, which the kernel makes none of here: a mesh is not accepted.</summary>
+    [Fact]
+    public void PerFaceColorsTakeNoMesh()
+    {
+      var output = HostSession.Run("New", "MeshPlane 0,0,0 1,1,0", "TestSetPerFaceColor", "0", "");
+      Assert.Contains("Select faces: 0\n1 object(s) not accepted.", output);
+      Assert.Contains("TestSetPerFaceColor: Cancel", output);
+    }
+
+    /// <summary>Squishing a mesh is the kernel's flattening: nothing is added, the options are kept; nothing is a squished pattern to squish back.</summary>
+    [Fact]
+    public void SquishAddsNothingAndKeepsItsOptions()
+    {
+      var output = HostSession.Run("New", "MeshPlane 0,0,0 1,1,0", "TestSquishCS", "Decorate=Yes", "0", "", "List", "TestSquishCS", "", "TestSquishBackCS", "0", "");
+      Assert.Contains("1 object(s).", output);
+      Assert.Contains("Outside=Up Decorate=Yes ): \nTestSquishCS: Cancel", output);
+      Assert.Contains("Select 2-D pattern surface or mesh: 0\n1 object(s) not accepted.", output);
+    }
   }
 }

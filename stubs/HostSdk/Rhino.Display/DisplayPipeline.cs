@@ -39,6 +39,8 @@ namespace Rhino.Display
 
     public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
 
+    public void Draw2dText(string text, System.Drawing.Color color, Geometry.Point2d screenCoordinate, bool middleJustified) { }
+
     public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color) { }
 
     public void DrawArrow(Geometry.Line line, System.Drawing.Color color) { }

@@ -68,6 +68,9 @@ namespace Rhino.Display
       m_width = other.m_width;
     }
 
+    /// <summary>The window's rectangle in pixels, from its top left corner.</summary>
+    public Rectangle Bounds => new Rectangle(System.Drawing.Point.Empty, m_size);
+
     public Size Size
     {
       get => m_size;

@@ -61,7 +61,7 @@ namespace Rhino.DocObjects.Tables
       Document.OnAddObject(obj);
     }
 
-    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh or a plain object.</summary>
+    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh, an annotation, a brep, … or a plain object.</summary>
     internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
@@ -73,6 +73,9 @@ namespace Rhino.DocObjects.Tables
       : geometry is RadialDimension radial ? new RadialDimensionObject(radial, attributes)
       : geometry is OrdinateDimension ordinate ? new OrdinateDimensionObject(ordinate, attributes)
       : geometry is TextDot dot ? new TextDotObject(dot, attributes)
+      : geometry is Brep brep ? new BrepObject(brep, attributes)
+      : geometry is SubD subd ? new SubDObject(subd, attributes)
+      : geometry is Surface surface ? new SurfaceObject(surface, attributes)
       : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
@@ -283,6 +286,8 @@ namespace Rhino.DocObjects.Tables
     public Guid[] AddPoints(IEnumerable<Point3d> points) => points.Select(AddPoint).ToArray();
 
     public Guid AddPointCloud(IEnumerable<Point3d> points) => Add(new PointCloud(points));
+
+    public Guid AddPointCloud(PointCloud cloud, ObjectAttributes attributes) => Add(cloud, attributes);
 
     /// <summary>A SubD only the kernel makes: a null one adds nothing.</summary>
     public Guid AddSubD(SubD subD) => Add(subD);

@@ -10,6 +10,9 @@ namespace Rhino.Geometry.Collections
 
     public int Count => m_faces.Count;
 
+    /// <summary>The face with that id; null when none has it.</summary>
+    public SubDFace Find(uint id) => m_faces.Find(f => f.Id == id);
+
     public IEnumerator<SubDFace> GetEnumerator() => m_faces.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

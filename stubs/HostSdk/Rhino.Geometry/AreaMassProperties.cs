@@ -5,6 +5,9 @@ namespace Rhino.Geometry
   {
     public double Area { get; private set; }
 
+    /// <summary>The area (the moments asked for are not computed here).</summary>
+    public static AreaMassProperties Compute(Mesh mesh, bool area, bool firstMoments, bool secondMoments, bool productMoments) => Compute(mesh);
+
     public static AreaMassProperties Compute(Mesh mesh)
     {
       if (mesh == null)

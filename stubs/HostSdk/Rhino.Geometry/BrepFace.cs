@@ -5,6 +5,12 @@ namespace Rhino.Geometry
   {
     internal BrepFace() { }
 
+    /// <summary>The face's index in its brep's faces.</summary>
+    public int FaceIndex { get; internal set; }
+
+    /// <summary>The face's own colour (Color.Empty: none, the object's colour).</summary>
+    public System.Drawing.Color PerFaceColor { get; set; } = System.Drawing.Color.Empty;
+
     public override bool Transform(Transform xform) => false;
 
     /// <summary>The indices of the edges bounding the face; topology is the kernel's, none here.</summary>

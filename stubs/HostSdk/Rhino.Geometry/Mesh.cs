@@ -79,6 +79,9 @@ namespace Rhino.Geometry
       FaceNormals.AddRange(other.FaceNormals);
     }
 
+    /// <summary>As Flip of three: the mesh has no n-gons here whose boundaries would turn too.</summary>
+    public void Flip(bool vertexNormals, bool faceNormals, bool faceOrientation, bool ngonsBoundaryDirection) => Flip(vertexNormals, faceNormals, faceOrientation);
+
     /// <summary>Turns the faces round (their corners the other way) and the normals asked for to the other side.</summary>
     public void Flip(bool vertexNormals, bool faceNormals, bool faceOrientation)
     {

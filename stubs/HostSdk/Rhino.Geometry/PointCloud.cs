@@ -11,6 +11,10 @@ namespace Rhino.Geometry
 
     public PointCloud(IEnumerable<Point3d> points) { m_points = points.ToList(); }
 
+    public PointCloud() : this(new Point3d[0]) { }
+
+    public void Add(Point3d point) => m_points.Add(point);
+
     public int Count => m_points.Count;
 
     public Point3d[] GetPoints() => m_points.ToArray();

@@ -8,6 +8,12 @@ namespace Rhino.Geometry
     internal readonly List<SubDEdge> m_edges = new List<SubDEdge>();
     internal readonly List<SubDVertex> m_vertices = new List<SubDVertex>();
 
+    /// <summary>The face's id in its SubD.</summary>
+    public uint Id { get; internal set; }
+
+    /// <summary>The face's own colour (Color.Empty: none, the object's colour).</summary>
+    public System.Drawing.Color PerFaceColor { get; set; } = System.Drawing.Color.Empty;
+
     public int EdgeCount => m_edges.Count;
 
     public int VertexCount => m_vertices.Count;

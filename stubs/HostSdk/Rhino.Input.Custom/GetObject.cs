@@ -17,6 +17,9 @@ namespace Rhino.Input.Custom
 
     public ObjectType GeometryFilter { get; set; } = ObjectType.AnyObject;
     public bool SubObjectSelect { get; set; } = true;
+
+    /// <summary>Whether a SubD is handed out as a brep made from it; no SubD is made here, so it changes nothing.</summary>
+    public bool ProxyBrepFromSubD { get; set; } = true;
     public bool GroupSelect { get; set; }
     public bool DeselectAllBeforePostSelect { get; set; } = true;
     public bool ReferenceObjectSelect { get; set; } = true;

@@ -71,6 +71,26 @@ namespace Rhino.Input
       return Result.Success;
     }
 
+    /// <summary>A colour, typed as r,g,b or a colour's name; an empty answer keeps the given one when acceptNothing; Cancel cancels.</summary>
+    public static Result GetColor(string prompt, bool acceptNothing, ref System.Drawing.Color color)
+    {
+      var option = new Custom.OptionColor(color);
+      for (;;)
+      {
+        var answer = RhinoApp.ReadAnswer($"{prompt} <{option}>");
+        if (answer == null || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase))
+          return Result.Cancel;
+        if (answer.Length == 0)
+          return acceptNothing ? Result.Nothing : Result.Cancel;
+        if (option.TrySet(answer))
+        {
+          color = option.CurrentValue;
+          return Result.Success;
+        }
+        RhinoApp.WriteLine($"\"{answer}\" is no colour.");
+      }
+    }
+
     /// <summary>A whole number; an empty answer keeps the given one when acceptNothing.</summary>
     public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber) => GetInteger(prompt, acceptNothing, ref outputNumber, int.MinValue, int.MaxValue);
 

@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's layout helper: the spacing and padding its dialogs and panels use.
+// Stand-in for the host SDK's layout helper: the spacing and padding its dialogs and panels use, and the panel host's
+// background colour, which a control can keep its own of.
 using Eto.Drawing;
 
 namespace Rhino.UI.Controls
@@ -68,6 +69,34 @@ namespace Rhino.UI.Controls
     public static LabelSeparator NewLabelSeparator(string text, Eto.Forms.WrapMode wrap) => new LabelSeparator { Text = text, Wrap = wrap };
 
     public static Eto.Forms.Label NewLabel(string text) => new Eto.Forms.Label { Text = text };
+
+    /// <summary>The colours the panel host's style gives a control, which a control can keep its own of.</summary>
+    public enum DisablePanelColorStylingProperty
+    {
+      ControlBackgroundColor,
+    }
+
+    /// <summary>The colours each control keeps its own of.</summary>
+    static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Eto.Forms.Control, System.Collections.Generic.HashSet<DisablePanelColorStylingProperty>> g_own_colors =
+      new System.Runtime.CompilerServices.ConditionalWeakTable<Eto.Forms.Control, System.Collections.Generic.HashSet<DisablePanelColorStylingProperty>>();
+
+    /// <summary>The control keeps its own colour of that kind: the panel host's style leaves it.</summary>
+    public static void DisablePanelColorStyling(Eto.Forms.Control control, DisablePanelColorStylingProperty property) => g_own_colors.GetOrCreateValue(control).Add(property);
+
+    /// <summary>The panel host's style gives the control that colour again (at once when asked).</summary>
+    public static void EnablePanelColorStyling(Eto.Forms.Control control, DisablePanelColorStylingProperty property, bool applyNow)
+    {
+      g_own_colors.GetOrCreateValue(control).Remove(property);
+      if (applyNow)
+        ApplyPanelHostStyle(control);
+    }
+
+    /// <summary>Gives the control the panel's background colour, unless it keeps its own.</summary>
+    public static void ApplyPanelHostStyle(Eto.Forms.Control control)
+    {
+      if (!g_own_colors.GetOrCreateValue(control).Contains(DisablePanelColorStylingProperty.ControlBackgroundColor))
+        control.BackgroundColor = Eto.Drawing.SystemColors.Control;
+    }
 
     /// <summary>The button with the host's open-file picture (none here).</summary>
     public static ImageButton NewFileOpenImageButton() => new ImageButton();

@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's Eto window extensions: window positions kept for the session.
+// Stand-in for the host SDK's Eto window extensions: window positions kept for the session, the document a modeless
+// window was shown for.
 using System.Collections.Generic;
 using Eto.Drawing;
 using Eto.Forms;
@@ -42,8 +43,24 @@ namespace Rhino.UI
     /// <summary>A dialog's pick button: the dialog would step aside while the user picks; the picks are typed here, so the handler just runs.</summary>
     public static void PushPickButton(this Control control, System.EventHandler<System.EventArgs> handler) => handler(control, System.EventArgs.Empty);
 
-    /// <summary>Shows the modeless form over the document's window.</summary>
-    public static void Show(this Form form, RhinoDoc doc) => form.Show();
+    /// <summary>The windows shown for a document, until they close.</summary>
+    static readonly Dictionary<Window, RhinoDoc> g_documents = new Dictionary<Window, RhinoDoc>();
+
+    /// <summary>Shows the modeless form over the document's window; it belongs to the document until it closes.</summary>
+    public static void Show(this Form form, RhinoDoc doc)
+    {
+      if (!g_documents.ContainsKey(form))
+        form.Closed += (sender, e) => g_documents.Remove(form);
+      g_documents[form] = doc;
+      form.Show();
+    }
+
+    /// <summary>The open windows of that kind shown for the document.</summary>
+    public static IEnumerable<T> WindowsFromDocument<T>(this RhinoDoc doc) where T : Window =>
+      System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<T>(System.Linq.Enumerable.Where(g_documents.Keys, w => g_documents[w] == doc)));
+
+    /// <summary>The document the window was shown for; null when none.</summary>
+    public static RhinoDoc GetRhinoDoc(this Window window) => window != null && g_documents.TryGetValue(window, out var doc) ? doc : null;
 
     public static void RestorePosition(this Window window)
     {

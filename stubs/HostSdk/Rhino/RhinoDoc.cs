@@ -292,7 +292,11 @@ namespace Rhino
     /// <summary>The host closes the document: its close event runs and it is no longer found by serial number.</summary>
     internal void Close()
     {
+      IsClosing = true;
       CloseDocument?.Invoke(this, new DocumentEventArgs(this));
+      // The modeless windows shown for it close with it.
+      foreach (var window in UI.EtoExtensions.WindowsFromDocument<Eto.Forms.Window>(this))
+        window.Close();
       UI.Panels.OnDocumentClosed(RuntimeSerialNumber);
       g_open.Remove(RuntimeSerialNumber);
       if (g_active == this)
@@ -318,6 +322,9 @@ namespace Rhino
 
     /// <summary>How the document's render meshes are made (kept; no meshes are made for display here).</summary>
     public Geometry.MeshingParameterStyle MeshingParameterStyle { get; set; } = Geometry.MeshingParameterStyle.Fast;
+
+    /// <summary>True from when the host starts closing the document.</summary>
+    public bool IsClosing { get; private set; }
 
     /// <summary>True while the document is being read (between the start and the end of its opening).</summary>
     public bool IsCreating { get; private set; }
