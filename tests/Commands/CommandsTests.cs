@@ -99,5 +99,19 @@ namespace Tests.Commands
         + "2: TextDot \"\" \"\" at 7,7,7, 14 pixels high\n3 object(s).", output);
       Assert.Contains("Text string ( Font Height SecondaryText ): Cancel\nDot: Cancel", output);
     }
+    [Fact]
+    public void TextTurnsIntoBlockAttributesThatBlocksThenCarryAsKeys()
+    {
+      var output = HostSession.Run("New", "-Text Height=1 Part 0,0,0", "-Text Height=1 Color 0,2,0", "Point 5,5,5",
+        "ConvertTextToBlockAttribute 0,1,2", "Press OK", "List",
+        "Block 0,1 0,0,0 Tag", "-Insert Tag 10,0,0 1", "AddMissingBlockAttributeKeys 1", "SelKey Part",
+        "ConvertTextToBlockAttribute 0", "");
+      Assert.Contains("1 object(s) not accepted.\n", output);
+      Assert.Contains("0: TextEntity \"\" \"%<UserText(\"block\", \"Part\", \"\", \"\")>%\" at 0,0,0\n"
+        + "1: TextEntity \"\" \"%<UserText(\"block\", \"Color\", \"\", \"\")>%\" at 0,2,0\n2: Point \"\" 5,5,5\n3 object(s).", output);
+      Assert.Contains("2 Field keys added\nCommand: SelKey Part\nEnter text key: Part\n1 object added to selection.", output);
+      // A point is no text: nothing to convert.
+      Assert.EndsWith("Pick at least 1 object(s).\nSelect text objects to convert to block attributes: \nConvertTextToBlockAttribute: Cancel\nCommand: ", output);
+    }
   }
 }
