@@ -108,5 +108,27 @@ namespace Tests.Commands
       Assert.DoesNotContain("[Mesh Repair]", looks[1]);
       Assert.Contains("[Mesh Repair]", looks[2]);
     }
+    [Fact]
+    public void PointDeviationMeasuresPointsAndCurveSamplesToTheMeshAndMakesItsHairsPermanent()
+    {
+      var output = HostSession.Run(Lines(Import(), new[] {
+        // 0.2 above the unit square, 0.5 above the rectangle (the wall is 1 away), 0.1 under the triangle at 5 up, 0.2 from
+        // the wall; the last is beyond the ignore distance.
+        "Point 0.5,0.5,0.2", "Point 2,0.5,0.5", "Point 0.2,0.2,4.9", "Point 2.8,0.5,0.9", "Point 50,50,50",
+        "-PointDeviation 2,3,4,5,6", "0", "MakeHairPermanent=Yes", "Deviations", "Ignore=3", "", "", "List",
+        // Through its panel: a point is no object to test against; a polyline 0.3 up along the rectangle's edge and on
+        // the wall gives 21 samples and its 3 corners (11 at 0.3, 13 on the wall).
+        "Polyline 0,0,0.3 3,0,0.3 3,1,0.3", "", "PointDeviation Visible Yes", "",
+        "Press Start", "2,11", "2", "0", "Look", "Press End" }));
+      Assert.Contains("Total points: 4\nClose point count: 4\nAverage distance: 0.25\nMedian distance: 0.2\nStandard deviation: 0.1732051\n"
+        + "Maximum distance: 0.5\nMinimum distance: 0.1\n", output);
+      // The hairs, from the mesh through each point, ten times the distance.
+      Assert.Contains("7: LineCurve \"\" 0.5,0.5,0 to 0.5,0.5,2\n8: LineCurve \"\" 2,0.5,0 to 2,0.5,5\n9: LineCurve \"\" 0.2,0.2,5 to 0.2,0.2,4\n"
+        + "10: LineCurve \"\" 3,0.5,0.9 to 0.99", output);
+      Assert.Contains("1 object(s) not accepted.", output);
+      Assert.Contains("Point count:\n25\nAverage distance:\n0.14000\n", output);
+      Assert.Contains("Total points: 25\nClose point count: 25\nAverage distance: 0.14\n", output);
+      Assert.Contains("Maximum distance: 0.3\nMinimum distance: 0\n", output);
+    }
   }
 }

@@ -20,6 +20,9 @@ namespace Rhino.Display
 
     public void Flush() { }
 
+    /// <summary>How drawn depths are biased; kept as set (this host draws nothing).</summary>
+    public ZBiasMode ZBiasMode { get; set; }
+
     /// <summary>Whether the pipeline draws a prompt's dynamic feedback; it draws nothing here.</summary>
     public bool IsDynamicDisplay => false;
 

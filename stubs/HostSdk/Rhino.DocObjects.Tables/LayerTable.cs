@@ -33,6 +33,14 @@ namespace Rhino.DocObjects.Tables
       return layer.Index;
     }
 
+    /// <summary>A new top-level layer of that name and colour; -1 when the name is not valid or a top-level layer has it.</summary>
+    public int Add(string layerName, System.Drawing.Color layerColor) =>
+      Layer.IsValidName(layerName) && FindName(layerName) == null ? Add(new Layer { Name = layerName, Color = layerColor }) : -1;
+
+    /// <summary>The top-level layer of that name (compared ignoring case); null when there is none.</summary>
+    public Layer FindName(string layerName) =>
+      m_layers.Find(l => l.ParentLayerId == Guid.Empty && string.Equals(l.Name, layerName, StringComparison.OrdinalIgnoreCase));
+
     public Layer FindIndex(int index) => index >= 0 && index < m_layers.Count ? m_layers[index] : null;
 
     public Layer FindId(Guid id) => m_layers.Find(l => l.Id == id);

@@ -74,6 +74,13 @@ namespace Rhino.Geometry
     /// <summary>The stand-in knows no brep topology: a brep has no edges it could hand out.</summary>
     public Collections.BrepEdgeList Edges { get; } = new Collections.BrepEdgeList();
 
+    /// <summary>The brep's trims, vertices and surfaces: topology is kernel work, so none are made here.</summary>
+    public Collections.BrepTrimList Trims { get; } = new Collections.BrepTrimList();
+
+    public Collections.BrepVertexList Vertices { get; } = new Collections.BrepVertexList();
+
+    public Collections.BrepSurfaceList Surfaces { get; } = new Collections.BrepSurfaceList();
+
     /// <summary>The faces, edges and vertices the point lies on; topology is the kernel's: none, as a failed call.</summary>
     public bool FindCoincidentBrepComponents(Point3d point, double tolerance, out int[] faces, out int[] edges, out int[] vertices)
     {

@@ -20,6 +20,11 @@ namespace Rhino.Geometry
     /// <summary>The indices of the faces meeting at the edge; topology is the kernel's, none here.</summary>
     public int[] AdjacentFaces() => new int[0];
 
+    /// <summary>The indices of the edge's trims and its first vertex; topology is the kernel's, none here.</summary>
+    public int[] TrimIndices() => new int[0];
+
+    public BrepVertex StartVertex => null;
+
     /// <summary>How the faces meet at a point of the edge is kernel work: unknown, as a failed call.</summary>
     public Concavity ConcavityAt(double t, double tolerance) => Concavity.None;
   }

@@ -8,6 +8,9 @@ namespace Rhino.Geometry
     /// <summary>The face's index in its brep's faces.</summary>
     public int FaceIndex { get; internal set; }
 
+    /// <summary>The index of the face's surface in its brep's surface list.</summary>
+    public int SurfaceIndex { get; internal set; }
+
     /// <summary>The face's own colour (Color.Empty: none, the object's colour).</summary>
     public System.Drawing.Color PerFaceColor { get; set; } = System.Drawing.Color.Empty;
 

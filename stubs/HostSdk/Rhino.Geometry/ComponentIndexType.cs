@@ -4,6 +4,8 @@ namespace Rhino.Geometry
   public enum ComponentIndexType
   {
     InvalidType,
+    BrepVertex,
+    BrepEdge,
     BrepFace,
     ExtrusionSurface,
     ExtrusionProfile,

@@ -870,6 +870,63 @@ namespace Rhino.Geometry
 
     public Vector3d NormalAt(MeshPoint meshPoint) => Vector3d.Unset;
 
+    /// <summary>
+    /// The point of the mesh nearest the test point (a quad as its two triangles A,B,C and A,C,D) and the face's normal
+    /// there; answers that face's index, or -1 when there is none within the maximum distance (0: any distance).
+    /// </summary>
+    public int ClosestPoint(Point3d testPoint, out Point3d pointOnMesh, out Vector3d normalAtPoint, double maximumDistance)
+    {
+      pointOnMesh = Point3d.Unset;
+      normalAtPoint = Vector3d.Unset;
+      var found = -1;
+      var best = maximumDistance > 0 ? maximumDistance : double.MaxValue;
+      for (int i = 0; i < Faces.Count; i++)
+      {
+        var f = Faces[i];
+        var triangles = f.IsQuad ? new[] { (f.A, f.B, f.C), (f.A, f.C, f.D) } : new[] { (f.A, f.B, f.C) };
+        foreach (var (a, b, c) in triangles)
+        {
+          var p = ClosestPointOnTriangle(testPoint, Vertices[a], Vertices[b], Vertices[c]);
+          var d = p.DistanceTo(testPoint);
+          if (d > best || (found >= 0 && d == best))
+            continue;
+          best = d;
+          found = i;
+          pointOnMesh = p;
+          normalAtPoint = FaceNormal(f);
+        }
+      }
+      return found;
+    }
+
+    /// <summary>The point of triangle a,b,c nearest p: inside it, on a side or at a corner.</summary>
+    static Point3d ClosestPointOnTriangle(Point3d p, Point3d a, Point3d b, Point3d c)
+    {
+      Vector3d ab = b - a, ac = c - a, ap = p - a;
+      double d1 = ab * ap, d2 = ac * ap;
+      if (d1 <= 0 && d2 <= 0)
+        return a;
+      var bp = p - b;
+      double d3 = ab * bp, d4 = ac * bp;
+      if (d3 >= 0 && d4 <= d3)
+        return b;
+      var vc = d1 * d4 - d3 * d2;
+      if (vc <= 0 && d1 >= 0 && d3 <= 0)
+        return a + ab * (d1 / (d1 - d3));
+      var cp = p - c;
+      double d5 = ab * cp, d6 = ac * cp;
+      if (d6 >= 0 && d5 <= d6)
+        return c;
+      var vb = d5 * d2 - d1 * d6;
+      if (vb <= 0 && d2 >= 0 && d6 <= 0)
+        return a + ac * (d2 / (d2 - d6));
+      var va = d3 * d6 - d5 * d4;
+      if (va <= 0 && d4 - d3 >= 0 && d5 - d6 >= 0)
+        return b + (c - b) * ((d4 - d3) / ((d4 - d3) + (d5 - d6)));
+      var sum = va + vb + vc;
+      return a + ab * (vb / sum) + ac * (vc / sum);
+    }
+
     /// <summary>Meshing cones, tori and spheres is left to the kernel here: null, as the host answers when it fails.</summary>
     public static Mesh CreateFromCone(Cone cone, int vertical, int around, bool solid, bool quadCaps) => null;
 

@@ -17,6 +17,11 @@ namespace Rhino.Geometry
 
     public int Count => m_points.Count;
 
+    /// <summary>The cloud's point at the index.</summary>
+    public PointCloudItem this[int index] => new PointCloudItem(this, index);
+
+    internal Point3d PointAt(int index) => m_points[index];
+
     public Point3d[] GetPoints() => m_points.ToArray();
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.PointSet;

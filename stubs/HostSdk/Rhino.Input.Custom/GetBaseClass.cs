@@ -120,6 +120,10 @@ namespace Rhino.Input.Custom
 
     public int AddOptionDouble(LocalizeStringPair optionName, ref OptionDouble numberValue) => AddOptionDouble(optionName.English, ref numberValue);
 
+    /// <summary>The prompt is what asks for the number when the option is picked without a value.</summary>
+    public int AddOptionDouble(LocalizeStringPair optionName, ref OptionDouble numberValue, string prompt) =>
+      Add(new CommandLineOption(m_options.Count + 1, optionName.English) { Double = numberValue, Prompt = prompt });
+
     int Add(CommandLineOption option)
     {
       m_options.Add(option);

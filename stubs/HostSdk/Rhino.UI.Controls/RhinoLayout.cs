@@ -27,6 +27,14 @@ namespace Rhino.UI.Controls
       Wide,
     }
 
+    public enum WidthControlType
+    {
+      NumericUpDown,
+    }
+
+    /// <summary>The width the host gives controls of that kind in its panels.</summary>
+    public static int FixedWidth(WidthControlType type) => 80;
+
     /// <summary>The space between controls of that kind of layout.</summary>
     public static Size Spacing(SpacingType type = SpacingType.Default)
     {

@@ -12,6 +12,9 @@ namespace Rhino.UI.Controls
         Rows.Add(row);
     }
 
+    /// <summary>An empty layout, its rows added after.</summary>
+    public RhinoNestedTableLayout(RhinoLayout.SpacingType spacingType) : this(spacingType, (TableRow[])null) { }
+
     public RhinoNestedTableLayout(RhinoLayout.SpacingType spacingType, params Control[] cells) : this(spacingType, new[] { new TableRow(System.Linq.Enumerable.Select(cells, c => new TableCell(c))) }) { }
   }
 }

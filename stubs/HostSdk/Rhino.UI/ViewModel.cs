@@ -17,6 +17,9 @@ namespace Rhino.UI
 
     protected void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
+    /// <summary>Tells the views bound to the property that a value given to it was refused, so they show the kept one again.</summary>
+    protected void RaiseInvalidPropertyValue([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => RaisePropertyChanged(propertyName);
+
     /// <summary>Sets the field and raises PropertyChanged when the value changes; true when it changed.</summary>
     protected bool SetProperty<T>(T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
     {

@@ -142,6 +142,19 @@ namespace Rhino
       return ok;
     }
 
+    /// <summary>
+    /// Runs the command named ('_' before it ignored, '-' runs it scripted) in the document, its prompts read from the command
+    /// line, and answers its result; Failure for another document than the active one or a name that is no command.
+    /// </summary>
+    public static Commands.Result ExecuteCommand(RhinoDoc document, string commandName)
+    {
+      var name = commandName?.TrimStart('_', '-') ?? "";
+      if (document == null || document != RhinoDoc.ActiveDoc || !Commands.Command.Registered.TryGetValue(name, out var command))
+        return Commands.Result.Failure;
+      var mode = commandName.Substring(0, commandName.Length - name.Length).Contains("-") ? Commands.RunMode.Scripted : Commands.RunMode.Interactive;
+      return command.RunOnStack(document, mode);
+    }
+
     /// <summary>Runs the script in the document of that serial number (the host has the one active document); false for another.</summary>
     public static bool RunScript(uint documentSerialNumber, string script, bool echo) =>
       RhinoDoc.ActiveDoc?.RuntimeSerialNumber == documentSerialNumber && RunScript(script, echo);

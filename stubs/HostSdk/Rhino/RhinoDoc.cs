@@ -323,6 +323,9 @@ namespace Rhino
     /// <summary>How the document's render meshes are made (kept; no meshes are made for display here).</summary>
     public Geometry.MeshingParameterStyle MeshingParameterStyle { get; set; } = Geometry.MeshingParameterStyle.Fast;
 
+    /// <summary>The settings analysis meshes of surfaces are made with (the defaults; surfaces are meshed by the kernel).</summary>
+    public Geometry.MeshingParameters GetAnalysisMeshingParameters() => Geometry.MeshingParameters.Default;
+
     /// <summary>True from when the host starts closing the document.</summary>
     public bool IsClosing { get; private set; }
 

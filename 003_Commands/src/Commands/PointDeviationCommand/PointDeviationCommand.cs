@@ -7,7 +7,7 @@ using Rhino.UI;
 using Rhino.DocObjects;
 using Rhino.Collections;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 
 namespace Commands.Commands.PointDeviationCommand
 {
