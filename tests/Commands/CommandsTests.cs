@@ -113,5 +113,24 @@ namespace Tests.Commands
       // A point is no text: nothing to convert.
       Assert.EndsWith("Pick at least 1 object(s).\nSelect text objects to convert to block attributes: \nConvertTextToBlockAttribute: Cancel\nCommand: ", output);
     }
+    [Fact]
+    public void BoxEditSizesMovesAndTurnsTheSelectionThroughItsPanel()
+    {
+      // The box of the four: 0,0,0 to 2,3,4. Fields: #1-#3 size, #5-#7 scale, #9-#11 position, #13-#15 rotation.
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 2,1,0", "Point 1,3,4", "Polyline 1,1,1 2,2,2", "",
+        "-BoxEdit Visible Yes", "Invert", "Look", "Type #1 4", "Press Apply", "List",
+        // No length: the size stays.
+        "Type #9 10", "Type #2 abc", "Press Apply", "List",
+        "Press \"Copy objects\"", "Type #13 90", "Press Apply", "List",
+        "-BoxEdit Visible Maybe", "-BoxEdit Visible Toggle", "Look");
+      Assert.Contains("[BoxEdit]\n4 objects selected\n[Apply]\n[Reset]\nX:\n2\n[ ] Uniform\nY:\n3\nIncrement:\nZ:\n4\n", output);
+      // Twice as wide from its left side, then its left side moved to 10.
+      Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 4,1,0\n2: Point \"\" 2,3,4\n3: PolylineCurve \"\" 2,1,1 to 4,2,2, 2 points\n4 object(s).", output);
+      Assert.Contains("0: Point \"\" 10,0,0\n1: Point \"\" 14,1,0\n2: Point \"\" 12,3,4\n3: PolylineCurve \"\" 12,1,1 to 14,2,2, 2 points\n4 object(s).", output);
+      // Copies turned a quarter round X about the box's corner.
+      Assert.Contains("6: Point \"\" 12,-4,3\n7: PolylineCurve \"\" 12,-1,1 to 14,-2,2, 2 points\n8 object(s).", output);
+      Assert.Contains("Visible: \"Maybe\" is not a valid value.", output);
+      Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
+    }
   }
 }

@@ -42,6 +42,12 @@ namespace Rhino.Display
 
     public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
 
+    /// <summary>A dashed line (the pattern's bits are its dashes); this host draws nothing.</summary>
+    public void DrawPatternedLine(Geometry.Line line, System.Drawing.Color color, int pattern, int thickness) { }
+
+    /// <summary>The object drawn moved by the transform; this host draws nothing.</summary>
+    public void DrawObject(DocObjects.RhinoObject rhinoObject, Geometry.Transform xform) { }
+
     public void Draw2dText(string text, System.Drawing.Color color, Geometry.Point2d screenCoordinate, bool middleJustified) { }
 
     public void DrawLine(Geometry.Point3d from, Geometry.Point3d to, System.Drawing.Color color) { }

@@ -13,6 +13,9 @@ namespace Rhino.Display
 
     public bool ShowSurfaceEdges { get; set; }
 
+    /// <summary>The width curves are drawn with, in pixels.</summary>
+    public int CurveThickness { get; set; } = 1;
+
     /// <summary>The realtime renderer the display mode runs; none here.</summary>
     public System.Guid RealtimeDisplayId => System.Guid.Empty;
   }

@@ -100,7 +100,7 @@ namespace Rhino.DocObjects.Tables
 
     public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
       m_objects.Where(o => (o.IsNormal ? filter.NormalObjects : o.IsLocked ? filter.LockedObjects : o.IsHidden && filter.HiddenObjects)
-        && (!filter.SelectedObjectsFilter || o.IsSelected(false) > 0) && (o.ObjectType & filter.ObjectTypeFilter) != 0).ToArray();
+        && (!filter.SelectedObjectsFilter || o.IsSelected(filter.SubObjectSelected) > 0) && (o.ObjectType & filter.ObjectTypeFilter) != 0).ToArray();
 
     public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) => FindByFilter(settings);
 
@@ -194,8 +194,10 @@ namespace Rhino.DocObjects.Tables
     public int UnselectAll()
     {
       var selected = m_objects.FindAll(o => o.IsSelected(false) > 0);
-      selected.ForEach(o => o.Select(false));
+      selected.ForEach(o => o.Selected = false);
       m_objects.ForEach(o => o.SelectedSubObjects.Clear());
+      if (selected.Count > 0)
+        Document.OnDeselectAllObjects(selected.Count);
       return selected.Count;
     }
 

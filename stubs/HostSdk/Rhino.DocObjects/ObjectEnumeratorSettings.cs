@@ -14,5 +14,9 @@ namespace Rhino.DocObjects
     public bool IncludeGrips { get; set; }
     public bool SelectedObjectsFilter { get; set; }
     public bool IncludeLights { get; set; }
+    /// <summary>Phantoms are listed too when asked; this host has none.</summary>
+    public bool IncludePhantoms { get; set; }
+    /// <summary>Objects with only parts selected count as selected too when asked.</summary>
+    public bool SubObjectSelected { get; set; }
   }
 }

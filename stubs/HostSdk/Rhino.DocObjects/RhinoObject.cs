@@ -62,6 +62,13 @@ namespace Rhino.DocObjects
     /// <summary>The object's parts as objects (a polysurface's faces); kernel work here: none.</summary>
     public RhinoObject[] GetSubObjects() => null;
 
+    /// <summary>Whether the object can be selected: shown and unlocked and, unless the selection state is ignored, not selected yet.</summary>
+    public bool IsSelectable(bool ignoreSelectionState, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility) =>
+      IsNormal && (ignoreSelectionState || !Selected);
+
+    /// <summary>Whether the object has geometry.</summary>
+    public bool IsValid => Geometry != null;
+
     /// <summary>Whether the whole object is selected.</summary>
     internal bool Selected { get; set; }
 
@@ -82,9 +89,12 @@ namespace Rhino.DocObjects
     {
       if (on && !IsNormal)
         return 0;
+      var changed = Selected != on;
       Selected = on;
       if (!on)
         SelectedSubObjects.Clear();
+      if (changed && Document?.Objects.Contains(this) == true)
+        Document.OnSelectObjects(on, this);
       return 1;
     }
 

@@ -8,6 +8,13 @@ namespace Rhino.Geometry
     /// <summary>The box around the geometry; empty where its extent is the kernel's to find.</summary>
     public virtual BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Empty;
 
+    /// <summary>The box around a transformed copy of the geometry; empty where the copy does not transform.</summary>
+    public BoundingBox GetBoundingBox(Transform xform)
+    {
+      var copy = Duplicate();
+      return copy.Transform(xform) ? copy.GetBoundingBox(true) : BoundingBox.Empty;
+    }
+
     public virtual DocObjects.ObjectType ObjectType => DocObjects.ObjectType.None;
 
     /// <summary>Whether the geometry is a brep or has a brep form (breps only here: other forms are kernel work).</summary>

@@ -9,6 +9,9 @@ namespace Rhino.Geometry
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Point;
 
+    /// <summary>The box of the point alone.</summary>
+    public override BoundingBox GetBoundingBox(bool accurate) => new BoundingBox(Location, Location);
+
     public override bool Transform(Transform xform)
     {
       Location = xform * Location;

@@ -26,6 +26,9 @@ namespace Rhino.Geometry
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.PointSet;
 
+    /// <summary>The box of the cloud's points (empty for none).</summary>
+    public override BoundingBox GetBoundingBox(bool accurate) => new BoundingBox(m_points);
+
     public override GeometryBase Duplicate() => new PointCloud(m_points);
 
     public bool IsValid => m_points.Count > 0;

@@ -11,6 +11,9 @@ namespace Rhino.Geometry
 
     public static Transform Identity => new Transform { M00 = 1, M11 = 1, M22 = 1, M33 = 1 };
 
+    /// <summary>Whether the matrix is the identity (exactly).</summary>
+    public bool IsIdentity => Equals(Identity);
+
     public static Transform Translation(Vector3d motion)
     {
       var xform = Identity;

@@ -7,7 +7,7 @@ using System.Globalization;
 
 namespace Rhino.UI.Controls
 {
-  public class NumericUpDownWithUnitParsing : Eto.Forms.NumericStepper
+  public class NumericUpDownWithUnitParsing : Eto.Forms.NumericStepper, System.ComponentModel.INotifyPropertyChanged
   {
     string m_text;
 
@@ -42,6 +42,39 @@ namespace Rhino.UI.Controls
     /// <summary>Whether Enter is taken by the box (it ends the typing) rather than the dialog.</summary>
     public bool WantReturn { get; set; }
 
+    /// <summary>As WantReturn, for the box in a panel.</summary>
+    public bool WantReturnInPanel { get; set; }
+
+    /// <summary>Whether lengths show as the document's distance display sets (decimal here).</summary>
+    public bool UseDistanceDisplayMode { get; set; }
+
+    /// <summary>The units and the distance display lengths are read and shown in; the active document's until set.</summary>
+    public void SetFormatUnitSystem(UnitSystem unitSystem, DistanceDisplayMode displayMode)
+    {
+      m_format_units = unitSystem;
+    }
+
+    UnitSystem? m_format_units;
+
+    /// <summary>The document's model units and distance display (this host's documents show decimal distances).</summary>
+    public static void GetFormatUnitSystem(RhinoDoc doc, out UnitSystem unitSystem, out DistanceDisplayMode displayMode)
+    {
+      unitSystem = doc?.ModelUnitSystem ?? UnitSystem.None;
+      displayMode = DistanceDisplayMode.Decimal;
+    }
+
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>Sets the field and raises PropertyChanged when the value changes; true when it changed.</summary>
+    protected bool SetProperty<T>(T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+    {
+      if (Equals(value, field))
+        return false;
+      field = value;
+      PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+      return true;
+    }
+
     public event EventHandler<EventArgs> SteppingStarted;
 
     public event EventHandler<EventArgs> SteppingDone;
@@ -66,7 +99,7 @@ namespace Rhino.UI.Controls
       {
         TextChangingStarted?.Invoke(this, EventArgs.Empty);
         m_text = value ?? "";
-        var units = RhinoDoc.ActiveDoc?.ModelUnitSystem ?? UnitSystem.None;
+        var units = m_format_units ?? RhinoDoc.ActiveDoc?.ModelUnitSystem ?? UnitSystem.None;
         var settings = new Input.StringParserSettings();
         var parsedUnits = UnitSystem.None;
         var parsed = Input.StringParser.ParseLengthExpession(m_text, 0, -1, settings, units, out var length, ref settings, ref parsedUnits);

@@ -49,6 +49,9 @@ namespace Rhino
     /// <summary>Raised by the host when it waits for the next command line.</summary>
     public static event EventHandler Idle;
 
+    /// <summary>Raised when the application's settings change; this host's settings are kept as set and it raises none.</summary>
+    public static event EventHandler AppSettingsChanged;
+
     internal static void OnIdle() => Idle?.Invoke(null, EventArgs.Empty);
 
     public static Version Version => typeof(RhinoApp).Assembly.GetName().Version;

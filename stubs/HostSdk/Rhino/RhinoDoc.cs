@@ -101,6 +101,9 @@ namespace Rhino
     /// <summary>Changes are kept in undo records while this is on (the host's commands always record here).</summary>
     public bool UndoRecordingEnabled { get; set; } = true;
 
+    /// <summary>Whether an undo record is open (between BeginUndoRecord and EndUndoRecord).</summary>
+    public bool UndoRecordingIsActive => m_open_undo_record != 0;
+
     DocObjects.EarthAnchorPoint m_earth_anchor_point = new DocObjects.EarthAnchorPoint();
 
     /// <summary>A copy of the document's earth anchor point; setting it keeps a copy.</summary>
@@ -264,6 +267,15 @@ namespace Rhino
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> DeleteRhinoObject;
     public static event EventHandler<DocObjects.RhinoReplaceObjectEventArgs> ReplaceRhinoObject;
     public static event EventHandler<DocObjects.RhinoModifyObjectAttributesEventArgs> ModifyObjectAttributes;
+    /// <summary>Raised when objects are selected or unselected one by one, and when everything is unselected.</summary>
+    public static event EventHandler<DocObjects.RhinoObjectSelectionEventArgs> SelectObjects;
+    public static event EventHandler<DocObjects.RhinoObjectSelectionEventArgs> DeselectObjects;
+    public static event EventHandler<DocObjects.RhinoDeselectAllObjectsEventArgs> DeselectAllObjects;
+
+    internal void OnSelectObjects(bool selected, params DocObjects.RhinoObject[] objects) =>
+      (selected ? SelectObjects : DeselectObjects)?.Invoke(this, new DocObjects.RhinoObjectSelectionEventArgs(this, selected, objects));
+
+    internal void OnDeselectAllObjects(int objectCount) => DeselectAllObjects?.Invoke(this, new DocObjects.RhinoDeselectAllObjectsEventArgs(this, objectCount));
 
     internal void OnAddObject(DocObjects.RhinoObject obj)
     {
@@ -325,6 +337,13 @@ namespace Rhino
 
     /// <summary>The settings analysis meshes of surfaces are made with (the defaults; surfaces are meshed by the kernel).</summary>
     public Geometry.MeshingParameters GetAnalysisMeshingParameters() => Geometry.MeshingParameters.Default;
+
+    /// <summary>The plane of the gumball shown on the selection; this host shows no gumball, so there is none (false).</summary>
+    public bool GetGumballPlane(out Geometry.Plane plane)
+    {
+      plane = Geometry.Plane.Unset;
+      return false;
+    }
 
     /// <summary>True from when the host starts closing the document.</summary>
     public bool IsClosing { get; private set; }

@@ -4,7 +4,7 @@ using Rhino.Commands;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Resources;
-using Rhino.Resources.Assets.Rhino.SystemDrawing;
+using static Rhino.Resources.Assets.Rhino.SystemDrawing;
 using Rhino.UI;
 // ReSharper disable ClassNeverInstantiated.Global
 

@@ -1,4 +1,6 @@
+using Eto.Forms;
 using Rhino.Commands;
+using Command = Rhino.Commands.Command;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
 
