@@ -385,6 +385,9 @@ internal static partial class UnsafeNativeMethods
   /// <summary>There is no main window to focus here.</summary>
   internal static void CRhinoApp_SetFocusToMainWindow(uint documentSerialNumber) { }
 
+  /// <summary>There is no command window with a caret here: the command line reads standard input.</summary>
+  internal static void CRhinoApp_ActivateCommandWindowCaret() { }
+
   /// <summary>Opens or closes a docked panel's tab.</summary>
   internal static void RHC_RhinoUiOpenCloseDockbarTab(uint documentSerialNumber, Guid tabId, bool open, bool makeSelectedTab)
   {

@@ -3,7 +3,7 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using Rhino.Resources.Assets;
+using static Rhino.Resources.Assets;
 using Rhino.Runtime.Notifications;
 using Rhino.UI;
 using System;

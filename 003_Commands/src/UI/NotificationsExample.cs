@@ -42,7 +42,7 @@ namespace Commands.UI
         {
           ImageInterpolation = ImageInterpolation.High,
           Binding = Binding.Property<Notification, Notification.Severity>(n => n.SeverityLevel)
-              .Convert(r =>
+              .Convert<Image>(r =>
               {
                 // Unknown severities fall back to the info icon, so every row always gets an
                 // image.

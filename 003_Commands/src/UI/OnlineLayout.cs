@@ -24,6 +24,15 @@ namespace Commands.UI
     private string _term;
     private bool _ready;
 
+    /// <summary>
+    /// A fresh online page on a view model of its own, over the package manager's settings (written from its caller,
+    /// CustomTab, which puts one in place of its first page).
+    /// </summary>
+    public OnlineLayout() : this(new PackageManagerViewModel(CommandsPlugIn.Instance.CommandSettings("PackageManager"), null))
+    {
+      DataContext = _pmvm;
+    }
+
     public OnlineLayout(PackageManagerViewModel pmvm) : base(new OnlineSidePanel())
     {
       _pmvm = pmvm;

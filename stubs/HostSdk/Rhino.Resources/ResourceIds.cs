@@ -5,6 +5,14 @@ namespace Rhino.Resources
   {
     public const string StartDebuggingIco = "StartDebuggingIco";
 
+    public const string NotificationsDefaultPanelIco = "NotificationsDefaultPanelIco";
+
+    public const string NotificationsInfoPanelIco = "NotificationsInfoPanelIco";
+
+    public const string NotificationsWarningPanelIco = "NotificationsWarningPanelIco";
+
+    public const string NotificationsSeriousPanelIco = "NotificationsSeriousPanelIco";
+
     public const string NamedSelectionsIco = "NamedSelectionsIco";
 
     public const string HelpPng = "HelpPng";

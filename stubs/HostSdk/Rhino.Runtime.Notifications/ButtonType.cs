@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's notification buttons: which button of a notification was clicked.
+// Stand-in for the host SDK's notification buttons: which button of a notification was clicked, or that it was closed.
 namespace Rhino.Runtime.Notifications
 {
   public enum ButtonType
@@ -6,6 +6,8 @@ namespace Rhino.Runtime.Notifications
     Confirm,
     OK = Confirm,
     Accept = Confirm,
-    Cancel
+    Cancel,
+    Alternate,
+    Closed
   }
 }

@@ -62,6 +62,21 @@ namespace Rhino.UI
       return true;
     }
 
+    /// <summary>Opens the panel (a floating one: there are no dock bars here); whether it becomes the selected tab makes no difference.</summary>
+    public static bool OpenPanel(Guid panelId, bool makeSelectedPanel) => OpenPanel(panelId);
+
+    /// <summary>Opens the panel in that dock bar: as a floating one here, as no dock bar holds panels.</summary>
+    public static bool OpenPanel(Guid dockBarId, Guid panelId, bool makeSelectedPanel) => OpenPanel(panelId);
+
+    /// <summary>The dock bar that holds the panel: none here (Guid.Empty), as panels float.</summary>
+    public static Guid PanelDockBar(Guid panelId) => Guid.Empty;
+
+    /// <summary>The ids of the panels open for the active document.</summary>
+    public static Guid[] GetOpenPanelIds() => Open.Where(p => p.DocumentSerialNumber == ActiveSerialNumber).Select(p => p.Id).Distinct().ToArray();
+
+    /// <summary>Panels draw nothing here, so their icons are not shown: the new icon changes nothing that shows.</summary>
+    public static void ChangePanelIcon(Type panelType, System.Drawing.Icon icon) { }
+
     public static bool ClosePanel(Type panelType) => ClosePanel(panelType.GUID);
 
     public static bool ClosePanel(Guid panelId)
