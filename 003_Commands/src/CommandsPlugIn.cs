@@ -28,9 +28,33 @@ namespace Commands
     /// <summary>Set once a package install or removal needs the application to restart.</summary>
     internal static bool PackageManagerApplicationRestartRequired { get; set; }
 
-    /// <summary>Registers the part's panels that no command registers: the macro editor and the layouts.</summary>
+    /// <summary>
+    /// The native side's call for a text field (a hook of the macOS host): the host's text field dialog builds it, and its
+    /// format string goes into the string the pointer holds. Written from its one use, the hook table.
+    /// </summary>
+    internal delegate int GetTextFieldCallback(uint documentId, IntPtr pointerToString);
+
+    static readonly GetTextFieldCallback g_get_text_field = OnGetTextField;
+
+    static int OnGetTextField(uint documentId, IntPtr pointerToString)
+    {
+      var vm = new Rhino.UI.ViewModels.TextFieldViewModel(RhinoDoc.FromRuntimeSerialNumber(documentId), elementContext: false);
+      var rc = Rhino.UI.Controls.TextFieldPanel.CreateDialog(vm).ShowModal(RhinoEtoApp.MainWindow);
+      if (rc == Rhino.Commands.Result.Success)
+        Rhino.Runtime.InteropWrappers.StringWrapper.SetStringOnPointer(pointerToString, vm.CalculateFinalFormatString());
+      return (int)rc;
+    }
+
+    /// <summary>
+    /// Registers the part's panels that no command registers: the macro editor and the layouts. Where the macOS host runs,
+    /// hands its native side the part's callbacks (block properties, dropped files, block attributes, text fields, styles pages).
+    /// </summary>
     protected override LoadReturnCode OnLoad(ref string errorMessage)
     {
+      if (Rhino.Runtime.HostUtils.RunningOnOSX)
+        CommandsUnsafeNativeMethods.CRhCmnCommandsCallbacks_SetHooks(Commands.ShowBlockProperties.ShowBlockPropertiesWindow, Commands.InsertCommand.DropFileOnRhino,
+          Commands.InsertCommand.GetBlockAttributeValues, Commands.InsertCommand.SetBlockAttributeValues, g_get_text_field,
+          UI.AnnotationStyles.StyleOptionsDialogPage.g_is_annotation_style_page);
       Panels.RegisterPanel(this, typeof(Commands.MacroEditorCommand.MacroEditorPanel), Localization.LocalizeString("Macro Editor", 653), null);
       Panels.RegisterPanel(this, typeof(Commands.Layouts.LayoutsPanel), Localization.LocalizeString("Layouts", 1619), null, PanelType.PerDoc);
       return LoadReturnCode.Success;

@@ -74,6 +74,17 @@ namespace Rhino.DocObjects.Tables
 
     internal InstanceDefinition NewDefinition() => new InstanceDefinition(Document, m_definitions.Count);
 
+    /// <summary>A name no block has, from the root: "root 01", "root 02", …</summary>
+    public string GetUnusedInstanceDefinitionName(string root)
+    {
+      for (var i = 1; ; i++)
+      {
+        var name = $"{root} {i:00}";
+        if (Find(name) == null)
+          return name;
+      }
+    }
+
     public InstanceDefinition Find(string instanceDefinitionName) =>
       m_definitions.FirstOrDefault(d => !d.IsDeleted && string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
 

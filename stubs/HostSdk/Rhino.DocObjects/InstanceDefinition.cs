@@ -39,6 +39,15 @@ namespace Rhino.DocObjects
     public System.Drawing.Bitmap CreatePreviewBitmap(Display.DefinedViewportProjection definedViewportProjection, System.Drawing.Size bitmapSize) => null;
 
     /// <summary>
+    /// The instances of this definition: the document's own (wherefrom 0), and those inside other blocks' definitions
+    /// too (1 or more).
+    /// </summary>
+    public InstanceObject[] GetReferences(int wherefrom) =>
+      Document.Objects.OfType<InstanceObject>()
+        .Concat(wherefrom > 0 ? Document.InstanceDefinitions.All.Where(d => !d.IsDeleted).SelectMany(d => d.Objects.OfType<InstanceObject>()) : Enumerable.Empty<InstanceObject>())
+        .Where(o => o.InstanceDefinition == this).ToArray();
+
+    /// <summary>
     /// How deep the definition at <paramref name="otherIdefIndex"/> is nested in this one: 1 when one of
     /// this definition's objects is an instance of it, 2 one level further down, and so on; 0 when unused.
     /// </summary>
