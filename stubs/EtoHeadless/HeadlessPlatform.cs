@@ -3,6 +3,7 @@
 // dialog returns the result the code set.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Eto;
 
@@ -108,6 +109,13 @@ namespace EtoHeadless
         m_closed.Set();
         if (m_values.TryGetValue("Widget", out var closing) && closing is Eto.Forms.Window open)
           HeadlessPlatform.Windows.Remove(open);
+      }
+      // A grid view's selected items are its data store's items at the selected rows.
+      if (name == "get_SelectedItems" && this is Eto.Forms.GridView.IHandler)
+      {
+        var store = m_values.TryGetValue("DataStore", out var items) ? (items as IEnumerable<object>)?.ToList() : null;
+        var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
+        return (rows ?? Enumerable.Empty<int>()).Where(r => store != null && r >= 0 && r < store.Count).Select(r => store[r]).ToList();
       }
       if (name.StartsWith("set_") && args.Length == 1)
       {

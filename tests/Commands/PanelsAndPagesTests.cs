@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests.Commands
@@ -92,6 +95,55 @@ namespace Tests.Commands
       Assert.Contains("Enter text key: Part\n2 objects added to selection.", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: Pages Location", output);
       Assert.EndsWith("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: ", output);
+    }
+
+    [Fact]
+    public void NotificationsShowTheUpdatesFoundAndTheCheckThatFailed()
+    {
+      var data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
+      var names = new[] { "Gizmo", "Sprocket" }.Select(n => n + Guid.NewGuid().ToString("N").Substring(0, 6)).ToArray();
+      foreach (var name in names)
+      {
+        Directory.CreateDirectory(Path.Combine(data, "PackageSource", name));
+        File.WriteAllText(Path.Combine(data, "PackageSource", name, "manifest.yml"), $"name: {name}\nversion: 2.0.0\n");
+        Directory.CreateDirectory(Path.Combine(data, "Packages", name, "1.0.0"));
+        File.WriteAllText(Path.Combine(data, "Packages", name, "1.0.0", "manifest.yml"), $"name: {name}\nversion: 1.0.0\n");
+        File.WriteAllText(Path.Combine(data, "Packages", name, "manifest.txt"), "1.0.0");
+      }
+      try
+      {
+        // The updates' notification shows modally; Install opens the package manager. A source that is not there fails the
+        // check: its error notification opens the panel, where Details shows the notification again.
+        var output = HostSession.Run("New", "TestPackageManagerCheckForUpdates", "Look", "Press Install", "Look", "Press Cancel",
+          "TestTogglePrivatePackageServer", "TestPackageManagerCheckForUpdates", "TestTogglePrivatePackageServer", "Look",
+          "Select \"Encountered an error while checking for package updates.\"", "Press Details", "Look", "Press Cancel",
+          "-Notifications Hide", "Look");
+        Assert.Contains($"Package updates are available to install:\n\n{names[0]} (2.0.0)\n{names[1]} (2.0.0)\n[Install]\n[Cancel]\n", output);
+        Assert.Contains("Online [Installed]", output);
+        Assert.Contains("| Encountered an error while checking for package updates.\n", output);
+        Assert.Contains("[Package Manager]\nEncountered an error while checking for package updates.\n\nNo package folder", output);
+        Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
+      }
+      finally
+      {
+        foreach (var name in names)
+        {
+          Directory.Delete(Path.Combine(data, "PackageSource", name), true);
+          Directory.Delete(Path.Combine(data, "Packages", name), true);
+        }
+      }
+    }
+
+    [Fact]
+    public void TheTestAnnotationPageShowsForSelectedTextsOnceTurnedOn()
+    {
+      var output = HostSession.Run("New", "-Text", "One", "0,0,0", "-Text", "Two", "5,0,0", "Invert",
+        "Pages", "", "TestShowTestAnnotationPropertiesPanel", "", "Pages", "", "Pages \"Test Annotation edit\"", "Look", "Press OK",
+        "TestShowTestAnnotationPropertiesPanel", "", "Pages \"Test Annotation edit\"");
+      Assert.Contains("Object Properties (2 selected):\n  Attribute User Text\nCommand: TestShow", output);
+      Assert.Contains("Object Properties (2 selected):\n  Attribute User Text\n  Test Annotation edit\n", output);
+      Assert.Contains("[Properties - Test Annotation edit]\n1\nOne\n[OK]\n", output);
+      Assert.Contains("The \"Test Annotation edit\" page is not shown for the selected objects.", output);
     }
   }
 }

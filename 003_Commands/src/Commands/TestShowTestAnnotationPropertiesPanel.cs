@@ -26,11 +26,13 @@ namespace Commands.Commands.Developer
       set { Settings.SetBool(EnglishName, value); }
     }
 
+    /// <summary>Turns the page over: Enter takes the other state (the page shows after one run), Yes or No sets it.</summary>
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var use = Use;
+      var use = !Use;
       var rc = RhinoGet.GetBool("Show the test annotation page in object properties", true, "No", "Yes", ref use);
-      if (rc != Result.Success)
+      // Enter (Nothing) takes the state offered.
+      if (rc != Result.Success && rc != Result.Nothing)
         return rc;
       Use = use;
       return Result.Success;
