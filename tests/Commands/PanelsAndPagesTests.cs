@@ -122,7 +122,7 @@ namespace Tests.Commands
         Assert.Contains("Online [Installed]", output);
         Assert.Contains("| Encountered an error while checking for package updates.\n", output);
         Assert.Contains("[Package Manager]\nEncountered an error while checking for package updates.\n\nNo package folder", output);
-        Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
+        Assert.DoesNotContain("[Notifications]", output.Substring(output.LastIndexOf("-Notifications Hide")));
       }
       finally
       {
