@@ -61,7 +61,7 @@ namespace Rhino.DocObjects.Tables
       Document.OnAddObject(obj);
     }
 
-    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh or a plain object.</summary>
+    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh, an annotation, a brep, … or a plain object.</summary>
     internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
@@ -73,6 +73,9 @@ namespace Rhino.DocObjects.Tables
       : geometry is RadialDimension radial ? new RadialDimensionObject(radial, attributes)
       : geometry is OrdinateDimension ordinate ? new OrdinateDimensionObject(ordinate, attributes)
       : geometry is TextDot dot ? new TextDotObject(dot, attributes)
+      : geometry is Brep brep ? new BrepObject(brep, attributes)
+      : geometry is SubD subd ? new SubDObject(subd, attributes)
+      : geometry is Surface surface ? new SurfaceObject(surface, attributes)
       : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
@@ -173,7 +176,7 @@ namespace Rhino.DocObjects.Tables
     public Guid AddHatch(Hatch hatch, ObjectAttributes attributes) => Add(hatch, attributes);
 
     public Guid AddBrep(Brep brep, ObjectAttributes attributes = null) => Add(brep, attributes);
-    public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
+    public Guid AddLine(Line line, ObjectAttributes attributes = null) => Add(new LineCurve(line), attributes);
 
     public Guid AddTextDot(TextDot dot, ObjectAttributes attributes) => Add(dot, attributes);
 
@@ -249,6 +252,27 @@ namespace Rhino.DocObjects.Tables
 
     public bool Replace(ObjRef objref, TextDot dot) => Replace(objref?.Object(), dot);
 
+    public bool Replace(ObjRef objref, Hatch hatch) => Replace(objref?.Object(), hatch);
+
+    public bool Replace(ObjRef objref, TextEntity text) => Replace(objref?.Object(), text);
+
+    /// <summary>The referenced object takes the given object's geometry (an object whose geometry was changed in place).</summary>
+    public bool Replace(ObjRef objref, RhinoObject obj) => Replace(objref?.Object(), obj?.Geometry);
+
+    public Guid AddLinearDimension(LinearDimension dimension) => Add(dimension);
+
+    /// <summary>Text on the plane in the current style, of that height, in the named font.</summary>
+    public Guid AddText(string text, Plane plane, double height, string fontName, bool bold, bool italic)
+    {
+      var entity = TextEntity.Create(text, plane, Document.DimStyles.Current, false, 0, 0);
+      entity.TextHeight = height;
+      entity.Font = new Font(fontName) { Bold = bold, Italic = italic };
+      return Add(entity);
+    }
+
+    /// <summary>A box is added as a brep, which is the kernel's to make: nothing is added (empty id).</summary>
+    public Guid AddBox(Box box) => AddBrep(Brep.CreateFromBox(box));
+
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))
@@ -262,6 +286,8 @@ namespace Rhino.DocObjects.Tables
     public Guid[] AddPoints(IEnumerable<Point3d> points) => points.Select(AddPoint).ToArray();
 
     public Guid AddPointCloud(IEnumerable<Point3d> points) => Add(new PointCloud(points));
+
+    public Guid AddPointCloud(PointCloud cloud, ObjectAttributes attributes) => Add(cloud, attributes);
 
     /// <summary>A SubD only the kernel makes: a null one adds nothing.</summary>
     public Guid AddSubD(SubD subD) => Add(subD);
