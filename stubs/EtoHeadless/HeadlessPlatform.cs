@@ -101,14 +101,25 @@ namespace EtoHeadless
       }
       if (name == "ShowDialog" && method.DeclaringType == typeof(Eto.Forms.MessageBox.IHandler))
         HeadlessPlatform.ShowMessage?.Invoke(m_values.TryGetValue("Caption", out var caption) ? caption as string : null, m_values.TryGetValue("Text", out var text) ? text as string : null);
-      // A modeless window is open from Show to Close (HeadlessPlatform.Windows).
+      // A modeless window is open from Show to Close (HeadlessPlatform.Windows); as a platform does, it is told when it is
+      // first shown and when it is closed.
       if (name == "Show" && m_values.TryGetValue("Widget", out var shown) && shown is Eto.Forms.Window window && !HeadlessPlatform.Windows.Contains(window))
+      {
         HeadlessPlatform.Windows.Add(window);
+        ((Eto.Forms.Control.ICallback)((ICallbackSource)window).Callback).OnShown(window, EventArgs.Empty);
+      }
       if (name == "Close" && args.Length == 0)
       {
         m_closed.Set();
-        if (m_values.TryGetValue("Widget", out var closing) && closing is Eto.Forms.Window open)
-          HeadlessPlatform.Windows.Remove(open);
+        if (m_values.TryGetValue("Widget", out var closing) && closing is Eto.Forms.Window open && HeadlessPlatform.Windows.Remove(open))
+          ((Eto.Forms.Window.ICallback)((ICallbackSource)open).Callback).OnClosed(open, EventArgs.Empty);
+      }
+      // A font family made by name keeps it (its typefaces are not listed here).
+      if (name == "Create" && this is Eto.Drawing.FontFamily.IHandler && args.Length == 1 && args[0] is string family)
+      {
+        m_values["Name"] = m_values["LocalizedName"] = family;
+        m_values["Typefaces"] = new Eto.Drawing.FontTypeface[0];
+        return null;
       }
       // A grid view's selected items are its data store's items at the selected rows.
       if (name == "get_SelectedItems" && this is Eto.Forms.GridView.IHandler)

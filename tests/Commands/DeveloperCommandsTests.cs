@@ -104,5 +104,15 @@ namespace Tests.Commands
       Assert.Contains("Outside=Up Decorate=Yes ): \nTestSquishCS: Cancel", output);
       Assert.Contains("Select 2-D pattern surface or mesh: 0\n1 object(s) not accepted.", output);
     }
+
+    /// <summary>The modeless edit mode: one window per document, ended by its buttons or by the document closing.</summary>
+    [Fact]
+    public void ModelessEditModeEndsWithItsWindowOrItsDocument()
+    {
+      var output = HostSession.Run("New", "TestModelessEditCommand", "TestModelessEditCommand", "Press Cancel", "TestModelessEditCommand", "New");
+      Assert.Contains("Already in TestModelessEditCommand mode", output);
+      Assert.Contains("TestModelessEditCommand ended with Result: Cancel", output);
+      Assert.Contains("Command: New\nDocument closed while still in TestModelessEditCommand", output);
+    }
   }
 }

@@ -43,21 +43,26 @@ namespace Rhino.UI
     /// <summary>A dialog's pick button: the dialog would step aside while the user picks; the picks are typed here, so the handler just runs.</summary>
     public static void PushPickButton(this Control control, System.EventHandler<System.EventArgs> handler) => handler(control, System.EventArgs.Empty);
 
-    /// <summary>The windows shown for a document, until they close.</summary>
-    static readonly Dictionary<Window, RhinoDoc> g_documents = new Dictionary<Window, RhinoDoc>();
+    /// <summary>The document each window was shown for, and the windows shown for a document that are still open.</summary>
+    static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Window, RhinoDoc> g_documents = new System.Runtime.CompilerServices.ConditionalWeakTable<Window, RhinoDoc>();
+    static readonly List<Window> g_open = new List<Window>();
 
-    /// <summary>Shows the modeless form over the document's window; it belongs to the document until it closes.</summary>
+    /// <summary>Shows the modeless form over the document's window; it is the document's window until it closes.</summary>
     public static void Show(this Form form, RhinoDoc doc)
     {
-      if (!g_documents.ContainsKey(form))
-        form.Closed += (sender, e) => g_documents.Remove(form);
-      g_documents[form] = doc;
+      g_documents.Remove(form);
+      g_documents.Add(form, doc);
+      if (!g_open.Contains(form))
+      {
+        g_open.Add(form);
+        form.Closed += (sender, e) => g_open.Remove(form);
+      }
       form.Show();
     }
 
     /// <summary>The open windows of that kind shown for the document.</summary>
     public static IEnumerable<T> WindowsFromDocument<T>(this RhinoDoc doc) where T : Window =>
-      System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<T>(System.Linq.Enumerable.Where(g_documents.Keys, w => g_documents[w] == doc)));
+      System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<T>(System.Linq.Enumerable.Where(g_open, w => GetRhinoDoc(w) == doc)));
 
     /// <summary>The document the window was shown for; null when none.</summary>
     public static RhinoDoc GetRhinoDoc(this Window window) => window != null && g_documents.TryGetValue(window, out var doc) ? doc : null;

@@ -77,6 +77,15 @@ namespace Rhino.UI
     /// <summary>Panels draw nothing here, so their icons are not shown: the new icon changes nothing that shows.</summary>
     public static void ChangePanelIcon(Type panelType, System.Drawing.Icon icon) { }
 
+    /// <summary>Opens the panel (each open panel is its own container's selected tab here).</summary>
+    public static bool OpenPanel(Type panelType, bool makeSelectedPanel) => OpenPanel(panelType.GUID);
+
+    /// <summary>Opens the panel; the panels here are in no dock bar, so it opens as any panel does.</summary>
+    public static bool OpenPanel(Guid dockBarId, Type panelType, bool makeSelectedPanel) => OpenPanel(panelType.GUID);
+
+    /// <summary>The dock bar holding the open panel; no panel is docked here: empty.</summary>
+    public static Guid PanelDockBar(Type panelType) => Guid.Empty;
+
     public static bool ClosePanel(Type panelType) => ClosePanel(panelType.GUID);
 
     public static bool ClosePanel(Guid panelId)
