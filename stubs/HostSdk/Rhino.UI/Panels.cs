@@ -25,6 +25,9 @@ namespace Rhino.UI
     internal static Guid RegisteredPanelId(string caption) =>
       g_registered.FirstOrDefault(r => string.Equals(r.Value.Caption, caption, StringComparison.OrdinalIgnoreCase)).Key;
 
+    /// <summary>The registered panels' ids and captions, in the order registered.</summary>
+    internal static IEnumerable<(Guid Id, string Caption)> Registered => g_registered.Select(r => (r.Key, r.Value.Caption));
+
     public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon) =>
       g_registered[panelType.GUID] = (panelType, caption);
 
