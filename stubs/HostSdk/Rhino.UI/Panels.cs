@@ -89,6 +89,17 @@ namespace Rhino.UI
     /// <summary>The dock bar holding the open panel; no panel is docked here: empty.</summary>
     public static Guid PanelDockBar(Type panelType) => Guid.Empty;
 
+    /// <summary>The open panel of that type made for the document; null when none is open.</summary>
+    public static T GetPanel<T>(uint documentSerialNumber) where T : class =>
+      Open.FirstOrDefault(p => p.DocumentSerialNumber == documentSerialNumber && p.Panel is T).Panel as T;
+
+    /// <summary>The open panels of that id made for the document; null when none is open.</summary>
+    public static object[] GetPanels(Guid panelId, RhinoDoc doc)
+    {
+      var panels = Open.Where(p => p.Id == panelId && p.DocumentSerialNumber == doc?.RuntimeSerialNumber).Select(p => p.Panel).ToArray();
+      return panels.Length > 0 ? panels : null;
+    }
+
     public static bool ClosePanel(Type panelType) => ClosePanel(panelType.GUID);
 
     public static bool ClosePanel(Guid panelId)
