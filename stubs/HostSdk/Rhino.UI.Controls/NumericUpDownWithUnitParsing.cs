@@ -65,6 +65,13 @@ namespace Rhino.UI.Controls
 
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
+    /// <summary>A changed value is announced as a property change too: bindings to a box that announces its changes listen for those.</summary>
+    protected override void OnValueChanged(EventArgs e)
+    {
+      base.OnValueChanged(e);
+      PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Value)));
+    }
+
     /// <summary>Sets the field and raises PropertyChanged when the value changes; true when it changed.</summary>
     protected bool SetProperty<T>(T value, ref T field, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
     {

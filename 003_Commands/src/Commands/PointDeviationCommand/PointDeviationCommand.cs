@@ -273,7 +273,12 @@ namespace Commands.Commands.PointDeviationCommand
       {
         rc = getDeviations.Get();
         if (rc != GetResult.Cancel)
+        {
+          model.GoodDistance = goodDistance.CurrentValue;
+          model.BadDistance = badDistance.CurrentValue;
+          model.IgnoreDistance = ignoreDistance.CurrentValue;
           model.UpdateValues();
+        }
       }
       return rc;
     }
@@ -316,9 +321,11 @@ namespace Commands.Commands.PointDeviationCommand
             rc = GetResult.Cancel;
         }
 
-        // Toggle values are written back to the model only when the prompt was not cancelled.
+        // Option values are written back to the model only when the prompt was not cancelled.
         if (rc != GetResult.Cancel)
         {
+          model.ProximityAngle = proximityAngle.CurrentValue;
+          model.HairScale = hairScale.CurrentValue;
           model.ShowHair = displayHair.CurrentValue;
           model.CreateLines = makeHairPermanent.CurrentValue;
           model.UpdateValues();
