@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Tests.Commands
@@ -131,6 +132,50 @@ namespace Tests.Commands
       Assert.Contains("6: Point \"\" 12,-4,3\n7: PolylineCurve \"\" 12,-1,1 to 14,-2,2, 2 points\n8 object(s).", output);
       Assert.Contains("Visible: \"Maybe\" is not a valid value.", output);
       Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
+    }
+    [Fact]
+    public void MatchCrvRibbonOffsetAndDevLoftTakeTheirCurvesAndStopAtTheKernelsNurbsForm()
+    {
+      var output = HostSession.Run("New", "Line 0,0,0 5,0,0", "Polyline 5,0,0 6,1,0 8,1,0", "", "Point 1,1,1",
+        "MatchCrv", "2", "0", "1", "Polyline 0,0,0 4,0,0 4,3,0 0,0,0", "", "RibbonOffset", "0", "3",
+        "DevLoft", "2", "0,1", "TestDevLoft", "0,1", "List");
+      // A point is no curve; the curves' NURBS forms are the kernel's, none here.
+      Assert.Contains("Select first curve near end to change: 2\n1 object(s) not accepted.", output);
+      Assert.Contains("Command MatchCrv failed: System.ArgumentException: ref0: curve must not be null", output);
+      // An open line is no closed curve to offset.
+      Assert.Contains("Select closed curve to offset: 0\n1 object(s) not accepted.\nPick at least 1 object(s).\nSelect closed curve to offset: 3\n"
+        + "Command RibbonOffset failed: System.NullReferenceException", output);
+      Assert.Contains("Select two curves: 2\n1 object(s) not accepted.\nPick at least 2 object(s).\nSelect two curves: 0,1\n"
+        + "Command DevLoft failed: System.NullReferenceException", output);
+      // The developable loft is the kernel's: nothing is added.
+      Assert.Contains("Pick 2 curves: 0,1\nCommand: List\n0: LineCurve", output);
+      Assert.EndsWith("4 object(s).\nCommand: ", output);
+    }
+    [Fact]
+    public void MoveUvnOpensItsPanelWhoseScaleButtonsSetTheStepAndAlignNeedsGrips()
+    {
+      var output = HostSession.Run("New", "MoveUVN", "Press 10", "Look", "-MoveUVN", "Maybe", "Hide", "Look", "-MoveUVN Toggle", "Look",
+        "Point 1,1,0", "TestAlignControlPoints", "0", "", "-MoveUVN Hide");
+      var looks = output.Split(new[] { "Command: Look\n" }, System.StringSplitOptions.None).Skip(1).Select(l => l.Substring(0, l.IndexOf("Command:"))).ToList();
+      Assert.Contains("[Move UVN]\nU\n[<]\n[>]\nV\n[<]\n[>]\nN\n[<]\n[>]\nScale:\n10\n", looks[0]);
+      Assert.Equal("No dialog or panel is open.\n", looks[1]);
+      Assert.Contains("[Move UVN]", looks[2]);
+      Assert.Contains("MoveUVN window is visible. New value ( Show Hide Toggle ): Maybe\nUnknown command option.", output);
+      // This host shows no grips: a point is no control point.
+      Assert.Contains("Select control points to align: 0\n1 object(s) not accepted.", output);
+      Assert.Contains("TestAlignControlPoints: Cancel\n", output);
+    }
+    [Fact]
+    public void OneViewKeepsItsOptionsAndDraftAngleAnalysisTakesMeshesOnly()
+    {
+      var output = HostSession.Run("New", "OneView", "Angle=15", "UpdateCPlane=No", "", "OneView", "Angle=abc", "Cancel",
+        "MeshPlane", "0,0,0", "4,3,0", "Point 1,1,1", "DraftAngleAnalysis", "1", "0", "DraftAngleAnalysis", "");
+      Assert.Contains("UpdateCPlane=No ViewLabel=Yes MaximizePerspective=Yes ): \nOneView command is now enabled.", output);
+      Assert.Contains("Set options for OneView ( Enabled=Yes Angle=15 UpdateCPlane=No ViewLabel=Yes MaximizePerspective=Yes ): Angle=abc\n"
+        + "Angle: \"abc\" is not a valid value.", output);
+      Assert.Contains("OneView: Cancel", output);
+      Assert.Contains("Select objects for draft angle analysis: 1\n1 object(s) not accepted.", output);
+      Assert.EndsWith("Select objects for draft angle analysis: \nDraftAngleAnalysis: Cancel\nCommand: ", output);
     }
   }
 }

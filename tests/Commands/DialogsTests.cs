@@ -11,7 +11,7 @@ namespace Tests.Commands
     public void TextsAreEditedAndReplacedInTheirDialogsAndACancelPutsThemBack()
     {
       var output = HostSession.Run("New", "-Text", "Hello world", "0,0,0", "-Text", "Hello there", "0,5,0", "-Text", "Bye", "0,9,0",
-        "FindText", "", "Type Find Hello", "Type Replace Howdy", "Press \"Replace All\"", "Press Cancel",
+        "FindText", "Type Find Hello", "Type Replace Howdy", "Press \"Replace All\"", "Press Cancel",
         "RTextEdit", "2", "Type \"\" \"Bye now\"", "Press OK",
         "RTextEdit", "0", "Type \"\" Changed", "Press Cancel",
         "-Leader", "0,0,0", "5,5,0", "", "Note", "RLeaderEdit", "3", "Type \"\" \"Better note\"", "Press OK",

@@ -11,6 +11,7 @@ using Rhino.Input.Custom;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using static Rhino.UI.Panels;
 
 namespace Commands.UI
 {

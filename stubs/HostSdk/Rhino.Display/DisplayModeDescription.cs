@@ -16,6 +16,9 @@ namespace Rhino.Display
 
     internal string EnglishName { get; }
 
+    /// <summary>How the mode draws (the wireframe's colours and thicknesses).</summary>
+    public DisplayPipelineAttributes DisplayAttributes { get; } = new DisplayPipelineAttributes();
+
     /// <summary>The wireframe mode, with the host SDK's id for it.</summary>
     internal static DisplayModeDescription Wireframe { get; } = new DisplayModeDescription(new Guid("1e9b9f9a-2f66-44fd-af5f-ec9a77a6e3ea"), "Wireframe");
 

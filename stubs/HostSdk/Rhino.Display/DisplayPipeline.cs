@@ -14,6 +14,29 @@ namespace Rhino.Display
 
     public static event EventHandler<DrawObjectEventArgs> PostDrawObject;
 
+    /// <summary>Raised as views draw their overlays; no view draws here, so it is never raised.</summary>
+    public static event EventHandler<DrawEventArgs> DrawOverlay;
+
+    /// <summary>Raised as views find what they draw; no view draws here, so it is never raised.</summary>
+    public static event EventHandler<CalculateBoundingBoxEventArgs> CalculateBoundingBox;
+
+    /// <summary>Raised as views draw in front of everything; no view draws here, so it is never raised.</summary>
+    public static event EventHandler<DrawEventArgs> DrawForeground;
+
+    /// <summary>Nothing prints or is captured through a view's own pipeline here.</summary>
+    public bool IsPrinting => false;
+
+    public bool IsInViewCapture => false;
+
+    /// <summary>Screen pixels per logical pixel: 1 (no screen).</summary>
+    public float DpiScale => 1;
+
+    public void Draw2dRectangle(System.Drawing.Rectangle rectangle, System.Drawing.Color strokeColor, int thickness, System.Drawing.Color fillColor) { }
+
+    public void Draw2dText(string text, System.Drawing.Color color, Geometry.Point2d screenCoordinate, bool middleJustified, int height) { }
+
+    public void DrawCurvatureGraph(Geometry.Curve curve, System.Drawing.Color color, int hairScale) { }
+
     internal static void OnPreDrawObject(DrawObjectEventArgs e) => PreDrawObject?.Invoke(null, e);
 
     internal static void OnPostDrawObject(DrawObjectEventArgs e) => PostDrawObject?.Invoke(null, e);
@@ -57,6 +80,8 @@ namespace Rhino.Display
     public void DrawArc(Geometry.Arc arc, System.Drawing.Color color) { }
 
     public void DrawBrepWires(Geometry.Brep brep, System.Drawing.Color color) { }
+
+    public void DrawBrepWires(Geometry.Brep brep, System.Drawing.Color color, int wireDensity) { }
 
     public void DrawExtrusionWires(Geometry.Extrusion extrusion, System.Drawing.Color color) { }
 

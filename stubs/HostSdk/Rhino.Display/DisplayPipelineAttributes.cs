@@ -16,6 +16,19 @@ namespace Rhino.Display
     /// <summary>The width curves are drawn with, in pixels.</summary>
     public int CurveThickness { get; set; } = 1;
 
+    /// <summary>The width surface edges are drawn with, in pixels.</summary>
+    public int SurfaceEdgeThickness { get; set; } = 1;
+
+    /// <summary>What the pipeline draws for at the moment.</summary>
+    public ContextsForDraw ContextForDraw { get; set; }
+
+    /// <summary>What a pipeline draws for (only the kinds callers name).</summary>
+    public enum ContextsForDraw
+    {
+      Unset,
+      ModelAndPageOverlay,
+    }
+
     /// <summary>The realtime renderer the display mode runs; none here.</summary>
     public System.Guid RealtimeDisplayId => System.Guid.Empty;
   }

@@ -21,6 +21,12 @@ namespace Rhino.Display
 
     public uint RuntimeSerialNumber { get; } = g_next_serial_number++;
 
+    /// <summary>Whether the view fills the main window; kept as set (nothing shows here).</summary>
+    public bool Maximized { get; set; }
+
+    /// <summary>Views here are in the main window, none floats.</summary>
+    public bool Floating => false;
+
     public RhinoDoc Document => ActiveViewport.Document;
 
     /// <summary>The view with that serial number, while it is open; null otherwise.</summary>

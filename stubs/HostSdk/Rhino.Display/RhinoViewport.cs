@@ -14,12 +14,29 @@ namespace Rhino.Display
 
     public Geometry.Plane ConstructionPlane() => m_plane;
 
+    string m_plane_name = "";
+
+    /// <summary>The construction plane with its name.</summary>
+    public ConstructionPlane GetConstructionPlane() => new ConstructionPlane { Plane = m_plane, Name = m_plane_name };
+
+    public void SetConstructionPlane(ConstructionPlane cplane)
+    {
+      m_plane = cplane.Plane;
+      m_plane_name = cplane.Name ?? "";
+    }
+
     public Guid Id { get; } = Guid.NewGuid();
 
     /// <summary>The viewport's name: its view's title.</summary>
     public string Name { get; internal set; } = "";
 
     public bool IsPerspectiveProjection => !IsParallelProjection;
+
+    /// <summary>Whether the camera's frame is valid (its axes are set).</summary>
+    public bool IsValidCamera => CameraDirection.IsValid && CameraDirection.Length > 0;
+
+    /// <summary>Whether the view's frustum is valid: a window of some size.</summary>
+    public bool IsValidFrustum => Size.Width > 0 && Size.Height > 0;
 
     /// <summary>Looks as the viewport information's camera does (its frame; the view keeps its width).</summary>
     public bool SetViewProjection(ViewportInfo projection, bool updateTargetLocation)
@@ -60,6 +77,7 @@ namespace Rhino.Display
       Document = other.Document;
       ParentView = other.ParentView;
       m_plane = other.m_plane;
+      m_plane_name = other.m_plane_name;
       m_size = other.m_size;
       m_target = other.m_target;
       m_x = other.m_x;
@@ -94,6 +112,13 @@ namespace Rhino.Display
 
     /// <summary>The model width and height the window shows.</summary>
     internal double FrustumWidth => m_width;
+
+    /// <summary>Pixels per model unit at the point: the same everywhere in this parallel projection (the window's width over the view's).</summary>
+    public bool GetWorldToScreenScale(Point3d pointInFrustum, out double pixelsPerUnit)
+    {
+      pixelsPerUnit = m_size.Width > 0 && m_width > 0 ? m_size.Width / m_width : 0;
+      return pixelsPerUnit > 0;
+    }
 
     internal double FrustumHeight => Height;
 

@@ -58,5 +58,8 @@ namespace Rhino.Display
 
     /// <summary>The analysis meshes are the display's; there are none to adjust here.</summary>
     public static void AdjustAnalysisMeshes(RhinoDoc doc, Guid analysisModeId) { }
+
+    /// <summary>The mode's controls are the panel's own here: the host has none of its own to turn on or off.</summary>
+    public void EnableUserInterface(bool enable) { }
   }
 }

@@ -173,6 +173,9 @@ namespace Rhino.DocObjects.Tables
 
     public Guid AddCurve(Curve curve, ObjectAttributes attributes = null) => Add(curve, attributes);
 
+    /// <summary>Adds the geometry; this host replays no history (the record is not kept) and adds no reference objects apart.</summary>
+    public Guid Add(GeometryBase geometry, ObjectAttributes attributes, HistoryRecord history, bool reference) => Add(geometry, attributes);
+
     public Guid AddHatch(Hatch hatch, ObjectAttributes attributes) => Add(hatch, attributes);
 
     public Guid AddBrep(Brep brep, ObjectAttributes attributes = null) => Add(brep, attributes);
@@ -185,6 +188,8 @@ namespace Rhino.DocObjects.Tables
     public bool Select(Guid id) => FindId(id)?.Select(true) == 1;
 
     public bool Select(Guid objectId, bool select) => FindId(objectId)?.Select(select) == 1;
+
+    public bool Select(ObjRef objref, bool select) => Select(objref?.ObjectId ?? Guid.Empty, select);
 
     public int Select(IEnumerable<ObjRef> objRefs) => Select(objRefs, true);
 
@@ -200,6 +205,12 @@ namespace Rhino.DocObjects.Tables
         Document.OnDeselectAllObjects(selected.Count);
       return selected.Count;
     }
+
+    /// <summary>As UnselectAll: this host keeps every selection alike, persistent or not.</summary>
+    public int UnselectAll(bool ignorePersistentSelections) => UnselectAll();
+
+    /// <summary>Turns grips off (updating the object from them) or on; this host shows no grips, so the object stays as it is.</summary>
+    public bool GripUpdate(RhinoObject obj, bool deleteOriginal) => obj != null && m_objects.Contains(obj);
 
     public bool Delete(Guid id, bool quiet) => m_objects.RemoveAll(o => o.Id == id) > 0;
 
@@ -274,6 +285,7 @@ namespace Rhino.DocObjects.Tables
 
     /// <summary>A box is added as a brep, which is the kernel's to make: nothing is added (empty id).</summary>
     public Guid AddBox(Box box) => AddBrep(Brep.CreateFromBox(box));
+    public bool Replace(ObjRef objref, Curve curve) => Replace(objref?.Object(), curve);
 
     bool Replace(RhinoObject obj, GeometryBase geometry)
     {

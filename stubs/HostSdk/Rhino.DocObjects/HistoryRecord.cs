@@ -27,6 +27,12 @@ namespace Rhino.DocObjects
 
     public bool SetGuid(int id, Guid value) => Set(id, value);
 
+    public bool SetBool(int id, bool value) => Set(id, value);
+
+    public bool SetInt(int id, int value) => Set(id, value);
+
+    public bool SetDoubles(int id, IEnumerable<double> values) => Set(id, values == null ? null : new List<double>(values).ToArray());
+
     bool Set(int id, object value)
     {
       if (value == null)

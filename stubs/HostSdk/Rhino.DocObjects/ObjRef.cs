@@ -68,6 +68,9 @@ namespace Rhino.DocObjects
     /// <summary>No SubD face is picked on this host's command line (no SubD has faces here): null.</summary>
     public SubDFace SubDFace() => null;
 
+    /// <summary>Objects are picked by typing their numbers here, never by a mouse click.</summary>
+    public SelectionMethod SelectionMethod() => DocObjects.SelectionMethod.Other;
+
     /// <summary>No brep edge is picked on this host's command line: null.</summary>
     public BrepEdge Edge() => null;
   }

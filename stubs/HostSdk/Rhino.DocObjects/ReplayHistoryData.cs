@@ -22,6 +22,27 @@ namespace Rhino.DocObjects
 
     public ReplayHistoryResult[] Results { get; }
 
+    /// <summary>The object reference kept under the id; null for none.</summary>
+    public ObjRef GetRhinoObjRef(int id) => m_record.Values.TryGetValue(id, out var kept) ? kept as ObjRef : null;
+
+    public bool TryGetBool(int id, out bool value)
+    {
+      value = m_record.Values.TryGetValue(id, out var kept) && kept is bool b && b;
+      return kept is bool;
+    }
+
+    public bool TryGetInt(int id, out int value)
+    {
+      value = m_record.Values.TryGetValue(id, out var kept) && kept is int i ? i : 0;
+      return kept is int;
+    }
+
+    public bool TryGetDoubles(int id, out double[] values)
+    {
+      values = m_record.Values.TryGetValue(id, out var kept) ? kept as double[] : null;
+      return values != null;
+    }
+
     public bool TryGetPoint3dOnObject(int id, out Point3d value)
     {
       value = m_record.Values.TryGetValue(id, out var kept) && kept is ValueTuple<ObjRef, Point3d> pair ? pair.Item2 : Point3d.Unset;

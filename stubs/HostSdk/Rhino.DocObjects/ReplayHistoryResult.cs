@@ -7,6 +7,14 @@ namespace Rhino.DocObjects
 
     public RhinoObject ExistingObject { get; }
 
+    public bool UpdateToBrep(Geometry.Brep brep, ObjectAttributes attributes)
+    {
+      if (ExistingObject == null || brep == null)
+        return false;
+      ExistingObject.Geometry = brep;
+      return true;
+    }
+
     public bool UpdateToLeader(Geometry.Leader leader, ObjectAttributes attributes)
     {
       if (ExistingObject == null || leader == null)

@@ -98,6 +98,26 @@ namespace Rhino.DocObjects
       return 1;
     }
 
+    /// <summary>Selects or unselects: this host's selections persist, no object shows grips, and objects on locked or hidden layers are not normal, so the flags change nothing.</summary>
+    public int Select(bool on, bool syncHighlight, bool persistentSelect, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility) => Select(on);
+
+    readonly System.Collections.Generic.HashSet<Guid> m_analysis_modes = new System.Collections.Generic.HashSet<Guid>();
+
+    /// <summary>Whether the object is shown in that analysis mode.</summary>
+    public bool InVisualAnalysisMode(Display.VisualAnalysisMode mode) => mode != null && m_analysis_modes.Contains(mode.Id);
+
+    /// <summary>Turns the analysis mode on or off for the object; false when the mode does not take objects of its kind.</summary>
+    public bool EnableVisualAnalysisMode(Display.VisualAnalysisMode mode, bool enable)
+    {
+      if (mode == null || !mode.ObjectSupportsAnalysisMode(this))
+        return false;
+      if (enable)
+        m_analysis_modes.Add(mode.Id);
+      else
+        m_analysis_modes.Remove(mode.Id);
+      return true;
+    }
+
     /// <summary>The parts of the object selected (mesh faces, edges, vertices), in the order they were.</summary>
     internal System.Collections.Generic.List<Geometry.ComponentIndex> SelectedSubObjects { get; } = new System.Collections.Generic.List<Geometry.ComponentIndex>();
 
@@ -123,6 +143,8 @@ namespace Rhino.DocObjects
 
     /// <summary>Writes what the object is (its kind, name and id) to the log.</summary>
     public void Description(FileIO.TextLog textLog) => textLog?.Print($"{ObjectType} \"{Attributes.Name}\" {Id}");
+    /// <summary>Highlighting shows in views only; none draws here. True when the object could be highlighted.</summary>
+    public bool Highlight(bool enable) => IsNormal;
 
     /// <summary>Objects are from this document (no linked or worksession files here).</summary>
     public bool IsReference => false;

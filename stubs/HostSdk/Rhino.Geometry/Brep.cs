@@ -95,6 +95,18 @@ namespace Rhino.Geometry
     /// <summary>Breps of cylinders and planar booleans are kernel work: null, as the host answers when they fail.</summary>
     public static Brep CreateFromCylinder(Cylinder cylinder, bool capBottom, bool capTop) => null;
 
+    /// <summary>A developable loft between two rails is kernel work: no breps, as a failed call.</summary>
+    public static Brep[] CreateDevelopableLoft(NurbsCurve rail0, NurbsCurve rail1, System.Collections.Generic.IEnumerable<Point2d> fixedRulings) => new Brep[0];
+
+    /// <summary>Curvature analysis meshes are the kernel's meshing: none.</summary>
+    public static Mesh[] CreateCurvatureAnalysisMesh(Brep brep, ApplicationSettings.CurvatureAnalysisSettingsState state) => new Mesh[0];
+
+    /// <summary>A two-rail sweep is kernel work: no breps, as a failed call.</summary>
+    public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, System.Collections.Generic.IEnumerable<Curve> shapes, bool closed, double tolerance) => new Brep[0];
+
+    /// <summary>A loft is kernel work: no breps, as a failed call.</summary>
+    public static Brep[] CreateFromLoft(System.Collections.Generic.IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed) => new Brep[0];
+
     public static Brep[] CreatePlanarUnion(System.Collections.Generic.IEnumerable<Brep> breps, Plane plane, double tolerance) => null;
 
     public static Brep[] CreatePlanarIntersection(Brep brep0, Brep brep1, Plane plane, double tolerance) => null;

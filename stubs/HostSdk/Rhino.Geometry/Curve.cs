@@ -261,6 +261,27 @@ namespace Rhino.Geometry
 
     public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree, CurveKnotStyle knots, Vector3d startTangent, Vector3d endTangent) => null;
 
+    /// <summary>A curve through two control points is the line between them; more make a NURBS curve, which is kernel work (null).</summary>
+    public static Curve CreateControlPointCurve(IEnumerable<Point3d> points)
+    {
+      var list = points?.ToList();
+      return list?.Count == 2 ? new LineCurve(list[0], list[1]) : null;
+    }
+
+    /// <summary>A ribbon offset (an offset with blended corners) is kernel work: null, as a failed call.</summary>
+    public Curve RibbonOffset(double distance, double blendRadius, Point3d directionPoint, Vector3d pointOnCurveTangentOrNormal, double tolerance) => null;
+
+    /// <summary>The same with the cross-section parameters on both curves: null and no parameters, as a failed call.</summary>
+    public Curve RibbonOffset(double distance, double blendRadius, Point3d directionPoint, Vector3d pointOnCurveTangentOrNormal, double tolerance,
+      out double[] outputCurveParameters, out double[] inputCurveParameters)
+    {
+      outputCurveParameters = inputCurveParameters = new double[0];
+      return null;
+    }
+
+    /// <summary>Splitting at parameters is kernel work here: no pieces, as a failed call.</summary>
+    public Curve[] Split(IEnumerable<double> t) => new Curve[0];
+
     /// <summary>Lines, arcs and polylines in a plane (or along a line) are planar; other curves answer false.</summary>
 
     /// <summary>Arc curves are arcs; other curves answer false.</summary>

@@ -30,6 +30,15 @@ namespace Rhino.Geometry
     /// <summary>A line from a start point along a direction (to start + direction).</summary>
     public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
 
+    /// <summary>From the start along the direction, for the length.</summary>
+    public Line(Point3d start, Vector3d direction, double length)
+    {
+      var d = direction;
+      d.Unitize();
+      From = start;
+      To = start + length * d;
+    }
+
     /// <summary>The least-squares line through the centroid along the points' greatest spread; false for fewer than two distinct points.</summary>
     public static bool TryFitLineToPoints(System.Collections.Generic.IEnumerable<Point3d> points, out Line fitLine)
     {

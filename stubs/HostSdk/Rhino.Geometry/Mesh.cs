@@ -28,6 +28,9 @@ namespace Rhino.Geometry
 
     public MeshFaceNormalList FaceNormals { get; }
 
+    /// <summary>Principal curvatures at the vertices are computed by the kernel: this host's meshes have none.</summary>
+    public bool HasPrincipalCurvatures => false;
+
     /// <summary>This host's meshes keep no n-gons: the list is always empty.</summary>
     public MeshNgonList Ngons { get; } = new MeshNgonList();
 

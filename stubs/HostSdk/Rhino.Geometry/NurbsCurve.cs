@@ -20,6 +20,10 @@ namespace Rhino.Geometry
 
     public override int Degree => m_degree;
 
+    public int Order => Degree + 1;
+
+    /// <summary>Fitting an end to a position, tangent and curvature is kernel work: false, as a failed call.</summary>
+    public bool SetEndCondition(bool bSetEnd, NurbsCurveEndConditionType continuity, Point3d point, Vector3d tangent, Vector3d curvature) => false;
 
     /// <summary>How an end of a curve is held when it is changed: none, its position, its tangent or its curvature too.</summary>
     public enum NurbsCurveEndConditionType

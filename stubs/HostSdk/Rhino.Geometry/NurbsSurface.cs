@@ -4,6 +4,14 @@ namespace Rhino.Geometry
 {
   public class NurbsSurface : Surface
   {
+    /// <summary>A surface from a network of curves is kernel work: null, as a failed call (error 0).</summary>
+    public static NurbsSurface CreateNetworkSurface(System.Collections.Generic.IEnumerable<Curve> curves, int continuity, double edgeTolerance,
+      double interiorTolerance, double angleTolerance, out int error)
+    {
+      error = 0;
+      return null;
+    }
+
     internal NurbsSurface(Sphere sphere) { Sphere = sphere; }
 
     /// <summary>The sphere this surface is the exact form of.</summary>

@@ -5,6 +5,23 @@ namespace Rhino.Geometry
   {
     public double X, Y;
 
+    /// <summary>X at index 0, Y at index 1.</summary>
+    public double this[int index]
+    {
+      get => index == 0 ? X : index == 1 ? Y : throw new System.IndexOutOfRangeException();
+      set { if (index == 0) X = value; else if (index == 1) Y = value; else throw new System.IndexOutOfRangeException(); }
+    }
+
+    /// <summary>Moves the point by the transform (as a point at z 0, keeping x and y; a projective w divides them).</summary>
+    public void Transform(Transform xform)
+    {
+      var w = xform.M30 * X + xform.M31 * Y + xform.M33;
+      var x = xform.M00 * X + xform.M01 * Y + xform.M03;
+      var y = xform.M10 * X + xform.M11 * Y + xform.M13;
+      X = w != 0 ? x / w : x;
+      Y = w != 0 ? y / w : y;
+    }
+
     public Point2d(double x, double y) { X = x; Y = y; }
 
     public Point2d(Point3d point) { X = point.X; Y = point.Y; }

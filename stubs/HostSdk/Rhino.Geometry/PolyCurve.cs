@@ -21,6 +21,20 @@ namespace Rhino.Geometry
 
     public bool Append(Arc arc) => Append(new ArcCurve(arc));
 
+    /// <summary>Appends the curve as one segment (as Append: this poly curve keeps no nesting).</summary>
+    public bool AppendSegment(Curve curve) => Append(curve);
+
+    /// <summary>The segment that holds the parameter (the last one for its end).</summary>
+    public int SegmentIndex(double polycurveParameter) =>
+      m_segments.Count == 0 ? -1 : System.Math.Max(0, System.Math.Min(m_segments.Count - 1, (int)System.Math.Floor(polycurveParameter)));
+
+    /// <summary>The parameter on its segment of the poly curve's parameter.</summary>
+    public double SegmentCurveParameter(double polycurveParameter)
+    {
+      var i = SegmentIndex(polycurveParameter);
+      return i < 0 ? RhinoMath.UnsetValue : m_segments[i].Domain.ParameterAt(polycurveParameter - i);
+    }
+
     public override Point3d PointAtStart => m_segments.Count > 0 ? m_segments[0].PointAtStart : Point3d.Unset;
 
     public override Point3d PointAtEnd => m_segments.Count > 0 ? m_segments[m_segments.Count - 1].PointAtEnd : Point3d.Unset;

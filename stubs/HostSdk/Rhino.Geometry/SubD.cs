@@ -25,6 +25,8 @@ namespace Rhino.Geometry
     /// <summary>A brep of a SubD is the kernel's work: answers as a failed call.</summary>
     public Brep ToBrep() => null;
 
+    public Brep ToBrep(SubDToBrepOptions options) => null;
+
     /// <summary>Making a SubD is kernel work: null, as the host answers when it fails.</summary>
     public static SubD CreateFromCylinder(Cylinder cylinder, uint circumferenceFaceCount, uint heightFaceCount, SubDEndCapStyle endCapStyle,
       SubDEdgeTag endCapEdgeTag, SubDComponentLocation radiusLocation) => null;

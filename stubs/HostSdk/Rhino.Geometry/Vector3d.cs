@@ -100,6 +100,9 @@ namespace Rhino.Geometry
 
     public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y) && RhinoMath.IsValidDouble(Z);
 
+    /// <summary>The largest of the coordinates' absolute values.</summary>
+    public double MaximumCoordinate => Math.Max(Math.Abs(X), Math.Max(Math.Abs(Y), Math.Abs(Z)));
+
     /// <summary>The angle (0 to pi) between two vectors; unset when either is zero.</summary>
     /// <summary>The angle from a to b turning about the normal (0 to 2π), both seen in the plane of the normal.</summary>
     public static double VectorAngle(Vector3d a, Vector3d b, Vector3d normal)

@@ -31,7 +31,10 @@ namespace Rhino.Input.Custom
     public bool InactiveDetailPickEnabled { get; set; }
 
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
-    public void EnablePostSelect(bool enable) { }
+    /// <summary>With post-selection off, the prompt takes what is already selected and asks nothing.</summary>
+    public void EnablePostSelect(bool enable) => m_postSelect = enable;
+
+    bool m_postSelect = true;
     public void DisablePreSelect() { }
 
     /// <summary>Objects are picked at the prompt here; the host has no selection to start from.</summary>
@@ -88,6 +91,16 @@ namespace Rhino.Input.Custom
 
     public GetResult GetMultiple(int minimumNumber, int maximumNumber)
     {
+      if (!m_postSelect)
+      {
+        var selected = RhinoDoc.ActiveDoc.Objects.Where(o => o.IsSelected(false) > 0 && (PickType(o, ComponentIndex.Unset) & GeometryFilter) != 0
+          && HasAttributes(o.Geometry) && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset)) && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset)).ToList();
+        if (selected.Count < Math.Max(minimumNumber, 1) || (maximumNumber > 0 && selected.Count > maximumNumber))
+          return SetResult(GetResult.Nothing);
+        m_objects.Clear();
+        m_objects.AddRange(selected.Select(o => new ObjRef(o, ComponentIndex.Unset)));
+        return SetResult(GetResult.Object);
+      }
       while (true)
       {
         var rc = Ask(out var answer);

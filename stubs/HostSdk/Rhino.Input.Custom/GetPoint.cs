@@ -64,6 +64,11 @@ namespace Rhino.Input.Custom
     /// <summary>Points go to that distance from the base point, in the direction typed.</summary>
     public void ConstrainDistanceFromBasePoint(double distance) => m_distance = distance;
 
+    /// <summary>Points go to the construction plane the prompt's view has (projected straight onto it).</summary>
+    public bool ConstrainToTargetPlane() => Constrain(View()?.ActiveViewport.ConstructionPlane() ?? Plane.WorldXY, false);
+
+    /// <summary>Whether object snaps may move the point; nothing snaps here (points are typed).</summary>
+    public void PermitObjectSnap(bool permit) { }
 
     /// <summary>Object snaps to the point; nothing snaps here, points are typed.</summary>
     public void AddSnapPoint(Point3d point) { }

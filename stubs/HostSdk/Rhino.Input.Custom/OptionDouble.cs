@@ -3,8 +3,11 @@ using System.Globalization;
 
 namespace Rhino.Input.Custom
 {
-  public class OptionDouble
+  public class OptionDouble : System.IDisposable
   {
+    /// <summary>The option holds nothing to free.</summary>
+    public void Dispose() { }
+
     public OptionDouble(double initialValue) : this(initialValue, double.MinValue, double.MaxValue) { }
 
     public OptionDouble(double initialValue, double lowerLimit, double upperLimit)

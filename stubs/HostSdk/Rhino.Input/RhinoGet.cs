@@ -71,6 +71,23 @@ namespace Rhino.Input
       return Result.Success;
     }
 
+    /// <summary>A view, typed by its title (an empty answer takes the active view); a title of no view is asked again; Cancel cancels.</summary>
+    public static Result GetView(string commandPrompt, out Display.RhinoView view)
+    {
+      view = null;
+      var doc = RhinoDoc.ActiveDoc;
+      while (true)
+      {
+        var answer = RhinoApp.ReadAnswer($"{commandPrompt} <{doc?.Views.ActiveView?.ActiveViewport.Name}>");
+        if (answer == null || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase))
+          return Result.Cancel;
+        view = answer.Length == 0 ? doc?.Views.ActiveView : doc?.Views.Find(answer, false);
+        if (view != null)
+          return Result.Success;
+        RhinoApp.WriteLine($"\"{answer}\" is no view.");
+      }
+    }
+
     /// <summary>A colour, typed as r,g,b or a colour's name; an empty answer keeps the given one when acceptNothing; Cancel cancels.</summary>
     public static Result GetColor(string prompt, bool acceptNothing, ref System.Drawing.Color color)
     {
@@ -223,6 +240,23 @@ namespace Rhino.Input
         point = gp.Point();
         return Result.Success;
       }
+    }
+
+    /// <summary>A plane from three points typed: its origin, a point on its X axis and one towards its Y axis; points on one line fail.</summary>
+    public static Result GetPlane(out Geometry.Plane plane)
+    {
+      plane = Geometry.Plane.Unset;
+      var rc = GetPoint("Plane origin", false, out var origin);
+      if (rc != Result.Success)
+        return rc;
+      rc = GetPoint("X axis direction", false, out var xPoint);
+      if (rc != Result.Success)
+        return rc;
+      rc = GetPoint("Y axis direction", false, out var yPoint);
+      if (rc != Result.Success)
+        return rc;
+      plane = new Geometry.Plane(origin, xPoint, yPoint);
+      return plane.IsValid ? Result.Success : Result.Failure;
     }
 
     /// <summary>The part of the capture's view to print, picked as two corners: the capture's own copy of the viewport

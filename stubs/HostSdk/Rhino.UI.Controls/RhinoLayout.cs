@@ -78,6 +78,21 @@ namespace Rhino.UI.Controls
 
     public static Eto.Forms.Label NewLabel(string text) => new Eto.Forms.Label { Text = text };
 
+    /// <summary>A stepper of increments starting at the value.</summary>
+    public static NumericUpDownByOrderOfMagnitude NewNumericUpDownByOrderOfMagnitude(double value, bool forceForEmptyField = false)
+    {
+      var box = new NumericUpDownByOrderOfMagnitude();
+      box.SetBaseValue(value);
+      return box;
+    }
+
+    /// <summary>A label and a control side by side, in a table of one row.</summary>
+    public static Eto.Forms.TableLayout LabelTableLayout(string label, Eto.Forms.Control control, bool stretch = true, SpacingType horiz_spacing = SpacingType.Default) =>
+      new Eto.Forms.TableLayout(new Eto.Forms.TableRow(NewLabel(label), new Eto.Forms.TableCell(control, stretch))) { Spacing = Spacing(horiz_spacing) };
+
+    /// <summary>A table row of a label and a control.</summary>
+    public static Eto.Forms.TableRow LabelRow(string label, Eto.Forms.Control control) => new Eto.Forms.TableRow(NewLabel(label), control);
+
     /// <summary>The colours the panel host's style gives a control, which a control can keep its own of.</summary>
     public enum DisablePanelColorStylingProperty
     {

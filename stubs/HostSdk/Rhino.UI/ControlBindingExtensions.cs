@@ -21,5 +21,12 @@ namespace Rhino.UI
       control.BindDataContext(controlProperty, contextBinding, DualBindingMode.TwoWay);
       return control;
     }
+
+    public static TControl BindDataContext<TControl, TValue>(this TControl control, IndirectBinding<TValue> controlBinding,
+      IndirectBinding<TValue> contextBinding) where TControl : Control
+    {
+      control.BindDataContext(controlBinding, contextBinding, DualBindingMode.TwoWay);
+      return control;
+    }
   }
 }

@@ -6,5 +6,9 @@ namespace Rhino.UI
     public static string COMMANDNAME(string english) => english;
 
     public static string STR(string english) => english;
+
+    public static LocalizeStringPair COMMANDOPTIONNAME(string english) => new LocalizeStringPair(english, english);
+
+    public static LocalizeStringPair COMMANDOPTIONVALUE(string english) => new LocalizeStringPair(english, english);
   }
 }

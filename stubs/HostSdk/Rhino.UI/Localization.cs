@@ -23,6 +23,9 @@ namespace Rhino.UI
     public static string FormatNumber(double x, UnitSystem units, DistanceDisplayMode mode, int precision, bool appendUnitSystemName) =>
       x.ToString("F" + System.Math.Max(0, precision), System.Globalization.CultureInfo.InvariantCulture) + (appendUnitSystemName ? " " + units.ToString().ToLowerInvariant() : "");
 
+    /// <summary>A command's name in the host's language: its English name here.</summary>
+    public static string LocalizeCommandName(string english) => english;
+
     public static LocalizeStringPair LocalizeCommandOptionName(string english, int contextId) => new LocalizeStringPair(english, english);
 
     public static LocalizeStringPair LocalizeCommandOptionValue(string english, int contextId) => new LocalizeStringPair(english, english);

@@ -43,6 +43,8 @@ namespace Rhino.UI
       return open || OpenPanel(panelTypeId);
     }
 
+    public static bool FloatPanel(Type panelType, FloatPanelMode mode) => FloatPanel(panelType.GUID, mode);
+
     static uint ActiveSerialNumber => RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
 
     /// <summary>Whether the panel is open; every open panel is its container's current tab here.</summary>
@@ -60,6 +62,8 @@ namespace Rhino.UI
       var serialNumber = ActiveSerialNumber;
       var panel = registered.Type.GetConstructor(new[] { typeof(uint) }) != null
         ? Activator.CreateInstance(registered.Type, serialNumber)
+        : registered.Type.GetConstructor(new[] { typeof(RhinoDoc) }) != null
+        ? Activator.CreateInstance(registered.Type, RhinoDoc.FromRuntimeSerialNumber(serialNumber))
         : Activator.CreateInstance(registered.Type);
       Open.Add((panelId, serialNumber, panel, registered.Caption));
       return true;

@@ -361,6 +361,14 @@ namespace Rhino
 
     public double ModelAngleToleranceRadians { get; set; } = System.Math.PI / 180;
 
+    public double ModelAngleToleranceDegrees
+    {
+      get => RhinoMath.ToDegrees(ModelAngleToleranceRadians);
+      set => ModelAngleToleranceRadians = RhinoMath.ToRadians(value);
+    }
+
+    public DocObjects.Tables.NamedConstructionPlaneTable NamedConstructionPlanes { get; } = new DocObjects.Tables.NamedConstructionPlaneTable();
+
     public double ModelAbsoluteTolerance { get; set; } = 0.01;
 
     /// <summary>How many decimal places lengths are shown with.</summary>
