@@ -89,7 +89,8 @@ namespace EtoHeadless
         m_closed.Set();
         return null;
       }
-      // A file or folder dialog takes the name the user gives it (HeadlessPlatform.AskFileName): OK with a name, else Cancel.
+      // A file or folder dialog takes the name the user gives it (HeadlessPlatform.AskFileName; an open dialog lists it as its one
+      // file): OK with a name, else Cancel.
       if (name == "ShowDialog" && (this is Eto.Forms.FileDialog.IHandler || this is Eto.Forms.SelectFolderDialog.IHandler))
       {
         var title = m_values.TryGetValue("Title", out var dialogTitle) ? dialogTitle as string : null;
@@ -97,6 +98,8 @@ namespace EtoHeadless
         if (string.IsNullOrEmpty(picked))
           return Eto.Forms.DialogResult.Cancel;
         m_values[this is Eto.Forms.SelectFolderDialog.IHandler ? "Directory" : "FileName"] = picked;
+        if (this is Eto.Forms.OpenFileDialog.IHandler)
+          m_values["Filenames"] = new[] { picked };
         return Eto.Forms.DialogResult.Ok;
       }
       if (name == "ShowDialog" && method.DeclaringType == typeof(Eto.Forms.MessageBox.IHandler))
@@ -138,6 +141,9 @@ namespace EtoHeadless
       // Controls are enabled and visible until the code disables or hides them.
       if (name == "get_Enabled" || name == "get_Visible")
         return true;
+      // A list shows no item selected until one is picked.
+      if (name == "get_SelectedIndex" && this is Eto.Forms.ListControl.IHandler)
+        return -1;
       // Containers pass their loading on to the controls they show, as a platform's do.
       if (name == "get_RecurseToChildren")
         return true;

@@ -12,9 +12,11 @@ namespace Tests.Commands
     {
       var folder = HostSession.Folder();
       var image = Path.Combine(folder, "top.png");
+      var shown = Path.Combine(folder, "shown.png");
       var output = HostSession.Run("New", "Line", "0,0,0", "10,5,0", "Line", "0,0,0", "0,5,3",
         "-ViewCaptureToFile", image, "",
         "-ViewCaptureToFile", "",
+        "ViewCaptureToFile", "Press OK", shown,
         "-ViewCaptureToClipboard", "Width=320", "Height=200", "",
         "Invert", "CopySvgToClipboard",
         "-Make2D", "0", "", "",
@@ -23,6 +25,8 @@ namespace Tests.Commands
         "New");
       Assert.Contains("Image successfully saved as " + image, output);
       Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
+      // The dialog's capture takes the viewport's size (1000 x 1000 here): the PNG header's width and height.
+      Assert.Equal(new byte[] { 0, 0, 3, 0xE8, 0, 0, 3, 0xE8 }, File.ReadAllBytes(shown).Skip(16).Take(8).ToArray());
       // The capture of the clipboard command is on Eto's clipboard (the headless platform keeps one).
       Assert.NotNull(Eto.Forms.Clipboard.Instance.Image);
       // The selected lines go to the clipboard as SVG paths.

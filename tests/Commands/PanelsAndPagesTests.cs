@@ -53,7 +53,7 @@ namespace Tests.Commands
         "-Pages", "Nope",
         "Pages", "Attribute User Text");
       Assert.Contains("Options:\n  Licenses\n  Plug-ins\n", output);
-      Assert.Contains("Document Properties:\n  Location\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
+      Assert.Contains("Document Properties:\n  Location\n  Linetypes\n  Hatch\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=8.25 Here ): \n", output);
       Assert.Contains("Annotation options ( CurrentStyle=Default 01 ModelSpaceScaling=Disabled LayoutSpaceScaling=Enabled ): \nCommand: ", output);
       Assert.Contains("No page \"Nope\".", output);
@@ -95,6 +95,22 @@ namespace Tests.Commands
       Assert.Contains("Enter text key: Part\n2 objects added to selection.", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: Pages Location", output);
       Assert.EndsWith("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: ", output);
+    }
+
+    [Fact]
+    public void LinetypesAndHatchPatternsAreImportedFromFilesIntoTheirPages()
+    {
+      var folder = HostSession.Folder();
+      var lin = Path.Combine(folder, "my.lin");
+      var pat = Path.Combine(folder, "my.pat");
+      File.WriteAllText(lin, "*Zig, zig zag\nA,2,-1,0.5,-1\n*Hidden, clash\nA,1,-1\n");
+      File.WriteAllText(pat, "*Stripes, diagonal\n45, 0,0, 0,1\n");
+      var output = HostSession.Run("New",
+        "Pages Linetypes", "Press Import...", lin, "Press OK", "Press No", "Press OK", "Pages Linetypes", "Look", "Press Cancel",
+        "Pages Hatch", "Press Import...", pat, "Press OK", "Look", "Press Cancel");
+      // The clashing name is not replaced (No) and not added twice; the other linetype is added.
+      Assert.Contains("  Hidden\n  Zig\n  8 row(s)\n", output);
+      Assert.Contains("  Squares\n  Stripes\n  10 row(s)\n", output);
     }
 
     [Fact]

@@ -63,7 +63,7 @@ namespace Commands.Commands.ViewCaptureCommand
         model.Transparent = doc.RenderSettings.TransparentBackground;
 
       // Only use the viewport size when init as the source
-      if (model.ResolutionSource == Resolutions.Custom || mode == RunMode.Scripted && !scripted_res_set)
+      if (model.ResolutionSource == Resolutions.Viewport || mode == RunMode.Scripted && !scripted_res_set)
       {
         // Set once per command instance, so only the first scripted run copies the viewport size
         // into the model; later scripted runs keep the size the script last set, unless the
