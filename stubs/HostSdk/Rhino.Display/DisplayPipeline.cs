@@ -20,6 +20,9 @@ namespace Rhino.Display
 
     public void Flush() { }
 
+    /// <summary>How drawn depths are biased; kept as set (this host draws nothing).</summary>
+    public ZBiasMode ZBiasMode { get; set; }
+
     /// <summary>Whether the pipeline draws a prompt's dynamic feedback; it draws nothing here.</summary>
     public bool IsDynamicDisplay => false;
 
@@ -38,6 +41,12 @@ namespace Rhino.Display
     public void DrawPoint(Geometry.Point3d point, System.Drawing.Color color) { }
 
     public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
+
+    /// <summary>A dashed line (the pattern's bits are its dashes); this host draws nothing.</summary>
+    public void DrawPatternedLine(Geometry.Line line, System.Drawing.Color color, int pattern, int thickness) { }
+
+    /// <summary>The object drawn moved by the transform; this host draws nothing.</summary>
+    public void DrawObject(DocObjects.RhinoObject rhinoObject, Geometry.Transform xform) { }
 
     public void Draw2dText(string text, System.Drawing.Color color, Geometry.Point2d screenCoordinate, bool middleJustified) { }
 

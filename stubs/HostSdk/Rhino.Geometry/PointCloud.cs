@@ -17,9 +17,17 @@ namespace Rhino.Geometry
 
     public int Count => m_points.Count;
 
+    /// <summary>The cloud's point at the index.</summary>
+    public PointCloudItem this[int index] => new PointCloudItem(this, index);
+
+    internal Point3d PointAt(int index) => m_points[index];
+
     public Point3d[] GetPoints() => m_points.ToArray();
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.PointSet;
+
+    /// <summary>The box of the cloud's points (empty for none).</summary>
+    public override BoundingBox GetBoundingBox(bool accurate) => new BoundingBox(m_points);
 
     public override GeometryBase Duplicate() => new PointCloud(m_points);
 

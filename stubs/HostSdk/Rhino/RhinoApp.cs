@@ -49,6 +49,9 @@ namespace Rhino
     /// <summary>Raised by the host when it waits for the next command line.</summary>
     public static event EventHandler Idle;
 
+    /// <summary>Raised when the application's settings change; this host's settings are kept as set and it raises none.</summary>
+    public static event EventHandler AppSettingsChanged;
+
     internal static void OnIdle() => Idle?.Invoke(null, EventArgs.Empty);
 
     public static Version Version => typeof(RhinoApp).Assembly.GetName().Version;
@@ -140,6 +143,19 @@ namespace Rhino
       foreach (var line in script.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries))
         ok &= Execute(line);
       return ok;
+    }
+
+    /// <summary>
+    /// Runs the command named ('_' before it ignored, '-' runs it scripted) in the document, its prompts read from the command
+    /// line, and answers its result; Failure for another document than the active one or a name that is no command.
+    /// </summary>
+    public static Commands.Result ExecuteCommand(RhinoDoc document, string commandName)
+    {
+      var name = commandName?.TrimStart('_', '-') ?? "";
+      if (document == null || document != RhinoDoc.ActiveDoc || !Commands.Command.Registered.TryGetValue(name, out var command))
+        return Commands.Result.Failure;
+      var mode = commandName.Substring(0, commandName.Length - name.Length).Contains("-") ? Commands.RunMode.Scripted : Commands.RunMode.Interactive;
+      return command.RunOnStack(document, mode);
     }
 
     /// <summary>Runs the script in the document of that serial number (the host has the one active document); false for another.</summary>
