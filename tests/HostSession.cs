@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -12,6 +13,9 @@ namespace Tests
     public static string Run(params string[] lines)
     {
       var output = new StringWriter();
+      // Each run starts as a new session of the host: no modeless window of an earlier test is open.
+      foreach (var window in EtoHeadless.HeadlessPlatform.Windows.ToArray())
+        window.Close();
       Host.HostApp.Load(output);
       Host.HostApp.Run(new StringReader(string.Join("\n", lines) + "\n"), output);
       return output.ToString();

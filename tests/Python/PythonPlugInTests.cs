@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace Tests.Python
@@ -57,9 +56,6 @@ namespace Tests.Python
     public void EditorWindowIsBuiltHeadless()
     {
       var output = HostSession.Run("EditPythonScript");
-      // The editor is a modeless window: closed here, as a user would, so later tests find none open.
-      foreach (var window in EtoHeadless.HeadlessPlatform.Windows.ToArray())
-        window.Close();
       Assert.DoesNotContain("failed", output);
       Assert.DoesNotContain("EditPythonScript: Failure", output);
     }
