@@ -98,6 +98,17 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void AnAnnotationStyleDeletedInItsPageIsGoneOnceApplied()
+    {
+      var output = HostSession.Run("New", "TestAddDimStyle", "-Pages", "Annotation Styles", "CurrentStyle", "Default", "",
+        "Pages \"Annotation Styles\"", "Select \"Default 01\"", "Press -", "Press Yes", "Press OK",
+        "-Pages", "Annotation Styles", "CurrentStyle", "", "");
+      // OK applies the deletion and makes the current style current again (the page follows the table's events).
+      Assert.DoesNotContain("failed", output);
+      Assert.Contains("Current style  <Default> ( Default CurrentStyle=Default ): \n", output);
+    }
+
+    [Fact]
     public void LinetypesAndHatchPatternsAreImportedFromFilesIntoTheirPages()
     {
       var folder = HostSession.Folder();

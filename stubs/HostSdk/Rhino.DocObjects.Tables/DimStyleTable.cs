@@ -79,7 +79,7 @@ namespace Rhino.DocObjects.Tables
       if (style == null || style.IsDeleted)
         return false;
       CurrentIndex = index;
-      Raise(DimStyleTableEventType.Current, null, style);
+      Raise(DimStyleTableEventType.Made, null, style);
       return true;
     }
 

@@ -10,7 +10,7 @@ namespace Rhino.DocObjects.Tables
     Undeleted = 2,
     Modified = 3,
     Sorted = 4,
-    Current = 5,
+    /// <summary>A style made the current one.</summary>
     Made = 6,
     Table = 7
   }
