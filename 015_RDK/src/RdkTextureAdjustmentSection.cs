@@ -1,12 +1,12 @@
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.Resources.Assets;
 using System;
 using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 using System.ComponentModel;
 using RDK.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 
 #pragma warning disable 0168, CA1416
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
-using Rhino.UI.Theme;
 using Rhino;
 using Rhino.Display;
 using Rhino.Render;
@@ -682,7 +681,7 @@ namespace RDK
 
       #region Sizes
 
-      static public SizeF MeasureString(string s, Eto.Drawing.Font font)
+      static public SizeF MeasureString(this string s, Eto.Drawing.Font font)
       {
         SizeF size = new SizeF(0, 0);
         if (font != null && s != null)
@@ -731,7 +730,7 @@ namespace RDK
       /// Converts date time to decimal hour.
       /// </summary>
       /// <param name="time"></param>
-      public static double DecimalHoursFromTime(DateTime time)
+      public static double DecimalHoursFromTime(this DateTime time)
       {
         return DecimalHoursFromHms(time.Hour, time.Minute, time.Second);
       }
@@ -799,7 +798,7 @@ namespace RDK
       #endregion // Sizes
 
       #region Color Conversions
-      public static Eto.Drawing.Color ConvertToEtoColor(System.Drawing.Color c, bool bIncludeAlpha = false)
+      public static Eto.Drawing.Color ConvertToEtoColor(this System.Drawing.Color c, bool bIncludeAlpha = false)
       {
         var etoColor = new Eto.Drawing.Color();
 

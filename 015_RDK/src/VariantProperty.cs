@@ -63,6 +63,12 @@ namespace RDK
           OnPropertyChanged();
       }
 
+      /// <summary>The position of the value in its item's property list.</summary>
+      public int Index { get; set; }
+
+      /// <summary>Sets the value and tells the listeners.</summary>
+      public void SetValueFireEvent(Variant var) => SetValue(var, true);
+
       public Variant GetValue()
       {
         return m_variant;

@@ -6,8 +6,6 @@ using Eto.Drawing;
 
 using Rhino.UI.Controls;
 using Rhino.Render;
-using RDK.Documents.Tree;
-using RDK.Documents;
 
 namespace RDK.AutomaticUI
 {

@@ -7,8 +7,6 @@ using Rhino.UI.Controls;
 using RDK.Controls;
 using RDK.Utilities;
 using Rhino.Render;
-using RDK.Documents.Tree;
-using RDK.Documents;
 
 namespace RDK.AutomaticUI
 {

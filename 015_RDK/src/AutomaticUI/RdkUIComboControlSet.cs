@@ -5,8 +5,6 @@ using Rhino.UI.Controls;
 using Eto.Forms;
 using Eto.Drawing;
 
-using RDK.Documents.Tree;
-using RDK.Documents;
 using Rhino.Runtime;
 
 namespace RDK.AutomaticUI

@@ -14,11 +14,13 @@ using Rhino.Render;
 using Rhino.Render.DataSources;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using static Rhino.UI.ThemeSettings;
 using Container = Eto.Forms.Container;
 using EventArgs = Rhino.UI.Controls.DataSource.EventArgs;
 
 namespace RDK.AutomaticUI
 {
+  using Section = RDK.RenderContent.Section;
   class RdkUIContentAutomaticSection : Section
   {
     public override LocalizeStringPair Caption { get { return new LocalizeStringPair(m_englishCaption, m_localCaption); } }

@@ -17,6 +17,7 @@ using Rhino.Geometry;
 
 namespace RDK.AutomaticUI
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// RdkUIControlSet serves as the base class for a UI set of controls
   /// each of which controls a particular variant type or combination of such types.

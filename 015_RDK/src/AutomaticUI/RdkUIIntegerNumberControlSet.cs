@@ -9,8 +9,6 @@ using RDK.Controls;
 using RDK.Utilities;
 using System.Drawing.Drawing2D;
 using Rhino.Runtime;
-using RDK.Documents.Tree;
-using RDK.Documents;
 using Rhino.Render;
 
 namespace RDK.AutomaticUI

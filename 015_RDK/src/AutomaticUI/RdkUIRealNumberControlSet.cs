@@ -6,10 +6,9 @@ using Eto.Drawing;
 
 using Rhino.UI.Controls;
 using RDK.Controls;
-using RDK.Documents;
-using RDK.Documents.Tree;
 using Rhino.Runtime;
 using Rhino.Render;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.AutomaticUI {
   /// <summary>

@@ -10,6 +10,7 @@ using System.IO;
 
 namespace RDK.Commands
 {
+  using RenderContent = Rhino.Render.RenderContent;
   public class DownloadMaterialLibrary : Command
   {
     /// <summary>

@@ -9,6 +9,7 @@ using Rhino.Runtime.InteropWrappers;
 using System.IO.Compression;
 using System.IO;
 using RDK.Panels;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 
 namespace RDK.Commands
 {

@@ -3,7 +3,6 @@ using Rhino.Collections;
 using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Render;
-using Rhino.Render.Fields;
 using RDK_EtoUI;
 
 namespace RDK.ContentDefinitions
@@ -40,6 +39,21 @@ namespace RDK.ContentDefinitions
             var field = Fields.AddTextured(internal_name, default_value, prompt, treatAsLinear);
             field.TextureAmountMax = maxValue;
             field.TextureAmountMin = minValue;
+        }
+
+        // Called with the prompt's visibility and, where given, the texture amount's range, by name.
+        protected void AddColorField(string internal_name, Color4f default_value, string prompt, bool showInUI, double? uiMinimum = null, double? uiMaximum = null)
+        {
+            var field = Fields.AddTextured(internal_name, default_value, prompt, false);
+            field.TextureAmountMin = uiMinimum ?? field.TextureAmountMin;
+            field.TextureAmountMax = uiMaximum ?? field.TextureAmountMax;
+        }
+
+        protected void AddDoubleField(string internal_name, double default_value, string prompt, bool showInUI, double? uiMinimum = null, double? uiMaximum = null)
+        {
+            var field = Fields.AddTextured(internal_name, default_value, prompt, false);
+            field.TextureAmountMin = uiMinimum ?? field.TextureAmountMin;
+            field.TextureAmountMax = uiMaximum ?? field.TextureAmountMax;
         }
 
         protected void AddTexture(Material simulatedMaterial, TextureType tt, RenderTexture.TextureGeneration tg, bool invert = false, double multiplier = 1.0)

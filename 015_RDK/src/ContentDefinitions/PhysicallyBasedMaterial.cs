@@ -3,12 +3,12 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.Display;
 using Rhino.Render;
-using Rhino.Render.Fields;
 using System;
 using System.Runtime.InteropServices;
 
 namespace RDK.ContentDefinitions
 {
+  using RenderContent = Rhino.Render.RenderContent;
   // Set the physically based parameters for a material.
   [Guid("5A8D7B9B-CDC9-49DE-8C16-2EF64FB097AB")]
   [CustomRenderContent("", false, "General", false, false, false, IsElevated = true, IsBuiltIn = true)]

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Rhino.Render.UI;
 
 namespace RDK.ContentUIAgent
 {

@@ -15,6 +15,8 @@ using static Rhino.Runtime.HostUtils;
 
 namespace RDK.Controls
 {
+  using Sun = Rhino.Render.Sun;
+  using ApplicationSettings = Rhino.ApplicationSettings;
   class AltitudeDial : Drawable
   {
     private PointF m_pt_clicked;

@@ -14,6 +14,8 @@ using Rhino.UI.Controls;
 
 namespace RDK.Controls
 {
+  using Sun = Rhino.Render.Sun;
+  using ApplicationSettings = Rhino.ApplicationSettings;
   internal class AzimuthDial : Drawable
   {
     public int Decimals { get { return m_decimals; } set { m_decimals = value; } }

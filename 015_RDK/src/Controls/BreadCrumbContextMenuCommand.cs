@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Eto.Forms;
 using Rhino.UI;
 using Rhino.Render;
+using RDK.DataSources;
 
 #pragma warning disable 1591
 

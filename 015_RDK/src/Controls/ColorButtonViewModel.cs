@@ -7,7 +7,6 @@ using Rhino.Runtime.InteropWrappers;
 using RDK.DataSources;
 using RDK.DragDrop;
 using RDK.Utilities;
-using Rhino.Render.ChangeQueue;
 using Rhino.Render.DataSources;
 using Rhino.Render.UICommands;
 using Rhino.UI;
@@ -16,6 +15,7 @@ using ColorData = RDK.DataSources.ColorData;
 
 namespace RDK.Controls
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// The view model for a color button that displays and edits a color and an optional child texture.
   /// </summary>

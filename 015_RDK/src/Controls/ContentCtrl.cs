@@ -13,6 +13,7 @@ using Rhino.Display;
 
 namespace RDK.Controls
 {
+using RenderContent = Rhino.Render.RenderContent;
 /// <summary>
 /// Slot control showing the environment(s) reported by Controller as an icon, a hyperlink and a
 /// "..." button. Call InitializeCtrl once after Title and AllowedKinds are set, then DisplayData

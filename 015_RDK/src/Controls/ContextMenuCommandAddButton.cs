@@ -11,6 +11,7 @@ using Rhino.Render;
 
 namespace RDK.Controls
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// A menu used by the SubnodeControl add new content button when clicked.
   /// </summary>

@@ -1,10 +1,13 @@
+using static Rhino.UI.Controls.DataSource;
+using Rhino.UI.Controls;
 namespace RDK.Controls
 {
+  using EventArgs = System.EventArgs;
   using System;
   using Eto.Drawing;
   using Eto.Forms;
   using System.Runtime.CompilerServices;
-  using Rhino.UI.Controls.DataSource;
+  using static Rhino.UI.Controls.DataSource;
   using Rhino.Resources;
   using Utilities;
   using DataSources;

@@ -1,9 +1,10 @@
+using static Rhino.UI.Controls.DataSource;
 namespace RDK.Controls
 {
   using Eto.Drawing;
   using Eto.Forms;
   using DataSources;
-  using Rhino.UI.Controls.DataSource;
+  using static Rhino.UI.Controls.DataSource;
   using Utilities;
 
   internal class CustomCurveViewModel : GenericController

@@ -5,6 +5,7 @@ using Rhino;
 using Rhino.ApplicationSettings;
 using Rhino.Runtime;
 using Rhino.UI;
+using RDK.Utilities;
 
 namespace RDK.Controls
 {

@@ -83,7 +83,7 @@ namespace RDK.Controls
         return;
 
       var logicalPixelSize = screen.LogicalPixelSize;
-      var boundsSize = Size.Ceiling(viewerSize / logicalPixelSize);
+      var boundsSize = Size.Ceiling((SizeF)viewerSize / logicalPixelSize);
       // Screen capture coordinates are relative to the screen, so the screen origin is subtracted
       // and half the grab size centers it on the cursor.
       var boundsOffset = mouseLocation - screen.Bounds.Location - (SizeF)(boundsSize / 2);

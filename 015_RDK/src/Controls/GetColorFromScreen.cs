@@ -78,8 +78,8 @@ namespace RDK.Controls
         if (null != _cursor)
           return _cursor;
 
-        using var bmp = new Bitmap(Bitmap.FromResource("RDK.Resources.dropper.ico", null), cursor_icon_size, cursor_icon_size);
-        _cursor = new Cursor(bmp);
+        using var bmp = new Bitmap(Bitmap.FromResource("RDK.Resources.dropper.ico", (System.Reflection.Assembly)null), cursor_icon_size, cursor_icon_size);
+        _cursor = new Cursor(bmp, PointF.Empty);
         return _cursor;
       }
     }

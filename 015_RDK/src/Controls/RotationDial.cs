@@ -141,7 +141,12 @@ namespace RDK.Controls
         /// <summary>
         /// This is the changed event that will be called when the value of this dial changes.
         /// </summary>
-        public event EventHandler<EventArgs> AngleChanged;
+        public event EventHandler<Rhino.UI.AngleChangedEvent> AngleChanged;
+
+        /// <summary>
+        /// Whether the dial shows its angle as text.
+        /// </summary>
+        public bool DrawValue { get; set; }
 
         /// <summary>
         /// This is the event when a new angle is defined
@@ -151,7 +156,7 @@ namespace RDK.Controls
         {
             // AngleChanged is null when nothing is subscribed.
             if (AngleChanged != null)
-                AngleChanged(this, e);
+                AngleChanged(this, e as Rhino.UI.AngleChangedEvent ?? new Rhino.UI.AngleChangedEvent());
         }
 
         /// <summary>

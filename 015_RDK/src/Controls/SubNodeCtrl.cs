@@ -4,24 +4,17 @@ using Rhino.DocObjects.Custom;
 using RDK.DataSources;
 using RDK.Panels;
 using Rhino.Render;
-using Rhino.Render.UI;
 using RDK.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Policy;
 using System.Threading.Tasks;
-using ColorNumericStepper;
 using RDK.DragDrop;
 using RDK.Controls;
 using static RDK.Controls.SubNodeCtrl;
 using System.ComponentModel;
 using RDK.Controls.Definitions;
-using RDK.Utilities.Graphics;
-using RDK.Services;
-using RDK.Widgets.Library;
-using RDK.Widgets.View;
-using RDK.Widgets.ViewModel;
 using Rhino.UI.Controls;
 using Rhino.UI;
 using Rhino.Render.UICommands;
@@ -32,6 +25,7 @@ using Icons = Rhino.Resources.Assets.Rhino.Eto.Icons;
 
 namespace RDK.Controls
 {
+    using RenderContent = Rhino.Render.RenderContent;
     #region SubNodeCtrl
     /// <summary>
     /// Encapsulates the user interface controls and bindings used by the child and 
@@ -120,13 +114,14 @@ namespace RDK.Controls
         /// Initializes a new instance of the SubNodeCtrl object.
         /// Encapsulate all of the UI controls and bindings used for building sub node controls.
         /// </summary>
-        public SubNodeCtrl(string title, Guid contentType, Rhino.UI.Controls.EtoCollapsibleSection parent_section, string subnodename, bool bShowCheckBox = true, bool bShowNumericUpDown = false, bool bShowSlider = false, bool bShowPreview = true, bool has_alpha_transparency = false)
+        public SubNodeCtrl(string title, Guid contentType, Rhino.UI.Controls.EtoCollapsibleSection parent_section, string subnodename, bool bShowCheckBox = true, bool bShowNumericUpDown = false, bool bShowSlider = false, bool bShowPreview = true, bool has_alpha_transparency = false,
+          bool show_preview_checkbox = true, bool show_local_register_button = true, bool show_reset_button = true, bool show_community_integration_button = false, bool show_toggle_expanded_editor_button = true)
         {
             ID = Guid.NewGuid().ToString();
             m_parent_section = parent_section;
             m_content_type = contentType;
             m_title = title;
-            m_show_checkbox = bShowCheckBox;
+            m_show_checkbox = bShowCheckBox && show_preview_checkbox;
             m_show_numericupdown = bShowNumericUpDown;
             m_show_slider = bShowSlider;
             m_show_preview = bShowPreview;

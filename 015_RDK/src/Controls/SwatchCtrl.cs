@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using RDK.UI_Handlers.EtoHandlers;
 
 namespace RDK.Controls
 {

@@ -4,6 +4,7 @@ using Rhino.Runtime.InteropWrappers;
 
 namespace RDK.DataSources
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Managed wrapper around an unmanaged content creator.
     /// </summary>

@@ -7,6 +7,7 @@ using RDK.Panels.ContentNewExistingBrowser;
 
 namespace RDK.DataSources
 {
+  using RenderContent = Rhino.Render.RenderContent;
   internal sealed class ContentManipulator : IDisposable
   {
     public IntPtr CppPointer { get; private set; }

@@ -8,6 +8,7 @@ using Eto.Forms;
 
 namespace RDK.FloatingPreview
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Tracks open preview windows by Id so that closing a window, by the user or through the base
   /// API, removes it from the list.

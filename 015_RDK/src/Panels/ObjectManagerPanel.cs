@@ -11,6 +11,7 @@ using Rhino.Render;
 using Rhino.Render.DataSources;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using RDK.DataSources;
 using Bitmap = Eto.Drawing.Bitmap;
 
 namespace RDK.Panels

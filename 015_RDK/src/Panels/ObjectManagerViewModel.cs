@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Rhino.Render;
-using Rhino.Render.UI;
 using System.Collections.Specialized;
 
 namespace RDK.Panels

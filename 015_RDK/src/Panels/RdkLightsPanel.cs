@@ -7,11 +7,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Rhino.UI.Controls;
-using Rhino.UI.Theme;
 using EtoDrawing = Eto.Drawing;
 using System.Collections.ObjectModel;
 using Rhino.PlugIns;
-using Rhino.UI.ObjectProperties;
 using Rhino.Geometry;
 using System.Runtime.CompilerServices;
 using Eto.Drawing;
@@ -25,6 +23,7 @@ using ColorButton = RDK.Controls.ColorButton;
 
 namespace RDK.Panels
 {
+  using Definitions = RDK.Controls.Definitions;
   /// <summary>
   /// The fixed Guid gives the panel a stable identity; PanelId returns it through
   /// typeof(RdkLightsPanel).GUID, so changing it changes the identity the panel is registered and
@@ -819,8 +818,9 @@ namespace RDK.Panels
       // sun and skylight rows.
       m_name_column = new GridColumn()
       {
-        DataCell = new TextBoxCell(Eto.Forms.Binding.Property((LightElement r) => r.Name))
+        DataCell = new TextBoxCell
         {
+          Binding = Eto.Forms.Binding.Property((LightElement r) => r.Name),
           AutoSelectMode = AutoSelectMode.Always,
           Style = "no-mouse-drag"
         },
@@ -897,7 +897,7 @@ namespace RDK.Panels
       // ShowLightsOnLayersOff, both in the constructor and when that menu item is toggled.
       layer_enabled_column = new GridColumn
       {
-        DataCell = new ImageViewCell(Eto.Forms.Binding.Property((LightElement r) => r.LayerImage)),
+        DataCell = new ImageViewCell { Binding = Eto.Forms.Binding.Property((LightElement r) => r.LayerImage) },
         ID = "LayerEnabled",
         Width = Rhino.Runtime.HostUtils.RunningOnOSX ? 25 : 35,
         Editable = false,

@@ -18,12 +18,12 @@ using RDK.Rendering;
 using Rhino.Render.Controls.Definitions;
 using RDK.Controls;
 using Rhino.Render.DataSources;
-using RDK.Controls.DataSource;
 using Rhino.UI.Controls;
 using Rhino.Render;
 
 namespace RDK.Panels
 {
+  using Utilities = Rhino.Render.Utilities;
   [System.Runtime.InteropServices.Guid("d9ac0269-811b-47d1-aa33-777986b13715")]
   public class RenderSettingsPanel : RdkPanel, Rhino.UI.IHelp
   {

@@ -13,6 +13,7 @@ using Rhino.UI.Controls;
 
 namespace RDK.Panels
 {
+    using Utilities = Rhino.Render.Utilities;
     /// <summary>
     /// PanelId reads this GUID back through typeof(SunPanel).GUID, so it identifies the panel.
     /// </summary>

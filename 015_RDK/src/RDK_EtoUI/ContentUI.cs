@@ -1,7 +1,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
-using Rhino.Render.ChildSlotUI;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;

@@ -11,6 +11,7 @@ using System.Linq;
 
 namespace RDK_EtoUI
 {
+    using Command = Rhino.Commands.Command;
     public class LibrariesBlocksTestCommand : Command
     {
 

@@ -17,9 +17,7 @@ using Eto.Forms;
 using Rhino.DocObjects;
 using Rhino.Commands;
 using Rhino.DocObjects.Tables;
-using Rhino.UI.Gumball;
 using Rhino.Render;
-using Rhino.Render.Fields;
 using Rhino.ObjectManager;
 using Rhino.Resources;
 using Rhino.Runtime;
@@ -49,6 +47,11 @@ using System.Drawing;
 
 namespace RDK_EtoUI
 {
+  using SnapshotsPanel = RDK.Panels.NamedItems.SnapshotsPanel;
+  using LibrariesDlg = RDK.Panels.LibsFileExp.LibrariesDlg;
+  using LibrariesViewModel = RDK.Panels.LibsFileExp.LibrariesViewModel;
+  using LibrariesOptionsDialogPage = RDK.Panels.LibsFileExp.LibrariesOptionsDialogPage;
+  using CurvePipingPropertiesPage = RDK.Panels.MeshModifiers.CurvePiping.CurvePipingPropertiesPage;
   ///<summary>
   /// <para>Every RhinoCommon .rhp assembly must have one and only one PlugIn-derived
   /// class. DO NOT create instances of this class yourself. It is the

@@ -7,6 +7,7 @@ using Eto.Drawing;
 
 namespace RDK_EtoUI
 {
+   using Command = Rhino.Commands.Command;
    /// <summary>
    /// Hidden command that opens a small modal test dialog.
    /// </summary>

@@ -8,6 +8,7 @@ using Rhino.ObjectManager;
 
 namespace RDK_EtoUI
 {
+   using Command = Rhino.Commands.Command;
    /// <summary>
    /// Hidden command. RunCommand does nothing and always reports success; the helpers below are not
    /// called from the code shown.

@@ -15,10 +15,9 @@ using Rhino.Runtime;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
-using RDK.UI;
-using RDK.UI.Controls;
 
 using RDK.Utilities;
+using RDK.Panels.Snapshots;
 
 
 namespace RDK.RenderContent

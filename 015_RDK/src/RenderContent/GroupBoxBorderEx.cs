@@ -4,7 +4,6 @@ using Eto.Forms;
 
 using Rhino.Runtime;
 
-using RDK.UI.Controls;
 
 using RDK.Utilities;
 using Rhino;

@@ -3,7 +3,6 @@ namespace RDK.RenderContent {
     using Eto.Drawing;
     using Rhino.UI;
 
-    using RDK.UI;
 
     /// <summary>
     /// Which side of a group box the border is placed on.

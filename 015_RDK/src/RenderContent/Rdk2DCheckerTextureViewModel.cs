@@ -13,11 +13,10 @@ using Rhino.PlugIns;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
 using Rhino.Render.DataSources;
-using Rhino.Render.Fields.ChildSlotParams;
-using Rhino.Render.Utilities;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.Render.Utilities;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Rhino.UI;
 using Rhino.UI.Controls;
 

@@ -3,7 +3,7 @@ using System;
 using System.Xml.Serialization;
 
 using Rhino.Render;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 
 using RDK.Utilities;
 

@@ -4,10 +4,8 @@ using System;
 using System.ComponentModel;
 using Eto.Forms;
 using Eto.Drawing;
-using Rhino.Render.Sections;
-using Rhino.UI.Controls.DataSource;
 using RDK.Controls;
-using Rhino.UI.Controls.InternalRdkViewModel;
+using static Rhino.UI.Controls.InternalRdkViewModel;
 
 namespace RDK.RenderContent
 {

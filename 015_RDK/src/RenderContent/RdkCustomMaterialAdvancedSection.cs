@@ -5,7 +5,6 @@ using Rhino.UI;
 using Rhino.Render;
 using Rhino.Runtime;
 using RDK.Controls;
-using Rhino.UI.Controls.DataSource;
 using Rhino.Resources;
 using Eto.Drawing;
 

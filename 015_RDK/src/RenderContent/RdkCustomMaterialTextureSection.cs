@@ -15,7 +15,6 @@ using Rhino.UI;
 using Eto.Drawing;
 using Eto.Forms;
 using RDK.Commands;
-using RDK.Content;
 using RDK.Controls;
 using RDK.Utilities;
 

@@ -8,6 +8,7 @@ using RDK.Controls;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
+using Slider = Rhino.UI.Controls.Slider;
 using static Rhino.UI.Controls.InternalRdkViewModel;
 
 namespace RDK.RenderContent

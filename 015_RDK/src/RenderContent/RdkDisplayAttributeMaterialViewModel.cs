@@ -2,12 +2,13 @@ using System;
 using System.Linq;
 
 using Rhino.Render;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using System.Runtime.InteropServices;
 using Rhino.UI;
 
 namespace RDK.RenderContent
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Returned by RdkDisplayAttributeMaterialSection.ViewModelId; the two must stay in step.
   /// </summary>

@@ -7,7 +7,6 @@ using Eto.Forms;
 
 using RDK;
 using RDK.Controls;
-using RDK.Notifications;
 
 using Rhino;
 using Rhino.UI;

@@ -4,8 +4,9 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.InternalRdkViewModel;
+using static Rhino.UI.Controls.InternalRdkViewModel;
 using RDK.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 
 // ReSharper disable LocalizableElement
 // ReSharper disable once CheckNamespace

@@ -1,5 +1,5 @@
 using Rhino.Render;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using RDK.Utilities;
 using System.Runtime.InteropServices;
 using System.Linq;

@@ -6,6 +6,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Render;
+using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using RDK.Controls;

@@ -8,7 +8,7 @@ using RDK.Controls;
 using RDK.Utilities;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.InternalRdkViewModel;
+using static Rhino.UI.Controls.InternalRdkViewModel;
 
 namespace RDK.RenderContent
 {

@@ -1,7 +1,7 @@
 using RDK.Utilities;
 using Rhino.UI;
 using Rhino.Render;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using System.Runtime.InteropServices;
 
 #pragma warning disable 1591

@@ -5,7 +5,6 @@ using Rhino.DocObjects;
 using Rhino.Render;
 using Rhino.Runtime;
 using Rhino.UI.Controls;
-using Rhino.UI.ObjectManagement;
 using RDK.Controls;
 using System;
 

@@ -7,6 +7,7 @@ using System.ComponentModel;
 
 using Eto.Drawing;
 using Eto.Forms;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 
 using Rhino.UI;
 using Rhino.UI.Controls;
@@ -14,6 +15,7 @@ using Rhino.UI.Controls;
 using RDK;
 using RDK.Controls;
 using RDK.Utilities;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.RenderContent
 {
@@ -155,7 +157,7 @@ namespace RDK.RenderContent
       m_filename_lb = RhinoLayout.NewLabelSeparator(Localization.LocalizeString("Filename:", 430), Eto.Forms.WrapMode.None);
       m_filename_dd = new ComboBox() { Width = 200 };
       m_filename_btn = new Button() { Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_namedItemImportFrom3dmFileHotSvg, new Size(24,24)), Size = new Size(32, 24) };
-      m_filename_edit_btn = new Button() { ToolTip = Localization.LocalizeString("Edit", 1277), Image = Icon.FromResource("RDK.Resources.pencil.ico", null).WithSize(20, 20), Size = new Size(24, 24) };
+      m_filename_edit_btn = new Button() { ToolTip = Localization.LocalizeString("Edit", 1277), Image = Icon.FromResource("RDK.Resources.pencil.ico", (System.Reflection.Assembly)null).WithSize(20, 20), Size = new Size(24, 24) };
       m_input_projection_dd = new DropDown();
       PopulateDropDown(m_input_projection_dd, "HDRTextureInputProjection");
       m_output_projection_dd = new DropDown();

@@ -6,7 +6,8 @@ using Rhino;
 using Rhino.UI;
 using Rhino.Render;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Rhino.Runtime.InteropWrappers;
 using RDK.Utilities;
 

@@ -9,11 +9,8 @@ using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
-using Rhino.Render.Fields;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.EtoUtilities;
 
 using Eto.Drawing;
 using Eto.Forms;

@@ -1,7 +1,6 @@
 using Eto.Forms;
 using Rhino;
 using Rhino.Render;
-using Rhino.Runtime.InProcess;
 using Rhino.Geometry;
 using Rhino.UI;
 using Rhino.UI.Controls;

@@ -1,10 +1,9 @@
 using System;
 using System.Linq;
-using Rhino.Runtime.InProcess;
 using Eto.Forms;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.InternalRdkViewModel;
+using static Rhino.UI.Controls.InternalRdkViewModel;
 using Rhino.Collections;
 using Rhino.Geometry;
 using Rhino.Render;
@@ -16,7 +15,6 @@ using Eto.Drawing;
 using Rhino.Commands;
 using Rhino.PlugIns;
 using System.Runtime.InteropServices;
-using Rhino.Render.ChangeQueue;
 
 using RDK.Controls;
 

@@ -11,6 +11,7 @@ using RDK.Controls;
 
 namespace RDK.RenderContent
 {
+  using RenderContent = Rhino.Render.RenderContent;
   [Guid("A5D1B9F6-F9F8-4F78-8A0C-5DBA98172275")]
   class RdkMapping3DViewModel : RdkSectionViewModel
 

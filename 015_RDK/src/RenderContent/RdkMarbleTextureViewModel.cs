@@ -18,6 +18,7 @@ using RDK.Utilities;
 
 namespace RDK.RenderContent
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// View model for editing a marble texture.
     /// </summary>

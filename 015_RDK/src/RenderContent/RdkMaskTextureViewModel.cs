@@ -5,14 +5,15 @@ using System.Runtime.InteropServices;
 
 using Rhino.Render;
 using Rhino.UI;
-using Rhino.UI.Controls.DataSource;
 using Rhino.Commands;
 
 using RDK.Controls;
 using RDK.Utilities;
+using Rhino.UI.Controls;
 
 namespace RDK.RenderContent
 {
+    using RenderContent = Rhino.Render.RenderContent;
     [Guid("FFA22AC4-D433-4B90-92FD-228F72DE9E5F")]
     internal class RdkMaskTextureViewModel : RdkSectionViewModel
     {

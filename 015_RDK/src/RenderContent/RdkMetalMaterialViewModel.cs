@@ -2,7 +2,6 @@ using RDK.Utilities;
 using Rhino.Render;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
 using System;
 using System.Runtime.InteropServices;
 

@@ -14,12 +14,10 @@ using Rhino.UI.Forms;
 using Rhino.UI.Controls;
 
 using Rhino.Render;
-using Rhino.UI.Render;
 using Rhino.UI;
 using Rhino.Display;
 using System.ComponentModel;
 using RDK.Controls;
-using RDK.ViewModels;
 
 using RDK.Utilities;
 

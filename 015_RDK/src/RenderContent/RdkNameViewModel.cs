@@ -5,15 +5,17 @@ using System.Runtime.InteropServices;
 
 using Rhino.Render;
 using Rhino.UI;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using Rhino.Render.DataSources;
 
 using RDK.Utilities;
 using Rhino.Commands;
+using Rhino.UI.Controls;
 
 
 namespace RDK.RenderContent
 {
+    using RenderContent = Rhino.Render.RenderContent;
     [Guid("DA36191A-69D6-420E-B4CD-A893DAC534E1")]
     internal class RdkNameViewModel : RdkSectionViewModel
     {

@@ -7,7 +7,6 @@ using Rhino;
 using Rhino.Runtime;
 using Rhino.UI.Controls;
 using Rhino.UI;
-using Rhino.UI.Controls.DataSource;
 
 namespace RDK.RenderContent
 {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -13,7 +13,6 @@ using Rhino.Runtime;
 using Rhino.Render.DataSources;
 using Rhino;
 using RDK.Utilities;
-using Rhino.Render.ChangeQueue;
 using Eto.Drawing;
 using Eto.Forms;
 

@@ -4,14 +4,12 @@ using System.ComponentModel;
 using Rhino.Render;
 using Rhino.Runtime;
 using Eto.Forms;
-using RDK.UI;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using RdkInterop;
 using RDK.Controls;
-using RDK.UI.Controls;
 using Eto.Drawing;
 using RDK.Utilities;
+using RDK.Panels.Snapshots;
 using static RDK.RenderContent.RdkPBRMaterialSection;
 
 namespace RDK.RenderContent

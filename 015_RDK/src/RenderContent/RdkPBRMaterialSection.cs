@@ -1,10 +1,9 @@
 using Eto.Drawing;
 using Eto.Forms;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 using Rhino.Render;
-using Rhino.Runtime.InProcess;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using RDK.Content;
 using RDK.Controls;
 using RDK.Utilities;
 using System;

@@ -13,7 +13,7 @@ using Rhino.PlugIns;
 using Rhino.Render;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using RDK.Controls;
 using RDK.Utilities;
 using Rhino.Render.DataSources;

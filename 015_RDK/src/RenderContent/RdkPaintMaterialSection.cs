@@ -6,7 +6,6 @@ using Rhino.UI.Controls;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
-using Rhino.UI.Controls.DataSource;
 using RDK.Controls;
 using Rhino.Runtime;
 

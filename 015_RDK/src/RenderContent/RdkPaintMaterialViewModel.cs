@@ -3,7 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Geometry;
@@ -12,7 +12,6 @@ using Rhino.Runtime;
 using Rhino.Render.DataSources;
 using Rhino;
 using RDK.Utilities;
-using Rhino.Render.ChangeQueue;
 using Eto.Drawing;
 using Eto.Forms;
 

@@ -2,9 +2,9 @@ using RDK.Utilities;
 using Rhino.Commands;
 using Rhino.Render;
 using Rhino.UI;
-using Rhino.UI.Controls.DataSource;
 using System;
 using System.Runtime.InteropServices;
+using Rhino.UI.Controls;
 
 namespace RDK.RenderContent
 {

@@ -5,7 +5,7 @@ using Rhino.Runtime;
 using Eto.Forms;
 using RDK.Controls;
 using Rhino.Resources;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Eto.Drawing;
 using Rhino.FileIO;
 
@@ -465,7 +465,7 @@ namespace RDK.RenderContent
       if (e.PropertyName.CompareTo("Value1") == 0)
       {
         var pri = ViewModel.SetEventPriority(InternalRdkViewModel.EventPriority.notify);
-        ViewModel.ObjectTransparency = m_slider.Value1;
+        ViewModel.ObjectTransparency = m_slider.Value1 ?? 0;
         ViewModel.SetEventPriority(pri);
       }
       if (e.PropertyName.Equals("OnBeginChange"))

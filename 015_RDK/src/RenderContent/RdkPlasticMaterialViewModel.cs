@@ -4,7 +4,6 @@ using Rhino.Input.Custom;
 using Rhino.Render;
 using Rhino.UI.Controls;
 using static Rhino.UI.Localization;
-using Rhino.UI.Controls.PropertyListPanel;
 using Eto.Forms;
 using Eto.Drawing;
 using RDK.Utilities;

@@ -2,11 +2,10 @@ using System;
 using System.ComponentModel;
 using Eto.Drawing;
 using Eto.Forms;
-using Rhino.Render.Fields;
-using Rhino.Runtime.InProcess;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using RDK.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.RenderContent
 {

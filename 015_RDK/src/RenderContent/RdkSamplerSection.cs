@@ -9,7 +9,7 @@ using Rhino.UI.Controls;
 using Rhino.Display;
 using Rhino.UI;
 using RDK.Controls;
-using Rhino.UI.Controls.InternalRdkViewModel;
+using static Rhino.UI.Controls.InternalRdkViewModel;
 using static Rhino.UI.Localization;
 
 namespace RDK.RenderContent

@@ -468,7 +468,7 @@ namespace RDK.RenderContent
         /// differ, none has the parameter, or T is not a handled type. Example: 0.5, 0.5 and 0.7
         /// give two distinct values, so null; 0.5 and 0.5 give 0.5.
         /// </summary>
-        protected object GetValue<T>(string type, bool child = false, string childslotname = "", bool check_type = true)
+        protected dynamic GetValue<T>(string type, bool child = false, string childslotname = "", bool check_type = true)
         {
             var vals = new List<object>();
             var selected_content = RenderContentCollectionReader;

@@ -5,9 +5,9 @@ using System.Runtime.InteropServices;
 
 using Eto.Drawing;
 using Eto.Forms;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 
 using RDK.Controls;
-using RDK.EtoInterface;
 using RDK.Utilities;
 
 using Rhino;

@@ -3,7 +3,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 
 using Rhino.Render;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 
 using Rhino.UI;
 

@@ -2,11 +2,11 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
 using Rhino.Render;
-using Rhino.Render.Fields;
 using Rhino.UI.Controls;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
+using Rhino.UI;
 
 namespace RDK.RenderContent
 {

@@ -3,7 +3,7 @@ using Eto.Forms;
 using RDK.Controls;
 using RDK.Utilities;
 using Rhino.UI;
-using Rhino.UI.Controls.InternalRdkViewModel;
+using static Rhino.UI.Controls.InternalRdkViewModel;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;

@@ -3,7 +3,6 @@ using Rhino;
 using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
 using Rhino.Render;
-using Rhino.Render.Fields;
 using Rhino.UI.Controls;
 using System;
 using System.Drawing;

@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using RDK.Controls;
 using Rhino.Render;
-using Rhino.Render.UI;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;

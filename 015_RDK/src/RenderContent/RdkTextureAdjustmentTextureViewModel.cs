@@ -1,7 +1,7 @@
 using RDK.Utilities;
 using Rhino.Render;
 using Rhino.UI;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -281,7 +281,7 @@ namespace RDK.RenderContent
         /// conversion; the result is returned as object, so callers cast it with "as" to a nullable
         /// type.
         /// </summary>
-        protected object GetValue<T>(String type)
+        protected dynamic GetValue<T>(String type)
         {
             var values = new List<object>();
 

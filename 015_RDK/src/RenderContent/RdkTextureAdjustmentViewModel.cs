@@ -345,7 +345,7 @@ namespace RDK.RenderContent
         /// or null when the contents disagree or the collection is empty. A null result is what
         /// makes the matching property show as indeterminate.
         /// </summary>
-        protected object GetValue<T>(string type)
+        protected dynamic GetValue<T>(string type)
         {
             List<object> values = new List<object>();
             using (var iterator = RenderContentCollectionReader.Iterator())

@@ -9,6 +9,7 @@ using Rhino.Runtime;
 using Rhino.UI;
 using RDK.Controls;
 using RDK.Utilities;
+using img = Rhino.Resources.Assets.Rhino.Eto.Icons;
 
 namespace RDK.RenderContent
 {
@@ -176,7 +177,6 @@ namespace RDK.RenderContent
       m_super_sample_tooltip = Localization.LocalizeString("Super sample", 1230);
       m_super_sample_varies_tooltip = Localization.LocalizeString("Super sample varies", 1231);
 
-      var img = Rhino.Resources.Assets.Rhino.Eto.Icons;
       // All four icons are loaded at the button size (24). The "varies" images stand in for the
       // mixed-value state.
       m_swap_colors_img = img.TryGet(Rhino.Resources.ResourceIds.Svg_TexturesSwapColorsSvg,

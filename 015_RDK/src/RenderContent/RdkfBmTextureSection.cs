@@ -11,6 +11,7 @@ using Rhino.UI.Controls;
 using RDK.Controls;
 using RDK.Utilities;
 using BindableAttribute = Rhino.UI.Controls.DataSource.BindableAttribute;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.RenderContent
 {

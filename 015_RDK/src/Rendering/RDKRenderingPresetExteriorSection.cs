@@ -12,8 +12,12 @@ using RDK.Panels;
 using System.Threading;
 using System.Threading.Tasks;
 using Eto.Forms;
+using RDK.Controls;
 
 namespace RDK.Rendering;
+using Sun = Rhino.Render.Sun;
+using Slider = Rhino.UI.Controls.Slider;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 
 [System.Runtime.InteropServices.Guid("C1B9D1A1-2F34-4F89-BFB7-7B0E434A8AAD")]
 class RDKRenderingPresetExteriorSection : RenderSection

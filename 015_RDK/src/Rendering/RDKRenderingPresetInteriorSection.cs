@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using Eto.Forms;
 using Eto.Drawing;
 using Rhino.UI;
-using RDK.UI.ContentListViews;
 using Rhino.Runtime;
-using RDK.UI;
 using RDK_EtoUI;
 
 namespace RDK.Rendering

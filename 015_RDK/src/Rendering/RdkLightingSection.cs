@@ -5,7 +5,6 @@ using Rhino;
 using Rhino.Render;
 using RDK.Controls.NewContentControl;
 using RDK.Panels;
-using Rhino.Render.ChangeQueue;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
@@ -13,11 +12,12 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using RDK.Controls;
 using Rhino.Render.Controls.Definitions;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Resources;
 
 namespace RDK.Rendering
 {
+  using Sun = Rhino.Render.Sun;
   [Guid("B72F1B11-B24B-419D-BAB5-F8678CA0B99A")]
   class RdkRenderingLightingSection : RenderSection
   {
@@ -607,7 +607,9 @@ namespace RDK.Rendering
     public double Longitude;
     public double Latitude;
     public double TimeZone;
+    public double Timezone { get => TimeZone; set => TimeZone = value; }
     public DateTime DateTime;
+    public DateTime DateTimeUTC;
     public bool DaylightSavingOn;
     public int DaylightSavingMins;
   }

@@ -12,7 +12,6 @@ using Eto.Drawing;
 using Rhino;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.Render.Controls;
 using Rhino.Render.Controls.Definitions;
 
 namespace RDK.Rendering
@@ -326,8 +325,8 @@ namespace RDK.Rendering
             // present.
             if (ViewModel != null)
             {
-                    m_reflection_env_ncc = new Controls.NewContentControl.NewContentCtrl(this, RenderContentKind.Environment, Controls.NewContentControl.Usage.kReflection, BackEnd, 30, 90, false) { ShowEditButton = true };
-                    m_background_env_ncc = new Controls.NewContentControl.NewContentCtrl(this, RenderContentKind.Environment, Controls.NewContentControl.Usage.kBackground, BackEnd, 30, 90, false) { ShowEditButton = true };
+                    m_reflection_env_ncc = new RDK.Controls.NewContentControl.NewContentCtrl(this, RenderContentKind.Environment, RDK.Controls.NewContentControl.Usage.kReflection, BackEnd, 30, 90, false) { ShowEditButton = true };
+                    m_background_env_ncc = new RDK.Controls.NewContentControl.NewContentCtrl(this, RenderContentKind.Environment, RDK.Controls.NewContentControl.Usage.kBackground, BackEnd, 30, 90, false) { ShowEditButton = true };
 
                 // In document mode the two environment controls are left unstyled.
                 if(ViewModel.Mode == RhRdkUiModalities.Document) //if document
@@ -694,8 +693,8 @@ namespace RDK.Rendering
             // buttons be bound to the top and bottom render-settings colors.
             InitializeComponents();
             InitializeLayout();
-            m_solid_color_picker.SetController(this, Controls.ColorButtonRenderSettingsColor.RenderSettingsColorTop);
-            m_gradient_color_picker.SetController(this, Controls.ColorButtonRenderSettingsColor.RenderSettingsColorBottom);
+            m_solid_color_picker.SetController(this, RDK.Controls.ColorButtonRenderSettingsColor.RenderSettingsColorTop);
+            m_gradient_color_picker.SetController(this, RDK.Controls.ColorButtonRenderSettingsColor.RenderSettingsColorBottom);
 
             // The hidden flag is seeded from the view model. HiddenChanged keeps it current after
             // this.

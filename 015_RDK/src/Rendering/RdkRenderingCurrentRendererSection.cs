@@ -7,7 +7,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using Rhino.PlugIns;
 using Rhino.Display;
-using Rhino.NodeInCode;
 using Rhino.UI;
 using RDK.Utilities;
 using Rhino.Resources;

@@ -1,3 +1,4 @@
+using Rhino.Render.Controls.Definitions;
 namespace RDK.Rendering
 {
     using System;
@@ -9,7 +10,6 @@ namespace RDK.Rendering
     using Rhino;
     using Rhino.Render;
     using Rhino.Runtime;
-    using Rhino.Render.Controls.Definitions;
     using System.Runtime.InteropServices;
     using RDK.Controls.Thumbnaillist;
     using System.Collections.ObjectModel;

@@ -6,11 +6,11 @@ using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.Render;
 using Rhino.Display;
-using Rhino.Render.Controls;
 using Rhino.Render.Controls.Definitions;
 
 using Eto.Forms;
 using Eto.Drawing;
+using RDK.Controls;
 
 namespace RDK.Rendering
 {

@@ -7,10 +7,8 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.Rendering;
 
 namespace RDK.Rendering
 {

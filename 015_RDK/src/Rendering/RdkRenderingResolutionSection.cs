@@ -7,13 +7,12 @@ using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.Rendering;
 
 namespace RDK.Rendering
 {
+  using Utilities = Rhino.Render.Utilities;
   #region section definition
   [Guid("C3CF2B4A-5F0F-499E-8E95-364F8767B8DA")]
   class RdkRenderingResolutionSection : RenderSection

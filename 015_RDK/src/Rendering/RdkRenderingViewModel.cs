@@ -1,6 +1,7 @@
 #pragma warning disable 1591
 
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using RDK.Utilities;
 using RDK.UiDynamicAccess;
 using Rhino.Render;
@@ -19,6 +20,8 @@ using System.Runtime.InteropServices;
 
 namespace RDK.Rendering
 {
+  using Sun = Rhino.Render.Sun;
+  using RenderContent = Rhino.Render.RenderContent;
   //Don't change this GUID. This is used in the persistence settings.
   [GuidAttribute("C8C2F18E-4C7B-423B-9786-8BE8B59CD0F5")]
   class RdkRenderingViewModel : Rhino.UI.Controls.InternalRdkViewModel, INotifyPropertyChanged

@@ -13,6 +13,7 @@ using RDK.Utilities;
 
 namespace RDK.Rendering
 {
+  using Utilities = Rhino.Render.Utilities;
   /// <summary>
   /// Base for the render settings sections. Whether each section shows depends on what the default
   /// render plug-in lists.

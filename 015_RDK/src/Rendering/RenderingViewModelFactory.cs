@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 using System;
-using Rhino.Render.ChangeQueue;
 using Rhino.UI.Controls;
 
 namespace RDK.Rendering

@@ -13,6 +13,7 @@ using Rhino.Display;
 
 namespace RDK.Rendering
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Draws either an image file or a render content's texture preview, rebuilding it whenever the
     /// control's size changes; a new request cancels the one still running.

@@ -8,7 +8,6 @@ using Rhino.Geometry;
 using Rhino.Render;
 using Rhino.Runtime;
 using Rhino.PlugIns;
-using Rhino.Render.Fields;
 using RDK.RenderContent.PBRMaterial;
 using static Rhino.Render.ContentUuids;
 

@@ -6,10 +6,9 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Rhino.UI;
 using RDK.Controls;
-using RDK.Presentation;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.InternalRdkViewModel;
-using Rhino.UI.Forms.Util;
+using static Rhino.UI.Controls.InternalRdkViewModel;
+using Rhino.Resources;
 
 namespace RDK.Sun
 {

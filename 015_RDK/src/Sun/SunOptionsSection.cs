@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
-using Rhino.Runtime.InProcess;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using static Rhino.UI.Controls.RhinoLayout;

@@ -34,7 +34,7 @@ namespace RDK.Sun
       if (typeof(SunLocationSection).GUID == id)
       {
         // Only the location section takes constructor options; both are turned on here.
-        ICollapsibleSection section = new SunLocationSection(includeLocationName: true, includeGoogleMapLink: true);
+        ICollapsibleSection section = new SunLocationSection(true, true);
         return section.CppPointer;
       }
 

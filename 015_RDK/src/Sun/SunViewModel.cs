@@ -1,7 +1,7 @@
 #pragma warning disable 1591
 
 using Rhino.Render;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using Rhino.UI.Controls;
 using System;
 using System.Linq;

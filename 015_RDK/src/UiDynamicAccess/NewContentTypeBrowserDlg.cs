@@ -9,11 +9,11 @@ using Rhino.DocObjects.Tables;
 using Rhino.Display;
 using Rhino.Geometry;
 using Rhino.Render;
-using Rhino.Render.Fields;
 using Rhino.Render.DataSources;
 using RDK.DataSources;
 namespace RDK.UiDynamicAccess
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Shown modally; after it closes, Harvest turns the chosen type ids or a file-load request into
   /// a content creator pointer.

@@ -6,9 +6,11 @@ using Rhino.Render;
 using System;
 using System.Collections.Generic;
 using RDK.RenderContent;
+using Rhino.Render.Controls.Definitions;
 
 namespace RDK.UiDynamicAccess
 {
+    using Utilities = Rhino.Render.Utilities;
     /// <summary>
     /// Hands managed UI objects to the native side by their native pointers, so each object must
     /// have a live native counterpart when passed in.

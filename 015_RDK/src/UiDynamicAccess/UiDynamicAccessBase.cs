@@ -8,6 +8,7 @@ using Rhino.Runtime.InteropWrappers;
 
 namespace RDK.UiDynamicAccess
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Internal implementation class so handling of the native pointer and the
   /// native callbacks is simplified. This class should never be visible to any

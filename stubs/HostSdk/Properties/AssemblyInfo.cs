@@ -3,3 +3,4 @@
 // The host's internal native API (UnsafeNativeMethods) is visible to the parts that call it, as the host makes it.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Commands")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Toolbars")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RDK_EtoUI")]

@@ -18,6 +18,7 @@ namespace Rhino.ApplicationSettings
       switch (whichColor)
       {
         case PaintColor.HotStart:
+        case PaintColor.CommandButtonHot:
         case PaintColor.MouseOverControlStart:
         case PaintColor.MouseOverControlEnd:
           return SystemColors.ControlLight;
@@ -25,14 +26,26 @@ namespace Rhino.ApplicationSettings
           return SystemColors.Highlight;
         case PaintColor.PressedStart:
         case PaintColor.PressedEnd:
+        case PaintColor.GridLines:
           return SystemColors.ControlDark;
         case PaintColor.NormalBorder:
+        case PaintColor.CommandButtonOutline:
+        case PaintColor.DockBarOutlineLeft:
         case PaintColor.PressedBorder:
           return SystemColors.ControlDarkDark;
         case PaintColor.ActiveViewportTitle:
           return SystemColors.ActiveCaption;
         case PaintColor.TextEnabled:
+        case PaintColor.ControlText:
+        case PaintColor.SelectableTextNormal:
           return SystemColors.ControlText;
+        case PaintColor.TextDisabled:
+        case PaintColor.DisabledText:
+        case PaintColor.SelectableTextDisabled:
+          return SystemColors.GrayText;
+        case PaintColor.WindowBackground:
+        case PaintColor.EditBoxBackground:
+          return SystemColors.Window;
         default:
           return SystemColors.Control;
       }

@@ -40,5 +40,7 @@ namespace Rhino.ApplicationSettings
       }
       return null;
     }
+
+    public static void DeleteSearchPath(string name) { }
   }
 }

@@ -18,6 +18,17 @@ namespace Rhino.ApplicationSettings
     TextDimmed,
     PanelBackground,
     PanelText,
-    EditBoxBackground
+    EditBoxBackground,
+    TextDisabled,
+    DisabledText,
+    ControlText,
+    ControlBackground,
+    WindowBackground,
+    SelectableTextNormal,
+    SelectableTextDisabled,
+    GridLines,
+    CommandButtonOutline,
+    CommandButtonHot,
+    DockBarOutlineLeft
   }
 }

@@ -16,6 +16,10 @@ namespace Rhino.Display
 
     internal string EnglishName { get; }
 
+    /// <summary>What the mode draws (the realtime renderer it runs: none).</summary>
+    public DisplayPipelineAttributes DisplayAttributes => m_attributes ?? (m_attributes = new DisplayPipelineAttributes { EnglishName = EnglishName });
+    DisplayPipelineAttributes m_attributes;
+
     /// <summary>The wireframe mode, with the host SDK's id for it.</summary>
     internal static DisplayModeDescription Wireframe { get; } = new DisplayModeDescription(new Guid("1e9b9f9a-2f66-44fd-af5f-ec9a77a6e3ea"), "Wireframe");
 

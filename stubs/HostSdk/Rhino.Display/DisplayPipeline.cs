@@ -37,6 +37,8 @@ namespace Rhino.Display
 
     public void DrawPoint(Geometry.Point3d point, System.Drawing.Color color) { }
 
+    public void DrawLight(Geometry.Light light, System.Drawing.Color wireframeColor) { }
+
     public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
 
     public void Draw2dText(string text, System.Drawing.Color color, Geometry.Point2d screenCoordinate, bool middleJustified) { }

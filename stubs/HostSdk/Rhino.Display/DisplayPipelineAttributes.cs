@@ -15,5 +15,22 @@ namespace Rhino.Display
 
     /// <summary>The realtime renderer the display mode runs; none here.</summary>
     public System.Guid RealtimeDisplayId => System.Guid.Empty;
+
+    /// <summary>The display mode's name, and as shown (the host has no translations).</summary>
+    public string EnglishName { get; set; } = "Wireframe";
+    public string LocalName => EnglishName;
+
+    /// <summary>What a draw is for: an ordinary frame, or a special pass.</summary>
+    public enum ContextsForDraw
+    {
+      Unset = 0,
+      Normal = 1,
+      ViewCapture = 2,
+      Preview = 3,
+      Gumball = 4,
+    }
+
+    /// <summary>What the current draw is for; the host's views draw ordinary frames.</summary>
+    public ContextsForDraw ContextForDraw { get; set; } = ContextsForDraw.Normal;
   }
 }

@@ -140,6 +140,17 @@ namespace Rhino.Display
     /// <summary>A model view (this host has no layouts).</summary>
     public ViewportType ViewportType => ViewportType.StandardModelingViewport;
 
+    /// <summary>The viewport's focal blur (ViewInfo reads and sets it).</summary>
+    internal Rhino.UI.ViewInfoFocalBlurModes FocalBlurMode { get; set; } = Rhino.UI.ViewInfoFocalBlurModes.None;
+
+    internal double FocalBlurDistance { get; set; } = 100;
+
+    internal double FocalBlurAperture { get; set; } = 64;
+
+    internal double FocalBlurJitter { get; set; } = 0.1;
+
+    internal uint FocalBlurSampleCount { get; set; } = 10;
+
     /// <summary>Looks at the point from where the camera is, keeping the view's direction and width.</summary>
     public bool SetCameraTarget(Point3d targetLocation, bool updateCameraLocation)
     {

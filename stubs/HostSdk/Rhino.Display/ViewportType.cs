@@ -5,6 +5,7 @@ namespace Rhino.Display
   {
     StandardModelingViewport,
     PageViewMainViewport,
-    DetailViewport
+    DetailViewport,
+    Nonstandard
   }
 }

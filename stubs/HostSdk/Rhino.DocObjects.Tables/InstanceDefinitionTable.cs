@@ -141,5 +141,7 @@ namespace Rhino.DocObjects.Tables
     public IEnumerator<InstanceDefinition> GetEnumerator() => m_definitions.Where(d => !d.IsDeleted).GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+    public int Add(string new_name, string description, Rhino.Geometry.Point3d url, IEnumerable<Rhino.Geometry.GeometryBase> urlDescription, Rhino.Geometry.Point3d origin, List<Rhino.Geometry.GeometryBase> objects_to_add, List<Rhino.DocObjects.ObjectAttributes> attrs_to_add) => default;
   }
 }

@@ -61,7 +61,7 @@ namespace Rhino.DocObjects.Tables
       Document.OnAddObject(obj);
     }
 
-    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh, an annotation, a brep, … or a plain object.</summary>
+    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh, an annotation, a brep, a light, … or a plain object.</summary>
     internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
@@ -73,6 +73,7 @@ namespace Rhino.DocObjects.Tables
       : geometry is RadialDimension radial ? new RadialDimensionObject(radial, attributes)
       : geometry is OrdinateDimension ordinate ? new OrdinateDimensionObject(ordinate, attributes)
       : geometry is TextDot dot ? new TextDotObject(dot, attributes)
+      : geometry is Light light ? new LightObject(light, attributes)
       : geometry is Brep brep ? new BrepObject(brep, attributes)
       : geometry is SubD subd ? new SubDObject(subd, attributes)
       : geometry is Surface surface ? new SurfaceObject(surface, attributes)

@@ -16,7 +16,48 @@ namespace Rhino.DocObjects
       none,
     }
 
+    public AnimationProperties() { }
+
+    /// <summary>The settings a native pointer holds: the host's native settings are not here, so a new set.</summary>
+    public AnimationProperties(IntPtr pAnimationProperties) { }
+
     public CaptureTypes CaptureType { get; set; } = CaptureTypes.none;
+
+    /// <summary>Where and when a sun study is: its place (degrees), north (degrees) and its first and last date and time.</summary>
+    public double Latitude { get; set; }
+
+    public double Longitude { get; set; }
+
+    public double NorthAngle { get; set; }
+
+    public int StartYear { get; set; } = 2000;
+
+    public int StartMonth { get; set; } = 1;
+
+    public int StartDay { get; set; } = 1;
+
+    public int StartHour { get; set; }
+
+    public int StartMinutes { get; set; }
+
+    public int StartSeconds { get; set; }
+
+    public int EndYear { get; set; } = 2000;
+
+    public int EndMonth { get; set; } = 12;
+
+    public int EndDay { get; set; } = 31;
+
+    public int EndHour { get; set; }
+
+    public int EndMinutes { get; set; }
+
+    public int EndSeconds { get; set; }
+
+    /// <summary>The step between a sun study's frames: days (seasonal) or minutes (one day).</summary>
+    public int DaysBetweenFrames { get; set; } = 1;
+
+    public int MinutesBetweenFrames { get; set; } = 60;
 
     public string AnimationName { get; set; } = "";
 

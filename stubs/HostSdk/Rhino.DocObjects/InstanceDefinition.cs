@@ -71,5 +71,17 @@ namespace Rhino.DocObjects
       }
       return 0;
     }
+
+    public bool InUse(int arg0) => default;
+
+    public void UseCount(out int nestingParentCount, out int totalUseCount) { nestingParentCount = default; totalUseCount = default; }
+
+    public IEnumerable<Rhino.Geometry.GeometryBase> UrlDescription { get; set; }
+
+    public Rhino.Geometry.Point3d Url { get; set; }
+
+    public string GetUserString(string arg0) => default;
+
+    public object ConstPointer() => default;
   }
 }

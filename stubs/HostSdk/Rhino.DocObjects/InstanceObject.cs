@@ -41,5 +41,7 @@ namespace Rhino.DocObjects
     }
 
     public InstanceDefinition InstanceDefinition => Document?.InstanceDefinitions.FindId(((InstanceReferenceGeometry)Geometry).ParentIdefId);
+
+    public bool IsInstanceDefinitionGeometry { get; set; }
   }
 }

@@ -2,6 +2,7 @@
 // parents' names and its own, joined by "::".
 using System;
 using System.Drawing;
+using System.Linq;
 
 namespace Rhino.DocObjects
 {
@@ -54,6 +55,22 @@ namespace Rhino.DocObjects
 
     /// <summary>Whether a name may be a layer's: not empty, no leading or trailing blanks, no path separator or control characters.</summary>
     public static bool IsValidName(string name) => ModelComponent.IsValidComponentName(name) && !name.Contains(PathSeparator);
+
+    /// <summary>The layer's parent; null for a root layer. (The root layer is asked for by rootLevel: the answer is the same here.)</summary>
+    public Layer ParentLayer(bool rootLevel) => Table?.FindId(ParentLayerId) is Layer parent && parent != this ? parent : null;
+
+    /// <summary>The layers whose parent this is; null when there are none.</summary>
+    public Layer[] GetChildren()
+    {
+      var children = Table?.Where(l => l.ParentLayerId == Id && l != this).ToArray();
+      return children == null || children.Length == 0 ? null : children;
+    }
+
+    /// <summary>Layers are removed from their table when deleted: a layer of a table is never deleted.</summary>
+    public bool IsDeleted => false;
+
+    /// <summary>The render material assigned to the layer's objects (by layer); null for none.</summary>
+    public Render.RenderMaterial RenderMaterial { get; set; }
 
     public Color PlotColor { get; set; } = Color.Black;
 

@@ -74,5 +74,7 @@ namespace Rhino.DocObjects
 
     /// <summary>Attributes carry nothing placed in space here, so moving them changes nothing.</summary>
     public bool Transform(Geometry.Transform xform) => true;
+
+    public Rhino.Render.ObjectMaterialSource MaterialSource { get; set; }
   }
 }

@@ -138,5 +138,27 @@ namespace Rhino.DocObjects
     public int CreateMeshes(Rhino.Geometry.MeshType meshType, Rhino.Geometry.MeshingParameters parameters, bool ignoreCustomParameters) => 0;
 
     public Rhino.Geometry.MeshingParameters GetRenderMeshParameters() => Rhino.Geometry.MeshingParameters.Default;
+
+    public void Highlight(bool arg0) { }
+
+    public void SelectSubObject(object geometryComponentIndex, bool arg1, bool arg2) { }
+
+    public object GetTextureMapping(int channel, out Rhino.Geometry.Transform loc) { loc = default; return null; }
+
+    public Rhino.Render.RenderMaterial GetRenderMaterial(bool arg0) => default;
+
+    public Rhino.Render.RenderMaterial GetRenderMaterial(Rhino.Geometry.ComponentIndex ci) => default;
+
+    public Rhino.DocObjects.Material GetMaterial(Rhino.Geometry.ComponentIndex arg0) => default;
+
+    public Rhino.DocObjects.Material GetMaterial(bool arg0) => default;
+
+    public Rhino.Geometry.ComponentIndex[] SubobjectMaterialComponents { get; set; }
+
+    public bool HasSubobjectMaterials { get; set; }
+
+    public object _InternalGetConstPointer() => default;
+
+    public object ConstPointer() => default;
   }
 }

@@ -57,6 +57,109 @@ namespace Rhino.DocObjects
 
     public Point3d CameraLocation => m_location;
 
+    public Vector3d CameraUp => m_up;
+
+    /// <summary>The point the camera looks at (the target distance along its direction); setting it keeps the camera where it is.</summary>
+    public Point3d TargetPoint
+    {
+      get
+      {
+        var direction = m_direction;
+        direction.Unitize();
+        return m_location + direction * m_target_distance;
+      }
+      set
+      {
+        var distance = value.DistanceTo(m_location);
+        if (distance > 0)
+          m_target_distance = distance;
+      }
+    }
+
+    double m_target_distance = 100;
+
+    /// <summary>The distance from the camera to its target (along the direction: the same for both ways of asking here).</summary>
+    public double TargetDistance(bool useFrustumCenterFallback) => m_target_distance;
+
+    /// <summary>The lens length of a 35 mm camera with the same field of view (from the frustum's half-width at the near distance).</summary>
+    public double Camera35mmLensLength
+    {
+      get => m_near > 0 && m_right > m_left ? 18.0 * m_near / ((m_right - m_left) / 2) : 50.0;
+      set
+      {
+        if (value <= 0 || m_near <= 0)
+          return;
+        var aspect = m_right > m_left ? (m_top - m_bottom) / (m_right - m_left) : 1.0;
+        m_right = 18.0 * m_near / value;
+        m_left = -m_right;
+        m_top = m_right * aspect;
+        m_bottom = -m_top;
+      }
+    }
+
+    public bool IsTwoPointPerspectiveProjection { get; private set; }
+
+    /// <summary>Becomes a perspective projection with the target at that distance and the lens length.</summary>
+    public bool ChangeToPerspectiveProjection(double targetDistance, bool symmetricFrustum, double lensLength)
+    {
+      IsParallelProjection = false;
+      IsTwoPointPerspectiveProjection = false;
+      if (targetDistance > 0)
+        m_target_distance = targetDistance;
+      if (m_near <= 0)
+        m_near = m_target_distance / 100;
+      if (m_far <= m_near)
+        m_far = 2 * m_target_distance;
+      Camera35mmLensLength = lensLength;
+      return true;
+    }
+
+    /// <summary>A perspective whose vertical lines stay vertical: the camera's up is the given up.</summary>
+    public bool ChangeToTwoPointPerspectiveProjection(double targetDistance, Vector3d up, double lensLength)
+    {
+      ChangeToPerspectiveProjection(targetDistance, true, lensLength);
+      IsTwoPointPerspectiveProjection = true;
+      return SetCameraUp(up);
+    }
+
+    /// <summary>The frustum (left, right, bottom, top on the near plane; near and far distances); false when it is not valid.</summary>
+    public bool GetFrustum(out double left, out double right, out double bottom, out double top, out double nearDistance, out double farDistance)
+    {
+      left = m_left; right = m_right; bottom = m_bottom; top = m_top; nearDistance = m_near; farDistance = m_far;
+      return IsValid;
+    }
+
+    /// <summary>A viewport info read from a native one is already its own copy here.</summary>
+    public void ApplyConstCast() { }
+
+    /// <summary>The angle (radians) the up direction is turned about the camera direction from the one that keeps world Z up.</summary>
+    public static double CalculateCameraRotationAngle(Vector3d direction, Vector3d up)
+    {
+      var level = CalculateCameraUpDirection(Point3d.Origin, direction, 0);
+      if (level.IsZero)
+        return 0;
+      var dir = direction;
+      dir.Unitize();
+      var side = Vector3d.CrossProduct(level, dir);
+      return System.Math.Atan2(up * side, up * level);
+    }
+
+    /// <summary>The up direction of a camera looking in that direction, turned by the angle (radians) from the one that keeps world Z up.</summary>
+    public static Vector3d CalculateCameraUpDirection(Point3d location, Vector3d direction, double angle)
+    {
+      var dir = direction;
+      if (!dir.Unitize())
+        return Vector3d.Zero;
+      var level = Vector3d.ZAxis - dir * (Vector3d.ZAxis * dir);
+      if (!level.Unitize())
+      {
+        level = Vector3d.YAxis - dir * (Vector3d.YAxis * dir);
+        level.Unitize();
+      }
+      var side = Vector3d.CrossProduct(level, dir);
+      return level * System.Math.Cos(angle) + side * System.Math.Sin(angle);
+    }
+
     public Vector3d CameraDirection => m_direction;
 
     public bool SetCameraLocation(Point3d location)
@@ -93,7 +196,16 @@ namespace Rhino.DocObjects
     }
 
     /// <summary>The window's pixels the projection maps to: only whether they span an area matters here.</summary>
-    public bool SetScreenPort(int left, int right, int bottom, int top, int near, int far) => left != right && bottom != top;
+    public bool SetScreenPort(int left, int right, int bottom, int top, int near, int far)
+    {
+      if (left == right || bottom == top)
+        return false;
+      ScreenPort = System.Drawing.Rectangle.FromLTRB(System.Math.Min(left, right), System.Math.Min(bottom, top), System.Math.Max(left, right), System.Math.Max(bottom, top));
+      return true;
+    }
+
+    /// <summary>The window's pixels the projection maps to.</summary>
+    public System.Drawing.Rectangle ScreenPort { get; private set; }
 
     /// <summary>The camera's frame: Z points back against the direction, Y is the up direction made square to it; false when they are in line.</summary>
     public bool GetCameraFrame(out Point3d location, out Vector3d cameraX, out Vector3d cameraY, out Vector3d cameraZ)

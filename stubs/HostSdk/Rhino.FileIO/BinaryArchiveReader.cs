@@ -97,5 +97,9 @@ namespace Rhino.FileIO
         xform[i / 4, i % 4] = m_in.ReadDouble();
       return xform;
     });
+
+    public string ReadUtf8String() => default;
+
+    public void Read3dmChunkVersion(out int major, out int minor) { major = default; minor = default; }
   }
 }

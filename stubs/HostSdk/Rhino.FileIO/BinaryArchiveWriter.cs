@@ -83,5 +83,9 @@ namespace Rhino.FileIO
         for (int i = 0; i < 16; i++)
           w.Write(value[i / 4, i % 4]);
     }
+
+    public void WriteUtf8String(string data) { }
+
+    public void Write3dmChunkVersion(int arg0, int arg1) { }
   }
 }

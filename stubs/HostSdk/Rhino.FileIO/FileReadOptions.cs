@@ -6,5 +6,7 @@ namespace Rhino.FileIO
     public bool BatchMode { get; set; }
     public bool ImportMode { get; set; }
     public bool OpenMode { get; set; }
+
+    public bool InsertMode { get; set; }
   }
 }

@@ -5,5 +5,9 @@ namespace Rhino.FileIO
   {
     public bool SuppressDialogBoxes { get; set; }
     public bool WriteSelectedObjectsOnly { get; set; }
+
+    public RhinoDoc RhinoDoc { get; set; }
+
+    public bool WriteGeometryOnly { get; set; }
   }
 }

@@ -16,6 +16,11 @@ namespace Rhino.Geometry
     }
 
     /// <summary>True for the index of no part (the whole object).</summary>
+    public static bool operator ==(ComponentIndex a, ComponentIndex b) => a.ComponentIndexType == b.ComponentIndexType && a.Index == b.Index;
+    public static bool operator !=(ComponentIndex a, ComponentIndex b) => !(a == b);
+    public override bool Equals(object obj) => obj is ComponentIndex other && this == other;
+    public override int GetHashCode() => ((int)ComponentIndexType * 397) ^ Index;
+
     public bool IsUnset() => ComponentIndexType == ComponentIndexType.InvalidType && Index == -1;
   }
 }

@@ -396,5 +396,7 @@ namespace Rhino.Geometry
 
     /// <summary>Rotation-minimizing frames are kernel work: null, as the host answers when it fails.</summary>
     public Plane[] GetPerpendicularFrames(System.Collections.Generic.IEnumerable<double> parameters) => null;
+
+    public void MakeClosed(double arg0) { }
   }
 }

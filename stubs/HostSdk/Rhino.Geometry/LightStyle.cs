@@ -11,5 +11,7 @@ namespace Rhino.Geometry
     WorldPoint = 8,
     WorldSpot = 9,
     Ambient = 10,
+    WorldLinear = 15,
+    WorldRectangular = 16,
   }
 }

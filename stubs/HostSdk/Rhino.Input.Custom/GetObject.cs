@@ -123,5 +123,6 @@ namespace Rhino.Input.Custom
         RhinoApp.WriteLine(maximumNumber > 0 && accepted.Count > maximumNumber ? $"Pick at most {maximumNumber} object(s)." : $"Pick at least {Math.Max(minimumNumber, 1)} object(s).");
       }
     }
+
   }
 }

@@ -16,5 +16,7 @@ namespace Rhino.Input.Custom
         RhinoApp.WriteLine("Unknown command option.");
       }
     }
+
+    public void AcceptString(bool arg0) { }
   }
 }

@@ -189,5 +189,14 @@ namespace Rhino.PlugIns
     internal void CallWriteDocument(RhinoDoc doc, FileIO.BinaryArchiveWriter archive, FileIO.FileWriteOptions options) => WriteDocument(doc, archive, options);
 
     internal void CallReadDocument(RhinoDoc doc, FileIO.BinaryArchiveReader archive, FileIO.FileReadOptions options) => ReadDocument(doc, archive, options);
+
+
+    public static Rhino.PlugIns.PlugInInfo GetPlugInInfo(object key) => default;
+
+    /// <summary>The loaded plug-in with that id; null when none is.</summary>
+    public static PlugIn GetLoadedPlugIn(Guid id) => Find(id);
+
+
+    public static bool g_render_presets { get; set; }
   }
 }

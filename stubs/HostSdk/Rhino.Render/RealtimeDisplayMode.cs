@@ -4,5 +4,8 @@ namespace Rhino.Render
   public abstract class RealtimeDisplayMode
   {
     public bool Paused { get; set; }
+
+    /// <summary>Whether the mode applies the post effects to its image.</summary>
+    public bool PostEffectsOn { get; set; }
   }
 }

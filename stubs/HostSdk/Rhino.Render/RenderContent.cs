@@ -1,21 +1,214 @@
-// Stand-in for the host SDK's render content: what a change to one is made by, between its BeginChange and EndChange.
+// Stand-in for the host SDK's RenderContent: a material, environment or texture with its fields, child slots and
+// children. Types come from the plug-ins that register them; instances live in the document's content tables.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Render.Fields;
+
 namespace Rhino.Render
 {
-  public abstract class RenderContent
+  public class RenderContent : IDisposable
   {
     public enum ChangeContexts
     {
-      UI = 0,
-      Drop = 1,
-      AutoUI = 2,
-      Program = 3,
-      Ignore = 4,
-      Tree = 5,
-      Undo = 6,
-      FieldInit = 7,
-      Serialize = 8,
-      RealTimeUI = 9,
+      UI,
+      Drop,
+      AutoUI,
+      Program,
+      Ignore,
+      Tree,
+      Undo,
+      FieldInit,
+      Serialize,
+      RealTimeUI,
     }
+
+    public enum MatchDataResult
+    {
+      None,
+      Some,
+      All,
+    }
+
+    /// <summary>The content types registered by plug-ins (classes marked with CustomRenderContentAttribute).</summary>
+    internal static readonly List<Type> Registered = new List<Type>();
+
+    public static void RegisterContent(PlugIns.PlugIn plugin)
+    {
+      foreach (var type in plugin.Assembly.GetExportedTypes())
+        if (!type.IsAbstract && typeof(RenderContent).IsAssignableFrom(type) && type.IsDefined(typeof(CustomRenderContentAttribute), false) && !Registered.Contains(type))
+          Registered.Add(type);
+    }
+
+    /// <summary>A new content of a registered type; null for a type nobody registered.</summary>
+    public static RenderContent NewRenderContent(Guid typeId, Type type = null)
+    {
+      type = type ?? Registered.FirstOrDefault(t => t.GUID == typeId);
+      return type == null ? null : (RenderContent)Activator.CreateInstance(type);
+    }
+
+    /// <summary>A new content of a registered type, added to the document's table of its kind.</summary>
+    public static RenderContent Create(RhinoDoc doc, Guid typeId)
+    {
+      var content = NewRenderContent(typeId);
+      if (content != null)
+        doc?.ContentTable(content).Add(content);
+      return content;
+    }
+
+    /// <summary>The document's content (top level, or a child of one) with that instance id; null when there is none.</summary>
+    public static RenderContent FromId(RhinoDoc doc, Guid instanceId)
+    {
+      if (doc == null)
+        return null;
+      foreach (var top in doc.RenderMaterials.Concat<RenderContent>(doc.RenderEnvironments).Concat(doc.RenderTextures))
+        foreach (var content in top.SelfAndDescendants())
+          if (content.Id == instanceId)
+            return content;
+      return null;
+    }
+
+    /// <summary>The host's native contents don't exist here: none is found.</summary>
+    public static RenderContent FromPointer(IntPtr pContent) => null;
+
+    public static RenderContent FromPointer(IntPtr pContent, RenderContent parent) => null;
+
+    public static System.Drawing.Bitmap GenerateRenderContentPreview(LinearWorkflow linearWorkflow, RenderContent content, int width, int height, bool suppressLocalMapping, PreviewJobSignature signature, PreviewAppearance appearance, ref Utilities.PreviewRenderResult result)
+    {
+      result = Utilities.PreviewRenderResult.DoNotTryAgain;
+      return null;
+    }
+
+    public static System.Drawing.Bitmap GenerateQuickContentPreview(LinearWorkflow linearWorkflow, RenderContent content, int width, int height, PreviewSceneServer sceneServer, bool suppressLocalMapping, int reason, ref Commands.Result result)
+    {
+      result = Commands.Result.Failure;
+      return null;
+    }
+
+    readonly Dictionary<string, bool> m_slot_on = new Dictionary<string, bool>();
+    readonly Dictionary<string, double> m_slot_amount = new Dictionary<string, double>();
+    readonly List<RenderContent> m_children = new List<RenderContent>();
+
+    public RenderContent()
+    {
+      Fields.Changed += name => ContentChanged?.Invoke(this, new RenderContentChangedEventArgs(this, ChangeContexts.Program));
+    }
+
+    public Guid Id { get; set; } = Guid.NewGuid();
+
+    public Guid TypeId => GetType().GUID;
+
+    public virtual string TypeName => GetType().Name;
+
+    public virtual string TypeDescription => TypeName;
+
+    public string Name { get; set; }
+
+    public string DisplayName => string.IsNullOrEmpty(Name) ? TypeName : Name;
+
+    public string Category { get; set; }
+
+    public string Notes { get; set; }
+
+    public string Tags { get; set; }
+
+    public string Filename { get; set; }
+
+    public string Xml { get; set; }
+
+    public Guid GroupId { get; set; }
+
+    public bool IsDefaultInstance { get; set; }
+
+    public bool AutoDelete { get; set; }
+
+    public RenderContentStyles Styles { get; private set; }
+
+    public uint RenderHash => CalculateRenderHash2(CrcRenderHashFlags.Normal, null);
+
+    public FieldDictionary Fields { get; } = new FieldDictionary();
+
+    public RenderContentKind Kind => this is RenderMaterial ? RenderContentKind.Material : this is RenderEnvironment ? RenderContentKind.Environment : this is RenderTexture ? RenderContentKind.Texture : RenderContentKind.None;
+
+    /// <summary>The document whose table holds this content (or its top-level parent); null when it is in none.</summary>
+    public RhinoDoc DocumentAssoc { get; internal set; }
+
+    public RhinoDoc DocumentOwner => TopLevelParent.DocumentAssoc;
+
+    public IntPtr CppPointer => IntPtr.Zero;
+
+    public IntPtr ConstPointer() => IntPtr.Zero;
+
+    public RenderContent Parent { get; private set; }
+
+    public RenderContent TopLevelParent => Parent == null ? this : Parent.TopLevelParent;
+
+    public bool TopLevel => Parent == null;
+
+    public RenderContent FirstChild => m_children.FirstOrDefault();
+
+    public RenderContent NextSibling
+    {
+      get
+      {
+        if (Parent == null)
+          return null;
+        var i = Parent.m_children.IndexOf(this);
+        return i + 1 < Parent.m_children.Count ? Parent.m_children[i + 1] : null;
+      }
+    }
+
+    /// <summary>The child slot this content fills in its parent.</summary>
+    public string ChildSlotName { get; private set; }
+
+    public string ChildSlotDisplayName => ChildSlotName;
+
+    internal IEnumerable<RenderContent> SelfAndDescendants() => new[] { this }.Concat(m_children.SelectMany(c => c.SelfAndDescendants()));
+
+    public RenderContent FindChild(string childSlotName) => m_children.FirstOrDefault(c => c.ChildSlotName == childSlotName);
+
+    public bool SetChild(RenderContent renderContent, string childSlotName)
+    {
+      var old = FindChild(childSlotName);
+      if (old != null)
+      {
+        m_children.Remove(old);
+        old.Parent = null;
+      }
+      if (renderContent != null)
+      {
+        renderContent.Parent?.m_children.Remove(renderContent);
+        renderContent.Parent = this;
+        renderContent.ChildSlotName = childSlotName;
+        m_children.Add(renderContent);
+      }
+      ContentChanged?.Invoke(this, new RenderContentChangedEventArgs(this, ChangeContexts.Program));
+      return true;
+    }
+
+    public bool ChildSlotOn(string childSlotName) => m_slot_on.TryGetValue(childSlotName, out var on) && on;
+
+    public bool SetChildSlotOn(string childSlotName, bool on, ChangeContexts cc = ChangeContexts.Program)
+    {
+      m_slot_on[childSlotName] = on;
+      return true;
+    }
+
+    public double ChildSlotAmount(string childSlotName) => m_slot_amount.TryGetValue(childSlotName, out var amount) ? amount : 100.0;
+
+    public bool SetChildSlotAmount(string childSlotName, double amount, ChangeContexts cc = ChangeContexts.Program)
+    {
+      m_slot_amount[childSlotName] = amount;
+      return true;
+    }
+
+    /// <summary>The value of a field; null when the content has no field of that name.</summary>
+    public virtual object GetParameter(string parameterName) => Fields.GetField(parameterName)?.ValueAsObject();
+
+    /// <summary>Sets a field's value; false when the content has no field of that name.</summary>
+    public virtual bool SetParameter(string parameterName, object value) => Fields.Set(parameterName, value);
+
+    public void SetName(string name, bool renameEvents, bool ensureNameUnique) => Name = name;
 
     /// <summary>Whether a change is being made (between BeginChange and EndChange), and by what.</summary>
     internal ChangeContexts? Changing { get; private set; }
@@ -32,5 +225,113 @@ namespace Rhino.Render
       Changing = null;
       return was;
     }
+
+    public RenderContent Edit() => this;
+
+    public RenderContent ForDisplay() => this;
+
+    protected void ModifyRenderContentStyles(RenderContentStyles stylesToAdd, RenderContentStyles stylesToRemove) => Styles = (Styles | stylesToAdd) & ~stylesToRemove;
+
+    public void AddAutomaticUserInterfaceSection(string caption, int id) { }
+
+    protected virtual void OnAddUserInterfaceSections() { }
+
+    /// <summary>A new content of the same type with the same fields, slots and copies of the children.</summary>
+    public RenderContent MakeCopy()
+    {
+      var copy = (RenderContent)Activator.CreateInstance(GetType());
+      copy.Name = Name;
+      foreach (var field in Fields.Rows)
+        copy.Fields.Set(field.Name, field.ValueAsObject());
+      foreach (var slot in m_slot_on)
+        copy.m_slot_on[slot.Key] = slot.Value;
+      foreach (var slot in m_slot_amount)
+        copy.m_slot_amount[slot.Key] = slot.Value;
+      foreach (var child in m_children)
+        copy.SetChild(child.MakeCopy(), child.ChildSlotName);
+      OnMakeCopy(ref copy);
+      return copy;
+    }
+
+    protected virtual void OnMakeCopy(ref RenderContent newContent) { }
+
+    public virtual MatchDataResult MatchData(RenderContent oldContent) => MatchDataResult.None;
+
+    public virtual void ConvertUnits(UnitSystem from, UnitSystem to) { }
+
+    protected virtual uint CalculateRenderHash2(CrcRenderHashFlags flags, string[] excludeParameterNames)
+    {
+      uint crc = 0;
+      foreach (var field in Fields.Rows)
+        if (excludeParameterNames == null || !excludeParameterNames.Contains(field.Name))
+          crc = RhinoMath.CRC32(crc, System.Text.Encoding.UTF8.GetBytes(field.Name + "=" + field.ValueAsObject()));
+      return crc;
+    }
+
+    public virtual bool Icon(System.Drawing.Size size, out System.Drawing.Bitmap bitmap)
+    {
+      bitmap = null;
+      return false;
+    }
+
+    public virtual bool VirtualIcon(System.Drawing.Size size, out System.Drawing.Bitmap bitmap)
+    {
+      bitmap = null;
+      return false;
+    }
+
+    public virtual bool DynamicIcon(System.Drawing.Size size, out System.Drawing.Bitmap bitmap, UI.DynamicIconUsage usage)
+    {
+      bitmap = null;
+      return false;
+    }
+
+    public bool HasId(Guid id) => Id == id;
+
+    public bool IsReference() => false;
+
+    public int UseCount() => 0;
+
+    public bool IsInUseBySelectedObject() => false;
+
+    public bool IsFactoryProductAcceptableAsChild(ContentFactory factory, string childSlotName) => false;
+
+    /// <summary>The instances a reference content stands for: none here, as no content is a reference.</summary>
+    public bool GetUnderlyingInstances(RenderContentCollection collection) => false;
+
+    public bool GetUnderlyingInstances(ref RenderContentCollection collection) => false;
+
+    public ContentFactory Factory() => null;
+
+    public PreviewSceneServer NewPreviewSceneServer(SceneServerData sceneData) => null;
+
+    public void SmartUngroupRecursive() { }
+
+    /// <summary>Puts another content where this one is in its document's table.</summary>
+    public bool Replace(RenderContent newContent)
+    {
+      var doc = DocumentAssoc;
+      if (doc == null || newContent == null)
+        return false;
+      var table = doc.ContentTable(this);
+      var i = table.IndexOf(this);
+      table.Remove(this);
+      table.Insert(Math.Max(0, i), newContent);
+      return true;
+    }
+
+    public void Uninitialize() { }
+
+    public void Dispose() { }
+
+    public event EventHandler<PreviewRenderedEventArgs> PreviewRendered;
+
+    public static event EventHandler<RenderContentChangedEventArgs> ContentChanged;
+
+    public object ProxyType { get; set; }
+
+    public bool Hidden { get; set; }
+
+    public bool Private { get; set; }
   }
 }

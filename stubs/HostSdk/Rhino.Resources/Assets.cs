@@ -13,6 +13,13 @@ namespace Rhino.Resources
         public static class Icons
         {
           public static System.Drawing.Icon TryGet(string resourceId) => null;
+
+          public static System.Drawing.Icon TryGet(string resourceId, System.Drawing.Size size) => null;
+        }
+
+        public static class Bitmaps
+        {
+          public static System.Drawing.Bitmap TryGet(string resourceId, System.Drawing.Size size) => null;
         }
       }
 
@@ -30,7 +37,11 @@ namespace Rhino.Resources
         public static class Bitmaps
         {
           public static global::Eto.Drawing.Bitmap TryGet(string resourceId) => null;
+
+          public static global::Eto.Drawing.Bitmap TryGet(string resourceId, global::Eto.Drawing.Size size) => null;
         }
+
+        public static global::Eto.Drawing.Icon CreateScaledIcon(string resourceId, global::Eto.Drawing.Size size) => null;
       }
     }
   }

@@ -12,7 +12,13 @@ namespace Rhino.Runtime.InteropWrappers
 
     public void Append(Guid uuid) => m_ids.Add(uuid);
 
+    public Guid this[int index] => m_ids[index];
+
+    public Guid[] ToArray() => m_ids.ToArray();
+
     public IntPtr ConstPointer() => IntPtr.Zero;
+
+    public IntPtr NonConstPointer() => IntPtr.Zero;
 
     public void Dispose() { }
   }

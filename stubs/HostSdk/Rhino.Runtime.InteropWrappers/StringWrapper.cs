@@ -33,5 +33,9 @@ namespace Rhino.Runtime.InteropWrappers
       if (m_handle.IsAllocated)
         m_handle.Free();
     }
+
+    public IntPtr ConstPointer { get; set; }
+
+    public static void SetStringOnPointer(IntPtr sFilenameInOut, object value) { }
   }
 }

@@ -65,10 +65,25 @@ namespace Rhino.Runtime
       return true;
     }
 
+    /// <summary>Calls the callback registered under the name with the arguments; false when none is registered.</summary>
+    public static bool ExecuteNamedCallback(string name, NamedParametersEventArgs args)
+    {
+      if (!g_namedCallbacks.TryGetValue(name, out var callback))
+        return false;
+      callback(null, args);
+      return true;
+    }
+
     public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
 
     /// <summary>A desktop host, not a server one.</summary>
     public static bool RunningOnServer => false;
+
+    /// <summary>The platform's service of that type: this host's platform offers none.</summary>
+    public static T GetPlatformService<T>() where T : class => null;
+
+    /// <summary>Clears the floating-point unit's exception flags (after native drawing); managed code keeps none.</summary>
+    public static void ClearFpuExceptionStatus() { }
 
     /// <summary>This computer's serial number: the machine id the system keeps (empty when it keeps none).</summary>
     public static string ComputerSerialNumber => System.IO.File.Exists("/etc/machine-id") ? System.IO.File.ReadAllText("/etc/machine-id").Trim() : "";

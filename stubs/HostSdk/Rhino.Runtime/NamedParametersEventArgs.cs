@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's named-callback arguments: values by name (nothing in this host sends any).
+// Stand-in for the host SDK's named-callback arguments: values by name (the host's side sets them before a call, the callee may set some back).
 using System.Collections.Generic;
 
 namespace Rhino.Runtime
@@ -55,6 +55,22 @@ namespace Rhino.Runtime
       value = found ? (string)v : null;
       return found;
     }
+
+    public bool TryGetGuid(string name, out System.Guid value) => TryGet(name, out value);
+
+    public bool TryGetWindowHandle(string name, out System.IntPtr value) => TryGet(name, out value);
+
+    public bool TryGetUnmangedPointer(string name, out System.IntPtr value) => TryGet(name, out value);
+
+    bool TryGet<T>(string name, out T value)
+    {
+      var found = m_values.TryGetValue(name, out var v) && v is T;
+      value = found ? (T)v : default;
+      return found;
+    }
+
+    /// <summary>Sets a value the caller reads back after the callback returns.</summary>
+    public void Set(string name, bool value) => m_values[name] = value;
 
     public bool TryGetRhinoObjects(string name, out DocObjects.RhinoObject[] value)
     {

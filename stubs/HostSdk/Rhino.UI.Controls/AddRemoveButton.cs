@@ -1,3 +1,4 @@
+using System;
 // Stand-in for the host SDK's add/remove button pair: "+" runs its add command, "-" its remove command.
 using Eto.Forms;
 
@@ -11,7 +12,16 @@ namespace Rhino.UI.Controls
     public AddRemoveButton()
     {
       Content = new StackLayout { Orientation = Orientation.Horizontal, Items = { m_add, m_remove } };
+      m_add.Click += (sender, e) => Added?.Invoke(this, EventArgs.Empty);
+      m_remove.Click += (sender, e) => Removed?.Invoke(this, EventArgs.Empty);
     }
+
+    /// <summary>The buttons in a style (as "mac-small"; one look here).</summary>
+    public AddRemoveButton(string style) : this() { Style = style; }
+
+    /// <summary>Raised when the add button, or the remove button, is clicked (besides running its command).</summary>
+    public event EventHandler Added;
+    public event EventHandler Removed;
 
     public bool AddEnabled
     {

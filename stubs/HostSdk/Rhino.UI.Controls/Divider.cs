@@ -4,5 +4,8 @@ namespace Rhino.UI.Controls
   public class Divider : Eto.Forms.Drawable
   {
     public Eto.Drawing.Color Color { get; set; }
+
+    /// <summary>Whether the line is horizontal whatever the divider's shape.</summary>
+    public bool ForceHorizontalLine { get; set; }
   }
 }

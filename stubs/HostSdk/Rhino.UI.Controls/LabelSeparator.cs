@@ -3,5 +3,7 @@ namespace Rhino.UI.Controls
 {
   public class LabelSeparator : Eto.Forms.Label
   {
+    /// <summary>The colour of the separator's line.</summary>
+    public Eto.Drawing.Color Color { get; set; }
   }
 }

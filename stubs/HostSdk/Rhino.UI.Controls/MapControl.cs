@@ -32,6 +32,21 @@ namespace Rhino.UI.Controls
       ValueChanged?.Invoke(this, EventArgs.Empty);
     }
 
+    /// <summary>Whether the map shades the night side (for the moment JulianDay and SetTimeInfo give); drawn nothing here.</summary>
+    public bool DayNightDisplay { get; set; }
+
+    public double JulianDay { get; set; }
+
+    public void SetTimeInfo(DateTime localTime, double timeZone, int daylightSavingMinutes, bool daylightSavingOn) { }
+
+    public MapControl() { }
+
+    /// <summary>A map that shows (or not) where the night is.</summary>
+    public MapControl(bool dayNightDisplay)
+    {
+      DayNightDisplay = dayNightDisplay;
+    }
+
     /// <summary>Scrolls the map to show the point; the map draws nothing here.</summary>
     public void AutoScroll() { }
 

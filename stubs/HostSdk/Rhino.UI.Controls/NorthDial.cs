@@ -17,10 +17,15 @@ namespace Rhino.UI.Controls
         if (value == m_angle)
           return;
         m_angle = value;
-        AngleChanged?.Invoke(this, EventArgs.Empty);
+        AngleChanged?.Invoke(this, new AngleChangedEvent { Type = AngleChangedType.Changed });
       }
     }
 
-    public event EventHandler AngleChanged;
+    public event EventHandler<AngleChangedEvent> AngleChanged;
+
+    /// <summary>The font of the dial's labels.</summary>
+    public Eto.Drawing.Font Font { get; set; }
+
+    public bool ReserveLabelSpaceOnBothSides { get; set; }
   }
 }

@@ -3,6 +3,7 @@
 // before its number, and a text it can show in place of its number, e.g. where the selection's values vary. Typed text
 // raises its text-changing events; no stepper arrow is clicked here, so its stepping events never fire.
 using System;
+using System.ComponentModel;
 using System.Globalization;
 
 namespace Rhino.UI.Controls
@@ -17,6 +18,10 @@ namespace Rhino.UI.Controls
     {
       ShowStepper = showStepper;
     }
+
+    /// <summary>The box of a kind its callers name: each kind parses and shows its value as a length.</summary>
+    public NumericUpDownWithUnitParsing(bool display_units = false, bool use_extended_type_parsing = false, bool doCommit = false, bool useNoSize = false,
+      bool allowInvalidUserInput = false, bool supportsKeyValueEditing = false, bool forAngles = false, bool fKeepValue100Times = false, bool allow_unitless = false) { }
 
     /// <summary>The text shown in place of the number while IsAlternateTextVisible.</summary>
     public string AlternateText { get; set; }
@@ -38,6 +43,34 @@ namespace Rhino.UI.Controls
     public Eto.Drawing.Color AlternateTextColor { get; set; }
 
     public Eto.Drawing.Color NumericTextColor { get; set; }
+
+    public bool ShowBorder { get; set; } = true;
+
+    public bool EscKeyDeletesValue { get; set; }
+
+    /// <summary>Whether lengths show as the document's distance display mode asks (decimal, fractional, feet and inches).</summary>
+    public bool UseDistanceDisplayMode { get; set; }
+
+    /// <summary>The text after the number (a unit).</summary>
+    public string Suffix { get; set; }
+
+    public int CaretIndex { get; set; }
+
+    public void SelectAll() { }
+
+    /// <summary>Lengths are read in the active document's units.</summary>
+    public void SetFormatUnitSystem(RhinoDoc doc) { }
+
+    public event EventHandler<Eto.Forms.TextChangingEventArgs> TextChanging;
+
+    /// <summary>Raised with "Value" when the value changes.</summary>
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    protected override void OnValueChanged(EventArgs e)
+    {
+      base.OnValueChanged(e);
+      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
+    }
 
     /// <summary>Whether Enter is taken by the box (it ends the typing) rather than the dialog.</summary>
     public bool WantReturn { get; set; }

@@ -4,5 +4,7 @@ namespace Rhino.UI.Controls
   public class PanelWithBorder : Eto.Forms.Panel
   {
     public int BorderThickness { get; set; } = 1;
+
+    public Eto.Drawing.Color BorderColor { get; set; } = Eto.Drawing.Colors.Black;
   }
 }

@@ -16,6 +16,21 @@ namespace Rhino.UI.Controls
       SmallRelated,
       Paragraph,
       Dialog,
+      Tiny,
+      xs,
+      ExtraSmall,
+      Tight,
+      Medium,
+      Control,
+      ControlSameType,
+      Standard,
+      SpacedWithinGroup,
+      Editor,
+      MaterialEditors,
+      Comfortable,
+      Separated,
+      NewLine,
+      PaddingIndentation,
     }
 
     public enum PaddingType
@@ -25,19 +40,42 @@ namespace Rhino.UI.Controls
       Panel,
       Dialog,
       Wide,
+      Small,
+      SmallControl,
+      Medium,
+      MediumControl,
+      TableLayout,
+      StackedGroupPanel,
+      OptionsDialogSectionV,
+      Window,
+      DialogCenter,
+      Comfortable,
     }
+
+    /// <summary>The width of a splitter's bar, in pixels.</summary>
+    public static int SplitterWidth => 4;
 
     /// <summary>The space between controls of that kind of layout.</summary>
     public static Size Spacing(SpacingType type = SpacingType.Default)
     {
       switch (type)
       {
+        case SpacingType.Tiny:
+        case SpacingType.xs:
+        case SpacingType.ExtraSmall:
+        case SpacingType.Tight:
+          return new Size(2, 2);
         case SpacingType.SpacingSmall:
         case SpacingType.Small:
         case SpacingType.SmallRelated:
           return new Size(4, 4);
         case SpacingType.Paragraph:
+        case SpacingType.Comfortable:
+        case SpacingType.Separated:
+        case SpacingType.NewLine:
           return new Size(12, 12);
+        case SpacingType.PaddingIndentation:
+          return new Size(16, 16);
         case SpacingType.Dialog:
           return new Size(8, 8);
         default:
@@ -54,9 +92,14 @@ namespace Rhino.UI.Controls
       switch (type)
       {
         case PaddingType.PaddingSmall:
+        case PaddingType.Small:
+        case PaddingType.SmallControl:
           return new Padding(4);
         case PaddingType.Dialog:
         case PaddingType.Wide:
+        case PaddingType.Window:
+        case PaddingType.DialogCenter:
+        case PaddingType.Comfortable:
           return new Padding(12);
         default:
           return new Padding(8);
@@ -74,6 +117,7 @@ namespace Rhino.UI.Controls
     public enum DisablePanelColorStylingProperty
     {
       ControlBackgroundColor,
+      All,
     }
 
     /// <summary>The colours each control keeps its own of.</summary>
@@ -94,7 +138,7 @@ namespace Rhino.UI.Controls
     /// <summary>Gives the control the panel's background colour, unless it keeps its own.</summary>
     public static void ApplyPanelHostStyle(Eto.Forms.Control control)
     {
-      if (!g_own_colors.GetOrCreateValue(control).Contains(DisablePanelColorStylingProperty.ControlBackgroundColor))
+      if (!g_own_colors.GetOrCreateValue(control).Contains(DisablePanelColorStylingProperty.ControlBackgroundColor) && !g_own_colors.GetOrCreateValue(control).Contains(DisablePanelColorStylingProperty.All))
         control.BackgroundColor = Eto.Drawing.SystemColors.Control;
     }
 

@@ -8,6 +8,9 @@ namespace Rhino.UI.Runtime
 
     public abstract Eto.Forms.Window GetEtoWindow(System.IntPtr windowHandle);
 
+    /// <summary>The Eto control of a native window handle: there are no native windows here, so none.</summary>
+    public Eto.Forms.Control ToEtoControl(System.IntPtr windowHandle) => null;
+
     public abstract void BringCurrentProcessToForeground();
 
     /// <summary>The document-properties window showing the page; null while the host shows it in none.</summary>

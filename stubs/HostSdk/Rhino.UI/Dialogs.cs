@@ -116,5 +116,22 @@ namespace Rhino.UI
       var picked = choices.FirstOrDefault(c => c.Equals(answer, StringComparison.OrdinalIgnoreCase));
       return picked == null ? ShowMessageResult.Cancel : (ShowMessageResult)Enum.Parse(typeof(ShowMessageResult), picked);
     }
+
+    /// <summary>
+    /// A list to pick from: prints the title, message and items (numbered) and reads the number or the text of one; the
+    /// item picked, or null for Cancel or no such item.
+    /// </summary>
+    public static object ShowListBox(string title, string message, System.Collections.IList items)
+    {
+      RhinoApp.WriteLine($"[{title}] {message}");
+      for (int i = 0; i < items.Count; i++)
+        RhinoApp.WriteLine($"  {i}: {items[i]}");
+      var answer = RhinoApp.ReadAnswer("Item (number or name)");
+      if (answer == null || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+        return null;
+      if (int.TryParse(answer, out var index))
+        return index >= 0 && index < items.Count ? items[index] : null;
+      return items.Cast<object>().FirstOrDefault(item => string.Equals(item?.ToString(), answer, StringComparison.OrdinalIgnoreCase));
+    }
   }
 }

@@ -5,6 +5,8 @@ namespace Rhino.UI
   {
     Decimal = 0,
     Feet = 1,
-    FeetAndInches = 2
+    FeetAndInches = 2,
+    FeetInches = FeetAndInches,
+    Fractional = 3
   }
 }

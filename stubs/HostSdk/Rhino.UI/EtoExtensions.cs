@@ -27,6 +27,12 @@ namespace Rhino.UI
     /// <summary>The same font as an Eto font.</summary>
     public static Eto.Drawing.Font ToEto(this System.Drawing.Font font) => font == null ? null : new Eto.Drawing.Font(font.Name, font.SizeInPoints);
 
+    /// <summary>The host's style for a window: the headless platform draws nothing, so there is nothing to set.</summary>
+    public static void UseRhinoStyle(this Control control) { }
+
+    /// <summary>The same colour as a System.Drawing colour.</summary>
+    public static System.Drawing.Color ToSystemDrawing(this Color color) => System.Drawing.Color.FromArgb(color.Ab, color.Rb, color.Gb, color.Bb);
+
     /// <summary>The same image as an Eto bitmap (handed over as PNG).</summary>
     public static Eto.Drawing.Bitmap ToEto(this System.Drawing.Bitmap bitmap)
     {
@@ -38,6 +44,15 @@ namespace Rhino.UI
         stream.Position = 0;
         return new Eto.Drawing.Bitmap(stream);
       }
+    }
+
+    /// <summary>The same icon as an Eto icon (of its one image).</summary>
+    public static Eto.Drawing.Icon ToEto(this System.Drawing.Icon icon)
+    {
+      if (icon == null)
+        return null;
+      using (var bitmap = icon.ToBitmap())
+        return new Eto.Drawing.Icon(1, bitmap.ToEto());
     }
 
     /// <summary>A dialog's pick button: the dialog would step aside while the user picks; the picks are typed here, so the handler just runs.</summary>
@@ -66,6 +81,13 @@ namespace Rhino.UI
 
     /// <summary>The document the window was shown for; null when none.</summary>
     public static RhinoDoc GetRhinoDoc(this Window window) => window != null && g_documents.TryGetValue(window, out var doc) ? doc : null;
+
+    /// <summary>The position saved under that name (the window's type name when none) comes back.</summary>
+    public static void RestorePosition(this Window window, string name)
+    {
+      if (g_positions.TryGetValue(name ?? window.GetType().FullName, out var location))
+        window.Location = location;
+    }
 
     public static void RestorePosition(this Window window)
     {

@@ -26,5 +26,8 @@ namespace Rhino.UI
     public static LocalizeStringPair LocalizeCommandOptionName(string english, int contextId) => new LocalizeStringPair(english, english);
 
     public static LocalizeStringPair LocalizeCommandOptionValue(string english, int contextId) => new LocalizeStringPair(english, english);
+
+    /// <summary>A command option value with its own context id for the option's local name (English here).</summary>
+    public static LocalizeStringPair LocalizeCommandOptionValue(string english, int contextId, int localContextId) => new LocalizeStringPair(english, english);
   }
 }

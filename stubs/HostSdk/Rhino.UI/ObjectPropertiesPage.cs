@@ -27,6 +27,18 @@ namespace Rhino.UI
     /// <summary>Called with the selection whenever it changes while the page shows.</summary>
     public virtual void UpdatePage(ObjectPropertiesPageEventArgs e) { }
 
+    /// <summary>Where the page sorts among the panel's pages (by default the host's own order: after them).</summary>
+    public virtual int Index => 0;
+
+    /// <summary>Which of the host's page slots the page takes.</summary>
+    public virtual PropertyPageType PageType => PropertyPageType.Custom;
+
+    /// <summary>Called as the page is shown (true) or left (false).</summary>
+    public virtual bool OnActivate(bool active) => true;
+
+    /// <summary>What the page does when the properties command runs scripted; nothing by default.</summary>
+    public virtual Commands.Result RunScript(ObjectPropertiesPageEventArgs e) => Commands.Result.Nothing;
+
     /// <summary>The selection the page was last updated with.</summary>
     internal ObjectPropertiesPageEventArgs Current { get; set; }
 

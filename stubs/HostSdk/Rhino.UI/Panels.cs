@@ -104,5 +104,16 @@ namespace Rhino.UI
 
     /// <summary>A closed document's panels go with it.</summary>
     internal static void OnDocumentClosed(uint documentSerialNumber) => Open.RemoveAll(p => p.DocumentSerialNumber == documentSerialNumber);
+
+    /// <summary>The open panel of that id made for the document; null when it is not open.</summary>
+    public static object GetPanel(Guid panelId, RhinoDoc doc) => GetPanels(panelId, doc).FirstOrDefault();
+
+    /// <summary>The open panels of that id made for the document (one at most here).</summary>
+    public static object[] GetPanels(Guid panelId, RhinoDoc doc) =>
+      Open.Where(p => p.Id == panelId && p.DocumentSerialNumber == (doc?.RuntimeSerialNumber ?? 0)).Select(p => p.Panel).ToArray();
+
+    /// <summary>Registers the panel with its icon given by resource id in an assembly (the host shows no icons).</summary>
+    public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Reflection.Assembly iconAssembly, string iconResourceId, PanelType type) =>
+      RegisterPanel(plugin, panelType, caption, (System.Drawing.Icon)null);
   }
 }

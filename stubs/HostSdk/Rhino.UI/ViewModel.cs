@@ -1,4 +1,5 @@
 // Stand-in for the host SDK's view-model base: raises PropertyChanged for the property an expression names.
+using System.Collections.Generic;
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
@@ -42,5 +43,60 @@ namespace Rhino.UI
       var name = (property.Body as MemberExpression)?.Member.Name;
       PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
     }
+
+    public static void WriteParamDefault(string param) { }
+
+    public static IDisposable NewUndoHelper(string arg0) => default;
+
+    public static void DisplayData() { }
+
+    public static bool? GetParamBool(string param_pbr) => default;
+
+    public static double? GetParam(object opacity) => default;
+
+    public static double? GetParam(string param_pbr) => default;
+
+    public static void WriteParam(object subsurface, double arg1, bool arg2, bool arg3) { }
+
+    public static void WriteParam(object clearcoat, int arg1, bool arg2, bool arg3) { }
+
+    public static void WriteParam(object emission, Eto.Drawing.Color white) { }
+
+    public static void WriteParam(string key, bool tmp) { }
+
+    public static void WriteParam(string key, double tmp, bool arg2, bool arg3) { }
+
+    public static bool UseDefaultValues { get; set; }
+
+    public static bool ShowBumpDisplacementUI { get; set; }
+
+    public static bool ShowAmbientOcclusionUI { get; set; }
+
+    public static bool ShowSheenUI { get; set; }
+
+    public static bool ShowEmissionUI { get; set; }
+
+    public static bool ShowOpacityUI { get; set; }
+
+    public static bool ShowClearcoatUI { get; set; }
+
+    public static bool ShowAnisotropyUI { get; set; }
+
+    public static bool ShowSpecularityUI { get; set; }
+
+    public static bool ShowSubsurfaceUI { get; set; }
+
+    public static bool ShowBasicMetalRoughUI { get; set; }
+
+    public static Rhino.Render.RenderContentCollection RenderContentCollection { get; set; }
+
+    public static Dictionary<string, string> FileList { get; set; }
+
+    public static List<string> AddParamList { get; set; }
+
+    public static string RemoveParamGroup { get; set; }
+
+    public static string AddParamGroup { get; set; }
+
   }
 }

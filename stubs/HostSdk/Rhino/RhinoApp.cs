@@ -129,6 +129,15 @@ namespace Rhino
     /// <summary>Raised for the keys a user presses in the host's windows; this host has none, so it is never raised.</summary>
     public static event KeyboardHookEvent KeyboardEvent;
 
+    /// <summary>Raised when the application's settings change (nothing here changes them from outside).</summary>
+    public static event EventHandler AppSettingsChanged;
+
+    /// <summary>Raised when the current renderer changes (this host has only its own).</summary>
+    public static event EventHandler RendererChanged;
+
+    /// <summary>Raised when the rendering kit's global settings change.</summary>
+    public static event EventHandler RdkGlobalSettingsChanged;
+
     /// <summary>A menu item's macro runs as a script.</summary>
     public static bool RunMenuScript(string script) => RunScript(script, true);
 

@@ -24,6 +24,7 @@ namespace Rhino
       Linetypes = new DocObjects.Tables.LinetypeTable(this);
       RuntimeData = new RuntimeDocumentDataTable(this);
       NamedLayerStates = new DocObjects.Tables.NamedLayerStateTable(this);
+      Lights = new DocObjects.Tables.LightTable(this);
     }
 
     public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
@@ -71,7 +72,7 @@ namespace Rhino
     public Render.RenderSettings RenderSettings { get; } = new Render.RenderSettings();
 
     /// <summary>The document's lights and sun.</summary>
-    public DocObjects.Tables.LightTable Lights { get; } = new DocObjects.Tables.LightTable();
+    public DocObjects.Tables.LightTable Lights { get; }
 
     /// <summary>The document's animation: what RecordAnimation records (none set in a new document).</summary>
     public DocObjects.AnimationProperties AnimationProperties { get; set; } = new DocObjects.AnimationProperties();
@@ -345,5 +346,33 @@ namespace Rhino
     public int DistanceDisplayPrecision { get; set; } = 3;
 
     public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
+
+    public string[] GetEmbeddedFilesList(bool bMissingOnly) => default;
+
+    public static event EventHandler<Rhino.DocObjects.Tables.InstanceDefinitionTableEventArgs> InstanceDefinitionTableEvent;
+
+    /// <summary>The document's model unit, as a length unit.</summary>
+    public LengthUnit ModelUnits => new LengthUnit(ModelUnitSystem);
+
+    public int ModelDistanceDisplayPrecision { get; set; }
+
+    public void SelectRenderContentInEditor(Rhino.Render.RenderContentCollection contents, bool arg1) { }
+
+    Render.RenderMaterialTable m_render_materials;
+    Render.RenderEnvironmentTable m_render_environments;
+    Render.RenderTextureTable m_render_textures;
+
+    /// <summary>The document's materials, environments and textures (top-level render contents).</summary>
+    public Render.RenderMaterialTable RenderMaterials => m_render_materials ?? (m_render_materials = new Render.RenderMaterialTable(this));
+
+    public Render.RenderEnvironmentTable RenderEnvironments => m_render_environments ?? (m_render_environments = new Render.RenderEnvironmentTable(this));
+
+    public Render.RenderTextureTable RenderTextures => m_render_textures ?? (m_render_textures = new Render.RenderTextureTable(this));
+
+    /// <summary>The table for a content of that kind.</summary>
+    internal Render.RenderContentTable ContentTable(Render.RenderContent content) =>
+      content is Render.RenderMaterial ? RenderMaterials : content is Render.RenderEnvironment ? (Render.RenderContentTable)RenderEnvironments : RenderTextures;
+
+    public Rhino.Render.ICurrentEnvironment CurrentEnvironment { get; set; }
   }
 }

@@ -43,5 +43,10 @@ namespace Rhino
         default: return 1;
       }
     }
+
+    public static uint CRC32(uint crc, int arg1) => default;
+
+    public static uint CRC32(uint crc, byte[] arg1) => default;
+
   }
 }

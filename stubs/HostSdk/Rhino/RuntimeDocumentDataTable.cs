@@ -22,5 +22,12 @@ namespace Rhino
     public object GetValue(object key, Func<RhinoDoc, object> newT) => GetValue<object>(key, newT);
 
     public bool TryGetValue(object key, out object value) => m_values.TryGetValue(key, out value);
+
+    /// <summary>The value kept under the key when it is a T; null otherwise.</summary>
+    public T TryGetValue<T>(object key) where T : class => m_values.TryGetValue(key, out var value) ? value as T : null;
+
+    public void Add(object key, object value) => m_values[key] = value;
+
+    public bool Remove(object key) => m_values.Remove(key);
   }
 }

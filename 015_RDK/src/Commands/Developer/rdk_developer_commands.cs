@@ -15,7 +15,6 @@ using Rhino.Input.Custom;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.UI.Forms;
-using Rhino.UI.Gumball;
 
 namespace RDK.Commands.Developer
 {

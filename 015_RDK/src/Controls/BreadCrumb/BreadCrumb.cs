@@ -9,7 +9,6 @@ using RDK.DataSources;
 using RDK.Utilities;
 using System;
 using Rhino.UI;
-using Rhino.UI.Theme;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using EtoColor = Eto.Drawing.Color;
@@ -17,6 +16,7 @@ using Color = System.Drawing.Color;
 
 namespace RDK.Controls.BreadCrumb
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Panel showing a breadcrumb path through nested render content, with search and context menus
     /// that run rendering tasks. Much of the interface surface is stubbed or throws.

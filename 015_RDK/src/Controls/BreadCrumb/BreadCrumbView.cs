@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Rhino.Render;
 using Eto.Forms;
-using RDK.CustomControls;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Rhino.UI.Theme;
 using RDK.Utilities;
 using Rhino.UI;
 using Eto.Drawing;
@@ -16,6 +14,7 @@ using RDK.Controls.BreadCrumbUI;
 
 namespace RDK.Controls.BreadCrumb
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Strip that shows either the selection path (parent and selected content as clickable
     /// entries) or a search box, and rebuilds its whole content on each CreateUI call.

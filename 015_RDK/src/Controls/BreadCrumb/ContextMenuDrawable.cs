@@ -6,6 +6,7 @@ using System;
 
 namespace RDK.Controls.BreadCrumb
 {
+  using ApplicationSettings = Rhino.ApplicationSettings;
   /// <summary>
   /// Draws four fixed rows (name, tags, notes, info), each with a 16x16 icon at x=0 and text at
   /// x=20. The chosen row is reported through OnContextMenuEvent.

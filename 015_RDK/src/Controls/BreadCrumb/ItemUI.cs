@@ -6,12 +6,12 @@ using RDK.Utilities;
 using Rhino.Render;
 using System.Runtime.CompilerServices;
 using System.ComponentModel;
-using Rhino.UI.Theme;
 using Rhino.UI;
 using Rhino.Runtime;
 
 namespace RDK.Controls.BreadCrumb
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// One path entry: the content's display name and, only when the content has children, an arrow
     /// button.
@@ -284,7 +284,7 @@ namespace RDK.Controls.BreadCrumb
     {
         BorderType m_border_type;
 
-        public Border(BorderType type, int size)
+        public Border(BorderType type, int size = 0)
         {
             this.Width = 1;
             this.Height = 1;

@@ -8,6 +8,7 @@ using System.ComponentModel;
 
 namespace RDK.Controls.BreadCrumb
 {
+  using ApplicationSettings = Rhino.ApplicationSettings;
   /// <summary>
   /// Borderless pop-up that hosts the four-row menu. It closes itself after a pick, or when it
   /// loses focus.

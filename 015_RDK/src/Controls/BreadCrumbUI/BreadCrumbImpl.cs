@@ -1,4 +1,3 @@
-using Rhino.UI.Controls.DataSource;
 using System;
 using System.Drawing;
 using System.Dynamic;

@@ -1,6 +1,5 @@
 using Rhino.UI.Controls;
 using System;
-using Rhino.UI.Controls.DataSource;
 
 namespace RDK.Controls.BreadCrumbUI
 {

@@ -3,8 +3,6 @@ using Rhino.DocObjects.Tables;
 using Rhino.PlugIns;
 using Rhino.Render;
 using Rhino.UI.Controls;
-using Rhino.NodeInCode;
-using Rhino.Render.ChangeQueue;
 using Rhino.Runtime;
 using Rhino.Runtime.InteropWrappers;
 using Rhino;

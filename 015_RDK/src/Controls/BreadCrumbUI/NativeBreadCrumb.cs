@@ -1,5 +1,4 @@
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
 using System;
 
 namespace RDK.Controls.BreadCrumbUI

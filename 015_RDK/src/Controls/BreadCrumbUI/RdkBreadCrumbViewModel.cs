@@ -1,5 +1,5 @@
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using Rhino.Render;
 using System;
 using System.Collections.Generic;
@@ -10,6 +10,7 @@ using Rhino.Render.DataSources;
 
 namespace RDK.Controls.BreadCrumbUI
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// BreadCrumbViewModelFactory matches this Guid to decide when to create this view model.
   /// </summary>

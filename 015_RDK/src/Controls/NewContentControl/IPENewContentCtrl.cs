@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using Rhino.UI.Controls;
 
 
 namespace RDK.Controls.NewContentControl
@@ -20,7 +21,7 @@ namespace RDK.Controls.NewContentControl
     /// Dragging on a thumbnail rotates its preview; the new orientation is saved and the
     /// preview image is regenerated when the mouse is released.
     /// </summary>
-    internal abstract class IPENewContentCtrl : Panel, INewContentCtrl
+    internal abstract class IPENewContentCtrl : Panel, INewContentCtrl, IWindow, IHasCppImplementation
     {
         private NewContentCtrlImpl m_impl; // C++ IRhRdkNewContentCtrl::CImplementation class instance.
         private readonly System.Guid m_uuid;

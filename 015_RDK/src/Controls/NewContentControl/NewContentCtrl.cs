@@ -17,7 +17,6 @@ using Rhino.Input.Custom;
 using Rhino.Render.UICommands;
 using Rhino.Render.DataSources;
 using Rhino.Runtime;
-using Rhino.Runtime.InProcess;
 
 
 using Eto;
@@ -33,6 +32,7 @@ using Rhino.UI.Controls;
 
 namespace RDK.Controls.NewContentControl
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Eto panel hosting a NewContentControlView and relaying its clicks, drags and drop-down
   /// selections to a NewContentCtrlViewModel. Selection changes are raised through PropertyChanged

@@ -6,11 +6,10 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using Rhino.Runtime;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using Rhino.Render;
-using Rhino.Render.Utilities;
+using static Rhino.Render.Utilities;
 using Rhino.Render.DataSources;
-using Rhino.UI.Gui.ViewModel;
 using RDK.Controls.ThumbnailUI;
 using Rhino.UI;
 using RDK.DataSources;
@@ -21,6 +20,7 @@ using RDK.Controls.NewContentControlUI;
 
 namespace RDK.Controls.NewContentControl
 {
+  using RenderContent = Rhino.Render.RenderContent;
   [Guid("1A786909-783E-40D3-8CEB-D01BDAE342A2")]
   class NewContentCtrlViewModel : GenericController, INewContentControlViewModel
   {

@@ -136,6 +136,9 @@ namespace RDK.Controls.NewContentControlUI
 
     }
 
+    // The native control selects through its own view model; nothing is selected here.
+    public bool SetSelection(Rhino.Render.RenderContentCollection contents) => false;
+
     public IntPtr CppPointer { get { return m_p_cpp; } }
   }
 }

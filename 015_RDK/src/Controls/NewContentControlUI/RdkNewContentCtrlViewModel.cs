@@ -7,7 +7,7 @@ using Eto.Drawing;
 using Rhino.Commands;
 using Rhino.Render;
 using Rhino.Render.DataSources;
-using Rhino.Render.Utilities;
+using static Rhino.Render.Utilities;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using RDK.Controls.ThumbnailUI;
@@ -23,6 +23,7 @@ using RDK.DataSources;
 
 namespace RDK.Controls.NewContentControlUI
 {
+  using RenderContent = Rhino.Render.RenderContent;
   #region RDK NewbContentControl ViewModel
     [Guid("9AC560F5-DBBE-47DE-8F5D-6C92BD79C945")]
   internal partial class RdkNewContentCtrlViewModel  : InternalRdkViewModel, INewContentControlViewModel

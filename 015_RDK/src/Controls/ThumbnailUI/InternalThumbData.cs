@@ -10,6 +10,7 @@ using RDK.DataSources;
 
 namespace RDK.Controls.ThumbnailUI
 {
+  using RenderContent = Rhino.Render.RenderContent;
   internal class InternalThumbData
   {
     private Eto.Drawing.Bitmap m_image;

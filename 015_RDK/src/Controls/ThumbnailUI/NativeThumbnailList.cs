@@ -13,6 +13,7 @@ using RDK.Controls.ThumbnailUI;
 
 namespace RDK.Controls.ThumbnailUI
 {
+  using RenderContent = Rhino.Render.RenderContent;
   // This internal class is used to marhal the properties in IRhRdkThumbnailList interface
   internal sealed class NativeThumbnailList : IThumbnailList
   {

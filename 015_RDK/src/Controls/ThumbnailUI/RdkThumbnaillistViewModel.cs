@@ -7,16 +7,20 @@ using System.Collections.Specialized;
 using System.Runtime.CompilerServices;
 using Eto.Forms;
 using Rhino.Render;
-using Rhino.Render.Utilities;
+using static Rhino.Render.Utilities;
 using Rhino.Commands;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using RDK.DragDrop;
 using RDK.DataSources;
 using RDK.Panels.ContentNewExistingBrowser;
 using Rhino.Render.DataSources;
+using Rhino.UI;
+using Rhino.UI.Controls;
 
 namespace RDK.Controls.ThumbnailUI
 {
+  using RenderContent = Rhino.Render.RenderContent;
   [Guid("8941FBC8-5F5E-4792-9EF5-3E3A3876F255")]
   class RdkThumbnaillistViewModel : GenericController
   {
@@ -1449,7 +1453,7 @@ namespace RDK.Controls.ThumbnailUI
 
     void OnDataChanged(object sender, DataSource.EventInfoArgs args)
     {
-      DataSource.ProviderIds evenType = args.DataType;
+      Guid evenType = args.DataType;
       // Preview updates and rendered previews are handled first and return straight away.
       if (evenType == ProviderIds.ContentUpdatePreview)
       {

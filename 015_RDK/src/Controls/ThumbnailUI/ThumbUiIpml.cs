@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using Eto.Forms;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
 using Rhino.Render;
 using Rhino.RDK;
 using Rhino.UI;
-using Rhino.UI.Controls.Delegates;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using RDK.DataSources;
@@ -311,7 +309,7 @@ namespace RDK.Controls.ThumbnailUI
     /// <returns>A NativeThumbnailList that is a wrapper around "cpp"</returns>
     public static IThumbnailList NewNativeWrapper(IntPtr cpp)
     {
-      return new Thumbnails.NativeThumbnailList(cpp);
+      return new NativeThumbnailList(cpp);
     }
 
     /// <summary>

@@ -13,6 +13,7 @@ using Eto.Forms;
 
 namespace RDK.Controls.Thumbnaillist
 {
+	using RenderContent = Rhino.Render.RenderContent;
 	/// <summary>
 	/// DragDropEventArgs
 	/// </summary>

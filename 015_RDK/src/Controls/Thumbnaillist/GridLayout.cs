@@ -1,5 +1,4 @@
 namespace RDK.Controls.Thumbnaillist {
-    using RDK.UI.Conversion;
     using RDK.Controls.ThumbnailUI;
 
     /// <summary>

@@ -5,18 +5,18 @@ using Rhino.Render;
 using Rhino.Render.DataSources;
 using Rhino.Runtime;
 using Rhino.UI;
-using Rhino.UI.Theme;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.CompilerServices;
+using RDK.Controls.ThumbnailUI;
 using static Eto.Forms.Control;
-using static RDK.Controls.ThumbnailUI;
 
 namespace RDK.Controls.Thumbnaillist
 {
+  using ImageFormat = System.Drawing.Imaging.ImageFormat;
   /// <summary>
   /// Owner-drawn tile. Paints only while IsHot is true, and reports clicks, drags, Delete and focus
   /// loss as property-changed events whose name says what happened.

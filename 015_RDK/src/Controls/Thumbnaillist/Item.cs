@@ -10,11 +10,9 @@ using Rhino.Render.DataSources;
 using Rhino.Runtime;
 using Runtime = Rhino.Runtime;
 using Rhino.UI.Controls;
-using Rhino.UI.Theme;
 using RDK.Utilities;
 using RDK.Controls.ThumbnailUI;
 using RDK.DataSources;
-using Rhino.Resources.Assets.Rhino;
 using Rhino.Resources;
 
 namespace RDK.Controls.Thumbnaillist

@@ -12,6 +12,7 @@ using System.IO;
 
 namespace RDK.Controls.Thumbnaillist
 {
+    using ImageFormat = System.Drawing.Imaging.ImageFormat;
     /// <summary>
     /// One entry of the thumbnail list that paints itself into a Graphics and records the areas of
     /// its name, tag, edit pencil, add buttons, expander and tiny icons. Those areas are valid only

@@ -11,6 +11,7 @@ using Eto.Forms;
 
 namespace RDK.Controls.Thumbnaillist
 {
+	using RenderContent = Rhino.Render.RenderContent;
 	/// <summary>
 	/// RdkEtoNewNameEditForm class
 	/// </summary>

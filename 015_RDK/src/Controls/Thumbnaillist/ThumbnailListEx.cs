@@ -13,6 +13,7 @@ using Rhino.Render;
 
 namespace RDK.Controls.Thumbnaillist
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Display settings for the list. Each setter assigns only when the value differs and raises no
   /// change event.

@@ -11,11 +11,12 @@ using Rhino.Render.DataSources;
 using System.Runtime.CompilerServices;
 using Rhino.Runtime;
 using RDK.Utilities;
-using Rhino.Render.Fields;
 using System.Linq;
+using static Rhino.Render.Utilities;
 
 namespace RDK.Controls.Thumbnaillist
 {
+    using RenderContent = Rhino.Render.RenderContent;
     class TinyIconCell3 : CustomCell
     {
         protected override Control OnCreateCell(CellEventArgs args)

@@ -11,13 +11,13 @@ using Rhino.Render.DataSources;
 using Rhino.Resources;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Theme;
 using static Rhino.DocObjects.Tables.ViewTable;
 using System.Collections;
 using System.Collections.ObjectModel;
 
 namespace RDK.Controls.Thumbnaillist
 {
+  using RenderContent = Rhino.Render.RenderContent;
   partial class ThumbnailViewEx : Drawable
   {
     /// <summary>

@@ -18,6 +18,7 @@ using static RDK_EtoUI.RdkEtoUiEnableDragDropPrintOut;
 
 namespace RDK.Controls.Thumbnaillist
 {
+  using RenderContent = Rhino.Render.RenderContent;
   partial class ThumbnailViewEx
   {
     /// <summary>

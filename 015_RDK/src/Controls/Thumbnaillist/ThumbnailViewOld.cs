@@ -31,6 +31,7 @@ using Sizes = Rhino.Render.DataSources.Sizes;
 
 namespace RDK.Controls.Thumbnaillist
 {
+    using RenderContent = Rhino.Render.RenderContent;
     internal class ThumbnailViewOld : Panel
     {
         private ObservableCollection<InternalThumbData> m_collection;

@@ -13,6 +13,8 @@ using Rhino.UI.Controls;
 
 namespace RDK.Controls.Thumbnaillist
 {
+  using ApplicationSettings = Rhino.ApplicationSettings;
+  using RenderContent = Rhino.Render.RenderContent;
   class TreeView : Panel, IDisposable
   {
     private PointF m_startLocation = PointF.Empty;

@@ -3,7 +3,6 @@
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
 using System.Collections.Generic;
 using EventArgs = System.EventArgs;
 

@@ -1,5 +1,5 @@
 using Eto.Forms;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

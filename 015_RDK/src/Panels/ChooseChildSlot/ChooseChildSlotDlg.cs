@@ -8,7 +8,6 @@ using System;
 using System.Runtime.InteropServices;
 using Eto.Drawing;
 using Rhino;
-using RDK.UIBinding;
 using Color = Rhino.Display.Color4f;
 
 #endregion Using

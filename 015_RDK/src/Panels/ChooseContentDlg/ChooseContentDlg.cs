@@ -9,12 +9,14 @@ using Rhino.Render;
 using Rhino.Render.DataSources;
 using Rhino.Runtime;
 using System.ComponentModel;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using RDK.Controls.ThumbnailUI;
 using Rhino.UI;
 
 namespace RDK.Panels.ChooseContentDlg
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Modal chooser for one kind of render content. Result stays false unless OK/Apply closes it,
     /// and InstanceId is empty when nothing or more than one item is selected.

@@ -10,6 +10,7 @@ using Rhino.Geometry;
 using RDK.Controls;
 using Eto.Forms;
 using Eto.Drawing;
+using Rhino.Render.DataSources;
 
 namespace RDK.Panels.ContentCtrlPropertiesDlg
 {

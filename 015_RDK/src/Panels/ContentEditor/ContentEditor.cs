@@ -5,7 +5,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Internal.TabPanels;
 using Rhino.Render;
 using Rhino.Render.UICommands;
 using Rhino.Runtime;
@@ -24,10 +23,11 @@ using Rhino;
 using System.Collections.Generic;
 using Rhino.Render.DataSources;
 using RDK.Controls;
-using Rhino.UI.Theme;
 
 namespace RDK.Panels.ContentEditor
 {
+  using Orientation = Eto.Forms.Orientation;
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Base class for all content editors.
   /// </summary>

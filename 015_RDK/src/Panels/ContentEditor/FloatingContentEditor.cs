@@ -7,11 +7,9 @@ using Rhino;
 using RDK.Controls.BreadCrumb;
 using RDK.Controls.BreadCrumbUI;
 using Eto.Drawing;
-using RDK.Panels.ContentListPage;
-using RDK.ContentUI;
 using Rhino.DocObjects;
 using Rhino.UI.Controls;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Resources;
 using Rhino.Render;
 

@@ -6,17 +6,20 @@ using Rhino.Commands;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.Definitions;
-using Rhino.UI.Controls.ThumbnailUI;
-using Rhino.UI.Controls.Thumbnaillist;
 using Rhino.Render;
 using Rhino.FileIO;
 using Eto.Forms;
 using Eto.Drawing;
 using Rhino.Render.DataSources;
+using RDK.Controls.Thumbnaillist;
+using RDK.Controls.ThumbnailUI;
+using RDK.Controls.Definitions;
+using RDK.DataSources;
 
 namespace RDK.Panels.ContentEditor
 {
+  using Thumbnaillist = RDK.Controls.Thumbnaillist;
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Floating window to display content data
   /// </summary>

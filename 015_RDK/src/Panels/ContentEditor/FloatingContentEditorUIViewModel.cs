@@ -1,4 +1,5 @@
 using Rhino.UI.Controls;
+using RDK.Controls;
 
 namespace RDK.Panels.ContentEditor
 {

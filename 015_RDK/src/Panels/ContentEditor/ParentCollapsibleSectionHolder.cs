@@ -1,8 +1,11 @@
+using RDK_EtoUI;
+using static Rhino.UI.Controls.DataSource;
 namespace RDK.Panels.ContentEditor
 {
+  using EventArgs = System.EventArgs;
   using Rhino.UI;
   using Rhino.UI.Controls;
-  using Rhino.UI.Controls.DataSource;
+  using static Rhino.UI.Controls.DataSource;
   using System;
   using Eto.Drawing;
   using Eto.Forms;

@@ -6,9 +6,9 @@ using Rhino;
 using Rhino.Render;
 using Rhino.Resources;
 using Rhino.UI;
-using Rhino.UI.Internal.TabPanels;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using RDK.Controls;
 using RDK.Utilities;
 

@@ -1,7 +1,7 @@
 using Rhino;
 using Rhino.Render;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 using RDK.Controls;
 
 namespace RDK.Panels.ContentEditor

@@ -8,12 +8,12 @@ using Rhino.UI;
 using RDK.Controls;
 using Rhino.Render.DataSources;
 using RDK.DataSources;
-using Rhino.Render.UI;
 using Rhino.UI.Controls;
 using RDK.DragDrop;
 
 namespace RDK.Panels.ContentEditor
 {
+  using RenderContent = Rhino.Render.RenderContent;
   class SingleContentEditor : SingleContentEditorForm
   {
     public SingleContentEditor(SimpleContentArray collection)

@@ -2,7 +2,6 @@ using System;
 using Eto.Forms;
 using Eto.Drawing;
 using Rhino.Render.DataSources;
-using RDK.Controls.BreadCrumb.DataTemplate;
 
 namespace RDK.Panels.ContentEditor
 {

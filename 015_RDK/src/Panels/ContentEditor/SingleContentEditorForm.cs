@@ -1,8 +1,6 @@
 using Eto.Forms;
 using Eto.Drawing;
 using Rhino.Render.DataSources;
-using RDK.Controls.BreadCrumb.DataTemplate;
-using RDK.Controls.Preview;
 using System;
 using System.ComponentModel;
 using Rhino.Render;

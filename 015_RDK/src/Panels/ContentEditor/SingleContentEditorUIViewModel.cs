@@ -2,7 +2,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using Rhino.Render;
 using Rhino.Render.UICommands;
-using Rhino.Render.UI;
 using Rhino.UI;
 using RDK.Controls;
 using RDK.DataSources;

@@ -1,5 +1,6 @@
 namespace RDK.Panels.ContentEditor
 {
+  using Slider = Rhino.UI.Controls.Slider;
   using Rhino.UI;
   using Rhino.UI.Controls;
   using Eto.Drawing;

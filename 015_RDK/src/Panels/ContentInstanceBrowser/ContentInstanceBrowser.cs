@@ -17,6 +17,7 @@ using RDK.Controls.ThumbnailUI;
 
 namespace RDK.Panels.ContentInstanceBrowser
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Modal picker that lists render contents of the allowed kinds as thumbnails. InstanceId holds
     /// the id of the single selected content, or Guid.Empty when several are selected or none has
@@ -291,7 +292,7 @@ namespace RDK.Panels.ContentInstanceBrowser
 
                 m_thumbview.DisplayUI();
 
-                foreach (var item in m_thumbview.Items)
+                foreach (NewItemEx item in m_thumbview.Items)
                 {
                     item.ThumbSize = new Eto.Drawing.Size(m_scrollable.Width - 8, m_thumbview.ThumbnailSize.Height);
                     item.SizeMode = Sizes.Small;
@@ -513,11 +514,11 @@ namespace RDK.Panels.ContentInstanceBrowser
                 double rotation_y = appearance.RotationY() + (e.Point.Y - m_ptMouse.Y) * 0.05;
                 appearance.SetRotationY(ClampAngle(rotation_y));
 
-                Result rc = Result.Nothing;
+                Rhino.Commands.Result rc = Rhino.Commands.Result.Nothing;
                 Bitmap bitmap = m_view_model.GenerateQuickContentPreview(content, true, appearance, SceneServerDataUsage.Default, 1, ref rc, 0, 0).ToEto();
 
                 // A failed quick preview leaves the old image in place.
-                if (rc == Result.Success)
+                if (rc == Rhino.Commands.Result.Success)
                 {
                     e.Item.Image = bitmap;
                     m_thumbview.Invalidate();

@@ -19,6 +19,7 @@ using RDK.Controls.ThumbnailUI;
 
 namespace RDK.Panels.ContentNewExistingBrowser
 {
+  using RenderContent = Rhino.Render.RenderContent;
   internal class ExistingPage : Panel , IDisposable
   {
 
@@ -702,7 +703,7 @@ namespace RDK.Panels.ContentNewExistingBrowser
         ViewModel.ThumbWidthEnvironmentGrid = env_width;
 
         // Update all the items only...
-        foreach (var item in m_thumbview.Items)
+        foreach (NewItemEx item in m_thumbview.Items)
         {
           item.ThumbSize = new Size(m_scrollable.Width - 2 - 4, m_thumbview.ThumbnailSize.Height);
           item.SizeMode = Sizes.Full;

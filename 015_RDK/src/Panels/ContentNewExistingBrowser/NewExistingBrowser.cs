@@ -6,18 +6,16 @@ using Rhino.UI;
 using Rhino.Render.UICommands;
 using Rhino.Render;
 using Rhino.Render.DataSources;
-using Rhino.Render.ContentUI;
 using Rhino;
 using RDK.Controls.ThumbnailUI;
 using Rhino.Runtime;
-using Rhino.Render.RenderingWindow;
 using RDK.DataSources;
-using THUMBNAILUILib;
 using Rhino.UI.Controls;
 
 #pragma warning disable 1591, 618
 namespace RDK.Panels.ContentNewExistingBrowser
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// A RDK content browser to select contents from a blank state (New) or predefined scene content (Existing).
   /// </summary>

@@ -9,10 +9,10 @@ using RDK.Utilities;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
 
 namespace RDK.Panels.ContentNewExistingBrowser
 {
+  using RenderContent = Rhino.Render.RenderContent;
   class NewPage : Panel
   {
     private const int SmallIconSize = 18;
@@ -822,6 +822,9 @@ namespace RDK.Panels.ContentNewExistingBrowser
   class MyTabControl : TabControl
   {
     private readonly ContentNewExistingBrowser _cneb;
+    /// <summary>Whether the tab pages scroll (the pages lay themselves out; kept as set).</summary>
+    public bool Scrollable { get; set; }
+
     public MyTabControl(ContentNewExistingBrowser c)
     {
       _cneb = c;

@@ -3,7 +3,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Render;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
 using Rhino.UI;
 using RDK.Utilities;
 

@@ -2,7 +2,6 @@ using Eto.Drawing;
 using Rhino;
 using Rhino.Render;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
 using Rhino.UI;
 using RDK.Utilities;
 

@@ -10,7 +10,6 @@ using RDK_EtoUI;
 using System;
 using System.Reflection;
 using Rhino.Resources;
-using Rhino.Resources.Assets;
 using Rhino.Runtime;
 using Eto.Forms;
 

@@ -17,10 +17,10 @@ using Rk = Rhino.UI.Controls.DataSource;
 using Splitter = Eto.Forms.Splitter;
 using Slider = Rhino.UI.Controls.Slider;
 using RDK.Utilities;
-using Rhino.UI.Theme;
 
 namespace RDK.Panels.DecalsPropertiesPage
 {
+  using RenderContent = Rhino.Render.RenderContent;
   class DecalsSection : RdkPropertiesPanel
   {
     private static readonly int NilDecalCRC;

@@ -14,11 +14,13 @@ using System;
 using System.Collections.Generic;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Rhino.Runtime;
 
 namespace RDK.Panels.DecalsPropertiesPage
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// View model behind the decals property page. Decals are identified by CRC, and any edit
     /// changes that CRC, so every setter returns the new one through its ref parameter for the

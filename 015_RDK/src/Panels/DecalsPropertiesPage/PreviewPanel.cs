@@ -7,6 +7,7 @@ using Rhino.UI;
 
 namespace RDK.Panels.DecalsPropertiesPage
 {
+  using RenderContent = Rhino.Render.RenderContent;
   internal class PreviewPanel : Panel
   {
     private RenderContent m_content;

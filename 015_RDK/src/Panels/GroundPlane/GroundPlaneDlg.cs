@@ -10,6 +10,7 @@ using Rhino.Render.Controls.Definitions;
 using Rhino.Render.DataSources;
 
 using System.Runtime.InteropServices;
+using Rhino.UI.Controls;
 
 namespace RDK.Panels.GroundPlane
 {

@@ -5,7 +5,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using RDK;
 using RDK.Controls;
-using RDK.Controls.GenericController;
+using static RDK.Controls.GenericController;
 using RDK.Controls.NewContentControl;
 using RDK.Utilities;
 using Rhino;
@@ -19,11 +19,15 @@ using Rhino.Render.Controls.Definitions;
 using Rhino.Render.DataSources;
 using Rhino.Runtime;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Rhino.UI;
+using RDK_EtoUI;
 
 namespace RDK.Panels.GroundPlane
 {
+	using RenderContent = Rhino.Render.RenderContent;
+	using ContentUI = Rhino.Render.DataSources.ContentUI;
 	/// <summary>
 	/// Settings panel bound to a GroundPlaneViewModel. Control events write into the view model,
 	/// and DisplayData copies view-model state back into the controls. The m_*_hook flags keep each
@@ -830,7 +834,7 @@ namespace RDK.Panels.GroundPlane
 			if (ViewModel != null)
 			{
 				int previewHeight = RDK.Controls.ThumbnailUI.InternalThumbData.GetPreviewHeigth(Sizes.Large, Shapes.Square, 10);
-				m_ncc = new NewContentCtrl(ViewModel.CppPointer, RenderContentKind.Material, Usage.kAny, previewHeight, 0, fButtons: false);
+				m_ncc = new NewContentCtrl(ViewModel.CppPointer, RenderContentKind.Material, Usage.kAny, previewHeight, 0, bIncludeAssignBy: false);
 				m_ncc.Visible = false;
 				m_ncc.SetAssignBy(AssignBys.PlugIn);
 				m_ncc.HookViewModel();

@@ -12,6 +12,7 @@ using Rhino.UI;
 
 namespace RDK.Panels.GroundPlane
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// View model behind the ground plane panel; every property reads through the reader accessors
   /// and writes through the writer accessors, and an absent ground plane reads as off, zero or

@@ -21,6 +21,7 @@ using RDK.DataSources;
 
 namespace RDK.Panels.LayerMaterialDlg
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Dialog that edits the render material of the layers held by the native layer info. The native
   /// back end and the view model live from construction until the dialog closes.

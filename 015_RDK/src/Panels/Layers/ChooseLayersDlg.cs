@@ -13,6 +13,7 @@ using RDK.Utilities;
 
 namespace RDK.Panels.Layers
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// The fixed Guid serves as PanelId through typeof(...).GUID, so changing it changes the dialog's
   /// identity.

@@ -7,6 +7,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
 using RDK.Controls.BreadCrumb;
+using BorderType = RDK.Controls.BreadCrumb.BorderType;
 using RDK.DataSources;
 using RDK.Panels.Libraries;
 using Border = RDK.Controls.BreadCrumb.Border;

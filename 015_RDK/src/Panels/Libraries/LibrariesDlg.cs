@@ -17,12 +17,14 @@ using Rhino.Render.DataSources;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Command = Eto.Forms.Command;
 using Color = Eto.Drawing.Color;
 
 namespace RDK.Panels.Libraries
 {
+  using Definitions = RDK.Controls.Definitions;
   /// <summary>
   /// This user control contains the entire Libraries interface.
   /// </summary>

@@ -13,16 +13,15 @@ using Rhino.Runtime.InteropWrappers;
 using RDK.Controls;
 using RDK.DataSources;
 using RDK.DragDrop;
-using RDK.UI;
 using Eto.Forms;
 using Rhino.UI.Controls;
-using RDK.EnumClasses;
 using Rhino.UI;
 using Eto;
 using System.ComponentModel;
 
 namespace RDK.Panels.Libraries
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Drives the library browser: folder and search state live in the Libraries data source, while
   /// file enumeration and image loading run on background tasks.

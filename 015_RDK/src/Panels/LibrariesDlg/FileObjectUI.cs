@@ -5,6 +5,7 @@ using Eto.Forms;
 using RDK.Controls.BreadCrumb;
 using RDK.DataSources;
 using RDK.Utilities;
+using Eto.Drawing;
 using TextLabel = RDK.Controls.BreadCrumb.TextLabel;
 
 namespace RDK.Panels.LibrariesDlg

@@ -5,6 +5,7 @@ using System.Linq;
 using Eto.Drawing;
 using Eto.Forms;
 using RDK.Controls.BreadCrumb;
+using BorderType = RDK.Controls.BreadCrumb.BorderType;
 using RDK.DataSources;
 using RDK.Utilities;
 using Rhino.UI;

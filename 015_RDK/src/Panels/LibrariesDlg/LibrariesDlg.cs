@@ -12,18 +12,21 @@ using Rhino.Runtime;
 using Rhino.Runtime.InteropWrappers;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Rhino.UI.Forms;
 using RDK.Controls;
 using RDK.DataSources;
 using RDK.DragDrop;
 using RDK.Utilities;
+using RDK.Controls.Thumbnaillist;
 
 #pragma warning disable CS0219
 #pragma warning disable CS0108
 
 namespace RDK.Panels.LibrariesDlg
 {
+  using Definitions = RDK.Controls.Definitions;
   /// <summary>
   /// PanelId reads this attribute, so the panel's identity is this Guid.
   /// </summary>

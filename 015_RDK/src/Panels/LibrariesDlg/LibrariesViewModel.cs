@@ -10,9 +10,11 @@ using Rhino.UI;
 using Eto.Drawing;
 using RDK.DragDrop;
 using System.Threading.Tasks;
+using RDK.Controls.Thumbnaillist;
 
 namespace RDK.Panels.LibrariesDlg
 {
+    using RenderContent = Rhino.Render.RenderContent;
     using ViewType = RDK.DataSources.LibrariesData.ViewType;
 
     /// <summary>

@@ -14,6 +14,7 @@ using Rhino.UI.Controls;
 
 namespace RDK.Panels.LibrariesDlg
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// View model over the Libraries and ContentLookup data sources, giving folder navigation,
   /// selection, history, thumbnails and drops.
@@ -302,6 +303,14 @@ namespace RDK.Panels.LibrariesDlg
       render_object.DeleteThis ();
       return bitmap;
     }
+
+    // The file explorer's folder bar (LibsFileExp.FolderControl) hands this view model its own kind of file data.
+    public LibsFileExp.FileData FileDataParent (LibsFileExp.FileData data) => data.HasParent ? data.Parent : null;
+
+    public Bitmap FileDataImage (LibsFileExp.FileData data) => FileDataImage (new FileData (NewFileObject (data.FullPath)));
+
+    public List<LibsFileExp.FileData> GetFolderFiles (LibsFileExp.FileData data) =>
+      GetFolderFiles (new FileData (NewFileObject (data.FullPath))).ConvertAll (f => new LibsFileExp.FileData (NewFileObject (f.FullPath)));
 
     /// <summary>
     /// Returns only the direct subfolders; files are skipped and there is no recursion.

@@ -2,6 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
 using RDK.Controls.BreadCrumb;
+using BorderType = RDK.Controls.BreadCrumb.BorderType;
 using RDK.DataSources;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,8 @@ using Rhino;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.UI;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 
 using Eto.Drawing;
 using Eto.Forms;
@@ -23,13 +24,13 @@ using Rhino.Render.DataSources;
 using Rhino.UI.Controls;
 using RDK.Controls;
 using System.Linq;
-using Rhino.UI.Internal.TabPanels;
 using Rhino.PlugIns;
 using Rhino.Resources;
 using KindFilterFlags = RDK.DataSources.LibrariesData.KindFilterFlags;
 
 namespace RDK.Panels.LibsFileExp
 {
+  using Definitions = RDK.Controls.Definitions;
   [System.Runtime.InteropServices.Guid("b70a4973-99ca-40c0-b2b2-f03417a5ff1d")]
   public class LibrariesDlg : RdkPanel
   {
@@ -1174,6 +1175,15 @@ namespace RDK.Panels.LibsFileExp
 
       m_view_model.CurrentFolder = init_folder;
       m_view_model.RootFolder = since_startup_folder;
+    }
+
+    /// <summary>
+    /// Shows the Blocks folder: it becomes the root and the current folder.
+    /// </summary>
+    public void SetRootFolderToBlocks()
+    {
+      m_view_model.RootFolder = Rhino.Render.Utilities.BlocksRootFolder;
+      m_view_model.CurrentFolder = Rhino.Render.Utilities.BlocksRootFolder;
     }
 
     /// <summary>

@@ -22,6 +22,7 @@ using System.Linq;
 
 namespace RDK.Panels.LibsFileExp
 {
+    using RenderContent = Rhino.Render.RenderContent;
     using System.Collections.Generic;
     using System.Threading;
     using System.Threading.Tasks;
@@ -334,7 +335,7 @@ namespace RDK.Panels.LibsFileExp
         {
             get
             {
-                return GetData(DataSource.ProviderIds.Libraries, write: false) as LibrariesData;
+                return GetData(DataSource.ProviderIds.Libraries, false) as LibrariesData;
             }
         }
 
@@ -343,7 +344,7 @@ namespace RDK.Panels.LibsFileExp
         {
             get
             {
-                return GetData(DataSource.ProviderIds.Libraries, write: true, forUI: true) as LibrariesData;
+                return GetData(DataSource.ProviderIds.Libraries, true, true) as LibrariesData;
             }
         }
 

@@ -10,7 +10,7 @@ using Rhino.Render;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Rhino.Resources;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 
 using RDK.Utilities;
 using Rhino.Runtime;

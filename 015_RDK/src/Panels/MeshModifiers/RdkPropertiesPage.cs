@@ -24,6 +24,22 @@ namespace RDK.Panels.MeshModifiers
             DisplacementUI.rdk_displacement_page_sn++;
         }
 
+        // The kind of page, for pages made as one (the curve piping page); and what every mesh modifier page
+        // shares: the timer that settles a burst of changes into one refresh, and running its command scripted.
+        public enum RdkPageType
+        {
+            MeshModifierPage,
+        }
+
+        public RdkPropertiesPage(RdkPageType type) : this()
+        {
+        }
+
+        protected readonly Eto.Forms.UITimer m_timer = new Eto.Forms.UITimer { Interval = 0.1 };
+
+        protected Rhino.Commands.Result LookUpAndRunCommand(string englishName, uint docRuntimeSerialNumber, Rhino.Commands.RunMode mode) =>
+            Rhino.RhinoApp.RunScript(docRuntimeSerialNumber, (mode == Rhino.Commands.RunMode.Scripted ? "-_" : "_") + englishName, false) ? Rhino.Commands.Result.Success : Rhino.Commands.Result.Failure;
+
         public override object PageControl
         {
             // Derived pages must override this and EnglishPageTitle; the base getters throw.
@@ -34,6 +50,9 @@ namespace RDK.Panels.MeshModifiers
             get { throw new NotImplementedException(); }
         }
 
+
+        // The panel a page shows: each page makes its own.
+        protected virtual RdkPropertiesPanel NewPanel() => null;
 
         public virtual void UpdateDisplay()
         {

@@ -11,10 +11,13 @@ using Rhino.Runtime.InteropWrappers;
 using Rhino.UI;
 
 using Eto.Forms;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 using Eto.Drawing;
 
 namespace RDK.Panels.MissingImages
 {
+  using RenderContent = Rhino.Render.RenderContent;
   internal class MissingImagesDlg : RdkDialog
   {
     public enum TextureReportResult

@@ -14,7 +14,8 @@ using Rhino.Geometry;
 using Rhino.Render.DataSources;
 using Rhino.Runtime.InteropWrappers;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using Rhino.UI.Forms;
 
 using Drawing = System.Drawing;
@@ -29,6 +30,8 @@ using Rhino.Runtime;
 
 namespace RDK.Panels.NamedItems
 {
+  using NamedItems = Rhino.Render.DataSources.NamedItems;
+  using Definitions = RDK.Controls.Definitions;
   /// <summary>
   /// Base for panels that list one kind of document named item. Subclasses supply the item type and
   /// the column header; the panel keeps a list and a thumbnail view and shows whichever matches the

@@ -17,6 +17,7 @@ using System.Linq;
 
 namespace RDK.Panels.NewContentTypeBrowser
 {
+    using RenderContent = Rhino.Render.RenderContent;
     /// <summary>
     /// Dialog page listing the model's existing render contents of one kind as thumbnails, with an
     /// optional tree view beside them. It persists whether to copy or share the chosen content and

@@ -14,6 +14,7 @@ using RDK.DataSources;
 
 namespace RDK.Panels.NewContentTypeBrowser
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Dialog that lets the user pick a render content type, either new or from existing document
   /// content; native code reads the choice back through GetUserChoice and Harvest.

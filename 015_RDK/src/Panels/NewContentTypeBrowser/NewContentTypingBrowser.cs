@@ -18,6 +18,7 @@ using Rhino.Render.DataSources;
 
 namespace RDK.Panels.NewContentTypeBrowser
 {
+  using RenderContent = Rhino.Render.RenderContent;
   internal class ExistingPageViewModel : RDK.Controls.GenericController
   {
     public ExistingPageViewModel():base()

@@ -10,12 +10,11 @@ using Rhino.DocObjects.Tables;
 using Rhino.ObjectManager;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Internal.TabPanels;
-using Rhino.UI.Internal.TabPanels.Controls;
 using Rhino.Resources;
 
 namespace RDK.Panels.ObjectManager
 {
+  using ObjectManagerViewModel = Rhino.UI.ObjectManager.ObjectManagerViewModel;
   /// <summary>
   /// The Guid identifies this panel type, so changing it makes the panel look like a different one.
   /// </summary>

@@ -11,16 +11,16 @@ using System.Linq;
 using Rhino.Runtime;
 using Rhino.Render;
 using System.Xml;
-using Rhino.UI.Properties;
 using RDK.Utilities;
 using Eto.Drawing;
 using Rhino.PlugIns;
 using Rhino.DocObjects;
 using Rhino.Commands;
-using System.Windows.Input;
 
 namespace RDK.Panels.ObjectManager
 {
+  using ObjectManagerViewModel = Rhino.UI.ObjectManager.ObjectManagerViewModel;
+  using ApplicationSettings = Rhino.ApplicationSettings;
   public abstract class ObjectManagerPanel : Eto.Forms.Panel, IRhinoDocObserver, Rhino.UI.IPanel
   {
     private ObjectManagerViewModel m_view_model;

@@ -8,10 +8,8 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
   using Rhino.UI;
   using System;
   using System.Reflection;
-  using Rhino.Render.Controls;
   using Rhino.UI.Controls;
   using RDK.UiDynamicAccess;
-  using Rhino.Doc.TextureResourceManagement;
   using RDK_EtoUI;
 
   public class ObjectMaterialPropertiesPage : RdkPropertiesPage
@@ -117,7 +115,7 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
       }
 
       m_doc = e.Document;
-      m_objects = e.GetObjects((ObjectType)(-1));
+      m_objects = e.GetObjects(ObjectType.AnyObject);
       if (null == m_doc)
       {
         return;
@@ -162,7 +160,7 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
 
     public override Result RunScript(ObjectPropertiesPageEventArgs e)
     {
-      m_objects = e.GetObjects((ObjectType)(-1));
+      m_objects = e.GetObjects(ObjectType.AnyObject);
       if (m_objects == null)
       {
         return Result.Failure;

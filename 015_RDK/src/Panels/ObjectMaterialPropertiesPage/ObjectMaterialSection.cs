@@ -19,8 +19,12 @@ using RDK.Controls.Thumbnaillist;
 using RDK.DataSources;
 using RDK.Utilities;
 using System.ComponentModel;
+using Rhino.Render.Controls.Definitions;
+using RDK.Controls;
 using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using static Rhino.UI.Localization;
+using RDK.Controls.Definitions;
 
 namespace RDK.Panels.ObjectMaterialPropertiesPage
 {

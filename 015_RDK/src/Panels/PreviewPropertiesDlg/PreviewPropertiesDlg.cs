@@ -15,7 +15,7 @@ using Rhino.UI.Controls;
 
 using RDK.Controls;
 using RDK.Utilities;
-using RDK.DataSources.PreviewProperties;
+using static RDK.DataSources.PreviewProperties;
 
 namespace RDK.Panels.PreviewPropertiesDlg
 {

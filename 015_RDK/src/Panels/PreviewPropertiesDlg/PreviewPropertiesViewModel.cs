@@ -1,7 +1,6 @@
 using System;
 using Rhino.UI.Controls;
 using Rhino.Commands;
-using Rhino.UI.Controls.Tabbed;
 using Eto.Drawing;
 using Eto.Forms;
 using RDK.Controls;

@@ -9,6 +9,7 @@ using Rhino.Render;
 using Rhino.Render.PostEffects;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 
 using static Rhino.UI.EtoExtensions;
 

@@ -5,7 +5,8 @@ using Rhino.Render;
 using Rhino.Render.PostEffects;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 
 using RDK.Controls;
 
@@ -14,6 +15,7 @@ using RDK.Utilities;
 using System;
 using System.ComponentModel;
 using System.Linq;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.Panels.Render
 {

@@ -4,10 +4,12 @@ using Rhino.Render;
 using Rhino.Render.PostEffects;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 
 using System;
 using System.ComponentModel;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.Panels.Render
 {

@@ -5,7 +5,7 @@ using RDK.Utilities;
 using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Resources;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.UI;
 using Rhino.UI.Controls;
 

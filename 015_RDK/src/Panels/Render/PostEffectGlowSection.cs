@@ -10,6 +10,7 @@ using Rhino.Render.PostEffects;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using RDK.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 
 using static Rhino.UI.EtoExtensions;
 

@@ -3,11 +3,11 @@ using Eto.Forms;
 using Rhino.UI.Controls;
 using Rhino;
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
 using Rhino.UI;
 using System;
 
-using static Rhino.Render.PostEffects;
+using Rhino.Render.PostEffects;
+using Rhino.Render.PostEffects;
 
 namespace RDK.Panels.Render
 {

@@ -11,11 +11,14 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using Slider = Rhino.UI.Controls.Slider;
 // ReSharper disable NotAccessedField.Local
 // ReSharper disable InconsistentNaming
 
 namespace RDK.Panels.Render
 {
+  using Rendering = Rhino.Render.DataSources.Rendering;
+
   /// <summary>
   /// Shows before/after histograms and, for the black-white-point tone mapper, black and white
   /// point controls.

@@ -350,7 +350,7 @@ namespace RDK.Panels.Render
 
     private void PopulateFontFaceComboBox()
     {
-      var fonts = Fonts.AvailableFontFamilies;
+      var fonts = Eto.Drawing.Fonts.AvailableFontFamilies;
 
       foreach (var f in fonts)
         this.m_font_face.Items.Add(f.LocalizedName, f.Name);

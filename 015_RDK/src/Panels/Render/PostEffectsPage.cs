@@ -3,7 +3,6 @@ namespace RDK.Panels.Render
   using Eto.Forms;
   using Rhino.Display;
   using System.Runtime.CompilerServices;
-  using Rhino.Render.UI;
 
   /// <summary>
   /// The post effects page.

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Rhino.Render;
-using Rhino.Runtime.InProcess;
 using Rhino.RDK;
 using Rhino.RDK.Delegates;
 using Rhino.UI;

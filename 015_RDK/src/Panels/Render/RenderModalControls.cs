@@ -1,6 +1,5 @@
 using System;
 using Eto.Forms;
-using RDK.UI.Controls;
 
 #pragma warning disable CA1416 // cross-platform warning
 namespace RDK.Panels.Render

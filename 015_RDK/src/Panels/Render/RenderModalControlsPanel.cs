@@ -1,8 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using RDK.RenderUI;
-using RDK.UI.Controls;
-using Rhino.Runtime.InProcess;
 using Rhino.UI;
 using System;
 using Rhino.Render;

@@ -14,6 +14,7 @@ using Rhino.Runtime;
 
 namespace RDK.Panels.Render
 {
+	using Rendering = Rhino.Render.DataSources.Rendering;
 	class RenderPanel : RdkForm
 	{
 		private static readonly Guid splitter_id = new Guid ("3235880D-D26E-440D-BCF2-ED6BB60E9BE6");

@@ -9,9 +9,12 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
+using Rhino;
 
 namespace RDK.Panels.Render
 {
+  using Rendering = Rhino.Render.DataSources.Rendering;
+  using DragDrop = RDK.DragDrop.DragDrop;
   /// <summary>
   /// Control that allows the user a picture, choose and area of it and then return
   /// the appropriate data.

@@ -4,6 +4,7 @@ using Rhino.Display;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Runtime;
+using HostUtils = Rhino.Runtime.HostUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,6 @@ using Rhino.Display;
 using Rhino.UI;
 using Rhino.Geometry;
 using Rhino.Render;
-using Rhino.Render.UI;
 using Eto.Drawing;
 
 namespace RDK.Panels.Render

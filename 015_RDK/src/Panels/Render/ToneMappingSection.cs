@@ -31,7 +31,7 @@ namespace RDK.Panels.Render
             /// When no rendering is available, an empty array is returned, so the histogram has no
             /// bins to draw.
             /// </summary>
-            public override int[] GetHistogram(int width, int height, float fMin, float fMax)
+            public override int[] GetHistogram(int width, int height, float fMin, float fMax, uint graph, bool bPhotometric, bool bUseAlpha, bool bLogarithmic)
             {
                 var et = m_view_model.RenderingReader;
                 if(et==null)

@@ -1,9 +1,9 @@
 namespace RDK.Panels.RenderSettingsOptionsDialog
 {
   using Rhino.UI.Controls;
+  using Rhino.Render.Controls.Definitions;
   using RDK.Rendering;
   using RDK.UiDynamicAccess;
-  using Rhino.Render.Controls.Definitions;
   using System;
   using System.Collections.Generic;
   using System.Linq;

@@ -1,4 +1,5 @@
 using System;
+using Rhino.UI;
 
 namespace RDK.Panels.Snapshots
 {

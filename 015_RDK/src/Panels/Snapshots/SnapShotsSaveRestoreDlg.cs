@@ -23,7 +23,9 @@ namespace RDK.Panels.Snapshots
     public enum UiMmode
     {
       Save = 1,
-      Edit = 2
+      Edit = 2,
+      eSnapshotsSave = Save,
+      eSnapshotsRestore = Edit,
     }
 
     #region Snapshotsbackend stuff

@@ -1,6 +1,7 @@
 using System;
 using Eto.Drawing;
 using Eto.Forms;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
 using Rhino;
 using Rhino.UI;
 using System.ComponentModel;

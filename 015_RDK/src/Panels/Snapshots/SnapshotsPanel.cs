@@ -3,10 +3,8 @@ using System;
 using Rhino;
 using Rhino.UI;
 using System.Runtime.InteropServices;
-using Rhino.UI.Controls.DataSource;
 using Rhino.Render.DataSources;
 using RDK.Controls;
-using RDK.UI;
 using Rhino.UI.Controls;
 
 namespace RDK.Panels.Snapshots

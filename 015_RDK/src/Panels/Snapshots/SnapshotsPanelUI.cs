@@ -1,6 +1,6 @@
 using Eto.Forms;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
 
 namespace RDK.Panels.Snapshots
 {

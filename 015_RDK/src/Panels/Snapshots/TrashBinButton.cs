@@ -2,7 +2,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using RDK.Panels.Snapshots;
 using RDK.Utilities;
-using Rhino.Resources.Assets.Rhino.Eto;
+using static Rhino.Resources.Assets.Rhino.Eto;
 using Rhino.Resources;
 using Rhino.Runtime;
 using System;

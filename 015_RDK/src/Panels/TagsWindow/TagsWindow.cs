@@ -7,7 +7,8 @@ using Rhino.Render;
 using Rhino.Runtime;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Rhino.UI.Controls.DataSource;
+using static Rhino.UI.Controls.DataSource;
+using EventArgs = System.EventArgs;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,6 +17,7 @@ using System.Runtime.InteropServices;
 
 namespace RDK.Panels.TagsWindow
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Dialog that edits the tags of a fixed set of render contents. Every tag operation applies to
   /// all contents passed to the constructor, never only to one of them.
@@ -281,7 +283,7 @@ namespace RDK.Panels.TagsWindow
       m_view_model = new TagsWindowViewModel();
       // The controller's data sources are copied into the view model before any layout is built.
       // Later calls such as AvailableTags and GetData depend on this copy.
-      RDK.UnsafeNativeMethods.ControllerCopyDataSources(pController, m_view_model.CppPointer);
+      UnsafeNativeMethods.ControllerCopyDataSources(pController, m_view_model.CppPointer);
     }
 
     void RegisterControlEvents()

@@ -6,10 +6,10 @@ using Rhino;
 using Rhino.UI;
 
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
 
 namespace RDK.Panels.TagsWindow
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Adds, renames and removes semicolon-separated tags on render contents by id, each call inside
   /// one undo record.

@@ -1,5 +1,7 @@
+using static Rhino.UI.Controls.DataSource;
 namespace RDK.Panels.TextureMappingPropertiesPage
 {
+  using EventArgs = System.EventArgs;
   using System;
   using System.Collections.Generic;
   using System.Linq;
@@ -14,7 +16,7 @@ namespace RDK.Panels.TextureMappingPropertiesPage
   using Rhino.Render.DataSources;
   using Rhino.UI;
   using Rhino.UI.Controls;
-  using Rhino.UI.Controls.DataSource;
+  using static Rhino.UI.Controls.DataSource;
   using static Rhino.UI.Controls.RhinoLayout;
   using Rhino.Runtime.InteropWrappers;
   using RDK.Controls;

@@ -5,7 +5,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.Render;
-using Rhino.Render.UI;
 using Rhino.Resources;
 using Rhino.Runtime.InteropWrappers;
 using Rhino.UI;

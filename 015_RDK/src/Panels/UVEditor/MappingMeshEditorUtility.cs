@@ -9,7 +9,6 @@ using Rhino.UI.Controls;
 using Rhino.Display;
 using Rhino.Geometry;
 using Rhino.Render;
-using Rhino.Render.ChangeQueue;
 using Rhino.Render.DataSources;
 using Rhino.Runtime.InteropWrappers;
 
@@ -20,6 +19,7 @@ using Eto.Forms;
 
 namespace RDK.Panels.UVEditor
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Per-document wrapper over the native mapping mesh editor settings; every call is keyed by the
   /// runtime document serial.

@@ -10,9 +10,11 @@ using RDK;
 using RDK.Controls.NewContentControl;
 using System;
 using System.ComponentModel;
+using Rhino.UI.Controls;
 
 namespace RDK.Panels.UVEditor
 {
+  using RenderContent = Rhino.Render.RenderContent;
   /// <summary>
   /// Chooses the texture shown in the UV editor, either one taken from the material or a separately
   /// chosen texture, and whether it repeats.

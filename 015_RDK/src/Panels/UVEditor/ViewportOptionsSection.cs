@@ -1,4 +1,5 @@
 using Eto.Forms;
+using SaveFileDialog = Eto.Forms.SaveFileDialog;
 using Eto.Drawing;
 using Rhino;
 using Rhino.UI;
@@ -9,6 +10,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using Slider = Rhino.UI.Controls.Slider;
 
 namespace RDK.Panels.UVEditor
 {

@@ -13,7 +13,6 @@ using Eto.Forms;
 using Command = Rhino.Commands.Command;
 using Rhino;
 using System.Reflection;
-using Rhino.UI.Gumball;
 
 namespace RDK.Panels.MeshModifiers.CurvePiping
 {

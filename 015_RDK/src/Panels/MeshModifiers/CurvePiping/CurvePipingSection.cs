@@ -4,6 +4,7 @@ using Rhino.UI.Controls;
 using static Rhino.UI.Localization;
 using System;
 using System.ComponentModel;
+using Slider = Rhino.UI.Controls.Slider;
 
 ///<summary>
 /// Source for the curve piping page.

@@ -12,6 +12,7 @@ using RDK.Controls.ThumbnailUI;
 
 namespace RDK.Panels.MeshModifiers.Displacement
 {
+  using RenderContent = Rhino.Render.RenderContent;
   class BasicSection : EtoCollapsibleSection
   {
     NewContentCtrl m_ncc;

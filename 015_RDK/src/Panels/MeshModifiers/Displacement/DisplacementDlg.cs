@@ -3,7 +3,6 @@
 
 using System;
 using Rhino.DocObjects;
-using Rhino.Render.CustomRenderMeshes;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using Eto.Drawing;

@@ -14,7 +14,6 @@ using Eto.Forms;
 using Command = Rhino.Commands.Command;
 using System.Reflection;
 using Rhino.Geometry;
-using Rhino.Render.CustomRenderMeshes;
 using Rhino.Resources;
 
 namespace RDK.Panels.MeshModifiers.Displacement

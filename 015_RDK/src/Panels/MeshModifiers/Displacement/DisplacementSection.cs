@@ -12,8 +12,8 @@ using Rhino.UI.Controls;
 using Eto.Forms;
 using Eto.Drawing;
 using Rhino.Render;
-using Rhino.Render.CustomRenderMeshes;
 using RDK;
+using Rhino;
 
 namespace RDK.Panels.MeshModifiers.Displacement
 {

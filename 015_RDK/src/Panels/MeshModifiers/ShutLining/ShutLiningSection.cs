@@ -10,6 +10,7 @@ using Rhino.UI.Controls;
 using Eto.Forms;
 using Eto.Drawing;
 using RDK.Controls;
+using Rhino.Render;
 
 namespace RDK.Panels.MeshModifiers.ShutLining
 {

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace RDK.DataSources
+{
+  internal class ColorDataSourceBase
+  {
+    public static void SetCppHooks(bool arg0) { }
+  }
+}

@@ -1,0 +1,21 @@
+using Rhino;
+
+namespace RDK.Panels.MeshModifiers
+{
+  /// <summary>
+  /// An object properties page of a mesh modifier (thickening, edge softening, shut lining, displacement): it works
+  /// on the document the page was last shown for.
+  /// </summary>
+  public abstract class MeshableObjectRdkPropertiesPage : RdkPropertiesPage
+  {
+    protected RhinoDoc m_doc;
+
+    /// <summary>Whether the page works on sub-objects (faces of a polysurface or mesh).</summary>
+    public virtual bool SupportsSubObjects => false;
+
+    protected virtual void Dispose(bool bDisposing)
+    {
+      m_timer.Stop();
+    }
+  }
+}

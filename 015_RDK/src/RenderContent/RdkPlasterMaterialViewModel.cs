@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+
+namespace RDK.RenderContent
+{
+  /// <summary>
+  /// View model of the plaster material section. The values are the section's: kept as set, each change raising PropertyChanged.
+  /// </summary>
+  internal class RdkPlasterMaterialViewModel : RdkSectionViewModel
+  {
+
+    /// <summary>Tells the section to show the values again.</summary>
+    public override void DisplayData() => OnPropertyChanged(string.Empty);
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's SET_INTPTR_PROC: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.RDK.Delegates
+{
+  public delegate void SET_INTPTR_PROC(int sn, IntPtr hwndParent);
+}

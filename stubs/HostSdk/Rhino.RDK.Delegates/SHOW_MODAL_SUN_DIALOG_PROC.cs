@@ -1,0 +1,8 @@
+// Stand-in for the host SDK's SHOW_MODAL_SUN_DIALOG_PROC: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.RDK.Delegates
+{
+  public delegate int SHOW_MODAL_SUN_DIALOG_PROC(int serial, IntPtr pController, IntPtr caption, uint uShowingSections, uint uSectionOptions, int bIgnoreOn);
+}

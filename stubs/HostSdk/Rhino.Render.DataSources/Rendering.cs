@@ -1,0 +1,68 @@
+// Stand-in for the host SDK's rendering data source: a rendering session the render window shows. The host renders
+// nothing, so a controller never provides one; its members answer as for no session.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Render.DataSources
+{
+  public class Rendering : IDisposable
+  {
+    /// <summary>The lowest and highest luminance in the rendered image; left as given, as there is none.</summary>
+    public void GetMinMaxLuminance(ref float min, ref float max) { }
+
+    public void Dispose() { }
+
+    public enum CommandFilters
+    {
+      Toolbar,
+      Menu,
+    }
+
+    public bool CopyToClipboard() => default;
+
+    public bool Save(string sFileName, bool bUseAlpha) => default;
+
+    public void SetWindowSize(int arg0, int arg1) { }
+
+    public Rhino.Render.RenderCommandArray GetCommands(Rhino.Render.DataSources.Rendering.CommandFilters cf) => default;
+
+
+    public bool HasAnyChannelChanged() => default;
+
+    public bool IsToolbarVisible { get; set; }
+
+    public string GetStatusText(StatusTexts text) => "";
+
+    public enum StatusTexts
+    {
+      Zoom,
+      WindowSize,
+      DataAtMouse,
+    }
+
+    public Rhino.Render.Rendering.SessionState GetSessionState() => default;
+
+    public int[] GetHistogram(int width, int height, float fMin, float fMax) => default;
+
+    public void ChangeZoom(int arg0) { }
+
+    public float Zoom { get; set; }
+
+    /// <summary>The rendered image; null, as nothing is rendering.</summary>
+    public System.Drawing.Bitmap GetRenderedImage() => null;
+
+    public Guid SessionId() => Guid.Empty;
+
+    public uint RhinoDocumentId() => 0;
+
+    public bool MainSidePaneVisible { get; set; }
+
+    public string Caption() => default;
+
+    public void StopRendering() { }
+
+    public bool IsRendering() => default;
+
+    public IntPtr Session() => default;
+  }
+}

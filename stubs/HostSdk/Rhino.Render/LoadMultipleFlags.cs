@@ -1,0 +1,11 @@
+// Stand-in for the host SDK's LoadMultipleFlags: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Render
+{
+  public enum LoadMultipleFlags
+  {
+    Deferred,
+  }
+}

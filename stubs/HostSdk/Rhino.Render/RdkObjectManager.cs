@@ -1,0 +1,15 @@
+// Stand-in for the host SDK's RdkObjectManager: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Render
+{
+  public class RdkObjectManager : IDisposable
+  {
+    public object GetCommands(uint doc_id) => default;
+    public void Dispose() { }
+    public Rhino.Render.ObjectManagerIterator NewIterator() => default;
+    public Rhino.Render.RdkObjectManagerItem GetDocument(uint document_id) => default;
+    public Rhino.Render.RdkObjectManagerClient FindClient(Guid client) => default;
+  }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host SDK's RenderingProgress: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Render
+{
+  public class RenderingProgress
+  {
+    public string Text() => default;
+  }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host SDK's SceneServerData: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Render
+{
+  public class SceneServerData : IDisposable
+  {
+    public SceneServerData(object arg0, object arg1, object arg2, Rhino.Render.SceneServerDataUsage usage) { }
+
+    public SceneServerData(Rhino.Render.PreviewAppearance pa, Rhino.Render.SceneServerDataUsage usage) { }
+
+    public SceneServerData(Rhino.Render.PreviewAppearance pa, object synchronous) { }
+
+    public void Dispose() { }
+  }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the host SDK's TextureGeneration: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Render
+{
+  public class TextureGeneration
+  {
+  }
+}

@@ -1,0 +1,95 @@
+// Stand-in for the host SDK's collapsible-section holder: a scrollable column of sections (each under its caption,
+// with a tick box when UseCheckBoxes is set). Sections are kept in the order added.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Eto.Forms;
+
+namespace Rhino.UI.Controls
+{
+  public class EtoCollapsibleSectionHolder : Scrollable, ICollapsibleSectionHolder
+  {
+    public delegate void OnCheckboxCheckedHandler(object sender, EventArgs e);
+
+    readonly List<ICollapsibleSection> m_sections = new List<ICollapsibleSection>();
+    readonly Dictionary<string, CheckBox> m_check_boxes = new Dictionary<string, CheckBox>();
+    readonly StackLayout m_layout = new StackLayout { HorizontalContentAlignment = HorizontalAlignment.Stretch };
+    bool m_check_boxes_registered = true;
+
+    public EtoCollapsibleSectionHolder() { Content = m_layout; }
+
+    public bool UseCheckBoxes { get; set; }
+
+    public bool UseScrollbars { get; set; }
+
+    public IEnumerable<ICollapsibleSection> Sections => m_sections;
+
+    public ICollapsibleSection SectionAt(int i) => i >= 0 && i < m_sections.Count ? m_sections[i] : null;
+
+    public int TopMargin { get; set; }
+    public int BottomMargin { get; set; }
+    public int LeftMargin { get; set; }
+    public int RightMargin { get; set; }
+
+    public IntPtr CppPointer { get; set; }
+
+    /// <summary>Raised when a section's tick box is ticked or cleared (while the boxes are registered).</summary>
+    public event OnCheckboxCheckedHandler OnCheckBoxChecked;
+
+    /// <summary>The tick box of the section with that caption; null when there is none.</summary>
+    public CheckBox SectionCheckBox(string caption) => caption != null && m_check_boxes.TryGetValue(caption, out var box) ? box : null;
+
+    public void UnRegisterSectionCheckBoxes() => m_check_boxes_registered = false;
+
+    public void RegisterSectionCheckBoxes() => m_check_boxes_registered = true;
+
+    /// <summary>Redraws the views the sections show in; the host's views draw themselves.</summary>
+    public void UpdateAllViews(int flags) { }
+
+    public void Add(ICollapsibleSection section)
+    {
+      if (section == null || m_sections.Contains(section))
+        return;
+      m_sections.Add(section);
+      AddSectionToContainer(section);
+    }
+
+    public void Add(EtoCollapsibleSection section) => Add((ICollapsibleSection)section);
+
+    public void Add(EtoCollapsibleSection3 section) => Add((ICollapsibleSection)section);
+
+    /// <summary>Takes the section out of the holder.</summary>
+    public void Remove(ICollapsibleSection section)
+    {
+      if (section == null || !m_sections.Remove(section))
+        return;
+      var caption = (section as EtoCollapsibleSection)?.Caption?.Local;
+      if (caption != null)
+        m_check_boxes.Remove(caption);
+      var control = section as Control;
+      foreach (var row in m_layout.Items.Where(i => i.Control == control || (i.Control as StackLayout)?.Items.Any(j => j.Control == control) == true).ToList())
+        m_layout.Items.Remove(row);
+    }
+
+    /// <summary>Puts the section (a control) in the column, under a tick box with its caption when UseCheckBoxes is set.</summary>
+    protected virtual void AddSectionToContainer(ICollapsibleSection section)
+    {
+      var control = section as Control;
+      if (control == null)
+        return;
+      if (UseCheckBoxes && section is EtoCollapsibleSection etoSection && etoSection.Caption?.Local != null)
+      {
+        var box = new CheckBox { Text = etoSection.Caption.Local };
+        box.CheckedChanged += (sender, e) =>
+        {
+          if (m_check_boxes_registered)
+            OnCheckBoxChecked?.Invoke(box, e);
+        };
+        m_check_boxes[etoSection.Caption.Local] = box;
+        m_layout.Items.Add(new StackLayout { Items = { box, control }, HorizontalContentAlignment = HorizontalAlignment.Stretch });
+      }
+      else
+        m_layout.Items.Add(control);
+    }
+  }
+}

@@ -1,0 +1,137 @@
+// Stand-in for the host SDK's InternalRdkViewModel: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.UI.Controls
+{
+  public class InternalRdkViewModel : IRdkViewModel, ICppImpl<IRdkViewModel>, IDisposable
+  {
+    /// <summary>The view model's tie to its native twin (made by the host's native side, so none here).</summary>
+    internal protected CppImplBase<InternalRdkViewModel, IRdkViewModel> m_cpp_impl;
+
+    public InternalRdkViewModel()
+    {
+      m_cpp_impl = new CppImplBase<InternalRdkViewModel, IRdkViewModel>(this);
+    }
+
+    IntPtr ICppImpl<IRdkViewModel>.CreateCppImpl(int serial) => IntPtr.Zero;
+
+    void ICppImpl<IRdkViewModel>.DeleteCppImpl(IntPtr cpp) { }
+
+    IRdkViewModel ICppImpl<IRdkViewModel>.ToInterface() => this;
+
+    public enum EventPriority
+    {
+      Active,
+      Cleanup,
+      ContinuousUpdate,
+      DataChanged,
+      DoNotPropagate,
+      DragDrop,
+      EventPriority_Update,
+      HIGH,
+      Immediate,
+      LO,
+      LocalToContentChange,
+      Low,
+      Model,
+      NoEvents,
+      Normal,
+      Other,
+      PRIORITY_IMMEDIATE,
+      PRIORITY_NONE,
+      Plugin,
+      PropertyEvent,
+      RdkNoThrottle,
+      RefreshNow,
+      SuspendEvent,
+      UI,
+      UPDATE_ONLY,
+      UserModifying,
+      ViewModelChanged,
+      Viewport,
+      left,
+      low,
+      notify,
+    }
+    /// <summary>An undo record the view model's controller opens for a change, closed when disposed.</summary>
+    public class NewUndoRecord : IDisposable
+    {
+      public NewUndoRecord(string description, IRdkViewModel viewModel) { }
+
+      public NewUndoRecord(string description, InternalRdkViewModel viewModel) { }
+
+      public void Dispose() { }
+
+      public NewUndoRecord(string arg0, object viewModel) { }
+    }
+
+    EventPriority m_event_priority = EventPriority.Normal;
+
+    public IntPtr CppPointer => m_cpp_impl.CppPointer;
+
+    /// <summary>The view model with that native pointer: none here, as the host's native side makes none.</summary>
+    public static InternalRdkViewModel Find(IntPtr cpp) => null;
+
+    /// <summary>The data of a provider (sun, rendering settings, selection, ...) that the controller holds: the host's
+    /// native controller is not here, so there is none.</summary>
+    public object GetData(Guid providerId, bool writeable = false, bool sync_undo = false) => null;
+
+    public void Commit(Guid providerId) { }
+
+    public void Discard(Guid providerId) { }
+
+    public IDisposable NewUndoHelper(string description) => new NewUndoRecord(description, this);
+
+    /// <summary>Sets the priority of the events the view model raises; returns the previous one.</summary>
+    public EventPriority SetEventPriority(EventPriority priority)
+    {
+      var previous = m_event_priority;
+      m_event_priority = priority;
+      return previous;
+    }
+
+    public Rhino.Render.DataSources.AssignBys GetAssignBy() => default;
+
+    public event EventHandler<DataSource.EventInfoArgs> DataChanged;
+
+    public virtual void RequiredDataSources(ref Rhino.Runtime.InteropWrappers.SimpleArrayGuid array) { }
+
+    public virtual void OnDataChanged(object sender, DataSource.EventInfoArgs args) { }
+
+    /// <summary>The native controller tells the view model a data source's data changed.</summary>
+    internal void RaiseDataChanged(DataSource.EventInfoArgs args)
+    {
+      OnDataChanged(this, args);
+      DataChanged?.Invoke(this, args);
+    }
+
+    public virtual void Dispose() { }
+
+    public string LocalizeString(string arg0) => default;
+
+    public string LocalizeString(string arg0, int arg1) => default;
+
+    public void HandlePresetChangesData() { }
+
+    public void HandlePresetChanges() { }
+
+    public void SetExteriorType(Rhino.UI.ExteriorType urban) { }
+
+    public void SetStudioType(Rhino.Render.Studio.StudioType industrialDesignNeutral) { }
+
+    public void SavePreset(Guid arg0) { }
+
+    public Rhino.UI.ExteriorType ExteriorType { get; set; }
+
+    public Rhino.Render.Studio.StudioType StudioType { get; set; }
+
+    public void LoadPreset(out Guid uuid) { uuid = default; }
+
+    public int ThumbHeigth { get; set; }
+
+    public void SetPlanarBackgroundEnvironment(string currentFileName) { }
+
+    public void SetPlanarBackgroundEnvironment(object fileName) { }
+  }
+}

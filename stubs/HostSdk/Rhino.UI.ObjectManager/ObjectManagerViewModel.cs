@@ -1,0 +1,112 @@
+// Stand-in for the host SDK's object manager view model: the tree of one document's object manager panel (the
+// object manager's head nodes and, asked for through ProvideChildren, their children), its selection, search,
+// sort column and quick access columns; its state is written to and read from the document's panel data as XML.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Xml;
+using Eto.Forms;
+using Rhino.ObjectManager;
+
+namespace Rhino.UI.ObjectManager
+{
+  public class ObjectManagerViewModel : INotifyPropertyChanged, IDisposable
+  {
+    public ObjectManagerViewModel(uint documentSerialNumber)
+    {
+      DocumentId = documentSerialNumber;
+    }
+
+    public uint DocumentId { get; set; }
+
+    public RhinoDoc Document => RhinoDoc.FromRuntimeSerialNumber(DocumentId);
+
+    /// <summary>Whether the view model follows the document (while its panel shows).</summary>
+    public bool Enable { get; set; }
+
+    public string SearchPattern { get; set; } = "";
+
+    public string SearchPlaceholder { get; set; } = "Search";
+
+    public int SortColumnIndex { get; set; }
+
+    /// <summary>The rows of the tree.</summary>
+    public TreeGridItemCollection TreeGridItems { get; private set; } = new TreeGridItemCollection();
+
+    public ObjectManagerNode[] SelectedNodes { get; private set; } = new ObjectManagerNode[0];
+
+    /// <summary>The columns of node parameters shown beside the names: none here.</summary>
+    public QuickAccessPropertyInfo[] QuickAccessPropertyInfo { get; } = new QuickAccessPropertyInfo[0];
+
+    public event PropertyChangedEventHandler PropertyChanged;
+
+    /// <summary>Asked for the children of a node (null: the head nodes).</summary>
+    public event Func<ObjectManagerNode, ObjectManagerNode[]> ProvideChildren;
+
+    public event Action<uint> BeginViewModelChanged;
+
+    public event Action<uint> EndViewModelChanged;
+
+    /// <summary>Rebuilds the tree from the nodes the panel provides.</summary>
+    public void QueryData(bool keepSelection)
+    {
+      BeginViewModelChanged?.Invoke(DocumentId);
+      var items = new TreeGridItemCollection();
+      foreach (var node in ProvideChildren?.Invoke(null) ?? new ObjectManagerNode[0])
+        items.Add(Item(node));
+      TreeGridItems = items;
+      if (!keepSelection)
+        SelectedNodes = new ObjectManagerNode[0];
+      EndViewModelChanged?.Invoke(DocumentId);
+      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TreeGridItems)));
+    }
+
+    ObjectManagerTreeGridItem Item(ObjectManagerNode node)
+    {
+      var item = new ObjectManagerTreeGridItem { Node = node, Name = node.LocalizedName };
+      foreach (var child in ProvideChildren?.Invoke(node) ?? new ObjectManagerNode[0])
+        item.Children.Add(Item(child));
+      return item;
+    }
+
+    public void SetSelection(ObjectManagerTreeGridItem[] items)
+    {
+      SelectedNodes = items.Select(i => i.Node).Where(n => n != null).ToArray();
+      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SelectedNodes)));
+    }
+
+    public void UpdateExapndedNodesCache() { }
+
+    /// <summary>The panel's state as an element of the document's panel data.</summary>
+    public XmlNode Write(XmlDocument xmlDoc)
+    {
+      var element = xmlDoc.CreateElement("view-model");
+      element.SetAttribute("search-pattern", SearchPattern ?? "");
+      element.SetAttribute("sort-column", SortColumnIndex.ToString(System.Globalization.CultureInfo.InvariantCulture));
+      return element;
+    }
+
+    /// <summary>Reads the state Write wrote under the panel's node; false when there is none.</summary>
+    public bool Read(XmlDocument xmlDoc, XmlNode panelNode)
+    {
+      if (!(panelNode?.SelectSingleNode("view-model") is XmlElement element))
+        return false;
+      SearchPattern = element.GetAttribute("search-pattern");
+      SortColumnIndex = int.TryParse(element.GetAttribute("sort-column"), out var column) ? column : 0;
+      return true;
+    }
+
+    public void Dispose() { }
+  }
+
+  /// <summary>A quick access column: the node parameter's name, kind and id.</summary>
+  public class QuickAccessPropertyInfo
+  {
+    public string Name { get; set; }
+
+    public Render.Variant.Types Type { get; set; }
+
+    public Guid Id { get; set; }
+  }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host SDK's CornerType: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.UI
+{
+  public enum CornerType
+  {
+    BottomRight,
+    TopRight,
+  }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the host SDK's ExteriorType: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.UI
+{
+  public enum ExteriorType
+  {
+    Sunset,
+    Rural,
+    Urban,
+  }
+}

@@ -1,0 +1,780 @@
+// Stand-in for the host SDK's UnsafeNativeMethods: the members the rendering-kit UI part calls.
+using System;
+using System.Collections.Generic;
+
+internal static partial class UnsafeNativeMethods
+{
+  public class NamedItemTypes
+  {
+  }
+
+  public static Guid RdkContentGroupId(object arg0) => default;
+
+  public static bool RdkIsContentInstanced(object arg0) => default;
+
+  public static void RdkNewContentCtrl_DeleteDataSources(object cppPointer) { }
+
+  public static void RdkNCCDatasource(int arg0, int arg1, IntPtr controller, object cppPointer) { }
+
+  public static IntPtr RdkEnvironmentNCCSelectionOverrideDatasource(object cppPointer, object cppPointer1) => default;
+
+  public static IntPtr RdkEnvironmentNCCDatasource(int arg0, int arg1, object cppPointer, object cppPointer3, object cppPointer4) => default;
+
+  public static void RdkNewContentCtrl_AddDataSources(uint runtimeSerialNumber, object cppPointer, uint arg2) { }
+
+  public static void RdkGetText_Colors(IntPtr dataFromClipboard, IntPtr ptrString) { }
+
+  public static void Rdk_Thumbnaillist_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Func<int, Guid> idProc, Rhino.RDK.Delegates.SET_MODE_PROC set_mode, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.VOID_SET_SELECTION_PROC on_set_selection, Rhino.RDK.Delegates.GET_BOOL_PROC get_mode_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.SET_BOOL_PROC set_units_proc, Rhino.RDK.Delegates.GET_BOOL_PROC get_units_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_thumbnail_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
+
+  public static void Rdk_Thumbnaillist_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13, object arg14, object arg15, object arg16, object arg17, object arg18) { }
+
+  public static void CRdkCmnThumbnailList_SetController(IntPtr cppPointer, object cppPointer1) { }
+
+  public static IntPtr CRdkCmnThumbnailList_Controller(IntPtr cppPointer) => default;
+
+  public static IntPtr CPIDD_GetDataFromClipboard(IntPtr constPointer, ref long bytes) => default;
+
+  public static void CPIDD_GetRenderContentDataId(IntPtr nonConstPointer) { }
+
+  public static void CPIDD_GetColorDataId(IntPtr nonConstPointer) { }
+
+  public static void CPIDD_SetItemsToClipboard(IntPtr cppPointer) { }
+
+  public static void RdkGetColorDragItems(ref Rhino.Display.Color4f value, bool arg1, IntPtr cppPointer) { }
+
+  public static void CRdkCmnThumbnailList_Delete(IntPtr cpp) { }
+
+  public static IntPtr CRdkCmnThumbnailList_New(int serial) => default;
+
+  public static IntPtr CRdkCmnThumbnailList_Get(object cppPointer, Guid u) => default;
+
+  public static void Rdk_LocalizedChannelName(object channel_id, IntPtr nonConstPointer) { }
+
+  public static void Rdk_KnownChannels(object arg0) { }
+
+  public static int IRhinoUiController_SetEventPriority(object cppPointer, int arg1) => default;
+
+  public static void AddCustomCurveDataSource(object cppPointer) { }
+
+  public static IntPtr RdkSubNodeChildSlotDatasource(object cppPointer, object cppPointer1, IntPtr ptr) => default;
+
+  public static void IRhRdkPostEffectRhinoOptionsBackEnd_OnApply(IntPtr back_end) { }
+
+  public static void IRhRdkPostEffectRhinoOptionsBackEnd_Delete(IntPtr back_end) { }
+
+  public static IntPtr RdkInitializePostEffectRhinoOptionsBackEnd(uint id_doc, object cppPointer) => default;
+
+  public static void Rdk_Menu_SetCallbacks(Rhino.RDK.Delegates.ADD_SUBMENU_PROC addsubmenu_proc, Rhino.RDK.Delegates.ADD_ITEM_PROC additem_proc, Rhino.RDK.Delegates.ADD_SEPARATOR_PROC addseparator_proc) { }
+
+  public static void Rdk_Menu_SetCallbacks(object arg0, object arg1, object arg2) { }
+
+  public static void CRdkCmnMenu_Delete(object cpp) { }
+
+  public static IntPtr CRdkCmnMenu_New(int serialNumber) => default;
+
+  public static void MappingMeshEditor_ResetToSelectedObjects(uint doc_serial) { }
+
+  public static void MappingMeshEditor_SaveAsBitmap(uint doc_serial, IntPtr pStr, int resolution) { }
+
+  public static void MappingMeshEditor_CaptureToClipboard(uint doc_serial) { }
+
+  public static void MappingMeshEditor_ResetZoom(uint doc_serial) { }
+
+  public static Guid MappingMeshEditor_UVEditorViewportUuid(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetSecondaryTextureMeshColor(uint doc_serial, ref Rhino.Display.Color4f color4) { }
+
+  public static void RdkColorDatasourceFromSection(object cppPointer, object cppPointer1, object cppPointer2) { }
+
+  public static IntPtr RdkSubNodeDragDropDatasource(object cppPointer, IntPtr pcsname_source) => default;
+
+  public static IntPtr RdkColorChildSlotDatasource(object cppPointer, IntPtr pcsname_source) => default;
+
+  public static IntPtr RdkColorDragDropDatasource(object cppPointer) => default;
+
+  public static void RdkColorDatasourceFromController(IntPtr pController, object cppPointer, object cppPointer2) { }
+
+  public static bool MappingMeshEditor_SecondaryTextureMeshColor(uint doc_serial, ref Rhino.Display.Color4f color4) => default;
+
+  public static void MappingMeshEditor_SetPrimaryTextureMeshColor(uint doc_serial, ref Rhino.Display.Color4f color4) { }
+
+  public static bool MappingMeshEditor_PrimaryTextureMeshColor(uint doc_serial, ref Rhino.Display.Color4f color4) => default;
+
+  public static void Rdk_NewContentCtrl_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc, Rhino.RDK.Delegates.SET_SELECTION_PROC set_selection_proc) { }
+
+  public static void Rdk_NewContentCtrl_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13) { }
+
+  public static IntPtr CRdkCmnNewContentCtrl_Controller(IntPtr cppPointer) => default;
+
+  public static void CRdkCmnNewContentCtrl_Delete(IntPtr cpp) { }
+
+  public static IntPtr CRdkCmnNewContentCtrl_New(int serial) => default;
+
+  public static void MappingMeshEditor_SetAutomaticUnwrapping(uint doc_serial, bool bOn) { }
+
+  public static bool MappingMeshEditor_AutomaticUnwrapping(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetSelectedUnwrapMethod(uint doc_serial, Guid method_key) { }
+
+  public static Guid MappingMeshEditor_SelectedUnwrapMethod(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_GetUnwrapMethodName(uint doc_serial, Guid method_key, IntPtr pstr) { }
+
+  public static void MappingMeshEditor_GetUnwrapMethods(uint doc_serial, IntPtr constNonconstpointer) { }
+
+  public static bool MappingMeshEditor_ConstraintsRemovalAvailable(uint doc_serial, IntPtr pStr) => default;
+
+  public static bool MappingMeshEditor_CurveConstraintsAvailable(uint doc_serial, IntPtr pStr) => default;
+
+  public static bool MappingMeshEditor_EdgeConstraintsAvailable(uint doc_serial, IntPtr pStr) => default;
+
+  public static bool MappingMeshEditor_VertexConstraintsAvailable(uint doc_serial, IntPtr pStr) => default;
+
+  public static void MappingMeshEditor_SetSelectedMappingChannel(uint doc_serial, int channel) { }
+
+  public static int MappingMeshEditor_SelectedMappingChannel(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_MappingChannels(uint doc_serial, IntPtr constOrNonconstPointer) { }
+
+  public static bool MappingMeshEditor_GrayOutUnusedTextureMeshes(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetAddUnusedTextureMeshes(uint doc_serial, bool bEnable) { }
+
+  public static bool MappingMeshEditor_AddUnusedTextureMeshes(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetRepeatTexture(uint doc_serial, bool bEnable) { }
+
+  public static bool MappingMeshEditor_RepeatTexture(uint doc_serial) => default;
+
+  public static void Rdk_UiWithController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
+
+  public static void Rdk_UiWithController_SetCallbacks(object arg0, object arg1, object arg2, object arg3) { }
+
+  public static void CRdkCmnUiWithController_Delete(IntPtr cpp) { }
+
+  public static IntPtr CRdkCmnUiWithController_New(int serialNumber) => default;
+
+  public static void IRhinoUiHolder_SetMargin(IntPtr p_cpp, int arg1, int value) { }
+
+  public static int IRhinoUiHolder_GetMargin(IntPtr p_cpp, int arg1) => default;
+
+  public static void IRhinoUiHolder_SetBackgroundColor(IntPtr p_cpp, int arg1) { }
+
+  public static void MappingMeshEditor_SetShowWireframe(uint doc_serial, bool bEnable) { }
+
+  public static bool MappingMeshEditor_ShowWireframe(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetHighlightSelected(uint doc_serial, bool bEnable) { }
+
+  public static bool MappingMeshEditor_HighlightSelected(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetSelectedMaterialTextureUuid(uint doc_serial, Guid uuidTexture) { }
+
+  public static Guid MappingMeshEditor_GetSelectedMaterialTextureUuid(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_GetMaterialTextureName(uint doc_serial, ref Guid textureUuid, IntPtr pStr) { }
+
+  public static void MappingMeshEditor_GetMaterialTextureUuids(uint doc_serial, IntPtr constNonconstpointer) { }
+
+  public static void MappingMeshEditor_SetUseCustomTexture(uint doc_serial, bool bUseCustomTexture) { }
+
+  public static IntPtr IRhinoUiWindow_GetWindow(object cppPointer) => default;
+
+  public static IntPtr IRhinoUiWindow_GetWindow(IntPtr cppPointer) => default;
+
+  public static void IRhinoUiWindow_SetParent(object cppPointer, IntPtr value) { }
+
+  public static void IRhinoUiWindow_SetParent(IntPtr cppPointer, IntPtr value) { }
+
+  public static void IRhinoUiWindow_Caption(object cppPointer, IntPtr pName, bool arg2) { }
+
+  public static void IRhinoUiWindow_Caption(IntPtr cppPointer, object v_pointer, bool arg2) { }
+
+  public static void IRhinoUiWindow_Caption(IntPtr cppPointer, IntPtr ptr, bool arg2) { }
+
+  public static void IRhinoUiWindow_Enable(object cppPointer, bool value) { }
+
+  public static void IRhinoUiWindow_Enable(IntPtr cppPointer, bool value) { }
+
+  public static bool MappingMeshEditor_UseCustomTexture(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetTextureRectangleTransparency(uint doc_serial, int transparency) { }
+
+  public static int MappingMeshEditor_TextureRectangleTransparency(uint doc_serial) => default;
+
+  public static void MappingMeshEditor_SetCustomTextureUuid(uint doc_serial, Guid uuidCustomTexture) { }
+
+  public static Guid MappingMeshEditor_CustomTextureUuid(uint doc_serial) => default;
+
+  public static void CRdkCmnUiWithController_SetController(IntPtr cppPointer, object cppPointer1) { }
+
+  public static bool IRhinoUiWindow_IsEnabled(object cppPointer) => default;
+
+  public static bool IRhinoUiWindow_IsEnabled(IntPtr cppPointer) => default;
+
+  public static void IRhinoUiWindow_Show(object cppPointer, bool value) { }
+
+  public static void IRhinoUiWindow_Show(IntPtr cppPointer, bool value) { }
+
+  public static bool IRhinoUiWindow_IsShown(object cppPointer) => default;
+
+  public static bool IRhinoUiWindow_IsShown(IntPtr cppPointer) => default;
+
+  public static bool IRhinoUiWindow_IsCreated(object cppPointer) => default;
+
+  public static bool IRhinoUiWindow_IsCreated(IntPtr cppPointer) => default;
+
+  public static void IRhinoUiWindow_Move(object cppPointer, int left, int top, int right, int bottom, bool bRepaint, bool bRepaintNC) { }
+
+  public static void IRhinoUiWindow_Move(IntPtr cppPointer, int left, int top, int right, int bottom, bool bRepaint, bool bRepaintNC) { }
+
+  public static bool AutomaticUi_IsSectionHidden(IntPtr cpp, int id) => default;
+
+  public static IntPtr RdkInitializeDateTimeLocationBackEnd(uint ignore_flag, object o, object owning_runtime_context_pointer) => IntPtr.Zero;
+
+  public static void Rdk_Globals_GetDropDownStrings(string id, object arg1, object arg2) { }
+
+  public static void RdkViewportUpdate_ResetTimer(int arg0) { }
+
+  public static object Rdk_Libraries_RunScript(uint runtimeSerialNumber) => default;
+
+  public static void Rdk_Globals_HandleChangeType(object cppPointer, Guid type_uuid, uint flags) { }
+
+  public static IntPtr RdkInitializeDecalsBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer) => IntPtr.Zero;
+
+  public static void RhinoObjectManager_StopObjectSelectionCounter() { }
+
+  public static void RhinoObjectManager_StartObjectSelectionCounter() { }
+
+  public static IntPtr RdkInitializeContentNewExistingBrowserBackEnd_Eto(IntPtr rdk_doc, object cppPointer, object cppPointer2) => default;
+
+  public static IntPtr RhRdkInitializeLibrariesBackEnd(uint doc_serial, object cppPointer) => default;
+
+  public static IntPtr ChildSlotInfoArray_At(IntPtr cpp, int index) => default;
+
+  public static int ChildSlotInfoArray_Count(IntPtr cpp) => default;
+
+  public static void ChildSlotInfo_SetChildSlotName(IntPtr cpp, IntPtr pConstDesc) { }
+
+  public static void ChildSlotInfo_ChildSlotName(IntPtr cpp, IntPtr pConstDesc) { }
+
+  public static void ChildSlotInfo_SetDisplayName(IntPtr cpp, IntPtr pConstDesc) { }
+
+  public static void ChildSlotInfo_DisplayName(IntPtr cpp, IntPtr pConstDesc) { }
+
+  public static void RHC_PurgeBlockDefinitionHelper(object runtimeSerialNumber, object arg1, ref int num) { }
+
+  public static void Rdk_GetBulkReplaceResultString(int numtotal, int numreplaced, object arg2) { }
+
+  public static void Rdk_BulkReplaceTextureFiles(uint doc_sn, object arg1, string directory, ref bool bExtHasChanged, ref int numtotal, ref int numreplaced) { }
+
+  public static bool Rdk_SearchOnline(uint doc_sn, string filename) => default;
+
+  public static void RdkPostEffectViewSettingsBackEnd_SetView(IntPtr back_end, uint id_view) { }
+
+  public static IntPtr RdkInitializePostEffectViewSettingsBackEnd(object cppPointer) => default;
+
+  public static void Rdk_ReplaceTexture(uint doc_sn, string arg1, object fileName) { }
+
+  public static void Rdk_ReplaceTexture(uint doc_sn, string file_name, string to_path) { }
+
+  public static void RdkEndSuppressDocumentModificationFlag() { }
+
+  public static void RdkBeginSuppressDocumentModificationFlag() { }
+
+  public static void RdkBeginSuppressDocumentModificationFlag(bool arg0) { }
+
+  public static bool CRhinoFileUtilities_GetMyDocumentsFolder(object arg0) => default;
+
+  public static bool Rdk_RenderWindow_IsChannelShown(object cppPtr, object id) => default;
+
+  public static object Rdk_RenderWindow_StandardChannelId(int arg0) => default;
+
+  public static void Rdk_RenderWindow_UnlockDib(object constPtr) { }
+
+  public static void CRhinoDib_CopyToBitEtoBitmap(object dib, IntPtr data, int scanWidth, int arg3, bool arg4) { }
+
+  public static IntPtr CRhinoDib_Bitmap(object dib) => default;
+
+  public static int CRhinoDib_ColorDepth(object dib) => default;
+
+  public static void CRhinoDib_Size(object dib, ref int width, ref int height) { }
+
+  public static IntPtr Rdk_RenderWindow_LockDib(object constPtr) => default;
+
+  public static void RdkRemoveTextureFileReferences(uint doc_id, object pArr_Guids) { }
+
+  public static void Rdk_Globals_RhRdkLibrariesTexturesFolder(object ptr_folder) { }
+
+  public static void Rdk_Globals_RhRdkLibrariesTexturesFolder(IntPtr strPathInstance) { }
+
+  public static void Rdk_Doc_ReplaceTexture(uint doc_id, string arg1, object fileName) { }
+
+  public static void Rdk_Doc_ReplaceTexture(uint doc_id, string currentson, string fullPath) { }
+
+  public static IntPtr RdkInitializeNamedItemBackEnd(uint doc_serial_number, object cppPointer) => IntPtr.Zero;
+
+  public static IntPtr RdkInitializeNamedItemBackEnd(uint doc_serial_number, UnsafeNativeMethods.NamedItemTypes eType, object cppPointer) => IntPtr.Zero;
+
+  public static void Rdk_Doc_ListFileUsers(uint doc_id, string arg1, object ptr_string_array, object arg3) { }
+
+  public static Guid RhinoObjectManagerNode_GetCommandId(object rename) => default;
+
+  public enum ObjectManager_Node_CommandIds
+  {
+    Rename,
+    Delete,
+    UserText,
+  }
+
+  public static void ON_Decal_OriginOffset(object arg0, ref Rhino.Geometry.Vector3d rc) { }
+
+  public static void IRhinoUiDataSource_DeleteThis(IntPtr dragdrop_datasource) { }
+
+  public static void Rdk_BreadCrumb_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
+
+  public static void Rdk_BreadCrumb_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12) { }
+
+  public static void CRdkCmnBreadCrumb_SetController(IntPtr cppPointer, object cppPointer1) { }
+
+  public static IntPtr CRdkCmnBreadCrumb_Controller(IntPtr cppPointer) => default;
+
+  public static void CRdkCmnBreadCrumb_Delete(IntPtr cpp) { }
+
+  public static void CRdkCmnBreadCrumb_Delete(object cppPointer) { }
+
+  public static IntPtr CRdkCmnBreadCrumb_New(int serial) => default;
+
+  public static bool RdkDecalsPropertiesPageShouldDisplay(uint runtimeSerialNumber, object allObjectsMustBeSupported) => default;
+
+  public static void RdkAddDataSourceToController(object cppPointer, IntPtr dragdrop_datasource) { }
+
+  public static IntPtr RhRdkRenderingPostEffectDragDropDataSource_Create(uint arg0, object cppPointer) => default;
+
+  public static void MappingMeshEditor_OnCloseViewport(uint doc_serial_number) { }
+
+  public static IntPtr RdkInitializeUVEditorBackEnd(uint doc_serial_number, object cppPointer) => IntPtr.Zero;
+
+  public static int Rdk_RenderContent_UseCountPageSpace(object cppPointer) => default;
+
+  public static IntPtr RdkInitializeObjectMaterialBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer) => IntPtr.Zero;
+
+  public static bool RdkContentIsPrivate(object cppPointer) => default;
+
+  public static void Rdk_RenderFrame_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete, Rhino.RDK.Delegates.BOOL_INT_INTPTR_INT_INT_PROC create, Rhino.RDK.Delegates.BOOL_INT_PROC destroy, Rhino.RDK.Delegates.VOID_INT_BOOL_PROC setVisibility, Rhino.RDK.Delegates.BOOL_INT_PROC startRendering, Rhino.RDK.Delegates.BOOL_INT_PROC isRendering, Rhino.RDK.Delegates.VOID_PROC stopRendering, Rhino.RDK.Delegates.VOID_GET_INT_INT_INT_PROC size, Rhino.RDK.Delegates.VOID_SET_INT_INT_INT_PROC setImageSize, Rhino.RDK.Delegates.VOID_INT_BOOL_PROC refresh, Rhino.RDK.Delegates.SAVE_RENDER_IMAGE_AS_PROC saveAs, Rhino.RDK.Delegates.BOOL_INT_PROC copyToClipboard, Rhino.RDK.Delegates.PICK_POINT_ON_IMAGE_PROC pickPoint, Rhino.RDK.Delegates.PICK_RECTANGLE_ON_IMAGE_PROC pickRectangle) { }
+
+  public static void Rdk_RenderFrame_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13) { }
+
+  public static bool RhinoObjectManager_INode_BlockDefinitionId(object cppPointer, ref Guid idRhinoDefinition) => default;
+
+  public static bool RdkCheckDownloadFailedForContent(object cppPointer) => default;
+
+  public static IntPtr RdkLoadContentFromFile(IntPtr ptr, bool bOverwrite) => default;
+
+  public static void Rdk_SdkRender_StartRendering(IntPtr renderer) { }
+
+  public static Guid CRhRdkSdkRender_RenderSessionId(IntPtr renderer) => default;
+
+  public static void RdkRenderSession_SetState(IntPtr pSession, object kRdkRenderStatePre) { }
+
+  public static void Rdk_RenderFrame_Delete(IntPtr pCpp) { }
+
+  public static IntPtr IRhRdkCurrentEnvironment_Get360BackdropEnv(IntPtr const_cei_ptr) => default;
+
+  public static void RdkRenderWindowSidePaneUI_DestroyExtraSidePane(IntPtr sidePane, IntPtr handle) { }
+
+  public static IntPtr IRhRdkCurrentEnvironment_GetSkylightingEnv(IntPtr const_cei_ptr) => default;
+
+  public static IntPtr Rdk_RenderFrame_New(uint serial_number) => default;
+
+  public static IntPtr ContentDragItem_New(object cppPointer, Guid uuidDragSource) => default;
+
+  public static void IRhinoUiSection_SetControllerSharedPtr(object cppPointer, object cppPointer1) { }
+
+  public static IntPtr Rdk_Globals_CreateContentByUser(Guid rc_type_id, Guid content_id, string sKind, int flags, uint runtimeSerialNumber) => default;
+
+  public static IntPtr Rdk_Globals_CreateContentByUser(uint runtimeSerialNumber, Guid selected_type, Guid copyFrom, string filter, int level) => default;
+
+  public static bool Rdk_Viewport_PickRectangleOnImage(ref int l, ref int t, ref int r, ref int b, ref int w, ref int h) => default;
+
+  public static bool Rdk_RenderFrame_PickRectangleOnImage(uint rhinoDocumentId, ref int l, ref int t, ref int r, ref int b) => default;
+
+  public static void RdkLayerMaterialDlg_CreateNewEditableCopy() { }
+
+  public static Guid RhRdkUiMaterialInstanceId(object cppPointer, object arg1, int arg2) => default;
+
+  public static void Rdk_ContentUIAgent_SetCallbacks(Rhino.RDK.Delegates.SET_INTPTR_PROC adduisections_proc, Rhino.RDK.Delegates.GET_GUID_PROC contenttypeid_proc) { }
+
+  public static void Rdk_ContentUIAgent_SetCallbacks(object arg0, object arg1) { }
+
+  public static object RdkInitializeContentTypeBrowserRdkDocumentBackEnd_Eto(IntPtr pRdkDoc, object cppPointer, object cppPointer2) => default;
+
+  public static void RhRdkRenderingPostEffect_DeletePostEffectUI(object cppPointer) { }
+
+  public static object RhRdkRenderingPostEffect_CreatePostEffectUI(object cppPointer, object cppPointer1) => default;
+
+  public static void RdkRenderWindowSidePaneUI_DestroyMainSidePaneTab(object cppPointer, Guid tab_id) { }
+
+  public static bool CPIDD_DragItems_Add(IntPtr cpp, IntPtr cppPointer) => default;
+
+  public static void DragDrop_DragExited(IntPtr cpp) { }
+
+  public static void DragDrop_DragEntered(IntPtr cpp) { }
+
+  public static void DragDrop_NotifyDropCompleted(IntPtr cpp, int arg1) { }
+
+  public static bool DragDrop_GetDragDataArray(IntPtr cpp, IntPtr cppPointer) => default;
+
+  public static bool DragDrop_SetDragDataArray(IntPtr cpp, IntPtr cppPointer, IntPtr pBefore, uint arg3) => default;
+
+  public static IntPtr DragDropDataCollection_At(IntPtr cpp, int index) => default;
+
+  public static void CRdkCmnContentUIAgent_Delete(IntPtr cpp) { }
+
+  public static IntPtr CRdkCmnContentUIAgent_New(int serialNumber) => default;
+
+  public static IntPtr CPIDD_DragItems_New() => default;
+
+  public static void RdkRenderWindowSidePaneUI_OnTabActivateChange(object cppPointer, Guid tab_id, bool arg2) { }
+
+  public static void RdkRenderWindowSidePaneUI_RefreshMainSidePaneTab(object cppPointer, Guid tab_id) { }
+
+  public static int DragDropDataCollection_Count(IntPtr cpp) => default;
+
+  public static void DragDropDataCollection_Add(IntPtr cpp, IntPtr cppPointer) { }
+
+  public static void DragDropDataCollection_Delete(IntPtr cpp) { }
+
+  public static IntPtr DragDropDataCollection_New() => default;
+
+  public static void DragDropData_Buffer(IntPtr cpp, byte[] buffer) { }
+
+  public static IntPtr RdkInitializeLayerMaterialEditorBackEnd(object cppPointer, IntPtr pLayerInfo) => IntPtr.Zero;
+
+  public static void RhRdkLibrariesFolder(IntPtr str) { }
+
+  public static bool Rdk_Viewport_PickPointOnImage(RdkRendering_PickTypes type, ref int x, ref int y) => false;
+
+  public static bool Rdk_RenderFrame_PickPointOnImage(uint rhinoDocumentId, RdkRendering_PickTypes type, ref int x, ref int y) => false;
+
+  public enum RdkRendering_PickTypes
+  {
+    POINT_COLOR,
+    POINT_DEPTH,
+    Use_distance_only,
+  }
+
+  public static uint RdkRenderSession_RhinoDocSerialNumber(object arg0) => default;
+
+  public static Guid RdkRenderSession_Id(object arg0) => default;
+
+  public static void CRhinoDib_WriteToFile(object pDib, string arg1) { }
+
+  public static void CRhinoDib_SetFromHBitmap(object pDib, object hBITMAP, bool arg2) { }
+
+  public static int DragDropData_BufferSize(IntPtr cpp) => default;
+
+  public static void DragDropData_DataId(IntPtr cpp, IntPtr ptrStr) { }
+
+  public static IntPtr DragDropData_New_Copy(IntPtr cppPointer) => default;
+
+  public static IntPtr DragDropData_New(IntPtr strPtr, byte[] buffer, int size) => default;
+
+  public static void RdkShowLayerMaterialDialog(object runtimeSerialNumber, object arg1) { }
+
+  public static IntPtr RdkInitializeGroundPlaneBackEnd(uint rhino_doc_serial, IntPtr renderSettingsPointer, object cppPointer) => IntPtr.Zero;
+
+  /// <summary>Runs the rendering settings on the command line over the sections; the host asks nothing here (Result.Nothing).</summary>
+  public static int RdkScriptRenderingSettings(uint runtimeSerialNumber, IntPtr sections) => (int)Rhino.Commands.Result.Nothing;
+
+  public static IntPtr RdkInitializeContentInstanceBrowserBackEnd_Eto(uint runtimeSerialNumber, object cppPointer, object cppPointer2) => default;
+
+  public enum RdkRenderSession_Status
+  {
+    kRdkRenderStateDone,
+    kRdkRenderStatePre,
+    ContentDone,
+    Idle,
+    Valid,
+  }
+
+  public static void RdkRenderSession_GetState(object pSession) { }
+
+  public static UnsafeNativeMethods.RdkRenderSession_Status RdkRenderSession_GetState(IntPtr arg0) => default;
+
+  public static void ON_3dmSettings_GetSpecificViewports(uint doc_serial, object arg1) { }
+
+  public static void ON_3dmSettings_GetSnapShots(uint doc_serial, object arg1) { }
+
+  public static void ON_3dmSettings_GetNamedViews(uint doc_serial, object arg1) { }
+
+  public static uint Rdk_DoubleCRC(uint crc, object d) => default;
+
+  public static void IRhRdkBackEnd_Delete(IntPtr back_end) { }
+
+  public static object RdkScriptObjectMaterialProperties(object rhino_objects_ptr) => default;
+
+  public static bool RdkIsRenderObject(object ptr) => default;
+
+  public static void AnimationTools_PathAnimation_SetDirectionListSelection(IntPtr cpp, int value) { }
+
+  public static int AnimationTools_PathAnimation_DirectionListSelection(IntPtr cpp) => default;
+
+  public static bool RdkAnySelectedObjectsForMaterialPropertiesPage(uint runtimeSerialNumber) => default;
+
+  public static void AnimationTools_PathAnimation_SetDirectionList(IntPtr cpp, IntPtr pList) { }
+
+  public static void AnimationTools_PathAnimation_DirectionList(IntPtr cpp, IntPtr pItems) { }
+
+  public static IntPtr RdkInitializeRenderingBackEnd(uint doc_serial, IntPtr back_end, object cppPointer) => IntPtr.Zero;
+
+  public static void AnimationTools_PathAnimation_SetViewportListSelection(IntPtr cpp, int value) { }
+
+  public static int AnimationTools_PathAnimation_ViewportListSelection(IntPtr cpp) => default;
+
+  public static void AnimationTools_PathAnimation_SetViewportList(IntPtr cpp, IntPtr pList) { }
+
+  public static IntPtr RdkInitializeContentTypeBrowserSerialBackEnd_Eto(uint runtimeSerialNumber, object cppPointer, object cppPointer2) => default;
+
+  public static void AnimationTools_PathAnimation_ViewportList(IntPtr cpp, IntPtr pItems) { }
+
+  public static void AnimationTools_PathAnimation_SetCaptureListSelection(IntPtr cpp, int value) { }
+
+  public static int AnimationTools_PathAnimation_CaptureListSelection(IntPtr cpp) => default;
+
+  public static void AnimationTools_PathAnimation_SetCaptureList(IntPtr cpp, IntPtr pList) { }
+
+  public static void AnimationTools_PathAnimation_CaptureList(IntPtr cpp, IntPtr pItems) { }
+
+  public static void AnimationTools_PathAnimation_SetFileListSelection(IntPtr cpp, int value) { }
+
+  public static IntPtr RdkSimpleContentArray_At(IntPtr cppPointer, int index) => default;
+
+  public static int RdkSimpleContentArray_Count(IntPtr cppPointer) => default;
+
+  public static void RdkSimpleContentArray_ContentKindDescription(IntPtr cppPointer, IntPtr nonConstPointer) { }
+
+  public static void RdkSimpleContentArray_Add(IntPtr cppPointer, object cppPointer1) { }
+
+  public static void ContentNewExistingBrowserParams_SetResults(IntPtr cppPointer, int arg1, object cppPointer2) { }
+
+  public static IntPtr ContentNewExistingBrowserParams_AllowedKinds(IntPtr cppPointer) => default;
+
+  public static void ContentNewExistingBrowserParams_ChildSlotName(IntPtr cppPointer, IntPtr ptrStr) { }
+
+  public static IntPtr ContentNewExistingBrowserParams_ParentContent(IntPtr cppPointer) => default;
+
+  public static void UISectionCopyDataSources(IntPtr pSection, object cppPointer) { }
+
+  public static IntPtr ContentNewExistingBrowserParams_ParentWindow(IntPtr cppPointer) => default;
+
+  public static int ContentNewExistingBrowserParams_AllowNone(IntPtr cppPointer) => default;
+
+  public static int ContentNewExistingBrowserParams_Harvest(IntPtr cppPointer) => default;
+
+  public static void RdkSimpleContentArray_Delete(IntPtr cppPointer) { }
+
+  public static IntPtr RdkSimpleContentArray_New() => default;
+
+  public static void RdkModalEditContentBucket_SetContentsOut(IntPtr cpp, IntPtr cppPointer) { }
+
+  public static uint ContentNewExistingBrowserParams_CcbuFlags(IntPtr cppPointer) => default;
+
+  public static IntPtr RdkModalEditContentBucket_ContentsIn(IntPtr cpp) => default;
+
+  public static Guid ContentNewExistingBrowserParams_UuidDefInstance(IntPtr cppPointer) => default;
+
+  public static Guid ContentNewExistingBrowserParams_UuidDefType(IntPtr cppPointer) => default;
+
+  public static IntPtr ContentManipulator_ChangeChildContent(IntPtr cppPointer, IntPtr constPointer, object cppPointer2, IntPtr constPointer3, object cppPointer4, uint flags, uint uAcceptable) => default;
+
+  public static IntPtr ContentNewExistingBrowserParams_RdkDocument(IntPtr cppPointer) => default;
+
+  public static void StringArray_Add(IntPtr cpp, IntPtr pString) { }
+
+  public static int AnimationTools_PathAnimation_FileListSelection(IntPtr cpp) => default;
+
+  public static void AnimationTools_PathAnimation_SetFileList(IntPtr cpp, IntPtr pList) { }
+
+  public static bool RdkPromptForSaveImageFileParams(IntPtr pStringOut, ref int index_out, ref int width_out, ref int height_out, uint flags) => default;
+
+  public static void AnimationTools_PathAnimation_FileList(IntPtr cpp, IntPtr pItems) { }
+
+  public static void CRhRdkTask_UserUpdate(IntPtr cpp, IntPtr cppPointer) { }
+
+  public static Guid CRhRdkTask_PlugInId(IntPtr cpp) => default;
+
+  public static IntPtr ContentCreatorLoadRdkDocument_New(IntPtr pRdkDoc, uint arg1) => default;
+
+  public static int CRhRdkTask_SubMenu(IntPtr cpp) => default;
+
+  public static IntPtr ContentCreator_FindChildAddOrChange(IntPtr cppPointer, object cppPointer1, IntPtr constPointer, bool bPreserveOldChild) => default;
+
+  public static int CRhRdkTask_MenuSeparators(IntPtr cpp) => default;
+
+  public static int CRhRdkTask_UserExecute(IntPtr cpp, IntPtr cppPointer) => default;
+
+  public static IntPtr CRhRdkTask_IconIn(IntPtr cpp, uint arg1, int size) => default;
+
+  public static IntPtr ContentCreator_ChangeContentType(IntPtr cppPointer, object cppPointer1, object cppPointer2, IntPtr constPointer, bool bPreserveOldChild) => default;
+
+  public static IntPtr CRhRdkTask_IconOut(IntPtr cpp, uint arg1, int size) => default;
+
+  public static IntPtr ContentCreator_AddContent(IntPtr cppPointer, IntPtr zero, IntPtr constPointer) => default;
+
+  public static IntPtr ContentCreator_AddContent(IntPtr cppPointer, object cppPointer1, IntPtr zero) => default;
+
+  public static void IRhRdkNewContentCtrl_RequiredDatasources(object arg0) { }
+
+  public static IntPtr ContentCreatorLoadSerial_New(uint runtimeSerialNumber, uint arg1) => default;
+
+  public static int ContentCreator_AddContentArray(IntPtr cppPointer, object cppPointer1, IntPtr zero, IntPtr constPointer) => default;
+
+  public static int ContentCreator_AddContentArray(IntPtr cppPointer, object cppPointer1, object cppPointer2, IntPtr zero) => default;
+
+  public static void RdkSendCustomEvent(Guid uuidOnCombineSimilarTextures) { }
+
+  public static void StringArray_At(IntPtr cpp, int index, IntPtr pString) { }
+
+  public static bool CRhRdkTask_IsForTopLevelContent(IntPtr cpp) => default;
+
+  public static int CRhRdkTask_MenuOrder(IntPtr cpp, IntPtr cppPointer) => default;
+
+  public static int StringArray_Count(IntPtr cpp) => default;
+
+  public static bool CRhRdkTask_Query(IntPtr cpp, IntPtr cppPointer, bool onItem) => default;
+
+  public static bool CRhRdkTask_IsEnabled(IntPtr cpp, IntPtr cppPointer) => default;
+
+  public static void StringArray_Delete(IntPtr cpp) { }
+
+  public static Guid CRhRdkTask_RenderEngineId(IntPtr cpp) => default;
+
+  public static void CRhRdkTask_MenuString(IntPtr cpp, IntPtr cppPointer, uint arg2, IntPtr pStringBack) { }
+
+  public static IntPtr StringArray_New() => default;
+
+  public static Guid CRhRdkTask_Id(IntPtr cpp) => default;
+
+  public static bool UiMenuTaskUpdate_IsChecked(IntPtr cppPointer) => default;
+
+  public static bool UiMenuTaskUpdate_IsEnabled(IntPtr cppPointer) => default;
+
+  public static IntPtr UiMenuTaskUpdate_New(IntPtr cppPointer) => default;
+
+  public static bool Rdk_Globals_RhRdkDibIcon(uint arg0, int width, int height, IntPtr dib) => default;
+
+  public static IntPtr CRhinoDib_New() => default;
+
+  public static IntPtr RdkInitializeContentEditorBackEnd(uint doc_sn, ref Guid uuid, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7, object cppPointer8) => IntPtr.Zero;
+
+  public static IntPtr RdkInitializeModalEditorBackEnd(IntPtr cppPointer, uint arg1, object cppPointer2, object cppPointer3, object cppPointer4, object cppPointer5) => IntPtr.Zero;
+
+  public static void CRhRdkTask_RhRdkSetFlagsForMoreTypes(uint phase) { }
+
+  public static int Rdk_GetCreateNewMenuOrder() => default;
+
+  public static void Rdk_UiDynamicAccess_SetCallbacks(Rhino.RDK.Delegates.ADD_SECTIONS_PRE_PROC addsectionspre_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addsectionspost_proc, Rhino.RDK.Delegates.SHOW_CONTENT_NEW_EXISTING_BROWSER_PROC show_content_new_existing_browser_proc, Rhino.RDK.Delegates.CONTENT_EDITOR_TAB_ID_PROC contenteditortabid_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addtextureadjustmentsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addtwocolorsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addlocalmapping2dsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addlocalmapping3dsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addgraphsection_proc, Rhino.RDK.Delegates.OPEN_FLOATING_CONTENT_EDITOR_DIALOG_PROC openfloatingcontenteditordlg_proc, Rhino.RDK.Delegates.GET_TAGS_WINDOW_PROC gettagswindow_proc, Rhino.RDK.Delegates.SHOW_DECAL_MAPPING_STYLE_DLG_PROC showdecalmappingstyledialog_proc, Rhino.RDK.Delegates.SHOW_MODAL_SUN_DIALOG_PROC showmodalsundialog_proc, Rhino.RDK.Delegates.SHOW_MODAL_CONTENT_EDITOR_DIALOG_PROC showmodalcontenteditordialog_proc, Rhino.RDK.Delegates.SHOW_CHOOSE_LAYERS_DLG_PROC showchooselayersdlg_proc, Rhino.RDK.Delegates.NEW_RENDER_FRAME_PROC newrenderframe_proc, Rhino.RDK.Delegates.SHOW_TT_MAPPING_MESH_EDITOR_DOCKBAR showttmappingmesheditordockbar_proc, Rhino.RDK.Delegates.UPDATE_TT_MAPPING_MESH_EDITOR_DOCKBAR updatettmappingmesheditordockbar_proc, Rhino.RDK.Delegates.SHOW_RENDER_OPEN_FILE_DLG_PROC showrenderingopenfiledlg_proc, Rhino.RDK.Delegates.SHOW_RENDER_SAVE_FILE_DLG_PROC showrenderingsavefiledlg_proc, Rhino.RDK.Delegates.PROMPT_FOR_IMAGE_FILE_PARAMS_PROC promptforsaveimagefileparams_proc, Rhino.RDK.Delegates.SHOW_NAMED_ITEM_EDIT_DLG_PROC shownameditemeditdlg_proc, Rhino.RDK.Delegates.SHOW_SMART_MERGE_NAME_COLLISION_DLG_PROC showsmartmergenamecollisiondialog_proc, Rhino.RDK.Delegates.SHOW_PREVIEW_PROPERTIES_DLG_PROC showpreviewpropertiesdlg_proc, Rhino.RDK.Delegates.SHOW_CONTENT_INSTANCE_BROWSER_PROC choosecontent_proc, Rhino.RDK.Delegates.PEP_PICK_POINT_ON_IMAGE_PROC peppickpointonimage_proc, Rhino.RDK.Delegates.SHOW_LAYER_MATERIAL_DIALOG_PROC showlayermaterialdialog_proc, Rhino.RDK.Delegates.PROMPT_FOR_IMAGE_DRAG_OPTIONS_DLG_PROC promptforimagedragoptionsdlg_proc, Rhino.RDK.Delegates.PROMPT_FOR_OPEN_ACTIONS_DLG_PROC promptforopenactionsdlg_proc, Rhino.RDK.Delegates.DISPLAY_MISSING_IMAGES_DIALOG display_missing_images_dialog_proc, Rhino.RDK.Delegates.OPEN_NAMED_VIEW_ANIMATION_SETTINGS_DLG_PROC opennamedviewanimationsettingsdlg_proc, Rhino.RDK.Delegates.PEP_PICK_RECTANGLE_ON_IMAGE_PROC peppickrectangleonimage_proc, Rhino.RDK.Delegates.SHOW_CONTENT_CTRL_PROP_DLG_PROC showcontentctrlpropdlg_proc, Rhino.RDK.Delegates.CREATE_IN_PLACE_RENDER_VIEW_PROC createinplacerenderview_proc, Rhino.RDK.Delegates.ADD_CONTENT_AUTOMATIC_UI_SECTION_PROC addcontentautomaticuisection_proc, Rhino.RDK.Delegates.SHOW_NAMED_VIEW_PROPERTIES_DLG shownamedviewpropertiesdlg_proc, Rhino.RDK.Delegates.ON_PLUGIN_LOADED_PROC onpluginloaded_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsfog_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsglow_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsbloom_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsdof_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsgamma_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsnoise_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsgaussianblur_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingnone_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingblackwhitepoint_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingLogarithmic_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingfilmic_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingfilmicadvanced_proc, Rhino.RDK.Delegates.NEW_RENDER_SETTING_PAGE_PROC newrendersettingspage_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsdithering_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionswatermark_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionshuesatlum_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsbricon_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsmultiplier_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsdespeckle_proc, Rhino.RDK.Delegates.PEP_RENDER_SETTINGS_PAGE_PROC attachrenderposteffectspage_proc, Rhino.RDK.Delegates.NEW_RENDER_CHANNELS_SECTION_PROC newrenderchannelssection_proc, Rhino.RDK.Delegates.CREATE_PBR_FROM_FILES_PROC createpbrfromfiles_proc, Rhino.RDK.Delegates.ADD_TEXTURE_SUMMARY_SECTION_PROC addtexturesummarysection_proc, Rhino.RDK.Delegates.SHOW_UNPACK_EMBEDDED_FILES_DIALOG_PROC showunpackembeddedfilesdialog_proc, Rhino.RDK.Delegates.NEW_AUTOMATIC_SECTION_PROC newautomaticsection_proc, Rhino.RDK.Delegates.NEW_PLAIN_AUTOMATIC_HOLDER_PROC newplainautomaticholder_proc, Rhino.RDK.Delegates.ASK_USER_FOR_CHILD_SLOT_PROC ask_user_for_child_slot_proc) { }
+
+  public static void Rdk_UiDynamicAccess_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13, object arg14, object arg15, object arg16, object arg17, object arg18, object arg19, object arg20, object arg21, object arg22, object arg23, object arg24, object arg25, object arg26, object arg27, object arg28, object arg29, object arg30, object arg31, object arg32, object arg33, object arg34, object arg35, object arg36, object arg37, object arg38, object arg39, object arg40, object arg41, object arg42, object arg43, object arg44, object arg45, object arg46, object arg47, object arg48, object arg49, object arg50, object arg51, object arg52, object arg53, object arg54, object arg55, object arg56, object arg57, object arg58, object arg59, object arg60, object arg61, object arg62, object arg63) { }
+
+  public static bool RdkCurrentRendererSupportsFeature(object eLocalMaterial) => default;
+
+  public enum CRhinoRenderPlugInFeatures
+  {
+    eLocalMaterial,
+    eLocalEnvironment,
+    kMaterials,
+    kEnvironments,
+    Materials,
+  }
+
+  public static IntPtr IRhRdkContentEditor_Find(Guid uuid) => default;
+
+  public static void CRdCmnUiDynamicUiAccess_Delete(IntPtr cpp) { }
+
+  public static IntPtr CRdCmnUiDynamicUiAccess_New(int serialNumber) => default;
+
+  public static void RegisterContentUIAgent(IntPtr cppPointer) { }
+
+  public static void RegisterDynamicUiAccess(IntPtr cppPointer) { }
+
+  public static void RdkSetupSectionAndController(object cppPointer, IntPtr con_ptr) { }
+
+  public static void RdkSectionSetCurrentRendererDependent(object cppPointer) { }
+
+  public static IntPtr RdkInitializeFloatingEditorBackEnd(uint doc_serial, ref Guid id, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7) => IntPtr.Zero;
+
+  public static bool IRhinoOptionsPageHost_AddChild(IntPtr pHost, object host) => default;
+
+  public static void RhRdkPostEffectUI_AddUISections(IntPtr ui, object cppPointer) { }
+
+  public static void Rdk_Globals_RhRdkLibrariesRootFolder(IntPtr pString) { }
+
+  public static void Rdk_Globals_RhRdkLibrariesRootFolder(object pHolder) { }
+
+  public static IntPtr RdkInitializeRenderSettingsBackEnd(uint arg0, uint doc_serial_number, object cppPointer) => IntPtr.Zero;
+
+  public static void ExpandableContentUI_CopyDataSourcesTo(object cppPointer, object cppPointer1) { }
+
+  public static double DecimalHoursFromHMS(int iHour, int iMinute, int iSecond) => default;
+
+  public static void DecimalHoursToHMSWithDate(double hours, ref int hour, ref int minute, ref int second, ref int year, ref int month, ref int day) { }
+
+  public static void DecimalHoursToHMS(double dHours, ref int iHour, ref int iMinute, ref int iSecond) { }
+
+  public static IntPtr RdkInitializeSunBackEnd(uint doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4) => IntPtr.Zero;
+
+  public static IntPtr RdkInitializeSunBackEnd(object doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4) => IntPtr.Zero;
+
+  public static bool Rdk_Globals_UnpackedFilesCacheFolder(uint doc_serial, IntPtr nonConstPointer, bool arg2) => default;
+
+  public static IntPtr RdkSvgFromRhinoUiId(string res, int size) => default;
+
+  public static void RdkMakeMappingTexturesEditable(object po) { }
+
+  public static int RdkScriptObjectTextureMappingProperties(IntPtr pIRhinoObjectArray) => default;
+
+  public static bool RdkIsCustomRenderMeshForObject(object arg0, uint runtimeSerialNumber) => default;
+
+  public static bool RdkIsMappingWidget(object arg0) => default;
+
+  public static void RdkViewportUpdate_Delete(IntPtr cpp) { }
+
+  public static IntPtr RdkViewportUpdate_New() => default;
+
+  public static IntPtr RdkInitializeTextureMappingBackEnd(uint runtimeSerialNumber, object cppPointer) => IntPtr.Zero;
+
+  public static int CRhinoUiPaintManager_DrawExpanderHeaderDefaultColor(object borderColor) => default;
+
+  public enum PaintManagerExpanderHeaderDefaultColorPart
+  {
+    BorderColor,
+    TabBorder,
+    Line_Color,
+  }
+
+  public static void ControllerCopyDataSources(IntPtr pController, object cppPointer) { }
+
+  public static void ControllerCopyDataSources(object cppPointer, object cppPointer1) { }
+
+  public static int CRhinoDocProperties_GetDistanceDisplayMode(uint runtimeSerialNumber, bool arg1) => default;
+
+  public static void Rdk_RegisterExtensions(Guid id) { }
+
+  public static void Rdk_GenericController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc) { }
+
+  public static void RHC_Rdk_UiHolder_SetPlatformCallbacks(Rhino.UI.Controls.CollapsibleSectionHolderImpl.CREATEFROMCPPPROC createUIHolderHook) { }
+
+  public static void Rdk_Globals_GenerateRenderedContentPreview(object cppPointer, object cppPointer1, int arg2, int arg3, bool arg4, object cppPointer5, object cppPointer6, ref uint pErrorMask) { }
+
+  public static double CRhRdkCurveGraphEvaluator_GetCurveY(IntPtr cpp, int iCurveIndex, double dX) => default;
+
+  public static int CRhRdkCurveGraphEvaluator_CurveCount(IntPtr cpp) => default;
+
+  public static void CRhRdkCurveGraphEvaluator_Delete(IntPtr cpp) { }
+
+  public static IntPtr CRhRdkCurveGraphEvaluator_New(IntPtr pConstString) => default;
+
+  public static void RdkMatchObjects(object arg0, IntPtr matchIds) { }
+}
