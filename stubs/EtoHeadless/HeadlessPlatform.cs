@@ -135,6 +135,9 @@ namespace EtoHeadless
       }
       if (name.StartsWith("get_") && args.Length == 0 && m_values.TryGetValue(name.Substring(4), out var value))
         return value;
+      // A grid has no row selected until the code selects one.
+      if (name == "get_SelectedRows")
+        return new int[0];
       // Controls are enabled and visible until the code disables or hides them.
       if (name == "get_Enabled" || name == "get_Visible")
         return true;

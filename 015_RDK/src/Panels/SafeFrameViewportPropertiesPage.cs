@@ -13,6 +13,9 @@ namespace RDK.Panels.SafeFrameViewportPropertiesPage
 
     public override PropertyPageType PageType => PropertyPageType.View;
 
+    /// <summary>A viewport's page: shown for the active view while no object is selected.</summary>
+    public override bool ShouldDisplay(ObjectPropertiesPageEventArgs e) => e.View != null && e.Objects.Length == 0;
+
     public override object PageControl => m_panel ?? (m_panel = new Eto.Forms.Panel());
   }
 }

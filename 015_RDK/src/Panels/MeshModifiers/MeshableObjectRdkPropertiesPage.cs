@@ -10,6 +10,9 @@ namespace RDK.Panels.MeshModifiers
   {
     protected RhinoDoc m_doc;
 
+    /// <summary>The objects a mesh modifier works on: those the host meshes.</summary>
+    public override Rhino.DocObjects.ObjectType SupportedTypes => Rhino.DocObjects.ObjectType.Mesh | Rhino.DocObjects.ObjectType.Surface | Rhino.DocObjects.ObjectType.Brep | Rhino.DocObjects.ObjectType.Extrusion | Rhino.DocObjects.ObjectType.SubD;
+
     /// <summary>Whether the page works on sub-objects (faces of a polysurface or mesh).</summary>
     public virtual bool SupportsSubObjects => false;
 
