@@ -1,7 +1,8 @@
 // The host's render content tables as its content editors' lists show them (the editors are the plug-ins' panels):
 // "RenderContents" lists the document's materials, environments and textures with their fields; New adds a content of a
 // type a plug-in registered (by type name or class name; Enter lists the types), Set types values into a content's fields
-// (name=value, Enter ends), Get reads one parameter of a content through the content's own code.
+// (name=value, Enter ends), Get reads one parameter of a content through the content's own code, Import hands a file to
+// the serializer a plug-in registered for its extension and adds the contents it reads.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var action = RhinoApp.ReadAnswer("Render contents ( List New Set Get )");
+      var action = RhinoApp.ReadAnswer("Render contents ( List New Set Get Import )");
       if (action == null || action.Trim().Equals("Cancel", StringComparison.OrdinalIgnoreCase))
         return Result.Cancel;
       switch (action.Trim().ToLowerInvariant())
@@ -32,12 +33,16 @@ namespace Host
             RhinoApp.WriteLine($"{Kind(content)} \"{content.DisplayName}\" ({content.TypeName})");
             foreach (var field in content.Fields)
               RhinoApp.WriteLine($"  {field.Name} = {Format(content.GetParameter(field.Name))}");
+            for (var child = content.FirstChild; child != null; child = child.NextSibling)
+              RhinoApp.WriteLine($"  [{child.ChildSlotName}{(content.ChildSlotOn(child.ChildSlotName) ? "" : ", off")}] {child.TypeName}{(string.IsNullOrEmpty(child.Filename) ? "" : " " + System.IO.Path.GetFileName(child.Filename))}");
           }
           return Result.Success;
         case "new":
           return New(doc);
         case "set":
           return Set(doc);
+        case "import":
+          return Import(doc);
         case "get":
           {
             var content = Find(doc);
@@ -85,6 +90,34 @@ namespace Host
         content.Name = name;
       RhinoApp.WriteLine($"Added {Kind(content)} \"{content.DisplayName}\" ({content.TypeName}).");
       return Result.Success;
+    }
+
+    static Result Import(RhinoDoc doc)
+    {
+      var file = RhinoApp.ReadAnswer("File name")?.Trim().Trim('"') ?? "";
+      var extension = System.IO.Path.GetExtension(file).TrimStart('.');
+      var serializer = RenderContentSerializer.Registered.FirstOrDefault(r => r.FileExtension.Equals(extension, StringComparison.OrdinalIgnoreCase));
+      if (serializer == null || !System.IO.File.Exists(file))
+      {
+        RhinoApp.WriteLine(serializer == null ? $"No render content reader for \"{extension}\" files." : $"File not found: {file}");
+        return Result.Failure;
+      }
+      serializer.Reported.Clear();
+      var read = serializer.CanLoadMultiple() ? serializer.LoadMultiple(doc, new[] { file }, serializer.ContentKind, LoadMultipleFlags.None) : serializer.Read(file) is RenderContent one && Report(serializer, one, file);
+      foreach (var (content, _, _) in serializer.Reported.Where(r => !r.Deferred))
+      {
+        doc.ContentTable(content).Add(content);
+        RhinoApp.WriteLine($"Added {Kind(content)} \"{content.DisplayName}\" ({content.TypeName}).");
+      }
+      if (!read)
+        RhinoApp.WriteLine($"{serializer.EnglishDescription}: {System.IO.Path.GetFileName(file)} was not read.");
+      return read ? Result.Success : Result.Failure;
+    }
+
+    static bool Report(RenderContentSerializer serializer, RenderContent content, string file)
+    {
+      serializer.ReportContentAndFile(content, file, 0);
+      return true;
     }
 
     static RenderContent Find(RhinoDoc doc)

@@ -17,7 +17,7 @@ namespace Tests.RDK
         Assert.Contains("  " + type + "\n", output);
       Assert.Contains("Not a value for Roughness: abc", output);
       // The grit texture answers its pixel size through its own code.
-      Assert.Contains("pixel-width = 512\n", output);
+      Assert.Contains("pixel-width = 256\n", output);
       Assert.Contains("Material \"Steel\" (Physically Based)\n  BaseColor = 0.5,0.25,0,1\n", output);
       Assert.Contains("  Metallic = 1\n  Specular = 0.5\n  SpecularTint = 0\n  Roughness = 0.2\n", output);
       Assert.Contains("Texture \"Grit\" (Grit Bump Texture)", output);

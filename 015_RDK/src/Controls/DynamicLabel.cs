@@ -59,8 +59,7 @@ namespace RDK.Controls
         m_font = new Font (font.Family, font.Size * 0.85f, font.FontStyle, font.FontDecoration);   // 7146: Rhino3 - RenderContentList: The font of the column's title is too big.
         TextColor = SystemColors.ControlText;
       }
-
-      if (Rhino.Runtime.HostUtils.RunningOnWindows)
+      else
       {
         m_font = font;
         TextColor = Rhino.ApplicationSettings.AppearanceSettings.GetPaintColor (Rhino.ApplicationSettings.PaintColor.TextEnabled).ToEto ();

@@ -1,11 +1,12 @@
-// Stand-in for the host SDK's LoadMultipleFlags: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's flags of a serializer's multiple load: whether the contents are only reported for a later load.
 using System;
-using System.Collections.Generic;
 
 namespace Rhino.Render
 {
+  [Flags]
   public enum LoadMultipleFlags
   {
-    Deferred,
+    None = 0,
+    Deferred = 1,
   }
 }

@@ -40,10 +40,13 @@ namespace Rhino.Render
           Registered.Add(type);
     }
 
-    /// <summary>A new content of a registered type; null for a type nobody registered.</summary>
+    /// <summary>The content types the host itself provides.</summary>
+    static readonly Type[] BuiltIn = { typeof(BitmapTexture) };
+
+    /// <summary>A new content of a registered type (or one the host provides); null for a type nobody registered.</summary>
     public static RenderContent NewRenderContent(Guid typeId, Type type = null)
     {
-      type = type ?? Registered.FirstOrDefault(t => t.GUID == typeId);
+      type = type ?? Registered.Concat(BuiltIn).FirstOrDefault(t => t.GUID == typeId);
       return type == null ? null : (RenderContent)Activator.CreateInstance(type);
     }
 

@@ -1,4 +1,6 @@
-// Stand-in for the host SDK's RenderContentSerializer: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's render content serializer: a plug-in's reader and writer of render content files of one
+// extension. The registered ones are kept; the host hands them the files of their extension, and the contents a
+// serializer reports for its files are the ones the host adds to the document.
 using System;
 using System.Collections.Generic;
 
@@ -6,16 +8,47 @@ namespace Rhino.Render
 {
   public class RenderContentSerializer
   {
-    public void ReportContentAndFile(Rhino.Render.RenderContent c, string file_name, int arg2) { }
-    public void ReportDeferredContentAndFile(Rhino.Render.RenderMaterial arg0, string file_name, int arg2) { }
-    public static object PhysicallyBasedMaterialType { get; set; }
-    public RenderContentSerializer(string arg0, object material, bool arg2, bool arg3) { }
-    public virtual bool Write(string pathToFile, Rhino.Render.RenderContent renderContent, Rhino.Render.CreatePreviewEventArgs previewArgs) => default;
-    public virtual Rhino.Render.RenderContent Read(string pathToFile) => default;
-    public virtual bool LoadMultiple(Rhino.RhinoDoc doc, IEnumerable<string> file_names, Rhino.Render.RenderContentKind content_kind, Rhino.Render.LoadMultipleFlags flags) => default;
-    public virtual bool CanLoadMultiple() => default;
-    public virtual string EnglishDescription { get; set; }
+    /// <summary>The serializers the plug-ins registered.</summary>
+    internal static readonly List<RenderContentSerializer> Registered = new List<RenderContentSerializer>();
 
-    public void RegisterSerializer(Guid id) { }
+    /// <summary>The contents reported for the files of the last load (deferred ones are only placeholders).</summary>
+    internal readonly List<(RenderContent Content, string File, bool Deferred)> Reported = new List<(RenderContent, string, bool)>();
+
+    public RenderContentSerializer(string fileExtension, RenderContentKind contentKind, bool canRead, bool canWrite)
+    {
+      FileExtension = fileExtension;
+      ContentKind = contentKind;
+    }
+
+    /// <summary>The extension of the files it reads and writes (no dot).</summary>
+    public string FileExtension { get; }
+
+    public RenderContentKind ContentKind { get; }
+
+    /// <summary>The plug-in that registered it.</summary>
+    public Guid PlugInId { get; private set; }
+
+    public void RegisterSerializer(Guid plugInId)
+    {
+      PlugInId = plugInId;
+      if (!Registered.Contains(this))
+        Registered.Add(this);
+    }
+
+    /// <summary>The content read from the file, for the host to add.</summary>
+    public void ReportContentAndFile(RenderContent content, string pathToFile, int flags) => Reported.Add((content, pathToFile, false));
+
+    /// <summary>A placeholder for a content the file will give when it is loaded later.</summary>
+    public void ReportDeferredContentAndFile(RenderContent content, string pathToFile, int flags) => Reported.Add((content, pathToFile, true));
+
+    public virtual bool Write(string pathToFile, RenderContent renderContent, CreatePreviewEventArgs previewArgs) => false;
+
+    public virtual RenderContent Read(string pathToFile) => null;
+
+    public virtual bool LoadMultiple(RhinoDoc doc, IEnumerable<string> file_names, RenderContentKind content_kind, LoadMultipleFlags flags) => false;
+
+    public virtual bool CanLoadMultiple() => false;
+
+    public virtual string EnglishDescription { get; set; }
   }
 }

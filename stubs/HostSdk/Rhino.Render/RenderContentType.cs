@@ -22,8 +22,7 @@ namespace Rhino.Render
     /// <summary>A new content of the type, added to the document's table when a document is given.</summary>
     public static RenderContent NewContentFromTypeId(Guid typeId, RhinoDoc doc) => doc == null ? RenderContent.NewRenderContent(typeId) : RenderContent.Create(doc, typeId);
 
-    public Rhino.Render.RenderContent NewRenderContent() => default;
-
-    public static Rhino.Render.RenderContent NewContentFromTypeId(object physicallyBasedMaterialType, object arg1) => default;
+    /// <summary>A new content of the type (not in any document).</summary>
+    public RenderContent NewRenderContent() => RenderContent.NewRenderContent(Id, m_type);
   }
 }
