@@ -36,7 +36,7 @@ namespace Host
         left += WriteObjects(archive, idef.GetObjects());
       }
       left += WriteObjects(archive, doc.Objects.ToArray());
-      var options = new FileWriteOptions();
+      var options = new FileWriteOptions { RhinoDoc = doc };
       var plugIns = PlugIn.Loaded.Where(p => p.CallShouldWriteDocument(options)).ToList();
       archive.WriteInt(plugIns.Count);
       foreach (var plugIn in plugIns)

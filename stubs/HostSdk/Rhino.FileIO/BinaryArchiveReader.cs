@@ -98,8 +98,12 @@ namespace Rhino.FileIO
       return xform;
     });
 
-    public string ReadUtf8String() => default;
+    public string ReadUtf8String() => ReadString();
 
-    public void Read3dmChunkVersion(out int major, out int minor) { major = default; minor = default; }
+    public void Read3dmChunkVersion(out int major, out int minor)
+    {
+      major = ReadInt();
+      minor = ReadInt();
+    }
   }
 }

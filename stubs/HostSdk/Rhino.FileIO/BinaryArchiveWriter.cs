@@ -84,8 +84,13 @@ namespace Rhino.FileIO
           w.Write(value[i / 4, i % 4]);
     }
 
-    public void WriteUtf8String(string data) { }
+    public void WriteUtf8String(string data) => WriteString(data);
 
-    public void Write3dmChunkVersion(int arg0, int arg1) { }
+    /// <summary>A version of what follows, major and minor.</summary>
+    public void Write3dmChunkVersion(int major, int minor)
+    {
+      WriteInt(major);
+      WriteInt(minor);
+    }
   }
 }
