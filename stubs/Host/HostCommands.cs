@@ -45,7 +45,9 @@ namespace Host
         : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"
         : obj.Geometry is Hatch hatch ? $"pattern \"{obj.Document?.HatchPatterns[hatch.PatternIndex]?.Name}\" {hatch.GetBoundingBox(true).Min} to {hatch.GetBoundingBox(true).Max}, {hatch.Get3dCurves(false).Length} hole(s)"
         : obj.Geometry is AnnotationBase annotation ? $"\"{annotation.PlainText}\" at {annotation.Plane.Origin}"
-        : obj.Geometry is TextDot dot ? $"\"{dot.Text}\" at {dot.Point}, {dot.FontHeight} pixels high" : "";
+        : obj.Geometry is TextDot dot ? $"\"{dot.Text}\" at {dot.Point}, {dot.FontHeight} pixels high"
+        : obj.Geometry is Light light ? $"{light.LightStyle} at {light.Location}, direction {light.Direction}" + (light.IsSpotLight ? $", cone {RhinoMath.ToDegrees(light.SpotAngleRadians):0.##} degrees" : "")
+          + (light.LightStyle == LightStyle.WorldLinear || light.LightStyle == LightStyle.WorldRectangular ? $", length {light.Length}, width {light.Width}" : "") : "";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
       if (obj.SelectedSubObjects.Count > 0)
         mode += $" (selected: {string.Join(", ", obj.SelectedSubObjects.Select(c => $"{c.ComponentIndexType} {c.Index}"))})";
@@ -204,6 +206,19 @@ namespace Host
       if (!Point3d.TryParse(RhinoApp.ReadAnswer("Location of point object"), out var point))
         return Result.Cancel;
       doc.Objects.AddPoint(point);
+      return Result.Success;
+    }
+  }
+
+  /// <summary>The host's point light: a light of the document at the point typed.</summary>
+  public class PointLightCommand : Command
+  {
+    public override string EnglishName => "PointLight";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      if (!Point3d.TryParse(RhinoApp.ReadAnswer("Light location"), out var point))
+        return Result.Cancel;
+      doc.Lights.Add(new Light { LightStyle = LightStyle.WorldPoint, Location = point });
       return Result.Success;
     }
   }

@@ -3,7 +3,6 @@
 // before its number, and a text it can show in place of its number, e.g. where the selection's values vary. Typed text
 // raises its text-changing events; no stepper arrow is clicked here, so its stepping events never fire.
 using System;
-using System.ComponentModel;
 using System.Globalization;
 
 namespace Rhino.UI.Controls
@@ -48,9 +47,6 @@ namespace Rhino.UI.Controls
 
     public bool EscKeyDeletesValue { get; set; }
 
-    /// <summary>Whether lengths show as the document's distance display mode asks (decimal, fractional, feet and inches).</summary>
-    public bool UseDistanceDisplayMode { get; set; }
-
     /// <summary>The text after the number (a unit).</summary>
     public string Suffix { get; set; }
 
@@ -62,15 +58,6 @@ namespace Rhino.UI.Controls
     public void SetFormatUnitSystem(RhinoDoc doc) { }
 
     public event EventHandler<Eto.Forms.TextChangingEventArgs> TextChanging;
-
-    /// <summary>Raised with "Value" when the value changes.</summary>
-    public event PropertyChangedEventHandler PropertyChanged;
-
-    protected override void OnValueChanged(EventArgs e)
-    {
-      base.OnValueChanged(e);
-      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Value)));
-    }
 
     /// <summary>Whether Enter is taken by the box (it ends the typing) rather than the dialog.</summary>
     public bool WantReturn { get; set; }

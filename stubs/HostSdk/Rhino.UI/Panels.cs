@@ -117,11 +117,7 @@ namespace Rhino.UI
     internal static void OnDocumentClosed(uint documentSerialNumber) => Open.RemoveAll(p => p.DocumentSerialNumber == documentSerialNumber);
 
     /// <summary>The open panel of that id made for the document; null when it is not open.</summary>
-    public static object GetPanel(Guid panelId, RhinoDoc doc) => GetPanels(panelId, doc).FirstOrDefault();
-
-    /// <summary>The open panels of that id made for the document (one at most here).</summary>
-    public static object[] GetPanels(Guid panelId, RhinoDoc doc) =>
-      Open.Where(p => p.Id == panelId && p.DocumentSerialNumber == (doc?.RuntimeSerialNumber ?? 0)).Select(p => p.Panel).ToArray();
+    public static object GetPanel(Guid panelId, RhinoDoc doc) => GetPanels(panelId, doc)?.FirstOrDefault();
 
     /// <summary>Registers the panel with its icon given by resource id in an assembly (the host shows no icons).</summary>
     public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Reflection.Assembly iconAssembly, string iconResourceId, PanelType type) =>

@@ -132,9 +132,6 @@ namespace Rhino
     /// <summary>Raised for the keys a user presses in the host's windows; this host has none, so it is never raised.</summary>
     public static event KeyboardHookEvent KeyboardEvent;
 
-    /// <summary>Raised when the application's settings change (nothing here changes them from outside).</summary>
-    public static event EventHandler AppSettingsChanged;
-
     /// <summary>Raised when the current renderer changes (this host has only its own).</summary>
     public static event EventHandler RendererChanged;
 
