@@ -18,5 +18,17 @@ namespace Tests.RDK
       Assert.Contains("0: Light \"\" WorldLinear at 0,0,5, direction 5,0,0, length 5,0,0, width 0,-0.25,0\n", output);
       Assert.Contains("1: Light \"\" WorldLinear at 10,0,5, direction 10,0,0, length 10,0,0, width 0,-0.5,0\n", output);
     }
+  
+    [Fact]
+    public void DuplicateBlockDefinitionCopiesABlockUnderANewName()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel",
+        "-DuplicateBlockDefinition", "Wheel", "Wheel2", "-DuplicateBlockDefinition", "Wheel", "Wheel2",
+        "DuplicateBlockDefinition", "Wheel", "Press OK", "Blocks");
+      Assert.Contains("Invalid name. A block definition with that name already exists.", output);
+      Assert.Contains("Block \"Wheel2\": 2 object(s), 0 instance(s)\n  Point \"\" 0,0,0\n  Point \"\" 1,0,0\n", output);
+      // Interactively its dialog offers a free name.
+      Assert.Contains("Block \"Wheel copy\": 2 object(s), 0 instance(s)", output);
+    }
   }
 }

@@ -142,6 +142,16 @@ namespace Rhino.DocObjects.Tables
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-    public int Add(string new_name, string description, Rhino.Geometry.Point3d url, IEnumerable<Rhino.Geometry.GeometryBase> urlDescription, Rhino.Geometry.Point3d origin, List<Rhino.Geometry.GeometryBase> objects_to_add, List<Rhino.DocObjects.ObjectAttributes> attrs_to_add) => default;
+    /// <summary>Adds a definition of copies of the geometry, with a web address; its index, or -1 as the other Add.</summary>
+    public int Add(string name, string description, string url, string urlDescription, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
+    {
+      var index = Add(name, description, basePoint, geometry.Select(g => g.Duplicate()).ToList(), attributes);
+      if (index >= 0)
+      {
+        m_definitions[index].Url = url;
+        m_definitions[index].UrlDescription = urlDescription;
+      }
+      return index;
+    }
   }
 }

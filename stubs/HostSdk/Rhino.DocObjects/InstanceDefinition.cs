@@ -76,9 +76,11 @@ namespace Rhino.DocObjects
 
     public void UseCount(out int nestingParentCount, out int totalUseCount) { nestingParentCount = default; totalUseCount = default; }
 
-    public IEnumerable<Rhino.Geometry.GeometryBase> UrlDescription { get; set; }
+    /// <summary>The description of the definition's web address.</summary>
+    public string UrlDescription { get; set; }
 
-    public Rhino.Geometry.Point3d Url { get; set; }
+    /// <summary>The definition's web address.</summary>
+    public string Url { get; set; }
 
     public string GetUserString(string arg0) => default;
 
