@@ -28,16 +28,18 @@ namespace Rhino.Render
       Unknown,
     }
 
-    public static string BlocksRootFolder { get; set; }
+    /// <summary>The host's folder of block files: Libraries/Blocks in its data folder.</summary>
+    public static string BlocksRootFolder { get; set; } = System.IO.Path.Combine(ApplicationSettings.FileSettings.LocalProfileDataFolder, "Libraries", "Blocks");
 
-    public static string DefaultLibrariesRootFolder { get; set; }
+    /// <summary>The host's folder of render content libraries: Libraries in its data folder.</summary>
+    public static string DefaultLibrariesRootFolder { get; set; } = System.IO.Path.Combine(ApplicationSettings.FileSettings.LocalProfileDataFolder, "Libraries");
 
     /// <summary>The file name with its environment variables (%NAME%) replaced by their values.</summary>
     public static string ExpandEnvVarsInFileName(this string fileName) => fileName == null ? null : Environment.ExpandEnvironmentVariables(fileName);
 
     public static string FindFile(Rhino.RhinoDoc doc, string file_name) => default;
 
-    public static string LibrariesRootFolder { get; set; }
+    public static string LibrariesRootFolder { get; set; } = DefaultLibrariesRootFolder;
 
     public static void ShowContentNewExistingBrowser(Rhino.RhinoDoc doc, object doubleSidedMaterialType, Guid empty, object kind, object none, string old_id, List<string> exclude_type_ids, List<Guid> exclude_self_and_descendants_of, out Guid[] new_content_ids) { new_content_ids = default; }
 
