@@ -128,6 +128,9 @@ namespace EtoHeadless
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
         return (rows ?? Enumerable.Empty<int>()).Where(r => store != null && r >= 0 && r < store.Count).Select(r => store[r]).ToList();
       }
+      // A grid has no row selected until the code selects one.
+      if (name == "get_SelectedRows" && !m_values.ContainsKey("SelectedRows"))
+        return new int[0];
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];
@@ -135,9 +138,6 @@ namespace EtoHeadless
       }
       if (name.StartsWith("get_") && args.Length == 0 && m_values.TryGetValue(name.Substring(4), out var value))
         return value;
-      // A grid has no row selected until the code selects one.
-      if (name == "get_SelectedRows")
-        return new int[0];
       // Controls are enabled and visible until the code disables or hides them.
       if (name == "get_Enabled" || name == "get_Visible")
         return true;

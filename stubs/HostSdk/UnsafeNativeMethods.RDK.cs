@@ -367,7 +367,7 @@ internal static partial class UnsafeNativeMethods
 
   public static bool RhinoObjectManager_INode_BlockDefinitionId(object cppPointer, ref Guid idRhinoDefinition) => default;
 
-  public static bool RdkCheckDownloadFailedForContent(object cppPointer) => default;
+  public static bool RdkCheckDownloadFailedForContent(IntPtr pContent) => false;
 
   public static IntPtr RdkLoadContentFromFile(IntPtr ptr, bool bOverwrite) => default;
 
@@ -451,7 +451,8 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeLayerMaterialEditorBackEnd(object cppPointer, IntPtr pLayerInfo) => IntPtr.Zero;
 
-  public static void RhRdkLibrariesFolder(IntPtr str) { }
+  /// <summary>The host's libraries folder, into the caller's string.</summary>
+  public static void RhRdkLibrariesFolder(IntPtr str) => Rhino.Runtime.InteropWrappers.StringWrapper.SetStringOnPointer(str, Rhino.Render.Utilities.LibrariesRootFolder);
 
   public static bool Rdk_Viewport_PickPointOnImage(RdkRendering_PickTypes type, ref int x, ref int y) => false;
 
@@ -709,9 +710,9 @@ internal static partial class UnsafeNativeMethods
 
   public static void RhRdkPostEffectUI_AddUISections(IntPtr ui, object cppPointer) { }
 
-  public static void Rdk_Globals_RhRdkLibrariesRootFolder(IntPtr pString) { }
+  /// <summary>The host's libraries folder, into the caller's string.</summary>
+  public static void Rdk_Globals_RhRdkLibrariesRootFolder(IntPtr pString) => Rhino.Runtime.InteropWrappers.StringWrapper.SetStringOnPointer(pString, Rhino.Render.Utilities.LibrariesRootFolder);
 
-  public static void Rdk_Globals_RhRdkLibrariesRootFolder(object pHolder) { }
 
   public static IntPtr RdkInitializeRenderSettingsBackEnd(uint arg0, uint doc_serial_number, object cppPointer) => IntPtr.Zero;
 

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests.RDK
@@ -29,6 +32,20 @@ namespace Tests.RDK
       Assert.Contains("Block \"Wheel2\": 2 object(s), 0 instance(s)\n  Point \"\" 0,0,0\n  Point \"\" 1,0,0\n", output);
       // Interactively its dialog offers a free name.
       Assert.Contains("Block \"Wheel copy\": 2 object(s), 0 instance(s)", output);
+    }
+  
+    [Fact]
+    public void DownloadLibraryTexturesWalksTheLibraryFolderAndLibrariesBlocksOpensTheLibrariesPanel()
+    {
+      var library = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Test" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(Path.Combine(library, "Metals"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Gold.rmtl", "Sky.renv", "readme.txt" })
+        File.WriteAllText(Path.Combine(library, file), "");
+      var output = HostSession.Run("New", "DownloadLibraryTextures", "", "LibrariesBlocks", "Panels", "");
+      // Each material, environment and texture file found is counted (the other files are passed over).
+      var count = int.Parse(Regex.Match(output, @"Unpacked textures for (\d+) render content files").Groups[1].Value);
+      Assert.True(count >= 3);
+      Assert.Contains("  Libraries (open)\n", output);
     }
   }
 }
