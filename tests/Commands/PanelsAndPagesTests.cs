@@ -53,7 +53,7 @@ namespace Tests.Commands
         "-Pages", "Nope",
         "Pages", "Attribute User Text");
       Assert.Contains("Options:\n  Licenses\n  Plug-ins\n", output);
-      Assert.Contains("Document Properties:\n  Location\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
+      Assert.Contains("Document Properties:\n  Location\n  Linetypes\n  Hatch\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=8.25 Here ): \n", output);
       Assert.Contains("Annotation options ( CurrentStyle=Default 01 ModelSpaceScaling=Disabled LayoutSpaceScaling=Enabled ): \nCommand: ", output);
       Assert.Contains("No page \"Nope\".", output);
@@ -98,6 +98,22 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void LinetypesAndHatchPatternsAreImportedFromFilesIntoTheirPages()
+    {
+      var folder = HostSession.Folder();
+      var lin = Path.Combine(folder, "my.lin");
+      var pat = Path.Combine(folder, "my.pat");
+      File.WriteAllText(lin, "*Zig, zig zag\nA,2,-1,0.5,-1\n*Hidden, clash\nA,1,-1\n");
+      File.WriteAllText(pat, "*Stripes, diagonal\n45, 0,0, 0,1\n");
+      var output = HostSession.Run("New",
+        "Pages Linetypes", "Press Import...", lin, "Press OK", "Press No", "Press OK", "Pages Linetypes", "Look", "Press Cancel",
+        "Pages Hatch", "Press Import...", pat, "Press OK", "Look", "Press Cancel");
+      // The clashing name is not replaced (No) and not added twice; the other linetype is added.
+      Assert.Contains("  Hidden\n  Zig\n  8 row(s)\n", output);
+      Assert.Contains("  Squares\n  Stripes\n  10 row(s)\n", output);
+    }
+
+    [Fact]
     public void NotificationsShowTheUpdatesFoundAndTheCheckThatFailed()
     {
       var data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
@@ -137,7 +153,8 @@ namespace Tests.Commands
     [Fact]
     public void TheTestAnnotationPageShowsForSelectedTextsOnceTurnedOn()
     {
-      var output = HostSession.Run("New", "-Text", "One", "0,0,0", "-Text", "Two", "5,0,0", "Invert",
+      // The height is typed: the command keeps the one typed last (another test's).
+      var output = HostSession.Run("New", "-Text", "Height=1", "One", "0,0,0", "-Text", "Two", "5,0,0", "Invert",
         "Pages", "", "TestShowTestAnnotationPropertiesPanel", "", "Pages", "", "Pages \"Test Annotation edit\"", "Look", "Press OK",
         "TestShowTestAnnotationPropertiesPanel", "", "Pages \"Test Annotation edit\"");
       Assert.Contains("Object Properties (2 selected):\n  Attribute User Text\nCommand: TestShow", output);
