@@ -40,6 +40,8 @@ namespace Rhino.Display
 
     public void DrawPoint(Geometry.Point3d point, System.Drawing.Color color) { }
 
+    public void DrawLight(Geometry.Light light, System.Drawing.Color wireframeColor) { }
+
     public void DrawLine(Geometry.Line line, System.Drawing.Color color) { }
 
     /// <summary>A dashed line (the pattern's bits are its dashes); this host draws nothing.</summary>
