@@ -131,6 +131,9 @@ namespace EtoHeadless
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
         return (rows ?? Enumerable.Empty<int>()).Where(r => store != null && r >= 0 && r < store.Count).Select(r => store[r]).ToList();
       }
+      // A grid has no row selected until the code selects one.
+      if (name == "get_SelectedRows" && !m_values.ContainsKey("SelectedRows"))
+        return new int[0];
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

@@ -141,5 +141,17 @@ namespace Rhino.DocObjects.Tables
     public IEnumerator<InstanceDefinition> GetEnumerator() => m_definitions.Where(d => !d.IsDeleted).GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+    /// <summary>Adds a definition of copies of the geometry, with a web address; its index, or -1 as the other Add.</summary>
+    public int Add(string name, string description, string url, string urlDescription, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
+    {
+      var index = Add(name, description, basePoint, geometry.Select(g => g.Duplicate()).ToList(), attributes);
+      if (index >= 0)
+      {
+        m_definitions[index].Url = url;
+        m_definitions[index].UrlDescription = urlDescription;
+      }
+      return index;
+    }
   }
 }

@@ -97,5 +97,13 @@ namespace Rhino.FileIO
         xform[i / 4, i % 4] = m_in.ReadDouble();
       return xform;
     });
+
+    public string ReadUtf8String() => ReadString();
+
+    public void Read3dmChunkVersion(out int major, out int minor)
+    {
+      major = ReadInt();
+      minor = ReadInt();
+    }
   }
 }
