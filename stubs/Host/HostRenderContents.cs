@@ -1,6 +1,7 @@
 // The host's render content tables as its content editors' lists show them (the editors are the plug-ins' panels):
 // "RenderContents" lists the document's materials, environments and textures with their fields; New adds a content of a
-// type a plug-in registered (by type name or class name; Enter lists the types), Set types values into a content's fields
+// type a plug-in registered (by type name or class name; Enter lists the types) or of one of the host's own types (the
+// names of ContentUuids' type ids: PlasterMaterial, WoodTexture, BasicEnvironment, ...), Set types values into a content's fields
 // (name=value, Enter ends), Get reads one parameter of a content through the content's own code, Import hands a file to
 // the serializer a plug-in registered for its extension and adds the contents it reads.
 using System;
@@ -79,12 +80,14 @@ namespace Host
         return Result.Success;
       }
       var match = types.FirstOrDefault(t => t.Name.Equals(typeName, StringComparison.OrdinalIgnoreCase) || t.Type.Name.Equals(typeName, StringComparison.OrdinalIgnoreCase));
-      if (match.Type == null)
+      // The host's own types (ContentUuids' ...Type ids: PlasterMaterial, WoodTexture, BasicEnvironment, ...).
+      var builtIn = typeof(ContentUuids).GetFields().FirstOrDefault(f => f.Name.EndsWith("Type") && f.Name.Equals(typeName + "Type", StringComparison.OrdinalIgnoreCase));
+      if (match.Type == null && builtIn == null)
       {
         RhinoApp.WriteLine($"No render content type \"{typeName}\".");
         return Result.Failure;
       }
-      var content = RenderContent.Create(doc, match.Type.GUID);
+      var content = match.Type != null ? RenderContent.Create(doc, match.Type.GUID) : BuiltIn(doc, builtIn);
       var name = RhinoApp.ReadAnswer("Name")?.Trim().Trim('"');
       if (!string.IsNullOrEmpty(name))
         content.Name = name;
@@ -118,6 +121,16 @@ namespace Host
     {
       serializer.ReportContentAndFile(content, file, 0);
       return true;
+    }
+
+    /// <summary>A content of one of the host's own types, in the document's table of its kind.</summary>
+    static RenderContent BuiltIn(RhinoDoc doc, System.Reflection.FieldInfo type)
+    {
+      var name = type.Name.Substring(0, type.Name.Length - 4);
+      var content = name.EndsWith("Material") ? new RenderMaterial() : name.EndsWith("Environment") ? new RenderEnvironment() : (RenderContent)new RenderTexture();
+      content.BuiltInType = ((Guid)type.GetValue(null), name);
+      doc.ContentTable(content).Add(content);
+      return content;
     }
 
     static RenderContent Find(RhinoDoc doc)

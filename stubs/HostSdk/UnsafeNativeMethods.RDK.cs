@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's UnsafeNativeMethods: the members the rendering-kit UI part calls.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 internal static partial class UnsafeNativeMethods
 {
@@ -361,9 +362,8 @@ internal static partial class UnsafeNativeMethods
 
   public static bool RdkContentIsPrivate(object cppPointer) => default;
 
-  public static void Rdk_RenderFrame_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete, Rhino.RDK.Delegates.BOOL_INT_INTPTR_INT_INT_PROC create, Rhino.RDK.Delegates.BOOL_INT_PROC destroy, Rhino.RDK.Delegates.VOID_INT_BOOL_PROC setVisibility, Rhino.RDK.Delegates.BOOL_INT_PROC startRendering, Rhino.RDK.Delegates.BOOL_INT_PROC isRendering, Rhino.RDK.Delegates.VOID_PROC stopRendering, Rhino.RDK.Delegates.VOID_GET_INT_INT_INT_PROC size, Rhino.RDK.Delegates.VOID_SET_INT_INT_INT_PROC setImageSize, Rhino.RDK.Delegates.VOID_INT_BOOL_PROC refresh, Rhino.RDK.Delegates.SAVE_RENDER_IMAGE_AS_PROC saveAs, Rhino.RDK.Delegates.BOOL_INT_PROC copyToClipboard, Rhino.RDK.Delegates.PICK_POINT_ON_IMAGE_PROC pickPoint, Rhino.RDK.Delegates.PICK_RECTANGLE_ON_IMAGE_PROC pickRectangle) { }
+  public static void Rdk_RenderFrame_SetCallbacks(params Delegate[] procs) => RdkHooks["RenderFrame"] = procs;
 
-  public static void Rdk_RenderFrame_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13) { }
 
   public static bool RhinoObjectManager_INode_BlockDefinitionId(object cppPointer, ref Guid idRhinoDefinition) => default;
 
@@ -403,9 +403,8 @@ internal static partial class UnsafeNativeMethods
 
   public static Guid RhRdkUiMaterialInstanceId(object cppPointer, object arg1, int arg2) => default;
 
-  public static void Rdk_ContentUIAgent_SetCallbacks(Rhino.RDK.Delegates.SET_INTPTR_PROC adduisections_proc, Rhino.RDK.Delegates.GET_GUID_PROC contenttypeid_proc) { }
+  public static void Rdk_ContentUIAgent_SetCallbacks(params Delegate[] procs) => RdkHooks["ContentUIAgent"] = procs;
 
-  public static void Rdk_ContentUIAgent_SetCallbacks(object arg0, object arg1) { }
 
   public static object RdkInitializeContentTypeBrowserRdkDocumentBackEnd_Eto(IntPtr pRdkDoc, object cppPointer, object cppPointer2) => default;
 
@@ -429,9 +428,9 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr DragDropDataCollection_At(IntPtr cpp, int index) => default;
 
-  public static void CRdkCmnContentUIAgent_Delete(IntPtr cpp) { }
+  public static void CRdkCmnContentUIAgent_Delete(IntPtr cpp) => DeleteTwin(cpp);
 
-  public static IntPtr CRdkCmnContentUIAgent_New(int serialNumber) => default;
+  public static IntPtr CRdkCmnContentUIAgent_New(int serialNumber) => NewTwin("ContentUIAgent", serialNumber);
 
   public static IntPtr CPIDD_DragItems_New() => default;
 
@@ -548,13 +547,13 @@ internal static partial class UnsafeNativeMethods
 
   public static void AnimationTools_PathAnimation_SetFileListSelection(IntPtr cpp, int value) { }
 
-  public static IntPtr RdkSimpleContentArray_At(IntPtr cppPointer, int index) => default;
+  public static IntPtr RdkSimpleContentArray_At(IntPtr cppPointer, int index) => ContentArray(cppPointer) is List<Rhino.Render.RenderContent> a && index >= 0 && index < a.Count ? a[index].CppPointer : IntPtr.Zero;
 
-  public static int RdkSimpleContentArray_Count(IntPtr cppPointer) => default;
+  public static int RdkSimpleContentArray_Count(IntPtr cppPointer) => ContentArray(cppPointer)?.Count ?? 0;
 
   public static void RdkSimpleContentArray_ContentKindDescription(IntPtr cppPointer, IntPtr nonConstPointer) { }
 
-  public static void RdkSimpleContentArray_Add(IntPtr cppPointer, object cppPointer1) { }
+  public static void RdkSimpleContentArray_Add(IntPtr cppPointer, IntPtr pContent) => ContentArray(cppPointer)?.Add(Rhino.Render.RenderContent.FromPointer(pContent));
 
   public static void ContentNewExistingBrowserParams_SetResults(IntPtr cppPointer, int arg1, object cppPointer2) { }
 
@@ -572,9 +571,9 @@ internal static partial class UnsafeNativeMethods
 
   public static int ContentNewExistingBrowserParams_Harvest(IntPtr cppPointer) => default;
 
-  public static void RdkSimpleContentArray_Delete(IntPtr cppPointer) { }
+  public static void RdkSimpleContentArray_Delete(IntPtr cppPointer) => GCHandle.FromIntPtr(cppPointer).Free();
 
-  public static IntPtr RdkSimpleContentArray_New() => default;
+  public static IntPtr RdkSimpleContentArray_New() => GCHandle.ToIntPtr(GCHandle.Alloc(new List<Rhino.Render.RenderContent>()));
 
   public static void RdkModalEditContentBucket_SetContentsOut(IntPtr cpp, IntPtr cppPointer) { }
 
@@ -674,9 +673,8 @@ internal static partial class UnsafeNativeMethods
 
   public static int Rdk_GetCreateNewMenuOrder() => default;
 
-  public static void Rdk_UiDynamicAccess_SetCallbacks(Rhino.RDK.Delegates.ADD_SECTIONS_PRE_PROC addsectionspre_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addsectionspost_proc, Rhino.RDK.Delegates.SHOW_CONTENT_NEW_EXISTING_BROWSER_PROC show_content_new_existing_browser_proc, Rhino.RDK.Delegates.CONTENT_EDITOR_TAB_ID_PROC contenteditortabid_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addtextureadjustmentsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addtwocolorsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addlocalmapping2dsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addlocalmapping3dsection_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC addgraphsection_proc, Rhino.RDK.Delegates.OPEN_FLOATING_CONTENT_EDITOR_DIALOG_PROC openfloatingcontenteditordlg_proc, Rhino.RDK.Delegates.GET_TAGS_WINDOW_PROC gettagswindow_proc, Rhino.RDK.Delegates.SHOW_DECAL_MAPPING_STYLE_DLG_PROC showdecalmappingstyledialog_proc, Rhino.RDK.Delegates.SHOW_MODAL_SUN_DIALOG_PROC showmodalsundialog_proc, Rhino.RDK.Delegates.SHOW_MODAL_CONTENT_EDITOR_DIALOG_PROC showmodalcontenteditordialog_proc, Rhino.RDK.Delegates.SHOW_CHOOSE_LAYERS_DLG_PROC showchooselayersdlg_proc, Rhino.RDK.Delegates.NEW_RENDER_FRAME_PROC newrenderframe_proc, Rhino.RDK.Delegates.SHOW_TT_MAPPING_MESH_EDITOR_DOCKBAR showttmappingmesheditordockbar_proc, Rhino.RDK.Delegates.UPDATE_TT_MAPPING_MESH_EDITOR_DOCKBAR updatettmappingmesheditordockbar_proc, Rhino.RDK.Delegates.SHOW_RENDER_OPEN_FILE_DLG_PROC showrenderingopenfiledlg_proc, Rhino.RDK.Delegates.SHOW_RENDER_SAVE_FILE_DLG_PROC showrenderingsavefiledlg_proc, Rhino.RDK.Delegates.PROMPT_FOR_IMAGE_FILE_PARAMS_PROC promptforsaveimagefileparams_proc, Rhino.RDK.Delegates.SHOW_NAMED_ITEM_EDIT_DLG_PROC shownameditemeditdlg_proc, Rhino.RDK.Delegates.SHOW_SMART_MERGE_NAME_COLLISION_DLG_PROC showsmartmergenamecollisiondialog_proc, Rhino.RDK.Delegates.SHOW_PREVIEW_PROPERTIES_DLG_PROC showpreviewpropertiesdlg_proc, Rhino.RDK.Delegates.SHOW_CONTENT_INSTANCE_BROWSER_PROC choosecontent_proc, Rhino.RDK.Delegates.PEP_PICK_POINT_ON_IMAGE_PROC peppickpointonimage_proc, Rhino.RDK.Delegates.SHOW_LAYER_MATERIAL_DIALOG_PROC showlayermaterialdialog_proc, Rhino.RDK.Delegates.PROMPT_FOR_IMAGE_DRAG_OPTIONS_DLG_PROC promptforimagedragoptionsdlg_proc, Rhino.RDK.Delegates.PROMPT_FOR_OPEN_ACTIONS_DLG_PROC promptforopenactionsdlg_proc, Rhino.RDK.Delegates.DISPLAY_MISSING_IMAGES_DIALOG display_missing_images_dialog_proc, Rhino.RDK.Delegates.OPEN_NAMED_VIEW_ANIMATION_SETTINGS_DLG_PROC opennamedviewanimationsettingsdlg_proc, Rhino.RDK.Delegates.PEP_PICK_RECTANGLE_ON_IMAGE_PROC peppickrectangleonimage_proc, Rhino.RDK.Delegates.SHOW_CONTENT_CTRL_PROP_DLG_PROC showcontentctrlpropdlg_proc, Rhino.RDK.Delegates.CREATE_IN_PLACE_RENDER_VIEW_PROC createinplacerenderview_proc, Rhino.RDK.Delegates.ADD_CONTENT_AUTOMATIC_UI_SECTION_PROC addcontentautomaticuisection_proc, Rhino.RDK.Delegates.SHOW_NAMED_VIEW_PROPERTIES_DLG shownamedviewpropertiesdlg_proc, Rhino.RDK.Delegates.ON_PLUGIN_LOADED_PROC onpluginloaded_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsfog_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsglow_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsbloom_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsdof_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsgamma_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsnoise_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsgaussianblur_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingnone_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingblackwhitepoint_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingLogarithmic_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingfilmic_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionstonemappingfilmicadvanced_proc, Rhino.RDK.Delegates.NEW_RENDER_SETTING_PAGE_PROC newrendersettingspage_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsdithering_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionswatermark_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionshuesatlum_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsbricon_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsmultiplier_proc, Rhino.RDK.Delegates.PEP_UI_ADD_SECTIONS_PROC addposteffectuisectionsdespeckle_proc, Rhino.RDK.Delegates.PEP_RENDER_SETTINGS_PAGE_PROC attachrenderposteffectspage_proc, Rhino.RDK.Delegates.NEW_RENDER_CHANNELS_SECTION_PROC newrenderchannelssection_proc, Rhino.RDK.Delegates.CREATE_PBR_FROM_FILES_PROC createpbrfromfiles_proc, Rhino.RDK.Delegates.ADD_TEXTURE_SUMMARY_SECTION_PROC addtexturesummarysection_proc, Rhino.RDK.Delegates.SHOW_UNPACK_EMBEDDED_FILES_DIALOG_PROC showunpackembeddedfilesdialog_proc, Rhino.RDK.Delegates.NEW_AUTOMATIC_SECTION_PROC newautomaticsection_proc, Rhino.RDK.Delegates.NEW_PLAIN_AUTOMATIC_HOLDER_PROC newplainautomaticholder_proc, Rhino.RDK.Delegates.ASK_USER_FOR_CHILD_SLOT_PROC ask_user_for_child_slot_proc) { }
+  public static void Rdk_UiDynamicAccess_SetCallbacks(params Delegate[] procs) => RdkHooks["UiDynamicAccess"] = procs;
 
-  public static void Rdk_UiDynamicAccess_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13, object arg14, object arg15, object arg16, object arg17, object arg18, object arg19, object arg20, object arg21, object arg22, object arg23, object arg24, object arg25, object arg26, object arg27, object arg28, object arg29, object arg30, object arg31, object arg32, object arg33, object arg34, object arg35, object arg36, object arg37, object arg38, object arg39, object arg40, object arg41, object arg42, object arg43, object arg44, object arg45, object arg46, object arg47, object arg48, object arg49, object arg50, object arg51, object arg52, object arg53, object arg54, object arg55, object arg56, object arg57, object arg58, object arg59, object arg60, object arg61, object arg62, object arg63) { }
 
   public static bool RdkCurrentRendererSupportsFeature(object eLocalMaterial) => default;
 
@@ -691,13 +689,13 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr IRhRdkContentEditor_Find(Guid uuid) => default;
 
-  public static void CRdCmnUiDynamicUiAccess_Delete(IntPtr cpp) { }
+  public static void CRdCmnUiDynamicUiAccess_Delete(IntPtr cpp) => DeleteTwin(cpp);
 
-  public static IntPtr CRdCmnUiDynamicUiAccess_New(int serialNumber) => default;
+  public static IntPtr CRdCmnUiDynamicUiAccess_New(int serialNumber) => NewTwin("UiDynamicAccess", serialNumber);
 
-  public static void RegisterContentUIAgent(IntPtr cppPointer) { }
+  public static void RegisterContentUIAgent(IntPtr cppPointer) => RegisterTwin(cppPointer);
 
-  public static void RegisterDynamicUiAccess(IntPtr cppPointer) { }
+  public static void RegisterDynamicUiAccess(IntPtr cppPointer) => RegisterTwin(cppPointer);
 
   public static void RdkSetupSectionAndController(object cppPointer, IntPtr con_ptr) { }
 
@@ -715,7 +713,7 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeRenderSettingsBackEnd(uint arg0, uint doc_serial_number, object cppPointer) => IntPtr.Zero;
 
-  public static void ExpandableContentUI_CopyDataSourcesTo(object cppPointer, object cppPointer1) { }
+  public static void ExpandableContentUI_CopyDataSourcesTo(IntPtr pUI, IntPtr pViewModel) => CopyData(pUI, pViewModel);
 
   public static double DecimalHoursFromHMS(int iHour, int iMinute, int iSecond) => default;
 
@@ -754,9 +752,8 @@ internal static partial class UnsafeNativeMethods
     Line_Color,
   }
 
-  public static void ControllerCopyDataSources(IntPtr pController, object cppPointer) { }
 
-  public static void ControllerCopyDataSources(object cppPointer, object cppPointer1) { }
+  public static void ControllerCopyDataSources(IntPtr pFrom, IntPtr pTo) => CopyData(pFrom, pTo);
 
   public static int CRhinoDocProperties_GetDistanceDisplayMode(uint runtimeSerialNumber, bool arg1) => default;
 
@@ -777,4 +774,50 @@ internal static partial class UnsafeNativeMethods
   public static IntPtr CRhRdkCurveGraphEvaluator_New(IntPtr pConstString) => default;
 
   public static void RdkMatchObjects(object arg0, IntPtr matchIds) { }
+
+  /// <summary>A native twin the host's rendering kit makes for a part's object: its kind and the serial number its callbacks pass back.</summary>
+  internal class RdkTwin
+  {
+    public string Kind;
+    public int Serial;
+  }
+
+  /// <summary>The callbacks each table hands the native side, by table (the host program calls them as the native side does).</summary>
+  internal static readonly Dictionary<string, Delegate[]> RdkHooks = new Dictionary<string, Delegate[]>();
+
+  /// <summary>The twins the part registered with the native side (its dynamic UI access and content UI agents), in order.</summary>
+  internal static readonly List<RdkTwin> RdkRegistered = new List<RdkTwin>();
+
+  static IntPtr NewTwin(string kind, int serial) => GCHandle.ToIntPtr(GCHandle.Alloc(new RdkTwin { Kind = kind, Serial = serial }));
+
+  static void RegisterTwin(IntPtr cpp)
+  {
+    if (cpp != IntPtr.Zero && GCHandle.FromIntPtr(cpp).Target is RdkTwin twin)
+      RdkRegistered.Add(twin);
+  }
+
+  static void DeleteTwin(IntPtr cpp)
+  {
+    if (cpp == IntPtr.Zero)
+      return;
+    var handle = GCHandle.FromIntPtr(cpp);
+    RdkRegistered.Remove(handle.Target as RdkTwin);
+    handle.Free();
+  }
+
+  static List<Rhino.Render.RenderContent> ContentArray(IntPtr cpp) => cpp == IntPtr.Zero ? null : GCHandle.FromIntPtr(cpp).Target as List<Rhino.Render.RenderContent>;
+
+  /// <summary>The data a controller, view model or content UI holds, by data provider; null for a pointer to none.</summary>
+  static Dictionary<Guid, object> DataOf(IntPtr cpp) =>
+    cpp == IntPtr.Zero ? null : GCHandle.FromIntPtr(cpp).Target is Rhino.UI.Controls.InternalRdkViewModel vm ? vm.Data : (GCHandle.FromIntPtr(cpp).Target as Rhino.UI.Controls.ExpandableContentUI.Native)?.Data;
+
+  /// <summary>Gives the second holder the data sources of the first (the same data: a change through one is seen through both).</summary>
+  static void CopyData(IntPtr pFrom, IntPtr pTo)
+  {
+    var from = DataOf(pFrom);
+    var to = DataOf(pTo);
+    if (from != null && to != null)
+      foreach (var data in from)
+        to[data.Key] = data.Value;
+  }
 }

@@ -13,7 +13,7 @@ namespace Rhino.Render.Fields
     /// <summary>Raised with the field's name when a value changes.</summary>
     internal event Action<string> Changed;
 
-    Field Add(string key, object value, string prompt, bool textured)
+    internal Field Add(string key, object value, string prompt, bool textured)
     {
       var field = new Field(key, value, prompt, textured);
       m_fields.RemoveAll(f => f.Name == key);

@@ -71,10 +71,10 @@ namespace Rhino.Render
       return null;
     }
 
-    /// <summary>The host's native contents don't exist here: none is found.</summary>
-    public static RenderContent FromPointer(IntPtr pContent) => null;
+    /// <summary>The content a pointer of this host points to (its CppPointer); null for none.</summary>
+    public static RenderContent FromPointer(IntPtr pContent) => pContent == IntPtr.Zero ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(pContent).Target as RenderContent;
 
-    public static RenderContent FromPointer(IntPtr pContent, RenderContent parent) => null;
+    public static RenderContent FromPointer(IntPtr pContent, RenderContent parent) => FromPointer(pContent);
 
     public static System.Drawing.Bitmap GenerateRenderContentPreview(LinearWorkflow linearWorkflow, RenderContent content, int width, int height, bool suppressLocalMapping, PreviewJobSignature signature, PreviewAppearance appearance, ref Utilities.PreviewRenderResult result)
     {
@@ -99,9 +99,12 @@ namespace Rhino.Render
 
     public Guid Id { get; set; } = Guid.NewGuid();
 
-    public Guid TypeId => GetType().GUID;
+    public virtual Guid TypeId => BuiltInType?.Id ?? GetType().GUID;
 
-    public virtual string TypeName => GetType().Name;
+    public virtual string TypeName => BuiltInType?.Name ?? GetType().Name;
+
+    /// <summary>The host's own content type (one of ContentUuids) that a content of the host's making is; null for a plug-in's type.</summary>
+    internal (Guid Id, string Name)? BuiltInType { get; set; }
 
     public virtual string TypeDescription => TypeName;
 
@@ -138,9 +141,12 @@ namespace Rhino.Render
 
     public RhinoDoc DocumentOwner => TopLevelParent.DocumentAssoc;
 
-    public IntPtr CppPointer => IntPtr.Zero;
+    System.Runtime.InteropServices.GCHandle m_handle;
 
-    public IntPtr ConstPointer() => IntPtr.Zero;
+    /// <summary>The pointer the host's native side knows the content by.</summary>
+    public IntPtr CppPointer => System.Runtime.InteropServices.GCHandle.ToIntPtr(m_handle.IsAllocated ? m_handle : (m_handle = System.Runtime.InteropServices.GCHandle.Alloc(this, System.Runtime.InteropServices.GCHandleType.Weak)));
+
+    public IntPtr ConstPointer() => CppPointer;
 
     public RenderContent Parent { get; private set; }
 
@@ -208,8 +214,14 @@ namespace Rhino.Render
     /// <summary>The value of a field; null when the content has no field of that name.</summary>
     public virtual object GetParameter(string parameterName) => Fields.GetField(parameterName)?.ValueAsObject();
 
-    /// <summary>Sets a field's value; false when the content has no field of that name.</summary>
-    public virtual bool SetParameter(string parameterName, object value) => Fields.Set(parameterName, value);
+    /// <summary>Sets a field's value; false when the content has no field of that name. A content of the host's own
+    /// type keeps each parameter it is given as a field (the host defines their names; the callers name them).</summary>
+    public virtual bool SetParameter(string parameterName, object value)
+    {
+      if (BuiltInType != null && !Fields.ContainsField(parameterName))
+        Fields.Add(parameterName, null, parameterName, false);
+      return Fields.Set(parameterName, value);
+    }
 
     public void SetName(string name, bool renameEvents, bool ensureNameUnique) => Name = name;
 

@@ -7,6 +7,9 @@ namespace Rhino.Runtime
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
+    /// <summary>The values by name: the host's native side sets them before a named callback and reads them after.</summary>
+    internal Dictionary<string, object> Values => m_values;
+
     public bool TryGetInt(string name, out int value)
     {
       var found = m_values.TryGetValue(name, out var v) && v is int;

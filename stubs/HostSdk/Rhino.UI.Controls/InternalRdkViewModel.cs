@@ -14,9 +14,10 @@ namespace Rhino.UI.Controls
       m_cpp_impl = new CppImplBase<InternalRdkViewModel, IRdkViewModel>(this);
     }
 
-    IntPtr ICppImpl<IRdkViewModel>.CreateCppImpl(int serial) => IntPtr.Zero;
+    /// <summary>The native twin is the host's hold on the view model: its pointer finds it.</summary>
+    IntPtr ICppImpl<IRdkViewModel>.CreateCppImpl(int serial) => System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this, System.Runtime.InteropServices.GCHandleType.Weak));
 
-    void ICppImpl<IRdkViewModel>.DeleteCppImpl(IntPtr cpp) { }
+    void ICppImpl<IRdkViewModel>.DeleteCppImpl(IntPtr cpp) => System.Runtime.InteropServices.GCHandle.FromIntPtr(cpp).Free();
 
     IRdkViewModel ICppImpl<IRdkViewModel>.ToInterface() => this;
 
@@ -70,12 +71,15 @@ namespace Rhino.UI.Controls
 
     public IntPtr CppPointer => m_cpp_impl.CppPointer;
 
-    /// <summary>The view model with that native pointer: none here, as the host's native side makes none.</summary>
-    public static InternalRdkViewModel Find(IntPtr cpp) => null;
+    /// <summary>The view model with that native pointer; null for none.</summary>
+    public static InternalRdkViewModel Find(IntPtr cpp) => cpp == IntPtr.Zero ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(cpp).Target as InternalRdkViewModel;
 
-    /// <summary>The data of a provider (sun, rendering settings, selection, ...) that the controller holds: the host's
-    /// native controller is not here, so there is none.</summary>
-    public object GetData(Guid providerId, bool writeable = false, bool sync_undo = false) => null;
+    /// <summary>The data the view model's controller gave it, by data provider (the selection a content editor edits, ...).</summary>
+    internal readonly Dictionary<Guid, object> Data = new Dictionary<Guid, object>();
+
+    /// <summary>The data of a provider (sun, rendering settings, selection, ...) that the controller gave the view model;
+    /// null for a provider it gave none.</summary>
+    public object GetData(Guid providerId, bool writeable = false, bool sync_undo = false) => Data.TryGetValue(providerId, out var data) ? data : null;
 
     public void Commit(Guid providerId) { }
 

@@ -1,0 +1,220 @@
+// The host's native side calling what a part registered with it, as the native side does: a callback of the tables the
+// rendering kit's plug-in handed it (its dynamic UI access and content UI agents: UnsafeNativeMethods keeps them) or a
+// named callback, by name, with its arguments typed on the command line. A content editor's UI made for the call shows
+// the sections the call adds to it, in a window (Look, Type, Press reach them).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Rhino;
+using Rhino.Commands;
+using Rhino.Render;
+using Rhino.Runtime;
+using Rhino.Runtime.InteropWrappers;
+using Rhino.UI.Controls;
+
+namespace Host
+{
+  /// <summary>
+  /// Calls a callback by its name: each of its arguments is asked by its parameter's name. A number, true/false, a
+  /// Guid or a text answers as typed; a native object as <c>0</c> (none), <c>doc</c> (the active document's serial
+  /// number), <c>content:Name</c> (a render content of the document), <c>contents:Name,Name</c> (an array of them) or
+  /// <c>ui:Name,Name</c> (a content editor's UI editing them); a text asked for as a native object goes in a string
+  /// holder. What the callback returns and gives back (its ref arguments, string holders) is printed. A named callback
+  /// takes <c>name=value</c> words, an empty line ends them; the values it holds after the call are printed.
+  /// </summary>
+  public class NativeCommand : Command
+  {
+    public override string EnglishName => "Native";
+
+    static Eto.Forms.Form g_editor;
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var name = RhinoApp.ReadAnswer("Callback to call");
+      if (string.IsNullOrEmpty(name))
+        return Result.Cancel;
+      if (HostUtils.IsNamedCallback(name))
+        return CallNamed(name);
+      var proc = UnsafeNativeMethods.RdkHooks.SelectMany(t => t.Value.Where(d => d != null).Select(d => (Table: t.Key, Proc: d)))
+        .FirstOrDefault(p => p.Proc.Method.Name.Equals(name, StringComparison.OrdinalIgnoreCase) || p.Proc.Method.Name.Equals("On" + name, StringComparison.OrdinalIgnoreCase));
+      if (proc.Proc == null)
+      {
+        RhinoApp.WriteLine($"No callback \"{name}\" is registered.");
+        return Result.Failure;
+      }
+      var parameters = proc.Proc.Method.GetParameters();
+      var args = new object[parameters.Length];
+      var holders = new List<(string Name, StringWrapper Holder)>();
+      ExpandableContentUI.Native ui = null;
+      for (int i = 1; i < parameters.Length; i++)
+      {
+        var type = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
+        var answer = RhinoApp.ReadAnswer($"{parameters[i].Name} ({type.Name})");
+        if (answer == null)
+          return Result.Cancel;
+        var error = Parse(doc, answer.Trim('"'), type, out args[i]);
+        if (error != null)
+        {
+          RhinoApp.WriteLine(error);
+          return Result.Failure;
+        }
+        if (args[i] is StringWrapper holder)
+        {
+          holders.Add((parameters[i].Name, holder));
+          args[i] = holder.NonConstPointer;
+        }
+        else if (args[i] is ExpandableContentUI.Native editor)
+        {
+          ui = editor;
+          args[i] = editor.Pointer;
+        }
+      }
+      var twin = Registered(proc.Table, ui);
+      if (twin == null)
+      {
+        RhinoApp.WriteLine(ui == null ? $"No {proc.Table} is registered." : $"No {proc.Table} is registered for {ui.Contents.First().TypeName}.");
+        return Result.Failure;
+      }
+      args[0] = twin.Serial;
+      object result;
+      try
+      {
+        result = proc.Proc.DynamicInvoke(args);
+      }
+      catch (System.Reflection.TargetInvocationException e)
+      {
+        System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        throw;
+      }
+      if (proc.Proc.Method.ReturnType != typeof(void))
+        RhinoApp.WriteLine($"{proc.Proc.Method.Name} returned {Text(result)}.");
+      for (int i = 1; i < parameters.Length; i++)
+        if (parameters[i].ParameterType.IsByRef)
+          RhinoApp.WriteLine($"{parameters[i].Name} = {Text(args[i])}");
+      foreach (var (holderName, holder) in holders)
+      {
+        RhinoApp.WriteLine($"{holderName} = \"{holder}\"");
+        holder.Dispose();
+      }
+      if (ui != null)
+        ShowEditor(ui);
+      return Result.Success;
+    }
+
+    /// <summary>The registered twin of the table to call: for a table of several (the content UI agents), the one whose
+    /// content type is that of the first content the editor's UI edits.</summary>
+    static UnsafeNativeMethods.RdkTwin Registered(string table, ExpandableContentUI.Native ui)
+    {
+      var twins = UnsafeNativeMethods.RdkRegistered.Where(t => t.Kind == table).ToList();
+      var typeIdProc = UnsafeNativeMethods.RdkHooks[table].FirstOrDefault(d => d?.Method.Name == "ContentTypeId");
+      if (twins.Count < 2 || typeIdProc == null || ui == null)
+        return twins.FirstOrDefault();
+      return twins.FirstOrDefault(t => (Guid)typeIdProc.DynamicInvoke(t.Serial) == ui.Contents.First().TypeId);
+    }
+
+    /// <summary>Shows the sections the call added to the editor's UI (the host's editor window: one at a time), then tells
+    /// their view models the contents they edit, as the native editor does once its sections are in.</summary>
+    static void ShowEditor(ExpandableContentUI.Native ui)
+    {
+      g_editor?.Close();
+      var layout = new Eto.Forms.StackLayout { HorizontalContentAlignment = Eto.Forms.HorizontalAlignment.Stretch };
+      foreach (var (section, _) in ui.Sections)
+        if (section is Eto.Forms.Control control)
+          layout.Items.Add(control);
+      g_editor = new Eto.Forms.Form { Title = $"Content editor: {string.Join(", ", ui.Contents.Select(c => c.DisplayName))}", Content = layout };
+      g_editor.Show();
+      foreach (var (_, viewModel) in ui.Sections)
+        (viewModel as InternalRdkViewModel)?.RaiseDataChanged(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentSelection));
+      // A section its view model hides (its code found contents of another type) is not shown.
+      foreach (var (section, _) in ui.Sections)
+      {
+        var hidden = (section as EtoContentUISection3)?.Hidden == true;
+        if (section is Eto.Forms.Control control)
+          control.Visible = !hidden;
+        RhinoApp.WriteLine($"Section {(section as EtoContentUISection3)?.Caption?.English ?? section.GetType().Name}{(hidden ? " (hidden)" : "")}");
+      }
+    }
+
+    /// <summary>A named callback: the values typed as name=value (an empty line ends them), then the values after the call.</summary>
+    static Result CallNamed(string name)
+    {
+      var args = new NamedParametersEventArgs();
+      string answer;
+      while (!string.IsNullOrEmpty(answer = RhinoApp.ReadAnswer("Value (name=value, Enter when done)")))
+      {
+        var at = answer.IndexOf('=');
+        if (at < 1)
+        {
+          RhinoApp.WriteLine($"\"{answer}\" is no name=value.");
+          return Result.Failure;
+        }
+        var text = answer.Substring(at + 1).Trim('"');
+        args.Values[answer.Substring(0, at)] = int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i
+          : double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d
+          : bool.TryParse(text, out var b) ? b : Guid.TryParse(text, out var g) ? (object)g : text;
+      }
+      HostUtils.ExecuteNamedCallback(name, args);
+      foreach (var value in args.Values)
+        RhinoApp.WriteLine($"{value.Key} = {Text(value.Value)}");
+      return Result.Success;
+    }
+
+    /// <summary>The typed answer as a value of the type; an error message when it is none.</summary>
+    static string Parse(RhinoDoc doc, string text, Type type, out object value)
+    {
+      value = null;
+      var culture = CultureInfo.InvariantCulture;
+      if (type == typeof(IntPtr))
+      {
+        var colon = text.IndexOf(':');
+        var kind = colon < 0 ? "" : text.Substring(0, colon).ToLowerInvariant();
+        if (text == "0")
+          value = IntPtr.Zero;
+        else if (kind == "content" || kind == "contents" || kind == "ui")
+        {
+          var contents = new List<RenderContent>();
+          foreach (var contentName in text.Substring(colon + 1).Split(','))
+          {
+            var content = doc.RenderMaterials.Concat<RenderContent>(doc.RenderEnvironments).Concat(doc.RenderTextures).FirstOrDefault(c => c.Name == contentName);
+            if (content == null)
+              return $"No render content \"{contentName}\" is in the document.";
+            contents.Add(content);
+          }
+          if (kind == "ui")
+            value = new ExpandableContentUI.Native(contents);
+          else if (kind == "content")
+            value = contents[0].CppPointer;
+          else
+          {
+            var array = UnsafeNativeMethods.RdkSimpleContentArray_New();
+            foreach (var content in contents)
+              UnsafeNativeMethods.RdkSimpleContentArray_Add(array, content.CppPointer);
+            value = array;
+          }
+        }
+        else
+          value = new StringWrapper(text);
+      }
+      else if (type == typeof(uint) && text.Equals("doc", StringComparison.OrdinalIgnoreCase))
+        value = doc.RuntimeSerialNumber;
+      else if (type == typeof(string))
+        value = text;
+      else if (type == typeof(Guid))
+        value = Guid.TryParse(text, out var id) ? (object)id : null;
+      else if (type == typeof(bool) || (type == typeof(int) && bool.TryParse(text, out _)))
+        value = bool.TryParse(text, out var flag) ? (type == typeof(bool) ? flag : (object)(flag ? 1 : 0)) : null;
+      else if (type.IsPrimitive)
+      {
+        try { value = Convert.ChangeType(text, type, culture); }
+        catch (FormatException) { }
+        catch (OverflowException) { }
+      }
+      return value == null ? $"\"{text}\" is no {type.Name}." : null;
+    }
+
+    static string Text(object value) =>
+      value is IntPtr pointer ? (pointer == IntPtr.Zero ? "none" : "a native object")
+      : value is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : value?.ToString() ?? "null";
+  }
+}

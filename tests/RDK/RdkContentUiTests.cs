@@ -1,0 +1,36 @@
+using Xunit;
+
+namespace Tests.RDK
+{
+  /// <summary>
+  /// Part 015: what the host's native side asks the rendering kit's plug-in for, through the host's <c>Native</c> command:
+  /// a content UI agent's sections on the contents a content editor edits, and the dialogs its dynamic UI access opens.
+  /// </summary>
+  public class RdkContentUiTests
+  {
+    [Fact]
+    public void AgentSectionsEditTheContentsFields()
+    {
+      var output = HostSession.Run("New",
+        "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "RenderContents New GemMaterial Ruby",
+        "Native AddUISections ui:Oak,Pine", "Type \"Grain thickness\" 0.7", "RenderContents List",
+        "Native AddUISections ui:Pine", "Look",
+        "Native AddUISections ui:Oak,Ruby", "Native AddUISections ui:Maple");
+      Assert.Equal(2, output.Split(new[] { "grain-thickness = 0.7" }, System.StringSplitOptions.None).Length - 1);
+      Assert.Contains("[Content editor: Pine]\nGrain thickness:\n0.7\n", output.Replace("\r", ""));
+      Assert.Contains("Section Wood Texture Settings (hidden)", output);
+      Assert.Contains("No render content \"Maple\" is in the document.", output);
+    }
+
+    [Fact]
+    public void DynamicAccessDialogGivesBackWhatItsCodeReturns()
+    {
+      var output = HostSession.Run("Native ShowNamedItemEditDlg \"Rename view\" \"New name\" Front", "Type \"\" Back", "Press Apply",
+        "Native PromptForSaveImageSizeParams 24 800 600", "Press \"1024 x 1024\"", "Press Apply", "Native ShowNothing");
+      Assert.Contains("ShowNamedItemEditDlg returned 1.", output);
+      Assert.Contains("sFilenameInOut = \"Back\"", output);
+      Assert.Contains("widthOut = 1024", output);
+      Assert.Contains("No callback \"ShowNothing\" is registered.", output);
+    }
+  }
+}
