@@ -46,7 +46,7 @@ namespace Host
       var parameters = proc.Proc.Method.GetParameters();
       var args = new object[parameters.Length];
       var holders = new List<(string Name, StringWrapper Holder)>();
-      ExpandableContentUI.Native ui = null;
+      var uis = new List<ExpandableContentUI.Native>();
       for (int i = 1; i < parameters.Length; i++)
       {
         var type = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
@@ -66,10 +66,11 @@ namespace Host
         }
         else if (args[i] is ExpandableContentUI.Native editor)
         {
-          ui = editor;
+          uis.Add(editor);
           args[i] = editor.Pointer;
         }
       }
+      var ui = uis.FirstOrDefault();
       var twin = Registered(proc.Table, ui);
       if (twin == null)
       {
@@ -97,8 +98,9 @@ namespace Host
         RhinoApp.WriteLine($"{holderName} = \"{holder}\"");
         holder.Dispose();
       }
-      if (ui != null)
-        ShowEditor(ui);
+      // The editor UI the call added sections to shows them.
+      if (uis.FirstOrDefault(u => u.Sections.Count > 0) is ExpandableContentUI.Native shown)
+        ShowEditor(shown);
       return Result.Success;
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's ParamIterator: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's ParamIterator: walks a parameter block's parameters, in order.
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +6,26 @@ namespace Rhino.Render.DataSources
 {
   public class ParamIterator
   {
+    readonly List<string> m_names;
+    readonly ParamBlock m_block;
+    int m_next;
+
+    internal ParamIterator(List<string> names, ParamBlock block)
+    {
+      m_names = names;
+      m_block = block;
+    }
+
     public void DeleteThis() { }
-    public bool Next(ref string paramName, Rhino.Render.Variant value) => default;
+
+    /// <summary>The next parameter's name and value; false after the last.</summary>
+    public bool Next(ref string paramName, Rhino.Render.Variant value)
+    {
+      if (m_next >= m_names.Count)
+        return false;
+      paramName = m_names[m_next++];
+      value.Set(m_block.GetParam(paramName)?.Value());
+      return true;
+    }
   }
 }

@@ -1,24 +1,39 @@
-// Stand-in for the host SDK's Param: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's Param: one parameter of a content (one of its fields): its name, prompt and value; a value
+// set goes into the field as the field's own type.
 using System;
-using System.Collections.Generic;
+using Rhino.Display;
+using Rhino.Render.Fields;
 
 namespace Rhino.Render
 {
   public class Param
   {
-    public object ExtraReqsPtr() => default;
-    public string ExtraReqs() => default;
-    public string ChildSlotName() => default;
-    public string DisplayName() => default;
-    public string ParamName() => default;
-    public Rhino.Render.Variant Max() => default;
-    public Rhino.Render.Variant Min() => default;
-    public bool IsEnabled() => default;
-    public Rhino.Render.Variant Value() => default;
-    public Rhino.Render.ParamBlock.UiHints UiHint() => default;
+    readonly RenderContent m_content;
+    readonly Field m_field;
 
-    public void SetValue(Rhino.Render.Variant arg0) { }
+    internal Param(RenderContent content, Field field)
+    {
+      m_content = content;
+      m_field = field;
+    }
 
-    public bool IsHidden() => default;
+    public IntPtr ExtraReqsPtr() => IntPtr.Zero;
+    public string ExtraReqs() => "";
+    public string ChildSlotName() => "";
+    public string DisplayName() => m_field.Prompt;
+    public string ParamName() => m_field.Name;
+    public Rhino.Render.Variant Max() => new Variant();
+    public Rhino.Render.Variant Min() => new Variant();
+    public bool IsEnabled() => true;
+    public Rhino.Render.Variant Value() => new Variant(m_field.ValueAsObject());
+    public Rhino.Render.ParamBlock.UiHints UiHint() => ParamBlock.UiHints.None;
+    public bool IsHidden() => false;
+
+    public void SetValue(Rhino.Render.Variant value)
+    {
+      var current = m_field.ValueAsObject();
+      m_content.SetParameter(m_field.Name, current is double ? value.ToDouble() : current is int ? value.ToInt32() : current is bool ? value.ToBoolean()
+        : current is float ? value.ToSingle() : current is string ? value.ToString() : current is Color4f ? (object)value.ToColor4f() : value.AsObject());
+    }
   }
 }

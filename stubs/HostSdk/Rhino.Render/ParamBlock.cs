@@ -1,6 +1,8 @@
-// Stand-in for the host SDK's ParamBlock: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's ParamBlock: a content's parameters (its fields), as an automatic user interface lists and
+// edits them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Render
 {
@@ -8,6 +10,7 @@ namespace Rhino.Render
   {
     public enum UiHints
     {
+      None,
       LatLong,
       SolarVector,
       Folder,
@@ -15,8 +18,17 @@ namespace Rhino.Render
       Combo,
     }
 
-    public Rhino.Render.Param GetParam(string paramName) => default;
+    readonly RenderContent m_content;
 
-    public Rhino.Render.DataSources.ParamIterator NewIterator() => default;
+    internal ParamBlock(RenderContent content) { m_content = content; }
+
+    /// <summary>The parameter of that name; null when the content has none.</summary>
+    public Rhino.Render.Param GetParam(string paramName)
+    {
+      var field = m_content?.Fields.GetField(paramName);
+      return field == null ? null : new Param(m_content, field);
+    }
+
+    public Rhino.Render.DataSources.ParamIterator NewIterator() => new Rhino.Render.DataSources.ParamIterator(m_content?.Fields.Select(f => f.Name).ToList() ?? new List<string>(), this);
   }
 }

@@ -119,6 +119,13 @@ namespace Rhino.Render
       }
     }
 
+    /// <summary>Takes the value (and kind) of another variant; none for null.</summary>
+    internal void Set(Variant other)
+    {
+      Set(other?.m_value, other?.Type ?? VariantTypes.Null);
+      Varies = other?.Varies ?? false;
+    }
+
     void Set(object value, VariantTypes type)
     {
       m_value = value;

@@ -21,6 +21,7 @@ namespace Rhino.UI.Controls
           selection.Append(content);
         foreach (var provider in new[] { DataSource.ProviderIds.ContentSelection, DataSource.ProviderIds.ContentSelectionForSetParams, DataSource.ProviderIds.ContentSelectionForChangeType, DataSource.ProviderIds.ContentSelectionForPreview })
           Data[provider] = selection;
+        Data[DataSource.ProviderIds.ParamBlock] = new ParamBlock(Contents.FirstOrDefault());
       }
 
       public readonly List<RenderContent> Contents;

@@ -1,4 +1,6 @@
 // Stand-in for the host SDK's math constants and checks.
+using System;
+
 namespace Rhino
 {
   public static class RhinoMath
@@ -44,9 +46,20 @@ namespace Rhino
       }
     }
 
-    public static uint CRC32(uint crc, int arg1) => default;
+    public static uint CRC32(uint crc, int value) => CRC32(crc, BitConverter.GetBytes(value));
 
-    public static uint CRC32(uint crc, byte[] arg1) => default;
+    /// <summary>The CRC-32 of the bytes, going on from a CRC of the bytes before them (0 to start).</summary>
+    public static uint CRC32(uint crc, byte[] buffer)
+    {
+      crc = ~crc;
+      foreach (var b in buffer ?? new byte[0])
+      {
+        crc ^= b;
+        for (int k = 0; k < 8; k++)
+          crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+      }
+      return ~crc;
+    }
 
   }
 }
