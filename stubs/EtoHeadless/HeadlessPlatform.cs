@@ -128,9 +128,6 @@ namespace EtoHeadless
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
         return (rows ?? Enumerable.Empty<int>()).Where(r => store != null && r >= 0 && r < store.Count).Select(r => store[r]).ToList();
       }
-      // An icon the code loads (from a file, stream or resource) has the one frame of the image it was given.
-      if (name == "get_Frames" && this is Eto.Drawing.Icon.IHandler && !m_values.ContainsKey("Frames"))
-        return m_values["Frames"] = new[] { new Eto.Drawing.IconFrame(1, new Eto.Drawing.Bitmap(16, 16, Eto.Drawing.PixelFormat.Format32bppRgba)) };
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

@@ -34,15 +34,10 @@ namespace Host
       var name = RhinoApp.ReadAnswer("Callback to call");
       if (string.IsNullOrEmpty(name))
         return Result.Cancel;
-      if (HostUtils.IsNamedCallback(name))
-        return CallNamed(name);
       var proc = UnsafeNativeMethods.RdkHooks.SelectMany(t => t.Value.Where(d => d != null).Select(d => (Table: t.Key, Proc: d)))
         .FirstOrDefault(p => p.Proc.Method.Name.Equals(name, StringComparison.OrdinalIgnoreCase) || p.Proc.Method.Name.Equals("On" + name, StringComparison.OrdinalIgnoreCase));
       if (proc.Proc == null)
-      {
-        RhinoApp.WriteLine($"No callback \"{name}\" is registered.");
-        return Result.Failure;
-      }
+        return CallNamed(name);
       var parameters = proc.Proc.Method.GetParameters();
       var args = new object[parameters.Length];
       var holders = new List<(string Name, StringWrapper Holder)>();
@@ -156,7 +151,11 @@ namespace Host
           : double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d
           : bool.TryParse(text, out var b) ? b : Guid.TryParse(text, out var g) ? (object)g : text;
       }
-      HostUtils.ExecuteNamedCallback(name, args);
+      if (!HostUtils.ExecuteNamedCallback(name, args))
+      {
+        RhinoApp.WriteLine($"No callback \"{name}\" is registered.");
+        return Result.Failure;
+      }
       foreach (var value in args.Values)
         RhinoApp.WriteLine($"{value.Key} = {Text(value.Value)}");
       return Result.Success;

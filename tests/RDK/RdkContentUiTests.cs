@@ -4,7 +4,8 @@ namespace Tests.RDK
 {
   /// <summary>
   /// Part 015: what the host's native side asks the rendering kit's plug-in for, through the host's <c>Native</c> command:
-  /// a content UI agent's sections on the contents a content editor edits, and the dialogs its dynamic UI access opens.
+  /// a content UI agent's sections and an automatic section on the contents a content editor edits, and the dialogs its
+  /// dynamic UI access opens.
   /// </summary>
   public class RdkContentUiTests
   {
@@ -15,9 +16,14 @@ namespace Tests.RDK
         "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "RenderContents New GemMaterial Ruby",
         "Native AddUISections ui:Oak,Pine", "Type \"Grain thickness\" 0.7", "RenderContents List",
         "Native AddUISections ui:Pine", "Look",
+        "Native AddContentAutomaticUISection ui:Oak {00000000-0000-0000-0000-000000000000} Wood Wood 0 ui:Oak 0", "Type \"\" 0.9",
+        "RenderContents Get Oak grain-thickness", "RenderContents Get Pine grain-thickness",
         "Native AddUISections ui:Oak,Ruby", "Native AddUISections ui:Maple");
-      Assert.Equal(2, output.Split(new[] { "grain-thickness = 0.7" }, System.StringSplitOptions.None).Length - 1);
+      var listed = output.Substring(0, output.IndexOf("Command: Native AddUISections ui:Pine"));
+      Assert.Equal(2, listed.Split(new[] { "grain-thickness = 0.7" }, System.StringSplitOptions.None).Length - 1);
       Assert.Contains("[Content editor: Pine]\nGrain thickness:\n0.7\n", output.Replace("\r", ""));
+      Assert.Contains("grain-thickness = 0.9\n", output.Replace("\r", ""));
+      Assert.Contains("grain-thickness = 0.7\n", output.Replace("\r", "").Substring(output.Replace("\r", "").IndexOf("grain-thickness = 0.9")));
       Assert.Contains("Section Wood Texture Settings (hidden)", output);
       Assert.Contains("No render content \"Maple\" is in the document.", output);
     }

@@ -76,9 +76,6 @@ namespace Rhino.Runtime
 
     public static void RemoveNamedCallback(string name) => g_namedCallbacks.Remove(name);
 
-    /// <summary>Whether a callback is registered under the name.</summary>
-    internal static bool IsNamedCallback(string name) => g_namedCallbacks.ContainsKey(name);
-
     /// <summary>A desktop host, not a server one.</summary>
     public static bool RunningOnServer => false;
 
