@@ -134,6 +134,9 @@ namespace EtoHeadless
       // A grid has no row selected until the code selects one.
       if (name == "get_SelectedRows" && !m_values.ContainsKey("SelectedRows"))
         return new int[0];
+      // An icon the code loads (from a file, stream or resource) has the one frame of the image it was given.
+      if (name == "get_Frames" && this is Eto.Drawing.Icon.IHandler && !m_values.ContainsKey("Frames"))
+        return m_values["Frames"] = new[] { new Eto.Drawing.IconFrame(1, new Eto.Drawing.Bitmap(16, 16, Eto.Drawing.PixelFormat.Format32bppRgba)) };
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];
