@@ -19,16 +19,6 @@ namespace Rhino.Display
     /// <summary>The width surface edges are drawn with, in pixels.</summary>
     public int SurfaceEdgeThickness { get; set; } = 1;
 
-    /// <summary>What the pipeline draws for at the moment.</summary>
-    public ContextsForDraw ContextForDraw { get; set; }
-
-    /// <summary>What a pipeline draws for (only the kinds callers name).</summary>
-    public enum ContextsForDraw
-    {
-      Unset,
-      ModelAndPageOverlay,
-    }
-
     /// <summary>The realtime renderer the display mode runs; none here.</summary>
     public System.Guid RealtimeDisplayId => System.Guid.Empty;
 
@@ -44,6 +34,7 @@ namespace Rhino.Display
       ViewCapture = 2,
       Preview = 3,
       Gumball = 4,
+      ModelAndPageOverlay = 5,
     }
 
     /// <summary>What the current draw is for; the host's views draw ordinary frames.</summary>

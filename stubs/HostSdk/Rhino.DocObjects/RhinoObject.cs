@@ -143,8 +143,6 @@ namespace Rhino.DocObjects
 
     /// <summary>Writes what the object is (its kind, name and id) to the log.</summary>
     public void Description(FileIO.TextLog textLog) => textLog?.Print($"{ObjectType} \"{Attributes.Name}\" {Id}");
-    /// <summary>Highlighting shows in views only; none draws here. True when the object could be highlighted.</summary>
-    public bool Highlight(bool enable) => IsNormal;
 
     /// <summary>Objects are from this document (no linked or worksession files here).</summary>
     public bool IsReference => false;

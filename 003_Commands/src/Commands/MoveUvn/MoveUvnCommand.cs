@@ -10,6 +10,7 @@ using Rhino.Input.Custom;
 using Rhino.UI;
 using Rhino.UI.Controls;
 using static Rhino.UI.Localization;
+using Slider = Eto.Forms.Slider;
 
 namespace Commands.Commands.MoveUvn
 {
