@@ -97,6 +97,9 @@ namespace Host
         case Button button:
           // An image button shows no text: its tool tip names it.
           return $"[{(string.IsNullOrEmpty(button.Text) ? button.ToolTip : button.Text)}]" + (button.Enabled ? "" : " (disabled)");
+        case ImageView image:
+          // An image shows no text: its tool tip tells what it shows (a light on or off, its kind).
+          return string.IsNullOrEmpty(image.ToolTip) ? null : $"<{image.ToolTip}>";
         case LinkButton link:
           return string.IsNullOrEmpty(link.Text) ? null : $"<{link.Text}>";
         case CheckBox check:
@@ -110,7 +113,8 @@ namespace Host
         case Label label:
           return string.IsNullOrEmpty(label.Text) ? null : label.Text;
         case DropDown list:
-          return list.SelectedValue == null ? null : $"({list.ItemTextBinding?.GetValue(list.SelectedValue) ?? list.SelectedValue}) of {list.DataStore?.Count() ?? 0}";
+          // A drop-down shows no item while its selected index is past its items (they are filled later).
+          return list.SelectedIndex >= (list.DataStore?.Count() ?? 0) || list.SelectedValue == null ? null : $"({list.ItemTextBinding?.GetValue(list.SelectedValue) ?? list.SelectedValue}) of {list.DataStore?.Count() ?? 0}";
         case TabControl tabs:
           return string.Join(" ", tabs.Pages.Select((p, i) => i == tabs.SelectedIndex ? $"[{p.Text}]" : p.Text));
         case GridView grid:

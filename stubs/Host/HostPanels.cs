@@ -1,7 +1,10 @@
 // The host's panel menu: "Panels" with an empty answer lists the panels the plug-ins registered (the open ones
-// marked); with a caption it opens that panel for the active document, as the host's menu of panels does.
+// marked); with a caption it opens that panel for the active document, as the host's menu of panels does, and the panel
+// loads as a shown control does.
 using System;
 using System.Linq;
+using System.Reflection;
+
 using Rhino;
 using Rhino.Commands;
 using Rhino.UI;
@@ -30,7 +33,14 @@ namespace Host
         RhinoApp.WriteLine($"No panel \"{caption}\".");
         return Result.Failure;
       }
-      return Panels.OpenPanel(panelId) ? Result.Success : Result.Failure;
+      var open = Panels.IsPanelVisible(panelId);
+      if (!Panels.OpenPanel(panelId))
+        return Result.Failure;
+      // A panel the host shows loads, as a platform loads a control it shows (the controls it holds too).
+      if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is Eto.Forms.Control control)
+        foreach (var step in new[] { "TriggerPreLoad", "TriggerLoad", "TriggerLoadComplete" })
+          typeof(Eto.Forms.Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+      return Result.Success;
     }
   }
 }

@@ -20,6 +20,9 @@ namespace Rhino.DocObjects.Tables
     /// <summary>Adds an unnamed group of the objects; answers its index.</summary>
     public int Add(IEnumerable<System.Guid> objectIds) => Add("", objectIds);
 
+    /// <summary>The name of the group with that index; null when there is none.</summary>
+    public string GroupName(int groupIndex) => groupIndex >= 0 && groupIndex < m_names.Count ? m_names[groupIndex] : null;
+
     int Add(string groupName, IEnumerable<System.Guid> objectIds)
     {
       m_names.Add(groupName ?? "");

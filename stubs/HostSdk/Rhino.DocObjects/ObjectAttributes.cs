@@ -63,6 +63,11 @@ namespace Rhino.DocObjects
         m_groups = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(m_groups, groupIndex));
     }
 
+    /// <summary>The indices of the object's groups; null when it is in none.</summary>
+    public int[] GetGroupList() => m_groups.Length == 0 ? null : (int[])m_groups.Clone();
+
+    public void RemoveFromAllGroups() => m_groups = new int[0];
+
     public ObjectAttributes Duplicate()
     {
       var copy = (ObjectAttributes)MemberwiseClone();

@@ -12,6 +12,15 @@ namespace Rhino.Geometry
 
     public double ShadowIntensity { get; set; } = 1;
 
+    public bool IsEnabled { get; set; } = true;
+
+    public double Intensity { get; set; } = 1;
+
+    public System.Drawing.Color Diffuse { get; set; } = System.Drawing.Color.White;
+
+    /// <summary>The constant, linear and inverse squared terms of the light's falloff.</summary>
+    public Vector3d AttenuationVector { get; set; } = new Vector3d(1, 0, 0);
+
     /// <summary>The light's id in its document (kept by its copies).</summary>
     public System.Guid Id { get; internal set; } = System.Guid.NewGuid();
 

@@ -1,0 +1,32 @@
+using Xunit;
+
+namespace Tests.RDK
+{
+  /// <summary>Part 015's panels, opened from the host's menu of panels.</summary>
+  public class RdkPanelsTests
+  {
+    [Fact]
+    public void LightsPanelListsTheDocumentsLightsAndTurnsOneOff()
+    {
+      var output = HostSession.Run("New", "PointLight", "0,0,10", "SpotLight", "5,0,10", "5,0,0", "SpotLight", "1,1,1", "1,1,1",
+        "Panels Lights", "Look", "Select <Spot>", "Press \"Selected light(s) on/off\"", "Select Sun", "Press \"Sun on/off.\"",
+        "ClosePanel Lights", "Panels Lights", "Look");
+      Assert.Contains("The light shines nowhere: its target is where it stands.", output);
+      Assert.Contains("  <On> | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | [ ]  | <Spot> | 1 | Default | <Constant>\n  <Off> | Sun | <Sun> | 1\n  3 row(s)", output);
+      // Opened again, the panel reads the lights and the sun as the document now has them.
+      Assert.Contains("  <On> | [ ]  | <Point> | 1 | Default | <Constant>\n  <Off> | [ ]  | <Spot> | 1 | Default | <Constant>\n  <On> | Sun | <Sun> | 1\n  3 row(s)", output.Substring(output.LastIndexOf("Command: Look")));
+    }
+
+    [Fact]
+    public void PanelsListsTheRegisteredPanelsAndOpensThemEmptyWhereTheHostsNativeSideHoldsTheirData()
+    {
+      var output = HostSession.Run("New", "NamedView Save Front", "Panels", "", "Panels \"Named Views\"", "Panels Rendering", "Panels Nowhere", "Panels", "", "Look");
+      Assert.Contains("  Named Views\n", output);
+      Assert.Contains("  Ground Plane\n", output);
+      Assert.Contains("No panel \"Nowhere\".", output);
+      Assert.Contains("  Named Views (open)\n", output);
+      Assert.Contains("[Named Views]\nPlugin not available\n", output);
+      Assert.Contains("(Low quality) of 4", output);
+    }
+  }
+}
