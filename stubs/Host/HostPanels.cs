@@ -1,6 +1,6 @@
 // The host's panel menu: "Panels" with an empty answer lists the panels the plug-ins registered (the open ones
 // marked); with a caption it opens that panel for the active document, as the host's menu of panels does, and the panel
-// loads as a shown control does.
+// loads as a shown control does, at the size its container gives it.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -39,7 +39,16 @@ namespace Host
       // A panel the host shows loads, as a platform loads a control it shows (the controls it holds too).
       if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is Eto.Forms.Control control)
         foreach (var step in new[] { "TriggerPreLoad", "TriggerLoad", "TriggerLoadComplete" })
+        {
           typeof(Eto.Forms.Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+          // The host's panel container gives it its size (the panel draws nothing here), and tells it so.
+          if (step == "TriggerLoad")
+          {
+            control.Width = 300;
+            control.Height = 600;
+            ((Eto.Forms.Control.ICallback)((Eto.ICallbackSource)control).Callback).OnSizeChanged(control, EventArgs.Empty);
+          }
+        }
       return Result.Success;
     }
   }

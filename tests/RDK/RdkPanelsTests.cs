@@ -28,5 +28,18 @@ namespace Tests.RDK
       Assert.Contains("[Named Views]\nPlugin not available\n", output);
       Assert.Contains("(Low quality) of 4", output);
     }
+
+    [Fact]
+    public void LibrariesOptionsPageKeepsWhatItsCheckBoxesSay()
+    {
+      var output = HostSession.Run("New", "Pages", "", "Pages Libraries", "Look", "Press \"Show custom folders\"", "Press OK", "Pages Libraries", "Look", "Press Cancel");
+      Assert.Contains("  Libraries\n  Block Content\n  File Explorer\n", output);
+      // Opened again, the page reads its settings back: the check box shows the other state.
+      var looks = output.Split(new[] { ": Look\n" }, System.StringSplitOptions.None);
+      Assert.Equal(3, looks.Length);
+      var before = looks[1].Contains("[x] Show custom folders\n");
+      Assert.NotEqual(before, looks[2].Contains("[x] Show custom folders\n"));
+      Assert.Contains(before ? "[ ] Show custom folders\n" : "[x] Show custom folders\n", looks[2]);
+    }
   }
 }

@@ -16,6 +16,8 @@ using RDK_EtoUI;
 namespace RDK.Panels.MissingTextures
 {
     using RenderContent = Rhino.Render.RenderContent;
+    using OpenFileDialog = Eto.Forms.OpenFileDialog;
+    using SaveFileDialog = Eto.Forms.SaveFileDialog;
     /// <summary>
     /// Lists the image files a document references, either all of them or only the missing ones,
     /// and edits those references. The document is looked up by its runtime serial number each time
