@@ -20,12 +20,12 @@ namespace Tests.RDK
     [Fact]
     public void PanelsListsTheRegisteredPanelsAndOpensThemEmptyWhereTheHostsNativeSideHoldsTheirData()
     {
-      var output = HostSession.Run("New", "NamedView Save Front", "Panels", "", "Panels \"Named Views\"", "Panels Rendering", "Panels Nowhere", "Panels", "", "Look");
+      var output = HostSession.Run("New", "Panels", "", "Panels Materials", "Panels Rendering", "Panels Nowhere", "Panels", "", "Look");
       Assert.Contains("  Named Views\n", output);
       Assert.Contains("  Ground Plane\n", output);
       Assert.Contains("No panel \"Nowhere\".", output);
-      Assert.Contains("  Named Views (open)\n", output);
-      Assert.Contains("[Named Views]\nPlugin not available\n", output);
+      Assert.Contains("  Materials (open)\n", output);
+      Assert.Contains("Current renderer does not support materials.\n", output);
       Assert.Contains("(Low quality) of 4", output);
     }
 
