@@ -26,7 +26,7 @@ namespace Tests.RDK
       Assert.Contains("No panel \"Nowhere\".", output);
       Assert.Contains("  Materials (open)\n", output);
       Assert.Contains("Current renderer does not support materials.\n", output);
-      Assert.Contains("(Low quality) of 4", output);
+      Assert.Contains("[ ] Render curves\n", output);
     }
 
     [Fact]
