@@ -25,6 +25,9 @@ namespace Rhino.UI
     internal static Guid RegisteredPanelId(string caption) =>
       g_registered.FirstOrDefault(r => string.Equals(r.Value.Caption, caption, StringComparison.OrdinalIgnoreCase)).Key;
 
+    /// <summary>The registered panels' ids and captions, in the order registered.</summary>
+    internal static IEnumerable<(Guid Id, string Caption)> Registered => g_registered.Select(r => (r.Key, r.Value.Caption));
+
     public static void RegisterPanel(PlugIns.PlugIn plugin, Type panelType, string caption, System.Drawing.Icon icon) =>
       g_registered[panelType.GUID] = (panelType, caption);
 
@@ -85,6 +88,17 @@ namespace Rhino.UI
 
     /// <summary>The dock bar holding the open panel; no panel is docked here: empty.</summary>
     public static Guid PanelDockBar(Type panelType) => Guid.Empty;
+
+    /// <summary>The open panel of that type made for the document; null when none is open.</summary>
+    public static T GetPanel<T>(uint documentSerialNumber) where T : class =>
+      Open.FirstOrDefault(p => p.DocumentSerialNumber == documentSerialNumber && p.Panel is T).Panel as T;
+
+    /// <summary>The open panels of that id made for the document; null when none is open.</summary>
+    public static object[] GetPanels(Guid panelId, RhinoDoc doc)
+    {
+      var panels = Open.Where(p => p.Id == panelId && p.DocumentSerialNumber == doc?.RuntimeSerialNumber).Select(p => p.Panel).ToArray();
+      return panels.Length > 0 ? panels : null;
+    }
 
     public static bool ClosePanel(Type panelType) => ClosePanel(panelType.GUID);
 
