@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,6 +12,9 @@ namespace Tests
   {
     public static string Run(params string[] lines)
     {
+      // Each session starts the host afresh: no window that an earlier session left open stays.
+      foreach (var window in EtoHeadless.HeadlessPlatform.Windows.ToArray())
+        window.Close();
       var output = new StringWriter();
       Host.HostApp.Load(output);
       Host.HostApp.Run(new StringReader(string.Join("\n", lines) + "\n"), output);

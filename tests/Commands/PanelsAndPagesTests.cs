@@ -137,7 +137,7 @@ namespace Tests.Commands
     [Fact]
     public void TheTestAnnotationPageShowsForSelectedTextsOnceTurnedOn()
     {
-      var output = HostSession.Run("New", "-Text", "One", "0,0,0", "-Text", "Two", "5,0,0", "Invert",
+      var output = HostSession.Run("New", "-Text", "Height=1", "One", "0,0,0", "-Text", "Two", "5,0,0", "Invert",
         "Pages", "", "TestShowTestAnnotationPropertiesPanel", "", "Pages", "", "Pages \"Test Annotation edit\"", "Look", "Press OK",
         "TestShowTestAnnotationPropertiesPanel", "", "Pages \"Test Annotation edit\"");
       Assert.Contains("Object Properties (2 selected):\n  Attribute User Text\nCommand: TestShow", output);
