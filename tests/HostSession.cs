@@ -12,10 +12,10 @@ namespace Tests
   {
     public static string Run(params string[] lines)
     {
-      // Each session starts the host afresh: no window that an earlier session left open stays.
+      var output = new StringWriter();
+      // Each run starts as a new session of the host: no modeless window of an earlier test is open.
       foreach (var window in EtoHeadless.HeadlessPlatform.Windows.ToArray())
         window.Close();
-      var output = new StringWriter();
       Host.HostApp.Load(output);
       Host.HostApp.Run(new StringReader(string.Join("\n", lines) + "\n"), output);
       return output.ToString();

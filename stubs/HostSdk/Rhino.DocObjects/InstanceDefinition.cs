@@ -71,5 +71,19 @@ namespace Rhino.DocObjects
       }
       return 0;
     }
+
+    public bool InUse(int arg0) => default;
+
+    public void UseCount(out int nestingParentCount, out int totalUseCount) { nestingParentCount = default; totalUseCount = default; }
+
+    /// <summary>The description of the definition's web address.</summary>
+    public string UrlDescription { get; set; }
+
+    /// <summary>The definition's web address.</summary>
+    public string Url { get; set; }
+
+    public string GetUserString(string arg0) => default;
+
+    public object ConstPointer() => default;
   }
 }

@@ -83,5 +83,14 @@ namespace Rhino.FileIO
         for (int i = 0; i < 16; i++)
           w.Write(value[i / 4, i % 4]);
     }
+
+    public void WriteUtf8String(string data) => WriteString(data);
+
+    /// <summary>A version of what follows, major and minor.</summary>
+    public void Write3dmChunkVersion(int major, int minor)
+    {
+      WriteInt(major);
+      WriteInt(minor);
+    }
   }
 }
