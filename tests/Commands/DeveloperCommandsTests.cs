@@ -17,6 +17,18 @@ namespace Tests.Commands
       Assert.Contains("0: Point \"\" 1,2,3\n1: Point \"\" 4,5,6\n2 object(s).", output);
     }
 
+    /// <summary>The render content tests: the user's render content folder is restored; a rename of the default material's
+    /// render material reads back through its top-level content.</summary>
+    [Fact]
+    public void RenderContentTestsRestoreTheFolderAndKeepTheName()
+    {
+      var output = HostSession.Run("TestRestoreRenderContent", "TestDotNetContentSafety");
+      var folder = Path.Combine(Rhino.ApplicationSettings.FileSettings.LocalProfileDataFolder, "Render Content");
+      Assert.Contains("Content restored to " + folder + "\n", output);
+      Assert.True(Directory.Exists(folder));
+      Assert.Contains("Default content name =Renamed\n", output);
+    }
+
     /// <summary>The crash test's buttons throw; the host reports each and goes on.</summary>
     [Fact]
     public void CrashTestsAreReportedAndTheHostGoesOn()

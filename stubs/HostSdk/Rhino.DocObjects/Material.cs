@@ -53,6 +53,14 @@ namespace Rhino.DocObjects
 
     public IntPtr ConstPointer() => IntPtr.Zero;
 
+    /// <summary>The host's material for objects that have none of their own.</summary>
+    public static Material DefaultMaterial { get; } = new Material { Name = "Default" };
+
+    RenderMaterial m_render_material;
+
+    /// <summary>The render material of this material: a basic material made from it when first asked for.</summary>
+    public RenderMaterial RenderMaterial => m_render_material ?? (m_render_material = RenderMaterial.CreateBasicMaterial(this, null));
+
     public bool IsSystemComponent { get; set; }
   }
 }

@@ -87,5 +87,13 @@ namespace Rhino.Render
     }
 
     public virtual void SimulateMaterial(ref DocObjects.Material simulation, RenderTexture.TextureGeneration tg) { }
+
+    /// <summary>A new material of the host's basic type with the display material's name and colour; in no document's table.</summary>
+    public static RenderMaterial CreateBasicMaterial(DocObjects.Material material, RhinoDoc doc)
+    {
+      var basic = new RenderMaterial { BuiltInType = (ContentUuids.BasicMaterialType, "BasicMaterial"), Name = material?.Name };
+      basic.Fields.AddTextured("diffuse", new Display.Color4f(material?.DiffuseColor ?? System.Drawing.Color.White), "Color", false);
+      return basic;
+    }
   }
 }

@@ -13,7 +13,7 @@ namespace Rhino.Render
     public SimulatedTexture() { }
 
     /// <summary>The simulation of a display texture: its image file.</summary>
-    public SimulatedTexture(RhinoDoc doc, Texture texture)
+    public SimulatedTexture(RhinoDoc doc, DocObjects.Texture texture)
     {
       Filename = texture?.FileName;
     }
@@ -35,7 +35,7 @@ namespace Rhino.Render
     }
 
     /// <summary>A display texture of the simulation's image file.</summary>
-    public Texture Texture() => new Texture { FileName = Filename };
+    public DocObjects.Texture Texture() => new DocObjects.Texture { FileName = Filename };
 
     public SimulatedTexture(Rhino.RhinoDoc documentAssoc, object drdk_tex) { }
   }

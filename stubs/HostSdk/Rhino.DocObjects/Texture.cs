@@ -1,13 +1,19 @@
 // Stand-in for the host SDK's display texture: an image file and how it blends, kept as set.
 using System;
 
-namespace Rhino.Render
+namespace Rhino.DocObjects
 {
   public class Texture
   {
     double m_constant = 1, m_a0, m_a1, m_a2, m_a3;
 
     public string FileName { get; set; }
+
+    public FileIO.FileReference FileReference
+    {
+      get => string.IsNullOrEmpty(FileName) ? null : FileIO.FileReference.CreateFromFullPath(FileName);
+      set => FileName = value?.FullPath;
+    }
 
     public bool Enabled { get; set; } = true;
 
