@@ -59,6 +59,10 @@ namespace RDK_EtoUI
   ///</summary>
   public class RDK_EtoUIPlugIn : Rhino.PlugIns.PlugIn
   {
+    /// <summary>Whether the render settings show their presets sections (the presets, studio, exterior and interior
+    /// sections hide while it is false).</summary>
+    internal static bool g_render_presets;
+
     private PBRTextureIOContentSerializer m_pbr_zip_content_io;
     /// <summary>
     /// Get an image

@@ -195,8 +195,5 @@ namespace Rhino.PlugIns
 
     /// <summary>The loaded plug-in with that id; null when none is.</summary>
     public static PlugIn GetLoadedPlugIn(Guid id) => Find(id);
-
-
-    public static bool g_render_presets { get; set; }
   }
 }
