@@ -29,6 +29,18 @@ namespace Tests.Commands
       Assert.Contains("Default content name =Renamed\n", output);
     }
 
+    /// <summary>Mapping channels: a mesh without a mapping has no channel; a box mapping (part 004's Test Crash sets one on the
+    /// last mesh) has no custom mapping mesh. A material by object is added and assigned.</summary>
+    [Fact]
+    public void MappingTestsReadTheObjectsChannels()
+    {
+      var output = HostSession.Run("New", "MeshPlane 0,0,0 1,1,0", "TestRHCTryGetMappingMesh 0", "TestOnMaterialByObject 0",
+        "Solve \"Test Crash\" C=true", "TestRHCTryGetMappingMesh 0");
+      Assert.Contains("Object does not have mapping channel 1\n", output);
+      Assert.DoesNotContain("TestOnMaterialByObject:", output);
+      Assert.Contains("There is no custom mapping mesh on texture mapping channel 1\n", output);
+    }
+
     /// <summary>The crash test's buttons throw; the host reports each and goes on.</summary>
     [Fact]
     public void CrashTestsAreReportedAndTheHostGoesOn()

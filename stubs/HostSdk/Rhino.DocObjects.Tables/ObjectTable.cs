@@ -241,6 +241,9 @@ namespace Rhino.DocObjects.Tables
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
+    /// <summary>Gives the referenced object a copy of the attributes; false for an object not in the table.</summary>
+    public bool ModifyAttributes(ObjRef objref, ObjectAttributes newAttributes, bool quiet) => ModifyAttributes(objref?.Object(), newAttributes, quiet);
+
     /// <summary>Gives the object a copy of the attributes; false for an object not in the table.</summary>
     public bool ModifyAttributes(RhinoObject obj, ObjectAttributes newAttributes, bool quiet)
     {

@@ -80,6 +80,9 @@ namespace Rhino.DocObjects
     /// <summary>Attributes carry nothing placed in space here, so moving them changes nothing.</summary>
     public bool Transform(Geometry.Transform xform) => true;
 
-    public Rhino.Render.ObjectMaterialSource MaterialSource { get; set; }
+    public ObjectMaterialSource MaterialSource { get; set; }
+
+    /// <summary>The index of the object's material in the document's material table (-1: none); used when the source is the object.</summary>
+    public int MaterialIndex { get; set; } = -1;
   }
 }

@@ -175,6 +175,13 @@ namespace Rhino.DocObjects
 
     public object GetTextureMapping(int channel, out Rhino.Geometry.Transform loc) { loc = default; return null; }
 
+    /// <summary>The object's texture mapping on the channel; null when it has none there.</summary>
+    public Rhino.Render.TextureMapping GetTextureMapping(int channel)
+    {
+      lock (TextureMappings)
+        return TextureMappings.TryGetValue(channel, out var mapping) ? mapping : null;
+    }
+
     public Rhino.Render.RenderMaterial GetRenderMaterial(bool arg0) => default;
 
     public Rhino.Render.RenderMaterial GetRenderMaterial(Rhino.Geometry.ComponentIndex ci) => default;

@@ -31,6 +31,11 @@ namespace Rhino.Render
 
     public TextureProjectionMode GetProjectionMode() => m_projection_mode;
 
+    /// <summary>The mapping channel the texture reads when its projection is by mapping channel.</summary>
+    public int GetMappingChannel() => m_mapping_channel;
+
+    int m_mapping_channel = 1;
+
     public void SetProjectionMode(TextureProjectionMode value, ChangeContexts changeContext) => m_projection_mode = value;
 
     public Geometry.Vector3d GetRepeat() => m_repeat;

@@ -7,7 +7,16 @@ namespace Rhino.Render
   {
     TextureMapping() { }
 
+    public TextureMappingType MappingType { get; private set; }
+
     public static TextureMapping CreateBoxMapping(Plane plane, Interval dx, Interval dy, Interval dz, bool capped) =>
-      new TextureMapping();
+      new TextureMapping { MappingType = TextureMappingType.BoxMapping };
+
+    /// <summary>The mesh of a custom mesh mapping; a mapping of another type has none.</summary>
+    public bool TryGetMappingMesh(out Mesh mesh)
+    {
+      mesh = null;
+      return false;
+    }
   }
 }

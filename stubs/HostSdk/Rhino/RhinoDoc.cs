@@ -388,6 +388,11 @@ namespace Rhino
 
     public void SelectRenderContentInEditor(Rhino.Render.RenderContentCollection contents, bool arg1) { }
 
+    DocObjects.Tables.MaterialTable m_materials;
+
+    /// <summary>The document's display materials.</summary>
+    public DocObjects.Tables.MaterialTable Materials => m_materials ?? (m_materials = new DocObjects.Tables.MaterialTable());
+
     Render.RenderMaterialTable m_render_materials;
     Render.RenderEnvironmentTable m_render_environments;
     Render.RenderTextureTable m_render_textures;

@@ -4,7 +4,6 @@ using Rhino.DocObjects;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Render;
-using Rhino.Render.CustomRenderMeshes;
 using System;
 using System.Collections.Generic;
 using static Rhino.Render.RenderMaterial;

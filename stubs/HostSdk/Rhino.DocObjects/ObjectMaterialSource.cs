@@ -1,8 +1,8 @@
-// Stand-in for the host SDK's ObjectMaterialSource: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's ObjectMaterialSource: where an object's render material comes from.
 using System;
 using System.Collections.Generic;
 
-namespace Rhino.Render
+namespace Rhino.DocObjects
 {
   public enum ObjectMaterialSource
   {
