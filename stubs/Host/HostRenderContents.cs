@@ -87,7 +87,7 @@ namespace Host
         RhinoApp.WriteLine($"No render content type \"{typeName}\".");
         return Result.Failure;
       }
-      var content = match.Type != null ? RenderContent.Create(doc, match.Type.GUID) : BuiltIn(doc, builtIn);
+      var content = match.Type != null ? RenderContent.Create(doc, match.Type.GUID) : RenderContent.Create(doc, (Guid)builtIn.GetValue(null));
       var name = RhinoApp.ReadAnswer("Name")?.Trim().Trim('"');
       if (!string.IsNullOrEmpty(name))
         content.Name = name;
@@ -121,16 +121,6 @@ namespace Host
     {
       serializer.ReportContentAndFile(content, file, 0);
       return true;
-    }
-
-    /// <summary>A content of one of the host's own types, in the document's table of its kind.</summary>
-    static RenderContent BuiltIn(RhinoDoc doc, System.Reflection.FieldInfo type)
-    {
-      var name = type.Name.Substring(0, type.Name.Length - 4);
-      var content = name.EndsWith("Material") ? new RenderMaterial() : name.EndsWith("Environment") ? new RenderEnvironment() : (RenderContent)new RenderTexture();
-      content.BuiltInType = ((Guid)type.GetValue(null), name);
-      doc.ContentTable(content).Add(content);
-      return content;
     }
 
     static RenderContent Find(RhinoDoc doc)

@@ -43,11 +43,20 @@ namespace Rhino.Render
     /// <summary>The content types the host itself provides.</summary>
     static readonly Type[] BuiltIn = { typeof(BitmapTexture) };
 
-    /// <summary>A new content of a registered type (or one the host provides); null for a type nobody registered.</summary>
+    /// <summary>A new content of a registered type (or one the host provides: a class of its own, else a content of one
+    /// of its ContentUuids types, which keeps the parameters set on it); null for a type nobody registered.</summary>
     public static RenderContent NewRenderContent(Guid typeId, Type type = null)
     {
       type = type ?? Registered.Concat(BuiltIn).FirstOrDefault(t => t.GUID == typeId);
-      return type == null ? null : (RenderContent)Activator.CreateInstance(type);
+      if (type != null)
+        return (RenderContent)Activator.CreateInstance(type);
+      var builtIn = typeof(ContentUuids).GetFields().FirstOrDefault(f => f.Name.EndsWith("Type") && typeId != Guid.Empty && typeId.Equals(f.GetValue(null)));
+      if (builtIn == null)
+        return null;
+      var name = builtIn.Name.Substring(0, builtIn.Name.Length - 4);
+      var content = name.EndsWith("Material") ? new RenderMaterial() : name.EndsWith("Environment") ? new RenderEnvironment() : (RenderContent)new RenderTexture();
+      content.BuiltInType = (typeId, name);
+      return content;
     }
 
     /// <summary>A new content of a registered type, added to the document's table of its kind.</summary>
