@@ -18,15 +18,18 @@ namespace Tests.Commands
     }
 
     /// <summary>The render content tests: the user's render content folder is restored; a rename of the default material's
-    /// render material reads back through its top-level content.</summary>
+    /// render material reads back through its top-level content; a basic material is made from a display material.</summary>
     [Fact]
     public void RenderContentTestsRestoreTheFolderAndKeepTheName()
     {
-      var output = HostSession.Run("TestRestoreRenderContent", "TestDotNetContentSafety");
+      var output = HostSession.Run("New", "TestRestoreRenderContent", "TestDotNetContentSafety", "TestPelmeVex", "", "RenderContents", "",
+        "TestRH48140", "");
       var folder = Path.Combine(Rhino.ApplicationSettings.FileSettings.LocalProfileDataFolder, "Render Content");
       Assert.Contains("Content restored to " + folder + "\n", output);
       Assert.True(Directory.Exists(folder));
       Assert.Contains("Default content name =Renamed\n", output);
+      Assert.Contains("Material \"Burly\" (BasicMaterial)\n  diffuse = 0.871,0.722,0.529,1\n", output);
+      Assert.Contains("RH-48140 not tested\n", output);
     }
 
     /// <summary>Mapping channels: a mesh without a mapping has no channel; a box mapping (part 004's Test Crash sets one on the

@@ -20,6 +20,8 @@ namespace Rhino.DocObjects
 
     public ObjRef(RhinoDoc doc, Guid id) : this(doc?.Objects.FindId(id)) { }
 
+    public ObjRef(RhinoDoc doc, Guid id, ComponentIndex ci) : this(doc?.Objects.FindId(id), ci) { }
+
     /// <summary>The block definition the picked object is a part of; objects are picked in the model here, so none.</summary>
     public InstanceDefinition InstanceDefinitionPart() => null;
 

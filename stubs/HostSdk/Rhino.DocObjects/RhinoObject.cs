@@ -182,7 +182,10 @@ namespace Rhino.DocObjects
         return TextureMappings.TryGetValue(channel, out var mapping) ? mapping : null;
     }
 
-    public Rhino.Render.RenderMaterial GetRenderMaterial(bool arg0) => default;
+    /// <summary>The render material assigned to the object; null for none.</summary>
+    public Rhino.Render.RenderMaterial RenderMaterial { get; set; }
+
+    public Rhino.Render.RenderMaterial GetRenderMaterial(bool arg0) => RenderMaterial;
 
     public Rhino.Render.RenderMaterial GetRenderMaterial(Rhino.Geometry.ComponentIndex ci) => default;
 

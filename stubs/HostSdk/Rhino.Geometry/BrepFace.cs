@@ -8,6 +8,8 @@ namespace Rhino.Geometry
     /// <summary>The face's index in its brep's faces.</summary>
     public int FaceIndex { get; internal set; }
 
+    public ComponentIndex ComponentIndex() => new ComponentIndex(ComponentIndexType.BrepFace, FaceIndex);
+
     /// <summary>The index of the face's surface in its brep's surface list.</summary>
     public int SurfaceIndex { get; internal set; }
 

@@ -68,6 +68,14 @@ namespace Rhino.Render
       return content;
     }
 
+    /// <summary>The content a file holds, read by the serializer registered for its extension; null when none reads it.</summary>
+    public static RenderContent LoadFromFile(string filename)
+    {
+      var extension = System.IO.Path.GetExtension(filename ?? "").TrimStart('.');
+      var serializer = RenderContentSerializer.Registered.FirstOrDefault(r => r.FileExtension.Equals(extension, StringComparison.OrdinalIgnoreCase));
+      return serializer != null && System.IO.File.Exists(filename) ? serializer.Read(filename) : null;
+    }
+
     /// <summary>The document's content (top level, or a child of one) with that instance id; null when there is none.</summary>
     public static RenderContent FromId(RhinoDoc doc, Guid instanceId)
     {

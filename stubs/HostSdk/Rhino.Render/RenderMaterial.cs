@@ -88,6 +88,16 @@ namespace Rhino.Render
 
     public virtual void SimulateMaterial(ref DocObjects.Material simulation, RenderTexture.TextureGeneration tg) { }
 
+    /// <summary>Makes this the render material of the referenced object; false when it refers to none.</summary>
+    public bool AssignTo(DocObjects.ObjRef objRef)
+    {
+      var obj = objRef?.Object();
+      if (obj == null)
+        return false;
+      obj.RenderMaterial = this;
+      return true;
+    }
+
     /// <summary>A new material of the host's basic type with the display material's name and colour; in no document's table.</summary>
     public static RenderMaterial CreateBasicMaterial(DocObjects.Material material, RhinoDoc doc)
     {
