@@ -130,5 +130,13 @@ namespace Tests.Commands
       Assert.Contains("Total points: 25\nClose point count: 25\nAverage distance: 0.14\n", output);
       Assert.Contains("Maximum distance: 0.3\nMinimum distance: 0\n", output);
     }
+    [Fact]
+    public void PointDeviationTakesTheIgnoreDistanceTypedOnItsCommandLine()
+    {
+      // 1.5 above the square lies beyond the first ignore distance (1): typed as 2, it counts.
+      var output = HostSession.Run(Lines(Import(), new[] {
+        "Point 0.5,0.5,0.5", "Point 0.5,0.5,1.5", "-PointDeviation 2,3", "0", "Deviations", "Ignore=2", "", "" }));
+      Assert.Contains("Total points: 2\nClose point count: 2\nAverage distance: 1\n", output);
+    }
   }
 }
