@@ -43,6 +43,17 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void TheLayerStatesPanelSavesAStateAndRestoresItOnADoubleClick()
+    {
+      var output = HostSession.Run("New", "Layer New Walls", "Layer Off Walls", "LayerStateManager", "Press +", "Look",
+        "Layer On Walls", "DoubleClick \"Layer State 01\"", "Layer List", "ClosePanel \"Layer States\"");
+      // The saved state is listed at once (the document's properties changed).
+      Assert.Contains("Search: \n  Layer State 01\n  1 row(s)\n", output);
+      Assert.Contains("Layer state \"Layer State 01\" restored.", output);
+      Assert.Contains("Walls: off, unlocked, 0,0,0\n", output.Substring(output.LastIndexOf("Layer List")));
+    }
+
+    [Fact]
     public void ThePlugInsPagesAreListedAndRunScripted()
     {
       var output = HostSession.Run("New", "Pages", "",

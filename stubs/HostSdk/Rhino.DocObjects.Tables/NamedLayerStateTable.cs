@@ -1,5 +1,6 @@
 // Stand-in for the host SDK's named layer states: for each name, the document's layers as they were (current, visible,
-// locked, colour, linetype), put back by restore. Layer states are read from no file here (a .3dm is not read).
+// locked, colour, linetype), put back by restore. Layer states are read from no file here (a .3dm is not read). A change
+// of the states is a change of the document's properties (RhinoDoc.DocumentPropertiesChanged).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +44,7 @@ namespace Rhino.DocObjects.Tables
         m_states[index] = state;
       else
         m_states.Add(state);
+      m_doc.OnDocumentPropertiesChanged();
       return FindName(name);
     }
 
@@ -70,6 +72,7 @@ namespace Rhino.DocObjects.Tables
       if ((properties & RestoreLayerProperties.Current) != 0 && m_doc.Layers.FindIndex(state.CurrentLayerIndex) != null)
         m_doc.Layers.CurrentLayerIndex = state.CurrentLayerIndex;
       m_doc.OnChanged();
+      m_doc.OnDocumentPropertiesChanged();
       return true;
     }
 
@@ -79,6 +82,7 @@ namespace Rhino.DocObjects.Tables
       if (index < 0)
         return false;
       m_states.RemoveAt(index);
+      m_doc.OnDocumentPropertiesChanged();
       return true;
     }
 
@@ -89,6 +93,7 @@ namespace Rhino.DocObjects.Tables
       if (index < 0 || string.IsNullOrWhiteSpace(newName) || (FindName(newName) >= 0 && FindName(newName) != index))
         return false;
       m_states[index].Name = newName;
+      m_doc.OnDocumentPropertiesChanged();
       return true;
     }
 

@@ -175,6 +175,9 @@ namespace Rhino
     /// <summary>Counts every change of the document's tables, so a record that saw none is dropped.</summary>
     internal void OnChanged() => m_change_count++;
 
+    /// <summary>Raises DocumentPropertiesChanged: a change of the document's properties (e.g. its named layer states).</summary>
+    internal void OnDocumentPropertiesChanged() => DocumentPropertiesChanged?.Invoke(this, new DocumentEventArgs(this));
+
     public uint NextUndoRecordSerialNumber => m_next_undo_serial_number;
 
     /// <summary>Opens a record and returns its serial number; 0 while another record (e.g. the running command's) is open.</summary>
@@ -261,7 +264,7 @@ namespace Rhino
     public static event EventHandler<DocumentOpenEventArgs> BeginOpenDocument;
     public static event EventHandler<DocumentSaveEventArgs> BeginSaveDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> UndeleteRhinoObject;
-    /// <summary>Raised when a document's properties change (no host command changes them here).</summary>
+    /// <summary>Raised when a document's properties change (here: its named layer states).</summary>
     public static event EventHandler<DocumentEventArgs> DocumentPropertiesChanged;
     public static event EventHandler<DocumentEventArgs> NewDocument;
     public static event EventHandler<DocObjects.RhinoObjectEventArgs> AddRhinoObject;
