@@ -161,6 +161,9 @@ namespace EtoHeadless
         return m_values[name.StartsWith("get_") ? name.Substring(4) : name] = new Eto.Forms.Screen();
       if (type == typeof(IEnumerable<Eto.Forms.Screen>))
         return m_values[name.Substring(4)] = new[] { new Eto.Forms.Screen() };
+      // A list the code never filled is empty, as a platform's is (an icon loaded from a stream has no frames here).
+      if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+        return Array.CreateInstance(type.GetGenericArguments()[0], 0);
       return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }
   }

@@ -5,8 +5,14 @@ using System.Runtime.InteropServices;
 
 internal static partial class UnsafeNativeMethods
 {
-  public class NamedItemTypes
+  /// <summary>The kinds of named items, as the named item panels number them.</summary>
+  public enum NamedItemTypes : uint
   {
+    NamedViews,
+    NamedCPlanes,
+    NamedPositions,
+    Snapshots,
+    Markups,
   }
 
   public static Guid RdkContentGroupId(object arg0) => default;

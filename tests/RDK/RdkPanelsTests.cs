@@ -20,13 +20,14 @@ namespace Tests.RDK
     [Fact]
     public void PanelsListsTheRegisteredPanelsAndOpensThemEmptyWhereTheHostsNativeSideHoldsTheirData()
     {
-      var output = HostSession.Run("New", "Panels", "", "Panels Materials", "Panels Rendering", "Panels Nowhere", "Panels", "", "Look");
+      var output = HostSession.Run("New", "Panels", "", "Panels Materials", "Panels Rendering", "Panels Snapshots", "Panels Nowhere", "Panels", "", "Look");
       Assert.Contains("  Named Views\n", output);
       Assert.Contains("  Ground Plane\n", output);
       Assert.Contains("No panel \"Nowhere\".", output);
       Assert.Contains("  Materials (open)\n", output);
       Assert.Contains("Current renderer does not support materials.\n", output);
       Assert.Contains("[ ] Render curves\n", output);
+      Assert.Contains("[Snapshots]\nPlugin not available\n", output);
     }
 
     [Fact]
