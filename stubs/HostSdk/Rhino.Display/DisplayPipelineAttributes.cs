@@ -16,6 +16,9 @@ namespace Rhino.Display
     /// <summary>The width curves are drawn with, in pixels.</summary>
     public int CurveThickness { get; set; } = 1;
 
+    /// <summary>The width surface edges are drawn with, in pixels.</summary>
+    public int SurfaceEdgeThickness { get; set; } = 1;
+
     /// <summary>The realtime renderer the display mode runs; none here.</summary>
     public System.Guid RealtimeDisplayId => System.Guid.Empty;
 
@@ -31,6 +34,7 @@ namespace Rhino.Display
       ViewCapture = 2,
       Preview = 3,
       Gumball = 4,
+      ModelAndPageOverlay = 5,
     }
 
     /// <summary>What the current draw is for; the host's views draw ordinary frames.</summary>
