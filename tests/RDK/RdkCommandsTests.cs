@@ -47,5 +47,24 @@ namespace Tests.RDK
       Assert.True(count >= 3);
       Assert.Contains("  Libraries (open)\n", output);
     }
+  
+    [Fact]
+    public void TheHiddenTestCommandsRunAndTheirFlagsTurnOver()
+    {
+      var output = HostSession.Run("New", "TestRdkShowEtoUiMaterialEditor", "TestRdkShowEtoUiEnvironmentEditor", "TestRdkShowEtoUiTextureEditor",
+        "TestRdkShowEtoUiSun", "TestRdkShowEtoUiGroundPlane", "TestRdkShowEtoUiRenderSettings", "TestRdkShowEtoUiTestPanel",
+        "TestRdkEtoUiObjectManager", "TestRdkPreview", "TestRdkDotNetSelectContents", "TestRenderPanel", "TestBlurrySvgs", "",
+        "TestEtoDialog", "", "TestTextAreaOnCollapsibleSection", "",
+        "TestRdkShowEtoUiLights", "Panels", "",
+        "TestSnapshotsShowIcon", "TestSnapshotsShowIcon",
+        "TestRdkPrintDragDropData", "Yes", "TestRdkPrintDragDropData", "No", "TestRdkPrintDragDropData", "",
+        "TestRdkShowEtoUiPropertiesPages", "Yes", "TestRdkShowEtoUiPropertiesPages", "No", "TestRdkShowEtoUiPropertiesPages", "");
+      Assert.DoesNotContain(" failed: ", output);
+      Assert.Contains("  Lights (open)\n", output);
+      Assert.Contains("[TestSnapshotsShowIcon] On\nCommand: TestSnapshotsShowIcon\n[TestSnapshotsShowIcon] Off\n", output);
+      Assert.Contains("Turn on/off rdk drag and drop print data <Yes> ( No Yes ): No\n", output);
+      Assert.Contains("Show the RDK Eto pages in object properties <Yes> ( No Yes ): No\n", output);
+      Assert.Contains("Show the RDK Eto pages in object properties <No> ( No Yes ): \n", output);
+    }
   }
 }

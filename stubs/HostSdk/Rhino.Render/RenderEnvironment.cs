@@ -5,7 +5,8 @@ namespace Rhino.Render
 {
   public class RenderEnvironment : RenderContent
   {
-    public static RenderEnvironment NewBasicEnvironment(SimulatedEnvironment environment) => null;
+    /// <summary>A new environment of the host's own basic type (not in any document).</summary>
+    public static RenderEnvironment NewBasicEnvironment(SimulatedEnvironment environment) => new BasicEnvironment();
 
     public object Document { get; set; }
   }
