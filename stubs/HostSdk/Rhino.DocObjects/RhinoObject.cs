@@ -175,7 +175,17 @@ namespace Rhino.DocObjects
 
     public object GetTextureMapping(int channel, out Rhino.Geometry.Transform loc) { loc = default; return null; }
 
-    public Rhino.Render.RenderMaterial GetRenderMaterial(bool arg0) => default;
+    /// <summary>The object's texture mapping on the channel; null when it has none there.</summary>
+    public Rhino.Render.TextureMapping GetTextureMapping(int channel)
+    {
+      lock (TextureMappings)
+        return TextureMappings.TryGetValue(channel, out var mapping) ? mapping : null;
+    }
+
+    /// <summary>The render material assigned to the object; null for none.</summary>
+    public Rhino.Render.RenderMaterial RenderMaterial { get; set; }
+
+    public Rhino.Render.RenderMaterial GetRenderMaterial(bool arg0) => RenderMaterial;
 
     public Rhino.Render.RenderMaterial GetRenderMaterial(Rhino.Geometry.ComponentIndex ci) => default;
 

@@ -43,11 +43,20 @@ namespace Rhino.Render
     /// <summary>The content types the host itself provides.</summary>
     static readonly Type[] BuiltIn = { typeof(BitmapTexture) };
 
-    /// <summary>A new content of a registered type (or one the host provides); null for a type nobody registered.</summary>
+    /// <summary>A new content of a registered type (or one the host provides: a class of its own, else a content of one
+    /// of its ContentUuids types, which keeps the parameters set on it); null for a type nobody registered.</summary>
     public static RenderContent NewRenderContent(Guid typeId, Type type = null)
     {
       type = type ?? Registered.Concat(BuiltIn).FirstOrDefault(t => t.GUID == typeId);
-      return type == null ? null : (RenderContent)Activator.CreateInstance(type);
+      if (type != null)
+        return (RenderContent)Activator.CreateInstance(type);
+      var builtIn = typeof(ContentUuids).GetFields().FirstOrDefault(f => f.Name.EndsWith("Type") && typeId != Guid.Empty && typeId.Equals(f.GetValue(null)));
+      if (builtIn == null)
+        return null;
+      var name = builtIn.Name.Substring(0, builtIn.Name.Length - 4);
+      var content = name.EndsWith("Material") ? new RenderMaterial() : name.EndsWith("Environment") ? new RenderEnvironment() : (RenderContent)new RenderTexture();
+      content.BuiltInType = (typeId, name);
+      return content;
     }
 
     /// <summary>A new content of a registered type, added to the document's table of its kind.</summary>
@@ -57,6 +66,14 @@ namespace Rhino.Render
       if (content != null)
         doc?.ContentTable(content).Add(content);
       return content;
+    }
+
+    /// <summary>The content a file holds, read by the serializer registered for its extension; null when none reads it.</summary>
+    public static RenderContent LoadFromFile(string filename)
+    {
+      var extension = System.IO.Path.GetExtension(filename ?? "").TrimStart('.');
+      var serializer = RenderContentSerializer.Registered.FirstOrDefault(r => r.FileExtension.Equals(extension, StringComparison.OrdinalIgnoreCase));
+      return serializer != null && System.IO.File.Exists(filename) ? serializer.Read(filename) : null;
     }
 
     /// <summary>The document's content (top level, or a child of one) with that instance id; null when there is none.</summary>
