@@ -11,6 +11,8 @@ namespace Rhino.Geometry.Collections
 
     public double this[int index] { get => m_knots[index]; set => m_knots[index] = value; }
 
+    internal void Add(double knot) => m_knots.Add(knot);
+
     /// <summary>The curve's order (degree + 1), which with its point count sets how many knots it has.</summary>
     internal int Order { get; set; }
 

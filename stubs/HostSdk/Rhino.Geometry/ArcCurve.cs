@@ -23,6 +23,29 @@ namespace Rhino.Geometry
 
     public override int Degree => 2;
 
+    /// <summary>
+    /// The rational degree-2 form: the arc cut into equal spans of at most a quarter turn, each an end point (weight 1) and
+    /// the point where the end tangents meet (weight cos(span / 2)); double knots at the span ends, so the domain stays [0, angle].
+    /// </summary>
+    public override NurbsCurve ToNurbsCurve()
+    {
+      if (!Arc.IsValid)
+        return null;
+      var spans = (int)Math.Ceiling(Arc.Angle / (Math.PI / 2) - 1e-9);
+      var step = Arc.Angle / spans;
+      var points = new System.Collections.Generic.List<ControlPoint> { (ControlPoint)Arc.PointAt(0) };
+      var knots = new System.Collections.Generic.List<double> { 0, 0 };
+      for (int i = 0; i < spans; i++)
+      {
+        var middle = Arc.Center + (Arc.PointAt((i + 0.5) * step) - Arc.Center) / Math.Cos(step / 2);
+        points.Add(new ControlPoint(middle, Math.Cos(step / 2)));
+        points.Add((ControlPoint)Arc.PointAt((i + 1) * step));
+        knots.Add((i + 1) * step);
+        knots.Add((i + 1) * step);
+      }
+      return new NurbsCurve(2, points, knots);
+    }
+
     /// <summary>The k-th derivative of centre + r (cos t X + sin t Y) is r (cos(t + k pi/2) X + sin(t + k pi/2) Y).</summary>
     public override Vector3d[] DerivativeAt(double t, int derivativeCount)
     {

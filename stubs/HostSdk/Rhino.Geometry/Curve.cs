@@ -11,8 +11,8 @@ namespace Rhino.Geometry
 
     public abstract Point3d PointAtEnd { get; }
 
-    /// <summary>Converting a curve to NURBS is kernel work: null, as a failed call.</summary>
-    public NurbsCurve ToNurbsCurve() => null;
+    /// <summary>The curve's NURBS form: lines, polylines and arcs have an exact one; other curves' is kernel work: null, as a failed call.</summary>
+    public virtual NurbsCurve ToNurbsCurve() => null;
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Curve;
 
