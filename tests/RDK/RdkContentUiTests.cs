@@ -34,12 +34,16 @@ namespace Tests.RDK
       var output = HostSession.Run("Native ShowNamedItemEditDlg \"Rename view\" \"New name\" Front", "Type \"\" Back", "Press Apply",
         "Native PromptForSaveImageSizeParams 24 800 600", "Press \"1024 x 1024\"", "Press Apply",
         "Native ShowRenderingOpenFileDialog old.rimage", "render.rimage", "Native ShowTtMappingMeshEditorDockBar true doc",
-        "RenderContents List", "Native ShowNothing");
+        "RenderContents List", "Native DisplayMissingImagesDialog doc 0 true true 7", "Look", "Press Abort",
+        "Native DisplayMissingImagesDialog doc 1 false false 7", "Native ShowNothing");
       Assert.Contains("ShowNamedItemEditDlg returned 1.", output);
       Assert.Contains("sFilenameInOut = \"Back\"", output);
       Assert.Contains("widthOut = 1024", output);
       Assert.Contains("sFilenameInOut = \"render.rimage\"", output);
       Assert.Contains("Texture \"UV Grid Texture\" (GridTexture)", output);
+      Assert.Contains("  0 row(s)", output);
+      Assert.Contains("DisplayMissingImagesDialog returned 1.", output);
+      Assert.Contains("DisplayMissingImagesDialog returned 7.", output);
       Assert.Contains("No callback \"ShowNothing\" is registered.", output);
     }
   }

@@ -380,7 +380,8 @@ namespace Rhino
 
     public DocObjects.ObjectAttributes CreateDefaultAttributes() => new DocObjects.ObjectAttributes();
 
-    public string[] GetEmbeddedFilesList(bool bMissingOnly) => default;
+    /// <summary>The files the document embeds: this host embeds none.</summary>
+    public string[] GetEmbeddedFilesList(bool bMissingOnly) => new string[0];
 
     public static event EventHandler<Rhino.DocObjects.Tables.InstanceDefinitionTableEventArgs> InstanceDefinitionTableEvent;
 
