@@ -35,7 +35,8 @@ namespace Tests.RDK
         "Native PromptForSaveImageSizeParams 24 800 600", "Press \"1024 x 1024\"", "Press Apply",
         "Native ShowRenderingOpenFileDialog old.rimage", "render.rimage", "Native ShowTtMappingMeshEditorDockBar true doc",
         "RenderContents List", "Native DisplayMissingImagesDialog doc 0 true true 7", "Look", "Press Abort",
-        "Native DisplayMissingImagesDialog doc 1 false false 7", "Native ShowNothing");
+        "Native DisplayMissingImagesDialog doc 1 false false 7",
+        "Native ShowModalSunDialog 0 0 255 0 false", "Look", "Press Apply", "Native ShowNothing");
       Assert.Contains("ShowNamedItemEditDlg returned 1.", output);
       Assert.Contains("sFilenameInOut = \"Back\"", output);
       Assert.Contains("widthOut = 1024", output);
@@ -44,6 +45,8 @@ namespace Tests.RDK
       Assert.Contains("  0 row(s)", output);
       Assert.Contains("DisplayMissingImagesDialog returned 1.", output);
       Assert.Contains("DisplayMissingImagesDialog returned 7.", output);
+      Assert.Contains("Time zone\n(UTC) of 36\n", output.Replace("\r", ""));
+      Assert.Contains("ShowModalSunDialog returned 1.", output);
       Assert.Contains("No callback \"ShowNothing\" is registered.", output);
     }
   }

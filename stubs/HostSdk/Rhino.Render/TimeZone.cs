@@ -22,6 +22,7 @@ namespace Rhino.Render
 
     public static int TimeZones() => g_zones.Length;
 
-    public static TimeZone TimeZoneAt(int i) => i >= 0 && i < g_zones.Length ? g_zones[i] : null;
+    /// <summary>The zone at an index; an index of no zone (none picked: -1) answers a zone of default values (UTC).</summary>
+    public static TimeZone TimeZoneAt(int i) => i >= 0 && i < g_zones.Length ? g_zones[i] : new TimeZone(0);
   }
 }
