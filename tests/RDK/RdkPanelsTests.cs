@@ -42,5 +42,16 @@ namespace Tests.RDK
       Assert.NotEqual(before, looks[2].Contains("[x] Show custom folders\n"));
       Assert.Contains(before ? "[ ] Show custom folders\n" : "[x] Show custom folders\n", looks[2]);
     }
+
+    [Fact]
+    public void ObjectPagesOfASelectedMeshOpenWhereTheNativeSideDoesNotHideThem()
+    {
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look", "Pages Material", "Pages Decals");
+      Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
+      Assert.Contains("[Properties - Thickening]\nThickening\nOn\nDistance\n0\nOffset only\n", output);
+      // The host's renderer answers that it has no materials, and no decals for the selection.
+      Assert.Contains("The \"Material\" page is not shown for the selected objects.", output);
+      Assert.Contains("The \"Decals\" page is not shown for the selected objects.", output);
+    }
   }
 }
