@@ -44,6 +44,17 @@ namespace Tests.Commands
       Assert.Contains("There is no custom mapping mesh on texture mapping channel 1\n", output);
     }
 
+    /// <summary>The arc blend joins the picked ends of two curves with two arcs on Enter; the realtime viewport toggles find
+    /// no view running a realtime display mode.</summary>
+    [Fact]
+    public void ArcBlendJoinsTheCurvesAndRealtimeTogglesNeedARealtimeView()
+    {
+      var output = HostSession.Run("New", "Line 0,0,0 10,0,0", "Line 10,5,0 20,5,0", "TestMArcBlend", "0", "1", "", "List",
+        "ToggleLockedActiveRealtimeViewport");
+      Assert.Contains("2: PolyCurve \"\" 0,0,0 to 10,5,0\n3 object(s).", output);
+      Assert.Contains("Active view isn't in a realtime display mode\n", output);
+    }
+
     /// <summary>The crash test's buttons throw; the host reports each and goes on.</summary>
     [Fact]
     public void CrashTestsAreReportedAndTheHostGoesOn()

@@ -98,6 +98,9 @@ namespace Rhino.DocObjects
       return 1;
     }
 
+    /// <summary>Selects or unselects; this host highlights nothing apart from the selection.</summary>
+    public int Select(bool on, bool syncHighlight) => Select(on);
+
     /// <summary>Selects or unselects: this host's selections persist, no object shows grips, and objects on locked or hidden layers are not normal, so the flags change nothing.</summary>
     public int Select(bool on, bool syncHighlight, bool persistentSelect, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility) => Select(on);
 

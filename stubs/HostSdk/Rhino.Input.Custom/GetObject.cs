@@ -30,6 +30,9 @@ namespace Rhino.Input.Custom
     /// <summary>Picks through a layout's details; this host has no layouts.</summary>
     public bool InactiveDetailPickEnabled { get; set; }
 
+    /// <summary>Objects are picked one at a time at the prompt here anyway.</summary>
+    public bool OneByOnePostSelect { get; set; }
+
     public void EnablePreSelect(bool enable, bool ignoreUnacceptablePreselectedObjects) { }
     /// <summary>With post-selection off, the prompt takes what is already selected and asks nothing.</summary>
     public void EnablePostSelect(bool enable) => m_postSelect = enable;

@@ -28,6 +28,9 @@ namespace Rhino.Input.Custom
     System.Func<Point3d, Point3d> m_constraint = p => p;
     double m_distance = RhinoMath.UnsetValue;
 
+    /// <summary>The mouse cursor shown at the prompt; this host has no mouse.</summary>
+    public void SetCursor(Rhino.UI.CursorStyle cursor) { }
+
     /// <summary>The point distances are measured from; this host draws no rubber band from it.</summary>
     public void SetBasePoint(Point3d basePoint, bool showDistanceInStatusBar) => m_basePoint = basePoint;
 

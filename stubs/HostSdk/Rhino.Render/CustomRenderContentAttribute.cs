@@ -21,6 +21,11 @@ namespace Rhino.Render
     {
     }
 
+    public CustomRenderContentAttribute(string renderEngineGuid, bool imageBased)
+      : this(renderEngineGuid, imageBased, "", false, false, false)
+    {
+    }
+
     public Guid RenderEngineId { get; set; }
 
     public bool ImageBased { get; set; }
@@ -32,5 +37,11 @@ namespace Rhino.Render
     public bool IsBuiltIn { get; set; }
 
     public bool IsPrivate { get; set; }
+
+    public bool IsLinear { get; set; }
+
+    public bool IsHdrCapable { get; set; }
+
+    public bool IsNormalMap { get; set; }
   }
 }

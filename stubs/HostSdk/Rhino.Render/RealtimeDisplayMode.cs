@@ -5,6 +5,8 @@ namespace Rhino.Render
   {
     public bool Paused { get; set; }
 
+    public bool Locked { get; set; }
+
     /// <summary>Whether the mode applies the post effects to its image.</summary>
     public bool PostEffectsOn { get; set; }
   }

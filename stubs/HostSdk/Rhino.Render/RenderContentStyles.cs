@@ -11,5 +11,7 @@ namespace Rhino.Render
     TextureSummary = 2,
     LocalTextureMapping = 4,
     NameTypeSection = 8,
+    PreviewableTextureMask = 16,
+    SupportsRoutineMask = 32,
   }
 }

@@ -62,7 +62,7 @@ namespace Rhino.Render
 
     public virtual void SimulateTexture(ref SimulatedTexture simulation, TextureGeneration tg, int size, DocObjects.RhinoObject obj) { }
 
-    public TextureEvaluator CreateEvaluator(TextureEvaluatorFlags flags) => null;
+    public virtual TextureEvaluator CreateEvaluator(TextureEvaluatorFlags flags) => null;
 
     public bool GenerateTextureSimulation(ref System.Drawing.Bitmap bitmap, TextureEvaluatorFlags flags) => false;
 

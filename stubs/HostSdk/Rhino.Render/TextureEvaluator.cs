@@ -6,8 +6,10 @@ namespace Rhino.Render
 {
   public class TextureEvaluator
   {
+    public TextureEvaluator() { }
+    public TextureEvaluator(RenderTexture.TextureEvaluatorFlags evaluatorFlags) { }
     public void Dispose() { }
-    public Rhino.Display.Color4f GetColor(Rhino.Geometry.Point3d uvw, Rhino.Geometry.Vector3d vecRayDiff, Rhino.Geometry.Vector3d vecRayDiff2) => default;
+    public virtual Rhino.Display.Color4f GetColor(Rhino.Geometry.Point3d uvw, Rhino.Geometry.Vector3d vecRayDiff, Rhino.Geometry.Vector3d vecRayDiff2) => default;
     public IntPtr CppPointer { get; set; }
   }
 }

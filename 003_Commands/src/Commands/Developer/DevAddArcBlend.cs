@@ -92,6 +92,14 @@ namespace Commands.Commands.Developer
       set { m_bRev1 = value; }
     }
 
+    /// <summary>The values of Mode: slide the start point, slide the end point, set the ratio.</summary>
+    public static class Modes
+    {
+      public const int Move0 = 0;
+      public const int Move1 = 1;
+      public const int Ratio = 2;
+    }
+
     public int Mode
     {
       get { return m_mode; }
