@@ -12,6 +12,8 @@ using Rhino.Input.Custom;
 using RDK.Controls;
 using RDK.Controls.Thumbnaillist;
 using Slider = Rhino.UI.Controls.Slider;
+using Thumb = Rhino.UI.Controls.Thumb;
+using Definitions = RDK.Controls.Definitions;
 
 namespace RDK.Panels
 {

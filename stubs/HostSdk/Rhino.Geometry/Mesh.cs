@@ -383,6 +383,9 @@ namespace Rhino.Geometry
     /// <summary>Meshing a SubD's limit surface or a box is kernel work: null, as the host answers when it fails.</summary>
     public static Mesh CreateFromSubD(SubD subd, int displayDensity) => null;
 
+    /// <summary>Meshing a brep is kernel work: null, as the host answers when it fails.</summary>
+    public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters) => null;
+
     /// <summary>A patch mesh through curves and points is kernel work: null, as when the kernel fails.</summary>
     public static Mesh CreatePatch(Polyline outerBoundary, double angleToleranceRadians, Surface pullbackSurface, IEnumerable<Curve> innerBoundaryCurves,
       IEnumerable<Curve> innerBothSideCurves, IEnumerable<Point3d> innerPoints, bool trimback, int divisions) => null;
@@ -619,6 +622,9 @@ namespace Rhino.Geometry
       n.Unitize();
       return n;
     }
+
+    /// <summary>Welding vertices across edges is kernel work: this host leaves the mesh as it is.</summary>
+    public void Weld(double angleToleranceRadians) { }
 
     /// <summary>
     /// Gives each vertex one copy per fan of faces around it whose neighbours (across an edge at the
