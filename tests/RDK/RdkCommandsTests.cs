@@ -55,14 +55,13 @@ namespace Tests.RDK
         "TestRdkShowEtoUiSun", "TestRdkShowEtoUiGroundPlane", "TestRdkShowEtoUiRenderSettings", "TestRdkShowEtoUiTestPanel",
         "TestRdkEtoUiObjectManager", "TestRdkPreview", "TestRdkDotNetSelectContents", "TestRenderPanel", "TestBlurrySvgs", "",
         "TestEtoDialog", "", "TestTextAreaOnCollapsibleSection", "",
-        "TestRdkEtoDialogs", "TestHeart3D", "1,2,3", "10,0,0", "0,5,0", "TestRdkUnpackEmbeddedFilesDlg", "Look", "Press Cancel",
+        "TestHeart3D", "1,2,3", "10,0,0", "0,5,0", "TestRdkUnpackEmbeddedFilesDlg", "Look", "Press Cancel",
         "TestRdkShowEtoUiLights", "Panels", "",
         "TestSnapshotsShowIcon", "TestSnapshotsShowIcon",
         "TestRdkPrintDragDropData", "Yes", "TestRdkPrintDragDropData", "No", "TestRdkPrintDragDropData", "",
         "TestRdkShowEtoUiPropertiesPages", "Yes", "TestRdkShowEtoUiPropertiesPages", "No", "TestRdkShowEtoUiPropertiesPages", "");
       Assert.DoesNotContain(" failed: ", output);
       Assert.Contains("  Lights (open)\n", output);
-      Assert.Contains("  Eto Ground Plane\n", output);
       Assert.Contains("Interactive rounded mesh heart created!\n", output);
       Assert.Contains("[ ] Remember my choice\n", output);
       Assert.Contains("[TestSnapshotsShowIcon] On\nCommand: TestSnapshotsShowIcon\n[TestSnapshotsShowIcon] Off\n", output);

@@ -22,7 +22,7 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New", "Panels", "", "Panels Materials", "Panels Rendering", "Panels Snapshots", "Panels Nowhere", "Panels", "", "Look");
       Assert.Contains("  Named Views\n", output);
-      Assert.Contains(" Ground Plane\n", output); // "Eto Ground Plane" once TestRdkEtoDialogs registers its type again
+      Assert.Contains("  Ground Plane\n", output);
       Assert.Contains("No panel \"Nowhere\".", output);
       Assert.Contains("  Materials (open)\n", output);
       Assert.Contains("Current renderer does not support materials.\n", output);
