@@ -33,8 +33,6 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_Thumbnaillist_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Func<int, Guid> idProc, Rhino.RDK.Delegates.SET_MODE_PROC set_mode, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.VOID_SET_SELECTION_PROC on_set_selection, Rhino.RDK.Delegates.GET_BOOL_PROC get_mode_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.SET_BOOL_PROC set_units_proc, Rhino.RDK.Delegates.GET_BOOL_PROC get_units_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_thumbnail_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
 
-  public static void Rdk_Thumbnaillist_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13, object arg14, object arg15, object arg16, object arg17, object arg18) { }
-
   public static void CRdkCmnThumbnailList_SetController(IntPtr cppPointer, object cppPointer1) { }
 
   public static IntPtr CRdkCmnThumbnailList_Controller(IntPtr cppPointer) => default;
@@ -73,8 +71,6 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_Menu_SetCallbacks(Rhino.RDK.Delegates.ADD_SUBMENU_PROC addsubmenu_proc, Rhino.RDK.Delegates.ADD_ITEM_PROC additem_proc, Rhino.RDK.Delegates.ADD_SEPARATOR_PROC addseparator_proc) { }
 
-  public static void Rdk_Menu_SetCallbacks(object arg0, object arg1, object arg2) { }
-
   public static void CRdkCmnMenu_Delete(object cpp) { }
 
   public static IntPtr CRdkCmnMenu_New(int serialNumber) => default;
@@ -108,8 +104,6 @@ internal static partial class UnsafeNativeMethods
   public static bool MappingMeshEditor_PrimaryTextureMeshColor(uint doc_serial, ref Rhino.Display.Color4f color4) => default;
 
   public static void Rdk_NewContentCtrl_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc, Rhino.RDK.Delegates.SET_SELECTION_PROC set_selection_proc) { }
-
-  public static void Rdk_NewContentCtrl_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12, object arg13) { }
 
   public static IntPtr CRdkCmnNewContentCtrl_Controller(IntPtr cppPointer) => default;
 
@@ -154,8 +148,6 @@ internal static partial class UnsafeNativeMethods
   public static bool MappingMeshEditor_RepeatTexture(uint doc_serial) => default;
 
   public static void Rdk_UiWithController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
-
-  public static void Rdk_UiWithController_SetCallbacks(object arg0, object arg1, object arg2, object arg3) { }
 
   public static void CRdkCmnUiWithController_Delete(IntPtr cpp) { }
 
@@ -339,8 +331,6 @@ internal static partial class UnsafeNativeMethods
   public static void IRhinoUiDataSource_DeleteThis(IntPtr dragdrop_datasource) { }
 
   public static void Rdk_BreadCrumb_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
-
-  public static void Rdk_BreadCrumb_SetCallbacks(object arg0, object arg1, object arg2, object arg3, object arg4, object arg5, object arg6, object arg7, object arg8, object arg9, object arg10, object arg11, object arg12) { }
 
   public static void CRdkCmnBreadCrumb_SetController(IntPtr cppPointer, object cppPointer1) { }
 
