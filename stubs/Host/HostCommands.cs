@@ -40,6 +40,7 @@ namespace Host
     {
       var text = obj is InstanceObject instance ? $"block \"{instance.InstanceDefinition?.Name}\" at {instance.InstanceXform * Point3d.Origin}"
         : obj.Geometry is Mesh mesh ? $"{mesh.Vertices.Count} vertices, {mesh.Faces.Count} faces"
+          + (mesh.TextureCoordinates.Count > 0 ? $", texture coordinates {string.Join(" ", mesh.TextureCoordinates.Select(t => $"({t.X:0.###},{t.Y:0.###})"))}" : "")
         : obj.Geometry is Rhino.Geometry.Point point ? point.Location.ToString()
         : obj.Geometry is PolylineCurve polyline ? $"{polyline.PointAtStart} to {polyline.PointAtEnd}, {polyline.PointCount} points"
         : obj.Geometry is Curve curve ? $"{curve.PointAtStart} to {curve.PointAtEnd}"

@@ -44,6 +44,20 @@ namespace Tests.Commands
       Assert.Contains("There is no custom mapping mesh on texture mapping channel 1\n", output);
     }
 
+    /// <summary>Render mesh coordinates from Test Crash's box mapping: u runs the mapping's x side (10 long) on an upward quad, v
+    /// its y side (whose length the crash test's race leaves); the custom mapping baked from them keeps them; a custom mapping
+    /// can't be evaluated here, and the unwrapper fails: a mesh without coordinates, and none.</summary>
+    [Fact]
+    public void RenderMeshMappingSetsTheBoxMappingsCoordinates()
+    {
+      var obj = Path.Combine(HostSession.Folder(), "quad.obj");
+      File.WriteAllText(obj, "o quad\nv 0 0 0\nv 5 0 0\nv 5 4 0\nv 0 4 0\nf 1 2 3 4\n");
+      var output = HostSession.Run("New", "-Import " + obj, "", "Solve \"Test Crash\" C=true", "TestRHCSetRenderMeshTCs 0",
+        "TestRenderMeshMapping 0", "TestRHCTryGetMappingMesh 0", "TestRHCSetRenderMeshTCs 0", "TestRHCUnwrapMesh 0", "List");
+      var coordinates = @"4 vertices, 1 faces, texture coordinates \(0,0\) \(0\.5,0\) \(0\.5,(0\.\d+)\) \(0,\1\)\n";
+      Assert.Matches("1: Mesh \"\" " + coordinates + "2: Mesh \"\" " + coordinates + "3: Mesh \"\" 4 vertices, 1 faces\n4 object", output);
+    }
+
     /// <summary>The arc blend joins the picked ends of two curves with two arcs on Enter; the realtime viewport toggles find
     /// no view running a realtime display mode.</summary>
     [Fact]

@@ -232,11 +232,7 @@ namespace Rhino.DocObjects.Tables
     public bool ModifyTextureMapping(Guid objId, int channel, Render.TextureMapping mapping)
     {
       var obj = FindId(objId);
-      if (obj == null || mapping == null)
-        return false;
-      lock (obj.TextureMappings)
-        obj.TextureMappings[channel] = mapping;
-      return true;
+      return obj != null && obj.SetTextureMapping(channel, mapping, Geometry.Transform.Identity);
     }
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

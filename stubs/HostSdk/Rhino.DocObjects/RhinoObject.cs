@@ -22,6 +22,9 @@ namespace Rhino.DocObjects
     /// <summary>The texture mapping on each mapping channel.</summary>
     internal System.Collections.Generic.Dictionary<int, Render.TextureMapping> TextureMappings { get; } = new System.Collections.Generic.Dictionary<int, Render.TextureMapping>();
 
+    /// <summary>Where each channel's mapping is placed on the object (identity when not given).</summary>
+    readonly System.Collections.Generic.Dictionary<int, Geometry.Transform> m_textureMappingTransforms = new System.Collections.Generic.Dictionary<int, Geometry.Transform>();
+
     public ObjectAttributes Attributes { get; internal set; }
 
     public ObjectType ObjectType => Geometry?.ObjectType ?? ObjectType.None;
@@ -165,8 +168,9 @@ namespace Rhino.DocObjects
 
     public Geometry.GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
 
-    /// <summary>Meshes of surfaces and breps are the host kernel's work: none are kept or made here.</summary>
-    public Rhino.Geometry.Mesh[] GetMeshes(Rhino.Geometry.MeshType meshType) => new Rhino.Geometry.Mesh[0];
+    /// <summary>A mesh object's meshes are a copy of its mesh; meshes of surfaces and breps are the host kernel's work: none are kept or made here.</summary>
+    public Rhino.Geometry.Mesh[] GetMeshes(Rhino.Geometry.MeshType meshType) =>
+      Geometry is Rhino.Geometry.Mesh mesh ? new[] { mesh.DuplicateMesh() } : new Rhino.Geometry.Mesh[0];
 
     public int CreateMeshes(Rhino.Geometry.MeshType meshType, Rhino.Geometry.MeshingParameters parameters, bool ignoreCustomParameters) => 0;
 
@@ -176,7 +180,26 @@ namespace Rhino.DocObjects
 
     public void SelectSubObject(object geometryComponentIndex, bool arg1, bool arg2) { }
 
-    public object GetTextureMapping(int channel, out Rhino.Geometry.Transform loc) { loc = default; return null; }
+    /// <summary>The object's texture mapping on the channel (null when it has none there) and where it is placed on the object.</summary>
+    public Rhino.Render.TextureMapping GetTextureMapping(int channel, out Rhino.Geometry.Transform loc)
+    {
+      lock (TextureMappings)
+        loc = m_textureMappingTransforms.TryGetValue(channel, out var placed) ? placed : Rhino.Geometry.Transform.Identity;
+      return GetTextureMapping(channel);
+    }
+
+    /// <summary>Sets the mapping on the channel, placed on the object by the transform; false for no mapping.</summary>
+    public bool SetTextureMapping(int channel, Rhino.Render.TextureMapping tm, Rhino.Geometry.Transform objectTransform)
+    {
+      if (tm == null)
+        return false;
+      lock (TextureMappings)
+      {
+        TextureMappings[channel] = tm;
+        m_textureMappingTransforms[channel] = objectTransform;
+      }
+      return true;
+    }
 
     /// <summary>The object's texture mapping on the channel; null when it has none there.</summary>
     public Rhino.Render.TextureMapping GetTextureMapping(int channel)

@@ -28,6 +28,11 @@ namespace Rhino.Geometry
 
     public MeshFaceNormalList FaceNormals { get; }
 
+    /// <summary>A texture coordinate per vertex once a mapping set them; empty before.</summary>
+    internal List<Point2d> TextureCoordinates { get; } = new List<Point2d>();
+
+    (Render.TextureMapping, Transform) m_textureCoordinatesFrom;
+
     /// <summary>Principal curvatures at the vertices are computed by the kernel: this host's meshes have none.</summary>
     public bool HasPrincipalCurvatures => false;
 
@@ -78,6 +83,7 @@ namespace Rhino.Geometry
       Normals.Clear();
       VertexColors.Clear();
       FaceNormals.Clear();
+      TextureCoordinates.Clear();
       Append(other);
       FaceNormals.AddRange(other.FaceNormals);
     }
@@ -161,7 +167,7 @@ namespace Rhino.Geometry
         var f = Faces[i];
         Faces[i] = new MeshFace(index[f.A], index[f.B], index[f.C], index[f.D]);
       }
-      bool normals = Normals.Count == Vertices.Count, colors = VertexColors.Count == Vertices.Count;
+      bool normals = Normals.Count == Vertices.Count, colors = VertexColors.Count == Vertices.Count, coordinates = TextureCoordinates.Count == Vertices.Count;
       for (int i = Vertices.Count - 1; i >= 0; i--)
         if (!used[i])
         {
@@ -170,6 +176,8 @@ namespace Rhino.Geometry
             Normals.RemoveAt(i);
           if (colors)
             VertexColors.RemoveAt(i);
+          if (coordinates)
+            TextureCoordinates.RemoveAt(i);
         }
     }
 
@@ -377,6 +385,8 @@ namespace Rhino.Geometry
         Normals.AddRange(other.Normals);
       if (VertexColors.Count == offset && other.VertexColors.Count == other.Vertices.Count)
         VertexColors.AddRange(other.VertexColors);
+      if (TextureCoordinates.Count == offset && other.TextureCoordinates.Count == other.Vertices.Count)
+        TextureCoordinates.AddRange(other.TextureCoordinates);
     }
 
     /// <summary>Quad remeshing is kernel work: it answers null, as the host does when it fails.</summary>
@@ -623,6 +633,67 @@ namespace Rhino.Geometry
       return n;
     }
 
+    /// <summary>
+    /// Sets a texture coordinate at each vertex from the mapping as placed on the object by the transform (the vertex
+    /// and its normal are taken into the mapping's space through its inverse). Lazy: coordinates this mesh already
+    /// holds from the same mapping and transform stay. False, the coordinates left, when the mapping can't be
+    /// evaluated here (a custom mesh mapping needs the kernel) or the transform has no inverse.
+    /// </summary>
+    public bool SetTextureCoordinates(Render.TextureMapping tm, Transform xf, bool lazy)
+    {
+      if (tm == null || !xf.TryGetInverse(out var inverse))
+        return false;
+      if (lazy && TextureCoordinates.Count == Vertices.Count && m_textureCoordinatesFrom.Equals((tm, xf)))
+        return true;
+      var normals = new Vector3d[Vertices.Count];
+      if (Normals.Count == Vertices.Count)
+        for (int i = 0; i < normals.Length; i++)
+          normals[i] = new Vector3d(Normals[i].X, Normals[i].Y, Normals[i].Z);
+      else
+        foreach (var f in Faces)
+          foreach (var v in Corners(f))
+            normals[v] += FaceNormal(f);
+      var coordinates = new List<Point2d>();
+      for (int i = 0; i < Vertices.Count; i++)
+      {
+        var normal = inverse * normals[i];
+        normal.Unitize();
+        if (!tm.Evaluate(inverse * new Point3d(Vertices[i]), normal, out var uv))
+          return false;
+        coordinates.Add(uv);
+      }
+      TextureCoordinates.Clear();
+      TextureCoordinates.AddRange(coordinates);
+      m_textureCoordinatesFrom = (tm, xf);
+      return true;
+    }
+
+    /// <summary>One mesh for each set of faces joined through welded edges (both faces on the same two vertices).</summary>
+    public Mesh[] ExplodeAtUnweldedEdges()
+    {
+      var group = Enumerable.Range(0, Faces.Count).ToArray();
+      int Root(int i) => group[i] == i ? i : group[i] = Root(group[i]);
+      var byEdge = new Dictionary<(int, int), int>();
+      for (int f = 0; f < Faces.Count; f++)
+        foreach (var (a, b) in Sides(Faces[f]))
+        {
+          var key = (Math.Min(a, b), Math.Max(a, b));
+          if (byEdge.TryGetValue(key, out var g))
+            group[Root(f)] = Root(g);
+          else
+            byEdge[key] = f;
+        }
+      return Enumerable.Range(0, Faces.Count).GroupBy(Root).Select(faces =>
+      {
+        var piece = DuplicateMesh();
+        piece.Faces.DeleteFaces(Enumerable.Range(0, Faces.Count).Except(faces));
+        return piece;
+      }).ToArray();
+    }
+
+    /// <summary>This host's meshes keep no surface parameters or curvatures: there is nothing to clear.</summary>
+    public void ClearSurfaceData() { }
+
     /// <summary>Welding vertices across edges is kernel work: this host leaves the mesh as it is.</summary>
     public void Weld(double angleToleranceRadians) { }
 
@@ -646,6 +717,7 @@ namespace Rhino.Geometry
         return new[] { c[(i + c.Length - 1) % c.Length], c[(i + 1) % c.Length] };
       }
       var colors = VertexColors.Count == Vertices.Count;
+      var coordinates = TextureCoordinates.Count == Vertices.Count;
       for (int v = 0; v < around.Length; v++)
       {
         var faces = around[v];
@@ -668,6 +740,8 @@ namespace Rhino.Geometry
             Vertices.Add(Vertices[v]);
             if (colors)
               VertexColors.Add(VertexColors[v]);
+            if (coordinates)
+              TextureCoordinates.Add(TextureCoordinates[v]);
           }
           var c = corners[faces[i]];
           for (int k = 0; k < c.Length; k++)

@@ -5,5 +5,6 @@ namespace Rhino.Render
   {
     None,
     BoxMapping,
+    CustomMeshMapping,
   }
 }
