@@ -43,7 +43,7 @@ namespace Rhino.Geometry
         knots.Add((i + 1) * step);
         knots.Add((i + 1) * step);
       }
-      return new NurbsCurve(2, points, knots);
+      return new NurbsCurve(this, 2, points, knots);
     }
 
     /// <summary>The k-th derivative of centre + r (cos t X + sin t Y) is r (cos(t + k pi/2) X + sin(t + k pi/2) Y).</summary>

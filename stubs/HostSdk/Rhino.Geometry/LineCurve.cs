@@ -53,7 +53,7 @@ namespace Rhino.Geometry
 
     public override int Degree => 1;
 
-    public override NurbsCurve ToNurbsCurve() => new NurbsCurve(1, new[] { (ControlPoint)Line.From, (ControlPoint)Line.To }, new[] { m_domain.T0, m_domain.T1 });
+    public override NurbsCurve ToNurbsCurve() => new NurbsCurve(this, 1, new[] { (ControlPoint)Line.From, (ControlPoint)Line.To }, new[] { m_domain.T0, m_domain.T1 });
 
     public override Vector3d[] DerivativeAt(double t, int derivativeCount)
     {

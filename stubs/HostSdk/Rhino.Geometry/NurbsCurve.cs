@@ -1,6 +1,7 @@
-// Stand-in for the host SDK's NURBS curve: a holder of its degree, control points (with weights) and knots, evaluated
-// by de Boor's algorithm; making or refitting one is kernel work.
-using System;
+// Stand-in for the host SDK's NURBS curve: a holder of its degree, control points (with weights) and knots. One made as
+// the exact form of a line, polyline or arc (circle) keeps that curve and evaluates through it (domain, points, tangents,
+// derivatives) while its points and knots stay as made; any other evaluation, and making or refitting one, is kernel
+// work and answers as a failed call.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -20,90 +21,44 @@ namespace Rhino.Geometry
       Knots.PointCount = () => Points.Count;
     }
 
-    /// <summary>The exact form of a line, polyline or arc: its control points and knots (points + degree - 1 of them).</summary>
-    internal NurbsCurve(int degree, IEnumerable<ControlPoint> points, IEnumerable<double> knots) : this(degree, 0)
+    /// <summary>The exact form of a line, polyline or arc (form): its control points and knots (points + degree - 1 of them).</summary>
+    internal NurbsCurve(Curve form, int degree, IEnumerable<ControlPoint> points, IEnumerable<double> knots) : this(degree, 0)
     {
       foreach (var point in points)
         Points.Add(point);
       foreach (var knot in knots)
         Knots.Add(knot);
+      if (form == null)
+        return;
+      m_form = (Curve)form.Duplicate();
+      m_formPoints = Points.ToArray();
+      m_formKnots = KnotValues.ToArray();
     }
 
     readonly int m_degree;
 
-    public override Interval Domain { get => IsValid ? new Interval(Knots[Degree - 1], Knots[Points.Count - 1]) : Interval.Unset; set { } }
+    Curve m_form;
+    ControlPoint[] m_formPoints;
+    double[] m_formKnots;
+
+    IEnumerable<double> KnotValues => Enumerable.Range(0, Knots.Count).Select(i => Knots[i]);
+
+    /// <summary>The line, polyline or arc this is the exact form of, while its control points and knots are those made from it; else null.</summary>
+    Curve Form => m_form != null && Points.SequenceEqual(m_formPoints) && KnotValues.SequenceEqual(m_formKnots) ? m_form : null;
+
+    public override Interval Domain { get => Form?.Domain ?? Interval.Unset; set { } }
 
     public override bool IsValid => Degree > 0 && Points.Count > Degree && Knots.Count == Points.Count + Degree - 1;
 
-    public override Point3d PointAt(double t) => IsValid ? new Point3d(DerivativeAt(t, 0)[0]) : Point3d.Unset;
+    public override Point3d PointAt(double t) => Form?.PointAt(t) ?? Point3d.Unset;
 
-    public override Vector3d TangentAt(double t)
-    {
-      var d = IsValid ? DerivativeAt(t, 1)[1] : Vector3d.Zero;
-      d.Unitize();
-      return d;
-    }
+    public override Vector3d TangentAt(double t) => Form?.TangentAt(t) ?? Vector3d.Zero;
 
-    /// <summary>
-    /// The point and its derivatives: those of the homogeneous curve (w x, w y, w z, w) by de Boor's algorithm on it and
-    /// its derivative curves, then divided through by the weight (C(k) = (A(k) - sum binom(k, i) w(i) C(k - i)) / w).
-    /// </summary>
-    public override Vector3d[] DerivativeAt(double t, int derivativeCount)
-    {
-      if (!IsValid)
-        return null;
-      var points = Points.Select(p => new[] { p.Location.X * p.Weight, p.Location.Y * p.Weight, p.Location.Z * p.Weight, p.Weight }).ToList();
-      var knots = Enumerable.Range(0, Knots.Count).Select(i => Knots[i]).ToList();
-      var homogeneous = new List<double[]>();
-      for (int k = 0, degree = Degree; k <= derivativeCount; k++, degree--)
-      {
-        if (degree < 0)
-        {
-          homogeneous.Add(new double[4]);
-          continue;
-        }
-        homogeneous.Add(DeBoor(degree, points, knots, t));
-        if (degree == 0)
-          continue;
-        points = Enumerable.Range(0, points.Count - 1).Select(i =>
-        {
-          var span = knots[i + degree] - knots[i];
-          return Enumerable.Range(0, 4).Select(c => span > 0 ? degree * (points[i + 1][c] - points[i][c]) / span : 0).ToArray();
-        }).ToList();
-        knots = knots.Skip(1).Take(knots.Count - 2).ToList();
-      }
-      var d = new Vector3d[derivativeCount + 1];
-      for (int k = 0; k <= derivativeCount; k++)
-      {
-        var v = new Vector3d(homogeneous[k][0], homogeneous[k][1], homogeneous[k][2]);
-        for (int i = 1; i <= k; i++)
-          v -= d[k - i] * (Binomial(k, i) * homogeneous[i][3]);
-        d[k] = v / homogeneous[0][3];
-      }
-      return d;
-    }
+    public override Vector3d[] DerivativeAt(double t, int derivativeCount) => Form?.DerivativeAt(t, derivativeCount);
 
-    static double Binomial(int n, int k) => k == 0 ? 1 : Binomial(n - 1, k - 1) * n / k;
+    public override Vector3d[] DerivativeAt(double t, int derivativeCount, CurveEvaluationSide side) => Form?.DerivativeAt(t, derivativeCount, side);
 
-    /// <summary>The point at t of the curve of that degree, points and knots (points + degree - 1 of them).</summary>
-    static double[] DeBoor(int degree, List<double[]> points, List<double> knots, double t)
-    {
-      var span = degree - 1;
-      while (span < points.Count - 2 && t >= knots[span + 1])
-        span++;
-      var d = Enumerable.Range(0, degree + 1).Select(j => (double[])points[j + span + 1 - degree].Clone()).ToArray();
-      for (int r = 1; r <= degree; r++)
-        for (int j = degree; j >= r; j--)
-        {
-          double a0 = knots[j + span - degree], a1 = knots[j + span + 1 - r];
-          var alpha = a1 > a0 ? (t - a0) / (a1 - a0) : 0;
-          for (int c = 0; c < 4; c++)
-            d[j][c] = (1 - alpha) * d[j - 1][c] + alpha * d[j][c];
-        }
-      return d[degree];
-    }
-
-    public override GeometryBase Duplicate() => new NurbsCurve(Degree, Points, Enumerable.Range(0, Knots.Count).Select(i => Knots[i]));
+    public override GeometryBase Duplicate() => new NurbsCurve(Form, Degree, Points, KnotValues);
 
     public override NurbsCurve ToNurbsCurve() => (NurbsCurve)Duplicate();
 
@@ -134,11 +89,14 @@ namespace Rhino.Geometry
 
     public override Point3d PointAtEnd => PointAt(Domain.T1);
 
-    /// <summary>Moves the control points (right for the affine transforms).</summary>
+    /// <summary>Moves the control points (right for the affine transforms), and the closed form with them (an arc's only by a similarity).</summary>
     public override bool Transform(Transform xform)
     {
+      var form = Form;
       for (int i = 0; i < Points.Count; i++)
         Points[i] = new ControlPoint(xform * Points[i].Location, Points[i].Weight);
+      m_form = form != null && (!(form is ArcCurve) || xform.SimilarityType != TransformSimilarityType.NotSimilarity) && form.Transform(xform) ? form : null;
+      m_formPoints = Points.ToArray();
       return true;
     }
 

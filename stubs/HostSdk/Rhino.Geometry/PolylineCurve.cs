@@ -128,7 +128,7 @@ namespace Rhino.Geometry
     public override int Degree => 1;
 
     /// <summary>Degree 1 through the points, knot i at point i.</summary>
-    public override NurbsCurve ToNurbsCurve() => m_points.Count < 2 ? null : new NurbsCurve(1, m_points.Select(p => (ControlPoint)p), Enumerable.Range(0, m_points.Count).Select(i => (double)i));
+    public override NurbsCurve ToNurbsCurve() => m_points.Count < 2 ? null : new NurbsCurve(this, 1, m_points.Select(p => (ControlPoint)p), Enumerable.Range(0, m_points.Count).Select(i => (double)i));
 
     /// <summary>Segment i spans [i, i + 1]: the first derivative is the segment itself (at an inner vertex the one starting there).</summary>
     public override Vector3d[] DerivativeAt(double t, int derivativeCount)
