@@ -4,7 +4,9 @@
 // page beneath another too) in a modal dialog with OK, Cancel and, where the page has them, Defaults and Apply: OK
 // applies each page of the family (a page that refuses keeps the dialog open), Cancel cancels them. A page's own
 // buttons are then pressed with Press while the dialog is open. Scripted ("-Pages"), an options or document properties
-// page runs its script instead. An object properties page shows for the selected objects (and is updated with them).
+// page runs its script instead. An object properties page shows for the selected objects (and is updated with them);
+// with nothing selected, as the host's properties panel shows the active view's properties, the view and display
+// pages that show for the view are offered.
 // A page whose control is a Windows Forms control shows in the Windows Forms dialog OptionsPage shows it in.
 using System;
 using System.Collections.Generic;
@@ -39,6 +41,8 @@ namespace Host
         plugIn.AddObjectPropertiesPages(collection);
       }
       var selection = new ObjectPropertiesPageEventArgs(doc, doc.Objects.GetSelectedObjects(false, false).ToArray());
+      // With nothing selected the properties show the active view: its pages (view and display pages) are the ones asked.
+      Func<ObjectPropertiesPage, bool> offered = p => (selection.Objects.Length > 0 || p.PageType == PropertyPageType.View || p.PageType == PropertyPageType.Display) && p.ShouldDisplay(selection);
 
       var answer = RhinoApp.ReadAnswer("Page title (Enter lists the pages)");
       if (answer == null || answer.Trim().Equals("Cancel", StringComparison.OrdinalIgnoreCase))
@@ -49,8 +53,8 @@ namespace Host
       {
         List("Options", options);
         List("Document Properties", properties);
-        RhinoApp.WriteLine(selection.Objects.Length == 0 ? "Object Properties: no object is selected" : $"Object Properties ({selection.Objects.Length} selected):");
-        foreach (var page in collection.Pages.Where(p => selection.Objects.Length > 0 && p.ShouldDisplay(selection)))
+        RhinoApp.WriteLine(selection.Objects.Length == 0 ? "Object Properties (nothing selected: the active view's):" : $"Object Properties ({selection.Objects.Length} selected):");
+        foreach (var page in collection.Pages.Where(offered))
           RhinoApp.WriteLine($"  {page.LocalPageTitle}");
         return Result.Success;
       }
@@ -67,14 +71,10 @@ namespace Host
         RhinoApp.WriteLine($"No page \"{title}\".");
         return Result.Failure;
       }
-      if (selection.Objects.Length == 0)
+      if (!offered(objectPage))
       {
-        RhinoApp.WriteLine("No object is selected: object properties pages show for the selected objects.");
-        return Result.Nothing;
-      }
-      if (!objectPage.ShouldDisplay(selection))
-      {
-        RhinoApp.WriteLine($"The \"{objectPage.LocalPageTitle}\" page is not shown for the selected objects.");
+        RhinoApp.WriteLine(selection.Objects.Length == 0 ? $"The \"{objectPage.LocalPageTitle}\" page is not shown for the active view (nothing is selected)." :
+          $"The \"{objectPage.LocalPageTitle}\" page is not shown for the selected objects.");
         return Result.Nothing;
       }
       return Show(objectPage, selection);

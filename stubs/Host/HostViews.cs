@@ -4,11 +4,12 @@
 // NamedView saves the active view's projection under a name, or restores a
 // saved one into the active view. Render draws the active view (as the host draws it: wireframe, on white) at its size
 // into the render window, which SaveRenderWindowAs writes to an image file (its type from the extension) and
-// CloseRenderWindow closes.
+// CloseRenderWindow closes; the window's side pane holds the tabs plug-ins registered.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
@@ -120,10 +121,55 @@ namespace Host
     }
   }
 
-  /// <summary>The render window's image, while it is open.</summary>
+  /// <summary>The render window's image, while it is open, and its side pane: a tab for each tab a plug-in registered
+  /// (RenderTabs), built for the render session when the window opens, as the host's native render window builds them.</summary>
   static class RenderWindow
   {
     internal static Bitmap Image;
+    static Eto.Forms.Form s_window;
+    static Guid s_session;
+
+    internal static void Open(RhinoDoc doc, string title)
+    {
+      Close();
+      s_session = Guid.NewGuid();
+      var tabs = new Eto.Forms.TabControl();
+      foreach (var tab in Rhino.Render.RenderTabs.Registered)
+      {
+        // A tab is made for the document (a constructor taking its serial number, else the plain one) and handed the
+        // session's controller (none here) and told it shows, as the native side does.
+        var type = tab.Type;
+        var control = (type.GetConstructor(new[] { typeof(uint) }) != null ? Activator.CreateInstance(type, doc.RuntimeSerialNumber) : Activator.CreateInstance(type)) as Eto.Forms.Control;
+        if (control == null)
+          continue;
+        type.GetProperty("SetController", typeof(IntPtr))?.SetValue(control, IntPtr.Zero);
+        Rhino.Render.RenderTabs.Controls[(s_session, type.GUID)] = control;
+        tabs.Pages.Add(new Eto.Forms.TabPage { Text = tab.Caption, Content = control });
+      }
+      // The tab picked is told it shows (1), the others that they don't (0).
+      EventHandler<EventArgs> activate = (sender, e) =>
+      {
+        foreach (var page in tabs.Pages)
+          page.Content.GetType().GetMethod("TabActivated", new[] { typeof(uint) })?.Invoke(page.Content, new object[] { page == tabs.SelectedPage ? 1u : 0u });
+      };
+      tabs.SelectedIndexChanged += activate;
+      activate(tabs, EventArgs.Empty);
+      s_window = new Eto.Forms.Form { Title = $"Render window - {title}", Content = tabs };
+      s_window.Show();
+    }
+
+    internal static void Close()
+    {
+      if (s_window == null)
+        return;
+      s_window.Close();
+      foreach (var key in Rhino.Render.RenderTabs.Controls.Keys.Where(k => k.Item1 == s_session).ToList())
+      {
+        (Rhino.Render.RenderTabs.Controls[key] as IDisposable)?.Dispose();
+        Rhino.Render.RenderTabs.Controls.Remove(key);
+      }
+      s_window = null;
+    }
   }
 
   public class RenderCommand : Rhino.Commands.Command
@@ -138,6 +184,7 @@ namespace Host
         return Result.Failure;
       RenderWindow.Image?.Dispose();
       RenderWindow.Image = image;
+      RenderWindow.Open(doc, view.Title);
       RhinoApp.WriteLine($"Rendered the {view.Title} view: {image.Width} x {image.Height}.");
       return Result.Success;
     }
@@ -191,6 +238,7 @@ namespace Host
         return Result.Nothing;
       RenderWindow.Image.Dispose();
       RenderWindow.Image = null;
+      RenderWindow.Close();
       return Result.Success;
     }
   }

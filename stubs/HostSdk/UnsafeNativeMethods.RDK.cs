@@ -21,7 +21,21 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkNewContentCtrl_DeleteDataSources(object cppPointer) { }
 
-  public static void RdkNCCDatasource(int arg0, int arg1, IntPtr controller, object cppPointer) { }
+  /// <summary>A new-content control's data sources, held by the controller it is given (made there when it has none yet) and shared with the control.</summary>
+  public static void RdkNCCDatasource(int arg0, int arg1, IntPtr controller, object cppPointer)
+  {
+    var data = DataOf(controller);
+    if (data == null)
+      return;
+    foreach (var id in new[] { Rhino.UI.Controls.DataSource.ProviderIds.ContentSelection, Rhino.UI.Controls.DataSource.ProviderIds.ContentDisplayCollection })
+      if (!data.ContainsKey(id))
+        data[id] = new Rhino.Render.RenderContentCollection();
+    if (!data.ContainsKey(Rhino.UI.Controls.DataSource.ProviderIds.NewContentControlAssignBy))
+      data[Rhino.UI.Controls.DataSource.ProviderIds.NewContentControlAssignBy] = new Rhino.UI.Controls.NewContentControlAssignBy();
+    if (!data.ContainsKey(Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup))
+      data[Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup] = new Rhino.Render.RdkContentLookup();
+    CopyData(controller, cppPointer is IntPtr p ? p : IntPtr.Zero);
+  }
 
   public static IntPtr RdkEnvironmentNCCSelectionOverrideDatasource(object cppPointer, object cppPointer1) => default;
 
@@ -239,7 +253,14 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_Globals_HandleChangeType(object cppPointer, Guid type_uuid, uint flags) { }
 
-  public static IntPtr RdkInitializeDecalsBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer) => IntPtr.Zero;
+  /// <summary>The decals back end: the controller's decals data source (the decals of the objects it is given).</summary>
+  public static IntPtr RdkInitializeDecalsBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer)
+  {
+    var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
+    if (data != null)
+      data[Rhino.UI.Controls.DataSource.ProviderIds.Decals] = new Rhino.Render.DecalDataSource();
+    return IntPtr.Zero;
+  }
 
   public static void RhinoObjectManager_StopObjectSelectionCounter() { }
 
@@ -342,7 +363,14 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr CRdkCmnBreadCrumb_New(int serial) => default;
 
-  public static bool RdkDecalsPropertiesPageShouldDisplay(uint runtimeSerialNumber, object allObjectsMustBeSupported) => default;
+  /// <summary>Whether the selected objects of the document carry decals: any of them, or all when all must be supported.</summary>
+  public static bool RdkDecalsPropertiesPageShouldDisplay(uint runtimeSerialNumber, object allObjectsMustBeSupported)
+  {
+    var selected = SelectedObjects(runtimeSerialNumber);
+    return true.Equals(allObjectsMustBeSupported)
+      ? selected.Length > 0 && Array.TrueForAll(selected, o => (o.ObjectType & RenderObjectTypes) != 0)
+      : Array.Exists(selected, o => (o.ObjectType & RenderObjectTypes) != 0);
+  }
 
   public static void RdkAddDataSourceToController(object cppPointer, IntPtr dragdrop_datasource) { }
 
@@ -354,7 +382,20 @@ internal static partial class UnsafeNativeMethods
 
   public static int Rdk_RenderContent_UseCountPageSpace(object cppPointer) => default;
 
-  public static IntPtr RdkInitializeObjectMaterialBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer) => IntPtr.Zero;
+  /// <summary>The object material back end: the controller shows the document's materials to pick from, and its content UIs (none here).</summary>
+  public static IntPtr RdkInitializeObjectMaterialBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer)
+  {
+    var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
+    var doc = runtimeSerialNumber is uint serial ? Rhino.RhinoDoc.FromRuntimeSerialNumber(serial) : null;
+    if (data == null || doc == null)
+      return IntPtr.Zero;
+    var materials = new Rhino.Render.RenderContentCollection();
+    foreach (var material in doc.RenderMaterials)
+      materials.Append(material);
+    data[Rhino.UI.Controls.DataSource.ProviderIds.ContentDisplayCollection] = materials;
+    data[Rhino.UI.Controls.DataSource.ProviderIds.ContentUIs] = new Rhino.UI.RdkContentUIs();
+    return IntPtr.Zero;
+  }
 
   public static bool RdkContentIsPrivate(object cppPointer) => default;
 
@@ -516,7 +557,16 @@ internal static partial class UnsafeNativeMethods
 
   public static int AnimationTools_PathAnimation_DirectionListSelection(IntPtr cpp) => default;
 
-  public static bool RdkAnySelectedObjectsForMaterialPropertiesPage(uint runtimeSerialNumber) => default;
+  /// <summary>The kinds of object that carry a render material and decals (meshes, surfaces, polysurfaces, extrusions, SubDs).</summary>
+  const Rhino.DocObjects.ObjectType RenderObjectTypes = Rhino.DocObjects.ObjectType.Mesh | Rhino.DocObjects.ObjectType.Surface |
+    Rhino.DocObjects.ObjectType.Brep | Rhino.DocObjects.ObjectType.Extrusion | Rhino.DocObjects.ObjectType.SubD;
+
+  static Rhino.DocObjects.RhinoObject[] SelectedObjects(uint runtimeSerialNumber) =>
+    Rhino.RhinoDoc.FromRuntimeSerialNumber(runtimeSerialNumber)?.Objects.GetSelectedObjects(false, false) ?? new Rhino.DocObjects.RhinoObject[0];
+
+  /// <summary>Whether any selected object of the document carries a material.</summary>
+  public static bool RdkAnySelectedObjectsForMaterialPropertiesPage(uint runtimeSerialNumber) =>
+    Array.Exists(SelectedObjects(runtimeSerialNumber), o => (o.ObjectType & RenderObjectTypes) != 0);
 
   public static void AnimationTools_PathAnimation_SetDirectionList(IntPtr cpp, IntPtr pList) { }
 
@@ -673,7 +723,8 @@ internal static partial class UnsafeNativeMethods
   public static void Rdk_UiDynamicAccess_SetCallbacks(params Delegate[] procs) => RdkHooks["UiDynamicAccess"] = procs;
 
 
-  public static bool RdkCurrentRendererSupportsFeature(object eLocalMaterial) => default;
+  /// <summary>Whether the current renderer supports the feature: the host's own rendering kit keeps the document's materials and environments.</summary>
+  public static bool RdkCurrentRendererSupportsFeature(object eLocalMaterial) => true;
 
   public enum CRhinoRenderPlugInFeatures
   {

@@ -64,11 +64,11 @@ namespace Tests.Commands
         "-Pages", "Nope",
         "Pages", "Attribute User Text");
       Assert.Contains("Options:\n  Licenses\n  Plug-ins\n", output);
-      Assert.Contains("Document Properties:\n  Location\n  Linetypes\n  Hatch\n  Annotation Styles\n  Document User Text\nObject Properties: no object is selected\n", output);
+      Assert.Contains("Document Properties:\n  Location\n  Linetypes\n  Hatch\n  Annotation Styles\n  Document User Text\nObject Properties (nothing selected: the active view's):\n", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=8.25 Here ): \n", output);
       Assert.Contains("Annotation options ( CurrentStyle=Default 01 ModelSpaceScaling=Disabled LayoutSpaceScaling=Enabled ): \nCommand: ", output);
       Assert.Contains("No page \"Nope\".", output);
-      Assert.Contains("No object is selected: object properties pages show for the selected objects.", output);
+      Assert.Contains("The \"Attribute User Text\" page is not shown for the active view (nothing is selected).", output);
     }
 
     [Fact]

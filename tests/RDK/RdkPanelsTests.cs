@@ -25,7 +25,7 @@ namespace Tests.RDK
       Assert.Contains("  Ground Plane\n", output);
       Assert.Contains("No panel \"Nowhere\".", output);
       Assert.Contains("  Materials (open)\n", output);
-      Assert.Contains("Current renderer does not support materials.\n", output);
+      Assert.Contains("[Materials]\n[Add material]\n", output);
       Assert.Contains("[ ] Render curves\n", output);
       Assert.Contains("[Snapshots]\nPlugin not available\n", output);
     }
@@ -44,14 +44,11 @@ namespace Tests.RDK
     }
 
     [Fact]
-    public void ObjectPagesOfASelectedMeshOpenWhereTheNativeSideDoesNotHideThem()
+    public void ObjectPagesOfASelectedMeshAreListedAndOpen()
     {
-      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look", "Pages Material", "Pages Decals");
-      Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look");
+      Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
       Assert.Contains("[Properties - Thickening]\nThickening\nOn\nDistance\n0\nOffset only\n", output);
-      // The host's renderer answers that it has no materials, and no decals for the selection.
-      Assert.Contains("The \"Material\" page is not shown for the selected objects.", output);
-      Assert.Contains("The \"Decals\" page is not shown for the selected objects.", output);
     }
   }
 }

@@ -1,0 +1,38 @@
+using Xunit;
+
+namespace Tests.RDK
+{
+  /// <summary>Part 015's object, view and render-window pages, opened from the host's properties and render window.</summary>
+  public class RdkPagesTests
+  {
+    [Fact]
+    public void DecalsAndMaterialPagesShowForObjectsThatCarryThem()
+    {
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1", "Invert",
+        "Pages Decals", "Look", "Press OK", "Pages Material", "Look", "Press OK");
+      Assert.Contains("[Properties - Decals]\nThere are currently no decals on the selected objects.", output);
+      Assert.Contains("[Properties - Material]\n[Match]\n", output);
+      // A point carries no decals, and the page is for selections whose objects all do.
+      output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Point", "5,5,0", "Invert", "Pages Decals");
+      Assert.Contains("The \"Decals\" page is not shown for the selected objects.", output);
+    }
+
+    [Fact]
+    public void WithNothingSelectedTheActiveViewsPagesAreOffered()
+    {
+      var output = HostSession.Run("New", "Pages", "", "Pages \"Safe Frame\"", "Look", "Press OK", "Pages \"Focal Blur\"");
+      Assert.Contains("Object Properties (nothing selected: the active view's):\n  Safe Frame\nCommand: ", output);
+      Assert.Contains("[Properties - Safe Frame]\n[OK]\n", output);
+      Assert.Contains("The \"Focal Blur\" page is not shown for the active view (nothing is selected).", output);
+    }
+
+    [Fact]
+    public void TheRenderWindowsSidePaneHoldsTheRegisteredTabs()
+    {
+      var output = HostSession.Run("New", "Render", "Look", "Press \"Final Pass\"", "Look", "CloseRenderWindow", "Look");
+      Assert.Contains("[Render window - Top]\n[Post Effects] Tone Mapping Final Pass\n  0 row(s)\n[Add post effect] (disabled)\n", output);
+      Assert.Contains("[Render window - Top]\nPost Effects Tone Mapping [Final Pass]\n", output);
+      Assert.Contains("Command: CloseRenderWindow\nCommand: Look\nNo dialog or panel is open.\n", output);
+    }
+  }
+}
