@@ -150,6 +150,9 @@ namespace EtoHeadless
       // A list shows no item selected until one is picked.
       if (name == "get_SelectedIndex" && this is Eto.Forms.ListControl.IHandler)
         return -1;
+      // A tab control shows its first page, none while it has none.
+      if (name == "get_SelectedIndex" && this is Eto.Forms.TabControl.IHandler && m_values.TryGetValue("Widget", out var tabs) && (tabs as Eto.Forms.TabControl)?.Pages.Count == 0)
+        return -1;
       // Containers pass their loading on to the controls they show, as a platform's do.
       if (name == "get_RecurseToChildren")
         return true;

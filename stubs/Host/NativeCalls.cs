@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Render;
@@ -18,8 +19,9 @@ namespace Host
   /// <summary>
   /// Calls a callback by its name: each of its arguments is asked by its parameter's name. A number, true/false, a
   /// Guid or a text answers as typed; a native object as <c>0</c> (none), <c>doc</c> (the active document's serial
-  /// number), <c>content:Name</c> (a render content of the document), <c>contents:Name,Name</c> (an array of them) or
-  /// <c>ui:Name,Name</c> (a content editor's UI editing them); a text asked for as a native object goes in a string
+  /// number), <c>content:Name</c> (a render content of the document), <c>contents:Name,Name</c> (an array of them),
+  /// <c>ui:Name,Name</c> (a content editor's UI editing them; <c>ui:</c> one editing none), <c>kinds:Material,Texture</c> (a list of
+  /// content kinds), <c>browser:Material</c> (a content browser's parameters: the kinds it lists; its results are printed) or <c>layers:Name,Name</c> (the layers a layer dialog edits); a text asked for as a native object goes in a string
   /// holder. What the callback returns and gives back (its ref arguments, string holders) is printed. A named callback
   /// takes <c>name=value</c> words, an empty line ends them; the values it holds after the call are printed.
   /// </summary>
@@ -28,6 +30,9 @@ namespace Host
     public override string EnglishName => "Native";
 
     static Eto.Forms.Form g_editor;
+
+    /// <summary>The kinds lists typed (the native side holds them while it calls).</summary>
+    static readonly List<RenderContentKindList> g_kinds = new List<RenderContentKindList>();
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
@@ -42,6 +47,7 @@ namespace Host
       var args = new object[parameters.Length];
       var holders = new List<(string Name, StringWrapper Holder)>();
       var uis = new List<ExpandableContentUI.Native>();
+      var browsers = new List<(string Name, UnsafeNativeMethods.RdkBrowserParams Params)>();
       for (int i = 1; i < parameters.Length; i++)
       {
         var type = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
@@ -58,6 +64,11 @@ namespace Host
         {
           holders.Add((parameters[i].Name, holder));
           args[i] = holder.NonConstPointer;
+        }
+        else if (args[i] is UnsafeNativeMethods.RdkBrowserParams browser)
+        {
+          browsers.Add((parameters[i].Name, browser));
+          args[i] = GCHandle.ToIntPtr(GCHandle.Alloc(browser));
         }
         else if (args[i] is ExpandableContentUI.Native editor)
         {
@@ -93,6 +104,8 @@ namespace Host
         RhinoApp.WriteLine($"{holderName} = \"{holder}\"");
         holder.Dispose();
       }
+      foreach (var (browserName, browser) in browsers)
+        RhinoApp.WriteLine(browser.Result < 0 ? $"{browserName}: no results" : $"{browserName}: results {browser.Result}, {string.Join(", ", browser.Ids.Select(ContentName))}");
       // The editor UI the call added sections to shows them.
       if (uis.FirstOrDefault(u => u.Sections.Count > 0) is ExpandableContentUI.Native shown)
         ShowEditor(shown);
@@ -126,10 +139,11 @@ namespace Host
       // A section its view model hides (its code found contents of another type) is not shown.
       foreach (var (section, _) in ui.Sections)
       {
-        var hidden = (section as EtoContentUISection3)?.Hidden == true;
+        var hidden = ((section as EtoContentUISection3)?.Hidden ?? (section as EtoCollapsibleSection)?.Hidden) == true;
         if (section is Eto.Forms.Control control)
           control.Visible = !hidden;
-        RhinoApp.WriteLine($"Section {(section as EtoContentUISection3)?.Caption?.English ?? section.GetType().Name}{(hidden ? " (hidden)" : "")}");
+        var caption = (section as EtoContentUISection3)?.Caption?.English ?? (section as EtoCollapsibleSection)?.Caption?.English;
+        RhinoApp.WriteLine($"Section {caption ?? section.GetType().Name}{(hidden ? " (hidden)" : "")}");
       }
     }
 
@@ -161,6 +175,10 @@ namespace Host
       return Result.Success;
     }
 
+    /// <summary>A content type's name (or a document content's) for its id; the id where none has it.</summary>
+    static string ContentName(Guid id) =>
+      RenderContent.FromId(RhinoDoc.ActiveDoc, id)?.Name ?? RenderContent.NewRenderContent(id)?.TypeName ?? id.ToString();
+
     /// <summary>The typed answer as a value of the type; an error message when it is none.</summary>
     static string Parse(RhinoDoc doc, string text, Type type, out object value)
     {
@@ -175,7 +193,7 @@ namespace Host
         else if (kind == "content" || kind == "contents" || kind == "ui")
         {
           var contents = new List<RenderContent>();
-          foreach (var contentName in text.Substring(colon + 1).Split(','))
+          foreach (var contentName in text.Substring(colon + 1).Split(new[] { ',' }, kind == "ui" ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None))
           {
             var content = doc.RenderMaterials.Concat<RenderContent>(doc.RenderEnvironments).Concat(doc.RenderTextures).FirstOrDefault(c => c.Name == contentName);
             if (content == null)
@@ -193,6 +211,30 @@ namespace Host
               UnsafeNativeMethods.RdkSimpleContentArray_Add(array, content.CppPointer);
             value = array;
           }
+        }
+        else if (kind == "kinds" || kind == "browser")
+        {
+          var kinds = new RenderContentKindList();
+          foreach (var kindName in text.Substring(colon + 1).Split(','))
+          {
+            if (!Enum.TryParse<RenderContentKind>(kindName, true, out var contentKind))
+              return $"\"{kindName}\" is no kind of content.";
+            kinds.Add(contentKind);
+          }
+          g_kinds.Add(kinds);
+          value = kind == "kinds" ? kinds.CppPointer : new UnsafeNativeMethods.RdkBrowserParams { Kinds = (IntPtr)kinds.CppPointer };
+        }
+        else if (kind == "layers")
+        {
+          var layers = new List<Rhino.DocObjects.Layer>();
+          foreach (var layerName in text.Substring(colon + 1).Split(','))
+          {
+            var layer = doc.Layers.FirstOrDefault(l => l.Name == layerName);
+            if (layer == null)
+              return $"No layer \"{layerName}\" is in the document.";
+            layers.Add(layer);
+          }
+          value = new Rhino.UI.LayerInfo.Native(doc, layers).Pointer;
         }
         else
           value = new StringWrapper(text);

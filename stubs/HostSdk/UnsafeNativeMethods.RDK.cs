@@ -414,7 +414,7 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkRenderSession_SetState(IntPtr pSession, object kRdkRenderStatePre) { }
 
-  public static void Rdk_RenderFrame_Delete(IntPtr pCpp) { }
+  public static void Rdk_RenderFrame_Delete(IntPtr pCpp) => DeleteTwin(pCpp);
 
   public static IntPtr IRhRdkCurrentEnvironment_Get360BackdropEnv(IntPtr const_cei_ptr) => default;
 
@@ -422,7 +422,13 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr IRhRdkCurrentEnvironment_GetSkylightingEnv(IntPtr const_cei_ptr) => default;
 
-  public static IntPtr Rdk_RenderFrame_New(uint serial_number) => default;
+  /// <summary>A render frame's native twin: the host calls the frame's callbacks with its serial number.</summary>
+  public static IntPtr Rdk_RenderFrame_New(uint serial_number)
+  {
+    var cpp = NewTwin("RenderFrame", (int)serial_number);
+    RegisterTwin(cpp);
+    return cpp;
+  }
 
   public static IntPtr ContentDragItem_New(object cppPointer, Guid uuidDragSource) => default;
 
@@ -485,7 +491,21 @@ internal static partial class UnsafeNativeMethods
 
   public static void DragDropData_Buffer(IntPtr cpp, byte[] buffer) { }
 
-  public static IntPtr RdkInitializeLayerMaterialEditorBackEnd(object cppPointer, IntPtr pLayerInfo) => IntPtr.Zero;
+  /// <summary>The layer material dialog's view model gets an empty content selection (its dialog selects the layers'
+  /// materials), the lookup of the layers' document and no content UIs.</summary>
+  public static IntPtr RdkInitializeLayerMaterialEditorBackEnd(object cppPointer, IntPtr pLayerInfo)
+  {
+    var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
+    if (data != null)
+    {
+      var info = pLayerInfo == IntPtr.Zero ? null : GCHandle.FromIntPtr(pLayerInfo).Target as Rhino.UI.LayerInfo.Native;
+      data[Rhino.UI.Controls.DataSource.ProviderIds.ContentSelection] = new Rhino.Render.RenderContentCollection();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup] = new Rhino.Render.RdkContentLookup(info?.Doc ?? Rhino.RhinoDoc.ActiveDoc);
+      data[Rhino.UI.Controls.DataSource.ProviderIds.ContentUIs] = new Rhino.UI.RdkContentUIs();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.NewContentControlAssignBy] = new Rhino.UI.Controls.NewContentControlAssignBy();
+    }
+    return IntPtr.Zero;
+  }
 
   /// <summary>The host's libraries folder, into the caller's string.</summary>
   public static void RhRdkLibrariesFolder(IntPtr str) => Rhino.Runtime.InteropWrappers.StringWrapper.SetStringOnPointer(str, Rhino.Render.Utilities.LibrariesRootFolder);
@@ -572,7 +592,20 @@ internal static partial class UnsafeNativeMethods
 
   public static void AnimationTools_PathAnimation_DirectionList(IntPtr cpp, IntPtr pItems) { }
 
-  public static IntPtr RdkInitializeRenderingBackEnd(uint doc_serial, IntPtr back_end, object cppPointer) => IntPtr.Zero;
+  /// <summary>A render window's view model gets the data sources of its rendering (none runs here: no session, no image),
+  /// its side pane, progress and post effects.</summary>
+  public static IntPtr RdkInitializeRenderingBackEnd(uint doc_serial, IntPtr back_end, object cppPointer)
+  {
+    var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
+    if (data != null)
+    {
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRendering] = new Rhino.Render.DataSources.Rendering();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderWindowSidePaneUI] = new Rhino.Render.RenderWindowSidePaneUI();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingProgress] = new Rhino.Render.RenderingProgress();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingPostEffects] = new Rhino.Render.RenderingPostEffects();
+    }
+    return IntPtr.Zero;
+  }
 
   public static void AnimationTools_PathAnimation_SetViewportListSelection(IntPtr cpp, int value) { }
 
@@ -602,9 +635,17 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkSimpleContentArray_Add(IntPtr cppPointer, IntPtr pContent) => ContentArray(cppPointer)?.Add(Rhino.Render.RenderContent.FromPointer(pContent));
 
-  public static void ContentNewExistingBrowserParams_SetResults(IntPtr cppPointer, int arg1, object cppPointer2) { }
+  /// <summary>The browser's results go back into its parameters: what was picked and the ids picked.</summary>
+  public static void ContentNewExistingBrowserParams_SetResults(IntPtr cppPointer, int arg1, object cppPointer2)
+  {
+    if (BrowserParams(cppPointer) is RdkBrowserParams parameters)
+    {
+      parameters.Result = arg1;
+      parameters.Ids = cppPointer2 is IntPtr ids && ids != IntPtr.Zero ? new List<Guid>((List<Guid>)GCHandle.FromIntPtr(ids).Target) : new List<Guid>();
+    }
+  }
 
-  public static IntPtr ContentNewExistingBrowserParams_AllowedKinds(IntPtr cppPointer) => default;
+  public static IntPtr ContentNewExistingBrowserParams_AllowedKinds(IntPtr cppPointer) => BrowserParams(cppPointer)?.Kinds ?? IntPtr.Zero;
 
   public static void ContentNewExistingBrowserParams_ChildSlotName(IntPtr cppPointer, IntPtr ptrStr) { }
 
@@ -626,7 +667,12 @@ internal static partial class UnsafeNativeMethods
 
   public static uint ContentNewExistingBrowserParams_CcbuFlags(IntPtr cppPointer) => default;
 
-  public static IntPtr RdkModalEditContentBucket_ContentsIn(IntPtr cpp) => default;
+  /// <summary>The contents the host hands the modal editor (its bucket is the array of them): a new array of them.</summary>
+  public static IntPtr RdkModalEditContentBucket_ContentsIn(IntPtr cpp)
+  {
+    var contents = ContentArray(cpp);
+    return contents == null ? IntPtr.Zero : GCHandle.ToIntPtr(GCHandle.Alloc(new List<Rhino.Render.RenderContent>(contents)));
+  }
 
   public static Guid ContentNewExistingBrowserParams_UuidDefInstance(IntPtr cppPointer) => default;
 
@@ -753,7 +799,14 @@ internal static partial class UnsafeNativeMethods
 
   public static bool IRhinoOptionsPageHost_AddChild(IntPtr pHost, object host) => default;
 
-  public static void RhRdkPostEffectUI_AddUISections(IntPtr ui, object cppPointer) { }
+  /// <summary>The post effect's UI keeps the section handed to it (with its view model), in order.</summary>
+  public static void RhRdkPostEffectUI_AddUISections(IntPtr ui, object cppPointer)
+  {
+    var native = ui == IntPtr.Zero ? null : GCHandle.FromIntPtr(ui).Target as Rhino.UI.Controls.ExpandableContentUI.Native;
+    var section = cppPointer is IntPtr p && p != IntPtr.Zero ? GCHandle.FromIntPtr(p).Target : null;
+    if (native != null && section != null)
+      native.Sections.Add((section, (section as Rhino.UI.Controls.EtoCollapsibleSection)?.ViewModel));
+  }
 
   /// <summary>The host's libraries folder, into the caller's string.</summary>
   public static void Rdk_Globals_RhRdkLibrariesRootFolder(IntPtr pString) => Rhino.Runtime.InteropWrappers.StringWrapper.SetStringOnPointer(pString, Rhino.Render.Utilities.LibrariesRootFolder);
@@ -852,6 +905,16 @@ internal static partial class UnsafeNativeMethods
     RdkRegistered.Remove(handle.Target as RdkTwin);
     handle.Free();
   }
+
+  /// <summary>A content browser's parameters: the kinds it may list, and the results it gave back (-1: none yet).</summary>
+  internal class RdkBrowserParams
+  {
+    public IntPtr Kinds;
+    public int Result = -1;
+    public List<Guid> Ids = new List<Guid>();
+  }
+
+  static RdkBrowserParams BrowserParams(IntPtr cpp) => cpp == IntPtr.Zero ? null : GCHandle.FromIntPtr(cpp).Target as RdkBrowserParams;
 
   static List<Rhino.Render.RenderContent> ContentArray(IntPtr cpp) => cpp == IntPtr.Zero ? null : GCHandle.FromIntPtr(cpp).Target as List<Rhino.Render.RenderContent>;
 

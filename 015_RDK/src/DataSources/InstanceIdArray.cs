@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace RDK.DataSources
 {
@@ -10,8 +11,10 @@ namespace RDK.DataSources
   {
     readonly List<Guid> m_ids = new List<Guid>();
 
-    /// <summary>The array's native twin, handed to native calls: the host makes none here.</summary>
-    public IntPtr CppPointer => IntPtr.Zero;
+    /// <summary>The array's native twin, handed to native calls: the host reads the ids through it.</summary>
+    public IntPtr CppPointer => GCHandle.ToIntPtr(m_handle.IsAllocated ? m_handle : (m_handle = GCHandle.Alloc(m_ids)));
+
+    GCHandle m_handle;
 
     public void Append(Guid id) => m_ids.Add(id);
 
@@ -19,6 +22,10 @@ namespace RDK.DataSources
 
     public int Count() => m_ids.Count;
 
-    public void Dispose() { }
+    public void Dispose()
+    {
+      if (m_handle.IsAllocated)
+        m_handle.Free();
+    }
   }
 }

@@ -5,8 +5,8 @@ namespace RDK.UiDynamicAccess
 {
   internal static class ContentAgentUuids
   {
-    public static Guid uuidTextureAdjustmentTextureType { get; set; }
-    public static object uuidHDRTextureType { get; set; }
-    public static object uuidBitmapTextureType { get; set; }
+    public static Guid uuidTextureAdjustmentTextureType { get; set; } = Rhino.Render.ContentUuids.TextureAdjustmentTextureType;
+    public static Guid uuidHDRTextureType { get; set; } = Rhino.Render.ContentUuids.HDRTextureType;
+    public static Guid uuidBitmapTextureType { get; set; } = Rhino.Render.ContentUuids.BitmapTextureType;
   }
 }

@@ -24,7 +24,8 @@ namespace Rhino.Render.DataSources
 
     public void SetWindowSize(int arg0, int arg1) { }
 
-    public Rhino.Render.RenderCommandArray GetCommands(Rhino.Render.DataSources.Rendering.CommandFilters cf) => default;
+    /// <summary>The render window's commands for its menu or toolbar: none, with no session.</summary>
+    public Rhino.Render.RenderCommandArray GetCommands(Rhino.Render.DataSources.Rendering.CommandFilters cf) => new Rhino.Render.RenderCommandArray();
 
 
     public bool HasAnyChannelChanged() => default;

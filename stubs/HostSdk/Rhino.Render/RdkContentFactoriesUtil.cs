@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's RdkContentFactoriesUtil: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's RdkContentFactoriesUtil: the host's content factories.
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +6,6 @@ namespace Rhino.Render
 {
   public static class RdkContentFactoriesUtil
   {
-    public static Rhino.Render.ContentFactories GetRdkContentFactories() => default;
+    public static Rhino.Render.ContentFactories GetRdkContentFactories() => new ContentFactories();
   }
 }

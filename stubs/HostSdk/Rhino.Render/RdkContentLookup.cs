@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's RdkContentLookup: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's RdkContentLookup: finds a document's render content (material, environment, texture or
+// a child of one) by its instance id.
 using System;
 using System.Collections.Generic;
 
@@ -6,8 +7,13 @@ namespace Rhino.Render
 {
   public class RdkContentLookup
   {
-    public Rhino.Render.RenderContent LookUpContent(Guid content_id) => default;
+    readonly RhinoDoc m_doc;
 
-    public Rhino.Render.RenderContent LookUpContent(object id) => default;
+    /// <summary>A lookup in the document (none given: the active one).</summary>
+    internal RdkContentLookup(RhinoDoc doc = null) { m_doc = doc; }
+
+    public Rhino.Render.RenderContent LookUpContent(Guid content_id) => RenderContent.FromId(m_doc ?? RhinoDoc.ActiveDoc, content_id);
+
+    public Rhino.Render.RenderContent LookUpContent(object id) => id is Guid guid ? LookUpContent(guid) : null;
   }
 }

@@ -8,7 +8,13 @@ namespace Rhino.UI.Controls
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
-    public IntPtr CppPointer { get; set; }
+    /// <summary>The section's native twin: the host's hold on the section (its pointer finds it), unless one was set.</summary>
+    public IntPtr CppPointer
+    {
+      get => m_cpp != IntPtr.Zero ? m_cpp : (m_cpp = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this, System.Runtime.InteropServices.GCHandleType.Weak)));
+      set => m_cpp = value;
+    }
+    IntPtr m_cpp;
     public Guid Id { get; } = Guid.NewGuid();
     public void CurrentRendererDependent(bool arg0) { }
     public virtual string SettingsTag { get; set; }
