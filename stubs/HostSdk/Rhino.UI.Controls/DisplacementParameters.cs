@@ -1,88 +1,80 @@
-// Stand-in for the host SDK's DisplacementParameters: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's DisplacementParameters: the displacement of the selected objects (see MeshModifierParameters).
 using System;
-using System.Collections.Generic;
 
 namespace Rhino.UI.Controls
 {
-  public class DisplacementParameters
+  public class DisplacementParameters : MeshModifierParameters
   {
-    public bool IsEnabledRefineSensitivity() => default;
-    public bool IsVariesRefineSensitivity() => default;
-    public bool IsEnabledRefineSteps() => default;
-    public bool IsVariesRefineSteps() => default;
-    public bool IsVariesMeshMemoryLimit() => default;
-    public bool IsEnabledPostWeldAngle() => default;
-    public bool IsVariesPostWeldAngle() => default;
-    public void SetRefineSensitivity(object arg0) { }
+    public DisplacementParameters(RhinoDoc doc) : base(doc) { }
 
-    public void SetRefineSensitivity(double arg0) { }
-    public double GetRefineSensitivity() => default;
-    public void SetRefineSteps(object arg0) { }
+    /// <summary>A copy of the other parameters' values, to put back later.</summary>
+    public DisplacementParameters(DisplacementParameters db) : base(db) { }
 
-    public void SetRefineSteps(int arg0) { }
-    public double GetRefineSteps() => default;
-    public void SetMeshMemoryLimit(object arg0) { }
+    public bool GetOn() => Get<bool>("On");
+    public void SetOn(bool value) => Set("On", value);
+    public bool IsVariesOn() => Varies("On");
 
-    public void SetMeshMemoryLimit(int arg0) { }
-    public double GetMeshMemoryLimit() => default;
-    public void SetPostWeldAngle(object arg0) { }
+    public int GetMappingChannel() => Get<int>("MappingChannel");
+    public void SetMappingChannel(int value) => Set("MappingChannel", value);
+    public bool IsVariesMappingChannel() => Varies("MappingChannel");
+    public bool IsEnabledMappingChannel() => Enabled();
 
-    public void SetPostWeldAngle(double value) { }
-    public double GetPostWeldAngle() => default;
-    public DisplacementParameters(object db) { }
-    public bool IsEnabledFairing() => default;
-    public double GetFairing() => default;
-    public bool IsVariesFairing() => default;
-    public bool IsEnabledMaxFaces() => default;
-    public double GetMaxFaces() => default;
-    public bool IsVariesMaxFaces() => default;
-    public bool IsEnabledFairingOn() => default;
-    public bool? GetFairingOn() => default;
-    public bool IsVariesFairingOn() => default;
-    public bool IsEnabledMaxFacesOn() => default;
-    public bool? GetMaxFacesOn() => default;
-    public bool IsVariesMaxFacesOn() => default;
-    public bool IsEnabledInitialQuality() => default;
-    public bool IsVariesInitialQuality() => default;
-    public int GetInitialQuality() => default;
-    public bool IsEnabledWhitePoint() => default;
-    public double GetWhitePoint() => default;
-    public bool IsVariesWhitePoint() => default;
-    public bool IsEnabledBlackPoint() => default;
-    public double GetBlackPoint() => default;
-    public bool IsVariesBlackPoint() => default;
-    public bool IsEnabledMappingChannel() => default;
-    public double GetMappingChannel() => default;
-    public bool IsVariesMappingChannel() => default;
-    public bool IsVariesTexture() => default;
-    public bool GetOn() => default;
-    public bool IsVariesOn() => default;
-    public void SetOn(object isOn) { }
-    public void SetTextureId(object id) { }
-    public Guid GetTextureId() => default;
-    public void SetFairing(int arg0) { }
+    public double GetBlackPoint() => Get<double>("BlackPoint");
+    public void SetBlackPoint(double value) => Set("BlackPoint", value);
+    public bool IsVariesBlackPoint() => Varies("BlackPoint");
+    public bool IsEnabledBlackPoint() => Enabled();
 
-    public void SetFairing(object arg0) { }
-    public void SetMaxFaces(int arg0) { }
+    public double GetWhitePoint() => Get<double>("WhitePoint");
+    public void SetWhitePoint(double value) => Set("WhitePoint", value);
+    public bool IsVariesWhitePoint() => Varies("WhitePoint");
+    public bool IsEnabledWhitePoint() => Enabled();
 
-    public void SetMaxFaces(object arg0) { }
-    public void SetFairingOn(bool value) { }
+    public int GetInitialQuality() => Get<int>("InitialQuality");
+    public void SetInitialQuality(int value) => Set("InitialQuality", value);
+    public bool IsVariesInitialQuality() => Varies("InitialQuality");
+    public bool IsEnabledInitialQuality() => Enabled();
 
-    public void SetFairingOn(object arg0) { }
-    public void SetMaxFacesOn(bool value) { }
+    public bool GetMaxFacesOn() => Get<bool>("MaxFacesOn");
+    public void SetMaxFacesOn(bool value) => Set("MaxFacesOn", value);
+    public bool IsVariesMaxFacesOn() => Varies("MaxFacesOn");
+    public bool IsEnabledMaxFacesOn() => Enabled();
 
-    public void SetMaxFacesOn(object arg0) { }
-    public void SetInitialQuality(int arg0) { }
+    public bool GetFairingOn() => Get<bool>("FairingOn");
+    public void SetFairingOn(bool value) => Set("FairingOn", value);
+    public bool IsVariesFairingOn() => Varies("FairingOn");
+    public bool IsEnabledFairingOn() => Enabled();
 
-    public void SetInitialQuality(object arg0) { }
-    public void SetWhitePoint(double value) { }
+    public int GetMaxFaces() => Get<int>("MaxFaces");
+    public void SetMaxFaces(int value) => Set("MaxFaces", value);
+    public bool IsVariesMaxFaces() => Varies("MaxFaces");
+    public bool IsEnabledMaxFaces() => Enabled();
 
-    public void SetWhitePoint(object arg0) { }
-    public void SetBlackPoint(double value) { }
+    public int GetFairing() => Get<int>("Fairing");
+    public void SetFairing(int value) => Set("Fairing", value);
+    public bool IsVariesFairing() => Varies("Fairing");
+    public bool IsEnabledFairing() => Enabled();
 
-    public void SetBlackPoint(object arg0) { }
-    public void SetMappingChannel(int arg0) { }
+    public double GetPostWeldAngle() => Get<double>("PostWeldAngle");
+    public void SetPostWeldAngle(double value) => Set("PostWeldAngle", value);
+    public bool IsVariesPostWeldAngle() => Varies("PostWeldAngle");
+    public bool IsEnabledPostWeldAngle() => Enabled();
 
-    public void SetMappingChannel(object arg0) { }
+    public int GetMeshMemoryLimit() => Get<int>("MeshMemoryLimit");
+    public void SetMeshMemoryLimit(int value) => Set("MeshMemoryLimit", value);
+    public bool IsVariesMeshMemoryLimit() => Varies("MeshMemoryLimit");
+
+    public int GetRefineSteps() => Get<int>("RefineSteps");
+    public void SetRefineSteps(int value) => Set("RefineSteps", value);
+    public bool IsVariesRefineSteps() => Varies("RefineSteps");
+    public bool IsEnabledRefineSteps() => Enabled();
+
+    public double GetRefineSensitivity() => Get<double>("RefineSensitivity");
+    public void SetRefineSensitivity(double value) => Set("RefineSensitivity", value);
+    public bool IsVariesRefineSensitivity() => Varies("RefineSensitivity");
+    public bool IsEnabledRefineSensitivity() => Enabled();
+
+    public Guid GetTextureId() => Get<Guid>("TextureId");
+    public void SetTextureId(Guid id) => Set("TextureId", id);
+    public bool IsVariesTexture() => Varies("TextureId");
   }
 }

@@ -1,34 +1,36 @@
-// Stand-in for the host SDK's ThickeningParameters: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's ThickeningParameters: the selected objects' values (see MeshModifierParameters).
 using System;
 using System.Collections.Generic;
 
 namespace Rhino.UI
 {
-  public class ThickeningParameters
+  public class ThickeningParameters : MeshModifierParameters
   {
-    public bool IsEnabledBothSides() => default;
-    public bool? GetBothSides() => default;
-    public bool IsVariesBothSides() => default;
-    public bool IsEnabledSolid() => default;
-    public bool? GetSolid() => default;
-    public bool IsVariesSolid() => default;
-    public bool IsEnabledOffsetOnly() => default;
-    public bool? GetOffsetOnly() => default;
-    public bool IsVariesOffsetOnly() => default;
-    public bool IsEnabledDistance() => default;
-    public double GetDistance() => default;
-    public bool IsVariesDistance() => default;
-    public bool GetOn() => default;
-    public bool IsVariesOn() => default;
+    public ThickeningParameters(RhinoDoc doc) : base(doc) { }
 
-    public void SetOn(bool on) { }
+    public bool IsEnabledBothSides() => Enabled();
+    public bool? GetBothSides() => Get<bool?>("BothSides");
+    public bool IsVariesBothSides() => Varies("BothSides");
+    public bool IsEnabledSolid() => Enabled();
+    public bool? GetSolid() => Get<bool?>("Solid");
+    public bool IsVariesSolid() => Varies("Solid");
+    public bool IsEnabledOffsetOnly() => Enabled();
+    public bool? GetOffsetOnly() => Get<bool?>("OffsetOnly");
+    public bool IsVariesOffsetOnly() => Varies("OffsetOnly");
+    public bool IsEnabledDistance() => Enabled();
+    public double GetDistance() => Get<double>("Distance");
+    public bool IsVariesDistance() => Varies("Distance");
+    public bool GetOn() => Get<bool>("On");
+    public bool IsVariesOn() => Varies("On");
 
-    public void SetDistance(double value) { }
+    public void SetOn(bool on) => Set("On", on);
 
-    public void SetOffsetOnly(bool on) { }
+    public void SetDistance(double value) => Set("Distance", value);
 
-    public void SetSolid(bool on) { }
+    public void SetOffsetOnly(bool on) => Set("OffsetOnly", on);
 
-    public void SetBothSides(bool on) { }
+    public void SetSolid(bool on) => Set("Solid", on);
+
+    public void SetBothSides(bool on) => Set("BothSides", on);
   }
 }
