@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -19,6 +20,26 @@ namespace Tests
       Host.HostApp.Load(output);
       Host.HostApp.Run(new StringReader(string.Join("\n", lines) + "\n"), output);
       return output.ToString();
+    }
+
+    /// <summary>Runs the lines in a host program of its own (a new process, as `./run` starts it), for a test whose
+    /// registrations must not stay in the shared host; returns what it printed.</summary>
+    public static string RunInOwnProcess(params string[] lines)
+    {
+      var folder = AppDomain.CurrentDomain.BaseDirectory;
+      var start = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Host.exe") + "\"")
+      {
+        WorkingDirectory = folder, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
+      };
+      start.EnvironmentVariables["MONO_IOMAP"] = "all";
+      using (var host = Process.Start(start))
+      {
+        host.StandardInput.Write(string.Join("\n", lines) + "\n");
+        host.StandardInput.Close();
+        var output = host.StandardOutput.ReadToEnd();
+        host.WaitForExit();
+        return output;
+      }
     }
 
     /// <summary>A new empty folder for the files a test makes.</summary>

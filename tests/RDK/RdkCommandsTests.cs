@@ -69,5 +69,15 @@ namespace Tests.RDK
       Assert.Contains("Show the RDK Eto pages in object properties <Yes> ( No Yes ): No\n", output);
       Assert.Contains("Show the RDK Eto pages in object properties <No> ( No Yes ): \n", output);
     }
+  
+    [Fact]
+    public void TestRdkEtoDialogsRegistersItsThreePanelsInAHostOfItsOwn()
+    {
+      // Its panel types (Rendering, Sun, Ground Plane) are registered again under other captions: a host process of its
+      // own keeps them from the shared host's panels.
+      var output = HostSession.RunInOwnProcess("New", "TestRdkEtoDialogs", "Panels", "", "Panels \"Eto Sun\"", "Look", "Exit");
+      Assert.Contains("  Eto RenderSettings\n  Eto Sun\n  Eto Ground Plane\n", output);
+      Assert.Contains("[ ] Manual control\n", output);
+    }
   }
 }
