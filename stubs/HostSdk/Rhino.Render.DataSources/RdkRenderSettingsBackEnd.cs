@@ -7,7 +7,7 @@ namespace Rhino.Render.DataSources
   public class RdkRenderSettingsBackEnd
   {
     public IntPtr CppPointer { get; set; }
-    public RdkRenderSettingsBackEnd(object arg0) { }
+    public RdkRenderSettingsBackEnd(IntPtr backEnd) => CppPointer = backEnd;
     public void Dispose() { }
     public void OnApply() { }
 

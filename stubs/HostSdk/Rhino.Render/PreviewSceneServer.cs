@@ -7,7 +7,7 @@ namespace Rhino.Render
   public class PreviewSceneServer : IDisposable
   {
     public void SetSceneScale(object scale) { }
-    public void ApplyRotation(object arg0, object arg1, object arg2) { }
+    public void ApplyRotation(double rotationX, double rotationY, object rotationType) { }
 
     public void Dispose() { }
   }

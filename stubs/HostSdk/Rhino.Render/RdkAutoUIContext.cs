@@ -9,6 +9,6 @@ namespace Rhino.Render
     public object CppPointer { get; set; }
     public void SetValue(string arg0, string arg1, Rhino.Render.Variant v) { }
     public void GetValue(string sParamName, string name, ref Rhino.Render.Variant vValue) { }
-    public RdkAutoUIContext(object arg0) { }
+    public RdkAutoUIContext(IntPtr extraReqsPtr) { }
   }
 }

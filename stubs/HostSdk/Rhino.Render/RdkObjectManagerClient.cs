@@ -7,9 +7,7 @@ namespace Rhino.Render
   public class RdkObjectManagerClient
   {
     public void IsHidden(uint doc_id) { }
-    public void Show(uint documentId, bool arg1) { }
-
-    public void Show(uint documentId, object arg1) { }
+    public void Show(uint documentId, bool show) { }
     public Guid Id() => default;
     public System.Drawing.Bitmap Icon(uint doc_id, int arg1) => default;
     public Rhino.Render.RdkObjectManagerItem RootItem(uint document_id) => default;

@@ -21,7 +21,7 @@ namespace Rhino.Render
     public bool IsPickRectangleOnImageImplemented { get; set; }
     public float EndDistance { get; set; }
     public float StartDistance { get; set; }
-    public bool GetChannelValue(object arg0, int xPos, int yPos, ref float distance) => default;
+    public bool GetChannelValue(Guid channelId, int xPos, int yPos, ref float distance) => default;
     public bool GetChannelValues(Guid[] arg0, int xPos, int yPos, ref float[] rGB, int arg4) => default;
     public bool PickPointOnImage(ref int xPos, ref int yPos) => default;
     public bool IsPickPointOnImageImplemented { get; set; }

@@ -6,7 +6,7 @@ namespace Rhino.Render
 {
   public class SceneServerData : IDisposable
   {
-    public SceneServerData(object arg0, object arg1, object arg2, Rhino.Render.SceneServerDataUsage usage) { }
+    public SceneServerData(object geometry, object background, object lighting, Rhino.Render.SceneServerDataUsage usage) { }
 
     public SceneServerData(Rhino.Render.PreviewAppearance pa, Rhino.Render.SceneServerDataUsage usage) { }
 

@@ -48,9 +48,7 @@ namespace Rhino.UI.Controls
     public void SetMinMax(double arg0, int arg1) { }
 
     public void SetMinMax(int arg0, double arg1) { }
-    public Slider(string arg0, object arg1, bool arg2) { }
-
-    public Slider(object arg0, bool arg1) { }
+    public Slider(string settingsName, Eto.Forms.Panel parent, bool arg2) { }
 
     public Slider(Eto.Forms.Control con, bool arg1) { }
 
@@ -65,8 +63,6 @@ namespace Rhino.UI.Controls
     public Slider(Rhino.UI.Controls.EtoCollapsibleSection arg0) { }
 
     public Slider(Rhino.UI.Controls.EtoCollapsibleSection arg0, bool arg1, string arg2, string arg3) { }
-
-    public Slider(string arg0, object arg1, bool arg2, string arg3, string arg4) { }
 
     public Eto.Drawing.Color MarkerPointColor2 { get; set; }
 
