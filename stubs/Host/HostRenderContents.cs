@@ -10,6 +10,7 @@ using System.Linq;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Display;
+using Rhino.DocObjects;
 using Rhino.Render;
 
 namespace Host
@@ -188,6 +189,48 @@ namespace Host
         default:
           return value.ToString();
       }
+    }
+  }
+
+  /// <summary>
+  /// The host's command that the material page scripts ("_RenderAssignMaterialToObjects _Pause &lt;id&gt;"): the document
+  /// material of that id (or name) becomes the selected objects' own material (picked when none is selected); only
+  /// objects that carry a material take it.
+  /// </summary>
+  public class RenderAssignMaterialToObjectsCommand : Command
+  {
+    public override string EnglishName => "RenderAssignMaterialToObjects";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var answer = RhinoApp.ReadAnswer("Material");
+      // "_Pause" lets the user pick the objects before the material is read.
+      if (answer != null && answer.Trim().TrimStart('_').Equals("Pause", StringComparison.OrdinalIgnoreCase))
+        answer = RhinoApp.ReadAnswer("Material");
+      var name = answer?.Trim().Trim('"') ?? "";
+      var material = doc.RenderMaterials.OfType<RenderMaterial>().FirstOrDefault(m => Guid.TryParse(name, out var id) ? m.Id == id : m.DisplayName == name);
+      if (material == null)
+      {
+        RhinoApp.WriteLine($"No material \"{name}\".");
+        return Result.Failure;
+      }
+      const ObjectType carriers = ObjectType.Mesh | ObjectType.Surface | ObjectType.Brep | ObjectType.Extrusion | ObjectType.SubD;
+      var objects = doc.Objects.GetSelectedObjects(false, false).Where(o => (o.ObjectType & carriers) != 0).ToList();
+      if (objects.Count == 0)
+      {
+        var result = Rhino.Input.RhinoGet.GetMultipleObjects("Select objects to assign the material to", false, carriers, out var picked);
+        if (result != Result.Success)
+          return result;
+        objects = picked.Select(r => r.Object()).Where(o => o != null).ToList();
+      }
+      foreach (var obj in objects)
+      {
+        obj.RenderMaterial = material;
+        obj.Attributes.MaterialSource = ObjectMaterialSource.MaterialFromObject;
+        obj.CommitChanges();
+      }
+      RhinoApp.WriteLine($"\"{material.DisplayName}\" assigned to {objects.Count} object(s).");
+      return Result.Success;
     }
   }
 }

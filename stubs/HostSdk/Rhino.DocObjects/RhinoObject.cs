@@ -217,14 +217,17 @@ namespace Rhino.DocObjects
 
     public Rhino.DocObjects.Material GetMaterial(Rhino.Geometry.ComponentIndex arg0) => default;
 
-    public Rhino.DocObjects.Material GetMaterial(bool arg0) => default;
+    /// <summary>The material the object is drawn with: its render material's (named after it, tied by its id), else the default material.</summary>
+    public Rhino.DocObjects.Material GetMaterial(bool frontMaterial) => RenderMaterial == null ? new Material { IsSystemComponent = true }
+      : new Material { Name = RenderMaterial.Name, RenderMaterialInstanceId = RenderMaterial.Id };
 
     public Rhino.Geometry.ComponentIndex[] SubobjectMaterialComponents { get; set; }
 
     public bool HasSubobjectMaterials { get; set; }
 
-    public object _InternalGetConstPointer() => default;
+    /// <summary>The object's native pointer: here the object itself, which the native stand-ins read.</summary>
+    public object _InternalGetConstPointer() => this;
 
-    public object ConstPointer() => default;
+    public object ConstPointer() => this;
   }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's InternalRhinoObjectArray: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's InternalRhinoObjectArray: an array of objects handed to native calls by pointer.
 using System;
 using System.Collections.Generic;
 
@@ -6,10 +6,25 @@ namespace Rhino.Runtime
 {
   public class InternalRhinoObjectArray : IDisposable
   {
-    public void Dispose() { }
-    public IntPtr NonConstPointer() => default;
-    public InternalRhinoObjectArray(List<Rhino.DocObjects.RhinoObject> roa) { }
+    readonly List<Rhino.DocObjects.RhinoObject> m_objects;
+    System.Runtime.InteropServices.GCHandle m_handle;
 
-    public InternalRhinoObjectArray(Rhino.DocObjects.RhinoObject[] rh_objects) { }
+    public InternalRhinoObjectArray(List<Rhino.DocObjects.RhinoObject> roa) { m_objects = new List<Rhino.DocObjects.RhinoObject>(roa ?? new List<Rhino.DocObjects.RhinoObject>()); }
+
+    public InternalRhinoObjectArray(Rhino.DocObjects.RhinoObject[] rh_objects) : this(rh_objects == null ? null : new List<Rhino.DocObjects.RhinoObject>(rh_objects)) { }
+
+    /// <summary>The array's pointer: a handle to its objects, which the native stand-ins read (UnsafeNativeMethods.ObjectsOf).</summary>
+    public IntPtr NonConstPointer()
+    {
+      if (!m_handle.IsAllocated)
+        m_handle = System.Runtime.InteropServices.GCHandle.Alloc(m_objects);
+      return System.Runtime.InteropServices.GCHandle.ToIntPtr(m_handle);
+    }
+
+    public void Dispose()
+    {
+      if (m_handle.IsAllocated)
+        m_handle.Free();
+    }
   }
 }
