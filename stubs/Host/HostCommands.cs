@@ -439,6 +439,27 @@ namespace Host
           ((Eto.Forms.TabControl.ICallback)((Eto.ICallbackSource)tabs).Callback).OnSelectedIndexChanged(tabs, EventArgs.Empty);
           return Result.Success;
         }
+        // An item of a segmented button, found by its text or (an image item) its tool tip: a click selects it (toggles it
+        // where several may be selected) and tells the item and its button, as a platform does.
+        var (segmented, item) = HostDialogs.Shown(panel).OfType<Eto.Forms.SegmentedButton>().Where(b => b.Enabled).SelectMany(b => b.Items.Select(i => (b, i)))
+          .FirstOrDefault(p => string.Equals(string.IsNullOrEmpty(p.i.Text) ? p.i.ToolTip : p.i.Text, text, StringComparison.OrdinalIgnoreCase));
+        if (item != null)
+        {
+          if (segmented.SelectionMode == Eto.Forms.SegmentedSelectionMode.Single)
+            foreach (var other in segmented.Items.Where(i => i != item && i.Selected))
+            {
+              other.Selected = false;
+              ((Eto.Forms.SegmentedItem.ICallback)((Eto.ICallbackSource)other).Callback).OnSelectedChanged(other, EventArgs.Empty);
+            }
+          item.Selected = segmented.SelectionMode == Eto.Forms.SegmentedSelectionMode.Multiple ? !item.Selected : segmented.SelectionMode == Eto.Forms.SegmentedSelectionMode.Single;
+          var itemCallback = (Eto.Forms.SegmentedItem.ICallback)((Eto.ICallbackSource)item).Callback;
+          itemCallback.OnClick(item, EventArgs.Empty);
+          itemCallback.OnSelectedChanged(item, EventArgs.Empty);
+          var segmentedCallback = (Eto.Forms.SegmentedButton.ICallback)((Eto.ICallbackSource)segmented).Callback;
+          segmentedCallback.OnItemClicked(segmented, new Eto.Forms.SegmentedItemClickEventArgs(item, segmented.Items.IndexOf(item)));
+          segmentedCallback.OnSelectedIndexesChanged(segmented, EventArgs.Empty);
+          return Result.Success;
+        }
         // A button is found by its text, an image button (no text) by its tool tip.
         var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text, text, StringComparison.OrdinalIgnoreCase)
           || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
@@ -454,6 +475,14 @@ namespace Host
         {
           check.Checked = check.Checked != true;
           ((Eto.Forms.CheckBox.ICallback)((Eto.ICallbackSource)check).Callback).OnCheckedChanged(check, EventArgs.Empty);
+        }
+        else if (button is Eto.Forms.ToggleButton toggle)
+        {
+          // A toggle button: the click turns it on or off, then tells the button.
+          toggle.Checked = !toggle.Checked;
+          var toggleCallback = (Eto.Forms.ToggleButton.ICallback)((Eto.ICallbackSource)toggle).Callback;
+          toggleCallback.OnClick(toggle, EventArgs.Empty);
+          toggleCallback.OnCheckedChanged(toggle, EventArgs.Empty);
         }
         else
           ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick((Eto.Forms.Button)button, EventArgs.Empty);

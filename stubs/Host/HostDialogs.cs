@@ -94,6 +94,11 @@ namespace Host
     {
       switch (control)
       {
+        case ToggleButton toggle:
+          return $"[{(string.IsNullOrEmpty(toggle.Text) ? toggle.ToolTip : toggle.Text)}]{(toggle.Checked ? " (on)" : "")}" + (toggle.Enabled ? "" : " (disabled)");
+        case SegmentedButton segmented:
+          // Its items, each by its text (an image item by its tool tip), the selected ones marked.
+          return string.Join(" ", segmented.Items.Select(i => $"[{(string.IsNullOrEmpty(i.Text) ? i.ToolTip : i.Text)}]{(i.Selected ? " (on)" : "")}"));
         case Button button:
           // An image button shows no text: its tool tip names it.
           return $"[{(string.IsNullOrEmpty(button.Text) ? button.ToolTip : button.Text)}]" + (button.Enabled ? "" : " (disabled)");
@@ -106,6 +111,9 @@ namespace Host
           return $"[{(check.Checked == true ? "x" : " ")}] {check.Text}";
         case TextBox box:
           return $"{(string.IsNullOrEmpty(box.PlaceholderText) ? "Text" : box.PlaceholderText)}: {box.Text}";
+        case Rhino.UI.Controls.NumericUpDownWithUnitParsing box when box.IsAlternateTextVisible && !string.IsNullOrEmpty(box.AlternateText):
+          // A number box that shows its alternate text (e.g. where the selection's values vary).
+          return box.AlternateText;
         case NumericStepper stepper:
           return stepper.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         case TextArea area:

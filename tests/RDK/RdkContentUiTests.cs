@@ -49,5 +49,39 @@ namespace Tests.RDK
       Assert.Contains("ShowModalSunDialog returned 1.", output);
       Assert.Contains("No callback \"ShowNothing\" is registered.", output);
     }
+
+    [Fact]
+    public void PbrDetailedSectionsEditTheMaterialsFields()
+    {
+      var output = HostSession.Run("New",
+        "RenderContents New PhysicallyBasedMaterial A", "RenderContents New PhysicallyBasedMaterial B", "RenderContents New GemMaterial Ruby",
+        "RenderContents Set A pbr-show-ui-sheen=true", "", "RenderContents Set B pbr-show-ui-sheen=true", "",
+        "Native AddUISections ui:A,B", "Type #1 0.8", "Type #2 1.5", "RenderContents Get A Sheen", "RenderContents Get B SheenTint",
+        "RenderContents Set A Sheen=0.3", "", "Native AddUISections ui:A", "Look", "Native AddUISections ui:A,B", "Look",
+        "Native AddUISections ui:A,Ruby");
+      var text = output.Replace("\r", "");
+      Assert.Contains("Section Sheen\n", text);
+      Assert.Contains("Section Subsurface (hidden)", text);
+      Assert.Contains("Sheen = 0.8", text);
+      Assert.Contains("SheenTint = 1.5", text);
+      Assert.Contains("Physically Based Material]\n0.3\n", text);
+      Assert.Contains("Physically Based Material]\nVaries\n", text);
+      Assert.Contains("Section Sheen (hidden)", text);
+    }
+
+    [Fact]
+    public void ToggleAndSegmentedButtonsTakeAClick()
+    {
+      var output = HostSession.Run("New",
+        "RenderContents New Texture2DCheckerTexture C1", "RenderContents New Texture2DCheckerTexture C2",
+        "Native AddTwoColorSection ui:C1,C2", "Press \"Swap colors varies\"", "Native AddTwoColorSection ui:C2", "Look", "Press \"Swap colors\"",
+        "RenderContents New PictureMaterial P1", "RenderContents New PictureMaterial P2", "Native AddUISections ui:P1,P2",
+        "Press \"Use alpha channel\"", "Look", "RenderContents List");
+      var text = output.Replace("\r", "");
+      Assert.Contains("[Swap colors] (on)", text);
+      Assert.Contains("Texture \"C1\" (Texture2DCheckerTexture)\n  swap-colors = True\nTexture \"C2\" (Texture2DCheckerTexture)\n  swap-colors = False\n", text);
+      Assert.Contains("[Use alpha channel] (on)", text);
+      Assert.Equal(2, text.Split(new[] { "use-alpha-channel = True" }, System.StringSplitOptions.None).Length - 1);
+    }
   }
 }
