@@ -49,6 +49,8 @@ namespace Host
         : obj.Geometry is TextDot dot ? $"\"{dot.Text}\" at {dot.Point}, {dot.FontHeight} pixels high"
         : obj.Geometry is Light light ? $"{light.LightStyle} at {light.Location}, direction {light.Direction}" + (light.IsSpotLight ? $", cone {RhinoMath.ToDegrees(light.SpotAngleRadians):0.##} degrees" : "")
           + (light.LightStyle == LightStyle.WorldLinear || light.LightStyle == LightStyle.WorldRectangular ? $", length {light.Length}, width {light.Width}" : "") : "";
+      if (obj.RenderMaterial != null)
+        text += $", material \"{obj.RenderMaterial.DisplayName}\"";
       var mode = obj.IsHidden ? " (hidden)" : obj.IsLocked ? " (locked)" : "";
       if (obj.SelectedSubObjects.Count > 0)
         mode += $" (selected: {string.Join(", ", obj.SelectedSubObjects.Select(c => $"{c.ComponentIndexType} {c.Index}"))})";
