@@ -1,6 +1,6 @@
 // The host's panel menu: "Panels" with an empty answer lists the panels the plug-ins registered (the open ones
 // marked); with a caption it opens that panel for the active document, as the host's menu of panels does, and the panel
-// loads as a shown control does, at the size its container gives it.
+// loads as a shown control does, at the size its container gives it, and is told it is shown.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -49,6 +49,9 @@ namespace Host
             ((Eto.Forms.Control.ICallback)((Eto.ICallbackSource)control).Callback).OnSizeChanged(control, EventArgs.Empty);
           }
         }
+      // The host tells a panel that it shows it (for the document it was made for).
+      if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is IPanel shown)
+        shown.PanelShown(doc.RuntimeSerialNumber, ShowPanelReason.Show);
       return Result.Success;
     }
   }

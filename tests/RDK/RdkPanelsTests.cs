@@ -53,5 +53,13 @@ namespace Tests.RDK
       Assert.Contains("The \"Material\" page is not shown for the selected objects.", output);
       Assert.Contains("The \"Decals\" page is not shown for the selected objects.", output);
     }
+
+    [Fact]
+    public void BlockDefinitionsPanelListsTheDocumentsBlocks()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
+        "Panels", "Block Definitions", "Look");
+      Assert.Contains("  Wheel\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
+    }
   }
 }

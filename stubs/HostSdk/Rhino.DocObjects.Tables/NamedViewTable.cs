@@ -30,6 +30,8 @@ namespace Rhino.DocObjects.Tables
       return m_views.Count - 1;
     }
 
+    internal void Delete(int index) => m_views.RemoveAt(index);
+
     public IEnumerator<ViewInfo> GetEnumerator() => m_views.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -72,9 +72,15 @@ namespace Rhino.DocObjects
       return 0;
     }
 
-    public bool InUse(int arg0) => default;
+    /// <summary>Whether an instance places the definition (in the model, or with 1 or more in other blocks too).</summary>
+    public bool InUse(int wherefrom) => GetReferences(wherefrom).Length > 0;
 
-    public void UseCount(out int nestingParentCount, out int totalUseCount) { nestingParentCount = default; totalUseCount = default; }
+    /// <summary>How many other blocks hold an instance of this one, and how many instances place it in all.</summary>
+    public void UseCount(out int nestingParentCount, out int totalUseCount)
+    {
+      nestingParentCount = Document.InstanceDefinitions.All.Count(d => !d.IsDeleted && d.Objects.OfType<InstanceObject>().Any(o => o.InstanceDefinition == this));
+      totalUseCount = GetReferences(1).Length;
+    }
 
     /// <summary>The description of the definition's web address.</summary>
     public string UrlDescription { get; set; }

@@ -48,7 +48,7 @@ namespace Rhino.UI.ObjectManager
 
     public event Action<uint> EndViewModelChanged;
 
-    /// <summary>Rebuilds the tree from the nodes the panel provides.</summary>
+    /// <summary>Rebuilds the tree from the nodes the panel provides, and tells the panel its display data changed.</summary>
     public void QueryData(bool keepSelection)
     {
       BeginViewModelChanged?.Invoke(DocumentId);
@@ -59,7 +59,7 @@ namespace Rhino.UI.ObjectManager
       if (!keepSelection)
         SelectedNodes = new ObjectManagerNode[0];
       EndViewModelChanged?.Invoke(DocumentId);
-      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(TreeGridItems)));
+      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("DisplayData"));
     }
 
     ObjectManagerTreeGridItem Item(ObjectManagerNode node)

@@ -7,6 +7,10 @@ namespace Rhino.UI
   {
     readonly List<NamedItemCommand> m_commands = new List<NamedItemCommand>();
 
+    public NamedItemCommandArray() { }
+
+    internal NamedItemCommandArray(IEnumerable<NamedItemCommand> commands) { m_commands.AddRange(commands); }
+
     public int Count() => m_commands.Count;
 
     public NamedItemCommand At(int index) => index >= 0 && index < m_commands.Count ? m_commands[index] : null;
