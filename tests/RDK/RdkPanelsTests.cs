@@ -50,5 +50,13 @@ namespace Tests.RDK
       Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
       Assert.Contains("[Properties - Thickening]\nThickening\nOn\nDistance\n0\nOffset only\n", output);
     }
+
+    [Fact]
+    public void BlockDefinitionsPanelListsTheDocumentsBlocks()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
+        "Panels", "Block Definitions", "Look");
+      Assert.Contains("  Wheel\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
+    }
   }
 }
