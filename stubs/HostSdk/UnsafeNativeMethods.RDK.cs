@@ -15,9 +15,9 @@ internal static partial class UnsafeNativeMethods
     Markups,
   }
 
-  public static Guid RdkContentGroupId(object arg0) => default;
+  public static Guid RdkContentGroupId(IntPtr content) => default;
 
-  public static bool RdkIsContentInstanced(object arg0) => default;
+  public static bool RdkIsContentInstanced(IntPtr content) => default;
 
   public static void RdkNewContentCtrl_DeleteDataSources(object cppPointer) { }
 
@@ -41,7 +41,14 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkEnvironmentNCCDatasource(int arg0, int arg1, object cppPointer, object cppPointer3, object cppPointer4) => default;
 
-  public static void RdkNewContentCtrl_AddDataSources(uint runtimeSerialNumber, object cppPointer, uint arg2) { }
+  /// <summary>The native side gives a new-content control's view model its data sources: here its selection, a
+  /// collection the control writes and reads.</summary>
+  public static void RdkNewContentCtrl_AddDataSources(uint runtimeSerialNumber, IntPtr cppPointer, uint kind)
+  {
+    var viewModel = Rhino.UI.Controls.InternalRdkViewModel.Find(cppPointer);
+    if (viewModel != null)
+      viewModel.Data[Rhino.UI.Controls.DataSource.ProviderIds.ContentSelection] = new Rhino.Render.RenderContentCollection();
+  }
 
   public static void RdkGetText_Colors(IntPtr dataFromClipboard, IntPtr ptrString) { }
 
@@ -69,7 +76,7 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_LocalizedChannelName(object channel_id, IntPtr nonConstPointer) { }
 
-  public static void Rdk_KnownChannels(object arg0) { }
+  public static void Rdk_KnownChannels(IntPtr channels) { }
 
   public static int IRhinoUiController_SetEventPriority(object cppPointer, int arg1) => default;
 
@@ -245,7 +252,7 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeDateTimeLocationBackEnd(uint ignore_flag, object o, object owning_runtime_context_pointer) => IntPtr.Zero;
 
-  public static void Rdk_Globals_GetDropDownStrings(string id, object arg1, object arg2) { }
+  public static void Rdk_Globals_GetDropDownStrings(string id, IntPtr names, IntPtr parms) { }
 
   public static void RdkViewportUpdate_ResetTimer(int arg0) { }
 
@@ -282,11 +289,11 @@ internal static partial class UnsafeNativeMethods
 
   public static void ChildSlotInfo_DisplayName(IntPtr cpp, IntPtr pConstDesc) { }
 
-  public static void RHC_PurgeBlockDefinitionHelper(object runtimeSerialNumber, object arg1, ref int num) { }
+  public static void RHC_PurgeBlockDefinitionHelper(uint runtimeSerialNumber, object definition, ref int num) { }
 
-  public static void Rdk_GetBulkReplaceResultString(int numtotal, int numreplaced, object arg2) { }
+  public static void Rdk_GetBulkReplaceResultString(int numtotal, int numreplaced, IntPtr result) { }
 
-  public static void Rdk_BulkReplaceTextureFiles(uint doc_sn, object arg1, string directory, ref bool bExtHasChanged, ref int numtotal, ref int numreplaced) { }
+  public static void Rdk_BulkReplaceTextureFiles(uint doc_sn, IntPtr arrayStrings, string directory, ref bool bExtHasChanged, ref int numtotal, ref int numreplaced) { }
 
   public static bool Rdk_SearchOnline(uint doc_sn, string filename) => default;
 
@@ -304,7 +311,7 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkBeginSuppressDocumentModificationFlag(bool arg0) { }
 
-  public static bool CRhinoFileUtilities_GetMyDocumentsFolder(object arg0) => default;
+  public static bool CRhinoFileUtilities_GetMyDocumentsFolder(IntPtr folderName) => default;
 
   public static bool Rdk_RenderWindow_IsChannelShown(object cppPtr, object id) => default;
 
@@ -336,7 +343,7 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeNamedItemBackEnd(uint doc_serial_number, UnsafeNativeMethods.NamedItemTypes eType, object cppPointer) => IntPtr.Zero;
 
-  public static void Rdk_Doc_ListFileUsers(uint doc_id, string arg1, object ptr_string_array, object arg3) { }
+  public static void Rdk_Doc_ListFileUsers(uint doc_id, string file, IntPtr ptr_string_array, IntPtr idArray) { }
 
   public static Guid RhinoObjectManagerNode_GetCommandId(object rename) => default;
 
@@ -347,7 +354,7 @@ internal static partial class UnsafeNativeMethods
     UserText,
   }
 
-  public static void ON_Decal_OriginOffset(object arg0, ref Rhino.Geometry.Vector3d rc) { }
+  public static void ON_Decal_OriginOffset(IntPtr decal, ref Rhino.Geometry.Vector3d rc) { }
 
   public static void IRhinoUiDataSource_DeleteThis(IntPtr dragdrop_datasource) { }
 
@@ -438,7 +445,7 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkLayerMaterialDlg_CreateNewEditableCopy() { }
 
-  public static Guid RhRdkUiMaterialInstanceId(object cppPointer, object arg1, int arg2) => default;
+  public static Guid RhRdkUiMaterialInstanceId(IntPtr cppPointer, IntPtr material, int arg2) => default;
 
   public static void Rdk_ContentUIAgent_SetCallbacks(params Delegate[] procs) => RdkHooks["ContentUIAgent"] = procs;
 
@@ -447,7 +454,7 @@ internal static partial class UnsafeNativeMethods
 
   public static void RhRdkRenderingPostEffect_DeletePostEffectUI(object cppPointer) { }
 
-  public static object RhRdkRenderingPostEffect_CreatePostEffectUI(object cppPointer, object cppPointer1) => default;
+  public static IntPtr RhRdkRenderingPostEffect_CreatePostEffectUI(IntPtr cppPointer, IntPtr cppPointer1) => default;
 
   public static void RdkRenderWindowSidePaneUI_DestroyMainSidePaneTab(object cppPointer, Guid tab_id) { }
 
@@ -501,9 +508,9 @@ internal static partial class UnsafeNativeMethods
     Use_distance_only,
   }
 
-  public static uint RdkRenderSession_RhinoDocSerialNumber(object arg0) => default;
+  public static uint RdkRenderSession_RhinoDocSerialNumber(IntPtr session) => default;
 
-  public static Guid RdkRenderSession_Id(object arg0) => default;
+  public static Guid RdkRenderSession_Id(IntPtr session) => default;
 
   public static void CRhinoDib_WriteToFile(object pDib, string arg1) { }
 
@@ -517,7 +524,7 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr DragDropData_New(IntPtr strPtr, byte[] buffer, int size) => default;
 
-  public static void RdkShowLayerMaterialDialog(object runtimeSerialNumber, object arg1) { }
+  public static void RdkShowLayerMaterialDialog(uint runtimeSerialNumber, IntPtr layerIndices) { }
 
   public static IntPtr RdkInitializeGroundPlaneBackEnd(uint rhino_doc_serial, IntPtr renderSettingsPointer, object cppPointer) => IntPtr.Zero;
 
@@ -539,11 +546,11 @@ internal static partial class UnsafeNativeMethods
 
   public static UnsafeNativeMethods.RdkRenderSession_Status RdkRenderSession_GetState(IntPtr arg0) => default;
 
-  public static void ON_3dmSettings_GetSpecificViewports(uint doc_serial, object arg1) { }
+  public static void ON_3dmSettings_GetSpecificViewports(uint doc_serial, IntPtr result) { }
 
-  public static void ON_3dmSettings_GetSnapShots(uint doc_serial, object arg1) { }
+  public static void ON_3dmSettings_GetSnapShots(uint doc_serial, IntPtr result) { }
 
-  public static void ON_3dmSettings_GetNamedViews(uint doc_serial, object arg1) { }
+  public static void ON_3dmSettings_GetNamedViews(uint doc_serial, IntPtr result) { }
 
   public static uint Rdk_DoubleCRC(uint crc, object d) => default;
 
@@ -670,7 +677,7 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr ContentCreator_AddContent(IntPtr cppPointer, object cppPointer1, IntPtr zero) => default;
 
-  public static void IRhRdkNewContentCtrl_RequiredDatasources(object arg0) { }
+  public static void IRhRdkNewContentCtrl_RequiredDatasources(IntPtr requiredDataSources) { }
 
   public static IntPtr ContentCreatorLoadSerial_New(uint runtimeSerialNumber, uint arg1) => default;
 
@@ -781,9 +788,9 @@ internal static partial class UnsafeNativeMethods
 
   public static int RdkScriptObjectTextureMappingProperties(IntPtr pIRhinoObjectArray) => default;
 
-  public static bool RdkIsCustomRenderMeshForObject(object arg0, uint runtimeSerialNumber) => default;
+  public static bool RdkIsCustomRenderMeshForObject(object rhinoObject, uint runtimeSerialNumber) => default;
 
-  public static bool RdkIsMappingWidget(object arg0) => default;
+  public static bool RdkIsMappingWidget(object rhinoObject) => default;
 
   public static void RdkViewportUpdate_Delete(IntPtr cpp) { }
 
@@ -821,7 +828,7 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr CRhRdkCurveGraphEvaluator_New(IntPtr pConstString) => default;
 
-  public static void RdkMatchObjects(object arg0, IntPtr matchIds) { }
+  public static void RdkMatchObjects(object objectMatchedTo, IntPtr matchIds) { }
 
   /// <summary>A native twin the host's rendering kit makes for a part's object: its kind and the serial number its callbacks pass back.</summary>
   internal class RdkTwin

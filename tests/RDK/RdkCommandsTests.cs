@@ -79,5 +79,19 @@ namespace Tests.RDK
       Assert.Contains("  Eto RenderSettings\n  Eto Sun\n  Eto Ground Plane\n", output);
       Assert.Contains("[ ] Manual control\n", output);
     }
+
+    [Fact]
+    public void ApplyDisplacementEditsThePickedObjectsDisplacementInItsDialog()
+    {
+      var output = HostSession.Run("New", "MeshBox", "0,0,0", "10,10,0", "5", "MeshBox", "20,0,0", "30,10,0", "5", "Point 0,0,0",
+        "ApplyDisplacement", "2", "0 1", "Type \"Black point\" 0.25", "Press Apply",
+        "ApplyDisplacement", "0", "Type \"Black point\" 0.5", "Press Cancel",
+        "ApplyDisplacement", "1", "Type \"White point\" 0.8", "Press Apply",
+        "ApplyDisplacement", "0 1", "Look", "Press Cancel");
+      // A point is no object the host meshes.
+      Assert.Contains("Select objects for displacement: 2\n1 object(s) not accepted.\n", output);
+      // Cancel puts back the values the dialog opened with; values the two objects don't share show as varying.
+      Assert.Contains("Black point:\n0.25\nWhite point:\nVaries\n", output);
+    }
   }
 }

@@ -7,6 +7,6 @@ namespace Rhino.Render
   public class PostEffectUI
   {
     public object CppPointer { get; set; }
-    public PostEffectUI(object arg0) { }
+    public PostEffectUI(IntPtr postEffectUI) { }
   }
 }

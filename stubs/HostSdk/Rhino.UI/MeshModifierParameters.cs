@@ -42,7 +42,13 @@ namespace Rhino.UI
       return value is T t ? t : (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
     }
 
-    protected bool Varies(string name) => m_values.Select(v => v.TryGetValue(Key(name), out var value) ? value : null).Distinct().Count() > 1;
+    /// <summary>Whether the objects disagree in the value (an object that has none has the kind's default).</summary>
+    protected bool Varies(string name)
+    {
+      var values = m_values.Select(v => v.TryGetValue(Key(name), out var value) ? value : null).ToList();
+      var kind = values.FirstOrDefault(v => v != null)?.GetType();
+      return values.Select(v => v ?? (kind != null && kind.IsValueType ? Activator.CreateInstance(kind) : null)).Distinct().Count() > 1;
+    }
 
     /// <summary>Whether the objects disagree in the values whose names start with the prefix.</summary>
     protected bool VariesNames(string prefix) =>
