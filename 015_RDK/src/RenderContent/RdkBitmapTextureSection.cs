@@ -396,7 +396,7 @@ namespace RDK.RenderContent
                     new TableRow(found_layout),
                     new TableRow(transparent_colour_layout),
                     new TableRow(misct),
-                    new TableRow(null)
+                    null
                 }
             };
 

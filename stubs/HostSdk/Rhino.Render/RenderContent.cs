@@ -232,10 +232,10 @@ namespace Rhino.Render
     public virtual object GetParameter(string parameterName) => Fields.GetField(parameterName)?.ValueAsObject();
 
     /// <summary>Sets a field's value; false when the content has no field of that name. A content of the host's own
-    /// type keeps each parameter it is given as a field (the host defines their names; the callers name them).</summary>
+    /// type (or class) keeps each parameter it is given as a field (the host defines their names; the callers name them).</summary>
     public virtual bool SetParameter(string parameterName, object value)
     {
-      if (BuiltInType != null && !Fields.ContainsField(parameterName))
+      if ((BuiltInType != null || BuiltIn.Contains(GetType())) && !Fields.ContainsField(parameterName))
         Fields.Add(parameterName, null, parameterName, false);
       return Fields.Set(parameterName, value);
     }
