@@ -6,7 +6,7 @@ namespace Rhino.Render
 {
   public class ContentFactory
   {
-    public object Kind() => default;
+    public RenderContentKind Kind() => default;
     public Rhino.Render.RenderContent NewContent() => default;
   }
 }

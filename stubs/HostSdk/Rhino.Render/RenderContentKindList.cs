@@ -9,7 +9,7 @@ namespace Rhino.Render
     public object CppPointer { get; set; }
     public void Add(Rhino.Render.RenderContentKind kind) { }
     public Rhino.Render.RenderContentKind SingleKind() => default;
-    public bool Contains(object arg0) => default;
+    public bool Contains(Rhino.Render.RenderContentKind kind) => default;
     public RenderContentKindList(IntPtr kinds) { }
 
     public RenderContentKindList(object kinds) { }

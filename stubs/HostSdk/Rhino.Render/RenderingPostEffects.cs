@@ -12,25 +12,24 @@ namespace Rhino.Render
     public Guid Selection { get; set; }
     public void SetPepOn(Guid idPep, object newstate) { }
     public bool IsPepOn(Guid idPep) => default;
-    public Rhino.Render.RenderingPostEffectsCommandArray GetCommands(object arg0) => default;
+    public Rhino.Render.RenderingPostEffectsCommandArray GetCommands(Rhino.Render.PostEffects.PostEffectType type) => default;
 
     public Rhino.Render.RenderingPostEffectsCommandArray GetCommands() => default;
     public void SetPepShown(Guid item_pep_id, bool arg1) { }
-    public void SetSelection(Guid item_pep_id, object arg1) { }
+    public void SetSelection(Guid item_pep_id, Rhino.Render.PostEffects.PostEffectType type) { }
     public int GetSplitterPosition(Guid splitter_id) => default;
     public bool SetSplitterPosition(Guid splitter_id, int relative_position) => default;
     public void ResetToFactoryDefaults(Guid arg0) { }
     public void DisplayHelp(Guid arg0) { }
     public bool GetParameter(Guid arg0, string sS_DITHERING, ref Rhino.Render.Variant methods_value) => default;
 
-    public bool GetParameter(object arg0, string wszBlackPoint, ref Rhino.Render.Variant bp) => default;
     public Rhino.Render.PostEffect[] GetPostEffects(object toneMapping) => default;
     public bool SaveToDocumentDefaults() => default;
     public bool LoadFromDocumentDefaults() => default;
     public bool GetDepth(int x, int y, ref float dist) => default;
     public bool SetParameter(Guid arg0, string sS_PEP_FOG_COLOR, Rhino.Render.Variant value) => default;
     public bool GetColor(int x, int y, bool arg2, ref Rhino.Display.Color4f color) => default;
-    public Guid GetSelection(object arg0) => default;
+    public Guid GetSelection(Rhino.Render.PostEffects.PostEffectType type) => default;
     public bool IsPepShown(Guid arg0) => default;
 
     public bool IsPepShown(object id) => default;
