@@ -15,7 +15,7 @@ using Rhino.Commands;
 
 namespace Host
 {
-  static class HostInput
+  static partial class HostInput
   {
     /// <summary>A label's text as a field name: without the colon and blanks it ends in.</summary>
     static string FieldName(string text) => (text ?? "").Trim().TrimEnd(':').Trim();
@@ -100,6 +100,10 @@ namespace Host
       var name = Trim(answer);
       var text = RhinoApp.ReadAnswer("Text") ?? "";
       var field = HostInput.FindField(name);
+      // A drawn control after the label (a slider, say) takes no typing: a user double-clicks it, types in the edit box
+      // it opens and presses Enter.
+      if (field == null && name.Length > 0 && HostInput.FindDrawn(name) is Drawable drawn)
+        return HostInput.TypeInEditBox(drawn, text);
       if (field == null)
       {
         // Not an Eto field: a control of an open Windows Forms window, by its text, name or kind.
@@ -113,6 +117,17 @@ namespace Host
         RhinoApp.WriteLine($"\"{name}\" is disabled.");
         return Result.Nothing;
       }
+      return HostInput.TypeText(field, text);
+    }
+
+    static string Trim(string name) => (name ?? "").Trim().Trim('"').TrimEnd(':').Trim();
+  }
+
+  static partial class HostInput
+  {
+    /// <summary>Puts the text in the field, then tells the field's callbacks, as a platform does.</summary>
+    internal static Result TypeText(Control field, string text)
+    {
       switch (field)
       {
         // A number box that reads lengths takes the text as typed (its units are its own to read).
@@ -141,7 +156,48 @@ namespace Host
       return Result.Success;
     }
 
-    static string Trim(string name) => (name ?? "").Trim().Trim('"').TrimEnd(':').Trim();
+    /// <summary>The first drawn control after the label of that text.</summary>
+    internal static Drawable FindDrawn(string name)
+    {
+      foreach (var (_, root) in HostDialogs.Visible())
+      {
+        var shown = HostDialogs.Shown(root).ToList();
+        var at = shown.FindIndex(c => c is Label label && string.Equals(FieldName(label.Text), name, StringComparison.OrdinalIgnoreCase));
+        if (at >= 0 && shown.Skip(at + 1).OfType<Drawable>().FirstOrDefault() is Drawable drawn)
+          return drawn;
+      }
+      return null;
+    }
+
+    /// <summary>
+    /// Double-clicks the drawn control; in the edit box that opens, types the text and presses Enter (the key goes to the
+    /// box's field, then to each container up to its window, as a platform passes it on).
+    /// </summary>
+    internal static Result TypeInEditBox(Drawable drawn, string text)
+    {
+      var before = EtoHeadless.HeadlessPlatform.Windows.ToList();
+      ((Control.ICallback)((Eto.ICallbackSource)drawn).Callback).OnMouseDoubleClick(drawn, new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+      var box = EtoHeadless.HeadlessPlatform.Windows.Except(before).FirstOrDefault();
+      var field = box == null ? null : HostDialogs.Shown(box).FirstOrDefault(IsField);
+      if (field == null)
+      {
+        RhinoApp.WriteLine("The double click opens no box to type in.");
+        return Result.Nothing;
+      }
+      var typed = TypeText(field, text);
+      if (typed != Result.Success)
+        return typed;
+      foreach (var kind in new[] { KeyEventType.KeyDown, KeyEventType.KeyUp })
+        for (Control control = field; control != null; control = control.Parent)
+        {
+          var callback = (Control.ICallback)((Eto.ICallbackSource)control).Callback;
+          if (kind == KeyEventType.KeyDown)
+            callback.OnKeyDown(control, new KeyEventArgs(Keys.Enter, kind));
+          else
+            callback.OnKeyUp(control, new KeyEventArgs(Keys.Enter, kind));
+        }
+      return Result.Success;
+    }
   }
 
   public class SelectCommand : Rhino.Commands.Command, HostCommands.IUserAction

@@ -70,20 +70,22 @@ namespace Tests.RDK
     }
 
     [Fact]
-    public void ToggleAndSegmentedButtonsTakeAClick()
+    public void ButtonsAndDrawnSlidersWriteTheContentsFields()
     {
       var output = HostSession.Run("New",
         "RenderContents New Texture2DCheckerTexture C1", "RenderContents New Texture2DCheckerTexture C2",
         "Native AddTwoColorSection ui:C1,C2", "Press \"Swap colors varies\"", "Native AddTwoColorSection ui:C2", "Look", "Press \"Swap colors\"",
         "RenderContents New PictureMaterial P1", "RenderContents New PictureMaterial P2", "Native AddUISections ui:P1,P2",
         "Press \"Use alpha channel\"", "Look", "RenderContents New BitmapTexture B1", "Native AddUISections ui:B1",
-        "Press \"Mirror alternate tiles varies\"", "RenderContents List");
+        "Press \"Mirror alternate tiles varies\"", "RenderContents New TurbulenceTexture TU1", "RenderContents New TurbulenceTexture TU2",
+        "Native AddUISections ui:TU1,TU2", "Type Gain 0.7", "RenderContents List");
       var text = output.Replace("\r", "");
       Assert.Contains("[Swap colors] (on)", text);
       Assert.Contains("Texture \"C1\" (Texture2DCheckerTexture)\n  swap-colors = True\nTexture \"C2\" (Texture2DCheckerTexture)\n  swap-colors = False\n", text);
       Assert.Contains("[Use alpha channel] (on)", text);
       Assert.Equal(2, text.Split(new[] { "use-alpha-channel = True" }, System.StringSplitOptions.None).Length - 1);
       Assert.Contains("Texture \"B1\" (Bitmap Texture)\n  mirror-alternate-tiles = True\n", text);
+      Assert.Contains("Texture \"TU1\" (TurbulenceTexture)\n  gain = 0.7\nTexture \"TU2\" (TurbulenceTexture)\n  gain = 0.7\n", text);
     }
   }
 }
