@@ -23,7 +23,7 @@ namespace Rhino.Render
     /// <summary>The one kind the list holds; None when it holds none or several.</summary>
     public Rhino.Render.RenderContentKind SingleKind() => m_kinds.Count == 1 ? m_kinds[0] : RenderContentKind.None;
 
-    public bool Contains(object arg0) => arg0 is RenderContentKind kind && m_kinds.Contains(kind);
+    public bool Contains(Rhino.Render.RenderContentKind kind) => m_kinds.Contains(kind);
 
     public RenderContentKindList(IntPtr kinds) : this(kinds == IntPtr.Zero ? null : GCHandle.FromIntPtr(kinds).Target as RenderContentKindList) { }
 
