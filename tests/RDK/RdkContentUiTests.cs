@@ -77,15 +77,15 @@ namespace Tests.RDK
         "Native AddTwoColorSection ui:C1,C2", "Press \"Swap colors varies\"", "Native AddTwoColorSection ui:C2", "Look", "Press \"Swap colors\"",
         "RenderContents New PictureMaterial P1", "RenderContents New PictureMaterial P2", "Native AddUISections ui:P1,P2",
         "Press \"Use alpha channel\"", "Look", "RenderContents New BitmapTexture B1", "Native AddUISections ui:B1",
-        "Press \"Mirror alternate tiles varies\"", "RenderContents New TurbulenceTexture TU1", "RenderContents New TurbulenceTexture TU2",
-        "Native AddUISections ui:TU1,TU2", "Type Gain 0.7", "RenderContents List");
+        "Press \"Mirror alternate tiles varies\"", "RenderContents New MarbleTexture MA1", "RenderContents New MarbleTexture MA2",
+        "Native AddUISections ui:MA1,MA2", "Type Noise 4.5", "RenderContents List");
       var text = output.Replace("\r", "");
       Assert.Contains("[Swap colors] (on)", text);
       Assert.Contains("Texture \"C1\" (Texture2DCheckerTexture)\n  swap-colors = True\nTexture \"C2\" (Texture2DCheckerTexture)\n  swap-colors = False\n", text);
       Assert.Contains("[Use alpha channel] (on)", text);
       Assert.Equal(2, text.Split(new[] { "use-alpha-channel = True" }, System.StringSplitOptions.None).Length - 1);
       Assert.Contains("Texture \"B1\" (Bitmap Texture)\n  mirror-alternate-tiles = True\n", text);
-      Assert.Contains("Texture \"TU1\" (TurbulenceTexture)\n  gain = 0.7\nTexture \"TU2\" (TurbulenceTexture)\n  gain = 0.7\n", text);
+      Assert.Contains("Texture \"MA1\" (MarbleTexture)\n  noise = 4.5\nTexture \"MA2\" (MarbleTexture)\n  noise = 4.5\n", text);
     }
   }
 }

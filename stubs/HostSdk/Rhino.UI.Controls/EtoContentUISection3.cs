@@ -8,7 +8,8 @@ namespace Rhino.UI.Controls
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
-    public string LocalizeString(string arg0) => default;
+    /// <summary>The text in the host's language: English here.</summary>
+    public string LocalizeString(string arg0) => arg0;
     public void ShowHeaderButton(int arg0, bool arg1) { }
     public virtual void UpdateView(uint flags) { }
     public virtual bool Hidden { get; set; }
@@ -19,7 +20,7 @@ namespace Rhino.UI.Controls
     public virtual Guid ViewModelId { get; set; }
     public virtual Rhino.UI.LocalizeStringPair Caption { get; set; }
 
-    public string LocalizeString(string arg0, int arg1) => default;
+    public string LocalizeString(string arg0, int arg1) => arg0;
 
     public virtual void OnViewModelActivated(object sender, EventArgs e) { }
 

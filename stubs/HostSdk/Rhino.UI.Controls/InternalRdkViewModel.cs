@@ -112,9 +112,10 @@ namespace Rhino.UI.Controls
 
     public virtual void Dispose() { }
 
-    public string LocalizeString(string arg0) => default;
+    /// <summary>The text in the host's language: English here.</summary>
+    public string LocalizeString(string arg0) => arg0;
 
-    public string LocalizeString(string arg0, int arg1) => default;
+    public string LocalizeString(string arg0, int arg1) => arg0;
 
     public void HandlePresetChangesData() { }
 
