@@ -131,6 +131,15 @@ namespace EtoHeadless
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
         return (rows ?? Enumerable.Empty<int>()).Where(r => store != null && r >= 0 && r < store.Count).Select(r => store[r]).ToList();
       }
+      // A tree grid's selected items are the items at the selected rows (of the rows it shows: the expanded ones' children after each).
+      if (name == "get_SelectedItems" && this is Eto.Forms.TreeGridView.IHandler)
+      {
+        IEnumerable<Eto.Forms.ITreeGridItem> Rows(Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem> store) =>
+          Enumerable.Range(0, store?.Count ?? 0).SelectMany(i => new[] { store[i] }.Concat(store[i].Expanded ? Rows(store[i] as Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem>) : Enumerable.Empty<Eto.Forms.ITreeGridItem>()));
+        var treeRows = Rows(m_values.TryGetValue("DataStore", out var items) ? items as Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem> : null).ToList();
+        var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
+        return (rows ?? Enumerable.Empty<int>()).Where(r => r >= 0 && r < treeRows.Count).Select(r => (object)treeRows[r]).ToList();
+      }
       // A grid has no row selected until the code selects one.
       if (name == "get_SelectedRows" && !m_values.ContainsKey("SelectedRows"))
         return new int[0];

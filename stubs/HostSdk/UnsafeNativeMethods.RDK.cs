@@ -341,7 +341,9 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeNamedItemBackEnd(uint doc_serial_number, object cppPointer) => IntPtr.Zero;
 
-  public static IntPtr RdkInitializeNamedItemBackEnd(uint doc_serial_number, UnsafeNativeMethods.NamedItemTypes eType, object cppPointer) => IntPtr.Zero;
+  /// <summary>The named item back end: the view model is given the document's named views or construction planes.</summary>
+  public static IntPtr RdkInitializeNamedItemBackEnd(uint doc_serial_number, UnsafeNativeMethods.NamedItemTypes eType, object cppPointer) =>
+    Rhino.Render.DataSources.NamedItems.InitializeBackEnd(doc_serial_number, eType, cppPointer);
 
   public static void Rdk_Doc_ListFileUsers(uint doc_id, string file, IntPtr ptr_string_array, IntPtr idArray) { }
 
@@ -526,7 +528,18 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkShowLayerMaterialDialog(uint runtimeSerialNumber, IntPtr layerIndices) { }
 
-  public static IntPtr RdkInitializeGroundPlaneBackEnd(uint rhino_doc_serial, IntPtr renderSettingsPointer, object cppPointer) => IntPtr.Zero;
+  /// <summary>The ground plane back end: the view model is given the document's ground plane.</summary>
+  public static IntPtr RdkInitializeGroundPlaneBackEnd(uint rhino_doc_serial, IntPtr renderSettingsPointer, object cppPointer)
+  {
+    var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(rhino_doc_serial);
+    if (doc != null && DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero) is Dictionary<Guid, object> data)
+      data[Rhino.UI.Controls.DataSource.ProviderIds.GroundPlane] = GroundPlanes.GetValue(doc, d => new Rhino.Render.GroundPlane());
+    return IntPtr.Zero;
+  }
+
+  /// <summary>The documents' ground planes, which the host's native side keeps (off until turned on).</summary>
+  static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.GroundPlane> GroundPlanes =
+    new System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.GroundPlane>();
 
   /// <summary>Runs the rendering settings on the command line over the sections; the host asks nothing here (Result.Nothing).</summary>
   public static int RdkScriptRenderingSettings(uint runtimeSerialNumber, IntPtr sections) => (int)Rhino.Commands.Result.Nothing;
@@ -776,7 +789,15 @@ internal static partial class UnsafeNativeMethods
 
   public static void DecimalHoursToHMS(double dHours, ref int iHour, ref int iMinute, ref int iSecond) { }
 
-  public static IntPtr RdkInitializeSunBackEnd(uint doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4) => IntPtr.Zero;
+  /// <summary>The sun back end: the view models of the sun's sections are given the document's sun.</summary>
+  public static IntPtr RdkInitializeSunBackEnd(uint doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4)
+  {
+    var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(doc_serial_number);
+    foreach (var pointer in new[] { cppPointer, cppPointer2, cppPointer3, cppPointer4 })
+      if (doc != null && DataOf(pointer is IntPtr p ? p : IntPtr.Zero) is Dictionary<Guid, object> data)
+        data[Rhino.UI.Controls.DataSource.ProviderIds.Sun] = doc.Lights.Sun;
+    return IntPtr.Zero;
+  }
 
   public static IntPtr RdkInitializeSunBackEnd(object doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4) => IntPtr.Zero;
 

@@ -58,5 +58,20 @@ namespace Tests.RDK
         "Panels", "Block Definitions", "Look");
       Assert.Contains("  Wheel\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
     }
+
+    [Fact]
+    public void NamedViewsPanelListsAddsRenamesRestoresAndDeletesTheDocumentsNamedViews()
+    {
+      var output = HostSession.Run("New", "NamedView", "Save", "Front", "NamedView", "Save", "Side", "Panels", "Named Views", "Look",
+        "Press Restore", "Select Front", "Press Restore", "Press Rename", "Type", "Item name", "Side", "Press OK", "Press Rename", "Type", "Item name", "", "Press OK",
+        "Press Rename", "Type", "Item name", "Back", "Press OK", "Press Add", "Press Cancel", "Select Side", "Press Delete", "Look", "NamedView", "Restore", "Back");
+      Assert.Contains("  Front\n  Side\n  2 row(s)", output);
+      Assert.Contains("\"Restore\" is disabled.", output);
+      Assert.Contains("Named View \"Front\" restored in the Top view.", output);
+      Assert.Contains("The name \"Side\" is already used.", output);
+      Assert.Contains("A name can't be empty.", output);
+      // Renamed, one added under a free name, one deleted: the document's table as the panel and NamedView see it.
+      Assert.Contains("  Back\n  Named View 1\n  2 row(s)\nCommand: NamedView\nNamed view ( Save Restore ): Restore\nName of view to restore: Back\nCommand:", output);
+    }
   }
 }
