@@ -34,6 +34,8 @@ namespace Host
       var name = RhinoApp.ReadAnswer("Callback to call");
       if (string.IsNullOrEmpty(name))
         return Result.Cancel;
+      if (name.Equals("Section", StringComparison.OrdinalIgnoreCase))
+        return AddFactorySection(doc);
       var proc = UnsafeNativeMethods.RdkHooks.SelectMany(t => t.Value.Where(d => d != null).Select(d => (Table: t.Key, Proc: d)))
         .FirstOrDefault(p => p.Proc.Method.Name.Equals(name, StringComparison.OrdinalIgnoreCase) || p.Proc.Method.Name.Equals("On" + name, StringComparison.OrdinalIgnoreCase));
       if (proc.Proc == null)
@@ -131,6 +133,46 @@ namespace Host
           control.Visible = !hidden;
         RhinoApp.WriteLine($"Section {(section as EtoContentUISection3)?.Caption?.English ?? section.GetType().Name}{(hidden ? " (hidden)" : "")}");
       }
+    }
+
+    /// <summary>
+    /// <c>Section &lt;id&gt; ui:Name,Name</c>: the section of that id that the plug-in's section factories make, on the view
+    /// model of its ViewModelId that its view model factories make, added to a content editor's UI and shown, as the native
+    /// editor adds a section it asks a factory for.
+    /// </summary>
+    static Result AddFactorySection(RhinoDoc doc)
+    {
+      var idText = RhinoApp.ReadAnswer("Section id");
+      var uiText = RhinoApp.ReadAnswer("pUI (IntPtr)");
+      if (idText == null || uiText == null)
+        return Result.Cancel;
+      if (!Guid.TryParse(idText.Trim('"'), out var id))
+      {
+        RhinoApp.WriteLine($"\"{idText}\" is no Guid.");
+        return Result.Failure;
+      }
+      var error = Parse(doc, uiText.Trim('"'), typeof(IntPtr), out var parsed);
+      if (error != null || !(parsed is ExpandableContentUI.Native ui))
+      {
+        RhinoApp.WriteLine(error ?? $"\"{uiText}\" is no content editor's UI (ui:Name,Name).");
+        return Result.Failure;
+      }
+      var section = FactoryBase.Factories.OfType<CollapsibleSectionImpl.Factory>().Select(f => EtoCollapsibleSection.Find(f.Get(id))).FirstOrDefault(c => c != null);
+      if (section == null)
+      {
+        RhinoApp.WriteLine($"No section factory makes the section {id}.");
+        return Result.Failure;
+      }
+      var viewModelId = (section as EtoContentUISection3)?.ViewModelId ?? Guid.Empty;
+      var model = FactoryBase.Factories.OfType<InternalRdkViewModelFactory>().Select(f => InternalRdkViewModel.Find(f.Get(viewModelId))).FirstOrDefault(m => m != null);
+      var editor = new ExpandableContentUI(ui.Pointer);
+      if (model != null)
+        editor.CopyDataSourcesTo(model);
+      editor.AddSection(section, model);
+      if (model != null)
+        (section as EtoContentUISection3)?.ActivateViewModel();
+      ShowEditor(ui);
+      return Result.Success;
     }
 
     /// <summary>A named callback: the values typed as name=value (an empty line ends them), then the values after the call.</summary>

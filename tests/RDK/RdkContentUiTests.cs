@@ -87,5 +87,19 @@ namespace Tests.RDK
       Assert.Contains("Texture \"B1\" (Bitmap Texture)\n  mirror-alternate-tiles = True\n", text);
       Assert.Contains("Texture \"MA1\" (MarbleTexture)\n  noise = 4.5\nTexture \"MA2\" (MarbleTexture)\n  noise = 4.5\n", text);
     }
+
+    [Fact]
+    public void FactorySectionShowsTheContentsType()
+    {
+      var output = HostSession.Run("New",
+        "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "RenderContents New GemMaterial Ruby",
+        "Native Section 8E4C2A7F-1B93-4D65-9F0A-7D3E5B1C8A24 ui:Oak,Pine", "Look",
+        "Native Section 8E4C2A7F-1B93-4D65-9F0A-7D3E5B1C8A24 ui:Oak,Ruby", "Look",
+        "Native Section 00000000-0000-0000-0000-000000000001 ui:Oak");
+      var text = output.Replace("\r", "");
+      Assert.Contains("[Content editor: Oak, Pine]\n(WoodTexture) of 1\n", text);
+      Assert.Contains("[Content editor: Oak, Ruby]\nCommand:", text);
+      Assert.Contains("No section factory makes the section 00000000-0000-0000-0000-000000000001.", text);
+    }
   }
 }

@@ -8,7 +8,16 @@ namespace Rhino.UI.Controls
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
-    public IntPtr CppPointer { get; set; }
+    /// <summary>The section's native pointer: what the host's native side holds of it (Find gives the section back).</summary>
+    public IntPtr CppPointer
+    {
+      get => m_pointer != IntPtr.Zero ? m_pointer : (m_pointer = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this)));
+      set => m_pointer = value;
+    }
+
+    IntPtr m_pointer;
+
+    internal static EtoCollapsibleSection Find(IntPtr pointer) => pointer == IntPtr.Zero ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(pointer).Target as EtoCollapsibleSection;
     public Guid Id { get; } = Guid.NewGuid();
     public void CurrentRendererDependent(bool arg0) { }
     public virtual string SettingsTag { get; set; }

@@ -8,6 +8,9 @@ namespace Rhino.UI.Controls
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
+
+    /// <summary>Tells the section its view model is there, as the host's native side does once it gave it one.</summary>
+    internal void ActivateViewModel() => ViewModelActivated?.Invoke(this, EventArgs.Empty);
     /// <summary>The text in the host's language: English here.</summary>
     public string LocalizeString(string arg0) => arg0;
     public void ShowHeaderButton(int arg0, bool arg1) { }
