@@ -8,15 +8,6 @@ namespace Rhino.UI.Controls
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
-<<<<<<< HEAD
-    /// <summary>The section's native twin: the host's hold on the section (its pointer finds it), unless one was set.</summary>
-    public IntPtr CppPointer
-    {
-      get => m_cpp != IntPtr.Zero ? m_cpp : (m_cpp = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this, System.Runtime.InteropServices.GCHandleType.Weak)));
-      set => m_cpp = value;
-    }
-    IntPtr m_cpp;
-=======
     /// <summary>The section's native pointer: what the host's native side holds of it (Find gives the section back).</summary>
     public IntPtr CppPointer
     {
@@ -27,7 +18,6 @@ namespace Rhino.UI.Controls
     IntPtr m_pointer;
 
     internal static EtoCollapsibleSection Find(IntPtr pointer) => pointer == IntPtr.Zero ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(pointer).Target as EtoCollapsibleSection;
->>>>>>> main
     public Guid Id { get; } = Guid.NewGuid();
     public void CurrentRendererDependent(bool arg0) { }
     public virtual string SettingsTag { get; set; }
