@@ -558,7 +558,8 @@ internal static partial class UnsafeNativeMethods
 
   public static object RdkScriptObjectMaterialProperties(object rhino_objects_ptr) => default;
 
-  public static bool RdkIsRenderObject(object ptr) => default;
+  /// <summary>Whether the object (its pointer is the object here) carries a material.</summary>
+  public static bool RdkIsRenderObject(object ptr) => ptr is Rhino.DocObjects.RhinoObject obj && (obj.ObjectType & RenderObjectTypes) != 0;
 
   public static void AnimationTools_PathAnimation_SetDirectionListSelection(IntPtr cpp, int value) { }
 
@@ -828,7 +829,20 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr CRhRdkCurveGraphEvaluator_New(IntPtr pConstString) => default;
 
-  public static void RdkMatchObjects(object objectMatchedTo, IntPtr matchIds) { }
+  /// <summary>Gives the objects of the array (a handle to them here) the material of the object matched to, and where it comes from.</summary>
+  public static void RdkMatchObjects(object objectMatchedTo, IntPtr matchIds)
+  {
+    if (!(objectMatchedTo is Rhino.DocObjects.RhinoObject source) || matchIds == IntPtr.Zero || !(GCHandle.FromIntPtr(matchIds).Target is List<Rhino.DocObjects.RhinoObject> objects))
+      return;
+    foreach (var obj in objects)
+    {
+      if (obj == null || obj == source || !RdkIsRenderObject(obj))
+        continue;
+      obj.RenderMaterial = source.RenderMaterial;
+      obj.Attributes.MaterialSource = source.Attributes.MaterialSource;
+      obj.CommitChanges();
+    }
+  }
 
   /// <summary>A native twin the host's rendering kit makes for a part's object: its kind and the serial number its callbacks pass back.</summary>
   internal class RdkTwin

@@ -18,6 +18,17 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void MaterialPageGivesTheObjectsTheMaterialOfTheObjectMatched()
+    {
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1",
+        "RenderContents", "New", "PhysicallyBasedMaterial", "Gold", "RenderAssignMaterialToObjects", "Silver",
+        "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Press Match", "0", "Press OK", "List");
+      Assert.Contains("No material \"Silver\".", output);
+      Assert.Contains("\"Gold\" assigned to 1 object(s).", output);
+      Assert.Contains("0: Mesh \"\" 121 vertices, 100 faces, material \"Gold\"\n1: Mesh \"\" 121 vertices, 100 faces, material \"Gold\"\n", output);
+    }
+
+    [Fact]
     public void WithNothingSelectedTheActiveViewsPagesAreOffered()
     {
       var output = HostSession.Run("New", "Pages", "", "Pages \"Safe Frame\"", "Look", "Press OK", "Pages \"Focal Blur\"");
