@@ -73,5 +73,13 @@ namespace Tests.RDK
       // Renamed, one added under a free name, one deleted: the document's table as the panel and NamedView see it.
       Assert.Contains("  Back\n  Named View 1\n  2 row(s)\nCommand: NamedView\nNamed view ( Save Restore ): Restore\nName of view to restore: Back\nCommand:", output);
     }
+
+    [Fact]
+    public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
+    {
+      var output = HostSession.Run("New", "Panels Sun", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      // Opened again, the location section reads the document's sun: its longitude, and the time zone it falls in.
+      Assert.Contains("Long \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
   }
 }
