@@ -37,6 +37,9 @@ namespace EtoHeadless
     /// <summary>The modeless windows open (shown and not closed).</summary>
     public static readonly List<Eto.Forms.Window> Windows = new List<Eto.Forms.Window>();
 
+    /// <summary>The context menu shown last, open until one of its items is clicked (the host clicks it).</summary>
+    public static Eto.Forms.ContextMenu ContextMenu;
+
     /// <summary>Shows a message box's caption and text; the host sets it.</summary>
     public static Action<string, string> ShowMessage;
 
@@ -111,6 +114,8 @@ namespace EtoHeadless
         HeadlessPlatform.Windows.Add(window);
         ((Eto.Forms.Control.ICallback)((ICallbackSource)window).Callback).OnShown(window, EventArgs.Empty);
       }
+      if (name == "Show" && this is Eto.Forms.ContextMenu.IHandler && m_values.TryGetValue("Widget", out var menu))
+        HeadlessPlatform.ContextMenu = menu as Eto.Forms.ContextMenu;
       if (name == "Close" && args.Length == 0)
       {
         m_closed.Set();

@@ -432,6 +432,22 @@ namespace Host
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
       var text = RhinoApp.ReadAnswer("Button") ?? "";
+      // An item of the context menu open: the click runs it and closes the menu, as a platform does.
+      var menu = EtoHeadless.HeadlessPlatform.ContextMenu;
+      if (menu != null && MenuItems(menu.Items).FirstOrDefault(i => string.Equals(i.Text, text, StringComparison.OrdinalIgnoreCase)) is Eto.Forms.MenuItem menuItem)
+      {
+        EtoHeadless.HeadlessPlatform.ContextMenu = null;
+        if (!menuItem.Enabled)
+        {
+          RhinoApp.WriteLine($"\"{text}\" is disabled.");
+          return Result.Nothing;
+        }
+        if (menuItem is Eto.Forms.CheckMenuItem checkItem)
+          checkItem.Checked = !checkItem.Checked;
+        ((Eto.Forms.MenuItem.ICallback)((Eto.ICallbackSource)menuItem).Callback).OnClick(menuItem, EventArgs.Empty);
+        ((Eto.Forms.ContextMenu.ICallback)((Eto.ICallbackSource)menu).Callback).OnClosed(menu, EventArgs.Empty);
+        return Result.Success;
+      }
       foreach (var panel in HostDialogs.Visible().Select(p => p.Control).OfType<Eto.Forms.Container>())
       {
         var tabs = HostDialogs.Shown(panel).OfType<Eto.Forms.TabControl>().FirstOrDefault(t => t.Pages.Any(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase)));
@@ -496,6 +512,10 @@ namespace Host
       RhinoApp.WriteLine($"No open panel has a \"{text}\" button.");
       return Result.Failure;
     }
+
+    /// <summary>The menu's items and those of its submenus.</summary>
+    static System.Collections.Generic.IEnumerable<Eto.Forms.MenuItem> MenuItems(System.Collections.Generic.IEnumerable<Eto.Forms.MenuItem> items) =>
+      items.SelectMany(i => new[] { i }.Concat(i is Eto.Forms.ButtonMenuItem sub ? MenuItems(sub.Items) : Enumerable.Empty<Eto.Forms.MenuItem>()));
   }
 
   /// <summary>Closes an open panel by its caption.</summary>

@@ -55,14 +55,16 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New",
         "RenderContents New PhysicallyBasedMaterial A", "RenderContents New PhysicallyBasedMaterial B", "RenderContents New GemMaterial Ruby",
-        "RenderContents Set A pbr-show-ui-sheen=true", "", "RenderContents Set B pbr-show-ui-sheen=true", "",
+        "Native AddUISections ui:A,B", "Press \"Detailed settings\"", "Press Sheen", "RenderContents Get B Sheen",
         "Native AddUISections ui:A,B", "Type #1 0.8", "Type #2 1.5", "RenderContents Get A Sheen", "RenderContents Get B SheenTint",
         "RenderContents Set A Sheen=0.3", "", "Native AddUISections ui:A", "Look", "Native AddUISections ui:A,B", "Look",
-        "Native AddUISections ui:A,Ruby");
+        "Press \"Detailed settings\"", "Press Sheen", "RenderContents Get B pbr-show-ui-sheen", "Native AddUISections ui:A,Ruby");
       var text = output.Replace("\r", "");
       Assert.Contains("Section Sheen\n", text);
       Assert.Contains("Section Subsurface (hidden)", text);
+      Assert.Contains("Sheen = 0.5", text);
       Assert.Contains("Sheen = 0.8", text);
+      Assert.Contains("pbr-show-ui-sheen = False", text);
       Assert.Contains("SheenTint = 1.5", text);
       Assert.Contains("Physically Based Material]\n0.3\n", text);
       Assert.Contains("Physically Based Material]\nVaries\n", text);

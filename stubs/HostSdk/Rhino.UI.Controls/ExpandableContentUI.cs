@@ -22,6 +22,7 @@ namespace Rhino.UI.Controls
         foreach (var provider in new[] { DataSource.ProviderIds.ContentSelection, DataSource.ProviderIds.ContentSelectionForSetParams, DataSource.ProviderIds.ContentSelectionForChangeType, DataSource.ProviderIds.ContentSelectionForPreview })
           Data[provider] = selection;
         Data[DataSource.ProviderIds.ParamBlock] = new ParamBlock(Contents.FirstOrDefault());
+        Data[DataSource.ProviderIds.ContentLookup] = new RdkContentLookup();
       }
 
       public readonly List<RenderContent> Contents;
