@@ -97,7 +97,7 @@ namespace Host
     }
 
     /// <summary>Shows an options or document properties page (and its family's pages, as they are made active) until OK or Cancel.</summary>
-    static Result Show(string kind, OptionsDialogPage page)
+    internal static Result Show(string kind, OptionsDialogPage page)
     {
       // A Windows Forms page shows in a Windows Forms dialog (as the OptionsPage command shows it).
       if (page.PageControl is System.Windows.Forms.Control)

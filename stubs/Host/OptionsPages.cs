@@ -1,6 +1,6 @@
 // The host's options dialog: the plug-ins' option pages, found by title. Interactive, a page shows in a dialog with
 // OK (each page of the dialog applies; a page that refuses keeps it open), Cancel and, where the page has them,
-// Defaults; scripted (-OptionsPage), the page runs its script.
+// Defaults (an Eto page: in the dialog Pages shows it in); scripted (-OptionsPage), the page runs its script.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -34,7 +34,8 @@ namespace Host
       }
       if (mode == RunMode.Scripted)
         return page.RunScript(doc, mode);
-      return Show("Options", page);
+      // An Eto page shows in the Eto dialog of the properties and options pages (Pages).
+      return PagesCommand.Show("Options", page);
     }
 
     /// <summary>Shows a page whose control is a Windows Forms control (and, on OK, applies the pages beneath it too).</summary>

@@ -38,6 +38,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void OptionsPagesOpenFromTheHostsOptionsCommand()
+    {
+      var output = HostSession.Run("New", "OptionsPage Libraries", "Look", "Press Cancel", "OptionsPage \"Block Content\"", "Press OK");
+      Assert.Contains("[Options - Libraries]\nFolders\n", output);
+      Assert.Contains("Options - Block Content: Press OK\nButton: OK\nCommand: ", output);
+    }
+
+    [Fact]
     public void TheRenderWindowsSidePaneHoldsTheRegisteredTabs()
     {
       var output = HostSession.Run("New", "Render", "Look", "Press \"Final Pass\"", "Look", "CloseRenderWindow", "Look");
