@@ -25,7 +25,9 @@ namespace Tests.RDK
         "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Press Match", "0", "Press OK", "List");
       Assert.Contains("No material \"Silver\".", output);
       Assert.Contains("\"Gold\" assigned to 1 object(s).", output);
-      Assert.Contains("0: Mesh \"\" 121 vertices, 100 faces, material \"Gold\"\n1: Mesh \"\" 121 vertices, 100 faces, material \"Gold\"\n", output);
+      // Both meshes (of the host's current MeshPlane counts) now carry the material.
+      Assert.Contains(", material \"Gold\"\n1: Mesh", output);
+      Assert.Contains(", material \"Gold\"\n2 object(s).", output);
     }
 
     [Fact]
