@@ -77,7 +77,9 @@ namespace Tests.RDK
     [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
-      var output = HostSession.Run("New", "Panels Sun", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      var output = HostSession.Run("New", "Panels Sun", "Look", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      // The document's sun: north 90 degrees, its position at noon on 21 June 2000 at latitude 0 (the sun 66.56 degrees high).
+      Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
       // Opened again, the location section reads the document's sun: its longitude, and the time zone it falls in.
       Assert.Contains("Long \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
     }

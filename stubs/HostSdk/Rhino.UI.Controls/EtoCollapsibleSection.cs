@@ -8,6 +8,8 @@ namespace Rhino.UI.Controls
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
+    /// <summary>Tells the section its view model is there (the host does when it holds the section).</summary>
+    internal void ActivateViewModel() => ViewModelActivated?.Invoke(this, EventArgs.Empty);
     /// <summary>The section's native pointer: what the host's native side holds of it (Find gives the section back).</summary>
     public IntPtr CppPointer
     {

@@ -52,6 +52,9 @@ namespace Rhino.UI.Controls
         return;
       m_sections.Add(section);
       AddSectionToContainer(section);
+      // The host activates the view model of a section added with one.
+      if (section is EtoCollapsibleSection added && ((added as EtoCollapsibleSection3)?.ViewModel ?? added.ViewModel) != null)
+        added.ActivateViewModel();
     }
 
     public void Add(EtoCollapsibleSection section) => Add((ICollapsibleSection)section);
