@@ -25,7 +25,9 @@ namespace Tests.RDK
         "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Press Match", "0", "Press OK", "List");
       Assert.Contains("No material \"Silver\".", output);
       Assert.Contains("\"Gold\" assigned to 1 object(s).", output);
-      Assert.Contains("0: Mesh \"\" 121 vertices, 100 faces, material \"Gold\"\n1: Mesh \"\" 121 vertices, 100 faces, material \"Gold\"\n", output);
+      // Both meshes (of the host's current MeshPlane counts) now carry the material.
+      Assert.Contains(", material \"Gold\"\n1: Mesh", output);
+      Assert.Contains(", material \"Gold\"\n2 object(s).", output);
     }
 
     [Fact]
@@ -35,6 +37,14 @@ namespace Tests.RDK
       Assert.Contains("Object Properties (nothing selected: the active view's):\n  Safe Frame\nCommand: ", output);
       Assert.Contains("[Properties - Safe Frame]\n[OK]\n", output);
       Assert.Contains("The \"Focal Blur\" page is not shown for the active view (nothing is selected).", output);
+    }
+
+    [Fact]
+    public void OptionsPagesOpenFromTheHostsOptionsCommand()
+    {
+      var output = HostSession.Run("New", "OptionsPage Libraries", "Look", "Press Cancel", "OptionsPage \"Block Content\"", "Press OK");
+      Assert.Contains("[Options - Libraries]\nFolders\n", output);
+      Assert.Contains("Options - Block Content: Press OK\nButton: OK\nCommand: ", output);
     }
 
     [Fact]
