@@ -145,6 +145,27 @@ namespace Host
         }
     }
 
+    /// <summary>The command line thread's context, as a user interface thread has one: an event handler that awaits work
+    /// (an async void method started on it) is one of its operations until it ends. Its continuations run as without one.</summary>
+    class HandlerContext : System.Threading.SynchronizationContext
+    {
+      int m_operations;
+
+      public override void OperationStarted() => System.Threading.Interlocked.Increment(ref m_operations);
+
+      public override void OperationCompleted() => System.Threading.Interlocked.Decrement(ref m_operations);
+
+      /// <summary>Waits (two seconds at most) for the handlers that await work to end, as a user sees their result
+      /// before the next click.</summary>
+      public void WaitForHandlers()
+      {
+        for (var waited = 0; System.Threading.Volatile.Read(ref m_operations) > 0 && waited < 2000; waited += 10)
+          System.Threading.Thread.Sleep(10);
+      }
+    }
+
+    static readonly HandlerContext UserInterfaceContext = new HandlerContext();
+
     /// <summary>Reads command lines until the input ends or Exit runs.</summary>
     public static void Run(TextReader input, TextWriter output)
     {
@@ -153,8 +174,10 @@ namespace Host
       RhinoApp.In = reader;
       RhinoApp.Out = output;
       HostCommands.ExitRequested = false;
+      System.Threading.SynchronizationContext.SetSynchronizationContext(UserInterfaceContext);
       while (!HostCommands.ExitRequested)
       {
+        UserInterfaceContext.WaitForHandlers();
         RhinoApp.OnIdle();
         output.Write("Command: ");
         var line = reader.ReadLine();

@@ -107,6 +107,8 @@ namespace Host
           return string.IsNullOrEmpty(image.ToolTip) ? null : $"<{image.ToolTip}>";
         case LinkButton link:
           return string.IsNullOrEmpty(link.Text) ? null : $"<{link.Text}>";
+        case RadioButton radio:
+          return $"({(radio.Checked ? "o" : " ")}) {radio.Text}";
         case CheckBox check:
           return $"[{(check.Checked == true ? "x" : " ")}] {check.Text}";
         case TextBox box:
@@ -125,6 +127,10 @@ namespace Host
           return list.SelectedIndex >= (list.DataStore?.Count() ?? 0) || list.SelectedValue == null ? null : $"({list.ItemTextBinding?.GetValue(list.SelectedValue) ?? list.SelectedValue}) of {list.DataStore?.Count() ?? 0}";
         case TabControl tabs:
           return string.Join(" ", tabs.Pages.Select((p, i) => i == tabs.SelectedIndex ? $"[{p.Text}]" : p.Text));
+        case Rhino.UI.Controls.ThumbView thumbs:
+          // A thumbnail view's items that show, by their titles, the selected ones marked.
+          var items = (thumbs.Items ?? new System.Collections.ArrayList()).OfType<Rhino.UI.Controls.Thumb>().Where(t => !t.Hidden).ToList();
+          return string.Concat(items.Select(t => $"  {(t.Selected ? "* " : "")}{t.Title}\n")) + $"  {items.Count} item(s)";
         case GridView grid:
           return string.Concat((grid.DataStore ?? Enumerable.Empty<object>()).Select((item, row) => "  " + string.Join(" | ", grid.Columns.Select(c => Cell(grid, c.DataCell, row, item)).Where(t => !string.IsNullOrEmpty(t))) + "\n"))
             + $"  {grid.DataStore?.Count() ?? 0} row(s)";

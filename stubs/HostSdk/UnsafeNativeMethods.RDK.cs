@@ -275,7 +275,19 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeContentNewExistingBrowserBackEnd_Eto(IntPtr rdk_doc, object cppPointer, object cppPointer2) => default;
 
-  public static IntPtr RhRdkInitializeLibrariesBackEnd(uint doc_serial, object cppPointer) => default;
+  /// <summary>The host's libraries back end: gives the view model (by its pointer) the libraries data source of its
+  /// part (`RDK.DataSources.LibrariesData`, which the part's panels read their folders and files through); a commit of
+  /// it tells the view model its data changed, as the native data source does.</summary>
+  public static IntPtr RhRdkInitializeLibrariesBackEnd(uint doc_serial, object cppPointer)
+  {
+    var viewModel = cppPointer is IntPtr pointer ? Rhino.UI.Controls.InternalRdkViewModel.Find(pointer) : null;
+    var type = viewModel?.GetType().Assembly.GetType("RDK.DataSources.LibrariesData");
+    if (type == null)
+      return IntPtr.Zero;
+    viewModel.Data[Rhino.UI.Controls.DataSource.ProviderIds.Libraries] = Activator.CreateInstance(type, true);
+    viewModel.CommitNotifies.Add(Rhino.UI.Controls.DataSource.ProviderIds.Libraries);
+    return IntPtr.Zero;
+  }
 
   public static IntPtr ChildSlotInfoArray_At(IntPtr cpp, int index) => default;
 

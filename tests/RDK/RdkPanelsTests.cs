@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Xunit;
 
 namespace Tests.RDK
@@ -82,6 +84,22 @@ namespace Tests.RDK
       Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
       // Opened again, the location section reads the document's sun: its longitude, and the time zone it falls in.
       Assert.Contains("Long \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
+
+    [Fact]
+    public void LibrariesPanelShowsTheFilesUnderItsFolderThatMatchTheSearch()
+    {
+      var token = Guid.NewGuid().ToString("N").Substring(0, 8);
+      var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Blocks", "Test" + token);
+      Directory.CreateDirectory(Path.Combine(folder, "Metals"));
+      foreach (var file in new[] { $"Steel{token}.rmtl", $"Metals/Gold{token}.rmtl", $"Sky{token}.renv" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      var output = HostSession.Run("New", "Panels Libraries", "LibrariesBlocks", "Type Search " + token, "Look",
+        $"Type Search gold{token}", "Look", $"Type Search silver{token}", "Look");
+      // The blocks folder's files, those in its subfolders too, whose names hold the search text.
+      Assert.Contains($"  Gold{token}.rmtl\n  Sky{token}.renv\n  Steel{token}.rmtl\n  3 item(s)\n", output);
+      Assert.Contains($"  Gold{token}.rmtl\n  1 item(s)\n", output);
+      Assert.Contains("There are no items to display that match the search text.", output);
     }
   }
 }

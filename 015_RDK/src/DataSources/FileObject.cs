@@ -7,15 +7,18 @@ namespace RDK.DataSources
 {
   /// <summary>
   /// A file or folder as the libraries and file explorer panels show it: its name, path, parent and (for a folder)
-  /// its contents. Its image is the host's thumbnail of the file, which this host does not draw (null).
+  /// its contents. Its image is the host's thumbnail of the file, which this host does not draw (null). A file that the
+  /// libraries data source it came from doesn't show (its search or filter leaves it out) is hidden.
   /// </summary>
   internal class FileObject
   {
     readonly string m_path;
+    readonly System.Func<string, bool> m_shows;
 
-    public FileObject(string path)
+    public FileObject(string path, System.Func<string, bool> shows = null)
     {
       m_path = Path.GetFullPath(path);
+      m_shows = shows;
     }
 
     public string FullPath() => m_path;
@@ -27,14 +30,14 @@ namespace RDK.DataSources
 
     public bool IsFolder() => Directory.Exists(m_path);
 
-    public bool IsHidden() => (File.GetAttributes(m_path) & FileAttributes.Hidden) != 0 || Name().StartsWith(".");
+    public bool IsHidden() => (File.GetAttributes(m_path) & FileAttributes.Hidden) != 0 || Name().StartsWith(".") || (m_shows != null && !IsFolder() && !m_shows(m_path));
 
     /// <summary>The folder holding this one; null at the root.</summary>
-    public FileObject Parent() => Path.GetDirectoryName(m_path.TrimEnd(Path.DirectorySeparatorChar)) is string parent && parent.Length > 0 ? new FileObject(parent) : null;
+    public FileObject Parent() => Path.GetDirectoryName(m_path.TrimEnd(Path.DirectorySeparatorChar)) is string parent && parent.Length > 0 ? new FileObject(parent, m_shows) : null;
 
     public System.Drawing.Bitmap GetImage() => null;
 
-    public FileObjectIterator NewIterator() => new FileObjectIterator(IsFolder() ? Directory.EnumerateFileSystemEntries(m_path).OrderBy(p => p).Select(p => new FileObject(p)).ToList() : new List<FileObject>());
+    public FileObjectIterator NewIterator() => new FileObjectIterator(IsFolder() ? Directory.EnumerateFileSystemEntries(m_path).OrderBy(p => p).Select(p => new FileObject(p, m_shows)).ToList() : new List<FileObject>());
 
     public void DeleteThis() { }
   }

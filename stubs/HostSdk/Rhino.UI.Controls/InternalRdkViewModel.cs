@@ -81,7 +81,15 @@ namespace Rhino.UI.Controls
     /// null for a provider it gave none.</summary>
     public object GetData(Guid providerId, bool writeable = false, bool sync_undo = false) => Data.TryGetValue(providerId, out var data) ? data : null;
 
-    public void Commit(Guid providerId) { }
+    /// <summary>The providers whose data tells the view model it changed when a change is committed (those the host's back
+    /// end says do so).</summary>
+    internal readonly HashSet<Guid> CommitNotifies = new HashSet<Guid>();
+
+    public void Commit(Guid providerId)
+    {
+      if (CommitNotifies.Contains(providerId))
+        RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
+    }
 
     public void Discard(Guid providerId) { }
 

@@ -50,7 +50,7 @@ namespace Rhino.UI.Controls
     public void SetMinMax(int arg0, double arg1) { }
     public Slider(string settingsName, Eto.Forms.Panel parent, bool arg2) { }
 
-    public Slider(Eto.Forms.Control con, bool arg1) { }
+    public Slider(Eto.Forms.Control con, bool autoLanguageChange) { }
 
     public Slider(Eto.Forms.Panel arg0, bool arg1, string arg2, string arg3) { }
 

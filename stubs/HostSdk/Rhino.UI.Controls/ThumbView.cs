@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's ThumbView: the members the rendering-kit UI part calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.UI.Controls
 {
@@ -33,10 +34,23 @@ namespace Rhino.UI.Controls
 
     public void Edit(Rhino.UI.Controls.Thumb thumb) { }
 
+    /// <summary>The clicks a view tells of: a double click (of the left button; the panels of each version name it
+    /// differently).</summary>
     public enum ThumbClickType
     {
       DoubleClick,
-      DoubleLeft,
+      DoubleLeft = DoubleClick,
+    }
+
+    /// <summary>A user's click on a thumb (the host's Select; DoubleClick clicks twice): the thumb becomes the selection,
+    /// which the view tells of, and a double click is told too.</summary>
+    internal void Click(Rhino.UI.Controls.Thumb thumb, bool twice)
+    {
+      foreach (var item in Items?.OfType<Rhino.UI.Controls.Thumb>() ?? Enumerable.Empty<Rhino.UI.Controls.Thumb>())
+        item.Selected = item == thumb;
+      OnSelectionChangedEvent?.Invoke(this, EventArgs.Empty);
+      if (twice)
+        OnThumbClickEvent?.Invoke(this, new ThumbEventArgs { ClickTypeValue = ThumbClickType.DoubleClick, Thumb = thumb });
     }
 
     public event EventHandler<Rhino.UI.Controls.ThumbView.ThumbImageEventArgs> OnThumbImageEvent;
