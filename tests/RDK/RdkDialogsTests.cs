@@ -37,12 +37,15 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New", "RenderContents New PlasterMaterial Chalk",
         "Native ShowModalContentEditorDialog contents:Chalk", "Press Apply",
-        "Native ShowContentNewExistingBrowser browser:Texture", "Press Cancel", "Native ShowContentNewExistingBrowser browser:Mesh");
+        "Native ShowContentNewExistingBrowser browser:Texture", "Press Cancel", "Native ShowContentNewExistingBrowser browser:Mesh",
+        "RenderContents New PlasterMaterial Lime", "Native OpenFloatingContentEditorDialog contents:Lime,Chalk 0", "Look");
       Assert.Contains("Editing Chalk: Press Apply", output);
       Assert.Contains("ShowModalContentEditorDialog returned 1.", output);
       Assert.Contains("Texture Browser: Press Cancel", output);
       Assert.Contains("parms: no results", output);
       Assert.Contains("\"Mesh\" is no kind of content.", output);
+      // The floating editor is a window of its own, left open on the first content handed.
+      Assert.Contains("OpenFloatingContentEditorDialog returned 1.\nCommand: Look\n[Editing Lime]", output.Replace("\r", ""));
     }
   }
 }

@@ -16,6 +16,8 @@ namespace RDK.Controls
     public double max = 100.0;
     public string Id = "Value";
     public bool Update = true;
+    /// <summary>Set where the slider shows X itself (a percentage) as the value.</summary>
+    public bool use_percentage;
     private int m_decimals;
     private double m_X = 0.0;
 
@@ -40,6 +42,19 @@ namespace RDK.Controls
     {
       get { return m_X; }
       set { m_X = value; }
+    }
+
+    /// <summary>
+    /// Gives the point a new range and moves X so that Value stays where it was (a percentage is X
+    /// itself, so it stays).
+    /// </summary>
+    public void SetMinMaxKeepValue(double new_min, double new_max)
+    {
+      double value = Value;
+      min = new_min;
+      max = new_max;
+      if (!use_percentage && max != min)
+        m_X = (value - min) / (max - min) * 100.0;
     }
 
     public string GetValueNoDecimalsWithPercentSign()

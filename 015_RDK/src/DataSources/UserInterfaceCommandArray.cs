@@ -18,6 +18,14 @@ namespace RDK.DataSources
 
     public UserInterfaceCommand Find(uint id) => m_commands.Find(c => c.Id == id);
 
+    /// <summary>The commands as the host hands them (an object manager, its clients and items).</summary>
+    public static implicit operator UserInterfaceCommandArray(List<UserInterfaceCommand> commands)
+    {
+      var array = new UserInterfaceCommandArray();
+      array.m_commands.AddRange(commands);
+      return array;
+    }
+
     public void Dispose() { }
   }
 }

@@ -18,12 +18,12 @@ namespace RDK.Panels
         case ListSortDirection.Ascending:
           DoSort(Items.OrderBy(selectorKey));
           foreach (var item in Items)
-            DoSortChildren(item, item.Children.OrderBy(selectorKey));
+            DoSortChildren(item, item.Children.Cast<ObjectManagerItem>().OrderBy(selectorKey));
           return;
         case ListSortDirection.Descending:
           DoSort(Items.OrderByDescending(selectorKey));
           foreach (var item in Items)
-            DoSortChildren(item, item.Children.OrderByDescending(selectorKey));
+            DoSortChildren(item, item.Children.Cast<ObjectManagerItem>().OrderByDescending(selectorKey));
           return;
       }
     }

@@ -6,7 +6,7 @@ namespace Rhino.Render
 {
   public class PreviewRenderedEventArgs
   {
-    public object Bitmap { get; set; }
+    public System.Drawing.Bitmap Bitmap { get; set; }
     public Rhino.Render.PreviewJobSignature PreviewJobSignature { get; set; }
   }
 }

@@ -6,7 +6,8 @@ namespace Rhino.Render
 {
   public class RdkObjectManager : IDisposable
   {
-    public object GetCommands(uint doc_id) => default;
+    /// <summary>The manager's commands for a document: the host's own, none here.</summary>
+    public List<UserInterfaceCommand> GetCommands(uint doc_id) => new List<UserInterfaceCommand>();
     public void Dispose() { }
     public Rhino.Render.ObjectManagerIterator NewIterator() => default;
     public Rhino.Render.RdkObjectManagerItem GetDocument(uint document_id) => default;

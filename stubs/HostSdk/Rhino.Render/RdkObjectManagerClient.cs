@@ -6,12 +6,12 @@ namespace Rhino.Render
 {
   public class RdkObjectManagerClient
   {
-    public void IsHidden(uint doc_id) { }
+    public bool IsHidden(uint doc_id) => false;
     public void Show(uint documentId, bool show) { }
     public Guid Id() => default;
     public System.Drawing.Bitmap Icon(uint doc_id, int arg1) => default;
     public Rhino.Render.RdkObjectManagerItem RootItem(uint document_id) => default;
-    public object GetCommands(uint doc_id) => default;
+    public List<UserInterfaceCommand> GetCommands(uint doc_id) => new List<UserInterfaceCommand>();
     public void FinalizeSelectionChangeOfItems(uint document_id) { }
     public Rhino.Render.RdkObjectManagerItem FindItem(uint documentId, string id) => default;
 

@@ -6,7 +6,7 @@ namespace Rhino.Render
 {
   public class RdkObjectManagerItem
   {
-    public object GetCommands() => default;
+    public List<UserInterfaceCommand> GetCommands() => new List<UserInterfaceCommand>();
     public Rhino.Render.ObjectManagerItemIterator NewIterator() => default;
     public void SetPropertyValue(Guid id, Rhino.Render.Variant arg1) { }
     public System.Drawing.Bitmap PropertyIcon(Guid prop_type, int size) => null;

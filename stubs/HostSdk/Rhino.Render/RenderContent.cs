@@ -105,6 +105,9 @@ namespace Rhino.Render
       return null;
     }
 
+    public static System.Drawing.Bitmap GenerateQuickContentPreview(RenderContent content, int width, int height, PreviewSceneServer sceneServer, bool suppressLocalMapping, int reason, ref Commands.Result result)
+      => GenerateQuickContentPreview(null, content, width, height, sceneServer, suppressLocalMapping, reason, ref result);
+
     readonly Dictionary<string, bool> m_slot_on = new Dictionary<string, bool>();
     readonly Dictionary<string, double> m_slot_amount = new Dictionary<string, double>();
     readonly List<RenderContent> m_children = new List<RenderContent>();
