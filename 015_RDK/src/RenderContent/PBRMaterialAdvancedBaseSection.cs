@@ -169,7 +169,7 @@ namespace RDK.RenderContent
     {
       UnRegisterControlEvents();
       EnableUIGroup(m_group_param, true);
-      SetNewDefaultValues(m_group_param);
+      RdkPBRMaterialAdvancedSectionEx.SetNewDefaultValues(ViewModel, m_group_param);
       RegisterControlEvents();
       DisplayData();
     }
@@ -207,37 +207,6 @@ namespace RDK.RenderContent
           sub.AddTextureFromFile(kvp.Value);
         }
       }
-    }
-
-    /// <summary>The starting values of a group the user adds, where the view model asks for them.</summary>
-    void SetNewDefaultValues(string param_group)
-    {
-      if (!ViewModel.UseDefaultValues)
-        return;
-
-      if (param_group.Equals(UIParamGroup.Subsurface))
-      {
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.Subsurface, 0.2, false, true);
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.SubsurfaceScatteringRadius, 0.005, true, true);
-      }
-      else if (param_group.Equals(UIParamGroup.Anisotropy))
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.Anisotropic, 0.5, false, true);
-      else if (param_group.Equals(UIParamGroup.Sheen))
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.Sheen, 0.5, false, true);
-      else if (param_group.Equals(UIParamGroup.Clearcoat))
-      {
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.Clearcoat, 1, false, true);
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.ClearcoatRoughness, 0.1, false, true);
-      }
-      else if (param_group.Equals(UIParamGroup.Opacity))
-      {
-        double? op = ViewModel.GetParam(ParameterNames.PhysicallyBased.Opacity);
-        if (op != null && RdkUtilities.Equals3DigitPrecision((double)op, 1.0))
-          ViewModel.WriteParam(ParameterNames.PhysicallyBased.Opacity, 0.2, false, true);
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.OpacityRoughness, 0, false, true);
-      }
-      else if (param_group.Equals(UIParamGroup.Emission))
-        ViewModel.WriteParam(ParameterNames.PhysicallyBased.Emission, Colors.White);
     }
 
     /// <summary>Sets the group's flag on the selected materials through the view model.</summary>

@@ -678,7 +678,7 @@ namespace RDK.RenderContent
         group_box.Visible = true;
         EnableUIGroup(param, true);
       }
-      SetNewDefaultValues(param);
+      SetNewDefaultValues(ViewModel, param);
       RegisterControlEvents();
       AllControlsDisplayData();
     }
@@ -704,7 +704,7 @@ namespace RDK.RenderContent
           group_box.Visible = true;
           EnableUIGroup(param_group, true);
         }
-        SetNewDefaultValues(param_group);
+        SetNewDefaultValues(ViewModel, param_group);
       }
 
       foreach (KeyValuePair<string, string> kvp in file_list)
@@ -1039,7 +1039,7 @@ namespace RDK.RenderContent
     /// Writes starting values when a group is added, but only if the view model asks for defaults.
     /// Groups with empty branches keep whatever values they already had.
     /// </summary>
-    private void SetNewDefaultValues(string param_group)
+    internal static void SetNewDefaultValues(RdkPBRMaterialViewModel ViewModel, string param_group)
     {
       if (!ViewModel.UseDefaultValues)
         return;
