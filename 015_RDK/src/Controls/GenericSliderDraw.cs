@@ -98,7 +98,7 @@ namespace RDK.Controls
       get
       {
         if (m_user_percentage_sign)
-          return m_curve_point2.X;
+          return (float)m_curve_point2.X;
 
         return (float)((m_max - m_min) * (m_curve_point2.X / 100f)) + (float)m_min;
       }
@@ -123,7 +123,7 @@ namespace RDK.Controls
       get
       {
         if (m_user_percentage_sign)
-          return m_curve_point.X;
+          return (float)m_curve_point.X;
 
         return (float)((m_max - m_min) * (m_curve_point.X / 100.0) + m_min);
       }
@@ -580,7 +580,7 @@ namespace RDK.Controls
     /// Both arguments are percent positions, not pixels, so a marker is hit within 6 percent of the
     /// track width on either side.
     /// </summary>
-    bool HitTest(float x, float y)
+    bool HitTest(double x, double y)
     {
       var triangle_offset = 6.0F;
       return (x - triangle_offset < y) && (x + triangle_offset > y);

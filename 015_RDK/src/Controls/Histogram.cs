@@ -17,6 +17,7 @@ namespace RDK.Controls
 
     float m_fRangeMin;
     float m_fRangeMax = 1f;
+    float m_fGamma = 1f;
 
     int m_iMargin = 8;
 
@@ -118,7 +119,7 @@ namespace RDK.Controls
     /// <summary>
     /// With update false the new range takes effect only on the next Refresh.
     /// </summary>
-    public void SetRange (float fMin, float fMax, bool update)
+    public void SetRange (float fMin, float fMax, bool update = true)
     {
       if (m_fRangeMin != fMin || m_fRangeMax != fMax)
       {
@@ -126,6 +127,19 @@ namespace RDK.Controls
         m_fRangeMax = fMax;
         if (update)
           ComputeValues ();
+      }
+    }
+
+    /// <summary>
+    /// The gamma the rendering is shown with; a new one changes the values counted, so the columns
+    /// are computed again.
+    /// </summary>
+    public void SetGamma (float gamma)
+    {
+      if (m_fGamma != gamma)
+      {
+        m_fGamma = gamma;
+        ComputeValues ();
       }
     }
 

@@ -9,7 +9,7 @@ namespace RDK.Controls
   /// Single-series histogram where a mouse click picks a white point as a fraction of the control
   /// width.
   /// </summary>
-  abstract class PepHistogram : Eto.Forms.Drawable
+  class PepHistogram : Eto.Forms.Drawable
   {
     private List<int> m_aColumns;
 
@@ -41,7 +41,28 @@ namespace RDK.Controls
       m_aColumns = new List<int> ();
     }
 
-    public abstract int[] GetHistogram (int width, int height, float fMin, float fMax, bool bPhotometric, bool bUseAlpha, bool bLogarithmic);
+    Rhino.Render.RenderingPostEffectGlare m_pep;
+
+    /// <summary>
+    /// The columns of the rendering the post effect handed to UpdateFromPEP works on; none before
+    /// one is handed.
+    /// </summary>
+    public virtual int[] GetHistogram (int width, int height, float fMin, float fMax, bool bPhotometric, bool bUseAlpha, bool bLogarithmic)
+    {
+      if (m_pep == null)
+        return new int[0];
+
+      return m_pep.GetHistogram (width, height, fMin, fMax, bPhotometric, bUseAlpha, bLogarithmic);
+    }
+
+    /// <summary>
+    /// Counts the columns again from the rendering that post effect works on.
+    /// </summary>
+    public void UpdateFromPEP (Rhino.Render.RenderingPostEffectGlare pep)
+    {
+      m_pep = pep;
+      ComputeValues ();
+    }
 
     protected override void OnMouseDown (Eto.Forms.MouseEventArgs e)
     {

@@ -16,6 +16,7 @@ namespace RDK.Controls
     public double max = 100.0;
     public string Id = "Value";
     public bool Update = true;
+    public bool use_percentage;
     private int m_decimals;
     private double m_X = 0.0;
 
@@ -40,6 +41,18 @@ namespace RDK.Controls
     {
       get { return m_X; }
       set { m_X = value; }
+    }
+
+    /// <summary>
+    /// A new range from min to max, with X moved so that Value stays what it was.
+    /// </summary>
+    public void SetMinMaxKeepValue(double new_min, double new_max)
+    {
+      double value = Value;
+      min = new_min;
+      max = new_max;
+      if (max != min)
+        m_X = (value - min) / (max - min) * 100.0;
     }
 
     public string GetValueNoDecimalsWithPercentSign()

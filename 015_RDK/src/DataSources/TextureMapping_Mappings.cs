@@ -7,7 +7,7 @@ namespace RDK.DataSources
   {
     public int CountMappings() => default;
     public int NumMappingWidgets() => default;
-    public object CustomName() => default;
+    public Rhino.Render.Variant CustomName() => default;
     public void SetLockUvwRepeatOn(bool b) { }
     public Rhino.Render.Variant LockUvwRepeatOn() => default;
     public void SetUvwRotation(Rhino.Geometry.Point3d point) { }
@@ -30,7 +30,7 @@ namespace RDK.DataSources
     public void SetProjection(RDK.DataSources.TextureMapping_Projs value) { }
     public RDK.DataSources.TextureMapping_Types Type() => default;
     public void SetType(RDK.DataSources.TextureMapping_Types value) { }
-    public object Name() => default;
+    public Rhino.Render.Variant Name() => default;
     public void SetName(string value) { }
   }
 }

@@ -1,17 +1,13 @@
 // Stand-in for the host SDK's rendering data source: a rendering session the render window shows. The host renders
-// nothing, so a controller never provides one; its members answer as for no session.
+// nothing, so a controller never provides one; its members answer as for no session. It is the host's Rendering as a
+// data source (its luminance range and its end come from there).
 using System;
 using System.Collections.Generic;
 
 namespace Rhino.Render.DataSources
 {
-  public class Rendering : IDisposable
+  public class Rendering : Rhino.Render.Rendering
   {
-    /// <summary>The lowest and highest luminance in the rendered image; left as given, as there is none.</summary>
-    public void GetMinMaxLuminance(ref float min, ref float max) { }
-
-    public void Dispose() { }
-
     public enum CommandFilters
     {
       Toolbar,

@@ -27,5 +27,16 @@ namespace Rhino.Render
     public static RenderWindow FromSessionId(Guid sessionId) => null;
 
     public System.Drawing.Bitmap GetBitmap() => default;
+
+    /// <summary>The image adjustments the window applies to what it shows.</summary>
+    public class ImageAdjust
+    {
+      /// <summary>The gamma the image is shown with: 1, no correction, until set.</summary>
+      public float Gamma { get; set; } = 1.0f;
+    }
+
+    readonly ImageAdjust m_adjust = new ImageAdjust();
+
+    public ImageAdjust GetAdjust() => m_adjust;
   }
 }

@@ -19,8 +19,8 @@ namespace Rhino.Render
     public float Width { get; set; }
     public bool PickRectangleOnImage(ref System.Drawing.Rectangle r) => default;
     public bool IsPickRectangleOnImageImplemented { get; set; }
-    public float EndDistance { get; set; }
-    public float StartDistance { get; set; }
+    public double EndDistance { get; set; }
+    public double StartDistance { get; set; }
     public bool GetChannelValue(Guid channelId, int xPos, int yPos, ref float distance) => default;
     public bool GetChannelValues(Guid[] arg0, int xPos, int yPos, ref float[] rGB, int arg4) => default;
     public bool PickPointOnImage(ref int xPos, ref int yPos) => default;

@@ -15,5 +15,8 @@ namespace Rhino.Render
     public float WhitePoint { get; set; }
     public void DisplayHelp(string arg0) { }
     public void DisplayPreview() { }
+
+    /// <summary>The luminance columns of the rendering the glare works on: none, as nothing renders here.</summary>
+    public int[] GetHistogram(int width, int height, float fMin, float fMax, bool bPhotometric, bool bUseAlpha, bool bLogarithmic) => new int[0];
   }
 }

@@ -6,9 +6,11 @@ namespace Rhino.Render
 {
   public class RenderingPostEffects : IDisposable
   {
-    public object DefaultCmd { get; set; }
-    public object Iterator() => default;
-    public void GetOnOffImage(bool arg0, System.Drawing.Size sz) { }
+    public RenderingPostEffectCommand DefaultCmd { get; set; }
+    /// <summary>The post effects in their order: none, as the host's native session holds them.</summary>
+    public RenderingPostEffectsIterator Iterator() => new RenderingPostEffectsIterator(new RenderingPostEffect[0]);
+    /// <summary>The on or off picture of a post effect's row: none here.</summary>
+    public System.Drawing.Bitmap GetOnOffImage(bool on, System.Drawing.Size sz) => null;
     public Guid Selection { get; set; }
     public void SetPepOn(Guid idPep, object newstate) { }
     public bool IsPepOn(Guid idPep) => default;

@@ -8,9 +8,9 @@ namespace Rhino.Render
   {
     public enum Methods
     {
-      Logarithmic,
-      BlackWhitePoint,
       None,
+      BlackWhitePoint,
+      Logarithmic,
     }
 
     public float WhitePoint { get; set; }
@@ -19,7 +19,7 @@ namespace Rhino.Render
 
     public bool ApplyWhileRendering { get; set; }
 
-    public int Method { get; set; }
+    public Methods Method { get; set; }
 
     public void Dispose() { }
 

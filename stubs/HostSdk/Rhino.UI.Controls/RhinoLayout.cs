@@ -31,6 +31,8 @@ namespace Rhino.UI.Controls
       Separated,
       NewLine,
       PaddingIndentation,
+      Horizontal,
+      Custom,
     }
 
     public enum PaddingType

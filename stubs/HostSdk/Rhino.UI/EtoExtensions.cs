@@ -12,6 +12,9 @@ namespace Rhino.UI
 
     public static void SavePosition(this Window window) => g_positions[window.GetType().FullName] = window.Location;
 
+    /// <summary>The position kept under that name (the window's type name when none).</summary>
+    public static void SavePosition(this Window window, string name) => g_positions[name ?? window.GetType().FullName] = window.Location;
+
     /// <summary>The host runs in English, so localizing changes nothing; the saved position comes back.</summary>
     public static void LocalizeAndRestore(this Window window) => window.RestorePosition();
 

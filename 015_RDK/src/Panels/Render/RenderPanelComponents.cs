@@ -512,6 +512,8 @@ namespace RDK.Panels.Render
     public event PropertyChangedEventHandler PostEffectsProgressChanged;
     public event PropertyChangedEventHandler RenderingHistogramChanged;
     public event PropertyChangedEventHandler PostEffectsDocumentChanged;
+    public event PropertyChangedEventHandler GammaChanged;
+    public event PropertyChangedEventHandler ToneMappingChanged;
     public RenderViewModel()
     {
       TempForceSupportsRenderingWorkAround = false;
@@ -550,6 +552,26 @@ namespace RDK.Panels.Render
       }
     }
     
+    public RenderingGamma GammaReader
+    {
+      get { return GetData(DataSource.ProviderIds.RdkRenderingGamma, false, false) as RenderingGamma; }
+    }
+
+    public RenderingGamma GammaWriter
+    {
+      get { return GetData(DataSource.ProviderIds.RdkRenderingGamma, true, true) as RenderingGamma; }
+    }
+
+    public RenderingToneMapping ToneMappingReader
+    {
+      get { return GetData(DataSource.ProviderIds.RdkRenderingToneMapping, false, false) as RenderingToneMapping; }
+    }
+
+    public RenderingToneMapping ToneMappingWriter
+    {
+      get { return GetData(DataSource.ProviderIds.RdkRenderingToneMapping, true, true) as RenderingToneMapping; }
+    }
+
     public RenderWindowSidePaneUI SidePaneUIReader
     {
       get
@@ -683,6 +705,8 @@ namespace RDK.Panels.Render
       array.Append(DataSource.ProviderIds.RdkRenderingPostEffectProgress);
       array.Append(DataSource.ProviderIds.RdkRenderingHistogram);
       array.Append(DataSource.ProviderIds.RdkRenderWindowSidePaneUI);
+      array.Append(DataSource.ProviderIds.RdkRenderingGamma);
+      array.Append(DataSource.ProviderIds.RdkRenderingToneMapping);
       array.Append(DataSource.ProviderIds.Undo);
     }
 
@@ -779,6 +803,18 @@ namespace RDK.Panels.Render
       {
         UnRegisterControlEvents();
         OnRenderingHistogramChanged();
+        RegisterControlEvents();
+      }
+      if (args.DataType == DataSource.ProviderIds.RdkRenderingGamma)
+      {
+        UnRegisterControlEvents();
+        GammaChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(GammaChanged)));
+        RegisterControlEvents();
+      }
+      if (args.DataType == DataSource.ProviderIds.RdkRenderingToneMapping)
+      {
+        UnRegisterControlEvents();
+        ToneMappingChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ToneMappingChanged)));
         RegisterControlEvents();
       }
     }

@@ -1027,7 +1027,7 @@ namespace RDK.Panels.TextureMappingPropertiesPage
         VerticalAlignment = VerticalAlignment.Top,
         BackgroundColor = Eto.Drawing.Colors.Beige,
         TextColor = Eto.Drawing.Colors.Black,
-        Wrap = WrapMode.WordWrap,
+        Wrap = WrapMode.Word,
         Width = 20,
         Height = 70,
       };
