@@ -20,14 +20,13 @@ namespace Tests.RDK
     [Fact]
     public void PanelsListsTheRegisteredPanelsAndOpensThemEmptyWhereTheHostsNativeSideHoldsTheirData()
     {
-      var output = HostSession.Run("New", "Panels", "", "Panels Materials", "Panels Rendering", "Panels Snapshots", "Panels Nowhere", "Panels", "", "Look");
+      var output = HostSession.Run("New", "Panels", "", "Panels Materials", "Panels Rendering", "Panels Nowhere", "Panels", "", "Look");
       Assert.Contains("  Named Views\n", output);
       Assert.Contains("  Ground Plane\n", output);
       Assert.Contains("No panel \"Nowhere\".", output);
       Assert.Contains("  Materials (open)\n", output);
       Assert.Contains("[Materials]\n[Add material]\n", output);
       Assert.Contains("[ ] Render curves\n", output);
-      Assert.Contains("[Snapshots]\nPlugin not available\n", output);
     }
 
     [Fact]
@@ -72,6 +71,35 @@ namespace Tests.RDK
       Assert.Contains("A name can't be empty.", output);
       // Renamed, one added under a free name, one deleted: the document's table as the panel and NamedView see it.
       Assert.Contains("  Back\n  Named View 1\n  2 row(s)\nCommand: NamedView\nNamed view ( Save Restore ): Restore\nName of view to restore: Back\nCommand:", output);
+    }
+
+    [Fact]
+    public void SnapshotsPanelAddsRenamesRestoresAndDeletesTheDocumentsSnapshots()
+    {
+      var output = HostSession.Run("New", "Layer New Walls", "Panels Snapshots", "Press Add", "Type \"Item name\" Before", "Press OK",
+        "Layer Off Walls", "Press Add", "Press Cancel", "Look", "Select Before", "Press Rename", "Type \"Item name\" \"\"", "Press OK",
+        "Press Rename", "Type \"Item name\" \"Snapshot 1\"", "Press OK", "Press Restore", "Layer List", "Select \"Snapshot 1\"", "Press Delete", "Look");
+      Assert.Contains("  Before\n  Snapshot 1\n  2 row(s)", output);
+      Assert.Contains("A name can't be empty.", output);
+      Assert.Contains("The name \"Snapshot 1\" is already used.", output);
+      // Restored, the snapshot taken before the layer was turned off turns it on again.
+      Assert.Contains("Snapshot \"Before\" restored in the Top view.", output);
+      Assert.Contains("Walls: on, unlocked", output);
+      Assert.Contains("  Before\n  1 row(s)", output);
+    }
+
+    [Fact]
+    public void NamedPositionsPanelSavesAndRestoresWhereTheSelectedObjectsAre()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
+        "Type \"Item name\" Start", "Press OK", "Press Add", "Press OK", "Look", "ClosePanel \"Named Positions\"", "BoxEdit", "Type #10 3", "Press Apply",
+        "ClosePanel BoxEdit", "Panels \"Named Positions\"", "Select Start", "Press Restore", "List", "Press Delete", "Look");
+      Assert.Contains("Select the objects whose position to save.", output);
+      Assert.Contains("  Start\n  Named Position 1\n  2 row(s)", output);
+      // Moved up 3 by BoxEdit, the points go back where the position saved them.
+      Assert.Contains("Named Position \"Start\" restored: 2 object(s) moved back.", output);
+      Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 5,0,0\n", output);
+      Assert.Contains("  Named Position 1\n  1 row(s)", output);
     }
 
     [Fact]

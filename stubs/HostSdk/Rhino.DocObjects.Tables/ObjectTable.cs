@@ -287,7 +287,7 @@ namespace Rhino.DocObjects.Tables
     public Guid AddBox(Box box) => AddBrep(Brep.CreateFromBox(box));
     public bool Replace(ObjRef objref, Curve curve) => Replace(objref?.Object(), curve);
 
-    bool Replace(RhinoObject obj, GeometryBase geometry)
+    internal bool Replace(RhinoObject obj, GeometryBase geometry)
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))
         return false;

@@ -1,9 +1,9 @@
 // Stand-in for the host SDK's NamedItems: the named items data source the host's named item back end gives a panel's
-// view model. For named views and named construction planes its items are the document's tables; add saves the active
-// viewport's projection or construction plane under a free name (then asks for a name, as a rename), restore sets it
-// back on the active viewport, rename refuses an empty name or one in use, delete removes the selected items. Each
-// change tells the view model that the named items changed. The host's other named items (positions, snapshots) are
-// kept by its native side: no list here.
+// view model. Its items are the document's tables of named views, named construction planes, named positions and
+// snapshots; add saves the active viewport's projection or construction plane (a position: where the selected objects
+// are; a snapshot: the active viewport and the layers' states) under a free name (then asks for a name, as a rename),
+// restore puts it back, rename refuses an empty name or one in use, delete removes the selected items. Each change
+// tells the view model that the named items changed. The host's markups are kept by its native side: no list here.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +40,7 @@ namespace Rhino.Render.DataSources
     {
       var viewModel = cppPointer is IntPtr pointer ? Rhino.UI.Controls.InternalRdkViewModel.Find(pointer) : null;
       var doc = RhinoDoc.FromRuntimeSerialNumber(docSerialNumber) ?? RhinoDoc.ActiveDoc;
-      if (viewModel == null || doc == null || (type != UnsafeNativeMethods.NamedItemTypes.NamedViews && type != UnsafeNativeMethods.NamedItemTypes.NamedCPlanes))
+      if (viewModel == null || doc == null || type == UnsafeNativeMethods.NamedItemTypes.Markups)
         return IntPtr.Zero;
       viewModel.Data[Rhino.UI.Controls.DataSource.ProviderIds.NamedItem] = new NamedItems(doc, type, viewModel);
       return IntPtr.Zero;
@@ -48,11 +48,24 @@ namespace Rhino.Render.DataSources
 
     bool Views => m_type == UnsafeNativeMethods.NamedItemTypes.NamedViews;
 
-    string Kind => Views ? "Named View" : "Named CPlane";
+    string Kind => Views ? "Named View" : m_type == UnsafeNativeMethods.NamedItemTypes.NamedCPlanes ? "Named CPlane"
+      : m_type == UnsafeNativeMethods.NamedItemTypes.NamedPositions ? "Named Position" : "Snapshot";
 
     /// <summary>The names of the document's items, in the table's order.</summary>
-    List<string> Names() => Views ? m_doc.NamedViews.Select(v => v.Name).ToList()
-      : Enumerable.Range(0, m_doc.NamedConstructionPlanes.Count).Select(i => m_doc.NamedConstructionPlanes[i].Name).ToList();
+    List<string> Names()
+    {
+      switch (m_type)
+      {
+        case UnsafeNativeMethods.NamedItemTypes.NamedViews:
+          return m_doc.NamedViews.Select(v => v.Name).ToList();
+        case UnsafeNativeMethods.NamedItemTypes.NamedCPlanes:
+          return Enumerable.Range(0, m_doc.NamedConstructionPlanes.Count).Select(i => m_doc.NamedConstructionPlanes[i].Name).ToList();
+        case UnsafeNativeMethods.NamedItemTypes.NamedPositions:
+          return Enumerable.Range(0, m_doc.NamedPositions.Count).Select(i => m_doc.NamedPositions[i].Name).ToList();
+        default:
+          return Enumerable.Range(0, m_doc.Snapshots.Count).Select(i => m_doc.Snapshots[i].Name).ToList();
+      }
+    }
 
     int IndexOf(string name) => Names().FindIndex(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
 
@@ -68,10 +81,20 @@ namespace Rhino.Render.DataSources
       while (names.Any(name => string.Equals(name, $"{Kind} {n}", StringComparison.OrdinalIgnoreCase)))
         n++;
       var added = $"{Kind} {n}";
+      var selected = m_doc.Objects.GetSelectedObjects(false, false);
+      if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedPositions && selected.Length == 0)
+      {
+        RhinoApp.WriteLine("Select the objects whose position to save.");
+        return false;
+      }
       if (Views)
         m_doc.NamedViews.Add(added, new Rhino.DocObjects.ViewportInfo(viewport));
-      else
+      else if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedCPlanes)
         m_doc.NamedConstructionPlanes.Add(added, viewport.ConstructionPlane());
+      else if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedPositions)
+        m_doc.NamedPositions.Add(added, selected);
+      else
+        m_doc.Snapshots.Add(added, viewport);
       SetSelection(new[] { added });
       Changed();
       Renaming = true;
@@ -84,10 +107,23 @@ namespace Rhino.Render.DataSources
       var index = m_selection.Count == 1 ? IndexOf(m_selection[0]) : -1;
       if (viewport == null || index < 0)
         return false;
-      if (!Views)
-        viewport.SetConstructionPlane(m_doc.NamedConstructionPlanes[index]);
-      else if (!viewport.SetProjection(m_doc.NamedViews[index].Viewport))
-        return false;
+      switch (m_type)
+      {
+        case UnsafeNativeMethods.NamedItemTypes.NamedViews:
+          if (!viewport.SetProjection(m_doc.NamedViews[index].Viewport))
+            return false;
+          break;
+        case UnsafeNativeMethods.NamedItemTypes.NamedCPlanes:
+          viewport.SetConstructionPlane(m_doc.NamedConstructionPlanes[index]);
+          break;
+        case UnsafeNativeMethods.NamedItemTypes.NamedPositions:
+          RhinoApp.WriteLine($"{Kind} \"{Names()[index]}\" restored: {m_doc.NamedPositions.Restore(index)} object(s) moved back.");
+          return true;
+        default:
+          if (!m_doc.Snapshots.Restore(index, viewport))
+            return false;
+          break;
+      }
       RhinoApp.WriteLine($"{Kind} \"{Names()[index]}\" restored in the {m_doc.Views.ActiveView.MainViewport.Name} view.");
       return true;
     }
@@ -102,8 +138,12 @@ namespace Rhino.Render.DataSources
           continue;
         if (Views)
           m_doc.NamedViews.Delete(index);
-        else
+        else if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedCPlanes)
           m_doc.NamedConstructionPlanes.Delete(index);
+        else if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedPositions)
+          m_doc.NamedPositions.Delete(index);
+        else
+          m_doc.Snapshots.Delete(index);
         deleted = true;
       }
       m_selection.Clear();
@@ -130,8 +170,12 @@ namespace Rhino.Render.DataSources
       }
       if (Views)
         m_doc.NamedViews[index].Name = new_name.Trim();
-      else
+      else if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedCPlanes)
         m_doc.NamedConstructionPlanes[index].Name = new_name.Trim();
+      else if (m_type == UnsafeNativeMethods.NamedItemTypes.NamedPositions)
+        m_doc.NamedPositions[index].Name = new_name.Trim();
+      else
+        m_doc.Snapshots[index].Name = new_name.Trim();
       m_selection.Remove(old_name);
       m_selection.Add(new_name.Trim());
       Changed();

@@ -25,6 +25,8 @@ namespace Rhino
       RuntimeData = new RuntimeDocumentDataTable(this);
       NamedLayerStates = new DocObjects.Tables.NamedLayerStateTable(this);
       Lights = new DocObjects.Tables.LightTable(this);
+      NamedPositions = new DocObjects.Tables.NamedPositionTable(this);
+      Snapshots = new DocObjects.Tables.SnapshotTable(this);
     }
 
     public DocObjects.Tables.LayerTable Layers { get; } = new DocObjects.Tables.LayerTable();
@@ -124,6 +126,11 @@ namespace Rhino
     public DocObjects.Tables.StringTable Strings { get; } = new DocObjects.Tables.StringTable();
 
     public DocObjects.Tables.NamedViewTable NamedViews { get; } = new DocObjects.Tables.NamedViewTable();
+
+    /// <summary>The document's named positions and snapshots (the host's named item panels list them).</summary>
+    internal DocObjects.Tables.NamedPositionTable NamedPositions { get; }
+
+    internal DocObjects.Tables.SnapshotTable Snapshots { get; }
 
     public uint RuntimeSerialNumber { get; }
 
