@@ -38,6 +38,7 @@ namespace Rhino.UI.Controls
     public enum PaddingType
     {
       Default,
+      SmallSpacing,
       PaddingSmall,
       Panel,
       Dialog,
@@ -102,6 +103,7 @@ namespace Rhino.UI.Controls
       switch (type)
       {
         case PaddingType.PaddingSmall:
+        case PaddingType.SmallSpacing:
         case PaddingType.Small:
         case PaddingType.SmallControl:
           return new Padding(4);
