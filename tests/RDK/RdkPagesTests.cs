@@ -31,6 +31,20 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void CurvePipingValuesLandOnEachSelectedCurve()
+    {
+      // A radius typed on two curves; a third curve selected with them shows the radius as varying.
+      var output = HostSession.Run("New", "Polyline", "0,0,0", "5,0,0", "", "Polyline", "0,1,0", "5,1,0", "", "Invert",
+        "Pages \"Curve Piping\"", "Type Radius: 0.5", "Select \"Flat, extended\"", "Press OK", "Pages \"Curve Piping\"", "Look", "Press OK",
+        "Polyline", "0,2,0", "5,2,0", "", "Hide", "Show", "Invert", "Pages \"Curve Piping\"", "Look", "Press OK");
+      Assert.Contains("Radius:\n0.5\nSegments:\n0\nFaceted\n[ ] \nCap type\n(Flat, extended) of 4\n", output);
+      Assert.Contains("Radius:\nVaries\n", output);
+      // Curve piping is for curves: a mesh alone is no object the page takes.
+      output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages \"Curve Piping\"");
+      Assert.Contains("The \"Curve Piping\" page is not shown for the selected objects.", output);
+    }
+
+    [Fact]
     public void WithNothingSelectedTheActiveViewsPagesAreOffered()
     {
       var output = HostSession.Run("New", "Pages", "", "Pages \"Safe Frame\"", "Look", "Press OK", "Pages \"Focal Blur\"");

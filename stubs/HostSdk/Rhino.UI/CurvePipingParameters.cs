@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's CurvePipingParameters: the selected objects' values (see MeshModifierParameters).
+// Stand-in for the host SDK's CurvePipingParameters: the selected curves' values (see MeshModifierParameters).
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +6,7 @@ namespace Rhino.UI
 {
   public class CurvePipingParameters : MeshModifierParameters
   {
-    public CurvePipingParameters(RhinoDoc doc) : base(doc) { }
+    public CurvePipingParameters(RhinoDoc doc) : base(doc, DocObjects.ObjectType.Curve) { }
 
     public void SetOn(bool on) => Set("On", on);
     public void SetRadius(double radius) => Set("Radius", radius);

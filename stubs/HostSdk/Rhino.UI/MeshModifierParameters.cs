@@ -1,8 +1,8 @@
 // Stand-in for the host's mesh modifier data (displacement, thickening, edge softening, shut lining, curve piping) as
 // the parameter classes hand it: each object keeps its own values for the session; a parameter set is made for the
-// document's selected objects that the host meshes, a getter gives the first object's value, IsVaries* tells whether the
-// objects disagree and a setter writes them all. A copy keeps the values it was made from. The host meshes nothing here,
-// so no modifier changes a mesh.
+// document's selected objects that the modifier is for (those the host meshes; curves for curve piping), a getter
+// gives the first object's value, IsVaries* tells whether the objects disagree and a setter writes them all. A copy
+// keeps the values it was made from. The host meshes nothing here, so no modifier changes a mesh.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,9 +20,12 @@ namespace Rhino.UI
     readonly List<Dictionary<string, object>> m_values;
 
     /// <summary>The parameters of the document's selected objects that the host meshes.</summary>
-    protected MeshModifierParameters(RhinoDoc doc)
+    protected MeshModifierParameters(RhinoDoc doc) : this(doc, Meshable) { }
+
+    /// <summary>The parameters of the document's selected objects of the kinds the modifier is for.</summary>
+    protected MeshModifierParameters(RhinoDoc doc, ObjectType types)
     {
-      m_values = doc.Objects.GetSelectedObjects(false, false).Where(o => (o.ObjectType & Meshable) != 0)
+      m_values = doc.Objects.GetSelectedObjects(false, false).Where(o => (o.ObjectType & types) != 0)
         .Select(o => g_values.TryGetValue(o.Id, out var values) ? values : g_values[o.Id] = new Dictionary<string, object>()).ToList();
     }
 
