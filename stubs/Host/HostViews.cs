@@ -136,13 +136,10 @@ namespace Host
       var tabs = new Eto.Forms.TabControl();
       foreach (var tab in Rhino.Render.RenderTabs.Registered)
       {
-        // A tab is made for the document (a constructor taking its serial number, else the plain one) and handed the
-        // session's controller (none here) and told it shows, as the native side does.
+        // A tab is made for the document and handed the session's controller (none here), as the native side does.
         var type = tab.Type;
-        var control = (type.GetConstructor(new[] { typeof(uint) }) != null ? Activator.CreateInstance(type, doc.RuntimeSerialNumber) : Activator.CreateInstance(type)) as Eto.Forms.Control;
-        if (control == null)
+        if (!(Rhino.Render.RenderTabs.NewTabControl(type, doc.RuntimeSerialNumber, IntPtr.Zero) is Eto.Forms.Control control))
           continue;
-        type.GetProperty("SetController", typeof(IntPtr))?.SetValue(control, IntPtr.Zero);
         Rhino.Render.RenderTabs.Controls[(s_session, type.GUID)] = control;
         tabs.Pages.Add(new Eto.Forms.TabPage { Text = tab.Caption, Content = control });
       }
@@ -150,7 +147,7 @@ namespace Host
       EventHandler<EventArgs> activate = (sender, e) =>
       {
         foreach (var page in tabs.Pages)
-          page.Content.GetType().GetMethod("TabActivated", new[] { typeof(uint) })?.Invoke(page.Content, new object[] { page == tabs.SelectedPage ? 1u : 0u });
+          Rhino.Render.RenderTabs.Activate(s_session, page.Content.GetType().GUID, page == tabs.SelectedPage);
       };
       tabs.SelectedIndexChanged += activate;
       activate(tabs, EventArgs.Empty);

@@ -17,6 +17,22 @@ namespace Rhino.Render
     public void RegisterTab(PlugIns.PlugIn plugin, Type tabType, Guid renderEngineId, string caption, System.Drawing.Icon icon) =>
       Registered.Add((plugin, tabType, renderEngineId, caption, icon));
 
+    /// <summary>A tab's control for the document (a constructor taking its serial number, else the plain one), handed the
+    /// session's controller, as the native side makes it; null when the type makes no control.</summary>
+    internal static object NewTabControl(Type type, uint docSerial, IntPtr controller)
+    {
+      var control = type.GetConstructor(new[] { typeof(uint) }) != null ? Activator.CreateInstance(type, docSerial) : Activator.CreateInstance(type);
+      type.GetProperty("SetController", typeof(IntPtr))?.SetValue(control, controller);
+      return control;
+    }
+
+    /// <summary>Tells a session's tab whether it shows (TabActivated: 1 or 0), as the native side does.</summary>
+    internal static void Activate(Guid sessionId, Guid tabId, bool shown)
+    {
+      var control = GetTabControl(sessionId, tabId);
+      control?.GetType().GetMethod("TabActivated", new[] { typeof(uint) })?.Invoke(control, new object[] { shown ? 1u : 0u });
+    }
+
     /// <summary>The control of a session's tab; null when that session shows no such tab.</summary>
     public static object GetTabControl(Guid sessionId, Guid tabId) => Controls.TryGetValue((sessionId, tabId), out var control) ? control : null;
   }

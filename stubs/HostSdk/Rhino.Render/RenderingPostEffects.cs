@@ -14,7 +14,8 @@ namespace Rhino.Render
     public Guid Selection { get; set; }
     public void SetPepOn(Guid idPep, object newstate) { }
     public bool IsPepOn(Guid idPep) => default;
-    public Rhino.Render.RenderingPostEffectsCommandArray GetCommands(Rhino.Render.PostEffects.PostEffectType type) => default;
+    /// <summary>The commands of the post effects of a type: none, as the host's native side holds them.</summary>
+    public Rhino.Render.RenderingPostEffectsCommandArray GetCommands(Rhino.Render.PostEffects.PostEffectType type) => new RenderingPostEffectsCommandArray();
 
     public Rhino.Render.RenderingPostEffectsCommandArray GetCommands() => default;
     public void SetPepShown(Guid item_pep_id, bool arg1) { }
@@ -25,7 +26,8 @@ namespace Rhino.Render
     public void DisplayHelp(Guid arg0) { }
     public bool GetParameter(Guid arg0, string sS_DITHERING, ref Rhino.Render.Variant methods_value) => default;
 
-    public Rhino.Render.PostEffect[] GetPostEffects(object toneMapping) => default;
+    /// <summary>The post effects of a type: none, as the host's native side holds them.</summary>
+    public Rhino.Render.PostEffect[] GetPostEffects(object toneMapping) => new PostEffect[0];
     public bool SaveToDocumentDefaults() => default;
     public bool LoadFromDocumentDefaults() => default;
     public bool GetDepth(int x, int y, ref float dist) => default;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.UI.Controls
 {
-  public class EtoCollapsibleSection : Eto.Forms.Panel, ICollapsibleSection
+  public class EtoCollapsibleSection : Eto.Forms.Panel, ICollapsibleSection, IHasCppImplementation
   {
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public event EventHandler ViewModelActivated;
