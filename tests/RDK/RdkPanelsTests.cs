@@ -130,5 +130,20 @@ namespace Tests.RDK
       Assert.Contains($"  Gold{token}.rmtl\n  1 item(s)\n", output);
       Assert.Contains("There are no items to display that match the search text.", output);
     }
+
+    [Fact]
+    public void BlockContentPanelShowsTheModelFilesOfTheFolderPicked()
+    {
+      var token = Guid.NewGuid().ToString("N").Substring(0, 8);
+      var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Blocks", "Blocks" + token);
+      Directory.CreateDirectory(Path.Combine(folder, "Chairs"));
+      foreach (var file in new[] { $"House{token}.3dm", $"Chairs/Chair{token}.3dm", $"Chairs/Stool{token}.3dm", $"Steel{token}.rmtl" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      var output = HostSession.Run("New", "Panels \"Block Content\"", "Look", "Select Blocks" + token, "Look");
+      // The blocks folder is the root of its tree; the folder picked in it shows its models, those of its subfolders too.
+      Assert.Contains("  Blocks\n", output);
+      Assert.Contains($"    Blocks{token}\n", output);
+      Assert.Contains($"  Chair{token}.3dm\n  Stool{token}.3dm\n  House{token}.3dm\n  3 item(s)\n", output);
+    }
   }
 }
