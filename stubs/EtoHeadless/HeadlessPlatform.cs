@@ -167,6 +167,9 @@ namespace EtoHeadless
       // A tab control shows its first page, none while it has none.
       if (name == "get_SelectedIndex" && this is Eto.Forms.TabControl.IHandler && m_values.TryGetValue("Widget", out var tabs) && (tabs as Eto.Forms.TabControl)?.Pages.Count == 0)
         return -1;
+      // A window's (and a screen's) logical pixel is one device pixel, as on a standard density screen.
+      if (name == "get_LogicalPixelSize")
+        return 1f;
       // Containers pass their loading on to the controls they show, as a platform's do.
       if (name == "get_RecurseToChildren")
         return true;

@@ -423,8 +423,8 @@ namespace Host
   }
 
   /// <summary>
-  /// A click on a button or check box of the open modal dialog or an open panel, found by its text (a disabled one does
-  /// nothing; a check box toggles), or on a tab of a tab control, which selects its page.
+  /// A click on a button, check box or radio button of the open modal dialog or an open panel, found by its text (a
+  /// disabled one does nothing; a check box toggles, a radio button is checked), or on a tab of a tab control, which selects its page.
   /// </summary>
   public class PressCommand : Command, HostCommands.IUserAction
   {
@@ -479,7 +479,7 @@ namespace Host
           return Result.Success;
         }
         // A button is found by its text, an image button (no text) by its tool tip.
-        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text, text, StringComparison.OrdinalIgnoreCase)
+        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text ?? (c as Eto.Forms.RadioButton)?.Text, text, StringComparison.OrdinalIgnoreCase)
           || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
@@ -493,6 +493,16 @@ namespace Host
         {
           check.Checked = check.Checked != true;
           ((Eto.Forms.CheckBox.ICallback)((Eto.ICallbackSource)check).Callback).OnCheckedChanged(check, EventArgs.Empty);
+        }
+        else if (button is Eto.Forms.RadioButton radio)
+        {
+          // A radio button: the click checks it (and tells it, where that changed it).
+          var radioCallback = (Eto.Forms.RadioButton.ICallback)((Eto.ICallbackSource)radio).Callback;
+          var changed = !radio.Checked;
+          radio.Checked = true;
+          radioCallback.OnClick(radio, EventArgs.Empty);
+          if (changed)
+            radioCallback.OnCheckedChanged(radio, EventArgs.Empty);
         }
         else if (button is Eto.Forms.ToggleButton toggle)
         {

@@ -49,6 +49,28 @@ namespace Host
       return null;
     }
 
+    /// <summary>The Eto control of that kind (its class or a base class of it, e.g. Drawable) that the dialog or panels a user sees show; null for none.</summary>
+    internal static Control FindByKind(string kind) =>
+      HostDialogs.Visible().SelectMany(v => HostDialogs.Shown(v.Control)).FirstOrDefault(c =>
+      {
+        for (var type = c.GetType(); type != null && type != typeof(Control); type = type.BaseType)
+          if (string.Equals(type.Name, kind, StringComparison.OrdinalIgnoreCase))
+            return true;
+        return false;
+      });
+
+    /// <summary>A mouse click at a point of the control: the platform tells it the mouse moved there, went down and came up.</summary>
+    internal static Result Click(Control control, int x, int y, bool right)
+    {
+      var callback = (Control.ICallback)((Eto.ICallbackSource)control).Callback;
+      var at = new Eto.Drawing.PointF(x, y);
+      var button = right ? MouseButtons.Alternate : MouseButtons.Primary;
+      callback.OnMouseMove(control, new MouseEventArgs(MouseButtons.None, Keys.None, at));
+      callback.OnMouseDown(control, new MouseEventArgs(button, Keys.None, at));
+      callback.OnMouseUp(control, new MouseEventArgs(button, Keys.None, at));
+      return Result.Success;
+    }
+
     /// <summary>The texts a list item or grid row shows (a grid's: each cell's, as Look prints them).</summary>
     internal static IEnumerable<string> Texts(Control control, object item, int index)
     {

@@ -21,8 +21,10 @@ namespace Host
   /// Guid or a text answers as typed; a native object as <c>0</c> (none), <c>doc</c> (the active document's serial
   /// number), <c>content:Name</c> (a render content of the document), <c>contents:Name,Name</c> (an array of them),
   /// <c>ui:Name,Name</c> (a content editor's UI editing them; <c>ui:</c> one editing none), <c>kinds:Material,Texture</c> (a list of
-  /// content kinds), <c>browser:Material</c> (a content browser's parameters: the kinds it lists; its results are printed) or <c>layers:Name,Name</c> (the layers a layer dialog edits); a text asked for as a native object goes in a string
-  /// holder. What the callback returns and gives back (its ref arguments, string holders) is printed. A named callback
+  /// content kinds), <c>browser:Material</c> (a content browser's parameters: the kinds it lists; its results are printed), <c>layers:Name,Name</c> (the layers a layer dialog edits) or <c>variant:text</c> (a native variant holding the
+  /// text, number or true/false; <c>variant:</c> none); a text asked for as a native object goes in a string holder.
+  /// What the callback returns and gives back (its ref arguments, string holders) is printed; a page, section or
+  /// section holder it makes is shown. A named callback
   /// takes <c>name=value</c> words, an empty line ends them; the values it holds after the call are printed.
   /// </summary>
   public class NativeCommand : Command
@@ -98,6 +100,9 @@ namespace Host
       }
       if (proc.Proc.Method.ReturnType != typeof(void))
         RhinoApp.WriteLine($"{proc.Proc.Method.Name} returned {Text(result)}.");
+      // A page, section or section holder the call made is shown, as the native side shows what it asked for.
+      if (result is IntPtr made && made != IntPtr.Zero)
+        ShowMade(doc, GCHandle.FromIntPtr(made).Target);
       for (int i = 1; i < parameters.Length; i++)
         if (parameters[i].ParameterType.IsByRef)
           RhinoApp.WriteLine($"{parameters[i].Name} = {Text(args[i])}");
@@ -147,6 +152,32 @@ namespace Host
         var caption = (section as EtoContentUISection3)?.Caption?.English ?? (section as EtoCollapsibleSection)?.Caption?.English;
         RhinoApp.WriteLine($"Section {caption ?? section.GetType().Name}{(hidden ? " (hidden)" : "")}");
       }
+    }
+
+    /// <summary>What a call made shows where the native side puts it: an options page in the document properties dialog,
+    /// a section (on the view model of its ViewModelId that the plug-in's factories make) or a section holder in a window.</summary>
+    static void ShowMade(RhinoDoc doc, object made)
+    {
+      if (made is Rhino.UI.OptionsDialogPage page)
+      {
+        RhinoApp.WriteLine($"Document Properties: {PagesCommand.Show("Document Properties", page)}");
+        return;
+      }
+      var holder = made as EtoCollapsibleSectionHolder;
+      if (made is EtoCollapsibleSection section)
+      {
+        if (section.ViewModel == null)
+          section.ViewModel = FactoryBase.Factories.OfType<InternalRdkViewModelFactory>().Select(f => InternalRdkViewModel.Find(f.Get(section.ViewModelId))).FirstOrDefault(m => m != null);
+        holder = new EtoCollapsibleSectionHolder();
+        holder.Add(section);
+        RhinoApp.WriteLine($"Section {section.Caption?.English ?? section.GetType().Name}{(section.Hidden ? " (hidden)" : "")}");
+      }
+      if (holder == null)
+        return;
+      g_editor?.Close();
+      g_editor = new Eto.Forms.Form { Title = "Sections", Content = holder };
+      g_editor.Show();
+      RhinoApp.WriteLine($"Sections: {holder.Sections.Count()} section(s)");
     }
 
     /// <summary>
@@ -265,6 +296,14 @@ namespace Host
           }
           g_kinds.Add(kinds);
           value = kind == "kinds" ? kinds.CppPointer : new UnsafeNativeMethods.RdkBrowserParams { Kinds = (IntPtr)kinds.CppPointer };
+        }
+        else if (kind == "variant")
+        {
+          // A native variant holding the text (a number or true/false as such); none holds nothing.
+          var variantText = text.Substring(colon + 1);
+          var variant = variantText.Length == 0 ? new Variant() : bool.TryParse(variantText, out var flag) ? new Variant(flag)
+            : double.TryParse(variantText, NumberStyles.Float, culture, out var number) ? new Variant(number) : new Variant(variantText);
+          value = GCHandle.ToIntPtr(GCHandle.Alloc(variant));
         }
         else if (kind == "layers")
         {

@@ -220,14 +220,19 @@ namespace Host
     /// <summary>A mouse click at a point of a control (in its own coordinates), with the left or (a word after the point) right button.</summary>
     internal static Result Click()
     {
-      var control = Ask("Control");
-      if (control == null)
+      // An Eto control of that kind in the Eto dialog or panels a user sees (a drawn one: only mouse clicks reach it), else a Windows Forms one.
+      var wanted = RhinoApp.ReadAnswer("Control") ?? "";
+      var drawn = HostInput.FindByKind(wanted);
+      var control = drawn == null ? Find(wanted) : null;
+      if (control == null && drawn == null)
         return Result.Failure;
       var words = (RhinoApp.ReadAnswer("Point (x,y)") ?? "").Split(',');
       if (words.Length != 2 || !int.TryParse(words[0], out var x) || !int.TryParse(words[1], out var y))
         return Result.Cancel;
       // The button is a word after the point on the same line; the left one when none is given.
       var button = RhinoApp.Pending.Count > 0 && "Right".Equals(RhinoApp.ReadAnswer("Button <Left> ( Left Right )"), StringComparison.OrdinalIgnoreCase) ? MouseButtons.Right : MouseButtons.Left;
+      if (drawn != null)
+        return HostInput.Click(drawn, x, y, button == MouseButtons.Right);
       Cursor.Position = control.PointToScreen(new System.Drawing.Point(x, y));
       Invoke(control, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, x, y, 0));
       Invoke(control, "OnMouseDown", new MouseEventArgs(button, 1, x, y, 0));

@@ -39,8 +39,13 @@ namespace RDK.Controls
 
     public new NewUndoRecord NewUndoHelper(string description) => new NewUndoRecord(description, this);
 
-    /// <summary>The data of a data source the controller provides; null when the native controller has none.</summary>
-    public new object GetData(Guid providerId, bool fThreadSafeFetching = false, bool fErrorIfNull = false) => base.GetData(providerId, false, false);
+    /// <summary>The data of a data source the controller provides; null when the native controller has none. The
+    /// preview properties it holds are native: the part's data source reads them through their pointer.</summary>
+    public new object GetData(Guid providerId, bool fThreadSafeFetching = false, bool fErrorIfNull = false)
+    {
+      var data = base.GetData(providerId, false, false);
+      return providerId == DataSource.ProviderIds.PreviewProperties && data is IntPtr pointer ? new RDK.DataSources.PreviewProperties(pointer) : data;
+    }
 
     bool m_disposed;
 

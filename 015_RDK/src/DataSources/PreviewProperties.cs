@@ -3,6 +3,12 @@ using System.Collections.Generic;
 
 namespace RDK.DataSources
 {
+  /// <summary>
+  /// The preview properties data source a controller holds: how the previews of the contents it edits are made
+  /// (geometry, size, rotation, background, lighting, the environment of a custom background). The host's native side
+  /// keeps them for each content; this reads and writes them through the data source's native pointer. A value the
+  /// contents don't share reads as -1 (no choice of its kind; an angle out of 0..360 shows "Varies").
+  /// </summary>
   internal class PreviewProperties
   {
     public enum RotationTypes
@@ -21,50 +27,66 @@ namespace RDK.DataSources
       Sphere,
     }
 
-    public void SetSize(double d) { }
+    readonly IntPtr m_cpp;
 
-    public double Size() => default;
+    public PreviewProperties(IntPtr pPreviewProperties)
+    {
+      m_cpp = pPreviewProperties;
+    }
 
-    public bool IsLightingEnabled(Rhino.Render.Lightings l) => default;
+    double Value(UnsafeNativeMethods.PreviewProperty property) => UnsafeNativeMethods.RdkPreviewProperties_Value(m_cpp, property);
 
-    public bool IsGeometryEnabled(object g) => default;
+    void SetValue(UnsafeNativeMethods.PreviewProperty property, double value) => UnsafeNativeMethods.RdkPreviewProperties_SetValue(m_cpp, property, value);
 
-    public bool IsBackgroundEnabled(Rhino.UI.Controls.Backgrounds b) => default;
+    bool IsEnabled(UnsafeNativeMethods.PreviewProperty property, int value) => UnsafeNativeMethods.RdkPreviewProperties_IsEnabled(m_cpp, property, value);
 
-    public bool IsSaveAsDefaultsEnabled() => default;
+    public void SetSize(double d) => SetValue(UnsafeNativeMethods.PreviewProperty.Size, d);
 
-    public void SetEnvironmentInstanceId(Guid uuid) { }
+    public double Size() => Value(UnsafeNativeMethods.PreviewProperty.Size);
 
-    public void GetEnvironments(Rhino.Render.RenderContentCollection collection) { }
+    public bool IsLightingEnabled(Rhino.Render.Lightings l) => IsEnabled(UnsafeNativeMethods.PreviewProperty.Lighting, (int)l);
 
-    public bool LoadFromDefaults() => default;
+    public bool IsGeometryEnabled(object g) => IsEnabled(UnsafeNativeMethods.PreviewProperty.Geometry, (int)g);
 
-    public bool SaveAsDefaults() => default;
+    public bool IsBackgroundEnabled(Rhino.UI.Controls.Backgrounds b) => IsEnabled(UnsafeNativeMethods.PreviewProperty.Background, (int)b);
 
-    public void SetLighting(Rhino.Render.Lightings l) { }
+    /// <summary>Defaults are saved from the contents' shared values: there must be contents.</summary>
+    public bool IsSaveAsDefaultsEnabled() => UnsafeNativeMethods.RdkPreviewProperties_ContentCount(m_cpp) > 0;
 
-    public Rhino.Render.Lightings Lighting() => default;
+    public void SetEnvironmentInstanceId(Guid uuid) => UnsafeNativeMethods.RdkPreviewProperties_SetEnvironment(m_cpp, uuid);
 
-    public void SetBackground(Rhino.UI.Controls.Backgrounds b) { }
+    /// <summary>The environments the contents' previews show on a custom background (each once).</summary>
+    public void GetEnvironments(Rhino.Render.RenderContentCollection collection) => UnsafeNativeMethods.RdkPreviewProperties_Environments(m_cpp, collection);
 
-    public bool IsEnvCtrlEnabled() => default;
+    public bool LoadFromDefaults() => UnsafeNativeMethods.RdkPreviewProperties_LoadFromDefaults(m_cpp);
 
-    public Rhino.UI.Controls.Backgrounds Background() => default;
+    public bool SaveAsDefaults() => UnsafeNativeMethods.RdkPreviewProperties_SaveAsDefaults(m_cpp);
 
-    public void SetRotationYDegrees(double d) { }
+    public void SetLighting(Rhino.Render.Lightings l) => SetValue(UnsafeNativeMethods.PreviewProperty.Lighting, (int)l);
 
-    public double RotationYDegrees() => default;
+    public Rhino.Render.Lightings Lighting() => (Rhino.Render.Lightings)(int)Value(UnsafeNativeMethods.PreviewProperty.Lighting);
 
-    public void SetRotationXDegrees(double d) { }
+    public void SetBackground(Rhino.UI.Controls.Backgrounds b) => SetValue(UnsafeNativeMethods.PreviewProperty.Background, (int)b);
 
-    public double RotationXDegrees() => default;
+    /// <summary>The environment control picks the environment of a custom background.</summary>
+    public bool IsEnvCtrlEnabled() => Background() == Rhino.UI.Controls.Backgrounds.Custom;
 
-    public void SetRotationType(object r) { }
+    public Rhino.UI.Controls.Backgrounds Background() => (Rhino.UI.Controls.Backgrounds)(int)Value(UnsafeNativeMethods.PreviewProperty.Background);
 
-    public RDK.DataSources.PreviewProperties.RotationTypes RotationType() => default;
+    public void SetRotationYDegrees(double d) => SetValue(UnsafeNativeMethods.PreviewProperty.RotationY, d);
 
-    public void SetGeometry(RDK.DataSources.PreviewProperties.Geometries g) { }
+    public double RotationYDegrees() => Value(UnsafeNativeMethods.PreviewProperty.RotationY);
 
-    public RDK.DataSources.PreviewProperties.Geometries Geometry() => default;
+    public void SetRotationXDegrees(double d) => SetValue(UnsafeNativeMethods.PreviewProperty.RotationX, d);
+
+    public double RotationXDegrees() => Value(UnsafeNativeMethods.PreviewProperty.RotationX);
+
+    public void SetRotationType(object r) => SetValue(UnsafeNativeMethods.PreviewProperty.RotationType, (int)r);
+
+    public RDK.DataSources.PreviewProperties.RotationTypes RotationType() => (RotationTypes)(int)Value(UnsafeNativeMethods.PreviewProperty.RotationType);
+
+    public void SetGeometry(RDK.DataSources.PreviewProperties.Geometries g) => SetValue(UnsafeNativeMethods.PreviewProperty.Geometry, (int)g);
+
+    public RDK.DataSources.PreviewProperties.Geometries Geometry() => (Geometries)(int)Value(UnsafeNativeMethods.PreviewProperty.Geometry);
   }
 }

@@ -94,8 +94,8 @@ namespace Rhino.Render
 
     public Variant(DateTime value) => Set(value, VariantTypes.Time);
 
-    /// <summary>A native variant: the host's native values are not here, so none.</summary>
-    public Variant(IntPtr pVariant) { }
+    /// <summary>A native variant: the value the host's variant at the pointer holds (a pointer to a variant here); none for none.</summary>
+    public Variant(IntPtr pVariant) => Set(pVariant == IntPtr.Zero ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(pVariant).Target as Variant);
 
     /// <summary>A value of any of the kinds (by what it is); none for anything else.</summary>
     public Variant(object value)

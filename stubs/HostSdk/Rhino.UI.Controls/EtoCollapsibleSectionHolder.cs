@@ -7,7 +7,7 @@ using Eto.Forms;
 
 namespace Rhino.UI.Controls
 {
-  public class EtoCollapsibleSectionHolder : Scrollable, ICollapsibleSectionHolder
+  public class EtoCollapsibleSectionHolder : Scrollable, ICollapsibleSectionHolder, IHasCppImplementation
   {
     public delegate void OnCheckboxCheckedHandler(object sender, EventArgs e);
 
@@ -31,7 +31,14 @@ namespace Rhino.UI.Controls
     public int LeftMargin { get; set; }
     public int RightMargin { get; set; }
 
-    public IntPtr CppPointer { get; set; }
+    /// <summary>The holder's native pointer: what the host's native side holds of it (it points to the holder).</summary>
+    public IntPtr CppPointer
+    {
+      get => m_pointer != IntPtr.Zero ? m_pointer : (m_pointer = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this)));
+      set => m_pointer = value;
+    }
+
+    IntPtr m_pointer;
 
     /// <summary>Raised when a section's tick box is ticked or cleared (while the boxes are registered).</summary>
     public event OnCheckboxCheckedHandler OnCheckBoxChecked;

@@ -1,5 +1,6 @@
 // Stand-in for the host SDK's ExpandableContentUI: a content editor's list of sections, on the host's native editor UI
-// (Native: the contents it edits, as the data sources its view models get, and the sections added to it).
+// (Native: the contents it edits, as the data sources its view models get (their selection, preview properties, ...), and
+// the sections added to it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,6 +24,9 @@ namespace Rhino.UI.Controls
           Data[provider] = selection;
         Data[DataSource.ProviderIds.ParamBlock] = new ParamBlock(Contents.FirstOrDefault());
         Data[DataSource.ProviderIds.ContentLookup] = new RdkContentLookup();
+        // The editor's preview properties (of the contents it edits) and its environment control's data.
+        Data[DataSource.ProviderIds.PreviewProperties] = UnsafeNativeMethods.RdkPreviewProperties_New(selection);
+        Data[DataSource.ProviderIds.ContentCtrlInfo] = new ContentCtrlInfo();
       }
 
       public readonly List<RenderContent> Contents;
