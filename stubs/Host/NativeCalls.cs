@@ -170,6 +170,8 @@ namespace Host
           section.ViewModel = FactoryBase.Factories.OfType<InternalRdkViewModelFactory>().Select(f => InternalRdkViewModel.Find(f.Get(section.ViewModelId))).FirstOrDefault(m => m != null);
         holder = new EtoCollapsibleSectionHolder();
         holder.Add(section);
+        // A section its code hides (for the current renderer) is not shown.
+        section.Visible = !section.Hidden;
         RhinoApp.WriteLine($"Section {section.Caption?.English ?? section.GetType().Name}{(section.Hidden ? " (hidden)" : "")}");
       }
       if (holder == null)

@@ -58,11 +58,13 @@ namespace Tests.RDK
       Assert.Contains("ShowPreviewPropertiesDlg returned 1.", output);
       // Both contents' previews are cubes of 250 mm; their X angles differ.
       var both = output.Substring(output.IndexOf("ui:Chalk,Clay\nPreview Properties: Look", System.StringComparison.Ordinal));
+      Assert.Contains("(o) Cube\n", both);
       Assert.Contains("Size:\n250\n", both);
       Assert.Contains("Varies\n0\n", both);
       Assert.Contains("ShowPreviewPropertiesDlg returned 0.", output);
       // Editing no contents: the host's defaults, in meters (no document to show them in).
-      Assert.Contains("Size:\n1\n", output.Substring(output.LastIndexOf("Command: Look")));
+      Assert.Contains("(o) Sphere\n", output.Substring(output.LastIndexOf("Preview Properties: Look")));
+      Assert.Contains("Size:\n1\n", output.Substring(output.LastIndexOf("Preview Properties: Look")));
     }
 
     [Fact]
@@ -73,6 +75,8 @@ namespace Tests.RDK
       Assert.Contains("[Document Properties - Render]\n(Current Viewport) of 4\n", output);
       Assert.Contains("Document Properties: Cancel", output);
       Assert.Contains("NewRenderSettingsPage returned none.", output);
+      // The current renderer has no render channels: the section hides.
+      Assert.Contains("Section Render Channels (hidden)", output);
       Assert.Contains("Sections: 0 section(s)", output);
     }
 
@@ -81,7 +85,7 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("Native ShowContentCtrlPropDlg true true true variant:true variant:1 variant:custom variant:Alpha variant:Red;Green;Alpha",
         "Look", "Press Apply", "Native ShowContentCtrlPropDlg false false true variant: variant: variant: variant: variant:", "Press Apply", "Press Cancel");
-      Assert.Contains("(Alpha) of 3\n", output);
+      Assert.Contains("(o) Custom\n(Alpha) of 3\n", output);
       Assert.Contains("ShowContentCtrlPropDlg returned 1.", output);
       // No mode and no custom channel: nothing to apply.
       Assert.Contains("\"Apply\" is disabled.", output);

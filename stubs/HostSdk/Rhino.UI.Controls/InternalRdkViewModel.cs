@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.UI.Controls
 {
-  public class InternalRdkViewModel : IRdkViewModel, ICppImpl<IRdkViewModel>, IDisposable
+  public class InternalRdkViewModel : IRdkViewModel, ICppImpl<IRdkViewModel>, IHasCppImplementation, IDisposable
   {
     /// <summary>The view model's tie to its native twin (made by the host's native side, so none here).</summary>
     internal protected CppImplBase<InternalRdkViewModel, IRdkViewModel> m_cpp_impl;
