@@ -47,5 +47,32 @@ namespace Tests.RDK
       // The floating editor is a window of its own, left open on the first content handed.
       Assert.Contains("OpenFloatingContentEditorDialog returned 1.\nCommand: Look\n[Editing Lime]", output.Replace("\r", ""));
     }
+
+    [Fact]
+    public void PostEffectsPageIsAttachedToThePageHostOnTheDocumentsPostEffects()
+    {
+      var output = HostSession.Run("New", "Native AttachRenderPostEffectsPage doc page:Rendering", "Look", "Press OK",
+        "Native AttachRenderPostEffectsPage 12345 page:Rendering").Replace("\r", "");
+      Assert.Contains("AttachRenderPostEffectsPage returned 1.\nRendering > Post Effects\n", output);
+      // The page's tabs are the render-window tabs; the host's document has no post effects to list.
+      Assert.Contains("[Post Effects] Tone Mapping Final Pass\nThere are currently no post effects enabled.", output);
+      Assert.Contains("Document Properties: Success", output);
+      // No document has that serial number: no page is made.
+      Assert.Contains("AttachRenderPostEffectsPage returned 0.\nCommand:", output);
+    }
+
+    [Fact]
+    public void TextureSummaryListsTheTexturesOfTheContents()
+    {
+      var folder = HostSession.Folder();
+      var rust = RdkSerializerTests.Zip(folder, "rust.zip", "Rust_basecolor.png", "Rust_normal.png");
+      var iron = RdkSerializerTests.Zip(folder, "iron.zip", "Iron_basecolor.png");
+      var output = HostSession.Run("New", "RenderContents", "Import", rust, "Press Apply", "RenderContents", "Import", iron, "Press Apply",
+        "RenderContents New PlasterMaterial Chalk", $"Native AddTextureSummarySection ui:Rust,Iron {System.Guid.Empty} summary:Rust,Iron 0", "Look",
+        $"Native AddTextureSummarySection ui:Chalk {System.Guid.Empty} summary:Chalk 0").Replace("\r", "");
+      Assert.Contains("Text: Bitmap Texture Rust_basecolor.png\nText: Bitmap Texture Rust_normal.png\nText: Bitmap Texture Iron_basecolor.png\n", output);
+      // A material with no textures: the section has nothing to show and hides.
+      Assert.Contains("Section Texture Summary (hidden)", output);
+    }
   }
 }

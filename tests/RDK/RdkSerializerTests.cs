@@ -8,7 +8,7 @@ namespace Tests.RDK
   /// <summary>Part 015's PBR zip serializer: a zip of texture images becomes a PBR material with the images in its slots.</summary>
   public class RdkSerializerTests
   {
-    static string Zip(string folder, string name, params string[] entries)
+    internal static string Zip(string folder, string name, params string[] entries)
     {
       var path = Path.Combine(folder, name);
       using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
