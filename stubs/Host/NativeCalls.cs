@@ -21,7 +21,9 @@ namespace Host
   /// Guid or a text answers as typed; a native object as <c>0</c> (none), <c>doc</c> (the active document's serial
   /// number), <c>content:Name</c> (a render content of the document), <c>contents:Name,Name</c> (an array of them),
   /// <c>ui:Name,Name</c> (a content editor's UI editing them; <c>ui:</c> one editing none), <c>kinds:Material,Texture</c> (a list of
-  /// content kinds), <c>browser:Material</c> (a content browser's parameters: the kinds it lists; its results are printed), <c>layers:Name,Name</c> (the layers a layer dialog edits) or <c>variant:text</c> (a native variant holding the
+  /// content kinds), <c>browser:Material</c> (a content browser's parameters: the kinds it lists; its results are printed), <c>layers:Name,Name</c> (the layers a layer dialog edits), <c>page:Title</c> (a page of the host's
+  /// document properties dialog; the pages the call attaches to it are shown), <c>summary:Name,Name</c> (a controller holding
+  /// the texture summary of the contents) or <c>variant:text</c> (a native variant holding the
   /// text, number or true/false; <c>variant:</c> none); a text asked for as a native object goes in a string holder.
   /// What the callback returns and gives back (its ref arguments, string holders) is printed; a page, section or
   /// section holder it makes is shown. A named callback
@@ -52,6 +54,7 @@ namespace Host
       var holders = new List<(string Name, StringWrapper Holder)>();
       var uis = new List<ExpandableContentUI.Native>();
       var browsers = new List<(string Name, UnsafeNativeMethods.RdkBrowserParams Params)>();
+      var pages = new List<HostPage>();
       for (int i = 1; i < parameters.Length; i++)
       {
         var type = parameters[i].ParameterType.IsByRef ? parameters[i].ParameterType.GetElementType() : parameters[i].ParameterType;
@@ -73,6 +76,11 @@ namespace Host
         {
           browsers.Add((parameters[i].Name, browser));
           args[i] = GCHandle.ToIntPtr(GCHandle.Alloc(browser));
+        }
+        else if (args[i] is HostPage page)
+        {
+          pages.Add(page);
+          args[i] = GCHandle.ToIntPtr(GCHandle.Alloc(page));
         }
         else if (args[i] is ExpandableContentUI.Native editor)
         {
@@ -100,9 +108,10 @@ namespace Host
       }
       if (proc.Proc.Method.ReturnType != typeof(void))
         RhinoApp.WriteLine($"{proc.Proc.Method.Name} returned {Text(result)}.");
-      // A page, section or section holder the call made is shown, as the native side shows what it asked for.
-      if (result is IntPtr made && made != IntPtr.Zero)
-        ShowMade(doc, GCHandle.FromIntPtr(made).Target);
+      // A page, section or section holder the call made is shown, as the native side shows what it asked for (a section
+      // it added to an editor's UI shows there).
+      if (result is IntPtr made && made != IntPtr.Zero && GCHandle.FromIntPtr(made).Target is object madeObject && !uis.Any(u => u.Sections.Any(s => s.Section == madeObject)))
+        ShowMade(doc, madeObject);
       for (int i = 1; i < parameters.Length; i++)
         if (parameters[i].ParameterType.IsByRef)
           RhinoApp.WriteLine($"{parameters[i].Name} = {Text(args[i])}");
@@ -113,10 +122,25 @@ namespace Host
       }
       foreach (var (browserName, browser) in browsers)
         RhinoApp.WriteLine(browser.Result < 0 ? $"{browserName}: no results" : $"{browserName}: results {browser.Result}, {string.Join(", ", browser.Ids.Select(ContentName))}");
+      // The pages the call attached to a page of the host's show, each in the dialog Pages shows it in.
+      foreach (var page in pages)
+        foreach (var child in page.Children.ToList())
+        {
+          RhinoApp.WriteLine($"{page.EnglishPageTitle} > {child.LocalPageTitle}");
+          RhinoApp.WriteLine($"Document Properties: {PagesCommand.Show("Document Properties", child)}");
+        }
       // The editor UI the call added sections to shows them.
       if (uis.FirstOrDefault(u => u.Sections.Count > 0) is ExpandableContentUI.Native shown)
         ShowEditor(shown);
       return Result.Success;
+    }
+
+    /// <summary>A page of the host's own document properties dialog (no control of its own), that pages are attached to.</summary>
+    class HostPage : Rhino.UI.OptionsDialogPage
+    {
+      public HostPage(string title) : base(title) { }
+
+      public override object PageControl => null;
     }
 
     /// <summary>The registered twin of the table to call: for a table of several (the content UI agents), the one whose
@@ -265,7 +289,7 @@ namespace Host
         var kind = colon < 0 ? "" : text.Substring(0, colon).ToLowerInvariant();
         if (text == "0")
           value = IntPtr.Zero;
-        else if (kind == "content" || kind == "contents" || kind == "ui")
+        else if (kind == "content" || kind == "contents" || kind == "ui" || kind == "summary")
         {
           var contents = new List<RenderContent>();
           foreach (var contentName in text.Substring(colon + 1).Split(new[] { ',' }, kind == "ui" ? StringSplitOptions.RemoveEmptyEntries : StringSplitOptions.None))
@@ -277,6 +301,13 @@ namespace Host
           }
           if (kind == "ui")
             value = new ExpandableContentUI.Native(contents);
+          else if (kind == "summary")
+          {
+            // A controller whose parameter block is the texture summary of the contents.
+            var summary = new ExpandableContentUI.Native(contents);
+            summary.Data[DataSource.ProviderIds.ParamBlock] = new ParamBlock(contents);
+            value = summary.Pointer;
+          }
           else if (kind == "content")
             value = contents[0].CppPointer;
           else
@@ -287,6 +318,8 @@ namespace Host
             value = array;
           }
         }
+        else if (kind == "page")
+          value = new HostPage(text.Substring(colon + 1));
         else if (kind == "kinds" || kind == "browser")
         {
           var kinds = new RenderContentKindList();

@@ -89,7 +89,18 @@ internal static partial class UnsafeNativeMethods
 
   public static void IRhRdkPostEffectRhinoOptionsBackEnd_Delete(IntPtr back_end) { }
 
-  public static IntPtr RdkInitializePostEffectRhinoOptionsBackEnd(uint id_doc, object cppPointer) => default;
+  /// <summary>The document properties' post effects page's view model gets the document's post effects and a side pane for
+  /// the document (its pages: the render-window tabs); none for a document that isn't open.</summary>
+  public static IntPtr RdkInitializePostEffectRhinoOptionsBackEnd(uint id_doc, object cppPointer)
+  {
+    var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
+    if (data != null && Rhino.RhinoDoc.FromRuntimeSerialNumber(id_doc) != null)
+    {
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingPostEffects] = new Rhino.Render.RenderingPostEffects();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderWindowSidePaneUI] = new Rhino.Render.RenderWindowSidePaneUI { DocumentSerial = id_doc };
+    }
+    return IntPtr.Zero;
+  }
 
   public static void Rdk_Menu_SetCallbacks(Rhino.RDK.Delegates.ADD_SUBMENU_PROC addsubmenu_proc, Rhino.RDK.Delegates.ADD_ITEM_PROC additem_proc, Rhino.RDK.Delegates.ADD_SEPARATOR_PROC addseparator_proc) { }
 
@@ -477,7 +488,14 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RhRdkRenderingPostEffect_CreatePostEffectUI(IntPtr cppPointer, IntPtr cppPointer1) => default;
 
-  public static void RdkRenderWindowSidePaneUI_DestroyMainSidePaneTab(object cppPointer, Guid tab_id) { }
+  /// <summary>Disposes the side pane's tab control.</summary>
+  public static void RdkRenderWindowSidePaneUI_DestroyMainSidePaneTab(object cppPointer, Guid tab_id)
+  {
+    if (!(Rhino.Render.RenderWindowSidePaneUI.FromPointer(cppPointer) is Rhino.Render.RenderWindowSidePaneUI sidePane))
+      return;
+    (Rhino.Render.RenderTabs.GetTabControl(sidePane.Id, tab_id) as IDisposable)?.Dispose();
+    Rhino.Render.RenderTabs.Controls.Remove((sidePane.Id, tab_id));
+  }
 
   public static bool CPIDD_DragItems_Add(IntPtr cpp, IntPtr cppPointer) => default;
 
@@ -499,7 +517,12 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr CPIDD_DragItems_New() => default;
 
-  public static void RdkRenderWindowSidePaneUI_OnTabActivateChange(object cppPointer, Guid tab_id, bool arg2) { }
+  /// <summary>Tells the side pane's tab whether it shows.</summary>
+  public static void RdkRenderWindowSidePaneUI_OnTabActivateChange(object cppPointer, Guid tab_id, bool arg2)
+  {
+    if (Rhino.Render.RenderWindowSidePaneUI.FromPointer(cppPointer) is Rhino.Render.RenderWindowSidePaneUI sidePane)
+      Rhino.Render.RenderTabs.Activate(sidePane.Id, tab_id, arg2);
+  }
 
   public static void RdkRenderWindowSidePaneUI_RefreshMainSidePaneTab(object cppPointer, Guid tab_id) { }
 
@@ -831,7 +854,16 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeFloatingEditorBackEnd(uint doc_serial, ref Guid id, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7) => IntPtr.Zero;
 
-  public static bool IRhinoOptionsPageHost_AddChild(IntPtr pHost, object host) => default;
+  /// <summary>Attaches the page (a page pointer the host made) beneath the page host's page; false for none.</summary>
+  public static bool IRhinoOptionsPageHost_AddChild(IntPtr pHost, object host)
+  {
+    var parent = pHost == IntPtr.Zero ? null : GCHandle.FromIntPtr(pHost).Target as Rhino.UI.OptionsDialogPage;
+    var page = host is IntPtr p && p != IntPtr.Zero ? GCHandle.FromIntPtr(p).Target as Rhino.UI.OptionsDialogPage : null;
+    if (parent == null || page == null)
+      return false;
+    parent.AddChildPage(page);
+    return true;
+  }
 
   /// <summary>The post effect's UI keeps the section handed to it (with its view model), in order.</summary>
   public static void RhRdkPostEffectUI_AddUISections(IntPtr ui, object cppPointer)
