@@ -145,5 +145,47 @@ namespace Tests.RDK
       Assert.Contains($"    Blocks{token}\n", output);
       Assert.Contains($"  Chair{token}.3dm\n  Stool{token}.3dm\n  House{token}.3dm\n  3 item(s)\n", output);
     }
+
+    [Fact]
+    public void LibrariesOptionsPageSetsTheFolderTheLibrariesPanelOpensOn()
+    {
+      var folder = HostSession.Folder();
+      Directory.CreateDirectory(Path.Combine(folder, "Metals"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Gold.rmtl", "Sky.renv" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries"));
+      var output = HostSession.RunInOwnProcess("New", "Pages Libraries", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK", "Panels Libraries", "Look",
+        "ClosePanel Libraries", "Pages Libraries", "Type #2 " + folder + "Missing", "Press OK", "Panels Libraries", "Look");
+      // The custom initial folder is the panel's root: its subfolders in the tree, its files and theirs as thumbnails.
+      Assert.Contains($"  {Path.GetFileName(folder)}\n    Metals\n  2 row(s)\n  Gold.rmtl\n  Sky.renv\n  Steel.rmtl\n  3 item(s)\n", output);
+      // A folder that isn't there: the panel opens on the libraries folder.
+      Assert.Contains("  Libraries\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
+
+    [Fact]
+    public void FileExplorerPanelOpensOnTheFolderItsOptionsPageSets()
+    {
+      var folder = HostSession.Folder();
+      Directory.CreateDirectory(Path.Combine(folder, "Metals"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Gold.rmtl", "Sky.renv" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Blocks"));
+      // The panel is registered where its environment switch turns it on.
+      Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", "1");
+      string output;
+      try
+      {
+        output = HostSession.RunInOwnProcess("New", "Pages \"File Explorer\"", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK", "Panels \"File Explorer\"", "Look",
+          "ClosePanel \"File Explorer\"", "Pages \"File Explorer\"", "Type #2 \"\"", "Press OK", "Panels \"File Explorer\"", "Look");
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", null);
+      }
+      // The folder's own folders and files, by their names.
+      Assert.Contains("  Metals\n  Sky\n  Steel\n  3 item(s)\n", output);
+      // No folder given: the panel opens on the libraries folder.
+      Assert.Contains("  Blocks\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
   }
 }
