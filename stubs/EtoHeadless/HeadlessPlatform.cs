@@ -1,6 +1,6 @@
 // Stand-in for an Eto.Forms platform (none is served): every handler interface is answered by a proxy
 // that keeps the properties set on it and returns defaults otherwise. Windows show nothing; a modal
-// dialog returns the result the code set.
+// dialog returns the result the code set; timers elapse while the host waits for the user.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -48,6 +48,29 @@ namespace EtoHeadless
 
     /// <summary>Reads the file (or folder) name a file or folder dialog of that title is given; null or empty cancels it; the host sets it.</summary>
     public static Func<string, string> AskFileName;
+
+    /// <summary>The timers started and not stopped, with when each was started or last elapsed.</summary>
+    public static readonly Dictionary<Eto.Forms.UITimer, DateTime> Timers = new Dictionary<Eto.Forms.UITimer, DateTime>();
+
+    /// <summary>
+    /// The application waits for the user (the host reads a line): each timer started whose interval has passed elapses,
+    /// as a platform's do while it waits; a user takes a second for a line, so a timer of a second or less has. A timer
+    /// whose event throws stops.
+    /// </summary>
+    public static void Idle()
+    {
+      foreach (var timer in Timers.Keys.ToList())
+        if (Timers.TryGetValue(timer, out var since) && (timer.Interval <= 1 || DateTime.Now >= since.AddSeconds(timer.Interval)))
+        {
+          Timers[timer] = DateTime.Now;
+          try { ((Eto.Forms.UITimer.ICallback)((ICallbackSource)timer).Callback).OnElapsed(timer, EventArgs.Empty); }
+          catch
+          {
+            Timers.Remove(timer);
+            throw;
+          }
+        }
+    }
 
     /// <summary>Starts the Eto application on this platform, once.</summary>
     public static void Start()
@@ -121,6 +144,15 @@ namespace EtoHeadless
         m_closed.Set();
         if (m_values.TryGetValue("Widget", out var closing) && closing is Eto.Forms.Window open && HeadlessPlatform.Windows.Remove(open))
           ((Eto.Forms.Window.ICallback)((ICallbackSource)open).Callback).OnClosed(open, EventArgs.Empty);
+      }
+      // A timer runs from Start to Stop (HeadlessPlatform.Idle elapses it).
+      if (this is Eto.Forms.UITimer.IHandler && (name == "Start" || name == "Stop") && m_values.TryGetValue("Widget", out var timer))
+      {
+        if (name == "Start")
+          HeadlessPlatform.Timers[(Eto.Forms.UITimer)timer] = DateTime.Now;
+        else
+          HeadlessPlatform.Timers.Remove((Eto.Forms.UITimer)timer);
+        return null;
       }
       // A font family made by name keeps it (its typefaces are not listed here).
       if (name == "Create" && this is Eto.Drawing.FontFamily.IHandler && args.Length == 1 && args[0] is string family)

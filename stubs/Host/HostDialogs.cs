@@ -26,6 +26,10 @@ namespace Host
 
       public override string ReadLine()
       {
+        // While the host waits for the user's line, the platform's timers run.
+        if (m_back == null)
+          try { EtoHeadless.HeadlessPlatform.Idle(); }
+          catch (Exception e) { RhinoApp.WriteLine($"A timer's event failed: {e.GetType().FullName}: {e.Message}"); }
         var line = m_back ?? m_input.ReadLine();
         m_back = null;
         return line;
@@ -94,6 +98,10 @@ namespace Host
     {
       switch (control)
       {
+        case Rhino.UI.Controls.ToggleSwitch toggleSwitch:
+          // A drawn on/off switch: its tool tip names it (else it is a switch); a switch the selection differs in shows so.
+          return $"[{(string.IsNullOrEmpty(toggleSwitch.ToolTip) ? "switch" : toggleSwitch.ToolTip)}]{(toggleSwitch.Indeterminate ? " (varies)" : toggleSwitch.IsOn ? " (on)" : "")}"
+            + (toggleSwitch.Enabled ? "" : " (disabled)");
         case ToggleButton toggle:
           return $"[{(string.IsNullOrEmpty(toggle.Text) ? toggle.ToolTip : toggle.Text)}]{(toggle.Checked ? " (on)" : "")}" + (toggle.Enabled ? "" : " (disabled)");
         case SegmentedButton segmented:

@@ -45,6 +45,21 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void ShutLiningKeepsEachMeshsCurvesAndTheirValues()
+    {
+      // Two meshes selected take two open curves (a closed one is refused); a radius typed and Raised go to the curves
+      // selected in the list, Faceted to the meshes; a mesh with other curves (none) selected with them shows no list.
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1", "Polyline", "0,0,1", "5,0,1", "",
+        "Polyline", "0,0,2", "5,0,2", "", "Polyline", "0,0,3", "5,0,3", "5,5,3", "0,0,3", "", "MeshPlane", "4,0,0", "5,1",
+        "-ApplyDisplacement", "0 1", "Pages ShutLining", "Press Add", "4", "2 3", "Type Radius: 0.3", "Press Raised", "Press Faceted", "Press OK",
+        "-ApplyDisplacement", "1", "Pages ShutLining", "Select unnamed", "Look", "Press OK", "-ApplyDisplacement", "1 5", "Pages ShutLining", "Look", "Press OK");
+      Assert.Contains("Select curves: 4\n1 object(s) not accepted.\n", output);
+      Assert.Contains("Curves\n  [x] | unnamed\n  [x] | unnamed\n  2 row(s)\n[Add]\n[Remove]\nRadius:\n0.3\n", output);
+      Assert.Contains("[x] Raised\n[x] Faceted\n", output);
+      Assert.Contains("Curves\n  0 row(s)\n", output);
+    }
+
+    [Fact]
     public void WithNothingSelectedTheActiveViewsPagesAreOffered()
     {
       var output = HostSession.Run("New", "Pages", "", "Pages \"Safe Frame\"", "Look", "Press OK", "Pages \"Focal Blur\"");

@@ -49,7 +49,7 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look");
       Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
-      Assert.Contains("[Properties - Thickening]\nThickening\nOn\nDistance\n0\nOffset only\n", output);
+      Assert.Contains("[Properties - Thickening]\nThickening\nOn\n[switch]\nDistance\n0\nOffset only\n", output);
     }
 
     [Fact]

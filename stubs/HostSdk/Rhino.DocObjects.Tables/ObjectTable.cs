@@ -61,7 +61,7 @@ namespace Rhino.DocObjects.Tables
       Document.OnAddObject(obj);
     }
 
-    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh, an annotation, a brep, a light, … or a plain object.</summary>
+    /// <summary>The object the geometry makes: a block instance, a hatch, a mesh, an annotation, a brep, a light, a curve, … or a plain object.</summary>
     internal static RhinoObject MakeObject(GeometryBase geometry, ObjectAttributes attributes) =>
       geometry is InstanceReferenceGeometry reference ? new InstanceObject(reference, attributes)
       : geometry is Hatch hatch ? new HatchObject(hatch, attributes)
@@ -77,6 +77,7 @@ namespace Rhino.DocObjects.Tables
       : geometry is Brep brep ? new BrepObject(brep, attributes)
       : geometry is SubD subd ? new SubDObject(subd, attributes)
       : geometry is Surface surface ? new SurfaceObject(surface, attributes)
+      : geometry is Curve curve ? new CurveObject(curve, attributes)
       : new RhinoObject(geometry, attributes);
 
     public Guid AddMesh(Mesh mesh, ObjectAttributes attributes = null) => Add(mesh, attributes);
