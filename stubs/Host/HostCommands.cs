@@ -424,7 +424,8 @@ namespace Host
 
   /// <summary>
   /// A click on a button, check box or radio button of the open modal dialog or an open panel, found by its text (a
-  /// disabled one does nothing; a check box toggles, a radio button is checked), or on a tab of a tab control, which selects its page.
+  /// disabled one does nothing; a check box toggles, a radio button is checked), or on a tab of a tab control, which selects its page;
+  /// a check box with no text or a drawn control (a switch) is found by the label beside it.
   /// </summary>
   public class PressCommand : Command, HostCommands.IUserAction
   {
@@ -481,6 +482,8 @@ namespace Host
         // A button is found by its text, an image button (no text) by its tool tip.
         var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text ?? (c as Eto.Forms.RadioButton)?.Text, text, StringComparison.OrdinalIgnoreCase)
           || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
+        // A check box with no text, or a drawn control (a switch), is named by the label beside it (or by its tool tip).
+        button = button ?? Beside(HostDialogs.Shown(panel).Where(c => !(c is Eto.Forms.Container) || c is Eto.Forms.Drawable).ToList(), text);
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)
@@ -504,6 +507,13 @@ namespace Host
           if (changed)
             radioCallback.OnCheckedChanged(radio, EventArgs.Empty);
         }
+        else if (button is Eto.Forms.Drawable drawn)
+        {
+          // A drawn control: the primary button pressed and released on it, as a platform tells the control.
+          var drawnCallback = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)drawn).Callback;
+          drawnCallback.OnMouseDown(drawn, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+          drawnCallback.OnMouseUp(drawn, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+        }
         else if (button is Eto.Forms.ToggleButton toggle)
         {
           // A toggle button: the click turns it on or off, then tells the button.
@@ -521,6 +531,21 @@ namespace Host
         return clicked.Value;
       RhinoApp.WriteLine($"No open panel has a \"{text}\" button.");
       return Result.Failure;
+    }
+
+    /// <summary>
+    /// The check box with no text or the drawn control next to the label of that text (after it, else before it, where
+    /// the label follows it), or the drawn control of that tool tip; null where there is none.
+    /// </summary>
+    static Eto.Forms.Control Beside(System.Collections.Generic.List<Eto.Forms.Control> shown, string text)
+    {
+      bool Unnamed(Eto.Forms.Control c) => c is Eto.Forms.CheckBox box && string.IsNullOrEmpty(box.Text) || c is Eto.Forms.Drawable;
+      var at = shown.FindIndex(c => c is Eto.Forms.Label label && string.Equals((label.Text ?? "").Trim().TrimEnd(':'), text.Trim().TrimEnd(':'), StringComparison.OrdinalIgnoreCase));
+      if (at >= 0 && at + 1 < shown.Count && Unnamed(shown[at + 1]))
+        return shown[at + 1];
+      if (at > 0 && Unnamed(shown[at - 1]))
+        return shown[at - 1];
+      return shown.FirstOrDefault(c => c is Eto.Forms.Drawable drawn && string.Equals(drawn.ToolTip, text, StringComparison.OrdinalIgnoreCase));
     }
 
     /// <summary>The menu's items and those of its submenus.</summary>

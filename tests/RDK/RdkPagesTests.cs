@@ -35,13 +35,32 @@ namespace Tests.RDK
     {
       // A radius typed on two curves; a third curve selected with them shows the radius as varying.
       var output = HostSession.Run("New", "Polyline", "0,0,0", "5,0,0", "", "Polyline", "0,1,0", "5,1,0", "", "Invert",
-        "Pages \"Curve Piping\"", "Type Radius: 0.5", "Select \"Flat, extended\"", "Press OK", "Pages \"Curve Piping\"", "Look", "Press OK",
+        "Pages \"Curve Piping\"", "Press On", "Type Radius: 0.5", "Select \"Flat, extended\"", "Press OK", "Pages \"Curve Piping\"", "Look", "Press OK",
         "Polyline", "0,2,0", "5,2,0", "", "Hide", "Show", "Invert", "Pages \"Curve Piping\"", "Look", "Press OK");
-      Assert.Contains("Radius:\n0.5\nSegments:\n0\nFaceted\n[ ] \nCap type\n(Flat, extended) of 4\n", output);
+      Assert.Contains("On\n[switch] (on)\nRadius:\n0.5\nSegments:\n0\nFaceted\n[ ] \nCap type\n(Flat, extended) of 4\n", output);
       Assert.Contains("Radius:\nVaries\n", output);
       // Curve piping is for curves: a mesh alone is no object the page takes.
       output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages \"Curve Piping\"");
       Assert.Contains("The \"Curve Piping\" page is not shown for the selected objects.", output);
+    }
+
+    [Fact]
+    public void ThickeningAndDisplacementPagesEditEachSelectedMesh()
+    {
+      // Two meshes: thickening turned on with a distance and offset only (which disables Solid), the displacement's black
+      // point; the second mesh alone keeps them, and with a third mesh the values vary.
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1", "MeshPlane", "4,0,0", "5,1",
+        "-ApplyDisplacement", "0 1", "Pages", "", "Pages Thickening", "Press On", "Type Distance 2", "Press \"Offset only\"", "Press Solid", "Press OK",
+        "Pages Displacement", "Press On", "Type \"Black point:\" 0.2", "Press OK", "-ApplyDisplacement", "1", "Pages Thickening", "Look", "Press OK",
+        "Pages Displacement", "Look", "Press OK", "-ApplyDisplacement", "1 2", "Pages Thickening", "Look", "Press OK");
+      Assert.Contains("Object Properties (2 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
+      Assert.Contains("Button: Solid\n\"Solid\" is disabled.\n", output);
+      Assert.Contains("On\n[switch] (on)\nDistance\n2\nOffset only\n[x] \nSolid\n[ ] \n", output);
+      Assert.Contains("[switch] (on)\nOn\nTexture:\nMapping channel:\n0\nDisplacement:\nBlack point:\n0.2\n", output);
+      Assert.Contains("On\n[switch] (varies)\nDistance\nVaries\n", output);
+      // The mesh modifiers are for objects the host meshes: a point alone gets none of their pages.
+      output = HostSession.Run("New", "Point", "9,9,0", "Invert", "Pages Displacement");
+      Assert.Contains("The \"Displacement\" page is not shown for the selected objects.", output);
     }
 
     [Fact]

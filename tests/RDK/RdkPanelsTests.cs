@@ -45,14 +45,6 @@ namespace Tests.RDK
     }
 
     [Fact]
-    public void ObjectPagesOfASelectedMeshAreListedAndOpen()
-    {
-      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look");
-      Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
-      Assert.Contains("[Properties - Thickening]\nThickening\nOn\n[switch]\nDistance\n0\nOffset only\n", output);
-    }
-
-    [Fact]
     public void BlockDefinitionsPanelListsTheDocumentsBlocks()
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
