@@ -878,7 +878,33 @@ internal static partial class UnsafeNativeMethods
   public static void Rdk_Globals_RhRdkLibrariesRootFolder(IntPtr pString) => Rhino.Runtime.InteropWrappers.StringWrapper.SetStringOnPointer(pString, Rhino.Render.Utilities.LibrariesRootFolder);
 
 
-  public static IntPtr RdkInitializeRenderSettingsBackEnd(uint arg0, uint doc_serial_number, object cppPointer) => IntPtr.Zero;
+  /// <summary>The render settings back end: the view model is given the document's settings (its render settings), linear
+  /// workflow, sun and ground plane, and the dithering and skylight the host keeps for it.</summary>
+  public static IntPtr RdkInitializeRenderSettingsBackEnd(uint arg0, uint doc_serial_number, object cppPointer)
+  {
+    var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(doc_serial_number);
+    if (doc != null && DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero) is Dictionary<Guid, object> data)
+    {
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RhinoSettings] = Settings.GetValue(doc, d => new Rhino.Render.DataSources.RhinoSettings(d));
+      data[Rhino.UI.Controls.DataSource.ProviderIds.LinearWorkflow] = doc.RenderSettings.LinearWorkflow;
+      data[Rhino.UI.Controls.DataSource.ProviderIds.Sun] = doc.Lights.Sun;
+      data[Rhino.UI.Controls.DataSource.ProviderIds.GroundPlane] = GroundPlanes.GetValue(doc, d => new Rhino.Render.GroundPlane());
+      data[Rhino.UI.Controls.DataSource.ProviderIds.Dithering] = Ditherings.GetValue(doc, d => new Rhino.Render.Dithering());
+      data[Rhino.UI.Controls.DataSource.ProviderIds.Skylight] = Skylights.GetValue(doc, d => new Rhino.Render.Skylight());
+    }
+    return IntPtr.Zero;
+  }
+
+  /// <summary>The documents' settings (whether a custom image size is a preset one), dithering and skylight, which the
+  /// host's native side keeps (off until turned on).</summary>
+  static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.DataSources.RhinoSettings> Settings =
+    new System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.DataSources.RhinoSettings>();
+
+  static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.Dithering> Ditherings =
+    new System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.Dithering>();
+
+  static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.Skylight> Skylights =
+    new System.Runtime.CompilerServices.ConditionalWeakTable<Rhino.RhinoDoc, Rhino.Render.Skylight>();
 
   public static void ExpandableContentUI_CopyDataSourcesTo(IntPtr pUI, IntPtr pViewModel) => CopyData(pUI, pViewModel);
 

@@ -106,6 +106,19 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void RenderingPanelKeepsWhatIsSetInTheDocumentsRenderSettings()
+    {
+      var output = HostSession.Run("New", "Panels Rendering", "Type Size 800", "Select \"1920 x 1080 [16:9] Full HD\"", "Press \"Render curves\"",
+        "ClosePanel Rendering", "Panels Rendering", "Look");
+      // The size follows the viewport's until another resolution is picked.
+      Assert.Contains("\"Size\" is disabled.", output);
+      // Opened again, the panel reads the document's render settings.
+      var look = output.Substring(output.LastIndexOf("Command: Look"));
+      Assert.Contains("Dimensions:\n(1920 x 1080 [16:9] Full HD) of 14\n", look);
+      Assert.Contains("[x] Render curves\n", look);
+    }
+
+    [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
       var output = HostSession.Run("New", "Panels Sun", "Look", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
