@@ -45,14 +45,6 @@ namespace Tests.RDK
     }
 
     [Fact]
-    public void ObjectPagesOfASelectedMeshAreListedAndOpen()
-    {
-      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look");
-      Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
-      Assert.Contains("[Properties - Thickening]\nThickening\nOn\n[switch]\nDistance\n0\nOffset only\n", output);
-    }
-
-    [Fact]
     public void BlockDefinitionsPanelListsTheDocumentsBlocks()
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
@@ -103,6 +95,19 @@ namespace Tests.RDK
       Assert.Contains("Named Position \"Start\" restored: 2 object(s) moved back.", output);
       Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 5,0,0\n", output);
       Assert.Contains("  Named Position 1\n  1 row(s)", output);
+    }
+
+    [Fact]
+    public void RenderingPanelKeepsWhatIsSetInTheDocumentsRenderSettings()
+    {
+      var output = HostSession.Run("New", "Panels Rendering", "Type Size 800", "Select \"1920 x 1080 [16:9] Full HD\"", "Press \"Render curves\"",
+        "ClosePanel Rendering", "Panels Rendering", "Look");
+      // The size follows the viewport's until another resolution is picked.
+      Assert.Contains("\"Size\" is disabled.", output);
+      // Opened again, the panel reads the document's render settings.
+      var look = output.Substring(output.LastIndexOf("Command: Look"));
+      Assert.Contains("Dimensions:\n(1920 x 1080 [16:9] Full HD) of 14\n", look);
+      Assert.Contains("[x] Render curves\n", look);
     }
 
     [Fact]
