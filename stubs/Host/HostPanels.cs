@@ -1,6 +1,6 @@
 // The host's panel menu: "Panels" with an empty answer lists the panels the plug-ins registered (the open ones
-// marked); with a caption it opens that panel for the active document, as the host's menu of panels does, and the panel
-// loads as a shown control does, at the size its container gives it, and is told it is shown.
+// marked); with a caption it opens that panel for the active document, as the host's menu of panels does, in a dock bar
+// (a window of the host's), and the panel loads as a shown control does, at the size its container gives it, and is told it is shown.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -36,8 +36,12 @@ namespace Host
       var open = Panels.IsPanelVisible(panelId);
       if (!Panels.OpenPanel(panelId))
         return Result.Failure;
-      // A panel the host shows loads, as a platform loads a control it shows (the controls it holds too).
+      // A panel the host shows is in a dock bar (a window of the host's) and loads, as a platform loads a control it shows
+      // (the controls it holds too).
       if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is Eto.Forms.Control control)
+      {
+        if (control.ParentWindow == null && control.Parent == null)
+          new Eto.Forms.Form { Title = caption, Content = control };
         foreach (var step in new[] { "TriggerPreLoad", "TriggerLoad", "TriggerLoadComplete" })
         {
           typeof(Eto.Forms.Control).GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
@@ -49,6 +53,7 @@ namespace Host
             ((Eto.Forms.Control.ICallback)((Eto.ICallbackSource)control).Callback).OnSizeChanged(control, EventArgs.Empty);
           }
         }
+      }
       // The host tells a panel that it shows it (for the document it was made for).
       if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is IPanel shown)
         shown.PanelShown(doc.RuntimeSerialNumber, ShowPanelReason.Show);

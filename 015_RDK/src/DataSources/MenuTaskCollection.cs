@@ -5,13 +5,17 @@ using Rhino.Render.UICommands;
 namespace RDK.DataSources
 {
   /// <summary>
-  /// The host's menu tasks that apply at an origin (Build). The tasks are the host's own: none here.
+  /// The host's menu tasks that apply at an origin (Build): the host's native side lists them.
   /// </summary>
   internal class MenuTaskCollection : IDisposable
   {
     readonly List<UICommand> m_tasks = new List<UICommand>();
 
-    public void Build(UICommandOrigin origin, bool bOnItem) => m_tasks.Clear();
+    public void Build(UICommandOrigin origin, bool bOnItem)
+    {
+      m_tasks.Clear();
+      m_tasks.AddRange(UnsafeNativeMethods.Rdk_MenuTaskCollection_Build(origin, bOnItem));
+    }
 
     public int Count() => m_tasks.Count;
 

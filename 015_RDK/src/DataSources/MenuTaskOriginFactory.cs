@@ -39,10 +39,10 @@ namespace RDK.DataSources
 
     public PreviewAppearance PreviewAppearance { get; set; }
 
-    public UICommandOrigin Origin() => new UICommandOrigin();
+    public UICommandOrigin Origin() => new UICommandOrigin(Controller, OnItem);
 
     /// <summary>The origin of a content control's add (new) button, for contents of that kind.</summary>
-    public UICommandOrigin NewButtonTaskOrigin(RenderContentKind kind, bool onItem = false) => new UICommandOrigin();
+    public UICommandOrigin NewButtonTaskOrigin(RenderContentKind kind, bool onItem = false) => new UICommandOrigin(Controller, onItem, kind);
 
     /// <summary>The origin of a sub-node control's add button: a new child in the slot of that parent.</summary>
     public UICommandOrigin SubNodeNewButtonTaskOrigin(RenderContentKind kind, IntPtr parent, string childSlotName) => new UICommandOrigin();

@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's ContentEditorSettings: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's ContentEditorSettings: a content editor's settings (its kind and id; splitters and layout
+// as the host has them when none are saved).
 using System;
 using System.Collections.Generic;
 
@@ -22,9 +23,21 @@ namespace Rhino.Render.DataSources
       Simple,
     }
 
-    public Rhino.Render.RenderContentKind Kind() => default;
+    readonly RenderContentKind m_kind;
+    readonly Guid m_editor_id;
 
-    public Guid EditorId() => default;
+    public ContentEditorSettings() { }
+
+    /// <summary>The settings of a content editor: the kind of contents it edits and its id.</summary>
+    internal ContentEditorSettings(RenderContentKind kind, Guid editorId)
+    {
+      m_kind = kind;
+      m_editor_id = editorId;
+    }
+
+    public Rhino.Render.RenderContentKind Kind() => m_kind;
+
+    public Guid EditorId() => m_editor_id;
 
     public void SetSplitterPos(Rhino.Render.DataSources.ContentEditorSettings.Splitters splitter, int pos) { }
 

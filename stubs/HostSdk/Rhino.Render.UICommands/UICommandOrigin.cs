@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's UICommandOrigin: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's UICommandOrigin: where a menu of the host's tasks opens (the controller of the control it
+// opens on, whether on an item, and for a new-content button the kind of contents it makes).
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +7,23 @@ namespace Rhino.Render.UICommands
 {
   public class UICommandOrigin : IDisposable
   {
+    public UICommandOrigin() { }
+
+    /// <summary>An origin on a control of that controller (a view model's native pointer); a new-content button's
+    /// origin names the kind of contents it makes.</summary>
+    public UICommandOrigin(IntPtr controller, bool onItem, RenderContentKind newContentKind = RenderContentKind.None)
+    {
+      Controller = controller;
+      OnItem = onItem;
+      NewContentKind = newContentKind;
+    }
+
+    internal IntPtr Controller { get; }
+
+    internal bool OnItem { get; }
+
+    internal RenderContentKind NewContentKind { get; }
+
     public IntPtr ParentWindow { get; set; }
     public Rhino.Render.RenderContentCollection GetContent() => default;
 

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's UICommandUpdate: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's UICommandUpdate: what a task tells its menu item at an origin (enabled, checked).
 using System;
 using System.Collections.Generic;
 
@@ -6,9 +6,13 @@ namespace Rhino.Render.UICommands
 {
   public class UICommandUpdate : IDisposable
   {
-    public bool IsChecked() => default;
-    public bool IsEnabled() => default;
-    public UICommandUpdate(Rhino.Render.UICommands.UICommandOrigin origin) { }
+    public bool IsChecked() => false;
+    public bool IsEnabled() => Enabled;
+    public UICommandUpdate(Rhino.Render.UICommands.UICommandOrigin origin) { Origin = origin; }
+
+    internal UICommandOrigin Origin { get; }
+
+    internal bool Enabled { get; set; }
 
     public void Dispose() { }
   }

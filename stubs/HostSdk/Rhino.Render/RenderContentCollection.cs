@@ -50,7 +50,9 @@ namespace Rhino.Render
 
     public ContentCollectionIterator Iterator() => new ContentCollectionIterator(m_contents);
 
-    public bool ContentNeedsPreviewThumbnail(RenderContent content, bool includeChildren) => false;
+    /// <summary>Whether a list showing the collection shows the content: one of it, or (children included) a child of one.</summary>
+    public bool ContentNeedsPreviewThumbnail(RenderContent content, bool includeChildren) =>
+      content != null && (content.TopLevel || includeChildren) && m_contents.Contains(content.TopLevelParent);
 
     public void SetForcedVaries(bool value) => m_forced_varies = value;
 

@@ -8,6 +8,7 @@ namespace Rhino.Render
     /// <summary>A new environment of the host's own basic type (not in any document).</summary>
     public static RenderEnvironment NewBasicEnvironment(SimulatedEnvironment environment) => new BasicEnvironment();
 
-    public object Document { get; set; }
+    /// <summary>The document the environment is in; null for one in none.</summary>
+    public RhinoDoc Document => DocumentOwner;
   }
 }

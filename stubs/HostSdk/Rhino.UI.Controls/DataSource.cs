@@ -85,7 +85,10 @@ namespace Rhino.UI.Controls
     {
       public EventInfoArgs(Guid uuidData) { DataType = uuidData; }
 
-      public IntPtr EventInfoPtr => IntPtr.Zero;
+      /// <summary>An event with its details: the host's event info object, by its pointer (a handle the host frees).</summary>
+      internal EventInfoArgs(Guid uuidData, IntPtr eventInfo) : this(uuidData) { EventInfoPtr = eventInfo; }
+
+      public IntPtr EventInfoPtr { get; }
 
       public Guid DataType { get; }
     }

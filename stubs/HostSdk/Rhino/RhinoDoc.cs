@@ -412,6 +412,14 @@ namespace Rhino
     internal Render.RenderContentTable ContentTable(Render.RenderContent content) =>
       content is Render.RenderMaterial ? RenderMaterials : content is Render.RenderEnvironment ? (Render.RenderContentTable)RenderEnvironments : RenderTextures;
 
-    public Rhino.Render.ICurrentEnvironment CurrentEnvironment { get; set; }
+    /// <summary>The environments the document uses for its background, lighting and reflections (none chosen yet).</summary>
+    public Rhino.Render.ICurrentEnvironment CurrentEnvironment { get; set; } = new CurrentEnvironments();
+
+    sealed class CurrentEnvironments : Render.ICurrentEnvironment
+    {
+      public Render.RenderEnvironment ForLighting { get; set; }
+      public Render.RenderEnvironment ForReflectionAndRefraction { get; set; }
+      public Render.RenderEnvironment ForBackground { get; set; }
+    }
   }
 }

@@ -5,6 +5,7 @@ using Rhino.Commands;
 using Rhino.UI;
 using Eto.Drawing;
 using Eto.Forms;  
+using BorderType = RDK.Controls.BreadCrumb.BorderType;
 
 
 namespace RDK.Controls.Thumbnaillist

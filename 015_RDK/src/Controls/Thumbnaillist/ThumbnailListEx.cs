@@ -131,6 +131,10 @@ namespace RDK.Controls.Thumbnaillist
 
   internal class ControlClickEventArgs : EventArgs
   {
+    public ControlClickEventArgs() { }
+
+    public ControlClickEventArgs(bool onItem) => OnItem = onItem;
+
     // True if the click was on an item, false if it was anywhere else on the control
     public bool OnItem { get; set; }
     // The mouse button that was clicked
@@ -358,6 +362,8 @@ namespace RDK.Controls.Thumbnaillist
       set { m_name_edited = value; }
     }
     public string EmptyString { get { return ""; } }
+    /// <summary>The text the tree shows for the item: its name with its decoration, or the name while it is edited.</summary>
+    public string NameDisplay { get; set; }
     /// <summary>
     /// While editing, the bare name is shown so the decoration is not edited into it. Otherwise the
     /// name and the decoration are joined. With name "Wood" and decoration " (2)", the display is

@@ -56,7 +56,7 @@ namespace RDK.Controls.Thumbnaillist
         private Sizes m_size_mode;
         private TreeGridItemCollection m_tree_collection;
         private NameEditForm m_name_edit_form;
-        private List<ExpandedItem> m_expanded_state;
+        private List<RDK.Panels.ExpandedItem> m_expanded_state;
         private bool m_drop_down_ui;
         private bool m_include_assignbys;
         private Font m_font;
@@ -508,7 +508,7 @@ namespace RDK.Controls.Thumbnaillist
             m_tree_mode_only = false;
             m_mode = IRhRdkThumbnailList_Modes.List;
             m_collection = new ObservableCollection<InternalThumbData>();
-            m_expanded_state = new List<ExpandedItem>();
+            m_expanded_state = new List<RDK.Panels.ExpandedItem>();
             #endregion
 
             CreateUI();
@@ -1547,7 +1547,7 @@ namespace RDK.Controls.Thumbnaillist
             var item = e.Item as CustomTreeGridItem;
             if (!ContainsExpandedItem(new System.Guid(item.Key.ToString())))
             {
-                m_expanded_state.Add(new ExpandedItem(new System.Guid(item.Key.ToString()), true));
+                m_expanded_state.Add(new RDK.Panels.ExpandedItem(new System.Guid(item.Key.ToString()), true));
             }
         }
 
@@ -1674,7 +1674,7 @@ namespace RDK.Controls.Thumbnaillist
 
             for (int i = 0; i < m_expanded_state.Count; i++)
             {
-                ExpandedItem state = m_expanded_state[i];
+                RDK.Panels.ExpandedItem state = m_expanded_state[i];
                 CustomTreeGridItem item = GetCustomTreeGridItem(state.Id);
                 if (item != null)
                 {

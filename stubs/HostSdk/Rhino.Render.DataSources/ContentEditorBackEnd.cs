@@ -1,0 +1,172 @@
+// Stand-in for the host's native content editor back end (the materials, environments and textures editors): it gives the
+// editor's view models, as one controller, the document's contents of the editor's kind to list, the selection they edit,
+// the lookup of the document's contents, the preview and editor settings and the content UIs; it tells them when a
+// content is added to or removed from the document's table of that kind, and when one of them commits the selection.
+// Its tasks (the menus of the editor's controls): at a new-content button, one for each content type of the editor's kind
+// (a new content of that type, named after it, added to the document and selected); elsewhere Delete (the selected
+// contents out of the document; disabled with nothing selected).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+using Rhino.UI.Controls;
+
+namespace Rhino.Render.DataSources
+{
+  internal sealed class ContentEditorBackEnd : IDisposable
+  {
+    readonly RhinoDoc m_doc;
+    readonly RenderContentKind m_kind;
+    readonly List<InternalRdkViewModel> m_view_models;
+    readonly RenderContentCollection m_display = new RenderContentCollection();
+    readonly RenderContentCollection m_selection = new RenderContentCollection();
+
+    /// <summary>The host's task that deletes the selected contents, by the id the host's task list knows it by.</summary>
+    static readonly Guid DeleteTaskId = new Guid("5232cab3-fcff-432c-9d03-16612c9e615c");
+
+    static readonly List<ContentEditorBackEnd> g_back_ends = new List<ContentEditorBackEnd>();
+
+    ContentEditorBackEnd(RhinoDoc doc, RenderContentKind kind, Guid editorId, IEnumerable<InternalRdkViewModel> viewModels)
+    {
+      m_doc = doc;
+      m_kind = kind;
+      m_view_models = viewModels.Where(vm => vm != null).ToList();
+      foreach (var content in Table())
+        m_display.Append(content);
+      var data = new Dictionary<Guid, object>
+      {
+        [DataSource.ProviderIds.ContentDisplayCollection] = m_display,
+        [DataSource.ProviderIds.ContentSelection] = m_selection,
+        [DataSource.ProviderIds.ContentSelectionForPreview] = m_selection,
+        [DataSource.ProviderIds.ContentSelectionForSetParams] = m_selection,
+        [DataSource.ProviderIds.ContentSelectionForChangeType] = m_selection,
+        [DataSource.ProviderIds.ContentLookup] = new RdkContentLookup(doc),
+        [DataSource.ProviderIds.PreviewSettings] = new PreviewSettings(),
+        [DataSource.ProviderIds.ContentEditorSettings] = new ContentEditorSettings(kind, editorId),
+        [DataSource.ProviderIds.ContentUIs] = new UI.RdkContentUIs(),
+      };
+      foreach (var viewModel in m_view_models)
+        foreach (var item in data)
+          viewModel.Data[item.Key] = item.Value;
+      RenderContentTable.ContentTableChanged += OnTableChanged;
+      InternalRdkViewModel.Committed += OnCommitted;
+      g_back_ends.Add(this);
+    }
+
+    /// <summary>The back end of a content editor of the document (none: the active one): the editor's id comes back.</summary>
+    internal static IntPtr Initialize(uint docSerialNumber, ref Guid editorId, uint kind, params object[] viewModelPointers)
+    {
+      var doc = RhinoDoc.FromRuntimeSerialNumber(docSerialNumber) ?? RhinoDoc.ActiveDoc;
+      if (doc == null)
+        return IntPtr.Zero;
+      editorId = Guid.NewGuid();
+      var viewModels = viewModelPointers.Select(p => p is IntPtr pointer ? InternalRdkViewModel.Find(pointer) : null);
+      return GCHandle.ToIntPtr(GCHandle.Alloc(new ContentEditorBackEnd(doc, (RenderContentKind)kind, editorId, viewModels)));
+    }
+
+    /// <summary>The host's tasks at a menu's origin: those of the editor whose view model is the origin's controller.</summary>
+    internal static List<UICommands.UICommand> Tasks(UICommands.UICommandOrigin origin, bool onItem)
+    {
+      var viewModel = InternalRdkViewModel.Find(origin?.Controller ?? IntPtr.Zero);
+      var backEnd = g_back_ends.FirstOrDefault(b => b.m_view_models.Contains(viewModel));
+      var tasks = new List<UICommands.UICommand>();
+      if (backEnd == null)
+        return tasks;
+      if (origin.NewContentKind != RenderContentKind.None)
+      {
+        var factories = new ContentFactories();
+        for (var factory = factories.FirstFactory(); factory != null; factory = factories.NextFactory())
+        {
+          var type = factory.NewContent();
+          var maker = factory;
+          if (factory.Kind() == origin.NewContentKind)
+            tasks.Add(new UICommands.UICommand(type.TypeId, type.TypeName, o => true, o => backEnd.New(maker)));
+        }
+        return tasks;
+      }
+      tasks.Add(new UICommands.UICommand(DeleteTaskId, "Delete", o => backEnd.m_selection.Count() > 0, o => backEnd.Delete()));
+      return tasks;
+    }
+
+    /// <summary>A new content of the factory's type, named after its type (unused in the document), added and selected.</summary>
+    Commands.Result New(ContentFactory factory)
+    {
+      var content = factory.NewContent();
+      var names = Table().Select(c => c.Name).ToList();
+      var name = content.TypeName;
+      for (var n = 1; names.Contains(name); n++)
+        name = $"{content.TypeName} ({n})";
+      content.Name = name;
+      m_doc.ContentTable(content).Add(content);
+      m_selection.Clear();
+      m_selection.Append(content);
+      Raise(DataSource.ProviderIds.ContentSelection, null);
+      return Commands.Result.Success;
+    }
+
+    /// <summary>The selected contents out of the document.</summary>
+    Commands.Result Delete()
+    {
+      foreach (var content in m_selection.ToList())
+        m_doc.ContentTable(content).Remove(content);
+      return Commands.Result.Success;
+    }
+
+    IEnumerable<RenderContent> Table() =>
+      m_kind == RenderContentKind.Material ? m_doc.RenderMaterials : m_kind == RenderContentKind.Environment ? (IEnumerable<RenderContent>)m_doc.RenderEnvironments : m_doc.RenderTextures;
+
+    /// <summary>A content added to the table of the editor's kind is listed; one removed is no longer, nor selected.</summary>
+    void OnTableChanged(object sender, RenderContentEventArgs e)
+    {
+      if (e.Document != m_doc || !Table().Contains(e.Content) && m_display.Find_Sel(e.Content.Id) == null)
+        return;
+      if (Table().Contains(e.Content))
+      {
+        m_display.Append(e.Content);
+        Raise(DataSource.ProviderIds.ContentDatabase, new ContentDatabaseEventInfo(ContentDatabaseEventInfo.Types.Attached, e.Content));
+        return;
+      }
+      Raise(DataSource.ProviderIds.ContentDatabase, new ContentDatabaseEventInfo(ContentDatabaseEventInfo.Types.Detaching, e.Content));
+      var display = m_display.Where(c => c != e.Content).ToList();
+      m_display.Clear();
+      display.ForEach(m_display.Append);
+      if (m_selection.Find_Sel(e.Content.Id) != null)
+      {
+        var selection = m_selection.Where(c => c != e.Content).ToList();
+        m_selection.Clear();
+        selection.ForEach(m_selection.Append);
+        Raise(DataSource.ProviderIds.ContentSelection, null);
+      }
+    }
+
+    /// <summary>A view model of the editor committed data: the editor's view models are told it changed.</summary>
+    void OnCommitted(InternalRdkViewModel viewModel, Guid providerId)
+    {
+      if (m_view_models.Contains(viewModel) && providerId == DataSource.ProviderIds.ContentSelection)
+        Raise(providerId, null);
+    }
+
+    /// <summary>Tells each of the editor's view models that the data changed (with the event's details, if any).</summary>
+    void Raise(Guid providerId, object eventInfo)
+    {
+      var handle = eventInfo == null ? default : GCHandle.Alloc(eventInfo);
+      try
+      {
+        foreach (var viewModel in m_view_models.ToList())
+          viewModel.RaiseDataChanged(new DataSource.EventInfoArgs(providerId, handle.IsAllocated ? GCHandle.ToIntPtr(handle) : IntPtr.Zero));
+      }
+      finally
+      {
+        if (handle.IsAllocated)
+          handle.Free();
+      }
+    }
+
+    public void Dispose()
+    {
+      RenderContentTable.ContentTableChanged -= OnTableChanged;
+      InternalRdkViewModel.Committed -= OnCommitted;
+      g_back_ends.Remove(this);
+    }
+  }
+}
