@@ -112,5 +112,20 @@ namespace Tests.RDK
       // Opened again, the location section reads the document's sun: its longitude, and the time zone it falls in.
       Assert.Contains("Long \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
     }
+
+    [Fact]
+    public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
+        "RenderContents New WoodTexture Oak", "RenderContents New BasicEnvironment Sky", "Panels Materials", "Look", "Press \"Add material\"",
+        "Press \"Physically Based\"", "Press \"Add material\"", "Press \"Physically Based\"", "Look", "Panels Textures", "Look",
+        "Panels Environments", "Look", "RenderContents List");
+      Assert.Contains("[Help]\n  Gold\n  Silver\n  2 row(s)\n", output);
+      // The add button's menu: the types of the editor's kind; the new material is named after its type, unused.
+      Assert.Contains("[Help]\n  Gold\n  Silver\n  Physically Based\n  Physically Based (1)\n  4 row(s)\n", output);
+      Assert.Contains("Material \"Physically Based (1)\" (Physically Based)", output);
+      Assert.Contains("[ ] Group similar textures\n  Oak\n  1 row(s)\n", output);
+      Assert.Contains("[Environment menu]\n[Help]\n  Sky\n  1 row(s)\n", output);
+    }
   }
 }

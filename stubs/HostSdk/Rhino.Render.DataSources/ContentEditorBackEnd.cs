@@ -2,6 +2,8 @@
 // editor's view models, as one controller, the document's contents of the editor's kind to list, the selection they edit,
 // the lookup of the document's contents, the preview and editor settings and the content UIs; it tells them when a
 // content is added to or removed from the document's table of that kind, and when one of them commits the selection.
+// The selection's content UI: the sections the content UI agent of the first selected content's type adds (as the host's
+// editor asks it), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
 // Its tasks (the menus of the editor's controls): at a new-content button, one for each content type of the editor's kind
 // (a new content of that type, named after it, added to the document and selected); elsewhere Delete (the selected
 // contents out of the document; disabled with nothing selected).
@@ -20,6 +22,8 @@ namespace Rhino.Render.DataSources
     readonly List<InternalRdkViewModel> m_view_models;
     readonly RenderContentCollection m_display = new RenderContentCollection();
     readonly RenderContentCollection m_selection = new RenderContentCollection();
+    readonly UI.RdkContentUIs m_content_uis = new UI.RdkContentUIs();
+    readonly Guid m_editor_id;
 
     /// <summary>The host's task that deletes the selected contents, by the id the host's task list knows it by.</summary>
     static readonly Guid DeleteTaskId = new Guid("5232cab3-fcff-432c-9d03-16612c9e615c");
@@ -31,6 +35,7 @@ namespace Rhino.Render.DataSources
       m_doc = doc;
       m_kind = kind;
       m_view_models = viewModels.Where(vm => vm != null).ToList();
+      m_editor_id = editorId;
       foreach (var content in Table())
         m_display.Append(content);
       var data = new Dictionary<Guid, object>
@@ -43,7 +48,7 @@ namespace Rhino.Render.DataSources
         [DataSource.ProviderIds.ContentLookup] = new RdkContentLookup(doc),
         [DataSource.ProviderIds.PreviewSettings] = new PreviewSettings(),
         [DataSource.ProviderIds.ContentEditorSettings] = new ContentEditorSettings(kind, editorId),
-        [DataSource.ProviderIds.ContentUIs] = new UI.RdkContentUIs(),
+        [DataSource.ProviderIds.ContentUIs] = m_content_uis,
       };
       foreach (var viewModel in m_view_models)
         foreach (var item in data)
@@ -100,7 +105,7 @@ namespace Rhino.Render.DataSources
       m_doc.ContentTable(content).Add(content);
       m_selection.Clear();
       m_selection.Append(content);
-      Raise(DataSource.ProviderIds.ContentSelection, null);
+      SelectionChanged();
       return Commands.Result.Success;
     }
 
@@ -135,7 +140,7 @@ namespace Rhino.Render.DataSources
         var selection = m_selection.Where(c => c != e.Content).ToList();
         m_selection.Clear();
         selection.ForEach(m_selection.Append);
-        Raise(DataSource.ProviderIds.ContentSelection, null);
+        SelectionChanged();
       }
     }
 
@@ -143,7 +148,41 @@ namespace Rhino.Render.DataSources
     void OnCommitted(InternalRdkViewModel viewModel, Guid providerId)
     {
       if (m_view_models.Contains(viewModel) && providerId == DataSource.ProviderIds.ContentSelection)
-        Raise(providerId, null);
+        SelectionChanged();
+    }
+
+    /// <summary>The editor's view models are told the selection changed, and the editor shows the selection's content UI.</summary>
+    void SelectionChanged()
+    {
+      Raise(DataSource.ProviderIds.ContentSelection, null);
+      m_content_uis.UIs.Clear();
+      var first = m_selection.FirstOrDefault();
+      var agents = UnsafeNativeMethods.RdkHooks.TryGetValue("ContentUIAgent", out var procs) ? procs : new Delegate[0];
+      var addSections = agents.FirstOrDefault(d => d?.Method.Name == "AddUISections");
+      var typeId = agents.FirstOrDefault(d => d?.Method.Name == "ContentTypeId");
+      var agent = first == null || typeId == null ? null
+        : UnsafeNativeMethods.RdkRegistered.FirstOrDefault(t => t.Kind == "ContentUIAgent" && (Guid)typeId.DynamicInvoke(t.Serial) == first.TypeId);
+      if (agent != null && addSections != null && UnsafeNativeMethods.RdkUiHolderHook != null)
+      {
+        var ui = new ExpandableContentUI.Native(m_selection);
+        var pHolder = UnsafeNativeMethods.RdkUiHolderHook(IntPtr.Zero, ui.Pointer);
+        var holder = pHolder == IntPtr.Zero ? null : GCHandle.FromIntPtr(pHolder).Target as EtoCollapsibleSectionHolder;
+        addSections.DynamicInvoke(agent.Serial, ui.Pointer);
+        foreach (var (section, _) in ui.Sections)
+          if (section is ICollapsibleSection collapsible)
+            holder?.Add(collapsible);
+        var id = Guid.NewGuid();
+        var args = new Runtime.NamedParametersEventArgs();
+        args.Values["id"] = id;
+        args.Values["editor_id"] = m_editor_id;
+        args.Values["pointer"] = ui.Pointer;
+        Runtime.HostUtils.ExecuteNamedCallback("RDK_EtoUI.ContentUI.AddEtoControl", args);
+        m_content_uis.UIs.Add(new ContentUI(id, m_editor_id, holder));
+        // Once its sections are in, they are told the contents they edit, as the host's editor does.
+        foreach (var (_, viewModel) in ui.Sections)
+          (viewModel as InternalRdkViewModel)?.RaiseDataChanged(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentSelection));
+      }
+      Raise(DataSource.ProviderIds.ContentUIs, null);
     }
 
     /// <summary>Tells each of the editor's view models that the data changed (with the event's details, if any).</summary>

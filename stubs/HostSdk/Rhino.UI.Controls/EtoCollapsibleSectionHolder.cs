@@ -7,7 +7,7 @@ using Eto.Forms;
 
 namespace Rhino.UI.Controls
 {
-  public class EtoCollapsibleSectionHolder : Scrollable, ICollapsibleSectionHolder
+  public class EtoCollapsibleSectionHolder : Scrollable, ICollapsibleSectionHolder, IHasCppImplementation
   {
     public delegate void OnCheckboxCheckedHandler(object sender, EventArgs e);
 
@@ -16,7 +16,7 @@ namespace Rhino.UI.Controls
     readonly StackLayout m_layout = new StackLayout { HorizontalContentAlignment = HorizontalAlignment.Stretch };
     bool m_check_boxes_registered = true;
 
-    public EtoCollapsibleSectionHolder() { Content = m_layout; }
+    public EtoCollapsibleSectionHolder() { Content = m_layout; CppPointer = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this, System.Runtime.InteropServices.GCHandleType.Weak)); }
 
     public bool UseCheckBoxes { get; set; }
 

@@ -81,7 +81,11 @@ namespace Rhino.UI.Controls
     /// null for a provider it gave none.</summary>
     public object GetData(Guid providerId, bool writeable = false, bool sync_undo = false) => Data.TryGetValue(providerId, out var data) ? data : null;
 
-    public void Commit(Guid providerId) { }
+    /// <summary>The view model's changes to a provider's data are done: its controller (a back end the host made) tells the
+    /// view models it serves.</summary>
+    public void Commit(Guid providerId) => Committed?.Invoke(this, providerId);
+
+    internal static event Action<InternalRdkViewModel, Guid> Committed;
 
     public void Discard(Guid providerId) { }
 

@@ -6,6 +6,9 @@ namespace Rhino.UI
 {
   public class RdkContentUIs
   {
-    public Rhino.Render.DataSources.ContentUIArray GetUIs() => new Rhino.Render.DataSources.ContentUIArray();
+    /// <summary>The content UIs the host made for the editors it serves (a content editor's back end: its selection's).</summary>
+    internal readonly List<Rhino.Render.DataSources.ContentUI> UIs = new List<Rhino.Render.DataSources.ContentUI>();
+
+    public Rhino.Render.DataSources.ContentUIArray GetUIs() => new Rhino.Render.DataSources.ContentUIArray(UIs);
   }
 }
