@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.UI.Controls
 {
-  public class InternalRdkViewModel : IRdkViewModel, ICppImpl<IRdkViewModel>, IDisposable
+  public class InternalRdkViewModel : IRdkViewModel, ICppImpl<IRdkViewModel>, IHasCppImplementation, IDisposable
   {
     /// <summary>The view model's tie to its native twin (made by the host's native side, so none here).</summary>
     internal protected CppImplBase<InternalRdkViewModel, IRdkViewModel> m_cpp_impl;
@@ -81,9 +81,18 @@ namespace Rhino.UI.Controls
     /// null for a provider it gave none.</summary>
     public object GetData(Guid providerId, bool writeable = false, bool sync_undo = false) => Data.TryGetValue(providerId, out var data) ? data : null;
 
+    /// <summary>The providers whose data tells the view model it changed when a change is committed (those the host's back
+    /// end says do so).</summary>
+    internal readonly HashSet<Guid> CommitNotifies = new HashSet<Guid>();
+
     /// <summary>The view model's changes to a provider's data are done: its controller (a back end the host made) tells the
     /// view models it serves.</summary>
-    public void Commit(Guid providerId) => Committed?.Invoke(this, providerId);
+    public void Commit(Guid providerId)
+    {
+      if (CommitNotifies.Contains(providerId))
+        RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
+      Committed?.Invoke(this, providerId);
+    }
 
     internal static event Action<InternalRdkViewModel, Guid> Committed;
 
