@@ -488,7 +488,7 @@ namespace Host
           RhinoApp.WriteLine($"\"{text}\" is disabled.");
           return Result.Nothing;
         }
-        // What a platform does on a click: it calls the button's click callback, or toggles the check box and calls its callback.
+        // What a platform does on a click: it tells the button of the mouse and the click, or toggles the check box and calls its callback.
         if (button is Eto.Forms.CheckBox check)
         {
           check.Checked = check.Checked != true;
@@ -513,7 +513,13 @@ namespace Host
           toggleCallback.OnCheckedChanged(toggle, EventArgs.Empty);
         }
         else
+        {
+          // A button: the mouse goes down and up on it, then the button is told it was clicked.
+          var mouse = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)button).Callback;
+          mouse.OnMouseDown(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+          mouse.OnMouseUp(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
           ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick((Eto.Forms.Button)button, EventArgs.Empty);
+        }
         return Result.Success;
       }
       var clicked = WindowsForms.Press(text);

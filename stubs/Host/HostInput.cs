@@ -1,6 +1,6 @@
 // A user's typing and picking in the open modal dialog (else the open panels), as Press is a click: Type puts text in
 // the field after a label of that text (or with that placeholder; an empty field name: the first field shown; #n: the
-// n-th), Select picks the item of a list, drop-down or combo box, or the grid row (tree grids too), that shows the text,
+// n-th; a grid row showing the text in an editable column: that cell, edited in place), Select picks the item of a list, drop-down or combo box, or the grid row (tree grids too), that shows the text,
 // and DoubleClick double-clicks such a grid row (in its last column, or the column of the header named after the row's
 // text). Each then tells the control's callbacks, as a platform does, so bindings and handlers follow. A field no Eto
 // dialog or panel has is looked for in the open Windows Forms windows (`Type <control> <text>`), as is the list of
@@ -122,6 +122,9 @@ namespace Host
       var name = Trim(answer);
       var text = RhinoApp.ReadAnswer("Text") ?? "";
       var field = HostInput.FindField(name);
+      // A grid row that shows the text in a column a user can edit: the user edits that cell in place.
+      if (field == null && name.Length > 0 && HostInput.EditCell(name, text) is Result edited)
+        return edited;
       // A drawn control after the label (a slider, say) takes no typing: a user double-clicks it, types in the edit box
       // it opens and presses Enter.
       if (field == null && name.Length > 0 && HostInput.FindDrawn(name) is Drawable drawn)
@@ -175,6 +178,36 @@ namespace Host
           ((ComboBox.ICallback)((Eto.ICallbackSource)combo).Callback).OnTextChanged(combo, EventArgs.Empty);
           break;
       }
+      return Result.Success;
+    }
+
+    /// <summary>
+    /// Edits the cell of the grid row (tree grids too) that shows the text, in its first editable column showing it: the row
+    /// is selected, the grid told the edit begins, the text goes through the cell's binding, and the grid is told the edit
+    /// ended, as a platform does. Null where no editable cell shows the text.
+    /// </summary>
+    internal static Result? EditCell(string rowText, string text)
+    {
+      var (control, index) = FindItem(rowText);
+      if (!(control is Grid grid))
+        return null;
+      var item = grid is TreeGridView tree ? HostDialogs.TreeRows(tree).ElementAt(index).Item : ((GridView)grid).DataStore.ElementAt(index);
+      var column = grid.Columns.FirstOrDefault(c => c.Editable && string.Equals(HostDialogs.Cell(grid, c.DataCell, index, item)?.Trim(), rowText, StringComparison.OrdinalIgnoreCase));
+      var binding = (column?.DataCell as TextBoxCell)?.Binding ?? (column?.DataCell as ImageTextCell)?.TextBinding;
+      if (binding == null)
+        return null;
+      if (grid is TreeGridView treeGrid)
+        SelectTreeRow(treeGrid, index);
+      else
+      {
+        grid.SelectedRows = new[] { index };
+        ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
+      }
+      var args = new GridViewCellEventArgs(column, index, grid.Columns.IndexOf(column), item);
+      var callback = (Grid.ICallback)((Eto.ICallbackSource)grid).Callback;
+      callback.OnCellEditing(grid, args);
+      binding.SetValue(item, text);
+      callback.OnCellEdited(grid, args);
       return Result.Success;
     }
 

@@ -16,7 +16,7 @@ namespace Rhino.UI.Controls
     readonly StackLayout m_layout = new StackLayout { HorizontalContentAlignment = HorizontalAlignment.Stretch };
     bool m_check_boxes_registered = true;
 
-    public EtoCollapsibleSectionHolder() { Content = m_layout; CppPointer = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(this, System.Runtime.InteropServices.GCHandleType.Weak)); }
+    public EtoCollapsibleSectionHolder() { Content = m_layout; }
 
     public bool UseCheckBoxes { get; set; }
 
