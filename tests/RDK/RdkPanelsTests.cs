@@ -145,5 +145,23 @@ namespace Tests.RDK
       Assert.Contains("[ ] Group similar textures\n  Oak\n  1 row(s)\n", output);
       Assert.Contains("[Environment menu]\n[Help]\n  Sky\n  1 row(s)\n", output);
     }
+
+    [Fact]
+    public void MaterialsEditorEditsRenamesAndDeletesTheSelectedMaterial()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
+        "Panels Materials", "Press \"Material menu\"", "Press Delete", "Select Silver", "Type #1 0.9", "Type Gold Silver", "Look",
+        "RenderContents List", "Press \"Material menu\"", "Press Delete", "Look", "RenderContents List");
+      // Nothing selected: the menu's Delete is disabled.
+      Assert.Contains("\"Delete\" is disabled.", output);
+      // The selected material's section: its metallic value typed lands in the material.
+      Assert.Contains("Material \"Silver\" (Physically Based)\n  BaseColor = 0.98,0.98,0.98,1\n  Subsurface = 0\n  SubsurfaceScatteringRadius = 0\n  Metallic = 0.9\n", output);
+      // Renamed in the list to a name in use: the host makes it unique.
+      Assert.Contains("[Help]\n  Silver (1)\n  Silver\n  2 row(s)\n", output);
+      Assert.Contains("Material \"Silver (1)\" (Physically Based)\n  BaseColor", output);
+      // The renamed material is selected now: Delete takes it out of the document.
+      Assert.Contains("No Selection\n[Search]\n[Material menu]\n[Help]\n  Silver\n  1 row(s)\n", output);
+      Assert.DoesNotContain("Silver (1)", output.Substring(output.LastIndexOf("Command: RenderContents List")));
+    }
   }
 }

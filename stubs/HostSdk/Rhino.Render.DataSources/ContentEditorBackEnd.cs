@@ -1,7 +1,8 @@
 // Stand-in for the host's native content editor back end (the materials, environments and textures editors): it gives the
 // editor's view models, as one controller, the document's contents of the editor's kind to list, the selection they edit,
 // the lookup of the document's contents, the preview and editor settings and the content UIs; it tells them when a
-// content is added to or removed from the document's table of that kind, and when one of them commits the selection.
+// content is added to or removed from the document's table of that kind, when one it lists is renamed, and when one of
+// them commits the selection.
 // The selection's content UI: the sections the content UI agent of the first selected content's type adds (as the host's
 // editor asks it), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
 // Its tasks (the menus of the editor's controls): at a new-content button, one for each content type of the editor's kind
@@ -24,6 +25,7 @@ namespace Rhino.Render.DataSources
     readonly RenderContentCollection m_selection = new RenderContentCollection();
     readonly UI.RdkContentUIs m_content_uis = new UI.RdkContentUIs();
     readonly Guid m_editor_id;
+    readonly Dictionary<RenderContent, string> m_names = new Dictionary<RenderContent, string>();
 
     /// <summary>The host's task that deletes the selected contents, by the id the host's task list knows it by.</summary>
     static readonly Guid DeleteTaskId = new Guid("5232cab3-fcff-432c-9d03-16612c9e615c");
@@ -37,7 +39,10 @@ namespace Rhino.Render.DataSources
       m_view_models = viewModels.Where(vm => vm != null).ToList();
       m_editor_id = editorId;
       foreach (var content in Table())
+      {
         m_display.Append(content);
+        m_names[content] = content.Name;
+      }
       var data = new Dictionary<Guid, object>
       {
         [DataSource.ProviderIds.ContentDisplayCollection] = m_display,
@@ -54,6 +59,7 @@ namespace Rhino.Render.DataSources
         foreach (var item in data)
           viewModel.Data[item.Key] = item.Value;
       RenderContentTable.ContentTableChanged += OnTableChanged;
+      RenderContent.ContentChanged += OnContentChanged;
       InternalRdkViewModel.Committed += OnCommitted;
       g_back_ends.Add(this);
     }
@@ -128,6 +134,7 @@ namespace Rhino.Render.DataSources
       if (Table().Contains(e.Content))
       {
         m_display.Append(e.Content);
+        m_names[e.Content] = e.Content.Name;
         Raise(DataSource.ProviderIds.ContentDatabase, new ContentDatabaseEventInfo(ContentDatabaseEventInfo.Types.Attached, e.Content));
         return;
       }
@@ -142,6 +149,18 @@ namespace Rhino.Render.DataSources
         selection.ForEach(m_selection.Append);
         SelectionChanged();
       }
+    }
+
+    /// <summary>A content the editor lists that changed its name: the view models are told.</summary>
+    void OnContentChanged(object sender, RenderContentChangedEventArgs e)
+    {
+      var content = e.Content;
+      if (content == null || m_display.Find_Sel(content.TopLevelParent.Id) == null)
+        return;
+      var known = m_names.TryGetValue(content, out var name);
+      m_names[content] = content.Name;
+      if (known && name != content.Name)
+        Raise(DataSource.ProviderIds.ContentParam, new ContentParamEventInfo(ContentParamEventInfo.Types.Name, content));
     }
 
     /// <summary>A view model of the editor committed data: the editor's view models are told it changed.</summary>
@@ -204,6 +223,7 @@ namespace Rhino.Render.DataSources
     public void Dispose()
     {
       RenderContentTable.ContentTableChanged -= OnTableChanged;
+      RenderContent.ContentChanged -= OnContentChanged;
       InternalRdkViewModel.Committed -= OnCommitted;
       g_back_ends.Remove(this);
     }

@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's ContentParamEventInfo: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's ContentParamEventInfo: what of a content changed (its name, ...), as a data source event
+// tells it.
 using System;
 using System.Collections.Generic;
 
@@ -28,11 +29,29 @@ namespace Rhino.Render.DataSources
       New,
     }
 
-    public Rhino.Render.DataSources.ContentParamEventInfo.Types Type() => default;
+    readonly Types m_type;
+    readonly RenderContent m_content;
 
-    public ContentParamEventInfo(object eventInfoPtr) { }
+    /// <summary>The host's event: what of a content changed (its name, ...).</summary>
+    internal ContentParamEventInfo(Types type, RenderContent content)
+    {
+      m_type = type;
+      m_content = content;
+    }
 
-    public Rhino.Render.RenderContent Content() => default;
+    public Rhino.Render.DataSources.ContentParamEventInfo.Types Type() => m_type;
+
+    /// <summary>The details of the event the pointer points to (none for no pointer).</summary>
+    public ContentParamEventInfo(object eventInfoPtr)
+    {
+      if (eventInfoPtr is IntPtr p && p != IntPtr.Zero && System.Runtime.InteropServices.GCHandle.FromIntPtr(p).Target is ContentParamEventInfo info)
+      {
+        m_type = info.m_type;
+        m_content = info.m_content;
+      }
+    }
+
+    public Rhino.Render.RenderContent Content() => m_content;
 
     public void Dispose() { }
   }

@@ -243,7 +243,18 @@ namespace Rhino.Render
       return Fields.Set(parameterName, value);
     }
 
-    public void SetName(string name, bool renameEvents, bool ensureNameUnique) => Name = name;
+    /// <summary>Renames the content. A unique name asked for: a name another content of its document's table has gets a
+    /// number ("Gold (1)"). With rename events, the content tells of its change.</summary>
+    public void SetName(string name, bool renameEvents, bool ensureNameUnique)
+    {
+      var table = DocumentOwner?.ContentTable(TopLevelParent);
+      var unique = name;
+      for (var n = 1; ensureNameUnique && table != null && table.Any(c => c != this && c.Name == unique); n++)
+        unique = $"{name} ({n})";
+      Name = unique;
+      if (renameEvents)
+        ContentChanged?.Invoke(this, new RenderContentChangedEventArgs(this, ChangeContexts.Program));
+    }
 
     /// <summary>Whether a change is being made (between BeginChange and EndChange), and by what.</summary>
     internal ChangeContexts? Changing { get; private set; }
