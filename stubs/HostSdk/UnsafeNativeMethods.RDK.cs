@@ -815,7 +815,13 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr CRhinoDib_New() => default;
 
-  public static IntPtr RdkInitializeContentEditorBackEnd(uint doc_sn, ref Guid uuid, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7, object cppPointer8) => IntPtr.Zero;
+  /// <summary>The content editor's back end: its view models are given the document's contents of the kind, the selection, ... (ContentEditorBackEnd).</summary>
+  public static IntPtr RdkInitializeContentEditorBackEnd(uint doc_sn, ref Guid uuid, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7, object cppPointer8) =>
+    Rhino.Render.DataSources.ContentEditorBackEnd.Initialize(doc_sn, ref uuid, arg2, cppPointer, cppPointer4, cppPointer5, cppPointer6, cppPointer7, cppPointer8);
+
+  /// <summary>The host's tasks at a menu's origin (its content editors' tasks: ContentEditorBackEnd).</summary>
+  public static List<Rhino.Render.UICommands.UICommand> Rdk_MenuTaskCollection_Build(Rhino.Render.UICommands.UICommandOrigin origin, bool bOnItem) =>
+    Rhino.Render.DataSources.ContentEditorBackEnd.Tasks(origin, bOnItem);
 
   public static IntPtr RdkInitializeModalEditorBackEnd(IntPtr cppPointer, uint arg1, object cppPointer2, object cppPointer3, object cppPointer4, object cppPointer5) => IntPtr.Zero;
 
@@ -962,7 +968,10 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_GenericController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc) { }
 
-  public static void RHC_Rdk_UiHolder_SetPlatformCallbacks(Rhino.UI.Controls.CollapsibleSectionHolderImpl.CREATEFROMCPPPROC createUIHolderHook) { }
+  public static void RHC_Rdk_UiHolder_SetPlatformCallbacks(Rhino.UI.Controls.CollapsibleSectionHolderImpl.CREATEFROMCPPPROC createUIHolderHook) => RdkUiHolderHook = createUIHolderHook;
+
+  /// <summary>The platform's maker of section holders for content UIs, that the plug-in handed the host.</summary>
+  internal static Rhino.UI.Controls.CollapsibleSectionHolderImpl.CREATEFROMCPPPROC RdkUiHolderHook;
 
   public static void Rdk_Globals_GenerateRenderedContentPreview(object cppPointer, object cppPointer1, int arg2, int arg3, bool arg4, object cppPointer5, object cppPointer6, ref uint pErrorMask) { }
 
