@@ -152,6 +152,7 @@ namespace Tests.RDK
     }
 
     [Fact]
+<<<<<<< HEAD
     public void LibrariesOptionsPageSetsTheFolderTheLibrariesPanelOpensOn()
     {
       var folder = HostSession.Folder();
@@ -191,6 +192,38 @@ namespace Tests.RDK
       Assert.Contains("  Metals\n  Sky\n  Steel\n  3 item(s)\n", output);
       // No folder given: the panel opens on the libraries folder.
       Assert.Contains("  Blocks\n", output.Substring(output.LastIndexOf("Command: Look")));
+=======
+    public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
+        "RenderContents New WoodTexture Oak", "RenderContents New BasicEnvironment Sky", "Panels Materials", "Look", "Press \"Add material\"",
+        "Press \"Physically Based\"", "Press \"Add material\"", "Press \"Physically Based\"", "Look", "Panels Textures", "Look",
+        "Panels Environments", "Look", "RenderContents List");
+      Assert.Contains("[Help]\n  Gold\n  Silver\n  2 row(s)\n", output);
+      // The add button's menu: the types of the editor's kind; the new material is named after its type, unused.
+      Assert.Contains("[Help]\n  Gold\n  Silver\n  Physically Based\n  Physically Based (1)\n  4 row(s)\n", output);
+      Assert.Contains("Material \"Physically Based (1)\" (Physically Based)", output);
+      Assert.Contains("[ ] Group similar textures\n  Oak\n  1 row(s)\n", output);
+      Assert.Contains("[Environment menu]\n[Help]\n  Sky\n  1 row(s)\n", output);
+    }
+
+    [Fact]
+    public void MaterialsEditorEditsRenamesAndDeletesTheSelectedMaterial()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
+        "Panels Materials", "Press \"Material menu\"", "Press Delete", "Select Silver", "Type #1 0.9", "Type Gold Silver", "Look",
+        "RenderContents List", "Press \"Material menu\"", "Press Delete", "Look", "RenderContents List");
+      // Nothing selected: the menu's Delete is disabled.
+      Assert.Contains("\"Delete\" is disabled.", output);
+      // The selected material's section: its metallic value typed lands in the material.
+      Assert.Contains("Material \"Silver\" (Physically Based)\n  BaseColor = 0.98,0.98,0.98,1\n  Subsurface = 0\n  SubsurfaceScatteringRadius = 0\n  Metallic = 0.9\n", output);
+      // Renamed in the list to a name in use: the host makes it unique.
+      Assert.Contains("[Help]\n  Silver (1)\n  Silver\n  2 row(s)\n", output);
+      Assert.Contains("Material \"Silver (1)\" (Physically Based)\n  BaseColor", output);
+      // The renamed material is selected now: Delete takes it out of the document.
+      Assert.Contains("No Selection\n[Search]\n[Material menu]\n[Help]\n  Silver\n  1 row(s)\n", output);
+      Assert.DoesNotContain("Silver (1)", output.Substring(output.LastIndexOf("Command: RenderContents List")));
+>>>>>>> main
     }
   }
 }
