@@ -152,7 +152,6 @@ namespace Tests.RDK
     }
 
     [Fact]
-<<<<<<< HEAD
     public void LibrariesOptionsPageSetsTheFolderTheLibrariesPanelOpensOn()
     {
       var folder = HostSession.Folder();
@@ -192,7 +191,9 @@ namespace Tests.RDK
       Assert.Contains("  Metals\n  Sky\n  Steel\n  3 item(s)\n", output);
       // No folder given: the panel opens on the libraries folder.
       Assert.Contains("  Blocks\n", output.Substring(output.LastIndexOf("Command: Look")));
-=======
+    }
+
+    [Fact]
     public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
     {
       var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
@@ -223,7 +224,6 @@ namespace Tests.RDK
       // The renamed material is selected now: Delete takes it out of the document.
       Assert.Contains("No Selection\n[Search]\n[Material menu]\n[Help]\n  Silver\n  1 row(s)\n", output);
       Assert.DoesNotContain("Silver (1)", output.Substring(output.LastIndexOf("Command: RenderContents List")));
->>>>>>> main
     }
   }
 }
