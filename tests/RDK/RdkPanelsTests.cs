@@ -111,6 +111,17 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void GroundPlanePanelsSwitchTurnsTheDocumentsGroundPlaneOnAndItsFieldsLandInIt()
+    {
+      var output = HostSession.Run("New", "Panels \"Ground Plane\"", "Type \"Height above world XY\" 2", "Press \"Show Ground Plane\"",
+        "ClosePanel \"Ground Plane\"", "Panels \"Ground Plane\"", "Press \"Show underside\"", "Type \"Height above world XY\" 2",
+        "ClosePanel \"Ground Plane\"", "Panels \"Ground Plane\"", "Look");
+      // Off, its fields are disabled; once on (the drawn switch pressed), they take what is set, the document's ground plane's.
+      Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "\"Height above world XY\" is disabled."));
+      Assert.Contains("[Show Ground Plane] (on)\n[x] Show underside\nHeight above world XY\n( ) Automatic\n(o) \n2\n", output);
+    }
+
+    [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
       var output = HostSession.Run("New", "Panels Sun", "Look", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
