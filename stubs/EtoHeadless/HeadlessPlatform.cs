@@ -190,6 +190,9 @@ namespace EtoHeadless
       }
       if (name.StartsWith("get_") && args.Length == 0 && m_values.TryGetValue(name.Substring(4), out var value))
         return value;
+      // A control shows the system's font until the code sets one, as a platform's do.
+      if (name == "get_Font" && this is Eto.Forms.Control.IHandler)
+        return m_values["Font"] = Eto.Drawing.SystemFonts.Default();
       // Controls are enabled and visible until the code disables or hides them.
       if (name == "get_Enabled" || name == "get_Visible")
         return true;

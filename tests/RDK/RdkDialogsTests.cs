@@ -21,6 +21,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void InPlaceRenderViewOpensOnTheRectangleHanded()
+    {
+      var output = HostSession.Run("New", "Native CreateInPlaceRenderView 0 00000000-0000-0000-0000-000000000000 doc 10 20 100 80 0");
+      Assert.Contains("Callback to call: CreateInPlaceRenderView", output);
+      Assert.DoesNotContain("Native: Failure", output);
+    }
+
+    [Fact]
     public void RenderFrameAnswersTheNativeSidesCallsUntilDeleted()
     {
       var output = HostSession.Run("Native OnGetSize 0 0", "Native NewRenderFrame 0 0 Render false false",

@@ -114,7 +114,7 @@ namespace Tests.RDK
       Assert.Contains("\"Size\" is disabled.", output);
       // Opened again, the panel reads the document's render settings.
       var look = output.Substring(output.LastIndexOf("Command: Look"));
-      Assert.Contains("Dimensions:\n(1920 x 1080 [16:9] Full HD) of 14\n", look);
+      Assert.Contains("Dimensions:\n(1920 x 1080 [16:9] Full HD) of 14\n[ ] Lock to viewport aspect ratio\nSize: \n1920\nx\n1080\n", look);
       Assert.Contains("[x] Render curves\n", look);
     }
 
