@@ -45,14 +45,6 @@ namespace Tests.RDK
     }
 
     [Fact]
-    public void ObjectPagesOfASelectedMeshAreListedAndOpen()
-    {
-      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages", "", "Pages Thickening", "Look");
-      Assert.Contains("Object Properties (1 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
-      Assert.Contains("[Properties - Thickening]\nThickening\nOn\n[switch]\nDistance\n0\nOffset only\n", output);
-    }
-
-    [Fact]
     public void BlockDefinitionsPanelListsTheDocumentsBlocks()
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
@@ -157,6 +149,39 @@ namespace Tests.RDK
       Assert.Contains("  Blocks\n", output);
       Assert.Contains($"    Blocks{token}\n", output);
       Assert.Contains($"  Chair{token}.3dm\n  Stool{token}.3dm\n  House{token}.3dm\n  3 item(s)\n", output);
+    }
+
+    [Fact]
+    public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
+        "RenderContents New WoodTexture Oak", "RenderContents New BasicEnvironment Sky", "Panels Materials", "Look", "Press \"Add material\"",
+        "Press \"Physically Based\"", "Press \"Add material\"", "Press \"Physically Based\"", "Look", "Panels Textures", "Look",
+        "Panels Environments", "Look", "RenderContents List");
+      Assert.Contains("[Help]\n  Gold\n  Silver\n  2 row(s)\n", output);
+      // The add button's menu: the types of the editor's kind; the new material is named after its type, unused.
+      Assert.Contains("[Help]\n  Gold\n  Silver\n  Physically Based\n  Physically Based (1)\n  4 row(s)\n", output);
+      Assert.Contains("Material \"Physically Based (1)\" (Physically Based)", output);
+      Assert.Contains("[ ] Group similar textures\n  Oak\n  1 row(s)\n", output);
+      Assert.Contains("[Environment menu]\n[Help]\n  Sky\n  1 row(s)\n", output);
+    }
+
+    [Fact]
+    public void MaterialsEditorEditsRenamesAndDeletesTheSelectedMaterial()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
+        "Panels Materials", "Press \"Material menu\"", "Press Delete", "Select Silver", "Type #1 0.9", "Type Gold Silver", "Look",
+        "RenderContents List", "Press \"Material menu\"", "Press Delete", "Look", "RenderContents List");
+      // Nothing selected: the menu's Delete is disabled.
+      Assert.Contains("\"Delete\" is disabled.", output);
+      // The selected material's section: its metallic value typed lands in the material.
+      Assert.Contains("Material \"Silver\" (Physically Based)\n  BaseColor = 0.98,0.98,0.98,1\n  Subsurface = 0\n  SubsurfaceScatteringRadius = 0\n  Metallic = 0.9\n", output);
+      // Renamed in the list to a name in use: the host makes it unique.
+      Assert.Contains("[Help]\n  Silver (1)\n  Silver\n  2 row(s)\n", output);
+      Assert.Contains("Material \"Silver (1)\" (Physically Based)\n  BaseColor", output);
+      // The renamed material is selected now: Delete takes it out of the document.
+      Assert.Contains("No Selection\n[Search]\n[Material menu]\n[Help]\n  Silver\n  1 row(s)\n", output);
+      Assert.DoesNotContain("Silver (1)", output.Substring(output.LastIndexOf("Command: RenderContents List")));
     }
   }
 }

@@ -85,11 +85,16 @@ namespace Rhino.UI.Controls
     /// end says do so).</summary>
     internal readonly HashSet<Guid> CommitNotifies = new HashSet<Guid>();
 
+    /// <summary>The view model's changes to a provider's data are done: its controller (a back end the host made) tells the
+    /// view models it serves.</summary>
     public void Commit(Guid providerId)
     {
       if (CommitNotifies.Contains(providerId))
         RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
+      Committed?.Invoke(this, providerId);
     }
+
+    internal static event Action<InternalRdkViewModel, Guid> Committed;
 
     public void Discard(Guid providerId) { }
 
