@@ -584,12 +584,16 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkShowLayerMaterialDialog(uint runtimeSerialNumber, IntPtr layerIndices) { }
 
-  /// <summary>The ground plane back end: the view model is given the document's ground plane.</summary>
+  /// <summary>The ground plane back end: the view model is given the document's ground plane; a commit of it tells the
+  /// view model its data changed, as the native data source does.</summary>
   public static IntPtr RdkInitializeGroundPlaneBackEnd(uint rhino_doc_serial, IntPtr renderSettingsPointer, object cppPointer)
   {
     var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(rhino_doc_serial);
     if (doc != null && DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero) is Dictionary<Guid, object> data)
+    {
       data[Rhino.UI.Controls.DataSource.ProviderIds.GroundPlane] = GroundPlanes.GetValue(doc, d => new Rhino.Render.GroundPlane());
+      Rhino.UI.Controls.InternalRdkViewModel.Find((IntPtr)cppPointer)?.CommitNotifies.Add(Rhino.UI.Controls.DataSource.ProviderIds.GroundPlane);
+    }
     return IntPtr.Zero;
   }
 
@@ -656,8 +660,9 @@ internal static partial class UnsafeNativeMethods
     var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
     if (data != null)
     {
-      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRendering] = new Rhino.Render.DataSources.Rendering();
-      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderWindowSidePaneUI] = new Rhino.Render.RenderWindowSidePaneUI();
+      var rendering = new Rhino.Render.DataSources.Rendering();
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRendering] = rendering;
+      data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderWindowSidePaneUI] = new Rhino.Render.RenderWindowSidePaneUI { Id = rendering.SessionId(), DocumentSerial = doc_serial };
       data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingProgress] = new Rhino.Render.RenderingProgress();
       data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingPostEffects] = new Rhino.Render.RenderingPostEffects();
     }
@@ -920,13 +925,17 @@ internal static partial class UnsafeNativeMethods
 
   public static void DecimalHoursToHMS(double dHours, ref int iHour, ref int iMinute, ref int iSecond) { }
 
-  /// <summary>The sun back end: the view models of the sun's sections are given the document's sun.</summary>
+  /// <summary>The sun back end: the view models of the sun's sections are given the document's sun; a commit of it tells
+  /// the view model its data changed, as the native data source does.</summary>
   public static IntPtr RdkInitializeSunBackEnd(uint doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4)
   {
     var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(doc_serial_number);
     foreach (var pointer in new[] { cppPointer, cppPointer2, cppPointer3, cppPointer4 })
       if (doc != null && DataOf(pointer is IntPtr p ? p : IntPtr.Zero) is Dictionary<Guid, object> data)
+      {
         data[Rhino.UI.Controls.DataSource.ProviderIds.Sun] = doc.Lights.Sun;
+        Rhino.UI.Controls.InternalRdkViewModel.Find((IntPtr)pointer)?.CommitNotifies.Add(Rhino.UI.Controls.DataSource.ProviderIds.Sun);
+      }
     return IntPtr.Zero;
   }
 

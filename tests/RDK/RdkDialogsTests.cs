@@ -31,9 +31,11 @@ namespace Tests.RDK
     [Fact]
     public void RenderFrameAnswersTheNativeSidesCallsUntilDeleted()
     {
-      var output = HostSession.Run("Native OnGetSize 0 0", "Native NewRenderFrame 0 0 Render false false",
+      var output = HostSession.Run("Native OnGetSize 0 0", "Native NewRenderFrame 0 0 Render false false", "Look",
         "Native OnSaveAs frame.png 0", "Native AddPostEffectUISectionsFog ui:", "Native OnDelete", "Native OnGetSize 0 0");
       Assert.Contains("NewRenderFrame returned a native object.", output);
+      // Its side pane holds the registered render-window tabs.
+      Assert.Contains("[Post Effects] Tone Mapping Final Pass\n", output.Replace("\r", ""));
       // Nothing was rendered, so the frame's panel has no image to save.
       Assert.Contains("OnSaveAs returned 0.", output);
       Assert.Contains("Section Fog Properties (hidden)", output);

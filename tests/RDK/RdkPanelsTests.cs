@@ -111,13 +111,24 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void GroundPlanePanelsSwitchTurnsTheDocumentsGroundPlaneOnAndItsFieldsLandInIt()
+    {
+      var output = HostSession.Run("New", "Panels \"Ground Plane\"", "Type \"Height above world XY\" 2", "Press \"Show Ground Plane\"",
+        "ClosePanel \"Ground Plane\"", "Panels \"Ground Plane\"", "Press \"Show underside\"", "Type \"Height above world XY\" 2",
+        "ClosePanel \"Ground Plane\"", "Panels \"Ground Plane\"", "Look");
+      // Off, its fields are disabled; once on (the drawn switch pressed), they take what is set, the document's ground plane's.
+      Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "\"Height above world XY\" is disabled."));
+      Assert.Contains("[Show Ground Plane] (on)\n[x] Show underside\nHeight above world XY\n( ) Automatic\n(o) \n2\n", output);
+    }
+
+    [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
-      var output = HostSession.Run("New", "Panels Sun", "Look", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      var output = HostSession.Run("New", "Panels Sun", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
       // The document's sun: north 90 degrees, its position at noon on 21 June 2000 at latitude 0 (the sun 66.56 degrees high).
       Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
-      // Opened again, the location section reads the document's sun: its longitude, and the time zone it falls in.
-      Assert.Contains("Long \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
+      // Opened again, the location section reads the document's sun: its place, and the time zone it falls in.
+      Assert.Contains("Lat \n52.5\nLong \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
     }
 
     [Fact]
