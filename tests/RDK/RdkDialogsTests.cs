@@ -21,11 +21,21 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void InPlaceRenderViewOpensOnTheRectangleHanded()
+    {
+      var output = HostSession.Run("New", "Native CreateInPlaceRenderView 0 00000000-0000-0000-0000-000000000000 doc 10 20 100 80 0");
+      Assert.Contains("Callback to call: CreateInPlaceRenderView", output);
+      Assert.DoesNotContain("Native: Failure", output);
+    }
+
+    [Fact]
     public void RenderFrameAnswersTheNativeSidesCallsUntilDeleted()
     {
-      var output = HostSession.Run("Native OnGetSize 0 0", "Native NewRenderFrame 0 0 Render false false",
+      var output = HostSession.Run("Native OnGetSize 0 0", "Native NewRenderFrame 0 0 Render false false", "Look",
         "Native OnSaveAs frame.png 0", "Native AddPostEffectUISectionsFog ui:", "Native OnDelete", "Native OnGetSize 0 0");
       Assert.Contains("NewRenderFrame returned a native object.", output);
+      // Its side pane holds the registered render-window tabs.
+      Assert.Contains("[Post Effects] Tone Mapping Final Pass\n", output.Replace("\r", ""));
       // Nothing was rendered, so the frame's panel has no image to save.
       Assert.Contains("OnSaveAs returned 0.", output);
       Assert.Contains("Section Fog Properties (hidden)", output);

@@ -106,7 +106,7 @@ namespace Tests.RDK
       Assert.Contains("\"Size\" is disabled.", output);
       // Opened again, the panel reads the document's render settings.
       var look = output.Substring(output.LastIndexOf("Command: Look"));
-      Assert.Contains("Dimensions:\n(1920 x 1080 [16:9] Full HD) of 14\n", look);
+      Assert.Contains("Dimensions:\n(1920 x 1080 [16:9] Full HD) of 14\n[ ] Lock to viewport aspect ratio\nSize: \n1920\nx\n1080\n", look);
       Assert.Contains("[x] Render curves\n", look);
     }
 
@@ -124,11 +124,11 @@ namespace Tests.RDK
     [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
-      var output = HostSession.Run("New", "Panels Sun", "Look", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      var output = HostSession.Run("New", "Panels Sun", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
       // The document's sun: north 90 degrees, its position at noon on 21 June 2000 at latitude 0 (the sun 66.56 degrees high).
       Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
-      // Opened again, the location section reads the document's sun: its longitude, and the time zone it falls in.
-      Assert.Contains("Long \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
+      // Opened again, the location section reads the document's sun: its place, and the time zone it falls in.
+      Assert.Contains("Lat \n52.5\nLong \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
     }
 
     [Fact]

@@ -52,7 +52,8 @@ namespace Rhino.Render.DataSources
 
     public uint RhinoDocumentId() => 0;
 
-    public bool MainSidePaneVisible { get; set; }
+    /// <summary>Whether the render window shows its side pane: it does until the user hides it.</summary>
+    public bool MainSidePaneVisible { get; set; } = true;
 
     public string Caption() => default;
 
