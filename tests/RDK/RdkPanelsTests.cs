@@ -12,11 +12,12 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New", "PointLight", "0,0,10", "SpotLight", "5,0,10", "5,0,0", "SpotLight", "1,1,1", "1,1,1",
         "Panels Lights", "Look", "Select <Spot>", "Press \"Selected light(s) on/off\"", "Select Sun", "Press \"Sun on/off.\"",
-        "ClosePanel Lights", "Panels Lights", "Look");
+        "Type Unnamed Key", "Type Key \"\"", "ClosePanel Lights", "Panels Lights", "Look", "List");
       Assert.Contains("The light shines nowhere: its target is where it stands.", output);
-      Assert.Contains("  <On> | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | [ ]  | <Spot> | 1 | Default | <Constant>\n  <Off> | Sun | <Sun> | 1\n  3 row(s)", output);
-      // Opened again, the panel reads the lights and the sun as the document now has them.
-      Assert.Contains("  <On> | [ ]  | <Point> | 1 | Default | <Constant>\n  <Off> | [ ]  | <Spot> | 1 | Default | <Constant>\n  <On> | Sun | <Sun> | 1\n  3 row(s)", output.Substring(output.LastIndexOf("Command: Look")));
+      Assert.Contains("  <Off> | Sun | <Sun> | 1\n  <On> | Unnamed | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | Unnamed | [ ]  | <Spot> | 1 | Default | <Constant>\n  3 row(s)", output);
+      // Opened again, the panel reads the lights and the sun as the document now has them: one renamed in place (an empty name refused).
+      Assert.Contains("  <On> | Key | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | Sun | <Sun> | 1\n  <Off> | Unnamed | [ ]  | <Spot> | 1 | Default | <Constant>\n  3 row(s)", output.Substring(output.LastIndexOf("Command: Look")));
+      Assert.Contains("0: Light \"Key\" WorldPoint", output);
     }
 
     [Fact]
@@ -65,6 +66,17 @@ namespace Tests.RDK
       Assert.Contains("A name can't be empty.", output);
       // Renamed, one added under a free name, one deleted: the document's table as the panel and NamedView see it.
       Assert.Contains("  Back\n  Named View 1\n  2 row(s)\nCommand: NamedView\nNamed view ( Save Restore ): Restore\nName of view to restore: Back\nCommand:", output);
+    }
+
+    [Fact]
+    public void NamedCPlanesPanelAddsRenamesRestoresAndDeletesTheDocumentsNamedCPlanes()
+    {
+      var output = HostSession.Run("New", "Panels \"Named CPlanes\"", "Press Add", "Type \"Item name\" Ground", "Press OK", "Press Add", "Press OK",
+        "Select Ground", "Press Rename", "Type \"Item name\" \"Named CPlane 1\"", "Press OK", "Press Rename", "Type \"Item name\" Floor", "Press OK",
+        "Press Restore", "Select \"Named CPlane 1\"", "Press Delete", "ClosePanel \"Named CPlanes\"", "Panels \"Named CPlanes\"", "Look");
+      Assert.Contains("The name \"Named CPlane 1\" is already used.", output);
+      Assert.Contains("Named CPlane \"Floor\" restored in the Top view.", output);
+      Assert.Contains("  Floor\n  1 row(s)", output.Substring(output.LastIndexOf("Command: Look")));
     }
 
     [Fact]
@@ -217,6 +229,17 @@ namespace Tests.RDK
       Assert.Contains("Material \"Physically Based (1)\" (Physically Based)", output);
       Assert.Contains("[ ] Group similar textures\n  Oak\n  1 row(s)\n", output);
       Assert.Contains("[Environment menu]\n[Help]\n  Sky\n  1 row(s)\n", output);
+    }
+
+    [Fact]
+    public void TexturesEditorEditsRenamesAndDeletesTheSelectedTexture()
+    {
+      var output = HostSession.Run("New", "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "Panels Textures",
+        "Select Pine", "Type \"Grain thickness\" 0.3", "Type Oak Pine", "Press \"Add texture\"", "Press \"Speckle Bump Texture\"", "Look",
+        "Press \"Texture menu\"", "Press Delete", "RenderContents List");
+      // The new texture, of a type no content UI agent has sections for, is selected: the wood's section is gone.
+      Assert.Contains("  Pine (1)\n  Pine\n  Speckle Bump Texture\n  3 row(s)\n[Grid view] [List view] [Tree view] (on)\nCommand:", output);
+      Assert.Contains("Texture \"Pine (1)\" (WoodTexture)\nTexture \"Pine\" (WoodTexture)\n  grain-thickness = 0.3\nCommand:", output);
     }
 
     [Fact]

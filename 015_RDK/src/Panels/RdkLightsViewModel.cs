@@ -106,7 +106,8 @@ namespace RDK.Panels
       var doc = Doc;
       var layer = doc.Layers.FindIndex(obj.Attributes.LayerIndex);
       element.CancelEdit = true;
-      element.Name = obj.Attributes.Name ?? "";
+      // A light with no name shows the placeholder the panel clears when its name is edited.
+      element.Name = string.IsNullOrEmpty(obj.Attributes.Name) ? Localization.LocalizeString("Unnamed", 35) : obj.Attributes.Name;
       element.CancelEdit = false;
       element.Id = light.Id;
       element.HasRhinoObject = true;

@@ -4,7 +4,7 @@
 // content is added to or removed from the document's table of that kind, when one it lists is renamed, and when one of
 // them commits the selection.
 // The selection's content UI: the sections the content UI agent of the first selected content's type adds (as the host's
-// editor asks it), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
+// editor asks it; none: the holder is empty), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
 // Its tasks (the menus of the editor's controls): at a new-content button, one for each content type of the editor's kind
 // (a new content of that type, named after it, added to the document and selected); elsewhere Delete (the selected
 // contents out of the document; disabled with nothing selected).
@@ -181,12 +181,14 @@ namespace Rhino.Render.DataSources
       var typeId = agents.FirstOrDefault(d => d?.Method.Name == "ContentTypeId");
       var agent = first == null || typeId == null ? null
         : UnsafeNativeMethods.RdkRegistered.FirstOrDefault(t => t.Kind == "ContentUIAgent" && (Guid)typeId.DynamicInvoke(t.Serial) == first.TypeId);
-      if (agent != null && addSections != null && UnsafeNativeMethods.RdkUiHolderHook != null)
+      // A selection no agent adds sections for (or none) shows an empty holder in place of the last one.
+      if (UnsafeNativeMethods.RdkUiHolderHook != null)
       {
         var ui = new ExpandableContentUI.Native(m_selection);
         var pHolder = UnsafeNativeMethods.RdkUiHolderHook(IntPtr.Zero, ui.Pointer);
         var holder = pHolder == IntPtr.Zero ? null : GCHandle.FromIntPtr(pHolder).Target as EtoCollapsibleSectionHolder;
-        addSections.DynamicInvoke(agent.Serial, ui.Pointer);
+        if (agent != null && addSections != null)
+          addSections.DynamicInvoke(agent.Serial, ui.Pointer);
         foreach (var (section, _) in ui.Sections)
           if (section is ICollapsibleSection collapsible)
             holder?.Add(collapsible);
