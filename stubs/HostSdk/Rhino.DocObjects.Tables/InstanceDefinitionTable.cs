@@ -103,6 +103,18 @@ namespace Rhino.DocObjects.Tables
       idef.Name = newName;
       idef.Description = newDescription;
       Document.OnChanged();
+      Document.OnInstanceDefinitionTableEvent(InstanceDefinitionTableEventType.Modified, idef);
+      return true;
+    }
+
+    /// <summary>Deletes a block no instance places (in the model or in another block); false for one in use.</summary>
+    internal bool Delete(InstanceDefinition idef)
+    {
+      if (idef == null || idef.IsDeleted || idef.InUse(1))
+        return false;
+      idef.IsDeleted = true;
+      Document.OnChanged();
+      Document.OnInstanceDefinitionTableEvent(InstanceDefinitionTableEventType.Deleted, idef);
       return true;
     }
 

@@ -57,15 +57,38 @@ namespace Rhino.ObjectManager
 
     public object GetParameter(string name) => m_parameters.TryGetValue(name, out var value) ? value : null;
 
+    /// <summary>Sets a parameter of the change; a block definition's new name must be one no other block has.</summary>
     public bool SetParameter(string name, object value)
     {
+      if (name == NameParameter && BlockDefinition != null)
+      {
+        var text = (value as string)?.Trim();
+        if (string.IsNullOrEmpty(text))
+        {
+          RhinoApp.WriteLine("A block name can't be empty.");
+          return false;
+        }
+        if (BlockDefinition.Document.InstanceDefinitions.Find(text) is DocObjects.InstanceDefinition other && other != BlockDefinition)
+        {
+          RhinoApp.WriteLine($"The block name \"{text}\" is already used.");
+          return false;
+        }
+      }
       m_parameters[name] = value;
       return true;
     }
 
+    const string NameParameter = "geometry-node-name";
+
     public ObjectManagerNode BeginChange() => this;
 
-    public bool EndChange() => true;
+    /// <summary>Keeps the change: a block definition's new name goes to the document's block table.</summary>
+    public bool EndChange()
+    {
+      if (BlockDefinition != null && GetParameter(NameParameter) is string name && name.Trim() != BlockDefinition.Name)
+        return BlockDefinition.Document.InstanceDefinitions.Modify(BlockDefinition, name.Trim(), BlockDefinition.Description, false);
+      return true;
+    }
 
     /// <summary>The node's image and preview: drawn by the host, which draws nothing here.</summary>
     public System.Drawing.Bitmap Image(System.Drawing.Size size, ObjectManagerImageUsage usage) => null;

@@ -31,7 +31,10 @@ namespace Rhino.ObjectManager
 
     public virtual System.Drawing.Bitmap Image(System.Drawing.Size size, ObjectManagerImageUsage usage) => null;
 
-    public virtual bool Execute() => false;
+    /// <summary>What the host does when the command runs (null: nothing here).</summary>
+    internal Func<bool> Run { get; set; }
+
+    public virtual bool Execute() => Run?.Invoke() ?? false;
 
     public void Dispose() { }
   }

@@ -7,7 +7,12 @@ namespace Rhino.ObjectManager
 
     public string Name { get; set; }
 
-    public string DisplayName => Node?.LocalizedName ?? Name;
+    /// <summary>The name the row shows; a name typed in its cell is the row's name.</summary>
+    public string DisplayName
+    {
+      get => Node?.LocalizedName ?? Name;
+      set => Name = value;
+    }
 
     public string Tooltip => Node?.ToolTip ?? "";
 

@@ -16,6 +16,21 @@ namespace Rhino.UI.ObjectManager
     public ObjectManagerViewModel(uint documentSerialNumber)
     {
       DocumentId = documentSerialNumber;
+      RhinoDoc.InstanceDefinitionTableEvent += OnInstanceDefinitionTableEvent;
+      RhinoApp.Idle += OnIdle;
+    }
+
+    bool m_blocks_changed;
+
+    void OnInstanceDefinitionTableEvent(object sender, DocObjects.Tables.InstanceDefinitionTableEventArgs e) => m_blocks_changed |= e.Document.RuntimeSerialNumber == DocumentId;
+
+    /// <summary>While it follows the document, a change of its blocks is read once the host is idle, as the native side tells it.</summary>
+    void OnIdle(object sender, EventArgs e)
+    {
+      if (!m_blocks_changed || !Enable)
+        return;
+      m_blocks_changed = false;
+      QueryData(false);
     }
 
     public uint DocumentId { get; set; }
@@ -97,7 +112,11 @@ namespace Rhino.UI.ObjectManager
       return true;
     }
 
-    public void Dispose() { }
+    public void Dispose()
+    {
+      RhinoDoc.InstanceDefinitionTableEvent -= OnInstanceDefinitionTableEvent;
+      RhinoApp.Idle -= OnIdle;
+    }
   }
 
   /// <summary>A quick access column: the node parameter's name, kind and id.</summary>

@@ -392,6 +392,9 @@ namespace Rhino
 
     public static event EventHandler<Rhino.DocObjects.Tables.InstanceDefinitionTableEventArgs> InstanceDefinitionTableEvent;
 
+    internal void OnInstanceDefinitionTableEvent(DocObjects.Tables.InstanceDefinitionTableEventType type, DocObjects.InstanceDefinition idef) =>
+      InstanceDefinitionTableEvent?.Invoke(this, new DocObjects.Tables.InstanceDefinitionTableEventArgs(this, type, idef, idef));
+
     /// <summary>The document's model unit, as a length unit.</summary>
     public LengthUnit ModelUnits => new LengthUnit(ModelUnitSystem);
 
