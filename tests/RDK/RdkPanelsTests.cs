@@ -179,6 +179,24 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void LibrariesPanelsGoBackAndGoForwardButtonsShowTheFoldersBrowsed()
+    {
+      var folder = HostSession.Folder();
+      Directory.CreateDirectory(Path.Combine(folder, "Metals"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Gold.rmtl" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries"));
+      var output = HostSession.RunInOwnProcess("New", "Pages Libraries", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK", "Panels Libraries",
+        "Select Metals", "Look", "Press \"Go back\"", "Look", "Press \"Go forward\"", "Look");
+      // The subfolder browsed into, the folder before it, then the subfolder again.
+      var looks = output.Split(new[] { "Command: Look" }, StringSplitOptions.None);
+      Assert.Contains("  Gold.rmtl\n  1 item(s)\n", looks[1]);
+      Assert.Contains("[Go back] (disabled)\n[Go forward]\n", looks[2]);
+      Assert.Contains("  Gold.rmtl\n  Steel.rmtl\n  2 item(s)\n", looks[2]);
+      Assert.Contains("  Gold.rmtl\n  1 item(s)\n", looks[3]);
+    }
+
+    [Fact]
     public void FileExplorerPanelOpensOnTheFolderItsOptionsPageSets()
     {
       var folder = HostSession.Folder();
