@@ -40,6 +40,9 @@ namespace EtoHeadless
     /// <summary>The context menu shown last, open until one of its items is clicked (the host clicks it).</summary>
     public static Eto.Forms.ContextMenu ContextMenu;
 
+    /// <summary>The control that has the focus (none until one is focused).</summary>
+    public static Eto.Forms.Control Focused;
+
     /// <summary>Shows a message box's caption and text; the host sets it.</summary>
     public static Action<string, string> ShowMessage;
 
@@ -177,6 +180,22 @@ namespace EtoHeadless
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
         return (rows ?? Enumerable.Empty<int>()).Where(r => r >= 0 && r < treeRows.Count).Select(r => (object)treeRows[r]).ToList();
       }
+      // A grid edits a cell from BeginEdit until CommitEdit or CancelEdit; a new data store has no row selected.
+      if (this is Eto.Forms.Grid.IHandler && (name == "BeginEdit" || name == "CommitEdit" || name == "CancelEdit"))
+      {
+        m_values["IsEditing"] = name == "BeginEdit";
+        return method.ReturnType == typeof(bool) ? (object)true : null;
+      }
+      if (name == "set_DataStore" && this is Eto.Forms.Grid.IHandler)
+        m_values.Remove("SelectedRows");
+      // The control focused last (by the code or a user's click) has the focus; the keys a user presses go to it.
+      if (name == "Focus" && this is Eto.Forms.Control.IHandler && m_values.TryGetValue("Widget", out var focused))
+      {
+        HeadlessPlatform.Focused = focused as Eto.Forms.Control;
+        return null;
+      }
+      if (name == "get_HasFocus" && this is Eto.Forms.Control.IHandler)
+        return m_values.TryGetValue("Widget", out var widget) && widget == HeadlessPlatform.Focused;
       // A grid has no row selected until the code selects one.
       if (name == "get_SelectedRows" && !m_values.ContainsKey("SelectedRows"))
         return new int[0];

@@ -90,6 +90,7 @@ namespace Host
     /// <summary>Selects the tree grid's row (of the rows it shows) and tells the grid, as a platform does.</summary>
     internal static void SelectTreeRow(TreeGridView tree, int index)
     {
+      tree.Focus();
       tree.SelectedRows = new[] { index };
       tree.SelectedItem = HostDialogs.TreeRows(tree).ElementAt(index).Item;
       ((Grid.ICallback)((Eto.ICallbackSource)tree).Callback).OnSelectionChanged(tree, EventArgs.Empty);
@@ -184,7 +185,7 @@ namespace Host
     /// <summary>
     /// Edits the cell of the grid row (tree grids too) that shows the text, in its first editable column showing it: the row
     /// is selected, the grid told the edit begins, the text goes through the cell's binding, and the grid is told the edit
-    /// ended, as a platform does. Null where no editable cell shows the text.
+    /// ended, as a platform does (an edit the grid's code cancels as it begins takes no text). Null where no editable cell shows the text.
     /// </summary>
     internal static Result? EditCell(string rowText, string text)
     {
@@ -205,8 +206,15 @@ namespace Host
       }
       var args = new GridViewCellEventArgs(column, index, grid.Columns.IndexOf(column), item);
       var callback = (Grid.ICallback)((Eto.ICallbackSource)grid).Callback;
+      grid.BeginEdit(index, args.Column);
       callback.OnCellEditing(grid, args);
+      if (!grid.IsEditing)
+      {
+        RhinoApp.WriteLine($"\"{rowText}\" can't be edited.");
+        return Result.Nothing;
+      }
       binding.SetValue(item, text);
+      grid.CommitEdit();
       callback.OnCellEdited(grid, args);
       return Result.Success;
     }
@@ -242,15 +250,45 @@ namespace Host
       var typed = TypeText(field, text);
       if (typed != Result.Success)
         return typed;
+      PressKey(field, Keys.Enter);
+      return Result.Success;
+    }
+
+    /// <summary>The key goes down and up in the control, then in each container up to its window, as a platform passes it on.</summary>
+    internal static void PressKey(Control field, Keys key)
+    {
       foreach (var kind in new[] { KeyEventType.KeyDown, KeyEventType.KeyUp })
         for (Control control = field; control != null; control = control.Parent)
         {
           var callback = (Control.ICallback)((Eto.ICallbackSource)control).Callback;
           if (kind == KeyEventType.KeyDown)
-            callback.OnKeyDown(control, new KeyEventArgs(Keys.Enter, kind));
+            callback.OnKeyDown(control, new KeyEventArgs(key, kind));
           else
-            callback.OnKeyUp(control, new KeyEventArgs(Keys.Enter, kind));
+            callback.OnKeyUp(control, new KeyEventArgs(key, kind));
         }
+    }
+  }
+
+  /// <summary>A key a user presses (`Key Delete`): it goes to the control that has the focus (a grid a row was picked in).</summary>
+  public class KeyCommand : Rhino.Commands.Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Key";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var text = (RhinoApp.ReadAnswer("Key") ?? "").Trim();
+      if (!Enum.TryParse<Keys>(text, true, out var key))
+      {
+        RhinoApp.WriteLine($"No key \"{text}\".");
+        return Result.Nothing;
+      }
+      var focused = EtoHeadless.HeadlessPlatform.Focused;
+      if (focused == null || !HostDialogs.Visible().Any(v => HostDialogs.Shown(v.Control).Contains(focused)))
+      {
+        RhinoApp.WriteLine("No control of an open dialog or panel has the focus.");
+        return Result.Nothing;
+      }
+      HostInput.PressKey(focused, key);
       return Result.Success;
     }
   }
@@ -277,6 +315,7 @@ namespace Host
           ((ListControl.ICallback)((Eto.ICallbackSource)list).Callback).OnSelectedIndexChanged(list, EventArgs.Empty);
           return Result.Success;
         case GridView grid:
+          grid.Focus();
           grid.SelectedRows = new[] { index };
           ((Grid.ICallback)((Eto.ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
           return Result.Success;

@@ -371,7 +371,8 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_Doc_ListFileUsers(uint doc_id, string file, IntPtr ptr_string_array, IntPtr idArray) { }
 
-  public static Guid RhinoObjectManagerNode_GetCommandId(object rename) => default;
+  /// <summary>The id of the object manager's own node command of that kind (block definition nodes offer Rename and Delete).</summary>
+  public static Guid RhinoObjectManagerNode_GetCommandId(ObjectManager_Node_CommandIds command) => Rhino.ObjectManager.ObjectManager.CommandIds[(int)command];
 
   public enum ObjectManager_Node_CommandIds
   {

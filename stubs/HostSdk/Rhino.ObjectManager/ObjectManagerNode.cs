@@ -63,11 +63,6 @@ namespace Rhino.ObjectManager
       if (name == NameParameter && BlockDefinition != null)
       {
         var text = (value as string)?.Trim();
-        if (string.IsNullOrEmpty(text))
-        {
-          RhinoApp.WriteLine("A block name can't be empty.");
-          return false;
-        }
         if (BlockDefinition.Document.InstanceDefinitions.Find(text) is DocObjects.InstanceDefinition other && other != BlockDefinition)
         {
           RhinoApp.WriteLine($"The block name \"{text}\" is already used.");

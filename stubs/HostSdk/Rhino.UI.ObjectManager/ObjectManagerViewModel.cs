@@ -73,8 +73,8 @@ namespace Rhino.UI.ObjectManager
       TreeGridItems = items;
       if (!keepSelection)
         SelectedNodes = new ObjectManagerNode[0];
-      EndViewModelChanged?.Invoke(DocumentId);
       PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("DisplayData"));
+      EndViewModelChanged?.Invoke(DocumentId);
     }
 
     ObjectManagerTreeGridItem Item(ObjectManagerNode node)
