@@ -53,6 +53,19 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsPanelRenamesInPlaceAndDeletesAnUnusedBlock()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
+        "-DuplicateBlockDefinition Wheel Spare", "Panels", "Block Definitions", "Type Wheel Axle", "Type Wheel Rim",
+        "Select Axle", "Key Delete", "Select Spare", "Key Delete", "Key Delete", "Look", "Blocks");
+      // A used name and a block in use are refused; the second Delete, with nothing selected, deletes nothing.
+      Assert.Contains("The block name \"Axle\" is already used.", output);
+      Assert.Contains("Block \"Axle\" is in use and is not deleted.", output);
+      Assert.Contains("  Rim\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
+      Assert.Contains("Block \"Rim\": 1 object(s), 1 instance(s)\n  Point \"\" 0,0,0\nBlock \"Axle\"", output);
+    }
+
+    [Fact]
     public void NamedViewsPanelListsAddsRenamesRestoresAndDeletesTheDocumentsNamedViews()
     {
       var output = HostSession.Run("New", "NamedView", "Save", "Front", "NamedView", "Save", "Side", "Panels", "Named Views", "Look",
