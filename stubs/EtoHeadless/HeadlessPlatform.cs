@@ -183,6 +183,9 @@ namespace EtoHeadless
       // An icon the code loads (from a file, stream or resource) has the one frame of the image it was given.
       if (name == "get_Frames" && this is Eto.Drawing.Icon.IHandler && !m_values.ContainsKey("Frames"))
         return m_values["Frames"] = new[] { new Eto.Drawing.IconFrame(1, new Eto.Drawing.Bitmap(16, 16, Eto.Drawing.PixelFormat.Format32bppRgba)) };
+      // A number stepper keeps its value within the bounds the code set, as a platform's does.
+      if (name == "set_Value" && this is Eto.Forms.NumericStepper.IHandler && args[0] is double number)
+        args[0] = Math.Max(m_values.TryGetValue("MinValue", out var min) ? (double)min : double.MinValue, Math.Min(m_values.TryGetValue("MaxValue", out var max) ? (double)max : double.MaxValue, number));
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

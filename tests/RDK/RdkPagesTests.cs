@@ -37,7 +37,7 @@ namespace Tests.RDK
       var output = HostSession.Run("New", "Polyline", "0,0,0", "5,0,0", "", "Polyline", "0,1,0", "5,1,0", "", "Invert",
         "Pages \"Curve Piping\"", "Press On", "Type Radius: 0.5", "Select \"Flat, extended\"", "Press OK", "Pages \"Curve Piping\"", "Look", "Press OK",
         "Polyline", "0,2,0", "5,2,0", "", "Hide", "Show", "Invert", "Pages \"Curve Piping\"", "Look", "Press OK");
-      Assert.Contains("On\n[switch] (on)\nRadius:\n0.5\nSegments:\n0\nFaceted\n[ ] \nCap type\n(Flat, extended) of 4\n", output);
+      Assert.Contains("On\n[switch] (on)\nRadius:\n0.5\nSegments:\n3\nFaceted\n[ ] \nCap type\n(Flat, extended) of 4\n", output);
       Assert.Contains("Radius:\nVaries\n", output);
       // Curve piping is for curves: a mesh alone is no object the page takes.
       output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "Invert", "Pages \"Curve Piping\"");
@@ -56,11 +56,20 @@ namespace Tests.RDK
       Assert.Contains("Object Properties (2 selected):\n  Attribute User Text\n  Material\n  Decals\n  Thickening\n  Edge Softening\n  ShutLining\n  Displacement\n", output);
       Assert.Contains("Button: Solid\n\"Solid\" is disabled.\n", output);
       Assert.Contains("On\n[switch] (on)\nDistance\n2\nOffset only\n[x] \nSolid\n[ ] \n", output);
-      Assert.Contains("[switch] (on)\nOn\nTexture:\nMapping channel:\n0\nDisplacement:\nBlack point:\n0.2\n", output);
+      Assert.Contains("[switch] (on)\nOn\nTexture:\nMapping channel:\n1\nDisplacement:\nBlack point:\n0.2\n", output);
       Assert.Contains("On\n[switch] (varies)\nDistance\nVaries\n", output);
       // The mesh modifiers are for objects the host meshes: a point alone gets none of their pages.
       output = HostSession.Run("New", "Point", "9,9,0", "Invert", "Pages Displacement");
       Assert.Contains("The \"Displacement\" page is not shown for the selected objects.", output);
+    }
+
+    [Fact]
+    public void EdgeSofteningValuesLandOnEachSelectedMesh()
+    {
+      // Two meshes: turned on, a softening typed, Chamfer pressed and a threshold past its 180 degrees (kept at 180); the second mesh alone shows them.
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1", "Invert", "Pages \"Edge Softening\"", "Press On",
+        "Type Softening 0.5", "Type \"Edge Threshold (degrees)\" 200", "Press Chamfer", "Press OK", "-ApplyDisplacement", "1", "Pages \"Edge Softening\"", "Look", "Press OK");
+      Assert.Contains("On\n[switch] (on)\nSoftening\n0.5\nChamfer\n[x] \nFaceted\n[ ] \nEdge Threshold (degrees)\n180\n", output);
     }
 
     [Fact]
