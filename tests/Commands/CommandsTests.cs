@@ -134,6 +134,15 @@ namespace Tests.Commands
       Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
     }
     [Fact]
+    public void BoxEditWorksInASecondDocumentOfTheSession()
+    {
+      // The first document's panel, still open when New closes the document, closes with it.
+      var output = HostSession.Run("New", "Point 0,0,0", "BoxEdit", "New", "Point 1,1,1", "Point 2,2,2", "BoxEdit", "Invert",
+        "Type #10 3", "Press Apply", "List");
+      // Moved up 3 in Y (or copied: "Copy objects", which an earlier test may turn on, is a kept setting).
+      Assert.Matches("\\d: Point \"\" 1,3,1\n\\d: Point \"\" 2,4,2\n", output);
+    }
+    [Fact]
     public void MatchCrvRibbonOffsetAndDevLoftWorkOnTheCurvesNurbsFormsAndStopAtTheKernelsWork()
     {
       var output = HostSession.Run("New", "Line 0,0,0 5,0,0", "Polyline 5,0,0 6,1,0 8,1,0", "", "Point 1,1,1",

@@ -85,8 +85,7 @@ namespace Tests.RDK
     [Fact]
     public void NamedPositionsPanelSavesAndRestoresWhereTheSelectedObjectsAre()
     {
-      // In a host of its own: BoxEdit (part 003), which moves the points here, keeps an earlier document's panel hooked.
-      var output = HostSession.RunInOwnProcess("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
         "Type \"Item name\" Start", "Press OK", "Press Add", "Press OK", "Look", "ClosePanel \"Named Positions\"", "BoxEdit", "Type #10 3", "Press Apply",
         "ClosePanel BoxEdit", "Panels \"Named Positions\"", "Select Start", "Press Restore", "List", "Press Delete", "Look");
       Assert.Contains("Select the objects whose position to save.", output);

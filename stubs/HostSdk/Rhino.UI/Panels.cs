@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's panels: registered panel types, made for the active document when shown (under the
-// headless Eto platform they draw nothing) and closed again with the Closed event. Each document has its own.
+// headless Eto platform they draw nothing) and closed again (the panel told it closes) with the Closed event. Each document has its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,14 +111,20 @@ namespace Rhino.UI
       var closing = Open.Where(p => p.Id == panelId && p.DocumentSerialNumber == ActiveSerialNumber).ToList();
       foreach (var panel in closing)
       {
+        (panel.Panel as IPanel)?.PanelClosing(panel.DocumentSerialNumber, false);
         Open.Remove(panel);
         Closed?.Invoke(null, new PanelEventArgs(panel.Id, panel.DocumentSerialNumber));
       }
       return closing.Count > 0;
     }
 
-    /// <summary>A closed document's panels go with it.</summary>
-    internal static void OnDocumentClosed(uint documentSerialNumber) => Open.RemoveAll(p => p.DocumentSerialNumber == documentSerialNumber);
+    /// <summary>A closed document's panels go with it, each told first that it closes with its document.</summary>
+    internal static void OnDocumentClosed(uint documentSerialNumber)
+    {
+      foreach (var panel in Open.Where(p => p.DocumentSerialNumber == documentSerialNumber).ToList())
+        (panel.Panel as IPanel)?.PanelClosing(documentSerialNumber, true);
+      Open.RemoveAll(p => p.DocumentSerialNumber == documentSerialNumber);
+    }
 
     /// <summary>The open panel of that id made for the document; null when it is not open.</summary>
     public static object GetPanel(Guid panelId, RhinoDoc doc) => GetPanels(panelId, doc)?.FirstOrDefault();
