@@ -40,6 +40,9 @@ namespace EtoHeadless
     /// <summary>The context menu shown last, open until one of its items is clicked (the host clicks it).</summary>
     public static Eto.Forms.ContextMenu ContextMenu;
 
+    /// <summary>The control that has the focus (none until one is focused).</summary>
+    public static Eto.Forms.Control Focused;
+
     /// <summary>Shows a message box's caption and text; the host sets it.</summary>
     public static Action<string, string> ShowMessage;
 
@@ -177,12 +180,31 @@ namespace EtoHeadless
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
         return (rows ?? Enumerable.Empty<int>()).Where(r => r >= 0 && r < treeRows.Count).Select(r => (object)treeRows[r]).ToList();
       }
+      // A grid edits a cell from BeginEdit until CommitEdit or CancelEdit; a new data store has no row selected.
+      if (this is Eto.Forms.Grid.IHandler && (name == "BeginEdit" || name == "CommitEdit" || name == "CancelEdit"))
+      {
+        m_values["IsEditing"] = name == "BeginEdit";
+        return method.ReturnType == typeof(bool) ? (object)true : null;
+      }
+      if (name == "set_DataStore" && this is Eto.Forms.Grid.IHandler)
+        m_values.Remove("SelectedRows");
+      // The control focused last (by the code or a user's click) has the focus; the keys a user presses go to it.
+      if (name == "Focus" && this is Eto.Forms.Control.IHandler && m_values.TryGetValue("Widget", out var focused))
+      {
+        HeadlessPlatform.Focused = focused as Eto.Forms.Control;
+        return null;
+      }
+      if (name == "get_HasFocus" && this is Eto.Forms.Control.IHandler)
+        return m_values.TryGetValue("Widget", out var widget) && widget == HeadlessPlatform.Focused;
       // A grid has no row selected until the code selects one.
       if (name == "get_SelectedRows" && !m_values.ContainsKey("SelectedRows"))
         return new int[0];
       // An icon the code loads (from a file, stream or resource) has the one frame of the image it was given.
       if (name == "get_Frames" && this is Eto.Drawing.Icon.IHandler && !m_values.ContainsKey("Frames"))
         return m_values["Frames"] = new[] { new Eto.Drawing.IconFrame(1, new Eto.Drawing.Bitmap(16, 16, Eto.Drawing.PixelFormat.Format32bppRgba)) };
+      // A number stepper keeps its value within the bounds the code set, as a platform's does.
+      if (name == "set_Value" && this is Eto.Forms.NumericStepper.IHandler && args[0] is double number)
+        args[0] = Math.Max(m_values.TryGetValue("MinValue", out var min) ? (double)min : double.MinValue, Math.Min(m_values.TryGetValue("MaxValue", out var max) ? (double)max : double.MaxValue, number));
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];
