@@ -11,12 +11,12 @@ namespace Tests.RDK
     public void LightsPanelListsTheDocumentsLightsAndTurnsOneOff()
     {
       var output = HostSession.Run("New", "PointLight", "0,0,10", "SpotLight", "5,0,10", "5,0,0", "SpotLight", "1,1,1", "1,1,1",
-        "Panels Lights", "Look", "Select <Spot>", "Press \"Selected light(s) on/off\"", "Select Sun", "Press \"Sun on/off.\"",
+        "Panels Lights", "Look", "Select <Spot>", "Press \"Selected light(s) on/off\"", "Select \"Inverse Squared\"", "Select Sun", "Press \"Sun on/off.\"",
         "Type Unnamed Key", "Type Key \"\"", "ClosePanel Lights", "Panels Lights", "Look", "List");
       Assert.Contains("The light shines nowhere: its target is where it stands.", output);
       Assert.Contains("  <Off> | Sun | <Sun> | 1\n  <On> | Unnamed | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | Unnamed | [ ]  | <Spot> | 1 | Default | <Constant>\n  3 row(s)", output);
       // Opened again, the panel reads the lights and the sun as the document now has them: one renamed in place (an empty name refused).
-      Assert.Contains("  <On> | Key | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | Sun | <Sun> | 1\n  <Off> | Unnamed | [ ]  | <Spot> | 1 | Default | <Constant>\n  3 row(s)", output.Substring(output.LastIndexOf("Command: Look")));
+      Assert.Contains("  <On> | Key | [ ]  | <Point> | 1 | Default | <Constant>\n  <On> | Sun | <Sun> | 1\n  <Off> | Unnamed | [ ]  | <Spot> | 1 | Default | <Inverse Squared>\n  3 row(s)", output.Substring(output.LastIndexOf("Command: Look")));
       Assert.Contains("0: Light \"Key\" WorldPoint", output);
     }
 
