@@ -272,12 +272,14 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_Globals_HandleChangeType(object cppPointer, Guid type_uuid, uint flags) { }
 
-  /// <summary>The decals back end: the controller's decals data source (the decals of the objects it is given).</summary>
+  /// <summary>The decals back end: the controller's decals data source (the decals of the objects it is given); a commit of it tells the view model.</summary>
   public static IntPtr RdkInitializeDecalsBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer)
   {
     var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
     if (data != null)
       data[Rhino.UI.Controls.DataSource.ProviderIds.Decals] = new Rhino.Render.DecalDataSource();
+    // A change committed tells the view model the decals changed, as the native data source does.
+    Rhino.UI.Controls.InternalRdkViewModel.Find(cppPointer is IntPtr vm ? vm : IntPtr.Zero)?.CommitNotifies.Add(Rhino.UI.Controls.DataSource.ProviderIds.Decals);
     return IntPtr.Zero;
   }
 

@@ -18,6 +18,20 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void DecalAddedToTwoMeshesTakesTheValuesTyped()
+    {
+      // [+] adds a decal of a document texture to both meshes; its transparency, direction and mapping typed land on
+      // each (the second mesh alone shows them); with a third mesh, which has none, the objects share no decal.
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1", "RenderContents", "New", "WoodTexture", "Oak",
+        "Invert", "Pages Decals", "Click ImageButton 1,1", "Pine", "Click ImageButton 1,1", "Oak", "Type Transparency: 25", "Select Backward", "Press OK",
+        "-ApplyDisplacement", "1", "Pages Decals", "Look", "Select Cylindrical", "Press OK", "MeshPlane", "4,0,0", "5,1", "-ApplyDisplacement", "0 2", "Pages Decals", "Look", "Press OK");
+      Assert.Contains("No texture \"Pine\".", output);
+      Assert.Contains("[x] \n Planar map; Oak\n", output);
+      Assert.Contains("Transparency:\n25\nDirection:\n(Backward) of 3\n", output);
+      Assert.Contains("[Properties - Decals]\nThere are currently no decals on the selected objects.", output.Substring(output.LastIndexOf("Command: Pages Decals")));
+    }
+
+    [Fact]
     public void MaterialPageGivesTheObjectsTheMaterialOfTheObjectMatched()
     {
       var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "MeshPlane", "2,0,0", "3,1",

@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's Decal: a texture placed on an object, read (the host keeps none on its objects).
+// Stand-in for the host SDK's Decal: a texture placed on an object, read. Its checksum is that of its values, so a
+// decal changed has another.
 using System;
 using System.Collections.Generic;
 
@@ -7,13 +8,16 @@ namespace Rhino.Render
   public class Decal
   {
     public Rhino.Render.DecalMapping Mapping { get; set; }
-    public int CRC { get; set; }
+    public int CRC => string.Join("|", TextureInstanceId, Mapping, Projection, m_vert0, m_vert1, m_horz0, m_horz1, m_u0, m_v0, m_u1, m_v1, Height, Radius, MapToInside, Transparency, Origin).GetHashCode();
     public Guid TextureInstanceId { get; set; }
 
     public Rhino.Render.DecalProjection Projection { get; set; }
 
     public void VertSweep(out double sta, out double end) { sta = m_vert0; end = m_vert1; }
     internal double m_vert0, m_vert1, m_horz0, m_horz1, m_u0, m_v0, m_u1 = 1, m_v1 = 1;
+
+    /// <summary>Whether the decal is hidden on its object.</summary>
+    internal bool m_hidden;
 
     public void HorzSweep(out double sta, out double end) { sta = m_horz0; end = m_horz1; }
 
@@ -30,5 +34,7 @@ namespace Rhino.Render
     public Rhino.Geometry.Point3d Origin { get; set; }
 
     public IntPtr ConstPointer() => IntPtr.Zero;
+
+    internal Decal Copy() => (Decal)MemberwiseClone();
   }
 }
