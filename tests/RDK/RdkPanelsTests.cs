@@ -53,6 +53,19 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsPanelRenamesInPlaceAndDeletesAnUnusedBlock()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
+        "-DuplicateBlockDefinition Wheel Spare", "Panels", "Block Definitions", "Type Wheel Axle", "Type Wheel Rim",
+        "Select Axle", "Key Delete", "Select Spare", "Key Delete", "Key Delete", "Look", "Blocks");
+      // A used name and a block in use are refused; the second Delete, with nothing selected, deletes nothing.
+      Assert.Contains("The block name \"Axle\" is already used.", output);
+      Assert.Contains("Block \"Axle\" is in use and is not deleted.", output);
+      Assert.Contains("  Rim\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
+      Assert.Contains("Block \"Rim\": 1 object(s), 1 instance(s)\n  Point \"\" 0,0,0\nBlock \"Axle\"", output);
+    }
+
+    [Fact]
     public void NamedViewsPanelListsAddsRenamesRestoresAndDeletesTheDocumentsNamedViews()
     {
       var output = HostSession.Run("New", "NamedView", "Save", "Front", "NamedView", "Save", "Side", "Panels", "Named Views", "Look",
@@ -85,8 +98,7 @@ namespace Tests.RDK
     [Fact]
     public void NamedPositionsPanelSavesAndRestoresWhereTheSelectedObjectsAre()
     {
-      // In a host of its own: BoxEdit (part 003), which moves the points here, keeps an earlier document's panel hooked.
-      var output = HostSession.RunInOwnProcess("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
         "Type \"Item name\" Start", "Press OK", "Press Add", "Press OK", "Look", "ClosePanel \"Named Positions\"", "BoxEdit", "Type #10 3", "Press Apply",
         "ClosePanel BoxEdit", "Panels \"Named Positions\"", "Select Start", "Press Restore", "List", "Press Delete", "Look");
       Assert.Contains("Select the objects whose position to save.", output);
