@@ -2,7 +2,7 @@
 // the field after a label of that text (or with that placeholder; an empty field name: the first field shown; #n: the
 // n-th; a grid row showing the text in an editable column: that cell, edited in place), Select picks the item of a list, drop-down or combo box, or the grid row (tree grids too), that shows the text,
 // and DoubleClick double-clicks such a grid row (in its last column, or the column of the header named after the row's
-// text). Each then tells the control's callbacks, as a platform does, so bindings and handlers follow. A field no Eto
+// text) or a thumbnail view's item of that title. Each then tells the control's callbacks, as a platform does, so bindings and handlers follow. A field no Eto
 // dialog or panel has is looked for in the open Windows Forms windows (`Type <control> <text>`), as is the list of
 // `Select <control> <item>`.
 using System;
@@ -300,7 +300,15 @@ namespace Host
       var (control, index) = HostInput.FindItem(text);
       if (!(control is Grid grid))
       {
-        RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a grid.");
+        // A thumbnail view's item of that title: the view takes the two clicks on it, as a platform's mouse gives them.
+        foreach (var (_, root) in HostDialogs.Visible())
+          foreach (var thumbs in HostDialogs.Shown(root).OfType<Rhino.UI.Controls.ThumbView>())
+            if (thumbs.Items?.OfType<Rhino.UI.Controls.Thumb>().FirstOrDefault(t => !t.Hidden && string.Equals(t.Title, text, StringComparison.OrdinalIgnoreCase)) is Rhino.UI.Controls.Thumb thumb)
+            {
+              thumbs.Click(thumb, true);
+              return Result.Success;
+            }
+        RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a grid or thumbnail view.");
         return Result.Nothing;
       }
       var column = header == null ? grid.Columns.LastOrDefault() : grid.Columns.FirstOrDefault(c => string.Equals(c.HeaderText, header, StringComparison.OrdinalIgnoreCase));

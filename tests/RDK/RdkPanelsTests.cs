@@ -223,6 +223,28 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void FileExplorerOpensTheSubfolderDoubleClickedInItsThumbnails()
+    {
+      var folder = HostSession.Folder();
+      Directory.CreateDirectory(Path.Combine(folder, "Metals", "Precious"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Iron.rmtl" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", "1");
+      string output;
+      try
+      {
+        output = HostSession.RunInOwnProcess("New", "Pages \"File Explorer\"", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK",
+          "Panels \"File Explorer\"", "DoubleClick Metals", "Look");
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", null);
+      }
+      // The subfolder's own folders and files.
+      Assert.Contains("  Iron\n  Precious\n  2 item(s)\n", output);
+    }
+
+    [Fact]
     public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
     {
       var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",

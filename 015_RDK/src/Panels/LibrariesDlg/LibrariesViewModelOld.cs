@@ -145,7 +145,7 @@ namespace RDK.Panels.LibrariesDlg
             {
               string name = content.DisplayName ();
 
-              FileData data = new FileData (content);
+              LibsFileExp.FileData data = new LibsFileExp.FileData (content);
               LibrariesThumbnail thumb = new LibrariesThumbnail (name)
               {
                 Data = data
@@ -170,7 +170,7 @@ namespace RDK.Panels.LibrariesDlg
         {
           foreach (Thumb item in array)
           {
-            FileData data = item.Data as FileData;
+            LibsFileExp.FileData data = item.Data as LibsFileExp.FileData;
             // Matching is exact and case-sensitive on the full path; each selection name marks at
             // most one thumbnail.
             if (data.FullPath.Equals (str))
