@@ -124,6 +124,9 @@ namespace Host
         case Rhino.UI.Controls.NumericUpDownWithUnitParsing box when box.IsAlternateTextVisible && !string.IsNullOrEmpty(box.AlternateText):
           // A number box that shows its alternate text (e.g. where the selection's values vary).
           return box.AlternateText;
+        case DateTimePicker picker:
+          return picker.Value?.ToString(picker.Mode == DateTimePickerMode.Date ? "yyyy-MM-dd" : picker.Mode == DateTimePickerMode.Time ? "HH:mm" : "yyyy-MM-dd HH:mm",
+            System.Globalization.CultureInfo.InvariantCulture);
         case NumericStepper stepper:
           return stepper.Value.ToString(System.Globalization.CultureInfo.InvariantCulture);
         case TextArea area:

@@ -21,7 +21,7 @@ namespace Host
     static string FieldName(string text) => (text ?? "").Trim().TrimEnd(':').Trim();
 
     /// <summary>A control a user types in (labels, buttons and check boxes show text too, but take none).</summary>
-    static bool IsField(Control control) => control is TextBox || control is TextArea || control is NumericStepper || control is ComboBox;
+    static bool IsField(Control control) => control is TextBox || control is TextArea || control is NumericStepper || control is ComboBox || control is DateTimePicker;
 
     /// <summary>The field after the label of that text, or with that placeholder; the first field for an empty name.</summary>
     internal static Control FindField(string name)
@@ -158,6 +158,7 @@ namespace Host
         // A number box that reads lengths takes the text as typed (its units are its own to read).
         case Rhino.UI.Controls.NumericUpDownWithUnitParsing lengthBox:
           lengthBox.Text = text;
+          KeepInRange(lengthBox);
           ((NumericStepper.ICallback)((Eto.ICallbackSource)lengthBox).Callback).OnValueChanged(lengthBox, EventArgs.Empty);
           break;
         case NumericStepper stepper:
@@ -167,11 +168,30 @@ namespace Host
             return Result.Nothing;
           }
           stepper.Value = value;
+          KeepInRange(stepper);
           ((NumericStepper.ICallback)((Eto.ICallbackSource)stepper).Callback).OnValueChanged(stepper, EventArgs.Empty);
           break;
         case TextControl box:
           box.Text = text;
           ((TextControl.ICallback)((Eto.ICallbackSource)box).Callback).OnTextChanged(box, EventArgs.Empty);
+          break;
+        case DateTimePicker picker:
+          // A date and time picker takes a date (and time) it can show: one before its earliest date or after its latest
+          // it refuses, as a platform's picker does; in time mode the date stays.
+          if (!DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+          {
+            RhinoApp.WriteLine($"\"{text}\" is no date.");
+            return Result.Nothing;
+          }
+          if (picker.Mode == DateTimePickerMode.Time)
+            date = (picker.Value ?? DateTime.Today).Date + date.TimeOfDay;
+          if (date < picker.MinDate || (picker.MaxDate > picker.MinDate && date > picker.MaxDate))
+          {
+            RhinoApp.WriteLine($"The picker shows no {date:yyyy-MM-dd HH:mm}.");
+            return Result.Nothing;
+          }
+          picker.Value = date;
+          ((DateTimePicker.ICallback)((Eto.ICallbackSource)picker).Callback).OnValueChanged(picker, EventArgs.Empty);
           break;
         case ComboBox combo:
           combo.Text = text;
@@ -179,6 +199,13 @@ namespace Host
           break;
       }
       return Result.Success;
+    }
+
+    /// <summary>A number typed past the range the code set (its largest above its smallest) is kept in it, as a platform's number box does.</summary>
+    static void KeepInRange(NumericStepper stepper)
+    {
+      if (stepper.MaxValue > stepper.MinValue)
+        stepper.Value = Math.Max(stepper.MinValue, Math.Min(stepper.MaxValue, stepper.Value));
     }
 
     /// <summary>

@@ -919,22 +919,37 @@ internal static partial class UnsafeNativeMethods
 
   public static void ExpandableContentUI_CopyDataSourcesTo(IntPtr pUI, IntPtr pViewModel) => CopyData(pUI, pViewModel);
 
-  public static double DecimalHoursFromHMS(int iHour, int iMinute, int iSecond) => default;
+  public static double DecimalHoursFromHMS(int iHour, int iMinute, int iSecond) => iHour + iMinute / 60.0 + iSecond / 3600.0;
 
-  public static void DecimalHoursToHMSWithDate(double hours, ref int hour, ref int minute, ref int second, ref int year, ref int month, ref int day) { }
+  /// <summary>Decimal hours into hour, minute and second, whole days past the date moving it on.</summary>
+  public static void DecimalHoursToHMSWithDate(double hours, ref int hour, ref int minute, ref int second, ref int year, ref int month, ref int day)
+  {
+    var time = new DateTime(year, month, day).AddSeconds(Math.Round(hours * 3600.0));
+    (hour, minute, second, year, month, day) = (time.Hour, time.Minute, time.Second, time.Year, time.Month, time.Day);
+  }
 
-  public static void DecimalHoursToHMS(double dHours, ref int iHour, ref int iMinute, ref int iSecond) { }
+  public static void DecimalHoursToHMS(double dHours, ref int iHour, ref int iMinute, ref int iSecond)
+  {
+    var seconds = (int)Math.Round(dHours * 3600.0);
+    (iHour, iMinute, iSecond) = (seconds / 3600, seconds / 60 % 60, seconds % 60);
+  }
 
   /// <summary>The sun back end: the view models of the sun's sections are given the document's sun; a commit of it tells
-  /// the view model its data changed, as the native data source does.</summary>
+  /// each of them its data changed, as the native data source does.</summary>
   public static IntPtr RdkInitializeSunBackEnd(uint doc_serial_number, object cppPointer, object cppPointer2, object cppPointer3, object cppPointer4)
   {
     var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(doc_serial_number);
+    var served = new List<Rhino.UI.Controls.InternalRdkViewModel>();
     foreach (var pointer in new[] { cppPointer, cppPointer2, cppPointer3, cppPointer4 })
       if (doc != null && DataOf(pointer is IntPtr p ? p : IntPtr.Zero) is Dictionary<Guid, object> data)
       {
         data[Rhino.UI.Controls.DataSource.ProviderIds.Sun] = doc.Lights.Sun;
-        Rhino.UI.Controls.InternalRdkViewModel.Find((IntPtr)pointer)?.CommitNotifies.Add(Rhino.UI.Controls.DataSource.ProviderIds.Sun);
+        if (Rhino.UI.Controls.InternalRdkViewModel.Find((IntPtr)pointer) is Rhino.UI.Controls.InternalRdkViewModel viewModel)
+        {
+          viewModel.CommitNotifies.Add(Rhino.UI.Controls.DataSource.ProviderIds.Sun);
+          viewModel.Served = served;
+          served.Add(viewModel);
+        }
       }
     return IntPtr.Zero;
   }

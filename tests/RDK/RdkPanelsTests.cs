@@ -132,6 +132,19 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void SunPanelShowsWhereTheSunStandsAtTheDateTimeAndPlaceTyped()
+    {
+      var output = HostSession.Run("New", "Panels Sun", "Type Lat 40.7", "Type Long -74", "Press \"Daylight saving\"", "Type Time \"2021-07-04 15:00\"",
+        "Type Time \"1960-01-01 10:00\"", "Look");
+      // 15:00 daylight saving time at 40.7 N 74 W (UTC-5:00) is 19:00 UTC: NOAA's formulas give azimuth 243.638, altitude 59.180.
+      Assert.Contains("Azimuth\n243.634223590557\nAltitude\n59.1791665862577\n", output);
+      Assert.Contains("2021-07-04 15:00\n[x] Daylight saving\n60\nmins\n[Local: 3:00 PM]\n[UTC: 7:00 PM]\n", output);
+      Assert.Contains("Lat \n40.7\nLong \n-74\nTime zone\n(UTC-5:00) of 36\n", output);
+      // The picker's earliest date is 1971's first day (the section's own limit).
+      Assert.Contains("The picker shows no 1960-01-01 10:00.", output);
+    }
+
+    [Fact]
     public void LibrariesPanelShowsTheFilesUnderItsFolderThatMatchTheSearch()
     {
       var token = Guid.NewGuid().ToString("N").Substring(0, 8);

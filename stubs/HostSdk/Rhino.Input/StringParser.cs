@@ -43,7 +43,9 @@ namespace Rhino.Input
     {
       valueOut = 0;
       var text = expression.Substring(firstCharIndex, (firstIllegalCharIndex < 0 ? expression.Length : firstIllegalCharIndex) - firstCharIndex);
-      var position = 0;
+      // A sign before the length (-74) gives its sign to all of it.
+      var position = text.Length - text.TrimStart().Length;
+      var sign = position < text.Length && (text[position] == '-' || text[position] == '+') ? (text[position++] == '-' ? -1 : 1) : 1;
       double total = 0;
       var parsedAny = false;
       parsedUnitSystem = UnitSystem.None;
@@ -70,7 +72,7 @@ namespace Rhino.Input
       }
       if (!parsedAny)
         return 0;
-      valueOut = total;
+      valueOut = sign * total;
       return position;
     }
 

@@ -85,12 +85,16 @@ namespace Rhino.UI.Controls
     /// end says do so).</summary>
     internal readonly HashSet<Guid> CommitNotifies = new HashSet<Guid>();
 
+    /// <summary>The view models a back end serves with the same data (this one among them): a commit tells each.</summary>
+    internal List<InternalRdkViewModel> Served;
+
     /// <summary>The view model's changes to a provider's data are done: its controller (a back end the host made) tells the
     /// view models it serves.</summary>
     public void Commit(Guid providerId)
     {
       if (CommitNotifies.Contains(providerId))
-        RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
+        foreach (var viewModel in Served ?? new List<InternalRdkViewModel> { this })
+          viewModel.RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
       Committed?.Invoke(this, providerId);
     }
 
