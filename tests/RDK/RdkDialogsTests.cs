@@ -107,10 +107,11 @@ namespace Tests.RDK
     [Fact]
     public void RenderSettingsPageChannelsSectionAndPlainHolderOpen()
     {
-      var output = HostSession.Run("New", "Native NewRenderSettingsPage doc", "Look", "Press Cancel", "Native NewRenderSettingsPage 99",
+      var output = HostSession.Run("New", "Native NewRenderSettingsPage doc", "Look", "Press Cancel", "Native NewRenderSettingsPage 0",
         "Native NewRenderChannelsSection 0", "Native NewPlainAutomaticHolder");
       Assert.Contains("[Document Properties - Render]\n(Current Viewport) of 4\n", output);
       Assert.Contains("Document Properties: Cancel", output);
+      // No document has serial number 0 (a fixed one such as 99 is this test's own after 98 documents in the process).
       Assert.Contains("NewRenderSettingsPage returned none.", output);
       // The current renderer has no render channels: the section hides.
       Assert.Contains("Section Render Channels (hidden)", output);
