@@ -53,6 +53,19 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsPanelRenamesInPlaceAndDeletesAnUnusedBlock()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
+        "-DuplicateBlockDefinition Wheel Spare", "Panels", "Block Definitions", "Type Wheel Axle", "Type Wheel Rim",
+        "Select Axle", "Key Delete", "Select Spare", "Key Delete", "Key Delete", "Look", "Blocks");
+      // A used name and a block in use are refused; the second Delete, with nothing selected, deletes nothing.
+      Assert.Contains("The block name \"Axle\" is already used.", output);
+      Assert.Contains("Block \"Axle\" is in use and is not deleted.", output);
+      Assert.Contains("  Rim\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
+      Assert.Contains("Block \"Rim\": 1 object(s), 1 instance(s)\n  Point \"\" 0,0,0\nBlock \"Axle\"", output);
+    }
+
+    [Fact]
     public void NamedViewsPanelListsAddsRenamesRestoresAndDeletesTheDocumentsNamedViews()
     {
       var output = HostSession.Run("New", "NamedView", "Save", "Front", "NamedView", "Save", "Side", "Panels", "Named Views", "Look",
@@ -85,8 +98,7 @@ namespace Tests.RDK
     [Fact]
     public void NamedPositionsPanelSavesAndRestoresWhereTheSelectedObjectsAre()
     {
-      // In a host of its own: BoxEdit (part 003), which moves the points here, keeps an earlier document's panel hooked.
-      var output = HostSession.RunInOwnProcess("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 5,0,0", "Panels \"Named Positions\"", "Press Add", "Invert", "Press Add",
         "Type \"Item name\" Start", "Press OK", "Press Add", "Press OK", "Look", "ClosePanel \"Named Positions\"", "BoxEdit", "Type #10 3", "Press Apply",
         "ClosePanel BoxEdit", "Panels \"Named Positions\"", "Select Start", "Press Restore", "List", "Press Delete", "Look");
       Assert.Contains("Select the objects whose position to save.", output);
@@ -179,6 +191,24 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void LibrariesPanelsGoBackAndGoForwardButtonsShowTheFoldersBrowsed()
+    {
+      var folder = HostSession.Folder();
+      Directory.CreateDirectory(Path.Combine(folder, "Metals"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Gold.rmtl" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries"));
+      var output = HostSession.RunInOwnProcess("New", "Pages Libraries", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK", "Panels Libraries",
+        "Select Metals", "Look", "Press \"Go back\"", "Look", "Press \"Go forward\"", "Look");
+      // The subfolder browsed into, the folder before it, then the subfolder again.
+      var looks = output.Split(new[] { "Command: Look" }, StringSplitOptions.None);
+      Assert.Contains("  Gold.rmtl\n  1 item(s)\n", looks[1]);
+      Assert.Contains("[Go back] (disabled)\n[Go forward]\n", looks[2]);
+      Assert.Contains("  Gold.rmtl\n  Steel.rmtl\n  2 item(s)\n", looks[2]);
+      Assert.Contains("  Gold.rmtl\n  1 item(s)\n", looks[3]);
+    }
+
+    [Fact]
     public void FileExplorerPanelOpensOnTheFolderItsOptionsPageSets()
     {
       var folder = HostSession.Folder();
@@ -202,6 +232,28 @@ namespace Tests.RDK
       Assert.Contains("  Metals\n  Sky\n  Steel\n  3 item(s)\n", output);
       // No folder given: the panel opens on the libraries folder.
       Assert.Contains("  Blocks\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
+
+    [Fact]
+    public void FileExplorerOpensTheSubfolderDoubleClickedInItsThumbnails()
+    {
+      var folder = HostSession.Folder();
+      Directory.CreateDirectory(Path.Combine(folder, "Metals", "Precious"));
+      foreach (var file in new[] { "Steel.rmtl", "Metals/Iron.rmtl" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", "1");
+      string output;
+      try
+      {
+        output = HostSession.RunInOwnProcess("New", "Pages \"File Explorer\"", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK",
+          "Panels \"File Explorer\"", "DoubleClick Metals", "Look");
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", null);
+      }
+      // The subfolder's own folders and files.
+      Assert.Contains("  Iron\n  Precious\n  2 item(s)\n", output);
     }
 
     [Fact]
