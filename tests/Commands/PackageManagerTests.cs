@@ -13,23 +13,25 @@ namespace Tests.Commands
     public void ItSearchesItsSourceFolderInstallsAndUninstalls()
     {
       var source = Path.Combine(Data, "PackageSource");
-      var package = Path.Combine(source, "Widget-" + Guid.NewGuid().ToString("N"));
-      var installed = Path.Combine(Data, "Packages", "Widget");
+      // A name of its own: a test run beside this one (in the same folder) installs and removes its own package.
+      var name = "Widget" + Guid.NewGuid().ToString("N").Substring(0, 6);
+      var package = Path.Combine(source, name);
+      var installed = Path.Combine(Data, "Packages", name);
       Directory.CreateDirectory(package);
-      File.WriteAllText(Path.Combine(package, "manifest.yml"), "name: Widget\nversion: 1.2.0\nauthors:\n- Ann\n- Bob\ndescription: Makes widgets\n");
+      File.WriteAllText(Path.Combine(package, "manifest.yml"), $"name: {name}\nversion: 1.2.0\nauthors:\n- Ann\n- Bob\ndescription: Makes widgets\n");
       try
       {
-        var output = HostSession.Run("-PackageManager Search widg", "Look", "Press Install", "Press Cancel",
+        var output = HostSession.Run("-PackageManager Search " + name.ToLowerInvariant(), "Look", "Press Install", "Press Cancel",
           "-PackageManager Install " + Path.Combine(source, "none.yak"));
-        Assert.Contains("  Widget | Makes widgets | v1.2.0\n  1 row(s)\n", output);
+        Assert.Contains($"  {name} | Makes widgets | v1.2.0\n  1 row(s)\n", output);
         Assert.Contains("Ann, Bob", output);
-        Assert.Contains("Installed Widget (1.2.0)", output);
+        Assert.Contains($"Installed {name} (1.2.0)", output);
         Assert.True(File.Exists(Path.Combine(installed, "1.2.0", "manifest.yml")));
         Assert.Contains("PackageManager: Failure", output);
 
-        output = HostSession.Run("-PackageManager Search widg", "Press Installed", "Look", "Press Uninstall", "Press Cancel");
+        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Look", "Press Uninstall", "Press Cancel");
         Assert.Contains("Online [Installed]", output);
-        Assert.Contains("Uninstalled Widget", output);
+        Assert.Contains($"Uninstalled {name}", output);
         Assert.False(Directory.Exists(installed));
       }
       finally
