@@ -134,11 +134,14 @@ namespace Host
       Close();
       s_session = Guid.NewGuid();
       var tabs = new Eto.Forms.TabControl();
+      // The session's controller holds its rendering's data sources (its post effects, progress, side pane).
+      var controller = new Rhino.UI.Controls.InternalRdkViewModel();
+      UnsafeNativeMethods.RdkInitializeRenderingBackEnd(doc.RuntimeSerialNumber, IntPtr.Zero, controller.CppPointer);
       foreach (var tab in Rhino.Render.RenderTabs.Registered)
       {
-        // A tab is made for the document and handed the session's controller (none here), as the native side does.
+        // A tab is made for the document and handed the session's controller, as the native side does.
         var type = tab.Type;
-        if (!(Rhino.Render.RenderTabs.NewTabControl(type, doc.RuntimeSerialNumber, IntPtr.Zero) is Eto.Forms.Control control))
+        if (!(Rhino.Render.RenderTabs.NewTabControl(type, doc.RuntimeSerialNumber, controller.CppPointer) is Eto.Forms.Control control))
           continue;
         Rhino.Render.RenderTabs.Controls[(s_session, type.GUID)] = control;
         tabs.Pages.Add(new Eto.Forms.TabPage { Text = tab.Caption, Content = control });

@@ -121,8 +121,10 @@ namespace Tests.RDK
     [Fact]
     public void TheRenderWindowsSidePaneHoldsTheRegisteredTabs()
     {
-      var output = HostSession.Run("New", "Render", "Look", "Press \"Final Pass\"", "Look", "CloseRenderWindow", "Look");
+      var output = HostSession.Run("New", "Render", "Look", "Press \"Tone Mapping\"", "Look", "Press \"Final Pass\"", "Look", "CloseRenderWindow", "Look");
       Assert.Contains("[Render window - Top]\n[Post Effects] Tone Mapping Final Pass\n  0 row(s)\n[Add post effect] (disabled)\n", output);
+      // Tone Mapping's sections are built on the session's post effects (none of the host's own here): its histogram shows.
+      Assert.Contains("[Render window - Top]\nPost Effects [Tone Mapping] Final Pass\nBefore\nAfter\n[Auto Levels]\n[Load post effects from document]\n", output);
       Assert.Contains("[Render window - Top]\nPost Effects Tone Mapping [Final Pass]\n", output);
       Assert.Contains("Command: CloseRenderWindow\nCommand: Look\nNo dialog or panel is open.\n", output);
     }
