@@ -63,6 +63,7 @@ namespace Host
       RhinoApp.Revision = typeof(HostApp).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().FirstOrDefault(a => a.Key == "VersionControlRevision")?.Value ?? "";
       // The host's own panels.
       Rhino.UI.Panels.RegisterPanel(null, typeof(Rhino.UI.DialogPanels.TutorialsPanel), "Tutorials", null);
+      Rhino.UI.Panels.Show = PanelsCommand.Show;
       RhinoDoc.ActiveDoc = new RhinoDoc();
       RhinoApp.Execute = Execute;
       var folder = AppDomain.CurrentDomain.BaseDirectory;

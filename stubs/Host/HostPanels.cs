@@ -1,6 +1,7 @@
 // The host's panel menu: "Panels" with an empty answer lists the panels the plug-ins registered (the open ones
 // marked); with a caption it opens that panel for the active document, as the host's menu of panels does, in a dock bar
-// (a window of the host's), and the panel loads as a shown control does, at the size its container gives it, and is told it is shown.
+// (a window of the host's), and the panel loads as a shown control does, at the size its container gives it, and is told it is shown;
+// so does a panel a plug-in's code opens.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -33,12 +34,16 @@ namespace Host
         RhinoApp.WriteLine($"No panel \"{caption}\".");
         return Result.Failure;
       }
-      var open = Panels.IsPanelVisible(panelId);
-      if (!Panels.OpenPanel(panelId))
-        return Result.Failure;
-      // A panel the host shows is in a dock bar (a window of the host's) and loads, as a platform loads a control it shows
-      // (the controls it holds too).
-      if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is Eto.Forms.Control control)
+      return Panels.OpenPanel(panelId) ? Result.Success : Result.Failure;
+    }
+
+    /// <summary>
+    /// Shows a panel made for the document (opened from this menu or by a plug-in's code): it is in a dock bar (a window of
+    /// the host's) and loads, as a platform loads a control it shows (the controls it holds too), and is told it shows.
+    /// </summary>
+    internal static void Show(object panel, string caption, uint documentSerialNumber)
+    {
+      if (panel is Eto.Forms.Control control)
       {
         if (control.ParentWindow == null && control.Parent == null)
           new Eto.Forms.Form { Title = caption, Content = control };
@@ -55,9 +60,7 @@ namespace Host
         }
       }
       // The host tells a panel that it shows it (for the document it was made for).
-      if (!open && Panels.Open.LastOrDefault(p => p.Id == panelId).Panel is IPanel shown)
-        shown.PanelShown(doc.RuntimeSerialNumber, ShowPanelReason.Show);
-      return Result.Success;
+      (panel as IPanel)?.PanelShown(documentSerialNumber, ShowPanelReason.Show);
     }
   }
 }

@@ -160,6 +160,19 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void LibrariesBlocksOpensTheLibrariesPanelOnTheBlocksFolder()
+    {
+      var token = Guid.NewGuid().ToString("N").Substring(0, 8);
+      var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Blocks", "Opened" + token);
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, $"Chair{token}.3dm"), "");
+      // The panel was not open before: the command opens it, and it shows its data.
+      var output = HostSession.Run("New", "LibrariesBlocks", "Type Search " + token, "Look");
+      Assert.Contains("  Libraries\n    Blocks\n", output);
+      Assert.Contains($"  Chair{token}.3dm\n  1 item(s)\n", output);
+    }
+
+    [Fact]
     public void BlockContentPanelShowsTheModelFilesOfTheFolderPicked()
     {
       var token = Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -66,8 +66,12 @@ namespace Rhino.UI
         ? Activator.CreateInstance(registered.Type, RhinoDoc.FromRuntimeSerialNumber(serialNumber))
         : Activator.CreateInstance(registered.Type);
       Open.Add((panelId, serialNumber, panel, registered.Caption));
+      Show?.Invoke(panel, registered.Caption, serialNumber);
       return true;
     }
+
+    /// <summary>Shows a panel just made for the document, as the host's dock bars do; the host program sets it.</summary>
+    internal static Action<object, string, uint> Show;
 
     /// <summary>Opens the panel (a floating one: there are no dock bars here); whether it becomes the selected tab makes no difference.</summary>
     public static bool OpenPanel(Guid panelId, bool makeSelectedPanel) => OpenPanel(panelId);
