@@ -264,7 +264,22 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr RdkInitializeDateTimeLocationBackEnd(uint ignore_flag, object o, object owning_runtime_context_pointer) => IntPtr.Zero;
 
-  public static void Rdk_Globals_GetDropDownStrings(string id, IntPtr names, IntPtr parms) { }
+  /// <summary>A drop-down's shown names and their parameter keys, paired by index. "BasicEnvironmentProjection": Planar, then
+  /// the environment mapping modes, each keyed by its lower-case name (the environment stores its projection in lower case);
+  /// any other list is empty.</summary>
+  public static void Rdk_Globals_GetDropDownStrings(string id, IntPtr names, IntPtr parms)
+  {
+    if (id != "BasicEnvironmentProjection")
+      return;
+    var shown = (List<string>)GCHandle.FromIntPtr(names).Target;
+    var keys = (List<string>)GCHandle.FromIntPtr(parms).Target;
+    foreach (var name in new[] { "Planar" }.Concat(Enum.GetNames(typeof(Rhino.Render.TextureEnvironmentMappingMode))))
+    {
+      var words = System.Text.RegularExpressions.Regex.Replace(name, "(?<=.)([A-Z])", " $1").ToLower();
+      shown.Add(char.ToUpper(words[0]) + words.Substring(1));
+      keys.Add(name.ToLower());
+    }
+  }
 
   public static void RdkViewportUpdate_ResetTimer(int arg0) { }
 

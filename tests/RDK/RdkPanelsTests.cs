@@ -310,6 +310,15 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void EnvironmentsEditorKeepsTheProjectionPickedForTheSelectedEnvironment()
+    {
+      var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",
+        "Select \"Light probe\"", "RenderContents List", "ClosePanel Environments", "Panels Environments", "Select Sky", "Look");
+      Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = lightprobe\n", output);
+      Assert.Contains("Projection:\n(Light probe) of 10\n", output);
+    }
+
+    [Fact]
     public void TexturesEditorEditsRenamesAndDeletesTheSelectedTexture()
     {
       var output = HostSession.Run("New", "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "Panels Textures",

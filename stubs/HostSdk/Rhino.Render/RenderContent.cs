@@ -56,6 +56,9 @@ namespace Rhino.Render
       var name = builtIn.Name.Substring(0, builtIn.Name.Length - 4);
       var content = name.EndsWith("Material") ? new RenderMaterial() : name.EndsWith("Environment") ? new RenderEnvironment() : (RenderContent)new RenderTexture();
       content.BuiltInType = (typeId, name);
+      // The host's basic environment starts with its projection set (the first of its "BasicEnvironmentProjection" list).
+      if (typeId == ContentUuids.BasicEnvironmentType)
+        content.SetParameter("background-projection", "planar");
       return content;
     }
 
