@@ -418,7 +418,7 @@ internal static partial class UnsafeNativeMethods
 
   public static int Rdk_RenderContent_UseCountPageSpace(object cppPointer) => default;
 
-  /// <summary>The object material back end: the controller shows the document's materials to pick from, and its content UIs (none here).</summary>
+  /// <summary>The object material back end: the controller shows the document's materials to pick from, and the content UI of the selected objects' material.</summary>
   public static IntPtr RdkInitializeObjectMaterialBackEnd(object runtimeSerialNumber, ref Guid editor_uuid, object cppPointer)
   {
     var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
@@ -429,7 +429,13 @@ internal static partial class UnsafeNativeMethods
     foreach (var material in doc.RenderMaterials)
       materials.Append(material);
     data[Rhino.UI.Controls.DataSource.ProviderIds.ContentDisplayCollection] = materials;
-    data[Rhino.UI.Controls.DataSource.ProviderIds.ContentUIs] = new Rhino.UI.RdkContentUIs();
+    var uis = new Rhino.UI.RdkContentUIs();
+    data[Rhino.UI.Controls.DataSource.ProviderIds.ContentUIs] = uis;
+    // The editor of the selected objects' material: its content UI, where they all have the one.
+    var used = SelectedObjects(doc.RuntimeSerialNumber).Select(o => o.RenderMaterial).Distinct().ToList();
+    editor_uuid = Guid.NewGuid(); 
+    if (used.Count == 1 && used[0] != null && Rhino.Render.DataSources.ContentEditorBackEnd.NewContentUI(used, editor_uuid) is Rhino.Render.DataSources.ContentUI ui)
+      uis.UIs.Add(ui);
     return IntPtr.Zero;
   }
 

@@ -45,6 +45,16 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void MaterialPageEditsTheSelectedObjectsMaterial()
+    {
+      // The page shows the content UI of the material the object has (assigned by the command the page scripts): a value typed is the material's.
+      var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "RenderContents", "New", "PhysicallyBasedMaterial", "Gold",
+        "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Look", "Type #1 0.9", "Press OK", "RenderContents", "List");
+      Assert.Contains("[Properties - Material]\nBase color:\n[Metallic]\n", output);
+      Assert.Contains("  Metallic = 0.9\n", output);
+    }
+
+    [Fact]
     public void CurvePipingValuesLandOnEachSelectedCurve()
     {
       // A radius typed on two curves; a third curve selected with them shows the radius as varying.

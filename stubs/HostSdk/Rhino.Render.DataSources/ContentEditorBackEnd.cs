@@ -175,7 +175,16 @@ namespace Rhino.Render.DataSources
     {
       Raise(DataSource.ProviderIds.ContentSelection, null);
       m_content_uis.UIs.Clear();
-      var first = m_selection.FirstOrDefault();
+      if (NewContentUI(m_selection, m_editor_id) is ContentUI contentUI)
+        m_content_uis.UIs.Add(contentUI);
+      Raise(DataSource.ProviderIds.ContentUIs, null);
+    }
+
+    /// <summary>The content UI of the contents for the editor: the sections their type's content UI agent adds, in the holder
+    /// the plug-in makes for it, told the contents they edit; null where no agent is registered for the first one's type.</summary>
+    internal static ContentUI NewContentUI(IEnumerable<RenderContent> selection, Guid editorId)
+    {
+      var first = selection.FirstOrDefault();
       var agents = UnsafeNativeMethods.RdkHooks.TryGetValue("ContentUIAgent", out var procs) ? procs : new Delegate[0];
       var addSections = agents.FirstOrDefault(d => d?.Method.Name == "AddUISections");
       var typeId = agents.FirstOrDefault(d => d?.Method.Name == "ContentTypeId");
@@ -183,7 +192,7 @@ namespace Rhino.Render.DataSources
         : UnsafeNativeMethods.RdkRegistered.FirstOrDefault(t => t.Kind == "ContentUIAgent" && (Guid)typeId.DynamicInvoke(t.Serial) == first.TypeId);
       if (agent != null && addSections != null && UnsafeNativeMethods.RdkUiHolderHook != null)
       {
-        var ui = new ExpandableContentUI.Native(m_selection);
+        var ui = new ExpandableContentUI.Native(selection);
         var pHolder = UnsafeNativeMethods.RdkUiHolderHook(IntPtr.Zero, ui.Pointer);
         var holder = pHolder == IntPtr.Zero ? null : GCHandle.FromIntPtr(pHolder).Target as EtoCollapsibleSectionHolder;
         addSections.DynamicInvoke(agent.Serial, ui.Pointer);
@@ -193,15 +202,15 @@ namespace Rhino.Render.DataSources
         var id = Guid.NewGuid();
         var args = new Runtime.NamedParametersEventArgs();
         args.Values["id"] = id;
-        args.Values["editor_id"] = m_editor_id;
+        args.Values["editor_id"] = editorId;
         args.Values["pointer"] = ui.Pointer;
         Runtime.HostUtils.ExecuteNamedCallback("RDK_EtoUI.ContentUI.AddEtoControl", args);
-        m_content_uis.UIs.Add(new ContentUI(id, m_editor_id, holder));
         // Once its sections are in, they are told the contents they edit, as the host's editor does.
         foreach (var (_, viewModel) in ui.Sections)
           (viewModel as InternalRdkViewModel)?.RaiseDataChanged(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentSelection));
+        return new ContentUI(id, editorId, holder);
       }
-      Raise(DataSource.ProviderIds.ContentUIs, null);
+      return null;
     }
 
     /// <summary>Tells each of the editor's view models that the data changed (with the event's details, if any).</summary>

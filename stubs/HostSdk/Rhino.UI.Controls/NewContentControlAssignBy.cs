@@ -1,4 +1,5 @@
-// Stand-in for the host SDK's NewContentControlAssignBy: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's NewContentControlAssignBy: how a new-content control's contents are assigned (by material,
+// layer, parent, ...), kept as set.
 using System;
 using System.Collections.Generic;
 
@@ -6,9 +7,11 @@ namespace Rhino.UI.Controls
 {
   public class NewContentControlAssignBy
   {
-    public Rhino.Render.DataSources.AssignBys Get() => default;
-    public void Set(object byTreeSelection) { }
+    Rhino.Render.DataSources.AssignBys m_assign;
 
-    public void Set(Rhino.Render.DataSources.AssignBys assign) { }
+    public Rhino.Render.DataSources.AssignBys Get() => m_assign;
+    public void Set(object byTreeSelection) { if (byTreeSelection is Rhino.Render.DataSources.AssignBys assign) m_assign = assign; }
+
+    public void Set(Rhino.Render.DataSources.AssignBys assign) => m_assign = assign;
   }
 }
