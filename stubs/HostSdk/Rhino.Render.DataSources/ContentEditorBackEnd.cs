@@ -4,7 +4,7 @@
 // content is added to or removed from the document's table of that kind, when one it lists is renamed, and when one of
 // them commits the selection.
 // The selection's content UI: the sections the content UI agent of the first selected content's type adds (as the host's
-// editor asks it), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
+// editor asks it; none: the holder is empty), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
 // Its tasks (the menus of the editor's controls): at a new-content button, one for each content type of the editor's kind
 // (a new content of that type, named after it, added to the document and selected); elsewhere Delete (the selected
 // contents out of the document; disabled with nothing selected).
@@ -181,7 +181,7 @@ namespace Rhino.Render.DataSources
     }
 
     /// <summary>The content UI of the contents for the editor: the sections their type's content UI agent adds, in the holder
-    /// the plug-in makes for it, told the contents they edit; null where no agent is registered for the first one's type.</summary>
+    /// the plug-in makes for it (empty where no agent adds any), told the contents they edit; null where the plug-in makes no holder.</summary>
     internal static ContentUI NewContentUI(IEnumerable<RenderContent> selection, Guid editorId)
     {
       var first = selection.FirstOrDefault();
@@ -190,12 +190,14 @@ namespace Rhino.Render.DataSources
       var typeId = agents.FirstOrDefault(d => d?.Method.Name == "ContentTypeId");
       var agent = first == null || typeId == null ? null
         : UnsafeNativeMethods.RdkRegistered.FirstOrDefault(t => t.Kind == "ContentUIAgent" && (Guid)typeId.DynamicInvoke(t.Serial) == first.TypeId);
-      if (agent != null && addSections != null && UnsafeNativeMethods.RdkUiHolderHook != null)
+      // A selection no agent adds sections for (or none) shows an empty holder in place of the last one.
+      if (UnsafeNativeMethods.RdkUiHolderHook != null)
       {
         var ui = new ExpandableContentUI.Native(selection);
         var pHolder = UnsafeNativeMethods.RdkUiHolderHook(IntPtr.Zero, ui.Pointer);
         var holder = pHolder == IntPtr.Zero ? null : GCHandle.FromIntPtr(pHolder).Target as EtoCollapsibleSectionHolder;
-        addSections.DynamicInvoke(agent.Serial, ui.Pointer);
+        if (agent != null && addSections != null)
+          addSections.DynamicInvoke(agent.Serial, ui.Pointer);
         foreach (var (section, _) in ui.Sections)
           if (section is ICollapsibleSection collapsible)
             holder?.Add(collapsible);
