@@ -41,8 +41,8 @@ namespace Host
         plugIn.AddObjectPropertiesPages(collection);
       }
       var selection = new ObjectPropertiesPageEventArgs(doc, doc.Objects.GetSelectedObjects(false, false).ToArray());
-      // With nothing selected the properties show the active view: its pages (view and display pages) are the ones asked.
-      Func<ObjectPropertiesPage, bool> offered = p => (selection.Objects.Length > 0 || p.PageType == PropertyPageType.View || p.PageType == PropertyPageType.Display) && p.ShouldDisplay(selection);
+      // With nothing selected the properties show the active view: its pages (view and display pages) are the ones asked; with objects selected, the objects' pages.
+      Func<ObjectPropertiesPage, bool> offered = p => (selection.Objects.Length > 0 != (p.PageType == PropertyPageType.View || p.PageType == PropertyPageType.Display)) && p.ShouldDisplay(selection);
 
       var answer = RhinoApp.ReadAnswer("Page title (Enter lists the pages)");
       if (answer == null || answer.Trim().Equals("Cancel", StringComparison.OrdinalIgnoreCase))

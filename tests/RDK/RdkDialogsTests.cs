@@ -113,8 +113,8 @@ namespace Tests.RDK
       Assert.Contains("Document Properties: Cancel", output);
       // No document has serial number 0 (a fixed one such as 99 is this test's own after 98 documents in the process).
       Assert.Contains("NewRenderSettingsPage returned none.", output);
-      // The current renderer has no render channels: the section hides.
-      Assert.Contains("Section Render Channels (hidden)", output);
+      // The host's renderer has render channels: the section shows.
+      Assert.Contains("Section Render Channels\n", output);
       Assert.Contains("Sections: 0 section(s)", output);
     }
 

@@ -114,10 +114,11 @@ namespace Tests.RDK
     [Fact]
     public void WithNothingSelectedTheActiveViewsPagesAreOffered()
     {
-      var output = HostSession.Run("New", "Pages", "", "Pages \"Safe Frame\"", "Look", "Press OK", "Pages \"Focal Blur\"");
-      Assert.Contains("Object Properties (nothing selected: the active view's):\n  Safe Frame\nCommand: ", output);
+      var output = HostSession.Run("New", "Pages", "", "Pages \"Safe Frame\"", "Look", "Press OK", "Pages \"Focal Blur\"",
+        "Press \"Toggle focal blur\"", "Type \"Focal distance:\" 50", "Press OK", "Pages \"Focal Blur\"", "Look", "Press OK");
+      Assert.Contains("Object Properties (nothing selected: the active view's):\n  Safe Frame\n  Focal Blur\nCommand: ", output);
       Assert.Contains("[Properties - Safe Frame]\n[OK]\n", output);
-      Assert.Contains("The \"Focal Blur\" page is not shown for the active view (nothing is selected).", output);
+      Assert.Contains("[Toggle focal blur] (on)\nView:\nTop\nFocal distance:\n50\n", output);
     }
 
     [Fact]

@@ -16,8 +16,8 @@ namespace Rhino.PlugIns
     /// <summary>Adds the plug-in's own sections to the render-settings panel; none here.</summary>
     public virtual void RenderSettingsCustomSections(List<Rhino.UI.Controls.ICollapsibleSection> sections) { }
 
-    /// <summary>Whether the current renderer supports the feature; false, as no render plug-in is current.</summary>
-    public static bool CurrentRendererSupportsFeature(RenderFeature feature) => false;
+    /// <summary>Whether the current renderer supports the feature: the host's own renderer (the `Render` command), as the native query answers.</summary>
+    public static bool CurrentRendererSupportsFeature(RenderFeature feature) => UnsafeNativeMethods.RdkCurrentRendererSupportsFeature(feature);
 
     public enum RenderFeature
     {
