@@ -83,7 +83,19 @@ internal static partial class UnsafeNativeMethods
 
   public static void AddCustomCurveDataSource(object cppPointer) { }
 
-  public static IntPtr RdkSubNodeChildSlotDatasource(object cppPointer, object cppPointer1, IntPtr ptr) => default;
+  /// <summary>A sub-node control's controller gets the data of its section's view model (the contents the section edits)
+  /// and their child slot of that name.</summary>
+  public static IntPtr RdkSubNodeChildSlotDatasource(object cppPointer, object cppPointer1, IntPtr ptr)
+  {
+    var section = cppPointer is IntPtr p && p != IntPtr.Zero ? GCHandle.FromIntPtr(p).Target as Rhino.UI.Controls.EtoContentUISection3 : null;
+    var controller = cppPointer1 is IntPtr c ? c : IntPtr.Zero;
+    if (section?.ViewModel == null || DataOf(controller) is not Dictionary<Guid, object> data)
+      return IntPtr.Zero;
+    CopyData(section.ViewModel.CppPointer, controller);
+    data.TryGetValue(Rhino.UI.Controls.DataSource.ProviderIds.ContentSelection, out var selection);
+    data[Rhino.UI.Controls.DataSource.ProviderIds.ContentChildSlot] = new Rhino.UI.RdkContentChildSlot(selection as Rhino.Render.RenderContentCollection, Rhino.Runtime.InteropWrappers.StringWrapper.GetStringFromPointer(ptr));
+    return IntPtr.Zero;
+  }
 
   public static void IRhRdkPostEffectRhinoOptionsBackEnd_OnApply(IntPtr back_end) { }
 

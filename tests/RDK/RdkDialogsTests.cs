@@ -109,7 +109,7 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New", "Native NewRenderSettingsPage doc", "Look", "Press Cancel", "Native NewRenderSettingsPage 0",
         "Native NewRenderChannelsSection 0", "Native NewPlainAutomaticHolder");
-      Assert.Contains("[Document Properties - Render]\n(Current Viewport) of 4\n", output);
+      Assert.Contains("[Document Properties - Render]\nCurrent Renderer\nView\n(Current Viewport) of 4\n", output);
       Assert.Contains("Document Properties: Cancel", output);
       // No document has serial number 0 (a fixed one such as 99 is this test's own after 98 documents in the process).
       Assert.Contains("NewRenderSettingsPage returned none.", output);

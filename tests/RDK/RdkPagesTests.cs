@@ -50,7 +50,7 @@ namespace Tests.RDK
       // The page shows the content UI of the material the object has (assigned by the command the page scripts): a value typed is the material's.
       var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "RenderContents", "New", "PhysicallyBasedMaterial", "Gold",
         "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Look", "Type #1 0.9", "Press OK", "RenderContents", "List");
-      Assert.Contains("[Properties - Material]\nBase color:\n[Metallic]\n", output);
+      Assert.Contains("[Properties - Material]\nPhysically Based Material\nBase color:\n[Metallic]\n", output);
       Assert.Contains("  Metallic = 0.9\n", output);
     }
 
@@ -135,7 +135,7 @@ namespace Tests.RDK
       var output = HostSession.Run("New", "Render", "Look", "Press \"Tone Mapping\"", "Look", "Press \"Final Pass\"", "Look", "CloseRenderWindow", "Look");
       Assert.Contains("[Render window - Top]\n[Post Effects] Tone Mapping Final Pass\n  0 row(s)\n[Add post effect] (disabled)\n", output);
       // Tone Mapping's sections are built on the session's post effects (none of the host's own here): its histogram shows.
-      Assert.Contains("[Render window - Top]\nPost Effects [Tone Mapping] Final Pass\nBefore\nAfter\n[Auto Levels]\n[Load post effects from document]\n", output);
+      Assert.Contains("[Render window - Top]\nPost Effects [Tone Mapping] Final Pass\nTone Mapping\nHistogram\nBefore\nAfter\n[Auto Levels]\n[Load post effects from document]\n", output);
       Assert.Contains("[Render window - Top]\nPost Effects Tone Mapping [Final Pass]\n", output);
       Assert.Contains("Command: CloseRenderWindow\nCommand: Look\nNo dialog or panel is open.\n", output);
     }

@@ -319,6 +319,16 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void EnvironmentsEditorEditsTheBackgroundTextureAddedInItsSlot()
+    {
+      var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",
+        "Press \"Add a new texture.\"", "Press HDRTexture", "Type Rotation 90", "RenderContents List", "ClosePanel Environments",
+        "Panels Environments", "Select Sky", "Look");
+      Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = planar\n  [texture] HDRTexture\n", output);
+      Assert.Contains("Rotation\n90\n", output);
+    }
+
+    [Fact]
     public void TexturesEditorEditsRenamesAndDeletesTheSelectedTexture()
     {
       var output = HostSession.Run("New", "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "Panels Textures",

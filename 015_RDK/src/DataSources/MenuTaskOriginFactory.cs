@@ -45,7 +45,7 @@ namespace RDK.DataSources
     public UICommandOrigin NewButtonTaskOrigin(RenderContentKind kind, bool onItem = false) => new UICommandOrigin(Controller, onItem, kind);
 
     /// <summary>The origin of a sub-node control's add button: a new child in the slot of that parent.</summary>
-    public UICommandOrigin SubNodeNewButtonTaskOrigin(RenderContentKind kind, IntPtr parent, string childSlotName) => new UICommandOrigin();
+    public UICommandOrigin SubNodeNewButtonTaskOrigin(RenderContentKind kind, IntPtr parent, string childSlotName) => new UICommandOrigin(Controller, kind, parent, childSlotName);
 
     public UICommandOrigin NewAddDecalTaskOrigin(RenderContentKind kind) => new UICommandOrigin();
 

@@ -6,8 +6,9 @@
 // The selection's content UI: the sections the content UI agent of the first selected content's type adds (as the host's
 // editor asks it; none: the holder is empty), in a section holder the plug-in makes, registered with the plug-in for the editor (its named callback).
 // Its tasks (the menus of the editor's controls): at a new-content button, one for each content type of the editor's kind
-// (a new content of that type, named after it, added to the document and selected); elsewhere Delete (the selected
-// contents out of the document; disabled with nothing selected).
+// (a new content of that type, named after it, added to the document and selected); at a sub-node control's add button,
+// one for each texture type (a new texture in the parent's slot); elsewhere Delete (the selected contents out of the
+// document; disabled with nothing selected).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,6 +79,8 @@ namespace Rhino.Render.DataSources
     /// <summary>The host's tasks at a menu's origin: those of the editor whose view model is the origin's controller.</summary>
     internal static List<UICommands.UICommand> Tasks(UICommands.UICommandOrigin origin, bool onItem)
     {
+      if (RenderContent.FromPointer(origin?.Parent ?? IntPtr.Zero) is RenderContent parent && origin.ChildSlotName != null)
+        return ChildTasks(parent, origin.ChildSlotName);
       var viewModel = InternalRdkViewModel.Find(origin?.Controller ?? IntPtr.Zero);
       var backEnd = g_back_ends.FirstOrDefault(b => b.m_view_models.Contains(viewModel));
       var tasks = new List<UICommands.UICommand>();
@@ -96,6 +99,28 @@ namespace Rhino.Render.DataSources
         return tasks;
       }
       tasks.Add(new UICommands.UICommand(DeleteTaskId, "Delete", o => backEnd.m_selection.Count() > 0, o => backEnd.Delete()));
+      return tasks;
+    }
+
+    /// <summary>The tasks at a sub-node control's add button: one per texture type, a new texture of that type in the parent's
+    /// slot; the editors that show the parent show its content UI again.</summary>
+    static List<UICommands.UICommand> ChildTasks(RenderContent parent, string childSlotName)
+    {
+      var tasks = new List<UICommands.UICommand>();
+      var factories = new ContentFactories();
+      for (var factory = factories.FirstFactory(); factory != null; factory = factories.NextFactory())
+      {
+        var maker = factory;
+        var type = factory.NewContent();
+        if (factory.Kind() == RenderContentKind.Texture)
+          tasks.Add(new UICommands.UICommand(type.TypeId, type.TypeName, o => true, o =>
+          {
+            parent.SetChild(maker.NewContent(), childSlotName);
+            foreach (var backEnd in g_back_ends.Where(b => b.m_selection.Find_Sel(parent.Id) != null).ToList())
+              backEnd.SelectionChanged();
+            return Commands.Result.Success;
+          }, UICommands.UICommandSubMenus.None));
+      }
       return tasks;
     }
 

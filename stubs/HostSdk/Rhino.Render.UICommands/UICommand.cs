@@ -15,8 +15,9 @@ namespace Rhino.Render.UICommands
     public UICommand() { }
 
     /// <summary>A task of the host's: its id, its menu text, when it is enabled at an origin and what it does there.</summary>
-    internal UICommand(Guid id, string menuString, Func<UICommandOrigin, bool> enabled, Func<UICommandOrigin, Commands.Result> execute)
+    internal UICommand(Guid id, string menuString, Func<UICommandOrigin, bool> enabled, Func<UICommandOrigin, Commands.Result> execute, UICommandSubMenus subMenu = UICommandSubMenus.Main)
     {
+      m_sub_menu = subMenu;
       m_id = id;
       m_menu_string = menuString;
       m_enabled = enabled;
@@ -35,8 +36,10 @@ namespace Rhino.Render.UICommands
     /// <summary>Where the task sorts in its menu.</summary>
     public int MenuOrder(UICommandOrigin origin) => 0;
 
-    /// <summary>The host's tasks show in the main menu.</summary>
-    public UICommandSubMenus SubMenu() => m_execute != null ? UICommandSubMenus.Main : UICommandSubMenus.None;
+    readonly UICommandSubMenus m_sub_menu;
+
+    /// <summary>The host's tasks show in the main menu (a sub-node control's add button's: in its menu's own list).</summary>
+    public UICommandSubMenus SubMenu() => m_execute != null ? m_sub_menu : UICommandSubMenus.None;
 
     public UICommandSeparator MenuSeparators() => UICommandSeparator.None;
 

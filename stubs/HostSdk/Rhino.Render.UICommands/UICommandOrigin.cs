@@ -1,5 +1,6 @@
 // Stand-in for the host SDK's UICommandOrigin: where a menu of the host's tasks opens (the controller of the control it
-// opens on, whether on an item, and for a new-content button the kind of contents it makes).
+// opens on, whether on an item, for a new-content button the kind of contents it makes, and for a sub-node control's add
+// button the parent content and its child slot).
 using System;
 using System.Collections.Generic;
 
@@ -17,6 +18,17 @@ namespace Rhino.Render.UICommands
       OnItem = onItem;
       NewContentKind = newContentKind;
     }
+
+    /// <summary>The origin of a sub-node control's add button: a new child in that slot of the parent (its pointer).</summary>
+    public UICommandOrigin(IntPtr controller, RenderContentKind kind, IntPtr parent, string childSlotName) : this(controller, false, kind)
+    {
+      Parent = parent;
+      ChildSlotName = childSlotName;
+    }
+
+    internal IntPtr Parent { get; }
+
+    internal string ChildSlotName { get; }
 
     internal IntPtr Controller { get; }
 

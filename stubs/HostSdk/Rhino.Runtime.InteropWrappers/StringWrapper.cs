@@ -34,7 +34,7 @@ namespace Rhino.Runtime.InteropWrappers
         m_handle.Free();
     }
 
-    public IntPtr ConstPointer { get; set; }
+    public IntPtr ConstPointer => NonConstPointer;
 
     public static void SetStringOnPointer(IntPtr sFilenameInOut, object value) { }
   }

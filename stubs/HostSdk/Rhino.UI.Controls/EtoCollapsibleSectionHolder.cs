@@ -81,7 +81,11 @@ namespace Rhino.UI.Controls
         m_layout.Items.Remove(row);
     }
 
-    /// <summary>Puts the section (a control) in the column, under a tick box with its caption when UseCheckBoxes is set.</summary>
+    /// <summary>The caption a section shows (the one its own class gives); null for none.</summary>
+    static string CaptionOf(ICollapsibleSection section) =>
+      ((section as EtoContentUISection3)?.Caption ?? (section as EtoCollapsibleSection3)?.Caption ?? (section as EtoCollapsibleSection)?.Caption)?.Local;
+
+    /// <summary>Puts the section (a control) in the column, under its caption: a tick box with it when UseCheckBoxes is set.</summary>
     protected virtual void AddSectionToContainer(ICollapsibleSection section)
     {
       var control = section as Control;
@@ -98,6 +102,8 @@ namespace Rhino.UI.Controls
         m_check_boxes[etoSection.Caption.Local] = box;
         m_layout.Items.Add(new StackLayout { Items = { box, control }, HorizontalContentAlignment = HorizontalAlignment.Stretch });
       }
+      else if (CaptionOf(section) is string caption)
+        m_layout.Items.Add(new StackLayout { Items = { new Label { Text = caption }, control }, HorizontalContentAlignment = HorizontalAlignment.Stretch });
       else
         m_layout.Items.Add(control);
     }

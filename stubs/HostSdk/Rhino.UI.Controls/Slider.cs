@@ -1,6 +1,9 @@
-// Stand-in for the host SDK's Slider: the members the rendering-kit UI part calls.
+// Stand-in for the host SDK's Slider: the members the rendering-kit UI part calls. A double click opens the slider's
+// edit box: the number typed there and Enter set its value.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
 
 namespace Rhino.UI.Controls
 {
@@ -78,7 +81,33 @@ namespace Rhino.UI.Controls
 
     public static object OnBeginChange { get; set; }
 
-    public double? Value { get; set; }
+    /// <summary>The first marker's value (Value1).</summary>
+    public double? Value { get => Value1; set => Value1 = value; }
+
+    /// <summary>A double click opens an edit box on the slider: Enter takes the number typed as the value and closes it. The
+    /// slider tells of the change begun, the value and the change ended.</summary>
+    protected override void OnMouseDoubleClick(Eto.Forms.MouseEventArgs e)
+    {
+      base.OnMouseDoubleClick(e);
+      if (!Enabled)
+        return;
+      PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("OnBeginChange"));
+      var box = new Eto.Forms.TextBox { Text = Value1?.ToString(CultureInfo.InvariantCulture) };
+      var form = new Eto.Forms.Form { Content = box, Owner = ParentWindow };
+      box.KeyDown += (sender, args) =>
+      {
+        if (args.Key != Eto.Forms.Keys.Enter)
+          return;
+        form.Close();
+        if (double.TryParse(box.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
+        {
+          Value1 = value;
+          PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Value"));
+        }
+        PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("OnEndChanged"));
+      };
+      form.Show();
+    }
 
     public double MaxValue2 { get; set; }
 
