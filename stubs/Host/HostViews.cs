@@ -1,6 +1,7 @@
 // The host's view commands, named views and render window. Zoom Extents fits the active view to the visible objects.
 // Layout adds a layout (a page view) of a name and page size and makes it the active view; Layouts opens the layouts
-// panel a plug-in registered; Views lists the document's views and layouts, the active one marked.
+// panel a plug-in registered; Views lists the document's views and layouts, the active one marked. SetDisplayMode sets
+// the active viewport's display mode by its name.
 // NamedView saves the active view's projection under a name, or restores a
 // saved one into the active view. Render draws the active view (as the host draws it: wireframe, on white) at its size
 // into the render window, which SaveRenderWindowAs writes to an image file (its type from the extension) and
@@ -70,6 +71,27 @@ namespace Host
     {
       foreach (var view in doc.Views)
         RhinoApp.WriteLine($"{view.Title}{(view is Rhino.Display.RhinoPageView ? " (layout)" : "")}{(view == doc.Views.ActiveView ? " (active)" : "")}");
+      return Result.Success;
+    }
+  }
+
+  public class SetDisplayModeCommand : Rhino.Commands.Command
+  {
+    public override string EnglishName => "SetDisplayMode";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var modes = Rhino.Display.DisplayModeDescription.All;
+      var name = RhinoApp.ReadAnswer($"Display mode ( {string.Join(" ", modes.Select(m => m.EnglishName))} )")?.Trim().Trim('"').TrimStart('_');
+      if (string.IsNullOrEmpty(name) || name.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
+        return Result.Cancel;
+      var found = modes.FirstOrDefault(m => m.EnglishName.Equals(name, StringComparison.OrdinalIgnoreCase));
+      if (found == null)
+      {
+        RhinoApp.WriteLine($"No display mode \"{name}\".");
+        return Result.Failure;
+      }
+      doc.Views.ActiveView.ActiveViewport.DisplayMode = found;
       return Result.Success;
     }
   }

@@ -338,9 +338,24 @@ internal static partial class UnsafeNativeMethods
 
   public static bool Rdk_SearchOnline(uint doc_sn, string filename) => default;
 
-  public static void RdkPostEffectViewSettingsBackEnd_SetView(IntPtr back_end, uint id_view) { }
+  /// <summary>The view's post effects page's side pane makes its pages for the view's document.</summary>
+  public static void RdkPostEffectViewSettingsBackEnd_SetView(IntPtr back_end, uint id_view)
+  {
+    if (DataOf(back_end) is Dictionary<Guid, object> data && data.TryGetValue(Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderWindowSidePaneUI, out var pane))
+      ((Rhino.Render.RenderWindowSidePaneUI)pane).DocumentSerial = Rhino.Display.RhinoView.FromRuntimeSerialNumber(id_view)?.Document?.RuntimeSerialNumber ?? 0;
+  }
 
-  public static IntPtr RdkInitializePostEffectViewSettingsBackEnd(object cppPointer) => default;
+  /// <summary>A view's post effects page's view model gets the post effects and a side pane (its pages: the render-window
+  /// tabs); the back end is the view model's own native side here.</summary>
+  public static IntPtr RdkInitializePostEffectViewSettingsBackEnd(object cppPointer)
+  {
+    var data = DataOf(cppPointer is IntPtr p ? p : IntPtr.Zero);
+    if (data == null)
+      return IntPtr.Zero;
+    data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingPostEffects] = new Rhino.Render.RenderingPostEffects();
+    data[Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderWindowSidePaneUI] = new Rhino.Render.RenderWindowSidePaneUI();
+    return (IntPtr)cppPointer;
+  }
 
   public static void Rdk_ReplaceTexture(uint doc_sn, string arg1, object fileName) { }
 

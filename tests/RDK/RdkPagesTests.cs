@@ -122,6 +122,16 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void PostEffectsPageIsOfferedForAViewInARealtimeDisplayMode()
+    {
+      var output = HostSession.Run("New", "SetDisplayMode Raytraced", "Pages", "", "Pages \"Post Effects\"", "Press \"Enable Post Effects\"",
+        "Press OK", "Pages \"Post Effects\"", "Look", "Press OK");
+      Assert.Contains("Object Properties (nothing selected: the active view's):\n  Safe Frame\n  Focal Blur\n  Post Effects\nCommand: ", output);
+      // The check box is the view's realtime display mode's post effects setting: it is kept.
+      Assert.Contains("[Properties - Post Effects]\n[x] Enable Post Effects\n[Post Effects] Tone Mapping Final Pass\n", output);
+    }
+
+    [Fact]
     public void OptionsPagesOpenFromTheHostsOptionsCommand()
     {
       var output = HostSession.Run("New", "OptionsPage Libraries", "Look", "Press Cancel", "OptionsPage \"Block Content\"", "Press OK");

@@ -19,8 +19,8 @@ namespace Rhino.Display
     /// <summary>The width surface edges are drawn with, in pixels.</summary>
     public int SurfaceEdgeThickness { get; set; } = 1;
 
-    /// <summary>The realtime renderer the display mode runs; none here.</summary>
-    public System.Guid RealtimeDisplayId => System.Guid.Empty;
+    /// <summary>The realtime renderer the display mode runs; empty for none.</summary>
+    public System.Guid RealtimeDisplayId { get; internal set; }
 
     /// <summary>The display mode's name, and as shown (the host has no translations).</summary>
     public string EnglishName { get; set; } = "Wireframe";

@@ -70,8 +70,8 @@ namespace Rhino.Display
     /// <summary>A view has one viewport: the active one.</summary>
     public RhinoViewport MainViewport => ActiveViewport;
 
-    /// <summary>The realtime display mode the view runs; none here (views draw wireframes).</summary>
-    public Render.RealtimeDisplayMode RealtimeDisplayMode => null;
+    /// <summary>The realtime display mode the view runs (its display mode's); null for none.</summary>
+    public Render.RealtimeDisplayMode RealtimeDisplayMode => ActiveViewport.RealtimeDisplayMode;
 
     /// <summary>The id of the active viewport.</summary>
     public Guid ActiveViewportID => ActiveViewport.Id;

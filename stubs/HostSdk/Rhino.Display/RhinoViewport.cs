@@ -257,13 +257,23 @@ namespace Rhino.Display
     /// <summary>Whether the camera looks square onto the construction plane (parallel projection along its Z axis).</summary>
     public bool IsPlanView => IsParallelProjection && m_z.IsParallelTo(m_plane.ZAxis) != 0;
   
-    /// <summary>The mode the viewport draws in (wireframe: the only one here); setting no mode keeps it.</summary>
+    /// <summary>The mode the viewport draws in (wireframe at first); setting no mode, or the same, keeps it. A mode that
+    /// runs a realtime display starts one (nothing renders).</summary>
     public DisplayModeDescription DisplayMode
     {
       get => m_display_mode;
-      set => m_display_mode = value ?? m_display_mode;
+      set
+      {
+        if (value == null || value == m_display_mode)
+          return;
+        m_display_mode = value;
+        RealtimeDisplayMode = value.DisplayAttributes.RealtimeDisplayId == Guid.Empty ? null : new Render.RealtimeDisplayMode.NoRendering();
+      }
     }
     DisplayModeDescription m_display_mode = DisplayModeDescription.Wireframe;
+
+    /// <summary>The realtime display the mode runs; null for none.</summary>
+    internal Render.RealtimeDisplayMode RealtimeDisplayMode { get; private set; }
 
     /// <summary>Moves the camera there, looking at the target (the camera stays as far from the target as the window is wide).</summary>
     public void SetCameraLocation(Point3d cameraLocation, bool updateTargetLocation)
