@@ -2,7 +2,7 @@
 // the field after a label of that text (or with that placeholder; an empty field name: the first field shown; #n: the
 // n-th; a grid row showing the text in an editable column: that cell, edited in place), Select picks the item of a list, drop-down or combo box, or the grid row (tree grids too), that shows the text,
 // and DoubleClick double-clicks such a grid row (in its last column, or the column of the header named after the row's
-// text) or a thumbnail view's item of that title. Each then tells the control's callbacks, as a platform does, so bindings and handlers follow. A field no Eto
+// text) or a thumbnail view's item of that title; Expand opens a tree grid's row that has rows under it, as its arrow does. Each then tells the control's callbacks, as a platform does, so bindings and handlers follow. A field no Eto
 // dialog or panel has is looked for in the open Windows Forms windows (`Type <control> <text>`), as is the list of
 // `Select <control> <item>`.
 using System;
@@ -414,6 +414,33 @@ namespace Host
       var gridCallback = (Control.ICallback)((Eto.ICallbackSource)grid).Callback;
       gridCallback.OnMouseDoubleClick(grid, new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
       gridCallback.OnMouseUp(grid, new MouseEventArgs(MouseButtons.Primary, Keys.None, Eto.Drawing.PointF.Empty));
+      return Result.Success;
+    }
+  }
+
+  public class ExpandCommand : Rhino.Commands.Command, HostCommands.IUserAction
+  {
+    public override string EnglishName => "Expand";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var text = (RhinoApp.ReadAnswer("Row") ?? "").Trim();
+      var (control, index) = HostInput.FindItem(text);
+      var item = control is TreeGridView tree ? HostDialogs.TreeRows(tree).ElementAt(index).Item as TreeGridItem : null;
+      if (item == null || item.Children.Count == 0)
+      {
+        RhinoApp.WriteLine($"No open dialog or panel shows \"{text}\" in a tree with rows under it.");
+        return Result.Nothing;
+      }
+      // The tree tells its handlers before and after the row opens, as a platform does when the row's arrow is clicked.
+      var grid = (TreeGridView)control;
+      var callback = (TreeGridView.ICallback)((Eto.ICallbackSource)grid).Callback;
+      var expanding = new TreeGridViewItemCancelEventArgs(item);
+      callback.OnExpanding(grid, expanding);
+      if (expanding.Cancel)
+        return Result.Nothing;
+      item.Expanded = true;
+      callback.OnExpanded(grid, new TreeGridViewItemEventArgs(item));
       return Result.Success;
     }
   }

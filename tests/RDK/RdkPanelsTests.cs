@@ -213,6 +213,21 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockContentPanelShowsTheModelsOfAFolderInAFolderOpenedInItsTree()
+    {
+      var token = Guid.NewGuid().ToString("N").Substring(0, 8);
+      var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Blocks", "Nest" + token);
+      Directory.CreateDirectory(Path.Combine(folder, "Chairs" + token));
+      foreach (var file in new[] { $"House{token}.3dm", $"Chairs{token}/Stool{token}.3dm" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      var output = HostSession.Run("New", "Panels \"Block Content\"", "Select Chairs" + token, "Expand Nest" + token, "Select Chairs" + token, "Look");
+      // The subfolder shows once its folder is opened in the tree; picked, it shows its own models.
+      Assert.Contains($"No open dialog or panel shows \"Chairs{token}\" in a list.", output);
+      Assert.Contains($"    Nest{token}\n      Chairs{token}\n", output);
+      Assert.Contains($"  Stool{token}.3dm\n  1 item(s)\n", output);
+    }
+
+    [Fact]
     public void LibrariesOptionsPageSetsTheFolderTheLibrariesPanelOpensOn()
     {
       var folder = HostSession.Folder();
