@@ -87,6 +87,15 @@ namespace EtoHeadless
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
+    /// <summary>A grid's rows: its data store's items; a tree grid's, those it shows (the expanded ones' children after each).</summary>
+    IEnumerable<object> Rows()
+    {
+      IEnumerable<Eto.Forms.ITreeGridItem> TreeRows(Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem> store) =>
+        Enumerable.Range(0, store?.Count ?? 0).SelectMany(i => new[] { store[i] }.Concat(store[i].Expanded ? TreeRows(store[i] as Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem>) : Enumerable.Empty<Eto.Forms.ITreeGridItem>()));
+      var store = m_values.TryGetValue("DataStore", out var items) ? items : null;
+      return store is Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem> tree ? TreeRows(tree) : (store as IEnumerable<object>) ?? Enumerable.Empty<object>();
+    }
+
     /// <summary>Set while no modal dialog of this handler is shown.</summary>
     readonly System.Threading.ManualResetEventSlim m_closed = new System.Threading.ManualResetEventSlim(true);
 
@@ -140,8 +149,12 @@ namespace EtoHeadless
         HeadlessPlatform.Windows.Add(window);
         ((Eto.Forms.Control.ICallback)((ICallbackSource)window).Callback).OnShown(window, EventArgs.Empty);
       }
+      // A context menu shown is told it opens, as a platform tells it.
       if (name == "Show" && this is Eto.Forms.ContextMenu.IHandler && m_values.TryGetValue("Widget", out var menu))
+      {
         HeadlessPlatform.ContextMenu = menu as Eto.Forms.ContextMenu;
+        ((Eto.Forms.ContextMenu.ICallback)((ICallbackSource)menu).Callback).OnOpening(HeadlessPlatform.ContextMenu, EventArgs.Empty);
+      }
       if (name == "Close" && args.Length == 0)
       {
         m_closed.Set();
@@ -174,11 +187,25 @@ namespace EtoHeadless
       // A tree grid's selected items are the items at the selected rows (of the rows it shows: the expanded ones' children after each).
       if (name == "get_SelectedItems" && this is Eto.Forms.TreeGridView.IHandler)
       {
-        IEnumerable<Eto.Forms.ITreeGridItem> Rows(Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem> store) =>
-          Enumerable.Range(0, store?.Count ?? 0).SelectMany(i => new[] { store[i] }.Concat(store[i].Expanded ? Rows(store[i] as Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem>) : Enumerable.Empty<Eto.Forms.ITreeGridItem>()));
-        var treeRows = Rows(m_values.TryGetValue("DataStore", out var items) ? items as Eto.Forms.ITreeGridStore<Eto.Forms.ITreeGridItem> : null).ToList();
+        var treeRows = Rows().ToList();
         var rows = m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null;
-        return (rows ?? Enumerable.Empty<int>()).Where(r => r >= 0 && r < treeRows.Count).Select(r => (object)treeRows[r]).ToList();
+        return (rows ?? Enumerable.Empty<int>()).Where(r => r >= 0 && r < treeRows.Count).Select(r => treeRows[r]).ToList();
+      }
+      // A grid lays its rows out at its row height (the code's, else 20 pixels) under its header (as high, where it shows one), and
+      // its columns shown side by side at their widths (the code's, else 100 pixels): the cell at a point is the row's item there
+      // in the column there (none past the last column; no item past the last row or on the header).
+      if (name == "GetCellAt" && m_values.TryGetValue("Widget", out var gridWidget) && gridWidget is Eto.Forms.Grid grid && args[0] is Eto.Drawing.PointF at)
+      {
+        var height = grid.RowHeight > 0 ? grid.RowHeight : 20;
+        var row = (int)Math.Floor(at.Y / height) - (grid.ShowHeader ? 1 : 0);
+        var items = Rows().ToList();
+        var item = row >= 0 && row < items.Count ? items[row] : null;
+        var columns = grid.Columns.Where(c => c.Visible).ToList();
+        var left = 0f;
+        var column = at.X < 0 ? null : columns.FirstOrDefault(c => at.X < (left += c.Width > 0 ? c.Width : 100));
+        var index = column == null ? -1 : grid.Columns.IndexOf(column);
+        var cellType = row < 0 ? Eto.Forms.GridCellType.ColumnHeader : item != null ? Eto.Forms.GridCellType.Data : Eto.Forms.GridCellType.None;
+        return grid is Eto.Forms.TreeGridView ? (object)new Eto.Forms.TreeGridCell(column, index, cellType, item) : new Eto.Forms.GridCell(column, index, item == null ? -1 : row, cellType, item);
       }
       // A grid edits a cell from BeginEdit until CommitEdit or CancelEdit; a new data store has no row selected.
       if (this is Eto.Forms.Grid.IHandler && (name == "BeginEdit" || name == "CommitEdit" || name == "CancelEdit"))

@@ -555,7 +555,7 @@ namespace Host
     }
 
     /// <summary>The menu's items and those of its submenus.</summary>
-    static System.Collections.Generic.IEnumerable<Eto.Forms.MenuItem> MenuItems(System.Collections.Generic.IEnumerable<Eto.Forms.MenuItem> items) =>
+    internal static System.Collections.Generic.IEnumerable<Eto.Forms.MenuItem> MenuItems(System.Collections.Generic.IEnumerable<Eto.Forms.MenuItem> items) =>
       items.SelectMany(i => new[] { i }.Concat(i is Eto.Forms.ButtonMenuItem sub ? MenuItems(sub.Items) : Enumerable.Empty<Eto.Forms.MenuItem>()));
   }
 

@@ -204,6 +204,11 @@ namespace Host
     public override string EnglishName => "Look";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
+      // An open context menu's items, before what it opened over.
+      var menu = EtoHeadless.HeadlessPlatform.ContextMenu;
+      if (menu != null)
+        RhinoApp.WriteLine("[Context menu]\n" + string.Concat(PressCommand.MenuItems(menu.Items).Where(i => !(i is SeparatorMenuItem))
+          .Select(i => $"  {i.Text}{(i.Enabled ? "" : " (disabled)")}\n")).TrimEnd('\n'));
       var shown = HostDialogs.Visible().ToList();
       if (shown.Count == 0)
       {

@@ -59,7 +59,10 @@ namespace Host
         return false;
       });
 
-    /// <summary>A mouse click at a point of the control: the platform tells it the mouse moved there, went down and came up.</summary>
+    /// <summary>
+    /// A mouse click at a point of the control: the platform tells it the mouse moved there, went down and came up; a right
+    /// click then shows the context menu of the control, or of the nearest control holding it that has one.
+    /// </summary>
     internal static Result Click(Control control, int x, int y, bool right)
     {
       var callback = (Control.ICallback)((Eto.ICallbackSource)control).Callback;
@@ -68,6 +71,12 @@ namespace Host
       callback.OnMouseMove(control, new MouseEventArgs(MouseButtons.None, Keys.None, at));
       callback.OnMouseDown(control, new MouseEventArgs(button, Keys.None, at));
       callback.OnMouseUp(control, new MouseEventArgs(button, Keys.None, at));
+      for (var owner = control; right && owner != null; owner = owner.Parent)
+        if (owner.ContextMenu != null)
+        {
+          owner.ContextMenu.Show(control, at);
+          break;
+        }
       return Result.Success;
     }
 

@@ -67,6 +67,17 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsRowsRightClickedOpenTheirContextMenu()
+    {
+      // Rows lie 20 pixels apart under the header: y 30 is Wheel's, 50 Spare's.
+      var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "-DuplicateBlockDefinition Wheel Spare", "Panels", "Block Definitions",
+        "Click TreeGridView 10,30 Right", "Look", "Press Delete", "Click TreeGridView 10,50 Right", "Press Delete", "Blocks");
+      Assert.Contains("[Context menu]\n  Rename\n  Delete (disabled)\n[Block Definitions]", output);
+      Assert.Contains("\"Delete\" is disabled.", output);
+      Assert.Contains("Command: Blocks\nBlock \"Wheel\": 1 object(s), 1 instance(s)\n  Point \"\" 0,0,0\nCommand:", output);
+    }
+
+    [Fact]
     public void NamedViewsPanelListsAddsRenamesRestoresAndDeletesTheDocumentsNamedViews()
     {
       var output = HostSession.Run("New", "NamedView", "Save", "Front", "NamedView", "Save", "Side", "Panels", "Named Views", "Look",
