@@ -124,6 +124,9 @@ namespace Host
         case Rhino.UI.Controls.NumericUpDownWithUnitParsing box when box.IsAlternateTextVisible && !string.IsNullOrEmpty(box.AlternateText):
           // A number box that shows its alternate text (e.g. where the selection's values vary).
           return box.AlternateText;
+        case Rhino.UI.Controls.Slider slider:
+          // The host's drawn slider shows its value (its alternate text where the selection's values vary).
+          return slider.Varies && !string.IsNullOrEmpty(slider.AlternateText) ? slider.AlternateText : slider.Value1?.ToString(System.Globalization.CultureInfo.InvariantCulture);
         case DateTimePicker picker:
           return picker.Value?.ToString(picker.Mode == DateTimePickerMode.Date ? "yyyy-MM-dd" : picker.Mode == DateTimePickerMode.Time ? "HH:mm" : "yyyy-MM-dd HH:mm",
             System.Globalization.CultureInfo.InvariantCulture);

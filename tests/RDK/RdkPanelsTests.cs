@@ -348,10 +348,11 @@ namespace Tests.RDK
     public void EnvironmentsEditorEditsTheBackgroundTextureAddedInItsSlot()
     {
       var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",
-        "Press \"Add a new texture.\"", "Press HDRTexture", "Type Rotation 90", "RenderContents List", "ClosePanel Environments",
-        "Panels Environments", "Select Sky", "Look");
+        "Press \"Add a new texture.\"", "Press HDRTexture", "Type Rotation 90", "Type Intensity 2.5", "RenderContents List",
+        "ClosePanel Environments", "Panels Environments", "Select Sky", "Look");
       Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = planar\n  [texture] HDRTexture\n", output);
-      Assert.Contains("Rotation\n90\n", output);
+      // The rotation and intensity read back from the texture's azimuth and multiplier.
+      Assert.Contains("Rotation\n90\nIntensity\n2.5\n", output);
     }
 
     [Fact]
@@ -361,7 +362,7 @@ namespace Tests.RDK
         "Select Pine", "Type \"Grain thickness\" 0.3", "Type Oak Pine", "Press \"Add texture\"", "Press \"Speckle Bump Texture\"", "Look",
         "Press \"Texture menu\"", "Press Delete", "RenderContents List");
       // The new texture, of a type no content UI agent has sections for, is selected: the wood's section is gone.
-      Assert.Contains("  Pine (1)\n  Pine\n  Speckle Bump Texture\n  3 row(s)\n[Grid view] [List view] [Tree view] (on)\nCommand:", output);
+      Assert.Contains("  Pine (1)\n  Pine\n  Speckle Bump Texture\n  3 row(s)\n50\n[Grid view] [List view] [Tree view] (on)\nCommand:", output);
       Assert.Contains("Texture \"Pine (1)\" (WoodTexture)\nTexture \"Pine\" (WoodTexture)\n  grain-thickness = 0.3\nCommand:", output);
     }
 

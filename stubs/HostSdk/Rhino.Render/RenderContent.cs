@@ -59,6 +59,12 @@ namespace Rhino.Render
       // The host's basic environment starts with its projection set (the first of its "BasicEnvironmentProjection" list).
       if (typeId == ContentUuids.BasicEnvironmentType)
         content.SetParameter("background-projection", "planar");
+      // The host's HDR texture starts with its rotation and intensity (the "azimuth" and "multiplier" its section shows).
+      if (typeId == ContentUuids.HDRTextureType)
+      {
+        content.SetParameter("azimuth", 0.0);
+        content.SetParameter("multiplier", 1.0);
+      }
       return content;
     }
 
