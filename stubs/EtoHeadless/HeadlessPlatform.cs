@@ -205,6 +205,9 @@ namespace EtoHeadless
       // A number stepper keeps its value within the bounds the code set, as a platform's does.
       if (name == "set_Value" && this is Eto.Forms.NumericStepper.IHandler && args[0] is double number)
         args[0] = Math.Max(m_values.TryGetValue("MinValue", out var min) ? (double)min : double.MinValue, Math.Min(m_values.TryGetValue("MaxValue", out var max) ? (double)max : double.MaxValue, number));
+      // A text box's text is empty until one is typed or set (set to none, it is empty), as a platform's is.
+      if (name == "get_Text" && this is Eto.Forms.TextBox.IHandler)
+        return m_values.TryGetValue("Text", out var typed) && typed != null ? typed : "";
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

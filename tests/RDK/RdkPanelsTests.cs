@@ -325,6 +325,17 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void MaterialsEditorsSearchListsTheMaterialsWhoseNamesHoldTheText()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PlasterMaterial Chalk",
+        "RenderContents New PlasterMaterial Clay", "Panels Materials", "Press Search", "Type \"\" cl", "Look", "Press Search", "Look");
+      // The search button opens the breadcrumb's search box (it threw: the box's text was none); the text typed filters the list, a second press ends the search.
+      Assert.DoesNotContain("failed", output);
+      Assert.Contains("[Help]\n  Clay\n  1 row(s)\n", output);
+      Assert.Contains("[Help]\n  Gold\n  Chalk\n  Clay\n  3 row(s)\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
+
+    [Fact]
     public void EnvironmentsEditorKeepsTheProjectionPickedForTheSelectedEnvironment()
     {
       var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",

@@ -163,11 +163,13 @@ namespace Rhino.Render.DataSources
         Raise(DataSource.ProviderIds.ContentParam, new ContentParamEventInfo(ContentParamEventInfo.Types.Name, content));
     }
 
-    /// <summary>A view model of the editor committed data: the editor's view models are told it changed.</summary>
+    /// <summary>A view model of the editor committed data (the selection, or the listed contents' search and filter): the editor's view models are told it changed.</summary>
     void OnCommitted(InternalRdkViewModel viewModel, Guid providerId)
     {
       if (m_view_models.Contains(viewModel) && providerId == DataSource.ProviderIds.ContentSelection)
         SelectionChanged();
+      else if (m_view_models.Contains(viewModel) && providerId == DataSource.ProviderIds.ContentDisplayCollection)
+        Raise(providerId, null);
     }
 
     /// <summary>The editor's view models are told the selection changed, and the editor shows the selection's content UI.</summary>
