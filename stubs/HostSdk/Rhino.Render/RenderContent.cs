@@ -49,7 +49,7 @@ namespace Rhino.Render
     {
       type = type ?? Registered.Concat(BuiltIn).FirstOrDefault(t => t.GUID == typeId);
       if (type != null)
-        return (RenderContent)Activator.CreateInstance(type);
+        return WithTextureAdjustment((RenderContent)Activator.CreateInstance(type));
       var builtIn = typeof(ContentUuids).GetFields().FirstOrDefault(f => f.Name.EndsWith("Type") && typeId != Guid.Empty && typeId.Equals(f.GetValue(null)));
       if (builtIn == null)
         return null;
@@ -65,6 +65,17 @@ namespace Rhino.Render
         content.SetParameter("azimuth", 0.0);
         content.SetParameter("multiplier", 1.0);
       }
+      return WithTextureAdjustment(content);
+    }
+
+    /// <summary>A texture of the host's own starts with its texture adjustment ("rdk-texture-adjust-…", which the texture
+    /// adjustment section reads and edits) at the values that leave its colours as they are.</summary>
+    static RenderContent WithTextureAdjustment(RenderContent content)
+    {
+      if (content is RenderTexture && (content.BuiltInType != null || BuiltIn.Contains(content.GetType())))
+        foreach (var (name, value) in new (string, object)[] { ("scale-to-clamp", false), ("invert", false), ("clamp", false), ("grayscale", false),
+          ("clamp-min", 0.0), ("clamp-max", 1.0), ("gamma", 1.0), ("multiplier", 1.0), ("gain", 0.5), ("saturation", 1.0), ("hue-shift", 0.0) })
+          content.SetParameter("rdk-texture-adjust-" + name, value);
       return content;
     }
 

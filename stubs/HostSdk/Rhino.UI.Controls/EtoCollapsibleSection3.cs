@@ -9,7 +9,6 @@ namespace Rhino.UI.Controls
     public Eto.Drawing.Size Spacing() => default;
     public Rhino.UI.Controls.InternalRdkViewModel ViewModel { get; set; }
     public virtual Guid ViewModelId { get; set; }
-    public virtual bool Hidden { get; set; }
     public virtual int SectionHeight { get; set; }
     public virtual Rhino.UI.LocalizeStringPair Caption { get; set; }
   }

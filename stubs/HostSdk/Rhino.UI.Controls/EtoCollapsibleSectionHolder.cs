@@ -1,5 +1,6 @@
 // Stand-in for the host SDK's collapsible-section holder: a scrollable column of sections (each under its caption,
-// with a tick box when UseCheckBoxes is set). Sections are kept in the order added.
+// with a tick box when UseCheckBoxes is set). Sections are kept in the order added; a section that says it is Hidden is
+// left out of the column (and shows again once it is not).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -76,8 +77,7 @@ namespace Rhino.UI.Controls
       var caption = (section as EtoCollapsibleSection)?.Caption?.Local;
       if (caption != null)
         m_check_boxes.Remove(caption);
-      var control = section as Control;
-      foreach (var row in m_layout.Items.Where(i => i.Control == control || (i.Control as StackLayout)?.Items.Any(j => j.Control == control) == true).ToList())
+      foreach (var row in m_layout.Items.Where(i => (i.Control as SectionRow)?.Section == section).ToList())
         m_layout.Items.Remove(row);
     }
 
@@ -91,6 +91,7 @@ namespace Rhino.UI.Controls
       var control = section as Control;
       if (control == null)
         return;
+      var row = new SectionRow(section);
       if (UseCheckBoxes && section is EtoCollapsibleSection etoSection && etoSection.Caption?.Local != null)
       {
         var box = new CheckBox { Text = etoSection.Caption.Local };
@@ -100,12 +101,26 @@ namespace Rhino.UI.Controls
             OnCheckBoxChecked?.Invoke(box, e);
         };
         m_check_boxes[etoSection.Caption.Local] = box;
-        m_layout.Items.Add(new StackLayout { Items = { box, control }, HorizontalContentAlignment = HorizontalAlignment.Stretch });
+        row.Items.Add(box);
       }
       else if (CaptionOf(section) is string caption)
-        m_layout.Items.Add(new StackLayout { Items = { new Label { Text = caption }, control }, HorizontalContentAlignment = HorizontalAlignment.Stretch });
-      else
-        m_layout.Items.Add(control);
+        row.Items.Add(new Label { Text = caption });
+      row.Items.Add(control);
+      m_layout.Items.Add(row);
+    }
+
+    /// <summary>A section's place in the column: its caption (or tick box) and the section, shown while the section is not hidden.</summary>
+    class SectionRow : StackLayout
+    {
+      public SectionRow(ICollapsibleSection section)
+      {
+        Section = section;
+        HorizontalContentAlignment = HorizontalAlignment.Stretch;
+      }
+
+      public ICollapsibleSection Section { get; }
+
+      public override bool Visible { get => base.Visible && !Section.Hidden; set => base.Visible = value; }
     }
   }
 }

@@ -15,7 +15,6 @@ namespace Rhino.UI.Controls
     public string LocalizeString(string arg0) => arg0;
     public void ShowHeaderButton(int arg0, bool arg1) { }
     public virtual void UpdateView(uint flags) { }
-    public virtual bool Hidden { get; set; }
     public virtual void HolderVisible(bool visible) { }
     public virtual bool InitiallyExpanded { get; set; }
     public virtual Rhino.UI.Controls.IHeaderButtonHandler NewHeaderButtonHandler() => default;
