@@ -16,7 +16,7 @@ namespace Tests.RDK
         "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "RenderContents New GemMaterial Ruby",
         "Native AddUISections ui:Oak,Pine", "Type \"Grain thickness\" 0.7", "RenderContents List",
         "Native AddUISections ui:Pine", "Look",
-        "Native AddContentAutomaticUISection ui:Oak {00000000-0000-0000-0000-000000000000} Wood Wood 0 ui:Oak 0", "Type \"\" 0.9",
+        "Native AddContentAutomaticUISection ui:Oak {00000000-0000-0000-0000-000000000000} Wood Wood 0 ui:Oak 0", "Type #8 0.9",
         "RenderContents Get Oak grain-thickness", "RenderContents Get Pine grain-thickness",
         "Native AddUISections ui:Oak,Ruby", "Native AddUISections ui:Maple");
       var listed = output.Substring(0, output.IndexOf("Command: Native AddUISections ui:Pine"));
@@ -45,7 +45,8 @@ namespace Tests.RDK
       Assert.Contains("  0 row(s)", output);
       Assert.Contains("DisplayMissingImagesDialog returned 1.", output);
       Assert.Contains("DisplayMissingImagesDialog returned 7.", output);
-      Assert.Contains("Time zone\n(UTC) of 36\n", output.Replace("\r", ""));
+      // The sun is off: its date, time and location sections hide.
+      Assert.Contains("Options\n[ ] Manual control\nNorth\n0\n", output.Replace("\r", ""));
       Assert.Contains("ShowModalSunDialog returned 1.", output);
       Assert.Contains("No callback \"ShowNothing\" is registered.", output);
     }
@@ -81,7 +82,8 @@ namespace Tests.RDK
         "Press \"Use alpha channel\"", "Look", "RenderContents New BitmapTexture B1", "Native AddUISections ui:B1",
         "Press \"Mirror alternate tiles varies\"", "RenderContents New MarbleTexture MA1", "RenderContents New MarbleTexture MA2",
         "Native AddUISections ui:MA1,MA2", "Type Noise 4.5", "RenderContents List");
-      var text = output.Replace("\r", "");
+      // (The list less each host texture's adjustment parameters.)
+      var text = System.Text.RegularExpressions.Regex.Replace(output.Replace("\r", ""), "  rdk-texture-adjust-.*\n", "");
       Assert.Contains("[Swap colors] (on)", text);
       Assert.Contains("Texture \"C1\" (Texture2DCheckerTexture)\n  swap-colors = True\nTexture \"C2\" (Texture2DCheckerTexture)\n  swap-colors = False\n", text);
       Assert.Contains("[Use alpha channel] (on)", text);

@@ -49,7 +49,7 @@ namespace Tests.RDK
     {
       // The page shows the content UI of the material the object has (assigned by the command the page scripts): a value typed is the material's.
       var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "RenderContents", "New", "PhysicallyBasedMaterial", "Gold",
-        "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Look", "Type #1 0.9", "Press OK", "RenderContents", "List");
+        "RenderContents Set Gold pbr-show-ui-basic-metalrough=true", "", "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Look", "Type #1 0.9", "Press OK", "RenderContents", "List");
       Assert.Contains("[Properties - Material]\nPhysically Based Material\nBase color:\n[Metallic]\n", output);
       Assert.Contains("  Metallic = 0.9\n", output);
     }

@@ -159,7 +159,7 @@ namespace Tests.RDK
     [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
-      var output = HostSession.Run("New", "Panels Sun", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      var output = HostSession.Run("New", "Panels Lights", "Select Sun", "Press \"Sun on/off.\"", "Panels Sun", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
       // The document's sun: north 90 degrees, its position at noon on 21 June 2000 at latitude 0 (the sun 66.56 degrees high).
       Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
       // Opened again, the location section reads the document's sun: its place, and the time zone it falls in.
@@ -169,7 +169,7 @@ namespace Tests.RDK
     [Fact]
     public void SunPanelShowsWhereTheSunStandsAtTheDateTimeAndPlaceTyped()
     {
-      var output = HostSession.Run("New", "Panels Sun", "Type Lat 40.7", "Type Long -74", "Press \"Daylight saving\"", "Type Time \"2021-07-04 15:00\"",
+      var output = HostSession.Run("New", "Panels Lights", "Select Sun", "Press \"Sun on/off.\"", "Panels Sun", "Type Lat 40.7", "Type Long -74", "Press \"Daylight saving\"", "Type Time \"2021-07-04 15:00\"",
         "Type Time \"1960-01-01 10:00\"", "Look");
       // 15:00 daylight saving time at 40.7 N 74 W (UTC-5:00) is 19:00 UTC: NOAA's formulas give azimuth 243.638, altitude 59.180.
       Assert.Contains("Azimuth\n243.634223590557\nAltitude\n59.1791665862577\n", output);
@@ -358,11 +358,12 @@ namespace Tests.RDK
     [Fact]
     public void EnvironmentsEditorEditsTheBackgroundTextureAddedInItsSlot()
     {
-      var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",
+      var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky", "Look",
         "Press \"Add a new texture.\"", "Press HDRTexture", "Type Rotation 90", "Type Intensity 2.5", "RenderContents List",
         "ClosePanel Environments", "Panels Environments", "Select Sky", "Look");
       Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = planar\n  [texture] HDRTexture\n", output);
-      // The rotation and intensity read back from the texture's azimuth and multiplier.
+      // With no texture the rotation and intensity sections hide; with it they read back from the texture's azimuth and multiplier.
+      Assert.Contains("(Planar) of 10\nCommand: Press", output);
       Assert.Contains("Rotation\n90\nIntensity\n2.5\n", output);
     }
 
@@ -374,14 +375,16 @@ namespace Tests.RDK
         "Press \"Texture menu\"", "Press Delete", "RenderContents List");
       // The new texture, of a type no content UI agent has sections for, is selected: the wood's section is gone.
       Assert.Contains("  Pine (1)\n  Pine\n  Speckle Bump Texture\n  3 row(s)\n50\n[Grid view] [List view] [Tree view] (on)\nCommand:", output);
-      Assert.Contains("Texture \"Pine (1)\" (WoodTexture)\nTexture \"Pine\" (WoodTexture)\n  grain-thickness = 0.3\nCommand:", output);
+      // (The list less each host texture's adjustment parameters.)
+      Assert.Contains("Texture \"Pine (1)\" (WoodTexture)\nTexture \"Pine\" (WoodTexture)\n  grain-thickness = 0.3\nCommand:",
+        System.Text.RegularExpressions.Regex.Replace(output, "  rdk-texture-adjust-.*\n", ""));
     }
 
     [Fact]
     public void MaterialsEditorEditsRenamesAndDeletesTheSelectedMaterial()
     {
       var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
-        "Panels Materials", "Press \"Material menu\"", "Press Delete", "Select Silver", "Type #1 0.9", "Type Gold Silver", "Look",
+        "RenderContents Set Silver pbr-show-ui-basic-metalrough=true", "", "Panels Materials", "Press \"Material menu\"", "Press Delete", "Select Silver", "Type #1 0.9", "Type Gold Silver", "Look",
         "RenderContents List", "Press \"Material menu\"", "Press Delete", "Look", "RenderContents List");
       // Nothing selected: the menu's Delete is disabled.
       Assert.Contains("\"Delete\" is disabled.", output);
