@@ -90,6 +90,14 @@ namespace EtoHeadless
     /// <summary>Set while no modal dialog of this handler is shown.</summary>
     readonly System.Threading.ManualResetEventSlim m_closed = new System.Threading.ManualResetEventSlim(true);
 
+    /// <summary>What a platform calls once it shows a window (Eto lets its platforms reach it; Eto loaded the window already).</summary>
+    static void LoadComplete(Eto.Forms.Window window)
+    {
+      var control = typeof(Eto.Forms.Control);
+      if (!(bool)control.GetProperty("IsLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window))
+        control.GetMethod("TriggerLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(window, new object[] { EventArgs.Empty });
+    }
+
     protected override object Invoke(MethodInfo method, object[] args)
     {
       var name = method.Name;
@@ -106,12 +114,11 @@ namespace EtoHeadless
       {
         m_closed.Reset();
         var dialog = m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null;
-        // What a platform calls once it shows the window (Eto lets its platforms reach it; Eto loaded the window already).
-        var control = typeof(Eto.Forms.Control);
-        if (dialog != null && !(bool)control.GetProperty("IsLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog))
-          control.GetMethod("TriggerLoadComplete", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { EventArgs.Empty });
         if (dialog != null)
+        {
+          LoadComplete(dialog);
           ((Eto.Forms.Control.ICallback)((ICallbackSource)dialog).Callback).OnShown(dialog, EventArgs.Empty);
+        }
         m_closed.Wait(TimeSpan.FromSeconds(2));
         if (!m_closed.IsSet && dialog != null)
           HeadlessPlatform.ModalLoop?.Invoke(dialog, () => m_closed.IsSet);
@@ -138,6 +145,7 @@ namespace EtoHeadless
       if (name == "Show" && m_values.TryGetValue("Widget", out var shown) && shown is Eto.Forms.Window window && !HeadlessPlatform.Windows.Contains(window))
       {
         HeadlessPlatform.Windows.Add(window);
+        LoadComplete(window);
         ((Eto.Forms.Control.ICallback)((ICallbackSource)window).Callback).OnShown(window, EventArgs.Empty);
       }
       if (name == "Show" && this is Eto.Forms.ContextMenu.IHandler && m_values.TryGetValue("Widget", out var menu))
@@ -205,6 +213,34 @@ namespace EtoHeadless
       // A number stepper keeps its value within the bounds the code set, as a platform's does.
       if (name == "set_Value" && this is Eto.Forms.NumericStepper.IHandler && args[0] is double number)
         args[0] = Math.Max(m_values.TryGetValue("MinValue", out var min) ? (double)min : double.MinValue, Math.Min(m_values.TryGetValue("MaxValue", out var max) ? (double)max : double.MaxValue, number));
+      // A control has one size, its width and height; what the code set (-1: none, as in Eto) stands, else it has the size its
+      // container lays it out at: the container's, less its padding, as a platform's panels and layouts fill their cells (a
+      // window, or a control in no container, has none). A platform tells each control of its size as it loads.
+      if (this is Eto.Forms.Control.IHandler && (name == "set_Width" || name == "set_Height" || name == "get_Width" || name == "get_Height" || name == "get_Size"))
+      {
+        var set = m_values.TryGetValue("Size", out var was) ? (Eto.Drawing.Size)was : new Eto.Drawing.Size(-1, -1);
+        if (name.StartsWith("set_"))
+        {
+          m_values["Size"] = name == "set_Width" ? new Eto.Drawing.Size((int)args[0], set.Height) : new Eto.Drawing.Size(set.Width, (int)args[0]);
+          return null;
+        }
+        var parent = (m_values.TryGetValue("Widget", out var sized) ? sized as Eto.Forms.Control : null)?.Parent;
+        var padding = (parent as Eto.Forms.Panel)?.Padding ?? (parent as Eto.Forms.TableLayout)?.Padding ?? Eto.Drawing.Padding.Empty;
+        int Width() => set.Width >= 0 ? set.Width : Math.Max(0, (parent?.Width ?? 0) - padding.Horizontal);
+        int Height() => set.Height >= 0 ? set.Height : Math.Max(0, (parent?.Height ?? 0) - padding.Vertical);
+        return name == "get_Width" ? Width() : name == "get_Height" ? Height() : (object)new Eto.Drawing.Size(Width(), Height());
+      }
+      if (name == "OnLoadComplete" && this is Eto.Forms.Control.IHandler && m_values.TryGetValue("Widget", out var loaded) && loaded is Eto.Forms.Control laidOut && laidOut.Width > 0 && laidOut.Height > 0)
+        ((Eto.Forms.Control.ICallback)((ICallbackSource)laidOut).Callback).OnSizeChanged(laidOut, EventArgs.Empty);
+      // A scrollable shows its content from its scroll position, as large as it is.
+      if (name == "get_VisibleRect" && this is Eto.Forms.Scrollable.IHandler && m_values.TryGetValue("Widget", out var scrollable))
+        return new Eto.Drawing.Rectangle(m_values.TryGetValue("ScrollPosition", out var position) ? (Eto.Drawing.Point)position : Eto.Drawing.Point.Empty, ((Eto.Forms.Control)scrollable).Size);
+      // The screen is the display's (the X server's, as Windows Forms sees it).
+      if ((name == "get_Bounds" || name == "get_WorkingArea") && this is Eto.Forms.Screen.IHandler)
+      {
+        var area = name == "get_Bounds" ? System.Windows.Forms.Screen.PrimaryScreen.Bounds : System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
+        return new Eto.Drawing.RectangleF(area.X, area.Y, area.Width, area.Height);
+      }
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];
@@ -233,7 +269,7 @@ namespace EtoHeadless
       if (name == "get_VisualControls")
         return (m_values.TryGetValue("Widget", out var container) ? (container as Eto.Forms.Container)?.Controls : null) ?? new Eto.Forms.Control[0];
       var type = method.ReturnType;
-      // Every window is on the one screen there is (it has no size).
+      // Every window is on the one screen there is (the display, above).
       if (type == typeof(Eto.Forms.Screen))
         return m_values[name.StartsWith("get_") ? name.Substring(4) : name] = new Eto.Forms.Screen();
       if (type == typeof(IEnumerable<Eto.Forms.Screen>))

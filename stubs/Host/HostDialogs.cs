@@ -16,6 +16,9 @@ namespace Host
     /// <summary>The modal dialogs open, the last shown on top.</summary>
     internal static readonly Stack<Window> Modals = new Stack<Window>();
 
+    /// <summary>The windows open when each modal dialog was shown (those its code opens over it, such as a drop-down list, are a user's too).</summary>
+    static readonly Stack<List<Window>> WindowsUnder = new Stack<List<Window>>();
+
     /// <summary>Command lines with one line that can be put back, for the next reader.</summary>
     internal class LineReader : TextReader
     {
@@ -45,6 +48,7 @@ namespace Host
     {
       var reader = System.Threading.Thread.CurrentThread == CommandLineThread ? RhinoApp.In as LineReader : null;
       Modals.Push(dialog);
+      WindowsUnder.Push(EtoHeadless.HeadlessPlatform.Windows.ToList());
       try
       {
         while (!closed() && reader != null)
@@ -67,14 +71,15 @@ namespace Host
       finally
       {
         Modals.Pop();
+        WindowsUnder.Pop();
       }
     }
 
-    /// <summary>The windows and panels a user sees: the top modal dialog, else the active document's open panels and the open windows.</summary>
+    /// <summary>The windows and panels a user sees: the top modal dialog with the windows opened over it, else the active document's open panels and the open windows.</summary>
     internal static IEnumerable<(string Caption, Control Control)> Visible()
     {
       if (Modals.Count > 0)
-        return new[] { (Modals.Peek().Title, (Control)Modals.Peek()) };
+        return EtoHeadless.HeadlessPlatform.Windows.Except(WindowsUnder.Peek()).Select(w => (w.Title, (Control)w)).Concat(new[] { (Modals.Peek().Title, (Control)Modals.Peek()) }).ToList();
       var serialNumber = RhinoDoc.ActiveDoc?.RuntimeSerialNumber ?? 0;
       return Panels.Open.Where(p => p.DocumentSerialNumber == serialNumber && p.Panel is Control).Select(p => (p.Caption, (Control)p.Panel))
         .Concat(EtoHeadless.HeadlessPlatform.Windows.Select(w => (w.Title, (Control)w))).ToList();

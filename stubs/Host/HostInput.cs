@@ -59,10 +59,14 @@ namespace Host
         return false;
       });
 
-    /// <summary>A mouse click at a point of the control: the platform tells it the mouse moved there, went down and came up.</summary>
+    /// <summary>A mouse click at a point of the control (a drawn one painted as shown): the platform tells it the mouse moved there, went down and came up.</summary>
     internal static Result Click(Control control, int x, int y, bool right)
     {
       var callback = (Control.ICallback)((Eto.ICallbackSource)control).Callback;
+      // A drawn control the user sees was painted when it was shown, as a platform paints it.
+      if (control is Drawable drawable)
+        using (var graphics = new Eto.Drawing.Graphics(new Eto.Drawing.Bitmap(Math.Max(1, drawable.Width), Math.Max(1, drawable.Height), Eto.Drawing.PixelFormat.Format32bppRgba)))
+          ((Drawable.ICallback)callback).OnPaint(drawable, new PaintEventArgs(graphics, new Eto.Drawing.RectangleF(drawable.Size)));
       var at = new Eto.Drawing.PointF(x, y);
       var button = right ? MouseButtons.Alternate : MouseButtons.Primary;
       callback.OnMouseMove(control, new MouseEventArgs(MouseButtons.None, Keys.None, at));

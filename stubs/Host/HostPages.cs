@@ -185,7 +185,8 @@ namespace Host
       page.Current = selection;
       page.UpdatePage(selection);
       var holder = new Panel { Content = control };
-      var dialog = new Dialog<bool> { Title = $"Properties - {page.LocalPageTitle}" };
+      // The host's properties panel shows the page: it has a panel's size (as the host's panel container gives its panels).
+      var dialog = new Dialog<bool> { Title = $"Properties - {page.LocalPageTitle}", Width = 300, Height = 600 };
       var ok = new Button { Text = "OK" };
       ok.Click += (sender, e) => dialog.Close(true);
       dialog.Content = new TableLayout { Rows = { new TableRow(holder) { ScaleHeight = true }, new TableRow(ok) } };

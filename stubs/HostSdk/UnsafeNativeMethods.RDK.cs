@@ -22,7 +22,7 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkNewContentCtrl_DeleteDataSources(object cppPointer) { }
 
-  /// <summary>A new-content control's data sources, held by the controller it is given (made there when it has none yet) and shared with the control.</summary>
+  /// <summary>A new-content control's data sources (its preview settings too), held by the controller it is given (made there when it has none yet) and shared with the control.</summary>
   public static void RdkNCCDatasource(int arg0, int arg1, IntPtr controller, object cppPointer)
   {
     var data = DataOf(controller);
@@ -35,6 +35,8 @@ internal static partial class UnsafeNativeMethods
       data[Rhino.UI.Controls.DataSource.ProviderIds.NewContentControlAssignBy] = new Rhino.UI.Controls.NewContentControlAssignBy();
     if (!data.ContainsKey(Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup))
       data[Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup] = new Rhino.Render.RdkContentLookup();
+    if (!data.ContainsKey(Rhino.UI.Controls.DataSource.ProviderIds.PreviewSettings))
+      data[Rhino.UI.Controls.DataSource.ProviderIds.PreviewSettings] = new Rhino.Render.DataSources.PreviewSettings();
     CopyData(controller, cppPointer is IntPtr p ? p : IntPtr.Zero);
   }
 

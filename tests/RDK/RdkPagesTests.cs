@@ -45,13 +45,17 @@ namespace Tests.RDK
     }
 
     [Fact]
-    public void MaterialPageEditsTheSelectedObjectsMaterial()
+    public void MaterialPageEditsTheSelectedObjectsMaterialOrPicksAnother()
     {
       // The page shows the content UI of the material the object has (assigned by the command the page scripts): a value typed is the material's.
+      // Its drop-down (opened by a click) lists the document's materials: the second one clicked (Silver) is the object's.
       var output = HostSession.Run("New", "MeshPlane", "0,0,0", "1,1", "RenderContents", "New", "PhysicallyBasedMaterial", "Gold",
-        "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Look", "Type #1 0.9", "Press OK", "RenderContents", "List");
+        "RenderContents", "New", "PhysicallyBasedMaterial", "Silver", "RenderAssignMaterialToObjects", "Gold", "0", "", "Invert", "Pages Material", "Look",
+        "Type #1 0.9", "Click NewContentControlView 5,5", "Click ThumbnailViewEx 70,20", "Press OK", "RenderContents", "List", "List");
       Assert.Contains("[Properties - Material]\nBase color:\n[Metallic]\n", output);
       Assert.Contains("  Metallic = 0.9\n", output);
+      Assert.Contains("\"Silver\" assigned to 1 object(s).", output);
+      Assert.Contains(", material \"Silver\"\n1 object(s).", output);
     }
 
     [Fact]

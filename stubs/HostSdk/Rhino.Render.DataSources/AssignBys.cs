@@ -21,12 +21,13 @@ namespace Rhino.Render.DataSources
     ByContent,
     FromLayer,
     FromParentMaterial,
-    Local,
     PlugIn,
     Object,
     Multiple,
-    Document,
     Parent,
     Layer,
+    // A content of the object's own (picked in a new-content control, or the object's material from the document) is assigned by its contents.
+    Local = Contents,
+    Document = Contents,
   }
 }

@@ -153,7 +153,8 @@ namespace Rhino.Render
 
     public RenderContentStyles Styles { get; private set; }
 
-    public uint RenderHash => CalculateRenderHash2(CrcRenderHashFlags.Normal, null);
+    // The hash of every parameter: none is excluded (an empty list, as the host hands it).
+    public uint RenderHash => CalculateRenderHash2(CrcRenderHashFlags.Normal, new string[0]);
 
     public FieldDictionary Fields { get; } = new FieldDictionary();
 
