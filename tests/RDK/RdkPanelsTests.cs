@@ -67,6 +67,17 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsRowsRightClickedOpenTheirContextMenu()
+    {
+      // Rows lie 20 pixels apart under the header: y 30 is Wheel's, 50 Spare's.
+      var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "-DuplicateBlockDefinition Wheel Spare", "Panels", "Block Definitions",
+        "Click TreeGridView 10,30 Right", "Look", "Press Delete", "Click TreeGridView 10,50 Right", "Press Delete", "Blocks");
+      Assert.Contains("[Context menu]\n  Rename\n  Delete (disabled)\n[Block Definitions]", output);
+      Assert.Contains("\"Delete\" is disabled.", output);
+      Assert.Contains("Command: Blocks\nBlock \"Wheel\": 1 object(s), 1 instance(s)\n  Point \"\" 0,0,0\nCommand:", output);
+    }
+
+    [Fact]
     public void NamedViewsPanelListsAddsRenamesRestoresAndDeletesTheDocumentsNamedViews()
     {
       var output = HostSession.Run("New", "NamedView", "Save", "Front", "NamedView", "Save", "Side", "Panels", "Named Views", "Look",
@@ -210,6 +221,21 @@ namespace Tests.RDK
       Assert.Contains("  Blocks\n", output);
       Assert.Contains($"    Blocks{token}\n", output);
       Assert.Contains($"  Chair{token}.3dm\n  Stool{token}.3dm\n  House{token}.3dm\n  3 item(s)\n", output);
+    }
+
+    [Fact]
+    public void BlockContentPanelShowsTheModelsOfAFolderInAFolderOpenedInItsTree()
+    {
+      var token = Guid.NewGuid().ToString("N").Substring(0, 8);
+      var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries", "Blocks", "Nest" + token);
+      Directory.CreateDirectory(Path.Combine(folder, "Chairs" + token));
+      foreach (var file in new[] { $"House{token}.3dm", $"Chairs{token}/Stool{token}.3dm" })
+        File.WriteAllText(Path.Combine(folder, file), "");
+      var output = HostSession.Run("New", "Panels \"Block Content\"", "Select Chairs" + token, "Expand Nest" + token, "Select Chairs" + token, "Look");
+      // The subfolder shows once its folder is opened in the tree; picked, it shows its own models.
+      Assert.Contains($"No open dialog or panel shows \"Chairs{token}\" in a list.", output);
+      Assert.Contains($"    Nest{token}\n      Chairs{token}\n", output);
+      Assert.Contains($"  Stool{token}.3dm\n  1 item(s)\n", output);
     }
 
     [Fact]
