@@ -268,6 +268,9 @@ namespace EtoHeadless
         var area = name == "get_Bounds" ? System.Windows.Forms.Screen.PrimaryScreen.Bounds : System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
         return new Eto.Drawing.RectangleF(area.X, area.Y, area.Width, area.Height);
       }
+      // A text box's text is empty until one is typed or set (set to none, it is empty), as a platform's is.
+      if (name == "get_Text" && this is Eto.Forms.TextBox.IHandler)
+        return m_values.TryGetValue("Text", out var typed) && typed != null ? typed : "";
       if (name.StartsWith("set_") && args.Length == 1)
       {
         m_values[name.Substring(4)] = args[0];

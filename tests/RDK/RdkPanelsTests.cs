@@ -336,12 +336,33 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void MaterialsEditorsSearchListsTheMaterialsWhoseNamesHoldTheText()
+    {
+      var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PlasterMaterial Chalk",
+        "RenderContents New PlasterMaterial Clay", "Panels Materials", "Press Search", "Type \"\" cl", "Look", "Press Search", "Look");
+      // The search button opens the breadcrumb's search box (it threw: the box's text was none); the text typed filters the list, a second press ends the search.
+      Assert.DoesNotContain("failed", output);
+      Assert.Contains("[Help]\n  Clay\n  1 row(s)\n", output);
+      Assert.Contains("[Help]\n  Gold\n  Chalk\n  Clay\n  3 row(s)\n", output.Substring(output.LastIndexOf("Command: Look")));
+    }
+
+    [Fact]
     public void EnvironmentsEditorKeepsTheProjectionPickedForTheSelectedEnvironment()
     {
       var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",
         "Select \"Light probe\"", "RenderContents List", "ClosePanel Environments", "Panels Environments", "Select Sky", "Look");
       Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = lightprobe\n", output);
       Assert.Contains("Projection:\n(Light probe) of 10\n", output);
+    }
+
+    [Fact]
+    public void EnvironmentsEditorEditsTheBackgroundTextureAddedInItsSlot()
+    {
+      var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "Panels Environments", "Select Sky",
+        "Press \"Add a new texture.\"", "Press HDRTexture", "Type Rotation 90", "RenderContents List", "ClosePanel Environments",
+        "Panels Environments", "Select Sky", "Look");
+      Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = planar\n  [texture] HDRTexture\n", output);
+      Assert.Contains("Rotation\n90\n", output);
     }
 
     [Fact]
