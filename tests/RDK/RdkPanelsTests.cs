@@ -54,6 +54,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsPanelListsABlockMadeWhileItShows()
+    {
+      var output = HostSession.Run("New", "Point 0,0,0", "Panels", "Block Definitions", "Block", "0", "0,0,0", "Seat", "Look");
+      // The block table tells of the block added, so the panel reads the document again once the host is idle.
+      Assert.Contains("  Seat\n  1 row(s)\n1 block definitions in document | 0 selected\n", output);
+    }
+
+    [Fact]
     public void BlockDefinitionsPanelRenamesInPlaceAndDeletesAnUnusedBlock()
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",

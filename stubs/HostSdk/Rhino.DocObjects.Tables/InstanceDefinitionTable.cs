@@ -32,6 +32,7 @@ namespace Rhino.DocObjects.Tables
         return -1;
       m_definitions.Add(idef);
       Document.OnChanged();
+      Document.OnInstanceDefinitionTableEvent(InstanceDefinitionTableEventType.Added, idef);
       return idef.Index;
     }
 
