@@ -379,10 +379,14 @@ namespace Tests.RDK
     public void TexturesEditorEditsRenamesAndDeletesTheSelectedTexture()
     {
       var output = HostSession.Run("New", "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "Panels Textures",
-        "Select Pine", "Type \"Grain thickness\" 0.3", "Type Oak Pine", "Press \"Add texture\"", "Press \"Speckle Bump Texture\"", "Look",
+        "Select Pine", "Look", "Type \"Grain thickness\" 0.3", "Type Multiplier: 2", "Type Oak Pine", "Press \"Add texture\"", "Press \"Speckle Bump Texture\"", "Look",
         "Press \"Texture menu\"", "Press Delete", "RenderContents List");
       // The new texture, of a type no content UI agent has sections for, is selected: the wood's section is gone.
       Assert.Contains("  Pine (1)\n  Pine\n  Speckle Bump Texture\n  3 row(s)\n50\n[Grid view] [List view] [Tree view] (on)\nCommand:", output);
+      // The host's texture has its adjustment section too, at the parameters' defaults; its multiplier typed lands.
+      Assert.Contains("Min:\n0\nMax:\n1\n", output);
+      Assert.Contains("Multiplier:\nGain:\n1\n0.5\nSaturation:\nGamma:\n1\n1\n", output);
+      Assert.Contains("  rdk-texture-adjust-multiplier = 2\n  rdk-texture-adjust-gain = 0.5\n", output);
       // (The list less each host texture's adjustment parameters.)
       Assert.Contains("Texture \"Pine (1)\" (WoodTexture)\nTexture \"Pine\" (WoodTexture)\n  grain-thickness = 0.3\nCommand:",
         System.Text.RegularExpressions.Regex.Replace(output, "  rdk-texture-adjust-.*\n", ""));

@@ -225,6 +225,12 @@ namespace Rhino.Render.DataSources
         var holder = pHolder == IntPtr.Zero ? null : GCHandle.FromIntPtr(pHolder).Target as EtoCollapsibleSectionHolder;
         if (agent != null && addSections != null)
           addSections.DynamicInvoke(agent.Serial, ui.Pointer);
+        // A texture that carries the texture adjustment parameters (the host's own) gets the adjustment section the plug-in's
+        // dynamic UI access adds, as the host's editor asks it.
+        var access = UnsafeNativeMethods.RdkHooks.TryGetValue("UiDynamicAccess", out var accessProcs) ? accessProcs.FirstOrDefault(d => d?.Method.Name == "AddTextureAdjustmentSection") : null;
+        var accessTwin = UnsafeNativeMethods.RdkRegistered.FirstOrDefault(t => t.Kind == "UiDynamicAccess");
+        if (first is RenderTexture && first.GetParameter("rdk-texture-adjust-gamma") != null && access != null && accessTwin != null)
+          access.DynamicInvoke(accessTwin.Serial, ui.Pointer);
         foreach (var (section, _) in ui.Sections)
           if (section is ICollapsibleSection collapsible)
             holder?.Add(collapsible);
