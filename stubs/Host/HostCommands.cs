@@ -376,7 +376,7 @@ namespace Host
     protected override bool Setting => false;
   }
 
-  /// <summary>Makes a block of the objects picked and puts an instance of it in their place.</summary>
+  /// <summary>Makes a block of the objects picked (an empty name: an unused one, "Block 01") and puts an instance of it in their place.</summary>
   public class BlockCommand : Command
   {
     public override string EnglishName => "Block";
@@ -388,8 +388,10 @@ namespace Host
         return go.CommandResult();
       var basePoint = HostCommands.AskPoint("Block base point");
       var name = basePoint == null ? null : RhinoApp.ReadAnswer("Block definition name");
-      if (string.IsNullOrEmpty(name))
+      if (name == null)
         return Result.Cancel;
+      if (name.Length == 0)
+        name = doc.InstanceDefinitions.GetUnusedInstanceDefinitionName("Block");
       var objects = go.Objects().Select(o => o.Object()).ToList();
       var index = doc.InstanceDefinitions.Add(name, "", basePoint.Value, objects.Select(o => o.DuplicateGeometry()), objects.Select(o => o.Attributes));
       if (index < 0)

@@ -203,10 +203,10 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
+      // "_Pause" lets the user pick the objects (below, where none is selected) before the material is read.
+      if (RhinoApp.Pending.Count > 0 && RhinoApp.IsScriptWord(RhinoApp.Pending.Peek(), "Pause"))
+        RhinoApp.Pending.Dequeue();
       var answer = RhinoApp.ReadAnswer("Material");
-      // "_Pause" lets the user pick the objects before the material is read.
-      if (answer != null && answer.Trim().TrimStart('_').Equals("Pause", StringComparison.OrdinalIgnoreCase))
-        answer = RhinoApp.ReadAnswer("Material");
       var name = answer?.Trim().Trim('"') ?? "";
       var material = doc.RenderMaterials.OfType<RenderMaterial>().FirstOrDefault(m => Guid.TryParse(name, out var id) ? m.Id == id : m.DisplayName == name);
       if (material == null)

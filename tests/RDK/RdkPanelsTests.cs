@@ -62,6 +62,16 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void BlockDefinitionsPanelCreatesABlockFromObjectsTheUserPicks()
+    {
+      // The panel's script pauses for the objects and the base point; the name prompt's Enter gives an unused name.
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Panels", "Block Definitions", "Press \"Create Block Definition\"",
+        "Press \"From selected objects\"", "0 1", "0,0,0", "Type \"Block 01\" Pair", "Blocks");
+      Assert.Contains("Block \"Block 01\" made of 2 object(s).", output);
+      Assert.Contains("Block \"Pair\": 2 object(s), 1 instance(s)\n  Point \"\" 0,0,0\n  Point \"\" 1,0,0\n", output);
+    }
+
+    [Fact]
     public void BlockDefinitionsPanelRenamesInPlaceAndDeletesAnUnusedBlock()
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Block", "0", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",

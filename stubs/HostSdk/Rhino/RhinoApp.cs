@@ -15,14 +15,21 @@ namespace Rhino
     /// <summary>Runs one command line; the host program sets it.</summary>
     internal static Func<string, bool> Execute;
 
-    /// <summary>Prints a prompt and reads the answer: a scripted word first, else the next line; null at the end of input.</summary>
+    /// <summary>Prints a prompt and reads the answer: a scripted word first (`_Pause` leaves the prompt to the user, `_Enter`
+    /// answers it empty), else the next line; null at the end of input.</summary>
     internal static string ReadAnswer(string prompt)
     {
       Out.Write(prompt + ": ");
       string line = Pending.Count > 0 ? Pending.Dequeue() : In.ReadLine();
+      if (IsScriptWord(line, "Pause"))
+        line = In.ReadLine();
+      else if (IsScriptWord(line, "Enter"))
+        line = "";
       Out.WriteLine(line ?? "");
       return line?.Trim();
     }
+
+    internal static bool IsScriptWord(string word, string name) => word != null && word.Trim().TrimStart('_').Equals(name, StringComparison.OrdinalIgnoreCase);
 
     public static void WriteLine(string message) => Out.WriteLine(message);
 
