@@ -177,10 +177,11 @@ namespace Tests.RDK
     [Fact]
     public void SunPanelKeepsThePlaceTypedInTheDocumentsSun()
     {
-      var output = HostSession.Run("New", "Panels Lights", "Select Sun", "Press \"Sun on/off.\"", "Panels Sun", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
+      var output = HostSession.Run("New", "Panels Sun", "Press \"Toggle the sun on and off\"", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
       // The document's sun: north 90 degrees, its position at noon on 21 June 2000 at latitude 0 (the sun 66.56 degrees high).
       Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
-      // Opened again, the location section reads the document's sun: its place, and the time zone it falls in.
+      // Opened again, the panel reads the document's sun: on (its own switch turned it on), its place, and the time zone it falls in.
+      Assert.Contains("[Toggle the sun on and off] (on)\n", output.Substring(output.LastIndexOf("Command: Look")));
       Assert.Contains("Lat \n52.5\nLong \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
     }
 

@@ -1,11 +1,11 @@
 // Stand-in for the host SDK's ToggleSwitch: a drawn on/off switch; a click (the primary button) on an enabled switch
-// turns it over. It raises PropertyChanged for each of its properties that changes.
+// turns it over. It raises PropertyChanged for each of its properties that changes (so a binding to it follows it).
 using System;
 using System.Collections.Generic;
 
 namespace Rhino.UI.Controls
 {
-  public class ToggleSwitch : Eto.Forms.Drawable
+  public class ToggleSwitch : Eto.Forms.Drawable, System.ComponentModel.INotifyPropertyChanged
   {
     bool m_is_on, m_indeterminate;
 
@@ -21,7 +21,7 @@ namespace Rhino.UI.Controls
       set => Set(ref m_indeterminate, value, nameof(Indeterminate));
     }
 
-    public event EventHandler<System.ComponentModel.PropertyChangedEventArgs> PropertyChanged;
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
     void Set(ref bool field, bool value, string name)
     {
