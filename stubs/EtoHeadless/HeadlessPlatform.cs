@@ -185,6 +185,21 @@ namespace EtoHeadless
         m_values["Typefaces"] = new Eto.Drawing.FontTypeface[0];
         return null;
       }
+      // A bitmap keeps the image it is made from (a stream's or a file's; one made by size is blank): its size and pixels are that image's.
+      if (name == "Create" && this is Eto.Drawing.Bitmap.IHandler && (args[0] is System.IO.Stream || args[0] is string || args[0] is int))
+      {
+        using (var made = args[0] is System.IO.Stream stream ? new System.Drawing.Bitmap(stream) : args[0] is string file ? new System.Drawing.Bitmap(file) : new System.Drawing.Bitmap((int)args[0], (int)args[1]))
+        {
+          m_values["Pixels"] = new System.Drawing.Bitmap(made);
+          m_values["Size"] = new Eto.Drawing.Size(made.Width, made.Height);
+        }
+        return null;
+      }
+      if (name == "GetPixel" && m_values.TryGetValue("Pixels", out var kept) && kept is System.Drawing.Bitmap pixels)
+      {
+        var pixel = pixels.GetPixel((int)args[0], (int)args[1]);
+        return Eto.Drawing.Color.FromArgb(pixel.R, pixel.G, pixel.B, pixel.A);
+      }
       // A grid view's selected items are its data store's items at the selected rows.
       if (name == "get_SelectedItems" && this is Eto.Forms.GridView.IHandler)
       {
@@ -223,6 +238,19 @@ namespace EtoHeadless
       }
       if (name == "set_DataStore" && this is Eto.Forms.Grid.IHandler)
         m_values.Remove("SelectedRows");
+      // A grid view follows its data store: when a selected item leaves it, the grid has nothing selected and tells of it.
+      if (name == "set_DataStore" && this is Eto.Forms.GridView.IHandler && args[0] is System.Collections.Specialized.INotifyCollectionChanged changing)
+        changing.CollectionChanged += (sender, e) =>
+        {
+          var rows = (m_values.TryGetValue("SelectedRows", out var selected) ? selected as IEnumerable<int> : null) ?? new int[0];
+          if (m_values.TryGetValue("DataStore", out var current) && current == sender && e.Action != System.Collections.Specialized.NotifyCollectionChangedAction.Move
+            && rows.Any(r => r >= e.OldStartingIndex && r < e.OldStartingIndex + (e.OldItems?.Count ?? 0)))
+          {
+            m_values.Remove("SelectedRows");
+            var grid = (Eto.Forms.Grid)m_values["Widget"];
+            ((Eto.Forms.Grid.ICallback)((ICallbackSource)grid).Callback).OnSelectionChanged(grid, EventArgs.Empty);
+          }
+        };
       // The control focused last (by the code or a user's click) has the focus; the keys a user presses go to it.
       if (name == "Focus" && this is Eto.Forms.Control.IHandler && m_values.TryGetValue("Widget", out var focused))
       {
@@ -268,6 +296,9 @@ namespace EtoHeadless
         var area = name == "get_Bounds" ? System.Windows.Forms.Screen.PrimaryScreen.Bounds : System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
         return new Eto.Drawing.RectangleF(area.X, area.Y, area.Width, area.Height);
       }
+      // It is the one screen, so the primary one, of standard density: a logical pixel is a device pixel (scale 1).
+      if ((name == "get_IsPrimary" || name == "get_Scale" || name == "get_RealScale") && this is Eto.Forms.Screen.IHandler)
+        return name == "get_IsPrimary" ? (object)true : 1f;
       // A text box's text is empty until one is typed or set (set to none, it is empty), as a platform's is.
       if (name == "get_Text" && this is Eto.Forms.TextBox.IHandler)
         return m_values.TryGetValue("Text", out var typed) && typed != null ? typed : "";
@@ -290,7 +321,7 @@ namespace EtoHeadless
       // A tab control shows its first page, none while it has none.
       if (name == "get_SelectedIndex" && this is Eto.Forms.TabControl.IHandler && m_values.TryGetValue("Widget", out var tabs) && (tabs as Eto.Forms.TabControl)?.Pages.Count == 0)
         return -1;
-      // A window's (and a screen's) logical pixel is one device pixel, as on a standard density screen.
+      // A window's logical pixel is one device pixel, as on a standard density screen.
       if (name == "get_LogicalPixelSize")
         return 1f;
       // Containers pass their loading on to the controls they show, as a platform's do.
@@ -304,8 +335,9 @@ namespace EtoHeadless
         return m_values[name.StartsWith("get_") ? name.Substring(4) : name] = new Eto.Forms.Screen();
       if (type == typeof(IEnumerable<Eto.Forms.Screen>))
         return m_values[name.Substring(4)] = new[] { new Eto.Forms.Screen() };
-      // A list the code never filled is empty, as a platform's is (an icon loaded from a stream has no frames here).
-      if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+      // A list the code never filled is empty, as a platform's is (an icon loaded from a stream has no frames here); a list
+      // control has no data store until one is set, so Eto gives it its default items (an enum drop-down's values) as it loads.
+      if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>) && !(name == "get_DataStore" && this is Eto.Forms.ListControl.IHandler))
         return Array.CreateInstance(type.GetGenericArguments()[0], 0);
       return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
     }

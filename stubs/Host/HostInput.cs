@@ -100,13 +100,22 @@ namespace Host
       }
     }
 
-    /// <summary>Selects the tree grid's row (of the rows it shows) and tells the grid, as a platform does.</summary>
+    /// <summary>
+    /// Selects the tree grid's row (of the rows it shows) and tells the grid, as a platform does: of the selection, then of the
+    /// click on the row's first cell and the mouse going up there (where the grid lays the row out: its GetCellAt finds it).
+    /// </summary>
     internal static void SelectTreeRow(TreeGridView tree, int index)
     {
       tree.Focus();
       tree.SelectedRows = new[] { index };
-      tree.SelectedItem = HostDialogs.TreeRows(tree).ElementAt(index).Item;
-      ((Grid.ICallback)((Eto.ICallbackSource)tree).Callback).OnSelectionChanged(tree, EventArgs.Empty);
+      var item = tree.SelectedItem = HostDialogs.TreeRows(tree).ElementAt(index).Item;
+      var callback = (Grid.ICallback)((Eto.ICallbackSource)tree).Callback;
+      callback.OnSelectionChanged(tree, EventArgs.Empty);
+      var height = tree.RowHeight > 0 ? tree.RowHeight : 20;
+      var at = new Eto.Drawing.PointF(1, (index + (tree.ShowHeader ? 1 : 0) + 0.5f) * height);
+      var column = tree.Columns.FirstOrDefault(c => c.Visible);
+      callback.OnCellClick(tree, new GridCellMouseEventArgs(column, index, tree.Columns.IndexOf(column), item, MouseButtons.Primary, Keys.None, at));
+      ((Control.ICallback)callback).OnMouseUp(tree, new MouseEventArgs(MouseButtons.Primary, Keys.None, at));
     }
 
     /// <summary>The grid, list or drop-down shown that has an item showing the text, with the item's index.</summary>

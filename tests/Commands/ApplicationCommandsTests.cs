@@ -46,6 +46,15 @@ namespace Tests.Commands
       Assert.Single(output.Split('\n').Where(l => l.StartsWith("No ")));
     }
 
+    [Fact]
+    public void ScreenInfoShowsTheOneScreenAsPrimaryAtScaleOne()
+    {
+      var output = HostSession.Run("TestSystemScreenInfo", "Look", "Press Close");
+      Assert.Contains("\tScreen 0\n\t\tIsPrimary: True\n", output);
+      Assert.Contains("\t\tLogicalPixelSize: 1\n\t\tScale: 1\n", output);
+      Assert.DoesNotContain("Screen 1", output);
+    }
+
     /// <summary>Plug-ins registered for the previous version (Mono keeps the registry in the user's folder).</summary>
     [Fact]
     public void UpdatePluginsWritesAPageOfPreviousVersionPlugInsThatCanBeReached()

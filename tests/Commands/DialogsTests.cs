@@ -11,7 +11,7 @@ namespace Tests.Commands
     public void TextsAreEditedAndReplacedInTheirDialogsAndACancelPutsThemBack()
     {
       var output = HostSession.Run("New", "-Text", "Hello world", "0,0,0", "-Text", "Hello there", "0,5,0", "-Text", "Bye", "0,9,0",
-        "FindText", "Look", "Type Find Hello", "Type Replace Howdy", "Press \"Replace All\"", "Press Cancel",
+        "FindText", "Look", "Type Find Hello", "Type Replace Howdy", "Press \"Replace All\"", "Press Close",
         "RTextEdit", "2", "Type \"\" \"Bye now\"", "Press OK",
         "RTextEdit", "0", "Type \"\" Changed", "Press Cancel",
         "-Leader", "0,0,0", "5,5,0", "", "Note", "RLeaderEdit", "3", "Type \"\" \"Better note\"", "Press OK",
@@ -21,6 +21,8 @@ namespace Tests.Commands
       Assert.Contains("Replaced 2 occurrences.", output);
       // Nothing typed yet: no find string is picked and the buttons wait for one.
       Assert.Contains("[Find Text]\nFind: \n[Find Next] (disabled)\n", output);
+      // Its one button is the one the code names Close.
+      Assert.Contains("( ) Zoom\n[Close]\n", output);
       // The dimension's dialog shows its text (<>: the measured value).
       Assert.Contains("[Edit Linear Dimension]\n<>\n[OK]\n[Close]\n", output);
       Assert.Contains("0: TextEntity \"\" \"Howdy world\" at 0,0,0\n1: TextEntity \"\" \"Howdy there\" at 0,5,0\n2: TextEntity \"\" \"Bye now\" at 0,9,0\n"

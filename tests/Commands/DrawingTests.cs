@@ -13,10 +13,12 @@ namespace Tests.Commands
       var folder = HostSession.Folder();
       var image = Path.Combine(folder, "top.png");
       var shown = Path.Combine(folder, "shown.png");
+      var preset = Path.Combine(folder, "preset.png");
       var output = HostSession.Run("New", "Line", "0,0,0", "10,5,0", "Line", "0,0,0", "0,5,3",
         "-ViewCaptureToFile", image, "",
         "-ViewCaptureToFile", "",
         "ViewCaptureToFile", "Press OK", shown,
+        "ViewCaptureToFile", "Select \"640 x 480\"", "Press OK", preset,
         "-ViewCaptureToClipboard", "Width=320", "Height=200", "",
         "Invert", "CopySvgToClipboard",
         "-Make2D", "0", "", "",
@@ -27,8 +29,10 @@ namespace Tests.Commands
       Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
       // The dialog's capture takes the viewport's size (1000 x 1000 here): the PNG header's width and height.
       Assert.Equal(new byte[] { 0, 0, 3, 0xE8, 0, 0, 3, 0xE8 }, File.ReadAllBytes(shown).Skip(16).Take(8).ToArray());
-      // The capture of the clipboard command is on Eto's clipboard (the headless platform keeps one).
-      Assert.NotNull(Eto.Forms.Clipboard.Instance.Image);
+      // Its resolution drop-down lists the presets: 640 x 480 picked.
+      Assert.Equal(new byte[] { 0, 0, 2, 0x80, 0, 0, 1, 0xE0 }, File.ReadAllBytes(preset).Skip(16).Take(8).ToArray());
+      // The capture of the clipboard command is on Eto's clipboard (the headless platform keeps one), at the size typed.
+      Assert.Equal(new Eto.Drawing.Size(320, 200), Eto.Forms.Clipboard.Instance.Image.Size);
       // The selected lines go to the clipboard as SVG paths.
       var svg = System.Windows.Forms.Clipboard.GetData("image/x-inkscape-svg") as Stream;
       Assert.NotNull(svg);

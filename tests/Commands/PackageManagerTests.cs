@@ -29,9 +29,11 @@ namespace Tests.Commands
         Assert.True(File.Exists(Path.Combine(installed, "1.2.0", "manifest.yml")));
         Assert.Contains("PackageManager: Failure", output);
 
-        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Look", "Press Uninstall", "Press Cancel");
+        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Select " + name, "Look", "Press Uninstall", "Look", "Press Cancel");
         Assert.Contains("Online [Installed]", output);
         Assert.Contains($"Uninstalled {name}", output);
+        // The package left the list with its row selected: the side panel shows none.
+        Assert.DoesNotContain("[Uninstall]", output.Substring(output.IndexOf($"Uninstalled {name}")));
         Assert.False(Directory.Exists(installed));
       }
       finally

@@ -78,7 +78,7 @@ namespace Tests.Commands
         "MacroEditor", "Type \"\" \"Line 0,0,0 5,5,0\"", "Press Run", "Press Delete", "Look", "Press Run",
         "Layout", "A", "", "", "Layout", "B", "", "", "Layouts", "DoubleClick A", "Views",
         "NamedSelections", "Press \"Save Selection\"", "Invert", "Press \"Save Selection\"", "Type \"\" Pair", "Press OK", "Look",
-        "ClosePanel \"Macro Editor\"", "ClosePanel Layouts", "ClosePanel \"Named Selections\"", "List", "New");
+        "ClosePanel \"Macro Editor\"", "ClosePanel Layouts", "Select Pair", "Press Delete", "Look", "ClosePanel \"Named Selections\"", "List", "New");
       Assert.Contains("2: LineCurve \"\" 0,0,0 to 5,5,0\n", output);
       // The text deleted, Run is disabled.
       Assert.Contains("[Run] (disabled)\n[Delete] (disabled)\n", output);
@@ -86,6 +86,9 @@ namespace Tests.Commands
       Assert.Contains("Top\nA (layout) (active)\nB (layout)\n", output);
       Assert.Contains("No selected objects found", output);
       Assert.Contains("[Save Selection]\n[Delete]\n  Pair | 3\n  1 row(s)\n", output);
+      // The row selected reaches the panel: its objects are selected, and Delete deletes it.
+      Assert.Contains("3 objects added to selection.", output);
+      Assert.Contains("[Save Selection]\n[Delete]\n  0 row(s)\n", output);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's command dialog: a modal Eto dialog whose content sits above its OK and Cancel buttons.
-// OK closes it with Success; Cancel, or closing it any other way, with Cancel.
+// OK closes it with Success; Cancel, or closing it any other way, with Cancel. Shown alone, Cancel is its default button too.
 using Eto.Forms;
 using Rhino.Commands;
 
@@ -9,16 +9,18 @@ namespace Rhino.UI.Forms
   {
     readonly Panel m_content = new Panel();
 
+    readonly Button m_ok = new Button { Text = "OK" };
+
     public CommandDialog()
     {
       Result = Result.Cancel;
-      DefaultButton = new Button { Text = "OK" };
-      DefaultButton.Click += (sender, e) => Close(Result.Success);
+      DefaultButton = m_ok;
+      m_ok.Click += (sender, e) => Close(Result.Success);
       AbortButton = new Button { Text = "Cancel" };
       AbortButton.Click += (sender, e) => Close(Result.Cancel);
       base.Content = new TableLayout
       {
-        Rows = { new TableRow(m_content) { ScaleHeight = true }, new TableLayout(new TableRow(null, DefaultButton, AbortButton)) }
+        Rows = { new TableRow(m_content) { ScaleHeight = true }, new TableLayout(new TableRow(null, m_ok, AbortButton)) }
       };
     }
 
@@ -40,11 +42,13 @@ namespace Rhino.UI.Forms
 
     public ShowButtons Buttons
     {
-      get => (DefaultButton.Visible ? ShowButtons.Ok : 0) | (AbortButton.Visible ? ShowButtons.Cancel : 0);
+      get => (m_ok.Visible ? ShowButtons.Ok : 0) | (AbortButton.Visible ? ShowButtons.Cancel : 0);
       set
       {
-        DefaultButton.Visible = (value & ShowButtons.Ok) != 0;
+        m_ok.Visible = (value & ShowButtons.Ok) != 0;
         AbortButton.Visible = (value & ShowButtons.Cancel) != 0;
+        // A dialog that shows its Cancel button alone has that one button: it is its default button too.
+        DefaultButton = m_ok.Visible ? m_ok : AbortButton;
       }
     }
 
