@@ -62,6 +62,9 @@ namespace Tests.RDK
         "TestRdkShowEtoUiPropertiesPages", "Yes", "TestRdkShowEtoUiPropertiesPages", "No", "TestRdkShowEtoUiPropertiesPages", "");
       Assert.DoesNotContain(" failed: ", output);
       Assert.Contains("  Lights (open)\n", output);
+      // The editors' and render panels' commands open the panels the plug-in registered; nothing registers the test panel.
+      Assert.Contains("  Materials (open)\n  Environments (open)\n  Textures (open)\n  Rendering (open)\n  Sun (open)\n  Ground Plane (open)\n", output);
+      Assert.Contains("Command: TestRdkShowEtoUiTestPanel\nNo panel has the id fbad1699-e886-48a8-98a7-dc41e8582c27.\n", output);
       Assert.Contains("Interactive rounded mesh heart created!\n", output);
       Assert.Contains("[ ] Remember my choice\n", output);
       Assert.Contains("[TestSnapshotsShowIcon] On\nCommand: TestSnapshotsShowIcon\n[TestSnapshotsShowIcon] Off\n", output);

@@ -81,7 +81,8 @@ namespace Tests.RDK
         "RenderContents New PictureMaterial P1", "RenderContents New PictureMaterial P2", "Native AddUISections ui:P1,P2",
         "Press \"Use alpha channel\"", "Look", "RenderContents New BitmapTexture B1", "Native AddUISections ui:B1",
         "Press \"Mirror alternate tiles varies\"", "RenderContents New MarbleTexture MA1", "RenderContents New MarbleTexture MA2",
-        "Native AddUISections ui:MA1,MA2", "Type Noise 4.5", "RenderContents List");
+        "Native AddUISections ui:MA1,MA2", "Type Noise 4.5", "RenderContents List",
+        "RenderContents New NoiseTexture N1", "Native AddUISections ui:N1", "Type Octaves: 3", "RenderContents Get N1 octave-count");
       // (The list less each host texture's adjustment parameters.)
       var text = System.Text.RegularExpressions.Regex.Replace(output.Replace("\r", ""), "  rdk-texture-adjust-.*\n", "");
       Assert.Contains("[Swap colors] (on)", text);
@@ -90,6 +91,8 @@ namespace Tests.RDK
       Assert.Equal(2, text.Split(new[] { "use-alpha-channel = True" }, System.StringSplitOptions.None).Length - 1);
       Assert.Contains("Texture \"B1\" (Bitmap Texture)\n  mirror-alternate-tiles = True\n", text);
       Assert.Contains("Texture \"MA1\" (MarbleTexture)\n  noise = 4.5\nTexture \"MA2\" (MarbleTexture)\n  noise = 4.5\n", text);
+      // The slider gives a whole number back just under itself: the octave count typed is stored as typed.
+      Assert.Contains("octave-count = 3\n", text);
     }
 
     [Fact]

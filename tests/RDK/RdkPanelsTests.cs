@@ -49,8 +49,10 @@ namespace Tests.RDK
     public void BlockDefinitionsPanelListsTheDocumentsBlocks()
     {
       var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0 1", "0,0,0", "Wheel", "Line 0,0,0 1,1,0", "Block", "1", "0,0,0", "Axle",
-        "Panels", "Block Definitions", "Look");
+        "Panels", "Block Definitions", "Look", "Type Search ax", "Look");
       Assert.Contains("  Wheel\n  Axle\n  2 row(s)\n2 block definitions in document | 0 selected\n", output);
+      // The search text filters the rows (ignoring case).
+      Assert.Contains("Search: ax\n  Axle\n  1 row(s)\n", output);
     }
 
     [Fact]
@@ -343,10 +345,13 @@ namespace Tests.RDK
     public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
     {
       var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",
-        "RenderContents New WoodTexture Oak", "RenderContents New BasicEnvironment Sky", "Panels Materials", "Look", "Press \"Add material\"",
+        "RenderContents New WoodTexture Oak", "RenderContents New BasicEnvironment Sky", "Panels Materials", "Look", "Press \"Add material\"", "Look",
         "Press \"Physically Based\"", "Press \"Add material\"", "Press \"Physically Based\"", "Look", "Panels Textures", "Look",
         "Panels Environments", "Look", "RenderContents List");
       Assert.Contains("[Help]\n  Gold\n  Silver\n  2 row(s)\n", output);
+      // The add button's menu offers each public type once (the part's own private type not at all).
+      Assert.Contains("[Context menu]\n  Physically Based\n  BasicMaterial\n", output);
+      Assert.DoesNotContain("PBRTextureIODeferredContent", output);
       // The add button's menu: the types of the editor's kind; the new material is named after its type, unused.
       Assert.Contains("[Help]\n  Gold\n  Silver\n  Physically Based\n  Physically Based (1)\n  4 row(s)\n", output);
       Assert.Contains("Material \"Physically Based (1)\" (Physically Based)", output);

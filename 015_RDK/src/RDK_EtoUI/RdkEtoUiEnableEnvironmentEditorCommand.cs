@@ -37,7 +37,7 @@ namespace RDK_EtoUI
 
             // Identifies the environment editor panel; it must match the id under which that panel
             // is registered.
-            var panel_id = new System.Guid("DCF96E8B-6136-462E-9BD8-78C7F598D0F0");
+            var panel_id = typeof(RDK.Panels.ContentEditor.EtoEnvironmentEditorDlg).GUID;
 
             // Opens the panel only when it is not already visible, so running the command again
             // leaves a shown panel as it is.

@@ -37,7 +37,7 @@ namespace RDK_EtoUI
 
             // Identifies the ground plane panel; it must match the id under which that panel is
             // registered.
-            var panel_id = new System.Guid("C614CF46-B014-46C6-864D-353376F265E1");
+            var panel_id = typeof(RDK.Panels.GroundPlane.GroundPlaneDlg).GUID;
 
             // Opens the panel only when it is not already visible, so running the command again
             // leaves a shown panel as it is.

@@ -37,7 +37,7 @@ namespace RDK_EtoUI
 
             // Identifies the material editor panel; it must match the id under which that panel is
             // registered.
-            var panel_id = new System.Guid("D0AC9C51-00B6-414C-8D8B-FC6E95B6B092");
+            var panel_id = typeof(RDK.Panels.ContentEditor.EtoMaterialEditorDlg).GUID;
 
             // Opens the panel only when it is not already visible, so running the command again
             // leaves a shown panel as it is.

@@ -37,7 +37,7 @@ namespace RDK_EtoUI
 
             // Identifies the render settings panel; it must match the id under which that panel is
             // registered.
-            var panel_id = new System.Guid("5A1656FD-A76E-4DE1-B3AB-BBCCF8F60D82");
+            var panel_id = typeof(RDK.Panels.RenderSettingsPanel).GUID;
 
             // Opens the panel only when it is not already visible, so running the command again
             // leaves a shown panel as it is.

@@ -36,7 +36,7 @@ namespace RDK_EtoUI
         {
 
             // Identifies the sun panel; it must match the id under which that panel is registered.
-            var panel_id = new System.Guid("1C437599-6B33-406D-90EA-29A4C7796130");
+            var panel_id = typeof(RDK.Panels.SunPanel).GUID;
 
             // Opens the panel only when it is not already visible, so running the command again
             // leaves a shown panel as it is.

@@ -37,7 +37,7 @@ namespace RDK_EtoUI
 
             // Identifies the texture editor panel; it must match the id under which that panel is
             // registered.
-            var panel_id = new System.Guid("F4533335-0F28-488C-9686-8753FD3FB010");
+            var panel_id = typeof(RDK.Panels.ContentEditor.EtoTextureEditorDlg).GUID;
 
             // Opens the panel only when it is not already visible, so running the command again
             // leaves a shown panel as it is.

@@ -337,8 +337,8 @@ namespace RDK.RenderContent
               // A null Octaves writes nothing, but the commit below still runs.
               if (Octaves != null)
               {
-                // The cast truncates, so 3.7 is stored as 3.
-                item.SetParameter("octave-count", (int)Octaves);
+                // Rounded: the slider gives a whole number back just under itself (3 as 2.9999998).
+                item.SetParameter("octave-count", (int)Math.Round(Octaves.Value));
               }
             }
             item = iter.Next();

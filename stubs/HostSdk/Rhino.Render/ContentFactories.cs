@@ -13,8 +13,11 @@ namespace Rhino.Render
 
     internal ContentFactories()
     {
-      m_factories = RenderContent.Registered.Select(t => new ContentFactory(t.GUID, t))
-        .Concat(typeof(ContentUuids).GetFields().Where(f => f.Name.EndsWith("Type") && f.FieldType == typeof(Guid)).Select(f => new ContentFactory((Guid)f.GetValue(null), null)))
+      // A private type is the plug-in's own (no factory offers it); a host type a plug-in registered is listed once.
+      m_factories = RenderContent.Registered.Where(t => !((CustomRenderContentAttribute)Attribute.GetCustomAttribute(t, typeof(CustomRenderContentAttribute))).IsPrivate)
+        .Select(t => new ContentFactory(t.GUID, t))
+        .Concat(typeof(ContentUuids).GetFields().Where(f => f.Name.EndsWith("Type") && f.FieldType == typeof(Guid)).Select(f => (Guid)f.GetValue(null))
+          .Where(id => !RenderContent.Registered.Any(t => t.GUID == id)).Select(id => new ContentFactory(id, null)))
         .Where(f => f.NewContent() != null).ToList();
     }
 

@@ -40,7 +40,20 @@ namespace Rhino.UI.ObjectManager
     /// <summary>Whether the view model follows the document (while its panel shows).</summary>
     public bool Enable { get; set; }
 
-    public string SearchPattern { get; set; } = "";
+    string m_search_pattern = "";
+
+    /// <summary>The search text: the tree shows the items whose names hold it (or whose children's do); while the
+    /// view model follows the document, a new text rebuilds the tree.</summary>
+    public string SearchPattern
+    {
+      get => m_search_pattern;
+      set
+      {
+        m_search_pattern = value ?? "";
+        if (Enable)
+          QueryData(true);
+      }
+    }
 
     public string SearchPlaceholder { get; set; } = "Search";
 
@@ -68,8 +81,8 @@ namespace Rhino.UI.ObjectManager
     {
       BeginViewModelChanged?.Invoke(DocumentId);
       var items = new TreeGridItemCollection();
-      foreach (var node in ProvideChildren?.Invoke(null) ?? new ObjectManagerNode[0])
-        items.Add(Item(node));
+      foreach (var item in (ProvideChildren?.Invoke(null) ?? new ObjectManagerNode[0]).Select(Item).Where(Matches))
+        items.Add(item);
       TreeGridItems = items;
       if (!keepSelection)
         SelectedNodes = new ObjectManagerNode[0];
@@ -84,6 +97,8 @@ namespace Rhino.UI.ObjectManager
         item.Children.Add(Item(child));
       return item;
     }
+
+    bool Matches(ObjectManagerTreeGridItem item) => (item.Name ?? "").IndexOf(SearchPattern, StringComparison.OrdinalIgnoreCase) >= 0 || item.Children.OfType<ObjectManagerTreeGridItem>().Any(Matches);
 
     public void SetSelection(ObjectManagerTreeGridItem[] items)
     {

@@ -52,11 +52,15 @@ namespace Rhino.UI
 
     public static bool IsPanelVisible(Guid panelId) => Open.Any(p => p.Id == panelId && p.DocumentSerialNumber == ActiveSerialNumber);
 
-    /// <summary>Makes the panel for the active document (its constructor takes the document's serial number, or nothing).</summary>
+    /// <summary>Makes the panel for the active document (its constructor takes the document's serial number, or nothing);
+    /// an id nothing registered opens none, and the host says so.</summary>
     public static bool OpenPanel(Guid panelId)
     {
       if (!g_registered.TryGetValue(panelId, out var registered))
+      {
+        RhinoApp.WriteLine($"No panel has the id {panelId}.");
         return false;
+      }
       if (IsPanelVisible(panelId))
         return true;
       var serialNumber = ActiveSerialNumber;
