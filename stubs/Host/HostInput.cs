@@ -102,7 +102,8 @@ namespace Host
 
     /// <summary>
     /// Selects the tree grid's row (of the rows it shows) and tells the grid, as a platform does: of the selection, then of the
-    /// click on the row's first cell and the mouse going up there (where the grid lays the row out: its GetCellAt finds it).
+    /// click on the row and the mouse going up there (where the grid lays the row out, its GetCellAt finds it), past its last
+    /// column, so no cell's own action (a switch, a menu) runs.
     /// </summary>
     internal static void SelectTreeRow(TreeGridView tree, int index)
     {
@@ -112,9 +113,8 @@ namespace Host
       var callback = (Grid.ICallback)((Eto.ICallbackSource)tree).Callback;
       callback.OnSelectionChanged(tree, EventArgs.Empty);
       var height = tree.RowHeight > 0 ? tree.RowHeight : 20;
-      var at = new Eto.Drawing.PointF(1, (index + (tree.ShowHeader ? 1 : 0) + 0.5f) * height);
-      var column = tree.Columns.FirstOrDefault(c => c.Visible);
-      callback.OnCellClick(tree, new GridCellMouseEventArgs(column, index, tree.Columns.IndexOf(column), item, MouseButtons.Primary, Keys.None, at));
+      var at = new Eto.Drawing.PointF(tree.Columns.Where(c => c.Visible).Sum(c => c.Width > 0 ? c.Width : 100) + 1, (index + (tree.ShowHeader ? 1 : 0) + 0.5f) * height);
+      callback.OnCellClick(tree, new GridCellMouseEventArgs(null, index, -1, item, MouseButtons.Primary, Keys.None, at));
       ((Control.ICallback)callback).OnMouseUp(tree, new MouseEventArgs(MouseButtons.Primary, Keys.None, at));
     }
 
