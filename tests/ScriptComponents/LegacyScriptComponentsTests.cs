@@ -1,3 +1,8 @@
+using GH_IO.Serialization;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Parameters;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Tests.ScriptComponents
@@ -12,6 +17,26 @@ namespace Tests.ScriptComponents
       var output = HostSession.Run("Solve \"DotNET C# Script (LEGACY)\" \"init:A = (int)x + (int)y;\" x=2 y=3");
       Assert.Contains("A (A) {0}: 1 item(s)\n  5\n", output);
       Assert.Contains("Output (out): no data", output);
+    }
+
+    [Fact]
+    public void LegacyCSharpOutputsOfTheOldWrapperTypesAreTurnedBack()
+    {
+      // The old wrapper types go out as the values they stand for (list items too); a number or a text stays itself.
+      var output = HostSession.Run("Solve \"DotNET C# Script (LEGACY)\" \"init:A = new object[] { new On3dPoint((int)x, 2, 3), 4.5, y };\" x=1 y=text");
+      Assert.Contains("A (A) {0}: 3 item(s)\n  1,2,3\n  4.5\n  text\n", output);
+
+      // A point parameter wired to the output reads it as a point.
+      var script = (GH_Component)Instances.ComponentServer.FindObjectByName("DotNET C# Script (LEGACY)").CreateInstance();
+      var chunk = new GH_LooseChunk("Component");
+      script.Write(chunk);
+      chunk.SetString("ScriptSource", "A = new On3dPoint(1, 2, 3);");
+      script.Read(chunk);
+      script.ComputeData();
+      var point = new Param_Point();
+      point.AddSource(script.Params.Output[1]);
+      point.CollectData();
+      Assert.Equal(new Point3d(1, 2, 3), point.VolatileData.get_FirstItem(true).Value);
     }
 
     [Fact]

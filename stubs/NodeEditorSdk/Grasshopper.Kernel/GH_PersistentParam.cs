@@ -45,10 +45,12 @@ namespace Grasshopper.Kernel
 
     protected virtual void Menu_AppendPromptMore(System.Windows.Forms.ToolStripDropDown menu) { }
 
-    /// <summary>Takes the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
+    /// <summary>Takes its sources' data when wired, else the persistent data when nothing was put in (no branch at all, not even an empty one).</summary>
     public override void CollectData()
     {
-      if (VolatileData.PathCount == 0 && !PersistentData.IsEmpty)
+      if (SourceCount > 0)
+        base.CollectData();
+      else if (VolatileData.PathCount == 0 && !PersistentData.IsEmpty)
         foreach (var path in PersistentData.Paths)
           VolatileData.AppendRange(PersistentData.get_Branch(path), path);
     }

@@ -527,6 +527,8 @@ namespace ScriptComponents.Legacy
       pParameters.ReferencedAssemblies.Add(typeof (System.Data.ConflictOption).Assembly.Location);
       pParameters.ReferencedAssemblies.Add(typeof (Appearance).Assembly.Location);
       pParameters.ReferencedAssemblies.Add(typeof (Microsoft.VisualBasic.AppWinStyle).Assembly.Location);
+      // The part itself: the legacy templates hand their outputs through its Promote.
+      pParameters.ReferencedAssemblies.Add(typeof (Promote).Assembly.Location);
 
       //Then then external assemblies
       if ((m_script._references != null))
