@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests.CurveComponents
@@ -40,9 +42,12 @@ namespace Tests.CurveComponents
       Assert.Contains("PolyCurve of 2 segments 0,0,0 to 10,4,0\n", s);
       // Opposite tangents along the chord leave no bi-arc.
       Assert.Contains("Error: BiArc could not be fitted", HostSession.Run("Solve BiArc S=0,0,0 Ts=1,0,0 E=10,0,0 Te=-1,0,0"));
-      // Closing a polyarc appends the bi-arc from its end back to its start.
-      Assert.Contains("PolyCurve of 3 segments 0,0,0 to 0,-3.06161699786838E-16,0\n",
-        HostSession.Run("Solve PolyArc \"V=0,0,0;5,5,0;10,0,0\" T=0,1,0 C=true"));
+      // Closing a polyarc appends the bi-arc from its end back to its start: three segments, the end at the start
+      // within the document's tolerance (its last digits are a rounding residue).
+      var closed = Regex.Match(HostSession.Run("Solve PolyArc \"V=0,0,0;5,5,0;10,0,0\" T=0,1,0 C=true"), @"PolyCurve of 3 segments 0,0,0 to (\S+)\n");
+      Assert.True(closed.Success);
+      var tolerance = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+      Assert.All(closed.Groups[1].Value.Split(','), c => Assert.InRange(double.Parse(c, CultureInfo.InvariantCulture), -tolerance, tolerance));
     }
 
     [Fact]
