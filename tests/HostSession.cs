@@ -42,6 +42,11 @@ namespace Tests
       }
     }
 
+    /// <summary>The text with each decimal number rounded to 10 significant digits: what a job computes, without the last of
+    /// the 15 digits a value prints, a rounding residue that differs between processors (x86-64, Arm64).</summary>
+    public static string Rounded(string text) =>
+      System.Text.RegularExpressions.Regex.Replace(text, @"-?\d+\.\d+", m => double.Parse(m.Value, System.Globalization.CultureInfo.InvariantCulture).ToString("G10", System.Globalization.CultureInfo.InvariantCulture));
+
     /// <summary>A new empty folder for the files a test makes.</summary>
     public static string Folder()
     {

@@ -21,8 +21,8 @@ namespace Tests.CurveComponents
     [Fact]
     public void PrimitivesMakeCirclesAndFilletedPolygons()
     {
-      Assert.Contains("Circle (C) {0}: 1 item(s)\n  Circle (C:5,5,0 R:7.07106781186548)\n",
-        HostSession.Run("Solve \"Circle 3Pt\" A=0,0,0 B=10,0,0 C=0,10,0"));
+      Assert.Contains("Circle (C) {0}: 1 item(s)\n  Circle (C:5,5,0 R:7.071067812)\n",
+        HostSession.Rounded(HostSession.Run("Solve \"Circle 3Pt\" A=0,0,0 B=10,0,0 C=0,10,0")));
       // A 4x2 rectangle with corners of radius 0.5: 8 of straight sides and a whole circle of radius 0.5.
       Assert.Contains("Length (L) {0}: 1 item(s)\n  11.1415926535898\n",
         HostSession.Run("Solve Rectangle P=plane(0,0,0) X=interval(0,4) Y=interval(0,2) R=0.5"));

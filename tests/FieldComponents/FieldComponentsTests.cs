@@ -45,8 +45,8 @@ namespace Tests.FieldComponents
     public void TensorDisplayDrawsOneArrowPerCellAlongTheField()
     {
       // Two cells; each arrow points away from the charge, 0.9 of the cell side long, centred on the cell.
-      Assert.Contains("Preview: 1.18180194846605,1.18180194846605,0 to 2.88587181657064,1.81819805153395,0",
-        HostSession.Run($"Solve \"Tensor Display\" {Field} N=2"));
+      Assert.Contains("Preview: 1.181801948,1.181801948,0 to 2.885871817,1.818198052,0",
+        HostSession.Rounded(HostSession.Run($"Solve \"Tensor Display\" {Field} N=2")));
       Assert.Contains("Error: A positive count is required", HostSession.Run($"Solve \"Tensor Display\" {Field} N=0"));
     }
 

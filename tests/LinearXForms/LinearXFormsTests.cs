@@ -84,8 +84,8 @@ namespace Tests.LinearXForms
     public void MorphsBendDeformAndMirrorAPointAndHostMorphsFailAsTheKernelWould()
     {
       // A quarter arc of radius 10 about (0,10,0): a point 10 along X bends by one radian.
-      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  8.41470984807896,4.5969769413186,5\n",
-        HostSession.Run("Solve Bend G=10,0,5 \"B=arc(0,0,0;7.0710678118654755,2.9289321881345245,0;10,10,0)\""));
+      Assert.Contains("Geometry (G) {0}: 1 item(s)\n  8.414709848,4.596976941,5\n",
+        HostSession.Rounded(HostSession.Run("Solve Bend G=10,0,5 \"B=arc(0,0,0;7.0710678118654755,2.9289321881345245,0;10,10,0)\"")));
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  1,0,1\n", HostSession.Run("Solve \"Spatial Deform\" G=1,0,0 S=0,0,0 F=0,0,1"));
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  5,-3,0\n", HostSession.Run("Solve \"Mirror Curve\" G=5,3,0 C=line(0,0,0;10,0,0)"));
       Assert.Contains("Error: You must supply equal numbers of initial and target points.", HostSession.Run("Solve \"Spatial Deform\" G=1,0,0 \"S=0,0,0;1,1,1\" F=0,0,1"));

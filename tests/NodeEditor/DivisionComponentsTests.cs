@@ -37,8 +37,8 @@ namespace Tests.NodeEditor
     {
       Assert.Contains("Points (P) {0}: 3 item(s)\n  0,0,0\n  4,0,0\n  8,0,0\n", HostSession.Run($"Solve DivDist {Line} D=4"));
       // Across the corner the next point is 4 away in a straight line, not along the curve.
-      var polyline = HostSession.Run($"Solve DivDist {Polyline} D=4");
-      Assert.Contains("Points (P) {0}: 5 item(s)\n  0,0,0\n  4,0,0\n  8,0,0\n  10,3.46410161513776,0\n  10,7.46410161513776,0\n", polyline);
+      var polyline = HostSession.Rounded(HostSession.Run($"Solve DivDist {Polyline} D=4"));
+      Assert.Contains("Points (P) {0}: 5 item(s)\n  0,0,0\n  4,0,0\n  8,0,0\n  10,3.464101615,0\n  10,7.464101615,0\n", polyline);
       Assert.Contains("Error: Division distance too small", HostSession.Run($"Solve DivDist {Line} D=0"));
     }
 
@@ -56,8 +56,8 @@ namespace Tests.NodeEditor
     public void HorizontalFramesLieFlat()
     {
       Assert.Contains("O(5,0,0) X(1,0,0) Y(0,1,0) Z(0,0,1)", HostSession.Run($"Solve HFrames {Line} N=2"));
-      var polyline = HostSession.Run("Solve HFrames C=polyline(0,0,0;10,0,0;10,10,5) N=2");
-      Assert.Contains("O(10,0.527864045000421,0.263932022500211) X(0,1,0) Y(-1,0,0) Z(0,0,1)", polyline);
+      var polyline = HostSession.Rounded(HostSession.Run("Solve HFrames C=polyline(0,0,0;10,0,0;10,10,5) N=2"));
+      Assert.Contains("O(10,0.527864045,0.2639320225) X(0,1,0) Y(-1,0,0) Z(0,0,1)", polyline);
       // A vertical line has no horizontal tangent: no frames at all.
       Assert.Contains("Frames (F) {0}: 0 item(s)", HostSession.Run("Solve HFrames C=line(0,0,0;0,0,10) N=2"));
     }
@@ -87,8 +87,8 @@ namespace Tests.NodeEditor
       Assert.Contains("Points (P) {0}: 4 item(s)\n  10,0,0\n", circle);
       Assert.Contains("Parameters (t) {0}: 4 item(s)\n  0\n  1.5707963267949\n  3.14159265358979\n  4.71238898038469\n", circle);
       // Chords of 10 on a circle of radius 10 are sixths of it: a half circle holds three, ending on its end.
-      var arc = HostSession.Run("Solve DivDist C=arc(10,0,0;0,10,0;-10,0,0) D=10");
-      Assert.Contains("Points (P) {0}: 4 item(s)\n  10,0,0\n  5,8.66025403784439,0\n  -5,8.66025403784439,0\n  -10,", arc);
+      var arc = HostSession.Rounded(HostSession.Run("Solve DivDist C=arc(10,0,0;0,10,0;-10,0,0) D=10"));
+      Assert.Contains("Points (P) {0}: 4 item(s)\n  10,0,0\n  5,8.660254038,0\n  -5,8.660254038,0\n  -10,", arc);
     }
   }
 }

@@ -179,7 +179,7 @@ namespace Tests.RDK
     {
       var output = HostSession.Run("New", "Panels Sun", "Press \"Toggle the sun on and off\"", "Look", "Type Lat 52.5", "Type", "Long", "13.4", "ClosePanel Sun", "Panels Sun", "Look");
       // The document's sun: north 90 degrees, its position at noon on 21 June 2000 at latitude 0 (the sun 66.56 degrees high).
-      Assert.Contains("North\n90\nAzimuth\n1.05352237588352\nAltitude\n66.5575104024285\n", output);
+      Assert.Contains("North\n90\nAzimuth\n1.053522376\nAltitude\n66.5575104\n", HostSession.Rounded(output));
       // Opened again, the panel reads the document's sun: on (its own switch turned it on), its place, and the time zone it falls in.
       Assert.Contains("[Toggle the sun on and off] (on)\n", output.Substring(output.LastIndexOf("Command: Look")));
       Assert.Contains("Lat \n52.5\nLong \n13.4\nTime zone\n(UTC+1:00) of 36\n", output.Substring(output.LastIndexOf("Command: Look")));
@@ -191,7 +191,7 @@ namespace Tests.RDK
       var output = HostSession.Run("New", "Panels Lights", "Select Sun", "Press \"Sun on/off.\"", "Panels Sun", "Type Lat 40.7", "Type Long -74", "Press \"Daylight saving\"", "Type Time \"2021-07-04 15:00\"",
         "Type Time \"1960-01-01 10:00\"", "Look");
       // 15:00 daylight saving time at 40.7 N 74 W (UTC-5:00) is 19:00 UTC: NOAA's formulas give azimuth 243.638, altitude 59.180.
-      Assert.Contains("Azimuth\n243.634223590557\nAltitude\n59.1791665862577\n", output);
+      Assert.Contains("Azimuth\n243.6342236\nAltitude\n59.17916659\n", HostSession.Rounded(output));
       Assert.Contains("2021-07-04 15:00\n[x] Daylight saving\n60\nmins\n[Local: 3:00 PM]\n[UTC: 7:00 PM]\n", output);
       Assert.Contains("Lat \n40.7\nLong \n-74\nTime zone\n(UTC-5:00) of 36\n", output);
       // The picker's earliest date is 1971's first day (the section's own limit).

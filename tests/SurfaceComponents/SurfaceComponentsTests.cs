@@ -53,7 +53,7 @@ namespace Tests.SurfaceComponents
     public void CurveContourFindsWherePlanesCrossACircle()
     {
       var output = HostSession.Run($"Solve {CurveContour} \"C=circle(0,0,0;10)\" P=0,0,0 N=1,0,0 D=5");
-      Assert.Contains("Contours (C) {0;1}: 2 item(s)\n  -5,8.66025403784439,0\n", output);
+      Assert.Contains("Contours (C) {0;1}: 2 item(s)\n  -5,8.660254038,0\n", HostSession.Rounded(output));
       Assert.Contains("Parameters (t) {0;3}: 2 item(s)\n  1.0471975511966\n  5.23598775598299\n", output);
       Assert.Contains("Warning: Contour distance must be larger than the document absolute tolerance",
         HostSession.Run($"Solve {CurveContour} \"C=circle(0,0,0;10)\" P=0,0,0 N=1,0,0 D=0"));
@@ -71,7 +71,7 @@ namespace Tests.SurfaceComponents
     public void ExposureWeighsUnblockedRaysByTheirAngle()
     {
       var output = HostSession.Run($"Solve Exposure \"S={Strip}\" \"O={Roof}\" \"R=0,0,-1;1,0,-1\" L=true");
-      Assert.Contains("Exposure (E) {0}: 6 item(s)\n  0.707106781186547\n  1\n  1.70710678118655\n", output);
+      Assert.Contains("Exposure (E) {0}: 6 item(s)\n  0.7071067812\n  1\n  1.707106781\n", HostSession.Rounded(output));
       Assert.Contains("Error: You need to supply the same number of exposure values and rays",
         HostSession.Run($"Solve Exposure \"S={Strip}\" \"R=0,0,-1\" \"E=1;2\""));
     }
