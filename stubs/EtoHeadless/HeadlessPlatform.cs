@@ -185,6 +185,26 @@ namespace EtoHeadless
         m_values["Typefaces"] = new Eto.Drawing.FontTypeface[0];
         return null;
       }
+      // Radio buttons made with one as their controller are one group, as a platform's are: checking one unchecks the others.
+      if (name == "Create" && this is Eto.Forms.RadioButton.IHandler && m_values.TryGetValue("Widget", out var radio))
+      {
+        var first = ((HandlerProxy)((args[0] as Eto.Widget) ?? (Eto.Widget)radio).Handler).m_values;
+        m_values["Group"] = first.TryGetValue("Group", out var group) ? group : first["Group"] = new List<Eto.Forms.RadioButton>();
+        ((List<Eto.Forms.RadioButton>)m_values["Group"]).Add((Eto.Forms.RadioButton)radio);
+        return null;
+      }
+      if (name == "set_Checked" && args[0] is true && m_values.TryGetValue("Group", out var radios))
+        foreach (var other in ((List<Eto.Forms.RadioButton>)radios).Where(r => r.Handler != this && r.Checked))
+        {
+          ((HandlerProxy)other.Handler).m_values["Checked"] = false;
+          ((Eto.Forms.RadioButton.ICallback)((ICallbackSource)other).Callback).OnCheckedChanged(other, EventArgs.Empty);
+        }
+      // A font is of the family it is made with (a system font: Mono's default font's), as a platform's are.
+      if (name == "Create" && this is Eto.Drawing.Font.IHandler)
+      {
+        m_values["Family"] = args[0] as Eto.Drawing.FontFamily ?? (args[0] as Eto.Drawing.FontTypeface)?.Family ?? new Eto.Drawing.FontFamily(System.Drawing.SystemFonts.DefaultFont.FontFamily.Name);
+        return null;
+      }
       // A grid view's selected items are its data store's items at the selected rows.
       if (name == "get_SelectedItems" && this is Eto.Forms.GridView.IHandler)
       {

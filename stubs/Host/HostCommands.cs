@@ -486,6 +486,8 @@ namespace Host
           || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
         // A check box with no text, or a drawn control (a switch), is named by the label beside it (or by its tool tip).
         button = button ?? Beside(HostDialogs.Shown(panel).Where(c => !(c is Eto.Forms.Container) || c is Eto.Forms.Drawable).ToList(), text);
+        // Else a label of that text (a link that acts on the mouse going down and up on it).
+        button = button ?? HostDialogs.Shown(panel).FirstOrDefault(c => c is Eto.Forms.Label label && string.Equals(label.Text, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)
@@ -509,12 +511,12 @@ namespace Host
           if (changed)
             radioCallback.OnCheckedChanged(radio, EventArgs.Empty);
         }
-        else if (button is Eto.Forms.Drawable drawn)
+        else if (button is Eto.Forms.Drawable || button is Eto.Forms.Label)
         {
-          // A drawn control: the primary button pressed and released on it, as a platform tells the control.
-          var drawnCallback = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)drawn).Callback;
-          drawnCallback.OnMouseDown(drawn, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
-          drawnCallback.OnMouseUp(drawn, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+          // A drawn control or a label: the primary button pressed and released on it, as a platform tells the control.
+          var drawnCallback = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)button).Callback;
+          drawnCallback.OnMouseDown(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+          drawnCallback.OnMouseUp(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
         }
         else if (button is Eto.Forms.ToggleButton toggle)
         {

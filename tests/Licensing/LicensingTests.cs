@@ -9,7 +9,9 @@ namespace Tests.Licensing
   /// <summary>
   /// Parts 002, 020, 027 and 029: the licence client the host loads, through the host's licence calls a user's script
   /// makes (scripts in Licensing/scripts). The host passes its own caller object, which the client's caller check
-  /// refuses; signing in and out are not guarded by it.
+  /// refuses; signing in and out are not guarded by it. What lies behind the check is reached by scripts that start
+  /// where a guarded entry goes on once the check has passed (the check is never passed: each script builds what the
+  /// entry builds next, for the host's own product, whose verifier refuses every key, and calls on from there).
   /// </summary>
   public class LicensingTests
   {
@@ -38,6 +40,113 @@ namespace Tests.Licensing
       Assert.Equal(256, Convert.FromBase64String((string)fields["AesKey"]).Length);
       Assert.NotEmpty(Convert.FromBase64String((string)fields["ProtectedData"]));
       Assert.DoesNotContain("Oauth2Token", record);
+    }
+
+    /// <summary>Where GetLicense goes on with no licence on file: the wizard, its licence key step (a key typed empty,
+    /// malformed, well-formed: the product's verifier refuses each) and its LAN server step.</summary>
+    [Fact]
+    public void WizardRefusesEveryKeyTyped()
+    {
+      var output = HostSession.Run("LicenseGet", "Look", "Press \"Enter your license key\"", "Press Continue", "Type \"License Key:\" abc",
+        "Press Continue", "Type \"License Key:\" RH70-ABCD-EFGH-JKLM-NPQR-STUV", "Press Continue", "Look");
+      Assert.Contains("Host Needs a License", output);
+      Assert.Equal(3, output.Split(new[] { "License is not valid." }, StringSplitOptions.None).Length - 1);
+      Assert.Contains("Enter your license key\nLicense Key:\nText: RH70-ABCD-EFGH-JKLM-NPQR-STUV", output);
+      Assert.Contains("licence: False", output);
+    }
+
+    [Fact]
+    public void WizardLanServerStepChecksTheServer()
+    {
+      var output = HostSession.Run("LicenseGet", "Press \"Use the Zoo\"", "Look", "Press Continue", "Look", "Press Continue",
+        "Type #1 no-such-zoo.invalid", "Press Continue");
+      // Each way of finding the server listed once; automatic detection finds none here and turns to the typed one.
+      Assert.Contains("(o) Detect Zoo server automatically\n( ) Use the Zoo server with the following hostname or IP address:", output);
+      Assert.Contains("Unable to detect Zoo server automatically.", output);
+      Assert.Contains("( ) Detect Zoo server automatically\n(o) Use the Zoo server with the following hostname or IP address:", output);
+      Assert.Contains("Please enter the host name or IP address of your Zoo server.", output);
+      Assert.Contains("Unable to find the Zoo server \"no-such-zoo.invalid\".", output);
+    }
+
+    /// <summary>Where GetLicense goes on with a standalone licence of the host's product that still needs validating,
+    /// where the host allows no internet: manual validation (no code typed, then a code the verifier refuses).</summary>
+    [Fact]
+    public void ManualValidationRefusesTheCode()
+    {
+      ClearManualValidation();
+      using (var policy = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\TelteRa"))
+        try
+        {
+          policy.SetValue("DisableInternetAccess", 1);
+          var output = HostSession.Run("LicenseValidate", "Look", "Press Continue", "Press Continue", "Type \"\" 123456", "Press Continue", "Look");
+          Assert.Contains("Get Validation Code Manually", output);
+          Assert.Contains("License Key:\nRH70-ABCD-EFGH-JKLM-NPQR-STUV", output);
+          Assert.Contains("Please enter your validation code.", output);
+          Assert.Contains("Validation Failed\n\"RH70-ABCD-EFGH-JKLM-NPQR-STUV\" is no key of this product.", output);
+        }
+        finally
+        {
+          policy.DeleteValue("DisableInternetAccess", false);
+          ClearManualValidation();
+        }
+    }
+
+    /// <summary>The same with the internet allowed: online validation, its server unreachable (every request goes to
+    /// a proxy on this machine that refuses it).</summary>
+    [Fact]
+    public void OnlineValidationWithoutTheServer()
+    {
+      ClearManualValidation();
+      Environment.SetEnvironmentVariable("http_proxy", "http://localhost:9");
+      try
+      {
+        var output = HostSession.RunInOwnProcess("LicenseValidate", "Look");
+        Assert.Contains("Rhino Cannot Connect\nRhino is unable to connect to:", output);
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("http_proxy", null);
+      }
+    }
+
+    static void ClearManualValidation()
+    {
+      using (var settings = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\TelteRa\Rhinoceros\7.0\LicenseValidation"))
+        settings.DeleteValue("ManualValidationInProgress", false);
+    }
+
+    /// <summary>Licence files as the client writes and reads them: clear, for this user, for this computer (each read
+    /// back with its own key; the user's with the computer's gives none).</summary>
+    [Fact]
+    public void LicenceFilesReadBackWithTheirOwnKey()
+    {
+      var output = HostSession.Run("LicenseFiles");
+      Assert.Contains("clear: True 4-1234-5678", output);
+      Assert.Contains("user: True RH70-ABCD-EFGH-JKLM-NPQR-STUV", output);
+      Assert.Contains("computer: True True", output);
+      Assert.Contains("computer file: " + Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TelteRa"), output);
+      Assert.Contains("user file, computer key: None", output);
+      Assert.Contains("user file is clear: False", output);
+      Assert.Contains("deleted: True True True", output);
+    }
+
+    /// <summary>The cloud lease store holds a lease whose signature is no licence service's; the licence client, started
+    /// in a host of its own, drops it on its lease manager's first lease watch.</summary>
+    [Fact]
+    public void LeaseWatchDropsALeaseWithABadSignature()
+    {
+      var output = HostSession.RunInOwnProcess("LeaseWatch");
+      Assert.Contains("leases in the store: 1 (valid: False)\nleases in the store: 0", output);
+    }
+
+    /// <summary>Where GetLicense goes on with a viewer licence of the host's product that expires within 14 days: the
+    /// expiring-licence notice, whose link leads to the choice of licence.</summary>
+    [Fact]
+    public void ExpiringNoticeShowsTheDaysLeft()
+    {
+      var output = HostSession.Run("LicenseExpiring", "Look", "Press \"Change your license key\"", "Look");
+      Assert.Contains("License Expires in 10 Days\nYour Host Viewer license expires on ", output);
+      Assert.Contains("Host Needs a License", output);
     }
 
     [Fact]

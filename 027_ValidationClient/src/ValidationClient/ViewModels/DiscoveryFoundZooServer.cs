@@ -170,7 +170,7 @@ namespace ValidationClient.ViewModels
 
             // In auto mode a failed lookup switches the model to manual, so the next attempt
             // validates the typed or selected name.
-            if (UiModel.ZooDetectionMethod == ZooDetectionMethod.Auto)
+            if (UiModel.ZooDetectionMethod == ZooDetectionMethod.Automatic)
             {
                 host_name = ZooClientSettings.DefaultHostName();
                 if (String.IsNullOrEmpty(host_name))
@@ -225,7 +225,7 @@ namespace ValidationClient.ViewModels
                     return true;
                 }
 
-                if (UiModel.ZooDetectionMethod == ZooDetectionMethod.Auto)
+                if (UiModel.ZooDetectionMethod == ZooDetectionMethod.Automatic)
                 {
                     ping_message = Localization.LocalizeString("Connectivity test with Zoo server failed.", 184);
                 }

@@ -50,12 +50,11 @@ namespace ValidationClient.UI.Models
   }
 
   /// <summary>
-  /// How the LAN licence server is found.
+  /// How the LAN licence server is found: the Set Zoo Server page lists each member as a choice.
   /// </summary>
   public enum ZooDetectionMethod
   {
     Automatic,
-    Auto = Automatic,
     Manual,
   }
 
