@@ -22,11 +22,24 @@ namespace Host
     internal static readonly Dictionary<string, (FileImportPlugIn PlugIn, int Index, string Description)> Importers = new Dictionary<string, (FileImportPlugIn, int, string)>();
     internal static readonly Dictionary<string, (FileExportPlugIn PlugIn, int Index, string Description)> Exporters = new Dictionary<string, (FileExportPlugIn, int, string)>();
 
+    /// <summary>Set when the host exits: the threads that threw, held in the report of their exception, end it.</summary>
+    static readonly System.Threading.ManualResetEvent g_exiting = new System.Threading.ManualResetEvent(false);
+    static int g_threw;
+
     public static int Main(string[] args)
     {
-      // A part's thread that throws ends that thread; the host reports it and goes on (Host.exe.config keeps the process).
+      // A part's thread that throws is reported and the host goes on: the runtime ends the process once the report
+      // returns, so the thread stays in it until the host exits (an exception of the command line's own thread ends it).
+      var main = System.Threading.Thread.CurrentThread;
       AppDomain.CurrentDomain.UnhandledException += (sender, e) =>
+      {
         RhinoApp.WriteLine($"Unhandled exception in a thread: {e.ExceptionObject.GetType().FullName}: {(e.ExceptionObject as Exception)?.Message}");
+        if (System.Threading.Thread.CurrentThread == main)
+          return;
+        System.Threading.Interlocked.Increment(ref g_threw);
+        g_exiting.WaitOne();
+        Environment.Exit(0);
+      };
       Load(Console.Out);
       Run(Console.In, Console.Out);
       RhinoApp.OnClosing();
@@ -40,6 +53,11 @@ namespace Host
           if (Environment.GetEnvironmentVariable("HOST_TRACE") != null)
             RhinoApp.WriteLine(e.ToString());
         }
+      }
+      if (System.Threading.Volatile.Read(ref g_threw) > 0)
+      {
+        g_exiting.Set();
+        System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
       }
       return 0;
     }
@@ -156,12 +174,36 @@ namespace Host
 
       public override void OperationCompleted() => System.Threading.Interlocked.Decrement(ref m_operations);
 
-      /// <summary>Waits (two seconds at most) for the handlers that await work to end, as a user sees their result
-      /// before the next click.</summary>
-      public void WaitForHandlers()
+      /// <summary>Waits (two seconds at most) for the handlers that await work to end and, after a click, for the work it
+      /// started on the thread pool (tasks and their continuations): the pool takes up its queue in order, so once it has
+      /// taken up a mark queued now, that work runs while more of its threads work than before the click. So a user sees
+      /// their result before the next click.</summary>
+      public void WaitForHandlers(int? busyBefore = null)
       {
-        for (var waited = 0; System.Threading.Volatile.Read(ref m_operations) > 0 && waited < 2000; waited += 10)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        if (busyBefore != null)
+        {
+          var taken = new System.Threading.ManualResetEventSlim();
+          System.Threading.ThreadPool.UnsafeQueueUserWorkItem(_ => taken.Set(), null);
+          taken.Wait(2000);
+        }
+        while ((System.Threading.Volatile.Read(ref m_operations) > 0 || PoolThreadsWorking() > busyBefore) && clock.ElapsedMilliseconds < 2000)
           System.Threading.Thread.Sleep(10);
+      }
+
+      static int PoolThreadsWorking()
+      {
+        System.Threading.ThreadPool.GetMaxThreads(out var most, out _);
+        System.Threading.ThreadPool.GetAvailableThreads(out var available, out _);
+        return most - available;
+      }
+
+      /// <summary>Runs a click, then waits for what it started.</summary>
+      public Result RunClick(Func<Result> click)
+      {
+        var busy = PoolThreadsWorking();
+        try { return click(); }
+        finally { WaitForHandlers(busy); }
       }
     }
 
@@ -216,7 +258,7 @@ namespace Host
       try
       {
         // A click in a panel is no command: it runs off the command stack.
-        rc = command is HostCommands.IUserAction ? command.Run(RhinoDoc.ActiveDoc, mode) : command.RunOnStack(RhinoDoc.ActiveDoc, mode);
+        rc = command is HostCommands.IUserAction ? UserInterfaceContext.RunClick(() => command.Run(RhinoDoc.ActiveDoc, mode)) : command.RunOnStack(RhinoDoc.ActiveDoc, mode);
       }
       catch (Exception e)
       {

@@ -69,11 +69,15 @@ namespace Tests.Commands
       Assert.Contains("Active view isn't in a realtime display mode\n", output);
     }
 
-    /// <summary>The crash test's buttons throw; the host reports each and goes on.</summary>
+    /// <summary>The crash test's buttons throw, one in a thread of its own; the host (its own process, as `./run` starts it)
+    /// reports each and goes on.</summary>
     [Fact]
     public void CrashTestsAreReportedAndTheHostGoesOn()
     {
-      var output = HostSession.Run("TestDotNetCrash", "Press \"Crash with NRE\"", "Press \"Crash with Arithmetic Overflow\"", "TestDotNetGC");
+      var output = HostSession.RunInOwnProcess("TestDotNetCrash", "Press \"Crash with NRE\"", "Press \"Crash with Arithmetic Overflow\"",
+        "Press \"Crash inside thread\"", "TestDotNetGC", "Point 1,2,3", "List");
+      Assert.Contains("Unhandled exception in a thread: System.InvalidOperationException: RhinoDotNetCrash in thread\n", output);
+      Assert.Contains("0: Point \"\" 1,2,3\n", output);
       Assert.Contains("Command Press failed: System.NullReferenceException", output);
       Assert.Contains("Command Press failed: System.OverflowException", output);
       Assert.Contains("Waiting for pending finalizers ...\n... finished.", output);
@@ -129,11 +133,13 @@ namespace Tests.Commands
       Assert.Equal("\"BlockName\",\"Part\"\n\"Tag\",\"P-1\"\n\"Tag\",\"P-1\"\n", File.ReadAllText(csv + ".csv").Replace("\r", ""));
     }
 
-    /// <summary>The UI settings panel opens from its command; the macOS crash test says it runs there only.</summary>
+    /// <summary>The UI settings panel opens from its command; all settings are set to be reset; the macOS crash test says it
+    /// runs there only.</summary>
     [Fact]
-    public void SettingsPanelOpensAndMacOnlyTestSaysSo()
+    public void SettingsPanelOpensSettingsResetAndMacOnlyTestSaysSo()
     {
-      var output = HostSession.Run("TestRhinoUiSettings", "Look", "TestXamarinMacCrash");
+      var output = HostSession.Run("TestRhinoUiSettings", "Look", "-TestResetSettings All", "TestXamarinMacCrash");
+      Assert.Contains(" ( All WindowPositions ): All\nYou must restart Rhino for this change to take effect\n", output);
       Assert.Contains("[Rhino UI Settings]\nStep update delay:\n", output);
       Assert.Contains("TestXamarinMacCrash tests a macOS crash: it runs on macOS only.", output);
     }

@@ -29,8 +29,10 @@ namespace Tests.Commands
         Assert.True(File.Exists(Path.Combine(installed, "1.2.0", "manifest.yml")));
         Assert.Contains("PackageManager: Failure", output);
 
-        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Look", "Press Uninstall", "Press Cancel");
+        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Look", "Press Uninstall", "Press Online", "Look", "Press Cancel");
         Assert.Contains("Online [Installed]", output);
+        // Back on the Online tab its search (started in the background by the click) has listed the package.
+        Assert.Contains($"  {name} | Makes widgets | v1.2.0\n", output.Substring(output.LastIndexOf("Press Online")));
         Assert.Contains($"Uninstalled {name}", output);
         Assert.False(Directory.Exists(installed));
       }

@@ -97,7 +97,9 @@ namespace Tests.Commands
         "Pages", "Attribute User Text", "Type #1 Part", "Type #2 P-7", "Press Add", "Look", "Press OK",
         "Invert", "SelKey", "Part",
         "Pages Location", "Type Latitude 47.5", "Press OK", "-Pages Location", "",
-        "Pages Location", "Type Latitude 12", "Press Cancel", "-Pages Location", "");
+        "Pages Location", "Type Latitude 12", "Press Cancel", "-Pages Location", "",
+        "-Pages Location", "Longitude", "-8.25", "", "Pages Location", "Look", "Press OK",
+        "Pages Location", "Click MapControl 70,35", "Press OK", "-Pages Location", "");
       // The host's licence calls refuse here: no licence is listed as held.
       Assert.Contains("[Options - Licenses]\n  0 row(s)\n", output);
       Assert.Contains("  Commands | Yes | [x]\n", output);
@@ -105,7 +107,11 @@ namespace Tests.Commands
       // The two selected points got the key; the third did not.
       Assert.Contains("Enter text key: Part\n2 objects added to selection.", output);
       Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: Pages Location", output);
-      Assert.EndsWith("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: ", output);
+      Assert.Contains("Location ( North=90 Latitude=47.5 Longitude=0 Here ): \nCommand: -Pages Location", output);
+      // The page's map tells of a change only when clicked: opening the page keeps a west longitude; a click a fifth across
+      // and a sixth down the world map picks 108° W, 60° N.
+      Assert.Contains("Latitude: \n47.5\nLongitude: \n-8.25\n", output);
+      Assert.EndsWith("Location ( North=90 Latitude=60 Longitude=-108 Here ): \nCommand: ", output);
     }
 
     [Fact]
@@ -125,13 +131,14 @@ namespace Tests.Commands
       var folder = HostSession.Folder();
       var lin = Path.Combine(folder, "my.lin");
       var pat = Path.Combine(folder, "my.pat");
-      File.WriteAllText(lin, "*Zig, zig zag\nA,2,-1,0.5,-1\n*Hidden, clash\nA,1,-1\n");
+      File.WriteAllText(lin, "*Zig, zig zag\nA,2,-1,0.5,-1\n*Hidden, clash\nA,1,-1\n*Dotty, a dot (0) and a dash\nA,0,-0.5,2,-0.5\n");
       File.WriteAllText(pat, "*Stripes, diagonal\n45, 0,0, 0,1\n");
       var output = HostSession.Run("New",
-        "Pages Linetypes", "Press Import...", lin, "Press OK", "Press No", "Press OK", "Pages Linetypes", "Look", "Press Cancel",
+        "Pages Linetypes", "Press Import...", lin, "Press OK", "Press No", "Press OK", "Pages Linetypes", "Select Dotty", "Look", "Press Cancel",
         "Pages Hatch", "Press Import...", pat, "Press OK", "Look", "Press Cancel");
-      // The clashing name is not replaced (No) and not added twice; the other linetype is added.
-      Assert.Contains("  Hidden\n  Zig\n  8 row(s)\n", output);
+      // The clashing name is not replaced (No) and not added twice; the others are added (a 0 in a pattern is a dot).
+      Assert.Contains("  Dots\n  Dotty\n  Hidden\n  Zig\n  9 row(s)\n", output);
+      Assert.Contains("Text: 0.00, 0.50, 2.00, 0.50\n", output);
       Assert.Contains("  Squares\n  Stripes\n  10 row(s)\n", output);
     }
 

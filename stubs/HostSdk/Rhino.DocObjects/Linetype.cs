@@ -1,6 +1,6 @@
 // Stand-in for the host SDK's linetype: a name and its pattern of segments (lengths, drawn or a gap), its index in a
 // document's table (-1: the built-in Continuous, or outside a table). Linetypes are read from the text files of
-// linetype definitions (.lin: "*NAME,description" then "A,dash,gap,..." lines, a negative length a gap).
+// linetype definitions (.lin: "*NAME,description" then "A,dash,gap,..." lines, a negative length a gap, 0 a dot).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -61,13 +61,13 @@ namespace Rhino.DocObjects
       return true;
     }
 
-    /// <summary>The pattern as alternating lengths: positive drawn, negative a gap.</summary>
+    /// <summary>The pattern as alternating lengths: positive drawn, 0 a dot, negative a gap.</summary>
     public bool SetSegments(IEnumerable<double> segments)
     {
       var list = segments?.ToList();
-      if (list == null || list.Any(s => s == 0))
+      if (list == null)
         return false;
-      m_segments = list.Select(s => (Math.Abs(s), s > 0)).ToList();
+      m_segments = list.Select(s => (Math.Abs(s), s >= 0)).ToList();
       return true;
     }
 

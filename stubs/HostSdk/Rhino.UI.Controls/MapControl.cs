@@ -1,5 +1,5 @@
 // Stand-in for the host SDK's world map control: a point on the map by latitude and longitude (degrees), changed by
-// code or a click; it draws nothing here.
+// code or a click (it tells of a change only when the user clicks it); it draws nothing here.
 using System;
 using Eto.Forms;
 
@@ -25,10 +25,15 @@ namespace Rhino.UI.Controls
 
     void Set(double latitude, double longitude)
     {
-      if (latitude == m_latitude && longitude == m_longitude)
-        return;
       m_latitude = Math.Max(-90, Math.Min(90, latitude));
       m_longitude = Math.Max(-180, Math.Min(180, longitude));
+    }
+
+    /// <summary>A click picks the point under the mouse on the whole world, longitude across and latitude up.</summary>
+    protected override void OnMouseDown(MouseEventArgs e)
+    {
+      base.OnMouseDown(e);
+      Set(90 - 180.0 * e.Location.Y / Math.Max(1, Height), 360.0 * e.Location.X / Math.Max(1, Width) - 180);
       ValueChanged?.Invoke(this, EventArgs.Empty);
     }
 

@@ -50,6 +50,10 @@ namespace Rhino
 
     public void SetEnumValue<T>(string key, T value) where T : struct => m_values[key] = value;
 
+    /// <summary>Set when the settings are to be reset at the next start: they are not written at exit (settings here are
+    /// never written: each start begins with the defaults).</summary>
+    internal bool ResettingDontWrite { get; set; }
+
     /// <summary>The application's own settings.</summary>
     public static PersistentSettings RhinoAppSettings { get; } = HostSettings();
 
