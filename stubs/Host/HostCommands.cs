@@ -73,16 +73,18 @@ namespace Host
       var name = AskFileName(prompt, out var extension);
       if (name == null)
         return Result.Cancel;
-      if (open && extension == HostDocument.Extension && File.Exists(name))
+      if (extension == HostDocument.Extension && File.Exists(name))
       {
-        doc = NewDocument(true, name);
-        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
+        if (open)
+          doc = NewDocument(true, name);
+        var count = doc.Objects.Count;
+        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = open, ImportMode = !open }))
         {
           RhinoApp.WriteLine($"{name} is no document this host wrote.");
           return Result.Failure;
         }
-        RhinoApp.WriteLine($"{doc.Objects.Count} object(s) read from {name}.");
-        doc.OnEndOpen(name, false, false);
+        RhinoApp.WriteLine($"{doc.Objects.Count - count} object(s) read from {name}.");
+        doc.OnEndOpen(name, !open, false);
         return Result.Success;
       }
       if (!HostApp.Importers.TryGetValue(extension, out var importer))

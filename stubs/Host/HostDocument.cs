@@ -122,7 +122,10 @@ namespace Host
         idef.Description = archive.ReadString();
         idef.UpdateType = (InstanceDefinitionUpdateType)archive.ReadInt();
         idef.SourceArchive = archive.ReadString();
-        doc.InstanceDefinitions.AddRead(idef, ReadObjects(doc, archive));
+        var objects = ReadObjects(doc, archive);
+        // An import keeps the blocks the document has.
+        if (doc.InstanceDefinitions.FindId(idef.Id) == null)
+          doc.InstanceDefinitions.AddRead(idef, objects);
       }
       foreach (var obj in ReadObjects(doc, archive))
         doc.Objects.AddRead(obj);
@@ -136,8 +139,11 @@ namespace Host
         archive.EndRead3dmChunk(true);
       }
       archive.EndRead3dmChunk(true);
-      doc.Path = Path.GetFullPath(path);
-      doc.Name = Path.GetFileName(path);
+      if (options.OpenMode)
+      {
+        doc.Path = Path.GetFullPath(path);
+        doc.Name = Path.GetFileName(path);
+      }
       return !archive.ReadErrorOccured;
     }
 

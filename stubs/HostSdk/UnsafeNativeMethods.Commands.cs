@@ -301,6 +301,9 @@ internal static partial class UnsafeNativeMethods
         break;
       }
     }
+    var file = a.Get<string>(InsertCommandArgsStringConsts.SourceArchive, null);
+    if (idef == null && a.Get(InsertCommandArgsBoolConsts.InsertSourceArchive, false) && File.Exists(file))
+      idef = ReadBlock(doc, file, a.Get(InsertCommandArgsStringConsts.BlockName, ""), a.Get<string>(InsertCommandArgsStringConsts.BlockDescription, null), interactive);
     if (idef == null || idef.IsDeleted)
     {
       RhinoApp.WriteLine("No block to insert.");
@@ -364,6 +367,21 @@ internal static partial class UnsafeNativeMethods
     for (int i = 0; i < fields.Length && i < a.AttributeValues.Count; i++)
       attributes.SetUserString(fields[i].Key, a.AttributeValues[i]);
     return doc.Objects.AddInstanceObject(idef.Index, xform, attributes) == Guid.Empty ? 3 : 0;
+  }
+
+  /// <summary>A file inserted: the objects the host's import reads from it become a block of the name (the file's
+  /// when none is given; a name that is taken is found above), its origin the base point. Null when nothing is read.</summary>
+  static InstanceDefinition ReadBlock(RhinoDoc doc, string file, string name, string description, bool interactive)
+  {
+    var before = new HashSet<Guid>(doc.Objects.Select(o => o.Id));
+    if (!RhinoDoc.ReadFile(file, new Rhino.FileIO.FileReadOptions { ImportMode = true, BatchMode = !interactive }))
+      return null;
+    var read = doc.Objects.Where(o => !before.Contains(o.Id)).ToList();
+    foreach (var obj in read)
+      doc.Objects.Delete(obj, true, true);
+    var index = doc.InstanceDefinitions.Add(string.IsNullOrWhiteSpace(name) ? Path.GetFileNameWithoutExtension(file) : name, description,
+      Point3d.Origin, read.Select(o => o.Geometry), read.Select(o => o.Attributes));
+    return doc.InstanceDefinitions[index];
   }
 
   /// <summary>Appends to a native string array (a handle of a list of strings the host program made, as in the Toolbars file).</summary>

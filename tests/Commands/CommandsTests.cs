@@ -17,7 +17,7 @@ namespace Tests.Commands
         "MeshPlane", "0,0,0", "4,0,0", "Cancel",
         "Cylinder", "0,0,0", "2", "5",
         "SubDBox", "0,0,0", "1,1,0", "1",
-        "SubDSphere Style=Uv 0,0,0 2", "SubDSphere 0,0,0 Cancel",
+        "SubDSphere Style=Uv 0,0,0 2", "SubDSphere 0,0,0 Cancel", "SubDEllipsoid 1,1,1 2 3 4",
         "List");
       // Undo took back the second point.
       Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 2,0,0\n", output);
@@ -31,6 +31,8 @@ namespace Tests.Commands
       Assert.Contains("SubDBox: Failure", output);
       // The sphere's mesh is the kernel's: the command takes its centre and radius and adds nothing.
       Assert.Contains("Radius of SubD sphere ( Style=Uv VerticalFaces=10 AroundFaces=10 ): Cancel\nSubDSphere: Cancel", output);
+      // So is the ellipsoid's: the prompt answers Failure, the command Cancel.
+      Assert.Contains("Third axis radius <1>: 4\nSubDEllipsoid: Cancel", output);
     }
 
     [Fact]
@@ -90,6 +92,22 @@ namespace Tests.Commands
       Assert.Contains("Unable to insert block Nope, it does not exist in the current model", output);
       // Only the instance placed through the dialogs took the attribute's value.
       Assert.Contains("Enter text value: P-1\n1 object added to selection.", output);
+    }
+    [Fact]
+    public void InsertPlacesABlockWithNoAttributesAndFilesReadAsBlocks()
+    {
+      var folder = HostSession.Folder();
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "quad.obj"), "v 0 0 0\nv 2 0 0\nv 2 1 0\nv 0 1 0\nf 1 2 3 4\n");
+      var output = HostSession.Run("New", "Point 1,2,3", "Line 0,0,0 4,0,0", $"SaveAs \"{folder}/pts.hostdoc\"",
+        "New", "Point 0,0,0", "Block 0 0,0,0 Plain", "InsertBlock Plain", "Press OK", "5,0,0", "2",
+        // A file: its block options, the Insert dialog, (an OBJ: its import options), then the prompts.
+        "InsertFile", $"{folder}/pts.hostdoc", "Press OK", "Press \"Individual Objects\"", "Press OK", "0,10,0", "1,1,2",
+        "InsertFile", $"{folder}/quad.obj", "Press OK", "Press \"Block instance\"", "Press OK", "Press OK", "10,0,0", "2", "List", "Blocks");
+      // The point 1,2,3 and the line, scaled 1,1,2 and moved 0,10,0; then the OBJ's quad as the block "quad".
+      Assert.Contains("1: Instance \"\" block \"Plain\" at 5,0,0\n2: Point \"\" 1,12,6\n3: LineCurve \"\" 0,10,0 to 4,10,0\n"
+        + "4: Instance \"\" block \"quad\" at 10,0,0\n5 object(s).", output);
+      Assert.Contains("Block \"pts\": 2 object(s), 0 instance(s)\n  Point \"\" 1,2,3\n", output);
+      Assert.Contains("Block \"quad\": 1 object(s), 1 instance(s)\n  Mesh \"\" 4 vertices, 1 faces\n", output);
     }
     [Fact]
     public void DotsTakeTheirTextHeightAndSecondaryTextAtThePointPicked()

@@ -277,8 +277,8 @@ namespace Commands.Commands
         return Result.Success;
       }
 
-      // Cancelling the attribute dialog still lets the insert go ahead, with no attribute values.
-      return rc == Result.Cancel ? defaultResult : rc;
+      // Cancelling the attribute dialog, or a block with no fields to ask, still lets the insert go ahead, with no attribute values.
+      return rc == Result.Cancel || rc == Result.Nothing ? defaultResult : rc;
     }
 
 

@@ -1,5 +1,5 @@
-// Stand-in for the host SDK's ellipsoid prompt: centre and three radii. Its mesh is kernel work: null, as the host
-// answers when meshing fails.
+// Stand-in for the host SDK's ellipsoid prompt: centre and three radii. Its mesh is kernel work: null with Failure, as
+// the host answers when meshing fails.
 
 using Rhino.Geometry;
 
@@ -29,7 +29,7 @@ namespace Rhino.Input.Custom
         if ((rc = AskSize(axis, ref radius)) != Commands.Result.Success)
           return rc;
       }
-      return Commands.Result.Success;
+      return Commands.Result.Failure;
     }
   }
 }
