@@ -311,6 +311,39 @@ namespace Host
     }
   }
 
+  /// <summary>Turns on the grips of the objects picked: their control points, each then picked as object:g&lt;index&gt;.</summary>
+  public class PointsOnCommand : Command
+  {
+    public override string EnglishName => "PointsOn";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new Rhino.Input.Custom.GetObject();
+      go.SetCommandPrompt("Select objects for control point display");
+      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
+        return go.CommandResult();
+      foreach (var obj in go.Objects().Select(r => r.Object()))
+        obj.GripsOn = true;
+      RhinoApp.WriteLine($"{go.Objects().Sum(r => r.Object().GetGrips().Length)} grip(s) on.");
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Selects the objects or grips picked, as clicking them in a view does.</summary>
+  public class PickCommand : Command
+  {
+    public override string EnglishName => "Pick";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new Rhino.Input.Custom.GetObject();
+      go.SetCommandPrompt("Select objects");
+      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
+        return go.CommandResult();
+      foreach (var obj in go.Objects().Select(r => r.Object()))
+        obj.Select(true);
+      return Result.Success;
+    }
+  }
+
   /// <summary>
   /// Hide and Lock put the selected objects in that mode, Show and Unlock put them back to normal: all of them, or,
   /// when a set name follows the command's name, those the same name hid or locked.

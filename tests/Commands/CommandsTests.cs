@@ -180,18 +180,25 @@ namespace Tests.Commands
       Assert.EndsWith("4 object(s).\nCommand: ", output);
     }
     [Fact]
-    public void MoveUvnOpensItsPanelWhoseScaleButtonsSetTheStepAndAlignNeedsGrips()
+    public void MoveUvnAndAlignMoveTheGripsPickedAndTheirObjectsFollow()
     {
       var output = HostSession.Run("New", "MoveUVN", "Press 10", "Look", "-MoveUVN", "Maybe", "Hide", "Look", "-MoveUVN Toggle", "Look",
-        "Point 1,1,0", "TestAlignControlPoints", "0", "", "-MoveUVN Hide");
+        "Point 1,1,0", "TestAlignControlPoints", "0", "", "Polyline 0,0,0 4,0,0 4,3,0", "", "PointsOn 0,1", "Pick 1:g2",
+        // Along the tangent (the last side, +Y) by the step 10, then back along the control polygon by 1.
+        "Press >", "Press \"Along control polygon\"", "Press 1", "Press <", "List",
+        "TestAlignControlPoints", "0:g0,1:g0", "Align=Line", "", "0,5,0", "10,5,0", "List", "-MoveUVN Hide");
       var looks = output.Split(new[] { "Command: Look\n" }, System.StringSplitOptions.None).Skip(1).Select(l => l.Substring(0, l.IndexOf("Command:"))).ToList();
       Assert.Contains("[Move UVN]\nU\n[<]\n[>]\nV\n[<]\n[>]\nN\n[<]\n[>]\nScale:\n10\n", looks[0]);
       Assert.Equal("No dialog or panel is open.\n", looks[1]);
       Assert.Contains("[Move UVN]", looks[2]);
       Assert.Contains("MoveUVN window is visible. New value ( Show Hide Toggle ): Maybe\nUnknown command option.", output);
-      // This host shows no grips: a point is no control point.
+      // A point is no control point; its grip is.
       Assert.Contains("Select control points to align: 0\n1 object(s) not accepted.", output);
       Assert.Contains("TestAlignControlPoints: Cancel\n", output);
+      Assert.Contains("4 grip(s) on.", output);
+      Assert.Contains("0: Point \"\" 1,1,0\n1: PolylineCurve \"\" 0,0,0 to 4,12,0, 3 points\n", output);
+      // The point and the polyline's first corner onto the line y = 5.
+      Assert.Contains("0: Point \"\" 1,5,0\n1: PolylineCurve \"\" 0,5,0 to 4,12,0, 3 points\n", output);
     }
     [Fact]
     public void OneViewKeepsItsOptionsAndDraftAngleAnalysisTakesMeshesOnly()

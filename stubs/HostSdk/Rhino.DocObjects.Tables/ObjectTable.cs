@@ -211,8 +211,19 @@ namespace Rhino.DocObjects.Tables
     /// <summary>As UnselectAll: this host keeps every selection alike, persistent or not.</summary>
     public int UnselectAll(bool ignorePersistentSelections) => UnselectAll();
 
-    /// <summary>Turns grips off (updating the object from them) or on; this host shows no grips, so the object stays as it is.</summary>
-    public bool GripUpdate(RhinoObject obj, bool deleteOriginal) => obj != null && m_objects.Contains(obj);
+    /// <summary>The object takes the moves of its grips: each control point moved as its grip was (a replace); false when it has no grips.</summary>
+    public bool GripUpdate(RhinoObject obj, bool deleteOriginal)
+    {
+      var grips = obj?.GetGrips();
+      var points = GripObject.ControlPoints(obj?.Geometry);
+      if (grips == null || points?.Length != grips.Length || grips.Length == 0 || !Replace(obj, GripObject.WithControlPoints(obj.Geometry,
+        points.Select((p, i) => p + (grips[i].CurrentLocation - grips[i].OriginalLocation)).ToArray())))
+        return false;
+      points = GripObject.ControlPoints(obj.Geometry);
+      for (int i = 0; i < grips.Length; i++)
+        grips[i].Settle(points[i]);
+      return true;
+    }
 
     public bool Delete(Guid id, bool quiet) => m_objects.RemoveAll(o => o.Id == id) > 0;
 

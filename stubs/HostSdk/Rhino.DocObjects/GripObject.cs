@@ -1,15 +1,39 @@
-// Stand-in for the host SDK's grip: a control point shown on an object while its grips are on. This host shows no
-// grips (turning them on keeps nothing), so the document holds none; a grip keeps where it was and where it is moved.
+// Stand-in for the host SDK's grip: a control point shown on an object while its grips are on (a point's location, a
+// line's ends, a polyline's corners, a NURBS curve's control points, in order); it keeps where it was and where it is
+// moved, and the object takes the moves when the document updates it from its grips.
 using System;
+using System.Linq;
 using Rhino.Geometry;
 
 namespace Rhino.DocObjects
 {
   public class GripObject : RhinoObject
   {
-    internal GripObject(Geometry.GeometryBase geometry, ObjectAttributes attributes) : base(geometry, attributes)
+    internal GripObject(RhinoObject owner, int index, Point3d location) : base(new Geometry.Point(location), null)
     {
-      OriginalLocation = CurrentLocation = (geometry as Geometry.Point)?.Location ?? Point3d.Unset;
+      OwnerId = owner.Id;
+      Document = owner.Document;
+      Index = index;
+      OriginalLocation = CurrentLocation = location;
+    }
+
+    /// <summary>The control points of the geometry, where this host holds them (a point, line, polyline or NURBS curve); else null.</summary>
+    internal static Point3d[] ControlPoints(GeometryBase geometry) =>
+      geometry is Geometry.Point point ? new[] { point.Location } : geometry is LineCurve line ? new[] { line.Line.From, line.Line.To }
+      : geometry is PolylineCurve polyline ? polyline.ToPolyline().ToArray() : (geometry as NurbsCurve)?.Points.Select(p => p.Location).ToArray();
+
+    /// <summary>The geometry with its control points at the points.</summary>
+    internal static GeometryBase WithControlPoints(GeometryBase geometry, Point3d[] points)
+    {
+      if (geometry is NurbsCurve nurbs)
+      {
+        var copy = (NurbsCurve)nurbs.Duplicate();
+        for (int i = 0; i < points.Length; i++)
+          copy.Points.SetPoint(i, points[i]);
+        return copy;
+      }
+      return geometry is Geometry.Point ? new Geometry.Point(points[0]) : geometry is LineCurve ? new LineCurve(points[0], points[1])
+        : (GeometryBase)new PolylineCurve(points);
     }
 
     public Guid OwnerId { get; internal set; }
@@ -21,8 +45,8 @@ namespace Rhino.DocObjects
 
     public GripType GetGripType() => GripType.None;
 
-    /// <summary>Where the grip was when the grips were turned on.</summary>
-    public Point3d OriginalLocation { get; }
+    /// <summary>Where the grip was when the grips were turned on (or its owner last took its move).</summary>
+    public Point3d OriginalLocation { get; private set; }
 
     public Point3d CurrentLocation { get; private set; }
 
@@ -31,11 +55,31 @@ namespace Rhino.DocObjects
     /// <summary>Moves the grip by the vector from where it is.</summary>
     public void Move(Vector3d delta) => CurrentLocation += delta;
 
-    /// <summary>The grip's u, v and normal directions are its owner's surface frame, which only the kernel evaluates: false.</summary>
+    /// <summary>The owner took the move: the grip is where it now is.</summary>
+    internal void Settle(Point3d location) => OriginalLocation = CurrentLocation = location;
+
+    /// <summary>
+    /// The grip's frame: on a curve u along the control polygon through it (from its neighbour before to the one after),
+    /// the normal that of the plane the polygon spans (the world's Z where it is straight) and v the normal across u; a
+    /// point's grip has the world's axes.
+    /// </summary>
     public bool GetGripDirections(out Vector3d u, out Vector3d v, out Vector3d normal)
     {
-      u = v = normal = Vector3d.Unset;
-      return false;
+      u = Vector3d.XAxis;
+      v = Vector3d.YAxis;
+      normal = Vector3d.ZAxis;
+      var points = Owner?.GetGrips().Select(g => g.OriginalLocation).ToArray() ?? new Point3d[0];
+      if (points.Length < 2)
+        return points.Length == 1;
+      u = points[Math.Min(Index + 1, points.Length - 1)] - points[Math.Max(Index - 1, 0)];
+      u.Unitize();
+      var n = Vector3d.Zero;
+      for (int i = 1; i + 1 < points.Length; i++)
+        n += Vector3d.CrossProduct(points[i] - points[0], points[i + 1] - points[0]);
+      if (n.Unitize())
+        normal = n;
+      v = Vector3d.CrossProduct(normal, u);
+      return true;
     }
 
     /// <summary>Where the grip sits on its owner's surface: the kernel's (false).</summary>
@@ -59,7 +103,12 @@ namespace Rhino.DocObjects
       return false;
     }
 
-    /// <summary>The grip that many steps away in the owner's grip grid: none here (no grid of grips is kept).</summary>
-    public GripObject NeighborGrip(int directionR, int directionS, int directionT, bool wrap) => null;
+    /// <summary>The grip that many steps away along its owner's control points (a curve's grips are a row: only the first step counts); null past the ends.</summary>
+    public GripObject NeighborGrip(int directionR, int directionS, int directionT, bool wrap)
+    {
+      var grips = Owner?.GetGrips() ?? new GripObject[0];
+      var index = Index + directionR;
+      return directionS == 0 && directionT == 0 && index >= 0 && index < grips.Length ? grips[index] : null;
+    }
   }
 }

@@ -27,7 +27,7 @@ namespace Rhino.DocObjects
 
     public ObjectAttributes Attributes { get; internal set; }
 
-    public ObjectType ObjectType => Geometry?.ObjectType ?? ObjectType.None;
+    public ObjectType ObjectType => this is GripObject ? ObjectType.Grip : Geometry?.ObjectType ?? ObjectType.None;
 
     public RhinoDoc Document { get; internal set; }
 
@@ -59,8 +59,10 @@ namespace Rhino.DocObjects
       return plural ? (name.EndsWith("h") ? name + "es" : name + "s") : name;
     }
 
-    /// <summary>The object's grips; this host shows none.</summary>
-    public GripObject[] GetGrips() => new GripObject[0];
+    GripObject[] m_grips;
+
+    /// <summary>The object's grips while they are on, one at each of its control points (none while off).</summary>
+    public GripObject[] GetGrips() => m_grips ?? new GripObject[0];
 
     /// <summary>The object's parts as objects (a polysurface's faces); kernel work here: none.</summary>
     public RhinoObject[] GetSubObjects() => null;
@@ -104,7 +106,7 @@ namespace Rhino.DocObjects
     /// <summary>Selects or unselects; this host highlights nothing apart from the selection.</summary>
     public int Select(bool on, bool syncHighlight) => Select(on);
 
-    /// <summary>Selects or unselects: this host's selections persist, no object shows grips, and objects on locked or hidden layers are not normal, so the flags change nothing.</summary>
+    /// <summary>Selects or unselects: this host's selections persist, and objects on locked or hidden layers are not normal, so the flags change nothing.</summary>
     public int Select(bool on, bool syncHighlight, bool persistentSelect, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility) => Select(on);
 
     readonly System.Collections.Generic.HashSet<Guid> m_analysis_modes = new System.Collections.Generic.HashSet<Guid>();
@@ -153,11 +155,11 @@ namespace Rhino.DocObjects
     /// <summary>Objects are from this document (no linked or worksession files here).</summary>
     public bool IsReference => false;
 
-    /// <summary>This host shows no control-point grips: turning them on keeps nothing.</summary>
+    /// <summary>Whether the object shows its control-point grips: only objects whose control points this host holds (points, lines, polylines, NURBS curves) have them.</summary>
     public bool GripsOn
     {
-      get => false;
-      set { }
+      get => m_grips != null;
+      set => m_grips = value ? m_grips ?? GripObject.ControlPoints(Geometry)?.Select((p, i) => new GripObject(this, i, p)).ToArray() : null;
     }
 
     /// <summary>Changes to the object's geometry and attributes are live here, so there is nothing left to commit.</summary>

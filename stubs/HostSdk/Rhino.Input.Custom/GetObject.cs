@@ -1,7 +1,8 @@
 // Stand-in for the host SDK's object prompt: objects are picked by their numbers in the host's `List`,
 // separated by blanks or commas (`all` picks every object), filtered by type and by the custom filter.
 // A part of a mesh is picked as object:part, the part a face `f`, a topology edge `e` or a topology vertex
-// `v` and its index (`2:f5` is face 5 of object 2), where the filter takes that kind of part.
+// `v` and its index (`2:f5` is face 5 of object 2), where the filter takes that kind of part; a grip of an object whose
+// grips are on as `g` and its index (`0:g1`).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,7 +97,7 @@ namespace Rhino.Input.Custom
     {
       if (!m_postSelect)
       {
-        var selected = RhinoDoc.ActiveDoc.Objects.Where(o => o.IsSelected(false) > 0 && (PickType(o, ComponentIndex.Unset) & GeometryFilter) != 0
+        var selected = RhinoDoc.ActiveDoc.Objects.SelectMany(o => o.GetGrips().Prepend(o)).Where(o => o.IsSelected(false) > 0 && (PickType(o, ComponentIndex.Unset) & GeometryFilter) != 0
           && HasAttributes(o.Geometry) && (m_filter == null || m_filter(o, o.Geometry, ComponentIndex.Unset)) && CustomGeometryFilter(o, o.Geometry, ComponentIndex.Unset)).ToList();
         if (selected.Count < Math.Max(minimumNumber, 1) || (maximumNumber > 0 && selected.Count > maximumNumber))
           return SetResult(GetResult.Nothing);
@@ -122,6 +123,9 @@ namespace Rhino.Input.Custom
             picked.AddRange(all.Select(o => (o, part)));
           else if (int.TryParse(number, out var i) && i >= 0 && i < all.Count && (number == word || TryPart(all[i], word.Substring(number.Length + 1), out part)))
             picked.Add((all[i], part));
+          else if (int.TryParse(number, out var o) && o >= 0 && o < all.Count && word.Length > number.Length + 2 && char.ToLowerInvariant(word[number.Length + 1]) == 'g'
+            && int.TryParse(word.Substring(number.Length + 2), out var g) && g >= 0 && g < all[o].GetGrips().Length)
+            picked.Add((all[o].GetGrips()[g], part));
           else
             RhinoApp.WriteLine($"\"{word}\" is no object number.");
         }

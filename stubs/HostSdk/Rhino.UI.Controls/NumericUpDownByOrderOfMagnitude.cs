@@ -4,7 +4,12 @@ namespace Rhino.UI.Controls
 {
   public class NumericUpDownByOrderOfMagnitude : Eto.Forms.NumericStepper
   {
-    public void SetBaseValue(double value) => Value = value;
+    /// <summary>Sets the value and tells of the change, as a platform's stepper does (the headless one tells of none).</summary>
+    public void SetBaseValue(double value)
+    {
+      Value = value;
+      OnValueChanged(System.EventArgs.Empty);
+    }
 
     /// <summary>Raised with the name Value when the value changes.</summary>
     public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
