@@ -152,6 +152,16 @@ namespace Tests.Commands
       Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
     }
     [Fact]
+    public void BoxEditBoxesABlockInstanceByItsObjectsPlaced()
+    {
+      // The block's points 0,0,0 and 2,1,3, placed at 10,0,0 twice as large: a box 4 x 2 x 6 from 10,0,0.
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 2,1,3", "Block 0,1 0,0,0 Two", "-Insert Two 10,0,0 2",
+        "-BoxEdit Visible Yes", "Pick 1", "Look", "Type #9 20", "Press Apply", "List", "-BoxEdit Visible No");
+      Assert.Contains("1 object selected\n[Apply]\n[Reset]\nX:\n4\n[ ] Uniform\nY:\n2\nIncrement:\nZ:\n6\n", output);
+      // Moved (or copied: "Copy objects" is a kept setting) so that its box, from x = 10, starts at x = 20.
+      Assert.Contains("Instance \"\" block \"Two\" at 20,0,0\n", output);
+    }
+    [Fact]
     public void BoxEditWorksInASecondDocumentOfTheSession()
     {
       // The first document's panel, still open when New closes the document, closes with it.

@@ -1,5 +1,6 @@
-// Stand-in for the host SDK's block instance geometry: the definition it places and where.
+// Stand-in for the host SDK's block instance geometry: the definition it places and where, and the box it fills.
 using System;
+using System.Linq;
 
 namespace Rhino.Geometry
 {
@@ -16,6 +17,16 @@ namespace Rhino.Geometry
     public Transform Xform { get; private set; }
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.InstanceReference;
+
+    /// <summary>The box around the block's objects placed by the instance's transform; empty when no open document has the block.</summary>
+    public override BoundingBox GetBoundingBox(bool accurate)
+    {
+      var box = BoundingBox.Empty;
+      var idef = RhinoDoc.OpenDocuments().Select(d => d.InstanceDefinitions.FindId(ParentIdefId)).FirstOrDefault(d => d != null);
+      foreach (var obj in idef?.GetObjects() ?? new DocObjects.RhinoObject[0])
+        box.Union(obj.Geometry.GetBoundingBox(Xform));
+      return box;
+    }
 
     public override bool Transform(Transform xform)
     {
