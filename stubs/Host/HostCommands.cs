@@ -73,16 +73,18 @@ namespace Host
       var name = AskFileName(prompt, out var extension);
       if (name == null)
         return Result.Cancel;
-      if (open && extension == HostDocument.Extension && File.Exists(name))
+      if (extension == HostDocument.Extension && File.Exists(name))
       {
-        doc = NewDocument(true, name);
-        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
+        if (open)
+          doc = NewDocument(true, name);
+        var count = doc.Objects.Count;
+        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = open, ImportMode = !open }))
         {
           RhinoApp.WriteLine($"{name} is no document this host wrote.");
           return Result.Failure;
         }
-        RhinoApp.WriteLine($"{doc.Objects.Count} object(s) read from {name}.");
-        doc.OnEndOpen(name, false, false);
+        RhinoApp.WriteLine($"{doc.Objects.Count - count} object(s) read from {name}.");
+        doc.OnEndOpen(name, !open, false);
         return Result.Success;
       }
       if (!HostApp.Importers.TryGetValue(extension, out var importer))
@@ -305,6 +307,39 @@ namespace Host
     {
       foreach (var obj in doc.Objects.Where(o => o.IsNormal).ToList())
         obj.Select(obj.IsSelected(false) == 0);
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Turns on the grips of the objects picked: their control points, each then picked as object:g&lt;index&gt;.</summary>
+  public class PointsOnCommand : Command
+  {
+    public override string EnglishName => "PointsOn";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new Rhino.Input.Custom.GetObject();
+      go.SetCommandPrompt("Select objects for control point display");
+      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
+        return go.CommandResult();
+      foreach (var obj in go.Objects().Select(r => r.Object()))
+        obj.GripsOn = true;
+      RhinoApp.WriteLine($"{go.Objects().Sum(r => r.Object().GetGrips().Length)} grip(s) on.");
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Selects the objects or grips picked, as clicking them in a view does.</summary>
+  public class PickCommand : Command
+  {
+    public override string EnglishName => "Pick";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new Rhino.Input.Custom.GetObject();
+      go.SetCommandPrompt("Select objects");
+      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
+        return go.CommandResult();
+      foreach (var obj in go.Objects().Select(r => r.Object()))
+        obj.Select(true);
       return Result.Success;
     }
   }

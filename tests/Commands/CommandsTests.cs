@@ -17,7 +17,7 @@ namespace Tests.Commands
         "MeshPlane", "0,0,0", "4,0,0", "Cancel",
         "Cylinder", "0,0,0", "2", "5",
         "SubDBox", "0,0,0", "1,1,0", "1",
-        "SubDSphere Style=Uv 0,0,0 2", "SubDSphere 0,0,0 Cancel",
+        "SubDSphere Style=Uv 0,0,0 2", "SubDSphere 0,0,0 Cancel", "SubDEllipsoid 1,1,1 2 3 4",
         "List");
       // Undo took back the second point.
       Assert.Contains("0: Point \"\" 0,0,0\n1: Point \"\" 2,0,0\n", output);
@@ -31,6 +31,8 @@ namespace Tests.Commands
       Assert.Contains("SubDBox: Failure", output);
       // The sphere's mesh is the kernel's: the command takes its centre and radius and adds nothing.
       Assert.Contains("Radius of SubD sphere ( Style=Uv VerticalFaces=10 AroundFaces=10 ): Cancel\nSubDSphere: Cancel", output);
+      // So is the ellipsoid's: the prompt answers Failure, the command Cancel.
+      Assert.Contains("Third axis radius <1>: 4\nSubDEllipsoid: Cancel", output);
     }
 
     [Fact]
@@ -92,6 +94,22 @@ namespace Tests.Commands
       Assert.Contains("Enter text value: P-1\n1 object added to selection.", output);
     }
     [Fact]
+    public void InsertPlacesABlockWithNoAttributesAndFilesReadAsBlocks()
+    {
+      var folder = HostSession.Folder();
+      System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "quad.obj"), "v 0 0 0\nv 2 0 0\nv 2 1 0\nv 0 1 0\nf 1 2 3 4\n");
+      var output = HostSession.Run("New", "Point 1,2,3", "Line 0,0,0 4,0,0", $"SaveAs \"{folder}/pts.hostdoc\"",
+        "New", "Point 0,0,0", "Block 0 0,0,0 Plain", "InsertBlock Plain", "Press OK", "5,0,0", "2",
+        // A file: its block options, the Insert dialog, (an OBJ: its import options), then the prompts.
+        "InsertFile", $"{folder}/pts.hostdoc", "Press OK", "Press \"Individual Objects\"", "Press OK", "0,10,0", "1,1,2",
+        "InsertFile", $"{folder}/quad.obj", "Press OK", "Press \"Block instance\"", "Press OK", "Press OK", "10,0,0", "2", "List", "Blocks");
+      // The point 1,2,3 and the line, scaled 1,1,2 and moved 0,10,0; then the OBJ's quad as the block "quad".
+      Assert.Contains("1: Instance \"\" block \"Plain\" at 5,0,0\n2: Point \"\" 1,12,6\n3: LineCurve \"\" 0,10,0 to 4,10,0\n"
+        + "4: Instance \"\" block \"quad\" at 10,0,0\n5 object(s).", output);
+      Assert.Contains("Block \"pts\": 2 object(s), 0 instance(s)\n  Point \"\" 1,2,3\n", output);
+      Assert.Contains("Block \"quad\": 1 object(s), 1 instance(s)\n  Mesh \"\" 4 vertices, 1 faces\n", output);
+    }
+    [Fact]
     public void DotsTakeTheirTextHeightAndSecondaryTextAtThePointPicked()
     {
       var output = HostSession.Run("New", "-Dot Height 20 Hello 1,2,3", "-Dot SecondaryText More DisplayText World 4,5,6",
@@ -134,6 +152,16 @@ namespace Tests.Commands
       Assert.EndsWith("Command: Look\nNo dialog or panel is open.\nCommand: ", output);
     }
     [Fact]
+    public void BoxEditBoxesABlockInstanceByItsObjectsPlaced()
+    {
+      // The block's points 0,0,0 and 2,1,3, placed at 10,0,0 twice as large: a box 4 x 2 x 6 from 10,0,0.
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 2,1,3", "Block 0,1 0,0,0 Two", "-Insert Two 10,0,0 2",
+        "-BoxEdit Visible Yes", "Pick 1", "Look", "Type #9 20", "Press Apply", "List", "-BoxEdit Visible No");
+      Assert.Contains("1 object selected\n[Apply]\n[Reset]\nX:\n4\n[ ] Uniform\nY:\n2\nIncrement:\nZ:\n6\n", output);
+      // Moved (or copied: "Copy objects" is a kept setting) so that its box, from x = 10, starts at x = 20.
+      Assert.Contains("Instance \"\" block \"Two\" at 20,0,0\n", output);
+    }
+    [Fact]
     public void BoxEditWorksInASecondDocumentOfTheSession()
     {
       // The first document's panel, still open when New closes the document, closes with it.
@@ -162,18 +190,25 @@ namespace Tests.Commands
       Assert.EndsWith("4 object(s).\nCommand: ", output);
     }
     [Fact]
-    public void MoveUvnOpensItsPanelWhoseScaleButtonsSetTheStepAndAlignNeedsGrips()
+    public void MoveUvnAndAlignMoveTheGripsPickedAndTheirObjectsFollow()
     {
       var output = HostSession.Run("New", "MoveUVN", "Press 10", "Look", "-MoveUVN", "Maybe", "Hide", "Look", "-MoveUVN Toggle", "Look",
-        "Point 1,1,0", "TestAlignControlPoints", "0", "", "-MoveUVN Hide");
+        "Point 1,1,0", "TestAlignControlPoints", "0", "", "Polyline 0,0,0 4,0,0 4,3,0", "", "PointsOn 0,1", "Pick 1:g2",
+        // Along the tangent (the last side, +Y) by the step 10, then back along the control polygon by 1.
+        "Press >", "Press \"Along control polygon\"", "Press 1", "Press <", "List",
+        "TestAlignControlPoints", "0:g0,1:g0", "Align=Line", "", "0,5,0", "10,5,0", "List", "-MoveUVN Hide");
       var looks = output.Split(new[] { "Command: Look\n" }, System.StringSplitOptions.None).Skip(1).Select(l => l.Substring(0, l.IndexOf("Command:"))).ToList();
       Assert.Contains("[Move UVN]\nU\n[<]\n[>]\nV\n[<]\n[>]\nN\n[<]\n[>]\nScale:\n10\n", looks[0]);
       Assert.Equal("No dialog or panel is open.\n", looks[1]);
       Assert.Contains("[Move UVN]", looks[2]);
       Assert.Contains("MoveUVN window is visible. New value ( Show Hide Toggle ): Maybe\nUnknown command option.", output);
-      // This host shows no grips: a point is no control point.
+      // A point is no control point; its grip is.
       Assert.Contains("Select control points to align: 0\n1 object(s) not accepted.", output);
       Assert.Contains("TestAlignControlPoints: Cancel\n", output);
+      Assert.Contains("4 grip(s) on.", output);
+      Assert.Contains("0: Point \"\" 1,1,0\n1: PolylineCurve \"\" 0,0,0 to 4,12,0, 3 points\n", output);
+      // The point and the polyline's first corner onto the line y = 5.
+      Assert.Contains("0: Point \"\" 1,5,0\n1: PolylineCurve \"\" 0,5,0 to 4,12,0, 3 points\n", output);
     }
     [Fact]
     public void OneViewKeepsItsOptionsAndDraftAngleAnalysisTakesMeshesOnly()
