@@ -253,8 +253,10 @@ namespace EtoHeadless
         }
         var parent = (m_values.TryGetValue("Widget", out var sized) ? sized as Eto.Forms.Control : null)?.Parent;
         var padding = (parent as Eto.Forms.Panel)?.Padding ?? (parent as Eto.Forms.TableLayout)?.Padding ?? Eto.Drawing.Padding.Empty;
-        int Width() => set.Width >= 0 ? set.Width : Math.Max(0, (parent?.Width ?? 0) - padding.Horizontal);
-        int Height() => set.Height >= 0 ? set.Height : Math.Max(0, (parent?.Height ?? 0) - padding.Vertical);
+        // (A window the code gave no size opens at its minimum size, as a platform's does.)
+        var least = this is Eto.Forms.Window.IHandler && m_values.TryGetValue("MinimumSize", out var minimum) ? (Eto.Drawing.Size)minimum : Eto.Drawing.Size.Empty;
+        int Width() => set.Width >= 0 ? set.Width : Math.Max(least.Width, (parent?.Width ?? 0) - padding.Horizontal);
+        int Height() => set.Height >= 0 ? set.Height : Math.Max(least.Height, (parent?.Height ?? 0) - padding.Vertical);
         return name == "get_Width" ? Width() : name == "get_Height" ? Height() : (object)new Eto.Drawing.Size(Width(), Height());
       }
       if (name == "OnLoadComplete" && this is Eto.Forms.Control.IHandler && m_values.TryGetValue("Widget", out var loaded) && loaded is Eto.Forms.Control laidOut && laidOut.Width > 0 && laidOut.Height > 0)

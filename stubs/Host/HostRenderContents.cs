@@ -1,5 +1,5 @@
 // The host's render content tables as its content editors' lists show them (the editors are the plug-ins' panels):
-// "RenderContents" lists the document's materials, environments and textures with their fields; New adds a content of a
+// "RenderContents" lists the document's materials, environments and textures with their fields (and tags); New adds a content of a
 // type a plug-in registered (by type name or class name; Enter lists the types) or of one of the host's own types (the
 // names of ContentUuids' type ids: PlasterMaterial, WoodTexture, BasicEnvironment, ...), Set types values into a content's fields
 // (name=value, Enter ends), Get reads one parameter of a content through the content's own code, Import hands a file to
@@ -35,6 +35,8 @@ namespace Host
             RhinoApp.WriteLine($"{Kind(content)} \"{content.DisplayName}\" ({content.TypeName})");
             foreach (var field in content.Fields)
               RhinoApp.WriteLine($"  {field.Name} = {Format(content.GetParameter(field.Name))}");
+            if (!string.IsNullOrEmpty(content.Tags))
+              RhinoApp.WriteLine($"  tags: {content.Tags}");
             for (var child = content.FirstChild; child != null; child = child.NextSibling)
               RhinoApp.WriteLine($"  [{child.ChildSlotName}{(content.ChildSlotOn(child.ChildSlotName) ? "" : ", off")}] {child.TypeName}{(string.IsNullOrEmpty(child.Filename) ? "" : " " + System.IO.Path.GetFileName(child.Filename))}");
           }

@@ -55,7 +55,8 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkGetText_Colors(IntPtr dataFromClipboard, IntPtr ptrString) { }
 
-  public static void Rdk_Thumbnaillist_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Func<int, Guid> idProc, Rhino.RDK.Delegates.SET_MODE_PROC set_mode, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.VOID_SET_SELECTION_PROC on_set_selection, Rhino.RDK.Delegates.GET_BOOL_PROC get_mode_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.SET_BOOL_PROC set_units_proc, Rhino.RDK.Delegates.GET_BOOL_PROC get_units_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_thumbnail_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
+  public static void Rdk_Thumbnaillist_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Func<int, Guid> idProc, Rhino.RDK.Delegates.SET_MODE_PROC set_mode, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.VOID_SET_SELECTION_PROC on_set_selection, Rhino.RDK.Delegates.GET_BOOL_PROC get_mode_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.SET_BOOL_PROC set_units_proc, Rhino.RDK.Delegates.GET_BOOL_PROC get_units_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_thumbnail_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) =>
+    RdkHooks["Thumbnaillist"] = new Delegate[] { move_proc as Delegate, show_proc, delete_this_proc, is_shown_proc, is_enabled_proc, enable_proc, set_parent_proc, idProc, set_mode, set_controller_proc, on_event_proc, on_set_selection, get_mode_proc, get_window_ptr_proc, is_created_proc, set_units_proc, get_units_proc, set_thumbnail_proc, controller_id_proc };
 
   public static void CRdkCmnThumbnailList_SetController(IntPtr cppPointer, object cppPointer1) { }
 
@@ -116,7 +117,8 @@ internal static partial class UnsafeNativeMethods
     return IntPtr.Zero;
   }
 
-  public static void Rdk_Menu_SetCallbacks(Rhino.RDK.Delegates.ADD_SUBMENU_PROC addsubmenu_proc, Rhino.RDK.Delegates.ADD_ITEM_PROC additem_proc, Rhino.RDK.Delegates.ADD_SEPARATOR_PROC addseparator_proc) { }
+  public static void Rdk_Menu_SetCallbacks(Rhino.RDK.Delegates.ADD_SUBMENU_PROC addsubmenu_proc, Rhino.RDK.Delegates.ADD_ITEM_PROC additem_proc, Rhino.RDK.Delegates.ADD_SEPARATOR_PROC addseparator_proc) =>
+    RdkHooks["Menu"] = new Delegate[] { addsubmenu_proc, additem_proc, addseparator_proc };
 
   public static void CRdkCmnMenu_Delete(object cpp) { }
 
@@ -150,7 +152,8 @@ internal static partial class UnsafeNativeMethods
 
   public static bool MappingMeshEditor_PrimaryTextureMeshColor(uint doc_serial, ref Rhino.Display.Color4f color4) => default;
 
-  public static void Rdk_NewContentCtrl_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc, Rhino.RDK.Delegates.SET_SELECTION_PROC set_selection_proc) { }
+  public static void Rdk_NewContentCtrl_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc, Rhino.RDK.Delegates.SET_SELECTION_PROC set_selection_proc) =>
+    RdkHooks["NewContentCtrl"] = new Delegate[] { move_proc as Delegate, show_proc, delete_this_proc, is_shown_proc, is_enabled_proc, enable_proc, set_parent_proc, id_proc, set_controller_proc, on_event_proc, get_window_ptr_proc, is_created_proc, controller_id_proc, set_selection_proc };
 
   public static IntPtr CRdkCmnNewContentCtrl_Controller(IntPtr cppPointer) => default;
 
@@ -194,7 +197,8 @@ internal static partial class UnsafeNativeMethods
 
   public static bool MappingMeshEditor_RepeatTexture(uint doc_serial) => default;
 
-  public static void Rdk_UiWithController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
+  public static void Rdk_UiWithController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) =>
+    RdkHooks["UiWithController"] = new Delegate[] { delete_this_proc, set_controller_proc, on_event_proc, controller_id_proc };
 
   public static void CRdkCmnUiWithController_Delete(IntPtr cpp) { }
 
@@ -431,7 +435,8 @@ internal static partial class UnsafeNativeMethods
 
   public static void IRhinoUiDataSource_DeleteThis(IntPtr dragdrop_datasource) { }
 
-  public static void Rdk_BreadCrumb_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) { }
+  public static void Rdk_BreadCrumb_SetCallbacks(object move_proc, Rhino.RDK.Delegates.SET_BOOL_PROC show_proc, Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc, Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_parent_proc, Rhino.RDK.Delegates.GET_GUID_PROC id_proc, Rhino.RDK.Delegates.SET_INTPTR_PROC set_controller_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc, Rhino.RDK.Delegates.GET_INT_PTR_PROC get_window_ptr_proc, Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc, Rhino.RDK.Delegates.GET_GUID_PROC controller_id_proc) =>
+    RdkHooks["BreadCrumb"] = new Delegate[] { move_proc as Delegate, show_proc, delete_this_proc, is_shown_proc, is_enabled_proc, enable_proc, set_parent_proc, id_proc, set_controller_proc, on_event_proc, get_window_ptr_proc, is_created_proc, controller_id_proc };
 
   public static void CRdkCmnBreadCrumb_SetController(IntPtr cppPointer, object cppPointer1) { }
 
@@ -490,9 +495,15 @@ internal static partial class UnsafeNativeMethods
 
   public static bool RhinoObjectManager_INode_BlockDefinitionId(object cppPointer, ref Guid idRhinoDefinition) => default;
 
-  public static bool RdkCheckDownloadFailedForContent(IntPtr pContent) => false;
+  /// <summary>Whether the download of the content's textures failed: a texture file of it that is missing could only be
+  /// downloaded, and nothing can be here.</summary>
+  public static bool RdkCheckDownloadFailedForContent(IntPtr pContent) =>
+    Rhino.Render.RenderContent.FromPointer(pContent)?.SelfAndDescendants().Any(c => !string.IsNullOrEmpty(c.Filename) && !System.IO.File.Exists(c.Filename)) == true;
 
-  public static IntPtr RdkLoadContentFromFile(IntPtr ptr, bool bOverwrite) => default;
+  /// <summary>The content a file holds, read by the serializer registered for its extension (RenderContent.LoadFromFile);
+  /// zero where none reads it (the host reads none of its own content files).</summary>
+  public static IntPtr RdkLoadContentFromFile(IntPtr ptr, bool bOverwrite) =>
+    Rhino.Render.RenderContent.LoadFromFile(Rhino.Runtime.InteropWrappers.StringWrapper.GetStringFromPointer(ptr))?.CppPointer ?? IntPtr.Zero;
 
   public static void Rdk_SdkRender_StartRendering(IntPtr renderer) { }
 
@@ -657,7 +668,14 @@ internal static partial class UnsafeNativeMethods
   /// <summary>Runs the rendering settings on the command line over the sections; the host asks nothing here (Result.Nothing).</summary>
   public static int RdkScriptRenderingSettings(uint runtimeSerialNumber, IntPtr sections) => (int)Rhino.Commands.Result.Nothing;
 
-  public static IntPtr RdkInitializeContentInstanceBrowserBackEnd_Eto(uint runtimeSerialNumber, object cppPointer, object cppPointer2) => default;
+  /// <summary>The content instance browser's back end: the content editor's (ContentEditorBackEnd), listing the document's contents of the kinds handed.</summary>
+  public static IntPtr RdkInitializeContentInstanceBrowserBackEnd_Eto(uint runtimeSerialNumber, object cppPointer, object cppPointer2)
+  {
+    var kinds = new Rhino.Render.RenderContentKindList(cppPointer);
+    var id = Guid.Empty;
+    var kind = new[] { Rhino.Render.RenderContentKind.Material, Rhino.Render.RenderContentKind.Environment, Rhino.Render.RenderContentKind.Texture }.Where(kinds.Contains).Aggregate(0u, (k, c) => k | (uint)c);
+    return Rhino.Render.DataSources.ContentEditorBackEnd.Initialize(runtimeSerialNumber, ref id, kind, cppPointer2);
+  }
 
   public enum RdkRenderSession_Status
   {
@@ -881,13 +899,23 @@ internal static partial class UnsafeNativeMethods
   public static List<Rhino.Render.UICommands.UICommand> Rdk_MenuTaskCollection_Build(Rhino.Render.UICommands.UICommandOrigin origin, bool bOnItem) =>
     Rhino.Render.DataSources.ContentEditorBackEnd.Tasks(origin, bOnItem);
 
-  public static IntPtr RdkInitializeModalEditorBackEnd(IntPtr cppPointer, uint arg1, object cppPointer2, object cppPointer3, object cppPointer4, object cppPointer5) => IntPtr.Zero;
+  /// <summary>The modal and floating content editors' back ends: the content editor's (ContentEditorBackEnd), on the active document
+  /// (the floating one: its contents' document); the editor hands its view models the contents it edits as their selection.</summary>
+  public static IntPtr RdkInitializeModalEditorBackEnd(IntPtr cppPointer, uint arg1, object cppPointer2, object cppPointer3, object cppPointer4, object cppPointer5)
+  {
+    var id = Guid.Empty;
+    return Rhino.Render.DataSources.ContentEditorBackEnd.Initialize(0, ref id, arg1, cppPointer2, cppPointer3, cppPointer4, cppPointer5);
+  }
 
   public static void CRhRdkTask_RhRdkSetFlagsForMoreTypes(uint phase) { }
 
   public static int Rdk_GetCreateNewMenuOrder() => default;
 
   public static void Rdk_UiDynamicAccess_SetCallbacks(params Delegate[] procs) => RdkHooks["UiDynamicAccess"] = procs;
+
+  public static void Rdk_DataSource_SetCallbacks(params Delegate[] procs) => RdkHooks["DataSource"] = procs;
+
+  public static void Rdk_ColorDataSource_SetCallbacks(params Delegate[] procs) => RdkHooks["ColorDataSource"] = procs;
 
 
   /// <summary>Whether the current renderer supports the feature: the host's own rendering kit keeps the document's materials and environments.</summary>
@@ -916,7 +944,8 @@ internal static partial class UnsafeNativeMethods
 
   public static void RdkSectionSetCurrentRendererDependent(object cppPointer) { }
 
-  public static IntPtr RdkInitializeFloatingEditorBackEnd(uint doc_serial, ref Guid id, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7) => IntPtr.Zero;
+  public static IntPtr RdkInitializeFloatingEditorBackEnd(uint doc_serial, ref Guid id, uint arg2, object cppPointer, object cppPointer4, object cppPointer5, object cppPointer6, object cppPointer7) =>
+    Rhino.Render.DataSources.ContentEditorBackEnd.Initialize(doc_serial, ref id, arg2, cppPointer, cppPointer4, cppPointer5, cppPointer6, cppPointer7);
 
   /// <summary>Attaches the page (a page pointer the host made) beneath the page host's page; false for none.</summary>
   public static bool IRhinoOptionsPageHost_AddChild(IntPtr pHost, object host)
@@ -1043,7 +1072,8 @@ internal static partial class UnsafeNativeMethods
 
   public static void Rdk_RegisterExtensions(Guid id) { }
 
-  public static void Rdk_GenericController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc) { }
+  public static void Rdk_GenericController_SetCallbacks(Rhino.RDK.Delegates.VOID_PROC delete_this_proc, Rhino.RDK.Delegates.SET_GUID_PROC on_event_proc) =>
+    RdkHooks["GenericController"] = new Delegate[] { delete_this_proc, on_event_proc };
 
   public static void RHC_Rdk_UiHolder_SetPlatformCallbacks(Rhino.UI.Controls.CollapsibleSectionHolderImpl.CREATEFROMCPPPROC createUIHolderHook) => RdkUiHolderHook = createUIHolderHook;
 

@@ -16,16 +16,43 @@ namespace Tests.RDK
         "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "RenderContents New GemMaterial Ruby",
         "Native AddUISections ui:Oak,Pine", "Type \"Grain thickness\" 0.7", "RenderContents List",
         "Native AddUISections ui:Pine", "Look",
-        "Native AddContentAutomaticUISection ui:Oak {00000000-0000-0000-0000-000000000000} Wood Wood 0 ui:Oak 0", "Type #8 0.9",
+        "Native AddContentAutomaticUISection ui:Oak,Pine {00000000-0000-0000-0000-000000000000} Wood Wood 0 ui:Oak,Pine 0", "Type #8 0.9",
         "RenderContents Get Oak grain-thickness", "RenderContents Get Pine grain-thickness",
         "Native AddUISections ui:Oak,Ruby", "Native AddUISections ui:Maple");
       var listed = output.Substring(0, output.IndexOf("Command: Native AddUISections ui:Pine"));
       Assert.Equal(2, listed.Split(new[] { "grain-thickness = 0.7" }, System.StringSplitOptions.None).Length - 1);
       Assert.Contains("[Content editor: Pine]\nGrain thickness:\n0.7\n", output.Replace("\r", ""));
-      Assert.Contains("grain-thickness = 0.9\n", output.Replace("\r", ""));
-      Assert.Contains("grain-thickness = 0.7\n", output.Replace("\r", "").Substring(output.Replace("\r", "").IndexOf("grain-thickness = 0.9")));
+      // The automatic section on both: the value typed lands in each.
+      Assert.Equal(2, output.Split(new[] { "grain-thickness = 0.9" }, System.StringSplitOptions.None).Length - 1);
       Assert.Contains("Section Wood Texture Settings (hidden)", output);
       Assert.Contains("No render content \"Maple\" is in the document.", output);
+    }
+
+    [Fact]
+    public void ContentBrowserAndEditorsOfTheDynamicAccessWorkOnTheirContents()
+    {
+      var output = HostSession.Run("New",
+        "RenderContents New WoodTexture Oak", "RenderContents New WoodTexture Pine", "RenderContents New PhysicallyBasedMaterial Gold",
+        "Native ShowContentInstanceBrowser doc 00000000-0000-0000-0000-000000000000 kinds:Material 1", "Click ThumbnailViewEx 20,20", "Look", "Press Apply",
+        "Native ShowModalContentEditorDialog contents:Oak,Pine", "Type \"Grain thickness\" 0.4", "Press Apply",
+        "RenderContents Get Oak grain-thickness", "RenderContents Get Pine grain-thickness",
+        "Native OpenFloatingContentEditorDialog contents:Pine 0", "Look",
+        "Native GetTagsWindow ui:Oak,Pine contents:Oak,Pine", "Type \"Add or remove tag\" wood", "Press +", "Look", "RenderContents List",
+        "Native UsesAlphaProc", "Native AddSeparator");
+      var text = output.Replace("\r", "");
+      // The browser lists the document's materials: the one picked is given back.
+      Assert.Contains("[Select Material]\nName: Gold\n", text);
+      Assert.Matches("instanceId = (?!00000000-)[0-9a-f-]{36}\n", text);
+      // The modal editor edits both textures; the floating one shows its texture's sections.
+      Assert.Equal(2, text.Split(new[] { "Parameter name: grain-thickness\ngrain-thickness = 0.4\n" }, System.StringSplitOptions.None).Length - 1);
+      Assert.Contains("[Editing Pine]", text);
+      Assert.Contains("Wood Texture Settings\nGrain thickness:\n0.4\n", text);
+      // A tag added is each content's and listed.
+      Assert.Contains("[Several contents]\n  wood\n  1 row(s)\n", text);
+      Assert.Equal(2, text.Split(new[] { "  tags: wood;\n" }, System.StringSplitOptions.None).Length - 1);
+      // The colour data sources' and menus' callbacks are kept (the native side calls them on its instances).
+      Assert.Contains("No ColorDataSource is registered.", text);
+      Assert.Contains("No Menu is registered.", text);
     }
 
     [Fact]

@@ -54,8 +54,8 @@ namespace Tests.RDK
       Assert.Contains("Texture Browser: Press Cancel", output);
       Assert.Contains("parms: no results", output);
       Assert.Contains("\"Mesh\" is no kind of content.", output);
-      // The floating editor is a window of its own, left open on the first content handed.
-      Assert.Contains("OpenFloatingContentEditorDialog returned 1.\nCommand: Look\n[Editing Lime]", output.Replace("\r", ""));
+      // The floating editor is a window of its own, left open; it edits the last content handed (its own choice).
+      Assert.Contains("OpenFloatingContentEditorDialog returned 1.\nCommand: Look\n[Editing Chalk]", output.Replace("\r", ""));
     }
 
     [Fact]

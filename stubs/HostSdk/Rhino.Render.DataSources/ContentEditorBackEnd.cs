@@ -148,8 +148,9 @@ namespace Rhino.Render.DataSources
       return Commands.Result.Success;
     }
 
-    IEnumerable<RenderContent> Table() =>
-      m_kind == RenderContentKind.Material ? m_doc.RenderMaterials : m_kind == RenderContentKind.Environment ? (IEnumerable<RenderContent>)m_doc.RenderEnvironments : m_doc.RenderTextures;
+    /// <summary>The document's contents of the editor's kinds (materials, environments, textures: its kind's bits).</summary>
+    IEnumerable<RenderContent> Table() => new IEnumerable<RenderContent>[] { m_doc.RenderMaterials, m_doc.RenderEnvironments, m_doc.RenderTextures }
+      .Where((table, i) => ((int)m_kind & (1 << i)) != 0).SelectMany(table => table);
 
     /// <summary>A content added to the table of the editor's kind is listed; one removed is no longer, nor selected.</summary>
     void OnTableChanged(object sender, RenderContentEventArgs e)

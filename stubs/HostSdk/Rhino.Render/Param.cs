@@ -1,6 +1,8 @@
-// Stand-in for the host SDK's Param: one parameter of a content (one of its fields): its name, prompt and value; a value
-// set goes into the field as the field's own type. A parameter of no field (a texture summary's row) only shows its value.
+// Stand-in for the host SDK's Param: one parameter of contents (one of their fields): its name, prompt and value (varying
+// where the contents' differ); a value set goes into each content's field as the field's own type. A parameter of no
+// field (a texture summary's row) only shows its value.
 using System;
+using System.Linq;
 using Rhino.Display;
 using Rhino.Render.Fields;
 
@@ -8,14 +10,15 @@ namespace Rhino.Render
 {
   public class Param
   {
-    readonly RenderContent m_content;
+    readonly RenderContent[] m_contents;
     readonly Field m_field;
     readonly string m_name, m_display_name;
     readonly object m_value;
 
-    internal Param(RenderContent content, Field field)
+    /// <summary>The field of the first content; its value varies where the others' differ, a value set goes into each.</summary>
+    internal Param(RenderContent[] contents, Field field)
     {
-      m_content = content;
+      m_contents = contents;
       m_field = field;
     }
 
@@ -35,7 +38,8 @@ namespace Rhino.Render
     public Rhino.Render.Variant Max() => new Variant();
     public Rhino.Render.Variant Min() => new Variant();
     public bool IsEnabled() => m_field != null;
-    public Rhino.Render.Variant Value() => new Variant(m_field == null ? m_value : m_field.ValueAsObject());
+    public Rhino.Render.Variant Value() => new Variant(m_field == null ? m_value : m_field.ValueAsObject())
+      { Varies = m_field != null && m_contents.Any(c => !Equals(c.Fields.GetField(m_field.Name)?.ValueAsObject(), m_field.ValueAsObject())) };
     public Rhino.Render.ParamBlock.UiHints UiHint() => ParamBlock.UiHints.None;
     public bool IsHidden() => false;
 
@@ -44,8 +48,10 @@ namespace Rhino.Render
       if (m_field == null)
         return;
       var current = m_field.ValueAsObject();
-      m_content.SetParameter(m_field.Name, current is double ? value.ToDouble() : current is int ? value.ToInt32() : current is bool ? value.ToBoolean()
-        : current is float ? value.ToSingle() : current is string ? value.ToString() : current is Color4f ? (object)value.ToColor4f() : value.AsObject());
+      var typed = current is double ? value.ToDouble() : current is int ? value.ToInt32() : current is bool ? value.ToBoolean()
+        : current is float ? value.ToSingle() : current is string ? value.ToString() : current is Color4f ? (object)value.ToColor4f() : value.AsObject();
+      foreach (var content in m_contents.Where(c => c.Fields.GetField(m_field.Name) != null))
+        content.SetParameter(m_field.Name, typed);
     }
   }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's ParamBlock: a content's parameters (its fields), as an automatic user interface lists and
+// Stand-in for the host SDK's ParamBlock: contents' parameters (their fields), as an automatic user interface lists and
 // edits them; or the texture summary of contents: a row for each texture in their child slots.
 using System;
 using System.Collections.Generic;
@@ -18,10 +18,11 @@ namespace Rhino.Render
       Combo,
     }
 
-    readonly RenderContent m_content;
+    readonly RenderContent[] m_contents;
     readonly List<Param> m_params;
 
-    internal ParamBlock(RenderContent content) { m_content = content; }
+    /// <summary>The parameters of the contents: the first one's fields, each set in all of them.</summary>
+    internal ParamBlock(RenderContent[] contents) { m_contents = contents; }
 
     /// <summary>The texture summary of the contents: each texture in their child slots (and in its own), named after its
     /// slot, showing its name (and its file's).</summary>
@@ -48,11 +49,11 @@ namespace Rhino.Render
     {
       if (m_params != null)
         return m_params.FirstOrDefault(p => p.ParamName() == paramName);
-      var field = m_content?.Fields.GetField(paramName);
-      return field == null ? null : new Param(m_content, field);
+      var field = m_contents.FirstOrDefault()?.Fields.GetField(paramName);
+      return field == null ? null : new Param(m_contents, field);
     }
 
     public Rhino.Render.DataSources.ParamIterator NewIterator() =>
-      new Rhino.Render.DataSources.ParamIterator(m_params?.Select(p => p.ParamName()).ToList() ?? m_content?.Fields.Select(f => f.Name).ToList() ?? new List<string>(), this);
+      new Rhino.Render.DataSources.ParamIterator(m_params?.Select(p => p.ParamName()).ToList() ?? m_contents.FirstOrDefault()?.Fields.Select(f => f.Name).ToList() ?? new List<string>(), this);
   }
 }

@@ -156,7 +156,21 @@ namespace Rhino.Render
 
     public string Notes { get; set; }
 
-    public string Tags { get; set; }
+    /// <summary>The content's tags, each ended by a semicolon; a change is marked for the next commit of a content lookup.</summary>
+    public string Tags
+    {
+      get => m_tags;
+      set
+      {
+        TagsChanged |= m_tags != value;
+        m_tags = value;
+      }
+    }
+
+    string m_tags;
+
+    /// <summary>Whether a content's tags changed since a view model last committed its content lookup.</summary>
+    internal static bool TagsChanged;
 
     public string Filename { get; set; }
 

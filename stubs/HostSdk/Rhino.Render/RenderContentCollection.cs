@@ -10,7 +10,6 @@ namespace Rhino.Render
   public class RenderContentCollection : IEnumerable<RenderContent>, IDisposable
   {
     readonly List<RenderContent> m_contents = new List<RenderContent>();
-    readonly List<string> m_tags = new List<string>();
     int m_tag_index;
     string m_search_pattern = "";
     bool m_forced_varies;
@@ -64,13 +63,15 @@ namespace Rhino.Render
 
     public FilterContentByUsage GetFilterContentByUsage() => FilterContentByUsage.no_filter;
 
+    /// <summary>The tags of the collection's contents, each once (whatever its case).</summary>
     public string FirstTag()
     {
       m_tag_index = 0;
       return NextTag();
     }
 
-    public string NextTag() => m_tag_index < m_tags.Count ? m_tags[m_tag_index++] : null;
+    public string NextTag() =>
+      m_contents.SelectMany(c => (c.Tags ?? "").Split(';')).Where(t => t != "").Distinct(StringComparer.OrdinalIgnoreCase).Skip(m_tag_index++).FirstOrDefault();
 
     public IEnumerator<RenderContent> GetEnumerator() => m_contents.GetEnumerator();
 

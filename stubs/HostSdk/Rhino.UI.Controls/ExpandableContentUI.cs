@@ -22,7 +22,7 @@ namespace Rhino.UI.Controls
           selection.Append(content);
         foreach (var provider in new[] { DataSource.ProviderIds.ContentSelection, DataSource.ProviderIds.ContentSelectionForSetParams, DataSource.ProviderIds.ContentSelectionForChangeType, DataSource.ProviderIds.ContentSelectionForPreview })
           Data[provider] = selection;
-        Data[DataSource.ProviderIds.ParamBlock] = new ParamBlock(Contents.FirstOrDefault());
+        Data[DataSource.ProviderIds.ParamBlock] = new ParamBlock(Contents.ToArray());
         Data[DataSource.ProviderIds.ContentLookup] = new RdkContentLookup();
         // The editor's preview properties (of the contents it edits) and its environment control's data.
         Data[DataSource.ProviderIds.PreviewProperties] = UnsafeNativeMethods.RdkPreviewProperties_New(selection);

@@ -95,6 +95,14 @@ namespace Rhino.UI.Controls
       if (CommitNotifies.Contains(providerId))
         foreach (var viewModel in Served ?? new List<InternalRdkViewModel> { this })
           viewModel.RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
+      // Contents' tags changed through the content lookup: the controller tells the view model its contents changed.
+      if (providerId == DataSource.ProviderIds.ContentLookup && Rhino.Render.RenderContent.TagsChanged)
+      {
+        Rhino.Render.RenderContent.TagsChanged = false;
+        var info = System.Runtime.InteropServices.GCHandle.Alloc(new Rhino.Render.DataSources.ContentParamEventInfo(Rhino.Render.DataSources.ContentParamEventInfo.Types.ContentList, null));
+        RaiseDataChanged(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentParam, System.Runtime.InteropServices.GCHandle.ToIntPtr(info)));
+        info.Free();
+      }
       Committed?.Invoke(this, providerId);
     }
 
