@@ -5,9 +5,9 @@ using Rhino.Display;
 namespace RDK.DataSources
 {
   /// <summary>
-  /// The callbacks the native side calls on the plug-in's colour data sources (ColorData), by the source's serial number:
-  /// its colour (1 where it has one), a colour set (1 where the source took it) and whether it uses alpha. An unknown
-  /// serial answers 0.
+  /// The callbacks the native side calls on the plug-in's colour data sources (ColorData), by the source's serial
+  /// number: its colour (1 where it has one), a colour set (1 where the source took it) and whether it uses alpha. An
+  /// unknown serial answers 0.
   /// </summary>
   internal class ColorDataSourceBase
   {
@@ -18,7 +18,8 @@ namespace RDK.DataSources
     static readonly SET_COLOR_PROC set_color_proc = SetColorProc;
     static readonly Rhino.RDK.Delegates.GET_BOOL_PROC uses_alpha_proc = UsesAlphaProc;
 
-    static Rhino.UI.Controls.ColorDataSourceBase Source(int serial) => Rhino.UI.Controls.ColorDataSourceBase.FromSerialNumber(serial);
+    static Rhino.UI.Controls.ColorDataSourceBase Source(int serial) =>
+      Rhino.UI.Controls.ColorDataSourceBase.FromSerialNumber(serial);
 
     static int GetColorProc(int serial, ref Color4f color)
     {

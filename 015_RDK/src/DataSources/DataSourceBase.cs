@@ -4,8 +4,9 @@ using System.Collections.Generic;
 namespace RDK.DataSources
 {
   /// <summary>
-  /// The callback the native side calls on every data source the plug-in implements (its colour data sources, ColorData),
-  /// by the source's serial number: it is done with the source, which is disposed. An unknown serial is ignored.
+  /// The callback the native side calls on every data source the plug-in implements (its colour data sources,
+  /// ColorData), by the source's serial number: it is done with the source, which is disposed. An unknown serial is
+  /// ignored.
   /// </summary>
   internal static class DataSourceBase
   {
