@@ -200,6 +200,26 @@ namespace EtoHeadless
         var pixel = pixels.GetPixel((int)args[0], (int)args[1]);
         return Eto.Drawing.Color.FromArgb(pixel.R, pixel.G, pixel.B, pixel.A);
       }
+      // Radio buttons made with one as their controller are one group, as a platform's are: checking one unchecks the others.
+      if (name == "Create" && this is Eto.Forms.RadioButton.IHandler && m_values.TryGetValue("Widget", out var radio))
+      {
+        var first = ((HandlerProxy)((args[0] as Eto.Widget) ?? (Eto.Widget)radio).Handler).m_values;
+        m_values["Group"] = first.TryGetValue("Group", out var group) ? group : first["Group"] = new List<Eto.Forms.RadioButton>();
+        ((List<Eto.Forms.RadioButton>)m_values["Group"]).Add((Eto.Forms.RadioButton)radio);
+        return null;
+      }
+      if (name == "set_Checked" && args[0] is true && m_values.TryGetValue("Group", out var radios))
+        foreach (var other in ((List<Eto.Forms.RadioButton>)radios).Where(r => r.Handler != this && r.Checked))
+        {
+          ((HandlerProxy)other.Handler).m_values["Checked"] = false;
+          ((Eto.Forms.RadioButton.ICallback)((ICallbackSource)other).Callback).OnCheckedChanged(other, EventArgs.Empty);
+        }
+      // A font is of the family it is made with (a system font: Mono's default font's), as a platform's are.
+      if (name == "Create" && this is Eto.Drawing.Font.IHandler)
+      {
+        m_values["Family"] = args[0] as Eto.Drawing.FontFamily ?? (args[0] as Eto.Drawing.FontTypeface)?.Family ?? new Eto.Drawing.FontFamily(System.Drawing.SystemFonts.DefaultFont.FontFamily.Name);
+        return null;
+      }
       // A grid view's selected items are its data store's items at the selected rows.
       if (name == "get_SelectedItems" && this is Eto.Forms.GridView.IHandler)
       {
@@ -281,8 +301,10 @@ namespace EtoHeadless
         }
         var parent = (m_values.TryGetValue("Widget", out var sized) ? sized as Eto.Forms.Control : null)?.Parent;
         var padding = (parent as Eto.Forms.Panel)?.Padding ?? (parent as Eto.Forms.TableLayout)?.Padding ?? Eto.Drawing.Padding.Empty;
-        int Width() => set.Width >= 0 ? set.Width : Math.Max(0, (parent?.Width ?? 0) - padding.Horizontal);
-        int Height() => set.Height >= 0 ? set.Height : Math.Max(0, (parent?.Height ?? 0) - padding.Vertical);
+        // (A window the code gave no size opens at its minimum size, as a platform's does.)
+        var least = this is Eto.Forms.Window.IHandler && m_values.TryGetValue("MinimumSize", out var minimum) ? (Eto.Drawing.Size)minimum : Eto.Drawing.Size.Empty;
+        int Width() => set.Width >= 0 ? set.Width : Math.Max(least.Width, (parent?.Width ?? 0) - padding.Horizontal);
+        int Height() => set.Height >= 0 ? set.Height : Math.Max(least.Height, (parent?.Height ?? 0) - padding.Vertical);
         return name == "get_Width" ? Width() : name == "get_Height" ? Height() : (object)new Eto.Drawing.Size(Width(), Height());
       }
       if (name == "OnLoadComplete" && this is Eto.Forms.Control.IHandler && m_values.TryGetValue("Widget", out var loaded) && loaded is Eto.Forms.Control laidOut && laidOut.Width > 0 && laidOut.Height > 0)

@@ -73,16 +73,18 @@ namespace Host
       var name = AskFileName(prompt, out var extension);
       if (name == null)
         return Result.Cancel;
-      if (open && extension == HostDocument.Extension && File.Exists(name))
+      if (extension == HostDocument.Extension && File.Exists(name))
       {
-        doc = NewDocument(true, name);
-        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = true }))
+        if (open)
+          doc = NewDocument(true, name);
+        var count = doc.Objects.Count;
+        if (!HostDocument.Read(doc, name, new FileReadOptions { BatchMode = mode == RunMode.Scripted, OpenMode = open, ImportMode = !open }))
         {
           RhinoApp.WriteLine($"{name} is no document this host wrote.");
           return Result.Failure;
         }
-        RhinoApp.WriteLine($"{doc.Objects.Count} object(s) read from {name}.");
-        doc.OnEndOpen(name, false, false);
+        RhinoApp.WriteLine($"{doc.Objects.Count - count} object(s) read from {name}.");
+        doc.OnEndOpen(name, !open, false);
         return Result.Success;
       }
       if (!HostApp.Importers.TryGetValue(extension, out var importer))
@@ -309,6 +311,39 @@ namespace Host
     }
   }
 
+  /// <summary>Turns on the grips of the objects picked: their control points, each then picked as object:g&lt;index&gt;.</summary>
+  public class PointsOnCommand : Command
+  {
+    public override string EnglishName => "PointsOn";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new Rhino.Input.Custom.GetObject();
+      go.SetCommandPrompt("Select objects for control point display");
+      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
+        return go.CommandResult();
+      foreach (var obj in go.Objects().Select(r => r.Object()))
+        obj.GripsOn = true;
+      RhinoApp.WriteLine($"{go.Objects().Sum(r => r.Object().GetGrips().Length)} grip(s) on.");
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Selects the objects or grips picked, as clicking them in a view does.</summary>
+  public class PickCommand : Command
+  {
+    public override string EnglishName => "Pick";
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var go = new Rhino.Input.Custom.GetObject();
+      go.SetCommandPrompt("Select objects");
+      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
+        return go.CommandResult();
+      foreach (var obj in go.Objects().Select(r => r.Object()))
+        obj.Select(true);
+      return Result.Success;
+    }
+  }
+
   /// <summary>
   /// Hide and Lock put the selected objects in that mode, Show and Unlock put them back to normal: all of them, or,
   /// when a set name follows the command's name, those the same name hid or locked.
@@ -486,6 +521,8 @@ namespace Host
           || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
         // A check box with no text, or a drawn control (a switch), is named by the label beside it (or by its tool tip).
         button = button ?? Beside(HostDialogs.Shown(panel).Where(c => !(c is Eto.Forms.Container) || c is Eto.Forms.Drawable).ToList(), text);
+        // Else a label of that text (a link that acts on the mouse going down and up on it).
+        button = button ?? HostDialogs.Shown(panel).FirstOrDefault(c => c is Eto.Forms.Label label && string.Equals(label.Text, text, StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)
@@ -509,12 +546,12 @@ namespace Host
           if (changed)
             radioCallback.OnCheckedChanged(radio, EventArgs.Empty);
         }
-        else if (button is Eto.Forms.Drawable drawn)
+        else if (button is Eto.Forms.Drawable || button is Eto.Forms.Label)
         {
-          // A drawn control: the primary button pressed and released on it, as a platform tells the control.
-          var drawnCallback = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)drawn).Callback;
-          drawnCallback.OnMouseDown(drawn, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
-          drawnCallback.OnMouseUp(drawn, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+          // A drawn control or a label: the primary button pressed and released on it, as a platform tells the control.
+          var drawnCallback = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)button).Callback;
+          drawnCallback.OnMouseDown(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
+          drawnCallback.OnMouseUp(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
         }
         else if (button is Eto.Forms.ToggleButton toggle)
         {

@@ -29,11 +29,14 @@ namespace Tests.Commands
         Assert.True(File.Exists(Path.Combine(installed, "1.2.0", "manifest.yml")));
         Assert.Contains("PackageManager: Failure", output);
 
-        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Select " + name, "Look", "Press Uninstall", "Look", "Press Cancel");
+        output = HostSession.Run("-PackageManager Search " + name, "Press Installed", "Select " + name, "Look", "Press Uninstall", "Look", "Press Online", "Look", "Press Cancel");
         Assert.Contains("Online [Installed]", output);
+        // Back on the Online tab its search (started in the background by the click) has listed the package.
+        Assert.Contains($"  {name} | Makes widgets | v1.2.0\n", output.Substring(output.LastIndexOf("Press Online")));
         Assert.Contains($"Uninstalled {name}", output);
         // The package left the list with its row selected: the side panel shows none.
-        Assert.DoesNotContain("[Uninstall]", output.Substring(output.IndexOf($"Uninstalled {name}")));
+        var uninstalled = output.IndexOf($"Uninstalled {name}");
+        Assert.DoesNotContain("[Uninstall]", output.Substring(uninstalled, output.LastIndexOf("Press Online") - uninstalled));
         Assert.False(Directory.Exists(installed));
       }
       finally
