@@ -251,6 +251,8 @@ namespace Host
         RhinoApp.WriteLine($"Unknown command: {name}");
         return false;
       }
+      // A line run inside a command (a click in its dialog, a file it reads) keeps the words its command's line still holds.
+      var outer = RhinoApp.Pending.ToArray();
       RhinoApp.Pending.Clear();
       foreach (var word in words.Skip(1))
         RhinoApp.Pending.Enqueue(word);
@@ -270,6 +272,8 @@ namespace Host
       finally
       {
         RhinoApp.Pending.Clear();
+        foreach (var word in outer)
+          RhinoApp.Pending.Enqueue(word);
       }
       if (rc != Result.Success && rc != Result.Nothing)
         RhinoApp.WriteLine($"{command.EnglishName}: {rc}");

@@ -370,17 +370,19 @@ internal static partial class UnsafeNativeMethods
   }
 
   /// <summary>A file inserted: the objects the host's import reads from it become a block of the name (the file's
-  /// when none is given; a name that is taken is found above), its origin the base point. Null when nothing is read.</summary>
+  /// when none is given; a block of that name already defined is used as it is), its origin the base point. Null when nothing is read.</summary>
   static InstanceDefinition ReadBlock(RhinoDoc doc, string file, string name, string description, bool interactive)
   {
+    name = string.IsNullOrWhiteSpace(name) ? Path.GetFileNameWithoutExtension(file) : name;
+    if (doc.InstanceDefinitions.Find(name) is InstanceDefinition defined)
+      return defined;
     var before = new HashSet<Guid>(doc.Objects.Select(o => o.Id));
     if (!RhinoDoc.ReadFile(file, new Rhino.FileIO.FileReadOptions { ImportMode = true, BatchMode = !interactive }))
       return null;
     var read = doc.Objects.Where(o => !before.Contains(o.Id)).ToList();
     foreach (var obj in read)
       doc.Objects.Delete(obj, true, true);
-    var index = doc.InstanceDefinitions.Add(string.IsNullOrWhiteSpace(name) ? Path.GetFileNameWithoutExtension(file) : name, description,
-      Point3d.Origin, read.Select(o => o.Geometry), read.Select(o => o.Attributes));
+    var index = doc.InstanceDefinitions.Add(name, description, Point3d.Origin, read.Select(o => o.Geometry), read.Select(o => o.Attributes));
     return doc.InstanceDefinitions[index];
   }
 

@@ -102,12 +102,14 @@ namespace Tests.Commands
         "New", "Point 0,0,0", "Block 0 0,0,0 Plain", "InsertBlock Plain", "Press OK", "5,0,0", "2",
         // A file: its block options, the Insert dialog, (an OBJ: its import options), then the prompts.
         "InsertFile", $"{folder}/pts.hostdoc", "Press OK", "Press \"Individual Objects\"", "Press OK", "0,10,0", "1,1,2",
-        "InsertFile", $"{folder}/quad.obj", "Press OK", "Press \"Block instance\"", "Press OK", "Press OK", "10,0,0", "2", "List", "Blocks");
+        // The OBJ with its point and scale on the command line; then again, as the block "quad" it already is.
+        $"InsertFile \"{folder}/quad.obj\" 10,0,0 2", "Press OK", "Press \"Block instance\"", "Press OK", "Press OK",
+        $"InsertFile \"{folder}/quad.obj\" 0,5,0 1", "Press OK", "Press \"Block instance\"", "Press OK", "List", "Blocks");
       // The point 1,2,3 and the line, scaled 1,1,2 and moved 0,10,0; then the OBJ's quad as the block "quad".
       Assert.Contains("1: Instance \"\" block \"Plain\" at 5,0,0\n2: Point \"\" 1,12,6\n3: LineCurve \"\" 0,10,0 to 4,10,0\n"
-        + "4: Instance \"\" block \"quad\" at 10,0,0\n5 object(s).", output);
+        + "4: Instance \"\" block \"quad\" at 10,0,0\n5: Instance \"\" block \"quad\" at 0,5,0\n6 object(s).", output);
       Assert.Contains("Block \"pts\": 2 object(s), 0 instance(s)\n  Point \"\" 1,2,3\n", output);
-      Assert.Contains("Block \"quad\": 1 object(s), 1 instance(s)\n  Mesh \"\" 4 vertices, 1 faces\n", output);
+      Assert.Contains("Block \"quad\": 1 object(s), 2 instance(s)\n  Mesh \"\" 4 vertices, 1 faces\n", output);
     }
     [Fact]
     public void DotsTakeTheirTextHeightAndSecondaryTextAtThePointPicked()
@@ -193,10 +195,11 @@ namespace Tests.Commands
     public void MoveUvnAndAlignMoveTheGripsPickedAndTheirObjectsFollow()
     {
       var output = HostSession.Run("New", "MoveUVN", "Press 10", "Look", "-MoveUVN", "Maybe", "Hide", "Look", "-MoveUVN Toggle", "Look",
-        "Point 1,1,0", "TestAlignControlPoints", "0", "", "Polyline 0,0,0 4,0,0 4,3,0", "", "PointsOn 0,1", "Pick 1:g2",
+        "Point 1,1,0", "TestAlignControlPoints", "0", "", "Polyline 0,0,0 4,0,0 4,3,0", "",
+        "Polyline 0,0,0 4,0,0 4,3,0 0,0,0", "", "PointsOn 0,1,2", "Pick 1:g2",
         // Along the tangent (the last side, +Y) by the step 10, then back along the control polygon by 1.
         "Press >", "Press \"Along control polygon\"", "Press 1", "Press <", "List",
-        "TestAlignControlPoints", "0:g0,1:g0", "Align=Line", "", "0,5,0", "10,5,0", "List", "-MoveUVN Hide");
+        "TestAlignControlPoints", "0:g0,1:g0,2:g0", "Align=Line", "", "0,5,0", "10,5,0", "List", "-MoveUVN Hide");
       var looks = output.Split(new[] { "Command: Look\n" }, System.StringSplitOptions.None).Skip(1).Select(l => l.Substring(0, l.IndexOf("Command:"))).ToList();
       Assert.Contains("[Move UVN]\nU\n[<]\n[>]\nV\n[<]\n[>]\nN\n[<]\n[>]\nScale:\n10\n", looks[0]);
       Assert.Equal("No dialog or panel is open.\n", looks[1]);
@@ -205,10 +208,11 @@ namespace Tests.Commands
       // A point is no control point; its grip is.
       Assert.Contains("Select control points to align: 0\n1 object(s) not accepted.", output);
       Assert.Contains("TestAlignControlPoints: Cancel\n", output);
-      Assert.Contains("4 grip(s) on.", output);
+      // The closed polyline's start and end are one grip.
+      Assert.Contains("7 grip(s) on.", output);
       Assert.Contains("0: Point \"\" 1,1,0\n1: PolylineCurve \"\" 0,0,0 to 4,12,0, 3 points\n", output);
-      // The point and the polyline's first corner onto the line y = 5.
-      Assert.Contains("0: Point \"\" 1,5,0\n1: PolylineCurve \"\" 0,5,0 to 4,12,0, 3 points\n", output);
+      // The point and the polylines' first corners onto the line y = 5 (the closed one's end with its start).
+      Assert.Contains("0: Point \"\" 1,5,0\n1: PolylineCurve \"\" 0,5,0 to 4,12,0, 3 points\n2: PolylineCurve \"\" 0,5,0 to 0,5,0, 4 points\n", output);
     }
     [Fact]
     public void OneViewKeepsItsOptionsAndDraftAngleAnalysisTakesMeshesOnly()

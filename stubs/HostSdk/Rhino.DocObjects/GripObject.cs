@@ -18,13 +18,22 @@ namespace Rhino.DocObjects
     }
 
     /// <summary>The control points of the geometry, where this host holds them (a point, line, polyline or NURBS curve); else null.</summary>
-    internal static Point3d[] ControlPoints(GeometryBase geometry) =>
+    static Point3d[] AllControlPoints(GeometryBase geometry) =>
       geometry is Geometry.Point point ? new[] { point.Location } : geometry is LineCurve line ? new[] { line.Line.From, line.Line.To }
       : geometry is PolylineCurve polyline ? polyline.ToPolyline().ToArray() : (geometry as NurbsCurve)?.Points.Select(p => p.Location).ToArray();
 
-    /// <summary>The geometry with its control points at the points.</summary>
+    /// <summary>The control points that have grips: a closed curve's start and end are one.</summary>
+    internal static Point3d[] ControlPoints(GeometryBase geometry)
+    {
+      var points = AllControlPoints(geometry);
+      return points?.Length > 2 && points[0].DistanceTo(points[points.Length - 1]) <= RhinoMath.ZeroTolerance ? points.Take(points.Length - 1).ToArray() : points;
+    }
+
+    /// <summary>The geometry with its control points at the points (a closed curve's end where its start is).</summary>
     internal static GeometryBase WithControlPoints(GeometryBase geometry, Point3d[] points)
     {
+      if (AllControlPoints(geometry).Length > points.Length)
+        points = points.Concat(new[] { points[0] }).ToArray();
       if (geometry is NurbsCurve nurbs)
       {
         var copy = (NurbsCurve)nurbs.Duplicate();
@@ -60,8 +69,8 @@ namespace Rhino.DocObjects
 
     /// <summary>
     /// The grip's frame: on a curve u along the control polygon through it (from its neighbour before to the one after),
-    /// the normal that of the plane the polygon spans (the world's Z where it is straight) and v the normal across u; a
-    /// point's grip has the world's axes.
+    /// the normal that of the plane the polygon spans (where it is straight the world's Z, or Y along Z) and v the normal
+    /// across u; a point's grip has the world's axes.
     /// </summary>
     public bool GetGripDirections(out Vector3d u, out Vector3d v, out Vector3d normal)
     {
@@ -78,6 +87,8 @@ namespace Rhino.DocObjects
         n += Vector3d.CrossProduct(points[i] - points[0], points[i + 1] - points[0]);
       if (n.Unitize())
         normal = n;
+      else if (u.IsParallelTo(normal) != 0)
+        normal = Vector3d.YAxis;
       v = Vector3d.CrossProduct(normal, u);
       return true;
     }
