@@ -54,11 +54,9 @@ namespace Host
             RhinoApp.WriteLine(e.ToString());
         }
       }
+      g_exiting.Set();
       if (System.Threading.Volatile.Read(ref g_threw) > 0)
-      {
-        g_exiting.Set();
         System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
-      }
       return 0;
     }
 
@@ -175,9 +173,9 @@ namespace Host
       public override void OperationCompleted() => System.Threading.Interlocked.Decrement(ref m_operations);
 
       /// <summary>Waits (two seconds at most) for the handlers that await work to end and, after a click, for the work it
-      /// started on the thread pool (tasks and their continuations): the pool takes up its queue in order, so once it has
-      /// taken up a mark queued now, that work runs while more of its threads work than before the click. So a user sees
-      /// their result before the next click.</summary>
+      /// started on the thread pool: the pool takes up its queue in order, so once it has taken up a mark queued now,
+      /// that work runs while more of its threads work than before the click (work waiting on a timer holds no thread
+      /// and is not waited for). So a user sees their result before the next click.</summary>
       public void WaitForHandlers(int? busyBefore = null)
       {
         var clock = System.Diagnostics.Stopwatch.StartNew();
