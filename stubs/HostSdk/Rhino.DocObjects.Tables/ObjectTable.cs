@@ -149,6 +149,7 @@ namespace Rhino.DocObjects.Tables
       if (deleteOriginal && m_objects.Contains(obj))
       {
         obj.Geometry = geometry;
+        obj.GripsOn = false;
         Document.OnReplaceObject(obj);
         return obj.Id;
       }
@@ -217,7 +218,7 @@ namespace Rhino.DocObjects.Tables
       var grips = obj?.GetGrips();
       var points = GripObject.ControlPoints(obj?.Geometry);
       if (grips == null || points?.Length != grips.Length || grips.Length == 0 || !Replace(obj, GripObject.WithControlPoints(obj.Geometry,
-        points.Select((p, i) => p + (grips[i].CurrentLocation - grips[i].OriginalLocation)).ToArray())))
+        points.Select((p, i) => p + (grips[i].CurrentLocation - grips[i].OriginalLocation)).ToArray()), true))
         return false;
       points = GripObject.ControlPoints(obj.Geometry);
       for (int i = 0; i < grips.Length; i++)
@@ -299,11 +300,13 @@ namespace Rhino.DocObjects.Tables
     public Guid AddBox(Box box) => AddBrep(Brep.CreateFromBox(box));
     public bool Replace(ObjRef objref, Curve curve) => Replace(objref?.Object(), curve);
 
-    internal bool Replace(RhinoObject obj, GeometryBase geometry)
+    /// <summary>Replaces the object's geometry; its grips stay on only where they made the change.</summary>
+    internal bool Replace(RhinoObject obj, GeometryBase geometry, bool throughGrips = false)
     {
       if (obj == null || geometry == null || !m_objects.Contains(obj))
         return false;
       obj.Geometry = geometry.Duplicate();
+      obj.GripsOn &= throughGrips;
       Document.OnReplaceObject(obj);
       return true;
     }
