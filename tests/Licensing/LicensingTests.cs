@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests.Licensing
@@ -13,10 +14,18 @@ namespace Tests.Licensing
   /// where a guarded entry goes on once the check has passed (the check is never passed: each script builds what the
   /// entry builds next, for the host's own product, whose verifier refuses every key, and calls on from there).
   /// </summary>
-  public class LicensingTests
+  public class LicensingTests : IClassFixture<LicensingTests.StoreKept>
   {
     static readonly string StoreFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
       "TelteRa", "Rhinoceros", "6.0", "License Manager", "Licenses", "cloudzoo.json");
+
+    /// <summary>The user's cloud lease store as this class's tests found it, put back after the last: a licence call
+    /// starts the client in the shared host, which makes the store if there is none, keeps it mapped and writes it.</summary>
+    public sealed class StoreKept : IDisposable
+    {
+      readonly byte[] before = File.Exists(StoreFile) ? File.ReadAllBytes(StoreFile) : null;
+      public void Dispose() => Restore(before);
+    }
 
     [Fact]
     public void HostLicenceRequestsStopAtTheCallerCheck()
@@ -73,22 +82,16 @@ namespace Tests.Licensing
     [Fact]
     public void ManualValidationRefusesTheCode()
     {
-      ClearManualValidation();
-      using (var policy = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"Software\TelteRa"))
-        try
-        {
+      KeepingTheRegistry(() =>
+      {
+        using (var policy = Registry.LocalMachine.CreateSubKey(PolicyKey))
           policy.SetValue("DisableInternetAccess", 1);
-          var output = HostSession.Run("LicenseValidate", "Look", "Press Continue", "Press Continue", "Type \"\" 123456", "Press Continue", "Look");
-          Assert.Contains("Get Validation Code Manually", output);
-          Assert.Contains("License Key:\nRH70-ABCD-EFGH-JKLM-NPQR-STUV", output);
-          Assert.Contains("Please enter your validation code.", output);
-          Assert.Contains("Validation Failed\n\"RH70-ABCD-EFGH-JKLM-NPQR-STUV\" is no key of this product.", output);
-        }
-        finally
-        {
-          policy.DeleteValue("DisableInternetAccess", false);
-          ClearManualValidation();
-        }
+        var output = HostSession.Run("LicenseValidate", "Look", "Press Continue", "Press Continue", "Type \"\" 123456", "Press Continue", "Look");
+        Assert.Contains("Get Validation Code Manually", output);
+        Assert.Contains("License Key:\nRH70-ABCD-EFGH-JKLM-NPQR-STUV", output);
+        Assert.Contains("Please enter your validation code.", output);
+        Assert.Contains("Validation Failed\n\"RH70-ABCD-EFGH-JKLM-NPQR-STUV\" is no key of this product.", output);
+      });
     }
 
     /// <summary>The same with the internet allowed: online validation, its server unreachable (every request goes to
@@ -96,11 +99,10 @@ namespace Tests.Licensing
     [Fact]
     public void OnlineValidationWithoutTheServer()
     {
-      ClearManualValidation();
       Environment.SetEnvironmentVariable("http_proxy", "http://localhost:9");
       try
       {
-        var output = HostSession.RunInOwnProcess("LicenseValidate", "Look");
+        var output = KeepingTheStore(() => KeepingTheRegistry(() => HostSession.RunInOwnProcess("LicenseValidate", "Look")));
         Assert.Contains("Rhino Cannot Connect\nRhino is unable to connect to:", output);
       }
       finally
@@ -109,10 +111,71 @@ namespace Tests.Licensing
       }
     }
 
+    const string PolicyKey = @"Software\TelteRa", ValidationKey = @"Software\TelteRa\Rhinoceros\7.0\LicenseValidation";
+
+    /// <summary>Runs the test with no manual validation under way; after it, takes away the policy value and the validation
+    /// mark, and the keys of the host's policy and of the client's validation settings that were not there before.</summary>
+    static T KeepingTheRegistry<T>(Func<T> test)
+    {
+      string policyAdded = FirstMissing(Registry.LocalMachine, PolicyKey), settingsAdded = FirstMissing(Registry.CurrentUser, ValidationKey);
+      ClearManualValidation();
+      try
+      {
+        return test();
+      }
+      finally
+      {
+        using (var policy = Registry.LocalMachine.OpenSubKey(PolicyKey, true))
+          policy?.DeleteValue("DisableInternetAccess", false);
+        ClearManualValidation();
+        if (policyAdded != null)
+          Registry.LocalMachine.DeleteSubKeyTree(policyAdded, false);
+        if (settingsAdded != null)
+          Registry.CurrentUser.DeleteSubKeyTree(settingsAdded, false);
+      }
+    }
+
+    static void KeepingTheRegistry(Action test) => KeepingTheRegistry(() => { test(); return 0; });
+
+    /// <summary>The shortest part of the key's path that does not exist (null when the whole key does).</summary>
+    static string FirstMissing(RegistryKey root, string path)
+    {
+      var names = path.Split('\\');
+      for (var count = 1; count <= names.Length; count++)
+        using (var key = root.OpenSubKey(string.Join("\\", names, 0, count)))
+          if (key == null)
+            return string.Join("\\", names, 0, count);
+      return null;
+    }
+
     static void ClearManualValidation()
     {
-      using (var settings = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\TelteRa\Rhinoceros\7.0\LicenseValidation"))
-        settings.DeleteValue("ManualValidationInProgress", false);
+      using (var settings = Registry.CurrentUser.OpenSubKey(ValidationKey, true))
+        settings?.DeleteValue("ManualValidationInProgress", false);
+    }
+
+    /// <summary>Runs the test in a host of its own, then puts the user's cloud lease store back as it was.</summary>
+    static string KeepingTheStore(Func<string> test)
+    {
+      var before = File.Exists(StoreFile) ? File.ReadAllBytes(StoreFile) : null;
+      try
+      {
+        return test();
+      }
+      finally
+      {
+        Restore(before);
+      }
+    }
+
+    /// <summary>The store back to the content it had, or removed if there was none.</summary>
+    static void Restore(byte[] before)
+    {
+      if (before == null)
+        File.Delete(StoreFile);
+      else // Written over in place, not truncated: the licence client in this process may keep the file mapped.
+        using (var file = File.OpenWrite(StoreFile))
+          file.Write(before, 0, before.Length);
     }
 
     /// <summary>Licence files as the client writes and reads them: clear, for this user, for this computer (each read
@@ -135,7 +198,7 @@ namespace Tests.Licensing
     [Fact]
     public void LeaseWatchDropsALeaseWithABadSignature()
     {
-      var output = HostSession.RunInOwnProcess("LeaseWatch");
+      var output = KeepingTheStore(() => HostSession.RunInOwnProcess("LeaseWatch"));
       Assert.Contains("leases in the store: 1 (valid: False)\nleases in the store: 0", output);
     }
 

@@ -13,7 +13,15 @@ ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | Bindi
 def _type(assembly, name):
     return [a for a in System.AppDomain.CurrentDomain.GetAssemblies() if a.GetName().Name == assembly][0].GetType(name)
 
+def _no_network_time():
+    # No test reaches the network: the client's network time as it stays once the NTP servers have not answered.
+    for assembly in System.AppDomain.CurrentDomain.GetAssemblies():
+        time = assembly.GetType("ZooCommon.Time")
+        if time is not None:
+            time.GetField("NtpServersResponding", ALL).SetValue(None, False)
+
 def RunCommand(is_interactive):
+    _no_network_time()
     product = _type("Host", "Host.HostLicense").GetMethod("HostProduct", ALL).Invoke(None, None)
     manager_type = _type("ZooClient", "ZooClient.ClientManager")
     model = ValidationClient.UI.Models.LicenseUiModel(product)
