@@ -317,13 +317,12 @@ namespace Host
     public override string EnglishName => "PointsOn";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var go = new Rhino.Input.Custom.GetObject();
-      go.SetCommandPrompt("Select objects for control point display");
-      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
-        return go.CommandResult();
-      foreach (var obj in go.Objects().Select(r => r.Object()))
+      var rc = Rhino.Input.RhinoGet.GetMultipleObjects("Select objects for control point display", false, ObjectType.AnyObject, out var picked);
+      if (rc != Result.Success)
+        return rc;
+      foreach (var obj in picked.Select(r => r.Object()))
         obj.GripsOn = true;
-      RhinoApp.WriteLine($"{go.Objects().Sum(r => r.Object().GetGrips().Length)} grip(s) on.");
+      RhinoApp.WriteLine($"{picked.Sum(r => r.Object().GetGrips().Length)} grip(s) on.");
       return Result.Success;
     }
   }
@@ -334,13 +333,10 @@ namespace Host
     public override string EnglishName => "Pick";
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var go = new Rhino.Input.Custom.GetObject();
-      go.SetCommandPrompt("Select objects");
-      if (go.GetMultiple(1, 0) != Rhino.Input.GetResult.Object)
-        return go.CommandResult();
-      foreach (var obj in go.Objects().Select(r => r.Object()))
+      var rc = Rhino.Input.RhinoGet.GetMultipleObjects("Select objects", false, ObjectType.AnyObject, out var picked);
+      foreach (var obj in picked?.Select(r => r.Object()) ?? Enumerable.Empty<RhinoObject>())
         obj.Select(true);
-      return Result.Success;
+      return rc;
     }
   }
 
