@@ -80,7 +80,9 @@ namespace Tests.Commands
       Assert.Contains("0: Point \"\" 1,2,3\n", output);
       Assert.Contains("Command Press failed: System.NullReferenceException", output);
       Assert.Contains("Command Press failed: System.OverflowException", output);
-      Assert.Contains("Waiting for pending finalizers ...\n... finished.", output);
+      // The thread's report may land between the command's own lines.
+      Assert.Contains("Waiting for pending finalizers ...\n", output);
+      Assert.Contains("... finished.\n", output);
     }
   
     /// <summary>A strip whose middle triangle runs its shared edge the same way as its neighbour's: one face is turned.</summary>
