@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Tests.Commands
 {
-  /// <summary>Part 003's annotation commands (issue 14) through the host's command line.</summary>
+  /// <summary>Part 003's annotation commands through the host's command line.</summary>
   public class AnnotationTests
   {
     [Fact]

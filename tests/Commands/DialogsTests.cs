@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Commands
 {
-  /// <summary>Part 003's dialogs (issue 14) through the host's command line: typed into, pressed and read with Type, Press, DoubleClick and Look.</summary>
+  /// <summary>Part 003's dialogs through the host's command line: typed into, pressed and read with Type, Press, DoubleClick and Look.</summary>
   public class DialogsTests
   {
     [Fact]

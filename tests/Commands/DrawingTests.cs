@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.Commands
 {
-  /// <summary>Part 003's drawing and output commands (issue 14) through the host's command line.</summary>
+  /// <summary>Part 003's drawing and output commands through the host's command line.</summary>
   public class DrawingTests
   {
     [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Commands
 {
-  /// <summary>Part 003's panels and the pages its plug-in hands the host (issue 14) through the host's command line.</summary>
+  /// <summary>Part 003's panels and the pages its plug-in hands the host through the host's command line.</summary>
   public class PanelsAndPagesTests
   {
     [Fact]
