@@ -215,6 +215,18 @@ namespace Tests.Commands
       Assert.Contains("0: Point \"\" 1,5,0\n1: PolylineCurve \"\" 0,5,0 to 4,12,0, 3 points\n2: PolylineCurve \"\" 0,5,0 to 0,5,0, 4 points\n", output);
     }
     [Fact]
+    public void AGripMovedOnALineMadeNurbsMovesItsEndAndItsBox()
+    {
+      var output = HostSession.Run("New", "Line 1,2,0 4,2,0", "Line 4,2,0 4,6,0", "MatchCrv", "0", "1", "", "PointsOn 0", "Pick 0:g1",
+        "MoveUVN", "Press 1", "Press \"Along tangent\"", "Press >", "Press >", "List", "-MoveUVN Hide", "-BoxEdit Visible Yes", "Pick 0", "Look",
+        "-BoxEdit Visible No");
+      // The end grip twice by 1 along the line; the degree-1 NURBS curve is the line through its control points.
+      Assert.Contains("0: NurbsCurve \"\" 1,2,0 to 6,2,0\n", output);
+      // Its box: 5 x 0 x 0 (size fields), at 1,2,0 (position fields).
+      Assert.Contains("1 object selected\n[Apply]\n[Reset]\nX:\n5\n[ ] Uniform\nY:\n0\nIncrement:\nZ:\n0\n", output);
+      Assert.Contains("Scale:\nX:\n1\n[ ] Uniform\nY:\n2\nIncrement:\nZ:\n0\n", output);
+    }
+    [Fact]
     public void OneViewKeepsItsOptionsAndDraftAngleAnalysisTakesMeshesOnly()
     {
       var output = HostSession.Run("New", "OneView", "Angle=15", "UpdateCPlane=No", "", "OneView", "Angle=abc", "Cancel",

@@ -136,9 +136,11 @@ namespace Rhino.Geometry
     /// <summary>Answered by the curve kinds that have a closed form.</summary>
     public virtual bool IsLinear(double tolerance) => false;
   
-    /// <summary>The points of a line or polyline curve; false on other curves.</summary>
+    /// <summary>The points of a line or polyline curve (or a NURBS curve's line or polyline form); false on other curves.</summary>
     public bool TryGetPolyline(out Polyline polyline)
     {
+      if (this is NurbsCurve nurbs && nurbs.Form is Curve form)
+        return form.TryGetPolyline(out polyline);
       if (this is LineCurve line)
         polyline = new Polyline(new[] { line.Line.From, line.Line.To });
       else if (this is PolylineCurve poly)

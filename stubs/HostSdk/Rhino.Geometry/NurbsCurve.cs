@@ -1,7 +1,7 @@
 // Stand-in for the host SDK's NURBS curve: a holder of its degree, control points (with weights) and knots. One made as
 // the exact form of a line, polyline or arc (circle) keeps that curve and evaluates through it (domain, points, tangents,
-// derivatives) while its points and knots stay as made; any other evaluation, and making or refitting one, is kernel
-// work and answers as a failed call.
+// derivatives, length) while its points and knots stay as made; a degree-1 one evaluates as the polyline through its
+// control points; any other evaluation, and making or refitting one, is kernel work and answers as a failed call.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -43,8 +43,19 @@ namespace Rhino.Geometry
 
     IEnumerable<double> KnotValues => Enumerable.Range(0, Knots.Count).Select(i => Knots[i]);
 
-    /// <summary>The line, polyline or arc this is the exact form of, while its control points and knots are those made from it; else null.</summary>
-    Curve Form => m_form != null && Points.SequenceEqual(m_formPoints) && KnotValues.SequenceEqual(m_formKnots) ? m_form : null;
+    /// <summary>The line, polyline or arc this is the exact form of, while its control points and knots are those made from it; else its control polygon.</summary>
+    internal Curve Form => m_form != null && Points.SequenceEqual(m_formPoints) && KnotValues.SequenceEqual(m_formKnots) ? m_form : ControlPolygon();
+
+    /// <summary>A degree-1 curve with weights 1 is the polyline through its control points: two over their knots, more at knots 0, 1, ...; else null.</summary>
+    Curve ControlPolygon()
+    {
+      if (Degree != 1 || !IsValid || Points.Any(p => p.Weight != 1))
+        return null;
+      var points = Points.Select(p => p.Location).ToArray();
+      if (points.Length == 2)
+        return Knots[0] < Knots[1] ? new LineCurve(points[0], points[1]) { Domain = new Interval(Knots[0], Knots[1]) } : null;
+      return KnotValues.Select((k, i) => k == i).All(b => b) ? new PolylineCurve(points) : null;
+    }
 
     public override Interval Domain { get => Form?.Domain ?? Interval.Unset; set { } }
 
@@ -53,6 +64,8 @@ namespace Rhino.Geometry
     public override Point3d PointAt(double t) => Form?.PointAt(t) ?? Point3d.Unset;
 
     public override Vector3d TangentAt(double t) => Form?.TangentAt(t) ?? Vector3d.Zero;
+
+    public override double GetLength(Interval subdomain) => Form?.GetLength(subdomain) ?? 0;
 
     public override Vector3d[] DerivativeAt(double t, int derivativeCount) => Form?.DerivativeAt(t, derivativeCount);
 
@@ -97,6 +110,7 @@ namespace Rhino.Geometry
         Points[i] = new ControlPoint(xform * Points[i].Location, Points[i].Weight);
       m_form = form != null && (!(form is ArcCurve) || xform.SimilarityType != TransformSimilarityType.NotSimilarity) && form.Transform(xform) ? form : null;
       m_formPoints = Points.ToArray();
+      m_formKnots = KnotValues.ToArray();
       return true;
     }
 
