@@ -7,14 +7,13 @@ namespace Tests.RDK
   public class RdkDocumentDataTests
   {
     [Fact]
-    public void ThePanelStateSurvivesSaveAsAndOpen()
+    public void AReopenedDocumentsPanelShowsTheRowsOfTheSearchItShows()
     {
-      var folder = HostSession.Folder();
-      var first = Path.Combine(folder, "first.hostdoc");
-      var second = Path.Combine(folder, "second.hostdoc");
-      HostSession.Run("New", "BlockDefinitions", "Type Search", "wheel", "SaveAs", first, "New", "Open", first, "BlockDefinitions", "SaveAs", second);
-      // The second file is written from the state the opened file gave the panel.
-      Assert.Contains("<view-model search-pattern=\"wheel\"", File.ReadAllText(second));
+      var file = Path.Combine(HostSession.Folder(), "blocks.hostdoc");
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 1,0,0", "Block", "0", "0,0,0", "steel", "Block", "0", "0,0,0", "wood",
+        "BlockDefinitions", "Type Search ste", "SaveAs", file, "New", "Open", file, "BlockDefinitions", "Look");
+      // The panel's search box shows only what is typed in it: the reopened panel's empty box lists every block.
+      Assert.Contains("Search: \n  steel\n  wood\n  2 row(s)\n", output.Substring(output.LastIndexOf("Command: Look")));
     }
   }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's object manager view model: the tree of one document's object manager panel (the
 // object manager's head nodes and, asked for through ProvideChildren, their children), its selection, search,
-// sort column and quick access columns; its state is written to and read from the document's panel data as XML.
+// sort column and quick access columns; its sort column is written to and read from the document's panel data as XML
+// (not its search: the panel's box shows only what is typed in it).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -112,7 +113,6 @@ namespace Rhino.UI.ObjectManager
     public XmlNode Write(XmlDocument xmlDoc)
     {
       var element = xmlDoc.CreateElement("view-model");
-      element.SetAttribute("search-pattern", SearchPattern ?? "");
       element.SetAttribute("sort-column", SortColumnIndex.ToString(System.Globalization.CultureInfo.InvariantCulture));
       return element;
     }
@@ -122,7 +122,6 @@ namespace Rhino.UI.ObjectManager
     {
       if (!(panelNode?.SelectSingleNode("view-model") is XmlElement element))
         return false;
-      SearchPattern = element.GetAttribute("search-pattern");
       SortColumnIndex = int.TryParse(element.GetAttribute("sort-column"), out var column) ? column : 0;
       return true;
     }
