@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's linetype: a name and its pattern of segments (lengths, drawn or a gap), its index in a
 // document's table (-1: the built-in Continuous, or outside a table). Linetypes are read from the text files of
-// linetype definitions (.lin: "*NAME,description" then "A,dash,gap,..." lines, a negative length a gap, 0 a dot).
+// linetype definitions (.lin: "*NAME,description" then "A,dash,gap,..." lines, a negative length a gap, 0 a dot;
+// a length that doesn't parse refuses its linetype).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -105,9 +106,9 @@ namespace Rhino.DocObjects
           name = line.Substring(1).Split(',')[0].Trim();
         else if (name != null && line.StartsWith("A", StringComparison.OrdinalIgnoreCase) && line.Contains(","))
         {
-          var lengths = line.Split(',').Skip(1).Select(s => double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0).ToList();
+          var lengths = line.Split(',').Skip(1).Select(s => double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : double.NaN).ToList();
           var linetype = new Linetype { Name = name };
-          if (linetype.SetSegments(lengths))
+          if (!lengths.Any(double.IsNaN) && linetype.SetSegments(lengths))
             linetypes.Add(linetype);
           name = null;
         }
