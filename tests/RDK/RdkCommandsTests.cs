@@ -47,6 +47,17 @@ namespace Tests.RDK
       Assert.True(count >= 3);
       Assert.Contains("  Libraries (open)\n", output);
     }
+
+    [Fact]
+    public void DownloadLibraryTexturesOnAFreshStartWalksTheLibraryFolderTheHostMakes()
+    {
+      var libraries = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Libraries");
+      if (Directory.Exists(libraries))
+        Directory.Delete(libraries, true);
+      var output = HostSession.RunInOwnProcess("DownloadLibraryTextures", "");
+      Assert.Contains("Unpacked textures for 0 render content files\n", output);
+      Assert.True(Directory.Exists(libraries));
+    }
   
     [Fact]
     public void TheHiddenTestCommandsRunAndTheirFlagsTurnOver()

@@ -31,8 +31,8 @@ namespace Rhino.Render
     /// <summary>The host's folder of block files: Libraries/Blocks in its data folder.</summary>
     public static string BlocksRootFolder { get; set; } = System.IO.Path.Combine(ApplicationSettings.FileSettings.LocalProfileDataFolder, "Libraries", "Blocks");
 
-    /// <summary>The host's folder of render content libraries: Libraries in its data folder.</summary>
-    public static string DefaultLibrariesRootFolder { get; set; } = System.IO.Path.Combine(ApplicationSettings.FileSettings.LocalProfileDataFolder, "Libraries");
+    /// <summary>The host's folder of render content libraries: Libraries in its data folder, made when missing.</summary>
+    public static string DefaultLibrariesRootFolder { get; set; } = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(ApplicationSettings.FileSettings.LocalProfileDataFolder, "Libraries")).FullName;
 
     /// <summary>The file name with its environment variables (%NAME%) replaced by their values.</summary>
     public static string ExpandEnvVarsInFileName(this string fileName) => fileName == null ? null : Environment.ExpandEnvironmentVariables(fileName);
