@@ -56,6 +56,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void ATagAddedInOneTagsWindowShowsInEveryTagsWindowOnItsContent()
+    {
+      var output = HostSession.Run("New", "RenderContents New WoodTexture Oak", "Native GetTagsWindow ui:Oak contents:Oak",
+        "Native GetTagsWindow ui:Oak contents:Oak", "Type \"Add or remove tag\" wood", "Press +", "Look");
+      Assert.Equal(2, output.Replace("\r", "").Split(new[] { "[Tags (Oak)]\n  wood\n  1 row(s)\n" }, System.StringSplitOptions.None).Length - 1);
+    }
+
+    [Fact]
     public void DynamicAccessDialogGivesBackWhatItsCodeReturns()
     {
       var output = HostSession.Run("Native ShowNamedItemEditDlg \"Rename view\" \"New name\" Front", "Type \"\" Back", "Press Apply",

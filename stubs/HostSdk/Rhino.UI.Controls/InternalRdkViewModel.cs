@@ -12,6 +12,7 @@ namespace Rhino.UI.Controls
     public InternalRdkViewModel()
     {
       m_cpp_impl = new CppImplBase<InternalRdkViewModel, IRdkViewModel>(this);
+      TagsCommitted += OnTagsCommitted;
     }
 
     /// <summary>The native twin is the host's hold on the view model: its pointer finds it.</summary>
@@ -95,15 +96,24 @@ namespace Rhino.UI.Controls
       if (CommitNotifies.Contains(providerId))
         foreach (var viewModel in Served ?? new List<InternalRdkViewModel> { this })
           viewModel.RaiseDataChanged(new DataSource.EventInfoArgs(providerId));
-      // Contents' tags changed through the content lookup: the controller tells the view model its contents changed.
+      // Contents' tags changed through the content lookup: every view model that looks contents up is told its contents changed.
       if (providerId == DataSource.ProviderIds.ContentLookup && Rhino.Render.RenderContent.TagsChanged)
       {
         Rhino.Render.RenderContent.TagsChanged = false;
         var info = System.Runtime.InteropServices.GCHandle.Alloc(new Rhino.Render.DataSources.ContentParamEventInfo(Rhino.Render.DataSources.ContentParamEventInfo.Types.ContentList, null));
-        RaiseDataChanged(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentParam, System.Runtime.InteropServices.GCHandle.ToIntPtr(info)));
+        TagsCommitted?.Invoke(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentParam, System.Runtime.InteropServices.GCHandle.ToIntPtr(info)));
         info.Free();
       }
       Committed?.Invoke(this, providerId);
+    }
+
+    /// <summary>A commit of contents' tags, heard by each view model until it is disposed.</summary>
+    static event Action<DataSource.EventInfoArgs> TagsCommitted;
+
+    void OnTagsCommitted(DataSource.EventInfoArgs args)
+    {
+      if (Data.ContainsKey(DataSource.ProviderIds.ContentLookup))
+        RaiseDataChanged(args);
     }
 
     internal static event Action<InternalRdkViewModel, Guid> Committed;
@@ -135,7 +145,7 @@ namespace Rhino.UI.Controls
       DataChanged?.Invoke(this, args);
     }
 
-    public virtual void Dispose() { }
+    public virtual void Dispose() => TagsCommitted -= OnTagsCommitted;
 
     /// <summary>The text in the host's language: English here.</summary>
     public string LocalizeString(string arg0) => arg0;
