@@ -174,8 +174,8 @@ namespace Host
 
       /// <summary>Waits (two seconds at most) for the handlers that await work to end and, after a click, for the work it
       /// started on the thread pool: the pool takes up its queue in order, so once it has taken up a mark queued now,
-      /// that work runs while more of its threads work than before the click (work waiting on a timer holds no thread
-      /// and is not waited for). So a user sees their result before the next click.</summary>
+      /// that work runs while more of its threads work than before the click (work waiting on a timer holds no thread:
+      /// RunClick lets a short timer elapse first). So a user sees their result before the next click.</summary>
       public void WaitForHandlers(int? busyBefore = null)
       {
         var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -196,12 +196,33 @@ namespace Host
         return most - available;
       }
 
-      /// <summary>Runs a click, then waits for what it started.</summary>
+      /// <summary>Runs a click, then waits for what it started: a timer it started that is due within a second elapses first
+      /// (a user takes a second for the next line, as the platform's timers have it), e.g. a search box's typing pause.</summary>
       public Result RunClick(Func<Result> click)
       {
         var busy = PoolThreadsWorking();
+        var before = Timers();
         try { return click(); }
-        finally { WaitForHandlers(busy); }
+        finally
+        {
+          var started = Timers().Where(t => !before.ContainsKey(t.Key) && t.Value < System.Diagnostics.Stopwatch.GetTimestamp() + TimeSpan.TicksPerSecond).ToList();
+          var clock = System.Diagnostics.Stopwatch.StartNew();
+          while (started.Any(t => Timers().TryGetValue(t.Key, out var due) && due == t.Value) && clock.ElapsedMilliseconds < 2000)
+            System.Threading.Thread.Sleep(10);
+          WaitForHandlers(busy);
+        }
+      }
+
+      /// <summary>The timers not stopped (System.Threading's, which System.Timers' run on) with when each is next due, in the
+      /// Stopwatch's 100 ns ticks: Mono's timer scheduler lists them (under its own lock).</summary>
+      static Dictionary<System.Threading.Timer, long> Timers()
+      {
+        var field = BindingFlags.NonPublic | BindingFlags.Instance;
+        var scheduler = typeof(System.Threading.Timer).GetNestedType("Scheduler", BindingFlags.NonPublic).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        lock (scheduler)
+          return ((List<System.Threading.Timer>)scheduler.GetType().GetField("list", field).GetValue(scheduler))
+            .Where(t => !(bool)typeof(System.Threading.Timer).GetField("disposed", field).GetValue(t))
+            .ToDictionary(t => t, t => (long)typeof(System.Threading.Timer).GetField("next_run", field).GetValue(t));
       }
     }
 

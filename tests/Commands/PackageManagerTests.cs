@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests.Commands
@@ -44,6 +45,28 @@ namespace Tests.Commands
         Directory.Delete(package, true);
         if (Directory.Exists(installed))
           Directory.Delete(installed, true);
+      }
+    }
+
+    [Fact]
+    public void TypingInItsSearchBoxSearchesOnceTheUserPauses()
+    {
+      var id = Guid.NewGuid().ToString("N").Substring(0, 6);
+      var packages = new[] { "Sprinkler" + id, "Widget" + id }.Select(name => Path.Combine(Data, "PackageSource", name)).ToList();
+      foreach (var package in packages)
+      {
+        Directory.CreateDirectory(package);
+        File.WriteAllText(Path.Combine(package, "manifest.yml"), $"name: {Path.GetFileName(package)}\nversion: 1.0.0\nauthors:\n- Ann\ndescription: Makes them\n");
+      }
+      try
+      {
+        // The box searches once typing pauses (a 750 ms timer); the user's next line comes after that pause.
+        var output = HostSession.Run("PackageManager", "Type \"\" sprinkler" + id, "Look", "Press Cancel");
+        Assert.Contains($"  Sprinkler{id} | Makes them | v1.0.0\n  1 row(s)\n", output);
+      }
+      finally
+      {
+        packages.ForEach(package => Directory.Delete(package, true));
       }
     }
   }
