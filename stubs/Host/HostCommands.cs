@@ -456,7 +456,7 @@ namespace Host
   }
 
   /// <summary>
-  /// A click on a button, check box or radio button of the open modal dialog or an open panel, found by its text (a
+  /// A click on a button, link button, check box or radio button of the open modal dialog or an open panel, found by its text (a
   /// disabled one does nothing; a check box toggles, a radio button is checked), or on a tab of a tab control, which selects its page;
   /// a check box with no text or a drawn control (a switch) is found by the label beside it.
   /// </summary>
@@ -513,7 +513,7 @@ namespace Host
           return Result.Success;
         }
         // A button is found by its text, an image button (no text) by its tool tip.
-        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.CheckBox)?.Text ?? (c as Eto.Forms.RadioButton)?.Text, text, StringComparison.OrdinalIgnoreCase)
+        var button = HostDialogs.Shown(panel).FirstOrDefault(c => string.Equals(((c as Eto.Forms.Button)?.Text ?? (c as Eto.Forms.LinkButton)?.Text ?? (c as Eto.Forms.CheckBox)?.Text ?? (c as Eto.Forms.RadioButton)?.Text)?.Trim(), text.Trim(), StringComparison.OrdinalIgnoreCase)
           || c is Eto.Forms.Button image && string.IsNullOrEmpty(image.Text) && string.Equals(image.ToolTip, text, StringComparison.OrdinalIgnoreCase));
         // A check box with no text, or a drawn control (a switch), is named by the label beside it (or by its tool tip).
         button = button ?? Beside(HostDialogs.Shown(panel).Where(c => !(c is Eto.Forms.Container) || c is Eto.Forms.Drawable).ToList(), text);
@@ -526,21 +526,14 @@ namespace Host
           RhinoApp.WriteLine($"\"{text}\" is disabled.");
           return Result.Nothing;
         }
-        // What a platform does on a click: it tells the button of the mouse and the click, or toggles the check box and calls its callback.
+        // What a platform does on a click: it tells the button of the mouse and the click, or toggles the check box (which tells of its change).
         if (button is Eto.Forms.CheckBox check)
-        {
           check.Checked = check.Checked != true;
-          ((Eto.Forms.CheckBox.ICallback)((Eto.ICallbackSource)check).Callback).OnCheckedChanged(check, EventArgs.Empty);
-        }
         else if (button is Eto.Forms.RadioButton radio)
         {
-          // A radio button: the click checks it (and tells it, where that changed it).
-          var radioCallback = (Eto.Forms.RadioButton.ICallback)((Eto.ICallbackSource)radio).Callback;
-          var changed = !radio.Checked;
+          // A radio button: the click checks it (it tells of the change, where that changed it), then tells it of the click.
           radio.Checked = true;
-          radioCallback.OnClick(radio, EventArgs.Empty);
-          if (changed)
-            radioCallback.OnCheckedChanged(radio, EventArgs.Empty);
+          ((Eto.Forms.RadioButton.ICallback)((Eto.ICallbackSource)radio).Callback).OnClick(radio, EventArgs.Empty);
         }
         else if (button is Eto.Forms.Drawable || button is Eto.Forms.Label)
         {
@@ -559,11 +552,14 @@ namespace Host
         }
         else
         {
-          // A button: the mouse goes down and up on it, then the button is told it was clicked.
+          // A button (a link button too): the mouse goes down and up on it, then the button is told it was clicked.
           var mouse = (Eto.Forms.Control.ICallback)((Eto.ICallbackSource)button).Callback;
           mouse.OnMouseDown(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
           mouse.OnMouseUp(button, new Eto.Forms.MouseEventArgs(Eto.Forms.MouseButtons.Primary, Eto.Forms.Keys.None, Eto.Drawing.PointF.Empty));
-          ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick((Eto.Forms.Button)button, EventArgs.Empty);
+          if (button is Eto.Forms.LinkButton link)
+            ((Eto.Forms.LinkButton.ICallback)((Eto.ICallbackSource)link).Callback).OnClick(link, EventArgs.Empty);
+          else
+            ((Eto.Forms.Button.ICallback)((Eto.ICallbackSource)button).Callback).OnClick((Eto.Forms.Button)button, EventArgs.Empty);
         }
         return Result.Success;
       }

@@ -325,7 +325,7 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var text = (RhinoApp.ReadAnswer("Key") ?? "").Trim();
+      var text = (RhinoApp.ReadAnswer("Key", key: true) ?? "").Trim();
       if (!Enum.TryParse<Keys>(text, true, out var key))
       {
         RhinoApp.WriteLine($"No key \"{text}\".");

@@ -118,6 +118,13 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void APlugInsDetailsLinkOpensItsProperties()
+    {
+      var output = HostSession.Run("Pages Plug-ins", "Select Commands", "Press details", "Look");
+      Assert.Contains("[Plug-in Properties]\nCommands\nVersion: 0.0.0.0\nUtility Plug-in\n", output);
+    }
+
+    [Fact]
     public void AnAnnotationStyleDeletedInItsPageIsGoneOnceApplied()
     {
       var output = HostSession.Run("New", "TestAddDimStyle", "-Pages", "Annotation Styles", "CurrentStyle", "Default", "",

@@ -94,16 +94,33 @@ namespace Tests.Licensing
       });
     }
 
-    /// <summary>The same with the internet allowed: online validation, its server unreachable (every request goes to
-    /// a proxy on this machine that refuses it).</summary>
+    /// <summary>The same with the internet allowed: online validation, its server unreachable.</summary>
     [Fact]
     public void OnlineValidationWithoutTheServer()
+    {
+      var output = WithoutTheServers("LicenseValidate", "Look");
+      Assert.Contains("Rhino Cannot Connect\nRhino is unable to connect to:", output);
+    }
+
+    /// <summary>Where GetLicense goes on for a product that finds its licence by discovery: the Welcome page shows Continue
+    /// once agreed (also where the page's code sets the box, opened again), then discovery finds no server.</summary>
+    [Fact]
+    public void DiscoveryGoesOnFromTheWelcomePageOnceAgreed()
+    {
+      var output = WithoutTheServers("LicenseDiscover", "Look", "Press \"I have read and agree to:\"", "Look", "Press Options", "Press \"Enter Email\"",
+        "Look", "Type you@example.com user@example.com", "Press Continue", "Look");
+      Assert.Contains("[ ] I have read and agree to: \n1. Rhino End User License Agreement\n2. The Fabrikam Privacy Policy\nLicensing", output);
+      Assert.Equal(2, output.Split(new[] { "[x] I have read and agree to: \n1. Rhino End User License Agreement\n2. The Fabrikam Privacy Policy\nOptions\n[Continue]" }, StringSplitOptions.None).Length - 1);
+      Assert.Contains("Rhino Cannot Connect\nRhino is unable to connect to:", output);
+    }
+
+    /// <summary>Runs the lines in a host of its own whose every web request goes to a proxy on this machine that refuses it.</summary>
+    static string WithoutTheServers(params string[] lines)
     {
       Environment.SetEnvironmentVariable("http_proxy", "http://localhost:9");
       try
       {
-        var output = KeepingTheStore(() => KeepingTheRegistry(() => HostSession.RunInOwnProcess("LicenseValidate", "Look")));
-        Assert.Contains("Rhino Cannot Connect\nRhino is unable to connect to:", output);
+        return KeepingTheStore(() => KeepingTheRegistry(() => HostSession.RunInOwnProcess(lines)));
       }
       finally
       {

@@ -56,6 +56,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void TagsWindowAddsTheTagTypedOnEnter()
+    {
+      var output = HostSession.Run("New", "RenderContents New WoodTexture Oak", "Native GetTagsWindow ui:Oak contents:Oak",
+        "Press +", "Type \"Add or remove tag\" wood", "Key Enter", "Look");
+      Assert.Contains("[Tags (Oak)]\n  wood\n  1 row(s)\n", output);
+    }
+
+    [Fact]
     public void DynamicAccessDialogGivesBackWhatItsCodeReturns()
     {
       var output = HostSession.Run("Native ShowNamedItemEditDlg \"Rename view\" \"New name\" Front", "Type \"\" Back", "Press Apply",

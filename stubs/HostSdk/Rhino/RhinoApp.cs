@@ -16,14 +16,14 @@ namespace Rhino
     internal static Func<string, bool> Execute;
 
     /// <summary>Prints a prompt and reads the answer: a scripted word first (`_Pause` leaves the prompt to the user, `_Enter`
-    /// answers it empty), else the next line; null at the end of input.</summary>
-    internal static string ReadAnswer(string prompt)
+    /// answers it empty, but for a prompt that asks for a key), else the next line; null at the end of input.</summary>
+    internal static string ReadAnswer(string prompt, bool key = false)
     {
       Out.Write(prompt + ": ");
       string line = Pending.Count > 0 ? Pending.Dequeue() : In.ReadLine();
       if (IsScriptWord(line, "Pause"))
         line = In.ReadLine();
-      else if (IsScriptWord(line, "Enter"))
+      else if (!key && IsScriptWord(line, "Enter"))
         line = "";
       Out.WriteLine(line ?? "");
       return line?.Trim();
