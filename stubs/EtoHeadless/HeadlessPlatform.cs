@@ -208,14 +208,14 @@ namespace EtoHeadless
         ((List<Eto.Forms.RadioButton>)m_values["Group"]).Add((Eto.Forms.RadioButton)radio);
         return null;
       }
-      if (name == "set_Checked" && args[0] is true && m_values.TryGetValue("Group", out var radios))
-        foreach (var other in ((List<Eto.Forms.RadioButton>)radios).Where(r => r.Handler != this && r.Checked).ToList())
-          other.Checked = false;
       // A check box or radio button tells of a change of its state, set by the code or a click, as a platform's do.
       if (name == "set_Checked" && m_values.TryGetValue("Widget", out var box) && (box is Eto.Forms.CheckBox || box is Eto.Forms.RadioButton))
       {
         var changed = !Equals(m_values.TryGetValue("Checked", out var was) ? was : false, args[0]);
         m_values["Checked"] = args[0];
+        if (args[0] is true && m_values.TryGetValue("Group", out var radios))
+          foreach (var other in ((List<Eto.Forms.RadioButton>)radios).Where(r => r.Handler != this && r.Checked).ToList())
+            other.Checked = false;
         if (changed && box is Eto.Forms.CheckBox check)
           ((Eto.Forms.CheckBox.ICallback)((ICallbackSource)check).Callback).OnCheckedChanged(check, EventArgs.Empty);
         else if (changed)

@@ -107,8 +107,11 @@ namespace Tests.Licensing
     [Fact]
     public void DiscoveryGoesOnFromTheWelcomePageOnceAgreed()
     {
-      var output = WithoutTheServers("LicenseDiscover", "Look", "Press \"I have read and agree to:\"", "Look", "Press Options", "Press \"Enter Email\"",
+      var output = WithoutTheServers("LicenseDiscover", "Look", "Press \"2. The Fabrikam Privacy Policy\"", "Look", "Press Agree",
+        "Press \"I have read and agree to:\"", "Look", "Press Options", "Press \"Enter Email\"",
         "Look", "Type you@example.com user@example.com", "Press Continue", "Look");
+      // The policy's link shows its page (the blank page embedded; no server answers), whose Agree goes back.
+      Assert.Contains("]\n[Agree]\n", output);
       Assert.Contains("[ ] I have read and agree to: \n1. Rhino End User License Agreement\n2. The Fabrikam Privacy Policy\nLicensing", output);
       Assert.Equal(2, output.Split(new[] { "[x] I have read and agree to: \n1. Rhino End User License Agreement\n2. The Fabrikam Privacy Policy\nOptions\n[Continue]" }, StringSplitOptions.None).Length - 1);
       Assert.Contains("Rhino Cannot Connect\nRhino is unable to connect to:", output);

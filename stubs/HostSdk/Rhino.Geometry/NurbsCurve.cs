@@ -1,7 +1,8 @@
 // Stand-in for the host SDK's NURBS curve: a holder of its degree, control points (with weights) and knots. One made as
 // the exact form of a line, polyline or arc (circle) keeps that curve and evaluates through it (domain, points, tangents,
-// derivatives, length) while its points and knots stay as made; a degree-1 one evaluates as the polyline through its
-// control points; any other evaluation, and making or refitting one, is kernel work and answers as a failed call.
+// derivatives, length) while its points and knots stay as made; a degree-1 one with weights 1 and knots 0, 1, 2, … (two
+// points: any rising pair) evaluates as the polyline through its control points; any other evaluation, and making or
+// refitting one, is kernel work and answers as a failed call.
 using System.Collections.Generic;
 using System.Linq;
 
