@@ -518,7 +518,7 @@ namespace Host
         // A check box with no text, or a drawn control (a switch), is named by the label beside it (or by its tool tip).
         button = button ?? Beside(HostDialogs.Shown(panel).Where(c => !(c is Eto.Forms.Container) || c is Eto.Forms.Drawable).ToList(), text);
         // Else a label of that text (a link that acts on the mouse going down and up on it).
-        button = button ?? HostDialogs.Shown(panel).FirstOrDefault(c => c is Eto.Forms.Label label && string.Equals(label.Text, text, StringComparison.OrdinalIgnoreCase));
+        button = button ?? HostDialogs.Shown(panel).FirstOrDefault(c => c is Eto.Forms.Label label && string.Equals(label.Text?.Trim(), text.Trim(), StringComparison.OrdinalIgnoreCase));
         if (button == null)
           continue;
         if (!button.Enabled || !panel.Enabled)

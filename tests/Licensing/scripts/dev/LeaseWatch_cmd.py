@@ -11,12 +11,7 @@ import Jose
 import TelteRa
 import ZooCommon
 from TelteRa.CloudZoo import CloudZooManager, CloudZooVersion, LeaseToken
-from System.Reflection import BindingFlags
-
-ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance
-
-def _type(assembly, name):
-    return [a for a in System.AppDomain.CurrentDomain.GetAssemblies() if a.GetName().Name == assembly][0].GetType(name)
+from LicenseGet_cmd import ALL, _type
 
 def _leases(data):
     return data.GetType().GetProperty("LeaseTokens").GetValue(data)

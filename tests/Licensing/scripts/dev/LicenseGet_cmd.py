@@ -20,13 +20,15 @@ def _no_network_time():
         if time is not None:
             time.GetField("NtpServersResponding", ALL).SetValue(None, False)
 
-def RunCommand(is_interactive):
+def get_license(product):
     _no_network_time()
-    product = _type("Host", "Host.HostLicense").GetMethod("HostProduct", ALL).Invoke(None, None)
     manager_type = _type("ZooClient", "ZooClient.ClientManager")
     manager = manager_type.GetField("TheManager", ALL).GetValue(None)
     model = ValidationClient.UI.Models.LicenseUiModel(product)
     model.CanPingZooServer = System.Delegate.CreateDelegate(ValidationClient.UI.Models.CanPingZooServerDelegate, manager_type.GetMethod("CanPingZooServer", ALL))
     model.GetCloudZooLoggedInUserName = System.Func[str](lambda: manager_type.GetProperty("LoggedInUserName", ALL).GetValue(manager))
     print("licence: %s" % manager_type.GetMethod("GetLicense", ALL).Invoke(manager, System.Array[object]([model])))
+
+def RunCommand(is_interactive):
+    get_license(_type("Host", "Host.HostLicense").GetMethod("HostProduct", ALL).Invoke(None, None))
     return 0

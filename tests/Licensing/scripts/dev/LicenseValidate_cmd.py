@@ -6,19 +6,7 @@ import System
 clr.AddReference("ValidationClient")
 import ValidationClient
 import ZooCommon
-from System.Reflection import BindingFlags
-
-ALL = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance
-
-def _type(assembly, name):
-    return [a for a in System.AppDomain.CurrentDomain.GetAssemblies() if a.GetName().Name == assembly][0].GetType(name)
-
-def _no_network_time():
-    # No test reaches the network: the client's network time as it stays once the NTP servers have not answered.
-    for assembly in System.AppDomain.CurrentDomain.GetAssemblies():
-        time = assembly.GetType("ZooCommon.Time")
-        if time is not None:
-            time.GetField("NtpServersResponding", ALL).SetValue(None, False)
+from LicenseGet_cmd import ALL, _type, _no_network_time
 
 def RunCommand(is_interactive):
     _no_network_time()
