@@ -87,7 +87,7 @@ namespace Host
         doc.OnEndOpen(name, !open, false);
         return Result.Success;
       }
-      if (!HostApp.Importers.TryGetValue(extension, out var importer))
+      if (!HostApp.Importers.TryGetValue(extension, out var importer) && extension != HostDocument.Extension)
       {
         RhinoApp.WriteLine($"No file type is registered for \".{extension}\".");
         return Result.Failure;

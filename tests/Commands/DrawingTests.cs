@@ -12,7 +12,8 @@ namespace Tests.Commands
     {
       var folder = HostSession.Folder();
       var image = Path.Combine(folder, "top.png");
-      var shown = Path.Combine(folder, "shown.png");
+      // The file dialog hands back the full path of a bare name.
+      var shown = "shown" + System.Guid.NewGuid().ToString("N") + ".png";
       var preset = Path.Combine(folder, "preset.png");
       var output = HostSession.Run("New", "Line", "0,0,0", "10,5,0", "Line", "0,0,0", "0,5,3",
         "-ViewCaptureToFile", image, "",
@@ -29,6 +30,7 @@ namespace Tests.Commands
       Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
       // The dialog's capture takes the viewport's size (1000 x 1000 here): the PNG header's width and height.
       Assert.Equal(new byte[] { 0, 0, 3, 0xE8, 0, 0, 3, 0xE8 }, File.ReadAllBytes(shown).Skip(16).Take(8).ToArray());
+      File.Delete(shown);
       // Its resolution drop-down lists the presets: 640 x 480 picked.
       Assert.Equal(new byte[] { 0, 0, 2, 0x80, 0, 0, 1, 0xE0 }, File.ReadAllBytes(preset).Skip(16).Take(8).ToArray());
       // The capture of the clipboard command is on Eto's clipboard (the headless platform keeps one), at the size typed.

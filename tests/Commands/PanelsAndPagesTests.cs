@@ -144,12 +144,14 @@ namespace Tests.Commands
       File.WriteAllText(lin, "*Zig, zig zag\nA,2,-1,0.5,-1\n*Hidden, clash\nA,1,-1\n*Dotty, a dot (0) and a dash\nA,0,-0.5,2,-0.5\n*Bad, no number\nA,xyz,-1\n");
       File.WriteAllText(pat, "*Stripes, diagonal\n45, 0,0, 0,1\n");
       var output = HostSession.Run("New",
-        "Pages Linetypes", "Press Import...", lin, "Press OK", "Press No", "Press OK", "Pages Linetypes", "Select Dotty", "Look", "Press Cancel",
+        "Pages Linetypes", "Press Import...", lin, "Press OK", "Press No", "Press OK", "Pages Linetypes", "Select Dotty", "Look", "Select Dashed", "Look", "Press Cancel",
         "Pages Hatch", "Press Import...", pat, "Press OK", "Look", "Press Cancel");
       // The clashing name is not replaced (No) and not added twice; the one with a length that doesn't parse is refused; the
       // others are added (a 0 in a pattern is a dot).
       Assert.Contains("  Dots\n  Dotty\n  Hidden\n  Zig\n  9 row(s)\n", output);
       Assert.Contains("Text: 0.00, 0.50, 2.00, 0.50\n", output);
+      // A built-in linetype keeps its pattern through OK.
+      Assert.Contains("Text: 0.50, 0.25\n", output);
       Assert.Contains("  Squares\n  Stripes\n  10 row(s)\n", output);
     }
 

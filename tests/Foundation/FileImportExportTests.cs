@@ -94,8 +94,9 @@ namespace Tests.Foundation
     public void MistakesGiveTheHostsErrorAndTheHostGoesOn()
     {
       var folder = HostSession.Folder();
-      var output = HostSession.Run($"-Import \"{Path.Combine(folder, "missing.obj")}\"", $"Import \"{Path.Combine(folder, "x.abc")}\"", "NoSuchCommand", "TestCrashExport_DAE", "Commands");
+      var output = HostSession.Run($"-Import \"{Path.Combine(folder, "missing.obj")}\"", "Open missing.hostdoc", $"Import \"{Path.Combine(folder, "x.abc")}\"", "NoSuchCommand", "TestCrashExport_DAE", "Commands");
       Assert.Contains("File not found", output);
+      Assert.Contains("File not found: missing.hostdoc", output);
       Assert.Contains("No file type is registered for \".abc\"", output);
       Assert.Contains("Unknown command: NoSuchCommand", output);
       Assert.Contains("Command TestCrashExport_DAE failed: System.ApplicationException: Yuk", output);

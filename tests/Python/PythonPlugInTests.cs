@@ -31,6 +31,16 @@ namespace Tests.Python
     }
 
     [Fact]
+    public void ExitWritesTheScriptCommandsIdsIntoTheConfigFolderItMakes()
+    {
+      var config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Plug-ins", "RhinoDLR_Python", "settings", "config");
+      if (Directory.Exists(config))
+        Directory.Delete(config, true);
+      HostSession.RunInOwnProcess("Exit");
+      Assert.Matches("AddPyPoint [0-9a-f-]{36}", File.ReadAllText(Path.Combine(config, "commandids.txt")));
+    }
+
+    [Fact]
     public void ChangedScriptIsReloadedOnTheNextRun()
     {
       var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Plug-ins", "PythonPlugins", "pytests", "dev", "ReloadPy_cmd.py");

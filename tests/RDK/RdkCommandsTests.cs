@@ -41,8 +41,8 @@ namespace Tests.RDK
       Directory.CreateDirectory(Path.Combine(library, "Metals"));
       foreach (var file in new[] { "Steel.rmtl", "Metals/Gold.rmtl", "Sky.renv", "readme.txt" })
         File.WriteAllText(Path.Combine(library, file), "");
-      var output = HostSession.Run("New", "DownloadLibraryTextures", "", "LibrariesBlocks", "Panels", "");
-      // Each material, environment and texture file found is counted (the other files are passed over).
+      var output = HostSession.Run("New", "DownloadLibraryTextures", "xyz", "LibrariesBlocks", "Panels", "");
+      // A typed word starts the walk; each material, environment and texture file found is counted (the other files are passed over).
       var count = int.Parse(Regex.Match(output, @"Unpacked textures for (\d+) render content files").Groups[1].Value);
       Assert.True(count >= 3);
       Assert.Contains("  Libraries (open)\n", output);

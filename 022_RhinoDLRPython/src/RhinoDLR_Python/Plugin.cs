@@ -698,6 +698,7 @@ def __reverse_module_search(func_name):
         {
           // The file is written only when at least one command qualified, so an old list is kept
           // otherwise.
+          Directory.CreateDirectory(ConfigDirectory());
           File.WriteAllText(filename, sb.ToString());
         }
         catch (Exception ex)

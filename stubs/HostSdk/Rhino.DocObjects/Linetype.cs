@@ -50,10 +50,10 @@ namespace Rhino.DocObjects
       return found;
     }
 
-    /// <summary>Sets a segment; an index one past the last adds one.</summary>
+    /// <summary>Sets a segment; an index one past the last adds one. A built-in linetype's segments stay.</summary>
     public bool SetSegment(int index, double length, bool isSolid)
     {
-      if (index < 0 || index > m_segments.Count || length < 0)
+      if (IsSystemComponent || index < 0 || index > m_segments.Count || length < 0)
         return false;
       if (index == m_segments.Count)
         m_segments.Add((length, isSolid));
@@ -62,11 +62,11 @@ namespace Rhino.DocObjects
       return true;
     }
 
-    /// <summary>The pattern as alternating lengths: positive drawn, 0 a dot, negative a gap.</summary>
+    /// <summary>The pattern as alternating lengths: positive drawn, 0 a dot, negative a gap. A built-in linetype's stays.</summary>
     public bool SetSegments(IEnumerable<double> segments)
     {
       var list = segments?.ToList();
-      if (list == null)
+      if (list == null || IsSystemComponent)
         return false;
       m_segments = list.Select(s => (Math.Abs(s), s >= 0)).ToList();
       return true;
@@ -87,8 +87,9 @@ namespace Rhino.DocObjects
 
     internal static Linetype Of(string name, params double[] segments)
     {
-      var linetype = new Linetype { Name = name, IsSystemComponent = true };
+      var linetype = new Linetype { Name = name };
       linetype.SetSegments(segments);
+      linetype.IsSystemComponent = true;
       return linetype;
     }
 

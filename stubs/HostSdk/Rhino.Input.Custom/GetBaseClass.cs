@@ -57,8 +57,10 @@ namespace Rhino.Input.Custom
 
     public void AcceptNothing(bool enable) => m_acceptNothing = enable;
 
-    /// <summary>Text that is no option is no answer at prompts other than text prompts here, whatever is set.</summary>
-    public void AcceptString(bool enable) { }
+    /// <summary>With strings accepted, a word that is no option answers an option prompt (GetResult.String).</summary>
+    public void AcceptString(bool enable) => StringAccepted = enable;
+
+    internal bool StringAccepted { get; private set; }
 
     bool m_hasDefaultString;
 

@@ -1,4 +1,4 @@
-// Stand-in for the host SDK's option-only prompt (a number too, where numbers are accepted).
+// Stand-in for the host SDK's option-only prompt (a number or a word too, where they are accepted).
 namespace Rhino.Input.Custom
 {
   public class GetOption : GetBaseClass
@@ -12,11 +12,11 @@ namespace Rhino.Input.Custom
           return rc;
         if (TakeNumber(answer))
           return SetResult(GetResult.Number);
-        // A word that is no option is not understood; the real prompt asks again.
+        if (StringAccepted)
+          return SetResult(GetResult.String);
+        // A word that is no option is not understood unless strings are accepted; the real prompt asks again.
         RhinoApp.WriteLine("Unknown command option.");
       }
     }
-
-    public void AcceptString(bool arg0) { }
   }
 }

@@ -127,7 +127,6 @@ namespace Rhino.Input
       }
     }
 
-    /// <summary>The name typed, or null when the answer is empty or cancels.</summary>
     /// <summary>The kinds of image file a save dialog offers.</summary>
     [Flags]
     public enum BitmapFileTypes
@@ -144,10 +143,11 @@ namespace Rhino.Input
     public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent, BitmapFileTypes fileTypes) =>
       GetFileName(mode, defaultName, title, parent);
 
+    /// <summary>The full path of the name typed, as a file dialog hands it back; null when the answer is empty or cancels.</summary>
     public static string GetFileName(GetFileNameMode mode, string defaultName, string title, object parent)
     {
       var answer = RhinoApp.ReadAnswer(string.IsNullOrEmpty(defaultName) ? title : $"{title} <{defaultName}>");
-      return string.IsNullOrEmpty(answer) || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase) ? null : answer;
+      return string.IsNullOrEmpty(answer) || answer.Equals("Cancel", System.StringComparison.OrdinalIgnoreCase) ? null : System.IO.Path.GetFullPath(answer);
     }
       /// <summary>
     /// Two corners of a rectangle parallel to the world XY plane (at the first corner's height), with XCount and
