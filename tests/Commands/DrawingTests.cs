@@ -26,11 +26,13 @@ namespace Tests.Commands
         "-Make2D", "",
         // A new document: the next test finds the views as the host makes them.
         "New");
+      // The bare-named capture lands in the working folder: read, then deleted before anything is asserted.
+      var shownBytes = File.ReadAllBytes(shown);
+      File.Delete(shown);
       Assert.Contains("Image successfully saved as " + image, output);
       Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(image).Take(4).ToArray());
       // The dialog's capture takes the viewport's size (1000 x 1000 here): the PNG header's width and height.
-      Assert.Equal(new byte[] { 0, 0, 3, 0xE8, 0, 0, 3, 0xE8 }, File.ReadAllBytes(shown).Skip(16).Take(8).ToArray());
-      File.Delete(shown);
+      Assert.Equal(new byte[] { 0, 0, 3, 0xE8, 0, 0, 3, 0xE8 }, shownBytes.Skip(16).Take(8).ToArray());
       // Its resolution drop-down lists the presets: 640 x 480 picked.
       Assert.Equal(new byte[] { 0, 0, 2, 0x80, 0, 0, 1, 0xE0 }, File.ReadAllBytes(preset).Skip(16).Take(8).ToArray());
       // The capture of the clipboard command is on Eto's clipboard (the headless platform keeps one), at the size typed.

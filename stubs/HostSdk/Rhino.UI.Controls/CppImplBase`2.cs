@@ -27,6 +27,9 @@ namespace Rhino.UI.Controls
 
     public IntPtr CppPointer { get; private set; }
 
+    /// <summary>The implementations tied now (made and not disposed).</summary>
+    internal static List<TImpl> Implementations => g_by_serial.Values.Select(b => b.m_impl).ToList();
+
     public static TImpl FromSerialNumber(int serial) => g_by_serial.TryGetValue(serial, out var b) ? b.m_impl : null;
 
     /// <summary>The interface of the implementation with that native pointer; null for none (or a null pointer).</summary>

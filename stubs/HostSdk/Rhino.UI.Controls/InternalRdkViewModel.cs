@@ -1,6 +1,7 @@
 // Stand-in for the host SDK's InternalRdkViewModel: the members the rendering-kit UI part calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.UI.Controls
 {
@@ -12,7 +13,6 @@ namespace Rhino.UI.Controls
     public InternalRdkViewModel()
     {
       m_cpp_impl = new CppImplBase<InternalRdkViewModel, IRdkViewModel>(this);
-      TagsCommitted += OnTagsCommitted;
     }
 
     /// <summary>The native twin is the host's hold on the view model: its pointer finds it.</summary>
@@ -101,19 +101,11 @@ namespace Rhino.UI.Controls
       {
         Rhino.Render.RenderContent.TagsChanged = false;
         var info = System.Runtime.InteropServices.GCHandle.Alloc(new Rhino.Render.DataSources.ContentParamEventInfo(Rhino.Render.DataSources.ContentParamEventInfo.Types.ContentList, null));
-        TagsCommitted?.Invoke(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentParam, System.Runtime.InteropServices.GCHandle.ToIntPtr(info)));
+        foreach (var viewModel in CppImplBase<InternalRdkViewModel, IRdkViewModel>.Implementations.Where(v => v.Data.ContainsKey(DataSource.ProviderIds.ContentLookup)))
+          viewModel.RaiseDataChanged(new DataSource.EventInfoArgs(DataSource.ProviderIds.ContentParam, System.Runtime.InteropServices.GCHandle.ToIntPtr(info)));
         info.Free();
       }
       Committed?.Invoke(this, providerId);
-    }
-
-    /// <summary>A commit of contents' tags, heard by each view model until it is disposed.</summary>
-    static event Action<DataSource.EventInfoArgs> TagsCommitted;
-
-    void OnTagsCommitted(DataSource.EventInfoArgs args)
-    {
-      if (Data.ContainsKey(DataSource.ProviderIds.ContentLookup))
-        RaiseDataChanged(args);
     }
 
     internal static event Action<InternalRdkViewModel, Guid> Committed;
@@ -145,7 +137,8 @@ namespace Rhino.UI.Controls
       DataChanged?.Invoke(this, args);
     }
 
-    public virtual void Dispose() => TagsCommitted -= OnTagsCommitted;
+    /// <summary>Ends the tie to the native twin: the view model is no longer found (nor told of others' commits).</summary>
+    public virtual void Dispose() => m_cpp_impl.Dispose();
 
     /// <summary>The text in the host's language: English here.</summary>
     public string LocalizeString(string arg0) => arg0;
