@@ -44,7 +44,7 @@ namespace Rhino.Geometry
 
     IEnumerable<double> KnotValues => Enumerable.Range(0, Knots.Count).Select(i => Knots[i]);
 
-    /// <summary>The line, polyline or arc this is the exact form of, while its control points and knots are those made from it; else its control polygon.</summary>
+    /// <summary>The line, polyline or arc this is the exact form of, while its control points and knots are those made from it; else a degree-1 one's control polygon (or null).</summary>
     internal Curve Form => m_form != null && Points.SequenceEqual(m_formPoints) && KnotValues.SequenceEqual(m_formKnots) ? m_form : ControlPolygon();
 
     /// <summary>A degree-1 curve with weights 1 is the polyline through its control points: two over their knots, more at knots 0, 1, ...; else null.</summary>
@@ -55,7 +55,7 @@ namespace Rhino.Geometry
       var points = Points.Select(p => p.Location).ToArray();
       if (points.Length == 2)
         return Knots[0] < Knots[1] ? new LineCurve(points[0], points[1]) { Domain = new Interval(Knots[0], Knots[1]) } : null;
-      return KnotValues.Select((k, i) => k == i).All(b => b) ? new PolylineCurve(points) : null;
+      return KnotValues.Where((k, i) => k != i).Any() ? null : new PolylineCurve(points);
     }
 
     public override Interval Domain { get => Form?.Domain ?? Interval.Unset; set { } }
