@@ -20,14 +20,20 @@ def _no_network_time():
         if time is not None:
             time.GetField("NtpServersResponding", ALL).SetValue(None, False)
 
-def get_license(product):
+def ui_model(product):
+    # The wizard's model of the product, with the client manager's LAN server ping and signed-in user.
     _no_network_time()
     manager_type = _type("ZooClient", "ZooClient.ClientManager")
     manager = manager_type.GetField("TheManager", ALL).GetValue(None)
     model = ValidationClient.UI.Models.LicenseUiModel(product)
     model.CanPingZooServer = System.Delegate.CreateDelegate(ValidationClient.UI.Models.CanPingZooServerDelegate, manager_type.GetMethod("CanPingZooServer", ALL))
     model.GetCloudZooLoggedInUserName = System.Func[str](lambda: manager_type.GetProperty("LoggedInUserName", ALL).GetValue(manager))
-    print("licence: %s" % manager_type.GetMethod("GetLicense", ALL).Invoke(manager, System.Array[object]([model])))
+    return model
+
+def get_license(product):
+    manager_type = _type("ZooClient", "ZooClient.ClientManager")
+    manager = manager_type.GetField("TheManager", ALL).GetValue(None)
+    print("licence: %s" % manager_type.GetMethod("GetLicense", ALL).Invoke(manager, System.Array[object]([ui_model(product)])))
 
 def RunCommand(is_interactive):
     get_license(_type("Host", "Host.HostLicense").GetMethod("HostProduct", ALL).Invoke(None, None))
