@@ -87,6 +87,9 @@ namespace EtoHeadless
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
+    /// <summary>Held while an action handed to the user-interface thread runs.</summary>
+    static readonly object UserInterfaceWork = new object();
+
     /// <summary>A grid's rows: its data store's items; a tree grid's, those it shows (the expanded ones' children after each).</summary>
     IEnumerable<object> Rows()
     {
@@ -110,10 +113,12 @@ namespace EtoHeadless
     protected override object Invoke(MethodInfo method, object[] args)
     {
       var name = method.Name;
-      // The application runs what is handed to its user-interface thread: there is one thread here, so at once.
+      // The application runs what is handed to its user-interface thread at once, on the caller's thread; one at a time, as
+      // that one thread would (two searches' list updates don't interleave).
       if ((name == "Invoke" || name == "AsyncInvoke") && args.Length == 1 && args[0] is Action action && method.DeclaringType == typeof(Eto.Forms.Application.IHandler))
       {
-        action();
+        lock (UserInterfaceWork)
+          action();
         return null;
       }
       // A modal dialog, once loaded as a platform loads a window it shows, stays up while its own code closes it (work it
