@@ -48,7 +48,14 @@ namespace Tests.GrasshopperPlugin
       var folder = HostSession.Folder();
       File.WriteAllText(Path.Combine(folder, "one.gha"), "");
       var files = $"\"{Path.Combine(folder, "one.gha")};{Path.Combine(folder, "two.txt")}\"";
-      var output = HostSession.Run($"GrasshopperIgnorePlugin {files}", $"GrasshopperIgnorePlugin {files}", "GrasshopperIgnorePlugin", "");
+      // A bare name is the working folder's file: the dialog hands back its full path.
+      var bare = "bare" + System.Guid.NewGuid().ToString("N");
+      File.WriteAllText(bare + ".gha", "");
+      var output = HostSession.Run($"GrasshopperIgnorePlugin {files}", $"GrasshopperIgnorePlugin {files}", $"GrasshopperIgnorePlugin {bare}.gha", "GrasshopperIgnorePlugin", "");
+      var bareMarked = File.Exists(bare + ".no6");
+      File.Delete(bare + ".gha");
+      File.Delete(bare + ".no6");
+      Assert.True(bareMarked);
       Assert.True(File.Exists(Path.Combine(folder, "one.no6")));
       Assert.False(File.Exists(Path.Combine(folder, "two.no6")));
       Assert.Contains("Plug-in 'one..gha' will be ignored from now on.", output);

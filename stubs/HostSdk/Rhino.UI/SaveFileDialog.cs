@@ -1,5 +1,5 @@
-// Stand-in for the host SDK's save-file dialog: prints its title and reads the file name from the command line; an
-// empty answer or Cancel cancels. A name without an extension gets the default one.
+// Stand-in for the host SDK's save-file dialog: prints its title and reads the file name from the command line, handing
+// back its full path; an empty answer or Cancel cancels. A name without an extension gets the default one.
 using System;
 using System.IO;
 
@@ -19,7 +19,7 @@ namespace Rhino.UI
       if (string.IsNullOrEmpty(answer) || answer.Equals("Cancel", StringComparison.OrdinalIgnoreCase))
         return false;
       answer = answer.Trim('"');
-      FileName = string.IsNullOrEmpty(Path.GetExtension(answer)) && !string.IsNullOrEmpty(DefaultExt) ? answer + "." + DefaultExt.TrimStart('.') : answer;
+      FileName = Path.GetFullPath(string.IsNullOrEmpty(Path.GetExtension(answer)) && !string.IsNullOrEmpty(DefaultExt) ? answer + "." + DefaultExt.TrimStart('.') : answer);
       return true;
     }
   }
