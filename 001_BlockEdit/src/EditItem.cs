@@ -476,15 +476,16 @@ namespace BlockEdit
 
       if (Editor.SourceArchiveIsRhinoFile(instanceObject.InstanceDefinition))
       {
-        // Stays Cancel unless the Yes/No prompt is shown, so with bPromptToUpdate false a plain
-        // linked block is never opened externally.
-        ShowMessageResult msgResult = ShowMessageResult.Cancel;
+        // Stays Yes unless the Yes/No prompt is shown and declined, so with bPromptToUpdate false a
+        // plain linked block is opened externally without asking.
+        ShowMessageResult msgResult = ShowMessageResult.Yes;
         if (instance_definition != null && instance_definition.UpdateType == InstanceDefinitionUpdateType.LinkedAndEmbedded)
         {
           // For linked-and-embedded blocks the form decides. If the user picks the embedded copy,
           // the caller edits it in place and no external editor is launched.
-          if (BlockEdit.UI.EditLinkedAndEmbeddedForm.ShowForm(null, doc, instance_definition, out editEmbeddedBlock) != Result.Success)
+          if (BlockEdit.UI.EditLinkedAndEmbeddedForm.ShowForm(null, doc, instance_definition, out bool linkedFile) != Result.Success)
             return false;
+          editEmbeddedBlock = !linkedFile;
           if (editEmbeddedBlock)
             return true;
         }
