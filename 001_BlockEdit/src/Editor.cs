@@ -1334,7 +1334,7 @@ namespace BlockEdit
 
       var hiddenOrLockedObjects = new List<RhinoObject>();
       // With quietly set the answer is taken as Yes, so the objects are left out of the
-      // definition. No unlocks them before collecting.
+      // definition. No shows and unlocks them before collecting.
       if (AnyTempObjectsHiddenOrLocked(ref hiddenOrLockedObjects))
       {                 
         var valRet = ShowMessageResult.Yes;
@@ -1346,7 +1346,11 @@ namespace BlockEdit
           foreach (var obj in hiddenOrLockedObjects)
           {
             if (obj.IsHidden || obj.IsLocked)
+            {
+              obj.CommitChanges();
+              obj.Document?.Objects.Show(obj, true);
               obj.Document?.Objects.Unlock(obj, true);
+            }
           }
           doc.Views.Redraw();
         }
@@ -1560,7 +1564,7 @@ namespace BlockEdit
       RemapInstanceRef returnVal = null;
       // Follows each remap to the next one until the chain ends, and returns the last link, or
       // null when there is none.
-      for (var remap = GetRemap(uuid, isRemapId); remap != null; remap = GetRemap(remap.Remap, isRemapId))
+      for (var remap = GetRemap(uuid, isRemapId); remap != null; remap = GetRemap(remap.Remap, false))
         returnVal = remap;
       return returnVal;
     }

@@ -65,6 +65,13 @@ namespace Tests.BlockEdit
     }
 
     [Fact]
+    public void AnsweringNoKeepsAHiddenObjectInTheBlock()
+    {
+      var output = Run("BlockEdit 0", "Pick 4", "Hide", "Press Apply", "No", "Blocks");
+      Assert.Contains("Block \"Outer\": 2 object(s), 2 instance(s)\n  Instance \"\" block \"Inner\" at -1,0,0\n  Point \"\" 2,0,0", output);
+    }
+
+    [Fact]
     public void ApplyChangesTheDefinitionAndRestoresTheModel()
     {
       var output = Run("BlockEdit 1", "Press \"Remove Object...\"", "4", "Press Apply", "List", "Blocks");
