@@ -789,6 +789,7 @@ namespace TelteRa.CloudZoo
                 {
                     _timerTaskCancellationTokenSource.Cancel();
                     _timerTaskCancellationTokenSource.Dispose();
+                    _websocket?.Close();
                     _data.Dispose();
                     _eventHandle.Dispose();
                     _pipeServer?.Dispose();
