@@ -115,7 +115,7 @@ namespace TelteRa.CloudZoo
           else
             exception.Data[errorPair.Key] = null;
       }
-      catch (JsonException)
+      catch (Exception ex) when (ex is JsonException || ex is ArgumentNullException)
       {
         exception = new TelteRaCloudZooServerException();
       }
