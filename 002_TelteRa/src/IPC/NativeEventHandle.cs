@@ -23,10 +23,11 @@ namespace TelteRa.IPC
     {
       return Task.Run(() =>
       {
-        // Returns when the event is taken or the token fires. A cancelled token then throws
-        // OperationCanceledException.
-        WaitHandle.WaitAny(new WaitHandle[] { _eventHandle, cancelToken.WaitHandle });
-        cancelToken.ThrowIfCancellationRequested();
+        // Returns when the event is taken or the token fires. If the token fired without the event
+        // being taken, throws OperationCanceledException.
+        int index = WaitHandle.WaitAny(new WaitHandle[] { _eventHandle, cancelToken.WaitHandle });
+        if (index != 0)
+          cancelToken.ThrowIfCancellationRequested();
       });
     }
 
