@@ -160,7 +160,10 @@ namespace Commands.Commands.BoxEdit
                     int quad_type = BoxEditViewModel.ClassifyBox(box, out var corners);
                     // The global box takes its colour from the first object in the list.
                     var rhobj = ViewModel.GetObjects()[0].GetObject(e.RhinoDoc);
-                    m_object_color = rhobj.Attributes.DrawColor(e.RhinoDoc);
+                    if (null != rhobj)
+                        m_object_color = rhobj.Attributes.DrawColor(e.RhinoDoc);
+                    else
+                        m_use_object_color = false;
                     if (0 == quad_type)
                         DrawBox(box);
                     else if (1 == quad_type)
