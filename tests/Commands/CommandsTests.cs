@@ -164,6 +164,15 @@ namespace Tests.Commands
       Assert.Contains("Instance \"\" block \"Two\" at 20,0,0\n", output);
     }
     [Fact]
+    public void BoxEditTurnsTheSelectionAboutItsPivotThenMovesIt()
+    {
+      // The box of the three: 0,0,0 to 2,3,4, its pivot the corner 0,0,0: moved to y = 10 and turned a quarter round X.
+      var output = HostSession.Run("New", "Point 0,0,0", "Point 2,1,0", "Point 1,3,4", "-BoxEdit Visible Yes", "Invert",
+        "Type #10 10", "Type #13 90", "Press Apply", "List", "-BoxEdit Visible No");
+      // Turned about the corner where it stands, then moved (or copied: "Copy objects" is a kept setting) with it to y = 10.
+      Assert.Matches("\\d: Point \"\" 0,10,0\n\\d: Point \"\" 2,10,1\n\\d: Point \"\" 1,6,3\n", output);
+    }
+    [Fact]
     public void BoxEditWorksInASecondDocumentOfTheSession()
     {
       // The first document's panel, still open when New closes the document, closes with it.

@@ -283,7 +283,7 @@ namespace Commands.Commands.BoxEdit
     {
       RhinoDoc doc = Document;
       // ReSharper disable once PossibleNullReferenceException
-      doc?.Strings.SetString(SettingsSection, key, $"{value}");
+      doc?.Strings.SetString(SettingsSection, key, string.Format(CultureInfo.InvariantCulture, "{0}", value));
     }
 
     public bool GetSetting(string key, bool defaultValue)
@@ -326,9 +326,8 @@ namespace Commands.Commands.BoxEdit
         return CommandsPlugIn.Instance.Settings.AddChild("BoxEdit").GetDouble(key ?? "", defaultValue);
       }
 
-      // Doubles are parsed with the invariant culture because SaveSetting writes them with string
-      // interpolation; a different culture when saving can make parsing fail and return the
-      // default.
+      // Doubles are parsed with the invariant culture because SaveSetting writes them with the
+      // invariant culture.
       return double.TryParse(stringValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : defaultValue;
     }
     #endregion
@@ -587,7 +586,11 @@ namespace Commands.Commands.BoxEdit
     {
       int index = SearchHelper(objectUuid);
       if (index >= 0 && index < m_list.Count)
+      {
         m_list.RemoveAt(index);
+        if (index < m_sorted_count)
+          m_sorted_count--;
+      }
     }
 
     void ResetKeyedInText()
@@ -1459,8 +1462,8 @@ namespace Commands.Commands.BoxEdit
       // so we can use 'm_list[index]' to get the associated BoxEditObject
       if (null == m_list || 0 == m_list.Count)
         return -1;
-      // A sorted count larger than the list means entries were removed since the last sort, so the
-      // prefix can no longer be trusted for a binary search and the lookup reports not found.
+      // RemoveObject keeps the sorted count within the list; a larger one would leave the prefix
+      // untrusted for a binary search, and the lookup reports not found.
       if (m_sorted_count > m_list.Count)
         return -1;
 
@@ -2097,10 +2100,10 @@ namespace Commands.Commands.BoxEdit
         Transform move = Transform.Translation(delta);
         Transform rotate = CalculateRotateTransform(Points, true);
 
-        // The three parts are composed so that size or scale is applied first, then the move, then
-        // the rotation; changing the order of the factors would rotate or scale about a point that
+        // The three parts are composed so that size or scale is applied first, then the rotation,
+        // then the move; changing the order of the factors would rotate or scale about a point that
         // has already moved.
-        Transform xform = rotate * move * sizeXform;
+        Transform xform = move * rotate * sizeXform;
         if (xform.IsValid)
         {
           Xform = xform;
@@ -2125,9 +2128,9 @@ namespace Commands.Commands.BoxEdit
 
           Transform rotate = CalculateRotateTransform(obj.Points, i == 0);
 
-          // Same order as the group case: size or scale first, then move, then rotate, each worked
+          // Same order as the group case: size or scale first, then rotate, then move, each worked
           // out from this object's own nine points.
-          Transform xform = rotate * move * sizeXform;
+          Transform xform = move * rotate * sizeXform;
           if (xform.IsValid)
           {
             obj.Xform = xform;
