@@ -135,6 +135,13 @@ namespace Tests.Commands
       Assert.EndsWith("Pick at least 1 object(s).\nSelect text objects to convert to block attributes: \nConvertTextToBlockAttribute: Cancel\nCommand: ", output);
     }
     [Fact]
+    public void TheKeyPromptAndDefaultTypedInTheDialogMakeTheAttribute()
+    {
+      var output = HostSession.Run("New", "-Text Height=1 Part 0,0,0", "ConvertTextToBlockAttribute 0",
+        "Type #1 Name", "Type #2 Which", "Type #3 Bolt", "Press OK", "List");
+      Assert.Contains("0: TextEntity \"\" \"%<UserText(\"block\", \"Name\", \"Which\", \"Bolt\")>%\" at 0,0,0\n1 object(s).", output);
+    }
+    [Fact]
     public void BoxEditSizesMovesAndTurnsTheSelectionThroughItsPanel()
     {
       // The box of the four: 0,0,0 to 2,3,4. Fields: #1-#3 size, #5-#7 scale, #9-#11 position, #13-#15 rotation.

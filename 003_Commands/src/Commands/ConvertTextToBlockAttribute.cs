@@ -130,9 +130,9 @@ namespace Commands.Commands
         var keyTextBox = NewTextBox(field);
         var promptTextBox = NewTextBox(field);
         var defaultTextBox = NewTextBox(field);
-        keyTextBox.TextBinding.BindDataContext((FieldDef m) => m.Key, DualBindingMode.OneWay);
-        promptTextBox.TextBinding.BindDataContext((FieldDef m) => m.Prompt, DualBindingMode.OneWay);
-        defaultTextBox.TextBinding.BindDataContext((FieldDef m) => m.DefaultValue, DualBindingMode.OneWay);
+        keyTextBox.TextBinding.BindDataContext((FieldDef m) => m.Key, DualBindingMode.TwoWay);
+        promptTextBox.TextBinding.BindDataContext((FieldDef m) => m.Prompt, DualBindingMode.TwoWay);
+        defaultTextBox.TextBinding.BindDataContext((FieldDef m) => m.DefaultValue, DualBindingMode.TwoWay);
         return new TableRow(
           NewCell(keyTextBox),
           NewCell(promptTextBox),
