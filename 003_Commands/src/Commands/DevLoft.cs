@@ -236,6 +236,7 @@ namespace Commands.Commands
       if (m_fixed_rulings.Count < 2)
       {
         // starting and ending rulngs...
+        m_fixed_rulings.Clear();
         AddFixedRuling(t0.Min, t1.Min);
         AddFixedRuling(t0.Max, t1.Max);
       }
