@@ -193,7 +193,7 @@ namespace Tests.Commands
     {
       var output = HostSession.Run("New", "Line 0,0,0 5,0,0", "Polyline 5,0,0 6,1,0 8,1,0", "", "Point 1,1,1",
         "MatchCrv", "2", "0", "1", "", "Polyline 0,0,0 4,0,0 4,3,0 0,0,0", "", "RibbonOffset", "0", "3", "2,-1,0", "Press OK",
-        "-RibbonOffset", "3", "2,-1,0", "", "DevLoft", "2", "0,1", "TestDevLoft", "0,1", "List");
+        "-RibbonOffset", "3", "2,-1,0", "", "DevLoft", "2", "0,1", "", "TestDevLoft", "0,1", "List");
       // A point is no curve; the end condition is the kernel's, so the line becomes its unchanged NURBS form.
       Assert.Contains("Select first curve near end to change: 2\n1 object(s) not accepted.", output);
       Assert.Contains("Pick second curve near end to match: 1\nChoose point to edit: \nDialog closed\n", output);
@@ -201,9 +201,9 @@ namespace Tests.Commands
       Assert.Contains("Select closed curve to offset: 0\n1 object(s) not accepted.\nPick at least 1 object(s).\nSelect closed curve to offset: 3\n"
         + "Side to offset: 2,-1,0\nRibbon offset options: Press OK\nButton: OK\n", output);
       Assert.Contains("RibbonOffset options ( OffsetDistance=1 BlendRadius=1 RebuildResult=Off RefitResult=Off CreateSurface=Off ): \nCommand: DevLoft", output);
-      // The developable loft's sweep is the kernel's.
+      // The developable loft's preview waits for Enter; its sweep is the kernel's.
       Assert.Contains("Select two curves: 2\n1 object(s) not accepted.\nPick at least 2 object(s).\nSelect two curves: 0,1\n"
-        + "Surface creation failed\nDevLoft: Failure", output);
+        + "Press Enter to accept. ( Density=4 Untwist AddRuling CurvatureDisplay=No ): \nSurface creation failed\nDevLoft: Failure", output);
       Assert.Contains("Pick 2 curves: 0,1\nCommand: List\n0: NurbsCurve \"\" 0,0,0 to 5,0,0\n1: PolylineCurve", output);
       Assert.EndsWith("4 object(s).\nCommand: ", output);
     }

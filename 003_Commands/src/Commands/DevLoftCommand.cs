@@ -55,7 +55,7 @@ namespace Commands.Commands
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var rc = RunCmdLine(doc, mode == RunMode.Scripted);
+      var rc = RunCmdLine(doc, mode != RunMode.Scripted);
       return rc;
     }
 
@@ -613,7 +613,7 @@ namespace Commands.Commands
                 // relative position, not absolute location to their own curve. After untwisting, all
                 // rulings are positioned relative to whichever curve is NOT controlling their t parameter.
                 // So, rulings will "move" when untwisted to remain stationary.
-                double other_t = rail01.SegmentCurveParameter(t);
+                double other_t = t;
                 // AddFixedRuling always takes the Rail0 parameter first, whichever rail was picked
                 // first.
                 if (seg == 0)
