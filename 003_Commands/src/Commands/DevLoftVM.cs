@@ -340,6 +340,7 @@ namespace Commands.Commands
           return;
         m_input_curve0 = value;
         m_loft.Rail0 = null;
+        ResetSurfaces();
         Document?.Views?.Redraw();
       }
     }
@@ -352,6 +353,7 @@ namespace Commands.Commands
           return;
         m_input_curve1 = value;
         m_loft.Rail1 = null;
+        ResetSurfaces();
         Document?.Views?.Redraw();
       }
     }
@@ -362,8 +364,10 @@ namespace Commands.Commands
       m_input_curve1 = null;
 
       // Starts a new loft, dropping the fixed rulings, spacing and density. The undo indices and
-      // cached surfaces are kept.
+      // cached surfaces are cleared as well.
       m_loft = new DevLoft();
+      m_ruling_undo_idx.Clear();
+      ResetSurfaces();
       Document?.Views?.Redraw();
     }
   }
