@@ -269,7 +269,7 @@ namespace Commands.Commands.Developer
             di.T1 = t;
           }
 
-          m_pC0Copy.Trim(di);
+          m_pC0Copy = m_pC0Copy.Trim(di) ?? m_pC0Copy;
         }
       }
 
@@ -303,7 +303,7 @@ namespace Commands.Commands.Developer
             di.T1 = t;
           }
 
-          m_pC1Copy.Trim(di);
+          m_pC1Copy = m_pC1Copy.Trim(di) ?? m_pC1Copy;
         }
       }
       else if (m_pC0 == m_pC1 && m_pC0Copy != null)
@@ -317,7 +317,7 @@ namespace Commands.Commands.Developer
         {
           di.T1 = t;
         }
-        m_pC0Copy.Trim(di);
+        m_pC0Copy = m_pC0Copy.Trim(di) ?? m_pC0Copy;
       }
 
       m_p1 = m_pC1.PointAt(t);
