@@ -27,9 +27,9 @@ namespace Commands.Commands.Developer
         plane.Origin = p0;
 
         Vector3d vec = new Vector3d(110.0, 120.0, 0.0);
-        // The cross product with Z gives (120, -110, 0) before unitizing. This is perpendicular to
+        // The cross product of Z with vec gives (-120, 110, 0) before unitizing. This is perpendicular to
         // vec and lies in the XY plane, so the axes stay orthogonal.
-        Vector3d x = Vector3d.CrossProduct(vec, Vector3d.ZAxis);
+        Vector3d x = Vector3d.CrossProduct(Vector3d.ZAxis, vec);
         vec.Unitize();
         x.Unitize();
 
@@ -37,9 +37,13 @@ namespace Commands.Commands.Developer
         plane.YAxis = x;
         plane.ZAxis = Vector3d.ZAxis;
 
-        Point2d p0_2d = new Point2d(p0.X, p0.Y);
-        Point2d p1_2d = new Point2d(p1.X, p1.Y);
-        Point2d between_2d = new Point2d(between.X, between.Y);
+        double s, t;
+        plane.ClosestParameter(p0, out s, out t);
+        Point2d p0_2d = new Point2d(s, t);
+        plane.ClosestParameter(p1, out s, out t);
+        Point2d p1_2d = new Point2d(s, t);
+        plane.ClosestParameter(between, out s, out t);
+        Point2d between_2d = new Point2d(s, t);
 
         var dim = new LinearDimension(plane, p0_2d, p1_2d, between_2d);
         dim.Aligned = true;
