@@ -190,6 +190,15 @@ namespace Rhino.Geometry
     /// <summary>The style the annotation draws with: its parent style, as this host keeps no overrides.</summary>
     public DimensionStyle GetDimensionStyle(DimensionStyle parentDimStyle) => parentDimStyle;
 
+    /// <summary>Takes an override style's values (here its text height) as the annotation's own; false for none.</summary>
+    public bool SetOverrideDimStyle(DimensionStyle overrideStyle)
+    {
+      if (overrideStyle == null)
+        return false;
+      TextHeight = overrideStyle.TextHeight;
+      return true;
+    }
+
     public void SetFacename(bool set, string facename)
     {
       if (set && !string.IsNullOrEmpty(facename))

@@ -20,6 +20,7 @@ namespace Commands.Commands.Developer.Galrivel
       GetObject go = new GetObject();
       go.SetCommandPrompt("Pick some text");
       GetResult rc = go.Get();
+      if (rc != GetResult.Object) return go.CommandResult();
       ObjRef objref = go.Object(0);
       RhinoObject rhobj = objref.Object();
       TextEntity txt = rhobj.Geometry as TextEntity;
@@ -32,9 +33,9 @@ namespace Commands.Commands.Developer.Galrivel
       DimensionStyle newds = ds.Duplicate(name, Guid.Empty, ds.Id);
       newds.TextHeight = ds.TextHeight + 1;
       newds.SetFieldOverride(DimensionStyle.Field.TextHeight); // force override
-      // The text is replaced with a copy that still points to the old style id, because newds is
-      // never attached to it.
+      // The text is replaced with a copy that carries newds as its override style.
       TextEntity newtxt = txt.Duplicate() as TextEntity;
+      newtxt.SetOverrideDimStyle(newds);
       doc.Objects.Replace(objref, newtxt);
       return Result.Success;
     }
