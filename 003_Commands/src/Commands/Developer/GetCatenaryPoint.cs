@@ -509,6 +509,7 @@ namespace Commands.Commands.Developer
                 dScale = P1.X / m_dScaleLimit;
                 var dScaleInv = 1.0 / dScale;
                 P1 *= dScaleInv;
+                dParameterIn *= dScaleInv;
             }
 
             var h = P1.X;
