@@ -73,5 +73,16 @@ namespace Tests.Commands
       Assert.NotEqual(File.ReadAllBytes(Path.Combine(frames, recorded[0])), File.ReadAllBytes(Path.Combine(frames, recorded[2])));
       Assert.Contains("Walk_00002.png", File.ReadAllText(Path.Combine(frames, "Walk.html")));
     }
+
+    [Fact]
+    public void AFlythroughRecordedTwiceListsItsFramesOnce()
+    {
+      var frames = Path.Combine(HostSession.Folder(), "again");
+      HostSession.Run("New", "Polyline", "0,0,2", "10,0,2", "10,10,3", "", "SetFlythroughAnimation", "0", "3", "Walk",
+        "-RecordAnimation", "TargetFolder", frames, "", "-RecordAnimation", "TargetFolder", frames, "", "New");
+      var page = File.ReadAllText(Path.Combine(frames, "Walk.html"));
+      Assert.Contains("var ImageCount = 3;", page);
+      Assert.DoesNotContain("Images[3]", page);
+    }
   }
 }

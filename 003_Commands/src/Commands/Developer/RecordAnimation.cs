@@ -145,17 +145,19 @@ namespace Commands.Commands.Developer
               {
                 cameraDeltas.Add(curve.PointAtStart);
                 targetDeltas.Add(curve.PointAtEnd);
-              }
-              else if (HandlePath(animationProperties, cameraRef, cameraDeltas, true, true) &&
-                       HandlePath(animationProperties, cameraRef, targetDeltas, true, false))
-              {
                 animationProperties.CameraPoints = cameraDeltas.ToArray();
                 animationProperties.TargetPoints = targetDeltas.ToArray();
               }
-              else
-              {
-                return false;
-              }
+            }
+            else if (HandlePath(animationProperties, cameraRef, cameraDeltas, true, true) &&
+                     HandlePath(animationProperties, cameraRef, targetDeltas, true, false))
+            {
+              animationProperties.CameraPoints = cameraDeltas.ToArray();
+              animationProperties.TargetPoints = targetDeltas.ToArray();
+            }
+            else
+            {
+              return false;
             }
           }
           break;
@@ -189,6 +191,7 @@ namespace Commands.Commands.Developer
           if (doc.RenderSettings.TransparentBackground)
           {
             fullImagePath = Path.ChangeExtension(fullImagePath, "png");
+            imageName = Path.ChangeExtension(imageName, "png");
           }
           // The path is quoted so folders with spaces survive script parsing.
           string script = "_-SaveRenderWindowAs \"" + fullImagePath + "\"";
@@ -388,6 +391,7 @@ namespace Commands.Commands.Developer
       activeView.Redraw();
       // Lets the display mode change finish drawing before the first frame is placed.
       RhinoApp.Wait();
+      animationProperties.Images = new string[0];
       for (var i = 0; i < animationProperties.FrameCount; i++)
       {
         animationProperties.CurrentFrame = i;
