@@ -612,7 +612,7 @@ namespace Commands.Commands.Developer
           getter.Get();
           var result = getter.CommandResult();
           var getterResult = getter.Result();
-          if (result == Result.Success && (getterResult == GetResult.Option || getterResult == GetResult.Nothing))
+          if ((result == Result.Success || result == Result.Nothing) && (getterResult == GetResult.Option || getterResult == GetResult.Nothing))
           {                      
             // Pressing Enter without picking an option means Toggle.
             int option_selected_index = getter.Option()?.Index ?? add_toggle_index;
