@@ -35,6 +35,7 @@ namespace Commands.Commands.Developer
             {
                 // Enabled as soon as the form is constructed, before it is shown.
                 m_conduit = new TestDisplayConduit() { Enabled = true };
+                Closed += (sender, e) => m_conduit.Enabled = false;
             }
         }
     }
