@@ -102,6 +102,9 @@ namespace Commands.Commands.Developer
         return;
       }
 
+      if (updates.Count == 0)
+        return;
+
       var title = "Package updates are available to install";
       var text = new StringBuilder($"{title}:\n");
       foreach (var update in updates)
