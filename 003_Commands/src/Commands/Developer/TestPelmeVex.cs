@@ -39,6 +39,8 @@ namespace Commands.Commands.Developer
         var index1 = objref.GeometryComponentIndex;
         var face = objref.Face();
         var obj = objref.Object();
+        if( face == null )
+          return Result.Failure;
 
         // The ObjRef is rebuilt from the object id and the face's component index, so the material
         // goes to that face alone.
