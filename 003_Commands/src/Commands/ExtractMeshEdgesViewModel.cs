@@ -383,8 +383,10 @@ namespace Commands.Commands
               if (Vector3f.Unset == nA || Vector3f.Unset == nB)
                 break;
 
-              // The cosine is not clamped here, so rounding past ±1 gives NaN.
-              double r = Math.Acos((nA * nB) / (nA.Length * nB.Length));
+              // Zero-length normals also end the pick with no change; the cosine is clamped to ±1.
+              if (nA.Length < RhinoMath.ZeroTolerance || nB.Length < RhinoMath.ZeroTolerance)
+                break;
+              double r = Math.Acos(Math.Max(-1.0, Math.Min(1.0, (nA * nB) / (nA.Length * nB.Length))));
               if (bGreaterThan)
                 GreaterThanAngleDegrees = (180 / Math.PI) * r;
               else
