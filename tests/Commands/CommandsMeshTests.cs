@@ -47,6 +47,15 @@ namespace Tests.Commands
       Assert.EndsWith("4: PolylineCurve \"Second\" 1,1,10 to 1,1,10, 7 points\n5 object(s).\n", LastList(output));
     }
     [Fact]
+    public void DraftAngleExtractionStillExtractsOnceItsBorderToggleIsTurnedOffAgain()
+    {
+      // Facing the top view's camera within 89 degrees: Main's four lying faces.
+      var output = HostSession.Run(Lines(Import(), new[] {
+        "-ExtractMeshFacesByDraftAngle 0", "StartAngleFromCameraDir=0", "EndAngleFromCameraDir=89", "BorderOnly=Yes", "BorderOnly=No", "", "List" }));
+      Assert.Contains("Extracted 4 faces.\nCommand: List\n0: Mesh \"Main\" 4 vertices, 1 faces\n1: Mesh \"Second\" 6 vertices, 2 faces\n"
+        + "2: Mesh \"Main\" 10 vertices, 4 faces\n3 object(s).", output);
+    }
+    [Fact]
     public void ConnectedFacesMeshPartsAndEdgesAreFoundThroughTheMeshTopology()
     {
       var output = HostSession.Run(Lines(Import(), new[] {

@@ -272,14 +272,14 @@ namespace Commands.Commands
           else if (make_border_option == go.Option().Index)
           {
             bBorder = border_toggle.CurrentValue;
-            // Turning a toggle off falls back to SelectFaces, which removes both toggles on the
+            // Turning a toggle off falls back to Extract, which keeps both toggles on the
             // next pass.
-            Mode = bBorder ? CommandMode.Border : CommandMode.SelectFaces;
+            Mode = bBorder ? CommandMode.Border : CommandMode.Extract;
           }
           else if (make_copy_option == go.Option().Index)
           {
             bMakeCopy = copy_toggle.CurrentValue;
-            Mode = bMakeCopy ? CommandMode.CopyFaces : CommandMode.SelectFaces;
+            Mode = bMakeCopy ? CommandMode.CopyFaces : CommandMode.Extract;
           }
         }
         else if (GetResult.Nothing == get_rc || GetResult.Cancel == get_rc)
