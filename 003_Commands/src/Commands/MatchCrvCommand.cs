@@ -101,7 +101,8 @@ namespace Commands.Commands
                     // MatchCurves leaves it untouched.
                     if (VM.Rev1)    // we are reversed relative to matchdlg viewmodel
                         VM.TargetCurve.Reverse();
-                    doc.Objects.Replace(CurveRef1, VM.TargetCurve);
+                    if (!doc.Objects.Replace(CurveRef1, VM.TargetCurve))
+                        doc.Objects.AddCurve(VM.TargetCurve);
                 }
             }
 
@@ -392,6 +393,7 @@ namespace Commands.Commands
                 if (average)
                 {
                     curveOut0 = curve0.Duplicate() as NurbsCurve;
+                    AddControl(ref curveOut0, continuity, preserve);
                     curveOut1 = curve1.Duplicate() as NurbsCurve;
 
                     // The shared end is the midpoint of both end points, tangents and curvatures,
@@ -433,7 +435,7 @@ namespace Commands.Commands
                 if (i > 0)
                 {
                     // The first pick stays selected while the second is made, and the second curve
-                    // may be a reference object because only the first is replaced.
+                    // may be a reference object; if it cannot be replaced, the averaged curve is added.
                     go.DeselectAllBeforePostSelect = false;
                     go.ReferenceObjectSelect = true;
                 }
