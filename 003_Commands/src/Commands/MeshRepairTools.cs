@@ -356,7 +356,7 @@ namespace Commands.Commands
                             int BogusNormalCt  = 0;
                             // ZeroNormalCt stays 0 here, so the zero-length switch below always
                             // falls to its default branch when this block is entered.
-                            BogusNormalCt = output.TotalUnusedVertexCt;
+                            BogusNormalCt = CountBogusVertexNormals(pMesh, ZeroNormalCt);
                             
                             if ((0 < BogusNormalCt) || (0 < ZeroNormalCt))
                             {
