@@ -198,7 +198,7 @@ namespace Commands.Commands
       }
       set
       {
-        m_internal_direction = m_direction = value;
+        m_internal_direction = value;
         SetProperty<Vector3d>(value, ref m_direction);
       }
     }
@@ -370,7 +370,7 @@ namespace Commands.Commands
                 positive_offset_mesh = (DirectionMethod == 1 || AverageNormals) ? mesh.Offset(distance, false, direction) : mesh.Offset(distance, false);
                 // The non-solid disjoint result carries the input mesh appended to the offset, so
                 // the output holds both surfaces as one mesh.
-                positive_offset_mesh.Append(m_input_meshes.ElementAt(i).Value.m_mesh);
+                positive_offset_mesh?.Append(m_input_meshes.ElementAt(i).Value.m_mesh);
               }
             }
             else //bBothSides
@@ -388,7 +388,8 @@ namespace Commands.Commands
               else
               {
                 Mesh negativeMesh = (DirectionMethod == 1 || AverageNormals) ? positive_offset_mesh?.Offset(-2.0 * distance, false, direction) : positive_offset_mesh?.Offset(-2.0 * distance, false);
-                positive_offset_mesh.Append(negativeMesh);
+                if (null != negativeMesh)
+                  positive_offset_mesh.Append(negativeMesh);
               }
             }
           }
