@@ -24,7 +24,7 @@ namespace Commands.Commands.PointDeviationCommand
     /// One color per HairColor value, indexed by its integer value; a slot never set stays the
     /// default empty color.
     /// </summary>
-    readonly SysColor[] m_colors = new SysColor[5];
+    readonly SysColor[] m_colors = new SysColor[(int)HairColor.Unknown + 1];
     readonly List<Hair> m_hairs = new List<Hair>();
 
     public Display(uint documentSerialNumber)
