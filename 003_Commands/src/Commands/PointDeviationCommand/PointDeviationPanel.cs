@@ -71,9 +71,9 @@ namespace Commands.Commands.PointDeviationCommand
       // Each edit's value is seeded once from the view model. After that the edits are not bound,
       // so later changes flow only through UpdateViewModel.
       IgnoreDistanceEdit = PointDeviationNumericEditWithUnitParsing(nameof(view_model.IgnoreDistance));
-      IgnoreDistanceEdit.Value = view_model.IgnoreDistance;
+      if (view_model != null) IgnoreDistanceEdit.Value = view_model.IgnoreDistance;
       BadDistanceEdit = PointDeviationNumericEditWithUnitParsing(nameof(view_model.BadDistance));
-      BadDistanceEdit.Value = view_model.BadDistance;
+      if (view_model != null) BadDistanceEdit.Value = view_model.BadDistance;
 
       var near_far = new TableLayout
       {
@@ -97,7 +97,7 @@ namespace Commands.Commands.PointDeviationCommand
       };
 
       GoodDistanceEdit = PointDeviationNumericEditWithUnitParsing(nameof(view_model.GoodDistance));
-      GoodDistanceEdit.Value = view_model.GoodDistance;
+      if (view_model != null) GoodDistanceEdit.Value = view_model.GoodDistance;
 
       var near_far_others = new TableLayout
       {
@@ -135,7 +135,7 @@ namespace Commands.Commands.PointDeviationCommand
       };
 
       ProximityAngleEdit = PointDeviationNumericUpDownWithUnitParsing();
-      ProximityAngleEdit.Value = view_model.ProximityAngle;
+      if (view_model != null) ProximityAngleEdit.Value = view_model.ProximityAngle;
       TableLayout proximity_angle_layout = new TableLayout
       {
         Padding = new Padding(0, 10, 0, 0),
@@ -147,7 +147,7 @@ namespace Commands.Commands.PointDeviationCommand
         new TableCell(proximity_angle_layout)));
 
       HairScaleEdit = PointDeviationNumericUpDownWithUnitParsing();
-      HairScaleEdit.Value = view_model.HairScale;
+      if (view_model != null) HairScaleEdit.Value = view_model.HairScale;
       TableLayout hair_scale_layout = new TableLayout();
       hair_scale_layout.Rows.Add( new TableRow( null, new TableCell(HairScaleEdit)));
       near_far_for_hair.Rows.Add(new TableRow(
@@ -480,7 +480,7 @@ namespace Commands.Commands.PointDeviationCommand
     CheckBox DisplayHair()
     {
       var button = new CheckBox { Text = Localization.LocalizeString("Display hair", 255) };
-      button.CheckedBinding.BindDataContext((PointDeviationViewModel m) => m.ShowHair, DualBindingMode.OneWay);
+      button.CheckedBinding.BindDataContext((PointDeviationViewModel m) => m.ShowHair, DualBindingMode.TwoWay);
       button.CheckedChanged += (sender, args) => { UpdateViewModel(); };
       return button;
     }
@@ -488,7 +488,7 @@ namespace Commands.Commands.PointDeviationCommand
     CheckBox MakePermanentHairs()
     {
       var button = new CheckBox { Text = Localization.LocalizeString("Make hair permanent", 256) };
-      button.CheckedBinding.BindDataContext((PointDeviationViewModel m) => m.CreateLines, DualBindingMode.OneWay);
+      button.CheckedBinding.BindDataContext((PointDeviationViewModel m) => m.CreateLines, DualBindingMode.TwoWay);
       return button;
     }
 
