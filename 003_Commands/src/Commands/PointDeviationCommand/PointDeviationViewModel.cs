@@ -390,14 +390,21 @@ namespace Commands.Commands.PointDeviationCommand
         // This is the sample standard deviation (n - 1). For distances 1, 2 and 3, sum is 6 and
         // sum_sq is 14, so (14 - 36/3) / 2 = 1 and the result is 1.
         StandardDeviation = count > 1 ? Math.Sqrt((sum_sq - (sum * sum / count)) / (count - 1)) : 0.0;
-
-        RaisePropertyChanged(() => PointCount);
-        RaisePropertyChanged(() => MeanDistance);
-        RaisePropertyChanged(() => MedianDistance);
-        RaisePropertyChanged(() => StandardDeviation);
-        RaisePropertyChanged(() => MinDistance);
-        RaisePropertyChanged(() => MaxDistance);
       }
+      else
+      {
+        PointCount = 0;
+        MeanDistance = 0;
+        MedianDistance = 0;
+        StandardDeviation = 0;
+      }
+
+      RaisePropertyChanged(() => PointCount);
+      RaisePropertyChanged(() => MeanDistance);
+      RaisePropertyChanged(() => MedianDistance);
+      RaisePropertyChanged(() => StandardDeviation);
+      RaisePropertyChanged(() => MinDistance);
+      RaisePropertyChanged(() => MaxDistance);
     }
 
     public void Apply()
@@ -1009,9 +1016,10 @@ namespace Commands.Commands.PointDeviationCommand
 
     public void CreateHairs()
     {
-      // Nothing to draw. Existing display hairs are also left untouched in this case.
+      // Nothing to draw. Existing display hairs are cleared in this case.
       if (Hairs.Count == 0 || UsedPoints.Count == 0)
       {
+        this.Display.ClearHairs();
         return;
       }
 
@@ -1191,9 +1199,8 @@ namespace Commands.Commands.PointDeviationCommand
                 foreach (var trim_index in trim_indices)
                 {
                   var trim = brep.Trims[trim_index];
-                  if (trim.IsReversed())
-                    order = 1 - order;
-                  var param = (order == 1) ? trim.Domain[1] : trim.Domain[0];
+                  var trim_order = trim.IsReversed() ? 1 - order : order;
+                  var param = (trim_order == 1) ? trim.Domain[1] : trim.Domain[0];
                   var trim_point = trim.PointAt(param);
 
                   var trim_normal = brep.Surfaces[trim.Face.SurfaceIndex].NormalAt(trim_point[0], trim_point[1]);
