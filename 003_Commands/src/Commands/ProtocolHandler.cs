@@ -114,6 +114,8 @@ namespace Commands.Commands
 
     static void FileProtocolHandler_DownloadComplete(object sender, AsyncCompletedEventArgs e)
     {
+      if (e.Cancelled || e.Error != null)
+        return;
       var udata = e.UserState as NameValueCollection;
       UnsafeNativeMethods.RHC_RhOpenFileFromProtocolHandler(udata.Get("verb"), udata.Get("filename"));
     }
