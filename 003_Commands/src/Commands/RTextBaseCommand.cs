@@ -515,7 +515,8 @@ namespace Commands.Commands
         // only add geometry on Success.
         xform = Rhino.Geometry.Transform.Identity;
 
-        Get();
+        if (Get() != Rhino.Input.GetResult.Point)
+          return CommandResult();
 
         // The transform is recalculated from the final picked point, because OnMouseMove may not
         // have run for a typed or snapped point. Without this, m_xform could still be the default.
