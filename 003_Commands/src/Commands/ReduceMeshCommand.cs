@@ -1453,7 +1453,7 @@ namespace Commands.Commands
           ReducePercent = m_reduce_by_numeric_up_down.Value;
 
           // Check if we've already run a preview and the answer is the same
-          m_have_previewed = Math.Abs(m_previewed_reduce_percent - ReducePercent) < double.Epsilon;
+          m_have_previewed = m_have_previewed && Math.Abs(m_previewed_reduce_percent - ReducePercent) < double.Epsilon;
         }
 
         // Determine planar only state
