@@ -166,7 +166,8 @@ namespace Commands.Commands
             return Result.Cancel;
           }
           vm.ShowPreview = false;
-          vm.DrawOffsetPreviewConduit = new DrawOffsetPreview() { Enabled = false };
+          vm.DrawOffsetPreviewConduit.Enabled = false;
+          doc.Views.Redraw();
           return Result.Cancel;
         }
       }
@@ -198,8 +199,8 @@ namespace Commands.Commands
         var keepSegments_Toggle = new OptionToggle(initialExportSegments, off, on);
         var preview_Toggle = new OptionToggle(initialPreviewValue, off, on);
         var createSurface_Toggle = new OptionToggle(initialCreateSurfaceValue, off, on);
-        // Index 2 means the Sweep2 branch and 1 the other branch, matching the mapping from the
-        // toggle after each option pick.
+        // Index 1 means the Sweep2 branch and 2 the mixed one, as in the dialog's method list and
+        // the mapping from the toggle after each option pick.
         bool initialSweepValue = vm.RibbonGenerationIndex > 1;
         var sweepMethod = new OptionToggle(initialSweepValue, Localization.LocalizeString("Sweep2", 1959), Localization.LocalizeString("MixedNetwork", 1960));
         var simpleCrossSections_Toggle = new OptionToggle(Convert.ToBoolean(vm.SimpleCrossSections), off, on);
@@ -296,8 +297,11 @@ namespace Commands.Commands
         if (go_options.Result() == Rhino.Input.GetResult.Cancel)
         {
           vm.ShowPreview = false;
-          vm.DrawOffsetPreviewConduit.Reset();
-          vm.DrawOffsetPreviewConduit.Enabled = false;
+          if (vm.DrawOffsetPreviewConduit != null)
+          {
+            vm.DrawOffsetPreviewConduit.Reset();
+            vm.DrawOffsetPreviewConduit.Enabled = false;
+          }
           doc.Views.RedrawEnabled = true;
           doc.Views.Redraw();
           return Result.Cancel;
