@@ -106,8 +106,8 @@ namespace Commands.Commands
       if (rhobj == null)
         return null;
 
-      // Outer boundary only. Internal creases are added when the toggle is on.
-      var enumCreaseFlags = SilhouetteType.Boundary;
+      // Projecting and tangent outlines plus open boundaries. Internal creases are added when the toggle is on.
+      var enumCreaseFlags = SilhouetteType.Projecting | SilhouetteType.TangentProjects | SilhouetteType.Tangent | SilhouetteType.Boundary;
       if (includeCreases)
         enumCreaseFlags |= SilhouetteType.NonSilhouetteCrease;
 
