@@ -33,6 +33,17 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void ReplaceAllGoesOnPastTheExpandedTextOfAGroupSubstitution()
+    {
+      // A host of its own: the find and replace strings typed stay in the dialog's history for the host's session.
+      var output = HostSession.RunInOwnProcess("New", "-Text", "abab", "0,0,0",
+        "FindText", "Type Find a(b)", "Type Replace $1", "Press \"Replace All\"", "Press Close", "List");
+      // Each "ab" becomes its group "b": the search goes on just past the one letter put in, so the second is found too.
+      Assert.Contains("Replaced 2 occurrences.", output);
+      Assert.Contains("0: TextEntity \"\" \"bb\" at 0,0,0\n", output);
+    }
+
+    [Fact]
     public void AnAdvancedSettingEditedInItsGridIsKept()
     {
       var folder = HostSession.Folder();

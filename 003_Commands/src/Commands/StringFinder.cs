@@ -285,7 +285,7 @@ namespace Commands.Commands
               geom_anno.TextHasRtfFormatting && CurrentPositions != null)
           {
             // runmaps are only present on TextBlock formatted type of text
-            text_changed = geom_anno.RunReplace(repl_string, CurrentPositions.m_start_run_idx, CurrentPositions.m_start_run_pos, CurrentPositions.m_end_run_idx, CurrentPositions.m_end_run_pos);
+            text_changed = geom_anno.RunReplace(repl_text, CurrentPositions.m_start_run_idx, CurrentPositions.m_start_run_pos, CurrentPositions.m_end_run_idx, CurrentPositions.m_end_run_pos);
           }
           else
           {
@@ -324,9 +324,9 @@ namespace Commands.Commands
                 // runtime serial number changes only after commit changes!
                 m_obj_ids[CurrentObjIdx] = obj.RuntimeSerialNumber;
                 LastMatch = CurrentMatch;
-                // This uses the raw replacement length, so the next search start shifts by that
-                // length, not by the expanded text.
-                LastReplaceLength = repl_string.Length;
+                // This uses the expanded replacement length, so the next search start shifts past
+                // the inserted text.
+                LastReplaceLength = repl_text.Length;
                 made_change = true;
               }
             }
@@ -371,7 +371,7 @@ namespace Commands.Commands
                 // runtime serial number changes only after commit changes!
                 m_obj_ids[CurrentObjIdx] = obj.RuntimeSerialNumber;
                 LastMatch = CurrentMatch;
-                LastReplaceLength = repl_string.Length;
+                LastReplaceLength = repl_text.Length;
                 made_change = true;
               }
             }
