@@ -183,7 +183,7 @@ namespace Commands.Commands
                 break;
             }
 
-            if (pullToSurface)
+            if (gOpBooPullToSurface.CurrentValue)
             {
                 // With no active view the projection direction stays zero.
                 RhinoView ActiveView = doc.Views.ActiveView;
@@ -239,8 +239,8 @@ namespace Commands.Commands
                         if (dist12 < tol)
                         {
                             var ivl = intrs[i].OverlapB;
-                            u = ivl.Min;
-                            v = ivl.Max;
+                            u = ivl.T0;
+                            v = ivl.T1;
                         }
 
                         // Returns after the first point hit, even when it was not within tol.
