@@ -49,6 +49,21 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void ACustomCaptureSizeStaysAsTypedWhenAnotherViewIsPicked()
+    {
+      var output = HostSession.Run("New", "Layout", "A", "", "",
+        "ViewCaptureToFile", "Select Custom", "Select inches", "Look", "Select Top", "Look", "Press Cancel",
+        // A new document: the next test finds the views as the host makes them.
+        "New");
+      var sizes = System.Text.RegularExpressions.Regex.Matches(output, "Size:\n[^\n]*\nx\n[^\n]*\n\\(inches\\)")
+        .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Value).ToArray();
+      Assert.Contains("(Top) of 2\n", output);
+      // The custom size, already in inches, is not divided by the DPI again when the page view gives way to Top.
+      Assert.Equal(2, sizes.Length);
+      Assert.Equal(sizes[0], sizes[1]);
+    }
+
+    [Fact]
     public void NamedViewsRenderToOneImageEachAndAFlythroughRecordsItsFrames()
     {
       var folder = HostSession.Folder();

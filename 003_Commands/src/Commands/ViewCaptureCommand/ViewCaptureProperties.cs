@@ -155,8 +155,11 @@ namespace Commands.Commands.ViewCaptureCommand
           // A new view can change the size for the Viewport source. The size is recomputed in
           // pixels, converted to the current unit, and only then is the ratio re-derived.
           RaisePropertyChanged(nameof(IsRaytrace));
-          CalculateSize();
-          ConvertSize(SizeUnit.Pixels, m_unit);
+          if (!IsCustomResolution)
+          {
+            CalculateSize();
+            ConvertSize(SizeUnit.Pixels, m_unit);
+          }
           UpdateRatio();
           RaisePropertyChanged(nameof(Width));
           RaisePropertyChanged(nameof(Height));
@@ -660,9 +663,10 @@ namespace Commands.Commands.ViewCaptureCommand
     {
       get
       {
-        // This indexes the filtered raytrace array by ViewIndex, so it assumes the index lies
-        // within it.
-        return ViewsIsRaytrace[ViewIndex];
+        // This reads the selected view directly, because the raytrace array skips null views.
+        if (Views == null || ViewIndex >= Views.Length || Views[ViewIndex] == null)
+          return false;
+        return Views[ViewIndex].DisplayPipeline.DisplayPipelineAttributes.RealtimeDisplayId != System.Guid.Empty;
       }
     }
 
@@ -805,8 +809,8 @@ namespace Commands.Commands.ViewCaptureCommand
       switch (m_resolution_source)
       {
         case Resolutions.Viewport:
-          // This guard does not check for null entries in Views, unlike the capture paths.
-          if (Views != null && ViewIndex < Views.Length)
+          // This guard also skips null entries in Views, like the capture paths.
+          if (Views != null && ViewIndex < Views.Length && Views[ViewIndex] != null)
           {
             m_width = Views[ViewIndex].ActiveViewport.Size.Width;
             m_height = Views[ViewIndex].ActiveViewport.Size.Height;
