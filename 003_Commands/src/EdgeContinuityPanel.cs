@@ -407,7 +407,7 @@ class EdgeContinuityViewmodel : ViewModel
     {
       if (SetProperty(value, ref m_show_distance, "ShowDistance"))
       {
-        UnsafeNativeMethods.CRhEdgeContinuity_SetShowTangency(m_show_distance);
+        UnsafeNativeMethods.CRhEdgeContinuity_SetShowDistance(m_show_distance);
         RedrawViews();
       }
     }

@@ -445,6 +445,7 @@ internal static partial class UnsafeNativeMethods
   internal static int CRhEdgeContinuity_MaxHairColor() => EdgeContinuity<int>("MaxHairColor");
   internal static void CRhEdgeContinuity_SetMaxHairColor(int argb) => g_edgeContinuity["MaxHairColor"] = argb;
   internal static bool CRhEdgeContinuity_ShowDistance() => EdgeContinuity<bool>("ShowDistance");
+  internal static void CRhEdgeContinuity_SetShowDistance(bool value) => g_edgeContinuity["ShowDistance"] = value;
   internal static bool CRhEdgeContinuity_ShowTangency() => EdgeContinuity<bool>("ShowTangency");
   internal static void CRhEdgeContinuity_SetShowTangency(bool value) => g_edgeContinuity["ShowTangency"] = value;
   internal static bool CRhEdgeContinuity_ShowCurvature() => EdgeContinuity<bool>("ShowCurvature");
