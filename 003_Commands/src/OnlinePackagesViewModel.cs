@@ -49,7 +49,14 @@ class OnlinePackagesViewModel : Rhino.UI.ViewModel
     {
         InstallCommand = new RelayCommand<object>(async obj =>
         {
-            await InstallButtonEvent();
+            try
+            {
+                await InstallButtonEvent();
+            }
+            catch (Exception ex)
+            {
+                Application.Instance.Invoke(() => ProgressText = ex.Message);
+            }
         });
 
         // Progress<string> posts back to the context where it was created; Invoke also moves the
