@@ -639,16 +639,19 @@ namespace Commands.UI.AnnotationStyles
     {
       get
       {
-        // The cached name is refreshed on every read, and FontQuartets uses it to decide whether
-        // to add a placeholder entry.
-        _quartetName = DimensionStyleGet?.Font?.QuartetName ?? string.Empty;
+        // The cached name is refreshed on each read unless it already holds the tagged form of the
+        // style's font, and FontQuartets uses it to decide whether to add a placeholder entry.
+        var quartetName = DimensionStyleGet?.Font?.QuartetName ?? string.Empty;
+        if (string.Equals(_quartetName, quartetName + " " + AnnotationViewModel.NotInstalledString, StringComparison.Ordinal))
+          return _quartetName;
+        _quartetName = quartetName;
 
         // A name that already carries the marker has already been reported. This keeps the warning
         // from repeating.
         if (!_quartetName.EndsWith(AnnotationViewModel.NotInstalledString))
         {
-          // Each read of an uninstalled font writes the warning to the command line once and then
-          // tags the name. The FontQuartets refresh lets the list show the tagged name.
+          // The first read of an uninstalled font writes the warning to the command line once and
+          // then tags the name. The FontQuartets refresh lets the list show the tagged name.
           if (!Functions.QuartetNameIsInstalled(_quartetName))
           {
             string alert = Localization.LocalizeString(
