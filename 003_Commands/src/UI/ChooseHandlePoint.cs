@@ -31,18 +31,19 @@ namespace Commands.UI
         void FindClosestHandle(RhinoViewport vp, Point3d p)
         {
           Transform xform = vp.GetTransform(CoordinateSystem.World, CoordinateSystem.Screen);
-          // Only X and Y are projected, so depth along the view direction is ignored for both
-          // cursor and handles.
+          // Full world points are projected and only screen X and Y are compared, so depth along
+          // the view direction is ignored for both cursor and handles.
+          p.Transform(xform);
           Point2d pt = new Point2d(p.X, p.Y);
-          pt.Transform(xform);
           int closest_point_index = -1;
           // Start above any real distance so the first handle always wins; with no handles the
           // index stays -1.
           double closest_distance = 1e300;
           for (int i = 0, count = m_handles.Count; i < count; i++)
           {
-            Point2d a = new Point2d(m_handles[i].X, m_handles[i].Y);
-            a.Transform(xform);
+            Point3d h = m_handles[i];
+            h.Transform(xform);
+            Point2d a = new Point2d(h.X, h.Y);
             double d = a.DistanceTo(pt);
             if (d < closest_distance)
             {
