@@ -182,8 +182,8 @@ namespace Commands.UI
               index2 = j;
             }
           }
-          // curve_idx is a position in the list, not a curve key.
-          curve_idx = index1;
+          // curve_idx is the key of the curve, not its position in the list.
+          curve_idx = index1 > -1 ? HandleCurves[index1].Key : -1;
           point_idx = index2;
         }
       }
@@ -369,7 +369,7 @@ namespace Commands.UI
 
     public bool FindClosestHandle(RhinoViewport vp, Point3d testpoint)
     {
-      // The found list position is written straight into m_curve_key, which OnDynamicDraw later
+      // The found curve key is written straight into m_curve_key, which OnDynamicDraw later
       // passes to calls that expect a curve key.
       return m_curve_handles.FindClosestHandle(vp, testpoint, out m_curve_key, out m_handle_index);
     }
