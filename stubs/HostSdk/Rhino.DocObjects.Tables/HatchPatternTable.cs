@@ -38,6 +38,17 @@ namespace Rhino.DocObjects.Tables
       return true;
     }
 
+    /// <summary>Gives the pattern at the index the definition passed (it keeps its index and id); false when there is none or another has the name.</summary>
+    public bool Modify(HatchPattern pattern, int hatchPatternIndex, bool quiet)
+    {
+      var current = this[hatchPatternIndex];
+      if (current == null || current.IsDeleted || string.IsNullOrEmpty(pattern?.Name) || (FindName(pattern.Name) ?? current) != current)
+        return false;
+      current.Name = pattern.Name;
+      current.FillType = pattern.FillType;
+      return true;
+    }
+
     public IEnumerator<HatchPattern> GetEnumerator() => m_patterns.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -667,8 +667,8 @@ namespace Commands.UI.DocumentProperties
     }
 
     /// <summary>
-    /// Adds every listed pattern whose name is missing from the table. Replaced patterns whose name
-    /// is already there are not added, so an existing definition stays as it is.
+    /// Adds every listed pattern whose name is missing from the table. A listed pattern whose name
+    /// is already there under a different Id replaces that table entry's definition.
     /// </summary>
     public bool OnApply()
     {
@@ -678,6 +678,10 @@ namespace Commands.UI.DocumentProperties
         if (curhatch == null)
         {
           Document.HatchPatterns.Add(item.HatchPattern);
+        }
+        else if (curhatch.Id != item.HatchPattern.Id)
+        {
+          Document.HatchPatterns.Modify(item.HatchPattern, curhatch.Index, true);
         }
       }
      
