@@ -156,6 +156,23 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void AnImportedLinetypeReplacesTheDocumentsOneOfThatName()
+    {
+      var folder = HostSession.Folder();
+      var first = Path.Combine(folder, "first.lin");
+      var second = Path.Combine(folder, "second.lin");
+      File.WriteAllText(first, "*Zag, short\nA,2,-1\n");
+      File.WriteAllText(second, "*Zag, long\nA,4,-2\n");
+      var output = HostSession.Run("New",
+        "Pages Linetypes", "Press Import...", first, "Press OK", "Press OK",
+        "Pages Linetypes", "Press Import...", second, "Press OK", "Press Yes", "Press OK",
+        "Pages Linetypes", "Select Zag", "Look", "Press Cancel");
+      // Yes replaces the document's Zag with the imported definition; no second Zag is listed.
+      Assert.Contains("Text: 4.00, 2.00\n", output);
+      Assert.Single(output.Substring(output.LastIndexOf("Select Zag")).Split(new[] { "  Zag\n" }, StringSplitOptions.None).Skip(1));
+    }
+
+    [Fact]
     public void NotificationsShowTheUpdatesFoundAndTheCheckThatFailed()
     {
       var data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");

@@ -902,7 +902,8 @@ namespace Commands.UI.DocumentProperties
           // deletion.
           if (result != ShowMessageResult.Yes)
             return;
-          ObjectsToResetLinetype = new List<RhinoObject>();
+          if (ObjectsToResetLinetype == null)
+            ObjectsToResetLinetype = new List<RhinoObject>();
           ObjectsToResetLinetype.AddRange(objects);
         }
 
@@ -924,7 +925,10 @@ namespace Commands.UI.DocumentProperties
           var messageBoxTitle = $"{title} {RhinoApp.Version.Major} {m_title_str}";
           var result = Dialogs.ShowMessage(deleteMessage, messageBoxTitle, ShowMessageButton.YesNo, ShowMessageIcon.Information);
           if (result != ShowMessageResult.Yes)
+          {
+            ObjectsToResetLinetype?.RemoveAll(o => objects.Contains(o));
             return;
+          }
           LayersToResetLinetype = new List<Layer>();
           LayersToResetLinetype.AddRange(layers);
         }
@@ -1061,6 +1065,8 @@ namespace Commands.UI.DocumentProperties
         // can't remove and add items while iterating, so do physical add/remove here
         foreach (var r in remove)
         {
+          if (!r.Import && !r.NewLinetype)
+            DeletedItems.Add(r);
           LineTypeCollection.Remove(r);
         }
         foreach (var a in add)
@@ -1069,6 +1075,7 @@ namespace Commands.UI.DocumentProperties
         }
         if (HostUtils.RunningOnOSX) // Update immediately on Mac
         {
+          DeleteLinetype();
           UpdateDocumentLinetypes();
         }
       }
@@ -1104,6 +1111,7 @@ namespace Commands.UI.DocumentProperties
         obj.Attributes.LinetypeIndex = -1;
         obj.CommitChanges();
       }
+      ObjectsToResetLinetype.Clear();
       Document.Views.Redraw();
     }
 
@@ -1140,6 +1148,8 @@ namespace Commands.UI.DocumentProperties
       var ltindex = Document.Linetypes.Add(lti.LineType);
       lti.LineTypeIndex = ltindex;
       lti.LineType = Document.Linetypes[ltindex];
+      lti.Import = false;
+      lti.NewLinetype = false;
       UpdateDocumentLinetypePattern(lti.LineType, lti);
 
       return true;
