@@ -105,20 +105,25 @@ namespace Commands.UI
         {
           DataStore = Enum.GetNames(model.Setting.Type)
         };
+        var enumValues = Enum.GetValues(model.Setting.Type);
         csvDropDown.SelectedIndexBinding.Bind(Binding.Property(model, m => m.Value).Convert(r=>
         {
-          int i;
-          // A stored value that does not parse as an integer selects the first entry instead of
-          // failing the binding.
-          if (int.TryParse(r, out i))
-            return i;
+          decimal d;
+          // A stored value that does not parse as an integer, or matches no entry, selects the
+          // first entry instead of failing the binding.
+          if (decimal.TryParse(r, NumberStyles.Integer, CultureInfo.InvariantCulture, out d))
+            for (int i = 0; i < enumValues.Length; i++)
+              if (Convert.ToDecimal(enumValues.GetValue(i), CultureInfo.InvariantCulture) == d)
+                return i;
           return 0;
         }, r=> 
         {
           // The drop-down stores the selected index, but the setting stores the enum's numeric
-          // value as invariant text; this maps the index back through Enum.ToObject, so it matches
-          // only when enum values run 0, 1, 2 in name order.
-          var str = Convert.ToString((int)Enum.ToObject(model.Setting.Type, r), CultureInfo.InvariantCulture);
+          // value as invariant text; this maps the index to the value at the same position, as
+          // Enum.GetValues lists values in the same order as Enum.GetNames.
+          if (r < 0 || r >= enumValues.Length)
+            return model.Value;
+          var str = Convert.ToString(Convert.ToDecimal(enumValues.GetValue(r), CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
           return str;
         }));
         return csvDropDown;
