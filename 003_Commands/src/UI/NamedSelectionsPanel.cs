@@ -65,8 +65,8 @@ namespace Commands.UI
                 ?.RuntimeData.GetValue(typeof(NamedSelectionsViewModel),
                     rhinoDoc => new NamedSelectionsViewModel(documentSerial)) as
                 NamedSelectionsViewModel ?? new NamedSelectionsViewModel(documentSerial);
-            // Subscribed here and again in PanelShown, so after a show the handler can run twice
-            // per document open; PanelClosing removes one subscription only.
+            // Subscribed here; PanelShown resubscribes without adding a second subscription, and
+            // PanelClosing removes it.
             RhinoDoc.EndOpenDocument += RhinoDoc_EndOpenDocument;
             DataContext = ViewModel;
             ConstructUi();
@@ -259,12 +259,10 @@ namespace Commands.UI
                 if (drag_info == null) return;
                 if (!e.Data.Contains(g_drag_type)) return;
                 if (drag_info.Parent != null) return;
-                // InsertIndex is shifted down by one and then clamped; for example, InsertIndex 5
-                // in a list of 3 gives 4, clamped to 2. A result of 0 becomes 1, so a drop can
-                // never land an item at the top position through this path.
-                var index = drag_info.InsertIndex - 1;
-                if (index >= ViewModel.TreeGridCollection.Count) index = ViewModel.TreeGridCollection.Count - 1;
-                if (index == 0) index = 1;
+                // InsertIndex is clamped to the list size; items moved down from above the target
+                // are placed one lower to account for their own removal.
+                var index = drag_info.InsertIndex;
+                if (index > ViewModel.TreeGridCollection.Count) index = ViewModel.TreeGridCollection.Count;
                 if (index < 0) index = 0;
                 var selected_items = m_tree_grid_view.SelectedItems;
                 // For drops after the target, items are moved in reverse so that, each one
@@ -277,7 +275,7 @@ namespace Commands.UI
                     if (order.Parent != null) continue;
                     var prev_index = ViewModel.TreeGridCollection.IndexOf(order);
                     // Each Move fires CollectionChanged, so the grid rebinds once per moved item.
-                    ViewModel.TreeGridCollection.Move(prev_index, index);
+                    ViewModel.TreeGridCollection.Move(prev_index, prev_index < index ? index - 1 : index);
                     m_tree_grid_view.DataStore = ViewModel.TreeGridCollection;
                 }
                 m_is_dragging = false;
@@ -351,6 +349,7 @@ namespace Commands.UI
             // Other show reasons leave subscriptions untouched.
             if (reason != ShowPanelReason.Show) return;
             MouseLeave += NamedSelectionsPanel_MouseLeave;
+            RhinoDoc.EndOpenDocument -= RhinoDoc_EndOpenDocument;
             RhinoDoc.EndOpenDocument += RhinoDoc_EndOpenDocument;
         }
 
