@@ -60,10 +60,10 @@ namespace Commands.UI
           vm.Portrait = false;
         }
 
-        // Width and height are swapped when the view model stays portrait; a 297 by 210 mm page
+        // Width and height are kept as given; a 297 by 210 mm page
         // turns landscape and keeps width 297.
-        vm.Height = vm.Portrait ? pageWidth * scale : pageHeight * scale;
-        vm.Width = vm.Portrait ? pageHeight * scale : pageWidth * scale;
+        vm.Height = pageHeight * scale;
+        vm.Width = pageWidth * scale;
       }
 
       // Applied after the size is set, so the entered values are converted from the previous units
@@ -85,12 +85,11 @@ namespace Commands.UI
       var i = 1;
       foreach (var size in all_sizes)
       {
-        var scale = RhinoMath.UnitScale(size.UnitSystem, vm.UnitSystem);
+        var scale = RhinoMath.UnitScale(size.UnitSystem, UnitSystem.Millimeters);
         var width = size.Width * scale;
         var height = size.Height * scale;
         // Match within half a unit in either orientation; a later match overwrites an earlier one.
-        // The page values here are in millimetres while width and height are in the view model's
-        // units.
+        // The page values here and width and height are all in millimetres.
         if (Math.Abs(height - pageHeight) < 0.5 && Math.Abs(width - pageWidth) < 0.5)
         {
           vm.SelectedSizeIndex = i;
