@@ -327,6 +327,8 @@ namespace Commands.UI
         // The name or ID is read once and used for every destination. An empty answer means all
         // installed plug-ins.
         gs1.Get();
+        if (gs1.Result() == GetResult.Cancel)
+          return;
 
         var gs2 = new GetOption();
         gs2.SetCommandPrompt(Localization.LocalizeString(@"Text destination", 1446));
