@@ -159,9 +159,9 @@ namespace Commands.UI
 
     public void Update(PluginInformation update)
     {
-      // The load state is read for the current Id, before Id is replaced from update below.
-      PlugIn.PlugInExists(Id, out var loaded, out var isLoadProtected);
-      PlugIn.GetLoadProtection(Id, out var loadProtected);
+      // The load state is read for the incoming Id taken from update.
+      PlugIn.PlugInExists(update.Id, out var loaded, out var isLoadProtected);
+      PlugIn.GetLoadProtection(update.Id, out var loadProtected);
 
       Name = update.Name;
       Type = update.Type;
