@@ -19,7 +19,7 @@ namespace Commands.UI
         {
             var saveFileDialog = new SaveFileDialog
             {
-                CheckFileExists = true,
+                CheckFileExists = false,
                 Title = Localization.LocalizeString("Export PDF", 1582)
             };
 
