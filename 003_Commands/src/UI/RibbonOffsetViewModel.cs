@@ -388,7 +388,7 @@ namespace Commands.UI
       }
 
       // User requests to split the ribbon with extra cross sections which will be between the original cross sections
-      DrawOffsetPreviewConduit.Dots.Clear();
+      DrawOffsetPreviewConduit?.Dots.Clear();
       cross_section_crvs.Add(Curve.CreateControlPointCurve(new[] { OffsetCurve.PointAt(offsetCrvParameters[0]), InputCurve.PointAt(inputCrvParameters[0]) })); // from start parameterization
       for (int idx = 1; idx < offsetCrvParameters.Length - 1; idx++)
       {
