@@ -108,9 +108,9 @@ namespace Commands.UI
         // previous values.
         if (counter >= count) { return; }
 
-        // Stops as soon as both fields are known to vary, because further comparisons cannot
-        // change either flag; remaining ids are then left out of the edit list.
-        for (int i = counter + 1; !AllFieldsVary && i < entities.Length; i++)
+        // Visits every remaining entry so all ids join the edit list; comparisons are skipped
+        // once a field is known to vary.
+        for (int i = counter + 1; i < entities.Length; i++)
         {
           CompareAnnotationObjectBase(id_list, (entities[i] as RhinoObject)?.Id ?? Guid.Empty, entities[i]?.AnnotationGeometry);
         }
@@ -396,6 +396,7 @@ namespace Commands.UI
        // Stops drawing and forgets the ids and document, so a later Edit finds no document and
        // does nothing until Initialize runs again.
        m_display_conduit.Clear();
+      m_edit_action = null;
       m_id_list.Clear();
       DocumentRuntimeSerialNumber = 0;
     }
