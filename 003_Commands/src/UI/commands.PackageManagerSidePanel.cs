@@ -114,7 +114,15 @@ namespace Commands.UI
             PackageFolder = Rhino.Runtime.HostUtils.AutoInstallPlugInFolder(true)
           };
 
-          await yakClient.Install(model.Name, model.SelectedVersion, progress_handler);
+          try
+          {
+            await yakClient.Install(model.Name, model.SelectedVersion, progress_handler);
+          }
+          catch (Exception ex)
+          {
+            Progresslabel.Text = ex.Message;
+            return;
+          }
           // Restart flags are set only after the awaited install returns and only when the parent
           // holds a PackageManagerViewModel; an exception from Install skips them.
           if (Parent.DataContext is ViewModels.PackageManagerViewModel pm)
