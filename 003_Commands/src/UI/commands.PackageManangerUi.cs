@@ -201,9 +201,9 @@ namespace Commands.UI
 
     void InstalledPackagesSearchBox_KeyUp(object sender, KeyEventArgs e)
     {
-      // Only the typed text is lowercased, so names must be stored lowercase to match; for example
-      // "Foo" finds "foobar" but not "FooBar".
-      InstalledPackagesvm.Packages.Filter = filter => filter.Name.Contains(InstalledPackagesSearchBox.Text.ToLowerInvariant());
+      // Both the name and the typed text are lowercased, so matching ignores case; for example
+      // "Foo" finds both "foobar" and "FooBar".
+      InstalledPackagesvm.Packages.Filter = filter => filter.Name.ToLowerInvariant().Contains(InstalledPackagesSearchBox.Text.ToLowerInvariant());
 
       // After each keystroke the first surviving row is selected so details follow the filter;
       // with no matches the selection is left alone.
@@ -213,7 +213,7 @@ namespace Commands.UI
 
     void OnlinePackagesSearchbox_KeyUp(object sender, KeyEventArgs e)
     {
-      // Same lowercase-only matching as the installed filter; clearing the box matches every name
+      // Only the typed text is lowercased here; clearing the box matches every name
       // because Contains("") is true.
       OnlinePackagesvm.Packages.Filter = filter => filter.Name.Contains(OnlinePackagesSearchbox.Text.ToLowerInvariant());
 
