@@ -34,7 +34,7 @@ namespace Commands.ViewModels
     string m_filter_string = string.Empty;
     bool? m_display_modified_items_only;
     bool m_page_deactivated;
-    readonly CancellationTokenSource m_cancelation_token = new CancellationTokenSource();
+    CancellationTokenSource m_cancelation_token = new CancellationTokenSource();
 
     /// <summary>
     /// Each access goes through AddChild again; the filter text and the modified-only flag live
@@ -518,12 +518,11 @@ namespace Commands.ViewModels
 
     public void OnLoad()
     {
-      // The call names are swapped relative to the flag: true runs the async loader, false the
-      // sync one.
+      // True runs the sync loader, false the async one.
       if (LoadSynchronously)
-        OnLoadAsync();
-      else
         OnLoadSync();
+      else
+        OnLoadAsync();
     }
 
     /// <summary>
@@ -601,8 +600,8 @@ namespace Commands.ViewModels
     }
 
     /// <summary>
-    /// Cancelling only has an effect while the async load is running; the token source is never
-    /// renewed, so once cancelled, later async loads are cancelled as well.
+    /// Cancelling only has an effect while the async load is running; the token source is
+    /// renewed at the start of the next async load.
     /// </summary>
     public void CancelLoading()
     {
@@ -616,6 +615,11 @@ namespace Commands.ViewModels
     /// </summary>
     async void OnLoadAsync()
     {
+      if (m_cancelation_token.IsCancellationRequested)
+      {
+        m_cancelation_token.Dispose();
+        m_cancelation_token = new CancellationTokenSource();
+      }
       m_load_state = LoadState.Loading;
       SearchVisibility = "Hidden";
       var progress = new Progress<int>();
@@ -681,6 +685,7 @@ namespace Commands.ViewModels
       var index = 0;
       foreach (var plugIn in m_plug_ins)
       {
+        m_cancelation_token.Token.ThrowIfCancellationRequested();
         progress.Report(index++);
         var settings = PlugIn.GetPluginSettings(plugIn.Id, true);
         BuildSettingsDictionaryHelper(ref plugIn.Settings, plugIn.Id, plugIn.Name, settings, null);
