@@ -101,8 +101,8 @@ namespace Commands.ViewModels
     public bool HasAReleaseVersion => _versions.Any(c => !c.Prerelease);
 
     /// <summary>
-    /// Unparseable versions sort below parseable ones. When both are unparseable, av is null and
-    /// CompareTo throws.
+    /// Unparseable versions sort below parseable ones. When both are unparseable, they compare as
+    /// equal.
     /// </summary>
     private int CompareVersionNumbers(string a, string b)
     {
@@ -112,6 +112,8 @@ namespace Commands.ViewModels
         return -1;
       if (bv is null && !(av is null))
         return 1;
+      if (av is null)
+        return 0;
       return av.CompareTo(bv);
     }
     /// <summary>
