@@ -385,7 +385,22 @@ namespace Commands.ViewModels
       // Process incrementally: This is where the highest performance gain is
       for (int i = 0; i < total; i += perPage)
       {
-        var packages = await GetOnlinePackages(yackages.Skip(i).Take(perPage));
+        IEnumerable<PackageInformation> packages;
+        try
+        {
+          packages = await GetOnlinePackages(yackages.Skip(i).Take(perPage));
+        }
+        catch (Exception ex)
+        {
+          if (ct.IsCancellationRequested)
+            return;
+          Eto.Forms.Application.Instance.Invoke(() =>
+          {
+            ErrorMessage = Localization.LocalizeString("Failed to fetch packages from source(s)", 2208) + ": \"" + Sources + "\"\n\n" + ex.Message;
+            Spin = false;
+          });
+          return;
+        }
         // Break early if new search has been requested
         if (ct.IsCancellationRequested)
           return;
