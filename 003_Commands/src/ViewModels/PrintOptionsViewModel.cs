@@ -496,9 +496,9 @@ namespace Commands.ViewModels
       get { return m_unit_selected_index; }
       private set
       {
-        // The switch reads the old index before SetProperty stores the new one, so MarginUnits
-        // follows the earlier selection.
-        switch (m_unit_selected_index)
+        // The switch reads the new index before SetProperty stores it, so MarginUnits
+        // follows the current selection.
+        switch (value)
         {
           case 0:
             MarginUnits = UnitSystem.Inches;
@@ -574,10 +574,10 @@ namespace Commands.ViewModels
         }
         else if (MarginUnits == UnitSystem.None)
         {
-          // For example, 1 cm is about 0.3937 in, and this divides by that factor. At 300 dpi it
-          // gives about 762, not 118. Compare with the inches branch above before reusing this.
+          // For example, 1 cm is about 0.3937 in, and this multiplies by that factor. At 300 dpi it
+          // gives about 118. Compare with the inches branch above before reusing this.
           var temp_scale = RhinoMath.UnitScale(UnitSystem.Centimeters, UnitSystem.Inches);
-          scale = Resolution / temp_scale;
+          scale = Resolution * temp_scale;
         }
       }
       else if (m_current_unit == UnitSystem.Millimeters)
@@ -593,7 +593,7 @@ namespace Commands.ViewModels
         else if (MarginUnits == UnitSystem.None)
         {
           var temp_scale = RhinoMath.UnitScale(UnitSystem.Millimeters, UnitSystem.Inches);
-          scale = Resolution / temp_scale;
+          scale = Resolution * temp_scale;
         }
       }
 
@@ -1219,9 +1219,9 @@ namespace Commands.ViewModels
         var ps = InitializePageSizes()[PageSizeSelectedIndex];
 
         m_page_size = new SizeF((float)ps.Width, (float)ps.Height);
-        // The paper size decides MarginUnits as a side effect, so this overwrites the unit chosen
-        // for the margins.
-        MarginUnits = ps.Units;
+        // The paper size decides PaperUnits, which is kept apart from the unit chosen for the
+        // margins.
+        PaperUnits = ps.Units;
 
         RaisePropertyChanged(nameof(ShowCustomPaperSizeControls));
         RaisePropertyChanged(nameof(ShowPortraitOrLandscapeControls));
@@ -1241,10 +1241,11 @@ namespace Commands.ViewModels
     /// <value>The paper units.</value>
     public UnitSystem PaperUnits
     {
-      // Paper units and margin units share one field, so changing either changes both.
-      get { return MarginUnits; }
-      private set { MarginUnits = value; }
+      // Paper units have their own field, so changing them leaves the margin units alone.
+      get { return m_paper_units; }
+      private set { m_paper_units = value; }
     }
+    UnitSystem m_paper_units;
 
     /// <summary>
     /// Gets or sets the page sizes as a list of strings.
@@ -1624,7 +1625,7 @@ namespace Commands.ViewModels
 
           System.Drawing.Size size;
 
-          // Reading PaperSize also sets MarginUnits and raises several change notifications,
+          // Reading PaperSize also sets PaperUnits and raises several change notifications,
           // including one for Vcs, from inside this getter.
           SizeF paper_size = PaperSize;
 
@@ -1709,9 +1710,7 @@ namespace Commands.ViewModels
 
           // Setup margins
           m_vcs.OffsetAnchor = ViewCaptureSettings.AnchorLocation.Center;
-          // The margins are passed in MarginUnits. Reading PaperSize earlier in this getter sets
-          // MarginUnits to the units of the selected page size, so the margin values are read in
-          // those units and not in the unit picked in the margin drop down.
+          // The margins are passed in MarginUnits, the unit picked in the margin drop down.
           m_vcs.SetMargins(MarginUnits, MarginLeftValue, MarginTopValue, MarginRightValue, MarginBottomValue);
         }
 
@@ -2187,7 +2186,7 @@ namespace Commands.ViewModels
       MarginLeftValue = settings.GetDouble("LeftValue", 0.0f);
       MarginBottomValue = settings.GetDouble("Bottom", 0.0f);
       MarginRightValue = settings.GetDouble("Right", 0.0f);
-      // The unit index loads after the margin values. Its setter maps the old index to units and
+      // The unit index loads after the margin values. Its setter maps the new index to units and
       // does not rescale the values.
       UnitSelectedIndex = settings.GetInteger(nameof(UnitSelectedIndex), 0);
       CenteredCheckBox = settings.GetBool(nameof(CenteredCheckBox), true);
