@@ -126,7 +126,7 @@ namespace Commands.ViewModels
       {
         var splits = value == null
           ? new string[0]
-          : value.Split(Environment.NewLine.ToCharArray());
+          : value.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
         Value = PersistentSettingsConverter.ToString(splits);
 
