@@ -45,7 +45,7 @@ namespace Commands.ViewModels
       pages.Add(new StandardPage(Localization.LocalizeString("Arch C (18\" x 24\")", 1608), 18.0, 24.0, UnitSystem.Inches));
       pages.Add(new StandardPage(Localization.LocalizeString("Arch D (24\" x 36\")", 1609), 24.0, 36.0, UnitSystem.Inches));
       // This label and the numbers agree, so both must be changed together.
-      pages.Add(new StandardPage(Localization.LocalizeString("Arch E (36\" x 40\")", 1610), 36.0, 40.0, UnitSystem.Inches));
+      pages.Add(new StandardPage(Localization.LocalizeString("Arch E (36\" x 48\")", 1610), 36.0, 48.0, UnitSystem.Inches));
       pages.Add(new StandardPage(Localization.LocalizeString("Arch E1 (30\" x 42\")", 1611), 30.0, 42.0, UnitSystem.Inches));
       return pages;
     }
