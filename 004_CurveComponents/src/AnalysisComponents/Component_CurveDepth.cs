@@ -164,8 +164,9 @@ namespace AnalysisComponents
         var events = Intersection.CurveCurve(curve, new LineCurve(line), 1e-2, 2e-2);
         if (events.Count > 0)
         {
-          // Only the first intersection event is used, without sorting by distance.
-          _depth = Math.Min(_depth, events[0].PointA.DistanceTo(point));
+          // Every intersection event is measured so the nearest one is kept.
+          for (var k = 0; k < events.Count; k++)
+            _depth = Math.Min(_depth, events[k].PointA.DistanceTo(point));
         }
 
         // Rotating the already rotated tangent by a half turn gives the opposite normal.
@@ -174,7 +175,8 @@ namespace AnalysisComponents
         events = Intersection.CurveCurve(curve, new LineCurve(line), 1e-2, 2e-2);
         if (events.Count > 0)
         {
-          _depth = Math.Min(_depth, events[0].PointA.DistanceTo(point));
+          for (var k = 0; k < events.Count; k++)
+            _depth = Math.Min(_depth, events[k].PointA.DistanceTo(point));
         }
       }
 
