@@ -106,6 +106,18 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void SegmentLengthsMeasureThePieceAcrossASmoothSeam()
+    {
+      // A trapezoid whose seam lies inside its 14 long bottom edge: that edge runs from the last kink (4) over the seam
+      // to the first (1).
+      Assert.Contains("Longest Length (Ll) {0}: 1 item(s)\n  14\nLongest Domain (Ld) {0}: 1 item(s)\n  4 To 1\n",
+        HostSession.Run("Solve \"Segment Lengths\" C=polyline(5,0,0;14,0,0;12,4,0;2,4,0;0,0,0;5,0,0)"));
+      // A circle has no kink: one piece, its whole length.
+      Assert.Contains("Longest Length (Ll) {0}: 1 item(s)\n  31.41592654\n",
+        HostSession.Rounded(HostSession.Run("Solve \"Segment Lengths\" C=circle(0,0,0;5)")));
+    }
+
+    [Fact]
     public void SplinesAreKernelWorkAndAnswerNoCurve()
     {
       var run = HostSession.Run("Solve Interpolate \"V=0,0,0;1,1,0;2,0,0\"");

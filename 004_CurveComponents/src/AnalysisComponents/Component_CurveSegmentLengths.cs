@@ -64,6 +64,7 @@ namespace AnalysisComponents
                 points.Add(end);
             }
 
+            bool wrapSeam = crv.IsClosed && points.Count == 0;
             while (true)
             {
                 // Each search starts at the last discontinuity found, so the loop always moves
@@ -81,14 +82,26 @@ namespace AnalysisComponents
                     points.Add(t);
             }
             // Pieces are built from neighbouring sorted parameters. A closed curve with no end
-            // parameters and one kink gives a single parameter, so there are no pieces and no
-            // outputs.
+            // parameters measures the piece across the seam separately.
             points.Sort();
 
             double shortest = double.MaxValue;
             double longest = double.MinValue;
             var shortInt = Interval.Unset;
             var longInt = Interval.Unset;
+
+            if (wrapSeam && points.Count == 0)
+            {
+                points.Add(crv.Domain.Min);
+                points.Add(crv.Domain.Max);
+            }
+            else if (wrapSeam)
+            {
+                double first = points[0];
+                double last = points[points.Count - 1];
+                shortest = longest = crv.GetLength(new Interval(last, crv.Domain.Max)) + crv.GetLength(new Interval(crv.Domain.Min, first));
+                shortInt = longInt = new Interval(last, first);
+            }
 
             for (int i = 0; i < points.Count - 1; i++)
             {
