@@ -259,7 +259,7 @@ namespace AnalysisComponents
                 var ptPlane = plane.ClosestPoint(pt);
 
                 // Relate point to planar curve
-                var contains = crv[i].Contains(pt, plane, DocumentTolerance());
+                var contains = crv[i].Contains(ptPlane, plane, DocumentTolerance());
 
                 // The first Inside or Coincident result returns at once, so later curves are never
                 // tested. Outside and Unset both move on to the next curve.
