@@ -54,9 +54,9 @@ namespace ContextualComponents
     }
 
     public override bool Read(GH_IO.Serialization.GH_IReader reader) {
-      // GetString is used without an existence check, so both keys must be present in the file.
-      TrueValue = reader.GetString("TrueValue");
-      FalseValue = reader.GetString("FalseValue");
+      // Each key is read only when present, so older files keep the default labels.
+      if (reader.ItemExists("TrueValue")) TrueValue = reader.GetString("TrueValue");
+      if (reader.ItemExists("FalseValue")) FalseValue = reader.GetString("FalseValue");
       return base.Read(reader);
     }
 
