@@ -150,7 +150,7 @@ namespace ContextualComponents
       {
         if (atomic)
           sb.AppendLine(",");
-        sb.Append(w + "  \"" + v + "\"");
+        sb.Append(w + "  \"" + v.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
         atomic = true;
       }
 
