@@ -146,12 +146,9 @@ namespace ContextualComponents
             }
             else if (e.Button == System.Windows.Forms.MouseButtons.Right)
             {
-                // A right click isolates the clicked type: XOR with the complement flips every
-                // other bit, then OR forces the clicked bit on. With Filter = Point|Curve and o =
-                // Curve, the result keeps Curve and flips all other bits, so it is not simply
-                // Curve alone.
-                Filter ^= ~o;
-                Filter |= o;
+                // A right click isolates the clicked type: the filter is set to the clicked type
+                // alone.
+                Filter = o;
             }
         }
 
