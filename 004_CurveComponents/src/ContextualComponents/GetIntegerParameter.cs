@@ -201,13 +201,14 @@ namespace ContextualComponents
                 if (int.TryParse(localName, out int integer)) {
                   if(OptionPrefix.Count > 0) {
                     var opVal = gi.AddOption(OptionPrefix[i], integer.ToString(), false);
+                    custom_options.Add(i);
                   }
                 }
               } else {
                 localName = RhinoGet.StringToCommandOptionName(Presets[i].Name);
                 var opVal = gi.AddOption(localName);
+                custom_options.Add(i);
               }
-              custom_options.Add(i);
             }
           }
           // int.MaxValue stays as the marker when no Undo option is added, so OptionIndex never
@@ -261,8 +262,8 @@ namespace ContextualComponents
               var option = gi.Option();
               if(option is object) {
                 var custom_value = 0;
-                // Option indices are 1-based, hence the -1 to reach the matching preset.
-                if(int.TryParse(Presets[option.Index-1].Name, out custom_value))
+                // Option indices are 1-based, hence the -1; custom_options maps each option to its preset.
+                if(int.TryParse(Presets[custom_options[option.Index-1]].Name, out custom_value))
                 {
                   if (custom_value != UNDOVALUE)
                     input.Add(custom_value);
