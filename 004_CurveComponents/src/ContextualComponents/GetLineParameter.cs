@@ -351,8 +351,8 @@ namespace ContextualComponents
                     sb.AppendLine(",");
 
                 // The doubled braces are escaped literal braces in String.Format. Numbers use the
-                // current culture, so a comma decimal separator would change the JSON syntax.
-                sb.Append(pad + String.Format(
+                // invariant culture, so the decimal separator is always a period.
+                sb.Append(pad + String.Format(System.Globalization.CultureInfo.InvariantCulture,
                     "  {{\"from\": [{0},{1},{2}], \"to\": [{3},{4},{5}]}}",
                     pt.FromX, pt.FromY, pt.FromZ, pt.ToX, pt.ToY, pt.ToZ
                 ));
