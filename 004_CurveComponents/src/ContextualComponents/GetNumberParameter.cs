@@ -198,16 +198,20 @@ namespace ContextualComponents
                                     // Presets whose names parse as numbers become options named by
                                     // their prefix letter, with the number shown as the value.
                                     if (OptionPrefix.Count > 0)
+                                    {
                                         getNumber.AddOption(OptionPrefix[i], testnum.ToString(), false);
+                                        // Add option for StringList index lookup.
+                                        CommandLineOptionIndex.Add(i);
+                                    }
                                 }
                             }
                             else
                             {// Add command line options if the command line String is empty.
                                 commandOptionName = Rhino.Input.RhinoGet.StringToCommandOptionName(Presets[i].Name);
                                 int j = getNumber.AddOption(commandOptionName);
+                                // Add option for StringList index lookup.
+                                CommandLineOptionIndex.Add(i);
                             }
-                            // Add option for StringList index lookup.
-                            CommandLineOptionIndex.Add(i);
                         }
                     }
                     // Assign default double value if one is found.
@@ -264,10 +268,10 @@ namespace ContextualComponents
                             // If this is a preset, add the preset number.
                             if (cli_option != null)
                             {
-                                // Option indices count from 1, so index - 1 maps back to the
-                                // preset. This holds only while every preset added an option and
-                                // Undo comes last.
-                                if (double.TryParse(Presets[cli_option.Index - 1].Name, out double tmpPresetValue))
+                                // Option indices count from 1, so index - 1 looks up the preset
+                                // among those that added an option. This holds only while Undo
+                                // comes last.
+                                if (double.TryParse(Presets[CommandLineOptionIndex[cli_option.Index - 1]].Name, out double tmpPresetValue))
                                     values.Add(tmpPresetValue);
                                 else
                                     AddRuntimeMessage(Grasshopper.Kernel.GH_RuntimeMessageLevel.Error, "Unable to cast string to number.");
@@ -325,9 +329,8 @@ namespace ContextualComponents
                 {
                     sb.AppendLine(",");
                 }
-                // Values use the current culture's formatting, so a comma decimal separator would
-                // produce invalid JSON.
-                sb.Append(JsonOutput + "" + $"  {value}");
+                // Values use invariant culture formatting, so the decimal separator is always a point.
+                sb.Append(JsonOutput + "" + "  " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                 first_item = true;
             }
