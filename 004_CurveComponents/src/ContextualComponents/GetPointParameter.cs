@@ -262,9 +262,9 @@ namespace ContextualComponents
                 if (first)
                     sb.AppendLine(",");
 
-                // Numbers are formatted with the current culture, so a comma decimal separator
-                // would change the array syntax.
-                sb.Append(pad + String.Format("  [{0},{1},{2}]", pt.X, pt.Y, pt.Z));
+                // Numbers are formatted with the invariant culture, so the decimal separator is
+                // always a period and the array syntax stays intact.
+                sb.Append(pad + String.Format(System.Globalization.CultureInfo.InvariantCulture, "  [{0},{1},{2}]", pt.X, pt.Y, pt.Z));
                 first = true;
             }
 
