@@ -198,8 +198,8 @@ namespace ContextualComponents
       {
         if (atomic)
           sb.AppendLine(",");
-        // Strings are written between quotes without escaping.
-        sb.Append(w + "  \"" + v + "\"");
+        // Strings are written between quotes with JSON escaping.
+        sb.Append(w + "  " + Newtonsoft.Json.JsonConvert.ToString(v));
         atomic = true;
       }
       
