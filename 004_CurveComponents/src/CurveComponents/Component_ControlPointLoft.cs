@@ -106,9 +106,10 @@ namespace CurveComponents
                 if (nurbs[i].Degree < degree)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The degree of at least one curve had to be increased.");
-                    // IncreaseDegree can add control points, so the point counts are gathered in
-                    // the first loop and may be outdated here.
+                    // IncreaseDegree can add control points, so the largest point count is
+                    // updated after each raise.
                     nurbs[i].IncreaseDegree(degree);
+                    cpts = Math.Max(cpts, nurbs[i].Points.Count);
                 }
             }
 
