@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
@@ -26,8 +27,8 @@ namespace CurveComponents
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddPointParameter("Points", "P", "Intersection events", GH_ParamAccess.item);
-            pManager.AddNumberParameter("Params", "t", "Parameters on curve", GH_ParamAccess.item);
+            pManager.AddPointParameter("Points", "P", "Intersection events", GH_ParamAccess.list);
+            pManager.AddNumberParameter("Params", "t", "Parameters on curve", GH_ParamAccess.list);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -70,6 +71,8 @@ namespace CurveComponents
             if (events.Count == 0)
                 return;
 
+            var points = new List<Point3d>();
+            var parameters = new List<double>();
             for (int i = 0; i < events.Count; i++)
             {
                 Point3d pt_a = events[i].PointA;
@@ -77,18 +80,20 @@ namespace CurveComponents
                 // Midpoint of the curve-side and line-side points, which may differ by up to the
                 // tolerance.
                 Point3d pt = 0.5 * (pt_a + pt_b);
-                DA.SetData(0, pt);
-                DA.SetData(1, events[i].ParameterA);
+                points.Add(pt);
+                parameters.Add(events[i].ParameterA);
 
                 if (events[i].IsOverlap)
                 {
                     pt_a = events[i].PointA2;
                     pt_b = events[i].PointB2;
                     pt = 0.5 * (pt_a + pt_b);
-                    DA.SetData(0, pt);
-                    DA.SetData(1, events[i].OverlapA.T1);
+                    points.Add(pt);
+                    parameters.Add(events[i].OverlapA.T1);
                 }
             }
+            DA.SetDataList(0, points);
+            DA.SetDataList(1, parameters);
         }
 
         protected override System.Drawing.Bitmap Icon => Properties.Resources.CurveLineIntersection_24x24;
