@@ -147,7 +147,9 @@ namespace CurveComponents
             }
             else
             {
-                if (rc.PointAtEnd.DistanceTo(p.Last) > tlen)
+                if (0 == rc.SegmentCount)
+                    rc.Append(new PolylineCurve(p));
+                else if (rc.PointAtEnd.DistanceTo(p.Last) > tlen)
                     rc.Append(new Line(rc.PointAtEnd, p.Last));
             }
 
