@@ -243,7 +243,10 @@ namespace CurveComponents
           start = false;
         if (i == segments.Count - 1 && !c.IsClosed)
           end = false;
-        TrimSegment(segments[i], distance, start, end);
+        Curve segment = segments[i];
+        // A trim the kernel can't make (null) leaves the segment whole.
+        if (TrimSegment(ref segment, distance, start, end) && segment != null)
+          segments[i] = segment;
       }
       return segments;
     }
@@ -251,9 +254,11 @@ namespace CurveComponents
     private static void AppendCurveSegments(Curve c, ref List<Curve> segments)
     {
       PolyCurve pc = c as PolyCurve;
-      // Polycurves add no segments, which leaves the list empty.
+      // Polycurves are split into their own segments, each handled like a separate curve.
       if (pc != null)
       {
+        foreach (Curve seg in pc.Explode())
+          AppendCurveSegments(seg, ref segments);
         return;
       }
       else
@@ -315,7 +320,7 @@ namespace CurveComponents
       }
     }
 
-    private static bool TrimSegment(Curve c, double distance, bool start, bool end)
+    private static bool TrimSegment(ref Curve c, double distance, bool start, bool end)
     {
       double trimStart = c.Domain.Min;
       double trimEnd = c.Domain.Max;
@@ -328,8 +333,8 @@ namespace CurveComponents
       if (distance > length)
         return false;
 
-      double normStart = distance / length;
-      double normEnd = (length - distance) / length;
+      double normStart = start ? distance / length : 0.0;
+      double normEnd = end ? (length - distance) / length : 1.0;
       c.NormalizedLengthParameter(normStart, out trimStart);
       c.NormalizedLengthParameter(normEnd, out trimEnd);
 
@@ -344,8 +349,7 @@ namespace CurveComponents
       if (c.Domain.Min == trimStart && c.Domain.Max == trimEnd)
         return false;
 
-      // The trimmed curve is only stored in the local parameter, so the segment in the caller's
-      // list keeps its full domain.
+      // The trimmed curve goes back to the caller, which puts it in its list.
       c = c.Trim(new Interval(trimStart, trimEnd));
       return true;
     }
