@@ -79,7 +79,7 @@ namespace CurveComponents
         // For a periodic curve the first point is appended when the ends are farther apart than
         // this threshold, so the point list closes on itself. Ends within the threshold are not
         // duplicated.
-        if (pts[0].DistanceTo(pts[pts.Count - 1]) > 4.94e-322)
+        if (pts[0].DistanceTo(pts[pts.Count - 1]) > RhinoMath.ZeroTolerance)
         {
           pts.Add(pts[0]);
         }
