@@ -51,6 +51,14 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void PolyArcWithoutATangentStartsWithTheArcThroughItsFirstThreePoints()
+    {
+      // The arc through 0,0,0, 5,5,0 and 10,0,0, then one arc on to 15,5,0: two segments from the first vertex to the last.
+      Assert.Contains("PolyArc (Crv) {0}: 1 item(s)\n  PolyCurve of 2 segments 0,0,0 to 15,5,0\n",
+        HostSession.Rounded(HostSession.Run("Solve PolyArc \"V=0,0,0;5,5,0;10,0,0;15,5,0\"")));
+    }
+
+    [Fact]
     public void ArcSedTurnsFromTheStartTangentToTheEnd()
     {
       var arc = HostSession.Run("Solve \"Arc SED\" S=0,0,0 E=10,0,0 D=0,1,0");

@@ -107,10 +107,17 @@ namespace CurveComponents
       Curve crv = null;
       int indx = 0;
 
-      // When dir is Unset, Unitize fails and the parallel test in Curve_SED treats it as
-      // non-parallel, so an arc is built from an undefined direction.
-      crv = Curve_SED(pts[0].Value, pts[1].Value, dir);
-      indx = 2;
+      // Without a start tangent, the first segment runs through the first three points.
+      if (!dir.IsValid)
+      {
+        crv = Curve3Pt(pts[0].Value, pts[1].Value, pts[2].Value);
+        indx = 3;
+      }
+      else
+      {
+        crv = Curve_SED(pts[0].Value, pts[1].Value, dir);
+        indx = 2;
+      }
       if (crv is null)
         return;
       plCrv.Append(crv);
