@@ -59,6 +59,14 @@ namespace Tests.CurveComponents
     }
 
     [Fact]
+    public void TangentLinesRefuseACircleBelowTheFirstOnesPlane()
+    {
+      // The second circle's centre lies 5 below the first circle's plane.
+      Assert.Contains("Error: Input circles must be co-planar",
+        HostSession.Run("Solve \"Tangent Lines (In)\" A=circle(0,0,0;1) B=circle(10,0,-5;1)"));
+    }
+
+    [Fact]
     public void ArcSedTurnsFromTheStartTangentToTheEnd()
     {
       var arc = HostSession.Run("Solve \"Arc SED\" S=0,0,0 E=10,0,0 D=0,1,0");

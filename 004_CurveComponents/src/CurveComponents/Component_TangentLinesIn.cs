@@ -40,7 +40,7 @@ namespace CurveComponents
 
       const double tolerance = 0.0001;
 
-      if (circle0.Plane.DistanceTo(circle1.Center) > tolerance)
+      if (Math.Abs(circle0.Plane.DistanceTo(circle1.Center)) > tolerance)
       {
         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input circles must be co-planar"); return;
       }
