@@ -114,10 +114,11 @@ namespace CurveComponents.Offset
         double Distance(Line A, Line B)
         {
             double t0, t1;
-            // With tolerance 0 and finite segments, only crossings within both segments count, so
-            // this returns 0 just when they actually cross.
+            // With finite segments the closest points are clamped to both segments, so this
+            // returns 0 just when those points coincide and the segments actually cross.
             var result = Intersection.LineLine(A, B, out t0, out t1, 0.0, true);
-            if (result && t0 >= 0 && t0 <= 1 && t1 >= 0 && t1 <= 1)
+            if (result && t0 >= 0 && t0 <= 1 && t1 >= 0 && t1 <= 1
+                && A.PointAt(t0).DistanceTo(B.PointAt(t1)) <= RhinoMath.ZeroTolerance)
             {
                 return 0; // Intersection
             }
