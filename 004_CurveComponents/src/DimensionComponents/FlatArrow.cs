@@ -14,7 +14,7 @@ namespace DimensionComponents
   public class FlatArrow : IDimension, IGH_BakeAwareData
   {
     readonly bool _drawTicks;
-    readonly Line _tick;
+    Line _tick;
     readonly Point3d[] _points;
 
     public FlatArrow(Plane plane, double size, bool drawTicks)
@@ -27,7 +27,7 @@ namespace DimensionComponents
     }
 
     /// <summary>
-    /// Only the triangle is moved; the tick keeps its original position.
+    /// Moves the triangle and the tick together.
     /// </summary>
     public void Remap(Plane fromPlane, Plane toPlane)
     {
@@ -38,6 +38,7 @@ namespace DimensionComponents
         pt.Transform(xform);
         _points[i] = pt;
       }
+      _tick.Transform(xform);
     }
 
     public BoundingBox BoundingBox
