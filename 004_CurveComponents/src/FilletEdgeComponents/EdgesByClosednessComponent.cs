@@ -60,10 +60,10 @@ namespace FilletEdgeComponents
                 foreach (var edge in brep.Edges)
                 {
                     var link = new Link(edge);
-                    // Testing a link against itself asks whether the edge's end meets its own
-                    // start with matching tangent, so this branch counts only single edges that
-                    // close on themselves.
-                    if (link.Continues(link, tolerance, angleTolerance))
+                    // An edge counts as closed when its end meets its own start within tolerance,
+                    // whatever the tangents, so this branch counts only single edges that close
+                    // on themselves.
+                    if (link.Point0.DistanceTo(link.Point1) <= tolerance)
                         edges0.Add(edge);
                     else
                         edges1.Add(edge);
