@@ -91,6 +91,18 @@ namespace Tests.Foundation
     }
 
     [Fact]
+    public void TheFirstExportsOkLeavesTheDialogOn()
+    {
+      var folder = HostSession.Folder();
+      var first = Path.Combine(folder, "d.ply");
+      var second = Path.Combine(folder, "e.ply");
+      // A host of its own, where the dialog's do-not-show box has never been saved: its box starts clear, so OK keeps it on.
+      var output = HostSession.RunInOwnProcess($"-Open \"{TwoMeshes(folder)}\"", "", $"Export \"{first}\"", "Press OK", $"Export \"{second}\"");
+      Assert.Contains("writing " + first + ": Success", output);
+      Assert.Contains("writing " + second + ": Cancel", output);
+    }
+
+    [Fact]
     public void MistakesGiveTheHostsErrorAndTheHostGoesOn()
     {
       var folder = HostSession.Folder();

@@ -341,7 +341,7 @@ namespace export_PLY
         // Success, and the stored settings are used.
         if (Settings.GetBool("DoNotShowDialog", false) == false || bInCommand)
         {
-          var dialog = new ExportPlyDialog(Settings.GetBool("ExportASCII", true), Settings.GetBool("VertexesAsDoubles", false), Settings.GetBool("ExportNormals", true), Settings.GetBool("ExportColors", true), Settings.GetBool("ExportMaterial", true), Settings.GetBool("DoNotShowDialog", true));
+          var dialog = new ExportPlyDialog(Settings.GetBool("ExportASCII", true), Settings.GetBool("VertexesAsDoubles", false), Settings.GetBool("ExportNormals", true), Settings.GetBool("ExportColors", true), Settings.GetBool("ExportMaterial", true), Settings.GetBool("DoNotShowDialog", false));
           if (parentHwnd == IntPtr.Zero)
             parentHwnd = RhinoApp.MainWindowHandle();
           // If the handle cannot be mapped to an Eto window, the Rhino main window becomes the
@@ -354,7 +354,7 @@ namespace export_PLY
             {
               // The notice appears only when the checkbox differs from the stored value. This
               // comparison must run before DoNotShowDialog is overwritten below.
-              if (Settings.GetBool("DoNotShowDialog", true) != (dialog.CheckShowDialog.Checked ?? false))
+              if (Settings.GetBool("DoNotShowDialog", false) != (dialog.CheckShowDialog.Checked ?? false))
               {
                 new ExportPlyDisableDialogDialog().ShowModal(RhinoEtoApp.MainWindow);
               }
