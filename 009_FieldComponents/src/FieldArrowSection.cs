@@ -76,14 +76,22 @@ namespace FieldComponents
 
     List<Line> m_arrows;
     BoundingBox m_arrowBox;
+
+    protected override void BeforeSolveInstance()
+    {
+      base.BeforeSolveInstance();
+      m_arrows = new List<Line>();
+      m_arrowBox = BoundingBox.Empty;
+    }
+
     /// <summary>
     /// This is the method that actually does the work.
     /// </summary>
     /// <param name="DA">The DA object is used to retrieve from inputs and store in outputs.</param>
     protected override void SolveInstance(IGH_DataAccess DA)
     {
-      // Arrows accumulate across all iterations of one solution and are reset only on the first,
-      // so every section in a list is drawn together.
+      // Arrows are reset before each solution and on its first iteration, then accumulate across
+      // its iterations, so every section in a list is drawn together.
       if (DA.Iteration == 0)
       {
         m_arrows = new List<Line>();
