@@ -358,25 +358,22 @@ namespace FieldComponents
       if (WorldSpace)
       {
         props.Add(IoSpaceKey);
-        props.Add(string.Format("Size:{0:0.###}", PrimaryRadius));
-        // A zero hole is left out; on parsing back the default secondary radius of 10 applies, so
-        // the round trip does not preserve zero.
-        if (!SecondaryRadius.Equals(0.0f))
-          props.Add(string.Format("Hole:{0:0.###}", SecondaryRadius));
-        props.Add(string.Format("Stroke:{0:0.###}", EdgeWidth));
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Size:{0:0.###}", PrimaryRadius));
+        // The hole is always written, so a zero hole (filled shape) survives the round trip.
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Hole:{0:0.###}", SecondaryRadius));
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Stroke:{0:0.###}", EdgeWidth));
       }
       else
       {
-        props.Add(string.Format("Size:{0:0.#}", PrimaryRadius));
-        if (!SecondaryRadius.Equals(0.0f))
-          props.Add(string.Format("Hole:{0:0.#}", SecondaryRadius));
-        props.Add(string.Format("Stroke:{0:0.#}", EdgeWidth));
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Size:{0:0.#}", PrimaryRadius));
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Hole:{0:0.#}", SecondaryRadius));
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Stroke:{0:0.#}", EdgeWidth));
       }
 
       // The angle is printed in degrees with one decimal, so a round trip can change the rotation
       // slightly.
       if (!Rotation.Equals(0.0f))
-        props.Add(string.Format("Angle:{0:0.#}°", RhinoMath.ToDegrees(Rotation)));
+        props.Add(string.Format(CultureInfo.InvariantCulture, "Angle:{0:0.#}°", RhinoMath.ToDegrees(Rotation)));
 
       props.Add(string.Format("Fill:{0}", System.Drawing.ColorTranslator.ToHtml(FillColour)));
       props.Add(string.Format("Edge:{0}", System.Drawing.ColorTranslator.ToHtml(EdgeColour)));

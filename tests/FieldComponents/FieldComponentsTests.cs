@@ -20,7 +20,7 @@ namespace Tests.FieldComponents
     [Fact]
     public void SimpleSymbolMakesADisplayWithAHalfToneEdge()
     {
-      Assert.Contains("Symbol Display (D) {0}: 1 item(s)\n  Style:Cross, Size:10, Stroke:1, Fill:#C86432, Edge:#643219\n",
+      Assert.Contains("Symbol Display (D) {0}: 1 item(s)\n  Style:Cross, Size:10, Hole:0, Stroke:1, Fill:#C86432, Edge:#643219\n",
         HostSession.Run("Solve \"Symbol (Simple)\" X=3 S=10 C=rgb(200,100,50)"));
       Assert.Contains("Symbol Display (D): no data", HostSession.Run("Solve \"Symbol (Simple)\" S=-1"));
     }
