@@ -318,10 +318,15 @@ namespace FieldComponents
             for (var i = 0; i < curves.Length; i++)
                 extruded[i + 2] = Surface.CreateExtrusion(curves[i], normal * depth).ToBrep();
 
-            // Joined at tolerance 0.01; only the first joined piece is returned.
+            // Joined at tolerance 0.01; pieces that do not join are returned together in one brep.
             var joined = Brep.JoinBreps(extruded, 0.01);
+            if (joined == null || joined.Length == 0) joined = extruded;
+            if (joined.Length == 1) return joined[0];
 
-            return joined[0];
+            var combined = new Brep();
+            foreach (var piece in joined) combined.Append(piece);
+
+            return combined;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace Rhino.Geometry
 {
   public class Brep : GeometryBase
   {
-    Brep() { }
+    public Brep() { }
 
     public bool IsSolid => false;
 
@@ -47,6 +47,9 @@ namespace Rhino.Geometry
     public override BoundingBox GetBoundingBox(bool accurate) => BoundingBox.Empty;
 
     public Brep DuplicateBrep() => (Brep)Duplicate();
+
+    /// <summary>Adds the other brep's faces to this one (the stand-in's breps have no other topology).</summary>
+    public void Append(Brep other) => Faces.m_faces.AddRange(other.Faces);
 
     public bool ClosestPoint(Point3d testPoint, out Point3d closestPoint, out ComponentIndex ci, out double s, out double t, double maximumDistance, out Vector3d normal)
     {
