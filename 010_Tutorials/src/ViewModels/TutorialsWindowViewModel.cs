@@ -34,7 +34,11 @@ namespace Tutorials.ViewModels
         return null;
 
       string appdata_dir = FileSettings.LocalProfileDataFolder;
-      return Path.Combine(appdata_dir, "Tutorials", m_culture_info.Name, "Downloads", topicViewModel.Topic);
+      string downloads_dir = Path.GetFullPath(Path.Combine(appdata_dir, "Tutorials", m_culture_info.Name, "Downloads"));
+      string topic_dir = Path.GetFullPath(Path.Combine(downloads_dir, topicViewModel.Topic));
+      if (!topic_dir.StartsWith(downloads_dir.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+        return null;
+      return topic_dir;
     }
 
     private void OpenSelectedFile()
