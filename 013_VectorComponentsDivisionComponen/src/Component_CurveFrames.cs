@@ -89,9 +89,9 @@ namespace VectorComponents.DivisionComponents
                             {
                                 var tan = crv.TangentAt(ti);
                                 var ax = new Vector3d(0, 0, 1);
-                                // Exact equality only catches a tangent of exactly world Z; a
-                                // tangent along negative Z or almost along Z is not replaced here.
-                                if (ax.Equals(tan))
+                                // A tangent parallel or antiparallel to world Z uses world X
+                                // instead, so the cross product below is not zero.
+                                if (tan.IsParallelTo(ax) != 0)
                                     ax = new Vector3d(1, 0, 0);
                                 // The cross product gives a vector perpendicular to the tangent,
                                 // used as the plane's second axis.

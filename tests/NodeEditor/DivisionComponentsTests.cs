@@ -49,6 +49,8 @@ namespace Tests.NodeEditor
       Assert.Contains("Frames (F) {0}: 3 item(s)\n  O(0,0,0) X(1,0,0) Y(0,-1,0) Z(0,0,-1)\n  O(5,0,0)", line);
       var polyline = HostSession.Run($"Solve Frames {Polyline} N=4");
       Assert.Contains("  O(10,5,0) X(0,1,0) Y(1,0,0) Z(0,0,-1)\n", polyline);
+      // A line straight down: its tangent is crossed with world X, not with world Z.
+      Assert.Contains("Frames (F) {0}: 3 item(s)\n  O(0,0,10) X(0,0,-1) Y(0,-1,0) Z(-1,0,0)\n", HostSession.Run("Solve Frames C=line(0,0,10;0,0,0) N=2"));
       Assert.Contains("Warning: Input parameter C failed to collect data", HostSession.Run("Solve Frames N=4"));
     }
 
