@@ -156,9 +156,9 @@ namespace VectorComponents.DivisionComponents
                 Point1 = @base.PointAt(parameter1);
                 var line = new LineCurve(Point0, Point1);
                 double tolerance = 0.0001;
-                // The full curve is compared to the chord, so the distance can reflect parts of
-                // the curve outside this segment.
-                Curve.GetDistancesBetweenCurves(@base, line, tolerance, out Distance, out _, out _, out _, out _, out _);
+                // Only the part of the curve between the two parameters is compared to the chord.
+                var span = @base.Trim(parameter0, parameter1) ?? @base;
+                Curve.GetDistancesBetweenCurves(span, line, tolerance, out Distance, out _, out _, out _, out _, out _);
             }
         }
     }
