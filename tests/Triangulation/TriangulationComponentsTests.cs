@@ -72,6 +72,8 @@ namespace Tests.Triangulation
       // Points in the world XZ plane: the cells come back in that plane.
       Assert.Contains("Cells (C) {0}: 4 item(s)\n  PolylineCurve -2,0,-2 -2,0,1 1,0,1 1,0,-2 -2,0,-2\n",
         HostSession.Run("Solve Voronoi \"P=0,0,0;2,0,0;0,0,2;2,0,2\""));
+      Assert.Contains("Mesh (5 vertices, 4 faces) v 0,0,0; 2,0,0; 2,0,2; 0,0,2; 1,0,1 f ",
+        HostSession.Run("Solve \"Delaunay Mesh\" \"P=0,0,0;2,0,0;2,0,2;0,0,2;1,0,1\""));
       Assert.Contains("Error: The points are coincident; no best-fit plane can be found. Supply a plane",
         HostSession.Run($"Solve QuadTree \"P=1,1,1;1,1,1\" {NullPlane}"));
     }
