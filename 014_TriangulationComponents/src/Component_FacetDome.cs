@@ -209,6 +209,10 @@ namespace TriangulationComponents
 
       // Compute voronoi cell of this point
       Node2List bounds = Component_PlanarVoronoi_OBSOLETE.BoxPlaneBoundary(box, plane);
+      if (bounds == null)
+      {
+        return null;
+      }
       Grasshopper.Kernel.Geometry.Voronoi.Cell2 cell = new Grasshopper.Kernel.Geometry.Voronoi.Cell2(new Node2(0.0, 0.0), bounds.InternalList);
 
       for (int boundaryIndex = 0; boundaryIndex < planes.Count; boundaryIndex++)

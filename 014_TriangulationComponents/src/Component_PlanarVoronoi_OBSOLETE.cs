@@ -29,7 +29,7 @@ namespace TriangulationComponents
       pManager.AddPointParameter("Points", "P", "Points for Voronoi diagram", GH_ParamAccess.list);
       pManager.AddNumberParameter("Radius", "R", "Optional cell radius", GH_ParamAccess.item);
       pManager.AddBoxParameter("Box", "B", "Optional containment box for diagram.", GH_ParamAccess.item);
-      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If no plane is provided, then the best-fit plane will be used.", GH_ParamAccess.item, Plane.WorldXY);
+      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If no plane is provided, then the best-fit plane will be used.", GH_ParamAccess.item);
       pManager[1].Optional = true;
       pManager[2].Optional = true;
       pManager[3].Optional = true;
@@ -189,7 +189,7 @@ namespace TriangulationComponents
 
     /// <summary>
     /// Intersects the twelve box edges with the plane and returns the hull of the hit points in
-    /// plane coordinates, a polygon of up to six corners.
+    /// plane coordinates, a polygon of up to six corners; null where it has fewer than three.
     /// </summary>
     public static Node2List BoxPlaneBoundary(Box box, Plane plane)
     {
@@ -230,6 +230,10 @@ namespace TriangulationComponents
       for (j = 0; j <= loopTo1; j++)
       {
         hull.Append(pts.get_Node(nodes[j]));
+      }
+      if (hull.Count < 3)
+      {
+        return null;
       }
       return hull;
     }

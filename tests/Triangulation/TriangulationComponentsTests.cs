@@ -79,6 +79,13 @@ namespace Tests.Triangulation
     }
 
     [Fact]
+    public void ObsoleteVoronoiWithABoxItsPlaneMissesUsesTheBoundingRectangle()
+    {
+      var output = HostSession.Run($"Solve {{EE9261AB-75A4-478f-B483-A50B755B07FD}} \"P=0,0,0;2,0,0;2,2,0;0,2,0\" \"B=box(-1,-1,5;3,3,6)\"");
+      Assert.Contains("Cells (C) {0}: 4 item(s)\n  PolylineCurve -2,-2,0 1,-2,0 1,1,0 -2,1,0 -2,-2,0\n", output);
+    }
+
+    [Fact]
     public void VoronoiGroupsSplitEachCellOfTheGenerationBefore()
     {
       var output = HostSession.Run("Solve \"Voronoi Groups\" \"B=rectangle(0,0,0;4,4,0)\" \"G1=1,2,0;3,2,0\" \"G2=0.5,1,0;1.5,3,0;2.5,1,0;3.5,3,0\"");
