@@ -287,6 +287,7 @@ namespace RDK.AnimationTools
       {
         m_map_world.AutoScroll((double)m_edit_latitude.Value, (double)m_edit_longitude.Value);
         Latitude = (double)m_edit_latitude.Value;
+        SetLatitude();
       }
     }
 
@@ -296,6 +297,7 @@ namespace RDK.AnimationTools
       {
         m_map_world.AutoScroll((double)m_edit_latitude.Value, (double)m_edit_longitude.Value);
         Longitude = (double)m_edit_longitude.Value;
+        SetLongitude();
       }
     }
 
