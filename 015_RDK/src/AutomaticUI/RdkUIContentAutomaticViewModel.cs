@@ -69,8 +69,8 @@ namespace RDK.AutomaticUI
       {
         var t = Guid.Empty;
         var rccR = RenderContentCollectionSelectionReader;
-        var iterator = rccR.Iterator();
-        var content = iterator.First();
+        var iterator = rccR?.Iterator();
+        var content = iterator?.First();
 
         var kind = RenderContentKind.None;
 
