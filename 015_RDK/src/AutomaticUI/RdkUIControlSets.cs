@@ -673,6 +673,14 @@ namespace RDK.AutomaticUI
       return width;
     }
 
+    protected override void Dispose(bool disposing)
+    {
+      if (HostUtils.RunningOnWindows)
+        RhinoApp.AppSettingsChanged -= OnAppSettingsChanged;
+
+      base.Dispose(disposing);
+    }
+
     void OnAppSettingsChanged(object sender, EventArgs e)
     {
       if (m_check.Enabled)
