@@ -174,7 +174,9 @@ namespace RDK.AutomaticUI
             if (disposing)
             {
                 m_location_section.ViewModel?.UnHookViewModel();
+                m_location_section.PropertyChanged -= LatLongChanged;
             }
+            base.Dispose(disposing);
         }
         
     }
