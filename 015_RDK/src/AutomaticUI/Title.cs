@@ -86,11 +86,13 @@ namespace RDK.AutomaticUI
             }
             else
             {
-                var c = Rhino.ApplicationSettings.AppearanceSettings.GetPaintColor(Rhino.ApplicationSettings.PaintColor.TextDisabled).ToEto();
+                var c = Rhino.ApplicationSettings.AppearanceSettings.GetPaintColor(Rhino.ApplicationSettings.PaintColor.TextEnabled).ToEto();
+                m_title_drawable.Enabled = true;
                 if (m_title_drawable.TextColor != c)
                 {
                     m_title_drawable.TextColor = c;
                 }
+                m_title_drawable.Enabled = false;
             }
         }
 
