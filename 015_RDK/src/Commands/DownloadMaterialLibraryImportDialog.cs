@@ -142,11 +142,15 @@ namespace RDK.Commands
             var rc = dlgFolder.ShowDialog(this);
 
             string source = "";
-            // If the folder dialog is cancelled, source stays empty, Directory.Exists is false,
-            // and nothing is copied.
+            // If the folder dialog is cancelled, nothing is copied and the import is not reported
+            // as done.
             if (rc == DialogResult.Ok || rc == DialogResult.Yes)
             {
                 source = dlgFolder.Directory;
+            }
+            else
+            {
+                return false;
             }
 
             string textures_path_directory = "";
@@ -181,8 +185,8 @@ namespace RDK.Commands
                     });
                 }
             }
-            // This runs even when no folder was chosen, so cancelling still reports that all files
-            // were copied and sets the result to success.
+            // This runs once a folder was chosen, reporting that all files were copied and setting
+            // the result to success.
             Application.Instance.Invoke(() =>
             {
                 m_progress_lb.Text = Rhino.UI.Localization.LocalizeString("All files copied.", 1759);
