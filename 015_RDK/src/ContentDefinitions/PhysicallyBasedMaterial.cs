@@ -163,7 +163,8 @@ namespace RDK.ContentDefinitions
           SetParameter(ParameterNames.PhysicallyBased.OpacityRoughness, pbr.GetParameter(ParameterNames.PhysicallyBased.OpacityRoughness));
           SetParameter(ParameterNames.PhysicallyBased.Alpha, pbr.GetParameter(ParameterNames.PhysicallyBased.Alpha));
           SetParameter(ParameterNames.PhysicallyBased.SubsurfaceScatteringColor, pbr.GetParameter(ParameterNames.PhysicallyBased.SubsurfaceScatteringColor));
-          SetParameter(ParameterNames.PhysicallyBased.Emission, pbr.GetParameter(ParameterNames.PhysicallyBased.Emission));
+          if (pbr.Fields.TryGetValue(ParameterNames.PhysicallyBased.Emission, out Color4f pbr_em))
+            SetParameter(ParameterNames.PhysicallyBased.Emission, pbr_em);
           SetParameter(RdkPBRMaterialViewModel.EmissionMultiplierParamName, pbr.GetParameter(RdkPBRMaterialViewModel.EmissionMultiplierParamName));
 
         }
@@ -246,6 +247,7 @@ namespace RDK.ContentDefinitions
 
       // old_mat is null when the old content is not a RenderMaterial, and both calls below
       // dereference it, so this loop needs a material source.
+      if (old_mat != null)
       foreach (var slot in slots)
       {
         var channel_name = TextureChildSlotName(slot.slot);
