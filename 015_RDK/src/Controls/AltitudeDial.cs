@@ -528,7 +528,7 @@ namespace RDK.Controls
 
     private void OnTextChanged(object sender, KeyEventArgs e)
     {
-      if (e.Key == Keys.Enter || e.Key == Keys.Keypad4) // Get enter pressed only
+      if (e.Key == Keys.Enter) // Get enter pressed only
       {
         try
         {
@@ -540,8 +540,8 @@ namespace RDK.Controls
         }
         finally
         {
-          // The box value is reset to 0 after Enter, whether or not the commit succeeded.
-          m_text_box.Value = 0;
+          // The box value is set to the current angle after Enter, whether or not the commit succeeded.
+          m_text_box.Value = Angle;
         }
       }
     }
