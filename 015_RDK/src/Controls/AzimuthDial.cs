@@ -137,8 +137,8 @@ namespace RDK.Controls
     /// </summary>
     void SetAngleIntern(float angle)
     {
-      // These loops run once per 360 degrees. A huge or non-finite value makes them run for a very
-      // long time or never finish.
+      // The remainder brings the value within one turn first, so each loop runs at most once.
+      angle %= 360;
       for (; angle < 0; angle += 360) ;
       for (; angle >= 360.0; angle -= 360) ;
       if (!m_angle.Equals(angle))
