@@ -42,8 +42,8 @@ namespace RDK.Controls.BreadCrumb
         private Size? _lastSize;
 
         /// <summary>
-        /// m_impl is cleared before it is disposed, so a second Dispose call does nothing.
-        /// base.Dispose is not called here.
+        /// m_impl is cleared before it is disposed, so a second Dispose call does not dispose it again.
+        /// base.Dispose is then called.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
@@ -53,6 +53,7 @@ namespace RDK.Controls.BreadCrumb
                 m_impl = null;
                 impl.Dispose();
             }
+            base.Dispose(disposing);
         }
 
         public virtual void Move(System.Drawing.Rectangle rect, bool bRepaint, bool bRepaintNC) { }
@@ -66,9 +67,9 @@ namespace RDK.Controls.BreadCrumb
         public virtual bool Created { get { return true; } }
 
         /// <summary>
-        /// Hidden returns Visible, the same value as Shown.
+        /// Hidden returns the opposite of Visible, the opposite of Shown.
         /// </summary>
-        public virtual bool Hidden { get { return Visible; } set { Visible = value; } }
+        public virtual bool Hidden { get { return !Visible; } set { Visible = !value; } }
 
         void Rhino.UI.Controls.IWindow.Move(System.Drawing.Rectangle rect, bool bRepaint, bool bRepaintNC)
         {
@@ -264,14 +265,14 @@ namespace RDK.Controls.BreadCrumb
 
             if (e.PropertyName.CompareTo("OnBackButtonClicked") == 0)
             {
-                // Back moves to the grandparent of the first item in the collection. This assumes
-                // that item has a parent and a grandparent.
+                // Back moves to the grandparent of the first item in the collection, the level
+                // above the parent the strip shows. Nothing happens when that item has none.
                 using (var iter = ViewModel.Collection.Iterator())
                 {
                     var rc = iter.First();
-                    if (null != rc)
+                    var parent = rc?.Parent?.Parent;
+                    if (null != parent)
                     {
-                        var parent = rc.Parent.Parent;
                         var rcc = new RenderContentCollection();
                         rcc.Append(parent);
                         ViewModel.SelectContents(rcc);
