@@ -138,7 +138,10 @@ namespace RDK.Controls.BreadCrumb
                 }
             }
             _lastSize = this.Size;
-            CreateUI();
+            if (!this.SearchMode)
+            {
+                CreateUI();
+            }
         }
 
         public BreadCrumbView()
