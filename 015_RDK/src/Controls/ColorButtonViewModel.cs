@@ -301,7 +301,7 @@ namespace RDK.Controls
       if (null != dd)
       {
         dd.NotifyDropCompleted(operation);
-        Commit(Rhino.UI.Controls.DataSource.ProviderIds.DragDropColor);
+        Commit(Rhino.UI.Controls.DataSource.ProviderIds.DragDropSubNode);
       }
     }
 
