@@ -142,9 +142,9 @@ public abstract class DrawableCtrl : Drawable
   /// </summary>
   protected static Color ChangeColorStrength_Legacy(Color color, float factor)
   {
-    float r = color.R;
-    float g = color.G;
-    float b = color.B;
+    float r = color.Rb;
+    float g = color.Gb;
+    float b = color.Bb;
 
     if (factor < 0.0f)
     {
