@@ -118,6 +118,7 @@ namespace RDK.Controls
         var ellipseRect = new RectangleF(PointF.Empty, size);
         ellipseRect.Inflate(-0.5f, -0.5f);
         g.ImageInterpolation = ImageInterpolation.None;
+        using (monitorImage)
         using (var tb = new TextureBrush(monitorImage, 1))
         {
           var matrix = Matrix.FromScale(zoomSize);
