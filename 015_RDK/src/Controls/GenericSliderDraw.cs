@@ -181,7 +181,9 @@ namespace RDK.Controls
       }
       if (max > min)
       {
-        if (!RdkUtilities.Equals4DigitPrecision(m_max, max))
+        var maxChanged = !RdkUtilities.Equals4DigitPrecision(m_max, max);
+        var minChanged = !RdkUtilities.Equals4DigitPrecision(m_min, min);
+        if (maxChanged)
         {
           m_max = max;
           m_min = min;
@@ -190,7 +192,7 @@ namespace RDK.Controls
           m_curve_point2.max = m_max;
         }
 
-        if (!RdkUtilities.Equals4DigitPrecision(m_min, min))
+        if (minChanged)
         {
           m_max = max;
           m_min = min;
