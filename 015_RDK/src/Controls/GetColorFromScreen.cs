@@ -31,7 +31,7 @@ namespace RDK.Controls
         Topmost = true,
         Width = (int)(Screen.DisplayBounds.Size.Width * scale),
         Height = (int)(Screen.DisplayBounds.Size.Height * scale),
-        Location = new Point(0, 0),  // Match the entire screens bounds
+        Location = new Point((int)Screen.DisplayBounds.X, (int)Screen.DisplayBounds.Y),  // Match the entire screens bounds
         Cursor = WindowCursor
       };
       var color_before = Color;
@@ -87,11 +87,11 @@ namespace RDK.Controls
     private void UpdateColor(Dialog captureWindow, MouseEventArgs e)
     {
       // The offset 24 is used to place it upper right from the pointer.
-      PointF screen_point = new PointF(e.Location.X, e.Location.Y + cursor_icon_size);
+      PointF screen_point = new PointF(e.Location.X + captureWindow.Location.X, e.Location.Y + captureWindow.Location.Y + cursor_icon_size);
       Screen current_screen = Screen.FromPoint(screen_point);
       // Possible bug in Eto 20190925 the captureWindow.Image contains the image on top of the current_screen.Image. 
-      // so we need to capture the particular screen.
-      Image screen_capture = current_screen.GetImage(new RectangleF(screen_point, new Size(1, 1)));
+      // so we need to capture the particular screen, at the point relative to that screen.
+      Image screen_capture = current_screen.GetImage(new RectangleF(screen_point - current_screen.Bounds.Location, new Size(1, 1)));
       // No capture leaves Color unchanged and raises no event.
       if (null == screen_capture)
         return;
