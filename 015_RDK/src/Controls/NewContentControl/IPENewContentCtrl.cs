@@ -50,7 +50,8 @@ namespace RDK.Controls.NewContentControl
 
 
         /// <summary>
-        /// m_impl is set to null before it is disposed, so a second call to Dispose does nothing.
+        /// m_impl is set to null before it is disposed, so a second call to Dispose does not dispose
+        /// it again; the base panel is disposed then.
         /// After this, ViewModel and CppPointer can no longer be read through m_impl.
         /// </summary>
         protected override void Dispose(bool disposing)
@@ -61,6 +62,7 @@ namespace RDK.Controls.NewContentControl
                 m_impl = null;
                 impl.Dispose();
             }
+            base.Dispose(disposing);
         }
 
         public RdkNewContentCtrlViewModel ViewModel
@@ -323,12 +325,12 @@ namespace RDK.Controls.NewContentControl
         {
             get
             {
-                return base.Visible;
+                return !base.Visible;
             }
 
             set
             {
-                base.Visible = value;
+                base.Visible = !value;
             }
         }
 
