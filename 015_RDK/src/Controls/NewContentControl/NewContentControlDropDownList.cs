@@ -895,7 +895,7 @@ namespace RDK.Controls.NewContentControl
       // The timer and listeners are released before OnClose is raised, so handlers of that event
       // see the form with no further updates pending.
       DisposeTimer();
-      IsClosing = false;
+      IsClosing = true;
 
       if (m_thumb_size_slider != null)
         m_thumb_size_slider.PropertyChanged -= ThumbSizeChanged;
