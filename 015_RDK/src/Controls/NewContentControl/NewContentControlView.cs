@@ -925,10 +925,10 @@ namespace RDK.Controls.NewContentControl
                 if (m_item.ImageRect.Contains(loc))// not on textbox nor revision bitmap
                 {
                     if (
-                        m_item.ItemType != ItemType.AddButtonItem  ||
-                        m_item.ItemType != ItemType.AssignByLayer ||
-                        m_item.ItemType != ItemType.AssignByParent ||
-                        m_item.ItemType != ItemType.NoContentItem ||
+                        m_item.ItemType != ItemType.AddButtonItem  &&
+                        m_item.ItemType != ItemType.AssignByLayer &&
+                        m_item.ItemType != ItemType.AssignByParent &&
+                        m_item.ItemType != ItemType.NoContentItem &&
                         m_item.ItemType != ItemType.VariesItem
                         )
                     {
@@ -1088,7 +1088,12 @@ namespace RDK.Controls.NewContentControl
             {
                 return;
             }
+            if (disposing)
+            {
+                DisposeTimers();
+            }
             disposed = true;
+            base.Dispose(disposing);
         }
         #endregion
     }
