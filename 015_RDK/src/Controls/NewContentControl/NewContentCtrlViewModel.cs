@@ -1295,8 +1295,7 @@ namespace RDK.Controls.NewContentControl
 
         // Check filter and search pattern and collections
         bool filter_changed = false;
-        // The counters are only reset here. They are recounted when FilterContents runs after a
-        // filter or search change.
+        // The counters are reset here and recounted by FilterContents below.
         m_shown_contents = 0;
         m_filtered_contents = 0;
         // This also stores the new filter and pattern, so a later ContentDisplayCollection event
@@ -1306,6 +1305,7 @@ namespace RDK.Controls.NewContentControl
         {
           OnPropertyChanged("Filter");
         }
+        FilterContents();
 
         // The drop-down is announced after filter state is stored, so listeners read the current
         // filter when they redraw.
@@ -1567,9 +1567,9 @@ namespace RDK.Controls.NewContentControl
           // If the full preview fails, a quick swatch preview is tried at the same size. The
           // thumbnail image changes only if that succeeds; otherwise the old image stays.
           bitmap = GenerateQuickContentPreview(c, true, pa, SceneServerDataUsage.swatch, reason: 99, ref result, ThumbWidth, ThumbHeight);
-          etoBitmap = bitmap.ToEto();
           if (result == Rhino.Commands.Result.Success)
           {
+            etoBitmap = bitmap.ToEto();
             itd.Image = etoBitmap;
           }
         }
