@@ -539,6 +539,7 @@ namespace RDK.Controls.NewContentControlUI
               {
                   Bitmap myBitmap = cpr.Dib();
                   itd.Image = EtoExtensions.ToEto(myBitmap);
+                  m_content_hash.Bitmap = itd.Image;
                   PreviewInternalThumbData = itd;
               }
           }
@@ -792,12 +793,14 @@ namespace RDK.Controls.NewContentControlUI
 
           InternalThumbData itdto = m_collection[0];
           RenderContent ct = itdto.Content;
-          // Later calls re-render only when forced or when the content's render hash differs from
-          // the cached one. Unlike the first call, a failed render here gets no quick-preview
+          // Later calls re-render only when forced, when the thumb's Id differs, or when the
+          // content's render hash differs from the cached one; otherwise the rebuilt thumb gets the
+          // cached image. Unlike the first call, a failed render here gets no quick-preview
           // fallback.
-          if ((force) || (m_content_hash.Hash != ct.RenderHash))
+          if ((force) || (m_content_hash.Hash != ct.RenderHash) || (m_content_hash.Id != itdto.Id))
           {
               m_content_hash.Hash = ct.RenderHash;
+              m_content_hash.Id = itdto.Id;
               PreviewJobSignature pjs = new PreviewJobSignature();
               PreviewSettings ps = PreviewSettingsReader;
               MetaData md = ps.MetaDataForContent(ct);
@@ -815,6 +818,10 @@ namespace RDK.Controls.NewContentControlUI
               }
               m_content_hash.PJS = pjs;
               m_content_hash.Bitmap = image;
+          }
+          else if (null != m_content_hash.Bitmap)
+          {
+              itdto.Image = m_content_hash.Bitmap;
           }
       }
 
@@ -954,7 +961,7 @@ namespace RDK.Controls.NewContentControlUI
                   RenderContent content = GetDropDownRenderContentCollection(data.Id);
                   ch.Hash = content.RenderHash;
                   ch.Id = data.Id;
-                  using (PreviewJobSignature pjs = new PreviewJobSignature())
+                  PreviewJobSignature pjs = new PreviewJobSignature();
                   {
                       PreviewSettings ps = PreviewSettingsReader;
                       MetaData md = ps.MetaDataForContent(content);
@@ -1077,7 +1084,7 @@ namespace RDK.Controls.NewContentControlUI
               ch.Bitmap = null;
               // When the same content is also the main thumb, its larger preview is requested too,
               // so both views stay in step.
-              if (thumb_data.Id == m_collection[0].Id)
+              if (m_collection.Count > 0 && thumb_data.Id == m_collection[0].Id)
               {
                   CreatePreviewImage(m_collection[0]);
               }
