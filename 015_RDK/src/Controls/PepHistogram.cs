@@ -30,8 +30,7 @@ namespace RDK.Controls
     // Event for users to call Invalidate.
     public delegate void WhitepointChangedEventHandler (object sender, EventArgs e);
     /// <summary>
-    /// Raised unguarded on every mouse down, so a handler must be attached before the control
-    /// receives clicks.
+    /// Raised on every mouse down.
     /// </summary>
     public event WhitepointChangedEventHandler OnWhitepointChangedEvent;
 
@@ -75,7 +74,7 @@ namespace RDK.Controls
 
       base.OnMouseDown (e);
 
-      OnWhitepointChangedEvent (this, e);
+      OnWhitepointChangedEvent?.Invoke (this, e);
     }
 
     public void SafeInvalidate ()
