@@ -919,18 +919,18 @@ namespace RDK.Controls
         }
 
         /// <summary>
-        /// The enabled flag is accepted but not applied to the item. The method always reports
+        /// The enabled flag is applied to the item's command. The method always reports
         /// success.
         /// </summary>
         public override bool AddItem(string caption, ushort cmd, bool bEnabled)
         {
             if (IsContextMenu)
             {
-                m_context_menu.Items.Add(new ContextMenuCommand(this, caption, cmd));
+                m_context_menu.Items.Add(new ContextMenuCommand(this, caption, cmd) { Enabled = bEnabled });
             }
             else
             {
-                m_sub_menu.Items.Add(new ContextMenuCommand(this, caption, cmd));
+                m_sub_menu.Items.Add(new ContextMenuCommand(this, caption, cmd) { Enabled = bEnabled });
             }
 
             return true;
