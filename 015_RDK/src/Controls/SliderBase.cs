@@ -528,10 +528,10 @@ namespace RDK.Controls
             old_value = rangeDialog.Max;
           }
         }
-        Increment = rangeDialog.Increment;
-
         if (m_setting_name != string.Empty)
           this.SetPrecisionSettings(m_setting_name, rangeDialog.Increment);
+
+        Increment = rangeDialog.Increment;
 
         if (MaxValue2 > MaxValue)
         {
@@ -554,7 +554,7 @@ namespace RDK.Controls
         {
           double saved_value = Value;
           m_bInitialMaxRangeSet = false;
-          MinValue2 -= 2.0 * rangeDialog.Min;
+          MinValue2 = 2.0 * rangeDialog.Min;
           if (m_setting_name != string.Empty)
             SetMinSettings(m_setting_name, rangeDialog.Min);
           MinValue = rangeDialog.Min;
@@ -1545,7 +1545,7 @@ namespace RDK.Controls
         }
         finally
         {
-          m_text_box.Value = 0;
+          m_text_box.Value = Value;
         }
       }
     }
