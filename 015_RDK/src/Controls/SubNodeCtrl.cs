@@ -95,9 +95,9 @@ namespace RDK.Controls
         }
         /// <summary>
         /// Setting this rebuilds all controls, then the layout, then re-hooks events. A picture
-        /// material also turns off the slider. The old controls' handlers are not removed here.
+        /// material also turns off the slider. The old controls' handlers are removed first.
         /// </summary>
-        public bool PictureMaterial { set { m_PictureMaterial = value; if (m_PictureMaterial) { m_show_slider = false; } InitializeComponent(); InitializeLayout(); RegisterControlEvents(); } }
+        public bool PictureMaterial { set { m_PictureMaterial = value; if (m_PictureMaterial) { m_show_slider = false; } UnRegisterControlEvents(); InitializeComponent(); InitializeLayout(); RegisterControlEvents(); } }
         #endregion
 
         #region alpha_transparency
@@ -163,6 +163,7 @@ namespace RDK.Controls
             }
             ViewModel = null;
             _disposed = true;
+            base.Dispose(isDisposing);
         }
 
 
