@@ -54,7 +54,7 @@ internal class SwatchCtrl : Drawable
 
   internal void DrawControl(Graphics gr)
   {
-    Color swatch_color = new Color();
+    Color swatch_color = new Color(0f, 0f, 0f, 1f);
     // Up to four curves map to R, G, B and A; any further curves are ignored.
     int curve_count = System.Math.Min(4, m_curve_graph_evaluator.CurveCount());
     int width = ClientSize.Width - 1;
