@@ -554,7 +554,7 @@ namespace RDK.Controls
         }
 
         // edit label
-        if (clicked_thumb.Selected)
+        if (clicked_thumb.Selected && MouseButtons.Primary == e.MouseEventValues.Buttons)
         {
           Eto.Drawing.Point pt = new Eto.Drawing.Point(e.MouseEventValues.Location);
           if (ThumbWithLabel.HitTestResult.Label == clicked_thumb.HitTest(pt) && m_bAllowNameEdit)
