@@ -20,6 +20,7 @@ namespace RDK.Controls.ThumbnailUI
     #region member
     private RdkThumbnaillistViewModel m_viewmodel;
     internal IntPtr m_p_cpp = IntPtr.Zero;
+    private IntPtr m_parent = IntPtr.Zero;
     #endregion
 
     public void Dispose()
@@ -72,10 +73,9 @@ namespace RDK.Controls.ThumbnailUI
 
     public IntPtr Parent
     {
-      // The getter returns this window's own native pointer, not the parent that the setter
-      // assigned.
-      get { return CppPointer; }
-      set { UnsafeNativeMethods.IRhinoUiWindow_SetParent(CppPointer, value); }
+      // The getter returns the parent that the setter last assigned.
+      get { return m_parent; }
+      set { m_parent = value; UnsafeNativeMethods.IRhinoUiWindow_SetParent(CppPointer, value); }
     }
 
     /// <summary>
