@@ -1967,6 +1967,8 @@ namespace RDK.Controls.ThumbnailUI
       }
       RenderContent child;
       InternalThumbData data = AddContentData(content, index);
+      if (null == data)
+        return;
       child = content.FirstChild;
       data.Children = new List<InternalThumbData>();
       AddChild(data, child);
