@@ -351,7 +351,7 @@ namespace RDK.Controls.ThumbnailUI
           is_enabled_proc,
           enable_proc,
           set_parent_proc,
-          IdProc, set_mode,
+          id_proc, set_mode,
           set_controller_proc,
           on_event_proc, on_set_selection, get_mode_proc, get_window_ptr_proc, is_created_proc, set_units_proc, get_units_proc, set_thumbnail_proc, controller_id_proc);
       }
