@@ -130,9 +130,8 @@ namespace RDK.Controls.Thumbnaillist
         if (m_corner_type == CornerType.TopRight) index = 1;
         if (m_corner_type == CornerType.BottomRight) index = 2;
 
-        // The constructor receives the green component in the blue slot and blue in the green
-        // slot.
-        Color inuse_color = new Color(InUseColors[index].R, InUseColors[index].B, InUseColors[index].G, InUseColors[index].A);
+        // The constructor receives the components in red, green, blue, alpha order.
+        Color inuse_color = new Color(InUseColors[index].R, InUseColors[index].G, InUseColors[index].B, InUseColors[index].A);
 
         if (m_corner_type == CornerType.TopRight)
         {
