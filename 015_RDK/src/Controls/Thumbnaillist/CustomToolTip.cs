@@ -84,7 +84,7 @@ namespace RDK.Controls.Thumbnaillist
       if (m_text == null) return;
 	    // All line endings become the platform newline so counting and splitting see one
 	    // separator.
-	    m_text = m_text.Replace("\r\n", Environment.NewLine).Replace("\n", Environment.NewLine).Replace("\r", Environment.NewLine);
+	    m_text = m_text.Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", Environment.NewLine);
       // Counts newline characters, plus one for the last line; with a two-character newline each
       // break counts twice.
       int c = m_text.Length - m_text.Replace(Environment.NewLine, string.Empty).Length;
