@@ -219,9 +219,8 @@ namespace RDK.Controls.Thumbnaillist
                 PointF pt2 = new PointF(w, 0);
                 PointF pt3 = new PointF(0, h);
                 PointF[] pts1 = new PointF[] { pt1, pt2, pt3 };
-                // The Color4f channels are passed in R, B, G, A order, so the blue and green
-                // values land in the green and blue slots of the Eto colour.
-                col = new Eto.Drawing.Color(InUseColor[0].R, InUseColor[0].B, InUseColor[0].G, InUseColor[0].A);
+                // The Color4f channels are passed in R, G, B, A order to the Eto colour.
+                col = new Eto.Drawing.Color(InUseColor[0].R, InUseColor[0].G, InUseColor[0].B, InUseColor[0].A);
                 g.FillPolygon(col, pts1);
                 g.DrawLine(Eto.Drawing.Colors.Black, pt2, pt3);
 
@@ -230,7 +229,7 @@ namespace RDK.Controls.Thumbnaillist
                 pt2 = new PointF(w, rect.Height);
                 pt3 = new PointF(0, rect.Height - h);
                 PointF[] pts3 = new PointF[] { pt1, pt2, pt3 };
-                col = new Eto.Drawing.Color(InUseColor[3].R, InUseColor[3].B, InUseColor[3].G, InUseColor[3].A);
+                col = new Eto.Drawing.Color(InUseColor[3].R, InUseColor[3].G, InUseColor[3].B, InUseColor[3].A);
                 g.FillPolygon(col, pts3);
                 g.DrawLine(Eto.Drawing.Colors.Black, pt2, pt3);
 
@@ -242,7 +241,7 @@ namespace RDK.Controls.Thumbnaillist
                     pt2 = new PointF(rect.Width, h);
                     pt3 = new PointF(rect.Width - w, 0);
                     PointF[] pts2 = new PointF[] { pt1, pt2, pt3 };
-                    col = new Eto.Drawing.Color(InUseColor[1].R, InUseColor[1].B, InUseColor[1].G, InUseColor[1].A);
+                    col = new Eto.Drawing.Color(InUseColor[1].R, InUseColor[1].G, InUseColor[1].B, InUseColor[1].A);
                     g.FillPolygon(col, pts2);
                     g.DrawLine(Colors.Black, pt2, pt3);
 
@@ -250,7 +249,7 @@ namespace RDK.Controls.Thumbnaillist
                     pt2 = new PointF(rect.Width - w, rect.Height);
                     pt3 = new PointF(rect.Width, rect.Height - h);
                     PointF[] pts4 = new PointF[] { pt1, pt2, pt3 };
-                    col = new Eto.Drawing.Color(InUseColor[2].R, InUseColor[2].B, InUseColor[2].G, InUseColor[2].A);
+                    col = new Eto.Drawing.Color(InUseColor[2].R, InUseColor[2].G, InUseColor[2].B, InUseColor[2].A);
                     g.FillPolygon(col, pts4);
                     g.DrawLine(Colors.Black, pt2, pt3);
                 }
@@ -334,7 +333,7 @@ namespace RDK.Controls.Thumbnaillist
                 e.Handled = true;
             }
 
-            if (DrawNote)
+            if (DrawNote && m_image != null)
             {
                 PointF pt = e.Location;
 
