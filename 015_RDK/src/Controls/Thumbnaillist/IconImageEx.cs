@@ -791,18 +791,19 @@ namespace RDK.Controls.Thumbnaillist
     {
       base.OnMouseDown(e);
 
-      // Presses to the right of the image's own width plus a 3 px margin are ignored. m_image must
-      // be non-null here.
-      if (e.Location.X > m_image.Width + 3)
+      // Presses to the right of the image's own width plus a 3 px margin are ignored when an image
+      // is set.
+      if (m_image != null && e.Location.X > m_image.Width + 3)
         return;
       
       m_dragging = false;
 
       if (e.Buttons == MouseButtons.Alternate)
       {
-        if (m_item_type != ItemType.AddButtonItem ||
-            m_item_type != ItemType.NoContentItem ||
-            m_item_type != ItemType.SingleContent ||
+        // The add, no-content and varies items have no preview to drag; the single content
+        // editor's item turns its preview by a right-button drag.
+        if (m_item_type != ItemType.AddButtonItem &&
+            m_item_type != ItemType.NoContentItem &&
             m_item_type != ItemType.VariesItem)
         {
           // With Shift held, a right-click does not raise the down event and does not arm
@@ -881,7 +882,7 @@ namespace RDK.Controls.Thumbnaillist
           OnNoteImageCliked("NoteImageClick");
         }
       }
-      if (m_item_type != ItemType.AssignByLayer || 
+      if (m_item_type != ItemType.AssignByLayer && 
          m_item_type != ItemType.AssignByParent) // AssignTo group
       {
         if (m_name_rect.Contains(e.Location) && e.Buttons == MouseButtons.Primary)
