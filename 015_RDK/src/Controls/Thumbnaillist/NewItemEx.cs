@@ -1175,6 +1175,10 @@ namespace RDK.Controls.Thumbnaillist
 
                         m_tiny_icons_rects.Add(new RectangleF(icon_pos_x, icon_pos_y, icon_size, icon_size));
                         m_tiny_icons_tooltips.Add(tiny.ToolTip());
+
+                        // The tiny icon keeps its dib for the next paint; the copy drawn here is
+                        // this paint's own.
+                        tiny_icon.Dispose();
                     }
                 }
             }
