@@ -26,7 +26,7 @@ namespace RDK.Controls.Thumbnaillist
     {
       get { return this.m_item_name; }
       // Null current value compares fine, but a null value passed in throws.
-      set { if (value.CompareTo(m_item_name) != 0) { this.m_item_name = value; } }
+      set { if (value.CompareTo(m_item_name) != 0) { this.m_item_name = value; this.m_text_label.Text = value; } }
     }
 
     public string Id
