@@ -213,7 +213,7 @@ namespace RDK.Controls.Thumbnaillist
           var content_id = data.Content.Id;
           foreach (NewItemEx item in m_collection_items)
           {
-            if (item.InternalThumbData.Content.Id.Equals(content_id))
+            if (item.InternalThumbData != null && item.InternalThumbData.Content.Id.Equals(content_id))
             {
               thumbEx = item;
               break;
@@ -752,7 +752,7 @@ namespace RDK.Controls.Thumbnaillist
       int items_in_full_row = m_current_items_in_full_row;
       m_current_items_in_full_row_old = m_current_items_in_full_row;
       int rows = m_number_of_rows - 1;
-      int items = m_collection_items.Count / (m_current_items_in_full_row - 1);
+      int items = m_collection_items.Count / (m_current_items_in_full_row == 1 ? 1 : m_current_items_in_full_row - 1);
 
       int item_height = m_thumbnailsize.Height;
       if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Grid)
