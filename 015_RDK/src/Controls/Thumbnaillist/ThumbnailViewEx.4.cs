@@ -408,12 +408,12 @@ namespace RDK.Controls.Thumbnaillist
         args.Control = e.Source;
         args.Modifiers = e.Modifiers;
 
-        if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Grid)
+        if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Grid && m_kind != RenderContentKind.Environment)
         {
           args.BeforeContent = GetBeforeContentGrid();
         }
 
-        if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.List || m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Tree)
+        if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.List || m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Tree || m_kind == RenderContentKind.Environment)
         {
           args.BeforeContent = GetBeforeContentList();
         }
@@ -537,7 +537,7 @@ namespace RDK.Controls.Thumbnaillist
         }
       }
 
-      if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.List || m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Tree)
+      if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.List || m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Tree || m_kind == RenderContentKind.Environment)
       {
         if (m_bPaddingTop || m_bPaddingBottom)
         {
@@ -803,7 +803,7 @@ namespace RDK.Controls.Thumbnaillist
 
         if (break_it || firsttime || m_current_item_under_cursor.InternalThumbData.Id != item_under_cursor.InternalThumbData.Id || (m_current_item_under_cursor == null && item_under_cursor != null))
         {
-          if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.List || m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Tree)
+          if (m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.List || m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Tree || m_kind == RenderContentKind.Environment)
           {
             if (!firsttime)
             {
@@ -965,6 +965,10 @@ namespace RDK.Controls.Thumbnaillist
       {
         // Don't bother with multiple selections for now. There could be performance issues.
         RenderContentCollection selected = GetSelectedContentsFromViewModel();
+        if (selected == null)
+        {
+          return;
+        }
 
         // With more than one item selected nothing is expanded.
         if (selected.Count() > 1)
@@ -1431,7 +1435,10 @@ namespace RDK.Controls.Thumbnaillist
 
         if (width_changed && m_mode == ThumbnailUI.IRhRdkThumbnailList_Modes.Grid && m_kind == RenderContentKind.Environment)
         {
-          m_view_model.ThumbWidthEnvironmentGrid = this.Width;
+          if (m_view_model != null)
+          {
+            m_view_model.ThumbWidthEnvironmentGrid = this.Width;
+          }
           MarkItemsAsDirty();
         }
       }
