@@ -681,7 +681,7 @@ namespace RDK.Controls.Thumbnaillist
         if (item_was_double_clicked)
         {
           SelectionEventArgs args = new SelectionEventArgs();
-          args.Collection = m_view_model.GetSelectionDirectlyFromDataSource;
+          args.Collection = m_view_model?.GetSelectionDirectlyFromDataSource;
           args.MouseButton = e.Buttons;
           args.CloseDropDown = true;
           OnItemDoubleClick(this, args);
@@ -1000,7 +1000,7 @@ namespace RDK.Controls.Thumbnaillist
           {
             if (item.Rect.Contains(location_point))
             {
-              if (item.ItemType != ItemType.AddButtonItem || item.ItemType != ItemType.AssignByLayer || item.ItemType != ItemType.AssignByParent || item.ItemType != ItemType.NoContentItem || item.ItemType != ItemType.VariesItem)
+              if (item.ItemType != ItemType.AddButtonItem && item.ItemType != ItemType.AssignByLayer && item.ItemType != ItemType.AssignByParent && item.ItemType != ItemType.NoContentItem && item.ItemType != ItemType.VariesItem)
               {
                 SelectItem(item, e.Buttons);//only do stuff for normal items, special items do ok
                 if (!e.Modifiers.HasFlag(Keys.Control))
@@ -1160,20 +1160,23 @@ namespace RDK.Controls.Thumbnaillist
                   }
                   else
                   {
-                    foreach (RenderContent content in selected)
+                    if (selected != null)
                     {
-                      if (item.InternalThumbData != null)
+                      foreach (RenderContent content in selected)
                       {
-                        if (item.Selected)
+                        if (item.InternalThumbData != null)
                         {
-                          // Fixing toggle-bug RTT-30043
-                          var item_id = item.InternalThumbData.Content.Id;
-                          if (!(item_id.Equals(content.Id)))
+                          if (item.Selected)
+                          {
+                            // Fixing toggle-bug RTT-30043
+                            var item_id = item.InternalThumbData.Content.Id;
+                            if (!(item_id.Equals(content.Id)))
+                              collection.Append(content);
+                          }
+                          else
+                          {
                             collection.Append(content);
-                        }
-                        else
-                        {
-                          collection.Append(content);
+                          }
                         }
                       }
                     }
