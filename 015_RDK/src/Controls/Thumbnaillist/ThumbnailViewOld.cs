@@ -318,9 +318,9 @@ namespace RDK.Controls.Thumbnaillist
                 foreach (Item item in m_collection_items)
                 {
                     item.ThumbViewFocus = b;
-                    // Only hot items are matched. Items created for the collection leave IsHot at
-                    // its default, while the drop-down add and assign-by items set it to true.
-                    if (item.IsHot == true)
+                    // Only items backed by collection data are matched. The drop-down add and
+                    // assign-by items carry no InternalThumbData.
+                    if (item.InternalThumbData != null)
                     {
                         foreach (RenderContent content in collection)
                         {
@@ -1534,6 +1534,7 @@ namespace RDK.Controls.Thumbnaillist
                 }
             }
 
+            m_tree.ReloadData();
             m_tree.SelectedRows = indexes.ToArray();
 
             HookTreeListeners();
