@@ -22,6 +22,7 @@ namespace RDK.Controls.Thumbnaillist
 
     private CustomGridView m_tree;
     private bool m_tree_listeners_hook = false;
+    private bool m_tree_drag_drop_initialized = false;
     private TreeGridItemCollection m_tree_collection;
 
     private ObservableCollection<InternalThumbData> m_collection;
@@ -965,7 +966,11 @@ namespace RDK.Controls.Thumbnaillist
         m_tree.ScrollToRow(m_tree.SelectedRow);
       }
 
-      InitializeDragDrop(m_tree);
+      if (!m_tree_drag_drop_initialized)
+      {
+        InitializeDragDrop(m_tree);
+        m_tree_drag_drop_initialized = true;
+      }
     }
     
     public void GetImages(bool force = false)
