@@ -290,7 +290,7 @@ namespace RDK.DataSources
             if (m_rendersettings_color_type == ColorButtonRenderSettingsColor.None)
             {
                 string undo_name = "";
-                if (!m_param.Equals(string.Empty))
+                if (!string.IsNullOrEmpty(m_param))
                 {
                     // Builds the label from the parameter name. For example, "diffuse-color"
                     // becomes "diffuse", then "Diffuse", giving "Diffuse color changed". An empty
