@@ -56,8 +56,12 @@ namespace RDK.DataSources
                 if (parent_content == null && child_slot_name != null)
                 {
                     // The native call gets IntPtr.Zero for whichever argument is null. When both
-                    // are null no call is made, and the result is false.
+                    // are null, both are passed as IntPtr.Zero.
                     result_bool = UnsafeNativeMethods.ContentCreator_AddContentArray(CppPointer, content_array.CppPointer, System.IntPtr.Zero, su_child_slot_name.ConstPointer);
+                }
+                if (parent_content == null && child_slot_name == null)
+                {
+                    result_bool = UnsafeNativeMethods.ContentCreator_AddContentArray(CppPointer, content_array.CppPointer, System.IntPtr.Zero, System.IntPtr.Zero);
                 }
                 if (parent_content != null && child_slot_name == null)
                 {
