@@ -646,6 +646,8 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr DragDropData_New(IntPtr strPtr, byte[] buffer, int size) => default;
 
+  public static void DragDropData_Delete(IntPtr cpp) { }
+
   public static void RdkShowLayerMaterialDialog(uint runtimeSerialNumber, IntPtr layerIndices) { }
 
   /// <summary>The ground plane back end: the view model is given the document's ground plane; a commit of it tells the

@@ -359,6 +359,10 @@ namespace RDK.DragDrop
     {
       if (m_cpp != IntPtr.Zero)
       {
+        if (m_delete)
+        {
+          UnsafeNativeMethods.DragDropData_Delete(m_cpp);
+        }
         m_cpp = IntPtr.Zero;
       }
     }
