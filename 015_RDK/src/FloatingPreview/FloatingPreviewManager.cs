@@ -70,6 +70,8 @@ namespace RDK.FloatingPreview
       if (window != null)
       {
         m_preview_list.Remove(window);
+        window.Closing -= OnPreviewWindowClosing;
+        window.Close();
       }
       return true;
     }
@@ -78,7 +80,7 @@ namespace RDK.FloatingPreview
     {
       if(sender is FloatingPreviewWindow window)
       {
-        CloseFloatingPreview(window.Id);
+        m_preview_list.Remove(window);
       }
     }
 
