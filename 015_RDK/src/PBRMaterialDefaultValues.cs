@@ -292,8 +292,8 @@ namespace RDK
           m_default_value_content.Fields.TryGetValue(Rhino.Render.ParameterNames.PhysicallyBased.BaseColor, out Rhino.Display.Color4f color);
           m_base_color = color.AsSystemColor().ToEto();
 
-          // Reads the BaseColor field as a bool to fill AlphaTransparency.
-          m_default_value_content.Fields.TryGetValue(Rhino.Render.ParameterNames.PhysicallyBased.BaseColor, out bool alpha);
+          // Reads the alpha transparency field as a bool to fill AlphaTransparency.
+          m_default_value_content.Fields.TryGetValue(RdkPBRMaterialViewModel.AlphTransparencyParamName, out bool alpha);
           m_alpha_transparency = alpha;
 
           m_default_value_content.Fields.TryGetValue(Rhino.Render.ParameterNames.PhysicallyBased.SubsurfaceScatteringColor, out color);
