@@ -224,12 +224,11 @@ namespace RDK.Panels.ChooseContentDlg
             Content = total_controls;
         }
         /// <summary>
-        /// With more than one item the id is cleared. With zero items the loop does not run and the
-        /// previous id stays.
+        /// With zero items or more than one item the id is cleared.
         /// </summary>
         void SetInstanceId(RenderContentCollection collection)
         {
-            if (collection.Count() > 1)
+            if (collection.Count() != 1)
             {
                 m_instanceId = Guid.Empty;
                 return;
