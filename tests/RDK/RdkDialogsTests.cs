@@ -131,6 +131,15 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void ContentControlPropertiesDialogShowsTheCustomChannelInItsBox()
+    {
+      // No channel list: the custom channel handed is the text box's text.
+      var output = HostSession.Run("Native ShowContentCtrlPropDlg false false true variant:true variant:1 variant:custom variant:Red variant:",
+        "Look", "Press Cancel");
+      Assert.Contains("(o) Custom\nText: Red\n", output);
+    }
+
+    [Fact]
     public void PickingOnTheRenderFramesImage()
     {
       var session = System.Guid.Empty;

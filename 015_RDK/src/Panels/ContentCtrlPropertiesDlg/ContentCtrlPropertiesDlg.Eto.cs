@@ -326,6 +326,18 @@ namespace RDK.Panels.ContentCtrlPropertiesDlg
 
     private void OnOkClick(object sender, EventArgs e)
     {
+      if (Modes.Custom == m_mode && !m_vCustom.IsNull)
+      {
+        if (UsingComboBox())
+        {
+          if (m_combo_box.SelectedIndex >= 0)
+            m_vCustom = new Variant(m_combo_box.SelectedKey);
+        }
+        else if (!m_vCustom.Varies || m_edit_custom_tb.Text.Length > 0)
+        {
+          m_vCustom = new Variant(m_edit_custom_tb.Text);
+        }
+      }
       Close(true);
     }
 
@@ -349,8 +361,8 @@ namespace RDK.Panels.ContentCtrlPropertiesDlg
     {
       if (!m_vCustom.IsNull)
       {
-        // The text box is filled only when the custom value varies.
-        if (m_vCustom.Varies)
+        // The text box is filled only when the custom value does not vary.
+        if (!m_vCustom.Varies)
         {
           m_edit_custom_tb.Text = m_vCustom.ToString();
         }
