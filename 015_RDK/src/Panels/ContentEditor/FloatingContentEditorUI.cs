@@ -401,7 +401,7 @@ namespace RDK.Panels.ContentEditor
         }        
 
         DisplayData();
-        if (!m_varies)
+        if (!m_varies && m_thumb_data != null)
         {
           CreatePreviewImage(m_thumb_data);
         }
