@@ -525,6 +525,11 @@ namespace RDK.Panels.ContentEditor
     /// <summary>Display Preview Settings</summary>
     private void DisplayPreviewSettings()
     {
+      if (m_item == null)
+      {
+        return;
+      }
+
       m_item.ShowUnit = m_cs.ShowUnits;
       m_item.ShowLabel = m_cs.ShowLabels;
 
