@@ -485,7 +485,7 @@ namespace RDK.Panels.ContentNewExistingBrowser
       string selected_cat = m_category_dd.SelectedKey.ToLower();
       bool show_all = selected_cat == "all";
 
-      if (!show_all && selected_cat != content.Category.ToLower())
+      if (!show_all && (content.Category == null || selected_cat != content.Category.ToLower()))
         return;
       // With the "all" entry, the category filter list does not apply here. It was already applied
       // when the drop-down was filled.
