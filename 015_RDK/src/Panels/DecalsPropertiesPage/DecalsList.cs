@@ -81,6 +81,10 @@ namespace RDK.Panels.DecalsPropertiesPage
           }
         }
 
+        // Rows of another list start unselected; the same list, patched in place, keeps its
+        // selected row.
+        if (value != m_list)
+          m_selected_row = -1;
         m_list = value;
 
         if (m_list != null)
