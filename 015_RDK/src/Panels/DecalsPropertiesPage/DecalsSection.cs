@@ -1076,9 +1076,8 @@ namespace RDK.Panels.DecalsPropertiesPage
     {
       m_page.ModifyPage(delegate(ObjectPropertiesPageEventArgs args)
       {
-        // Unhooked because SetAssetInstanceId raises data changes. It is hooked again only when a
-        // content was found; if there is no selection or no first item, the view model stays
-        // unhooked.
+        // Unhooked because SetAssetInstanceId raises data changes. It is hooked again after the
+        // assignment, or at the end if there is no selection or no first item.
         UnHookViewModel();
         var selection = m_ncc.GetSelection();
 
@@ -1125,6 +1124,8 @@ namespace RDK.Panels.DecalsPropertiesPage
             }
           }
         }
+
+        HookViewModel();
       }); 
     }
 
