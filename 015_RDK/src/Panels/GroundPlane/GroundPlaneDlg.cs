@@ -197,6 +197,7 @@ namespace RDK.Panels.GroundPlane
       if (m_back_end == null)
       {
         this.InitializeComponents();
+        this.InitializeLayout();
       }
 
       if (m_ground_plane_view != null)
