@@ -161,6 +161,8 @@ namespace Tests.CurveComponents
       // No corner to round: the line comes back from its own start to its end.
       Assert.Contains("Curve (C) {0}: 1 item(s)\n  PolyCurve of 1 segments 0,0,0 to 10,0,0\n",
         HostSession.Run("Solve Fillet C=line(0,0,0;10,0,0) R=1"));
+      Assert.Contains("Curve (C) {0}: 1 item(s)\n  PolyCurve of 1 segments 0,0,0 to 10,0,0\n",
+        HostSession.Run("Solve \"Fillet Distance\" C=line(0,0,0;10,0,0) D=1"));
     }
 
     [Fact]

@@ -139,7 +139,9 @@ namespace CurveComponents
       }
       else
       {
-        if (polyCurve.PointAtEnd.DistanceTo(p.Last) > ttol)
+        if (polyCurve.SegmentCount == 0)
+          polyCurve.Append(new PolylineCurve(p));
+        else if (polyCurve.PointAtEnd.DistanceTo(p.Last) > ttol)
           polyCurve.Append(new LineCurve(polyCurve.PointAtEnd, p.Last));
       }
       return polyCurve;
