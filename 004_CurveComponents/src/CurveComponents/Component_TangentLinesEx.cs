@@ -41,7 +41,7 @@ namespace CurveComponents
       const double tolerance = 0.0001;
 
       // B's center must lie within 0.0001 of A's plane. The normals are checked separately below.
-      if (circle0.Plane.DistanceTo(circle1.Center) > tolerance)
+      if (Math.Abs(circle0.Plane.DistanceTo(circle1.Center)) > tolerance)
       {
         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input circles must be co-planar"); return;
       }
