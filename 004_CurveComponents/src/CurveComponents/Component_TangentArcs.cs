@@ -41,7 +41,7 @@ namespace CurveComponents
             if (!Rhino.RhinoMath.IsValidDouble(R))
                 return;
 
-            if (cA.Plane.DistanceTo(cB.Center) > 1e-6)
+            if (Math.Abs(cA.Plane.DistanceTo(cB.Center)) > 1e-6)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input circles must be co-planar");
                 return;
