@@ -38,7 +38,7 @@ namespace CurveComponents
 
             // The point may lie up to 1e-4 off the circle's plane; any offset within that is
             // ignored by the planar solve.
-            if (c.Plane.DistanceTo(p) > 1e-4)
+            if (Math.Abs(c.Plane.DistanceTo(p)) > 1e-4)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point must be co-planar with circle");
                 return;
