@@ -49,7 +49,7 @@ namespace CurveComponents
             // The check is done twice: first that B's center lies on A's plane within 1e-6, then
             // that the two normals are parallel. Circles that share a center plane but are tilted
             // are rejected too.
-            if (cA.Plane.DistanceTo(cB.Center) > 1e-6)
+            if (Math.Abs(cA.Plane.DistanceTo(cB.Center)) > 1e-6)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Input circles must be co-planar");
                 return;
