@@ -81,6 +81,11 @@ namespace CurveComponents
 
             double tol = GH_Component.DocumentTolerance();
             var events = Intersection.CurveCurve(crv, new LineCurve(ray), tol, 2.0 * tol);
+            if (events == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Intersection could not be solved");
+                return;
+            }
 
             if (_limit_cache)
             {
