@@ -37,6 +37,7 @@ namespace CurveComponents
             // Overlap tolerance is five times the document tolerance. For example, 0.01 gives
             // 0.05.
             CurveIntersections CCX = Intersection.CurveCurve(crvA, crvB, DocumentTolerance(), (5 * DocumentTolerance()));
+            if (CCX is null) return new SolveResults();
             var M = new List<Point3d>(CCX.Count);
             var tA = new List<double>(CCX.Count);
             var tB = new List<double>(CCX.Count);
@@ -84,8 +85,8 @@ namespace CurveComponents
             if (!GetSolveResults(access, out SolveResults R))
                 R = Compute(crvA, crvB);
 
-            // A result built from a null curve has null lists, so the outputs are left empty
-            // rather than set.
+            // A result built from a null curve or a solve with no events has null lists, so the
+            // outputs are left empty rather than set.
             if (R is null || R.A is null) return;
 
             access.SetDataList(0, R.M);
