@@ -162,7 +162,7 @@ namespace AnalysisComponents
         // itself.
         var line = new Line(point + 0.02 * tangent, point + span * tangent);
         var events = Intersection.CurveCurve(curve, new LineCurve(line), 1e-2, 2e-2);
-        if (events.Count > 0)
+        if (events != null && events.Count > 0)
         {
           // Every intersection event is measured so the nearest one is kept.
           for (var k = 0; k < events.Count; k++)
@@ -173,7 +173,7 @@ namespace AnalysisComponents
         tangent.Rotate(Math.PI, plane.ZAxis);
         line = new Line(point + 0.02 * tangent, point + span * tangent);
         events = Intersection.CurveCurve(curve, new LineCurve(line), 1e-2, 2e-2);
-        if (events.Count > 0)
+        if (events != null && events.Count > 0)
         {
           for (var k = 0; k < events.Count; k++)
             _depth = Math.Min(_depth, events[k].PointA.DistanceTo(point));
