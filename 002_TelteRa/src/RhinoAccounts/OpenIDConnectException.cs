@@ -154,9 +154,9 @@ namespace TelteRa.RhinoAccounts
           }
         }
       }
-      catch (Newtonsoft.Json.JsonException)
+      catch (Exception ex) when (ex is Newtonsoft.Json.JsonException || ex is ArgumentNullException)
       {
-        // Malformed JSON falls back to the generic message with no Data entries.
+        // Malformed JSON or a null body falls back to the generic message with no Data entries.
         ret = new RhinoAccountsServerException();
       }
       return ret;
