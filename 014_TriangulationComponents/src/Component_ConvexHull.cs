@@ -19,7 +19,7 @@ namespace TriangulationComponents
     protected override void RegisterInputParams(GH_InputParamManager pManager)
     {
       pManager.AddPointParameter("Points", "P", "Points for convex hull solution", GH_ParamAccess.list);
-      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If no plane is provided, then the best-fit plane will be used.", GH_ParamAccess.item, Plane.WorldXY);
+      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If no plane is provided, then the best-fit plane will be used.", GH_ParamAccess.item);
       pManager[1].Optional = true;
     }
     protected override void RegisterOutputParams(GH_OutputParamManager pManager)
