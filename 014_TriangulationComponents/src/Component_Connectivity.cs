@@ -26,7 +26,7 @@ namespace TriangulationComponents
     protected override void RegisterInputParams(GH_InputParamManager pManager)
     {
       pManager.AddPointParameter("Points", "P", "Points for triangulate", GH_ParamAccess.list);
-      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If no plane is provided, then the best-fit plane will be used.", GH_ParamAccess.item, Plane.WorldXY);
+      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If no plane is provided, then the best-fit plane will be used.", GH_ParamAccess.item);
       pManager[1].Optional = true;
     }
     protected override void RegisterOutputParams(GH_OutputParamManager pManager)
@@ -42,8 +42,8 @@ namespace TriangulationComponents
       Plane basePlane = Plane.Unset;
       if (DA.GetDataList(0, points))
       {
-        // The plane input is optional with a WorldXY default, so basePlane only stays Unset if
-        // reading fails; MapPointsToPlane gets it by ref and may replace it.
+        // The plane input is optional, so basePlane stays Unset when none is supplied;
+        // MapPointsToPlane gets it by ref and then uses the best-fit plane.
         DA.GetData(1, ref basePlane);
 
         // Error checking
