@@ -24,7 +24,7 @@ namespace TriangulationComponents
     protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
     {
       pManager.AddPointParameter("Points", "P", "Input points", GH_ParamAccess.list);
-      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If omitted, the best fit plane is used", GH_ParamAccess.item, Plane.WorldXY);
+      pManager.AddPlaneParameter("Plane", "Pl", "Optional base plane. If omitted, the best fit plane is used", GH_ParamAccess.item);
       pManager.AddBooleanParameter("Square", "S", "Square leafs", GH_ParamAccess.item, false);
       pManager.AddIntegerParameter("Group", "G", "Permitted content per leaf", GH_ParamAccess.item, 5);
       // Plane is optional; when it is not supplied the value stays Plane.Unset and
