@@ -108,6 +108,15 @@ namespace Tests.Commands
       Assert.StartsWith("0: Mesh \"Main\" 12 vertices, 5 faces (selected: MeshFace 4)\n1: Mesh \"Second\" 6 vertices, 2 faces\n", lists[5]);
     }
     [Fact]
+    public void EdgeLengthExtractionStillExtractsOnceItsBorderToggleIsTurnedOffAgain()
+    {
+      // A side over 1.5: Main's rectangle.
+      var output = HostSession.Run(Lines(Import(), new[] {
+        "-ExtractMeshFacesByEdgeLength 0", "SelectFaces=LongerThanEdgeLength", "EdgeLength=1.5", "BorderOnly=Yes", "BorderOnly=No", "", "List" }));
+      Assert.Contains("Extracted 1 face.\nCommand: List\n0: Mesh \"Main\" 12 vertices, 4 faces\n1: Mesh \"Second\" 6 vertices, 2 faces\n"
+        + "2: Mesh \"Main\" 4 vertices, 1 faces\n3 object(s).", output);
+    }
+    [Fact]
     public void MeshRepairOpensItsWizardPanelAndItsScriptedFormShowsHidesOrTogglesIt()
     {
       var output = HostSession.Run("New", "MeshRepair", "Look", "-MeshRepair Visible=No", "Look", "-MeshRepair Visible=Toggle", "Look", "-MeshRepair", "");

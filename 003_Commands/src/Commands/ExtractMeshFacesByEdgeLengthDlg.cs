@@ -351,13 +351,13 @@ namespace Commands.Commands
           else if (extract_border_opt_index == go.Option().Index)
           {
             bOption1 = bORDER.CurrentValue;
-            // Turning either toggle off falls back to plain face selection.
-            Mode = bOption1 ? CommandMode.Border : CommandMode.SelectFaces;
+            // Turning either toggle off falls back to plain extraction.
+            Mode = bOption1 ? CommandMode.Border : CommandMode.Extract;
           }
           else if (extract_copy_opt_index == go.Option().Index)
           {
             bOption2 = cOPY.CurrentValue;
-            Mode = bOption2 ? CommandMode.CopyFaces : CommandMode.SelectFaces;
+            Mode = bOption2 ? CommandMode.CopyFaces : CommandMode.Extract;
           }
 
           // Every option pass copies both values back, which triggers UpdateView through
