@@ -298,7 +298,10 @@ namespace RDK.Controls.BreadCrumb
 
                 }
                 _lastSize = Size;
-                m_breadcrumb.CreateUI();
+                if (!m_breadcrumb.SearchMode)
+                {
+                    m_breadcrumb.CreateUI();
+                }
             }
         }
 
