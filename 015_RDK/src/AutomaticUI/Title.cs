@@ -51,11 +51,29 @@ namespace RDK.AutomaticUI
             {
                 Content = m_title_drawable;
             }
-            // Colours follow the appearance settings on Windows only. The handler is never removed
-            // in the shown code.
+        }
+
+        /// <summary>
+        /// Colours follow the appearance settings on Windows only. AppSettingsChanged is a static
+        /// event, so the handler is attached on load, with the colours brought up to date, and
+        /// removed on unload, when a rebuilt section drops the title.
+        /// </summary>
+        protected override void OnLoadComplete(EventArgs e)
+        {
+            base.OnLoadComplete(e);
             if(HostUtils.RunningOnWindows)
             {
                 RhinoApp.AppSettingsChanged += OnAppSettingsChanged;
+                OnAppSettingsChanged(this, EventArgs.Empty);
+            }
+        }
+
+        protected override void OnUnLoad(EventArgs e)
+        {
+            base.OnUnLoad(e);
+            if(HostUtils.RunningOnWindows)
+            {
+                RhinoApp.AppSettingsChanged -= OnAppSettingsChanged;
             }
         }
 
