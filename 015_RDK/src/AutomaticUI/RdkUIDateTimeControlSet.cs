@@ -168,7 +168,9 @@ namespace RDK.AutomaticUI
             if (disposing)
             {
                 m_datetime_section.ViewModel?.UnHookViewModel();
+                m_datetime_section.PropertyChanged -= DateTimeChanged;
             }
+            base.Dispose(disposing);
         }
 
     }
