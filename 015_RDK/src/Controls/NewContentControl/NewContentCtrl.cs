@@ -1037,7 +1037,7 @@ namespace RDK.Controls.NewContentControl
     }
 
     /// <summary>
-    /// Runs once. base.Dispose is never called from here.
+    /// Runs once, then disposes the base panel.
     /// </summary>
     protected override void Dispose(bool disposing)
     {
@@ -1048,6 +1048,7 @@ namespace RDK.Controls.NewContentControl
         m_viewmodel.Dispose();
         m_thumbview.Dispose();
         bDisposed = true;
+        base.Dispose(disposing);
       }
     }
   }
