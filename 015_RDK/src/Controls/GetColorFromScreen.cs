@@ -91,7 +91,7 @@ namespace RDK.Controls
       Screen current_screen = Screen.FromPoint(screen_point);
       // Possible bug in Eto 20190925 the captureWindow.Image contains the image on top of the current_screen.Image. 
       // so we need to capture the particular screen, at the point relative to that screen.
-      Image screen_capture = current_screen.GetImage(new RectangleF(screen_point - current_screen.Bounds.Location, new Size(1, 1)));
+      using Image screen_capture = current_screen.GetImage(new RectangleF(screen_point - current_screen.Bounds.Location, new Size(1, 1)));
       // No capture leaves Color unchanged and raises no event.
       if (null == screen_capture)
         return;
