@@ -79,8 +79,7 @@ namespace RDK.DataSources
 
 
         /// <summary>
-        /// Returns null when both arguments are null, because no native call is made, and also when
-        /// the native side creates nothing.
+        /// Returns null when the native side creates nothing.
         /// </summary>
         public RenderContent AddContent(RenderContent parent_content = null, string child_slot_name = null)
         {
@@ -92,6 +91,10 @@ namespace RDK.DataSources
                 if (parent_content == null && child_slot_name != null)
                 {
                     p_result_child_content = UnsafeNativeMethods.ContentCreator_AddContent(CppPointer, IntPtr.Zero, su_child_slot_name.ConstPointer);
+                }
+                if (parent_content == null && child_slot_name == null)
+                {
+                    p_result_child_content = UnsafeNativeMethods.ContentCreator_AddContent(CppPointer, IntPtr.Zero, IntPtr.Zero);
                 }
                 if (parent_content != null && child_slot_name == null)
                 {
