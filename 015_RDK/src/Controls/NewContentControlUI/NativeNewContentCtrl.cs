@@ -11,6 +11,7 @@ namespace RDK.Controls.NewContentControlUI
     /// straight to native code.
     /// </summary>
     internal IntPtr m_p_cpp = IntPtr.Zero;
+    private IntPtr m_parent = IntPtr.Zero;
 
     public NativeNewContentCtrl(IntPtr native_ptr)
     {
@@ -108,12 +109,12 @@ namespace RDK.Controls.NewContentControlUI
     {
       get
       {
-        // The getter returns this control's own native pointer, not the parent handle last passed
-        // to the setter.
-        return CppPointer;
+        // The getter returns the parent handle last passed to the setter.
+        return m_parent;
       }
       set
       {
+        m_parent = value;
         UnsafeNativeMethods.IRhinoUiWindow_SetParent(CppPointer, value);
       }
     }
