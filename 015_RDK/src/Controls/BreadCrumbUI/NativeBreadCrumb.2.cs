@@ -61,13 +61,14 @@ namespace RDK.Controls.BreadCrumbUI
 
     public IntPtr Parent
     {
-      // The getter returns this control's own pointer, while the setter re-parents it through the
+      // The getter returns the parent last assigned; the setter also re-parents it through the
       // native call.
-      get => CppPointer;
-      set => UnsafeNativeMethods.IRhinoUiWindow_SetParent(CppPointer, value);
+      get => m_parent;
+      set { m_parent = value; UnsafeNativeMethods.IRhinoUiWindow_SetParent(CppPointer, value); }
     }
 
     internal IntPtr m_p_cpp = System.IntPtr.Zero;
+    private IntPtr m_parent = System.IntPtr.Zero;
 
     public NativeBreadCrumb(IntPtr native_ptr)
     {
