@@ -329,6 +329,11 @@ namespace RDK.Panels.ContentEditor
     /// </summary>
     private void DisplayPreviewSettings()
     {
+      if (m_item == null)
+      {
+        return;
+      }
+
       m_item.ShowUnit = m_cs.ShowUnits;
       m_item.ShowLabel = m_cs.ShowLabels;
 
