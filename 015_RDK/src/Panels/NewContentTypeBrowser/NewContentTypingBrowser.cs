@@ -569,7 +569,7 @@ namespace RDK.Panels.NewContentTypeBrowser
         string category = m_category_dd.SelectedKey.ToLower();
         bool checkAllCat = category == "all";
         // Does this type belong to the currently selected category?
-        if (checkAllCat || category == type_instance.Category.ToLower())
+        if (checkAllCat || category == type_instance.Category?.ToLower())
         {
           // For a specific category this repeats the filter the dropdown already applied.
           if (checkAllCat || m_listable_categories.Count == 0 || m_listable_categories.Contains(category))
