@@ -932,6 +932,8 @@ namespace RDK.Controls.Thumbnaillist
               indexArray.Add(index);
             }
           }
+          // Parents expanded above show only once the data is reloaded, so the rows match.
+          m_tree.ReloadData();
           m_tree.SelectedRows = indexArray.ToArray();
 
           HookTreeListeners();
