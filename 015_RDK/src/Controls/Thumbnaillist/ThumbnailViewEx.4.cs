@@ -976,7 +976,8 @@ namespace RDK.Controls.Thumbnaillist
           return;
         }
 
-        if (item.IsHot)
+        // The drop-down's add and assign-by rows carry no data.
+        if (item.IsHot && item.InternalThumbData != null)
         {
           foreach (RenderContent content in selected)
           {
