@@ -929,7 +929,8 @@ namespace Commands.UI.DocumentProperties
             ObjectsToResetLinetype?.RemoveAll(o => objects.Contains(o));
             return;
           }
-          LayersToResetLinetype = new List<Layer>();
+          if (LayersToResetLinetype == null)
+            LayersToResetLinetype = new List<Layer>();
           LayersToResetLinetype.AddRange(layers);
         }
 
@@ -1124,6 +1125,7 @@ namespace Commands.UI.DocumentProperties
       {
         layer.LinetypeIndex = -1;
       }
+      LayersToResetLinetype.Clear();
       Document.Views.Redraw();
     }
 
