@@ -213,9 +213,9 @@ namespace Commands.UI
 
     void OnlinePackagesSearchbox_KeyUp(object sender, KeyEventArgs e)
     {
-      // Only the typed text is lowercased here; clearing the box matches every name
+      // Same case-insensitive matching as the installed filter; clearing the box matches every name
       // because Contains("") is true.
-      OnlinePackagesvm.Packages.Filter = filter => filter.Name.Contains(OnlinePackagesSearchbox.Text.ToLowerInvariant());
+      OnlinePackagesvm.Packages.Filter = filter => filter.Name.ToLowerInvariant().Contains(OnlinePackagesSearchbox.Text.ToLowerInvariant());
 
       if (OnlinePackagesvm.Packages.Any())
         OnlinePackagesGridview.SelectRow(0);
