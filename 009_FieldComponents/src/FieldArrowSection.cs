@@ -90,14 +90,8 @@ namespace FieldComponents
     /// <param name="DA">The DA object is used to retrieve from inputs and store in outputs.</param>
     protected override void SolveInstance(IGH_DataAccess DA)
     {
-      // Arrows are reset before each solution and on its first iteration, then accumulate across
-      // its iterations, so every section in a list is drawn together.
-      if (DA.Iteration == 0)
-      {
-        m_arrows = new List<Line>();
-        m_arrowBox = BoundingBox.Empty;
-      }
-
+      // Arrows are reset before each solution (BeforeSolveInstance), then accumulate across its
+      // iterations, so every section in a list is drawn together.
       GH_Field field = null;
       if (!DA.GetData(0, ref field))
         return;

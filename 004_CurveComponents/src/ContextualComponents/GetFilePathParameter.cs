@@ -150,7 +150,7 @@ namespace ContextualComponents
       {
         if (atomic)
           sb.AppendLine(",");
-        sb.Append(w + "  \"" + v.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"");
+        sb.Append(w + "  " + Newtonsoft.Json.JsonConvert.ToString(v));
         atomic = true;
       }
 

@@ -397,6 +397,8 @@ namespace Commands.Commands.PointDeviationCommand
         MeanDistance = 0;
         MedianDistance = 0;
         StandardDeviation = 0;
+        MinDistance = 0;
+        MaxDistance = 0;
       }
 
       RaisePropertyChanged(() => PointCount);
