@@ -1098,11 +1098,11 @@ namespace RDK.Panels.GroundPlane
 					}
 				}
 
+				RenderContent content = null;
 				if (ViewModel.GetData(ProviderIds.ContentLookup, fThreadSafeFetching: false, fErrorIfNull: false) is RdkContentLookup rdkContentLookup)
 				{
-					rdkContentLookup.LookUpContent(ViewModel.MaterialInstanceId);
+					content = rdkContentLookup.LookUpContent(ViewModel.MaterialInstanceId) as RenderContent;
 				}
-				RenderContent content = null;
 				if (content != null)
 				{
 					m_bSharedMaterial = !content.IsDefaultInstance && content.UseCount() > 1;
@@ -1141,7 +1141,10 @@ namespace RDK.Panels.GroundPlane
 				m_effect_label.Visible = false;
 				m_holder_panel.Visible = false;
 				m_texture_mapping_table.Visible = false;
-				m_ncc.Visible = false;
+				if (m_ncc != null)
+				{
+					m_ncc.Visible = false;
+				}
 				m_tip1.Visible = false;
 				m_tip2.Visible = false;
 			}
@@ -1266,6 +1269,7 @@ namespace RDK.Panels.GroundPlane
 					m_ncc = null;
 				}
 			}
+			base.Dispose(disposing);
 		}
 	}
 }
