@@ -383,9 +383,9 @@ namespace RDK.Panels.GroundPlane
       using (ContentCollectionIterator rcci = rcc.Iterator())
       {
         RenderContent existingContent = rcci.First();
-        // This reads the ground plane without a null check, so it throws when no ground plane is
-        // available.
-        current_ground_plane_material_id = GroundPlaneReader.MaterialInstanceId;
+        // This reads the ground plane material through the property, so an absent ground plane
+        // reads as Guid.Empty.
+        current_ground_plane_material_id = this.MaterialInstanceId;
         if (existingContent != null) selected_material_id = existingContent.Id;
       }
 
