@@ -95,6 +95,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void SaveImageSizeDialogOpensAtTheSizeItIsHanded()
+    {
+      // No options: the width and height handed in are what the dialog shows and gives back.
+      var output = HostSession.Run("Native PromptForSaveImageSizeParams 24 800 600", "Press Apply");
+      Assert.Contains("widthOut = 800\nheightOut = 600\n", output.Replace("\r", ""));
+    }
+
+    [Fact]
     public void PbrDetailedSectionsEditTheMaterialsFields()
     {
       var output = HostSession.Run("New",

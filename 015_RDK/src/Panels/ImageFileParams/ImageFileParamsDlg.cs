@@ -66,14 +66,14 @@ namespace RDK.Panels.ImageFileParams
     public int ImageDepth { get { return m_depth; } }
 
     /// <summary>
-    /// The width and height arguments are not used; the size comes from options, and a missing or
+    /// The size comes from options, else from the width and height arguments; a missing or
     /// non-positive value falls back to 256. Depth is kept as given.
     /// </summary>
     public ImageFileParamsDlg(int width, int height, int depth, Options options = null)
       :base()
     {
-      m_width = options != null && options.Width > 0 ? options.Width : DefaultImageSize;
-      m_height = options != null && options.Height > 0 ? options.Height : DefaultImageSize;
+      m_width = options != null && options.Width > 0 ? options.Width : (width > 0 ? width : DefaultImageSize);
+      m_height = options != null && options.Height > 0 ? options.Height : (height > 0 ? height : DefaultImageSize);
       m_depth = depth;
 
       m_force_square = options != null && options.ForceSquare;
