@@ -27,8 +27,8 @@ namespace RDK.Panels.Layers
 
 		protected override Control OnCreateCell(CellEventArgs args)
 		{
-			// The field holds only the drawable made last, so ColorChanged always invalidates that
-			// one, not necessarily the cell whose colour changed.
+			// The field holds only the drawable made last; ColorChanged invalidates the drawable
+			// that raised the change.
 			m_drawable = new ColorDrawable(m_style);
 			// Box binds to the layer colour and Circle to the material colour; the binding is
 			// one-way, so the drawable never writes back to the row.
@@ -45,7 +45,7 @@ namespace RDK.Panels.Layers
 		{
 			// Only a change of Color needs a repaint.
 			if (e.PropertyName.CompareTo("Color") == 0)
-				m_drawable.Invalidate();
+				((ColorDrawable)sender).Invalidate();
 		}
 
 		protected override void OnConfigureCell(CellEventArgs args, Control control)
