@@ -111,6 +111,7 @@ namespace RDK.Panels.Libraries
         _dispose = true;
         DisposeEditor();
       }
+      base.Dispose(disposing);
     }
 
     /// <summary>
@@ -541,9 +542,8 @@ namespace RDK.Panels.Libraries
         foreach (FileData file2 in items2)
         {
           var fo = m_view_model.NewFileObject(file2.FullPath);
-          TreeGridItem item2 = new TreeGridItem { FullPath = file2.FullPath, Name = fo.DisplayName() };
-          // Each FileObject from NewFileObject is released with DeleteThis once its display name
-          // has been read.
+          TreeGridItem item2 = new TreeGridItem { FullPath = file2.FullPath };
+          // Each FileObject from NewFileObject is released with DeleteThis.
           fo.DeleteThis();
           item.Children.Add(item2);
         }
