@@ -401,17 +401,14 @@ namespace RDK.Panels.Libraries
 
               if (bUpdateList)
               {
-                // More files than thumbnails means the folder contents have grown, so the list is
-                // rebuilt from the root and the image loading state is reset.
+                // More files than thumbnails means the folder contents have grown, so a thumbnail
+                // is added for this file and the image loading state is reset.
                 if (index >= ui_list.Count)
                 {
-                  ui_list = new ArrayList();
-                  result.Clear();
+                  ui_list.Add(new LibrariesThumbnail(fileData.Name) { Data = fileData });
 
                   m_load_root_images_complete = false;
                   m_load_root_images_started = false;
-
-                  EnumerateFiles(RootFolder, EnumerateFilesFor.filesRecursive, ref result, ui_list);
                 }
 
                 if (bCurrentFolder)
