@@ -60,8 +60,10 @@ namespace RDK.Panels.LibrariesDlg
         row.Cells.Add(new TableCell(m_item_button));
       m_layout.Rows.Add(row);
       
-      // Each call adds these handlers again; FolderControl calls it after the constructor did, so
-      // a click can be raised twice.
+      // FolderControl calls this after the constructor did, so the handlers are removed before
+      // being added again.
+      m_text.ItemClicked -= OnItemClicked;
+      m_item_button.ArrowButtonClicked -= OnItemClicked;
       m_text.ItemClicked += OnItemClicked;
       m_item_button.ArrowButtonClicked += OnItemClicked;
       Content = m_layout;
