@@ -771,6 +771,8 @@ namespace RDK.Panels.LibrariesDlg
       {
         InitializeComponents();
         InitializeLayout();
+        InitializeDragDrop(m_thumb_grid);
+        SetPath();
       }
 
       // Hooked before DisplayData so data and image events during the refresh reach this panel.
