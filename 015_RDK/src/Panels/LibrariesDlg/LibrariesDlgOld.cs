@@ -1148,8 +1148,12 @@ namespace RDK.Panels.LibrariesDlg
       // the controls and the layout.
       if (m_back_end == null)
       {
+        UnRegisterControlEvents();
         InitializeComponents();
         InitializeLayout();
+        InitializeDragDrop(m_thumb_grid);
+        ApplyViewMode();
+        RegisterControlEvents();
       }
 
       HookViewModel();
