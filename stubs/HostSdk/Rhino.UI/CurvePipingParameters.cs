@@ -16,6 +16,7 @@ namespace Rhino.UI
     public void SetAccuracy(int value) => Set("Accuracy", value);
     public bool IsEnabledAccuracy() => Enabled();
     public int GetAccuracy() => Get<int>("Accuracy");
+    public bool IsVariesAccuracy() => Varies("Accuracy");
     public bool IsEnabledCapType() => Enabled();
     public bool IsVariesCapType() => Varies("CapType");
     public string GetCapType() => Get<string>("CapType");

@@ -186,7 +186,7 @@ namespace RDK.Panels.MeshModifiers.CurvePiping
 
       var accuracy = m_parameters.GetAccuracy();
       // Accuracy is only valid if it's not showing varies - bug 111727.
-      if (!m_parameters.IsVariesCapType())
+      if (!m_parameters.IsVariesAccuracy())
         m_accuracy_slider.Value = accuracy;
       m_accuracy_slider.Enabled = m_parameters.IsEnabledAccuracy();
 
