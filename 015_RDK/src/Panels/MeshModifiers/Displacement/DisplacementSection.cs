@@ -60,14 +60,6 @@ namespace RDK.Panels.MeshModifiers.Displacement
             InitializeLayout();
         }
 
-        /// <summary>
-        /// The finalizer also releases the progress timer.
-        /// </summary>
-        ~DisplacementSection()
-        {
-            DisposeTimers();
-        }
-
         private void DisposeTimers()
         {
             if (m_timer is not null)
