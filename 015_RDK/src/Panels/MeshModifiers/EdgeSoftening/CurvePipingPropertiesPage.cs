@@ -638,18 +638,18 @@ namespace RDK.Panels.MeshModifiers.EdgeSoftening
         m_group.Enabled = true;
 
         m_radius_label.Enabled = true;
-        m_radius_stepper.Enabled = true;
+        m_radius_stepper.Enabled = m_parameters == null || m_parameters.IsEnabledRadius();
 
         m_segments_label.Enabled = true;
-        m_segments_stepper.Enabled = true;
+        m_segments_stepper.Enabled = m_parameters == null || m_parameters.IsEnabledSegments();
 
-        m_faceted_cb.Enabled = true;
+        m_faceted_cb.Enabled = m_parameters == null || m_parameters.IsEnabledFaceted();
 
-        m_cap_type_dd.Enabled = true;
+        m_cap_type_dd.Enabled = m_parameters == null || m_parameters.IsEnabledCapType();
         m_cap_type_label.Enabled = true;
 
         m_accuracy_label.Enabled = true;
-        m_accuracy_slider.Enabled = true;
+        m_accuracy_slider.Enabled = m_parameters == null || m_parameters.IsEnabledAccuracy();
         m_accuracy_low_label.Enabled = true;
         m_accuracy_high_label.Enabled = true;
       }
