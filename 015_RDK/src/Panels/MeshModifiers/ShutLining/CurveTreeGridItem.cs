@@ -28,7 +28,7 @@ namespace RDK.Panels.MeshModifiers.ShutLining
       set
       {
         // A null name is ignored, so the tree can never clear a curve's name.
-        if (null == value)
+        if (null == value || null == m_args.Curve)
           return;
 
         m_args.Curve.Name = value;
