@@ -988,9 +988,9 @@ namespace RDK.Panels.MissingImages
 
       int num_files_copied = 0;
 
-      // Every listed file is copied, not only the selected ones. A file that cannot be found, read
+      // Only the selected files are copied. A file that cannot be found, read
       // or copied is skipped and does not count.
-      foreach (string file_name in m_file_list)
+      foreach (string file_name in m_list_files.SelectedItems.Cast<FileListTreeGridItem>().Select(tli => tli.Filename).ToList())
       {
         string base_name = Path.GetFileName(file_name);
 
