@@ -1560,6 +1560,7 @@ namespace RDK.Panels.NamedItems
       
       this.ContextMenu = context_menu;
       this.ContextMenu.Show(this);
+      this.ContextMenu = null;
     }
 
     private void OnCheckBoxClicked(object sender, EventArgs e)
