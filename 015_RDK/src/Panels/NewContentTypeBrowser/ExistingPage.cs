@@ -1038,9 +1038,9 @@ namespace RDK.Panels.NewContentTypeBrowser
         private void SetPreviewSettings()
         {
             var size = new Size(ViewModel.ThumbWidth, ViewModel.ThumbHeigth);
-            // In list mode, environments use the stretched grid width instead of the stored thumb
+            // In grid mode, environments use the stretched grid width instead of the stored thumb
             // width.
-            if (ViewModel.Mode == Rhino.Render.DataSources.Modes.List && Kind == RenderContentKind.Environment)
+            if (ViewModel.Mode == Rhino.Render.DataSources.Modes.Grid && Kind == RenderContentKind.Environment)
                 size = new Size(ViewModel.ThumbWidthEnvironmentGrid, ViewModel.ThumbHeigth);
 
             var settings = new ContentSettings
