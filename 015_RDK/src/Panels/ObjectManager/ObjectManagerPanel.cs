@@ -1625,6 +1625,7 @@ namespace RDK.Panels.ObjectManager
             Enabled = cmd.IsEnabled,
             Command = menu_command
           };
+          menu_items.Add(radio_controller);
         }
       }
       else
@@ -2054,6 +2055,7 @@ namespace RDK.Panels.ObjectManager
 
       private void OnCheckedChanged(object sender, System.EventArgs e)
       {
+        if ( sender is Control control && control.DataContext is ObjectManagerTreeGridItem clicked ) TreeGridItem = clicked;
         var obj = Value;
         if ( null != obj )
         {
@@ -2064,6 +2066,7 @@ namespace RDK.Panels.ObjectManager
 
       private void OnMouseUp(object sender, MouseEventArgs e)
       {
+        if ( sender is Control control && control.DataContext is ObjectManagerTreeGridItem clicked ) TreeGridItem = clicked;
         var obj = Value;
         if ( null != obj )
         {
@@ -2253,8 +2256,6 @@ namespace RDK.Panels.ObjectManager
             items.Add(cmd);
 
             CreateMenu(doc, items, m_menuButton.Menu.Items, null);
-
-            cmd?.Dispose();
           }
         }
       }
@@ -2337,7 +2338,7 @@ namespace RDK.Panels.ObjectManager
         {
           if ( tg_node.Node.IsSelected )
           {
-            if ( tg_node.Parent is ObjectManagerTreeGridItem parent )
+            for ( var parent = tg_node.Parent as ObjectManagerTreeGridItem; null != parent; parent = parent.Parent as ObjectManagerTreeGridItem )
             {
               //Expand the tree up to the selected node (and its parents)
               parent.Expanded = true;
