@@ -413,11 +413,10 @@ namespace RDK.Panels
     /// </summary>
     private void OmImageButtonMouseDown(object sender, MouseEventArgs e)
     {
-      if (MouseButtons.Alternate == e.Buttons)
+      if (MouseButtons.Alternate == e.Buttons && null != ViewModel)
       {
         ImageButton button = sender as ImageButton;
         Guid client_id = (Guid)button.Tag;
-        // This handler reads ViewModel without a null check, so it relies on a document being set.
         uint doc_id = ViewModel.DocumentId;
         RdkObjectManager object_mgr = new RdkObjectManager();
         var iterator = object_mgr.NewIterator();
@@ -451,6 +450,9 @@ namespace RDK.Panels
 
     void OnImageButtonClicked(object sender, EventArgs e)
     {
+      if (null == ViewModel)
+        return;
+
       ImageButton button = sender as ImageButton;
       Guid client_id = (Guid)button.Tag;
       uint doc_id = ViewModel.DocumentId;
