@@ -82,9 +82,13 @@ namespace RDK.Panels
     {
       if (!disposed)
       {
-        // Runs on both paths, including from the finalizer, and the timers are set to null so a
+        // Runs only on the explicit Dispose path, and the timers are set to null so a
         // second call does nothing.
-        DisposeTimers();
+        if (disposing)
+        {
+          UnRegisterControlEvents();
+          DisposeTimers();
+        }
 
         disposed = true;
       }
