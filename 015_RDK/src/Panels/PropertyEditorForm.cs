@@ -76,9 +76,12 @@ namespace RDK.Panels
       base.OnLoadComplete(e);
 
       // Focuses and selects the whole value so typing replaces it.
-      if (m_text_box.HasFocus == false)
-        m_text_box.Focus();
-      m_text_box.SelectAll();
+      if (m_text_box != null)
+      {
+        if (m_text_box.HasFocus == false)
+          m_text_box.Focus();
+        m_text_box.SelectAll();
+      }
 
       RegisterControlEvents();
     }
