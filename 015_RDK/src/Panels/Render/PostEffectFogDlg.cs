@@ -514,6 +514,7 @@ namespace RDK.Panels.Render
       m_btPickStartDistance.Enabled = false;
       m_btPickEndDistance.Enabled = false;
       m_btPickArea.Enabled = false;
+      m_btPick.Enabled = false;
 
       var fx = m_view_model.Reader;
       if (fx == null)
@@ -522,9 +523,9 @@ namespace RDK.Panels.Render
       var bEnable = fx.IsPickPointOnImageImplemented;
       m_btPickStartDistance.Enabled = bEnable;
       m_btPickEndDistance.Enabled = bEnable;
-      // The colour picker is enabled by the point-pick capability as well, so it is disabled
+      // The colour pick button is enabled by the point-pick capability as well, so it is disabled
       // together with the distance pick buttons.
-      m_colorFog.Enabled = bEnable;
+      m_btPick.Enabled = bEnable;
       m_btPickArea.Enabled = fx.IsPickRectangleOnImageImplemented;
       m_btPreview.Enabled = fx.WorksWithCurrentImage;
     }
