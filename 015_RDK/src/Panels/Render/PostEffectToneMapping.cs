@@ -87,7 +87,7 @@ namespace RDK.Panels.Render
 
     private void OnLoadComplete(object sender, EventArgs e)
     {
-      RegisterControlEvents();
+      DisplayData();
     }
 
     private void OnUnLoad(object sender, EventArgs e)
@@ -100,8 +100,8 @@ namespace RDK.Panels.Render
     {
       base.DisplayData();
 
-      // Before load the controls are not live, and the load event attaches handlers anyway, so
-      // nothing is refreshed here.
+      // Before load the controls are not live; the load event refreshes them and attaches
+      // handlers, so nothing is refreshed here.
       if (!Loaded)
         return;
 
@@ -109,7 +109,7 @@ namespace RDK.Panels.Render
       // does not write it straight back and commit it as a user edit.
       UnRegisterControlEvents();
 
-      var pos = Controller().PostEffectsReader;
+      var pos = Controller()?.PostEffectsReader;
       // Values are refreshed only when this section's effect is the selected tone-mapping effect;
       // otherwise the controls keep what they had.
       if (pos != null && PepId() == pos.GetSelection(PostEffectType.ToneMapping))
