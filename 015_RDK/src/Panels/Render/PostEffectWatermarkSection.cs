@@ -388,7 +388,8 @@ namespace RDK.Panels.Render
 
       // The font is saved by the key, which is the family's Name. The LocalizedName is only what
       // the list shows.
-      doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_FONT_FACE, new Variant(m_font_face.SelectedKey));
+      if (!string.IsNullOrEmpty(m_font_face.SelectedKey))
+        doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_FONT_FACE, new Variant(m_font_face.SelectedKey));
       doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_FONT_COLOR, new Variant(r_font_color));
       doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_BACK_COLOR, new Variant(r_back_color));
       doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_FONT_POINTS, new Variant(m_font_points.Value));
@@ -405,8 +406,8 @@ namespace RDK.Panels.Render
       doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_ELAPSED_TIME_ON, new Variant(m_check_elapsed_time.Checked.Value));
       doc_pep.SetParameter(pep_id, SS_PEP_WATERMARK_CUSTOM_TEXT_ON, new Variant(m_check_custom_text.Checked.Value));
 
-      // The write is not done until this commit. Every change writes all eleven parameters, not
-      // only the one that changed.
+      // The write is not done until this commit. Every change writes all eleven parameters (the
+      // font only while one is selected), not only the one that changed.
       model.Commit(Rhino.UI.Controls.DataSource.ProviderIds.RdkRenderingPostEffects);
     }
 
