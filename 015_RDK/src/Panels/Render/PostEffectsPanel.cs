@@ -336,7 +336,7 @@ namespace RDK.Panels.Render
 
     private Dictionary<Guid, bool> m_pep_has_ui;
     List<Button> m_cmd_buttons;
-    private bool m_visible_to_user;
+    private bool m_visible_to_user = true;
 
     EtoCollapsibleSectionHolder m_holder;
 
