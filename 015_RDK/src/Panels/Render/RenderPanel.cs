@@ -386,6 +386,13 @@ namespace RDK.Panels.Render
 				DestroyExtraSidePanes();
 			}
 			m_disposed = true;
+			base.Dispose(isDisposing);
+			if (isDisposing)
+			{
+				m_delayed_close_timer?.Dispose();
+				m_image_timer?.Dispose();
+				m_progress_timer?.Dispose();
+			}
 		}
 
 		void RegisterControlEvents()
