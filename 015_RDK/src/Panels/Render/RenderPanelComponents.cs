@@ -419,7 +419,7 @@ namespace RDK.Panels.Render
 
       // Reads the fraction from the old pixel layout and then writes it back, which rebuilds the
       // pixels at the new size. This keeps the selection proportionally in place.
-      RectangleF area = AreaAsFraction;
+      RectangleF area = IsValidRect(m_allowed_area) ? AreaAsFraction : m_selected_area_as_fraction;
       AreaAsFraction = area;
     }
 
@@ -685,6 +685,8 @@ namespace RDK.Panels.Render
 
       // The first item of the current drag collection is read before the new collection is set.
       DragDrop dd = GetData(DataSource.ProviderIds.DragDropPostEffects, false, true) as DragDrop;
+      if (null == dd)
+        return bRet;
 
       DragDropDataCollection collection2 = dd.GetDragDataCollection();
       var d = collection2.At(0);
