@@ -433,7 +433,11 @@ namespace RDK.Panels.Render
             // The rendering is disposed once the luminance range has been read. The lowest and
             // highest luminance become the new black and white points.
             using (Rhino.Render.Rendering et = m_view_model.RenderingReader)
+            {
+                if (et == null)
+                    return;
                 et.GetMinMaxLuminance(ref flo, ref fhi);
+            }
 
             var trm = m_view_model.ToneMappingWriter;
             if (trm != null)
@@ -481,6 +485,8 @@ namespace RDK.Panels.Render
             if (trm != null)
             {
                 int method_index = (int)trm.Method;
+                if (m_combo_method.SelectedIndex != method_index)
+                    InitializeLayout();
                 m_combo_method.SelectedIndex = method_index;
             }
 
@@ -525,16 +531,26 @@ namespace RDK.Panels.Render
             // The histogram range follows the stored black and white points, not the live values
             // in the edit boxes. Set Range is used to apply the stored points to the histogram.
             using (RenderingToneMapping rTM = m_view_model.ToneMappingReader)
-            m_histogram.SetRange(rTM.BlackPoint, rTM.WhitePoint);
+            if (rTM != null)
+                m_histogram.SetRange(rTM.BlackPoint, rTM.WhitePoint);
 
             using (RenderingGamma rGamma = m_view_model.GammaReader)
-            m_histogram.SetGamma(rGamma.Gamma);
+            if (rGamma != null)
+                m_histogram.SetGamma(rGamma.Gamma);
         }
 
         private void SetEdits()
         {
             using (RenderingToneMapping rTM = m_view_model.ToneMappingReader)
             {
+                if (rTM == null)
+                    return;
+
+                m_edit_bias.Value = (double)rTM.LogBias;
+                m_edit_contrast.Value = (double)rTM.LogContrast;
+                m_edit_exposure.Value = (double)rTM.LogExposure;
+                m_checkApplyToneMapping.Checked = rTM.ApplyWhileRendering;
+
                 // Each edit box is bounded by the other point, so black can't go above white. The
                 // limit is set before the value so the new value isn't clamped against an old
                 // limit. For example, black 0.2 and white 0.8 give black a maximum of 0.8 and
