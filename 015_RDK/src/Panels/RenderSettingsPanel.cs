@@ -348,7 +348,12 @@ namespace RDK.Panels
       // listeners are hooked.
       if (m_back_end == null)
       {
+        var was_hooked = m_control_hook;
+        UnRegisterControlEvents();
         InitializeComponents();
+        InitializeLayout();
+        if (was_hooked)
+          RegisterControlEvents();
       }
 
       if (m_view_section != null)
