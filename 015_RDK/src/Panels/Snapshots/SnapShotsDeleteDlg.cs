@@ -298,8 +298,8 @@ namespace RDK.Panels.Snapshots
 
     void CreateSections()
     {
-      // The empty starting value makes the first item begin a new section, unless that item's
-      // category is itself empty.
+      // The null starting section makes the first item begin a new section, even when that
+      // item's category is itself empty.
       string lastCat = "";
       SnapShotsSection currentSection = null;
 
@@ -313,7 +313,7 @@ namespace RDK.Panels.Snapshots
         // section.
         if (eSnapshotClientState.eNotMarked != item.State)
         {
-          if (false == lastCat.Equals(item.Category))
+          if (null == currentSection || false == lastCat.Equals(item.Category))
           {
             // finalize the previous section
             if (null != currentSection)
