@@ -324,7 +324,7 @@ namespace RDK.Panels.Snapshots
     {
       var snaps = m_controller.Snapshots();
       var count = snaps.Length;
-      if (m_iIndex >= count)
+      if (m_iIndex < 0 || m_iIndex >= count)
         return "";
 
       return snaps[m_iIndex];
