@@ -118,12 +118,14 @@ namespace RDK.Panels.Snapshots
     }
 
     /// <summary>
-    /// Copies every item state back by Id, on OK and on Cancel alike, since Result is not checked;
-    /// any client with no matching Id is left as it was.
+    /// Copies every item state back by Id when the dialog was confirmed; any client with no
+    /// matching Id is left as it was.
     /// </summary>
     protected override void OnClosed(EventArgs e)
     {
       base.OnClosed(e);
+      if (!Result)
+        return;
       for (int ii = 0; ii < m_snapshotsclient_array.Count(); ii++)
       {
         var snapshotclient = m_snapshotsclient_array.At(ii);
@@ -266,8 +268,7 @@ namespace RDK.Panels.Snapshots
       // the category changes.
       var ordered = ui_list.OrderBy(x => x.Category).ThenBy(x => x.Name);
 
-      // Starts empty so the first item always opens a section; an item whose category is empty
-      // would instead go into a null section.
+      // The first item always opens a section, even when its category is empty.
       var current_section = "";
       SnapShotsSection section = null;
       m_holder = new EtoCollapsibleSectionHolder() { UseCheckBoxes = true };
@@ -278,7 +279,7 @@ namespace RDK.Panels.Snapshots
       {
         m_ui_list_ordered.Add(item);
         
-        if (current_section.Equals(item.Category) == false)
+        if (section == null || current_section.Equals(item.Category) == false)
         {
           // The section just finished is stored only when the next one starts; the last one is
           // added after the loop.
