@@ -76,7 +76,7 @@ namespace RDK.Panels.Snapshots
       Content = layout;
     }
 
-        public static Guid PanelId => typeof(RdkLightsPanel).GUID;
+        public static Guid PanelId => typeof(SnapshotsPanel).GUID;
         public void RhinoDocClosed(RhinoDocObserverArgs e)
         {
         }
