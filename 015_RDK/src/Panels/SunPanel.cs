@@ -314,7 +314,10 @@ namespace RDK.Panels
           // With no back end, the components are built again, which gives each section new view
           // models before hooking.
           if (m_back_end == null)
+          {
             InitializeComponents();
+            InitializeLayout();
+          }
 
           if (m_options_section.ViewModel != null)
           {
