@@ -24,6 +24,7 @@ namespace RDK.Panels
     ThumbView m_thumb_grid;
     ArrayList m_thumbs_list;
     TableLayout m_test_table;
+    Panel m_test_table_holder;
     NumericUpDownWithUnitParsing m_stepper;
     NumericStepper m_value1_ud, m_value2_ud;
     Slider m_slider = null;
@@ -462,7 +463,8 @@ namespace RDK.Panels
       icon_layout.Rows.Add(new TableRow(m_scroll_to_stepper));
       icon_layout.Rows.Add(new TableRow(button1));
       icon_layout.Rows.Add(new TableRow(button2));
-      icon_layout.Rows.Add(new TableRow(m_test_table));
+      m_test_table_holder = new Panel { Content = m_test_table };
+      icon_layout.Rows.Add(new TableRow(m_test_table_holder));
       icon_layout.Rows.Add(new TableRow(m_content_browser_btn));
 
       var scroll = new Scrollable { Border = BorderType.None, Content = icon_layout, Padding = 2 };
@@ -537,9 +539,8 @@ namespace RDK.Panels
 
     /// <summary>
     /// Appends a label row whose text is its index; the first click gives "Index: 0". The old rows
-    /// are then moved into a fresh TableLayout assigned to m_test_table. The new table is not
-    /// placed into icon_layout here; the row added in InitializeLayout still refers to the first
-    /// table.
+    /// are then moved into a fresh TableLayout assigned to m_test_table. The new table is then
+    /// shown in place of the old one through m_test_table_holder.
     /// </summary>
     void OnAddClick(object sender, EventArgs e)
     {
@@ -551,6 +552,7 @@ namespace RDK.Panels
 
       foreach(var row in old_rows)
         m_test_table.Rows.Add(row);
+      m_test_table_holder.Content = m_test_table;
     }
 
     /// <summary>
@@ -568,6 +570,7 @@ namespace RDK.Panels
 
       foreach(var row in old_rows)
         m_test_table.Rows.Add(row);
+      m_test_table_holder.Content = m_test_table;
     }
 
     /// <summary>
