@@ -1593,7 +1593,7 @@ namespace RDK.Panels.TextureMappingPropertiesPage
     }
 
     /// <summary>
-    /// Finds a factor for the Y size that makes X:Y match the image's height:width. For each
+    /// Finds a factor for the Y size that makes X:Y match the image's width:height. For each
     /// object, texture slots are tried in order: diffuse, transparency, bump, environment. Only
     /// textures with a positive pixel size count. The method returns false when no texture
     /// qualifies, or when the sizes already match to 4 digits. EnableDisableControls uses that
@@ -1635,8 +1635,8 @@ namespace RDK.Panels.TextureMappingPropertiesPage
               texture.PixelSize(out int width, out int height, out int depth);
               if(width > 0 && height > 0)
               {
-                // The aspect is height over width. For example, a 512 x 256 image gives 0.5.
-                var thisratio = (double)height / (double)width;
+                // The aspect is width over height. For example, a 512 x 256 image gives 2.
+                var thisratio = (double)width / (double)height;
                 if (calculated)
                 {
                   // A texture whose aspect differs from the first one found, at 4-digit precision,
