@@ -119,8 +119,8 @@ namespace RDK.Panels.UVEditor
     protected override void OnUnLoad(EventArgs e)
     {
       base.OnUnLoad(e);
-      // This assumes a view was created; with a zero serial it is null.
-      if (!(m_view.IsDisposed))
+      // With a zero serial no view was created, so there is nothing to dispose.
+      if (null != m_view && !(m_view.IsDisposed))
         m_view.Dispose();
     }
 
@@ -128,7 +128,8 @@ namespace RDK.Panels.UVEditor
     {
       // Removing the view from the shared callback list first stops selection-count callbacks
       // reaching a closing window.
-      m_view.UnRegisterCallback();
+      if (null != m_view)
+        m_view.UnRegisterCallback();
       base.OnClosing(e);
       m_is_closing = true;
 
