@@ -29,6 +29,16 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void EnvironmentSectionWritesTheProjectionPickedForEnvironmentsWhoseProjectionsDiffer()
+    {
+      var output = HostSession.Run("New", "RenderContents New BasicEnvironment Sky", "RenderContents New BasicEnvironment Sea",
+        "RenderContents Set Sea background-projection=spherical", "", "Native AddUISections ui:Sky,Sea", "Select \"Light probe\"", "RenderContents List");
+      // The section shows no projection for the two; the one picked lands in both.
+      Assert.Contains("Environment \"Sky\" (BasicEnvironment)\n  background-projection = lightprobe\nEnvironment \"Sea\" (BasicEnvironment)\n  background-projection = lightprobe\n",
+        output.Replace("\r", ""));
+    }
+
+    [Fact]
     public void ContentBrowserAndEditorsOfTheDynamicAccessWorkOnTheirContents()
     {
       var output = HostSession.Run("New",

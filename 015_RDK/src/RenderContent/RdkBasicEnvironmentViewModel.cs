@@ -124,6 +124,7 @@ namespace RDK.RenderContent
           if( m_projection != value)
           { 
             m_projection = value;
+            OnPropertyChanged("Projection");
           }
         }
       }
