@@ -371,8 +371,8 @@ namespace RDK.RenderContent
 
     public override void UnHookViewModel()
     {
-      base.HookViewModel();
-      m_color_picker?.HookListeners();
+      base.UnHookViewModel();
+      m_color_picker?.UnHookListeners();
     }
 
     public override void RegisterControlEvents()
