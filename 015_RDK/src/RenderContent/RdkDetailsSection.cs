@@ -216,7 +216,7 @@ namespace RDK.RenderContent
 
     /// <summary>
     /// Names are matched against the strings the view model raises; the type id is raised as
-    /// "ContentTypeId", which the "TypeId" test here does not match.
+    /// "ContentTypeId".
     /// </summary>
     public override void ViewModelChanged(object sender, PropertyChangedEventArgs e)
     {
@@ -225,7 +225,7 @@ namespace RDK.RenderContent
       // Handle the change event from the viewmodel 
       if (e.PropertyName.Equals("Category")) SetCategory();
       if (e.PropertyName.Equals("InstanceId")) SetInstanceId();
-      if (e.PropertyName.Equals("TypeId")) SetTypeId();
+      if (e.PropertyName.Equals("ContentTypeId")) SetTypeId();
       if (e.PropertyName.Equals("RenderId")) SetRenderId();
       if (e.PropertyName.Equals("GroupId")) SetGroupId();
     }
