@@ -193,11 +193,11 @@ namespace RDK.RenderContent
 
 		public override void UnHookViewModel()
 		{
-			base.HookViewModel();
+			base.UnHookViewModel();
 
 			if (m_color_picker != null)
 			{
-				m_color_picker.HookListeners();
+				m_color_picker.UnHookListeners();
 			}
 		}
 
