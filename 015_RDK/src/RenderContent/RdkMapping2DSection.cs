@@ -990,9 +990,10 @@ namespace RDK.RenderContent
                         OnRepeatChangedHelper(m_repeat_y_stepper, m_repeat_x_stepper);
                     }
 
-                    // There is no null check here, unlike the other three drag handlers. An end
-                    // event with no preceding begin on this slider would throw.
-                    m_repeat_undo.Dispose();
+                    // As in the other three drag handlers, the record is disposed only if a begin
+                    // event created it.
+                    if (null != m_repeat_undo)
+                        m_repeat_undo.Dispose();
                     if (ViewModel.ProjectionMode.GetValueOrDefault() == TextureProjectionMode.Wcs || ViewModel.ProjectionMode.GetValueOrDefault() == TextureProjectionMode.WcsBox)
                     {
                         if (m_repeat_y_stepper.Value1.HasValue)
@@ -1220,9 +1221,9 @@ namespace RDK.RenderContent
             {
                 SetRepeatLocked();
             }
-            // Repeat notifications refresh both the size sliders here and the Repeat toggle
-            // further below. Both handlers key on the same property name.
-            if (e.PropertyName.Equals("Repeat"))
+            // RepeatOrSize notifications refresh the size sliders here. The Repeat toggle is
+            // refreshed further below.
+            if (e.PropertyName.Equals("RepeatOrSize"))
             {
                 SetRepeatX();
                 SetRepeatY();
