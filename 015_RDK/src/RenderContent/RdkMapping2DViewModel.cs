@@ -556,7 +556,7 @@ namespace RDK.RenderContent
       if (tex != null)
       {
         var proj = tex.GetProjectionMode();
-        return proj == TextureProjectionMode.Wcs || proj == TextureProjectionMode.EnvironmentMap;
+        return proj == TextureProjectionMode.Wcs || proj == TextureProjectionMode.WcsBox;
       }
       return false;
     }
