@@ -612,7 +612,7 @@ namespace RDK.RenderContent
 
             // If any axis shows no value, a zero vector is sent instead of a partial one.
             Vector3d offset = new Vector3d();
-            if (m_offset_x_stepper.Value1.HasValue && m_offset_y_stepper.Value1 != null && m_offset_z_stepper != null)
+            if (m_offset_x_stepper.Value1.HasValue && m_offset_y_stepper.Value1.HasValue && m_offset_z_stepper.Value1.HasValue)
             {
                 offset.X = m_offset_x_stepper.Value1.Value;
                 offset.Y = m_offset_y_stepper.Value1.Value;
@@ -1296,7 +1296,7 @@ namespace RDK.RenderContent
             // A partner locked at exactly zero cannot be scaled, because any ratio times zero
             // stays zero. The else branch therefore applies the source's change as a difference
             // instead.
-            if (0.0 != locked_value)
+            if (0.0 != locked_value && from.Value1.HasValue)
             {
                 var from_locked_value = from.LockedValue;
 
@@ -1318,9 +1318,9 @@ namespace RDK.RenderContent
             }
             else
             {
-                // Here the partner started at zero, so it takes only the source's change since
-                // locking. For example, a source locked at 1 and now at 1.5 gives the partner 0.5.
-                // A source with no value leaves the partner at 0.
+                // Here the partner started at zero (or the source has no value), so it takes only
+                // the source's change since locking. For example, a source locked at 1 and now at
+                // 1.5 gives the partner 0.5. A source with no value leaves the partner at 0.
                 if (from.Value1.HasValue)
                     value = from.Value1.Value - from.LockedValue;
             }
