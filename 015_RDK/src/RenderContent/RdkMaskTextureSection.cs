@@ -97,14 +97,14 @@ namespace RDK.RenderContent
 
             m_mask_type_text_dd = new DropDown();
 
-            // Each item's key is its lowercase localized text. GetTypeIndex matches MaskType
+            // Each item's key is its lowercase English name. GetTypeIndex matches MaskType
             // against these keys, so the stored value must equal a key exactly.
-            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Luminance",102), Localization.LocalizeString("luminance",103));
+            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Luminance",102), "luminance");
 
-            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Red",104), Localization.LocalizeString("red",105));
-            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Green",106), Localization.LocalizeString("green",107));
-            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Blue",108), Localization.LocalizeString("blue",109));
-            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Alpha",110), Localization.LocalizeString("alpha",111));
+            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Red",104), "red");
+            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Green",106), "green");
+            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Blue",108), "blue");
+            m_mask_type_text_dd.Items.Add(Localization.LocalizeString("Alpha",110), "alpha");
 
             // The subnode edits the "source-texture" child slot of mask textures.
             m_subnode = new SubNodeCtrl("", ContentUuids.MaskTextureType, this,
