@@ -136,7 +136,7 @@ namespace RDK.RenderContent
             {
                 // Only text that differs is assigned, so an unchanged name causes no write or undo
                 // step.
-                if (!ViewModel.Name.Equals(m_name_textbox.Text))
+                if (!string.Equals(ViewModel.Name, m_name_textbox.Text) && !(ViewModel.Name == null && m_name_textbox.Text == Localization.LocalizeString("(varies)", 387)))
                 {
                     ViewModel.Name = m_name_textbox.Text;
                 }
@@ -158,7 +158,8 @@ namespace RDK.RenderContent
             // Name.
             if (ViewModel.Name == null && m_name_textbox.Text != null)
             {
-                ViewModel.Name = m_name_textbox.Text;
+                if (m_name_textbox.Text != Localization.LocalizeString("(varies)", 387))
+                    ViewModel.Name = m_name_textbox.Text;
                 return;
             }
 
