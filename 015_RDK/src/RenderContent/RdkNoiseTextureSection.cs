@@ -666,6 +666,7 @@ namespace RDK.RenderContent
 		public override void DisplayData()
 		{
 			ViewModel.DisplayData();
+			SetNoiseType();
 			SetSpectralSynthesisType();
 			SetOctaves();
 			SetFrequency();
