@@ -403,7 +403,7 @@ namespace RDK.RenderContent
     public override void UnHookViewModel()
     {
       base.UnHookViewModel();
-      m_color_picker?.HookListeners();
+      m_color_picker?.UnHookListeners();
     }
 
 
@@ -898,6 +898,7 @@ namespace RDK.RenderContent
       SetMetallic();
       SetRoughness();
       SetOpacity();
+      SetOpacityIOR();
       EnableDisableControls();
     }
 
