@@ -947,11 +947,11 @@ namespace RDK.RenderContent
     public void WriteUIParam(RenderContent content, string param, bool value)
     {
       RdkContentLookup lookUp = RenderContentLookupWriter;
-      // The content argument is written directly.
+      // The writer's copy of the content is written.
       RenderContent content_lookup = lookUp.LookUpContent(content.Id);
-      if (content != null)
+      if (content_lookup != null)
       {
-        content.SetParameter(param, value);
+        content_lookup.SetParameter(param, value);
 
         // Events are off during the commit so the write does not come back through the panel as a
         // user edit.
