@@ -414,7 +414,10 @@ namespace RDK.RenderContent
         SetNumberOfDots();
 
       if (e.PropertyName.CompareTo("SamplerType") == 0)
+      {
         SetSamplerType();
+        EnableDisableControls();
+      }
 
       if (e.PropertyName.CompareTo("PatternSize") == 0)
         SetPatternSize();
