@@ -679,8 +679,7 @@ class RDKRenderingPresetExteriorSection : RenderSection
         }
         else if (environment_back != null && environment_refection == null)
         {
-          doc.RenderSettings.SetRenderEnvironment(back, environment_refection);
-          env_to_preview = environment_refection;
+          env_to_preview = environment_back;
         }
         else if (environment_back != null && environment_refection != null)
         {
@@ -700,8 +699,8 @@ class RDKRenderingPresetExteriorSection : RenderSection
 
   /// <summary>
   /// Choosing 360 takes the reflection environment as the background. When both exist with
-  /// different Ids, the background is overwritten with the reflection. The preview always shows the
-  /// reflection environment.
+  /// different Ids, the background is overwritten with the reflection. The preview shows the
+  /// reflection environment, or the background one when there is no reflection environment.
   /// </summary>
   private void On360EnvChanged(object sender, EventArgs e)
   {
@@ -726,8 +725,7 @@ class RDKRenderingPresetExteriorSection : RenderSection
       }
       else if (environment_back != null && environment_refection == null)
       {
-        doc.RenderSettings.SetRenderEnvironment(back, environment_refection);
-        env_to_preview = environment_refection;
+        env_to_preview = environment_back;
       }
       else if (environment_back != null && environment_refection != null)
       {
