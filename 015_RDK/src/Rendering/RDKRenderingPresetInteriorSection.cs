@@ -491,10 +491,9 @@ namespace RDK.Rendering
 
     private void ViewModelChanged(object sender, PropertyChangedEventArgs e)
     {
-      // Only "ResolutionList" and "AntialiasLevel" notifications refresh the buttons; a change to
-      // the selected resolution alone does not call SetResolution, so the buttons follow it only
-      // on the next DisplayData or list change.
-      if (e.PropertyName.Equals("ResolutionList"))
+      // Only "ResolutionList", "SelectedResolution" and "AntialiasLevel" notifications refresh the
+      // buttons.
+      if (e.PropertyName.Equals("ResolutionList") || e.PropertyName.Equals("SelectedResolution"))
       {
         SetResolution();
         return;
