@@ -434,7 +434,7 @@ namespace RDK.Rendering
                     }
                 };
 
-            // intensity_internal_layout is also placed inside over_all_panel_4 through
+            // intensity_internal_layout is placed inside over_all_panel_4 through
             // rotationCtrlAndIntensity.
             TableLayout primary =
                 new TableLayout
@@ -443,7 +443,6 @@ namespace RDK.Rendering
                     Spacing=new Size(5,5),
                     Rows={
                         new TableRow{Cells={over_all_panel_2}},
-                        new TableRow{Cells={intensity_internal_layout}},
                         new TableRow{Cells={over_all_panel_4}},
                         null // End of column stack
                     }
@@ -711,6 +710,7 @@ namespace RDK.Rendering
             this.SetEnvironmentRadioButton();
             this.SetIntensity();
             this.SetTransparentBackground();
+            this.SetAngle();
             m_hidden = ViewModel.StudioSectionHidden;
             EnableDisableControls();
         }
