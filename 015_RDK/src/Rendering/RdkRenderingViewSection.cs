@@ -182,7 +182,7 @@ namespace RDK.Rendering
           {
             // For SpecificViewport the Tag holds the viewport Id, so the renamed view is matched
             // by Id instead of by its old name, which no longer exists.
-            if (args.View.MainViewport.Id.Equals(new Guid(selected_item.Tag.ToString())))
+            if (selected_item.Tag != null && args.View.MainViewport.Id.Equals(new Guid(selected_item.Tag.ToString())))
             {
               m_name_drop_down.SelectedKey = args.View.MainViewport.Name;
               // The view model still holds the old name after a rename, so it is rewritten to the
@@ -368,9 +368,11 @@ namespace RDK.Rendering
       }
       if (remove_item != null)
       {
+        bool was_selected = remove_item.Key.Equals(m_name_drop_down.SelectedKey);
         SetRendersourceToDropDown(remove_item.Text);
         // The index is cleared so the removed view no longer shows as the selection.
-        m_name_drop_down.SelectedIndex = -1;
+        if (was_selected)
+          m_name_drop_down.SelectedIndex = -1;
       }
     }
 
