@@ -25,6 +25,8 @@ namespace RDK.Rendering
         private string m_path = string.Empty;
         private int m_width;
         private int m_height;
+        // Number of the most recent preview request; an older request that resumes later gives way.
+        private static int s_request_count;
         
         public SimplePreview()
         {
@@ -71,6 +73,7 @@ namespace RDK.Rendering
             // Cancel the previous task (allows them to be requested asynchronously if the user wants
             // to switch it really quickly.
             RDKRenderingPresetExteriorSection.m_source?.Cancel();
+            int request = ++s_request_count;
             
             // Cancellation state and the latest task live in static fields of
             // RDKRenderingPresetExteriorSection, so requests from every preview share one queue
@@ -84,6 +87,10 @@ namespace RDK.Rendering
                 await RDKRenderingPresetExteriorSection._latestTask;
             }
             catch {} // Accept a cancellation request.
+            
+            // A newer request arrived while this one was waiting; let the newer one run alone.
+            if (request != s_request_count)
+                return;
             
             // Now that the previous thread is canceled and finished (or we didn't need to cancel anything)
             // we can start a new thread. Everything past this point should ensure that control is thread-safe.
