@@ -53,7 +53,7 @@ namespace RDK.Sun
 
       if (index == SAVE_BUTTON_INDEX)
       {
-        RhinoApp.RunScript("-_Sun _Options Save _Browse _Enter", true);
+        RhinoApp.RunScript("-_Sun _Options _Save _Browse _Enter", true);
         return true;
       }
 
