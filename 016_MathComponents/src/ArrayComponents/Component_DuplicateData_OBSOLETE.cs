@@ -27,7 +27,7 @@ namespace MathComponents.ArrayComponents
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddGenericParameter("Data", "D", "The duplicated data", GH_ParamAccess.item);
+            pManager.AddGenericParameter("Data", "D", "The duplicated data", GH_ParamAccess.list);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
@@ -45,13 +45,16 @@ namespace MathComponents.ArrayComponents
                 // An empty data list yields no output for any count.
                 if (DA.GetDataList(0, list) && list.Count != 0)
                 {
+                    var result = new List<object>();
                     for (int i = 1; i <= count; i++)
                     {
                         foreach (var current in list)
                         {
-                            DA.SetData(0, current);
+                            result.Add(current);
                         }
                     }
+                    if (count > 0)
+                        DA.SetDataList(0, result);
                 }
             }
         }
