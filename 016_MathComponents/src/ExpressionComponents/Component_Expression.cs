@@ -138,7 +138,7 @@ namespace MathComponents.ExpressionComponents
       if (script == null)
         m_valid = false;
 
-      if (script.Length == 0)
+      else if (script.Length == 0)
         m_valid = false;
 
       //Make an expression parser
