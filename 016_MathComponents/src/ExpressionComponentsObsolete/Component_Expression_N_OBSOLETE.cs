@@ -212,7 +212,9 @@ namespace MathComponents.ExpressionComponentsObsolete
             // Swaps in the preview text directly and restores the stored text right after the
             // forced solve, so a preview never persists.
             string text = m_expression;
+            Queue<GH_ParserSymbol> queue = m_queue;
             m_expression = sExpression;
+            m_queue = null;
             // An empty preview is treated as no expression.
             if(m_expression.Length == 0)
             {
@@ -221,6 +223,7 @@ namespace MathComponents.ExpressionComponentsObsolete
 
             ExpireSolution(true);
             m_expression = text;
+            m_queue = queue;
         }
 
         /// <summary>
