@@ -718,13 +718,12 @@ namespace MathComponents.ExpressionComponentsObsolete
                     // update cache and re-write expression
                     if (!sTemp.Value.Equals(m_CachedExpression))
                     {
-                        m_CachedExpression = sTemp.Value;
                         // The rewritten text is only used to build the symbol queue. The cache key
                         // stays the raw input, so an unchanged expression skips parsing on later
                         // solves and reuses m_CachedQueue.
-                        sTemp = new GH_String(GH_ExpressionSyntaxWriter.RewriteAll(sTemp.Value));
-                        expP.CacheSymbols(sTemp.Value);
+                        expP.CacheSymbols(GH_ExpressionSyntaxWriter.RewriteAll(sTemp.Value));
                         m_CachedQueue = expP.CachedSymbols();
+                        m_CachedExpression = sTemp.Value;
                     }
 
                     try
