@@ -22,6 +22,12 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void FibonacciGivesTheNumberOfValuesAsked()
+    {
+      Assert.Contains("Series (S) {0}: 10 item(s)\n  0\n  1\n  1\n  2\n  3\n  5\n  8\n  13\n  21\n  34\n", HostSession.Run("Solve Fibonacci"));
+    }
+
+    [Fact]
     public void SetUnionKeepsEachMemberOnceAndKeyValueSearchNeedsEqualCounts()
     {
       var output = HostSession.Run("Solve \"Set Union\" A=1;2;3 B=3;4", "Solve \"Key/Value Search\" K=a;b V=1;2;3 S=a");

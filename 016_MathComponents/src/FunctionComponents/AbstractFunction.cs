@@ -611,12 +611,13 @@ namespace MathComponents.FunctionComponents
                     double b = seedB;
                     List<GH_Number> series = new List<GH_Number>();
                     series.Add(new GH_Number(a));
-                    series.Add(new GH_Number(b));
+                    if (count > 1)
+                        series.Add(new GH_Number(b));
 
-                    // The two seeds are already in the list, so this loop adds count more values
-                    // and the output holds count + 2 numbers. With A = 0, B = 1 and N = 10 it is
-                    // 0, 1, 1, 2, 3, 5, 8, 13, 21, 34, 55, 89.
-                    for (int i = 1, loopTo = count; i <= loopTo; i += 1)
+                    // The seeds are already in the list, so this loop adds the remaining values
+                    // and the output holds count numbers. With A = 0, B = 1 and N = 10 it is
+                    // 0, 1, 1, 2, 3, 5, 8, 13, 21, 34.
+                    for (int i = 3, loopTo = count; i <= loopTo; i += 1)
                     {
                         // Advances the pair without a temporary: after b += a, the difference b -
                         // a is the old b. For a = 2, b = 3 this gives b = 5, a = 3.
