@@ -28,6 +28,13 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void SeriesAdditionSumsFromTheStartUpToTheGoal()
+    {
+      var output = HostSession.Run("Solve \"Series Addition\" N=30;7 G=100 S=20");
+      Assert.Contains("Series (S) {0}: 4 item(s)\n  30\n  30\n  7\n  7\nRemainder (R) {0}: 1 item(s)\n  6\n", output);
+    }
+
+    [Fact]
     public void SetUnionKeepsEachMemberOnceAndKeyValueSearchNeedsEqualCounts()
     {
       var output = HostSession.Run("Solve \"Set Union\" A=1;2;3 B=3;4", "Solve \"Key/Value Search\" K=a;b V=1;2;3 S=a");

@@ -80,9 +80,9 @@ namespace MathComponents.OperatorComponents
             {
                 var result = new List<int>();
                 var visitedSums = new HashSet<int>();
-                // The target becomes start minus goal, so the default start 0 and goal 100 give
-                // -100. Checked arithmetic throws on int overflow.
-                target = checked(target - goal);
+                // The target becomes goal minus start, so the default start 0 and goal 100 give
+                // 100. Checked arithmetic throws on int overflow.
+                target = checked(goal - target);
                 // The series is built from 0 toward this target, so the remainder output is the
                 // distance still left to it.
                 var sum_this = 0;
