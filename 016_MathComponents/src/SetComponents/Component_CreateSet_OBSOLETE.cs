@@ -108,7 +108,7 @@ namespace MathComponents.SetComponents
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter("List", "L", "List of data.", GH_ParamAccess.tree);
+            pManager.AddGenericParameter("List", "L", "List of data.", GH_ParamAccess.list);
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
