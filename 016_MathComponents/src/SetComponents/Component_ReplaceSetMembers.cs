@@ -63,9 +63,9 @@ namespace MathComponents.SetComponents
                             bool match = true;
                             for (int j = 0; j <= F.Count - 1; j++)
                             {
-                                // S[i] is called without a null check, unlike the other
+                                // S[i] is null-checked before it is called, like the other
                                 // components.
-                                if (S[i].QC_CompareTo(F[j]) == 0)
+                                if (S[i] != null && S[i].QC_CompareTo(F[j]) == 0)
                                 {
                                     match = false;
                                     break;
@@ -94,7 +94,7 @@ namespace MathComponents.SetComponents
                             // not searched again. Example: F={1,2}, R={2,3} turns 1 into 2, not 3.
                             for (int j = 0; j <= F.Count - 1; j++)
                             {
-                                if (x.QC_CompareTo(F[j]) == 0)
+                                if (x != null && x.QC_CompareTo(F[j]) == 0)
                                 {
                                     x = R[j];
                                     break;
