@@ -43,6 +43,13 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void SetMajorityTakesMembersOfTwoSetsNotTwoCopiesInOne()
+    {
+      var output = HostSession.Run("Solve \"Set Majority\" A=1 B=2;2 C=1;3");
+      Assert.Contains("Result (R) {0}: 1 item(s)\n  1\n", output);
+    }
+
+    [Fact]
     public void TextFragmentCutsTextAndWarnsBeyondItsEnd()
     {
       var output = HostSession.Run("Solve \"Text Fragment\" T=hello i=1 N=3", "Solve \"Text Fragment\" T=hello i=10");

@@ -43,6 +43,8 @@ namespace MathComponents.SetComponents
                 // already emitted, so each majority item is output once.
                 IGH_QuickCastTable touched = new IGH_QuickCastTable();
                 IGH_QuickCastTable dbl = new IGH_QuickCastTable();
+                IGH_QuickCastTable inB = new IGH_QuickCastTable();
+                IGH_QuickCastTable inC = new IGH_QuickCastTable();
                 List<IGH_QuickCast> result = new List<IGH_QuickCast>();
 
                 // Set A only records presence, since an item cannot reach two sets until B or C is
@@ -57,10 +59,11 @@ namespace MathComponents.SetComponents
 
                 for (int i = 0; i <= B.Count - 1; i++)
                 {
-                    if (!(B[i] is null))
+                    if (!(B[i] is null) && !inB.IsDefined(B[i]))
                     {
-                        // A hit in touched means the item was seen earlier, either in A or earlier
-                        // in B, so two copies inside B alone also count as a majority.
+                        inB.AddItem(B[i]);
+                        // A hit in touched means the item was seen earlier in A; repeats within B
+                        // are skipped, so two copies inside B alone never count as a majority.
                         if (touched.IsDefined(B[i]))
                         {
                             if (!dbl.IsDefined(B[i]))
@@ -73,12 +76,13 @@ namespace MathComponents.SetComponents
                             touched.AddItem(B[i]);
                     }
                 }
-                // Same rule as for B; an item seen in A or B, or earlier in C, is emitted on its
-                // first repeat. Example: A={1}, B={2}, C={1,2,3} gives {1,2}.
+                // Same rule as for B; an item seen in A or B is emitted on its first occurrence
+                // in C. Example: A={1}, B={2}, C={1,2,3} gives {1,2}.
                 for (int i = 0; i <= C.Count - 1; i++)
                 {
-                    if (!(C[i] is null))
+                    if (!(C[i] is null) && !inC.IsDefined(C[i]))
                     {
+                        inC.AddItem(C[i]);
                         if (touched.IsDefined(C[i]))
                         {
                             if (!dbl.IsDefined(C[i]))
