@@ -29,13 +29,13 @@ namespace MathComponents.SetComponents
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGenericParameter("Set A", "A", "First set for Union.", GH_ParamAccess.tree);
-            pManager.AddGenericParameter("Set B", "B", "Second set for Union.", GH_ParamAccess.tree);
+            pManager.AddGenericParameter("Set A", "A", "First set for Union.", GH_ParamAccess.list);
+            pManager.AddGenericParameter("Set B", "B", "Second set for Union.", GH_ParamAccess.list);
         }
 
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
-            pManager.AddGenericParameter("Union", "U", "The Set Union of A and B.", GH_ParamAccess.tree);
+            pManager.AddGenericParameter("Union", "U", "The Set Union of A and B.", GH_ParamAccess.list);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)
