@@ -60,8 +60,8 @@ namespace MathComponents.StringComponents
             for (int i = 1; i < Params.Input.Count; i += 1)
             {
                 IGH_Goo data = null;
-                // An input with no data adds no value, which shifts the later values down one tag
-                // position.
+                // An input with no data adds a null value, so the later values keep their tag
+                // positions.
                 if (DA.GetData(i, ref data))
                 {
                     if (data == null)
@@ -78,6 +78,8 @@ namespace MathComponents.StringComponents
                     else
                         values.Add(val);
                 }
+                else
+                    values.Add(null);
             }
 
             // Bad format strings or tags with no matching value throw FormatException; the message
