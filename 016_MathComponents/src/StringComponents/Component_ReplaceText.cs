@@ -8,7 +8,8 @@ namespace MathComponents.StringComponents
 {
     /// <summary>
     /// Replaces every occurrence of Find in Text. With RecursiveReplace on, it keeps repeating
-    /// until a pass leaves the length unchanged.
+    /// until a pass leaves the length unchanged, or stops after one pass when Replace contains
+    /// Find.
     /// </summary>
     public class Component_ReplaceText : GH_Component
     {
@@ -91,9 +92,9 @@ namespace MathComponents.StringComponents
                                 break;
                             length = length_n;
 
-                            // Without recursion, the first pass that changes the text ends the
-                            // loop.
-                            if (!RecursiveReplace)
+                            // Without recursion, or when Replace contains Find, the first pass
+                            // that changes the text ends the loop.
+                            if (!RecursiveReplace || repl.Contains(find))
                                 break;
                         }
 
