@@ -9,10 +9,12 @@ namespace Tests.MathComponents
   /// <summary>The clock and calendar parameters of part 016 lay themselves out and draw with GDI+ (onto a bitmap here).</summary>
   public class CanvasWidgetTests
   {
-    static Bitmap Draw(string name, out IGH_Param param)
+    static Bitmap Draw(string name, out IGH_Param param, string init = null)
     {
       HostSession.Run();
       param = (IGH_Param)Instances.ComponentServer.FindObjectByName(name).CreateInstance();
+      if (init != null)
+        ((IGH_InitCodeAware)param).SetInitCode(init);
       param.CreateAttributes();
       param.Attributes.Pivot = new PointF(200, 200);
       param.Attributes.PerformLayout();
@@ -55,6 +57,17 @@ namespace Tests.MathComponents
       {
         var bounds = calendar.Attributes.Bounds;
         Assert.True(bounds.Width > 100 && bounds.Height > 100);
+        var inside = bitmap.GetPixel((int)(bounds.Left + bounds.Width / 2), (int)(bounds.Top + bounds.Height / 2));
+        Assert.NotEqual(Color.White.ToArgb(), inside.ToArgb());
+      }
+    }
+
+    [Fact]
+    public void CalendarDrawsJanuaryOfYearOne()
+    {
+      using (var bitmap = Draw("Calendar", out var calendar, "0001-01-15"))
+      {
+        var bounds = calendar.Attributes.Bounds;
         var inside = bitmap.GetPixel((int)(bounds.Left + bounds.Width / 2), (int)(bounds.Top + bounds.Height / 2));
         Assert.NotEqual(Color.White.ToArgb(), inside.ToArgb());
       }

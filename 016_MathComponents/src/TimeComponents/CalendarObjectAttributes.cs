@@ -259,7 +259,12 @@ namespace MathComponents.TimeComponents
 					// 864000000000 ticks make one day. At year 1 in January the first offset can
 					// be negative, and a tick count below zero makes the DateTime constructor
 					// throw.
-					DateTime dateTime = new DateTime(checked(ticks + (long)num8 * 864000000000L));
+					// Such a cell is wrapped to the last days of the calendar range; its Month
+					// differs from the shown one, so it is only hatched and cannot be clicked.
+					long num13 = checked(ticks + (long)num8 * 864000000000L);
+					if (num13 < 0L)
+						num13 = checked(num13 + DateTime.MaxValue.Ticks + 1L);
+					DateTime dateTime = new DateTime(num13);
 					dateTime = GH_Convert.CreatePureDate(dateTime);
 					CalendarObjectAttributes.DateBox dateBox = default(CalendarObjectAttributes.DateBox);
 					dateBox.Bounds = new RectangleF(num10, num11, num6, num7);
