@@ -57,12 +57,14 @@ namespace MathComponents.TimeComponents
                     // 36000000000 + 18000000000 = 54000000000. The checked block turns overflow
                     // into an exception instead of a wrapped sign.
                     if (36000000000L * hour + 600000000L * minute + 10000000L * second < 0L)
-
+                    {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
                             "The total number of hours, minutes and seconds must add up to a positive time");
+                        return;
+                    }
                 }
 
-                // The error above does not return, so a negative total still reaches
+                // The error above returns, so a negative total never reaches
                 // CreatePureTime.
                 DateTime time = GH_Convert.CreatePureTime(hour, minute, second);
                 DA.SetData(0, time);
