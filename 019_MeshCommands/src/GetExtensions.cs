@@ -160,6 +160,8 @@ namespace MeshCommands
       // of this one.
       CurrentCoplanarResultIndex = -1;
       CurrentToleranceResultIndex = -1;
+      CreateNgonsOptionIndex = -1;
+      DiscardUnsplitMeshesIndex = -1;
       AppendTeleranceOptions(go);
       AppendCoplanarOptions(go, add_degeneracy_options);
       if (add_collapse_extremities) AppendSplitBoundaryOptions(go);
