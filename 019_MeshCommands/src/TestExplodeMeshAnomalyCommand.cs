@@ -105,8 +105,8 @@ namespace MeshCommands
         }
 
         // If the shortest edge is zero and the longest is not, the ratio is infinity and the face
-        // is dropped.
-        if (lengthSquared2 / lengthSquared1 > 100.0)
+        // is dropped when FilterLongTiny is on.
+        if (filterResults && lengthSquared2 / lengthSquared1 > 100.0)
         {
           pushFlag = false;
         }

@@ -128,6 +128,18 @@ namespace Tests.MeshCommands
     }
 
     [Fact]
+    public void ExplodeMeshAnomalyDropsLongThinFacesOnlyWhenAskedTo()
+    {
+      var path = Path.Combine(HostSession.Folder(), "thin.obj");
+      File.WriteAllText(path, "v 0 0 0\nv 20 0 0\nv 0 1 0\no thin\nf 1 2 3\n");
+      var output = HostSession.Run($"-Open \"{path}\"", "", "TestExplodeMeshAnomaly", "FilterLongTiny=Yes", "0", "List", "TestExplodeMeshAnomaly", "0", "List");
+      // Turned on, the face (longest edge 20 times the shortest) is dropped and the mesh left in place.
+      Assert.Contains("FilterLongTiny=Yes ): 0\nCommand: List\n0: Mesh \"thin\" 3 vertices, 1 faces\n1 object(s).", output);
+      // Left at No, the face is copied out and the mesh replaced.
+      Assert.Contains("FilterLongTiny=No ): 0\nCommand: List\n0: Mesh \"\" 3 vertices, 1 faces\n1 object(s).", output);
+    }
+
+    [Fact]
     public void DebugOptionsAndErrorPrintingAreKeptBetweenRuns()
     {
       var output = HostSession.Run("TestMXDebug 7 True", "TestMXDebug 7 False", "TestPrintMeshIntersectionErrors", "TestPrintMeshIntersectionErrors");
