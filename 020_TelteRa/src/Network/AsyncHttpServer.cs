@@ -680,8 +680,9 @@ namespace TelteRa.Network
                       if (credentials != null)
                       {
                         // A new socket is built because a closed websocket-sharp instance is not
-                        // reused here; it does not get the TLS 1.2 setting added above.
+                        // reused here; it gets the same TLS 1.2 setting added above.
                         _websocket = new WebSocketSharp.WebSocket(url, protocols);
+                        _websocket.SslConfiguration.EnabledSslProtocols |= System.Security.Authentication.SslProtocols.Tls12;
                         _websocket.SetProxy(proxyUri.ToString(), credentials.UserName, credentials.Password);
                         retryCount--;
                         retryLoop();
@@ -700,6 +701,7 @@ namespace TelteRa.Network
                         if (credentials != null)
                         {
                           _websocket = new WebSocketSharp.WebSocket(url, protocols);
+                          _websocket.SslConfiguration.EnabledSslProtocols |= System.Security.Authentication.SslProtocols.Tls12;
                           _websocket.SetProxy(proxyUri.ToString(), credentials.UserName, credentials.Password);
                           retryCount--;
                           retryLoop();
