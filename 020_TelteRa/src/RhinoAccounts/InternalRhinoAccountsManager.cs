@@ -728,7 +728,7 @@ namespace TelteRa.RhinoAccounts
 
         // The listener starts before the browser opens so the redirect cannot arrive before
         // anything is listening.
-        var redirectTask = AsyncHttpServer.ListenAsync(new string[] { chosenRedirectUri }, processRequestAsYieldable, cancellationToken);
+        var redirectTask = AsyncHttpServer.ListenAsync(new string[] { chosenRedirectUri }, processRequestAsYieldable, cts.Token);
 
         var qs = HttpUtility.ParseQueryString(string.Empty);
         qs.Add("state", state);
@@ -801,7 +801,7 @@ namespace TelteRa.RhinoAccounts
             Thread.Sleep(500);
             return Task.CompletedTask;
           };
-          await AsyncHttpServer.ListenAsync(new string[] { chosenRedirectUri }, processRequestAsYieldable2, cancellationToken);
+          await AsyncHttpServer.ListenAsync(new string[] { chosenRedirectUri }, processRequestAsYieldable2, cts.Token);
         }
 
         PlatformServiceProvider.Service.BringCurrentProcessToForeground();
