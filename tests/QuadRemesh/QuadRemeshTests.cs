@@ -53,8 +53,7 @@ namespace Tests.QuadRemesh
       var output = HostSession.Run("-QuadRemesh 0", "Cancel");
       Assert.Contains("TargetQuadCount=700", output);
       Assert.Contains("Symmetry_Y=On", output);
-      // The command never writes InterpSubD back, so it keeps its stored value.
-      Assert.Contains("InterpSubD=Off", output);
+      Assert.Contains("InterpSubD=On", output);
     }
   }
 }

@@ -207,6 +207,7 @@ namespace QuadRemesh
             viewModel.SymmetryZ = symmetryZOption.CurrentValue;
             viewModel.TargetEdgeLength = targetEdgeLengthOption.CurrentValue;
             viewModel.ConvertToSubD = convertToSubdOption.CurrentValue;
+            viewModel.InterpolateSubD = interpolateSubdOption.CurrentValue;
 
             // Objects are set after all settings so the run uses the final values.
             viewModel.SetSelectedObjects(go.Objects().Select(c => c.Object()).ToList());
