@@ -204,7 +204,10 @@ namespace RhinoDLR_Python
         if (result == "return")
         {
           m_calldepth--;
-          m_result = StepResult.StepIn;
+          if (m_calldepth < 1)
+          {
+            m_result = StepResult.StepIn;
+          }
         }
       }
 
