@@ -54,6 +54,19 @@ namespace Tests.Python
     }
 
     [Fact]
+    public void ScriptWhoseFirstImportFailedIsImportedAgainOnceFixed()
+    {
+      var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData", "Plug-ins", "PythonPlugins", "pytests", "dev", "RetryPy_cmd.py");
+      File.WriteAllText(script, "def RunCommand(is_interactive)\n    return 0\n");
+      var broken = HostSession.Run("RetryPy");
+      File.WriteAllText(script, "def RunCommand(is_interactive):\n    print('fixed version')\n    return 0\n");
+      File.SetLastWriteTime(script, DateTime.Now.AddMinutes(1));
+      var fixedRun = HostSession.Run("RetryPy");
+      Assert.Contains("SyntaxError: invalid syntax", broken);
+      Assert.Contains("fixed version", fixedRun);
+    }
+
+    [Fact]
     public void ScriptWithASyntaxErrorIsReportedAndTheHostGoesOn()
     {
       var output = HostSession.Run("New", "BrokenPy", "Point 4,5,6", "List");

@@ -96,6 +96,10 @@ namespace RhinoDLR_Python
       }
       catch (System.Exception ex)
       {
+        if (bImport)
+          m_scriptscope = null;
+        else if (bReload)
+          m_filetime = DateTime.MinValue;
         ExceptionForm.ShowException(ex);
       }
       return rc;

@@ -1,0 +1,3 @@
+def RunCommand(is_interactive):
+    print("retried")
+    return 0
