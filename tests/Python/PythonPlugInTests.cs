@@ -84,6 +84,14 @@ namespace Tests.Python
     }
 
     [Fact]
+    public void ListenerPortSetBackToTheDefaultIsTheDefaultAgain()
+    {
+      var output = HostSession.Run("SetAtomEditorListenerPort 9000", "SetAtomEditorListenerPort 8080", "SetAtomEditorListenerPort", "");
+      Assert.Contains("HttpPost <9000>: 8080", output);
+      Assert.Contains("HttpPost <8080>: \n", output);
+    }
+
+    [Fact]
     public void ListenerPortOutsideTheTcpRangeIsRefused()
     {
       var output = HostSession.Run("SetAtomEditorListenerPort 70000");

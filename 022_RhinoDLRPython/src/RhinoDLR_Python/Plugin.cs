@@ -94,6 +94,7 @@ namespace RhinoDLR_Python
           return;
         // The default 8080 is never stored: setting it removes the key, and the getter then falls
         // back to the field.
+        m_http_port = value;
         if (value == 8080)
           Settings.DeleteItem("HttpPort");
         else
@@ -866,8 +867,8 @@ def __reverse_module_search(func_name):
         return;
       }
 
-      // A new DynamicCommand is created only when Command.IsCommand accepts the name.
-      if (Command.IsCommand(command_name))
+      // A new DynamicCommand is created only when no command with that name exists yet.
+      if (!Command.IsCommand(command_name))
       {
         Guid id = Guid.NewGuid();
         DynamicCommand cmd = new DynamicCommand(this, id, command_name, full_script_path);
