@@ -187,6 +187,7 @@ namespace UI
           // The user is asked to save only when the buffer has content that is unsaved or has
           // never been saved.
           if (vm.Modified || vm.HasNeverBeenSaved) saveCmd.Execute();
+          if (vm.Modified || vm.HasNeverBeenSaved) return;
         }
         vm.New();
       }, Application.Instance.CommonModifier | Keys.N);
@@ -196,6 +197,7 @@ namespace UI
         if (vm.BufferIsNotEmpty)
         {
           if (vm.Modified || vm.HasNeverBeenSaved) saveCmd.Execute();
+          if (vm.Modified || vm.HasNeverBeenSaved) return;
         }
         var fileName = GetExistingFileName();
         // Open is skipped if the dialog was cancelled (it returns "") or the same file was chosen
@@ -530,10 +532,10 @@ namespace UI
             var sig = CodeComplete.GetDocString(paths, linesBeforeAndIncludingCaret, pos);
             if (sig != null)
             {
-              // Only the lines starting with '|' are kept, and the '|' is removed. Aggregate
-              // throws if no line matches.
-              var helpLinesOmitted = sig.Split('\n').Where(ln => ln.TrimStart().StartsWith("|", StringComparison.Ordinal))
-                .Select(ln => ln.TrimStart().TrimStart('|')).Aggregate((a, b) => a + "\n" + b);
+              // Only the lines starting with '|' are kept, and the '|' is removed. The result
+              // is empty if no line matches.
+              var helpLinesOmitted = string.Join("\n", sig.Split('\n').Where(ln => ln.TrimStart().StartsWith("|", StringComparison.Ordinal))
+                .Select(ln => ln.TrimStart().TrimStart('|')));
               _outBox.Text = helpLinesOmitted;
               _outBox.Invalidate();
               tabControl.SelectedPage = outputTabPage;
