@@ -21,7 +21,7 @@ namespace GUI.Script.Cs
       // One-line text becomes one block. Multi-line text becomes one block per line, all with the
       // same flag.
       if(mylines.Count < 2){
-        Add(new GH_CodeBlock(line,@readonly));
+        Add(new GH_CodeBlock(mylines[0],@readonly));
         return;
       }
 
