@@ -337,12 +337,17 @@ namespace GUI.Script.Cs
 
             SetCodeEditors(codeBlocks.Count);
 
-            CodeEditorUsingCode.Text = String.Join(Environment.NewLine, codeBlocks[0].Lines);
-            CodeEditorScriptCode.Text = String.Join(Environment.NewLine, codeBlocks[1].Lines);
+            if (codeBlocks.Count == 1)
+                CodeEditorScriptCode.Text = String.Join(Environment.NewLine, codeBlocks[0].Lines);
+            else
+            {
+                CodeEditorUsingCode.Text = String.Join(Environment.NewLine, codeBlocks[0].Lines);
+                CodeEditorScriptCode.Text = String.Join(Environment.NewLine, codeBlocks[1].Lines);
+            }
 
             // The overrides text is loaded only when SetCodeEditors has made its editor visible,
             // which it does for two or more blocks.
-            if (codeBlocks.Count > 1 & CodeEditorAdditionalCode.Visible)
+            if (codeBlocks.Count > 2 & CodeEditorAdditionalCode.Visible)
             {
                 CodeEditorAdditionalCode.Text = String.Join(Environment.NewLine, codeBlocks[2].Lines);
             }
@@ -955,7 +960,7 @@ namespace GUI.Script.Cs
             // InCharAdded is true only while SourceCodeChanged runs for a keystroke. Handlers can
             // use it to tell an edit from the OK button.
             InCharAdded = true;
-            SourceCodeChanged(this);
+            SourceCodeChanged?.Invoke(this);
             InCharAdded = false;
 
             char key = e.Char;
@@ -975,6 +980,9 @@ namespace GUI.Script.Cs
             // Only a space, a dot or an opening parenthesis starts a completion request. All other
             // characters stop after the change notification.
             if (key != ' ' && key != '.' && key != '(')
+                return;
+
+            if (GetTextAndLengths == null || GetCompletions == null)
                 return;
 
             logger?.Invoke($"Before GetTextAndLengths()");
