@@ -79,6 +79,8 @@ namespace GUI.Script.Cs
         if(editor.Bounds.Contains(Eto.Drawing.Point.Round(Mouse.Position))) return;
         Frame=editor.Bounds;
         Shrunk=true;
+        editor.MinimumSize=Eto.Drawing.Size.Empty;
+        editor.Size=Eto.Drawing.Size.Empty;
       }
     }
 
