@@ -203,10 +203,10 @@ namespace ScriptComponents
       // input yields a new hash and a fresh compile.
       foreach (IGH_Param p in Params.Input)
         GH_ComponentParamServer.WriteParamHashData(writer, p, GH_ParamHashFields.AllData);
-      // Output 0 is left out because it is either the [out] text stream or the first script
-      // output; only the access mode of later outputs affects the hash, so renaming or retyping
-      // them reuses a cached compile.
-      for (int i = 1; i < Params.Output.Count; i++)
+      // The [out] text stream is left out apart from whether it exists; only the access mode of
+      // script outputs affects the hash, so renaming or retyping them reuses a cached compile.
+      writer.Write(HasOutParameter);
+      for (int i = FirstOutputIndex; i < Params.Output.Count; i++)
         GH_ComponentParamServer.WriteParamHashData(writer, Params.Output[i], GH_ParamHashFields.Access);
 
       Guid hash = GH_Convert.ToSHA_Hash(stream);
@@ -495,8 +495,10 @@ namespace ScriptComponents
       }
       catch (Exception ex)
       {
-        // Runtime exceptions in the script are reported only when [out] exists; without it they
-        // are swallowed with no message.
+        // Runtime exceptions in the script are written to [out] when it exists; without it they
+        // are reported as a runtime message only.
+        if (!HasOutParameter)
+          AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message);
         if (HasOutParameter)
         {
           var st = new System.Diagnostics.StackTrace(ex, true);
