@@ -29,6 +29,14 @@ namespace Tests.ScriptComponents
     }
 
     [Fact]
+    public void CSharpRuntimeErrorIsReportedWithoutTheOutParameter()
+    {
+      var output = HostSession.Run("Solve C# \"menu:Remove out\" \"init:A = 1 / (int)x;\" x=0 y=3");
+      Assert.DoesNotContain("out (out)", output);
+      Assert.Contains("A (A): no data\nError: Attempted to divide by zero.", output);
+    }
+
+    [Fact]
     public void VBScriptCompilesAndRunsTheUsersCodeLateBound()
     {
       Assert.Contains("A (A) {0}: 1 item(s)\n  5\n", HostSession.Run("Solve VB \"init:A = x + y\" x=2 y=3"));

@@ -187,7 +187,7 @@ namespace ScriptComponents
 			}
 			catch (Exception ex)
 			{
-				// Runtime exceptions are reported only when the out parameter exists.
+				// Runtime exceptions are also written to the out parameter when it exists.
 				if (HasOutParameter)
 				{
 					StackTrace st = new StackTrace(ex, true);
@@ -204,6 +204,10 @@ namespace ScriptComponents
 						DA.SetData(0, string.Format("error: {0} (line: {1})", ex.Message, frame.GetFileLineNumber()));
 						AddRuntimeMessage(GH_RuntimeMessageLevel.Error, string.Format("{0} (line: {1})", ex.Message, frame.GetFileLineNumber()));
 					}
+				}
+				else
+				{
+					AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message);
 				}
 			}
 		}
