@@ -1,3 +1,4 @@
+using System.Linq;
 using GH_IO.Serialization;
 using Grasshopper;
 using Grasshopper.Kernel;
@@ -37,6 +38,22 @@ namespace Tests.ScriptComponents
       point.AddSource(script.Params.Output[1]);
       point.CollectData();
       Assert.Equal(new Point3d(1, 2, 3), point.VolatileData.get_FirstItem(true).Value);
+    }
+
+    [Fact]
+    public void LegacyCSharpScriptWithAllInputsRemovedStillSolves()
+    {
+      HostSession.Run();
+      var script = (GH_Component)Instances.ComponentServer.FindObjectByName("DotNET C# Script (LEGACY)").CreateInstance();
+      foreach (var input in script.Params.Input.ToArray())
+        script.Params.UnregisterInputParameter(input);
+      var chunk = new GH_LooseChunk("Component");
+      script.Write(chunk);
+      chunk.SetString("ScriptSource", "A = 7;");
+      script.Read(chunk);
+      script.ComputeData();
+      Assert.Empty(script.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+      Assert.Equal("7", script.Params.Output[1].VolatileData.AllData(true).Single().ToString());
     }
 
     [Fact]

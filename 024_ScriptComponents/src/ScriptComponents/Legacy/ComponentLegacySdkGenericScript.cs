@@ -168,7 +168,7 @@ namespace ScriptComponents.Legacy
 
       // One entry per input, in parameter order. List inputs give a List<object>, item inputs a
       // single object, and missing data gives null.
-      var inArgs = new List<object>(Params.Input.Count - 1);
+      var inArgs = new List<object>(Params.Input.Count);
 
       //Copy all Microsoft.Grasshopper.Kernel.Types.Goo objects to a list
       for (int i = 0; i <= Params.Input.Count - 1; i++)
@@ -790,7 +790,7 @@ namespace ScriptComponents.Legacy
           }
           else if (in_parameters_region == false)
           {
-            sCode.Add(line, !in_region_code);
+            sCode.Add(line, in_region_code);
           }
 
         }
