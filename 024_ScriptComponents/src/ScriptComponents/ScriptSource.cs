@@ -173,7 +173,8 @@ namespace ScriptComponents
             if (CustomUsing)
             {
                 writer.Write("Using");
-                writer.Write(this.UsingCode);
+                if (!string.IsNullOrEmpty(UsingCode))
+                    writer.Write(this.UsingCode);
             }
 
             writer.Write("References");
