@@ -113,9 +113,8 @@ namespace SurfaceComponents.ShadingComponents
             for (int i = 0; i <= inData.Count - 1; i++)
             {
                 List<GH_Boolean> L2 = new List<GH_Boolean>();
-                // The branch path comes from the Obstructions input with the sample index
-                // appended, so sample i gets branch {…;i} even when the Samples input has a
-                // different tree.
+                // The branch path is this iteration's target path of the Occlusion output
+                // (output 1) with the sample index appended, so sample i gets branch {…;i}.
                 GH_Path path = DA.ParameterTargetPath(1).AppendElement(i);
                 // An invalid sample counts as 0 hits and gets an empty branch, which keeps the
                 // Hits list and the tree branches aligned with the samples.
