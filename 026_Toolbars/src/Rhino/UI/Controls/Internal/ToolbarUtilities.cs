@@ -67,8 +67,8 @@ namespace Rhino.UI.Controls.Internal
         return false;
 
       hMenuParent = RuiUtilities.FindExtendMenuItem(sExtendRhinoMenu, idFile, idMenu, idMenuItem, ref iSubMenuIndex);
-      // Succeeds only for an index above zero, so a sub-menu at index 0 counts as not found.
-      return (hMenuParent != System.IntPtr.Zero && iSubMenuIndex > 0);
+      // Succeeds for any non-negative index, including a sub-menu at index 0.
+      return (hMenuParent != System.IntPtr.Zero && iSubMenuIndex >= 0);
     }
 
     public static void PrintDebugMessage(string s)
@@ -314,8 +314,8 @@ namespace Rhino.UI.Controls.Internal
             // on. This avoids loading the whole file as XML.
             iStartIndex = sLanguageFileContents.IndexOf("<MENU", iStartIndex, System.StringComparison.Ordinal);
 
-            // A tag at offset 0 is not picked up and also ends the loop.
-            if (iStartIndex > 0)
+            // A tag at offset 0 is picked up like any other.
+            if (iStartIndex >= 0)
             {
               int iEndIndex = sLanguageFileContents.IndexOf(">", iStartIndex, System.StringComparison.Ordinal);
               if (iEndIndex > iStartIndex)
