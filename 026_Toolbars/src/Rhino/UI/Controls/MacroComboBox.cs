@@ -96,7 +96,7 @@ internal class MacroComboBox : ComboBox
         // full width.
         bool bSupress = (((int)DrawItemState.ComboBoxEdit & (int)e.State) != 0) && SupressEditBoxBitmapDrawing;
 
-        if ((e.Index >= 0) && (m_macros != null))
+        if (e.Index >= 0)
         {
             bool selected = (((int)DrawItemState.Selected & (int)e.State) != 0);
             Toolbars.Macro macro = Items[e.Index] as Toolbars.Macro;
