@@ -49,7 +49,7 @@ namespace Rhino.UI.Controls
         GroupControl.CalcControlBarMinSizes(out sizeFloating, out sizeHorz, out sizeVert, out buttons);
         // Minimum sizes hold one row or column; tripling gives a docked default three buttons
         // thick.
-        sizeVert.Width *= 3; sizeHorz.Height *= 3;
+        sizeVert.Height *= 3; sizeHorz.Width *= 3;
       }
       // init to prefs if we have any
       Toolbars.ToolBarGroupPlacement placement = null;
@@ -301,7 +301,7 @@ namespace Rhino.UI.Controls
         return;
 
       // Save the floating state change immediately in case we crash before updating prefs
-      if( !IsSidebar )
+      if( !IsSidebar && GroupControl.EmbeddedToolBarGroup != null )
         GroupControl.EmbeddedToolBarGroup.IsFloating = IsFloating;
 
       // The floating state is translated into a location so the tab placement follows the new dock
