@@ -69,6 +69,7 @@ namespace Rhino.UI.Controls
 				this.m_ToolBarControl.ToolBarItemClicked -= ToolBarControl_ToolBarItemClicked;
 				m_ToolBarControl.ShowCascadeOrChevronMenu -= ToolBarControl_ShowCascadeOrChevronMenu;
 			}
+			m_open_controls.Remove(this);
 			base.Dispose(disposing);
 		}
 
