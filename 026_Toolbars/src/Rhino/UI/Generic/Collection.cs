@@ -163,6 +163,7 @@ internal abstract class Collection<T> : IEnumerable, IDisposable where T : Item<
             {
                 m_items.RemoveAt(iSourceItem);
                 m_items.Add(m);
+                rc = m_items.Count - 1;
             }
             else
             {
