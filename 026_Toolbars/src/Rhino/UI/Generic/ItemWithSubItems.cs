@@ -206,6 +206,7 @@ internal abstract class ItemWithSubItems<T1, T2> : Item<T1>, IEnumerable
                     if (newItem != null)
                     {
                         newItem.ParentItem = parent as T1;
+                        newItem.m_ItemCollection = this;
                         m_items.Add(newItem);
                     }
                 }
