@@ -1430,9 +1430,10 @@ namespace Toolbars.BitmapEditor
           }
           else
           {
-            // The record is taken after the live preview has already changed Bitmap, so it holds
-            // the last previewed grab and not the pre-grab image.
-            MakeHistoryRecord(Bitmap);
+            // The snapshot taken when the grab started holds the pre-grab image and becomes the
+            // undo record.
+            PushHistoryRecord(Pushed);
+            Pushed = null;
             ImageFromGrabForm();
           }
           if (visible)
