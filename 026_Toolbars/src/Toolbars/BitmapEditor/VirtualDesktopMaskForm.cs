@@ -124,8 +124,8 @@ namespace Toolbars.BitmapEditor
           // the frame.
           var delta = new Point(TrackingForm.DragSize.Width + 3, TrackingForm.DragSize.Height + 3);
 
-          var screen = Screen.FromPoint(location);
-          TrackingForm.Visible = DragImageForm.Visible = screen.Bounds.Contains(location);
+          var screen = Screen.FromPoint(gbl);
+          TrackingForm.Visible = DragImageForm.Visible = screen.Bounds.Contains(gbl);
 
           // If the preview would pass the screen's right or bottom edge, it flips to the left of
           // or above the frame.
