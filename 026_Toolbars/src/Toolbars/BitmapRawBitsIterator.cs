@@ -75,7 +75,7 @@ namespace Toolbars
         }
         public unsafe Color GetPixel(int x, int y)
         {
-          if (TopDown)
+          if (!TopDown)
             y = m_bitmap.Height - y - 1;
 
 
@@ -90,7 +90,7 @@ namespace Toolbars
 
         public unsafe void SetPixel(int x, int y, Color color)
         {
-          if (TopDown)
+          if (!TopDown)
             y = m_bitmap.Height - y - 1;
 
           byte* pixel = Pixel(x, y);
@@ -131,7 +131,7 @@ namespace Toolbars
           pixel[2] = r;
           pixel[1] = g;
           pixel[0] = b;
-          if (hasAlpha)
+          if (hasAlpha && PixelSize > 3)
             pixel[3] = a;
 
           return true;
@@ -141,7 +141,7 @@ namespace Toolbars
         {
           if (!hasAlpha || a > 0)
             {
-              m_is_transparent = 1;
+              m_is_transparent = 0;
               return false;
             }
           return true;
@@ -160,6 +160,8 @@ namespace Toolbars
                 if (m_is_transparent < 0)
                 {
                     Iterate(IsTransparentBitIterator, null);
+                    if (m_is_transparent < 0)
+                        m_is_transparent = 1;
                 }
 
                 return m_is_transparent > 0;
