@@ -420,11 +420,11 @@ namespace Toolbars
           var current_bmp = left_macro.File.Bitmaps.CachedExtractedBitmap(RuiSettings.ToolBar, left_macro.BitmapId);
           if (null == current_bmp && null != m_bitmap_small && null != m_bitmap_normal && null != m_bitmap_large)
           {
-            left_macro.BitmapId = left_macro.File.Bitmaps.AddItem(m_bitmap_small, m_bitmap_normal, m_bitmap_large);
+            new_macro.BitmapId = left_macro.File.Bitmaps.AddItem(m_bitmap_small, m_bitmap_normal, m_bitmap_large);
           }
           else if (null == current_bmp)
           {
-            left_macro.BitmapId = left_macro.File.Bitmaps.AddBlankItem();
+            new_macro.BitmapId = left_macro.File.Bitmaps.AddBlankItem();
           }
           else if (m_bitmap_modified)
           {
