@@ -12,7 +12,7 @@ namespace Toolbars
   {
     public static void DrawButton(Graphics g, Rectangle bounds, PushButtonState state, bool bCascading)
     {
-      if (bounds.IsEmpty)
+      if (bounds.Width == 0 || bounds.Height == 0)
         return;
 
       Color start_color, end_color;
