@@ -57,6 +57,18 @@ namespace Tests.Toolbars
       return path;
     }
 
+    /// <summary>Adds the buttons to toolbar "Lines" of a file made by Sample.</summary>
+    static void AddToLines(string file, params string[] buttons)
+    {
+      const string last = "<right_macro_id>63111111-2222-4333-8444-555555555555</right_macro_id></tool_bar_item>";
+      File.WriteAllText(file, File.ReadAllText(file).Replace(last, last + string.Concat(buttons)));
+    }
+
+    /// <summary>A button of macro ids LEFT and RIGHT (or none), with the XML MORE after them.</summary>
+    static string Button(string id, string text, string left, string right = null, string more = "") =>
+      $"<tool_bar_item guid=\"{id}\"><text><locale_1033>{text}</locale_1033></text><left_macro_id>{left}</left_macro_id>" +
+      (right == null ? "" : $"<right_macro_id>{right}</right_macro_id>") + more + "</tool_bar_item>";
+
     /// <summary>Runs the lines after opening the file (scripted Toolbar command).</summary>
     static string Run(string file, params string[] lines) => HostSession.Run(new[] { $"-Toolbar Collection Open {file}", "", "" }.Concat(lines).ToArray());
 
@@ -214,6 +226,22 @@ namespace Tests.Toolbars
       Run(file, $"DocumentToolBarButtons document {folder}");
       Assert.True(File.Exists(Path.Combine(folder, "image", "Command_Icons", "Origin point.png")));
       Assert.Contains("Origin point", File.ReadAllText(Path.Combine(folder, "HTML", "Origin point.html")));
+    }
+
+    [Fact]
+    public void DocumentToolBarButtonsWritesOnePageAMacroWithASectionForEachLeftMacroBesideIt()
+    {
+      var file = Sample("pages");
+      var folder = Path.GetDirectoryName(file);
+      const string origin = "61111111-2222-4333-8444-555555555555";
+      AddToLines(file, Button("53111111-2222-4333-8444-555555555555", "Origin too", origin),
+        Button("54111111-2222-4333-8444-555555555555", "Diagonal or origin", "62111111-2222-4333-8444-555555555555", origin),
+        Button("55111111-2222-4333-8444-555555555555", "Other or origin", "63111111-2222-4333-8444-555555555555", origin));
+      Run(file, $"DocumentToolBarButtons pages {folder}");
+      Assert.False(File.Exists(Path.Combine(folder, "HTML", "Origin point1.html")));
+      var page = File.ReadAllText(Path.Combine(folder, "HTML", "Origin point.html"));
+      Assert.Contains(">Diagonal line</p>", page);
+      Assert.Contains(">Other diagonal</p>", page);
     }
 
     [Fact]

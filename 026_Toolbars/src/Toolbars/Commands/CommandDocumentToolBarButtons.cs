@@ -216,6 +216,7 @@ namespace Toolbars.Commands
                                     List<ToolBarItem> list = new List<ToolBarItem>();
                                     list.Add(item);
                                     lr.Add(macro.ID + ";" + item.RightMacroId, list);
+                                    map.Add(macro.ID, item);
 
                                     string file_name = default_folder_path2 + MakeValidFileName(macro.TextString);
                                     // Same counter scheme as the icons: "Line.html", "Line1.html",
@@ -259,10 +260,9 @@ namespace Toolbars.Commands
                                             }
                                             else if(macro.ID == item2.RightMacroId)
                                             {
-                                                // The first part equals macro.ID here, so every
-                                                // right-click use shares the key "id;id" and rl
-                                                // holds at most one list.
-                                                string key = item2.RightMacroId + ";" + macro.ID;
+                                                // Keyed by the button's left macro, so each
+                                                // distinct left macro gets its own rl section.
+                                                string key = item2.LeftMacroId + ";" + macro.ID;
                                                 if (rl.ContainsKey(key))
                                                 {
                                                     rl[key].Add(item2);
