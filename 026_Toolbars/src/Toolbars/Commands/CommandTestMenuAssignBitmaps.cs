@@ -109,17 +109,20 @@ namespace Toolbars.Commands
               if (!separator)
               {
                 // Builds an absolute path such as
-                // //rhino_menus/rhino_menu/rhino_menu_item[@text='Open'] to find the same item in
+                // /rhino_menus/rhino_menu[@text='File']/rhino_menu_item[@text='Open'] to find the same item in
                 // the old file. A text holding an apostrophe makes the XPath invalid; the catch
                 // below reports it.
                 string xPath = "/" + node.Name + "[@text='" + text + "']";
 
-                // The walk stops at rhinoMenusTemp, so the root is added by the extra leading
-                // slash below, not by name.
+                // The walk stops at rhinoMenusTemp, so the root is added by name below.
                 for (XmlNode p = node.ParentNode; p != rhinoMenusTemp && null != p; p = p.ParentNode)
-                  xPath = "/" + p.Name + xPath;
+                {
+                  string pText = string.Empty;
+                  bool hasText = StringParse.GetNodeAttributeString(p, "text", ref pText) && !string.IsNullOrEmpty(pText);
+                  xPath = "/" + p.Name + (hasText ? "[@text='" + pText + "']" : string.Empty) + xPath;
+                }
 
-                xPath = "/" + xPath;
+                xPath = "/" + rhinoMenusTemp.Name + xPath;
 
                 XmlNode match = doc.SelectSingleNode(xPath);
 
