@@ -113,6 +113,14 @@ namespace Tests.Toolbars
     }
 
     [Fact]
+    public void ToolbarNamePromptListsTheToolbars()
+    {
+      var file = Sample("names");
+      var output = Run(file, "-Toolbar Toolbar names Show List", "Cancel");
+      Assert.Contains("Toolbar name ( List ): List\nPoints\nLines\n", output);
+    }
+
+    [Fact]
     public void PopupToolbarFindsTheToolbarByNameAndEndsAtTheScreenDpiQuery()
     {
       var file = Sample("popup");

@@ -634,8 +634,8 @@ namespace Toolbars.Commands
         if (rc == Rhino.Commands.Result.Success) {
           if (gs.Result() == Rhino.Input.GetResult.Option) {
             // Write list label to command history
-            for (int i = 0; i < file.ToolBarGroups.Count; i++)
-              RhinoApp.WriteLine(file.ToolBarGroups.Item(i).TextString);
+            for (int i = 0; i < file.ToolBars.Count; i++)
+              RhinoApp.WriteLine(file.ToolBars.Item(i).TextString);
           }
           else {
             string toolbar_label = gs.StringResult();
