@@ -464,6 +464,7 @@ namespace Toolbars
           if(tabForEachLinkedButton)
           {
             ToolBarGroupItem linkItem = new ToolBarGroupItem();
+            linkItem.CreateID();
             linkItem.Text.CopyFrom(linkInfo.m_NewToolBar.Text);
             linkItem.ToolBarID = linkInfo.m_NewToolBar.ID;
             info.m_ToolBarGroup.AddItem(linkItem);
