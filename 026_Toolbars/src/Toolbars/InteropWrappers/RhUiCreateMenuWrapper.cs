@@ -186,7 +186,7 @@ namespace Toolbars.InteropWrappers
       // Converts the submenu recursively into a new managed tree. A null native submenu leaves
       // m_SubMenu null.
       dest.m_SubMenu = MCreateFromCCreate(UnsafeNativeMethods.CRuiCreateMenu_SubMenu(source, false, IntPtr.Zero));
-      dest.m_hMenu = UnsafeNativeMethods.CRuiUpdateUi_GetMenuHandle(source);
+      dest.m_hMenu = UnsafeNativeMethods.CRuiCreateMenu_MenuHandle(source);
       dest.m_iCustomMenuType = UnsafeNativeMethods.CRuiCreateMenu_GetInt(source, 2);
 
 
@@ -263,7 +263,7 @@ namespace Toolbars.InteropWrappers
       if (IntPtr.Zero == pMenu)
         return false;
 
-      bool rc = UnsafeNativeMethods.CRuiCreateMenu_ModifyMenuBar(Guid.Empty, Guid.Empty, pMenu);
+      bool rc = UnsafeNativeMethods.CRuiCreateMenu_ModifyMenuBar(idRuiFile, idRuiMenu, pMenu);
 
       if (rc)
       {
