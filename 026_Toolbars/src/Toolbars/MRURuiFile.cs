@@ -415,8 +415,8 @@ namespace Toolbars
           //To generate a new MRU item
           Guid[,] macros = ImportToolBarItemFromOtherFile(mru_item);
           // The result is an n-by-2 array: column 0 holds the macro ID and column 1 the library
-          // ID, with row 0 for left and row 1 for right. Length counts every cell, so a single
-          // left row gives 2 and Length > 1 is also true for it.
+          // ID, with row 0 for left and row 1 for right. Length counts every cell, so the row
+          // count is read with GetLength(0).
           if ( macros != null && macros.Length > 0 )
           {
             // A fresh ID keeps the copy apart from its source button.
@@ -428,7 +428,7 @@ namespace Toolbars
 
             mru_item.LeftMacroId = macros[0, 0];
             mru_item.LeftMacroLibraryId = macros[0, 1];
-            if ( macros.Length > 1 )
+            if ( macros.GetLength(0) > 1 )
             {
               mru_item.RightMacroId = macros[1, 0];
               mru_item.RightMacroLibraryId = macros[1, 1];
