@@ -254,6 +254,8 @@ namespace Toolbars
         {
           editMacro.EditModeFlag = Macro.EditMode.Modify;
           m_EditList.Add(editMacro);
+          if (ReferenceEquals(listBoxMacros.Items[i], m_macro_selected))
+            m_macro_selected = editMacro;
           listBoxMacros.Items[i] = editMacro;
         }
 
