@@ -40,9 +40,8 @@ namespace Toolbars.MenuEditor
       if (rcm == null)
         return false;
 
-      // Any type below MenuTypeUndefined is always listed; -1 itself falls through and is
-      // excluded.
-      if (rcm.m_iCustomMenuType < MenuTypeUndefined)
+      // Any type at or below MenuTypeUndefined is always listed; -1 itself is included.
+      if (rcm.m_iCustomMenuType <= MenuTypeUndefined)
         return true;
 
       // Plug-in menus are listed only when their file id is in AllowedPlugInList.
