@@ -486,6 +486,8 @@ namespace Toolbars.MenuEditor
           break;
 
         case Keys.Delete:
+          if (textBoxMenu.Visible)
+            break;
           // Delete acts at once on the selected item; the handler itself ignores items not from
           // the edited file.
           toolStripMenuItemDelete_Click(this, EventArgs.Empty);
@@ -893,7 +895,7 @@ namespace Toolbars.MenuEditor
         {
           if (m_EditMenuItems[i].IsFromEditRuiFile)
           {
-            Menu newMenu = m_EditMenuItems[i].SubMenu.NewRhinoUiMenu();
+            Menu newMenu = null != m_EditMenuItems[i].SubMenu ? m_EditMenuItems[i].SubMenu.NewRhinoUiMenu() : null;
             if (null != newMenu)
               listMenus.Add(newMenu);
           }
