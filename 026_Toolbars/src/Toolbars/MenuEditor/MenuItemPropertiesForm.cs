@@ -244,11 +244,11 @@ namespace Toolbars.MenuEditor
           Bitmap map = macroFromLib.File.Bitmaps.CachedExtractedBitmap(RuiSettings.ToolBar, macroFromLib.BitmapId);
           if (map == null && m_BitmapS != null && m_BitmapN != null && m_BitmapL != null)
           {
-            macroFromLib.BitmapId = macroFromLib.File.Bitmaps.AddItem(m_BitmapS, m_BitmapN, m_BitmapL);
+            macro.BitmapId = macroFromLib.BitmapId = macroFromLib.File.Bitmaps.AddItem(m_BitmapS, m_BitmapN, m_BitmapL);
           }
           else if (map == null)
           {
-            macroFromLib.BitmapId = macroFromLib.File.Bitmaps.AddBlankItem();
+            macro.BitmapId = macroFromLib.BitmapId = macroFromLib.File.Bitmaps.AddBlankItem();
           }
           else if (m_bBitmapModified)
           {
