@@ -151,7 +151,7 @@ namespace Toolbars.MenuEditor
         "  public override int OnLoadPlugIn()\r\n" +
         "  {\r\n" +
         "    //Add this member to your derived MRhinoPlugIn classes OnLoad()\r\n" +
-        "    Rhino.UI.MRuiUpdateUi.RegisterMenuItem(m_idFile, m_idnMenu" + sMenu + ", m_idItem" + sMenuItem + ", OnUpdateMenuItem" + sMenuItem + ")\r\n" +
+        "    Rhino.UI.MRuiUpdateUi.RegisterMenuItem(m_idFile, m_idMenu" + sMenu + ", m_idItem" + sMenuItem + ", OnUpdateMenuItem" + sMenuItem + ")\r\n" +
         "    // Your code....\r\n" +
         "    return 1;\r\n" +
         "  }\r\n" +
@@ -165,7 +165,7 @@ namespace Toolbars.MenuEditor
         "  public void OnUpdateMenuItem" + sMenuItem + "(object sender, Rhino.UI.MRuiUpdateUi cmdui)\r\n" +
         "  {\r\n" +
         "    // Enable menu item\r\n" +
-        "    if (cmdui.MenuItemID == m_idItem)\r\n" +
+        "    if (cmdui.MenuItemID == m_idItem" + sMenuItem + ")\r\n" +
         "      cmdui.Enabled = true;\r\n" +
         "  }\r\n" +
         "}\r\n";
