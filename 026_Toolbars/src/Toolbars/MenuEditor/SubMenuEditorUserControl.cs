@@ -894,7 +894,7 @@ namespace Toolbars.MenuEditor
         // properties dialog returns OK, otherwise it is disposed.
         if (null != macro || DialogResult.OK == MenuItemPropertiesForm.Edit(Parent, RuiFile, ref emi))
         {
-          // A negative index appends, which puts the item after the placeholder row.
+          // A negative index appends; a drop passes one only when there is no placeholder row.
           if (index < 0)
           {
             m_EditMenuItems.Add(emi);
@@ -1053,10 +1053,10 @@ namespace Toolbars.MenuEditor
             }
 
             m_EditMenuItems.RemoveAt(index);
-            // This test is true only when index exceeds Count, which RemoveAt leaves impossible,
-            // so selection stays at the removed position; that position holds the next row, or the
-            // placeholder when the last real row was deleted.
-            if (index > m_EditMenuItems.Count)
+            // Steps back only when the removed row was last; otherwise selection stays at the
+            // removed position, which holds the next row, or the placeholder when the last real
+            // row was deleted.
+            if (index >= m_EditMenuItems.Count)
             {
               index--;
             }
@@ -1596,9 +1596,13 @@ namespace Toolbars.MenuEditor
         Macro macro = ExtractDragDropMacro(drgevent);
         if (null != macro)
         {
-          // When the drop misses every row the index is -1 and the macro is appended after the
-          // placeholder.
+          // When the drop misses every row the macro goes just above the placeholder, or is
+          // appended when there is no placeholder.
           int index = ItemIndexFromPoint(PointToClient(new Point(drgevent.X, drgevent.Y)));
+          if (index < 0 && m_EditMenuItems.Count > 0 && m_EditMenuItems[m_EditMenuItems.Count - 1].IsAddItem)
+          {
+            index = m_EditMenuItems.Count - 1;
+          }
           InsertItemAt(macro, index);
         }
       }
