@@ -126,8 +126,26 @@ namespace Toolbars
     }
 
     #region IsCursorInThisWindow
-    [DllImport("User32", SetLastError = true)]
-    public extern static int GetWindowRect(IntPtr hWnd, ref Rectangle lpRect);
+    [StructLayout(LayoutKind.Sequential)]
+    private struct RECT
+    {
+      public int left;
+      public int top;
+      public int right;
+      public int bottom;
+    }
+
+    [DllImport("User32", SetLastError = true, EntryPoint = "GetWindowRect")]
+    extern static int GetWindowRectNative(IntPtr hWnd, ref RECT lpRect);
+
+    public static int GetWindowRect(IntPtr hWnd, ref Rectangle lpRect)
+    {
+      var rc = new RECT();
+      int result = GetWindowRectNative(hWnd, ref rc);
+      if (result != 0)
+        lpRect = Rectangle.FromLTRB(rc.left, rc.top, rc.right, rc.bottom);
+      return result;
+    }
 
     [DllImport("User32", SetLastError = true)]
     public extern static IntPtr GetParent(IntPtr hWnd);
