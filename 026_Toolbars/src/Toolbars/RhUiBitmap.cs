@@ -57,8 +57,8 @@ namespace Toolbars
         return false;
       }
 
-      var startScale = name.IndexOf("@", baseResource.Length, StringComparison.Ordinal);
-      if (startScale < 0)
+      var startScale = baseResource.Length;
+      if (name.Length <= startScale || name[startScale] != '@')
         return false;
 
       var endScale = name.IndexOf("x" + extension, startScale, StringComparison.OrdinalIgnoreCase);
