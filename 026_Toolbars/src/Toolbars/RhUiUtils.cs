@@ -27,7 +27,7 @@ namespace Toolbars
 
         public static int Distance(Point p1, Point p2)
         {
-            return Math.Abs((p1.X - p2.X) + (p1.Y - p2.Y));
+            return Math.Abs(p1.X - p2.X) + Math.Abs(p1.Y - p2.Y);
         }
 
         /// <summary>
