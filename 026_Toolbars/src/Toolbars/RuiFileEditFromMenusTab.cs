@@ -485,6 +485,7 @@ namespace Toolbars
               }
             } else if( item.Menu != null && text != item.TextString ) {
               item.Menu.TextString = text;
+              IsModified = true;
               RecalcLayout();
               this.Refresh();
             }
