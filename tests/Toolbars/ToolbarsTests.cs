@@ -325,5 +325,16 @@ namespace Tests.Toolbars
       Assert.Equal("Points|Lines|Extra", Texts(doc, "/RhinoUI/tool_bars/tool_bar/text/locale_1033"));
       Assert.Equal("Drawing|Tools", Texts(doc, "/RhinoUI/tool_bar_groups/tool_bar_group/text/locale_1033"));
     }
+
+    [Fact]
+    public void AnUnlinkedButtonThatNamesAToolbarIsSavedUnlinked()
+    {
+      var file = Sample("unlinked");
+      var copy = Path.Combine(Path.GetDirectoryName(file), "unlinkedcopy.rui");
+      AddToLines(file, Button("56111111-2222-4333-8444-555555555555", "More points", "61111111-2222-4333-8444-555555555555",
+        more: "<link style=\"unlinked\">41111111-2222-4333-8444-555555555555</link>"));
+      Run(file, $"-Toolbar Collection SaveAs unlinked {copy}", "", "");
+      Assert.Equal("unlinked", Xml(copy).SelectSingleNode("//tool_bar_item[text/locale_1033='More points']/link/@style").Value);
+    }
   }
 }

@@ -87,6 +87,7 @@ namespace Toolbars
       m_bitmap_id = src.m_bitmap_id;
       m_display_style_from_parent = src.m_display_style_from_parent;
       m_push_button_state = src.m_push_button_state;
+      m_enabled = src.m_enabled;
 
       m_link_style = src.m_link_style;
       // The copy shares the source's translation dictionary. LocalizedText takes a private copy on
@@ -443,7 +444,8 @@ namespace Toolbars
 
         string v = null;
         // A missing or empty style keeps the current link style. "float_to_top" gives FloatToTop,
-        // and every other non-empty value gives Normal. The match is case-sensitive.
+        // "unlinked" gives Unlinked, and every other non-empty value gives Normal. The match is
+        // case-sensitive.
         if (StringParse.GetNodeAttributeString(node, "style", ref v) && !String.IsNullOrEmpty(v))
         {
           if (0 == String.Compare("float_to_top", v, StringComparison.Ordinal))
@@ -451,6 +453,8 @@ namespace Toolbars
           else if (0 == String.Compare(ATTRIBUTE_BS_NORMAL, v, StringComparison.Ordinal))
             m_link_style = ToolbarItemLinkStyle.Normal;
           else if (String.IsNullOrEmpty(v))
+            m_link_style = ToolbarItemLinkStyle.Unlinked;
+          else if (0 == String.Compare("unlinked", v, StringComparison.Ordinal))
             m_link_style = ToolbarItemLinkStyle.Unlinked;
           else
             m_link_style = ToolbarItemLinkStyle.Normal;
