@@ -156,8 +156,8 @@ namespace Toolbars
     /// <summary>
     /// Extracts small bitmaps for the toolbar and each item. An item's bitmap is taken from the
     /// file named by its macro id when that id is not this file. Linked toolbars are visited
-    /// recursively; the MenuBitmapsCached check skips bars already done, but a bar is only marked
-    /// after all its items are processed. A null File leaves the flag false.
+    /// recursively; the MenuBitmapsCached check skips bars already visited, and a bar is marked
+    /// before its items are processed. A null File leaves the flag false.
     /// </summary>
     public void CacheMenuBitmaps()
     {
@@ -165,6 +165,7 @@ namespace Toolbars
       var file = File;
       if (null != file)
       {
+        m_menu_bitmaps_cached = true;
         file.Bitmaps.CachedExtractedBitmap(BitmapCollections.CollectionImageSize.Small, BitmapId);
         for (int i = 0; i < Count; i++)
         {
