@@ -673,7 +673,7 @@ namespace Toolbars
     /// </summary>
     void CleanUp(ToolStripItemCollection collection)
     {
-      for (int i = 0; i < collection.Count; i++)
+      for (int i = collection.Count - 1; i >= 0; i--)
       {
         ToolStripMenuItem tsmi = collection[i] as ToolStripMenuItem;
         if (tsmi != null)
