@@ -85,8 +85,18 @@ namespace Toolbars
         m_Components.Dispose();
       }
 
-      // Setting the field directly skips the EmbeddedToolBar setter, so no layout or event work
-      // runs during disposal.
+      // Setting the field directly skips the EmbeddedToolBar setter, so no layout work runs during
+      // disposal. The toolbar events are unhooked here instead; a disposed toolbar has no
+      // collection or file left to unhook from.
+      if (disposing && null != m_ToolBar && !m_ToolBar.IsDisposed)
+      {
+        m_ToolBar.Collection.ItemDeleted -= Collection_ItemDeleted;
+        m_ToolBar.ItemDeleted -= ToolBar_ItemDeleted;
+        m_ToolBar.ItemAdded -= ToolBar_ItemAdded;
+        m_ToolBar.ItemMovedToIndex -= ToolBar_ItemMovedToIndex;
+        m_ToolBar.ItemModified -= ToolBar_ItemModified;
+        m_ToolBar.File.ToolBars.ItemModified -= ToolBar_ToolBarModified;
+      }
       m_ToolBar = null;
 
       if (null != m_GraphicsPath)
@@ -329,6 +339,12 @@ namespace Toolbars
             n1 = 0;
           }
         }        
+      }
+      // A partly filled final row followed only by separators is still counted.
+      if (n1 > 0)
+      {
+        content.Width = Math.Max(content.Width, s1.Width);
+        content.Height += s1.Height;
       }
 
       return content;
