@@ -313,6 +313,7 @@ namespace Toolbars
           m_dockbar.GetBarInfo(ref info);
         }
         placement.ParseDockBarInfo(node);
+        Placement = placement;
       }
     }
 
