@@ -328,11 +328,17 @@ namespace Toolbars
       m_StringFormat.FormatFlags |= StringFormatFlags.NoWrap;
       m_StringFormat.HotkeyPrefix = System.Drawing.Text.HotkeyPrefix.None;
       ResumeLayout(false);
-      Rhino.UI.Controls.RuiSettings.TabDisplayStyleChanged += (sender, e) => RecalcLayout(true);
+      Rhino.UI.Controls.RuiSettings.TabDisplayStyleChanged += RuiSettingsTabDisplayStyleChanged;
+    }
+
+    private void RuiSettingsTabDisplayStyleChanged(object sender, EventArgs e)
+    {
+      RecalcLayout(true);
     }
 
     protected override void Dispose(bool disposing)
     {
+      Rhino.UI.Controls.RuiSettings.TabDisplayStyleChanged -= RuiSettingsTabDisplayStyleChanged;
       ClearMouseDownDragImage();
       if( disposing )
         EmbeddedToolBarGroup = null;
@@ -870,9 +876,8 @@ namespace Toolbars
             if (index >= 0)
             {
               r = RectangleToScreen(m_items[index].m_r);
-              // The group is indexed by the strip index here. This matches the group order only
-              // when no menu tabs were moved ahead of normal tabs.
-              var item = EmbeddedToolBarGroup.ItemFrom(index);
+              // The strip index is mapped back to the group's own index before the lookup.
+              var item = EmbeddedToolBarGroup.ItemFrom(IndexFromRemap(index));
               if (null != item)
               {
                 guid = item.ID;
@@ -902,11 +907,11 @@ namespace Toolbars
             if (ConstrainToTabBar)
             {
               var index = ItemIndex(idMouseDownOn);
-              // A reorder within the strip commits the tab's original group index (m_Index) to its
-              // new strip position.
+              // A reorder within the strip commits the tab's current group index to its new strip
+              // position.
               if (index >= 0 && index < m_items.Count && m_items[index].IsEqual(idMouseDownOn))
               {
-                EmbeddedToolBarGroup.MoveItemToIndex(m_items[index].m_Index, index);
+                EmbeddedToolBarGroup.MoveItemToIndex(EmbeddedToolBarGroup.IndexOf(idMouseDownOn.ItemId), index);
                 RecalcLayout(true);
               }
             }
@@ -1675,11 +1680,13 @@ namespace Toolbars
         {
           // The scratch control is square and twice the tab's long side, so the rectangle passes
           // the client-rectangle test in DrawItem.
-          var control = new ToolBarGroupControl { Width = Math.Max(r.Height, r.Width)*2 };
-          control.Height = control.Width;
-          control.TabLocation = tabloc;
-          control.EmbeddedToolBarGroup = EmbeddedToolBarGroup;
-          control.DrawItem(g, item, true, rec, null);
+          using (var control = new ToolBarGroupControl { Width = Math.Max(r.Height, r.Width)*2 })
+          {
+            control.Height = control.Width;
+            control.TabLocation = tabloc;
+            control.EmbeddedToolBarGroup = EmbeddedToolBarGroup;
+            control.DrawItem(g, item, true, rec, null);
+          }
         }
       }
       return new ToolBarControlDragItemImage(bitmap);
@@ -4139,7 +4146,7 @@ namespace Toolbars
         m_DockBar = db;
         m_rTabConstrain = db.GroupControl.RectangleToScreen(db.GroupControl.ClientRectangle);
         db.GroupControl.m_constrain_original_pos = (db.GroupControl.m_items == null) ? null : new Rectangle[db.GroupControl.m_items.Count];
-        for (int i = 0; i < db.GroupControl.m_items.Count; i++)
+        for (int i = 0; null != db.GroupControl.m_items && i < db.GroupControl.m_items.Count; i++)
         {
           db.GroupControl.m_constrain_original_pos[i] = db.GroupControl.m_items[i].m_r;
         }
