@@ -197,7 +197,7 @@ namespace Toolbars
       // buttonOK
       // 
       resources.ApplyResources(this.buttonOK, "buttonOK");
-      this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+      this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.None;
       this.buttonOK.Name = "buttonOK";
       this.buttonOK.UseVisualStyleBackColor = true;
       this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
