@@ -886,9 +886,10 @@ namespace Toolbars
     }
 
     private static Rhino.Geometry.Point2d[] g_rui_file_sizes;
+    private static GCHandle g_rui_file_sizes_handle;
     /// <summary>
-    /// Returns a pointer into the managed array after the fixed block ends, so the caller reads
-    /// memory that is not pinned. The array is built once, small, medium and large in that order,
+    /// Returns a pointer into the managed array, which stays pinned once built so the address
+    /// remains valid. The array is built once, small, medium and large in that order,
     /// and reused on every call; count always comes back as 3.
     /// </summary>
     private static IntPtr OnRhinoUiFileBitmapSizes(ref int count)
@@ -905,15 +906,10 @@ namespace Toolbars
         size = BitmapCollections.BitmapSize(BitmapCollections.CollectionImageSize.Large);
         g_rui_file_sizes[2].X = size.Width;
         g_rui_file_sizes[2].Y = size.Height;
+        g_rui_file_sizes_handle = GCHandle.Alloc(g_rui_file_sizes, GCHandleType.Pinned);
       }
       count = g_rui_file_sizes.Length;
-      unsafe
-      {
-        fixed (Rhino.Geometry.Point2d* p = &g_rui_file_sizes[0])
-        {
-          return new IntPtr(p);
-        }
-      }
+      return g_rui_file_sizes_handle.AddrOfPinnedObject();
     }
     private static void OnRhinoUiPopUpToolBar(IntPtr stringPointer)
     {
