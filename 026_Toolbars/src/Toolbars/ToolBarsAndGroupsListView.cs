@@ -149,6 +149,8 @@ namespace Toolbars
     {
       Group = group;
       Items.Clear();
+      GroupToolBarList.Clear();
+      GroupRemapToolBarList.Clear();
 
       foreach (ToolBarGroupItem item in Group)
       {
