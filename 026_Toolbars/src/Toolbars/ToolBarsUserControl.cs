@@ -491,7 +491,7 @@ namespace Toolbars
         RuiFile rf = RuiEnvironment.FileCollection.FileFrom(i);
         if (null != rf)
         {
-          int selIndex = listBoxFiles.SelectedIndex;
+          int selIndex = listBoxFiles.Items.IndexOf(rf);
           DialogResult res = DialogResult.Yes;
           if (rf.IsModified)
           {
@@ -523,9 +523,10 @@ namespace Toolbars
           else if (DialogResult.Cancel != res &&
               RuiEnvironment.FileCollection.CloseFile(RuiEnvironment.FileCollection.FileIndex(rf.FileName), false, true, false))
           {
-            // The entry removed is the current list selection, and the selection then moves to its
+            // The entry removed is the one for the closed file, and the selection then moves to its
             // neighbour.
-            listBoxFiles.Items.RemoveAt(selIndex);
+            if (selIndex >= 0)
+              listBoxFiles.Items.RemoveAt(selIndex);
             if (selIndex >= listBoxFiles.Items.Count)
               selIndex--;
             listBoxFiles.SelectedIndex = selIndex;
