@@ -88,7 +88,7 @@ namespace Toolbars
 
       Items.Add(new ToolStripSeparator());
       // Size to content applies only to floating groups.
-      Items.Add(Localization.LocalizeString("Size to content", 165), null, OnSizeToContent).Enabled = m_group_control.IsFloating;
+      Items.Add(Localization.LocalizeString("Size to content", 165), null, OnSizeToContent).Enabled = m_group_control != null && m_group_control.IsFloating;
 
       Items.Add(Localization.LocalizeString("Properties...", 258), null, OnProperties);
       Items.Add(new ToolStripSeparator());
