@@ -127,7 +127,7 @@ namespace ValidationClient.UI.ViewModels
 
     public virtual Control GetMainContent()
     {
-      return new TableRow(new TableCell(new Label { Text = Text, TextAlignment = TextAlignment.Center }));
+      return new TableLayout(new TableRow(new TableCell(new Label { Text = Text, TextAlignment = TextAlignment.Center })));
     }
 
     public virtual Control GetHelpContent()
