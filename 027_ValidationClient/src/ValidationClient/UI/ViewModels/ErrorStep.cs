@@ -36,7 +36,7 @@ namespace ValidationClient.UI.ViewModels
 
       Title = Localization.LocalizeString("Validation Failed", 57);
       NextButtonText = Localization.LocalizeString("Close", 59);
-      BackButtonText = Localization.LocalizeString("Try Again", 59);
+      BackButtonText = Localization.LocalizeString("Try Again", 14);
 
       Text = friendlyMessage;
       try {
