@@ -114,6 +114,8 @@ namespace ValidationClient.ViewModels
             {
                 UiModel.ZooServerName = host_names[dd_zoo_hosts.SelectedIndex].Key;
             };
+            if (dd_zoo_hosts.SelectedIndex >= 0 && dd_zoo_hosts.SelectedIndex < host_names.Count)
+                UiModel.ZooServerName = host_names[dd_zoo_hosts.SelectedIndex].Key;
 
             var email_link = new WrappingLinkLabel
             {
