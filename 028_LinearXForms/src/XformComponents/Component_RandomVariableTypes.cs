@@ -357,6 +357,7 @@ namespace XformComponents
             // The type is restored without swapping parameters, because base.Read loads the saved
             // parameters, whose types already match.
             _type = (RandomType)reader.GetInt32("RandomType");
+            UpdateMessage();
             return base.Read(reader);
         }
         #endregion
