@@ -60,13 +60,13 @@ namespace XformComponents
     protected Line Extend(Line ray, Line boundary0, Line boundary1)
     {
       double t0, t1;
-      Intersection.LineLine(ray, boundary0, out t0, out var _);
-      Intersection.LineLine(ray, boundary1, out t1, out var _);
+      var hit0 = Intersection.LineLine(ray, boundary0, out t0, out var _);
+      var hit1 = Intersection.LineLine(ray, boundary1, out t1, out var _);
       var ct0 = ray.PointAt(t0);
       var ct1 = ray.PointAt(t1);
       var d0 = ray.From.DistanceTo(ct0);
       var d1 = ray.From.DistanceTo(ct1);
-      if (d0 < d1) return new Line(ray.From, ct0);
+      if (!hit1 || (hit0 && d0 < d1)) return new Line(ray.From, ct0);
       return new Line(ray.From, ct1);
     }
     /// <summary>
