@@ -177,13 +177,13 @@ namespace XformComponents
 
             bool any = false;
             if (!IsEdgeA && IsAlpha) { EdgeA = Math.Sin(Alpha) / factor; any = true; }
-            else if (IsEdgeA && !IsAlpha) { Alpha = Math.Asin(EdgeA * factor); any = true; }
+            else if (IsEdgeA && !IsAlpha) { Alpha = Math.Asin(EdgeA * factor); any |= IsAlpha; }
 
             if (!IsEdgeB && IsBeta) { EdgeB = Math.Sin(Beta) / factor; any = true; }
-            else if (IsEdgeB && !IsBeta) { Beta = Math.Asin(EdgeB * factor); any = true; }
+            else if (IsEdgeB && !IsBeta) { Beta = Math.Asin(EdgeB * factor); any |= IsBeta; }
 
             if (!IsEdgeC && IsGamma) { EdgeC = Math.Sin(Gamma) / factor; any = true; }
-            else if (IsEdgeC && !IsGamma) { Gamma = Math.Asin(EdgeC * factor); any = true; }
+            else if (IsEdgeC && !IsGamma) { Gamma = Math.Asin(EdgeC * factor); any |= IsGamma; }
 
             return any;
         }
