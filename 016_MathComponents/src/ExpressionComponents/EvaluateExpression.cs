@@ -171,10 +171,10 @@ namespace MathComponents.ExpressionComponents
             string expression = null;
             if (!DA.GetData(0, ref expression)) return;
             if (expression == null || expression.Length == 0) return;
-            // The rewrite may turn non-empty text into an empty string, which is checked again
-            // below.
+            // The rewrite may turn non-empty text into an empty string, or give null for text it
+            // cannot rewrite, which is checked again below.
             expression = GH_ExpressionSyntaxWriter.RewriteAll(expression);
-            if (expression.Length == 0) return;
+            if (expression == null || expression.Length == 0) return;
             
             // A fresh parser is needed for each iteration because variables are added to it below.
             var parser = OnPingDocument().CreateExpressionParser();
