@@ -32,8 +32,8 @@ namespace MathComponents.ArrayComponents
 
         protected override void RegisterOutputParams(Grasshopper.Kernel.GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddGenericParameter("False", "F", "Output stream in case of B = False", GH_ParamAccess.item);
-            pManager.AddGenericParameter("True", "T", "Output stream in case of B = True", GH_ParamAccess.item);
+            pManager.AddGenericParameter("False", "F", "Output stream in case of B = False", GH_ParamAccess.list);
+            pManager.AddGenericParameter("True", "T", "Output stream in case of B = True", GH_ParamAccess.list);
         }
 
         protected override void SolveInstance(Grasshopper.Kernel.IGH_DataAccess DA)
@@ -48,19 +48,12 @@ namespace MathComponents.ArrayComponents
                 {
                     if (flag)
                     {
-                        // Each SetData call replaces the previous value on an item output, so only
-                        // the last list item reaches T.
-                        foreach (object objValue in list)
-                        {
-                            DA.SetData(1, objValue);
-                        }
+                        // The whole list reaches T.
+                        DA.SetDataList(1, list);
                         return;
                     }
-                    // Reached only when the flag is false; as above, only the last item reaches F.
-                    foreach (object objValue2 in list)
-                    {
-                        DA.SetData(0, objValue2);
-                    }
+                    // Reached only when the flag is false; the whole list reaches F.
+                    DA.SetDataList(0, list);
                 }
             }
         }
