@@ -260,7 +260,7 @@ namespace RDK.RenderContent
             {
                 SetRepeatLocked();
             }
-            if (e.PropertyName.Equals("Repeat"))
+            if (e.PropertyName.Equals("RepeatOrSize"))
             {
                 SetRepeatX();
                 SetRepeatY();
