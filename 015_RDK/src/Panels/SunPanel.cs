@@ -88,7 +88,7 @@ namespace RDK.Panels
           m_help_btn.Click += (object sender, EventArgs args) => RhinoHelp.Show(HelpUrl);
 
           m_export_btn = new ImageButton(Rhino.Resources.ResourceIds.Svg_namedItemSaveHotSvg, Localization.LocalizeString("Save as", 2183));
-          m_export_btn.Click += (object sender, EventArgs args) => { RhinoApp.RunScript("-_Sun _Options Save _Browse _Enter", true); };
+          m_export_btn.Click += (object sender, EventArgs args) => { RhinoApp.RunScript("-_Sun _Options _Save _Browse _Enter", true); };
 
           m_import_btn = new ImageButton(Rhino.Resources.ResourceIds.Svg_namedItemImportFrom3dmFileHotSvg, Localization.LocalizeString("Import", 2184));
           m_import_btn.Click += (object sender, EventArgs args) => { RhinoApp.RunScript("-_Sun _Options _Import _Browse _Enter", true); };
