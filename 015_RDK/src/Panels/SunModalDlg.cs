@@ -162,7 +162,7 @@ namespace RDK.Panels
           m_export_btn = new ImageButton(Rhino.Resources.ResourceIds.Svg_namedItemSaveHotSvg, Localization.LocalizeString("Save as", 2180));
           // Save and import go through scripted Sun commands, not the view models, so the
           // command's own file browser handles the file.
-          m_export_btn.Click += (object sender, EventArgs args) => { RhinoApp.RunScript("-_Sun _Options Save _Browse _Enter", true);};
+          m_export_btn.Click += (object sender, EventArgs args) => { RhinoApp.RunScript("-_Sun _Options _Save _Browse _Enter", true);};
 
           m_import_btn = new ImageButton(Rhino.Resources.ResourceIds.Svg_namedItemImportFrom3dmFileHotSvg, Localization.LocalizeString("Import", 2181));
           m_import_btn.Click += (object sender, EventArgs args) => { RhinoApp.RunScript("-_Sun _Options _Import _Browse _Enter", true); };
