@@ -448,7 +448,7 @@ namespace RDK.Sun
     private void OnSaveClick(object sender, EventArgs e)
     {
       // Sun _Options Save _Browse _Enter
-      RhinoApp.RunScript("-_Sun _Options Save _Browse _Enter", true);
+      RhinoApp.RunScript("-_Sun _Options _Save _Browse _Enter", true);
     }
 
     private void OnLoadClick(object sender, EventArgs e)
