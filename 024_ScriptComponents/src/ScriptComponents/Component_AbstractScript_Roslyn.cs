@@ -423,7 +423,8 @@ namespace ScriptComponents
 
 		/// <summary>
 		/// Two components with identical code and parameter signature get the same Guid and share
-		/// one cached Type. Inputs use full hash data; outputs from index 1 on use reduced data.
+		/// one cached Type. Inputs use full hash data; the script outputs use reduced data, and the
+		/// out parameter only adds whether it exists.
 		/// </summary>
 		private Guid ComputeScriptHash(ScriptSource source)
 		{
@@ -437,7 +438,8 @@ namespace ScriptComponents
 			{
 				GH_ComponentParamServer.WriteParamHashData(writer, param, GH_ParamHashFields.Full);
 			}
-			for (int i = 1; i < Params.Output.Count; i++)
+			writer.Write(HasOutParameter);
+			for (int i = FirstOutputIndex; i < Params.Output.Count; i++)
 			{
 				GH_ComponentParamServer.WriteParamHashData(writer, Params.Output[i], GH_ParamHashFields.Reduced);
 			}
