@@ -713,6 +713,8 @@ namespace Toolbars.MenuEditor
           break;
 
         case Keys.Delete:
+          if (textBoxSubMenu.Visible)
+            break;
           toolStripMenuItemDelete_Click(this, EventArgs.Empty);
           return true;
 
