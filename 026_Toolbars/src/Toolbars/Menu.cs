@@ -329,15 +329,15 @@ namespace Toolbars
     }
 
     /// <summary>
-    /// Succeeds only when a parent handle is found and the index is above 0. An index of 0 counts
-    /// as not found.
+    /// Succeeds when a parent handle is found and the index is not negative, so a sub-menu at
+    /// index 0 is found too.
     /// </summary>
     internal bool ParentHMenuAndSubMenuIndex(out IntPtr hMenuParent, out int iSubMenuIndex)
     {
       iSubMenuIndex = -1;
 
       hMenuParent = InteropWrappers.RuiUtilities.FindExtendMenuItem(ExtendRhinoMenu, File.ID, ID, Guid.Empty, ref iSubMenuIndex);
-      return (IntPtr.Zero != hMenuParent && iSubMenuIndex > 0);
+      return (IntPtr.Zero != hMenuParent && iSubMenuIndex >= 0);
     }
 
     internal bool CreateMenu()
