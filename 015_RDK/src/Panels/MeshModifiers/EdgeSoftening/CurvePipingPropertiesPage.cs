@@ -508,7 +508,7 @@ namespace RDK.Panels.MeshModifiers.EdgeSoftening
 
       var accuracy = m_parameters.GetAccuracy();
 
-      if (!m_parameters.IsVariesCapType())
+      if (!m_parameters.IsVariesAccuracy())
         m_accuracy_slider.Value = accuracy;
 
       m_accuracy_slider.Enabled = m_parameters.IsEnabledAccuracy();
