@@ -436,6 +436,11 @@ namespace RDK.Panels.NewContentTypeBrowser
 
           if (!is_private)
             typeslist.Add(type_instance);
+          else
+          {
+            type_instance.AutoDelete = true;
+            type_instance.Dispose();
+          }
         }
 
         cf = factories.NextFactory();
@@ -502,8 +507,8 @@ namespace RDK.Panels.NewContentTypeBrowser
         cf = factories.NextFactory();
       }
       // When no entry matches the preset category, the first entry is selected. If the dropdown is
-      // empty, this still sets index 0.
-      if (m_category_dd.SelectedIndex < 0)
+      // empty, nothing is selected.
+      if (m_category_dd.SelectedIndex < 0 && m_category_dd.Items.Count > 0)
       {
         m_category_dd.SelectedIndex = 0;
       }
@@ -566,6 +571,8 @@ namespace RDK.Panels.NewContentTypeBrowser
     {
       if (m_listable_types.Count == 0 || m_listable_types.Contains(type_instance.TypeId))
       {
+        if (m_category_dd.SelectedKey == null)
+          return;
         string category = m_category_dd.SelectedKey.ToLower();
         bool checkAllCat = category == "all";
         // Does this type belong to the currently selected category?
