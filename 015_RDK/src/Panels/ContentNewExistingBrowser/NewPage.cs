@@ -380,6 +380,11 @@ namespace RDK.Panels.ContentNewExistingBrowser
           }
           if (!is_private)
             rcs.Add(rc);
+          else
+          {
+            rc.AutoDelete = true;
+            rc.Dispose();
+          }
         }
         factory = list.NextFactory();
       }
@@ -427,9 +432,9 @@ namespace RDK.Panels.ContentNewExistingBrowser
         }
         factory = list.NextFactory();
       }
-      // Falls back to the first entry when the preset category was not found, so SelectedKey is
-      // never null when the list is filled.
-      if (m_category_dd.SelectedIndex < 0)
+      // Falls back to the first entry when the preset category was not found; an empty drop-down
+      // leaves SelectedKey null and the list empty.
+      if (m_category_dd.SelectedIndex < 0 && m_category_dd.Items.Count > 0)
         m_category_dd.SelectedIndex = 0;
     }
 
@@ -482,6 +487,8 @@ namespace RDK.Panels.ContentNewExistingBrowser
       if (m_listable_types.Count != 0 && !m_listable_types.Contains(content.TypeId))
         return;
 
+      if (m_category_dd.SelectedKey == null)
+        return;
       string selected_cat = m_category_dd.SelectedKey.ToLower();
       bool show_all = selected_cat == "all";
 
