@@ -813,6 +813,7 @@ namespace RDK.Panels.LibrariesDlg
     {
       if (disposing)
         DisposeEditor();
+      base.Dispose(disposing);
     }
 
     /// <summary>
