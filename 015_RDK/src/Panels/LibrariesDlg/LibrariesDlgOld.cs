@@ -1194,6 +1194,7 @@ namespace RDK.Panels.LibrariesDlg
     {
       if (disposing)
         DisposeEditor();
+      base.Dispose(disposing);
     }
 
     private Eto.Forms.DataObject CreateDragDataObject()
