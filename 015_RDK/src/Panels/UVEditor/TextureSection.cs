@@ -64,6 +64,7 @@ namespace RDK.Panels.UVEditor
         m_ncc.Dispose();
         m_ncc = null;
       }
+      base.Dispose(disposing);
     }
 
     private void InitializeComponents()
