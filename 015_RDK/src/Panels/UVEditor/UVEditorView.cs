@@ -316,6 +316,7 @@ namespace RDK.Panels.UVEditor
         m_view_ctrl.Dispose();
         m_view_ctrl = null;
       }
+      base.Dispose(disposing);
     }
 
     bool bDisposed = false;
