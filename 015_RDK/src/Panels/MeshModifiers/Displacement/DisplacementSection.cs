@@ -508,6 +508,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
                     m_holder = null;
                 }
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
