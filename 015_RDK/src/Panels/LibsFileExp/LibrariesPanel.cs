@@ -1197,6 +1197,8 @@ namespace RDK.Panels.LibsFileExp
                 var pContent = content != null ? content.CppPointer : System.IntPtr.Zero;
 
                 var dd = GetData(DataSource.ProviderIds.DragDropLibraries, true, true) as RDK.DragDrop.DragDrop;
+                if (null == dd)
+                    return false;
                 var result = dd.SetDragDataCollection(collection, pContent, op);
                 // This commits the top-level drag/drop provider, not DragDropLibraries, the one
                 // just written.
