@@ -371,6 +371,8 @@ namespace RDK.Panels.LibrariesDlg
             {
                 IntPtr render_content = content != null ? content.CppPointer : IntPtr.Zero;
                 var dragdrop = GetData(DataSource.ProviderIds.DragDropLibraries, true, true) as DragDrop.DragDrop;
+                if (null == dragdrop)
+                    return false;
 
                 bool b = dragdrop.SetDragDataCollection(collection, render_content, op);
 
