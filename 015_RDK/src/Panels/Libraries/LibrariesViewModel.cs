@@ -666,6 +666,8 @@ namespace RDK.Panels.Libraries
       {
         var pContent = content == null ? IntPtr.Zero : content.CppPointer;
         var dd = GetData(DataSource.ProviderIds.DragDropLibraries, true, true) as DragDrop.DragDrop;
+        if (null == dd)
+          return false;
         var rc = dd.SetDragDataCollection(collection, pContent, op);
         Commit(DataSource.ProviderIds.DragDropTopLevel);
         return rc;
