@@ -2195,7 +2195,7 @@ namespace RDK.Rendering
     {
       // A null content clears the ground plane material to Guid.Empty.
       Guid new_mat = Guid.Empty;
-      Guid current_mat = GroundPlaneReader.MaterialInstanceId;
+      Guid current_mat = GroundPlaneReader?.MaterialInstanceId ?? Guid.Empty;
       if (content != null)
         new_mat = content.Id;
 
