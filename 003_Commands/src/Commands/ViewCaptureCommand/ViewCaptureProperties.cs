@@ -183,7 +183,7 @@ namespace Commands.Commands.ViewCaptureCommand
           if (ResolutionSource.Equals(Resolutions.Custom) && LockAspectRatio)
           {
             m_height = (value / m_ratio);
-            if (((int)m_unit) == 0)
+            if (m_unit == SizeUnit.Pixels)
               m_height = (int)m_height;
             RaisePropertyChanged(nameof(Height));
 
@@ -206,7 +206,7 @@ namespace Commands.Commands.ViewCaptureCommand
           {
             // Height times ratio gives width. For example, 400 at a ratio of 1.5 gives 600.
             m_width = (value * m_ratio);
-            if (((int)m_unit) == 0)
+            if (m_unit == SizeUnit.Pixels)
               m_width = (int)m_width;
             RaisePropertyChanged(nameof(Width));
           }
@@ -250,10 +250,10 @@ namespace Commands.Commands.ViewCaptureCommand
     /// </summary>
     public double DpiScale
     {
-      get => (((int)m_unit) == 0) ? m_resolution_scale : m_dpi;
+      get => (m_unit == SizeUnit.Pixels) ? m_resolution_scale : m_dpi;
       set
       {
-        if (((int)m_unit) == 0)
+        if (m_unit == SizeUnit.Pixels)
         {
           SetProperty(value, ref m_resolution_scale, nameof(DpiScale));
           RaisePropertyChanged(nameof(ResolutionInPixels));
@@ -277,7 +277,7 @@ namespace Commands.Commands.ViewCaptureCommand
       {
         // The label follows the same unit rule as DpiScale: "Scale:" for unit value 0, otherwise
         // "DPI".
-        m_dpi_scale_label = ((int)m_unit) == 0 ?
+        m_dpi_scale_label = m_unit == SizeUnit.Pixels ?
           Localization.LocalizeString("Scale:", 659) :
           Localization.LocalizeString("DPI", 726);
         return m_dpi_scale_label;
