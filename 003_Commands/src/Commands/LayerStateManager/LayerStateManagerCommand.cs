@@ -291,51 +291,51 @@ namespace Commands.Commands.LayerStateManager
             properties = unchecked((RestoreLayerProperties)(-1));
             if (oCurrentLayer.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.Current);
+                properties &= unchecked(~RestoreLayerProperties.Current);
             }
             if (oVisible.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.Visible);
+                properties &= unchecked(~RestoreLayerProperties.Visible);
             }
             if (oLocked.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.Locked);
+                properties &= unchecked(~RestoreLayerProperties.Locked);
             }
             if (oColor.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.Color);
+                properties &= unchecked(~RestoreLayerProperties.Color);
             }
             if (oLinetype.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.Linetype);
+                properties &= unchecked(~RestoreLayerProperties.Linetype);
             }
             if (oMaterial.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.RenderMaterial);
+                properties &= unchecked(~RestoreLayerProperties.RenderMaterial);
             }
             if (oPrintColor.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.PrintColor);
+                properties &= unchecked(~RestoreLayerProperties.PrintColor);
             }
             if (oPrintWidth.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.PrintWidth);
+                properties &= unchecked(~RestoreLayerProperties.PrintWidth);
             }
             if (oViewportVisible.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.ViewportVisible);
+                properties &= unchecked(~RestoreLayerProperties.ViewportVisible);
             }
             if (oViewportColor.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.ViewportColor);
+                properties &= unchecked(~RestoreLayerProperties.ViewportColor);
             }
             if (oViewportPrintColor.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.ViewportPrintColor);
+                properties &= unchecked(~RestoreLayerProperties.ViewportPrintColor);
             }
             if (oViewportPrintWidth.CurrentValue == false)
             {
-                properties &= unchecked(~(RestoreLayerProperties)RestoreLayerProperties.ViewportPrintWidth);
+                properties &= unchecked(~RestoreLayerProperties.ViewportPrintWidth);
             }
 
             doc.NamedLayerStates.Restore(name, properties, viewportId);
