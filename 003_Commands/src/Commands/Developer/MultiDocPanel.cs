@@ -29,7 +29,7 @@ namespace Commands.Commands.Developer
       // RuntimeData caches one model per document type, so every panel opened for the same
       // document shares one model and its text values.
       var view_model = doc?.RuntimeData.GetValue(typeof(MulitDocPanelModel), rhinoDoc =>
-        new MulitDocPanelModel(rhinoDoc.RuntimeSerialNumber)) as MulitDocPanelModel;
+        new MulitDocPanelModel(rhinoDoc.RuntimeSerialNumber));
 
       ViewModel = view_model;
       // The text bindings below resolve against this DataContext, so they are only live when a

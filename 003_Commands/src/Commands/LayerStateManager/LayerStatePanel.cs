@@ -39,7 +39,7 @@ namespace Commands.Commands.LayerStateManager
       // One view model is stored per document in RuntimeData, so every panel instance for the same
       // document shares the same layer states and checkbox settings.
       ViewModel = doc?.RuntimeData.GetValue(typeof(LayerStateViewModel),
-          (RhinoDoc rhinoDoc) => { return new LayerStateViewModel(rhinoDoc.RuntimeSerialNumber); }) as LayerStateViewModel;
+          (RhinoDoc rhinoDoc) => { return new LayerStateViewModel(rhinoDoc.RuntimeSerialNumber); });
       // With no document for the serial number, the panel is left without content and DataContext;
       // every later handler checks ViewModel for null for this reason.
       if (ViewModel == null)

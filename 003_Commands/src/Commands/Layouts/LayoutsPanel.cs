@@ -39,7 +39,7 @@ namespace Commands.Commands.Layouts
       // The view model is stored in the document's runtime data, so every panel for the same
       // document shares one instance; it is null when no document has this serial number, and the
       // panel is then left empty.
-      ViewModel = rhino_doc?.RuntimeData.GetValue(typeof(LayoutsPanelViewModel), rhinoDoc => new LayoutsPanelViewModel(rhinoDoc.RuntimeSerialNumber)) as LayoutsPanelViewModel;
+      ViewModel = rhino_doc?.RuntimeData.GetValue(typeof(LayoutsPanelViewModel), rhinoDoc => new LayoutsPanelViewModel(rhinoDoc.RuntimeSerialNumber));
       if (ViewModel == null)
         return;
 
@@ -47,7 +47,7 @@ namespace Commands.Commands.Layouts
 
       // Windows gets a button row on top; other platforms get search, grid and a bottom bar with
       // add/remove, gear and help.
-      Content = HostUtils.RunningOnWindows ? CreatePanelLayoutWin() : (Control)CreatePanelLayoutMac();
+      Content = HostUtils.RunningOnWindows ? CreatePanelLayoutWin() : CreatePanelLayoutMac();
 
       RhinoView.SetActive += OnSetActiveView;
     }
@@ -690,7 +690,7 @@ namespace Commands.Commands.Layouts
       {
         // Covers the case where the constructor found no document and left ViewModel null.
         var rhino_doc = RhinoDoc.FromRuntimeSerialNumber(documentSerialNumber);
-        ViewModel = rhino_doc?.RuntimeData.GetValue(typeof(LayoutsPanelViewModel), rhinoDoc => new LayoutsPanelViewModel(rhinoDoc.RuntimeSerialNumber)) as LayoutsPanelViewModel;
+        ViewModel = rhino_doc?.RuntimeData.GetValue(typeof(LayoutsPanelViewModel), rhinoDoc => new LayoutsPanelViewModel(rhinoDoc.RuntimeSerialNumber));
         if (ViewModel == null)
           return;
       }

@@ -40,7 +40,7 @@ namespace Commands.Commands.PointDeviationCommand
         (RhinoDoc rhinoDoc) =>
         {
           return new PointDeviationViewModel(doc.RuntimeSerialNumber);
-        }) as PointDeviationViewModel;
+        });
     }
 
     public static PointDeviationViewModel FromDocument(uint documentSerialNumber)

@@ -32,8 +32,7 @@ namespace Commands.UI.MeshRepair
       var view =
         doc?.RuntimeData.GetValue(
             typeof(ViewModels.MeshRepairWizardViewModel),
-            rhinoDoc => new ViewModels.MeshRepairWizardViewModel(documentRuntimeSerialNumber))
-        as ViewModels.MeshRepairWizardViewModel;
+            rhinoDoc => new ViewModels.MeshRepairWizardViewModel(documentRuntimeSerialNumber));
 
       // With no document, the panel stays empty and no step pages are built.
       if (view == null)
@@ -67,8 +66,7 @@ namespace Commands.UI.MeshRepair
       var view =
         doc?.RuntimeData.GetValue(
             typeof(ViewModels.MeshRepairWizardViewModel),
-            rhinoDoc => new ViewModels.MeshRepairWizardViewModel(m_docserial))
-        as ViewModels.MeshRepairWizardViewModel;
+            rhinoDoc => new ViewModels.MeshRepairWizardViewModel(m_docserial));
 
       if (view == null)
         return;
