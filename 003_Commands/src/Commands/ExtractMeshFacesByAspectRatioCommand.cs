@@ -376,7 +376,7 @@ namespace Commands.Commands
     {
       if (DataContext is ExtractMeshFacesByAspectRatioViewModel model)
       {
-        if (true == (bool?)m_border_only_check.Checked)
+        if (true == m_border_only_check.Checked)
         {
           model.Mode = CommandMode.Border;
           m_make_copy_box.Enabled = false;
@@ -385,7 +385,7 @@ namespace Commands.Commands
         else
         {
           m_make_copy_box.Enabled = true;
-          model.Mode = (true == (bool?)m_make_copy_box.Checked) ? CommandMode.CopyFaces : CommandMode.Extract;
+          model.Mode = (true == m_make_copy_box.Checked) ? CommandMode.CopyFaces : CommandMode.Extract;
         }
       }
     }
