@@ -1392,7 +1392,7 @@ namespace Commands.Commands
       {
         if (null != m_preview_display_conduit)
         {
-          m_preview_display_conduit.ShowLocked = (bool)true == m_draw_locked_check_box.Checked;
+          m_preview_display_conduit.ShowLocked = true == m_draw_locked_check_box.Checked;
           m_doc.Views.Redraw();
         }
       }
@@ -1457,7 +1457,7 @@ namespace Commands.Commands
         }
 
         // Determine planar only state
-        PlanarOnly = (bool)m_radio_button_2.Checked != false;
+        PlanarOnly = m_radio_button_2.Checked != false;
 
         // Determine radio choice
         if (m_radio_button_0.Checked) RadioButtonChecked = 0;
