@@ -214,7 +214,7 @@ namespace Commands.Commands.Make2DCommand
             doc.Views.Redraw();
 
             timer.Stop();
-            RhinoApp.WriteLine(string.Format(Localization.LocalizeString("Time spent was {0:0.00} seconds", g_assembly, 778), (double)(timer.Elapsed.TotalMilliseconds / 1000.0)));
+            RhinoApp.WriteLine(string.Format(Localization.LocalizeString("Time spent was {0:0.00} seconds", g_assembly, 778), (timer.Elapsed.TotalMilliseconds / 1000.0)));
 
             return Result.Success;
         }

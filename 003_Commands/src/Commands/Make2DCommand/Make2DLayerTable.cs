@@ -86,7 +86,7 @@ namespace Commands.Commands.Make2DCommand
 
         current_fullname = parent_name;
         if (input_layer != null)
-          input_layer = (Layer)tbl.FindId(input_layer.ParentLayerId);
+          input_layer = tbl.FindId(input_layer.ParentLayerId);
       }
 
       // Only reached when no ancestor exists, so the topmost queued level is added as a root
