@@ -28,7 +28,7 @@ namespace Commands.Commands
         return Result.Cancel;
       }
 
-      var obj = (RhinoObject) textObjects.First();
+      var obj = textObjects.First();
       var text = obj.Geometry as TextEntity;
 
       // The dialog edits this TextEntity, and the changes reach the document only through

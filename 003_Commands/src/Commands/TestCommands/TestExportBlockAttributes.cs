@@ -160,7 +160,7 @@ namespace Commands.Commands.TestCommands
             foreach (var obj_ref in block_with_attribute.Objects())
             {
                 List<string> entries = new List<string>();
-                RhinoObject rh_obj = obj_ref.Object() as RhinoObject;
+                RhinoObject rh_obj = obj_ref.Object();
                 if (null != rh_obj)
                 {
                     InstanceObject instance = obj_ref.Object() as InstanceObject;
