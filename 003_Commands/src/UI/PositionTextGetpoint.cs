@@ -27,7 +27,7 @@ namespace Commands.UI
       // that scale after the view changes.
       var scale = AnnotationBase.GetDimensionScale(doc, dimensionStyle, view);
       m_base_text_xform = m_text.GetTextTransform(scale, m_dimension_style);
-      m_text_xform = Transform.PlaneToPlane((m_text as AnnotationBase).Plane, world2Cplane);
+      m_text_xform = Transform.PlaneToPlane(m_text.Plane, world2Cplane);
     }
 
     protected override void OnMouseMove(GetPointMouseEventArgs e)

@@ -705,7 +705,7 @@ namespace Commands.UI.AnnotationStyles
             new FontQuartet(_quartetName, false, false, false, false)
           };
 
-          return blank.Concat(Functions.FontQuartets).ToList() as IList<FontQuartet>;
+          return blank.Concat(Functions.FontQuartets).ToList();
         }
 
         // The as-cast yields null if the shared collection does not implement IList<FontQuartet>.

@@ -258,7 +258,7 @@ namespace Commands.UI.DocumentProperties
 
       if (count <= 1)
       {
-        graphics.DrawLine(new Pen(color, (float)(int)hairlineThickness),
+        graphics.DrawLine(new Pen(color, (int)hairlineThickness),
           new PointF(test, heightMid),
           new PointF(end, heightMid));
       
@@ -302,7 +302,7 @@ namespace Commands.UI.DocumentProperties
             // Even-indexed entries are dashes and are drawn; odd entries are gaps and only move
             // the cursor.
             if (j % 2 == 0)
-              graphics.DrawLine(new Pen(color, (float)(int)hairlineThickness),
+              graphics.DrawLine(new Pen(color, (int)hairlineThickness),
                 new PointF(test, heightMid),
                 new PointF(test + pixel, heightMid));
 
