@@ -48,7 +48,7 @@ namespace Commands.UI
         {
           // Drops the None value (zero) so continuity always offers a real condition; preserve
           // keeps all four.
-          e.ShouldAdd = (int)e.Value != 0;
+          e.ShouldAdd = e.Value != NurbsCurve.NurbsCurveEndConditionType.None;
         };
       continuityCtrl.SelectedValueBinding.BindDataContext<MatchCurveViewModel>(m => m.Continuity);
       continuityCtrl.SelectedValueChanged += (sender, e)=>
