@@ -37,8 +37,8 @@ namespace Commands.UI
       {
         // Only switching the option on triggers a rebuild; switching it off leaves the current
         // offset until another setting changes.
-        bool flag = SetProperty(value, ref m_do_not_rebuild);
-        if (!flag || !value) return;
+        bool changed = SetProperty(value, ref m_do_not_rebuild);
+        if (!changed || !value) return;
 
         // Update the offset value
         CreateRibbonOffset();
@@ -50,8 +50,8 @@ namespace Commands.UI
       get { return m_rebuild_curve; }
       set
       {
-        bool flag = SetProperty(value, ref m_rebuild_curve);
-        if (!flag || !value) return;
+        bool changed = SetProperty(value, ref m_rebuild_curve);
+        if (!changed || !value) return;
 
         // Update the offset value
         CreateRibbonOffset();
@@ -63,8 +63,8 @@ namespace Commands.UI
       get { return m_refit_curve; }
       set
       {
-        bool flag = SetProperty(value, ref m_refit_curve);
-        if (!flag || !value) return;
+        bool changed = SetProperty(value, ref m_refit_curve);
+        if (!changed || !value) return;
 
         // Update the offset value
         CreateRibbonOffset();
@@ -76,8 +76,8 @@ namespace Commands.UI
       get { return m_refit_value; }
       set
       {
-        bool flag = SetProperty(value, ref m_refit_value);
-        if (!flag) return;
+        bool changed = SetProperty(value, ref m_refit_value);
+        if (!changed) return;
 
         // Update the offset value
         CreateRibbonOffset();
@@ -89,8 +89,8 @@ namespace Commands.UI
       get { return m_control_point_count; }
       set
       {
-        bool flag = SetProperty(value, ref m_control_point_count);
-        if (!flag) return;
+        bool changed = SetProperty(value, ref m_control_point_count);
+        if (!changed) return;
 
         // Update the offset value
         CreateRibbonOffset();
@@ -120,8 +120,8 @@ namespace Commands.UI
       get { return m_blend_radius; }
       set
       {
-        var flag = SetProperty(value, ref m_blend_radius);
-        if (flag)
+        var changed = SetProperty(value, ref m_blend_radius);
+        if (changed)
         {
           // Update the offset value
           CreateRibbonOffset();
@@ -134,8 +134,8 @@ namespace Commands.UI
       get { return m_offset_distance; }
       set
       {
-        var flag = SetProperty(value, ref m_offset_distance);
-        if (flag)
+        var changed = SetProperty(value, ref m_offset_distance);
+        if (changed)
         {
           // Update the offset value
           CreateRibbonOffset();
@@ -155,9 +155,9 @@ namespace Commands.UI
       get { return m_show_preview; }
       set
       {
-        bool flag = SetProperty(value, ref m_show_preview);
+        bool changed = SetProperty(value, ref m_show_preview);
 
-        if (!flag) return;
+        if (!changed) return;
 
         // Turning the preview off clears every drawn and cached result; null or true rebuilds.
         if (value == false)
@@ -182,8 +182,8 @@ namespace Commands.UI
       get { return m_simple_cross_sections; }
       set
       {
-        bool flag = SetProperty(value, ref m_simple_cross_sections);
-        if (flag)
+        bool changed = SetProperty(value, ref m_simple_cross_sections);
+        if (changed)
         {
           CreateRibbonOffset();
         }
@@ -195,8 +195,8 @@ namespace Commands.UI
       get { return m_ribbon_generation_index; }
       set
       {
-        bool flag = SetProperty(value, ref m_ribbon_generation_index);
-        if (!flag) return;
+        bool changed = SetProperty(value, ref m_ribbon_generation_index);
+        if (!changed) return;
         // The button enable states depend on this index, so their change notices are raised by
         // hand.
         RaisePropertyChanged(nameof(EnableAddSlashButton));
