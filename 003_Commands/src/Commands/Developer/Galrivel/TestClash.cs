@@ -48,10 +48,10 @@ namespace Commands.Commands.Developer.Galrivel
       // If either pick is not a mesh, no search runs, but the command still returns Success.
       if (null != meshobj1 && null != meshobj2)
       {
-        List<MeshObject> list1 = new List<MeshObject>();        // list of first meshes
-        List<MeshObject> list2 = new List<MeshObject>();        // list of second meshes
-        list1.Add(meshobj1);
-        list2.Add(meshobj2);
+        List<MeshObject> firstMeshes = new List<MeshObject>();        // list of first meshes
+        List<MeshObject> secondMeshes = new List<MeshObject>();        // list of second meshes
+        firstMeshes.Add(meshobj1);
+        secondMeshes.Add(meshobj2);
 
         GetNumber get_distance = new GetNumber();
         get_distance.SetCommandPrompt("Distance");
@@ -64,7 +64,7 @@ namespace Commands.Commands.Developer.Galrivel
 
         // Each list holds one mesh, so the results cover only that pair, using the distance
         // entered at the prompt.
-        MeshInterference[] mi = MeshClash.Search(list1, list2, d);
+        MeshInterference[] mi = MeshClash.Search(firstMeshes, secondMeshes, d);
 
         int num = mi.Length;
 
