@@ -66,9 +66,7 @@ namespace Commands.Commands.Developer.Galrivel
         // entered at the prompt.
         MeshInterference[] mi = MeshClash.Search(firstMeshes, secondMeshes, d);
 
-        int num = mi.Length;
-
-        RhinoApp.WriteLine("Found {0} clash events\n", num);
+        RhinoApp.WriteLine("Found {0} clash events\n", mi.Length);
       }
 
       return Result.Success;
