@@ -45,13 +45,13 @@ namespace Commands.Commands.Developer.Galrivel
       if (gn.Result() != Rhino.Input.GetResult.Number)
         return Result.Failure;
 
-      double num = gn.Number();
+      double rotationDeg = gn.Number();
       // An unchanged value leaves the hatch as it is, and no replace happens.
-      if (num != patternRotationDeg)
+      if (rotationDeg != patternRotationDeg)
       {
         // The new rotation goes on a duplicate, which then replaces the picked object.
         Hatch hatchCopy = hatch.Duplicate() as Hatch;
-        hatchCopy.PatternRotation = RhinoMath.ToRadians(num);
+        hatchCopy.PatternRotation = RhinoMath.ToRadians(rotationDeg);
 
         // History copying is on only for this Replace and is switched off right after.
         hatchObject.SetCopyHistoryOnReplace(true);
