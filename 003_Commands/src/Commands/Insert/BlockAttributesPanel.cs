@@ -108,9 +108,9 @@ namespace Commands.Commands.Insert
             {
                 if(key.Value.Count > 1)
                 {
-                    foreach (var num in key.Value)
+                    foreach (var index in key.Value)
                     {
-                        panel.Values[num] = panel.Values[key.Value[0]];
+                        panel.Values[index] = panel.Values[key.Value[0]];
                     }
                 }
             }
@@ -180,12 +180,12 @@ namespace Commands.Commands.Insert
             var vm = new ValueViewModel(field);
             Values.Add(vm);
             int index = Values.Count - 1;
-            bool exists = Keys.TryGetValue(field.Key, out var num);
+            bool exists = Keys.TryGetValue(field.Key, out var indices);
             if (!exists)
             {
-                Keys[field.Key] = num = new List<int>();
+                Keys[field.Key] = indices = new List<int>();
             }
-            num.Add(index);
+            indices.Add(index);
             // A repeated key gets no row. The constructor skips null rows.
             if (exists)
             {
