@@ -292,20 +292,20 @@ namespace Commands.Commands
 
         foreach (KeyValuePair<Guid, List<ComponentIndex>> kv in this)
         {
-          List<ComponentIndex> value1 = other[kv.Key];
-          List<ComponentIndex> value2 = kv.Value;
+          List<ComponentIndex> otherIndices = other[kv.Key];
+          List<ComponentIndex> ownIndices = kv.Value;
 
-          foreach (ComponentIndex ci in value1)
+          foreach (ComponentIndex ci in otherIndices)
           {
-            if (!value2.Contains(ci))
+            if (!ownIndices.Contains(ci))
             {
               return false;
             }
           }
 
-          foreach (ComponentIndex ci in value2)
+          foreach (ComponentIndex ci in ownIndices)
           {
-            if (!value1.Contains(ci))
+            if (!otherIndices.Contains(ci))
             {
               return false;
             }
