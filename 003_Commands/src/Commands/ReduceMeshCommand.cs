@@ -1623,12 +1623,11 @@ namespace Commands.Commands
           string msg;
           if (!PlanarOnly)
           {
-            int num = facesReduced;
             // The denominator is the planned total drop, and it grows when a mesh fails, because
             // the failure handler raises TotalDesiredFaceCount. If nothing is to be removed it is
             // zero, and the division yields infinity or NaN instead of throwing.
             int den = OriginalTotalFaceCount - TotalDesiredFaceCount;
-            double percent = num / (double)den;
+            double percent = facesReduced / (double)den;
 
             int totalReducedPercentage = (int)Math.Round(100.0 * percent);
             msg = string.Format(Localization.LocalizeString("Reduced {0} % (Mesh {1} of {2}), Total reduction progress {3} %", 183),
