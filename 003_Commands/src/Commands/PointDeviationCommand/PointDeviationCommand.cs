@@ -68,23 +68,23 @@ namespace Commands.Commands.PointDeviationCommand
           return;
         case ObjectType.Brep:
         case ObjectType.Extrusion:
-          RhinoObject obj2 = obj.Object();
-          if (null != obj2)
+          RhinoObject rhinoObject = obj.Object();
+          if (null != rhinoObject)
           {
             // The existing analysis meshes are reused. Only when there are none are they built
             // from the document's analysis meshing parameters and fetched again. If that still
             // yields nothing, the object adds no points.
-            Mesh[] meshes = obj2.GetMeshes(MeshType.Analysis);
+            Mesh[] meshes = rhinoObject.GetMeshes(MeshType.Analysis);
             if (meshes == null || meshes.Length == 0)
             {
-              obj2.CreateMeshes(MeshType.Analysis, data.Document.GetAnalysisMeshingParameters(), false);
-              meshes = obj2.GetMeshes(MeshType.Analysis);
+              rhinoObject.CreateMeshes(MeshType.Analysis, data.Document.GetAnalysisMeshingParameters(), false);
+              meshes = rhinoObject.GetMeshes(MeshType.Analysis);
             }
 
             if (meshes != null && meshes.Length > 0)
             {
-              int count2 = meshes.Length;
-              for (int j = 0; count2 > j; j++)
+              int meshCount = meshes.Length;
+              for (int j = 0; meshCount > j; j++)
               {
                 int m = meshes[j].Vertices.Count;
                 for (int i = 0; m > i; i++)
