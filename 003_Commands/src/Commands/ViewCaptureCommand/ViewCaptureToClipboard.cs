@@ -274,7 +274,7 @@ namespace Commands.Commands.ViewCaptureCommand
                 go.AddOption(Localization.LocalizeCommandOptionName("ScaleDrawing", 920), scale, true);
 
                 var opt_trans = new OptionToggle(model.Transparent, Localization.LocalizeCommandOptionValue("No", 932), Localization.LocalizeCommandOptionValue("Yes", 933));
-                int idx_yrans = go.AddOptionToggle(Localization.LocalizeCommandOptionName("TransparentBackground", 925), ref opt_trans);
+                int idx_trans = go.AddOptionToggle(Localization.LocalizeCommandOptionName("TransparentBackground", 925), ref opt_trans);
 
                 var opt_passes = new OptionInteger(model.Passes, true, 1);
                 int idx_passes = go.AddOptionInteger(Localization.LocalizeCommandOptionName("NumberOfPasses", 1124), ref opt_passes);
@@ -335,7 +335,7 @@ namespace Commands.Commands.ViewCaptureCommand
                     model.DrawAxes = opt_wa.CurrentValue;
                 else if (idx_ca == go.Option().Index)
                     model.DrawGridAxes = opt_ca.CurrentValue;
-                else if (idx_yrans == go.Option().Index)
+                else if (idx_trans == go.Option().Index)
                     model.Transparent = opt_trans.CurrentValue;
                 else if (idx_res_scale == go.Option().Index)
                     model.ResolutionScale = opt_scale.CurrentValue;
