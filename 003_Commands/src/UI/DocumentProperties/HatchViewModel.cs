@@ -474,7 +474,7 @@ namespace Commands.UI.DocumentProperties
       }
       catch (Exception ex)
       {
-        // trying to help diagnose RH-67633
+        // Reports the exception instead of letting it reach the host.
         HostUtils.DebugString("Exception caught during hatch button delete");
         HostUtils.ExceptionReport(ex);
       }
@@ -603,7 +603,7 @@ namespace Commands.UI.DocumentProperties
       }
       catch (Exception ex)
       {
-        // trying to help diagnose RH-67633
+        // Reports the exception instead of letting it reach the host.
         HostUtils.DebugString("Exception caught during hatch import");
         HostUtils.ExceptionReport(ex);
       }
