@@ -693,8 +693,7 @@ namespace BlockEdit
         parent = RhinoEtoApp.MainWindow;
 
       var title = Localization.LocalizeString("Block Edit", 27);
-      var returnVal = Dialogs.ShowMessage(parent, message, title, messageButton, ShowMessageIcon.Exclamation, ShowMessageDefaultButton.Button1, ShowMessageOptions.TopMost, ShowMessageMode.ApplicationModal);
-      return returnVal;
+      return Dialogs.ShowMessage(parent, message, title, messageButton, ShowMessageIcon.Exclamation, ShowMessageDefaultButton.Button1, ShowMessageOptions.TopMost, ShowMessageMode.ApplicationModal);
     }
 
     static Result ReturnMessage(string message, RunMode mode, Result result = Result.Failure)
