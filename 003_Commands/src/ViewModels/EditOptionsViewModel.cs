@@ -311,8 +311,7 @@ namespace Commands.ViewModels
         {
           if (!IsEnumType)
             return new string[0];
-          var rc = Enum.GetNames(Type);
-          return rc;
+          return Enum.GetNames(Type);
         }
       }
 

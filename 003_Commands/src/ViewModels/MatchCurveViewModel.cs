@@ -59,8 +59,7 @@ namespace Commands.ViewModels
                 if (TargetCurve == null)
                     return Vector3d.Unset;
 
-                var tan = TargetCurve.TangentAt(TargetCurve.Domain.ParameterAt(NormalizedTargetParam));
-                return tan;
+                return TargetCurve.TangentAt(TargetCurve.Domain.ParameterAt(NormalizedTargetParam));
             }
         }
         public Vector3d TargetCurvature
@@ -70,8 +69,7 @@ namespace Commands.ViewModels
                 if (TargetCurve == null)
                     return Vector3d.Unset;
 
-                var crv = TargetCurve.CurvatureAt(TargetCurve.Domain.ParameterAt(NormalizedTargetParam));
-                return crv;
+                return TargetCurve.CurvatureAt(TargetCurve.Domain.ParameterAt(NormalizedTargetParam));
             }
         }
 

@@ -824,8 +824,7 @@ namespace Commands.Commands.LayerStateManager
     {
       object obj = null;
       document?.RuntimeData.TryGetValue(typeof(LayerStateViewModel), out obj);
-      var vm = obj as LayerStateViewModel;
-      return vm;
+      return obj as LayerStateViewModel;
     }
 
     /// <summary>

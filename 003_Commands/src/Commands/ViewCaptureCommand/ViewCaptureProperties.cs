@@ -431,8 +431,7 @@ namespace Commands.Commands.ViewCaptureCommand
 
     public Eto.Drawing.Size GetBitmapSize()
     {
-      var ps = ConvertToPixels();
-      return ps;
+      return ConvertToPixels();
     }
 
     /// <summary>

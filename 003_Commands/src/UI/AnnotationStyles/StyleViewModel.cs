@@ -2590,8 +2590,7 @@ namespace Commands.UI.AnnotationStyles
       get
       {
         // After the style is gone from the table, a translated placeholder name is shown.
-        var name = DimensionStyleGet?.Name ?? Localization.LocalizeString("deleted style", 938);
-        return name;
+        return DimensionStyleGet?.Name ?? Localization.LocalizeString("deleted style", 938);
       }
       set
       {
