@@ -210,8 +210,7 @@ namespace Commands.UI
 			}
 			double ratio = Math.Min(ratioX, ratioY);
 
-			var size = new Size((int)(image.Width * ratio), (int)(image.Height * ratio));
-			return size;
+			return new Size((int)(image.Width * ratio), (int)(image.Height * ratio));
 		}
 	}
 }

@@ -123,8 +123,7 @@ namespace Commands.UI
           // Enum.GetValues lists values in the same order as Enum.GetNames.
           if (r < 0 || r >= enumValues.Length)
             return model.Value;
-          var str = Convert.ToString(Convert.ToDecimal(enumValues.GetValue(r), CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
-          return str;
+          return Convert.ToString(Convert.ToDecimal(enumValues.GetValue(r), CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }));
         return csvDropDown;
       }

@@ -109,8 +109,7 @@ namespace Commands.UI
     {
       get
       {
-        var version = Localization.LocalizeString("Version: ", 1349) + Info.Version;
-        return version;
+        return Localization.LocalizeString("Version: ", 1349) + Info.Version;
       }
     }
 

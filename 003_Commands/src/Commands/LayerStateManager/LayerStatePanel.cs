@@ -205,8 +205,7 @@ namespace Commands.Commands.LayerStateManager
       row.Cells.Add(null);
       row.Cells.Add(help);
 
-      var layout = new TableLayout { Spacing = new Size(8, 8), Rows = { row } };
-      return layout;
+      return new TableLayout { Spacing = new Size(8, 8), Rows = { row } };
     }
 
     protected override void Dispose(bool disposing)
@@ -256,8 +255,7 @@ namespace Commands.Commands.LayerStateManager
       m_grid.ColumnHeaderClick += (sender, e) => ViewModel.SortAscending = !ViewModel.SortAscending;
       m_grid.KeyDown += OnGridViewKeyDown;
 
-      var grid_row = new TableRow(m_grid) { ScaleHeight = true };
-      return grid_row;
+      return new TableRow(m_grid) { ScaleHeight = true };
     }
 
     private void OnGridViewKeyDown(object sender, KeyEventArgs e)

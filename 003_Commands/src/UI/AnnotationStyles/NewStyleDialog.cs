@@ -30,8 +30,7 @@ namespace Commands.UI.AnnotationStyles
 
           // Duplicate takes the name from the dialog, not from the source style, so the source
           // keeps its own name.
-          var ds = vm.Style.Duplicate(frm.StylesViewModel.Name, Guid.NewGuid(), Guid.Empty);
-          return ds;
+          return vm.Style.Duplicate(frm.StylesViewModel.Name, Guid.NewGuid(), Guid.Empty);
         }
       }
       catch (Exception ex)
