@@ -55,8 +55,7 @@ namespace Commands.Commands
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var rc = RunCmdLine(doc, mode != RunMode.Scripted);
-      return rc;
+      return RunCmdLine(doc, mode != RunMode.Scripted);
     }
 
     /// <summary>

@@ -91,8 +91,7 @@ namespace Commands.Commands
             break;
         }
       }
-      var icon = Rhino.Resources.Assets.Rhino.SystemDrawing.Icons.TryGet(iconPath);
-      return icon;
+      return Rhino.Resources.Assets.Rhino.SystemDrawing.Icons.TryGet(iconPath);
     }
 
     static ModalQueueWatcher _modalWatcher = new ModalQueueWatcher(NotificationCenter.Notifications);

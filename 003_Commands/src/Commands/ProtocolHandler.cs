@@ -122,8 +122,7 @@ namespace Commands.Commands
 
     public static string GetDownloadsFolder()
     {
-      var path = Path.Combine(Path.GetTempPath(), "TelteRa", "Rhino", string.Format("V{0}", RhinoApp.Version.Major), "ProtocolHandler", "Downloads");
-      return path;
+      return Path.Combine(Path.GetTempPath(), "TelteRa", "Rhino", string.Format("V{0}", RhinoApp.Version.Major), "ProtocolHandler", "Downloads");
     }
 
     public static string NextAvailableFilename(string path)

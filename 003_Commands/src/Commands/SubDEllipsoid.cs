@@ -89,8 +89,7 @@ namespace Commands.Commands
       var yScale = yEdgeOne / yEdgeTwo;
       // The ratios are passed in the order x, z, y. A zero extent on the SubD makes its ratio
       // infinite.
-      var transform = Transform.Scale(scalePlane, xScale, zScale, yScale);
-      return transform;
+      return Transform.Scale(scalePlane, xScale, zScale, yScale);
     }
 
     private static SubDEllipsoid _instance;

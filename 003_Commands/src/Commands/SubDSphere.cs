@@ -179,8 +179,7 @@ namespace Commands.Commands
       var distance_2   = corner_two.DistanceTo(corner_two_2);
 
       var scaleFactor  = distance / distance_2;
-      Transform transform = Transform.Scale(scalePoint3D, scaleFactor);
-      return transform;
+      return Transform.Scale(scalePoint3D, scaleFactor);
     }
 
   }

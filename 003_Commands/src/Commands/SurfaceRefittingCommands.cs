@@ -349,8 +349,7 @@ namespace Commands.Commands
             // If no sample is valid both ranges are zero, and V is reported.
             double ufrac = (uMs_i - ums_i) / (umax - umin);
             double vfrac = (vMs_i - vms_i) / (vmax - vmin);
-            bool bDir = ufrac > vfrac;
-            return bDir;
+            return ufrac > vfrac;
         }
 
         /// <summary>
@@ -410,8 +409,7 @@ namespace Commands.Commands
             // runs along U.
             double ufrac = (uMs_i - ums_i) / (umax - umin);
             double vfrac = (vMs_i - vms_i) / (vmax - vmin);
-            bool bDir = ufrac > vfrac;
-            return bDir;
+            return ufrac > vfrac;
         }
     }
 
