@@ -817,8 +817,7 @@ namespace Commands.Commands.Developer
     {
       var test = new SeekScreenPoint(m_points);
       double distance_out;
-      var index = test.Seek(pt, vp, out distance_out);
-      return index;
+      return test.Seek(pt, vp, out distance_out);
     }
 
     protected override void OnMouseMove(GetPointMouseEventArgs e)

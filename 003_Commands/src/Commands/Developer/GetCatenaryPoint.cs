@@ -356,8 +356,7 @@ namespace Commands.Commands.Developer
                     var vPnt = new Point2d(-a7, p1 + a8);
                     vPnt *= dScale;
                     pApexOut = plane.PointAt(vPnt.X, vPnt.Y);
-                    var curve = CreateCurve(plane, dScale, P0, P1, p1, a7, a8);
-                    return curve;
+                    return CreateCurve(plane, dScale, P0, P1, p1, a7, a8);
                 }
                 if (guessApexY * pStep > 0)
                 {
@@ -454,8 +453,7 @@ namespace Commands.Commands.Developer
                     vPnt *= dScale;
                     pApexOut = plane.PointAt(vPnt.X, vPnt.Y);
                     // Curve runs between the stored end points, whatever the swap above did.
-                    var curve = CreateCurve(plane, dScale, P0, P1, p1, a7, a8);
-                    return curve;
+                    return CreateCurve(plane, dScale, P0, P1, p1, a7, a8);
                 }
                 if (guessApexY * pStep > 0)
                 {

@@ -46,8 +46,7 @@ namespace Commands.Commands.Developer
         MinimumSize = new Size(300, 240),
       };
 
-      var result = dialog.ShowModal(RhinoEtoApp.MainWindow);
-      return result;
+      return dialog.ShowModal(RhinoEtoApp.MainWindow);
     }
   }
 }

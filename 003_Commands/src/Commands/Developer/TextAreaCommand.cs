@@ -48,8 +48,7 @@ namespace Commands.Commands.Developer
       };
 
       // The command result is whatever the modal dialog returns.
-      var result = dialog.ShowModal(RhinoEtoApp.MainWindow);
-      return result;
+      return dialog.ShowModal(RhinoEtoApp.MainWindow);
     }
 
   }

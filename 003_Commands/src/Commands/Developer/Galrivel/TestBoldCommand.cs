@@ -152,8 +152,7 @@ namespace Commands.Commands.Developer.Galrivel
         Content = panel,
         MinimumSize = new Size(300, 150)
       };
-      var rc1 = dlg.ShowModal(RhinoEtoApp.MainWindow);
-      return rc1;
+      return dlg.ShowModal(RhinoEtoApp.MainWindow);
     }
   }
 

@@ -46,8 +46,7 @@ namespace Commands.Commands.Developer.Galrivel
             // the only way to leave the dialog.
             dlg.DefaultButton.Text = "Close";
             dlg.AbortButton.Visible = false;
-            var result = dlg.ShowModal(RhinoEtoApp.MainWindow);
-            return result;
+            return dlg.ShowModal(RhinoEtoApp.MainWindow);
         }
     }
 }
