@@ -102,7 +102,7 @@ namespace Commands.Commands
                   if (annotation_ref != null)
                   {
                     // The version argument must match HistoryVersion or replay is refused.
-                    history = new HistoryRecord(this, 1);
+                    history = new HistoryRecord(this, HistoryVersion);
                     if (!history.SetPoint3dOnObject(tag_arrow, annotation_ref, pts[0]))
                       history = null;
                   }
