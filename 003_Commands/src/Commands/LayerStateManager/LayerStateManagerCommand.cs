@@ -288,7 +288,7 @@ namespace Commands.Commands.LayerStateManager
             }
 
             // Reset and do bit arithmetic below.
-            properties = unchecked((RestoreLayerProperties)(-1));
+            properties = RestoreLayerProperties.All;
             if (oCurrentLayer.CurrentValue == false)
             {
                 properties &= unchecked(~RestoreLayerProperties.Current);
