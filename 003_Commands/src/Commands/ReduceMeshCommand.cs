@@ -44,15 +44,15 @@ namespace Commands.Commands
     {
       // With a total of zero the division gives NaN or infinity. Math.Max and Math.Min then map
       // this into the 0..100 range instead of throwing.
-      var tmp = 100.0 * ((double)subPart / (double)total);
-      return Math.Max(Math.Min(tmp, 100.0), 0.0);
+      var percent = 100.0 * ((double)subPart / (double)total);
+      return Math.Max(Math.Min(percent, 100.0), 0.0);
     }
 
     private static int PercentMultiply(double percent, int total)
     {
-      var tmp = (percent / 100.0) * total;
+      var share = (percent / 100.0) * total;
       // Math.Round uses banker's rounding here, so 2.5 becomes 2 and 3.5 becomes 4.
-      return (int)Math.Round(tmp);
+      return (int)Math.Round(share);
     }
 
     #endregion
