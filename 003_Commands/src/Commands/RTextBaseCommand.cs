@@ -609,8 +609,8 @@ namespace Commands.Commands
     /// </summary>
     private void GetFontName(Rhino.UI.ViewModels.RTextViewModel model, string input = null)
     {
-      string tmp = input;
-      if (string.IsNullOrEmpty(tmp))
+      string fontName = input;
+      if (string.IsNullOrEmpty(fontName))
       {
         var gs = new Rhino.Input.Custom.GetString();
         gs.SetCommandPrompt(Rhino.UI.Localization.LocalizeString("Enter new font name", 1507));
@@ -618,16 +618,16 @@ namespace Commands.Commands
         var result = gs.Get();
         if (Rhino.Input.GetResult.String != result)
           return;
-        tmp = gs.StringResult();
+        fontName = gs.StringResult();
       }
 
       char[] delimiters = { '"', ' ', '\t' };
-      tmp = tmp.TrimStart(delimiters);
-      tmp = tmp.TrimEnd(delimiters);
-      if (string.IsNullOrEmpty(tmp))
+      fontName = fontName.TrimStart(delimiters);
+      fontName = fontName.TrimEnd(delimiters);
+      if (string.IsNullOrEmpty(fontName))
         return;
 
-      if( string.Equals(tmp, model.SelectedFontQuartetName, StringComparison.InvariantCultureIgnoreCase))
+      if( string.Equals(fontName, model.SelectedFontQuartetName, StringComparison.InvariantCultureIgnoreCase))
         return;
 
       // get the font quartet that we need to assign
@@ -636,8 +636,8 @@ namespace Commands.Commands
       // model stores the quartet's own spelling.
       foreach(var quartet in model.FontQuartets)
       {
-        if (string.Equals(tmp, quartet.QuartetName, StringComparison.InvariantCultureIgnoreCase) ||
-          string.Equals(tmp, quartet.QuartetName, StringComparison.InvariantCultureIgnoreCase))
+        if (string.Equals(fontName, quartet.QuartetName, StringComparison.InvariantCultureIgnoreCase) ||
+          string.Equals(fontName, quartet.QuartetName, StringComparison.InvariantCultureIgnoreCase))
         {
           quartetName = quartet.QuartetName;
           break;
@@ -646,7 +646,7 @@ namespace Commands.Commands
 
       if (quartetName == null)
       {
-        Rhino.RhinoApp.WriteLine(Rhino.UI.Localization.LocalizeString("{0} is not a valid font name.", 1508), tmp);
+        Rhino.RhinoApp.WriteLine(Rhino.UI.Localization.LocalizeString("{0} is not a valid font name.", 1508), fontName);
         return;
       }
 
