@@ -141,12 +141,12 @@ namespace Commands.Commands
 
     static string GetNextFilename(string pattern)
     {
-      string tmp = string.Format(pattern, 1);
-      if (tmp == pattern)
+      string firstFilename = string.Format(pattern, 1);
+      if (firstFilename == pattern)
         throw new ArgumentException("The pattern must include an index place-holder", "pattern");
 
-      if (!File.Exists(tmp))
-        return tmp; // short-circuit if no matches
+      if (!File.Exists(firstFilename))
+        return firstFilename; // short-circuit if no matches
 
       int min = 1, max = 2; // min is inclusive, max is exclusive/untested
 
