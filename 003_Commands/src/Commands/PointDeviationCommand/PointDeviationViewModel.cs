@@ -335,8 +335,8 @@ namespace Commands.Commands.PointDeviationCommand
               if (1 == dim) // for curves rotate the angle so we get closest to normal we are perpendicular to curve
               {
                 pair.Angle = dir * tan;
-                var tmp = 1 - Math.Abs(pair.Angle * pair.Angle);
-                pair.Angle = tmp > 0 ? Math.Sqrt(tmp) : 0;
+                var sineSquared = 1 - Math.Abs(pair.Angle * pair.Angle);
+                pair.Angle = sineSquared > 0 ? Math.Sqrt(sineSquared) : 0;
               }
               else
                 pair.Angle = Math.Abs(dir * tan);
