@@ -353,10 +353,10 @@ namespace Commands.Commands
           if (null == obj_refs[i].Mesh())
             return Result.Failure;
 
-          meshset temp = new meshset(obj_refs[i].ObjectId, obj_refs[i].Mesh());
+          meshset original = new meshset(obj_refs[i].ObjectId, obj_refs[i].Mesh());
           // Dictionary.Add throws on a duplicate key, so each object id must appear once in the
           // selection.
-          original_meshes.Add(temp.m_id, temp);
+          original_meshes.Add(original.m_id, original);
         }
 
         // Inputs are deselected so the preview is not obscured by selection highlighting.
