@@ -200,8 +200,8 @@ namespace Commands.Commands
     void MakeFaceList()
     {
       // A huge negative value marks a limit that is not in use for the current selection method.
-      double distance = -1.23432101234321E+308;
-      double angleInRadians = -1.23432101234321E+308;
+      double distance = RhinoMath.UnsetValue;
+      double angleInRadians = RhinoMath.UnsetValue;
       switch (SelectionMethod)
       {
         case 0:  //distance

@@ -45,7 +45,7 @@ namespace Commands.Commands.Developer.Galrivel
         {
             // The return value is ignored, so after a failed parse the printed answer is whatever
             // the call leaves in the out parameter.
-            double answer = -1.23432101234321e308;
+            double answer = RhinoMath.UnsetValue;
             StringParser.ParseAngleExpressionRadians(expr, out answer);
             RhinoApp.WriteLine("Parse Angle - Input: {0}, Answer: {1}\n", expr, answer);
         }
