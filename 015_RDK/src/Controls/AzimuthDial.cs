@@ -415,7 +415,7 @@ namespace RDK.Controls
         OnTimer(this, e);
       }
 
-      // Fix RH-65680. This control should not have a keyboard focus. However, if it somehow gets it, keys
+      // This control should not have a keyboard focus. However, if it somehow gets it, keys
       // should revert back to the main Rhino window, except for a few key combinations.
       bool fSetFocus = true;
       // Space with no modifier or Shift, and any Shift combination, keep focus here. All other

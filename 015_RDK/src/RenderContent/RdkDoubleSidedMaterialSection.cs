@@ -38,7 +38,7 @@ namespace RDK.RenderContent
         //returning value in pixels. in case of windows, it is logical pixels
         if (HostUtils.RunningOnWindows)
         {
-          float scale = null != ParentWindow ? ParentWindow.LogicalPixelSize : 1.0f;  // RH-37667
+          float scale = null != ParentWindow ? ParentWindow.LogicalPixelSize : 1.0f;
           return (int)((m_table.Height + 2 * m_table_padding_int_value) * scale);         
         }
         return m_table.Height + 2 * m_table_padding_int_value;

@@ -134,7 +134,7 @@ namespace RDK.Rendering
       m_intensity_updown.AllowValuesToCrossRange = true;
       // Setting AllowValuesToCrossMinRange to false keeps the slider from going below the minimum
       // of the 0–5 range.
-      m_intensity_updown.AllowValuesToCrossMinRange = false; // Fixes RH-35947.
+      m_intensity_updown.AllowValuesToCrossMinRange = false;
       m_intensity_updown.DrawArrows = true;
 
       m_lights_button = new Button { Text = global::Rhino.UI.Localization.LocalizeString("Lights", 725) + "..." };
@@ -395,7 +395,6 @@ namespace RDK.Rendering
       // The document serial passes to the sun dialog only on macOS, or on Windows in modal mode.
       // Otherwise zero is passed.
       var the_doc_id = 0u;
-      // RH-36164
       if (HostUtils.RunningOnOSX ||
           (HostUtils.RunningOnWindows && Modality == RhRdkUiModalities.Modal))
         the_doc_id = m_doc_serial_number;

@@ -278,9 +278,9 @@ namespace RDK.Controls.NewContentControlUI
   }
 
 
-  // Ref: RH-60149 -- We cannot create any global/static variables
-  //                  in this class, because the .Net runtime might
-  //                  not have been loaded yet.
+  // We cannot create any global/static variables
+  // in this class, because the .Net runtime might
+  // not have been loaded yet.
   public class NewContentCtrlViewModelFactory : InternalRdkViewModelFactory
   {
     /// <summary>
