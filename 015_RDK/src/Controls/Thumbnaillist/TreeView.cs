@@ -260,10 +260,10 @@ namespace RDK.Controls.Thumbnaillist
 
           if (m_view_model != null)
           {
-            var item2 = item.Item as CustomTreeGridItem;
-            if (item2 != null)
+            var tree_item = item.Item as CustomTreeGridItem;
+            if (tree_item != null)
             {
-              var content = item2.Content;
+              var content = tree_item.Content;
               if (content != null)
               {
                 // The dragged content's id is also added as a string under this format name, next
@@ -1032,13 +1032,13 @@ namespace RDK.Controls.Thumbnaillist
       if (item.Item != null)
       {
         var s = m_tree.SelectedItems;
-        var item2 = item.Item as CustomTreeGridItem;
+        var tree_item = item.Item as CustomTreeGridItem;
 
         var selected = false;
 
-        foreach (CustomTreeGridItem s2 in m_tree.SelectedItems)
+        foreach (CustomTreeGridItem selected_item in m_tree.SelectedItems)
         {
-          if (item2.Content.Id == s2.Content.Id)
+          if (tree_item.Content.Id == selected_item.Content.Id)
           {
             selected = true;
             break;
@@ -1048,11 +1048,11 @@ namespace RDK.Controls.Thumbnaillist
         if (selected)
         {
           e.Handled = true;
-          NameEditClick(item2, _point, width);
+          NameEditClick(tree_item, _point, width);
         }
         else
         {
-          m_tree.SelectedItem = item2;
+          m_tree.SelectedItem = tree_item;
         }
       }
     }
@@ -1101,13 +1101,13 @@ namespace RDK.Controls.Thumbnaillist
         if (item.Item != null)
         {
           var s = m_tree.SelectedItems;
-          var item2 = item.Item as CustomTreeGridItem;
+          var tree_item = item.Item as CustomTreeGridItem;
 
           var selected = false;
 
-          foreach (CustomTreeGridItem s2 in m_tree.SelectedItems)
+          foreach (CustomTreeGridItem selected_item in m_tree.SelectedItems)
           {
-            if (item2.Content.Id == s2.Content.Id)
+            if (tree_item.Content.Id == selected_item.Content.Id)
             {
               selected = true;
               break;
@@ -1117,7 +1117,7 @@ namespace RDK.Controls.Thumbnaillist
           if (!selected)
           {
             RenderContentCollection collection = new RenderContentCollection();
-            collection.Append(item2.Content);
+            collection.Append(tree_item.Content);
             var ss = new SelectionEventArgs();
             ss.Collection = collection;
             ss.MouseButton = MouseButtons.Primary;
@@ -1168,13 +1168,13 @@ namespace RDK.Controls.Thumbnaillist
           if (item.ColumnIndex > 0)
           {
             var s = m_tree.SelectedItems;
-            var item2 = item.Item as CustomTreeGridItem;
+            var tree_item = item.Item as CustomTreeGridItem;
 
             var selected = false;
 
-            foreach (CustomTreeGridItem s2 in m_tree.SelectedItems)
+            foreach (CustomTreeGridItem selected_item in m_tree.SelectedItems)
             {
-              if (item2.Content.Id == s2.Content.Id)
+              if (tree_item.Content.Id == selected_item.Content.Id)
               {
                 selected = true;
                 break;
@@ -1184,7 +1184,7 @@ namespace RDK.Controls.Thumbnaillist
             if (!selected)
             {
               RenderContentCollection collection = new RenderContentCollection();
-              collection.Append(item2.Content);
+              collection.Append(tree_item.Content);
               var ss = new SelectionEventArgs();
               ss.Collection = collection;
               ss.MouseButton = MouseButtons.Primary;
