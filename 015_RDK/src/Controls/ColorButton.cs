@@ -754,29 +754,29 @@ namespace RDK.Controls
               System.Xml.XmlNode v = xmlElement.FirstChild;
               if (v!=null)
               {
-                string str1 = v.InnerText;
+                string hexString = v.InnerText;
                 // The hex text is handled in two-character pairs. Eight characters keep the first
                 // pair and reverse the other three: "11223344" becomes "11443322". Any other
                 // length reverses the first three pairs ("FF8040" becomes "4080FF") and ignores
                 // anything past six characters.
-                str1 = str1.Replace("0x", "");
-                string colorString1;
-                if (str1.Length == 8)
+                hexString = hexString.Replace("0x", "");
+                string colorString;
+                if (hexString.Length == 8)
                 {
-                  string onestr = str1.Substring(0, 2);
-                  string twostr = str1.Substring(2, 2);
-                  string threestr = str1.Substring(4, 2);
-                  string fourstr = str1.Substring(6, 2);
-                  colorString1 = onestr + fourstr + threestr + twostr;
+                  string onestr = hexString.Substring(0, 2);
+                  string twostr = hexString.Substring(2, 2);
+                  string threestr = hexString.Substring(4, 2);
+                  string fourstr = hexString.Substring(6, 2);
+                  colorString = onestr + fourstr + threestr + twostr;
                 }
                 else
                 {
-                  string onestr = str1.Substring(0, 2);
-                  string twostr = str1.Substring(2, 2);
-                  string threestr = str1.Substring(4, 2);
-                  colorString1 = threestr + twostr + onestr;
+                  string onestr = hexString.Substring(0, 2);
+                  string twostr = hexString.Substring(2, 2);
+                  string threestr = hexString.Substring(4, 2);
+                  colorString = threestr + twostr + onestr;
                 }
-                System.Drawing.Color color = System.Drawing.ColorTranslator.FromHtml("#" + colorString1);
+                System.Drawing.Color color = System.Drawing.ColorTranslator.FromHtml("#" + colorString);
                 if (m_view_model != null)
                   m_view_model.StartUndo();
                 Color = RdkUtilities.ConvertToEtoColor(color, m_use_alpha);
