@@ -46,15 +46,15 @@ namespace RDK.Controls.BreadCrumb
 
     Color m_text_color = SystemColors.ControlText;
 
-    string text1 = Localization.LocalizeString("Search names", 74);
-    string text2 = Localization.LocalizeString("Search tags", 77);
-    string text3 = Localization.LocalizeString("Search notes", 79);
-    string text4 = Localization.LocalizeString("Search info", 85);
+    string search_names_text = Localization.LocalizeString("Search names", 74);
+    string search_tags_text = Localization.LocalizeString("Search tags", 77);
+    string search_notes_text = Localization.LocalizeString("Search notes", 79);
+    string search_info_text = Localization.LocalizeString("Search info", 85);
 
-    Image image1 = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_searchByNameSvg, new Size(16, 16));
-    Image image2 = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_searchByTagsSvg, new Size(16, 16));
-    Image image3 = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_searchByNotesSvg, new Size(16, 16));
-    Image image4 = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_infoSvg, new Size(16, 16));
+    Image search_names_image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_searchByNameSvg, new Size(16, 16));
+    Image search_tags_image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_searchByTagsSvg, new Size(16, 16));
+    Image search_notes_image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_searchByNotesSvg, new Size(16, 16));
+    Image search_info_image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_infoSvg, new Size(16, 16));
 
     /// <summary>
     /// Row pitch. Rows start at 0, 20, 40 and 60, so the control is 4*20 = 80 tall.
@@ -201,7 +201,7 @@ namespace RDK.Controls.BreadCrumb
       // 125.
       float maxWidth = 0f;
       float maxHeight = 0f;
-      foreach (string text in new string[] { text1, text2, text3, text4 })
+      foreach (string text in new string[] { search_names_text, search_tags_text, search_notes_text, search_info_text })
       {
         SizeF size = graphics.MeasureString(font, text);
         if (size.Width > maxWidth)
@@ -223,16 +223,16 @@ namespace RDK.Controls.BreadCrumb
       // The highlight is filled first so the icons and text draw over it.
       graphics.FillRectangle(hoverColor, rect_under_cursor);
 
-      graphics.DrawImage(image1, 0f, 0f, 16f, 16f);
-      graphics.DrawImage(image2, 0f, item_height, 16f, 16f);
-      graphics.DrawImage(image3, 0f, 2 * item_height, 16f, 16f);
-      graphics.DrawImage(image4, 0f, 3 * item_height, 16f, 16f);
+      graphics.DrawImage(search_names_image, 0f, 0f, 16f, 16f);
+      graphics.DrawImage(search_tags_image, 0f, item_height, 16f, 16f);
+      graphics.DrawImage(search_notes_image, 0f, 2 * item_height, 16f, 16f);
+      graphics.DrawImage(search_info_image, 0f, 3 * item_height, 16f, 16f);
 
       Color textColor = ThemeSettings.Content.Text.Enabled;
-      graphics.DrawText(SystemFonts.Default(), textColor, 20f, 0f, text1);
-      graphics.DrawText(SystemFonts.Default(), textColor, 20f, item_height, text2);
-      graphics.DrawText(SystemFonts.Default(), textColor, 20f, 2 * item_height, text3);
-      graphics.DrawText(SystemFonts.Default(), textColor, 20f, 3 * item_height, text4);
+      graphics.DrawText(SystemFonts.Default(), textColor, 20f, 0f, search_names_text);
+      graphics.DrawText(SystemFonts.Default(), textColor, 20f, item_height, search_tags_text);
+      graphics.DrawText(SystemFonts.Default(), textColor, 20f, 2 * item_height, search_notes_text);
+      graphics.DrawText(SystemFonts.Default(), textColor, 20f, 3 * item_height, search_info_text);
     }
   }
 }
