@@ -224,15 +224,15 @@ namespace RDK.RenderContent
 
     private bool ButtonSelected(RdkCustomMaterialAdvancedSection.ButtonMode mode)
     {
-      bool flag = false;
+      bool selected = false;
       // Checks every selected index, so the result is true if the mode's index is anywhere in the
       // selection.
       foreach (int selectedIndex in this.m_buttons.SelectedIndexes)
       {
         if (selectedIndex == (int)mode)
-          flag = true;
+          selected = true;
       }
-      return flag;
+      return selected;
     }
 
     private void OnSelfIlluminationChanged(object sender, EventArgs e)

@@ -368,8 +368,8 @@ namespace RDK.UiDynamicAccess
       {
         // A plain cast with no range check, so bits that RhRdkUiModalities does not name are
         // passed through unchanged.
-        var flag = (Rhino.Render.Controls.Definitions.RhRdkUiModalities)modality;
-        return b.NewRenderChannelsSection(flag);
+        var modalities = (Rhino.Render.Controls.Definitions.RhRdkUiModalities)modality;
+        return b.NewRenderChannelsSection(modalities);
       }
       return IntPtr.Zero;
     }
