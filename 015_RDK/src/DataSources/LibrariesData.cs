@@ -143,10 +143,10 @@ namespace RDK.DataSources
       m_history_index = m_history.Count - 1;
     }
 
-    public void SetSelection(Rhino.UI.FileNameCollection arg0)
+    public void SetSelection(Rhino.UI.FileNameCollection collection)
     {
       m_selection.Clear();
-      m_selection.AddRange(arg0);
+      m_selection.AddRange(collection);
     }
 
     public string CurrentFolder() => m_history_index >= 0 ? m_history[m_history_index] : "";
