@@ -15,7 +15,7 @@ namespace RDK.Controls.ThumbnailUI
 
     bool Shown { get; set; }
 
-    void Move(System.Drawing.Rectangle arg0, bool arg1, bool arg2);
+    void Move(System.Drawing.Rectangle rect, bool bRepaint, bool bRepaintNC);
 
     void ViewModelActivated();
 
