@@ -191,8 +191,7 @@ namespace RDK.DataSources
     /// <returns></returns>
     public IntPtr RdkDocument()
     {
-      var doc = UnsafeNativeMethods.ContentNewExistingBrowserParams_RdkDocument(CppPointer);
-      return doc;
+      return UnsafeNativeMethods.ContentNewExistingBrowserParams_RdkDocument(CppPointer);
     }
 
     /// <summary>
@@ -202,8 +201,7 @@ namespace RDK.DataSources
     /// <returns></returns>
     public Guid UuidDefType()
     {
-      var type = UnsafeNativeMethods.ContentNewExistingBrowserParams_UuidDefType(CppPointer);
-      return type;
+      return UnsafeNativeMethods.ContentNewExistingBrowserParams_UuidDefType(CppPointer);
     }
 
     /// <summary>
@@ -213,8 +211,7 @@ namespace RDK.DataSources
     /// <returns></returns>
     public Guid UuidDefInstance()
     {
-      var instance = UnsafeNativeMethods.ContentNewExistingBrowserParams_UuidDefInstance(CppPointer);
-      return instance;
+      return UnsafeNativeMethods.ContentNewExistingBrowserParams_UuidDefInstance(CppPointer);
     }
 
     /// <summary>
@@ -223,8 +220,7 @@ namespace RDK.DataSources
     /// <returns></returns>
     public uint CcbuFlags()
     {
-      var flags = UnsafeNativeMethods.ContentNewExistingBrowserParams_CcbuFlags(CppPointer);
-      return flags;
+      return UnsafeNativeMethods.ContentNewExistingBrowserParams_CcbuFlags(CppPointer);
     }
 
     /// <summary>
@@ -251,8 +247,7 @@ namespace RDK.DataSources
     /// <returns></returns>
     public IntPtr ParentWindow()
     {
-      var window = UnsafeNativeMethods.ContentNewExistingBrowserParams_ParentWindow(CppPointer);
-      return window;
+      return UnsafeNativeMethods.ContentNewExistingBrowserParams_ParentWindow(CppPointer);
     }
 
     /// <summary>

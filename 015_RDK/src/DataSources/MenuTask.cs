@@ -120,8 +120,7 @@ namespace RDK.DataSources
             if (rc == IntPtr.Zero)
                 return null;
 
-            Bitmap b = RhinoDib.ToBitmap(rc, true);
-            return b;
+            return RhinoDib.ToBitmap(rc, true);
         }
 
         public Bitmap IconIn(RenderContentKind kind, int size)
@@ -130,8 +129,7 @@ namespace RDK.DataSources
             if (rc == IntPtr.Zero)
                 return null;
 
-            Bitmap b = RhinoDib.ToBitmap(rc, true);
-            return b;
+            return RhinoDib.ToBitmap(rc, true);
         }
         
         /// <summary>

@@ -91,8 +91,7 @@ namespace RDK.DragDrop
       BinaryFormatter binForm = new BinaryFormatter();
       memStream.Write(arrBytes, 0, arrBytes.Length);
       memStream.Seek(0, SeekOrigin.Begin);
-      var obj = (object)binForm.Deserialize(memStream);
-      return obj;
+      return binForm.Deserialize(memStream);
     }
 
     /// <summary>
@@ -379,8 +378,7 @@ namespace RDK.DragDrop
 
     public int BufferSize()
     {
-      int size = UnsafeNativeMethods.DragDropData_BufferSize(m_cpp);
-      return size;
+      return UnsafeNativeMethods.DragDropData_BufferSize(m_cpp);
     }
 
     public byte[] Buffer()
