@@ -298,8 +298,7 @@ namespace RDK.Controls
           r.GetCurveInfo(handle, ci);
 
         }
-        Color col = ci.ColorSegments;
-        return col;
+        return ci.ColorSegments;
       }
     }
     #endregion Interface

@@ -183,8 +183,7 @@ namespace RDK.Controls
 
     public static SizeF MeasureString (string s, Font font)
     {
-      var size = font.MeasureString (s);
-      return size;
+      return font.MeasureString (s);
     }
   }
 }

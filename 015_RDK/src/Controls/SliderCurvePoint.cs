@@ -33,8 +33,7 @@ namespace RDK.Controls
       {
         // Example: min 10, max 20 and X 25 give 12.5. X is not clamped, so values outside 0 to 100
         // extrapolate past min or max.
-        double y = ((max - min) * (m_X / 100.0)) + min;
-        return y;
+        return ((max - min) * (m_X / 100.0)) + min;
       }
     }
 

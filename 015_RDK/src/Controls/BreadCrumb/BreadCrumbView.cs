@@ -504,8 +504,7 @@ namespace RDK.Controls.BreadCrumb
 
         ItemUI CreateBreadCrumbContentItem(RenderContent content)
         {
-            ItemUI item = new ItemUI(content);
-            return item;
+            return new ItemUI(content);
         }
        
 

@@ -21,8 +21,7 @@ namespace RDK.Controls.Definitions
         public static Rhino.PersistentSettings EnsureSettings()
         {
             Rhino.PersistentSettings ps = RdkUtilities.EnsureSettingsDialogs();
-            Rhino.PersistentSettings child = ps.AddChild("LightsPanel");
-            return child;
+            return ps.AddChild("LightsPanel");
         }
 
         public static void SetShowLightsOnLayersOff(bool value)

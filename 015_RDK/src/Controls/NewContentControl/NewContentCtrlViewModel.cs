@@ -1088,8 +1088,7 @@ namespace RDK.Controls.NewContentControl
 
     int FindThumbByIndex(Guid id)
     {
-      int index = -1;
-      return index;
+      return -1;
     }
 
     #endregion

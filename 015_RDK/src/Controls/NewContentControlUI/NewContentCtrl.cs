@@ -226,15 +226,13 @@ namespace RDK.Controls.NewContentControlUI
     static readonly Rhino.RDK.Delegates.GET_BOOL_PROC is_shown_proc = IsShownProc;
     private static int IsShownProc(int sn)
     {
-      var rc = CppImplBase<NewContentCtrlImpl, INewContentCtrl>.GetClientProperty<int>("Shown", sn, 0);
-      return rc;
+      return CppImplBase<NewContentCtrlImpl, INewContentCtrl>.GetClientProperty<int>("Shown", sn, 0);
     }
 
     static readonly Rhino.RDK.Delegates.GET_BOOL_PROC is_created_proc = IsCreatedProc;
     private static int IsCreatedProc(int sn)
     {
-      var rc = m_bParentSet ? 1 : 0;
-      return rc;
+      return m_bParentSet ? 1 : 0;
     }
 
     static readonly Rhino.RDK.Delegates.VOID_PROC delete_this_proc = DeleteThisProc;
@@ -252,8 +250,7 @@ namespace RDK.Controls.NewContentControlUI
     static readonly Rhino.RDK.Delegates.GET_BOOL_PROC is_enabled_proc = IsEnabledProc;
     private static int IsEnabledProc(int sn)
     {
-      var rc = CppImplBase<NewContentCtrlImpl, INewContentCtrl>.GetClientProperty<int>("Enabled", sn, 0);
-      return rc;
+      return CppImplBase<NewContentCtrlImpl, INewContentCtrl>.GetClientProperty<int>("Enabled", sn, 0);
     }
 
     static readonly Rhino.RDK.Delegates.SET_BOOL_PROC enable_proc = EnableProc;

@@ -581,8 +581,7 @@ namespace RDK.Controls.NewContentControlUI
 
       private int FindThumbByIndex(Guid id)
       {
-          int found = -1;
-          return found;
+          return -1;
       }
 
       public List<TinyIcon> GetTinyIcons(RenderContent content)

@@ -1214,8 +1214,7 @@ namespace RDK.Controls.ThumbnailUI
               width = (int)(m_screen_scale * width);
               heigth = (int)(m_screen_scale * heigth);
               LinearWorkflow linear_workflow = RenderContentLinearWorkflowReader;
-              var bitmap = RenderContent.GenerateQuickContentPreview(linear_workflow, c, width, heigth, sceneServer, bSuppressLocalMapping, reason, ref rValue);
-              return bitmap;
+              return RenderContent.GenerateQuickContentPreview(linear_workflow, c, width, heigth, sceneServer, bSuppressLocalMapping, reason, ref rValue);
             }
           }
         }
