@@ -872,8 +872,7 @@ namespace RDK
           var binForm = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
           memStream.Write(arrBytes, 0, arrBytes.Length);
           memStream.Seek(0, SeekOrigin.Begin);
-          var obj = binForm.Deserialize(memStream);
-          return obj;
+          return binForm.Deserialize(memStream);
         }
       }
       #endregion // Conversions

@@ -74,8 +74,7 @@ namespace RDK_EtoUI
       // Resource names are relative; "RDK.Resources." is prefixed here, so callers pass only the
       // file name within that folder.
       string img_name = "RDK.Resources." + resourceName;
-      System.Drawing.Image res = DrawingUtilities.ImageFromResource(img_name, typeof(RDK_EtoUIPlugIn).Assembly);
-      return res;
+      return DrawingUtilities.ImageFromResource(img_name, typeof(RDK_EtoUIPlugIn).Assembly);
     }
     /// <summary>
     /// Icon to Eto.Drawing.Bitmap
@@ -88,8 +87,7 @@ namespace RDK_EtoUI
     {
       // Height and width are passed to the Bitmap constructor as width then height, the reverse of
       // this method's parameter order.
-      var bitmap = new Eto.Drawing.Bitmap(Eto.Drawing.Bitmap.FromResource("RDK.Resources." + filename), width, height, Eto.Drawing.ImageInterpolation.Default);
-      return bitmap;
+      return new Eto.Drawing.Bitmap(Eto.Drawing.Bitmap.FromResource("RDK.Resources." + filename), width, height, Eto.Drawing.ImageInterpolation.Default);
     }
     /// <summary>
     /// Svg to Eto.Drawing.Icon
@@ -114,8 +112,7 @@ namespace RDK_EtoUI
       if (result != null)
         icon_frames.Add(new IconFrame(2, result));
 
-      var icon = new Eto.Drawing.Icon(icon_frames.ToArray());
-      return icon;
+      return new Eto.Drawing.Icon(icon_frames.ToArray());
     }
     /// <summary>
     /// Icon to Eto.Drawing.Bitmap
@@ -125,8 +122,7 @@ namespace RDK_EtoUI
     /// <returns></returns>
     public static Eto.Drawing.Bitmap IconToEtoBitmap(string filename, int size = 16)
     {
-      var bitmap = new Eto.Drawing.Bitmap(Eto.Drawing.Bitmap.FromResource("RDK.Resources." + filename), size, size, Eto.Drawing.ImageInterpolation.Default);
-      return bitmap;
+      return new Eto.Drawing.Bitmap(Eto.Drawing.Bitmap.FromResource("RDK.Resources." + filename), size, size, Eto.Drawing.ImageInterpolation.Default);
     }
     /// <summary>
     /// Get an icon
@@ -135,8 +131,7 @@ namespace RDK_EtoUI
     /// <returns></returns>
     public static System.Drawing.Icon GetIcon(string resourceName)
     {
-      var result = DrawingUtilities.IconFromResource("RDK.Resources." + resourceName, typeof(RDK_EtoUIPlugIn).Assembly);
-      return result;
+      return DrawingUtilities.IconFromResource("RDK.Resources." + resourceName, typeof(RDK_EtoUIPlugIn).Assembly);
     }
     /// <summary>
     /// Get an icon
@@ -146,8 +141,7 @@ namespace RDK_EtoUI
     /// <returns></returns>
     public static System.Drawing.Icon GetIcon(string resourceName, System.Drawing.Size size)
     {
-      var result = DrawingUtilities.IconFromResource("RDK.Resources." + resourceName, size, typeof(RDK_EtoUIPlugIn).Assembly);
-      return result;
+      return DrawingUtilities.IconFromResource("RDK.Resources." + resourceName, size, typeof(RDK_EtoUIPlugIn).Assembly);
     }
     /// <summary>
     /// Convert an icon to a specified sized bitmap
@@ -178,8 +172,7 @@ namespace RDK_EtoUI
     /// <returns></returns>
     public static System.Drawing.Bitmap GetBitmap(string resourceName, System.Drawing.Size bitmapSize)
     {
-      var result = DrawingUtilities.BitmapFromIconResource("RDK.Resources." + resourceName, bitmapSize, typeof(RDK_EtoUIPlugIn).Assembly);
-      return result;
+      return DrawingUtilities.BitmapFromIconResource("RDK.Resources." + resourceName, bitmapSize, typeof(RDK_EtoUIPlugIn).Assembly);
     }
     public static bool g_bSnapshotsIcon = false;
 
