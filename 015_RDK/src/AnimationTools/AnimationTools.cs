@@ -37,8 +37,7 @@ namespace RDK.AnimationTools
         AnimationToolsPathAnimationDlg dlg = new AnimationToolsPathAnimationDlg(settings, ap, AnimationToolsPathAnimationDlg.UiType.Path);
         // Restores the dialog's saved position before it is shown.
         dlg.RestorePosition(null);
-        bool rc = dlg.ShowModal(RhinoEtoApp.MainWindow);
-        return rc;
+        return dlg.ShowModal(RhinoEtoApp.MainWindow);
       }
       return false;
     }
@@ -51,8 +50,7 @@ namespace RDK.AnimationTools
         Rhino.DocObjects.AnimationProperties ap = new Rhino.DocObjects.AnimationProperties(pDocAnimationProps);
         AnimationToolsPathAnimationDlg dlg = new AnimationToolsPathAnimationDlg(settings, ap, AnimationToolsPathAnimationDlg.UiType.TurnTable);
         dlg.RestorePosition(null);
-        bool rc = dlg.ShowModal(RhinoEtoApp.MainWindow);
-        return rc;
+        return dlg.ShowModal(RhinoEtoApp.MainWindow);
       }
       return false;
     }
@@ -65,8 +63,7 @@ namespace RDK.AnimationTools
         Rhino.DocObjects.AnimationProperties ap = new Rhino.DocObjects.AnimationProperties(pDocAnimationProps);
         AnimationToolsSunAnimationDlg dlg = new AnimationToolsSunAnimationDlg(settings, ap, AnimationToolsSunAnimationDlg.UiType.Season);
         dlg.RestorePosition(null);
-        bool rc = dlg.ShowModal(RhinoEtoApp.MainWindow);
-        return rc;
+        return dlg.ShowModal(RhinoEtoApp.MainWindow);
       }
       return false;
     }
@@ -79,8 +76,7 @@ namespace RDK.AnimationTools
         Rhino.DocObjects.AnimationProperties ap = new Rhino.DocObjects.AnimationProperties(pDocAnimationProps);
         AnimationToolsSunAnimationDlg dlg = new AnimationToolsSunAnimationDlg(settings, ap, AnimationToolsSunAnimationDlg.UiType.Day);
         dlg.RestorePosition(null);
-        bool rc = dlg.ShowModal(RhinoEtoApp.MainWindow);
-        return rc;
+        return dlg.ShowModal(RhinoEtoApp.MainWindow);
       }
       return false;
     }

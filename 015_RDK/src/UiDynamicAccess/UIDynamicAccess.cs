@@ -551,8 +551,7 @@ namespace RDK.UiDynamicAccess
     public override bool ShowPreviewPropertiesDlg(IntPtr pController)
     {
       var dlg = new Panels.PreviewPropertiesDlg.PreviewPropertiesDlg(pController);
-      var bRc = dlg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
-      return bRc;
+      return dlg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
     }
 
     public override bool ShowContentInstanceBrowser(uint doc_serial, ref Guid instanceId, IntPtr kinds, uint cceFlags)
@@ -582,8 +581,7 @@ namespace RDK.UiDynamicAccess
     {
       var dlg = new Panels.LayerMaterialDlg.LayerMaterialDlg(l);
 
-      var bRc = dlg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
-      return bRc;
+      return dlg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
     }
 
     public override bool PromptForImageDragOptionsDlg(ref int choice, bool bMultipleFiles, bool bbIsLDRBitmap)
@@ -706,8 +704,7 @@ namespace RDK.UiDynamicAccess
     public override bool ShowNamedViewPropertiesDlg(uint doc_serial, IntPtr pView)
     {
       var dlg = new Panels.NamedItems.NamedItemsPanel.NamedViewPropertiesDlg(doc_serial, pView);
-      var bRc = dlg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
-      return bRc;
+      return dlg.ShowModal(Rhino.UI.RhinoEtoApp.MainWindow);
     }
 
     public override void OnPlugInLoaded(Guid uuidPlugIn)
