@@ -39,8 +39,7 @@ namespace RDK.AutomaticUI
     {
       get
       {
-        var p = GetData(DataSource.ProviderIds.ParamBlock, false, false) as ParamBlock;
-        return p;
+        return GetData(DataSource.ProviderIds.ParamBlock, false, false) as ParamBlock;
       }
     }
 
@@ -51,8 +50,7 @@ namespace RDK.AutomaticUI
     {
       get
       {
-        var p = GetData(DataSource.ProviderIds.ParamBlock, true, true) as ParamBlock;
-        return p;
+        return GetData(DataSource.ProviderIds.ParamBlock, true, true) as ParamBlock;
       }
     }
 

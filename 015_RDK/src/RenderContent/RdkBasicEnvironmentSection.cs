@@ -863,8 +863,7 @@ namespace RDK.RenderContent
       get
       {
         // The section is hidden either when the base hides it or when no child texture is set.
-        bool b = base.Hidden || m_hidden;
-        return b;
+        return base.Hidden || m_hidden;
       }
     }
     public override int SectionHeight
