@@ -1168,7 +1168,7 @@ namespace RDK.Controls.Thumbnaillist
                         {
                           if (item.Selected)
                           {
-                            // Fixing toggle-bug RTT-30043
+                            // Fixing the toggle bug
                             var item_id = item.InternalThumbData.Content.Id;
                             if (!(item_id.Equals(content.Id)))
                               collection.Append(content);
@@ -1622,8 +1622,8 @@ namespace RDK.Controls.Thumbnaillist
       int item_height = m_thumbnailsize.Height;
       int item_width = m_thumbnailsize.Width;
       //th_modellist_list_bitmap\
-      int bottom_row = (int)(visible_rect.Bottom / item_height);//RTT-44549\
-      int top_row = (int)(visible_rect.Top / item_height);//RTT-44549\
+      int bottom_row = (int)(visible_rect.Bottom / item_height);
+      int top_row = (int)(visible_rect.Top / item_height);
       //th_modellist_list_bitmap\
       selected = GetSelectedContentsFromViewModel();
 
