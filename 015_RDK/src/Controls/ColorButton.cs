@@ -255,7 +255,7 @@ namespace RDK.Controls
         con = new TableLayout()
         {
           Rows = {
-            new TableRow(new TableCell((Control) this.m_color_drawable, true))
+            new TableRow(new TableCell(this.m_color_drawable, true))
           }
         };
       }
@@ -269,16 +269,16 @@ namespace RDK.Controls
           Rows = {
             new TableRow(new TableCell[1]
             {
-              (TableCell) (Control) this.m_color_drawable
+              (TableCell) this.m_color_drawable
             })
           }
         };
-        this.m_outer_panel.Content = ((Control) this.m_outer_table);
+        this.m_outer_panel.Content = this.m_outer_table;
         con = ((Control) new TableLayout()
         {
           BackgroundColor = Colors.Transparent,
           Rows = {
-            new TableRow(new TableCell((Control) this.m_outer_panel, false))
+            new TableRow(new TableCell(this.m_outer_panel, false))
           }
         });
       }
@@ -1018,18 +1018,18 @@ namespace RDK.Controls
       ContextMenu contextMenu = ContextMenu;
       // Clearing first keeps repeated rebuilds from duplicating items.
       contextMenu.Items.Clear();
-      contextMenu.Items.Add((Eto.Forms.Command)new ColorPickerMenuCommand(this));
+      contextMenu.Items.Add(new ColorPickerMenuCommand(this));
       contextMenu.Items.AddSeparator();
-      contextMenu.Items.Add((Eto.Forms.Command)new CopyMenuCommand(this));
+      contextMenu.Items.Add(new CopyMenuCommand(this));
       if (!m_bNoTexture && m_view_model != null && !string.IsNullOrEmpty(m_childslotname))
       {
         CopyTextureMenuCommand copyc = new CopyTextureMenuCommand(this)
         {
           Enabled = m_view_model.IsTextureAssigned()
         };
-        contextMenu.Items.Add((Eto.Forms.Command)copyc);
+        contextMenu.Items.Add(copyc);
       }
-      contextMenu.Items.Add((Eto.Forms.Command)new PasteMenuCommand(this));
+      contextMenu.Items.Add(new PasteMenuCommand(this));
       // A locked child still shows Edit, but hides Assign and Remove.
       if(!m_bNoTexture && !m_childslotname.Equals(string.Empty))
       {
@@ -1038,20 +1038,20 @@ namespace RDK.Controls
         if (!bislock)
         {
           contextMenu.Items.AddSeparator();
-          contextMenu.Items.Add((Eto.Forms.Command)new AssignTextureMenuCommand(this, bassign));
+          contextMenu.Items.Add(new AssignTextureMenuCommand(this, bassign));
         }
         EditTextureMenuCommand cmd1 = new EditTextureMenuCommand(this)
         {
           Enabled = bassign
         };
-        contextMenu.Items.Add((Eto.Forms.Command)cmd1);
+        contextMenu.Items.Add(cmd1);
         if (!bislock)
         {
           RemoveTextureMenuCommand removemt = new RemoveTextureMenuCommand(this)
           {
             Enabled = bassign
           };
-          contextMenu.Items.Add((Eto.Forms.Command)removemt);
+          contextMenu.Items.Add(removemt);
         }
       }
       ContextMenu = contextMenu;
@@ -1074,7 +1074,7 @@ namespace RDK.Controls
       PropertyInfo property = ( base.GetType()).GetProperty(nameof (Color));
       MethodInfo methodInfo1 = property?.GetGetMethod();
       MethodInfo methodInfo2 = property?.GetSetMethod();
-      if (methodInfo1 == (MethodInfo) null || methodInfo2 == (MethodInfo) null)
+      if (methodInfo1 == null || methodInfo2 == null)
         return;
       // A mixed selection has no single color. The dialog opens on white, and the individual
       // colors are saved so they can be restored.
@@ -1103,7 +1103,7 @@ namespace RDK.Controls
         // become one undo step. The bracket closes even if the dialog throws.
         if (m_view_model != null)
           m_view_model.StartUndo();
-        DialogResult dialogResult = m_color_dialog.ShowDialog((Control) null);
+        DialogResult dialogResult = m_color_dialog.ShowDialog(null);
         if (dialogResult == DialogResult.None || dialogResult == DialogResult.Cancel || dialogResult == DialogResult.No || dialogResult == DialogResult.Ignore)
         {
           // For a mixed selection, the per-object colors captured before opening are written back
@@ -1119,7 +1119,7 @@ namespace RDK.Controls
       }      
     }
 
-    protected void OnPropertyChanged([CallerMemberName] string memberName = null) => PropertyChanged?.Invoke((object) this, new PropertyChangedEventArgs(memberName));
+    protected void OnPropertyChanged([CallerMemberName] string memberName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(memberName));
     private DataObject CreateDataObject()
     {
       if (m_view_model == null)
