@@ -269,14 +269,14 @@ namespace RDK.RenderContent
             if (e.PropertyName.CompareTo("Value") == 0)
             {
                 InternalRdkViewModel.EventPriority priority = ViewModel.SetEventPriority(InternalRdkViewModel.EventPriority.RefreshNow);
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 if (tgi != null)
                 {
                     // Assigning the info back, even the same object, always raises the
                     // "TextureGraphInfo" property change, because the setter does not compare
                     // values.
                     tgi.SetAmountU(m_edit_u.Value);
-                    ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                    ViewModel.TextureGraphInfo = tgi;
                     ViewModel.SetEventPriority(priority);
                     // Pushes the stored state back into every control, including the slider that
                     // sent this event.
@@ -309,11 +309,11 @@ namespace RDK.RenderContent
             if (e.PropertyName.CompareTo("Value") == 0)
             {
                 InternalRdkViewModel.EventPriority priority = ViewModel.SetEventPriority(InternalRdkViewModel.EventPriority.RefreshNow);
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 if (tgi != null)
                 {
                     tgi.SetAmountV(m_edit_v.Value);
-                    ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                    ViewModel.TextureGraphInfo = tgi;
                     ViewModel.SetEventPriority(priority);
                     SetTextureGraphInfo(tgi);
                 }
@@ -340,11 +340,11 @@ namespace RDK.RenderContent
             if (e.PropertyName.CompareTo("Value") == 0)
             {
                 InternalRdkViewModel.EventPriority priority = ViewModel.SetEventPriority(InternalRdkViewModel.EventPriority.RefreshNow);
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 if (tgi != null)
                 {
                     tgi.SetAmountW(m_edit_w.Value);
-                    ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                    ViewModel.TextureGraphInfo = tgi;
                     ViewModel.SetEventPriority(priority);
                     SetTextureGraphInfo(tgi);
                 }
@@ -367,11 +367,11 @@ namespace RDK.RenderContent
             // Only the newly checked one changes the active axis.
             if (m_u_rb.Checked== true)
             {
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 if (tgi != null)
                 {
                     tgi.SetActiveAxis(TextureGraphInfo.Axis.kU);
-                    ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                    ViewModel.TextureGraphInfo = tgi;
                     SetTextureGraphInfo(tgi);
                 }
             }
@@ -381,11 +381,11 @@ namespace RDK.RenderContent
         {
             if (m_v_rb.Checked == true)
             {
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 if (tgi != null)
                 {
                     tgi.SetActiveAxis(TextureGraphInfo.Axis.kV);
-                    ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                    ViewModel.TextureGraphInfo = tgi;
                     SetTextureGraphInfo(tgi);
                 }
             }
@@ -395,11 +395,11 @@ namespace RDK.RenderContent
         {
             if (m_w_rb.Checked == true)
             {
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 if (tgi != null)
                 {
                     tgi.SetActiveAxis(TextureGraphInfo.Axis.kW);
-                    ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                    ViewModel.TextureGraphInfo = tgi;
                     SetTextureGraphInfo(tgi);
                 }
             }
@@ -412,11 +412,11 @@ namespace RDK.RenderContent
         /// </summary>
         void OnRClicked(object sender, EventArgs e)
         {
-            TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+            TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
             if (tgi != null)
             {
                 tgi.SetActiveChannel(TextureGraphInfo.Channel.kRed);
-                ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                ViewModel.TextureGraphInfo = tgi;
                 m_r_btn.Checked = true;
                 m_b_btn.Checked = false;
                 m_g_btn.Checked = false;
@@ -428,11 +428,11 @@ namespace RDK.RenderContent
         }
         void OnBClicked(object sender, EventArgs e)
         {
-            TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+            TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
             if (tgi != null)
             {
                 tgi.SetActiveChannel(TextureGraphInfo.Channel.kBlue);
-                ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                ViewModel.TextureGraphInfo = tgi;
                 m_r_btn.Checked = false;
                 m_b_btn.Checked = true;
                 m_g_btn.Checked = false;
@@ -443,11 +443,11 @@ namespace RDK.RenderContent
         }
         void OnGClicked(object sender, EventArgs e)
         {
-            TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+            TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
             if (tgi != null)
             {
                 tgi.SetActiveChannel(TextureGraphInfo.Channel.kGreen);
-                ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                ViewModel.TextureGraphInfo = tgi;
                 m_r_btn.Checked = false;
                 m_b_btn.Checked = false;
                 m_g_btn.Checked = true;
@@ -458,11 +458,11 @@ namespace RDK.RenderContent
         }
         void OnAClicked(object sender, EventArgs e)
         {
-            TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+            TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
             if (tgi != null)
             {
                 tgi.SetActiveChannel(TextureGraphInfo.Channel.kAlpha);
-                ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                ViewModel.TextureGraphInfo = tgi;
                 m_r_btn.Checked = false;
                 m_b_btn.Checked = false;
                 m_g_btn.Checked = false;
@@ -473,11 +473,11 @@ namespace RDK.RenderContent
         }
         void OnLClicked(object sender, EventArgs e)
         {
-            TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+            TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
             if (tgi != null)
             {
                 tgi.SetActiveChannel(TextureGraphInfo.Channel.kLum);
-                ((RdkGraphViewModel)ViewModel).TextureGraphInfo = tgi;
+                ViewModel.TextureGraphInfo = tgi;
                 m_r_btn.Checked = false;
                 m_b_btn.Checked = false;
                 m_g_btn.Checked = false;
@@ -634,12 +634,12 @@ namespace RDK.RenderContent
             // ignored.
             if (e.PropertyName.Equals("TextureGraphInfo"))
             {
-                TextureGraphInfo tgi = ((RdkGraphViewModel)ViewModel).TextureGraphInfo;
+                TextureGraphInfo tgi = ViewModel.TextureGraphInfo;
                 SetTextureGraphInfo(tgi);
             }
             else if (e.PropertyName.Equals("TextureEvaluator"))
             {
-                TextureEvaluator te = ((RdkGraphViewModel)ViewModel).TextureEvaluator;
+                TextureEvaluator te = ViewModel.TextureEvaluator;
                 SetTextureEvaluator(te);
             }
         }
