@@ -22,7 +22,7 @@ namespace RDK.Controls.BreadCrumbUI
       // nothing was created.
       if (typeof(RdkBreadCrumbViewModel).GUID == id)
       {
-        RdkBreadCrumbViewModel myTabViewModel = new RdkBreadCrumbViewModel() as RdkBreadCrumbViewModel;
+        RdkBreadCrumbViewModel myTabViewModel = new RdkBreadCrumbViewModel();
 
         return myTabViewModel.CppPointer;
       }

@@ -447,7 +447,7 @@ namespace RDK.Controls.NewContentControl
 
       task_cmd.UserExecute(origin);
       // Keeps the origin alive until the native task call has returned.
-      GC.KeepAlive((object)origin);
+      GC.KeepAlive(origin);
     }
 
     /// <summary>
@@ -473,7 +473,7 @@ namespace RDK.Controls.NewContentControl
       origin.ParentWindow = ParentWindow.NativeHandle;
 
       task_cmd.UserExecute(origin);
-      GC.KeepAlive((object)origin);
+      GC.KeepAlive(origin);
     }
     #endregion
     #region EventHandling
@@ -613,7 +613,7 @@ namespace RDK.Controls.NewContentControl
 
       // The origin must stay alive until the menu items have queried it. The factory is disposed
       // only after that.
-      GC.KeepAlive((object)origin);
+      GC.KeepAlive(origin);
       factory.Dispose();
 
       // When neither flag is set, the menu is attached but not shown.
@@ -726,7 +726,7 @@ namespace RDK.Controls.NewContentControl
       uint more = 1;
       UnsafeNativeMethods.CRhRdkTask_RhRdkSetFlagsForMoreTypes(more);
 
-      GC.KeepAlive((object)origin);
+      GC.KeepAlive(origin);
       factory.Dispose();
 
       m_thumbview.ContextMenu.Closed += OnContextMenuClosed;

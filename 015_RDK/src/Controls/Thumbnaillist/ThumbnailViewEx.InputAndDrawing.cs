@@ -1622,8 +1622,8 @@ namespace RDK.Controls.Thumbnaillist
       int item_height = m_thumbnailsize.Height;
       int item_width = m_thumbnailsize.Width;
       //th_modellist_list_bitmap\
-      int bottom_row = (int)(visible_rect.Bottom / item_height);
-      int top_row = (int)(visible_rect.Top / item_height);
+      int bottom_row = visible_rect.Bottom / item_height;
+      int top_row = visible_rect.Top / item_height;
       //th_modellist_list_bitmap\
       selected = GetSelectedContentsFromViewModel();
 

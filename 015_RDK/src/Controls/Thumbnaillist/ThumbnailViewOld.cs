@@ -2030,7 +2030,7 @@ namespace RDK.Controls.Thumbnaillist
                 m_name_edit_form = new NameEditForm(item);
 
                 // Slightly adjust the form to compilsate the width.
-                int height = (int)m_name_edit_form.Height;
+                int height = m_name_edit_form.Height;
 
                 local = item.NameLabelPoint;
                 local.Y = local.Y - 2;
