@@ -166,7 +166,7 @@ namespace RDK.RenderContent
           // Priority is lowered only for the write of the multiplier and then restored to its
           // previous value.
           var priority = this.ViewModel.SetEventPriority(InternalRdkViewModel.EventPriority.Other);
-          (this.ViewModel as RdkBasicEnvironmentViewModel).Multiplier = m_intensity_slider.Value1;
+          this.ViewModel.Multiplier = m_intensity_slider.Value1;
           this.ViewModel.SetEventPriority(priority);
           // Disposal is null-tolerant because an end can arrive without a matching begin.
           m_intensity_undo?.Dispose();
@@ -789,7 +789,7 @@ namespace RDK.RenderContent
 
     private Eto.Drawing.Image GetPreviewImagery(Rhino.Render.RenderContent c)
     {
-      RenderTexture rtexture = (RenderTexture)((c as RenderTexture));
+      RenderTexture rtexture = c as RenderTexture;
       if (rtexture != null)
       {
         // The texture simulation is rendered into a bitmap of the current control size. If it

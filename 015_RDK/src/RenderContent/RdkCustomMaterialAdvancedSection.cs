@@ -108,9 +108,9 @@ namespace RDK.RenderContent
         Style = "nofocusnoborder",
         SelectionMode = SegmentedSelectionMode.Multiple
       };
-      this.m_buttons.Items.Add((SegmentedItem)this.m_self_illumination_btn);
-      this.m_buttons.Items.Add((SegmentedItem)this.m_fresnel_reflectivity_btn);
-      this.m_buttons.Items.Add((SegmentedItem)this.m_alpha_transparency_btn);
+      this.m_buttons.Items.Add(this.m_self_illumination_btn);
+      this.m_buttons.Items.Add(this.m_fresnel_reflectivity_btn);
+      this.m_buttons.Items.Add(this.m_alpha_transparency_btn);
       Font font = SystemFonts.Default();
       if (HostUtils.RunningOnOSX)
         font = new Font(font.Family, font.Size * 0.85f, font.FontStyle, font.FontDecoration);

@@ -497,7 +497,7 @@ namespace RDK.RenderContent
             while (rc != null)
             {
               if (rc.TypeId.Equals(m_type_id))
-                rc.SetParameter("ior", (double)IOR.Value);
+                rc.SetParameter("ior", IOR.Value);
               rc = it.Next();
             }
           }            

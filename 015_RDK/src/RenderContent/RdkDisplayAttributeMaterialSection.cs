@@ -45,7 +45,7 @@ namespace RDK.RenderContent
           float dpi_scale = (ParentWindow != null ? ParentWindow.LogicalPixelSize : 1.0f);
           return (int)(((m_table.Height + 2 * m_table_padding_int_value) * dpi_scale));
         }
-        return (int)m_table.Height + 2 * m_table_padding_int_value;
+        return m_table.Height + 2 * m_table_padding_int_value;
       }
     }
 

@@ -60,7 +60,7 @@ namespace RDK.RenderContent
 
 			if (m_color_picker != null)
 			{
-				((Eto.Forms.Control)m_color_picker).Dispose();
+				m_color_picker.Dispose();
 				m_color_picker = null;
 			}
 		}
@@ -235,7 +235,7 @@ namespace RDK.RenderContent
 			base.OnViewModelActivated(sender, e);
 
 			DisplayData();
-			((Eto.Forms.Control)m_color_picker).Invalidate();
+			m_color_picker.Invalidate();
 		}
 
 		void SetFrost()

@@ -651,7 +651,7 @@ namespace RDK.RenderContent
 
       if (m_filename_dd.SelectedKey != null)
       {
-        ViewModel.SetTextureFileName((string)m_filename_dd.SelectedKey);
+        ViewModel.SetTextureFileName(m_filename_dd.SelectedKey);
         DisplayData();
         if(m_filename_dd.SelectedIndex != -1)
           m_last_good_selected_index = m_filename_dd.SelectedIndex;

@@ -431,7 +431,7 @@ namespace RDK.RenderContent
               {
                 if (item.TypeId.Equals(this.m_type_id))
                 {
-                  item.SetParameter("scale-to-clamp", (bool)ScaleToClamp.Value);
+                  item.SetParameter("scale-to-clamp", ScaleToClamp.Value);
                 }
                 item = iter.Next();
               }
@@ -451,7 +451,7 @@ namespace RDK.RenderContent
               {
                 if (item.TypeId.Equals(this.m_type_id))
                 {
-                  item.SetParameter("inverse", (bool)Invert.Value);
+                  item.SetParameter("inverse", Invert.Value);
                 }
                 item = iter.Next();
               }

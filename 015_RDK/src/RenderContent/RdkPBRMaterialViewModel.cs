@@ -82,7 +82,7 @@ namespace RDK.RenderContent
         if (ior_menus != null)
         {
           RDK.Controls.Menu main_menu = new RDK.Controls.Menu(null, "", true);
-          ior_menus.BuildMenu(main_menu as RdkMenu);
+          ior_menus.BuildMenu(main_menu);
 
           return main_menu;
         }

@@ -440,7 +440,7 @@ namespace RDK.RenderContent
                         {
                             if (rc.TypeId.Equals(m_type_id))
                             {
-                              rc.SetParameter("blur-radius", (double)BlurRadius.Value);
+                              rc.SetParameter("blur-radius", BlurRadius.Value);
                             }
                             rc = iter.Next();
                         }

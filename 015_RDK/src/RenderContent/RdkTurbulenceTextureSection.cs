@@ -54,7 +54,7 @@ namespace RDK.RenderContent
       get
       {
         // Adds padding on both top and bottom to the content height.
-        return (int)this.Content.Height + (2 * m_table_padding_int_value);
+        return this.Content.Height + (2 * m_table_padding_int_value);
       }
     }
     #endregion
