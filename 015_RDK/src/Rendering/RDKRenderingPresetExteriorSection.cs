@@ -522,7 +522,7 @@ class RDKRenderingPresetExteriorSection : RenderSection
 
     dialog.RestorePosition();
     if (!dialog.ShowModal(ParentWindow))
-      ViewModel.WriteSunData((SunData)m_sun_data);
+      ViewModel.WriteSunData(m_sun_data);
   }
 
   private void CopySunData(Sun sun)

@@ -416,10 +416,10 @@ namespace RDK.Rendering
             // Each radio button is assigned only when it differs from the view model. The two
             // buttons always end up opposite to each other: ShadowOnly checks the shadow button,
             // and otherwise the material button is checked.
-            if ((bool)m_effect_shadow_rb.Checked != ViewModel.ShadowOnly)
+            if (m_effect_shadow_rb.Checked != ViewModel.ShadowOnly)
                 m_effect_shadow_rb.Checked = ViewModel.ShadowOnly;
 
-            if ((bool)m_effect_material_rb.Checked != !(ViewModel.ShadowOnly))
+            if (m_effect_material_rb.Checked != !(ViewModel.ShadowOnly))
                 m_effect_material_rb.Checked = !(ViewModel.ShadowOnly);
             EnableDisableControls();
             RegisterControlEvents();

@@ -600,7 +600,7 @@ namespace RDK.Rendering
         /// </summary>
         private void OnSolidColorChanged(object sender, EventArgs e)
         {
-            ViewModel.SolidColorOn = (bool)m_solid_color_rb.Checked;
+            ViewModel.SolidColorOn = m_solid_color_rb.Checked;
         }
 
         /// <summary>
@@ -608,7 +608,7 @@ namespace RDK.Rendering
         /// </summary>
         private void OnGradientChanged(object sender, EventArgs e)
         {
-            ViewModel.GradientOn = (bool)m_gradient_rb.Checked;
+            ViewModel.GradientOn = m_gradient_rb.Checked;
         }
         
         private void SetAngle()

@@ -2159,7 +2159,7 @@ namespace RDK.Rendering
           // The texture is fetched again through the writeable lookup, so the parameter change is
           // made on the editable content and then committed.
           RenderContent tex_upd = rcl.LookUpContent(texture.Id);
-          tex_upd.SetParameter("azimuth", (double)azimuth);
+          tex_upd.SetParameter("azimuth", azimuth);
         }
       }
 
@@ -2618,7 +2618,7 @@ namespace RDK.Rendering
                 if (cur_child.GetParameter("intensity") != null)
                 {
                   cur_child.BeginChange( RenderContent.ChangeContexts.UI );
-                  cur_child.SetParameter("intensity", (double)Intensity);
+                  cur_child.SetParameter("intensity", Intensity);
                   cur_child.EndChange();
                   return;
                 }
@@ -2627,13 +2627,13 @@ namespace RDK.Rendering
                 if (cur_child.GetParameter("multiplier") != null)
                 {
                   cur_child.BeginChange(RenderContent.ChangeContexts.UI);
-                  cur_child.SetParameter("multiplier", (double)Intensity);
+                  cur_child.SetParameter("multiplier", Intensity);
                   cur_child.EndChange();
                 }
                 else if (cur_child.GetParameter("rdk-texture-adjust-multiplier") != null)
                 {
                   cur_child.BeginChange(RenderContent.ChangeContexts.UI);
-                  cur_child.SetParameter("rdk-texture-adjust-multiplier", (double)Intensity);
+                  cur_child.SetParameter("rdk-texture-adjust-multiplier", Intensity);
                   cur_child.EndChange();
                   return;
                 }
