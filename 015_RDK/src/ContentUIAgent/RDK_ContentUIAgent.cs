@@ -468,19 +468,19 @@ namespace RDK.ContentUIAgent
 
             // A single view model serves all eleven sections, so data sources are copied only once
             // and every section edits the same state.
-            RenderContent.RdkPBRMaterialViewModel model1 = new RenderContent.RdkPBRMaterialViewModel();
-            UnsafeNativeMethods.ExpandableContentUI_CopyDataSourcesTo(ctrl.CppPointer, model1.CppPointer);
-            ctrl.AddSection(section1, model1);
-            ctrl.AddSection(section2, model1);
-            ctrl.AddSection(section3, model1);
-            ctrl.AddSection(section4, model1);
-            ctrl.AddSection(section5, model1);
-            ctrl.AddSection(section6, model1);
-            ctrl.AddSection(section7, model1);
-            ctrl.AddSection(section8, model1);
-            ctrl.AddSection(section9, model1);
-            ctrl.AddSection(section10, model1);
-            ctrl.AddSection(section11, model1);
+            RenderContent.RdkPBRMaterialViewModel view_model = new RenderContent.RdkPBRMaterialViewModel();
+            UnsafeNativeMethods.ExpandableContentUI_CopyDataSourcesTo(ctrl.CppPointer, view_model.CppPointer);
+            ctrl.AddSection(section1, view_model);
+            ctrl.AddSection(section2, view_model);
+            ctrl.AddSection(section3, view_model);
+            ctrl.AddSection(section4, view_model);
+            ctrl.AddSection(section5, view_model);
+            ctrl.AddSection(section6, view_model);
+            ctrl.AddSection(section7, view_model);
+            ctrl.AddSection(section8, view_model);
+            ctrl.AddSection(section9, view_model);
+            ctrl.AddSection(section10, view_model);
+            ctrl.AddSection(section11, view_model);
 
             // Each section is activated only after all of them have been added.
             section1.OnViewModelActivated(this, new EventArgs());
