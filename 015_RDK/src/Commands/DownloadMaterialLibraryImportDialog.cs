@@ -198,15 +198,15 @@ namespace RDK.Commands
 
         bool UnZipFile()
         {
-            OpenFileDialog openFileDialog1 = new OpenFileDialog();
+            OpenFileDialog openFileDialog = new OpenFileDialog();
             FileFilter zip_filter = new FileFilter { Name = Rhino.UI.Localization.LocalizeString("ZIP", 1760), Extensions = new string[] { ".zip" } };
-            openFileDialog1.Filters.Add(zip_filter);
-            openFileDialog1.CurrentFilter = zip_filter;
+            openFileDialog.Filters.Add(zip_filter);
+            openFileDialog.CurrentFilter = zip_filter;
 
-            var dr = openFileDialog1.ShowDialog(RhinoEtoApp.MainWindow);
+            var dr = openFileDialog.ShowDialog(RhinoEtoApp.MainWindow);
             if (dr == DialogResult.Ok || dr == DialogResult.Yes)
             {
-                string source = openFileDialog1.FileName;
+                string source = openFileDialog.FileName;
                 // Any zip whose path does not contain this exact file name is ignored and the
                 // method returns false without extracting.
                 if (source.Contains("LibraryTextures_Rhino_7.zip"))
