@@ -1072,9 +1072,9 @@ namespace RDK.Controls
       // The setter is looked up on the runtime type, so a subclass's Color property is the one the
       // dialog writes through. Without both accessors the dialog is not shown.
       PropertyInfo property = ( base.GetType()).GetProperty(nameof (Color));
-      MethodInfo methodInfo1 = property?.GetGetMethod();
-      MethodInfo methodInfo2 = property?.GetSetMethod();
-      if (methodInfo1 == null || methodInfo2 == null)
+      MethodInfo colorGetter = property?.GetGetMethod();
+      MethodInfo colorSetter = property?.GetSetMethod();
+      if (colorGetter == null || colorSetter == null)
         return;
       // A mixed selection has no single color. The dialog opens on white, and the individual
       // colors are saved so they can be restored.
@@ -1090,7 +1090,7 @@ namespace RDK.Controls
         m_color_dialog.ColorList = m_color_list;
       // Every change made in the dialog is pushed through the setter straight away, so the view
       // model updates live while the dialog is open.
-      m_color_dialog.ColorChanged += (colorChangedSender, args) => methodInfo2.Invoke(this, new object[1]
+      m_color_dialog.ColorChanged += (colorChangedSender, args) => colorSetter.Invoke(this, new object[1]
       {
         m_color_dialog.Color
       });
