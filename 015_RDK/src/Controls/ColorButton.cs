@@ -740,14 +740,14 @@ namespace RDK.Controls
           {
             IntPtr ptrString = classArrayString.NonConstPointer();
             UnsafeNativeMethods.RdkGetText_Colors(dataFromClipboard, ptrString);
-            string[] strArray = classArrayString.ToArray();
+            string[] xmlTexts = classArrayString.ToArray();
             System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
             // With no resolver, LoadXml never fetches external DTDs or entities named in clipboard
             // text.
             xmlDocument.XmlResolver = null;
             // Each clipboard entry sets Color in its own undo bracket, so with several entries the
             // last one wins.
-            foreach (string xmlcontet in strArray)
+            foreach (string xmlcontet in xmlTexts)
             {
               xmlDocument.LoadXml(xmlcontet);
               System.Xml.XmlElement xmlElement = xmlDocument.DocumentElement;
