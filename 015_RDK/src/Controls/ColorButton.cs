@@ -255,7 +255,7 @@ namespace RDK.Controls
         con = new TableLayout()
         {
           Rows = {
-            new TableRow(new TableCell((Control) this.m_color_drawable, true))
+            new TableRow(new TableCell(this.m_color_drawable, true))
           }
         };
       }
@@ -269,16 +269,16 @@ namespace RDK.Controls
           Rows = {
             new TableRow(new TableCell[1]
             {
-              (TableCell) (Control) this.m_color_drawable
+              (TableCell) this.m_color_drawable
             })
           }
         };
-        this.m_outer_panel.Content = ((Control) this.m_outer_table);
+        this.m_outer_panel.Content = this.m_outer_table;
         con = ((Control) new TableLayout()
         {
           BackgroundColor = Colors.Transparent,
           Rows = {
-            new TableRow(new TableCell((Control) this.m_outer_panel, false))
+            new TableRow(new TableCell(this.m_outer_panel, false))
           }
         });
       }
@@ -740,43 +740,43 @@ namespace RDK.Controls
           {
             IntPtr ptrString = classArrayString.NonConstPointer();
             UnsafeNativeMethods.RdkGetText_Colors(dataFromClipboard, ptrString);
-            string[] strArray = classArrayString.ToArray();
+            string[] xmlTexts = classArrayString.ToArray();
             System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
             // With no resolver, LoadXml never fetches external DTDs or entities named in clipboard
             // text.
             xmlDocument.XmlResolver = null;
             // Each clipboard entry sets Color in its own undo bracket, so with several entries the
             // last one wins.
-            foreach (string xmlcontet in strArray)
+            foreach (string xmlcontet in xmlTexts)
             {
               xmlDocument.LoadXml(xmlcontet);
               System.Xml.XmlElement xmlElement = xmlDocument.DocumentElement;
               System.Xml.XmlNode v = xmlElement.FirstChild;
               if (v!=null)
               {
-                string str1 = v.InnerText;
+                string hexString = v.InnerText;
                 // The hex text is handled in two-character pairs. Eight characters keep the first
                 // pair and reverse the other three: "11223344" becomes "11443322". Any other
                 // length reverses the first three pairs ("FF8040" becomes "4080FF") and ignores
                 // anything past six characters.
-                str1 = str1.Replace("0x", "");
-                string colorString1;
-                if (str1.Length == 8)
+                hexString = hexString.Replace("0x", "");
+                string colorString;
+                if (hexString.Length == 8)
                 {
-                  string onestr = str1.Substring(0, 2);
-                  string twostr = str1.Substring(2, 2);
-                  string threestr = str1.Substring(4, 2);
-                  string fourstr = str1.Substring(6, 2);
-                  colorString1 = onestr + fourstr + threestr + twostr;
+                  string onestr = hexString.Substring(0, 2);
+                  string twostr = hexString.Substring(2, 2);
+                  string threestr = hexString.Substring(4, 2);
+                  string fourstr = hexString.Substring(6, 2);
+                  colorString = onestr + fourstr + threestr + twostr;
                 }
                 else
                 {
-                  string onestr = str1.Substring(0, 2);
-                  string twostr = str1.Substring(2, 2);
-                  string threestr = str1.Substring(4, 2);
-                  colorString1 = threestr + twostr + onestr;
+                  string onestr = hexString.Substring(0, 2);
+                  string twostr = hexString.Substring(2, 2);
+                  string threestr = hexString.Substring(4, 2);
+                  colorString = threestr + twostr + onestr;
                 }
-                System.Drawing.Color color = System.Drawing.ColorTranslator.FromHtml("#" + colorString1);
+                System.Drawing.Color color = System.Drawing.ColorTranslator.FromHtml("#" + colorString);
                 if (m_view_model != null)
                   m_view_model.StartUndo();
                 Color = RdkUtilities.ConvertToEtoColor(color, m_use_alpha);
@@ -1018,18 +1018,18 @@ namespace RDK.Controls
       ContextMenu contextMenu = ContextMenu;
       // Clearing first keeps repeated rebuilds from duplicating items.
       contextMenu.Items.Clear();
-      contextMenu.Items.Add((Eto.Forms.Command)new ColorPickerMenuCommand(this));
+      contextMenu.Items.Add(new ColorPickerMenuCommand(this));
       contextMenu.Items.AddSeparator();
-      contextMenu.Items.Add((Eto.Forms.Command)new CopyMenuCommand(this));
+      contextMenu.Items.Add(new CopyMenuCommand(this));
       if (!m_bNoTexture && m_view_model != null && !string.IsNullOrEmpty(m_childslotname))
       {
         CopyTextureMenuCommand copyc = new CopyTextureMenuCommand(this)
         {
           Enabled = m_view_model.IsTextureAssigned()
         };
-        contextMenu.Items.Add((Eto.Forms.Command)copyc);
+        contextMenu.Items.Add(copyc);
       }
-      contextMenu.Items.Add((Eto.Forms.Command)new PasteMenuCommand(this));
+      contextMenu.Items.Add(new PasteMenuCommand(this));
       // A locked child still shows Edit, but hides Assign and Remove.
       if(!m_bNoTexture && !m_childslotname.Equals(string.Empty))
       {
@@ -1038,20 +1038,20 @@ namespace RDK.Controls
         if (!bislock)
         {
           contextMenu.Items.AddSeparator();
-          contextMenu.Items.Add((Eto.Forms.Command)new AssignTextureMenuCommand(this, bassign));
+          contextMenu.Items.Add(new AssignTextureMenuCommand(this, bassign));
         }
         EditTextureMenuCommand cmd1 = new EditTextureMenuCommand(this)
         {
           Enabled = bassign
         };
-        contextMenu.Items.Add((Eto.Forms.Command)cmd1);
+        contextMenu.Items.Add(cmd1);
         if (!bislock)
         {
           RemoveTextureMenuCommand removemt = new RemoveTextureMenuCommand(this)
           {
             Enabled = bassign
           };
-          contextMenu.Items.Add((Eto.Forms.Command)removemt);
+          contextMenu.Items.Add(removemt);
         }
       }
       ContextMenu = contextMenu;
@@ -1072,9 +1072,9 @@ namespace RDK.Controls
       // The setter is looked up on the runtime type, so a subclass's Color property is the one the
       // dialog writes through. Without both accessors the dialog is not shown.
       PropertyInfo property = ( base.GetType()).GetProperty(nameof (Color));
-      MethodInfo methodInfo1 = property?.GetGetMethod();
-      MethodInfo methodInfo2 = property?.GetSetMethod();
-      if (methodInfo1 == (MethodInfo) null || methodInfo2 == (MethodInfo) null)
+      MethodInfo colorGetter = property?.GetGetMethod();
+      MethodInfo colorSetter = property?.GetSetMethod();
+      if (colorGetter == null || colorSetter == null)
         return;
       // A mixed selection has no single color. The dialog opens on white, and the individual
       // colors are saved so they can be restored.
@@ -1090,7 +1090,7 @@ namespace RDK.Controls
         m_color_dialog.ColorList = m_color_list;
       // Every change made in the dialog is pushed through the setter straight away, so the view
       // model updates live while the dialog is open.
-      m_color_dialog.ColorChanged += (colorChangedSender, args) => methodInfo2.Invoke(this, new object[1]
+      m_color_dialog.ColorChanged += (colorChangedSender, args) => colorSetter.Invoke(this, new object[1]
       {
         m_color_dialog.Color
       });
@@ -1103,7 +1103,7 @@ namespace RDK.Controls
         // become one undo step. The bracket closes even if the dialog throws.
         if (m_view_model != null)
           m_view_model.StartUndo();
-        DialogResult dialogResult = m_color_dialog.ShowDialog((Control) null);
+        DialogResult dialogResult = m_color_dialog.ShowDialog(null);
         if (dialogResult == DialogResult.None || dialogResult == DialogResult.Cancel || dialogResult == DialogResult.No || dialogResult == DialogResult.Ignore)
         {
           // For a mixed selection, the per-object colors captured before opening are written back
@@ -1119,7 +1119,7 @@ namespace RDK.Controls
       }      
     }
 
-    protected void OnPropertyChanged([CallerMemberName] string memberName = null) => PropertyChanged?.Invoke((object) this, new PropertyChangedEventArgs(memberName));
+    protected void OnPropertyChanged([CallerMemberName] string memberName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(memberName));
     private DataObject CreateDataObject()
     {
       if (m_view_model == null)

@@ -108,9 +108,9 @@ namespace RDK.RenderContent
         Style = "nofocusnoborder",
         SelectionMode = SegmentedSelectionMode.Multiple
       };
-      this.m_buttons.Items.Add((SegmentedItem)this.m_self_illumination_btn);
-      this.m_buttons.Items.Add((SegmentedItem)this.m_fresnel_reflectivity_btn);
-      this.m_buttons.Items.Add((SegmentedItem)this.m_alpha_transparency_btn);
+      this.m_buttons.Items.Add(this.m_self_illumination_btn);
+      this.m_buttons.Items.Add(this.m_fresnel_reflectivity_btn);
+      this.m_buttons.Items.Add(this.m_alpha_transparency_btn);
       Font font = SystemFonts.Default();
       if (HostUtils.RunningOnOSX)
         font = new Font(font.Family, font.Size * 0.85f, font.FontStyle, font.FontDecoration);
@@ -224,15 +224,15 @@ namespace RDK.RenderContent
 
     private bool ButtonSelected(RdkCustomMaterialAdvancedSection.ButtonMode mode)
     {
-      bool flag = false;
+      bool selected = false;
       // Checks every selected index, so the result is true if the mode's index is anywhere in the
       // selection.
       foreach (int selectedIndex in this.m_buttons.SelectedIndexes)
       {
         if (selectedIndex == (int)mode)
-          flag = true;
+          selected = true;
       }
-      return flag;
+      return selected;
     }
 
     private void OnSelfIlluminationChanged(object sender, EventArgs e)
