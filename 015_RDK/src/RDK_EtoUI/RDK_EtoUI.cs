@@ -435,8 +435,8 @@ namespace RDK_EtoUI
         null, ResourceIds.Tabs_PropMaterialSvg, PanelType.PerDoc);
 
       string caption = Localization.LocalizeString("Environments", 793);
-      Type EnvividEditor = typeof(EtoEnvironmentEditorDlg);
-      Panels.RegisterPanel(this, EnvividEditor, caption,
+      Type EnvironmentsEditor = typeof(EtoEnvironmentEditorDlg);
+      Panels.RegisterPanel(this, EnvironmentsEditor, caption,
         null, ResourceIds.Tabs_TabEnvironmentsSvg, Rhino.UI.PanelType.PerDoc);
 
       caption = Localization.LocalizeString("Textures", 804);
