@@ -243,8 +243,8 @@ namespace RDK.Panels.LibsFileExp
       var row = new TableRow();
       if (m_list.Count > 1)
       {
-        var icou = m_list.Count;
-        for (int i = icou; i > 0; i--)
+        var count = m_list.Count;
+        for (int i = count; i > 0; i--)
           row.Cells.Add(new TableCell(m_list[i-1], false));
 
         if (add_item)

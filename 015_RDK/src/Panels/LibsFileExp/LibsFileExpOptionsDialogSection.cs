@@ -418,8 +418,8 @@ namespace RDK.Panels.LibsFileExp
     {
       // The delete button is only enabled when a row is selected, so SelectedItem is expected to
       // be non-null here.
-      var falem = m_folder_grid.SelectedItem;
-      m_grid_collection.Remove(falem);
+      var selected_element = m_folder_grid.SelectedItem;
+      m_grid_collection.Remove(selected_element);
       m_folder_grid.ReloadData();
       OnChangeAnything();
 
@@ -652,10 +652,10 @@ namespace RDK.Panels.LibsFileExp
     {
       var l = new List<FolderElement>();
 
-      foreach (FolderElement faly in m_grid_collection)
+      foreach (FolderElement element in m_grid_collection)
       {
-        if (RdkUtilities.IsNotEmpty(faly.Name))
-          l.Add(faly);
+        if (RdkUtilities.IsNotEmpty(element.Name))
+          l.Add(element);
       }
 
       // Blank rows are filtered out before joining, so the separator count comes from the filtered
