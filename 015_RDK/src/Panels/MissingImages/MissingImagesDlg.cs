@@ -147,22 +147,22 @@ namespace RDK.Panels.MissingImages
             normalized = "";
 
             // Keep about 60% of the path segments, integer-truncated, and drop the one at index
-            // num. For 6 segments, num is 3: segments 0 and 1 are kept, then "...", then segments
+            // cut_index. For 6 segments, cut_index is 3: segments 0 and 1 are kept, then "...", then segments
             // 4 and 5. Segments 2 and 3 are gone. On each pass the path shrinks by at least one
             // segment.
-            int num = ((count * 60) / 100);
-            if (num > 1)
+            int cut_index = ((count * 60) / 100);
+            if (cut_index > 1)
             {
               // An ellipsis segment from an earlier pass is skipped here, so repeated passes leave
               // at most one "..." in the result instead of a growing run of them.
-              for (int i = 0; i < (num - 1); i++)
+              for (int i = 0; i < (cut_index - 1); i++)
                 if (tokens[i] != ellipse)
                   normalized += tokens[i] + unix_slash;
 
               normalized += ellipse + unix_slash;
             }
 
-            for (int i = (num + 1); i < count; i++)
+            for (int i = (cut_index + 1); i < count; i++)
             {
               if (tokens[i] != ellipse)
               {
@@ -274,7 +274,7 @@ namespace RDK.Panels.MissingImages
       m_list_files.AllowColumnReordering = false;
       m_list_files.GridLines = GridLines.None;
 
-      CustomCell fenc = new CustomCell
+      CustomCell file_name_cell = new CustomCell
       {
         CreateCell = e =>
         {
@@ -287,7 +287,7 @@ namespace RDK.Panels.MissingImages
 
       GridColumn file_name_column = new GridColumn
       {
-        DataCell = fenc,
+        DataCell = file_name_cell,
         Editable = false,
         AutoSize = true
       };
