@@ -53,7 +53,7 @@ namespace RDK.Panels
     ImageView m_image_view;
     Button m_button;
     bool bScaleFirst = true;
-    static int aaa;
+    static int s_change_value_clicks;
 
     public TestPanel(uint serial)
     {
@@ -472,13 +472,13 @@ namespace RDK.Panels
     }
 
     /// <summary>
-    /// Each click swaps m_slider5 between 1.001 and 1. The static counter aaa decides which value
-    /// comes next: even counts give 1.001 and odd counts give 1. Because aaa is static, the turn is
+    /// Each click swaps m_slider5 between 1.001 and 1. The static counter s_change_value_clicks decides which value
+    /// comes next: even counts give 1.001 and odd counts give 1. Because s_change_value_clicks is static, the turn is
     /// shared by every TestPanel instance.
     /// </summary>
     void ChangeValueClick(object sender, EventArgs e)
     {
-      if (aaa % 2 == 0)
+      if (s_change_value_clicks % 2 == 0)
       {
         m_slider5.Value1 = 1.001;
       }
@@ -486,7 +486,7 @@ namespace RDK.Panels
       {
         m_slider5.Value1 = 1;
       }
-      aaa++;
+      s_change_value_clicks++;
     }
 
     void OnStepperChanged(object sender, EventArgs e)

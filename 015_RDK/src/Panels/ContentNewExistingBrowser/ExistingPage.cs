@@ -300,7 +300,7 @@ namespace RDK.Panels.ContentNewExistingBrowser
         }
       };
 
-      PanelWithBorder thumba_list = new PanelWithBorder()
+      PanelWithBorder thumb_list_panel = new PanelWithBorder()
       { 
         Content = m_thumb_list_table,
         BorderThickness = 1,
@@ -361,7 +361,7 @@ namespace RDK.Panels.ContentNewExistingBrowser
         ScaleHeight = true
       };
 
-      tr2.Cells.Add(thumba_list);
+      tr2.Cells.Add(thumb_list_panel);
 
       TableRow tr3 = new TableRow()
       {

@@ -63,7 +63,7 @@ namespace RDK.Panels.Render
 
     void InitializeLayout()
     {
-      var ractions = new TableRow(new TableCell(m_gamma, true), new TableCell(m_button_1_0, true), new TableCell(m_button_1_5, true), new TableCell(m_button_1_8, true), new TableCell(m_button_2_2, true));
+      var gamma_row = new TableRow(new TableCell(m_gamma, true), new TableCell(m_button_1_0, true), new TableCell(m_button_1_5, true), new TableCell(m_button_1_8, true), new TableCell(m_button_2_2, true));
 
       var layout = new TableLayout
       {
@@ -71,7 +71,7 @@ namespace RDK.Panels.Render
         Spacing = new Size(5, 5),
         Rows =
         {
-          new TableRow(ractions),
+          new TableRow(gamma_row),
           new TableRow(new TableCell(m_graph_control, false)),
           new TableRow(m_slider),
         }
