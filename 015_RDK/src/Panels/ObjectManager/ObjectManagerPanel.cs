@@ -2010,11 +2010,11 @@ namespace RDK.Panels.ObjectManager
           return imageView;
         } else
         {
-          var flag = conv.ToBoolean(System.Globalization.CultureInfo.InvariantCulture);
+          var is_on = conv.ToBoolean(System.Globalization.CultureInfo.InvariantCulture);
 
           var check = new CheckBox();
           check.BindDataContext(c => c.ToolTip, (ObjectManagerTreeGridItem i) => Tooltip(i), DualBindingMode.OneWay);
-          check.Checked = flag;
+          check.Checked = is_on;
           check.CheckedChanged += OnCheckedChanged;
           check.Enabled = property.Editable;
 
@@ -2059,8 +2059,8 @@ namespace RDK.Panels.ObjectManager
         var obj = Value;
         if ( null != obj )
         {
-          var flag = System.Convert.ToBoolean(obj);
-          Value = !flag;
+          var is_on = System.Convert.ToBoolean(obj);
+          Value = !is_on;
         }
       }
 
@@ -2070,8 +2070,8 @@ namespace RDK.Panels.ObjectManager
         var obj = Value;
         if ( null != obj )
         {
-          var flag = System.Convert.ToBoolean(obj);
-          Value = !flag;
+          var is_on = System.Convert.ToBoolean(obj);
+          Value = !is_on;
         }
       }
 
