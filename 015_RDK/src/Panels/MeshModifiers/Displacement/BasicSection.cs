@@ -68,23 +68,23 @@ namespace RDK.Panels.MeshModifiers.Displacement
 
       if (!m_mapping_channel_stepper.IsAlternateTextVisible)
       {
-        m_mapping_channel_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_mapping_channel_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
       }
       if (!m_white_point_stepper.IsAlternateTextVisible)
       {
-        m_white_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_white_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
       }
       if (!m_black_point_stepper.IsAlternateTextVisible)
       {
-        m_black_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_black_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
       }
       if (!m_max_faces_stepper.IsAlternateTextVisible)
       {
-        m_max_faces_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_max_faces_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
       }
       if (!m_fairing_stepper.IsAlternateTextVisible)
       {
-        m_fairing_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_fairing_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
       }
     }
 
@@ -643,7 +643,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
       {
         m_mapping_channel_stepper.IsAlternateTextVisible = false;
         m_mapping_channel_stepper.Value = m_parameters.GetMappingChannel();
-        m_mapping_channel_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_mapping_channel_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
         m_mapping_channel_stepper.ValueUpdateMode = NumericUpDownWithUnitParsingUpdateMode.ValueChanged;
       }
       m_mapping_channel_stepper.Enabled = m_parameters.IsEnabledMappingChannel();
@@ -657,7 +657,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
         m_black_point_stepper.IsAlternateTextVisible = false;
         double value = m_parameters.GetBlackPoint();
         m_black_point_stepper.Value = value;
-        m_black_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_black_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
         m_black_point_stepper.ValueUpdateMode = NumericUpDownWithUnitParsingUpdateMode.ValueChanged;
       }
       m_black_point_stepper.Enabled = m_parameters.IsEnabledBlackPoint();
@@ -670,7 +670,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
       {
         m_white_point_stepper.IsAlternateTextVisible = false;
         m_white_point_stepper.Value = m_parameters.GetWhitePoint();
-        m_white_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_white_point_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
         m_white_point_stepper.ValueUpdateMode = NumericUpDownWithUnitParsingUpdateMode.ValueChanged;
       }
       m_white_point_stepper.Enabled = m_parameters.IsEnabledWhitePoint();
@@ -722,7 +722,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
       {
         m_max_faces_stepper.IsAlternateTextVisible = false;
         m_max_faces_stepper.Value = m_parameters.GetMaxFaces();
-        m_max_faces_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_max_faces_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
         m_max_faces_stepper.ValueUpdateMode = NumericUpDownWithUnitParsingUpdateMode.ValueChanged;
       }
       m_max_faces_stepper.Enabled = m_parameters.IsEnabledMaxFaces();
@@ -735,7 +735,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
       {
         m_fairing_stepper.IsAlternateTextVisible = false;
         m_fairing_stepper.Value = m_parameters.GetFairing();
-        m_fairing_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)((Int32)(-1)));
+        m_fairing_stepper.ValueUpdateMode = ((NumericUpDownWithUnitParsingUpdateMode)(-1));
         m_fairing_stepper.ValueUpdateMode = NumericUpDownWithUnitParsingUpdateMode.ValueChanged;
       }
       m_fairing_stepper.Enabled = m_parameters.IsEnabledFairing();
