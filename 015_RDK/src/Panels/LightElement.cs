@@ -536,9 +536,9 @@ namespace RDK.Panels
           if (double.TryParse(m_intensity_text, out val))
           {
             if (val > 100000000.0)
-              m_intensity = (double)100000000.0;
-            else if (val < (double)0.0)
-              m_intensity = (double)0.0;
+              m_intensity = 100000000.0;
+            else if (val < 0.0)
+              m_intensity = 0.0;
             else
               m_intensity = val;
           }

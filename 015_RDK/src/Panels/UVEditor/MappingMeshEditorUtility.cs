@@ -275,7 +275,7 @@ namespace RDK.Panels.UVEditor
     public void SetPrimaryTextureMeshColor(Eto.Drawing.Color color)
     {
       // Eto channels are passed straight into Color4f with no range conversion.
-      Color4f color4 = new Color4f((float)color.R, (float)color.G, (float)color.B, (float)color.A);
+      Color4f color4 = new Color4f(color.R, color.G, color.B, color.A);
       UnsafeNativeMethods.MappingMeshEditor_SetPrimaryTextureMeshColor(m_doc_serial, ref color4);
     }
 
