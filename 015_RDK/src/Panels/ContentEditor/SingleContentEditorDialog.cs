@@ -220,7 +220,7 @@ namespace RDK.Panels.ContentEditor
 
       // Sets the starting split to the thumbnail height plus 4 pixels; for example, a 128-pixel
       // thumbnail gives 132.
-      m_splitter_layout.Position = (int)m_floating_content_view.ThumbHeight +4; //initial preview size
+      m_splitter_layout.Position = m_floating_content_view.ThumbHeight +4; //initial preview size
 
 
       m_parent_layout = new TableLayout()

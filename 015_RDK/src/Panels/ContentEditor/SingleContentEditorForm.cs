@@ -113,7 +113,7 @@ namespace RDK.Panels.ContentEditor
         m_splitter_layout.Panel1 = env_table;
       }
       // Starting split is the thumbnail height plus 4 pixels, so a 128-pixel thumbnail gives 132.
-      m_splitter_layout.Position = (int)m_floating_content_view.ThumbHeight +4; //initial preview size
+      m_splitter_layout.Position = m_floating_content_view.ThumbHeight +4; //initial preview size
       m_parent_layout = new TableLayout()
       {
         Rows = {

@@ -291,7 +291,7 @@ namespace RDK.Panels.Render
             if (reader == null) return 0;
             var pep_id = PepId();
             var aw = new Color4f(AbsoluteWhite);
-            for (var i = (int)m_max_rows - 1; i >= 0; --i)
+            for (var i = m_max_rows - 1; i >= 0; --i)
             {
                 var enabled = new Variant(false);
                 var color = new Variant(AbsoluteWhite);
