@@ -314,7 +314,7 @@ namespace RDK.Panels
 
       // On macOS the name column is read-only because the in-place editor fails there after some
       // events.
-      if (Rhino.Runtime.HostUtils.RunningOnOSX) //RH-71040 Editable cell bug on Mac. In-place editor fails after some events
+      if (Rhino.Runtime.HostUtils.RunningOnOSX) //Editable cell bug on Mac. In-place editor fails after some events
       {
         m_tree_grid_view.Columns[0].Editable = false;
       }

@@ -191,7 +191,7 @@ namespace RDK.Panels.LibrariesDlg
 
     public void GetImages ()
     {
-      // RH-57082 The list of views doesn't get redrawn properly when reopened. The fix is to kick of a thread 100ms after
+      // The list of views doesn't get redrawn properly when reopened. The fix is to kick of a thread 100ms after
       // the actual load event.
       //
       Task.Delay (TimeSpan.FromMilliseconds (100)).ContinueWith (t => {

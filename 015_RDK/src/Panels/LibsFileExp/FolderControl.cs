@@ -266,10 +266,10 @@ namespace RDK.Panels.LibsFileExp
       else
         vert.Rows.Add(new TableRow(new TableCell(m_icon_table, false), new TableCell(row, true)));
 
-      var boTop = new Border(BorderType.Top, 0); // RH-51720
-      var boBottom = new Border(BorderType.Bottom, 0); // RH-51720
-      var boLeft = new Border(BorderType.Left, 0); // RH-51720
-      var boRight = new Border(BorderType.Left, 0); // RH-51720
+      var boTop = new Border(BorderType.Top, 0);
+      var boBottom = new Border(BorderType.Bottom, 0);
+      var boLeft = new Border(BorderType.Left, 0);
+      var boRight = new Border(BorderType.Left, 0);
 
       var table = new TableLayout 
       {
@@ -287,7 +287,7 @@ namespace RDK.Panels.LibsFileExp
           new TableRow(new TableCell(table, true)) { ScaleHeight = true }, 
           new TableRow(new TableCell(boBottom))
         }
-      }; // RH-51720
+      };
       
       Content = layout;
 

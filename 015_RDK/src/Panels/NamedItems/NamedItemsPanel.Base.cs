@@ -189,7 +189,7 @@ namespace RDK.Panels.NamedItems
 
       var item_reader = DataForRead;
 
-      //RH-50678 - In certain (bad) Windows installations, RDK.dll might not get loaded into Rhino's process. Render content has been disabled
+      //In certain (bad) Windows installations, RDK.dll might not get loaded into Rhino's process. Render content has been disabled
       m_label_empty_list = new Eto.Forms.Label
       {
         Text = item_reader != null ? m_view_model.NamedItemsReader.NoItemsText() : "Plugin not available",
@@ -1067,7 +1067,7 @@ namespace RDK.Panels.NamedItems
         var icon = item.Image();
         if (icon != null)
         {
-          //RH-37836. We don't have an easy way (it's probably impossible actually) to
+          //We don't have an easy way (it's probably impossible actually) to
           //retrieve bitmaps with transparency on OS X. They're converted to black so remove
           //the alpha bits altogether on that platform.
           if(HostUtils.RunningOnWindows)
@@ -1677,7 +1677,7 @@ namespace RDK.Panels.NamedItems
       }
     }
 
-    //RH-51341 - Menu icons must be disabled only when hw acceleration has been disabled or the viewport is not available.
+    //Menu icons must be disabled only when hw acceleration has been disabled or the viewport is not available.
     private Image MenuImage(NamedItemCommand cmd)
     {
       // Disabled commands prefer their disabled SVG and fall back to the enabled one. Commands
@@ -1867,7 +1867,7 @@ namespace RDK.Panels.NamedItems
       // Add all the commands.
       bool have_selection = selection.Count > 0;
 
-      //RH-56295 - Only mac ctx menu are filtered out.
+      //Only mac ctx menu are filtered out.
       bool isWin = HostUtils.RunningOnWindows;
 
       // On Windows, commands that need a selection are left out when nothing is selected. On macOS

@@ -88,7 +88,7 @@ namespace RDK.Panels.Render
 
             m_image_view = new ImageView
             {
-                // Set transparent background in case render mesh has holes in it (RH-35528).
+                // Set transparent background in case render mesh has holes in it.
                 BackgroundColor = Eto.Drawing.Colors.Transparent
             };
 

@@ -255,7 +255,7 @@ namespace RDK.Panels.Render
 
 		protected override void OnLoadComplete(EventArgs args)
 		{
-			// The order here is important; see RH-31544
+			// The order here is important.
 			base.OnLoadComplete(args);
 			// Control events are registered after the base load completes.
 			RegisterControlEvents();
@@ -1150,7 +1150,7 @@ namespace RDK.Panels.Render
 			this.Invalidate();
 
 			//
-			// RH-37451 Fix up redraw issues. This is insane but here we go.
+			// Fix up redraw issues. This is insane but here we go.
 			//
 
 			// On Windows we need to run the event loop a few times when a Dialog closes for the
@@ -1453,7 +1453,7 @@ namespace RDK.Panels.Render
 			// Caller must refresh the render view when needed.
 
 			//
-			// RH-37451 Fix up redraw issues. This is insane but here we go.
+			// Fix up redraw issues. This is insane but here we go.
 			//
 
 			// On Windows we need to run the event loop a few times when a Dialog closes for the

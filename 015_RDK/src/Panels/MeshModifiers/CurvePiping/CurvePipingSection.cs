@@ -185,7 +185,7 @@ namespace RDK.Panels.MeshModifiers.CurvePiping
       m_cap_type_dd.Enabled = m_parameters.IsEnabledCapType();
 
       var accuracy = m_parameters.GetAccuracy();
-      // Accuracy is only valid if it's not showing varies - bug 111727.
+      // Accuracy is only valid if it's not showing varies.
       if (!m_parameters.IsVariesAccuracy())
         m_accuracy_slider.Value = accuracy;
       m_accuracy_slider.Enabled = m_parameters.IsEnabledAccuracy();
@@ -198,7 +198,7 @@ namespace RDK.Panels.MeshModifiers.CurvePiping
 
     public override void PageOpening(bool bOpening)
     {
-      // Do nothing - was drawing big ugly tubes - RH-55404
+      // Do nothing - was drawing big ugly tubes
     }
 
     void RegisterControls()
