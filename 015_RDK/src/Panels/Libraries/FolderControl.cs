@@ -146,8 +146,7 @@ namespace RDK.Panels.Libraries
         if (m_old_width <= Width)
         {
           m_old_width = Width;
-          var r = CreateUI(count + 1);
-          return r;
+          return CreateUI(count + 1);
         }
       }                             
       else if (m_items_max_width > Width)
@@ -155,8 +154,7 @@ namespace RDK.Panels.Libraries
         if (m_old_width >= Width)
         {
           m_old_width = Width;
-          var r = CreateUI(count - 1);
-          return r;
+          return CreateUI(count - 1);
         }
       }
 

@@ -253,14 +253,12 @@ namespace RDK.Panels.Libraries
 
     public FileRename GetRename()
     {
-      var rename = LibrariesReader.GetRename();
-      return rename;
+      return LibrariesReader.GetRename();
     }
 
     public UserInterfaceCommandArray GetCommands(bool bMenuCheckSel = true)
     {
-      var cmds = LibrariesReader.GetCommands(bMenuCheckSel);
-      return cmds;
+      return LibrariesReader.GetCommands(bMenuCheckSel);
     }
 
     public FileObject NewFileObject(String path)

@@ -48,8 +48,7 @@ namespace RDK.Panels.LibrariesDlg
       get
       {
         // Same text as the constructor's title, but looked up under a different string id.
-        var s = Localization.LocalizeString("Render Libraries", 967);
-        return s;
+        return Localization.LocalizeString("Render Libraries", 967);
       }
     }
 

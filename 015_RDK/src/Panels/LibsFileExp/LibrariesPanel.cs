@@ -399,8 +399,7 @@ namespace RDK.Panels.LibsFileExp
                     return null;
                 }
 
-                var folder = LibrariesReader.CurrentFolder();
-                return folder;
+                return LibrariesReader.CurrentFolder();
             }
 
             set
