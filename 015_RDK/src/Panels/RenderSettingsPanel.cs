@@ -446,8 +446,7 @@ namespace RDK.Panels
         // Read-only access is requested; this throws if the provider does not return a DragDrop
         // object.
         var f = GetData(Rhino.UI.Controls.DataSource.ProviderIds.DragDropNamedItems, false, true) as DragDrop.DragDrop;
-        var col = f.GetDragDataCollection();
-        return col;
+        return f.GetDragDataCollection();
       }
     }
 

@@ -1112,8 +1112,7 @@ namespace RDK.Panels.Render
 
     private PostEffect[] GetPepHelper(RenderingPostEffects pep)
     {
-      PostEffect[] peps = pep.GetPostEffects(Type());
-      return peps;
+      return pep.GetPostEffects(Type());
     }
 
     /// <summary>

@@ -1206,8 +1206,7 @@ namespace RDK.Panels.Render
 						second = first;
 						first = f;
 					}
-					var rect = RectangleF.FromSides(first.X, first.Y, second.X, second.Y);
-					return rect;
+					return RectangleF.FromSides(first.X, first.Y, second.X, second.Y);
 				}
 			}
 
@@ -1226,8 +1225,7 @@ namespace RDK.Panels.Render
 						second = first;
 						first = f;
 					}
-					var rect = RectangleF.FromSides(first.X, first.Y, second.X, second.Y);
-					return rect;
+					return RectangleF.FromSides(first.X, first.Y, second.X, second.Y);
 				}
 			}
 
