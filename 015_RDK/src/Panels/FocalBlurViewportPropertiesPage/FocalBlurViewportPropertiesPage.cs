@@ -450,8 +450,7 @@ namespace RDK.Panels.FocalBlurViewportPropertiesPage
 
     FocalBlurSection NewPanel()
     {
-      var page = new FocalBlurSection();
-      return page;
+      return new FocalBlurSection();
     }
 
     public override bool ShouldDisplay(ObjectPropertiesPageEventArgs e)

@@ -49,8 +49,7 @@ namespace RDK.Panels.ObjectManager
     {
       get
       {
-        var xml = XmlDocument.OuterXml;
-        return xml;
+        return XmlDocument.OuterXml;
       }
       set
       {

@@ -1978,8 +1978,7 @@ namespace RDK.Panels.ObjectManager
 
         if ( null != content )
         {
-          var panel = new Panel { Content = content };
-          return panel;
+          return new Panel { Content = content };
         }
 
         return null;

@@ -77,8 +77,7 @@ namespace RDK.Panels.MeshModifiers.ShutLining
 
     protected override RdkPropertiesPanel NewPanel()
     {
-      var p = new ShutLiningSection(this);
-      return p;
+      return new ShutLiningSection(this);
     }
 
     Rhino.DocObjects.RhinoObject[] m_objects;
