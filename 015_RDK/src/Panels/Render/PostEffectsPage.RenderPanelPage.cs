@@ -158,7 +158,7 @@ namespace RDK.Panels.Render
 
       Guid guidSelection = peps.Selection;
       // Stays -1, meaning no row is selected, when the stored selection id matches no effect.
-      int cleansel = -1;
+      int selected_row = -1;
       TreeGridItemCollection items = new TreeGridItemCollection();
 
       // Create on and off icons here once, then reuse them.
@@ -179,7 +179,7 @@ namespace RDK.Panels.Render
 
         items.Add(item);
         if (pep.Id == guidSelection)
-          cleansel = items.Count - 1;
+          selected_row = items.Count - 1;
       }
 
       // The native iterator is released explicitly after the loop. Each Iterator() call in this
@@ -187,7 +187,7 @@ namespace RDK.Panels.Render
       it.DeleteThis();
 
       m_peps.DataStore = items;
-      m_peps.SelectedRow = cleansel;
+      m_peps.SelectedRow = selected_row;
     }
     // Button block
 
