@@ -2467,12 +2467,12 @@ namespace RDK.Panels.ObjectManager
         return; // Don't allow reentering this method during dragging. This causes crashes.
       }
 
-      bool b0 = m_startLocation.Distance(e.Location) >= m_drag_offset;
+      bool may_drag = m_startLocation.Distance(e.Location) >= m_drag_offset;
       if ( sender is Eto.Forms.TreeGridView )
       {
-        b0 = true; // We want to allow empty rows in the om to be dragable.
+        may_drag = true; // We want to allow empty rows in the om to be dragable.
       }
-      if ( e.Buttons == MouseButtons.Primary && b0 )
+      if ( e.Buttons == MouseButtons.Primary && may_drag )
       {
         if ( m_start_drag_location == PointF.Empty ) return;
 
