@@ -238,7 +238,7 @@ namespace RDK.Panels
 
     public void RhinoDocClosed() => UnHookListeners();
 
-    public bool CheckLightName(Eto.Forms.GridItem light_gelement, string arg1) => !string.IsNullOrWhiteSpace(arg1);
+    public bool CheckLightName(Eto.Forms.GridItem light_gelement, string name) => !string.IsNullOrWhiteSpace(name);
 
     public void DeleteLight(Eto.Forms.GridItem light_gelement) => DeleteLights(new List<LightElement> { light_gelement as LightElement });
 
@@ -257,9 +257,9 @@ namespace RDK.Panels
       doc.Views.Redraw();
     }
 
-    public void EnableLights(List<LightElement> light_gelements, bool arg1) => Modify(light_gelements, light => light.IsEnabled = arg1);
+    public void EnableLights(List<LightElement> light_gelements, bool enable) => Modify(light_gelements, light => light.IsEnabled = enable);
 
-    public void EnableLights(List<LightElement> light_gelements, object arg1) => EnableLights(light_gelements, arg1 as bool? ?? true);
+    public void EnableLights(List<LightElement> light_gelements, object enable) => EnableLights(light_gelements, enable as bool? ?? true);
 
     public void SetColorLights(List<LightElement> light_gelements, Eto.Drawing.Color value) =>
       Modify(light_gelements, light => light.Diffuse = System.Drawing.Color.FromArgb(value.ToArgb()));
@@ -268,15 +268,15 @@ namespace RDK.Panels
 
     public void SetIntensityLights(List<LightElement> light_gelements, object value, string propertyName) => SetIntensityLights(light_gelements, Convert.ToDouble(value), propertyName);
 
-    public void SetShadowIntensityLights(List<LightElement> light_gelements, double arg1, string propertyName) => Modify(light_gelements, light => light.ShadowIntensity = arg1);
+    public void SetShadowIntensityLights(List<LightElement> light_gelements, double value, string propertyName) => Modify(light_gelements, light => light.ShadowIntensity = value);
 
-    public void SetShadowIntensityLights(List<LightElement> light_gelements, object arg1, string propertyName) => SetShadowIntensityLights(light_gelements, Convert.ToDouble(arg1), propertyName);
+    public void SetShadowIntensityLights(List<LightElement> light_gelements, object value, string propertyName) => SetShadowIntensityLights(light_gelements, Convert.ToDouble(value), propertyName);
 
     /// <summary>A spot light's hardness is the part of its cone at full strength.</summary>
-    public void SetSpotlightHardnessLights(List<LightElement> light_gelements, double arg1, string propertyName) =>
-      Modify(light_gelements.Where(LightIsSpotlight).ToList(), light => light.HotSpot = arg1);
+    public void SetSpotlightHardnessLights(List<LightElement> light_gelements, double value, string propertyName) =>
+      Modify(light_gelements.Where(LightIsSpotlight).ToList(), light => light.HotSpot = value);
 
-    public void SetSpotlightHardnessLights(List<LightElement> light_gelements, object arg1, string propertyName) => SetSpotlightHardnessLights(light_gelements, Convert.ToDouble(arg1), propertyName);
+    public void SetSpotlightHardnessLights(List<LightElement> light_gelements, object value, string propertyName) => SetSpotlightHardnessLights(light_gelements, Convert.ToDouble(value), propertyName);
 
     /// <summary>Falloff index as in LightsPanel.FallOffIndex: constant, linear, inverse squared.</summary>
     public void SetFallOffLights(List<LightElement> light_gelements, int selectedIndex)
@@ -287,12 +287,12 @@ namespace RDK.Panels
     }
 
     /// <summary>The width and length of rectangular and linear lights (their edges keep their directions); no light here has a radius.</summary>
-    public void SetSizeLights(List<LightElement> arg0, object radius, object value, string propertyName)
+    public void SetSizeLights(List<LightElement> light_gelements, object size_kind, object value, string propertyName)
     {
       var size = Convert.ToDouble(value);
-      if (!(radius is SizeKind kind) || kind == SizeKind.Radius || size <= 0)
+      if (!(size_kind is SizeKind kind) || kind == SizeKind.Radius || size <= 0)
         return;
-      Modify(arg0, light =>
+      Modify(light_gelements, light =>
       {
         var edge = kind == SizeKind.Width ? light.Width : light.Length;
         if (!edge.Unitize())
@@ -331,13 +331,13 @@ namespace RDK.Panels
     }
 
     /// <summary>Puts the lights in a new group of the document, or takes them out of their groups.</summary>
-    public void GroupLights(List<LightElement> light_gelements, bool arg1)
+    public void GroupLights(List<LightElement> light_gelements, bool add_to_group)
     {
       var doc = Doc;
       var objects = Leaves(light_gelements).Select(e => ObjectOf(e.Id)).Where(o => o != null).ToList();
       if (doc == null || objects.Count == 0)
         return;
-      if (arg1)
+      if (add_to_group)
       {
         var group = doc.Groups.Add(objects.Select(o => o.Id));
         foreach (var obj in objects)
@@ -431,9 +431,9 @@ namespace RDK.Panels
       set => Sun?.SetDateTime(value, DateTimeKind.Local);
     }
 
-    public void SetSunDateTime(DateTime arg0)
+    public void SetSunDateTime(DateTime dateTime)
     {
-      DateTimeValue = arg0;
+      DateTimeValue = dateTime;
       OnPropertyChanged(nameof(DateTimeValue));
       SunPositionChanged();
     }
@@ -475,7 +475,7 @@ namespace RDK.Panels
 
     public void SetSkylightIntensity(object value, string propertyName) { }
 
-    public void SetSkylightRotation(double arg0) { }
+    public void SetSkylightRotation(double value) { }
 
     #endregion
   }
