@@ -201,7 +201,7 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
             {
               return true;
             }
-            if ((int)obj.ObjectType == 0x40000000)
+            if (obj.ObjectType == ObjectType.Extrusion)
             {
               return true;
             }
