@@ -22,8 +22,8 @@ namespace RDK.Panels.ContentEditor
     {
       get
       {
-        DragDrop.DragDrop ddstt = this.GetData(Rhino.UI.Controls.DataSource.ProviderIds.DragDropTopLevel, false, true) as DragDrop.DragDrop;
-        return (ddstt != null ? ddstt.GetDragDataCollection()  : null);
+        DragDrop.DragDrop drag_drop = this.GetData(Rhino.UI.Controls.DataSource.ProviderIds.DragDropTopLevel, false, true) as DragDrop.DragDrop;
+        return (drag_drop != null ? drag_drop.GetDragDataCollection()  : null);
       }
     }
 
