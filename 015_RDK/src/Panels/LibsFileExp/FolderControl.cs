@@ -243,8 +243,8 @@ namespace RDK.Panels.LibsFileExp
       var row = new TableRow();
       if (m_list.Count > 1)
       {
-        var icou = m_list.Count;
-        for (int i = icou; i > 0; i--)
+        var count = m_list.Count;
+        for (int i = count; i > 0; i--)
           row.Cells.Add(new TableCell(m_list[i-1], false));
 
         if (add_item)
@@ -266,10 +266,10 @@ namespace RDK.Panels.LibsFileExp
       else
         vert.Rows.Add(new TableRow(new TableCell(m_icon_table, false), new TableCell(row, true)));
 
-      var boTop = new Border(BorderType.Top, 0); // RH-51720
-      var boBottom = new Border(BorderType.Bottom, 0); // RH-51720
-      var boLeft = new Border(BorderType.Left, 0); // RH-51720
-      var boRight = new Border(BorderType.Left, 0); // RH-51720
+      var boTop = new Border(BorderType.Top, 0);
+      var boBottom = new Border(BorderType.Bottom, 0);
+      var boLeft = new Border(BorderType.Left, 0);
+      var boRight = new Border(BorderType.Left, 0);
 
       var table = new TableLayout 
       {
@@ -287,7 +287,7 @@ namespace RDK.Panels.LibsFileExp
           new TableRow(new TableCell(table, true)) { ScaleHeight = true }, 
           new TableRow(new TableCell(boBottom))
         }
-      }; // RH-51720
+      };
       
       Content = layout;
 

@@ -1978,8 +1978,7 @@ namespace RDK.Panels.ObjectManager
 
         if ( null != content )
         {
-          var panel = new Panel { Content = content };
-          return panel;
+          return new Panel { Content = content };
         }
 
         return null;
@@ -2010,11 +2009,11 @@ namespace RDK.Panels.ObjectManager
           return imageView;
         } else
         {
-          var flag = conv.ToBoolean(System.Globalization.CultureInfo.InvariantCulture);
+          var is_on = conv.ToBoolean(System.Globalization.CultureInfo.InvariantCulture);
 
           var check = new CheckBox();
           check.BindDataContext(c => c.ToolTip, (ObjectManagerTreeGridItem i) => Tooltip(i), DualBindingMode.OneWay);
-          check.Checked = flag;
+          check.Checked = is_on;
           check.CheckedChanged += OnCheckedChanged;
           check.Enabled = property.Editable;
 
@@ -2059,8 +2058,8 @@ namespace RDK.Panels.ObjectManager
         var obj = Value;
         if ( null != obj )
         {
-          var flag = System.Convert.ToBoolean(obj);
-          Value = !flag;
+          var is_on = System.Convert.ToBoolean(obj);
+          Value = !is_on;
         }
       }
 
@@ -2070,8 +2069,8 @@ namespace RDK.Panels.ObjectManager
         var obj = Value;
         if ( null != obj )
         {
-          var flag = System.Convert.ToBoolean(obj);
-          Value = !flag;
+          var is_on = System.Convert.ToBoolean(obj);
+          Value = !is_on;
         }
       }
 
@@ -2468,12 +2467,12 @@ namespace RDK.Panels.ObjectManager
         return; // Don't allow reentering this method during dragging. This causes crashes.
       }
 
-      bool b0 = m_startLocation.Distance(e.Location) >= m_drag_offset;
+      bool may_drag = m_startLocation.Distance(e.Location) >= m_drag_offset;
       if ( sender is Eto.Forms.TreeGridView )
       {
-        b0 = true; // We want to allow empty rows in the om to be dragable.
+        may_drag = true; // We want to allow empty rows in the om to be dragable.
       }
-      if ( e.Buttons == MouseButtons.Primary && b0 )
+      if ( e.Buttons == MouseButtons.Primary && may_drag )
       {
         if ( m_start_drag_location == PointF.Empty ) return;
 
