@@ -41,10 +41,10 @@ namespace MathComponents.TimeComponents
 			}
 			set
 			{
-				if (value < 1)
-					value = 1;
-				if (value > 6000)
-					value = 6000;
+				if (value < MinimumYear)
+					value = MinimumYear;
+				if (value > MaximumYear)
+					value = MaximumYear;
 				m_yearOffset = value;
 			}
 		}
@@ -61,10 +61,10 @@ namespace MathComponents.TimeComponents
 			}
 			set
 			{
-				if (value < 1)
-					value = 1;
-				if (value > 12)
-					value = 12;
+				if (value < MinimumMonth)
+					value = MinimumMonth;
+				if (value > MaximumMonth)
+					value = MaximumMonth;
 				m_monthOffset = value;
 			}
 		}
@@ -100,7 +100,7 @@ namespace MathComponents.TimeComponents
 			RectangleF rectangleF = this.YearReticle;
 			// The checked multiply throws on overflow. The loop that calls this keeps year at or
 			// below 6000, so year*40 stays far below int.MaxValue.
-			rectangleF.X += (float)checked(year * 40);
+			rectangleF.X += (float)checked(year * ReticleWidth);
 			rectangleF.X -= Convert.ToSingle(decimal.Multiply(this.YearParameter, new decimal(40L)));
 			return rectangleF;
 		}
@@ -111,7 +111,7 @@ namespace MathComponents.TimeComponents
 		private RectangleF MonthFrame(int month)
 		{
 			RectangleF rectangleF = this.MonthReticle;
-			rectangleF.X += (float)checked(month * 40);
+			rectangleF.X += (float)checked(month * ReticleWidth);
 			rectangleF.X -= Convert.ToSingle(decimal.Multiply(this.MonthParameter, new decimal(40L)));
 			return rectangleF;
 		}
@@ -299,7 +299,7 @@ namespace MathComponents.TimeComponents
 			{
 				if (i >= 1)
 				{
-					if (i > 6000)
+					if (i > MaximumYear)
 						break;
 					RectangleF rectangleF = this.YearFrame(i);
 					// Cells left of the strip are skipped. Once a cell starts right of the strip,
@@ -343,7 +343,7 @@ namespace MathComponents.TimeComponents
 				}
 				num = checked(num + 1);
 			}
-			while (num <= 12);
+			while (num <= MaximumMonth);
 			return list;
 		}
 
@@ -437,14 +437,14 @@ namespace MathComponents.TimeComponents
 				{
 					// Dragging right lowers the value: content follows the pointer, 40 px to one
 					// unit. For example, a drag 60 px to the right from 2020 gives 2018.5.
-					decimal value2 = Convert.ToDecimal(num / 40f);
+					decimal value2 = Convert.ToDecimal(num / ReticleWidth);
 					YearParameter = decimal.Subtract(m_dragYear0, value2);
 					sender.Invalidate();
 					return GH_ObjectResponse.Handled;
 				}
 				if (dragMode == CalendarObjectAttributes.DragMode.Month)
 				{
-					decimal value = Convert.ToDecimal(num / 40f);
+					decimal value = Convert.ToDecimal(num / ReticleWidth);
 					MonthParameter = decimal.Subtract(m_dragMonth0, value);
 					sender.Invalidate();
 					return GH_ObjectResponse.Handled;
