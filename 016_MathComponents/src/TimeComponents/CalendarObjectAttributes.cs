@@ -269,8 +269,7 @@ namespace MathComponents.TimeComponents
 					CalendarObjectAttributes.DateBox dateBox = default(CalendarObjectAttributes.DateBox);
 					dateBox.Bounds = new RectangleF(num10, num11, num6, num7);
 					dateBox.Date = dateTime;
-					CalendarObjectAttributes.DateBox item = dateBox;
-					list.Add(item);
+					list.Add(dateBox);
 					num8 = checked(num8 + 1);
 					num15 = checked(num9 + 1);
 					num9 = num15;
@@ -290,12 +289,10 @@ namespace MathComponents.TimeComponents
 		private List<CalendarObjectAttributes.DateBox> YearStrip()
 		{
 			RectangleF yearBounds = this.YearBounds;
-			RectangleF yearReticle = this.YearReticle;
 			int num = Math.Max(checked(Convert.ToInt32(Math.Round(this.YearParameter)) - 10), 1);
 			List<CalendarObjectAttributes.DateBox> list = new List<CalendarObjectAttributes.DateBox>();
-			int num2 = num;
 			int num3 = checked(num + 100);
-			for (int i = num2; i <= num3; i = checked(i + 1))
+			for (int i = num; i <= num3; i = checked(i + 1))
 			{
 				if (i >= 1)
 				{
@@ -312,8 +309,7 @@ namespace MathComponents.TimeComponents
 						dateBox.Bounds = rectangleF;
 						// Only the Year of this date is used when drawing.
 						dateBox.Date = GH_Convert.CreatePureDate(new DateTime(i, 1, 1));
-						CalendarObjectAttributes.DateBox item = dateBox;
-						list.Add(item);
+						list.Add(dateBox);
 					}
 				}
 			}
@@ -323,10 +319,8 @@ namespace MathComponents.TimeComponents
 		private List<CalendarObjectAttributes.DateBox> MonthStrip()
 		{
 			RectangleF monthBounds = this.MonthBounds;
-			RectangleF monthReticle = this.MonthReticle;
 			List<CalendarObjectAttributes.DateBox> list = new List<CalendarObjectAttributes.DateBox>();
 			int num = 1;
-			int num3;
 			do
 			{
 				RectangleF rectangleF = this.MonthFrame(num);
@@ -338,8 +332,7 @@ namespace MathComponents.TimeComponents
 					dateBox.Bounds = rectangleF;
 					// Year 1 is only a carrier; only Month is read when drawing.
 					dateBox.Date = GH_Convert.CreatePureDate(new DateTime(1, num, 1));
-					CalendarObjectAttributes.DateBox item = dateBox;
-					list.Add(item);
+					list.Add(dateBox);
 				}
 				num = checked(num + 1);
 			}
@@ -481,8 +474,7 @@ namespace MathComponents.TimeComponents
 
 		protected override void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel)
 		{
-			GH_CanvasChannel gh_CanvasChannel = channel;
-			if (gh_CanvasChannel == GH_CanvasChannel.Wires)
+			if (channel == GH_CanvasChannel.Wires)
 			{
 				GH_Viewport viewport = canvas.Viewport;
 				RectangleF bounds = Bounds;
@@ -712,15 +704,13 @@ namespace MathComponents.TimeComponents
 						}
 						if (flag)
 						{
-							Graphics graphics2 = graphics;
 							date = dateBox2.Date;
-							graphics2.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.White, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
+							graphics.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.White, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
 						}
 						else
 						{
-							Graphics graphics3 = graphics;
 							date = dateBox2.Date;
-							graphics3.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.Black, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
+							graphics.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.Black, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
 						}
 					}
 				}
