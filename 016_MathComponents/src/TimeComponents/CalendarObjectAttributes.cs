@@ -137,12 +137,12 @@ namespace MathComponents.TimeComponents
 		{
 			// Snaps the pivot to whole pixels so that the reticle and grid lines stay crisp.
 			Pivot = (PointF)GH_Convert.ToPoint(Pivot);
-			int num = 202;
-			int num2 = 250;
-			int num3 = 12;
-			num = checked(num + num3);
-			num2 = checked(num2 + num3);
-			Bounds = new RectangleF(Pivot, new SizeF((float)num, (float)num2));
+			int width = 202;
+			int height = 250;
+			int margin = 12;
+			width = checked(width + margin);
+			height = checked(height + margin);
+			Bounds = new RectangleF(Pivot, new SizeF((float)width, (float)height));
 		}
 
 		private RectangleF CalendarBounds
@@ -189,10 +189,10 @@ namespace MathComponents.TimeComponents
 			get
 			{
 				RectangleF yearBounds = this.YearBounds;
-				float num = yearBounds.X + 0.5f * yearBounds.Width;
+				float centerX = yearBounds.X + 0.5f * yearBounds.Width;
 				// The reticle is 40 px wide, the same as one strip step, so the value under it is
 				// the one that rounding selects.
-				return GH_Convert.ToRectangle(RectangleF.FromLTRB(num - 20f, yearBounds.Y, num + 20f, yearBounds.Bottom));
+				return GH_Convert.ToRectangle(RectangleF.FromLTRB(centerX - 20f, yearBounds.Y, centerX + 20f, yearBounds.Bottom));
 			}
 		}
 
@@ -234,52 +234,52 @@ namespace MathComponents.TimeComponents
 		/// </summary>
 		private List<CalendarObjectAttributes.DateBox> DayGrid(int year, int month, RectangleF bounds)
 		{
-			List<CalendarObjectAttributes.DateBox> list = new List<CalendarObjectAttributes.DateBox>();
-			int num4 = Convert.ToInt32(bounds.Top);
-			int num5 = Convert.ToInt32(bounds.Left);
-			float num6 = bounds.Width / 7f;
+			List<CalendarObjectAttributes.DateBox> boxes = new List<CalendarObjectAttributes.DateBox>();
+			int top = Convert.ToInt32(bounds.Top);
+			int left = Convert.ToInt32(bounds.Left);
+			float cellWidth = bounds.Width / 7f;
 			// The height is divided by 7, not 6: row 0 is left free for the weekday letters, and
 			// the days fill rows 1 to 6.
-			float num7 = bounds.Height / 7f;
+			float cellHeight = bounds.Height / 7f;
 			DayOfWeek dayOfWeek = new DateTime(year, month, 1).DayOfWeek;
 			// DayOfWeek counts Sunday as 0, so a month that starts on a Wednesday begins the grid
 			// 3 days earlier.
-			int num8 = checked(0 - (int)dayOfWeek);
+			int dayOffset = checked(0 - (int)dayOfWeek);
 			long ticks = new DateTime(year, month, 1).Ticks;
-			int num12 = 1;
-			int num18;
+			int row = 1;
+			int nextRow;
 			do
 			{
-				int num9 = 0;
-				int num15;
+				int column = 0;
+				int nextColumn;
 				do
 				{
-					float num10 = bounds.X + (float)num9 * num6;
-					float num11 = bounds.Y + (float)num12 * num7;
+					float cellX = bounds.X + (float)column * cellWidth;
+					float cellY = bounds.Y + (float)row * cellHeight;
 					// 864000000000 ticks make one day. At year 1 in January the first offset can
 					// be negative, and a tick count below zero makes the DateTime constructor
 					// throw.
 					// Such a cell is wrapped to the last days of the calendar range; its Month
 					// differs from the shown one, so it is only hatched and cannot be clicked.
-					long num13 = checked(ticks + (long)num8 * 864000000000L);
-					if (num13 < 0L)
-						num13 = checked(num13 + DateTime.MaxValue.Ticks + 1L);
-					DateTime dateTime = new DateTime(num13);
+					long cellTicks = checked(ticks + (long)dayOffset * 864000000000L);
+					if (cellTicks < 0L)
+						cellTicks = checked(cellTicks + DateTime.MaxValue.Ticks + 1L);
+					DateTime dateTime = new DateTime(cellTicks);
 					dateTime = GH_Convert.CreatePureDate(dateTime);
 					CalendarObjectAttributes.DateBox dateBox = default(CalendarObjectAttributes.DateBox);
-					dateBox.Bounds = new RectangleF(num10, num11, num6, num7);
+					dateBox.Bounds = new RectangleF(cellX, cellY, cellWidth, cellHeight);
 					dateBox.Date = dateTime;
-					list.Add(dateBox);
-					num8 = checked(num8 + 1);
-					num15 = checked(num9 + 1);
-					num9 = num15;
+					boxes.Add(dateBox);
+					dayOffset = checked(dayOffset + 1);
+					nextColumn = checked(column + 1);
+					column = nextColumn;
 				}
-				while (num15 <= 6);
-				num12 = checked(num12 + 1);
-				num18 = checked(num12);
+				while (nextColumn <= 6);
+				row = checked(row + 1);
+				nextRow = checked(row);
 			}
-			while (num18 <= 6);
-			return list;
+			while (nextRow <= 6);
+			return boxes;
 		}
 
 		/// <summary>
@@ -289,55 +289,55 @@ namespace MathComponents.TimeComponents
 		private List<CalendarObjectAttributes.DateBox> YearStrip()
 		{
 			RectangleF yearBounds = this.YearBounds;
-			int num = Math.Max(checked(Convert.ToInt32(Math.Round(this.YearParameter)) - 10), 1);
-			List<CalendarObjectAttributes.DateBox> list = new List<CalendarObjectAttributes.DateBox>();
-			int num3 = checked(num + 100);
-			for (int i = num; i <= num3; i = checked(i + 1))
+			int firstYear = Math.Max(checked(Convert.ToInt32(Math.Round(this.YearParameter)) - 10), 1);
+			List<CalendarObjectAttributes.DateBox> boxes = new List<CalendarObjectAttributes.DateBox>();
+			int lastYear = checked(firstYear + 100);
+			for (int i = firstYear; i <= lastYear; i = checked(i + 1))
 			{
 				if (i >= 1)
 				{
 					if (i > MaximumYear)
 						break;
-					RectangleF rectangleF = this.YearFrame(i);
+					RectangleF frame = this.YearFrame(i);
 					// Cells left of the strip are skipped. Once a cell starts right of the strip,
 					// all later cells do too, so the loop can stop.
-					if (rectangleF.Right >= yearBounds.Left)
+					if (frame.Right >= yearBounds.Left)
 					{
-						if (rectangleF.Left > yearBounds.Right)
+						if (frame.Left > yearBounds.Right)
 							break;
 						CalendarObjectAttributes.DateBox dateBox = default(CalendarObjectAttributes.DateBox);
-						dateBox.Bounds = rectangleF;
+						dateBox.Bounds = frame;
 						// Only the Year of this date is used when drawing.
 						dateBox.Date = GH_Convert.CreatePureDate(new DateTime(i, 1, 1));
-						list.Add(dateBox);
+						boxes.Add(dateBox);
 					}
 				}
 			}
-			return list;
+			return boxes;
 		}
 
 		private List<CalendarObjectAttributes.DateBox> MonthStrip()
 		{
 			RectangleF monthBounds = this.MonthBounds;
-			List<CalendarObjectAttributes.DateBox> list = new List<CalendarObjectAttributes.DateBox>();
-			int num = 1;
+			List<CalendarObjectAttributes.DateBox> boxes = new List<CalendarObjectAttributes.DateBox>();
+			int month = 1;
 			do
 			{
-				RectangleF rectangleF = this.MonthFrame(num);
-				if (rectangleF.Right >= monthBounds.Left)
+				RectangleF frame = this.MonthFrame(month);
+				if (frame.Right >= monthBounds.Left)
 				{
-					if (rectangleF.Left > monthBounds.Right)
+					if (frame.Left > monthBounds.Right)
 						break;
 					CalendarObjectAttributes.DateBox dateBox = default(CalendarObjectAttributes.DateBox);
-					dateBox.Bounds = rectangleF;
+					dateBox.Bounds = frame;
 					// Year 1 is only a carrier; only Month is read when drawing.
-					dateBox.Date = GH_Convert.CreatePureDate(new DateTime(1, num, 1));
-					list.Add(dateBox);
+					dateBox.Date = GH_Convert.CreatePureDate(new DateTime(1, month, 1));
+					boxes.Add(dateBox);
 				}
-				num = checked(num + 1);
+				month = checked(month + 1);
 			}
-			while (num <= MaximumMonth);
-			return list;
+			while (month <= MaximumMonth);
+			return boxes;
 		}
 
 		public override GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e)
@@ -424,21 +424,21 @@ namespace MathComponents.TimeComponents
 			else if (e.Button == MouseButtons.Left && m_dragMode != CalendarObjectAttributes.DragMode.None)
 			{
 				m_dragPoint1 = e.CanvasLocation;
-				float num = m_dragPoint1.X - m_dragPoint0.X;
+				float dragDistance = m_dragPoint1.X - m_dragPoint0.X;
 				CalendarObjectAttributes.DragMode dragMode = m_dragMode;
 				if (dragMode == CalendarObjectAttributes.DragMode.Year)
 				{
 					// Dragging right lowers the value: content follows the pointer, 40 px to one
 					// unit. For example, a drag 60 px to the right from 2020 gives 2018.5.
-					decimal value2 = Convert.ToDecimal(num / ReticleWidth);
-					YearParameter = decimal.Subtract(m_dragYear0, value2);
+					decimal yearSteps = Convert.ToDecimal(dragDistance / ReticleWidth);
+					YearParameter = decimal.Subtract(m_dragYear0, yearSteps);
 					sender.Invalidate();
 					return GH_ObjectResponse.Handled;
 				}
 				if (dragMode == CalendarObjectAttributes.DragMode.Month)
 				{
-					decimal value = Convert.ToDecimal(num / ReticleWidth);
-					MonthParameter = decimal.Subtract(m_dragMonth0, value);
+					decimal monthSteps = Convert.ToDecimal(dragDistance / ReticleWidth);
+					MonthParameter = decimal.Subtract(m_dragMonth0, monthSteps);
 					sender.Invalidate();
 					return GH_ObjectResponse.Handled;
 				}
@@ -479,9 +479,9 @@ namespace MathComponents.TimeComponents
 				GH_Viewport viewport = canvas.Viewport;
 				RectangleF bounds = Bounds;
 				// IsVisible takes the rectangle by ref, so the result is written back to Bounds.
-				bool flag = viewport.IsVisible(ref bounds, 20f);
+				bool isVisible = viewport.IsVisible(ref bounds, 20f);
 				Bounds = bounds;
-				if (flag)
+				if (isVisible)
 				{
 					// Animators only advance while the node is visible, and each frame that is not
 					// yet done schedules another redraw so the snap keeps moving.
@@ -509,15 +509,15 @@ namespace MathComponents.TimeComponents
 							canvas.ScheduleRegen(5);
 						}
 					}
-					GH_Capsule gh_Capsule = GH_Capsule.CreateCapsule(Bounds, GH_Palette.Normal);
-					gh_Capsule.AddOutputGrip(OutputGrip);
-					gh_Capsule.Render(graphics, Selected, false, false);
-					gh_Capsule.RenderEngine.RenderMessage(graphics, GH_Format.FormatDate(base.Owner.LocalDate), GH_Skin.palette_normal_standard);
-					gh_Capsule.Dispose();
-					SolidBrush solidBrush = new SolidBrush(SliderBackground);
+					GH_Capsule capsule = GH_Capsule.CreateCapsule(Bounds, GH_Palette.Normal);
+					capsule.AddOutputGrip(OutputGrip);
+					capsule.Render(graphics, Selected, false, false);
+					capsule.RenderEngine.RenderMessage(graphics, GH_Format.FormatDate(base.Owner.LocalDate), GH_Skin.palette_normal_standard);
+					capsule.Dispose();
+					SolidBrush backgroundBrush = new SolidBrush(SliderBackground);
 					RectangleF calendarBounds = CalendarBounds;
-					graphics.FillRectangle(solidBrush, calendarBounds);
-					solidBrush.Dispose();
+					graphics.FillRectangle(backgroundBrush, calendarBounds);
+					backgroundBrush.Dispose();
 					RenderSliders(canvas, graphics);
 					RenderDayGrid(canvas, graphics);
 					graphics.DrawRectangle(Pens.Black, GH_Convert.ToRectangle(calendarBounds));
@@ -527,59 +527,59 @@ namespace MathComponents.TimeComponents
 
 		private void RenderSliders(GH_Canvas canvas, Graphics graphics)
 		{
-			RectangleF rectangleF = RectangleF.Union(YearBounds, MonthBounds);
+			RectangleF sliderBounds = RectangleF.Union(YearBounds, MonthBounds);
 			// The union of the two stacked reticles is the window through which the current year
 			// and month show. The shading and outline below are drawn around it.
 			RectangleF leftRightBounds = RectangleF.Union(YearReticle, MonthReticle);
-			SolidBrush solidBrush = new SolidBrush(Color.FromArgb(100, Color.Black));
-			List<DateBox> list = YearStrip();
-			List<DateBox> list2 = MonthStrip();
-			if (list != null)
+			SolidBrush textBrush = new SolidBrush(Color.FromArgb(100, Color.Black));
+			List<DateBox> yearBoxes = YearStrip();
+			List<DateBox> monthBoxes = MonthStrip();
+			if (yearBoxes != null)
 			{
 				graphics.SetClip(YearBounds);
-				using (List<DateBox>.Enumerator enumerator = list.GetEnumerator())
+				using (List<DateBox>.Enumerator enumerator = yearBoxes.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						DateBox dateBox = enumerator.Current;
-						graphics.DrawString(dateBox.Date.Year.ToString(), GH_FontServer.StandardAdjusted, solidBrush, dateBox.Bounds, GH_TextRenderingConstants.CenterCenter);
+						graphics.DrawString(dateBox.Date.Year.ToString(), GH_FontServer.StandardAdjusted, textBrush, dateBox.Bounds, GH_TextRenderingConstants.CenterCenter);
 					}
 				}
 				graphics.ResetClip();
 			}
-			if (list2 != null)
+			if (monthBoxes != null)
 			{
 				graphics.SetClip(MonthBounds);
-				using (List<DateBox>.Enumerator enumerator = list2.GetEnumerator())
+				using (List<DateBox>.Enumerator enumerator = monthBoxes.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
-						DateBox dateBox2 = enumerator.Current;
+						DateBox dateBox = enumerator.Current;
 						// MonthNames[0] is never reached, because the month strip builds only
 						// months 1..12.
-						graphics.DrawString(MonthNames[dateBox2.Date.Month], GH_FontServer.StandardAdjusted, solidBrush, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
+						graphics.DrawString(MonthNames[dateBox.Date.Month], GH_FontServer.StandardAdjusted, textBrush, dateBox.Bounds, GH_TextRenderingConstants.CenterCenter);
 					}
 				}
 				graphics.ResetClip();
 			}
-			solidBrush.Dispose();
+			textBrush.Dispose();
 			GH_GraphicsUtil.ShadowVertical(graphics, leftRightBounds.Left, leftRightBounds.Top, leftRightBounds.Bottom, 50f, false, 50);
 			GH_GraphicsUtil.ShadowVertical(graphics, leftRightBounds.Right, leftRightBounds.Top, leftRightBounds.Bottom, 50f, true, 50);
-			GH_GraphicsUtil.ShadowHorizontal(graphics, rectangleF.Left, leftRightBounds.Left, rectangleF.Bottom, 15f, false, 30);
-			GH_GraphicsUtil.ShadowHorizontal(graphics, leftRightBounds.Right, rectangleF.Right, rectangleF.Bottom, 15f, false, 30);
-			SolidBrush solidBrush2 = new SolidBrush(CalendarBackground);
-			RectangleF rectangleF2 = leftRightBounds;
-			RectangleF calendarBounds = CalendarBounds;
-			rectangleF2.Height += 2f;
-			calendarBounds.Y = rectangleF.Bottom;
-			calendarBounds.Height = CalendarBounds.Bottom - rectangleF.Bottom;
-			graphics.FillRectangle(solidBrush2, rectangleF2);
-			graphics.FillRectangle(solidBrush2, calendarBounds);
-			solidBrush2.Dispose();
-			graphics.DrawLine(Pens.Black, rectangleF.X, leftRightBounds.Bottom, leftRightBounds.X, leftRightBounds.Bottom);
+			GH_GraphicsUtil.ShadowHorizontal(graphics, sliderBounds.Left, leftRightBounds.Left, sliderBounds.Bottom, 15f, false, 30);
+			GH_GraphicsUtil.ShadowHorizontal(graphics, leftRightBounds.Right, sliderBounds.Right, sliderBounds.Bottom, 15f, false, 30);
+			SolidBrush reticleBrush = new SolidBrush(CalendarBackground);
+			RectangleF reticleFill = leftRightBounds;
+			RectangleF gridArea = CalendarBounds;
+			reticleFill.Height += 2f;
+			gridArea.Y = sliderBounds.Bottom;
+			gridArea.Height = CalendarBounds.Bottom - sliderBounds.Bottom;
+			graphics.FillRectangle(reticleBrush, reticleFill);
+			graphics.FillRectangle(reticleBrush, gridArea);
+			reticleBrush.Dispose();
+			graphics.DrawLine(Pens.Black, sliderBounds.X, leftRightBounds.Bottom, leftRightBounds.X, leftRightBounds.Bottom);
 			graphics.DrawLine(Pens.Black, leftRightBounds.X, leftRightBounds.Bottom, leftRightBounds.X, leftRightBounds.Top);
 			graphics.DrawLine(Pens.Black, leftRightBounds.Right, leftRightBounds.Bottom, leftRightBounds.Right, leftRightBounds.Top);
-			graphics.DrawLine(Pens.Black, leftRightBounds.Right, leftRightBounds.Bottom, rectangleF.Right, leftRightBounds.Bottom);
+			graphics.DrawLine(Pens.Black, leftRightBounds.Right, leftRightBounds.Bottom, sliderBounds.Right, leftRightBounds.Bottom);
 			canvas.SetSmartTextRenderingHint();
 			graphics.DrawString(this.CurrentYear.ToString(), GH_FontServer.StandardAdjusted, Brushes.Black, YearReticle, GH_TextRenderingConstants.CenterCenter);
 			graphics.DrawString(MonthNames[this.CurrentMonth], GH_FontServer.StandardAdjusted, Brushes.Black, MonthReticle, GH_TextRenderingConstants.CenterCenter);
@@ -606,175 +606,175 @@ namespace MathComponents.TimeComponents
 		private void RenderDayGrid(GH_Canvas canvas, Graphics graphics, RectangleF gridBounds, int year, int month)
 		{
 			GH_Convert.ToRectangle(gridBounds);
-			List<DateBox> list = DayGrid(year, month, gridBounds);
+			List<DateBox> dayBoxes = DayGrid(year, month, gridBounds);
 			canvas.SetSmartTextRenderingHint();
-			string[] array = new string[] { "S", "M", "T", "W", "T", "F", "S" };
-			int num = checked(-1);
-			SolidBrush solidBrush = new SolidBrush(Color.FromArgb(150, Color.Black));
-			using (List<DateBox>.Enumerator enumerator = list.GetEnumerator())
+			string[] weekdayLetters = new string[] { "S", "M", "T", "W", "T", "F", "S" };
+			int column = checked(-1);
+			SolidBrush letterBrush = new SolidBrush(Color.FromArgb(150, Color.Black));
+			using (List<DateBox>.Enumerator enumerator = dayBoxes.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					DateBox dateBox = enumerator.Current;
 					// Only the first 7 boxes are used for the weekday letters. They are drawn one
 					// row up, in the free header row.
-					num = checked(num + 1);
-					if (num >= 7)
+					column = checked(column + 1);
+					if (column >= 7)
 						break;
 					RectangleF bounds = dateBox.Bounds;
 					bounds.Y -= bounds.Height;
-					graphics.DrawString(array[num], GH_FontServer.StandardAdjusted, solidBrush, bounds, GH_TextRenderingConstants.CenterCenter);
+					graphics.DrawString(weekdayLetters[column], GH_FontServer.StandardAdjusted, letterBrush, bounds, GH_TextRenderingConstants.CenterCenter);
 				}
 			}
-			solidBrush.Dispose();
-			List<Rectangle> list2 = new List<Rectangle>();
-			using (List<DateBox>.Enumerator enumerator = list.GetEnumerator())
+			letterBrush.Dispose();
+			List<Rectangle> markedCells = new List<Rectangle>();
+			using (List<DateBox>.Enumerator enumerator = dayBoxes.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					DateBox dateBox2 = enumerator.Current;
-					DateTime date = dateBox2.Date;
+					DateBox dateBox = enumerator.Current;
+					DateTime date = dateBox.Date;
 					if (date.Month != month)
 					{
 						HatchBrush hatchBrush = new HatchBrush(HatchStyle.DarkUpwardDiagonal, Color.Transparent, Color.FromArgb(10, Color.Black));
-						graphics.FillRectangle(hatchBrush, dateBox2.Bounds);
+						graphics.FillRectangle(hatchBrush, dateBox.Bounds);
 						hatchBrush.Dispose();
 					}
 					else
 					{
-						date = dateBox2.Date;
-						int year2 = date.Year;
+						date = dateBox.Date;
+						int dateYear = date.Year;
 						date = base.Owner.LocalDate;
-						int year_ = date.Year;
-						bool flag;
-						if (year2 == year_)
+						int ownerYear = date.Year;
+						bool isOwnerDate;
+						if (dateYear == ownerYear)
 						{
-							date = dateBox2.Date;
-							int dayOfYear = date.DayOfYear;
+							date = dateBox.Date;
+							int dateDayOfYear = date.DayOfYear;
 							date = base.Owner.LocalDate;
-							int dayOfYear2 = date.DayOfYear;
+							int ownerDayOfYear = date.DayOfYear;
 							// The owner's date is matched on year and day of year, so the time of
 							// day does not affect the match.
-							flag = (dayOfYear == dayOfYear2);
+							isOwnerDate = (dateDayOfYear == ownerDayOfYear);
 						}
 						else
 						{
-							flag = false;
+							isOwnerDate = false;
 						}
-						date = dateBox2.Date;
-						int year3 = date.Year;
+						date = dateBox.Date;
+						int cellYear = date.Year;
 						// Today's day is taken from the local clock each time the grid is drawn.
 						DateTime now = DateTime.Now;
-						int year4 = now.Year;
-						bool isDateSelected;
-						if (year3 == year4)
+						int todayYear = now.Year;
+						bool isToday;
+						if (cellYear == todayYear)
 						{
-							date = dateBox2.Date;
-							int dayOfYear3 = date.DayOfYear;
+							date = dateBox.Date;
+							int cellDayOfYear = date.DayOfYear;
 							now = DateTime.Now;
-							int dayOfYear4 = now.DayOfYear;
-							isDateSelected = (dayOfYear3 == dayOfYear4);
+							int todayDayOfYear = now.DayOfYear;
+							isToday = (cellDayOfYear == todayDayOfYear);
 						}
 						else
 						{
-							isDateSelected = false;
+							isToday = false;
 						}
 						// The owner's date gets a blue gradient and white text. Today gets a light
 						// grey fill unless it is also the owner's date, and it always gets a
 						// shadow.
-						if (flag)
+						if (isOwnerDate)
 						{
-							list2.Add(GH_Convert.ToRectangle(dateBox2.Bounds));
-							Color color = Color.FromArgb(45, 75, 135);
-							Color color2 = Color.FromArgb(80, 145, 205);
-							LinearGradientBrush linearGradientBrush = new LinearGradientBrush(dateBox2.Bounds, color2, color, LinearGradientMode.Vertical);
-							graphics.FillRectangle(linearGradientBrush, dateBox2.Bounds);
+							markedCells.Add(GH_Convert.ToRectangle(dateBox.Bounds));
+							Color darkBlue = Color.FromArgb(45, 75, 135);
+							Color lightBlue = Color.FromArgb(80, 145, 205);
+							LinearGradientBrush linearGradientBrush = new LinearGradientBrush(dateBox.Bounds, lightBlue, darkBlue, LinearGradientMode.Vertical);
+							graphics.FillRectangle(linearGradientBrush, dateBox.Bounds);
 							linearGradientBrush.Dispose();
 						}
-						else if (isDateSelected)
+						else if (isToday)
 						{
-							list2.Add(GH_Convert.ToRectangle(dateBox2.Bounds));
-							SolidBrush solidBrush2 = new SolidBrush(Color.FromArgb(20, Color.Black));
-							graphics.FillRectangle(solidBrush2, dateBox2.Bounds);
-							solidBrush2.Dispose();
+							markedCells.Add(GH_Convert.ToRectangle(dateBox.Bounds));
+							SolidBrush todayBrush = new SolidBrush(Color.FromArgb(20, Color.Black));
+							graphics.FillRectangle(todayBrush, dateBox.Bounds);
+							todayBrush.Dispose();
 						}
-						if (isDateSelected)
+						if (isToday)
 						{
-							GH_GraphicsUtil.ShadowRectangle(graphics, GH_Convert.ToRectangle(dateBox2.Bounds), 6, 50);
+							GH_GraphicsUtil.ShadowRectangle(graphics, GH_Convert.ToRectangle(dateBox.Bounds), 6, 50);
 						}
-						if (flag)
+						if (isOwnerDate)
 						{
-							date = dateBox2.Date;
-							graphics.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.White, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
+							date = dateBox.Date;
+							graphics.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.White, dateBox.Bounds, GH_TextRenderingConstants.CenterCenter);
 						}
 						else
 						{
-							date = dateBox2.Date;
-							graphics.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.Black, dateBox2.Bounds, GH_TextRenderingConstants.CenterCenter);
+							date = dateBox.Date;
+							graphics.DrawString(date.Day.ToString(), GH_FontServer.StandardAdjusted, Brushes.Black, dateBox.Bounds, GH_TextRenderingConstants.CenterCenter);
 						}
 					}
 				}
 			}
 			// These indices assume the 42-box layout from DayGrid: 8 column edges and 7 row edges.
-			if (list != null)
+			if (dayBoxes != null)
 			{
-				List<float> list3 = new List<float>(8);
-				List<float> list4 = new List<float>(7);
-				list3.Add(list[0].Bounds.X);
-				list3.Add(list[1].Bounds.X);
-				list3.Add(list[2].Bounds.X);
-				list3.Add(list[3].Bounds.X);
-				list3.Add(list[4].Bounds.X);
-				list3.Add(list[5].Bounds.X);
-				list3.Add(list[6].Bounds.X);
-				list3.Add(list[6].Bounds.Right);
-				list4.Add(list[0].Bounds.Y);
-				list4.Add(list[7].Bounds.Y);
-				list4.Add(list[14].Bounds.Y);
-				list4.Add(list[21].Bounds.Y);
-				list4.Add(list[28].Bounds.Y);
-				list4.Add(list[35].Bounds.Y);
-				list4.Add(list[35].Bounds.Bottom);
-				Pen pen = new Pen(Color.FromArgb(30, Color.Black));
-				Pen pen2 = new Pen(Color.FromArgb(40, Color.White));
+				List<float> columnEdges = new List<float>(8);
+				List<float> rowEdges = new List<float>(7);
+				columnEdges.Add(dayBoxes[0].Bounds.X);
+				columnEdges.Add(dayBoxes[1].Bounds.X);
+				columnEdges.Add(dayBoxes[2].Bounds.X);
+				columnEdges.Add(dayBoxes[3].Bounds.X);
+				columnEdges.Add(dayBoxes[4].Bounds.X);
+				columnEdges.Add(dayBoxes[5].Bounds.X);
+				columnEdges.Add(dayBoxes[6].Bounds.X);
+				columnEdges.Add(dayBoxes[6].Bounds.Right);
+				rowEdges.Add(dayBoxes[0].Bounds.Y);
+				rowEdges.Add(dayBoxes[7].Bounds.Y);
+				rowEdges.Add(dayBoxes[14].Bounds.Y);
+				rowEdges.Add(dayBoxes[21].Bounds.Y);
+				rowEdges.Add(dayBoxes[28].Bounds.Y);
+				rowEdges.Add(dayBoxes[35].Bounds.Y);
+				rowEdges.Add(dayBoxes[35].Bounds.Bottom);
+				Pen gridPen = new Pen(Color.FromArgb(30, Color.Black));
+				Pen bevelPen = new Pen(Color.FromArgb(40, Color.White));
 				// Light lines offset by 1 px are drawn first, then dark lines on the exact edges,
 				// to give a slight bevel.
-				for (int i = 0; i <= list4.Count - 2; i++)
+				for (int i = 0; i <= rowEdges.Count - 2; i++)
 				{
-					graphics.DrawLine(pen2, list3[0], list4[i] + 1f, list3[7], list4[i] + 1f);
+					graphics.DrawLine(bevelPen, columnEdges[0], rowEdges[i] + 1f, columnEdges[7], rowEdges[i] + 1f);
 				}
-				for (int i = 0; i <= list3.Count - 2; i++)
+				for (int i = 0; i <= columnEdges.Count - 2; i++)
 				{
-					graphics.DrawLine(pen2, list3[i] + 1f, list4[0], list3[i] + 1f, list4[6]);
+					graphics.DrawLine(bevelPen, columnEdges[i] + 1f, rowEdges[0], columnEdges[i] + 1f, rowEdges[6]);
 				}
-				foreach (float num4 in list4)
+				foreach (float rowY in rowEdges)
 				{
-					graphics.DrawLine(pen, list3[0], num4, list3[7], num4);
+					graphics.DrawLine(gridPen, columnEdges[0], rowY, columnEdges[7], rowY);
 				}
-				foreach (float num5 in list3)
+				foreach (float columnX in columnEdges)
 				{
-					graphics.DrawLine(pen, num5, list4[0], num5, list4[6]);
+					graphics.DrawLine(gridPen, columnX, rowEdges[0], columnX, rowEdges[6]);
 				}
-				pen.Dispose();
-				pen2.Dispose();
+				gridPen.Dispose();
+				bevelPen.Dispose();
 			}
 			// The marked cells are outlined after the grid lines so that their outline lies on
 			// top.
-			if (list2.Count > 0)
+			if (markedCells.Count > 0)
 			{
-				Pen pen3 = new Pen(Color.FromArgb(30, Color.Black), 3f);
-				Pen pen4 = new Pen(Color.Black, 1f);
-				using (List<Rectangle>.Enumerator enumerator = list2.GetEnumerator())
+				Pen haloPen = new Pen(Color.FromArgb(30, Color.Black), 3f);
+				Pen outlinePen = new Pen(Color.Black, 1f);
+				using (List<Rectangle>.Enumerator enumerator = markedCells.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
 						Rectangle rectangle = enumerator.Current;
-						graphics.DrawRectangle(pen3, rectangle);
-						graphics.DrawRectangle(pen4, rectangle);
+						graphics.DrawRectangle(haloPen, rectangle);
+						graphics.DrawRectangle(outlinePen, rectangle);
 					}
 				}
-				pen3.Dispose();
-				pen4.Dispose();
+				haloPen.Dispose();
+				outlinePen.Dispose();
 			}
 		}
 
