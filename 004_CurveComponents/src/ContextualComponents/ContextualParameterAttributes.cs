@@ -102,21 +102,20 @@ namespace ContextualComponents
     private static GraphicsPath ToHookShape(RectangleF rec, float radius)
     {
       float num = rec.Height / 2f;
-      float num2 = radius;
       float num3 = radius * 0.41421f;
       float num4 = radius * 0.29289f;
       float num5 = radius * 0.70711f;
       float x = rec.X;
-      float num6 = x + num2;
+      float num6 = x + radius;
       float num7 = rec.Right - num - num3;
       float num8 = rec.Right - num + num4;
       float num9 = rec.Right - num5;
       float y = rec.Y;
       float num10 = y + num4;
-      float num11 = y + num2;
+      float num11 = y + radius;
       float num12 = y + num - num5;
       float num13 = y + num + num5;
-      float num14 = rec.Bottom - num2;
+      float num14 = rec.Bottom - radius;
       float num15 = rec.Bottom - num4;
       float bottom = rec.Bottom;
       GraphicsPath graphicsPath = new GraphicsPath();
