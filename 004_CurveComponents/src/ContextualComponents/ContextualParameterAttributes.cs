@@ -101,30 +101,30 @@ namespace ContextualComponents
     /// </summary>
     private static GraphicsPath ToHookShape(RectangleF rec, float radius)
     {
-      float num = rec.Height / 2f;
-      float num3 = radius * 0.41421f;
-      float num4 = radius * 0.29289f;
-      float num5 = radius * 0.70711f;
+      float halfHeight = rec.Height / 2f;
+      float tangentInset = radius * 0.41421f;
+      float cosineInset = radius * 0.29289f;
+      float sineOffset = radius * 0.70711f;
       float x = rec.X;
-      float num6 = x + radius;
-      float num7 = rec.Right - num - num3;
-      float num8 = rec.Right - num + num4;
-      float num9 = rec.Right - num5;
+      float cornerEndX = x + radius;
+      float roundEndStartX = rec.Right - halfHeight - tangentInset;
+      float roundEndJointX = rec.Right - halfHeight + cosineInset;
+      float roundEndTipX = rec.Right - sineOffset;
       float y = rec.Y;
-      float num10 = y + num4;
-      float num11 = y + radius;
-      float num12 = y + num - num5;
-      float num13 = y + num + num5;
-      float num14 = rec.Bottom - radius;
-      float num15 = rec.Bottom - num4;
+      float topJointY = y + cosineInset;
+      float topCornerStartY = y + radius;
+      float tipTopY = y + halfHeight - sineOffset;
+      float tipBottomY = y + halfHeight + sineOffset;
+      float bottomCornerEndY = rec.Bottom - radius;
+      float bottomJointY = rec.Bottom - cosineInset;
       float bottom = rec.Bottom;
       GraphicsPath graphicsPath = new GraphicsPath();
 
-      GH_GraphicsUtil.AppendArc(new PointF(x, num11), new PointF(num6, y), new SizeF(0f, -1f), graphicsPath);
-      GH_GraphicsUtil.AppendArc(new PointF(num7, y), new PointF(num8, num10), new SizeF(1f, 0f), graphicsPath);
-      GH_GraphicsUtil.AppendArc(new PointF(num9, num12), new PointF(num9, num13), new SizeF(1f, 1f), graphicsPath);
-      GH_GraphicsUtil.AppendArc(new PointF(num8, num15), new PointF(num7, bottom), new SizeF(-1f, 1f), graphicsPath);
-      GH_GraphicsUtil.AppendArc(new PointF(num6, bottom), new PointF(x, num14), new SizeF(-1f, 0f), graphicsPath);
+      GH_GraphicsUtil.AppendArc(new PointF(x, topCornerStartY), new PointF(cornerEndX, y), new SizeF(0f, -1f), graphicsPath);
+      GH_GraphicsUtil.AppendArc(new PointF(roundEndStartX, y), new PointF(roundEndJointX, topJointY), new SizeF(1f, 0f), graphicsPath);
+      GH_GraphicsUtil.AppendArc(new PointF(roundEndTipX, tipTopY), new PointF(roundEndTipX, tipBottomY), new SizeF(1f, 1f), graphicsPath);
+      GH_GraphicsUtil.AppendArc(new PointF(roundEndJointX, bottomJointY), new PointF(roundEndStartX, bottom), new SizeF(-1f, 1f), graphicsPath);
+      GH_GraphicsUtil.AppendArc(new PointF(cornerEndX, bottom), new PointF(x, bottomCornerEndY), new SizeF(-1f, 0f), graphicsPath);
       graphicsPath.CloseFigure();
 
       return graphicsPath;
@@ -220,13 +220,13 @@ namespace ContextualComponents
 
             // The highlight's alpha is 75% of the medium zoom fade. It is not drawn at all once
             // that fade reaches zero.
-            int num = Convert.ToInt32(0.75f * GH_Canvas.ZoomFadeMedium);
-            if (num > 0)
+            int fade = Convert.ToInt32(0.75f * GH_Canvas.ZoomFadeMedium);
+            if (fade > 0)
             {
               // Inset by 1 px and a radius of 2 keep the highlight inside the outer edge.
               bounds.Inflate(-1f, -1f);
               bounds.Width -= 0.5f;
-              var color = Color.FromArgb(num, Color.White);
+              var color = Color.FromArgb(fade, Color.White);
               var transparent = Color.FromArgb(0, Color.White);
               using (var graphicsPath = ToHookShape(bounds, 2f))
               {
@@ -235,18 +235,18 @@ namespace ContextualComponents
                   // The gradient is mirrored beyond its rectangle, so pixels on the edge don't
                   // wrap back to opaque white.
                   linearGradientBrush.WrapMode = WrapMode.TileFlipXY;
-                  using (var pen2 = new Pen(linearGradientBrush))
+                  using (var highlightPen = new Pen(linearGradientBrush))
                   {
-                    graphics.DrawPath(pen2, graphicsPath);
+                    graphics.DrawPath(highlightPen, graphicsPath);
                   }
                 }
               }
             }
 
-            num = GH_Canvas.ZoomFadeLow;
+            fade = GH_Canvas.ZoomFadeLow;
             // The icon is drawn only together with a non-blank nickname and only when zoomed in
             // enough.
-            if (num > 0 && !string.IsNullOrWhiteSpace(Owner.NickName))
+            if (fade > 0 && !string.IsNullOrWhiteSpace(Owner.NickName))
             {
               var pointF = new PointF(_nameBounds.X + _nameBounds.Width * 0.5f, _nameBounds.Y + _nameBounds.Height * 0.5f);
               GH_GraphicsUtil.RenderCenteredText(graphics, Owner.NickName, GH_FontServer.StandardAdjusted, palette.Text, pointF);
