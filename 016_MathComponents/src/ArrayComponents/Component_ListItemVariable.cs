@@ -249,17 +249,17 @@ namespace MathComponents.ArrayComponents
 
            // Output n holds the item at index + (n - m_baseIndex). For example, with m_baseIndex 1
            // and index 5, outputs 0, 1 and 2 hold items 4, 5 and 6.
-           var num = Params.Output.Count - 1;
+           var lastOutput = Params.Output.Count - 1;
            var n = 0;
-           while (n <= num)
+           while (n <= lastOutput)
            {
-               var item = index + (n - m_baseIndex);
+               var itemIndex = index + (n - m_baseIndex);
                if (wrap)
-                   item = GH_MathUtil.WrapInteger(item, list.Count);
+                   itemIndex = GH_MathUtil.WrapInteger(itemIndex, list.Count);
 
                // Out-of-range neighbours leave their output empty; only the base output raises a
                // warning, so neighbours at the list ends do not spam messages.
-               if (item < 0)
+               if (itemIndex < 0)
                {
                    /* Supplied index too low */
                    if (n == m_baseIndex)
@@ -269,7 +269,7 @@ namespace MathComponents.ArrayComponents
                }
                else
                {
-                   if (item >= list.Count)
+                   if (itemIndex >= list.Count)
                    {
                        /* Supplied index too high*/
                        if (n == m_baseIndex)
@@ -279,7 +279,7 @@ namespace MathComponents.ArrayComponents
                    }
                    else
                    {
-                       DA.SetData(n, list[item]);
+                       DA.SetData(n, list[itemIndex]);
                    }
                }
                n++;
@@ -372,9 +372,9 @@ namespace MathComponents.ArrayComponents
                 tree.EnsurePath(path);
             }
             
-            var num = checked(indices.Count - 1);
+            var lastIndex = checked(indices.Count - 1);
             var j = 0;
-            while (j <= num)
+            while (j <= lastIndex)
             {
                 // If we don't have an index value,
                 if (indices[j] == null)
@@ -463,9 +463,9 @@ namespace MathComponents.ArrayComponents
             var list = (List<IGH_Goo>)Params.Input[0].VolatileData.get_Branch(0);
             var indices = (GH_Structure<GH_Integer>) Params.Input[1].VolatileData;
 
-            var num2 = checked(indices.PathCount - 1);
+            var lastPath = checked(indices.PathCount - 1);
             var i = 0;
-            while (i <= num2)
+            while (i <= lastPath)
             {
                 var path = indices.get_Path(i);
                 var indexList = indices.Branches[i];
@@ -487,9 +487,9 @@ namespace MathComponents.ArrayComponents
             var lists = (GH_Structure<IGH_Goo>)Params.Input[0].VolatileData;
             var indexList = (List<GH_Integer>)Params.Input[1].VolatileData.get_Branch(0);
             
-            var num2 = checked(lists.PathCount - 1);
+            var lastPath = checked(lists.PathCount - 1);
             var i = 0;
-            while (i <= num2)
+            while (i <= lastPath)
             {
                 var list = lists.Branches[i];
                 var path = lists.get_Path(i);
@@ -512,9 +512,9 @@ namespace MathComponents.ArrayComponents
             var lists = (GH_Structure<IGH_Goo>)Params.Input[0].VolatileData;
             var indices = (GH_Structure<GH_Integer>)Params.Input[1].VolatileData;
             
-            var num2 = checked(lists.PathCount - 1);
+            var lastPath = checked(lists.PathCount - 1);
             var i = 0;
-            while (i <= num2)
+            while (i <= lastPath)
             {
                 var list = lists.Branches[i];
                 var indexList = indices.Branches[i];
@@ -651,9 +651,9 @@ namespace MathComponents.ArrayComponents
             desc2.Description = "Item at {i'}";
 
             var counter1 = 0;
-            var num1 = m_baseIndex - 1;
+            var firstBelowBase = m_baseIndex - 1;
             // Walks outward from the base so the nearest output gets -1, then -2, and so on.
-            for (var i = num1; i >= 0; i--)
+            for (var i = firstBelowBase; i >= 0; i--)
             {
                 counter1 += 1;
 
@@ -664,9 +664,9 @@ namespace MathComponents.ArrayComponents
             }
 
             var counter2 = 0;
-            var num2 = m_baseIndex + 1;
-            var num3 = Params.Output.Count - 1;
-            for (var i = num2; i <= num3; i++)
+            var firstAboveBase = m_baseIndex + 1;
+            var lastOutput = Params.Output.Count - 1;
+            for (var i = firstAboveBase; i <= lastOutput; i++)
             {
                 counter2 += 1;
                 
