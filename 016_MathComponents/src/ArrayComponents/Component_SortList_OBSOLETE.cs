@@ -135,13 +135,13 @@ namespace MathComponents.ArrayComponents
 
         protected override void Layout()
         {
-            int num = this.Owner.Params.Input.Count - 1;
-            int num2 = 0;
+            int lastInput = this.Owner.Params.Input.Count - 1;
+            int index = 0;
 
-            while (num2 <= num)
+            while (index <= lastInput)
             {
-                this.Owner.Params.Output[num2].NickName = this.Owner.Params.Input[num2].NickName;
-                num2++;
+                this.Owner.Params.Output[index].NickName = this.Owner.Params.Input[index].NickName;
+                index++;
             }
 
             base.Layout();

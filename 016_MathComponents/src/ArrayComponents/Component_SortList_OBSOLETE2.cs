@@ -54,8 +54,8 @@ namespace MathComponents.ArrayComponents
                 array[i] = keys[i] == null ? double.NaN : keys[i].Value;
             }
 
-            int num = Params.Input.Count - 1;
-            for (int i = 1; i <= num; i++)
+            int lastInput = Params.Input.Count - 1;
+            for (int i = 1; i <= lastInput; i++)
             {
                 List<IGH_Goo> values = new List<IGH_Goo>();
                 DA.GetDataList(i, values);
@@ -238,8 +238,8 @@ namespace MathComponents.ArrayComponents
             List<double> keys = new List<double>();
             if (!DA.GetDataList(0, keys) || keys.Count == 0) return;
 
-            int num = Params.Input.Count - 1;
-            for (int i = 1; i <= num; i++)
+            int lastInput = Params.Input.Count - 1;
+            for (int i = 1; i <= lastInput; i++)
             {
                 List<IGH_Goo> values = new List<IGH_Goo>();
                 DA.GetDataList(i, values);

@@ -120,8 +120,8 @@ namespace MathComponents.ExpressionComponents
         /// </summary>
         public void VariableParameterMaintenance()
         {
-            int num = Params.Input.Count - 1;
-            for (int index = 1; index <= num; index++)
+            int lastInput = Params.Input.Count - 1;
+            for (int index = 1; index <= lastInput; index++)
             {
                 IGH_Param input = Params.Input[index];
                 // Optional so that an unwired variable does not block the solution. It is
@@ -152,9 +152,9 @@ namespace MathComponents.ExpressionComponents
             // Do some input validation first!
             if (DA.Iteration == 0)
             {
-                var num = Params.Input.Count - 1;
+                var lastInput = Params.Input.Count - 1;
                 m_valid = true;
-                for (int index = 1; index <= num; index++)
+                for (int index = 1; index <= lastInput; index++)
                 {
                     string s = GH_Convert.ToVariableName(Params.Input[index].NickName);
                     if (!GH_ExpressionParser.IsValidVariableName(s))
@@ -192,8 +192,8 @@ namespace MathComponents.ExpressionComponents
 
             try
             {
-                var num = Params.Input.Count - 1;
-                for (int index = 1; index <= num; index++)
+                var lastInput = Params.Input.Count - 1;
+                for (int index = 1; index <= lastInput; index++)
                 {
                     string name = Params.Input[index].NickName;
                     name = GH_Convert.ToVariableName(name);
@@ -210,8 +210,8 @@ namespace MathComponents.ExpressionComponents
                 if (result.Type == GH_VariantType.Empty)
                 {
                     var names = new List<string>(); 
-                    var num2 = Params.Input.Count - 1;
-                    for (int index = 1; index <= num2; index++)
+                    var lastVariableInput = Params.Input.Count - 1;
+                    for (int index = 1; index <= lastVariableInput; index++)
                         names.Add(GH_Convert.ToVariableName(Params.Input[index].NickName));
                     DA.SetData(0, null);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, string.Format("Expression failed to return a value for: {0}", string.Join(", ", names.ToArray())));
@@ -226,8 +226,8 @@ namespace MathComponents.ExpressionComponents
                 // Exceptions are caught per iteration, so one failing item leaves null in its slot
                 // while the rest still evaluate.
                 var names = new List<string>();
-                var num2 = Params.Input.Count - 1;
-                for (int index = 1; index <= num2; index++)
+                var lastInput = Params.Input.Count - 1;
+                for (int index = 1; index <= lastInput; index++)
                     names.Add(GH_Convert.ToVariableName(Params.Input[index].NickName));
                 DA.SetData(0, null);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, string.Format("Expression generated an error for ({0}): {1}", string.Join(", ", names.ToArray()), ex.Message));
