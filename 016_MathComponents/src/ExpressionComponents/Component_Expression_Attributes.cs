@@ -121,16 +121,16 @@ namespace MathComponents.ExpressionComponents
                         RenderComponentParameters(canvas, graphics, Owner, impliedStyle);
                         // Fades the expression box in as zoom rises between 0.5 and 0.8.
                         // Near-transparent values of 5 or less skip drawing it.
-                        int num = GH_GraphicsUtil.BlendInteger(0.5, 0.8, 0, 255, canvas.Viewport.Zoom);
-                        if (num > 5)
+                        int alpha = GH_GraphicsUtil.BlendInteger(0.5, 0.8, 0, 255, canvas.Viewport.Zoom);
+                        if (alpha > 5)
                         {
                             // The fill uses 30% of the fade alpha, so the text stays more opaque
                             // than its background.
-                            var solidBrush = new SolidBrush(Color.FromArgb(Convert.ToInt32(0.3 * num), Color.White));
-                            var pen = new Pen(Color.FromArgb(num, impliedStyle.Edge));
-                            var solidBrush2 = new SolidBrush(Color.FromArgb(num, impliedStyle.Text));
+                            var fillBrush = new SolidBrush(Color.FromArgb(Convert.ToInt32(0.3 * alpha), Color.White));
+                            var pen = new Pen(Color.FromArgb(alpha, impliedStyle.Edge));
+                            var textBrush = new SolidBrush(Color.FromArgb(alpha, impliedStyle.Text));
                             var exprBounds = ExpressionBounds;
-                            graphics.FillRectangle(solidBrush, exprBounds);
+                            graphics.FillRectangle(fillBrush, exprBounds);
                             graphics.DrawRectangle(pen, exprBounds);
                             // Crisp text is used only at exactly 1:1 zoom.
                             if (canvas.Viewport.Zoom == 1f)
@@ -138,11 +138,11 @@ namespace MathComponents.ExpressionComponents
                             else
                                 graphics.TextRenderingHint = GH_TextRenderingConstants.GH_SmoothText;
                             var font = ExpressionFont();
-                            graphics.DrawString(Component.Expression, font, solidBrush2, exprBounds, GH_TextRenderingConstants.CenterCenter);
+                            graphics.DrawString(Component.Expression, font, textBrush, exprBounds, GH_TextRenderingConstants.CenterCenter);
                             font.Dispose();
-                            solidBrush.Dispose();
+                            fillBrush.Dispose();
                             pen.Dispose();
-                            solidBrush2.Dispose();
+                            textBrush.Dispose();
                         }
 
                         // The capsule is created on every render, so it is disposed every time as

@@ -18,7 +18,7 @@ namespace MathComponents.FunctionComponents
         /// </summary>
         protected override double PerformOperation(double x)
         {
-            double num1;
+            double result;
             var d = 0.0;
             try
             {
@@ -27,15 +27,15 @@ namespace MathComponents.FunctionComponents
                 // double.MinValue, so downstream values stay finite.
                 if (double.IsPositiveInfinity(d))
                 {
-                    num1 = double.MaxValue;
+                    result = double.MaxValue;
                 }
                 else if (double.IsNegativeInfinity(d))
                 {
-                    num1 = double.MinValue;
+                    result = double.MinValue;
                 }
                 else
                 {
-                    num1 = d;
+                    result = d;
                 }
             }
             catch (Exception ex)
@@ -43,11 +43,11 @@ namespace MathComponents.FunctionComponents
                 // The VB ProjectData calls record and then clear the error state, so the exception
                 // is fully absorbed here.
                 ProjectData.SetProjectError(ex);
-                num1 = double.NaN;
+                result = double.NaN;
                 ProjectData.ClearProjectError();
             }
 
-            return num1;
+            return result;
         }
 
         public override GH_Exposure Exposure => GH_Exposure.hidden;

@@ -58,8 +58,8 @@ namespace MathComponents.StringComponents
                     var objectList = new List<object>();
                     // The bound is inclusive, so the loop visits every data input after Format and
                     // Culture.
-                    int num = checked(this.Params.Input.Count - 1);
-                    for (int index = 2; index <= num; ++index)
+                    int lastInput = checked(this.Params.Input.Count - 1);
+                    for (int index = 2; index <= lastInput; ++index)
                     {
                         IGH_Goo data = null;
                         // A missing or null item still adds a null slot, so later inputs keep
@@ -136,14 +136,14 @@ namespace MathComponents.StringComponents
         /// </summary>
         public void VariableParameterMaintenance()
         {
-            int num = checked(this.Params.Input.Count - 1);
-            for (int index = 2; index <= num; ++index)
+            int lastInput = checked(this.Params.Input.Count - 1);
+            for (int index = 2; index <= lastInput; ++index)
             {
-                int num2 = checked(index - 2);
+                int placeholder = checked(index - 2);
                 IGH_Param input = this.Params.Input[index];
-                input.NickName = string.Format("{0}", (object)num2);
-                input.Name = string.Format("Data {0}", (object)num2);
-                input.Description = string.Format("Data to insert at {{{0}}} placeholders", (object)num2);
+                input.NickName = string.Format("{0}", (object)placeholder);
+                input.Name = string.Format("Data {0}", (object)placeholder);
+                input.Description = string.Format("Data to insert at {{{0}}} placeholders", (object)placeholder);
                 input.Optional = true;
                 input.MutableNickName = false;
             }
