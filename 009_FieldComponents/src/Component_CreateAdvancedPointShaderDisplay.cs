@@ -45,8 +45,8 @@ namespace FieldComponents
         {
             // Input 3 is the Rotation angle parameter; UseDegrees reflects the user's degrees
             // setting on it.
-            var num = Params.Input[3] as Grasshopper.Kernel.Parameters.Param_Number;
-            _degrees = num.UseDegrees;
+            var angleParam = Params.Input[3] as Grasshopper.Kernel.Parameters.Param_Number;
+            _degrees = angleParam.UseDegrees;
         }
 
         protected override void SolveInstance(Grasshopper.Kernel.IGH_DataAccess DA)

@@ -123,10 +123,10 @@ namespace CurveComponents
                 }
                 // Worked example: kinks at 2 and 5 with t = 4 give distances 2 and 1, so tmin
                 // becomes 5.
-                double num1 = Math.Abs(t - t1);
-                if (num1 < tdist)
+                double distance = Math.Abs(t - t1);
+                if (distance < tdist)
                 {
-                    tdist = num1;
+                    tdist = distance;
                     tmin = t1;
                 }
                 t0 = t1;
@@ -158,9 +158,9 @@ namespace CurveComponents
                 // parameter first.
                 if (pt < t1)
                 {
-                    double num1 = t1;
+                    double swap = t1;
                     t1 = pt;
-                    pt = num1;
+                    pt = swap;
                 }
                 // The kept piece runs between the fillet points, and the arc starts at its end
                 // tangent and closes back to its start.

@@ -30,9 +30,9 @@ namespace FilletEdgeComponents
             pManager.AddBooleanParameter("Reflex", "R", "If true, angle test includes the reflex angle", GH_ParamAccess.item, true);
             pManager.AddNumberParameter("Angle", "A", "Direction angle tolerance.", GH_ParamAccess.item, 0.0);
 
-            if (pManager[3] is Param_Number num)
+            if (pManager[3] is Param_Number angleParam)
             {
-                num.AngleParameter = true;
+                angleParam.AngleParameter = true;
             }
         }
 
@@ -55,9 +55,9 @@ namespace FilletEdgeComponents
         protected override void BeforeSolveInstance()
         {
             _degrees = false;
-            if (Params.Input[3] is Param_Number num)
+            if (Params.Input[3] is Param_Number angleParam)
             {
-                _degrees = num.UseDegrees;
+                _degrees = angleParam.UseDegrees;
             }
         }
 
