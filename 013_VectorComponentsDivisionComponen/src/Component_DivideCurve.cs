@@ -215,21 +215,21 @@ namespace VectorComponents.DivisionComponents
             // outputs.
             if (divisionItems is object)
             {
-                int num = divisionItems.Count;
-                var ptlist = new List<GH_Point>(num);
-                var vectorlist = new List<GH_Vector>(num);
-                var numLlist = new List<GH_Number>(num);
+                int itemCount = divisionItems.Count;
+                var ptlist = new List<GH_Point>(itemCount);
+                var vectorlist = new List<GH_Vector>(itemCount);
+                var parameterList = new List<GH_Number>(itemCount);
 
                 foreach (var item in divisionItems)
                 {
                     ptlist.Add(new GH_Point(item.Point));
                     vectorlist.Add(new GH_Vector(item.Tangent));
-                    numLlist.Add(new GH_Number(item.Parameter));
+                    parameterList.Add(new GH_Number(item.Parameter));
                 }
 
                 DA.SetDataList(0, ptlist);
                 DA.SetDataList(1, vectorlist);
-                DA.SetDataList(2, numLlist);
+                DA.SetDataList(2, parameterList);
             }
         }
 

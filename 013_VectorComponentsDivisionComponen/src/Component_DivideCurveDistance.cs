@@ -77,19 +77,19 @@ namespace VectorComponents.DivisionComponents
             }
 
             {
-                // withBlock is a copy of the domain; raising its T0 after each hit shrinks the
+                // searchDomain is a copy of the domain; raising its T0 after each hit shrinks the
                 // search interval to the part of the curve not yet walked.
-                var withBlock = crv.Domain;
+                var searchDomain = crv.Domain;
                 var ptlist = new List<GH_Point>();
                 var vectorlist = new List<GH_Vector>();
-                var numLlist = new List<GH_Number>();
+                var parameterList = new List<GH_Number>();
 
-                var GH_Point_0 = new GH_Point(crv.PointAt(withBlock.T0));
-                var GH_Vector_0 = new GH_Vector(crv.TangentAt(withBlock.T0));
-                var GH_Number_0 = new GH_Number(withBlock.T0);
-                ptlist.Add(GH_Point_0);
-                vectorlist.Add(GH_Vector_0);
-                numLlist.Add(GH_Number_0);
+                var startPoint = new GH_Point(crv.PointAt(searchDomain.T0));
+                var startTangent = new GH_Vector(crv.TangentAt(searchDomain.T0));
+                var startParameter = new GH_Number(searchDomain.T0);
+                ptlist.Add(startPoint);
+                vectorlist.Add(startTangent);
+                parameterList.Add(startParameter);
 
                 // Intersections use a tolerance a hundred times finer than the document one,
                 // capped at 1e-7, for example 0.01 becomes 0.0001 then 1e-7.
@@ -98,24 +98,24 @@ namespace VectorComponents.DivisionComponents
                 do
                 {
                     // Get split point
-                    var sphere = new Sphere(crv.PointAt(withBlock.T0), distance);
+                    var sphere = new Sphere(crv.PointAt(searchDomain.T0), distance);
                     var srf = sphere.ToNurbsSurface();
-                    var events = Rhino.Geometry.Intersect.Intersection.CurveSurface(crv, withBlock, srf, tolerance, tolerance);
+                    var events = Rhino.Geometry.Intersect.Intersection.CurveSurface(crv, searchDomain, srf, tolerance, tolerance);
                     // No crossing means the rest of the curve stays inside the sphere; the end
                     // point is added only if it is nearly a full distance from the previous point.
                     if (events is null || events.Count == 0)
                     {
-                        double t1 = withBlock.Max;
+                        double t1 = searchDomain.Max;
                         var pt = crv.PointAtEnd;
                         var vec = crv.TangentAtEnd;
                         if (ptlist.Last().Value.DistanceTo(pt) >= distance - 2d * tolerance)
                         {
-                            var GH_Point_1 = new GH_Point(pt);
-                            var GH_Vector_1 = new GH_Vector(vec);
-                            var GH_Number_1 = new GH_Number(t1);
-                            ptlist.Add(GH_Point_1);
-                            vectorlist.Add(GH_Vector_1);
-                            numLlist.Add(GH_Number_1);
+                            var endPoint = new GH_Point(pt);
+                            var endTangent = new GH_Vector(vec);
+                            var endParameter = new GH_Number(t1);
+                            ptlist.Add(endPoint);
+                            vectorlist.Add(endTangent);
+                            parameterList.Add(endParameter);
                         }
                         break;
                     }
@@ -124,14 +124,14 @@ namespace VectorComponents.DivisionComponents
 
                     // The first hit may be the sphere centre itself, at the current start; then
                     // the second hit is used, and the sequence stops if there is none.
-                    if (t0 <= withBlock.T0 + 1e-64)
+                    if (t0 <= searchDomain.T0 + 1e-64)
                     {
                         if (events.Count > 1)
                         {
                             t0 = events[1].ParameterA;
-                            if (t0 > withBlock.T0 + 1e-64)
+                            if (t0 > searchDomain.T0 + 1e-64)
                             {
-                                withBlock.T0 = t0;
+                                searchDomain.T0 = t0;
                             }
                             else
                             {
@@ -146,20 +146,20 @@ namespace VectorComponents.DivisionComponents
                         }
                     }
                     else
-                        withBlock.T0 = t0;
+                        searchDomain.T0 = t0;
 
-                    var GH_Point_2 = new GH_Point(crv.PointAt(t0));
-                    var GH_Vector_2 = new GH_Vector(crv.TangentAt(t0));
-                    var GH_Number_2 = new GH_Number(t0);
-                    ptlist.Add(GH_Point_2);
-                    vectorlist.Add(GH_Vector_2);
-                    numLlist.Add(GH_Number_2);
+                    var divisionPoint = new GH_Point(crv.PointAt(t0));
+                    var divisionTangent = new GH_Vector(crv.TangentAt(t0));
+                    var divisionParameter = new GH_Number(t0);
+                    ptlist.Add(divisionPoint);
+                    vectorlist.Add(divisionTangent);
+                    parameterList.Add(divisionParameter);
                 }
-                while (!(crv.GetLength(withBlock) < distance - 2d * tolerance));
+                while (!(crv.GetLength(searchDomain) < distance - 2d * tolerance));
 
                 access.SetDataList(0, ptlist);
                 access.SetDataList(1, vectorlist);
-                access.SetDataList(2, numLlist);
+                access.SetDataList(2, parameterList);
             }
         }
 

@@ -89,18 +89,18 @@ namespace VectorComponents.DivisionComponents
                 t = new double[] { crv.Domain.T0 };
             var ptlist = new List<GH_Point>();
             var vectorlist = new List<GH_Vector>();
-            var numLlist = new List<GH_Number>();
+            var parameterList = new List<GH_Number>();
 
             for (int i = 0, loopTo = t.Length - 1; i <= loopTo; i++)
             {
                 ptlist.Add(new GH_Point(crv.PointAt(t[i])));
                 vectorlist.Add(new GH_Vector(crv.TangentAt(t[i])));
-                numLlist.Add(new GH_Number(t[i]));
+                parameterList.Add(new GH_Number(t[i]));
             }
 
             DA.SetDataList(0, ptlist);
             DA.SetDataList(1, vectorlist);
-            DA.SetDataList(2, numLlist);
+            DA.SetDataList(2, parameterList);
         }
 
         public override GH_Exposure Exposure
