@@ -50,34 +50,34 @@ namespace MathComponents.TimeComponents
             // Every input has a default of 0, so an unwired input counts as zero.
             if (DA.GetData(0, ref days) && DA.GetData(1, ref hours) && DA.GetData(2, ref minutes) && DA.GetData(3, ref seconds))
             {
-                var num = 0L;
+                var ticks = 0L;
                 checked
                 {
                     // Ticks per day is 8.64e11, so 1.5 days becomes 1296000000000 ticks.
                     // Convert.ToInt64 rounds to nearest, and values past the long range throw
                     // OverflowException.
-                    var convert = Convert.ToInt64(8.64e11 * days);
+                    var dayTicks = Convert.ToInt64(8.64e11 * days);
                     // Inside checked, a sum beyond long.MaxValue throws rather than wrapping
                     // negative.
-                    num += convert;
-                    var time = Convert.ToInt64(3.6e10 * hours);
-                    num += time;
-                    var min = Convert.ToInt64(6.0e8 * minutes);
-                    num += min;
-                    var sec = Convert.ToInt64(1.0e7 * seconds);
-                    num += sec;
+                    ticks += dayTicks;
+                    var hourTicks = Convert.ToInt64(3.6e10 * hours);
+                    ticks += hourTicks;
+                    var minuteTicks = Convert.ToInt64(6.0e8 * minutes);
+                    ticks += minuteTicks;
+                    var secondTicks = Convert.ToInt64(1.0e7 * seconds);
+                    ticks += secondTicks;
                 }
 
                 // Negative components are allowed individually, e.g. 1 hour and -30 minutes gives
                 // 30 minutes; only a negative total is rejected.
-                if (num < 0L)
+                if (ticks < 0L)
 
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "A time may not be negative");
                     return;
                 }
                 // Tick counts above DateTime.MaxValue.Ticks throw here.
-                var value = new DateTime(num);
+                var value = new DateTime(ticks);
                 DA.SetData(0, GH_Convert.CreatePureTime(value));
             }
         }

@@ -194,7 +194,7 @@ namespace SurfaceComponents.SurfaceComponents
             // Using the convex hull handles the majority of non planar or inconsistent curves
 
             // Compute the convex hull
-            var list2 = new List<int>();
+            var hullIndices = new List<int>();
             var nodes = new Node2List();
 
             int i = 0;
@@ -209,11 +209,11 @@ namespace SurfaceComponents.SurfaceComponents
                 nodes.Append(new Node2(u, v));
             }
 
-            if (!Grasshopper.Kernel.Geometry.ConvexHull.Solver.Compute(nodes, list2))
+            if (!Grasshopper.Kernel.Geometry.ConvexHull.Solver.Compute(nodes, hullIndices))
             {
                 return default;
             }
-            else if (list2.Count != ptls.SegmentCount)
+            else if (hullIndices.Count != ptls.SegmentCount)
             {
                 return default;
             }

@@ -58,8 +58,8 @@ namespace XformComponents
                 return;
             }
 
-            var list0 = new List<IGH_GeometricGoo>(geometry.Count);
-            var list1 = new List<IGH_GeometricGoo>(geometry.Count);
+            var saneGeometry = new List<IGH_GeometricGoo>(geometry.Count);
+            var reinstatedGeometry = new List<IGH_GeometricGoo>(geometry.Count);
             for(var i = 0; i < geometry.Count; i++)
             {
                 // The input goo is duplicated first so the upstream data is never transformed in
@@ -68,16 +68,16 @@ namespace XformComponents
                 xform.MakeSane(ref goo);
                 // MakeSane and MakeInsane change goo through ref, so a copy is stored before the
                 // reverse transform is applied.
-                list0.Add(goo.DuplicateGeometry());
+                saneGeometry.Add(goo.DuplicateGeometry());
 
                 // The same goo is transformed back, so W shows the round trip of each item, not
                 // the original input.
                 xform.MakeInsane(ref goo);
-                list1.Add(goo.DuplicateGeometry());
+                reinstatedGeometry.Add(goo.DuplicateGeometry());
             }
 
-            DA.SetDataList(0, list0);
-            DA.SetDataList(1, list1);
+            DA.SetDataList(0, saneGeometry);
+            DA.SetDataList(1, reinstatedGeometry);
         }
 
         public override GH_Exposure Exposure

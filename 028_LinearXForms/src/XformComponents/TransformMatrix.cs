@@ -102,10 +102,10 @@ namespace XformComponents
             if (!(sender is ToolStripMenuItem item))
                 return;
             // The text "5 digits" splits into "5" and "digits", and any other shape is ignored.
-            string[] array = item.Text.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-            if (array.Length != 2)
+            string[] words = item.Text.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length != 2)
                 return;
-            if (!int.TryParse(array[0], out int s))
+            if (!int.TryParse(words[0], out int s))
                 return;
             // An unchanged choice returns early, so no empty undo record is made.
             if (_decimals == s)
