@@ -82,9 +82,9 @@ namespace FieldComponents
 
         // Clamping keeps the channel inside the 0..255 range that Color.FromArgb accepts even if
         // rounding pushes a component slightly outside [-1, 1].
-        int R = (int)Math.Min(Math.Max((int)r, 0), 255);
-        int G = (int)Math.Min(Math.Max((int)g, 0), 255);
-        int B = (int)Math.Min(Math.Max((int)b, 0), 255);
+        int R = Math.Min(Math.Max((int)r, 0), 255);
+        int G = Math.Min(Math.Max((int)g, 0), 255);
+        int B = Math.Min(Math.Max((int)b, 0), 255);
 
         mesh.VertexColors[i] = System.Drawing.Color.FromArgb(R, G, B);
       }

@@ -146,7 +146,7 @@ namespace MathComponents.ExpressionComponentsObsolete
                     var lVariants = new List<GH_Variant>();
 
                     // Create a list of variant values containing the input variables
-                    var loopTo = (int)vars.GetUpperBound(0);
+                    var loopTo = vars.GetUpperBound(0);
                     for (int i = 0; i <= loopTo; i++)
                     {
                         object obj = null;
@@ -159,7 +159,7 @@ namespace MathComponents.ExpressionComponentsObsolete
                     var oParser = new GH_ExpressionParser();
 
                     // Create the variables in the expression
-                    var loopTo1 = (int)vars.GetUpperBound(0);
+                    var loopTo1 = vars.GetUpperBound(0);
                     for (int i = 0; i <= loopTo1; i++)
                         oParser.AddVariableEx(vars[i].ToString(), lVariants[i]);
                     try
