@@ -73,7 +73,7 @@ namespace MathComponents.FunctionComponents
             double temp_number = 0.0;
 
 
-            temp_number = x * 3.1415926535897931d;
+            temp_number = x * Math.PI;
 
             double result = 0.0;
             // Overflow to infinity is clamped to the largest finite double so downstream
@@ -164,7 +164,7 @@ namespace MathComponents.FunctionComponents
 
         protected override double PerformOperation(double x)
         {
-            x = x * 2.718281828459045d;
+            x = x * Math.E;
             double result = 0.0;
             if (double.IsPositiveInfinity(x))
             {
