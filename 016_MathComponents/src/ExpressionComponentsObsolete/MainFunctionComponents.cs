@@ -735,21 +735,21 @@ namespace MathComponents.ExpressionComponentsObsolete
                         // m_CachedQueue must be set before any evaluation. It is set only here or
                         // inside the branch above, and that branch always runs on the first solve,
                         // because m_CachedExpression starts as null.
-                        var value3 = expP.Evaluate(m_CachedQueue);
+                        var result = expP.Evaluate(m_CachedQueue);
                         // A null result is only a warning and clears the output, but other result
                         // types are passed through. Each value is listed in input order, for
                         // example " 1, 2" for two inputs, after the trailing comma is trimmed.
-                        if (value3.Type == GH_VariantType.@null)
+                        if (result.Type == GH_VariantType.@null)
                         {
                             string msg = "";
-                            foreach (var value2 in values)
-                                msg += string.Format(" {0},", value2.ToString());
+                            foreach (var value in values)
+                                msg += string.Format(" {0},", value.ToString());
                             msg = msg.TrimEnd(",".ToCharArray());
                             base.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, string.Format("Equation failed to return a value for: {0}", msg));
                             return;
                         }
 
-                        DA.SetData(0, value3.ToGoo());
+                        DA.SetData(0, result.ToGoo());
                     }
                     catch (Exception ex)
                     {
