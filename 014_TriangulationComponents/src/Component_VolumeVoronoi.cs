@@ -67,7 +67,7 @@ namespace TriangulationComponents
       List<Point3d> input = new List<Point3d>();
       GH_Box gh_Box = null;
       Box box;
-      List<GH_Brep> circles = new List<GH_Brep>();
+      List<GH_Brep> cells = new List<GH_Brep>();
       List<GH_Boolean> onBoundary = new List<GH_Boolean>();
 
       if (DA.GetDataList(0, input))
@@ -140,7 +140,7 @@ namespace TriangulationComponents
             // A null entry keeps both outputs one-to-one with the points.
             if (cell.Facets.Count == 0)
             {
-              circles.Add(null);
+              cells.Add(null);
               onBoundary.Add(null);
             }
             else
@@ -156,20 +156,20 @@ namespace TriangulationComponents
                   brep = capped_brep;
                 }
               }
-              circles.Add(new GH_Brep(brep));
+              cells.Add(new GH_Brep(brep));
               onBoundary.Add(new GH_Boolean(cell.BoundaryCount > 0));
             }
 
           }
           catch (Exception)
           {
-            circles.Add(null);
+            cells.Add(null);
             onBoundary.Add(null);
           }
 
         }
 
-        DA.SetDataList(0, circles);
+        DA.SetDataList(0, cells);
         DA.SetDataList(1, onBoundary);
 
       }
