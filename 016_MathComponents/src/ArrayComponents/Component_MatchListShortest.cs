@@ -147,13 +147,13 @@ namespace MathComponents.ArrayComponents
 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            ToolStripMenuItem item1 = Menu_AppendItem(menu, "Trim Start", new EventHandler(Menu_TrimStartClicked), true, m_mode == TrimMode.TrimFromStart);
-            ToolStripMenuItem item2 = Menu_AppendItem(menu, "Trim End", new EventHandler(Menu_TrimEndClicked), true, m_mode == TrimMode.TrimFromEnd);
-            ToolStripMenuItem item3 = Menu_AppendItem(menu, "Interpolate", new EventHandler(Menu_InterpolateClicked), true, m_mode == TrimMode.Interpolate);
+            ToolStripMenuItem itemTrimStart = Menu_AppendItem(menu, "Trim Start", new EventHandler(Menu_TrimStartClicked), true, m_mode == TrimMode.TrimFromStart);
+            ToolStripMenuItem itemTrimEnd = Menu_AppendItem(menu, "Trim End", new EventHandler(Menu_TrimEndClicked), true, m_mode == TrimMode.TrimFromEnd);
+            ToolStripMenuItem itemInterpolate = Menu_AppendItem(menu, "Interpolate", new EventHandler(Menu_InterpolateClicked), true, m_mode == TrimMode.Interpolate);
 
-            item1.ToolTipText = "Remove items from the beginning of long lists.";
-            item2.ToolTipText = "Remove items from the end of long lists.";
-            item3.ToolTipText = "Remove interspersed items from long lists.";
+            itemTrimStart.ToolTipText = "Remove items from the beginning of long lists.";
+            itemTrimEnd.ToolTipText = "Remove items from the end of long lists.";
+            itemInterpolate.ToolTipText = "Remove interspersed items from long lists.";
         }
 
         private void Menu_TrimStartClicked(Object sender, EventArgs e)

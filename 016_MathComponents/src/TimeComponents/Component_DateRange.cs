@@ -108,8 +108,8 @@ namespace MathComponents.TimeComponents
                         double t = index / (double)count;
                         // Offset from A is rounded to whole ticks; e.g. A = 0, B = 1000, 4
                         // intervals gives 0, 250, 500, 750, 1000.
-                        var convert = checked(a_ticks + Convert.ToInt64(t * (b_ticks - a_ticks)));
-                        var value = new DateTime(convert);
+                        var ticks = checked(a_ticks + Convert.ToInt64(t * (b_ticks - a_ticks)));
+                        var value = new DateTime(ticks);
                         output.Add(value);
                     }
                 }
