@@ -126,47 +126,47 @@ namespace SurfaceComponents.SurfaceComponents
 
         public override string ToString()
         {
-            string empty = string.Empty;
+            string fitText = string.Empty;
             LoftSimplify loftFit = this.LoftFit;
             if (loftFit == LoftSimplify.Rebuild)
             {
                 // Doubled braces give literal braces. For example, Rebuild with 10 gives "
                 // {Rebuild: 10}".
-                empty = string.Format(" {{Rebuild: {0}}}", this.RebuildCount);
+                fitText = string.Format(" {{Rebuild: {0}}}", this.RebuildCount);
             }
             else if (loftFit == LoftSimplify.Refit)
             {
-                empty = string.Format(" {{Refit: {0}{1}}}", this.RefitTolerance, GH_Format.RhinoUnitSymbol());
+                fitText = string.Format(" {{Refit: {0}{1}}}", this.RefitTolerance, GH_Format.RhinoUnitSymbol());
             }
             // Normal gets no prefix, so a default closed loft reads " Closed Loft".
-            string str = string.Empty;
+            string typeText = string.Empty;
             LoftType loftType = this.LoftType;
             if (loftType == LoftType.Developable)
             {
-                str = " Developable (invalid)";
+                typeText = " Developable (invalid)";
             }
             else if (loftType == LoftType.Loose)
             {
-                str = " Loose";
+                typeText = " Loose";
             }
             else if (loftType == LoftType.Straight)
             {
-                str = " Straight";
+                typeText = " Straight";
             }
             else if (loftType == LoftType.Tight)
             {
-                str = " Tight";
+                typeText = " Tight";
             }
             else if (loftType == LoftType.Uniform)
             {
-                str = " Uniform";
+                typeText = " Uniform";
             }
-            string empty2 = string.Empty;
+            string closedText = string.Empty;
             if (this.ClosedLoft)
             {
-                empty2 = " Closed";
+                closedText = " Closed";
             }
-            return string.Format("{0}{1} Loft{2}", str, empty2, empty);
+            return string.Format("{0}{1} Loft{2}", typeText, closedText, fitText);
         }
 
         /// <summary>
