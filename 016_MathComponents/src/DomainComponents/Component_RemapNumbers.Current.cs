@@ -126,8 +126,8 @@ namespace MathComponents.DomainComponents
             // Only components can be swapped; any other object is left in place.
             if (comp == null) { return null; }
 
-            IGH_Component obj = GH_UpgradeUtil.SwapComponents(comp, this.UpgradeTo);
-            if (obj == null) { return null; }
+            IGH_Component upgrade = GH_UpgradeUtil.SwapComponents(comp, this.UpgradeTo);
+            if (upgrade == null) { return null; }
 
             // This is registered after the swap so the upgraded component ends up with the same
             // two outputs as a newly created one.
@@ -137,8 +137,8 @@ namespace MathComponents.DomainComponents
             param.Description = "Remapped and clipped number";
             param.Access = GH_ParamAccess.item;
 
-            obj.Params.RegisterOutputParam(param);
-            return obj;
+            upgrade.Params.RegisterOutputParam(param);
+            return upgrade;
         }
         #endregion
     }
