@@ -208,8 +208,7 @@ namespace CurveComponents
             //assume unit vectors!
             double dist = (BA.X - BC.X) * (BA.X - BC.X) + (BA.Y - BC.Y) * (BA.Y - BC.Y) + (BA.Z - BC.Z) * (BA.Z - BC.Z);
             dist = Math.Sqrt(dist);
-            double rc = 2 * Math.Asin(0.5 * dist);
-            return rc;
+            return 2 * Math.Asin(0.5 * dist);
         }
 
         public static Curve FilletCurveCorners(Curve c, double radius)

@@ -166,8 +166,7 @@ namespace CurveComponents
       distance = Math.Min(distance, dB * 0.5);
 
       // get start and end points for new arc
-      Arc arc = Component_PolyArc.ARC_SED(B + dir1 * distance, B + dir2 * distance, B - A);
-      return arc;
+      return Component_PolyArc.ARC_SED(B + dir1 * distance, B + dir2 * distance, B - A);
     }
 
     /// <summary>

@@ -242,8 +242,7 @@ namespace CurveComponents
         {
           get
           {
-            Grasshopper.Kernel.GH_Exposure result = Grasshopper.Kernel.GH_Exposure.secondary | GH_Exposure.obscure;
-            return result;
+            return Grasshopper.Kernel.GH_Exposure.secondary | GH_Exposure.obscure;
           }
         }
         /// <summary>

@@ -112,8 +112,7 @@ namespace CurveComponents
         public static NurbsSurface CreatePlanarSurface(int degreeU, int degreeV, int countU, int countV)
         {
             PlaneSurface pSrf = new PlaneSurface(Plane.WorldXY, new Interval(0, 1), new Interval(0, 1));
-            NurbsSurface srf = pSrf.Rebuild(degreeU, degreeV, countU, countV);
-            return srf;
+            return pSrf.Rebuild(degreeU, degreeV, countU, countV);
         }
 
         public static NurbsSurface CreatePlanarSurface(NurbsCurve basis, int degreeV, int countV)
