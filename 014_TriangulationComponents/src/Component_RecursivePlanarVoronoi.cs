@@ -227,8 +227,7 @@ namespace TriangulationComponents
       // keeping outputs one behind inputs.
       Params.RegisterOutputParam(curve, (index - 1));
 
-      Param_Point point = new Param_Point();
-      return point;
+      return new Param_Point();
     }
 
     public bool DestroyParameter(GH_ParameterSide side, int index)

@@ -409,8 +409,7 @@ namespace PanelingTools
           IntPtr pSrf = UnsafeNativeMethods.PTC_SurfaceByGrid(ptr, through);
           // This wraps the native pointer returned by PTC_SurfaceByGrid into a managed object.
           GeometryBase geom = Rhino.Runtime.Interop.CreateFromNativePointer(pSrf);
-          NurbsSurface srf = geom as NurbsSurface;
-          return srf;
+          return geom as NurbsSurface;
         }
       }
       return null;
