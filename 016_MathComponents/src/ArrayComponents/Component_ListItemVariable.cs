@@ -611,8 +611,7 @@ namespace MathComponents.ArrayComponents
                 m_baseIndex += 1;
             }
             
-            var param = new Param_GenericObject();
-            return param;
+            return new Param_GenericObject();
         }
 
         /// <summary>

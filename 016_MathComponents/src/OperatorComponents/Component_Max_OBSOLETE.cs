@@ -36,8 +36,7 @@ namespace MathComponents.OperatorComponents
         {
             // Math.Max returns NaN if either input is NaN, and equal inputs simply return that
             // value.
-            var result = Math.Max(A, B);
-            return result;
+            return Math.Max(A, B);
         }
 
         /// <summary>

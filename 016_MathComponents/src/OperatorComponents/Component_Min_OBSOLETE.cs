@@ -37,8 +37,7 @@ namespace MathComponents.OperatorComponents
         {
             // Math.Min returns NaN if either input is NaN, so NaN is never ignored in favour of
             // the other value.
-            var result = Math.Min(A, B);
-            return result;
+            return Math.Min(A, B);
         }
 
         /// <summary>

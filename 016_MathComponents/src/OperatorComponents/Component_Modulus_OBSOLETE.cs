@@ -49,8 +49,7 @@ namespace MathComponents.OperatorComponents
         {
             // Convert.ToInt32 rounds half to even, so 2.5 becomes 2 and 3.5 becomes 4. A zero
             // modulus throws DivideByZeroException, and the sign follows A: -7 % 3 gives -1.
-            var result = Convert.ToInt32(A) % Convert.ToInt32(B);
-            return result;
+            return Convert.ToInt32(A) % Convert.ToInt32(B);
         }
 
         /// <summary>

@@ -40,8 +40,7 @@ namespace MathComponents.OperatorComponents
         {
             // Double % never throws: a zero B yields NaN, and the sign follows A, so -5.5 % 2
             // gives -1.5.
-            var result = A % B;
-            return result;
+            return A % B;
         }
 
         /// <summary>

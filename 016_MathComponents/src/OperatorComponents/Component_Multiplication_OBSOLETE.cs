@@ -39,8 +39,7 @@ namespace MathComponents.OperatorComponents
         {
             // Plain double product: very large inputs overflow to infinity instead of raising an
             // error.
-            var result = A * B;
-            return result;
+            return A * B;
         }
 
         /// <summary>

@@ -38,8 +38,7 @@ namespace MathComponents.OperatorComponents
         {
             // Math.Log(8, 2) gives 3. A base of 1, a negative base, or a non-positive value yields
             // NaN or infinity rather than an error.
-            var result = Math.Log(A, B);
-            return result;
+            return Math.Log(A, B);
         }
 
         /// <summary>

@@ -41,8 +41,7 @@ namespace MathComponents.OperatorComponents
         {
             // Math.Pow returns NaN for a negative base with a fractional exponent, for example
             // (-8)^(1/3), and returns 1 for any base raised to 0, including 0^0.
-            var result = Math.Pow(A, B);
-            return result;
+            return Math.Pow(A, B);
         }
 
         /// <summary>

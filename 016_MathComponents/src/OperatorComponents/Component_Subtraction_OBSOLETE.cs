@@ -39,8 +39,7 @@ namespace MathComponents.OperatorComponents
         protected override double PerformOperation(double A, double B)
         {
             // Order matters: the result is A minus B, so 5 and 3 give 2 while 3 and 5 give -2.
-            var result = A - B;
-            return result;
+            return A - B;
         }
 
         /// <summary>

@@ -39,8 +39,7 @@ namespace MathComponents.OperatorComponents
         {
             // Plain double addition: overflow yields infinity and a NaN input yields NaN, with no
             // error message.
-            var result = A + B;
-            return result;
+            return A + B;
         }
 
         /// <summary>
