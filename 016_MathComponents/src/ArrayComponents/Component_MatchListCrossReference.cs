@@ -57,7 +57,7 @@ namespace MathComponents.ArrayComponents
                 switch (mode)
                 {
                     case Component_MatchListCrossReference.CrossMode.None:
-                        this.Message = (string)null;
+                        this.Message = null;
                         break;
                     case Component_MatchListCrossReference.CrossMode.Holistic:
                         this.Message = "Holistic";

@@ -60,7 +60,7 @@ namespace MathComponents.ArrayComponents
                 switch (mode)
                 {
                     case Component_MatchListLongest.PaddingMode.None:
-                        this.Message = (string)null;
+                        this.Message = null;
                         break;
                     case Component_MatchListLongest.PaddingMode.RepeatLast:
                         this.Message = "Repeat Last";

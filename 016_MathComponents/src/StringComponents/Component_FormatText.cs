@@ -65,10 +65,10 @@ namespace MathComponents.StringComponents
                         // A missing or null item still adds a null slot, so later inputs keep
                         // their placeholder index. string.Format prints a null argument as empty
                         // text.
-                        if (access.GetData(index, ref data) && data != (IGH_Goo)null)
+                        if (access.GetData(index, ref data) && data != null)
                             objectList.Add(RuntimeHelpers.GetObjectValue(data.ScriptVariable()));
                         else
-                            objectList.Add((object)null);
+                            objectList.Add(null);
                     }
                     try
                     {
