@@ -30,10 +30,9 @@ namespace MathComponents
                 if (variableNames is not null)
                 {
                     int indexNumber = 0;
-                    string[] array = variableNames;
-                    for (int i = 0; i < array.Length; i = unchecked(i + 1))
+                    for (int i = 0; i < variableNames.Length; i = unchecked(i + 1))
                     {
-                        string variableName = array[i];
+                        string variableName = variableNames[i];
                         // The description number is one-based, so "A" becomes "Input stream #1"
                         // and "B" becomes "Input stream #2".
                         indexNumber = checked(indexNumber + 1);
