@@ -65,8 +65,8 @@ namespace MathComponents
                     // result of the previous solution.
                     GH_Structure<IGH_Goo> result = (GH_Structure<IGH_Goo>)base.Params.Output[0].VolatileData;
                     result.Clear();
-                    int upper0 = checked(base.Params.Input.Count - 1);
-                    for (int i = 0; i <= upper0; i = checked(i + 1))
+                    int lastInput = checked(base.Params.Input.Count - 1);
+                    for (int i = 0; i <= lastInput; i = checked(i + 1))
                     {
                         GH_Structure<IGH_Goo> branch = (GH_Structure<IGH_Goo>)base.Params.Input[i].VolatileData;
                         // Branches are merged in input order, so where two inputs share a path the
