@@ -649,30 +649,30 @@ namespace MathComponents.ArrayComponents
             desc2.NickName = "i";
             desc2.Description = "Item at {i'}";
 
-            var counter1 = 0;
+            var belowOffset = 0;
             var firstBelowBase = m_baseIndex - 1;
             // Walks outward from the base so the nearest output gets -1, then -2, and so on.
             for (var i = firstBelowBase; i >= 0; i--)
             {
-                counter1 += 1;
+                belowOffset += 1;
 
                 var param = Params.Output[i];
-                param.Name = string.Format("Item -{0:D}", counter1);
-                param.NickName = string.Format("-{0:D}", counter1);
-                param.Description = string.Format("Item at {{-{0:D}'}}", counter1);
+                param.Name = string.Format("Item -{0:D}", belowOffset);
+                param.NickName = string.Format("-{0:D}", belowOffset);
+                param.Description = string.Format("Item at {{-{0:D}'}}", belowOffset);
             }
 
-            var counter2 = 0;
+            var aboveOffset = 0;
             var firstAboveBase = m_baseIndex + 1;
             var lastOutput = Params.Output.Count - 1;
             for (var i = firstAboveBase; i <= lastOutput; i++)
             {
-                counter2 += 1;
+                aboveOffset += 1;
                 
                 var param = Params.Output[i];
-                param.Name = string.Format("Item +{0:D}", counter2);
-                param.NickName = string.Format("+{0:D}", counter2);
-                param.Description = string.Format("Item at {{+{0:D}'}}", counter2);
+                param.Name = string.Format("Item +{0:D}", aboveOffset);
+                param.NickName = string.Format("+{0:D}", aboveOffset);
+                param.Description = string.Format("Item at {{+{0:D}'}}", aboveOffset);
             }
         }
 
