@@ -639,9 +639,8 @@ namespace MathComponents.ArrayComponents
         {
             foreach (var item in Params.Output)
             {
-                var desc1 = item;
-                desc1.MutableNickName = false;
-                desc1.Access = GH_ParamAccess.item;
+                item.MutableNickName = false;
+                item.Access = GH_ParamAccess.item;
             }
 
             var desc2 = Params.Output[m_baseIndex];
