@@ -643,10 +643,10 @@ namespace MathComponents.ArrayComponents
                 item.Access = GH_ParamAccess.item;
             }
 
-            var desc2 = Params.Output[m_baseIndex];
-            desc2.Name = "Item";
-            desc2.NickName = "i";
-            desc2.Description = "Item at {i'}";
+            var baseOutput = Params.Output[m_baseIndex];
+            baseOutput.Name = "Item";
+            baseOutput.NickName = "i";
+            baseOutput.Description = "Item at {i'}";
 
             var belowOffset = 0;
             var firstBelowBase = m_baseIndex - 1;
