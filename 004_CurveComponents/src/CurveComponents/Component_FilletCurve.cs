@@ -139,15 +139,12 @@ namespace CurveComponents
             // is filleted against itself across its start and end.
             if (tmin == crv.Domain.Min || tmin == crv.Domain.Max)
             {
-                Curve C = crv;
-                Curve D = crv;
-                double radius = r;
                 Interval domain = crv.Domain;
                 double t2 = domain.Min;
                 domain = crv.Domain;
                 double max = domain.Max;
                 Plane plane1;
-                if (!Curve.GetFilletPoints(C, D, radius, t2, max, out t1, out pt, out plane1))
+                if (!Curve.GetFilletPoints(crv, crv, r, t2, max, out t1, out pt, out plane1))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
@@ -195,15 +192,12 @@ namespace CurveComponents
                 // pieces that meet there.
                 Curve curve1 = crv.Trim(crv.Domain.Min, tmin);
                 Curve curve2 = crv.Trim(tmin, crv.Domain.Max);
-                Curve C = curve1;
-                Curve D = curve2;
-                double radius = r;
                 Interval domain = curve1.Domain;
                 double t2 = domain.Max;
                 domain = curve2.Domain;
                 double max = domain.Min;
                 Plane plane1;
-                if (!Curve.GetFilletPoints(C, D, radius, t2, max, out t1, out pt, out plane1))
+                if (!Curve.GetFilletPoints(curve1, curve2, r, t2, max, out t1, out pt, out plane1))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
