@@ -140,11 +140,11 @@ namespace CurveComponents
             if (tmin == crv.Domain.Min || tmin == crv.Domain.Max)
             {
                 Interval domain = crv.Domain;
-                double t2 = domain.Min;
+                double t0Base = domain.Min;
                 domain = crv.Domain;
-                double max = domain.Max;
-                Plane plane1;
-                if (!Curve.GetFilletPoints(crv, crv, r, t2, max, out t1, out pt, out plane1))
+                double t1Base = domain.Max;
+                Plane filletPlane;
+                if (!Curve.GetFilletPoints(crv, crv, r, t0Base, t1Base, out t1, out pt, out filletPlane))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
@@ -193,11 +193,11 @@ namespace CurveComponents
                 Curve curve1 = crv.Trim(crv.Domain.Min, tmin);
                 Curve curve2 = crv.Trim(tmin, crv.Domain.Max);
                 Interval domain = curve1.Domain;
-                double t2 = domain.Max;
+                double t0Base = domain.Max;
                 domain = curve2.Domain;
-                double max = domain.Min;
-                Plane plane1;
-                if (!Curve.GetFilletPoints(curve1, curve2, r, t2, max, out t1, out pt, out plane1))
+                double t1Base = domain.Min;
+                Plane filletPlane;
+                if (!Curve.GetFilletPoints(curve1, curve2, r, t0Base, t1Base, out t1, out pt, out filletPlane))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
