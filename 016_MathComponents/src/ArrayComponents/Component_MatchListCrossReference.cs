@@ -239,13 +239,13 @@ namespace MathComponents.ArrayComponents
 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            ToolStripMenuItem itemHolistic = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Holistic", new EventHandler(this.Menu_HolisticClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.Holistic);
-            ToolStripMenuItem itemDiagonal = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Diagonal", new EventHandler(this.Menu_DiagonalClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.Diagonal);
-            ToolStripMenuItem itemCoincident = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Coincident", new EventHandler(this.Menu_CoincidentClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.Coincident);
-            ToolStripMenuItem itemLower = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Lower Triangle", new EventHandler(this.Menu_TriangleLowerClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.LowerTriangle);
-            ToolStripMenuItem itemLowerStrict = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Lower Triangle (strict)", new EventHandler(this.Menu_TriangleLowerStrictClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.LowerTriangleStrict);
-            ToolStripMenuItem itemUpper = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Upper Triangle", new EventHandler(this.Menu_TriangleUpperClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.UpperTriangle);
-            ToolStripMenuItem itemUpperStrict = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Upper Triangle (strict)", new EventHandler(this.Menu_TriangleUpperStrictClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.UpperTriangleStrict);
+            ToolStripMenuItem itemHolistic = GH_DocumentObject.Menu_AppendItem(menu, "Holistic", new EventHandler(this.Menu_HolisticClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.Holistic);
+            ToolStripMenuItem itemDiagonal = GH_DocumentObject.Menu_AppendItem(menu, "Diagonal", new EventHandler(this.Menu_DiagonalClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.Diagonal);
+            ToolStripMenuItem itemCoincident = GH_DocumentObject.Menu_AppendItem(menu, "Coincident", new EventHandler(this.Menu_CoincidentClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.Coincident);
+            ToolStripMenuItem itemLower = GH_DocumentObject.Menu_AppendItem(menu, "Lower Triangle", new EventHandler(this.Menu_TriangleLowerClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.LowerTriangle);
+            ToolStripMenuItem itemLowerStrict = GH_DocumentObject.Menu_AppendItem(menu, "Lower Triangle (strict)", new EventHandler(this.Menu_TriangleLowerStrictClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.LowerTriangleStrict);
+            ToolStripMenuItem itemUpper = GH_DocumentObject.Menu_AppendItem(menu, "Upper Triangle", new EventHandler(this.Menu_TriangleUpperClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.UpperTriangle);
+            ToolStripMenuItem itemUpperStrict = GH_DocumentObject.Menu_AppendItem(menu, "Upper Triangle (strict)", new EventHandler(this.Menu_TriangleUpperStrictClicked), true, this.m_mode == Component_MatchListCrossReference.CrossMode.UpperTriangleStrict);
             itemHolistic.ToolTipText = "Create all possible combinations." + Environment.NewLine + "This reflects the fundamental interconnectedness of all things.";
             itemDiagonal.ToolTipText = "Do not create those combinations where all items have the same index.";
             itemCoincident.ToolTipText = "Do not create those combinations where any two items have the same index.";

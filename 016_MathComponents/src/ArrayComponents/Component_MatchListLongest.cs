@@ -211,11 +211,11 @@ namespace MathComponents.ArrayComponents
 
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
-            ToolStripMenuItem itemFirst = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Repeat First", new EventHandler(this.Menu_RepeatFirstClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatFirst);
-            ToolStripMenuItem itemLast = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Repeat Last", new EventHandler(this.Menu_RepeatLastClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatLast);
-            ToolStripMenuItem itemInterpolate = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Interpolate", new EventHandler(this.Menu_InterpolateClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.Interpolate);
-            ToolStripMenuItem itemWrap = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Wrap", new EventHandler(this.Menu_RepeatWrappedClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatWrapped);
-            ToolStripMenuItem itemFlip = GH_DocumentObject.Menu_AppendItem((ToolStrip)menu, "Flip", new EventHandler(this.Menu_RepeatFlippedClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatFlipped);
+            ToolStripMenuItem itemFirst = GH_DocumentObject.Menu_AppendItem(menu, "Repeat First", new EventHandler(this.Menu_RepeatFirstClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatFirst);
+            ToolStripMenuItem itemLast = GH_DocumentObject.Menu_AppendItem(menu, "Repeat Last", new EventHandler(this.Menu_RepeatLastClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatLast);
+            ToolStripMenuItem itemInterpolate = GH_DocumentObject.Menu_AppendItem(menu, "Interpolate", new EventHandler(this.Menu_InterpolateClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.Interpolate);
+            ToolStripMenuItem itemWrap = GH_DocumentObject.Menu_AppendItem(menu, "Wrap", new EventHandler(this.Menu_RepeatWrappedClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatWrapped);
+            ToolStripMenuItem itemFlip = GH_DocumentObject.Menu_AppendItem(menu, "Flip", new EventHandler(this.Menu_RepeatFlippedClicked), true, this.m_mode == Component_MatchListLongest.PaddingMode.RepeatFlipped);
             itemFirst.ToolTipText = "Repeat the first item in short lists.";
             itemLast.ToolTipText = "Repeat the last item in short lists.";
             itemInterpolate.ToolTipText = "Repeat all items in short lists.";
