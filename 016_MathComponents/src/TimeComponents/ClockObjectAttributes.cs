@@ -450,12 +450,12 @@ namespace MathComponents.TimeComponents
 
             // ZoomFadeLow falls to zero when zoomed far out, which hides the tick marks
             // completely.
-            var lvod = Convert.ToInt32(GH_Canvas.ZoomFadeLow);
-            lvod /= 2;
+            var fade = Convert.ToInt32(GH_Canvas.ZoomFadeLow);
+            fade /= 2;
 
-            if (lvod > 0)
+            if (fade > 0)
             {
-                var pin = new Pen(Color.FromArgb(lvod, style.Edge), 1.5f);
+                var pin = new Pen(Color.FromArgb(fade, style.Edge), 1.5f);
 
                 var radius1 = 75.0;
                 var radius2 = radius1 - 4;
@@ -483,9 +483,9 @@ namespace MathComponents.TimeComponents
                 pin.Dispose();
             }
 
-            if (lvod > 0)
+            if (fade > 0)
             {
-                var pin = new Pen(Color.FromArgb(lvod, style.Edge), 2.5f);
+                var pin = new Pen(Color.FromArgb(fade, style.Edge), 2.5f);
 
                 var radius1 = 75.0;
                 var radius2 = radius1 - 10;
@@ -535,9 +535,9 @@ namespace MathComponents.TimeComponents
 
         private void RenderClockAMPM(GH_Canvas canvas, Graphics graphics)
         {
-            var lvod = Convert.ToInt32(GH_Canvas.ZoomFadeLow);
+            var fade = Convert.ToInt32(GH_Canvas.ZoomFadeLow);
 
-            if (lvod != 0)
+            if (fade != 0)
             {
                 GH_PaletteStyle style = null;
 
@@ -552,17 +552,17 @@ namespace MathComponents.TimeComponents
                 
                 var ampm = AMPMBounds;
 
-                var brush = new SolidBrush(Color.FromArgb(lvod/6, style.Edge));
+                var brush = new SolidBrush(Color.FromArgb(fade/6, style.Edge));
                 graphics.FillRectangle(brush, ampm);
                 brush.Dispose();
 
-                GH_GraphicsUtil.ShadowRectangle(graphics, ampm, 4, Color.FromArgb(lvod/4, style.Edge));
+                GH_GraphicsUtil.ShadowRectangle(graphics, ampm, 4, Color.FromArgb(fade/4, style.Edge));
 
-                var pen = new Pen(Color.FromArgb(lvod, style.Edge));
+                var pen = new Pen(Color.FromArgb(fade, style.Edge));
                 graphics.DrawRectangle(pen, ampm);
                 pen.Dispose();
 
-                var textColor = Color.FromArgb(lvod, style.Text);
+                var textColor = Color.FromArgb(fade, style.Text);
                 var pivot = new PointF(ampm.X + 0.5f*ampm.Width, ampm.Y + 0.5f*ampm.Height);
 
                 graphics.TextRenderingHint = GH_TextRenderingConstants.GH_SmoothText;
@@ -646,16 +646,16 @@ namespace MathComponents.TimeComponents
 
         private void RenderClockShine(GH_Canvas canvas, Graphics graphics)
         {
-            var lvod = Convert.ToInt32(GH_Canvas.ZoomFadeLow);
+            var fade = Convert.ToInt32(GH_Canvas.ZoomFadeLow);
 
-            if (lvod != 0)
+            if (fade != 0)
             {
                 var bounds = Bounds;
                 bounds.Height = bounds.Height * 0.5f;
 
                 var path = ShinePath;
 
-                var brush = new LinearGradientBrush(bounds, Color.FromArgb(lvod/3, Color.White), Color.FromArgb(lvod/8, Color.White), LinearGradientMode.Vertical);
+                var brush = new LinearGradientBrush(bounds, Color.FromArgb(fade/3, Color.White), Color.FromArgb(fade/8, Color.White), LinearGradientMode.Vertical);
                 brush.WrapMode = WrapMode.TileFlipXY;
                 graphics.FillPath(brush, path);
 
