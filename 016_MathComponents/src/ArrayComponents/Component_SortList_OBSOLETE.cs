@@ -57,10 +57,10 @@ namespace MathComponents.ArrayComponents
             // An empty key list ends the solve before any output is written, so every output stays
             // empty.
             if (!DA.GetDataList(0, keys) || keys.Count == 0) return;
-            double[] array = new double[keys.Count];
+            double[] keyArray = new double[keys.Count];
             for (int i = 0; i < keys.Count; i++)
             {
-                array[i] = keys[i];
+                keyArray[i] = keys[i];
             }
 
             DA.GetDataList(1, values1);
@@ -74,14 +74,14 @@ namespace MathComponents.ArrayComponents
 
             // Each value list is sorted against its own copy of the keys, so the keys must stay
             // unsorted until all value lists are done.
-            if (values1 != null) SortList(DA, array, values1, 1);
-            if (values2 != null) SortList(DA, array, values2, 2);
-            if (values3 != null) SortList(DA, array, values3, 3);
+            if (values1 != null) SortList(DA, keyArray, values1, 1);
+            if (values2 != null) SortList(DA, keyArray, values2, 2);
+            if (values3 != null) SortList(DA, keyArray, values3, 3);
 
             // Keys are sorted last for the reason above; moving this line earlier would pair every
             // value list with sorted keys and leave values in their input order.
-            Array.Sort(array);
-            DA.SetDataList(0, array);
+            Array.Sort(keyArray);
+            DA.SetDataList(0, keyArray);
         }
 
         /// <summary>

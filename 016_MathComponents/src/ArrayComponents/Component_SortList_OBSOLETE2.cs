@@ -46,12 +46,12 @@ namespace MathComponents.ArrayComponents
         {
             List<GH_Number> keys = new List<GH_Number>();
             if (!DA.GetDataList(0, keys) || keys.Count == 0) return;
-            double[] array = new double[keys.Count];
+            double[] keyArray = new double[keys.Count];
             for (int i = 0; i < keys.Count; i++)
             {
                 // A null key becomes NaN; Array.Sort puts NaN before every other number, so its
                 // value moves to the front.
-                array[i] = keys[i] == null ? double.NaN : keys[i].Value;
+                keyArray[i] = keys[i] == null ? double.NaN : keys[i].Value;
             }
 
             int lastInput = Params.Input.Count - 1;
@@ -62,11 +62,11 @@ namespace MathComponents.ArrayComponents
                 // Empty value lists are skipped, so their outputs stay empty.
                 if (values.Count > 0)
                 {
-                    SortList(DA, array, values, i);
+                    SortList(DA, keyArray, values, i);
                 }
             }
-            Array.Sort(array);
-            DA.SetDataList(0, array);
+            Array.Sort(keyArray);
+            DA.SetDataList(0, keyArray);
         }
 
         protected void SortList(IGH_DataAccess DA, double[] keyArray, List<IGH_Goo> valueList, int param_index)
