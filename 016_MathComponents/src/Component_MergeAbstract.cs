@@ -30,10 +30,9 @@ namespace MathComponents
                 if (variableNames is not null)
                 {
                     int indexNumber = 0;
-                    string[] array = variableNames;
-                    for (int i = 0; i < array.Length; i = unchecked(i + 1))
+                    for (int i = 0; i < variableNames.Length; i = unchecked(i + 1))
                     {
-                        string variableName = array[i];
+                        string variableName = variableNames[i];
                         // The description number is one-based, so "A" becomes "Input stream #1"
                         // and "B" becomes "Input stream #2".
                         indexNumber = checked(indexNumber + 1);
@@ -66,8 +65,8 @@ namespace MathComponents
                     // result of the previous solution.
                     GH_Structure<IGH_Goo> result = (GH_Structure<IGH_Goo>)base.Params.Output[0].VolatileData;
                     result.Clear();
-                    int upper0 = checked(base.Params.Input.Count - 1);
-                    for (int i = 0; i <= upper0; i = checked(i + 1))
+                    int lastInput = checked(base.Params.Input.Count - 1);
+                    for (int i = 0; i <= lastInput; i = checked(i + 1))
                     {
                         GH_Structure<IGH_Goo> branch = (GH_Structure<IGH_Goo>)base.Params.Input[i].VolatileData;
                         // Branches are merged in input order, so where two inputs share a path the

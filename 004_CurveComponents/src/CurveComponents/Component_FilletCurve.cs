@@ -123,10 +123,10 @@ namespace CurveComponents
                 }
                 // Worked example: kinks at 2 and 5 with t = 4 give distances 2 and 1, so tmin
                 // becomes 5.
-                double num1 = Math.Abs(t - t1);
-                if (num1 < tdist)
+                double distance = Math.Abs(t - t1);
+                if (distance < tdist)
                 {
-                    tdist = num1;
+                    tdist = distance;
                     tmin = t1;
                 }
                 t0 = t1;
@@ -139,15 +139,12 @@ namespace CurveComponents
             // is filleted against itself across its start and end.
             if (tmin == crv.Domain.Min || tmin == crv.Domain.Max)
             {
-                Curve C = crv;
-                Curve D = crv;
-                double radius = r;
                 Interval domain = crv.Domain;
-                double t2 = domain.Min;
+                double t0Base = domain.Min;
                 domain = crv.Domain;
-                double max = domain.Max;
-                Plane plane1;
-                if (!Curve.GetFilletPoints(C, D, radius, t2, max, out t1, out pt, out plane1))
+                double t1Base = domain.Max;
+                Plane filletPlane;
+                if (!Curve.GetFilletPoints(crv, crv, r, t0Base, t1Base, out t1, out pt, out filletPlane))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
@@ -158,9 +155,9 @@ namespace CurveComponents
                 // parameter first.
                 if (pt < t1)
                 {
-                    double num1 = t1;
+                    double swap = t1;
                     t1 = pt;
-                    pt = num1;
+                    pt = swap;
                 }
                 // The kept piece runs between the fillet points, and the arc starts at its end
                 // tangent and closes back to its start.
@@ -195,15 +192,12 @@ namespace CurveComponents
                 // pieces that meet there.
                 Curve curve1 = crv.Trim(crv.Domain.Min, tmin);
                 Curve curve2 = crv.Trim(tmin, crv.Domain.Max);
-                Curve C = curve1;
-                Curve D = curve2;
-                double radius = r;
                 Interval domain = curve1.Domain;
-                double t2 = domain.Max;
+                double t0Base = domain.Max;
                 domain = curve2.Domain;
-                double max = domain.Min;
-                Plane plane1;
-                if (!Curve.GetFilletPoints(C, D, radius, t2, max, out t1, out pt, out plane1))
+                double t1Base = domain.Min;
+                Plane filletPlane;
+                if (!Curve.GetFilletPoints(curve1, curve2, r, t0Base, t1Base, out t1, out pt, out filletPlane))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
@@ -242,8 +236,7 @@ namespace CurveComponents
         {
           get
           {
-            Grasshopper.Kernel.GH_Exposure result = Grasshopper.Kernel.GH_Exposure.secondary | GH_Exposure.obscure;
-            return result;
+            return Grasshopper.Kernel.GH_Exposure.secondary | GH_Exposure.obscure;
           }
         }
         /// <summary>

@@ -46,27 +46,27 @@ namespace MathComponents.ArrayComponents
         {
             List<GH_Number> keys = new List<GH_Number>();
             if (!DA.GetDataList(0, keys) || keys.Count == 0) return;
-            double[] array = new double[keys.Count];
+            double[] keyArray = new double[keys.Count];
             for (int i = 0; i < keys.Count; i++)
             {
                 // A null key becomes NaN; Array.Sort puts NaN before every other number, so its
                 // value moves to the front.
-                array[i] = keys[i] == null ? double.NaN : keys[i].Value;
+                keyArray[i] = keys[i] == null ? double.NaN : keys[i].Value;
             }
 
-            int num = Params.Input.Count - 1;
-            for (int i = 1; i <= num; i++)
+            int lastInput = Params.Input.Count - 1;
+            for (int i = 1; i <= lastInput; i++)
             {
                 List<IGH_Goo> values = new List<IGH_Goo>();
                 DA.GetDataList(i, values);
                 // Empty value lists are skipped, so their outputs stay empty.
                 if (values.Count > 0)
                 {
-                    SortList(DA, array, values, i);
+                    SortList(DA, keyArray, values, i);
                 }
             }
-            Array.Sort(array);
-            DA.SetDataList(0, array);
+            Array.Sort(keyArray);
+            DA.SetDataList(0, keyArray);
         }
 
         protected void SortList(IGH_DataAccess DA, double[] keyArray, List<IGH_Goo> valueList, int param_index)
@@ -238,8 +238,8 @@ namespace MathComponents.ArrayComponents
             List<double> keys = new List<double>();
             if (!DA.GetDataList(0, keys) || keys.Count == 0) return;
 
-            int num = Params.Input.Count - 1;
-            for (int i = 1; i <= num; i++)
+            int lastInput = Params.Input.Count - 1;
+            for (int i = 1; i <= lastInput; i++)
             {
                 List<IGH_Goo> values = new List<IGH_Goo>();
                 DA.GetDataList(i, values);

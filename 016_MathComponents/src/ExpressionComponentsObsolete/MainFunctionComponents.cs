@@ -146,7 +146,7 @@ namespace MathComponents.ExpressionComponentsObsolete
                     var lVariants = new List<GH_Variant>();
 
                     // Create a list of variant values containing the input variables
-                    var loopTo = (int)vars.GetUpperBound(0);
+                    var loopTo = vars.GetUpperBound(0);
                     for (int i = 0; i <= loopTo; i++)
                     {
                         object obj = null;
@@ -159,7 +159,7 @@ namespace MathComponents.ExpressionComponentsObsolete
                     var oParser = new GH_ExpressionParser();
 
                     // Create the variables in the expression
-                    var loopTo1 = (int)vars.GetUpperBound(0);
+                    var loopTo1 = vars.GetUpperBound(0);
                     for (int i = 0; i <= loopTo1; i++)
                         oParser.AddVariableEx(vars[i].ToString(), lVariants[i]);
                     try
@@ -735,21 +735,21 @@ namespace MathComponents.ExpressionComponentsObsolete
                         // m_CachedQueue must be set before any evaluation. It is set only here or
                         // inside the branch above, and that branch always runs on the first solve,
                         // because m_CachedExpression starts as null.
-                        var value3 = expP.Evaluate(m_CachedQueue);
+                        var result = expP.Evaluate(m_CachedQueue);
                         // A null result is only a warning and clears the output, but other result
                         // types are passed through. Each value is listed in input order, for
                         // example " 1, 2" for two inputs, after the trailing comma is trimmed.
-                        if (value3.Type == GH_VariantType.@null)
+                        if (result.Type == GH_VariantType.@null)
                         {
                             string msg = "";
-                            foreach (var value2 in values)
-                                msg += string.Format(" {0},", value2.ToString());
+                            foreach (var value in values)
+                                msg += string.Format(" {0},", value.ToString());
                             msg = msg.TrimEnd(",".ToCharArray());
                             base.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, string.Format("Equation failed to return a value for: {0}", msg));
                             return;
                         }
 
-                        DA.SetData(0, value3.ToGoo());
+                        DA.SetData(0, result.ToGoo());
                     }
                     catch (Exception ex)
                     {
