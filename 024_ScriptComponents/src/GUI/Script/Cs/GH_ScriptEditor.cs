@@ -27,7 +27,6 @@ using BorderStyle = System.Windows.Forms.BorderStyle;
 using Button = Eto.Forms.Button;
 using Cursor = System.Windows.Forms.Cursor;
 using DockStyle = System.Windows.Forms.DockStyle;
-using IODataReader = System.IO.BinaryReader;
 using LinkButton = Eto.Forms.LinkButton;
 using MouseButtons = System.Windows.Forms.MouseButtons;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
@@ -894,7 +893,7 @@ namespace GUI.Script.Cs
             if (data.Length == 0)
                 return false;
 
-            var reader = new IODataReader(new MemoryStream(data, false));
+            var reader = new BinaryReader(new MemoryStream(data, false));
             try
             {
                 // The signature is compared case-insensitively. Any read past the end of a
