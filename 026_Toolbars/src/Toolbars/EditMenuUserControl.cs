@@ -370,7 +370,6 @@ namespace Toolbars
     {
       base.OnMouseMove(e);
 
-      // RH-4902
       // When in the process of dragging, we can get additional
       // MouseMove events firsts because this thread is processing
       // then. So, make sure we aren't already in "Drag" mode.

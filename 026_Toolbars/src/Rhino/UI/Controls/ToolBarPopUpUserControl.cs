@@ -35,7 +35,7 @@ namespace Rhino.UI.Controls
 			// When the cascading tool bar or chevron menu is displayed, this popup's
 			// m_PopUp is actually no longer visible and instead we have a popup menu. We don't
 			// want the popup menu to be closed and so we don't ever call base.GotFocus because it
-			// should still be there. See RH-28590.
+			// should still be there.
 
 			if (m_PoppedUp != null && m_PoppedUp.m_PoppedUpFromControl == this.m_ToolBarControl)
 				m_PoppedUp.m_PoppedUpFromControl = null;
