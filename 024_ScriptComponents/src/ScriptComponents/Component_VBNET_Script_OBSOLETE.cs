@@ -197,40 +197,40 @@ namespace ScriptComponents
       {
         // Every input is cast to Param_ScriptVariable. Any other parameter type throws
         // InvalidCastException here.
-        Grasshopper.Kernel.Parameters.Param_ScriptVariable param_ScriptVariable = (Grasshopper.Kernel.Parameters.Param_ScriptVariable)base.Params.Input[i];
-        string text = "Object";
+        Grasshopper.Kernel.Parameters.Param_ScriptVariable param = (Grasshopper.Kernel.Parameters.Param_ScriptVariable)base.Params.Input[i];
+        string type = "Object";
 
-        if (param_ScriptVariable.TypeHint != null)
+        if (param.TypeHint != null)
         {
-          text = param_ScriptVariable.TypeHint.TypeName;
+          type = param.TypeHint.TypeName;
         }
 
         // A hint that reports a null or empty TypeName falls back to Object, just like having no
         // hint.
-        if (string.IsNullOrEmpty(text))
+        if (string.IsNullOrEmpty(type))
         {
-          text = "Object";
+          type = "Object";
         }
 
-        string text2 = string.Empty;
-        // An access value outside the three cases leaves text2 empty, and the empty string is
+        string declaration = string.Empty;
+        // An access value outside the three cases leaves declaration empty, and the empty string is
         // still joined into the signature.
-        switch (param_ScriptVariable.Access)
+        switch (param.Access)
         {
         case Grasshopper.Kernel.GH_ParamAccess.item:
           // NickName is inserted verbatim as a VB identifier. A name that is not a valid
           // identifier only fails later, at compile time.
-          text2 = string.Format("ByVal {0} As {1}", param_ScriptVariable.NickName, text);
+          declaration = string.Format("ByVal {0} As {1}", param.NickName, type);
           break;
         case Grasshopper.Kernel.GH_ParamAccess.list:
-          text2 = string.Format("ByVal {0} As List(Of {1})", param_ScriptVariable.NickName, text);
+          declaration = string.Format("ByVal {0} As List(Of {1})", param.NickName, type);
           break;
         case Grasshopper.Kernel.GH_ParamAccess.tree:
-          text2 = string.Format("ByVal {0} As DataTree(Of {1})", param_ScriptVariable.NickName, text);
+          declaration = string.Format("ByVal {0} As DataTree(Of {1})", param.NickName, type);
           break;
         }
 
-        list.Add(text2);
+        list.Add(declaration);
       }
 
       if (list.Count == 0)
@@ -258,8 +258,8 @@ namespace ScriptComponents
       // emitted, so with one output this method returns an empty string before the loop runs.
       for (int i = 1; i <= base.Params.Output.Count - 1; i++)
       {
-        Grasshopper.Kernel.IGH_Param iGH_Param = base.Params.Output[i];
-        list.Add(string.Format("ByRef {0} As Object", iGH_Param.NickName));
+        Grasshopper.Kernel.IGH_Param param = base.Params.Output[i];
+        list.Add(string.Format("ByRef {0} As Object", param.NickName));
       }
 
       if (list.Count == 0)
@@ -284,24 +284,24 @@ namespace ScriptComponents
         // The fallback here is "System.Object" and there is no empty-name check, unlike
         // CodeBlock_InputParameters. A hint with an empty TypeName writes an empty type into the
         // template.
-        string text = "System.Object";
+        string typeName = "System.Object";
 
         if (typeHint != null)
         {
-          text = typeHint.TypeName;
+          typeName = typeHint.TypeName;
         }
 
-        string text2 = string.Empty;
+        string declare = string.Empty;
         switch (base.Params.Input[i].Access)
         {
         case Grasshopper.Kernel.GH_ParamAccess.item:
-          text2 = Resources.VB_InputParamItem_Template;
+          declare = Resources.VB_InputParamItem_Template;
           break;
         case Grasshopper.Kernel.GH_ParamAccess.list:
-          text2 = Resources.VB_InputParamList_Template;
+          declare = Resources.VB_InputParamList_Template;
           break;
         case Grasshopper.Kernel.GH_ParamAccess.tree:
-          text2 = Resources.VB_InputParamTree_Template;
+          declare = Resources.VB_InputParamTree_Template;
           break;
         // An access flag other than item, list or tree aborts the whole assignment block. Inputs
         // already appended are dropped, and an empty string is returned.
@@ -310,12 +310,12 @@ namespace ScriptComponents
           return string.Empty;
         }
 
-        text2 = text2.Replace("{7F0A2DDA-D43D}", nickName);
-        text2 = text2.Replace("{C62D29C7-F213}", text);
+        declare = declare.Replace("{7F0A2DDA-D43D}", nickName);
+        declare = declare.Replace("{C62D29C7-F213}", typeName);
         // The zero-based position in Params.Input goes into the template, so reordering inputs
         // changes the generated source.
-        text2 = text2.Replace("{C9474A41-931A}", i.ToString());
-        stringBuilder.Append(text2 + Environment.NewLine);
+        declare = declare.Replace("{C9474A41-931A}", i.ToString());
+        stringBuilder.Append(declare + Environment.NewLine);
       }
       return stringBuilder.ToString();
     }
@@ -358,12 +358,12 @@ namespace ScriptComponents
       for (int i = 1; i <= base.Params.Output.Count - 1; i++)
       {
         string nickName = base.Params.Output[i].NickName;
-        string text = Resources.VB_OutputParam_Template;
-        text = text.Replace("{7F0A2DDA-D43D}", nickName);
+        string template = Resources.VB_OutputParam_Template;
+        template = template.Replace("{7F0A2DDA-D43D}", nickName);
         // The index written here is the output's position in Params.Output, starting at 1. It is
         // not a position within the generated parameter list.
-        text = text.Replace("{C9474A41-931A}", i.ToString());
-        stringBuilder.Append(text);
+        template = template.Replace("{C9474A41-931A}", i.ToString());
+        stringBuilder.Append(template);
       }
       return stringBuilder.ToString();
     }
