@@ -225,10 +225,10 @@ namespace ScriptComponents.Legacy
             Rhino.Collections.Point3dList point3dList = result;
             // Count is a 64-bit value. The checked cast throws OverflowException above
             // int.MaxValue. An empty array gives -1, so the loop does not run.
-            int lastIndex = checked((int)(((MIROZO.OpenNURBS.IArrayOn3dPoint)pl).Count() - 1L));
+            int lastIndex = checked((int)(pl.Count() - 1L));
             for (int i = 0; i <= lastIndex; i++)
             {
-                point3dList.Add(((MIROZO.OpenNURBS.IArrayOn3dPoint)pl).get_X(i), ((MIROZO.OpenNURBS.IArrayOn3dPoint)pl).get_Y(i), ((MIROZO.OpenNURBS.IArrayOn3dPoint)pl).get_Z(i));
+                point3dList.Add(pl.get_X(i), pl.get_Y(i), pl.get_Z(i));
             }
             return result;
         }
@@ -308,10 +308,10 @@ namespace ScriptComponents.Legacy
         {
             Rhino.Collections.Point3dList result = new Rhino.Collections.Point3dList();
             Rhino.Collections.RhinoList<Rhino.Geometry.Point3d> rhinoList = result;
-            int lastIndex = checked((int)(((MIROZO.OpenNURBS.IArrayOn3dPoint)pts).Count() - 1L));
+            int lastIndex = checked((int)(pts.Count() - 1L));
             for (int i = 0; i <= lastIndex; i++)
             {
-                rhinoList.Add(Promote.ToPoint3d(((MIROZO.OpenNURBS.IArrayOn3dPoint)pts).get_Item(i)));
+                rhinoList.Add(Promote.ToPoint3d(pts.get_Item(i)));
             }
             return result;
         }
