@@ -99,7 +99,7 @@ namespace GUI.Script.Cs
     /// </summary>
     public int MergeConsecutiveBlocks()
     {
-      int s3=Count;
+      int countBefore=Count;
 
       // Works from a copy because the list itself is cleared and refilled.
       List<GH_CodeBlock> codeBlocks=new List<GH_CodeBlock>(this);
@@ -115,7 +115,7 @@ namespace GUI.Script.Cs
         codeBlock.AddLines(codeBlocks[b].Lines);
       }
 
-      return s3-Count;
+      return countBefore-Count;
     }
   }
 }
