@@ -808,13 +808,13 @@ namespace ScriptComponents
       GH_CodeBlock first = blocks.GetMutableCodeBlock(0);
       GH_CodeBlock second = blocks.GetMutableCodeBlock(1);
 
-      string t0 = string.Empty;
+      string scriptCode = string.Empty;
       if(first != null)
-        t0 = string.Join(Environment.NewLine, first); 
+        scriptCode = string.Join(Environment.NewLine, first); 
 
-      string t1 = string.Empty;
+      string additionalCode = string.Empty;
       if (second != null)
-        t1 = string.Join(Environment.NewLine, second); 
+        additionalCode = string.Join(Environment.NewLine, second); 
 
       sender.Visible = false;
       sender.Close();
@@ -823,14 +823,14 @@ namespace ScriptComponents
       Application.DoEvents();
 
       // An unchanged text makes no undo record and no resolve.
-      if (m_script.ScriptCode.Equals(t0, StringComparison.Ordinal) && m_script.AdditionalCode.Equals(t1, StringComparison.Ordinal))
+      if (m_script.ScriptCode.Equals(scriptCode, StringComparison.Ordinal) && m_script.AdditionalCode.Equals(additionalCode, StringComparison.Ordinal))
         return;
 
       TriggerAutoSave(GH_AutoSaveTrigger.unknown);
       RecordUndoEvent("Code change");
 
-      m_script.ScriptCode = t0;
-      m_script.AdditionalCode = t1;
+      m_script.ScriptCode = scriptCode;
+      m_script.AdditionalCode = additionalCode;
 
       m_assembly_expired = true;
       ExpireSolution(true);
