@@ -157,10 +157,10 @@ namespace Rhino.UI
                 Guid menuId = isSubItem ? mi.SubMenu.ID : menu.ID;
                 Guid miid = isSubItem ? Guid.Empty : mi.ID;
 
-                int index2 = -1;
-                IntPtr hMenu = RuiUtilities.FindExtendMenuItem(path, fileId, menuId, miid, ref index2);
-                if (hMenu != IntPtr.Zero && index2 >= 0)
-                  RhInteropServices.DeleteMenu(hMenu, (uint)index2, RuiMenuConstants.MF_BYPOSITION);
+                int itemIndex = -1;
+                IntPtr hMenu = RuiUtilities.FindExtendMenuItem(path, fileId, menuId, miid, ref itemIndex);
+                if (hMenu != IntPtr.Zero && itemIndex >= 0)
+                  RhInteropServices.DeleteMenu(hMenu, (uint)itemIndex, RuiMenuConstants.MF_BYPOSITION);
               }
 
               menu.DeleteItem(0);
