@@ -303,8 +303,8 @@ namespace Toolbars
       }
 
       Size content = Size.Empty;
-      int n1 = 0;
-      Size s1 = Size.Empty;
+      int rowItemCount = 0;
+      Size rowSize = Size.Empty;
       for(int i = 0; i < tb.Count; i++)
       {
         var tbi = tb[i];
@@ -317,7 +317,7 @@ namespace Toolbars
             if (1 == ncols)
               content.Height += 6;
             else if (1 == nrows)
-              s1.Width += 6;
+              rowSize.Width += 6;
           }
         }
         else
@@ -325,26 +325,26 @@ namespace Toolbars
           var item_size = ToolBarItemSize(tbi, true);
           if (item_size.Width < size.Width)
             item_size.Width = size.Width;
-          s1.Width += item_size.Width;
-          s1.Height = Math.Max(s1.Height, item_size.Height);
+          rowSize.Width += item_size.Width;
+          rowSize.Height = Math.Max(rowSize.Height, item_size.Height);
 
-          n1++;
+          rowItemCount++;
           // A row closes when it has ncols items or at the last toolbar entry, so a partly filled
           // final row is still counted.
-          if (n1 == ncols || i == tb.Count - 1)
+          if (rowItemCount == ncols || i == tb.Count - 1)
           {
-            content.Width = Math.Max(content.Width, s1.Width);
-            content.Height += s1.Height;
-            s1 = Size.Empty;
-            n1 = 0;
+            content.Width = Math.Max(content.Width, rowSize.Width);
+            content.Height += rowSize.Height;
+            rowSize = Size.Empty;
+            rowItemCount = 0;
           }
         }        
       }
       // A partly filled final row followed only by separators is still counted.
-      if (n1 > 0)
+      if (rowItemCount > 0)
       {
-        content.Width = Math.Max(content.Width, s1.Width);
-        content.Height += s1.Height;
+        content.Width = Math.Max(content.Width, rowSize.Width);
+        content.Height += rowSize.Height;
       }
 
       return content;
