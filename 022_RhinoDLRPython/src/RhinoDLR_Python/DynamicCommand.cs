@@ -114,12 +114,12 @@ namespace RhinoDLR_Python
       int index = code.StartsWith("__rhinocommand__") ? 0 : code.IndexOf("\n__rhinocommand__", StringComparison.Ordinal);
       if (index < 0)
         return false;
-      int index1 = code.IndexOf('\'', index);
-      int index2 = code.IndexOf('"', index);
+      int singleQuoteIndex = code.IndexOf('\'', index);
+      int doubleQuoteIndex = code.IndexOf('"', index);
       // Whichever quote appears first after the marker delimits the name, e.g. __rhinocommand__ =
       // 'Foo' gives Foo.
-      bool singleQuote = index1 > 0 && (index2 < 0 || index1 < index2);
-      index = singleQuote ? index1 : index2;
+      bool singleQuote = singleQuoteIndex > 0 && (doubleQuoteIndex < 0 || singleQuoteIndex < doubleQuoteIndex);
+      index = singleQuote ? singleQuoteIndex : doubleQuoteIndex;
       if (index < 0)
         return false;
       index++;
