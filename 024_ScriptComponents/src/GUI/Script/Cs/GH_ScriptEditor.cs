@@ -34,7 +34,6 @@ using Padding = System.Windows.Forms.Padding;
 using PaintEventArgs = System.Windows.Forms.PaintEventArgs;
 using ToolStripControlHost = System.Windows.Forms.ToolStripControlHost;
 using ToolStripDropDownMenu = System.Windows.Forms.ToolStripDropDownMenu;
-using WinControl = System.Windows.Forms.Control;
 
 namespace GUI.Script.Cs
 {
@@ -1061,28 +1060,28 @@ namespace GUI.Script.Cs
             CodeEditorAdditionalCode.Tag = "additionalCode";
             if (Language == GH_ScriptLanguage.CS)
                 CodeEditorAdditionalCode.CharAdded += CodeEditor_CharAdded;
-            ((TextControl)RestoreCacheLabel).Text = "Recover from cache";
+            RestoreCacheLabel.Text = "Recover from cache";
             ((Control)RestoreCacheLabel).ToolTip = "Recover a script from the cache";
             RestoreCacheLabel.Click += this.RestoreCacheLabel_LinkClicked;
-            ((TextControl)CacheButton).Text = "Cache";
+            CacheButton.Text = "Cache";
             ((Control)CacheButton).ToolTip = "Store the current script in the cache";
             CacheButton.Click += this.CacheButton_Click;
-            ((TextControl)OKButton).Text = "OK";
+            OKButton.Text = "OK";
             ((Control)OKButton).ToolTip = "Assign the current script to the component";
             OKButton.Click += this.OKButton_Click;
             this.ToolTip.AutoPopDelay = 32000;
             this.ToolTip.InitialDelay = CacheLimit;
             this.ToolTip.ReshowDelay = 100;
-            ((WinControl)this.ToolPanel).Dock = DockStyle.Top;
-            ((WinControl)this.ToolPanel).Location = new System.Drawing.Point(0, 0);
-            ((WinControl)this.ToolPanel).Name = "ToolPanel";
-            ((WinControl)this.ToolPanel).Size = new System.Drawing.Size(829, 32);
-            ((WinControl)this.ToolPanel).TabIndex = 3;
-            ((WinControl)this.ToolPanel).SizeChanged += this.ToolPanel_SizeChanged;
-            ((WinControl)this.ToolPanel).MouseDown += this.ToolPanel_MouseDown;
-            ((WinControl)this.ToolPanel).MouseMove += this.ToolPanel_MouseMove;
-            ((WinControl)this.ToolPanel).MouseLeave += this.ToolPanel_MouseLeave;
-            ((WinControl)this.ToolPanel).Paint += this.ToolPanel_Paint;
+            this.ToolPanel.Dock = DockStyle.Top;
+            this.ToolPanel.Location = new System.Drawing.Point(0, 0);
+            this.ToolPanel.Name = "ToolPanel";
+            this.ToolPanel.Size = new System.Drawing.Size(829, 32);
+            this.ToolPanel.TabIndex = 3;
+            this.ToolPanel.SizeChanged += this.ToolPanel_SizeChanged;
+            this.ToolPanel.MouseDown += this.ToolPanel_MouseDown;
+            this.ToolPanel.MouseMove += this.ToolPanel_MouseMove;
+            this.ToolPanel.MouseLeave += this.ToolPanel_MouseLeave;
+            this.ToolPanel.Paint += this.ToolPanel_Paint;
             this.GH_Tooltip.Tag = null;
             this.GH_Tooltip.Target = this.ToolPanel;
             this.GH_Tooltip.PopulateTooltip += this.GH_Tooltip_PopulateTooltip;
