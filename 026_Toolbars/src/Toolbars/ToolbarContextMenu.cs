@@ -23,7 +23,7 @@ namespace Toolbars
 
       var sub_items = new ToolStripMenuItem(Localization.LocalizeString("Show Toolbar", 145));
       var items_collector = new ToolBarPopUpListUserControl(null);
-      sub_items.DropDown = (ToolStripDropDown) items_collector.ToolStripDropDown;
+      sub_items.DropDown = items_collector.ToolStripDropDown;
       Items.Add(sub_items);
 
       Items.Add(new ToolStripSeparator());
@@ -81,7 +81,7 @@ namespace Toolbars
 
       var subshowtabs = new ToolStripMenuItem(Localization.LocalizeString("Show or Hide Tabs", 215));
       var itemslist = new ToolBarPopUpListUserControl(m_group_control == null ? null : m_group_control.EmbeddedToolBarGroup);
-      subshowtabs.DropDown = (ToolStripDropDown)itemslist.ToolStripDropDown;
+      subshowtabs.DropDown = itemslist.ToolStripDropDown;
       Items.Add(subshowtabs);
 
 
