@@ -459,14 +459,14 @@ namespace Rhino.UI.Internal.Tools
       // its cell.
       foreach (var item in m_IDList)
       {
-        System.Xml.XmlNode item_node =(XmlNode)doc.CreateElement("bitmap_item");
+        System.Xml.XmlNode item_node = doc.CreateElement("bitmap_item");
         XmlNode child_node = nodeMain.AppendChild(item_node);
         doc.SetNamedNodeAttribute(child_node, "guid", item.Key.ToString());
         doc.SetNamedNodeAttribute(child_node, "index", item.Value.m_Index.ToString());
       }
 
       // Write the bitmap
-      System.Xml.XmlNode new_node =(XmlNode)doc.CreateElement("bitmap");
+      System.Xml.XmlNode new_node = doc.CreateElement("bitmap");
       XmlNode current_node = nodeMain.AppendChild(new_node);
 
       if (null != m_Bitmap)
