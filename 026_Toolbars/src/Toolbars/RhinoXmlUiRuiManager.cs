@@ -812,9 +812,9 @@ namespace Toolbars
                     var hBitmap = bm.GetHbitmap();
                     if (IntPtr.Zero != hBitmap)
                     {
-                      // 0x400 is MF_BYPOSITION, so the item is addressed by m_iMenuItemIndex and
+                      // MF_BYPOSITION: the item is addressed by m_iMenuItemIndex and
                       // not by command id.
-                      RhInteropServices.SetMenuItemBitmaps((IntPtr)miMenu.m_hMenu, (uint)miMenu.m_iMenuItemIndex, 0x400, hBitmap, IntPtr.Zero);
+                      RhInteropServices.SetMenuItemBitmaps((IntPtr)miMenu.m_hMenu, (uint)miMenu.m_iMenuItemIndex, RhInteropServices.MF_BYPOSITION, hBitmap, IntPtr.Zero);
                     }
                     bm.Dispose();
                   }
