@@ -105,7 +105,7 @@ namespace Toolbars
       get
       {
         CreateParams Param = base.CreateParams;
-        Param.ExStyle |= 0x02000000;    // WS_EX_COMPOSITED  
+        Param.ExStyle |= RhInteropServices.WS_EX_COMPOSITED;
         return Param;
       }
     }
