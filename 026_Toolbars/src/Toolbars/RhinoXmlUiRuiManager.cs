@@ -814,7 +814,7 @@ namespace Toolbars
                     {
                       // MF_BYPOSITION: the item is addressed by m_iMenuItemIndex and
                       // not by command id.
-                      RhInteropServices.SetMenuItemBitmaps((IntPtr)miMenu.m_hMenu, (uint)miMenu.m_iMenuItemIndex, RhInteropServices.MF_BYPOSITION, hBitmap, IntPtr.Zero);
+                      RhInteropServices.SetMenuItemBitmaps(miMenu.m_hMenu, (uint)miMenu.m_iMenuItemIndex, RhInteropServices.MF_BYPOSITION, hBitmap, IntPtr.Zero);
                     }
                     bm.Dispose();
                   }
