@@ -995,15 +995,15 @@ namespace GUI.Script.Cs
             int pos = editor.CurrentPosition;
             logger?.Invoke($"editorCurrentPosition: {pos}");
             // This maps the caret in this editor to a position in fullText. If the script block
-            // starts 120 characters in and the local caret is 15, pos2 is 135.
-            int pos2 = lenbefore + editor.CurrentPosition;
+            // starts 120 characters in and the local caret is 15, fullTextPos is 135.
+            int fullTextPos = lenbefore + editor.CurrentPosition;
             // The caret is clamped into fullText so that the two logging Substring calls stay in
-            // range. pos2 itself is passed on unclamped.
-            int logPos = Math.Max(0, Math.Min(pos2, fullText.Length));
+            // range. fullTextPos itself is passed on unclamped.
+            int logPos = Math.Max(0, Math.Min(fullTextPos, fullText.Length));
             logger?.Invoke("substring BEFORE: " + fullText.Substring(Math.Max(0, logPos - 20), Math.Min(20, logPos)));
             logger?.Invoke("substring AFTER: " + fullText.Substring(logPos, Math.Min(20, fullText.Length - logPos)));
-            logger?.Invoke($"GetCompletions before. key: {key}, editor:{(string)editor.Tag}, pos: {pos2}, locpos: {editor.CurrentPosition}");
-            var completionItems = await GetCompletions(fullText, pos2, key);
+            logger?.Invoke($"GetCompletions before. key: {key}, editor:{(string)editor.Tag}, pos: {fullTextPos}, locpos: {editor.CurrentPosition}");
+            var completionItems = await GetCompletions(fullText, fullTextPos, key);
             if (completionItems == null || completionItems.Count == 0)
             {
                 logger?.Invoke("NO completionItems");
