@@ -3981,10 +3981,10 @@ namespace Toolbars
 
         if (!string.IsNullOrEmpty(s) && DialogResult.OK == buttons && i >= 0)
         {
-          var e1 = (null == EmbeddedToolBarGroup) ? null : ItemFromIndex(i);
-          if (null != e1 && string.Compare(s, e1.DisplayString, false) != 0)
+          var group_item = (null == EmbeddedToolBarGroup) ? null : ItemFromIndex(i);
+          if (null != group_item && string.Compare(s, group_item.DisplayString, false) != 0)
           {
-            var tb = e1.ToolBar();
+            var tb = group_item.ToolBar();
             if (null != tb)
             {
               var tb_copy = tb.Clone();
@@ -3995,11 +3995,11 @@ namespace Toolbars
               }
             }
 
-            var e1_copy = e1.Clone();
-            if (null != e1_copy)
+            var group_item_copy = group_item.Clone();
+            if (null != group_item_copy)
             {
-              e1_copy.TextString = s;
-              EmbeddedToolBarGroup.ModifyItem(e1.ID, e1_copy);
+              group_item_copy.TextString = s;
+              EmbeddedToolBarGroup.ModifyItem(group_item.ID, group_item_copy);
             }
           }
         }
