@@ -1310,10 +1310,10 @@ namespace Toolbars
                 // A click on the drop-down arrow uses no macro, so the linked toolbar opens at
                 // once. A click on the button face with a macro waits for the cascade delay, which
                 // only completes if the button is still held.
-                var m1 = IsMouseOverDropDownArrow(tbi, r, e.Location) ? null : MouseDownMode.LeftMacro == m ? tbi.LeftMacro : tbi.RightMacro;
-                if (null != m1)
+                var button_macro = IsMouseOverDropDownArrow(tbi, r, e.Location) ? null : MouseDownMode.LeftMacro == m ? tbi.LeftMacro : tbi.RightMacro;
+                if (null != button_macro)
                 {
-                  macro = m1.Script;
+                  macro = button_macro.Script;
                 }
 
                 // Ignore pop up initiated collapsed with MouseDown event
