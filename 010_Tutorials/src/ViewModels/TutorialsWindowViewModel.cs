@@ -121,13 +121,13 @@ namespace Tutorials.ViewModels
       TopicsSelectable = false;
       var index_url = new Uri(IndexURL());
 
-      var web_client1 = new WebClient();
-      web_client1.DownloadStringCompleted += DownloadTopicsCompleted;
+      var web_client = new WebClient();
+      web_client.DownloadStringCompleted += DownloadTopicsCompleted;
 
-      web_client1.CachePolicy = new RequestCachePolicy(RequestCacheLevel.Revalidate);
+      web_client.CachePolicy = new RequestCachePolicy(RequestCacheLevel.Revalidate);
       try
       {
-        web_client1.DownloadStringAsync(index_url);
+        web_client.DownloadStringAsync(index_url);
       }
       catch (Exception ex)
       {
