@@ -117,17 +117,17 @@ namespace Toolbars.Commands
                     // Icons go to <folder>/image/Command_Icons. Pages link to them as
                     // "../image/Command_Icons/", so this path and the HTML folder name must stay
                     // in step with WriteNewHandler.
-                    string default_folder_path = dialog.SelectedPath + Path.DirectorySeparatorChar + "image" + Path.DirectorySeparatorChar + "Command_Icons";
+                    string icon_folder_path = dialog.SelectedPath + Path.DirectorySeparatorChar + "image" + Path.DirectorySeparatorChar + "Command_Icons";
                     {
-                        if (!Directory.Exists(default_folder_path))
+                        if (!Directory.Exists(icon_folder_path))
                         {
-                            Directory.CreateDirectory(default_folder_path);
+                            Directory.CreateDirectory(icon_folder_path);
                         }
 
                         // Old PNGs are removed first so that stale icons do not remain and the
                         // suffix loop below starts from an empty set of names. Other file types
                         // are kept.
-                        string[] fileList = System.IO.Directory.GetFiles(default_folder_path, "*.png");
+                        string[] fileList = System.IO.Directory.GetFiles(icon_folder_path, "*.png");
                         if(null != fileList && 0 != fileList.Length)
                         {
                             foreach(string file in fileList)
@@ -137,7 +137,7 @@ namespace Toolbars.Commands
                         }
 
                         // The trailing separator lets file names be appended directly.
-                        default_folder_path += Path.DirectorySeparatorChar;
+                        icon_folder_path += Path.DirectorySeparatorChar;
                     }
 
                     Dictionary<Guid, string> bitmap_dictionary = new Dictionary<Guid, string>();
@@ -149,7 +149,7 @@ namespace Toolbars.Commands
                         Bitmap bitmap = rui_file_selected.Bitmaps.CachedExtractedBitmap(RuiSettings.ToolBar, macro.BitmapId);
                         if(null != bitmap)
                         {
-                            string file_name = default_folder_path + MakeValidFileName(macro.TextString);
+                            string file_name = icon_folder_path + MakeValidFileName(macro.TextString);
                             string file_path = file_name + ".png";
 
                             // Collisions get a counter: if "Line.png" exists, the next is
@@ -167,21 +167,21 @@ namespace Toolbars.Commands
                         }
                     }
 
-                    string default_folder_path2 = dialog.SelectedPath + Path.DirectorySeparatorChar + "HTML";
+                    string html_folder_path = dialog.SelectedPath + Path.DirectorySeparatorChar + "HTML";
                     {
-                        if (!Directory.Exists(default_folder_path2))
+                        if (!Directory.Exists(html_folder_path))
                         {
-                            Directory.CreateDirectory(default_folder_path2);
+                            Directory.CreateDirectory(html_folder_path);
                         }
-                        if (!Directory.Exists(default_folder_path2))
+                        if (!Directory.Exists(html_folder_path))
                         {
-                            Directory.CreateDirectory(default_folder_path2);
+                            Directory.CreateDirectory(html_folder_path);
                         }
 
                         // A three-letter extension pattern also matches longer extensions that
                         // start with it, so "*.htm" also removes .html pages left by an earlier
                         // run.
-                        string[] fileList = System.IO.Directory.GetFiles(default_folder_path2, "*.htm");
+                        string[] fileList = System.IO.Directory.GetFiles(html_folder_path, "*.htm");
                         if (null != fileList && 0 != fileList.Length)
                         {
                             foreach (string file in fileList)
@@ -190,7 +190,7 @@ namespace Toolbars.Commands
                             }
                         }
 
-                        default_folder_path2 += Path.DirectorySeparatorChar;
+                        html_folder_path += Path.DirectorySeparatorChar;
                     }
 
                     // Published before any page is written, because WriteNewHandler reads it for
@@ -218,7 +218,7 @@ namespace Toolbars.Commands
                                     lr.Add(macro.ID + ";" + item.RightMacroId, list);
                                     map.Add(macro.ID, item);
 
-                                    string file_name = default_folder_path2 + MakeValidFileName(macro.TextString);
+                                    string file_name = html_folder_path + MakeValidFileName(macro.TextString);
                                     // Same counter scheme as the icons: "Line.html", "Line1.html",
                                     // and so on.
                                     string file_path = file_name + ".html";
@@ -232,11 +232,11 @@ namespace Toolbars.Commands
                                     // this macro.
                                     for (int k = 0; k < rui_file_selected.ToolBars.Count; k++)
                                     {
-                                        ToolBar toolbar2 = rui_file_selected.ToolBars.Item(k);
-                                        for (int l = 0; l < toolbar2.Count; l++)
+                                        ToolBar scanned_toolbar = rui_file_selected.ToolBars.Item(k);
+                                        for (int l = 0; l < scanned_toolbar.Count; l++)
                                         {
-                                            ToolBarItem item2 = toolbar2[l];
-                                            if(item2.ID == parent_toolbar.ID && toolbar2.ID == parent_toolbar.ID)
+                                            ToolBarItem scanned_item = scanned_toolbar[l];
+                                            if(scanned_item.ID == parent_toolbar.ID && scanned_toolbar.ID == parent_toolbar.ID)
                                             {
                                                 continue;
                                             }
@@ -244,34 +244,34 @@ namespace Toolbars.Commands
                                             // Matching buttons are grouped by their right macro,
                                             // so each distinct left/right pair gets its own
                                             // section on the page.
-                                            if(macro.ID == item2.LeftMacroId)
+                                            if(macro.ID == scanned_item.LeftMacroId)
                                             {
-                                                string key = macro.ID + ";" + item2.RightMacroId;
+                                                string key = macro.ID + ";" + scanned_item.RightMacroId;
                                                 if(lr.ContainsKey(key))
                                                 {
-                                                    lr[key].Add(item2);
+                                                    lr[key].Add(scanned_item);
                                                 }
                                                 else
                                                 {
-                                                    List<ToolBarItem> list2 = new List<ToolBarItem>();
-                                                    list2.Add(item2);
-                                                    lr.Add(key, list2);
+                                                    List<ToolBarItem> items = new List<ToolBarItem>();
+                                                    items.Add(scanned_item);
+                                                    lr.Add(key, items);
                                                 }
                                             }
-                                            else if(macro.ID == item2.RightMacroId)
+                                            else if(macro.ID == scanned_item.RightMacroId)
                                             {
                                                 // Keyed by the button's left macro, so each
                                                 // distinct left macro gets its own rl section.
-                                                string key = item2.LeftMacroId + ";" + macro.ID;
+                                                string key = scanned_item.LeftMacroId + ";" + macro.ID;
                                                 if (rl.ContainsKey(key))
                                                 {
-                                                    rl[key].Add(item2);
+                                                    rl[key].Add(scanned_item);
                                                 }
                                                 else
                                                 {
-                                                    List<ToolBarItem> list2 = new List<ToolBarItem>();
-                                                    list2.Add(item2);
-                                                    rl.Add(key, list2);
+                                                    List<ToolBarItem> items = new List<ToolBarItem>();
+                                                    items.Add(scanned_item);
+                                                    rl.Add(key, items);
                                                 }
                                             }
                                         }
