@@ -87,8 +87,7 @@ namespace Toolbars
 
     public override Menu Clone()
     {
-      Menu menu = new Menu(this);
-      return menu;
+      return new Menu(this);
     }
 
     public override void CopyFrom(Menu src)

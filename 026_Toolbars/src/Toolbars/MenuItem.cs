@@ -57,8 +57,7 @@ namespace Toolbars
 
     public override MenuItem Clone()
     {
-      MenuItem menu_item = new MenuItem(this);
-      return menu_item;
+      return new MenuItem(this);
     }
 
     public override void CopyFrom(MenuItem src)
