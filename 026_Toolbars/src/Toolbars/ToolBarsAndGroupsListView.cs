@@ -359,8 +359,7 @@ namespace Toolbars
     {
       if (lvi == null)
         return null;
-      var group = lvi.Tag as ToolBarGroup;
-      return group;
+      return lvi.Tag as ToolBarGroup;
     }
 
     private void ToolBarsListView_MouseClick(object sender, MouseEventArgs e)
