@@ -692,8 +692,7 @@ namespace Toolbars.MenuEditor
     {
       get
       {
-        EditMenuItem emi = ItemFromID(m_idSelectedItem);
-        return emi;
+        return ItemFromID(m_idSelectedItem);
       }
     }
 
@@ -1447,8 +1446,7 @@ namespace Toolbars.MenuEditor
     Macro ExtractDragDropMacro(DragEventArgs e)
     {
       // get Macro reference from the drag data
-      Macro macro = e.Data.GetData(typeof(Macro)) as Macro;
-      return macro;
+      return e.Data.GetData(typeof(Macro)) as Macro;
     }
 
     /// <summary>handle mini drag-drop reordering/duplicating of items</summary>
