@@ -101,9 +101,7 @@ namespace RhinoPython
 
     public static ScriptScope NewScope()
     {
-      var engine =  Engine;
-      var scope = engine.CreateScope();
-      return scope;
+      return Engine.CreateScope();
     }
 
     private static object m_current_context_doc;
