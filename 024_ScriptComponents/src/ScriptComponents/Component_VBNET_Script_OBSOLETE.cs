@@ -79,19 +79,19 @@ namespace ScriptComponents
         throw new ArgumentNullException("script");
       }
 
-      string text = Resources.VB_Script_Template;
-      text = text.Replace("{F1E9C364-7C5C}", CodeBlock_Imports(script));
+      string source = Resources.VB_Script_Template;
+      source = source.Replace("{F1E9C364-7C5C}", CodeBlock_Imports(script));
       // The current year is read at generation time, so the same script produces different source
       // in different years.
-      text = text.Replace("{D02A6304-4F0B}", DateTime.Now.Year.ToString());
-      text = text.Replace("{C5D44693-359B}", CodeBlock_Parameters());
-      text = text.Replace("{661C96CD-DE31}", script.ScriptCode);
-      text = text.Replace("{5EFBB44A-673A}", script.AdditionalCode);
-      text = text.Replace("{9DA6A9FD-EDED}", CodeBlock_InputParameterAssignment());
-      text = text.Replace("{64702E61-FE2B}", CodeBlock_OutputParameterDeclarations());
-      text = text.Replace("{1A0040B5-9A3F}", CodeBlock_ParameterSignature());
-      text = text.Replace("{04BE4B3A-3ED4}", CodeBlock_ParameterAssignment());
-      return text;
+      source = source.Replace("{D02A6304-4F0B}", DateTime.Now.Year.ToString());
+      source = source.Replace("{C5D44693-359B}", CodeBlock_Parameters());
+      source = source.Replace("{661C96CD-DE31}", script.ScriptCode);
+      source = source.Replace("{5EFBB44A-673A}", script.AdditionalCode);
+      source = source.Replace("{9DA6A9FD-EDED}", CodeBlock_InputParameterAssignment());
+      source = source.Replace("{64702E61-FE2B}", CodeBlock_OutputParameterDeclarations());
+      source = source.Replace("{1A0040B5-9A3F}", CodeBlock_ParameterSignature());
+      source = source.Replace("{04BE4B3A-3ED4}", CodeBlock_ParameterAssignment());
+      return source;
     }
 
     private string CodeBlock_Imports(ScriptSource script)
