@@ -680,9 +680,9 @@ namespace ScriptComponents
         return;
       }
 
-      string text = CreateSource(m_script);
+      string source = CreateSource(m_script);
 
-      text = RemoveTemplateTags(text);
+      source = RemoveTemplateTags(source);
 
       SaveFileDialog ofd = new SaveFileDialog();
       ofd.Title = SourceCodeDialogTitle;
@@ -692,7 +692,7 @@ namespace ScriptComponents
         try
         {
           StreamWriter sw = new StreamWriter(ofd.FileName);
-          sw.Write(text);
+          sw.Write(source);
           sw.Close();
           Rhino.RhinoApp.WriteLine(SourceCodeProductName + " code written to: " + ofd.FileName);
         }
