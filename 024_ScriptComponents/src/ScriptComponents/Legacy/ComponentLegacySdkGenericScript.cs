@@ -744,8 +744,7 @@ namespace ScriptComponents.Legacy
         // Lines between an opening and closing region tag are editable, and everything else is
         // read-only. Lines inside the parameters tags are hidden, tag lines included. The first
         // editable region is read back as _source and the second as _extra.
-        var temp = CreateSource(m_script);
-        var src = temp.Split(new string[] {Environment.NewLine}, StringSplitOptions.None);
+        var src = CreateSource(m_script).Split(new string[] {Environment.NewLine}, StringSplitOptions.None);
         bool in_region_code = false;
         bool in_parameters_region = false;
 
