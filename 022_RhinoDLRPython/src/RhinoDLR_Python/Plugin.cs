@@ -166,9 +166,9 @@ namespace RhinoDLR_Python
               "Microsoft.Scripting.Metadata.dll.mdb", "Microsoft.Scripting.Metadata.xml" };
             foreach (string file in files)
             {
-              string temp = Path.Combine(di.FullName, file);
-              if (File.Exists(temp))
-                File.Delete(temp);
+              string file_path = Path.Combine(di.FullName, file);
+              if (File.Exists(file_path))
+                File.Delete(file_path);
             }
           }
           catch (Exception ex)
@@ -744,19 +744,19 @@ def __reverse_module_search(func_name):
       for (int i = 0; i < files.Length; i++)
       {
         string full_path = files[i];
-        string temp = Path.GetFileNameWithoutExtension(full_path);
-        if (string.IsNullOrWhiteSpace(temp))
+        string command_name = Path.GetFileNameWithoutExtension(full_path);
+        if (string.IsNullOrWhiteSpace(command_name))
           continue;
         // "_cmd" is stripped from the file name, so "Hello_cmd.py" gives the command "Hello";
         // names that are not valid command names are skipped.
-        temp = temp.Substring(0, temp.Length - "_cmd".Length);
-        if (!Command.IsValidCommandName(temp))
+        command_name = command_name.Substring(0, command_name.Length - "_cmd".Length);
+        if (!Command.IsValidCommandName(command_name))
           continue;
         // Each build creates a fresh Guid, so command ids are not stable between sessions here.
         Guid id = Guid.NewGuid();
         // The constructor result is not kept; only the DynamicCommand constructor itself is relied
         // on.
-        DynamicCommand cmd = new DynamicCommand(this, id, temp, full_path);
+        DynamicCommand cmd = new DynamicCommand(this, id, command_name, full_path);
       }
     }
 
