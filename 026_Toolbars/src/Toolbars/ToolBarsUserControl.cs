@@ -879,15 +879,15 @@ namespace Toolbars
                 ToolBarGroupItem tgi = new ToolBarGroupItem();
                 tgi.TextString = tbGroup.NewItemName(tb.TextString);
                 tgi.ToolBarID = tb.ID;
-                int tmp = tbGroup.AddItem(tgi);
+                int index = tbGroup.AddItem(tgi);
                 tgi.Dispose();
                 // pick first item as active
                 {
                   // Guid.Empty means no item is active yet, so the first item added becomes the
                   // active one.
-                  if (tmp >= 0 && tbGroup.ActiveGroupItem == Guid.Empty)
+                  if (index >= 0 && tbGroup.ActiveGroupItem == Guid.Empty)
                   {
-                    ToolBarGroupItem item = tbGroup.ItemFrom(tmp);
+                    ToolBarGroupItem item = tbGroup.ItemFrom(index);
                     tbGroup.ActiveGroupItem = item.ID;
                   }
                 }
