@@ -285,7 +285,7 @@ namespace Toolbars
     private bool m_bDelayRecalc = false;
     private bool m_bNeedsRecalc = true;
     private InPlaceEditTextBox m_TextBox = null;
-    private int m_iTextBox = -1;
+    private int m_iTextBox = ITEMINDEX_INVALID;
 
     private bool m_bMenuOpened = false;
     private bool m_bAddMenuClosed = true;
@@ -723,7 +723,7 @@ namespace Toolbars
     public void EditTabLabel(ToolBarGroupItem tbgi)
     {
       OnCloseTextBox(this, EventArgs.Empty);
-      m_iTextBox = -1;
+      m_iTextBox = ITEMINDEX_INVALID;
 
       if (null == tbgi || null == tbgi.File || null == tbgi.ParentItem)
         return;
