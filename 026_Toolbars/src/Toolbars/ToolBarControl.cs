@@ -667,7 +667,7 @@ namespace Toolbars
 
               // Clear pending button down item to avoid mouse down +
               // drag and drop start _After_ cascaded toolbar appears
-              m_MouseDownOnItem = -1;
+              m_MouseDownOnItem = InvalidItemIndex;
               m_MouseDownMode = ToolBarControl.MouseDownMode.Invalid;
               HideToolTip();
 
