@@ -239,8 +239,8 @@ namespace Toolbars
           int idxY_dest = y * imgDest.Stride;
           for (int x = 0; x < rc.Width; x++)
           {
-            int idxX_dest = idxY_dest + (x * 4);
-            int idxX_src = idxY_src + ((startX + x) * 4);
+            int idxX_dest = idxY_dest + (x * BYTES_PER_PIXEL);
+            int idxX_src = idxY_src + ((startX + x) * BYTES_PER_PIXEL);
             pBitsDest[idxX_dest] = pBitsSrc[idxX_src];
             pBitsDest[idxX_dest + 1] = pBitsSrc[idxX_src + 1];
             pBitsDest[idxX_dest + 2] = pBitsSrc[idxX_src + 2];
@@ -349,8 +349,8 @@ namespace Toolbars
             int toIndex_r = (toIndex_row * ItemSize.Height + j) * bytesPerRow;
             for (int k = 0; k < ItemSize.Width; k++)
             {
-              int fromIndex_c = fromIndex_r + (fromIndex_col * ItemSize.Width + k) * 4;
-              int toIndex_c = toIndex_r + (toIndex_col * ItemSize.Width + k) * 4;
+              int fromIndex_c = fromIndex_r + (fromIndex_col * ItemSize.Width + k) * BYTES_PER_PIXEL;
+              int toIndex_c = toIndex_r + (toIndex_col * ItemSize.Width + k) * BYTES_PER_PIXEL;
               sBits[toIndex_c] = sBits[fromIndex_c];
               sBits[toIndex_c + 1] = sBits[fromIndex_c + 1];
               sBits[toIndex_c + 2] = sBits[fromIndex_c + 2];
