@@ -126,7 +126,7 @@ namespace Rhino.UI.Controls
     {
       // Return is caught on key-down to commit as OK; the message still reaches the base, so the
       // multiline box also gets it.
-      if (0x100 == m.Msg) // WM_KEYDOWN
+      if (Toolbars.RhInteropServices.WM_KEYDOWN == m.Msg)
       {
         // VK_RETURN
         if (new IntPtr(13) == m.WParam)
@@ -139,7 +139,7 @@ namespace Rhino.UI.Controls
           }
         }
       }
-      else if (0x101 == m.Msg) // WM_KEYUP
+      else if (Toolbars.RhInteropServices.WM_KEYUP == m.Msg)
       {
         // VK_ESCAPE
         if (new IntPtr(0x1B) == m.WParam)
