@@ -9,9 +9,9 @@ namespace Rhino.UI.Controls
   {
     protected override void WndProc(ref Message m)
     {
-      // 0x14 is WM_ERASEBKGND; swallowing it skips the background erase that precedes each repaint
+      // Swallowing WM_ERASEBKGND skips the background erase that precedes each repaint
       // and causes flicker.
-      if (0x14 == m.Msg)
+      if (Toolbars.RhInteropServices.WM_ERASEBKGND == m.Msg)
       {
         //Message reveived to erase the background, we are double
         //buffering our tree, no need to erase the background,
