@@ -1061,13 +1061,13 @@ namespace GUI.Script.Cs
             if (Language == GH_ScriptLanguage.CS)
                 CodeEditorAdditionalCode.CharAdded += CodeEditor_CharAdded;
             RestoreCacheLabel.Text = "Recover from cache";
-            ((Control)RestoreCacheLabel).ToolTip = "Recover a script from the cache";
+            RestoreCacheLabel.ToolTip = "Recover a script from the cache";
             RestoreCacheLabel.Click += this.RestoreCacheLabel_LinkClicked;
             CacheButton.Text = "Cache";
-            ((Control)CacheButton).ToolTip = "Store the current script in the cache";
+            CacheButton.ToolTip = "Store the current script in the cache";
             CacheButton.Click += this.CacheButton_Click;
             OKButton.Text = "OK";
-            ((Control)OKButton).ToolTip = "Assign the current script to the component";
+            OKButton.ToolTip = "Assign the current script to the component";
             OKButton.Click += this.OKButton_Click;
             this.ToolTip.AutoPopDelay = 32000;
             this.ToolTip.InitialDelay = CacheLimit;
