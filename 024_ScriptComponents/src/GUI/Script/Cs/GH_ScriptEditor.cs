@@ -113,8 +113,8 @@ namespace GUI.Script.Cs
             InitializeComponent(getCompletions, getTextAndLengths);
 
             this.Width = Instances.Settings.GetValue("ScriptEditor:Width", 700);
-            // The default size is 700 by 500, and 500 here is the value of CacheLimit.
-            this.Height = Instances.Settings.GetValue("ScriptEditor:Height", CacheLimit);
+            // The default size is 700 by 500.
+            this.Height = Instances.Settings.GetValue("ScriptEditor:Height", 500);
         }
         public GH_ScriptEditor(GH_ScriptLanguage language, IGH_DocumentObject owner,
                                Func<string, int, char, Task<List<string>>> getCompletions = null,
@@ -1070,7 +1070,7 @@ namespace GUI.Script.Cs
             OKButton.ToolTip = "Assign the current script to the component";
             OKButton.Click += this.OKButton_Click;
             this.ToolTip.AutoPopDelay = 32000;
-            this.ToolTip.InitialDelay = CacheLimit;
+            this.ToolTip.InitialDelay = 500;
             this.ToolTip.ReshowDelay = 100;
             this.ToolPanel.Dock = DockStyle.Top;
             this.ToolPanel.Location = new System.Drawing.Point(0, 0);
