@@ -17,8 +17,8 @@ namespace Toolbars
     public Drawing2D.GraphicsPath m_path_edge;
     public Drawing2D.GraphicsPath m_path_highlight;
     private readonly Rectangle m_grad_rec = Rectangle.Empty;
-    private readonly double m_mutate1 = 1.0;
-    private readonly double m_mutate2 = 1.0;
+    private readonly double m_mutate_start = 1.0;
+    private readonly double m_mutate_end = 1.0;
     private readonly bool m_bActiveTab;
 
     public PaintHelper(ToolBarGroupControl control, Rectangle r, bool bChevron, bool bHot, bool bActiveTab)
@@ -42,13 +42,13 @@ namespace Toolbars
       // brighten the start by 1.7 and darken the end to 0.7, others keep 1.0.
       if (bActiveTab)
       {
-        m_mutate1 = 1.1;
-        m_mutate2 = 1.0;
+        m_mutate_start = 1.1;
+        m_mutate_end = 1.0;
       }
       else if (bHot)
       {
-        m_mutate1 = 1.7;
-        m_mutate2 = .7;
+        m_mutate_start = 1.7;
+        m_mutate_end = .7;
       }
 
       m_path_edge = m_control.TabEdge(r, bChevron);
@@ -69,8 +69,8 @@ namespace Toolbars
 
     private Brush NormalBrush(Rectangle gradRec)
     {
-      Color start = RhUiUtils.MutateColor(RhUiColors.TabStartGradient, m_mutate1);
-      Color end = RhUiUtils.MutateColor(RhUiColors.TabEndGradient, m_mutate2);
+      Color start = RhUiUtils.MutateColor(RhUiColors.TabStartGradient, m_mutate_start);
+      Color end = RhUiUtils.MutateColor(RhUiColors.TabEndGradient, m_mutate_end);
 
       // Equal colors give a solid brush, which avoids building a gradient with no visible change.
       if (start == end)
