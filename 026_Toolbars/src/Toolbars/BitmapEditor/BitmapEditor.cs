@@ -1312,7 +1312,7 @@ namespace Toolbars.BitmapEditor
       {
         // Byte offset of a pixel: y × Stride + x × pixelSize. With a stride of 128 and 4-byte
         // pixels, (5, 2) starts at byte 276.
-        int start = (int)(y * bitmapData.Stride + x * pixelSize);
+        int start = y * bitmapData.Stride + x * pixelSize;
         if (start < 0 || start > colorTable.Length - pixelSize)
           return false;
 
@@ -1328,7 +1328,7 @@ namespace Toolbars.BitmapEditor
 
       bool GetPixel(ref byte[] colorTable, System.Drawing.Imaging.BitmapData bitmapData, int pixelSize, int x, int y, out Color color)
       {
-        int start = (int)(y * bitmapData.Stride + x * pixelSize);
+        int start = y * bitmapData.Stride + x * pixelSize;
         if (start < 0 || start > colorTable.Length - pixelSize)
         {
           color = Color.Empty;
