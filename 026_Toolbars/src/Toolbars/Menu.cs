@@ -112,7 +112,7 @@ namespace Toolbars
       {
         // The search is depth-first and stops at the first match, because the loop condition tests
         // rc.
-        for (int i = 0; null == rc && i < (int)Count; i++)
+        for (int i = 0; null == rc && i < Count; i++)
         {
           MenuItem n = base.ItemFrom(i);
           if (n.RuntimeMenuItemId == runtimeId)
