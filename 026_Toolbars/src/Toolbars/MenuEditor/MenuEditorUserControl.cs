@@ -1082,7 +1082,7 @@ namespace Toolbars.MenuEditor
       EditMenuItem item = e.Data.GetData(typeof(EditMenuItem)) as EditMenuItem;
       // Only items owned by this bar are accepted, so items dragged from a submenu or another
       // control are refused here.
-      if (null != item && item.Owner == (Control)this)
+      if (null != item && item.Owner == this)
         return item;
       return null;
     }
