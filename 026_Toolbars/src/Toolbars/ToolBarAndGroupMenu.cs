@@ -284,7 +284,7 @@ namespace Toolbars
               if (tb != null)
               {
                 if (Guid.Empty != tb.BitmapId)
-                  menuItem.Image = tb.File.Bitmaps.CachedExtractedBitmap( BitmapCollections.CollectionImageSize.Small, tb.BitmapId) as Image;
+                  menuItem.Image = tb.File.Bitmaps.CachedExtractedBitmap( BitmapCollections.CollectionImageSize.Small, tb.BitmapId);
                 if (menuItem.Image == null)
                   menuItem.Image = global::Toolbars.Properties.Resources.error_small;
               }
@@ -603,7 +603,7 @@ namespace Toolbars
           ToolBarChevronToolStripMenuItem tsmi = new ToolBarChevronToolStripMenuItem(toolbarControl, item, floatToTop);
           tsmi.Text = str;
           if (includeBitmaps)
-            tsmi.Image = toolbar.File.Bitmaps.GetBitmap(idBitmap, BitmapCollections.CollectionImageSize.Small) as Image;
+            tsmi.Image = toolbar.File.Bitmaps.GetBitmap(idBitmap, BitmapCollections.CollectionImageSize.Small);
           tsmi.Click += eventHandler;
           tsmi.Tag = macro;
           if (collection.Add(tsmi) >= 0)
