@@ -768,7 +768,7 @@ namespace Toolbars
       {
         var popup = ToolBarPopUp as Control;
         if (null == popup)
-          popup = ToolBarGroupPopUp as Control;
+          popup = ToolBarGroupPopUp;
         return popup;
       }
     }
