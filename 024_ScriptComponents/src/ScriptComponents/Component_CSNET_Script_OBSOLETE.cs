@@ -226,14 +226,14 @@ namespace ScriptComponents
 
             for (int i = 0; i <= Params.Input.Count - 1; i++)
             {
-                Param_ScriptVariable var = (Param_ScriptVariable)Params.Input[i];
+                Param_ScriptVariable param = (Param_ScriptVariable)Params.Input[i];
                 // A missing or empty hint falls back to "object", so every input always gets a
                 // type in the signature.
                 string type = "object";
 
                 //If the variable is type hinted, use its type name.
-                if (var.TypeHint != null)
-                    type = var.TypeHint.TypeName;
+                if (param.TypeHint != null)
+                    type = param.TypeHint.TypeName;
 
                 //Ensure we always have *a* type name
                 if (string.IsNullOrEmpty(type))
@@ -241,18 +241,18 @@ namespace ScriptComponents
 
                 string sig = string.Empty;
 
-                switch (var.Access)
+                switch (param.Access)
                 {
                     case GH_ParamAccess.item:
                         // An item input x hinted as double gives "double x"; a list gives
                         // "List<double> x"; a tree gives "DataTree<double> x".
-                        sig = string.Format("{1} {0}", var.NickName, type);
+                        sig = string.Format("{1} {0}", param.NickName, type);
                         break;
                     case GH_ParamAccess.list:
-                        sig = string.Format("List<{1}> {0}", var.NickName, type);
+                        sig = string.Format("List<{1}> {0}", param.NickName, type);
                         break;
                     case GH_ParamAccess.tree:
-                        sig = string.Format("DataTree<{1}> {0}", var.NickName, type);
+                        sig = string.Format("DataTree<{1}> {0}", param.NickName, type);
                         break;
                     default:
                         break;

@@ -203,24 +203,24 @@ namespace ScriptComponents.Legacy
       {
         // The cast assumes every input is a Param_ScriptVariable. Any other parameter type throws
         // here.
-        Param_ScriptVariable var = (Param_ScriptVariable)(this.Params.Input[i]);
+        Param_ScriptVariable param = (Param_ScriptVariable)(this.Params.Input[i]);
 
         string type = "object";
-        if (var.TypeHint != null)
-          type = var.TypeHint.TypeName;
+        if (param.TypeHint != null)
+          type = param.TypeHint.TypeName;
         if (string.IsNullOrEmpty(type))
           type = "object";
 
         string line = null;
-        if (var.Access == GH_ParamAccess.list)
+        if (param.Access == GH_ParamAccess.list)
         {
           // Argument 1 is the type and argument 0 is the nickname, so the result reads "type
           // name".
-          line = string.Format("List<{1}> {0}", var.NickName, type);
+          line = string.Format("List<{1}> {0}", param.NickName, type);
         }
         else
         {
-          line = string.Format("{1} {0}", var.NickName, type);
+          line = string.Format("{1} {0}", param.NickName, type);
         }
 
         sections.Add(line);
