@@ -27,7 +27,6 @@ using BorderStyle = System.Windows.Forms.BorderStyle;
 using Button = Eto.Forms.Button;
 using Cursor = System.Windows.Forms.Cursor;
 using DockStyle = System.Windows.Forms.DockStyle;
-using IODataReader = System.IO.BinaryReader;
 using LinkButton = Eto.Forms.LinkButton;
 using MouseButtons = System.Windows.Forms.MouseButtons;
 using MouseEventArgs = System.Windows.Forms.MouseEventArgs;
@@ -35,7 +34,6 @@ using Padding = System.Windows.Forms.Padding;
 using PaintEventArgs = System.Windows.Forms.PaintEventArgs;
 using ToolStripControlHost = System.Windows.Forms.ToolStripControlHost;
 using ToolStripDropDownMenu = System.Windows.Forms.ToolStripDropDownMenu;
-using WinControl = System.Windows.Forms.Control;
 
 namespace GUI.Script.Cs
 {
@@ -115,8 +113,8 @@ namespace GUI.Script.Cs
             InitializeComponent(getCompletions, getTextAndLengths);
 
             this.Width = Instances.Settings.GetValue("ScriptEditor:Width", 700);
-            // The default size is 700 by 500, and 500 here is the value of CacheLimit.
-            this.Height = Instances.Settings.GetValue("ScriptEditor:Height", CacheLimit);
+            // The default size is 700 by 500.
+            this.Height = Instances.Settings.GetValue("ScriptEditor:Height", 500);
         }
         public GH_ScriptEditor(GH_ScriptLanguage language, IGH_DocumentObject owner,
                                Func<string, int, char, Task<List<string>>> getCompletions = null,
@@ -894,7 +892,7 @@ namespace GUI.Script.Cs
             if (data.Length == 0)
                 return false;
 
-            var reader = new IODataReader(new MemoryStream(data, false));
+            var reader = new BinaryReader(new MemoryStream(data, false));
             try
             {
                 // The signature is compared case-insensitively. Any read past the end of a
@@ -997,15 +995,15 @@ namespace GUI.Script.Cs
             int pos = editor.CurrentPosition;
             logger?.Invoke($"editorCurrentPosition: {pos}");
             // This maps the caret in this editor to a position in fullText. If the script block
-            // starts 120 characters in and the local caret is 15, pos2 is 135.
-            int pos2 = lenbefore + editor.CurrentPosition;
+            // starts 120 characters in and the local caret is 15, fullTextPos is 135.
+            int fullTextPos = lenbefore + editor.CurrentPosition;
             // The caret is clamped into fullText so that the two logging Substring calls stay in
-            // range. pos2 itself is passed on unclamped.
-            int logPos = Math.Max(0, Math.Min(pos2, fullText.Length));
+            // range. fullTextPos itself is passed on unclamped.
+            int logPos = Math.Max(0, Math.Min(fullTextPos, fullText.Length));
             logger?.Invoke("substring BEFORE: " + fullText.Substring(Math.Max(0, logPos - 20), Math.Min(20, logPos)));
             logger?.Invoke("substring AFTER: " + fullText.Substring(logPos, Math.Min(20, fullText.Length - logPos)));
-            logger?.Invoke($"GetCompletions before. key: {key}, editor:{(string)editor.Tag}, pos: {pos2}, locpos: {editor.CurrentPosition}");
-            var completionItems = await GetCompletions(fullText, pos2, key);
+            logger?.Invoke($"GetCompletions before. key: {key}, editor:{(string)editor.Tag}, pos: {fullTextPos}, locpos: {editor.CurrentPosition}");
+            var completionItems = await GetCompletions(fullText, fullTextPos, key);
             if (completionItems == null || completionItems.Count == 0)
             {
                 logger?.Invoke("NO completionItems");
@@ -1062,28 +1060,28 @@ namespace GUI.Script.Cs
             CodeEditorAdditionalCode.Tag = "additionalCode";
             if (Language == GH_ScriptLanguage.CS)
                 CodeEditorAdditionalCode.CharAdded += CodeEditor_CharAdded;
-            ((TextControl)RestoreCacheLabel).Text = "Recover from cache";
-            ((Control)RestoreCacheLabel).ToolTip = "Recover a script from the cache";
+            RestoreCacheLabel.Text = "Recover from cache";
+            RestoreCacheLabel.ToolTip = "Recover a script from the cache";
             RestoreCacheLabel.Click += this.RestoreCacheLabel_LinkClicked;
-            ((TextControl)CacheButton).Text = "Cache";
-            ((Control)CacheButton).ToolTip = "Store the current script in the cache";
+            CacheButton.Text = "Cache";
+            CacheButton.ToolTip = "Store the current script in the cache";
             CacheButton.Click += this.CacheButton_Click;
-            ((TextControl)OKButton).Text = "OK";
-            ((Control)OKButton).ToolTip = "Assign the current script to the component";
+            OKButton.Text = "OK";
+            OKButton.ToolTip = "Assign the current script to the component";
             OKButton.Click += this.OKButton_Click;
             this.ToolTip.AutoPopDelay = 32000;
-            this.ToolTip.InitialDelay = CacheLimit;
+            this.ToolTip.InitialDelay = 500;
             this.ToolTip.ReshowDelay = 100;
-            ((WinControl)this.ToolPanel).Dock = DockStyle.Top;
-            ((WinControl)this.ToolPanel).Location = new System.Drawing.Point(0, 0);
-            ((WinControl)this.ToolPanel).Name = "ToolPanel";
-            ((WinControl)this.ToolPanel).Size = new System.Drawing.Size(829, 32);
-            ((WinControl)this.ToolPanel).TabIndex = 3;
-            ((WinControl)this.ToolPanel).SizeChanged += this.ToolPanel_SizeChanged;
-            ((WinControl)this.ToolPanel).MouseDown += this.ToolPanel_MouseDown;
-            ((WinControl)this.ToolPanel).MouseMove += this.ToolPanel_MouseMove;
-            ((WinControl)this.ToolPanel).MouseLeave += this.ToolPanel_MouseLeave;
-            ((WinControl)this.ToolPanel).Paint += this.ToolPanel_Paint;
+            this.ToolPanel.Dock = DockStyle.Top;
+            this.ToolPanel.Location = new System.Drawing.Point(0, 0);
+            this.ToolPanel.Name = "ToolPanel";
+            this.ToolPanel.Size = new System.Drawing.Size(829, 32);
+            this.ToolPanel.TabIndex = 3;
+            this.ToolPanel.SizeChanged += this.ToolPanel_SizeChanged;
+            this.ToolPanel.MouseDown += this.ToolPanel_MouseDown;
+            this.ToolPanel.MouseMove += this.ToolPanel_MouseMove;
+            this.ToolPanel.MouseLeave += this.ToolPanel_MouseLeave;
+            this.ToolPanel.Paint += this.ToolPanel_Paint;
             this.GH_Tooltip.Tag = null;
             this.GH_Tooltip.Target = this.ToolPanel;
             this.GH_Tooltip.PopulateTooltip += this.GH_Tooltip_PopulateTooltip;
