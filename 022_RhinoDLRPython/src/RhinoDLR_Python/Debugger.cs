@@ -147,7 +147,7 @@ namespace RhinoDLR_Python
       var filename = frame.f_code.co_filename;
       if (filename == "<string>") filename = null;
       int lineno = (int)frame.f_lineno;
-      bool arrakis = false;
+      bool stop_at_line = false;
       if (m_result == StepResult.Continue || m_result == StepResult.NotDebugging)
       {
         if (result == "line")
@@ -169,7 +169,7 @@ namespace RhinoDLR_Python
             {
               if(breaks[i]==lineno)
               {
-                arrakis = true;
+                stop_at_line = true;
                 break;
               }
             }
@@ -178,11 +178,11 @@ namespace RhinoDLR_Python
       }
       else if (m_result == StepResult.StepIn)
       {
-        if (result == "line") arrakis = true;
+        if (result == "line") stop_at_line = true;
       }
       else if (m_result == StepResult.StepOver)
       {
-        if (result == "line" && m_calldepth == 0) arrakis = true;
+        if (result == "line" && m_calldepth == 0) stop_at_line = true;
 
         if (result == "call")  m_calldepth++;
         if (result == "return")
@@ -198,7 +198,7 @@ namespace RhinoDLR_Python
       }
       else if (m_result == StepResult.StepOut)
       {
-        if (result == "line" && m_calldepth == 0) arrakis = true;
+        if (result == "line" && m_calldepth == 0) stop_at_line = true;
 
         if (result == "call") m_calldepth++;
         if (result == "return")
@@ -211,7 +211,7 @@ namespace RhinoDLR_Python
         }
       }
 
-      if (arrakis)
+      if (stop_at_line)
       {
         TreeGridItemCollection collection = null;
         // A failure reading locals still stops at the line, just with no variables shown.
