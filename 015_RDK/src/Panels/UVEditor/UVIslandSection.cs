@@ -11,8 +11,6 @@ using Rhino.UI.Controls;
 using Eto.Forms;
 using Eto.Drawing;
 
-using Dimension = Eto.Drawing.Size;
-
 
 namespace RDK.Panels.UVEditor
 {
@@ -68,7 +66,7 @@ namespace RDK.Panels.UVEditor
       {
         if (big_layout == false)
         {
-          mapping_table = new TableLayout() { Spacing = new Dimension(5, 5) };
+          mapping_table = new TableLayout() { Spacing = new Size(5, 5) };
           mapping_table.Rows.Add(new TableRow(m_mapping_channel_lb, m_mapping_channel_combo));
           // The null row soaks up the spare height so the rows above stay compact.
           mapping_table.Rows.Add(null);
@@ -80,7 +78,7 @@ namespace RDK.Panels.UVEditor
       {
         if (big_layout == true)
         {
-          mapping_table = new TableLayout() { Spacing = new Dimension(5, 5) };
+          mapping_table = new TableLayout() { Spacing = new Size(5, 5) };
           mapping_table.Rows.Add(new TableRow(m_mapping_channel_lb));
           mapping_table.Rows.Add(new TableRow(m_mapping_channel_combo));
           mapping_table.Rows.Add(null);
@@ -97,19 +95,19 @@ namespace RDK.Panels.UVEditor
       {
         Width = 32,
         ToolTip = Rhino.UI.Localization.LocalizeString("Pack texture meshes", 2018),
-        Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_UVEditorPackTextureMeshesSvg, new Dimension(24, 24))
+        Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_UVEditorPackTextureMeshesSvg, new Size(24, 24))
       };
       m_selection_from_model_btn = new ImageButton()
       {
         Width = 32,
         ToolTip = Rhino.UI.Localization.LocalizeString("Selection from model", 2166),
-        Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_UVEditorSelectionFromModelSvg, new Dimension(24, 24))
+        Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_UVEditorSelectionFromModelSvg, new Size(24, 24))
       };
       m_selection_to_model_btn = new ImageButton()
       {
         Width = 32,
         ToolTip = Rhino.UI.Localization.LocalizeString("Selection to model", 2191),
-        Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_UVEditorSelectionToModelSvg, new Dimension(24, 24))
+        Image = Rhino.Resources.Assets.Rhino.Eto.Icons.TryGet(Rhino.Resources.ResourceIds.Svg_UVEditorSelectionToModelSvg, new Size(24, 24))
       };
       m_hide_unsued_uv_islands_cb = new CheckBox() { Text = Rhino.UI.Localization.LocalizeString("Hide unused islands", 2019), ThreeState = false };
       m_mapping_channel_lb = new Label(){Text = Rhino.UI.Localization.LocalizeString("From mapping channel", 2020), TextAlignment = TextAlignment.Left, VerticalAlignment = VerticalAlignment.Center };
@@ -131,7 +129,7 @@ namespace RDK.Panels.UVEditor
       mesh_color_table.Rows.Add(new TableRow(m_secondary_mesh_color_lb, m_secondary_mesh_color_cp));
       mesh_color_table.Rows.Add(null);
 
-      mapping_table = new TableLayout() { Spacing = new Dimension(5, 5) };
+      mapping_table = new TableLayout() { Spacing = new Size(5, 5) };
       mapping_table.Rows.Add(new TableRow(m_mapping_channel_lb, m_mapping_channel_combo));
       mapping_table.Rows.Add(null);
       // Kept in its own panel so ChangeLayout can swap this table without rebuilding the rest of
