@@ -9,7 +9,7 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.UI;
 using Rhino.UI.Forms;
-using Resolution = System.Drawing.Imaging.PixelFormat;
+using PixelFormat = System.Drawing.Imaging.PixelFormat;
 
 namespace Commands.Commands.ViewCaptureCommand
 {
@@ -151,9 +151,9 @@ namespace Commands.Commands.ViewCaptureCommand
             {
                 // Without transparency, formats above 24 bits per pixel are redrawn into a 24-bit
                 // bitmap so the clipboard image carries no alpha channel.
-                if (!model.Transparent && bitmap.PixelFormat > Resolution.Format24bppRgb)
+                if (!model.Transparent && bitmap.PixelFormat > PixelFormat.Format24bppRgb)
                 {
-                    using (var img = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height, Resolution.Format24bppRgb))
+                    using (var img = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height, PixelFormat.Format24bppRgb))
                     {
                         // Stamps the document image DPI on the copy so pasting applications see
                         // the intended print size.
