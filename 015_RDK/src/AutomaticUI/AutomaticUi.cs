@@ -1,6 +1,5 @@
 using System;
 using Rhino.UI.Controls;
-using ColorRGBA = System.Drawing.Color;
 
 namespace RDK.AutomaticUI
 {

@@ -4,9 +4,7 @@ using System.Collections.ObjectModel;
 using Eto;
 using Eto.Drawing;
 using Eto.Forms;
-using Hashtable8 = System.Collections.Hashtable;
 
-using Picture = Eto.Drawing.Bitmap;
 
 namespace RDK.Controls.NewContentControl
 {
