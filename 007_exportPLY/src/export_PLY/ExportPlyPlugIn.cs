@@ -129,7 +129,7 @@ namespace export_PLY
       public readonly CheckBox CheckNormals;
       public readonly CheckBox CheckColors;
       public readonly CheckBox CheckMaterial;
-      public readonly CheckBox CheckShowDialog;
+      public readonly CheckBox CheckDoNotShowDialog;
 
       /// <summary>
       /// Index 0 is ASCII. ASCII always writes floats, so doubles is cleared and locked. Switching
@@ -148,7 +148,7 @@ namespace export_PLY
         }
       }
     
-      public ExportPlyDialog(bool bAscii, bool bDoubles, bool bNormals, bool bColors, bool bMaterials, bool bShowDialog)
+      public ExportPlyDialog(bool bAscii, bool bDoubles, bool bNormals, bool bColors, bool bMaterials, bool bDoNotShowDialog)
       {
         Title = Localization.LocalizeString("Export PLY", 15);
         Resizable = true;
@@ -177,8 +177,8 @@ namespace export_PLY
         CheckMaterial = new CheckBox {Text = Localization.LocalizeString("Export object material", 20)};
         CheckMaterial.Checked = bMaterials;
 
-        CheckShowDialog = new CheckBox {Text = Localization.LocalizeString("Always use these settings.  Do not show this dialog again.", 21)};
-        CheckShowDialog.Checked = bShowDialog;
+        CheckDoNotShowDialog = new CheckBox {Text = Localization.LocalizeString("Always use these settings.  Do not show this dialog again.", 21)};
+        CheckDoNotShowDialog.Checked = bDoNotShowDialog;
         
         var layout = new TableLayout
         {
@@ -209,7 +209,7 @@ namespace export_PLY
             new TableRow { Cells = { CheckMaterial } },
             null,
             null,
-            new TableRow { Cells = { CheckShowDialog } }
+            new TableRow { Cells = { CheckDoNotShowDialog } }
           }
         };
 
@@ -354,7 +354,7 @@ namespace export_PLY
             {
               // The notice appears only when the checkbox differs from the stored value. This
               // comparison must run before DoNotShowDialog is overwritten below.
-              if (Settings.GetBool("DoNotShowDialog", false) != (dialog.CheckShowDialog.Checked ?? false))
+              if (Settings.GetBool("DoNotShowDialog", false) != (dialog.CheckDoNotShowDialog.Checked ?? false))
               {
                 new ExportPlyDisableDialogDialog().ShowModal(RhinoEtoApp.MainWindow);
               }
@@ -365,7 +365,7 @@ namespace export_PLY
             Settings.SetBool("ExportNormals", dialog.CheckNormals.Checked ?? false);
             Settings.SetBool("ExportColors", dialog.CheckColors.Checked ?? false);
             Settings.SetBool("ExportMaterial", dialog.CheckMaterial.Checked ?? false);
-            Settings.SetBool("DoNotShowDialog", dialog.CheckShowDialog.Checked ?? false);
+            Settings.SetBool("DoNotShowDialog", dialog.CheckDoNotShowDialog.Checked ?? false);
           }
         }
       }
