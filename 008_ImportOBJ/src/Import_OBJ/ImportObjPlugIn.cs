@@ -85,11 +85,11 @@ namespace Import_OBJ
       go.SetCommandPrompt(Localization.LocalizeString("Choose OBJ option", 21));
       go.AcceptNothing(true);
 
-      GetResult dlgRc = GetResult.Option;
+      GetResult getRc = GetResult.Option;
       // The options are cleared and added again on each pass because the ImportObjObjects toggle
       // only exists when groups are not mapped to objects. After a change to ImportObjGroupsAs,
       // the next prompt shows or hides that toggle.
-      while (GetResult.Option == dlgRc)
+      while (GetResult.Option == getRc)
       {
         // This starts at -1 so it can never equal an option index when the toggle is left out.
         int imp_objects = -1;
@@ -106,8 +106,8 @@ namespace Import_OBJ
         int reverse_groups = go.AddOptionToggle(Localization.LocalizeCommandOptionName("ReverseGroupOrder", 27), ref p_reverse_groups );
         int split32 = go.AddOptionToggle(Localization.LocalizeCommandOptionName("Split32BitTextures", 28), ref p_split32);
 
-        dlgRc = go.Get();
-        if (GetResult.Option == dlgRc)
+        getRc = go.Get();
+        if (GetResult.Option == getRc)
         {
           var result = go.Option();
           if (imp_groups_as == result.Index)
@@ -328,8 +328,8 @@ namespace Import_OBJ
           }
         };
   
-        var your_ok = Localization.LocalizeString("OK", 15);
-        DefaultButton = new Button{Text = your_ok};
+        var ok_text = Localization.LocalizeString("OK", 15);
+        DefaultButton = new Button{Text = ok_text};
         DefaultButton.Click += (sender, e) => { OnOk(Result.Success); };
         AbortButton = new Button{Text = Localization.LocalizeString("Cancel", 16)};
         AbortButton.Click += (sender, e) => { Close(Result.Cancel); };
@@ -342,12 +342,12 @@ namespace Import_OBJ
         m_do_not_display_this_dialog_check = new CheckBox{Text = Localization.LocalizeString("Always use these settings. Do not show this dialog again.", 18), Checked = !ImportObjPlugIn.Instance.ShowOptionsDialog};
         // The button order follows each platform's convention. On macOS Help is on the left and OK
         // on the right; elsewhere the buttons are centred with OK first.
-        var r3 = HostUtils.RunningOnOSX ?
+        var buttonRow = HostUtils.RunningOnOSX ?
           new TableRow(help_button, null, AbortButton, DefaultButton)
           : new TableRow(null, DefaultButton, AbortButton, help_button, null);
         var ButtonsLayout = new TableLayout(){
           Spacing = new Size(5,5),
-          Rows = { r3 }
+          Rows = { buttonRow }
         };
   
         Content = new TableLayout(){
