@@ -124,7 +124,7 @@ namespace ExportPDF
                 style |= FontStyle.Strikeout;
             if (onfont.Underlined)
                 style |= FontStyle.Underline;
-            Xfinium.Pdf.Graphics.PdfUnicodeTrueTypeFont ontrueTypeFont = _fonts.GetFont(onfont, height, style);
+            Xfinium.Pdf.Graphics.PdfUnicodeTrueTypeFont pdfFont = _fonts.GetFont(onfont, height, style);
 
             Xfinium.Pdf.Graphics.PdfBrush fillbrush = null;
             Xfinium.Pdf.Graphics.PdfPen strokepen = null;
@@ -136,7 +136,7 @@ namespace ExportPDF
                 strokepen = PdfPageWriter.CreatePen(PdfPageWriter.ToPdfColor(strokeColor), strokeWidth, false);
 
             // string appearance options
-            var appearance = new Xfinium.Pdf.Graphics.PdfStringAppearanceOptions(ontrueTypeFont, strokepen, fillbrush);
+            var appearance = new Xfinium.Pdf.Graphics.PdfStringAppearanceOptions(pdfFont, strokepen, fillbrush);
             var layout = new Xfinium.Pdf.Graphics.PdfStringLayoutOptions();
             // Negated because the angle's rotation sense is the opposite of what the layout
             // rotation expects.

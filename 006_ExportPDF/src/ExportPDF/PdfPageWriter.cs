@@ -244,24 +244,24 @@ namespace ExportPDF
         fontStyle |= System.Drawing.FontStyle.Strikeout;
       if (onfont.Underlined)
         fontStyle |= System.Drawing.FontStyle.Underline;
-      var pointFnt = _fonts.GetFont(onfont, fTextSize, fontStyle);
+      var pdfFont = _fonts.GetFont(onfont, fTextSize, fontStyle);
 
       PdfColor pdf_colorText = ToPdfColor(textColor);
       PdfBrush brush = new PdfBrush(pdf_colorText);
-      var pSao = new PdfStringAppearanceOptions(pointFnt, null, brush);
-      var pSlo = new PdfStringLayoutOptions();
+      var appearance = new PdfStringAppearanceOptions(pdfFont, null, brush);
+      var layout = new PdfStringLayoutOptions();
       // The rotation is negated because the captured angle turns the other way from the PDF layout
       // rotation.
-      pSlo.Rotation = -angleDegrees;
-      pSlo.HorizontalAlign = PdfStringHorizontalAlign.Left;
+      layout.Rotation = -angleDegrees;
+      layout.HorizontalAlign = PdfStringHorizontalAlign.Left;
       // 0 is left, 1 is centre and 2 is right; any other value stays left.
       if (1 == horizontalAlignment)
-        pSlo.HorizontalAlign = PdfStringHorizontalAlign.Center;
+        layout.HorizontalAlign = PdfStringHorizontalAlign.Center;
       if (2 == horizontalAlignment)
-        pSlo.HorizontalAlign = PdfStringHorizontalAlign.Right;
-      pSlo.VerticalAlign = PdfStringVerticalAlign.Bottom;
-      pSlo.X = x;
-      pSlo.Y = y;
+        layout.HorizontalAlign = PdfStringHorizontalAlign.Right;
+      layout.VerticalAlign = PdfStringVerticalAlign.Bottom;
+      layout.X = x;
+      layout.Y = y;
 
       bool restore_graphics_state = false;
       if (textColor.A < 255)
@@ -285,17 +285,17 @@ namespace ExportPDF
           if (string.IsNullOrWhiteSpace(line))
             continue;
 
-          var size = PdfTextEngine.MeasureString(line, pointFnt);
+          var size = PdfTextEngine.MeasureString(line, pdfFont);
           // Each line sits 1.1 times its measured height below the previous one; at height 10 the
           // third line (i = 2) is at y + 22.
-          pSlo.Y = y + (size.Height * i * 1.1);
+          layout.Y = y + (size.Height * i * 1.1);
 
-          m_graphics.DrawString(line, pSao, pSlo);
+          m_graphics.DrawString(line, appearance, layout);
         } 
       }
       else
       {
-        m_graphics.DrawString(text, pSao, pSlo);
+        m_graphics.DrawString(text, appearance, layout);
       }
 
       if (restore_graphics_state) m_graphics.RestoreGraphicsState();
