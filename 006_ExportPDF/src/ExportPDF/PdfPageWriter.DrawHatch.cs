@@ -174,9 +174,9 @@ namespace ExportPDF
       m_graphics.SetClip(path, PdfFillMode.WindingNumber);
 
       // The shading is built in colour mode; alpha of the gradient colours is not used here.
-      PdfShading p_shading = CreateShading(gradientColors, gradientStops, gradientPoint1, gradientPoint2, linearGradient, pointScale, false);
+      PdfShading shading = CreateShading(gradientColors, gradientStops, gradientPoint1, gradientPoint2, linearGradient, pointScale, false);
 
-      m_graphics.DrawShading(p_shading);
+      m_graphics.DrawShading(shading);
 
       m_graphics.RestoreGraphicsState();
     }
@@ -194,24 +194,24 @@ namespace ExportPDF
       int count = gradientColors.Length - 1;
       for (int i = 0; i < count; i++)
       {
-        var exeFx = new PdfExponentialFunction();
+        var subFunction = new PdfExponentialFunction();
         Color color0 = gradientColors[i];
         Color color1 = gradientColors[i + 1];
-        exeFx.Exponent = 1;
-        exeFx.Domain = new double[] { 0, 1 };
+        subFunction.Exponent = 1;
+        subFunction.Domain = new double[] { 0, 1 };
         if (forSoftMask)
         {
           double col0 = (double)color0.A / 255;
           double col1 = (double)color1.A / 255;
-          exeFx.C0 = new double[] { col0 };
-          exeFx.C1 = new double[] { col1 };
+          subFunction.C0 = new double[] { col0 };
+          subFunction.C1 = new double[] { col1 };
         }
         else
         {
-          exeFx.C0 = new double[] { (double)color0.R / 255, (double)color0.G / 255, (double)color0.B / 255 };
-          exeFx.C1 = new double[] { (double)color1.R / 255, (double)color1.G / 255, (double)color1.B / 255 };
+          subFunction.C0 = new double[] { (double)color0.R / 255, (double)color0.G / 255, (double)color0.B / 255 };
+          subFunction.C1 = new double[] { (double)color1.R / 255, (double)color1.G / 255, (double)color1.B / 255 };
         }
-        stitch.Functions.Add(exeFx);
+        stitch.Functions.Add(subFunction);
       }
 
       // Only the inner stops become bounds: with stops 0, 0.4, 1 the single bound is 0.4, and the
@@ -238,11 +238,11 @@ namespace ExportPDF
       gradientPoint2.Y *= pointScale;
       gradientPoint2.Z = 0;
 
-      PdfShading p_shading;
+      PdfShading shading;
       if (linearGradient)
       {
         var linear = new PdfAxialShading();
-        p_shading = linear;
+        shading = linear;
         linear.StartPoint = new PdfPoint(gradientPoint1.X, gradientPoint1.Y);
         linear.EndPoint = new PdfPoint(gradientPoint2.X, gradientPoint2.Y);
 
@@ -285,7 +285,7 @@ namespace ExportPDF
         // of the second point.
         radial.EndCircleRadius = (gradientPoint2 - gradientPoint1).Length;
 
-        p_shading = radial;
+        shading = radial;
 
         // if only 2 stops in a radial gradient...
         if (count < 2)
@@ -317,7 +317,7 @@ namespace ExportPDF
           }
         }
       }
-      return p_shading;
+      return shading;
     }
   }
 }
