@@ -31,8 +31,8 @@ namespace ExportPDF
                     return 1;
                 return 0;
             });
-            var nb = new NodeBuilder(nodes, doc);
-            return nb._roots;
+            var builder = new NodeBuilder(nodes, doc);
+            return builder._roots;
         }
 
         private class NodeBuilder
@@ -240,8 +240,8 @@ namespace ExportPDF
 
             // Opens every ancestor group from the root down, so the content is nested in PDF
             // exactly as the layers are in the model.
-            var listUnWinded = GetLayerChain(layer, doc);
-            foreach (var layerIndex in listUnWinded)
+            var layerChain = GetLayerChain(layer, doc);
+            foreach (var layerIndex in layerChain)
             {
                 // One group per layer index for the whole document, so the same layer on several
                 // pages toggles together.
@@ -278,8 +278,8 @@ namespace ExportPDF
             var rhObj = e.RhinoObject;
             if (rhObj != null && _graphics != null)
             {
-                var lay = e.RhinoDoc.Layers.FindIndex(rhObj.Attributes.LayerIndex);
-                SetCurrentLayer(lay, e.RhinoDoc);
+                var layer = e.RhinoDoc.Layers.FindIndex(rhObj.Attributes.LayerIndex);
+                SetCurrentLayer(layer, e.RhinoDoc);
             }
         }
 
