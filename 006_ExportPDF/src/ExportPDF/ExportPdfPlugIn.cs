@@ -39,9 +39,9 @@ namespace ExportPDF
 
       // The advanced setting is an integer, and only exactly 1 turns on optional content groups.
       // A host process without this entry point (any but the macOS host) has not set it.
-      var bpdf = 0;
-      try { bpdf = UnsafeNativeMethods.CRhAdvancedSettings_GetInt(Rhino.Runtime.AdvancedSetting.ExportPdfLayersAsOcgGroups); } catch (System.EntryPointNotFoundException) { }
-      pdfDocWriter.LayersAsOptionalContentGroups = 1 == bpdf;
+      var layersAsOcgSetting = 0;
+      try { layersAsOcgSetting = UnsafeNativeMethods.CRhAdvancedSettings_GetInt(Rhino.Runtime.AdvancedSetting.ExportPdfLayersAsOcgGroups); } catch (System.EntryPointNotFoundException) { }
+      pdfDocWriter.LayersAsOptionalContentGroups = 1 == layersAsOcgSetting;
 
       var data = PrintDialogUi.EtoExportPdf(doc.RuntimeSerialNumber, Settings, options.WriteSelectedObjectsOnly);
       // A null result means the dialog was cancelled, which is reported as Cancel rather than
