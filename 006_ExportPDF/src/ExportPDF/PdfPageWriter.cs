@@ -362,14 +362,14 @@ namespace ExportPDF
       // The ellipse is given by its bounding box, so the centre is shifted by half the diameter.
       double x = center.X - diameter * 0.5;
       double y = center.Y - diameter * 0.5;
-      double diam = (double)diameter;
+      double diam = diameter;
 
       PdfColor pdfFillColor = ToPdfColor(fillColor);
       PdfBrush brush = new PdfBrush(pdfFillColor);
 
       // With no stroke width the pen gets no colour, so only the fill shows.
       PdfColor pdfStrokeColor = strokeWidth > 0.0f ? ToPdfColor(strokeColor) : null;
-      PdfPen pen = CreatePen(pdfStrokeColor, (double)strokeWidth, false);
+      PdfPen pen = CreatePen(pdfStrokeColor, strokeWidth, false);
 
       bool restore_graphics_state = false;
       if (    (fillColor != Color.Empty && fillColor.A < 255) ||
@@ -400,7 +400,7 @@ namespace ExportPDF
       PdfBrush brush = new PdfBrush(pdfFillColor);
 
       PdfColor pdfStrokeColor = ToPdfColor(strokeColor);
-      PdfPen pen = strokeWidth > 0.0f ? CreatePen(pdfStrokeColor, (double)strokeWidth, false) : null;
+      PdfPen pen = strokeWidth > 0.0f ? CreatePen(pdfStrokeColor, strokeWidth, false) : null;
 
       bool restore_graphics_state = false;
       if (    (fillColor != Color.Empty && fillColor.A < 255) ||
