@@ -59,16 +59,16 @@ namespace ValidationClient.UI.Views
         Spacing = new Size(5, 5)
       };
 
-      var stack3 = new StackLayout
+      var stack = new StackLayout
       {
         Orientation = Orientation.Vertical,
         HorizontalContentAlignment = HorizontalAlignment.Right,
         Spacing= 10
       };
-      stack3.Items.Add(m_table);
-      stack3.Items.Add(Localization.LocalizeString("* Indicates required field",7));
+      stack.Items.Add(m_table);
+      stack.Items.Add(Localization.LocalizeString("* Indicates required field",7));
 
-      Content = new Scrollable { Border=BorderType.None, Content = stack3 };
+      Content = new Scrollable { Border=BorderType.None, Content = stack };
 
       // Kept so UpdateContent can show or hide this row's controls per country.
       phoneticName = m_table.AddTextRow(str_phonetic_name, r => r.Registration.PhoneticName,
