@@ -119,18 +119,18 @@ namespace ValidationClient.ViewModels
             // click would.
             i_agree_checkbox.Checked = !UiModel.ShowEulaAgreements;
 
-            var link_label1 = new WrappingLinkLabel()
+            var eula_link_label = new WrappingLinkLabel()
             {
                 Text = Localization.LocalizeString("1. Rhino End User License Agreement", 506),
                 TextAlignment = TextAlignment.Left
             };
-            link_label1.Click += OnEulaLinkClicked;
-            var link_label2 = new WrappingLinkLabel()
+            eula_link_label.Click += OnEulaLinkClicked;
+            var privacy_policy_link_label = new WrappingLinkLabel()
             {
                 Text = Localization.LocalizeString("2. The Fabrikam Privacy Policy", 507),
                 TextAlignment = TextAlignment.Left
             };
-            link_label2.Click += OnPrivacyPolicyClicked;
+            privacy_policy_link_label.Click += OnPrivacyPolicyClicked;
 
             var download_form_layout = new TableLayout
             {
@@ -145,12 +145,12 @@ namespace ValidationClient.ViewModels
             );
             download_form_layout.Rows.Add(
                 new TableRow(
-                    new TableCell(link_label1, false)
+                    new TableCell(eula_link_label, false)
                 )
             );
             download_form_layout.Rows.Add(
                 new TableRow(
-                    new TableCell(link_label2, false)
+                    new TableCell(privacy_policy_link_label, false)
                 )
             );
 
