@@ -596,8 +596,8 @@ namespace TelteRa.RhinoAccounts
               };
             }
 
-            var progressInfo1 = new RhinoAccoountsProgressInfo(ProgressState.ReceivedRedirectCode);
-            progress?.Report(progressInfo1);
+            var receivedCodeProgressInfo = new RhinoAccoountsProgressInfo(ProgressState.ReceivedRedirectCode);
+            progress?.Report(receivedCodeProgressInfo);
 
             if (showUI)
             {
@@ -607,7 +607,7 @@ namespace TelteRa.RhinoAccounts
                 progressModal.BrowserDidntOpenButton.Visible = false;
                 progressModal.URLLabel.Visible = false;
                 progressModal.CopyButton.Visible = false;
-                progressModal.MessageLabel.Text = progressInfo1.Description;
+                progressModal.MessageLabel.Text = receivedCodeProgressInfo.Description;
               });
             }
 
@@ -780,8 +780,8 @@ namespace TelteRa.RhinoAccounts
         // back to this port and get a final message.
         if (redirectUriFn != null && keepListening)
         {
-          var progressInfo2 = new RhinoAccoountsProgressInfo(ProgressState.RedirectedCodeProcessed);
-          progress?.Report(progressInfo2);
+          var processedCodeProgressInfo = new RhinoAccoountsProgressInfo(ProgressState.RedirectedCodeProcessed);
+          progress?.Report(processedCodeProgressInfo);
 
           if (showUI)
           {
@@ -790,18 +790,18 @@ namespace TelteRa.RhinoAccounts
               progressModal.BrowserDidntOpenButton.Visible = false;
               progressModal.URLLabel.Visible = false;
               progressModal.CopyButton.Visible = false;
-              progressModal.MessageLabel.Text = progressInfo2.Description;
+              progressModal.MessageLabel.Text = processedCodeProgressInfo.Description;
             });
           }
 
-          Func<HttpListenerContext, Task> processRequestAsYieldable2 = context =>
+          Func<HttpListenerContext, Task> processFinalRequestAsYieldable = context =>
           {
             RenderHTML(Localization.LocalizeString("Task completed. Please go back to Rhino", 19), context);
             // Short pause so the page is sent before the listener shuts down.
             Thread.Sleep(500);
             return Task.CompletedTask;
           };
-          await AsyncHttpServer.ListenAsync(new string[] { chosenRedirectUri }, processRequestAsYieldable2, cts.Token);
+          await AsyncHttpServer.ListenAsync(new string[] { chosenRedirectUri }, processFinalRequestAsYieldable, cts.Token);
         }
 
         PlatformServiceProvider.Service.BringCurrentProcessToForeground();
