@@ -174,7 +174,7 @@ namespace TelteRa.Network
     /// Runs the dialog on the UI thread and returns a task completing with (credentials, remember)
     /// or with null credentials when the user cancels.
     /// </summary>
-    static Task<Tuple<NetworkCredential, bool>> _AskForCredentialsAsync(CancellationToken cancelToken, Uri proxiUri)
+    static Task<Tuple<NetworkCredential, bool>> _AskForCredentialsAsync(CancellationToken cancelToken, Uri proxyUri)
     {
       Trace.WriteLine("Begin _AskForCredentials");
 
@@ -191,7 +191,7 @@ namespace TelteRa.Network
           // event and receive the same answer.
           if (_proxyDialog == null)
           {
-            _proxyDialog = new ProxyDialog(proxiUri);
+            _proxyDialog = new ProxyDialog(proxyUri);
             _proxyDialog.Topmost = true;
             // Cancellation closes the dialog with a false result through the UI thread, which
             // makes ShowModal return false and completes the task with null credentials.
