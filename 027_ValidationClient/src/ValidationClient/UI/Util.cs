@@ -83,7 +83,7 @@ namespace ValidationClient.UI
       return null;
     }
 
-    public static void SetRegistryString(string value, string data)
+    public static void SetRegistryString(string valueName, string data)
     {
       if (HostUtils.RunningOnOSX)
         return;
@@ -97,7 +97,7 @@ namespace ValidationClient.UI
         var key = Registry.LocalMachine.CreateSubKey(regPath);
         if (key != null)
         {
-          key.SetValue(value, data);
+          key.SetValue(valueName, data);
           key.Close();
         }
       }
@@ -107,7 +107,7 @@ namespace ValidationClient.UI
         var key = Registry.CurrentUser.CreateSubKey(regPath);
         if (key != null)
         {
-          key.SetValue(value, data);
+          key.SetValue(valueName, data);
           key.Close();
         }
       }
