@@ -294,17 +294,17 @@ namespace TelteRa.Network
         ProxyFile storageObject = JsonConvert.DeserializeObject<ProxyFile>(storageContent);
 
         // Each field holds DPAPI-protected bytes, which Json.NET stores as base64 strings.
-        var proxyBase64 = storageObject.Proxy;
-        var usernameBase64 = storageObject.Username;
-        var passwordBase64 = storageObject.Password;
+        var protectedProxy = storageObject.Proxy;
+        var protectedUsername = storageObject.Username;
+        var protectedPassword = storageObject.Password;
 
         Trace.WriteLine("Before Unprotect");
         networkCredential = new NetworkCredential(
-          Encoding.UTF8.GetString(ProtectedData.Unprotect(usernameBase64, _salt, DataProtectionScope.CurrentUser)),
-          Encoding.UTF8.GetString(ProtectedData.Unprotect(passwordBase64, _salt, DataProtectionScope.CurrentUser))
+          Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedUsername, _salt, DataProtectionScope.CurrentUser)),
+          Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedPassword, _salt, DataProtectionScope.CurrentUser))
         );
         Trace.WriteLine("After Unprotect");
-        proxyUri = new Uri(Encoding.UTF8.GetString(ProtectedData.Unprotect(proxyBase64, _salt, DataProtectionScope.CurrentUser)));
+        proxyUri = new Uri(Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedProxy, _salt, DataProtectionScope.CurrentUser)));
       }
       catch (Exception e) when (e is IOException || e is JsonException || e is CryptographicException || e is ArgumentNullException)
       {
