@@ -174,7 +174,7 @@ namespace TelteRa.Network
     /// Runs the dialog on the UI thread and returns a task completing with (credentials, remember)
     /// or with null credentials when the user cancels.
     /// </summary>
-    static Task<Tuple<NetworkCredential, bool>> _AskForCredentialsAsync(CancellationToken cancelToken, Uri proxiUri)
+    static Task<Tuple<NetworkCredential, bool>> _AskForCredentialsAsync(CancellationToken cancelToken, Uri proxyUri)
     {
       Trace.WriteLine("Begin _AskForCredentials");
 
@@ -191,7 +191,7 @@ namespace TelteRa.Network
           // event and receive the same answer.
           if (_proxyDialog == null)
           {
-            _proxyDialog = new ProxyDialog(proxiUri);
+            _proxyDialog = new ProxyDialog(proxyUri);
             _proxyDialog.Topmost = true;
             // Cancellation closes the dialog with a false result through the UI thread, which
             // makes ShowModal return false and completes the task with null credentials.
@@ -294,17 +294,17 @@ namespace TelteRa.Network
         ProxyFile storageObject = JsonConvert.DeserializeObject<ProxyFile>(storageContent);
 
         // Each field holds DPAPI-protected bytes, which Json.NET stores as base64 strings.
-        var proxyBase64 = storageObject.Proxy;
-        var usernameBase64 = storageObject.Username;
-        var passwordBase64 = storageObject.Password;
+        var protectedProxy = storageObject.Proxy;
+        var protectedUsername = storageObject.Username;
+        var protectedPassword = storageObject.Password;
 
         Trace.WriteLine("Before Unprotect");
         networkCredential = new NetworkCredential(
-          Encoding.UTF8.GetString(ProtectedData.Unprotect(usernameBase64, _salt, DataProtectionScope.CurrentUser)),
-          Encoding.UTF8.GetString(ProtectedData.Unprotect(passwordBase64, _salt, DataProtectionScope.CurrentUser))
+          Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedUsername, _salt, DataProtectionScope.CurrentUser)),
+          Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedPassword, _salt, DataProtectionScope.CurrentUser))
         );
         Trace.WriteLine("After Unprotect");
-        proxyUri = new Uri(Encoding.UTF8.GetString(ProtectedData.Unprotect(proxyBase64, _salt, DataProtectionScope.CurrentUser)));
+        proxyUri = new Uri(Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedProxy, _salt, DataProtectionScope.CurrentUser)));
       }
       catch (Exception e) when (e is IOException || e is JsonException || e is CryptographicException || e is ArgumentNullException)
       {
