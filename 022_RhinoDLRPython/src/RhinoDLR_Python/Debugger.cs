@@ -32,7 +32,7 @@ namespace RhinoDLR_Python
       bool use_trace = (null != breakFunc);
       m_breakFunc = breakFunc;
       m_scriptIdAtStart = Guid.Empty;
-      TracebackDelegate jobby = null;
+      TracebackDelegate trace_function = null;
       // Trace only if some open document has a breakpoint; otherwise SetTrace gets null and
       // tracing is turned off.
       if (use_trace)
@@ -54,12 +54,12 @@ namespace RhinoDLR_Python
 
       if (use_trace)
       {
-        jobby = TracebackFunction;
+        trace_function = TracebackFunction;
         m_scriptIdAtStart = Documents.ActiveDocumentId;
       }
 
-      Python.SetTrace(Host.Engine, jobby);
-      return jobby != null;
+      Python.SetTrace(Host.Engine, trace_function);
+      return trace_function != null;
     }
 
     private TreeGridItemCollection TreeGridItemCollectionFromLocals(TraceBackFrame frame)
