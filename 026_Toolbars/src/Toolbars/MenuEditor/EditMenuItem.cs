@@ -466,27 +466,27 @@ namespace Toolbars.MenuEditor
 
     public MenuItem NewRhinoUiMenuItem()
     {
-      MenuItem mituim = new MenuItem();
+      MenuItem item = new MenuItem();
       // The stored item id is kept when present, so a saved item keeps its identity; otherwise
       // this editor's ID is used.
-      mituim.m_Guid = ((null != RuiCreateMenu)&&(Guid.Empty!=RuiCreateMenu.m_idMenuItem))?RuiCreateMenu.m_idMenuItem:ID;
+      item.m_Guid = ((null != RuiCreateMenu)&&(Guid.Empty!=RuiCreateMenu.m_idMenuItem))?RuiCreateMenu.m_idMenuItem:ID;
       // Requires a non-null RuiCreateMenu, so this cannot be called on the add item. A submenu
       // item also needs SubMenu set.
-      mituim.TextString = m_RuiCreateMenu.m_sMenuString;
-      mituim.ItemType = m_ItemType;
+      item.TextString = m_RuiCreateMenu.m_sMenuString;
+      item.ItemType = m_ItemType;
 
       if (IsSubMenu)
-        mituim.SubMenu = SubMenu.NewRhinoUiMenu();
+        item.SubMenu = SubMenu.NewRhinoUiMenu();
       else
       {
-        mituim.IsDemandLoadUpdatePlugIn = IsDemandLoadUpdatePlugIn;
-        mituim.IsChecked = null!= RuiCreateMenu &&RuiCreateMenu.m_bChecked;
-        mituim.IsEnabled = null != RuiCreateMenu && RuiCreateMenu.m_bEnabled;
+        item.IsDemandLoadUpdatePlugIn = IsDemandLoadUpdatePlugIn;
+        item.IsChecked = null!= RuiCreateMenu &&RuiCreateMenu.m_bChecked;
+        item.IsEnabled = null != RuiCreateMenu && RuiCreateMenu.m_bEnabled;
 
-        mituim.MacroLibraryId = (this.MacroLibraryID);
-        mituim.MacroId = this.MacroID;
+        item.MacroLibraryId = (this.MacroLibraryID);
+        item.MacroId = this.MacroID;
       }
-      return mituim;
+      return item;
     }
 
 
