@@ -104,59 +104,59 @@ namespace RDK.Rendering
 			// Leading spaces indent the sub-presets under their "Studio" or "Exterior" header row.
 			string space = "   ";
 
-			ListItem port = new ListItem();
-			port.Text = Localization.LocalizeString("Custom", 1273);
+			ListItem custom = new ListItem();
+			custom.Text = Localization.LocalizeString("Custom", 1273);
 			// Each key equals the row's index. GetPresetUuidAsString and the index checks in
 			// DropDownPresetsChanged and SetDropDownPresets rely on this, so reordering rows
 			// breaks all three.
-			port.Key = "0";
+			custom.Key = "0";
 
-			ListItem otwo = new ListItem();
-			otwo.Text = Localization.LocalizeString("Studio", 1272);
-			otwo.Key = "1";
+			ListItem studio = new ListItem();
+			studio.Text = Localization.LocalizeString("Studio", 1272);
+			studio.Key = "1";
 
-			ListItem otwo_idn = new ListItem();
-			otwo_idn.Text = space + Localization.LocalizeString("Industrial Design Neutral", 1821);
-			otwo_idn.Key = "2";
+			ListItem industrial_neutral = new ListItem();
+			industrial_neutral.Text = space + Localization.LocalizeString("Industrial Design Neutral", 1821);
+			industrial_neutral.Key = "2";
 
-			ListItem otwo_idc = new ListItem();
-			otwo_idc.Text = space + Localization.LocalizeString("Industrial Design Colorful", 1848);
-			otwo_idc.Key = "3";
+			ListItem industrial_colorful = new ListItem();
+			industrial_colorful.Text = space + Localization.LocalizeString("Industrial Design Colorful", 1848);
+			industrial_colorful.Key = "3";
 
-			ListItem otwo_j = new ListItem();
-			otwo_j.Text = space + Localization.LocalizeString("Jewelry", 1917);
-			otwo_j.Key = "4";
+			ListItem jewelry = new ListItem();
+			jewelry.Text = space + Localization.LocalizeString("Jewelry", 1917);
+			jewelry.Key = "4";
 
-			ListItem otwo_a = new ListItem();
-			otwo_a.Text = space + Localization.LocalizeString("Automotive", 1922);
-			otwo_a.Key = "5";
+			ListItem automotive = new ListItem();
+			automotive.Text = space + Localization.LocalizeString("Automotive", 1922);
+			automotive.Key = "5";
 
-			ListItem gloria = new ListItem();
-			gloria.Text = Localization.LocalizeString("Exterior", 1736);
-			gloria.Key = "6";
+			ListItem exterior = new ListItem();
+			exterior.Text = Localization.LocalizeString("Exterior", 1736);
+			exterior.Key = "6";
 
-			ListItem coo = new ListItem();
-			coo.Text = space + Localization.LocalizeString("Urban", 1923);
-			coo.Key = "7";
+			ListItem urban = new ListItem();
+			urban.Text = space + Localization.LocalizeString("Urban", 1923);
+			urban.Key = "7";
 
-			ListItem xx = new ListItem();
-			xx.Text = space + Localization.LocalizeString("Rural", 1924);
-			xx.Key = "8";
+			ListItem rural = new ListItem();
+			rural.Text = space + Localization.LocalizeString("Rural", 1924);
+			rural.Key = "8";
 
-			ListItem caving = new ListItem();
-			caving.Text = space + Localization.LocalizeString("Sunset", 1995);
-			caving.Key = "9";
+			ListItem sunset = new ListItem();
+			sunset.Text = space + Localization.LocalizeString("Sunset", 1995);
+			sunset.Key = "9";
 
-			m_drop_down.Items.Add(port);
-			m_drop_down.Items.Add(otwo);
-			m_drop_down.Items.Add(otwo_idn);
-			m_drop_down.Items.Add(otwo_idc);
-			m_drop_down.Items.Add(otwo_j);
-			m_drop_down.Items.Add(otwo_a);
-			m_drop_down.Items.Add(gloria);
-			m_drop_down.Items.Add(coo);
-			m_drop_down.Items.Add(xx);
-			m_drop_down.Items.Add(caving);
+			m_drop_down.Items.Add(custom);
+			m_drop_down.Items.Add(studio);
+			m_drop_down.Items.Add(industrial_neutral);
+			m_drop_down.Items.Add(industrial_colorful);
+			m_drop_down.Items.Add(jewelry);
+			m_drop_down.Items.Add(automotive);
+			m_drop_down.Items.Add(exterior);
+			m_drop_down.Items.Add(urban);
+			m_drop_down.Items.Add(rural);
+			m_drop_down.Items.Add(sunset);
 		}
 
 		/// <summary>
