@@ -448,11 +448,11 @@ namespace RDK.Panels.Render
 
       if (PEPs != null)
       {
-        Variant peb = new Variant(max);
-        PEPs.SetParameter(PepId(), wszWhitePoint, peb);
+        Variant wp = new Variant(max);
+        PEPs.SetParameter(PepId(), wszWhitePoint, wp);
 
-        Variant pew = new Variant(min);
-        PEPs.SetParameter(PepId(), wszBlackPoint, pew);
+        Variant bp = new Variant(min);
+        PEPs.SetParameter(PepId(), wszBlackPoint, bp);
 
         // Data source update will do this.
         Controller().Commit(DataSource.ProviderIds.RdkRenderingPostEffects);
