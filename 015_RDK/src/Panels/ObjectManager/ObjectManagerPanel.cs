@@ -1829,9 +1829,9 @@ namespace RDK.Panels.ObjectManager
       {
         get
         {
-          var pqai = Property(TreeGridItem);
-          if ( null == pqai ) return null;
-          return TreeGridItem.Node.GetParameter(pqai.ParameterName);
+          var prop = Property(TreeGridItem);
+          if ( null == prop ) return null;
+          return TreeGridItem.Node.GetParameter(prop.ParameterName);
         }
         set
         {
@@ -1860,13 +1860,13 @@ namespace RDK.Panels.ObjectManager
       {
         get
         {
-          var pqai = Property(TreeGridItem);
-          if ( null == pqai )
+          var prop = Property(TreeGridItem);
+          if ( null == prop )
           {
             return false;
           }
 
-          return pqai.Editable;
+          return prop.Editable;
         }
       }
 
@@ -1916,10 +1916,10 @@ namespace RDK.Panels.ObjectManager
       {
         if ( args.Item is ObjectManagerTreeGridItem item )
         {
-          var pqai = Property(item);
-          if ( null != pqai )
+          var prop = Property(item);
+          if ( null != prop )
           {
-            return pqai.Id.ToString();
+            return prop.Id.ToString();
           }
         }
 
@@ -2100,9 +2100,9 @@ namespace RDK.Panels.ObjectManager
 
       private string Tooltip(ObjectManagerTreeGridItem item)
       {
-        var pqai = Property(item);
-        if ( null == pqai ) return "";
-        return pqai.DisplayName;
+        var prop = Property(item);
+        if ( null == prop ) return "";
+        return prop.DisplayName;
       }
 
       private ObjectManagerNodeQuickAccessProperty Property(ObjectManagerTreeGridItem item)
