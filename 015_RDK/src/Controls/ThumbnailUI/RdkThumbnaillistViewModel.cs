@@ -1864,9 +1864,9 @@ namespace RDK.Controls.ThumbnailUI
 
       foreach (InternalThumbData child in node.Children)
       {
-        InternalThumbData ottt = FindInternalThumb(child, uuid);
-        if (null != ottt)
-          return ottt;
+        InternalThumbData found = FindInternalThumb(child, uuid);
+        if (null != found)
+          return found;
       }
       return null;
     }

@@ -525,10 +525,10 @@ namespace RDK.Controls.Thumbnaillist
         {
           k++;
 
-          System.Drawing.Bitmap keki = mm.Dib();
-          if (keki != null)
+          System.Drawing.Bitmap bitmap = mm.Dib();
+          if (bitmap != null)
           {
-            var rd_image = keki.ToEto().WithSize(s, s);
+            var rd_image = bitmap.ToEto().WithSize(s, s);
 
             if (k == 1)
             {
