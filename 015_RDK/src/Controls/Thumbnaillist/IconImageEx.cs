@@ -396,10 +396,10 @@ namespace RDK.Controls.Thumbnaillist
     /// The stream is rewound to the start so the caller can read it right away. The caller owns the
     /// stream and must dispose of it.
     /// </summary>
-    public static Stream ToStream(System.Drawing.Image image, ImageFormat formaw)
+    public static Stream ToStream(System.Drawing.Image image, ImageFormat format)
     {
       var stream = new MemoryStream();
-      image.Save(stream, formaw);
+      image.Save(stream, format);
       stream.Position = 0;
       return stream;
     }

@@ -171,10 +171,10 @@ namespace RDK.Controls.Thumbnaillist
         #endregion
 
 #region Drawing & Math
-        public static Stream ToStream(System.Drawing.Image image, System.Drawing.Imaging.ImageFormat formaw)
+        public static Stream ToStream(System.Drawing.Image image, System.Drawing.Imaging.ImageFormat format)
         {
             MemoryStream ms = new MemoryStream();
-            image.Save(ms, formaw);
+            image.Save(ms, format);
             ms.Position = 0;
             return ms;
         }

@@ -94,10 +94,10 @@ namespace RDK.Controls.Thumbnaillist
         /// The stream is returned rewound to 0 so that the caller can read it immediately. The
         /// caller owns the stream and must dispose it.
         /// </summary>
-        public static System.IO.Stream ToStream(System.Drawing.Image image, ImageFormat formaw)
+        public static System.IO.Stream ToStream(System.Drawing.Image image, ImageFormat format)
         {
             MemoryStream ms = new MemoryStream();
-            image.Save(ms, formaw);
+            image.Save(ms, format);
             ms.Position = 0;
             return ms;
         }
