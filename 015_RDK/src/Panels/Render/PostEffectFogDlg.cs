@@ -297,14 +297,14 @@ namespace RDK.Panels.Render
 
       bool bAccept = false;
 
-      RenderingPostEffectFog arpe = fx;
-      if (arpe != null && arpe.IsPickPointOnImageImplemented)
+      RenderingPostEffectFog fog = fx;
+      if (fog != null && fog.IsPickPointOnImageImplemented)
       {
         // The begin and end editor command calls bracket only the interactive pick, so they stay
         // paired whether or not the pick succeeds.
         PepBeginEditorCommand();
         int xPos = 0, yPos = 0;
-        bool bRet = (arpe.PickPointOnImage(ref xPos, ref yPos));
+        bool bRet = (fog.PickPointOnImage(ref xPos, ref yPos));
         PepEndEditorCommand();
         if (bRet)
         {
@@ -313,7 +313,7 @@ namespace RDK.Panels.Render
           Channels.Add(RenderWindow.ChannelId(RenderWindow.StandardChannels.Green));
           Channels.Add(RenderWindow.ChannelId(RenderWindow.StandardChannels.Blue));
           var RGB = new float[3];
-          if ((arpe.GetChannelValues(Channels.ToArray(), xPos, yPos, ref RGB, 3)))
+          if ((fog.GetChannelValues(Channels.ToArray(), xPos, yPos, ref RGB, 3)))
           {
             // The red, green and blue channel floats are used as they are, with alpha forced to 1,
             // so the picked fog colour is always fully opaque.
@@ -340,18 +340,18 @@ namespace RDK.Panels.Render
         return false;
 
       bool bAccept = false;
-      RenderingPostEffectFog arpe = fx;
+      RenderingPostEffectFog fog = fx;
 
-      if (arpe != null && arpe.IsPickPointOnImageImplemented)
+      if (fog != null && fog.IsPickPointOnImageImplemented)
       {
         PepBeginEditorCommand();
         int xPos = 0, yPos = 0;
-        bool bRet = arpe.PickPointOnImage(ref xPos, ref yPos);
+        bool bRet = fog.PickPointOnImage(ref xPos, ref yPos);
         PepEndEditorCommand();
         if (bRet)
         {
           float Distance = 0.0f;
-          if ((arpe.GetChannelValue(RenderWindow.ChannelId(RenderWindow.StandardChannels.DistanceFromCamera), xPos, yPos, ref Distance)))
+          if ((fog.GetChannelValue(RenderWindow.ChannelId(RenderWindow.StandardChannels.DistanceFromCamera), xPos, yPos, ref Distance)))
           {
             // A negative distance from the channel is refused with an error, and the pending
             // change is then discarded below; a distance of zero is accepted.
@@ -393,12 +393,12 @@ namespace RDK.Panels.Render
 
       bool bAccept = false;
 
-      RenderingPostEffectFog arpe = fx;
-      if (arpe != null && arpe.IsPickRectangleOnImageImplemented)
+      RenderingPostEffectFog fog = fx;
+      if (fog != null && fog.IsPickRectangleOnImageImplemented)
       {
         PepBeginEditorCommand();
         System.Drawing.Rectangle r = new System.Drawing.Rectangle();
-        bool bRet = arpe.PickRectangleOnImage(ref r);
+        bool bRet = fog.PickRectangleOnImage(ref r);
         PepEndEditorCommand();
         if (bRet)
         {
@@ -406,10 +406,10 @@ namespace RDK.Panels.Render
           // Pixel edges are divided by the image size to give fractions. For example, on an 800 by
           // 600 image, a pick from 200 to 600 horizontally and 150 to 450 vertically gives left
           // 0.25, right 0.75, top 0.25 and bottom 0.75.
-          rf.Left = (float)r.Left / (float)arpe.Width;
-          rf.Top = (float)r.Top / (float)arpe.Height;
-          rf.Right = (float)r.Right / (float)arpe.Width;
-          rf.Bottom = (float)r.Bottom / (float)arpe.Height;
+          rf.Left = (float)r.Left / (float)fog.Width;
+          rf.Top = (float)r.Top / (float)fog.Height;
+          rf.Right = (float)r.Right / (float)fog.Width;
+          rf.Bottom = (float)r.Bottom / (float)fog.Height;
           // This is the same edge-to-size conversion that ApplyDataChange uses, so the bound
           // steppers see the same fractions after DisplayData.
           fx.Rectangle = new System.Drawing.RectangleF(rf.X, rf.Y, rf.Width, rf.Height);
