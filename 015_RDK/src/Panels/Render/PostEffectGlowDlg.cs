@@ -352,7 +352,7 @@ namespace RDK.Panels.Render
 
       var cpickers = new[] { m_col1, m_col2, m_col3, m_col4, m_col5, m_col6, m_col7, m_col8, m_col9, m_col10 };
       var checkboxes = new[] { m_check1, m_check2, m_check3, m_check4, m_check5, m_check6, m_check7, m_check8, m_check9, m_check10 };
-      var ctrols = new[] { m_edit1, m_edit2, m_edit3, m_edit4, m_edit5, m_edit6, m_edit7, m_edit8, m_edit9, m_edit10 };
+      var edits = new[] { m_edit1, m_edit2, m_edit3, m_edit4, m_edit5, m_edit6, m_edit7, m_edit8, m_edit9, m_edit10 };
 
       // Ten is the fixed number of glow rows. The index i maps row i+1 of the layout to item i in
       // the data, here and in ApplyDataChange.
@@ -368,7 +368,7 @@ namespace RDK.Panels.Render
         {
           cpickers[i].Value = color.ToEto();
           checkboxes[i].Checked = enable;
-          ctrols[i].Value = sensitivity;
+          edits[i].Value = sensitivity;
         }
       }
       // Re-registering also re-subscribes the view model's PropertyChanged and calls its
@@ -399,14 +399,14 @@ namespace RDK.Panels.Render
 
       var cpickers = new[] { m_col1, m_col2, m_col3, m_col4, m_col5, m_col6, m_col7, m_col8, m_col9, m_col10 };
       var checkboxes = new[] { m_check1, m_check2, m_check3, m_check4, m_check5, m_check6, m_check7, m_check8, m_check9, m_check10 };
-      var editers = new[] { m_edit1, m_edit2, m_edit3, m_edit4, m_edit5, m_edit6, m_edit7, m_edit8, m_edit9, m_edit10 };
+      var edits = new[] { m_edit1, m_edit2, m_edit3, m_edit4, m_edit5, m_edit6, m_edit7, m_edit8, m_edit9, m_edit10 };
 
       for (int i = 0; i < 10; i++)
       {
         // Checked is a nullable bool. These check boxes are never set to three-state, so the cast
         // expects a value here.
         var enable = (bool)checkboxes[i].Checked;
-        var sensitivity = (float)editers[i].Value;
+        var sensitivity = (float)edits[i].Value;
         var color = cpickers[i].Value;
         // Converts the Eto colour back to a System.Drawing colour using byte components, the
         // reverse of the ToEto call in DisplayData.
