@@ -85,10 +85,10 @@ namespace RDK.Panels.Render
 
       PopulateToneMappingComboBox();
 
-      Guid peld = PEPs.GetSelection(PostEffectType.ToneMapping);
+      Guid pep_id = PEPs.GetSelection(PostEffectType.ToneMapping);
       // Item keys are the post effect ids as strings, so the selection is matched by the id's
       // string form; an id not in the list leaves nothing selected.
-      m_tone_mapping_type.SelectedKey = peld.ToString();
+      m_tone_mapping_type.SelectedKey = pep_id.ToString();
 
       RegisterControlEvents();
     }
@@ -137,7 +137,7 @@ namespace RDK.Panels.Render
 
       // Keys are always written with Guid.ToString in PopulateToneMappingComboBox, so Parse gets a
       // valid id here.
-      Guid peld = Guid.Parse(m_tone_mapping_type.SelectedKey);
+      Guid pep_id = Guid.Parse(m_tone_mapping_type.SelectedKey);
 
       RenderingPostEffects PEPs = m_view_model.PostEffectsWriter;
 
@@ -147,7 +147,7 @@ namespace RDK.Panels.Render
       }
 
       // The change goes to the writer and only becomes visible to readers after the commit below.
-      PEPs.SetSelection(peld, PostEffectType.ToneMapping);
+      PEPs.SetSelection(pep_id, PostEffectType.ToneMapping);
 
       // Commit & inform observer (*Render window) to invalidate it's preview...
 
