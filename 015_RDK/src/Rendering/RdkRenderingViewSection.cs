@@ -429,17 +429,17 @@ namespace RDK.Rendering
             // Tags hold viewport ids only for SpecificViewport; for named views and snapshots the
             // Tag repeats the name.
             string item_tag = ids == null ? names[i] : ids[i];
-            ListItem lisi = new ListItem() { Text = names[i], Key = names[i], Tag = item_tag };
+            ListItem list_item = new ListItem() { Text = names[i], Key = names[i], Tag = item_tag };
             // An empty exclude keeps every name; otherwise the one view being destroyed is left
             // out, since it is still in the list during Destroy.
             if (exclude.Equals(""))
             {
-              m_name_drop_down.Items.Add(lisi);
+              m_name_drop_down.Items.Add(list_item);
             }
             else
             {
               if (!names[i].Equals(exclude))
-                m_name_drop_down.Items.Add(lisi);
+                m_name_drop_down.Items.Add(list_item);
             }
           }
           if (!string.IsNullOrEmpty(selected_name))
