@@ -405,26 +405,26 @@ namespace RDK.UiDynamicAccess
         // duplicate.
         if (!FindUVEditor(doc_serial))
         {
-          var ddd = new Panels.UVEditor.UVEditor(doc_serial) { Owner = Rhino.UI.RhinoEtoApp.MainWindow};
+          var uv_editor = new Panels.UVEditor.UVEditor(doc_serial) { Owner = Rhino.UI.RhinoEtoApp.MainWindow};
           var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(doc_serial);
-          ddd.Show(doc);
-          m_uv_editor_list.Add(ddd);
+          uv_editor.Show(doc);
+          m_uv_editor_list.Add(uv_editor);
         }
         else
         {
-          var ddd = GetUVEditor(doc_serial);
-          ddd.Show();
+          var uv_editor = GetUVEditor(doc_serial);
+          uv_editor.Show();
         }
       }
       else
       {
         if (FindUVEditor(doc_serial))
         {
-          var ddd = GetUVEditor(doc_serial);
+          var uv_editor = GetUVEditor(doc_serial);
           // Close is skipped when the editor is already closing, presumably to avoid closing it
           // twice. The entry is removed from the list either way.
-          if (!ddd.IsClosing)
-            ddd.Close();
+          if (!uv_editor.IsClosing)
+            uv_editor.Close();
           RemoveUVEditor(doc_serial);
         }
       }

@@ -63,10 +63,10 @@ namespace RDK.Panels.LibrariesDlg
     {
       get
       {
-        DragDrop.DragDrop ddd = GetData (DataSource.ProviderIds.DragDropLibraries, false, true) as DragDrop.DragDrop;
+        DragDrop.DragDrop drag_drop = GetData (DataSource.ProviderIds.DragDropLibraries, false, true) as DragDrop.DragDrop;
         // Throws if the drag-drop data source is unavailable, since the cast result is used
         // without a null check.
-        return ddd.GetDragDataCollection ();
+        return drag_drop.GetDragDataCollection ();
       }
     }
 
@@ -383,8 +383,8 @@ namespace RDK.Panels.LibrariesDlg
       {
         // A null target content is passed as IntPtr.Zero to mean a drop with no target content.
         IntPtr content_pointer = content is null ? IntPtr.Zero : content.CppPointer;
-        DragDrop.DragDrop ddd = GetData (DataSource.ProviderIds.DragDropLibraries, true, true) as DragDrop.DragDrop;
-        bool b = ddd.SetDragDataCollection (collection, content_pointer, op);
+        DragDrop.DragDrop drag_drop = GetData (DataSource.ProviderIds.DragDropLibraries, true, true) as DragDrop.DragDrop;
+        bool b = drag_drop.SetDragDataCollection (collection, content_pointer, op);
         // The commit goes to the top-level drag-drop provider, not the libraries one that was
         // written to.
         Commit (DataSource.ProviderIds.DragDropTopLevel);
