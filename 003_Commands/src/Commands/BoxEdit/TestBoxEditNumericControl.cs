@@ -77,10 +77,10 @@ namespace Commands.Commands.BoxEdit
                 nud.MaximumDecimalPlaces = vm.Document.DistanceDisplayPrecision;
                 nud.UseDistanceDisplayMode = true;
                 nud.Bind(c => c.Value, vm, m => m.Value);
-                var abud = new NumericUpDownWithUnitParsing(true);
-                abud.Bind(c => c.Increment, vm, m => m.Increment);
-                abud.MaximumDecimalPlaces = vm.Document.DistanceDisplayPrecision;
-                abud.Value = 1.0;
+                var baseNud = new NumericUpDownWithUnitParsing(true);
+                baseNud.Bind(c => c.Increment, vm, m => m.Increment);
+                baseNud.MaximumDecimalPlaces = vm.Document.DistanceDisplayPrecision;
+                baseNud.Value = 1.0;
                 // Changing the order-of-magnitude control sets the shared Increment, which the
                 // bindings then push to both numeric controls.
                 var oomud = new NumericUpDownByOrderOfMagnitude();
@@ -94,7 +94,7 @@ namespace Commands.Commands.BoxEdit
                     Rows =
                     {
                         new Eto.Forms.TableRow(new Eto.Forms.Label {Text = "BoxEdit NumericUpDown"}, nud),
-                        new Eto.Forms.TableRow(new Eto.Forms.Label {Text = "Base class NumericUpDown" }, abud),
+                        new Eto.Forms.TableRow(new Eto.Forms.Label {Text = "Base class NumericUpDown" }, baseNud),
                         new Eto.Forms.TableRow(new Eto.Forms.Label {Text = "Order of Magnitude" }, oomud)
                     }
                 };
