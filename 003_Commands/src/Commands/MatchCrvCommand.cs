@@ -357,9 +357,9 @@ namespace Commands.Commands
             // Preserving existing conditions needs spare control points beyond those the new end
             // condition claims. For example, G2 (3 points) plus G1 preserved (2 points) needs 5
             // points, so the degree is raised to 4 when the curve has fewer.
-            int drm = newPoints + oldPoints;
-            if (drm > curve.Points.Count)
-                curve.IncreaseDegree(drm - 1);
+            int neededPoints = newPoints + oldPoints;
+            if (neededPoints > curve.Points.Count)
+                curve.IncreaseDegree(neededPoints - 1);
         }
 
         void MatchCurves(NurbsCurve curve0, NurbsCurve curve1, Double normalized_target_param, NurbsCurve.NurbsCurveEndConditionType continuity, NurbsCurve.NurbsCurveEndConditionType preserve, Boolean average, out NurbsCurve curveOut0, out NurbsCurve curveOut1)
