@@ -206,7 +206,7 @@ namespace Commands.UI
             };
 
             //Offset
-            var hol = new Eto.Forms.TableLayout
+            var offsetBox = new Eto.Forms.TableLayout
             {
                 Spacing = new Eto.Drawing.Size(4, 4),
                 Padding = new Eto.Drawing.Padding(4, 0, 0, 0)
@@ -214,13 +214,13 @@ namespace Commands.UI
 
             // The trailing ScaleWidth cell takes the spare width, so the label and stepper stay
             // packed to the left.
-            hol.Rows.Add(new Eto.Forms.TableRow(
+            offsetBox.Rows.Add(new Eto.Forms.TableRow(
                 new Eto.Forms.TableCell(offsetDistLabel) { },
                 new Eto.Forms.TableCell(offsetDistNumBox) { },
 
                 new Eto.Forms.TableCell() { ScaleWidth = true }));
 
-            hol.Rows.Add(new Eto.Forms.TableRow(
+            offsetBox.Rows.Add(new Eto.Forms.TableRow(
                 new Eto.Forms.TableCell(blendRadiusLabel) { },
                 new Eto.Forms.TableCell(blendRadiusNumBox) { }));
 
@@ -288,7 +288,7 @@ namespace Commands.UI
                 { Padding = new Eto.Drawing.Padding(0, 0, 0, 10) })));
 
             tl.Rows.Add(new Eto.Forms.TableRow(
-                new Eto.Forms.TableCell(hol) { ScaleWidth = true }));  // offset
+                new Eto.Forms.TableCell(offsetBox) { ScaleWidth = true }));  // offset
 
             tl.Rows.Add(new Eto.Forms.TableRow(
                  new Eto.Forms.TableCell(ctrlPtsBox) { }));
