@@ -945,11 +945,11 @@ namespace Commands.UI.AnnotationStyles
     {
       get
       {
-        var willow = DimensionStyleGet;
-        if (null == willow)
+        var style = DimensionStyleGet;
+        if (null == style)
           return Eto.Drawing.SystemColors.Control;
         // Colours are copied through their ARGB value, so alpha is carried across as well.
-        return Eto.Drawing.Color.FromArgb(willow.MaskColor.ToArgb());
+        return Eto.Drawing.Color.FromArgb(style.MaskColor.ToArgb());
       }
       set
       {
@@ -1923,12 +1923,12 @@ namespace Commands.UI.AnnotationStyles
 
         // The string must be an exact, case-sensitive enum name, otherwise Enum.Parse throws. The
         // setter has no IsSafeToModify check and does not call StyleModified.
-        var two = (DimensionStyle.LengthDisplay)Enum.Parse(typeof(DimensionStyle.LengthDisplay), value, false);
+        var lengthDisplay = (DimensionStyle.LengthDisplay)Enum.Parse(typeof(DimensionStyle.LengthDisplay), value, false);
         // The comparison uses the current display, before the write below.
-        var same = AreBothDecimalFormats(DimensionStyleGet.DimensionLengthDisplay, two);
+        var same = AreBothDecimalFormats(DimensionStyleGet.DimensionLengthDisplay, lengthDisplay);
 
         // set the values
-        DimensionStyleSet.DimensionLengthDisplay = two;
+        DimensionStyleSet.DimensionLengthDisplay = lengthDisplay;
 
         RaisePropertyChanged(nameof(PrimaryLinearResolutions));
         RaisePropertyChanged(nameof(PrimaryDimensionLengthDisplay));
@@ -1985,13 +1985,13 @@ namespace Commands.UI.AnnotationStyles
         if (Convert.ToString(DimensionStyleGet.AlternateDimensionLengthDisplay) == value)
           return;
 
-        var two = (DimensionStyle.LengthDisplay)Enum.Parse(typeof(DimensionStyle.LengthDisplay), value, false);
+        var lengthDisplay = (DimensionStyle.LengthDisplay)Enum.Parse(typeof(DimensionStyle.LengthDisplay), value, false);
         // This compares the primary display against the new alternate display, not the alternate
         // against the alternate.
-        var same = AreBothDecimalFormats(DimensionStyleGet.DimensionLengthDisplay, two);
+        var same = AreBothDecimalFormats(DimensionStyleGet.DimensionLengthDisplay, lengthDisplay);
 
         // set the values
-        DimensionStyleSet.AlternateDimensionLengthDisplay = two;
+        DimensionStyleSet.AlternateDimensionLengthDisplay = lengthDisplay;
 
         RaisePropertyChanged(nameof(AlternateLinearResolutions));
         RaisePropertyChanged(nameof(AltDimensionLengthDisplay));
