@@ -254,15 +254,15 @@ namespace RDK.Controls
                 g.DrawText(font, colorBack, full.Center.X - sideText.Width / 2, full.Bottom + 2.0f , "180°");
 
                 // The pointer length equals the circle radius, so its tip touches the outline.
-                float decoy = Math.Min(full.Height, full.Width) / 2.0f;
+                float pointerLength = Math.Min(full.Height, full.Width) / 2.0f;
                 // This is the inverse of the mapping in UpdateAngle, so the pointer lands where
                 // the user clicked. For m_angle 0: (0 - 90) * -1 = 90 degrees, which points up.
                 // For m_angle 90: 0 radians, which points right.
-                double angleDecoy = DegreesToRadians((m_angle - Rotation) * Direction);
-                float xDecoy = full.Center.X + (float)(Math.Cos(angleDecoy) * decoy);
+                double pointerAngle = DegreesToRadians((m_angle - Rotation) * Direction);
+                float pointerX = full.Center.X + (float)(Math.Cos(pointerAngle) * pointerLength);
                 // The sine is subtracted because screen Y increases downward.
-                float yDecoy = full.Center.Y - (float)(Math.Sin(angleDecoy) * decoy);
-                g.DrawLine(color, full.Center.X, full.Center.Y, xDecoy, yDecoy);
+                float pointerY = full.Center.Y - (float)(Math.Sin(pointerAngle) * pointerLength);
+                g.DrawLine(color, full.Center.X, full.Center.Y, pointerX, pointerY);
             }
         }
 
