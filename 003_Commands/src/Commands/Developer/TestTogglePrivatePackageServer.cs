@@ -16,9 +16,9 @@ namespace Commands.Commands.Developer
     {
       // The source appears in Sources exactly as written here, so the path differs per platform
       // and each run toggles it in or out.
-      string pappy = "\\\\packages.example\\vol4\\yak\\packages";
+      string privateServer = "\\\\packages.example\\vol4\\yak\\packages";
       if (HostUtils.RunningOnOSX) {
-        pappy = "/Volumes/vol4/yak/packages";
+        privateServer = "/Volumes/vol4/yak/packages";
       }
       PersistentSettings settings = PlugIn.GetPluginSettings(RhinoApp.CurrentRhinoId, false);
       // Reads the semicolon-separated Sources list under Options > PackageManager in Rhino's own
@@ -40,16 +40,16 @@ namespace Commands.Commands.Developer
       string newServersString = "";
       // Contains and Equals use exact, case-sensitive matching, so a differently spelled copy of
       // the path is added alongside it.
-      if (servers.Contains(pappy)) {
+      if (servers.Contains(privateServer)) {
         // Removes every copy of the path, not just the first.
-        var rest = servers.Where((server) => !server.Equals(pappy));
+        var rest = servers.Where((server) => !server.Equals(privateServer));
         foreach (var s in rest) {
           RhinoApp.WriteLine($"<<   {s}");
         }
         newServersString = string.Join(";", rest);
         RhinoApp.WriteLine($"Removed private package server from the PackageManager list");
       } else {
-        servers.Add(pappy);
+        servers.Add(privateServer);
         foreach (var s in servers) {
           RhinoApp.WriteLine($">>   {s}");
         }
