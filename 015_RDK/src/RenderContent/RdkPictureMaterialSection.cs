@@ -164,7 +164,7 @@ namespace RDK.RenderContent
       var texture_separator = new LabelSeparator { Text = Localization.LocalizeString("Texture", 1889) };
       var transparency_separator = new LabelSeparator { Text = Localization.LocalizeString("Transparency", 1890) };
 
-      var stuff = new TableLayout
+      var layout = new TableLayout
       {
         Padding = new Padding(0, 2, 2, 2),
         Spacing = new Size(5, 5),
@@ -177,7 +177,7 @@ namespace RDK.RenderContent
           null
         }
       };
-      this.Content = stuff;
+      this.Content = layout;
     }
 
     private void OnLoadComplete(object sender, EventArgs e) { }
