@@ -639,12 +639,12 @@ namespace RDK.Controls
         item.ExecuteChangeTask();
         Commit(Rhino.UI.Controls.DataSource.ProviderIds.ContentChildSlot);
 
-        var onset = GetData(Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup, true, true) as RdkContentLookup;
-        if (null != onset)
+        var lookup = GetData(Rhino.UI.Controls.DataSource.ProviderIds.ContentLookup, true, true) as RdkContentLookup;
+        if (null != lookup)
         {
           foreach (var u in param_content_ids)
           {
-            var main_param_user = onset.LookUpContent(u);
+            var main_param_user = lookup.LookUpContent(u);
             if (null != main_param_user)
             {
               param_content_target.SetChildSlotOn(m_childslot_name, true, RenderContent.ChangeContexts.Program);;
