@@ -1343,16 +1343,16 @@ namespace RDK.Panels.ContentEditor
       }
 
       Eto.Forms.DataObject data = new Eto.Forms.DataObject();
-      RDK.DragDrop.DragDropDataCollection odd = m_view_model.DragDropDataCollection;
-      if (odd == null)
+      RDK.DragDrop.DragDropDataCollection collection = m_view_model.DragDropDataCollection;
+      if (collection == null)
       {
         return null;
       }
 
-      for (int i = 0; i < odd.Count(); i++)
+      for (int i = 0; i < collection.Count(); i++)
       {
-        RDK.DragDrop.DragDropData odd_at = odd.At(i);
-        data.SetData(odd_at.Buffer(), odd_at.DataId());
+        RDK.DragDrop.DragDropData item_data = collection.At(i);
+        data.SetData(item_data.Buffer(), item_data.DataId());
       }
 
       return data;
