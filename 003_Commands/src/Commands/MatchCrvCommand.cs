@@ -340,10 +340,10 @@ namespace Commands.Commands
             {
                 // normalized_t runs from 0 to 1 across the domain. For example, 0.5 on the domain
                 // [2,6] evaluates at 4.
-                double strut = curve.Domain.ParameterAt(normalized_t);
-                p = curve.PointAt(strut);
-                t = curve.TangentAt(strut);
-                k = curve.CurvatureAt(strut);
+                double param = curve.Domain.ParameterAt(normalized_t);
+                p = curve.PointAt(param);
+                t = curve.TangentAt(param);
+                k = curve.CurvatureAt(param);
                 return true;
             }
             return false;
