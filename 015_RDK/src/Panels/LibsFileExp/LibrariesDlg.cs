@@ -442,17 +442,17 @@ namespace RDK.Panels.LibsFileExp
       {
         return "";
       }
-      var dits = m_view_model.KindFilterFlags;
-      if (dits == KindFilterFlags.NoFilter)
+      var filter_flags = m_view_model.KindFilterFlags;
+      if (filter_flags == KindFilterFlags.NoFilter)
       {
         return "";
       }
       string nouns = "";
-      if ((dits & KindFilterFlags.Material) != 0)
+      if ((filter_flags & KindFilterFlags.Material) != 0)
       {
         nouns = Localization.LocalizeString("Materials", 626);
       }
-      if ((dits & KindFilterFlags.Environment) != 0)
+      if ((filter_flags & KindFilterFlags.Environment) != 0)
       {
         if (RdkUtilities.IsNotEmpty(nouns))
         {
@@ -460,7 +460,7 @@ namespace RDK.Panels.LibsFileExp
         }
         nouns += Localization.LocalizeString("Environments", 627);
       }
-      if ((dits & KindFilterFlags.Texture) != 0)
+      if ((filter_flags & KindFilterFlags.Texture) != 0)
       {
         if (RdkUtilities.IsNotEmpty(nouns))
         {
