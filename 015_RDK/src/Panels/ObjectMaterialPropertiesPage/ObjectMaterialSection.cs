@@ -181,7 +181,7 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
       var content_uis = ui_reader.GetUIs();
       m_contentUIs = content_uis;
 
-      var bloc = false;
+      var hosted = false;
 
       for (var i = 0; i < m_contentUIs.Count(); i++)
       {
@@ -224,13 +224,13 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
             });
             // Only the first shown content UI is hosted; when none qualifies, the panel content is
             // cleared below so a stale editor is not left visible.
-            bloc = true;
+            hosted = true;
             break;
           }
         }
       }
 
-      if (!bloc)
+      if (!hosted)
       {
         m_uicontent_panel.Content = null;
       }
