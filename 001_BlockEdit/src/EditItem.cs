@@ -708,10 +708,10 @@ namespace BlockEdit
           rc = archive.BeginRead3dmChunk(AnonymousTableTypecode, out tid1, out tver1);
           if (rc)
           {
-            bool boo = true;
+            bool reading = true;
             // Uses the non-short-circuit &, so both flags are read each pass; the loop ends on a
             // read failure or when the end-of-table chunk is seen.
-            while (rc & boo)
+            while (rc & reading)
             {
               uint tcode;
               long vlen;
@@ -737,7 +737,7 @@ namespace BlockEdit
                   // The writer emits an end-of-table chunk whose value is the child count, so
                   // reading stops here and leaves the outer loop after the chunk is closed below.
                   case EndOfTableTypecode:
-                    boo = false;
+                    reading = false;
                     break;
                 }
                 if (!archive.EndRead3dmChunk(true))
