@@ -95,9 +95,9 @@ namespace RDK.Controls.Thumbnaillist
       float height = 0;
       float width = 0;
 
-      foreach (string sss in strings)
+      foreach (string line in strings)
       {
-        SizeF sz = g.MeasureString(m_font, sss);
+        SizeF sz = g.MeasureString(m_font, line);
 
         if (sz.Height > height) height = sz.Height;
         if (sz.Width > width) width = sz.Width;
