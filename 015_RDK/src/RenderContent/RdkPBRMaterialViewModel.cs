@@ -611,8 +611,8 @@ namespace RDK.RenderContent
     /// </summary>
     public void StashParamGroup(string group_param, List<string> pbr_params)
     {
-      string trigger = UIParamGroup.SavedFromGroup(group_param);
-      if (trigger == null || pbr_params == null)
+      string saved_param = UIParamGroup.SavedFromGroup(group_param);
+      if (saved_param == null || pbr_params == null)
         return;
 
       RenderContentCollection collection = RenderContentCollectionReader;
@@ -647,7 +647,7 @@ namespace RDK.RenderContent
         RenderContent content = lookup.LookUpContent(pair.Key);
         if (content != null)
         {
-          content.SetParameter(trigger, pair.Value);
+          content.SetParameter(saved_param, pair.Value);
 
           // Switch off the child slots of the group's parameters.
           foreach (string param in pbr_params)
@@ -671,8 +671,8 @@ namespace RDK.RenderContent
     /// </summary>
     public bool RestoreParamGroup(string group_param, List<string> pbr_params)
     {
-      string trigger = UIParamGroup.SavedFromGroup(group_param);
-      if (trigger == null || pbr_params == null)
+      string saved_param = UIParamGroup.SavedFromGroup(group_param);
+      if (saved_param == null || pbr_params == null)
         return false;
 
       RenderContentCollection collection = RenderContentCollectionReader;
@@ -690,7 +690,7 @@ namespace RDK.RenderContent
           {
             // The marker is cleared to an empty string on restore, so an empty value means
             // "nothing stored" and that material is left alone.
-            string stash = Convert.ToString(content.GetParameter(trigger));
+            string stash = Convert.ToString(content.GetParameter(saved_param));
             if (!string.IsNullOrEmpty(stash))
               stashes[content.Id] = stash;
           }
@@ -715,7 +715,7 @@ namespace RDK.RenderContent
           DeserializeParamGroup(content, pair.Value, pbr_params);
           // The marker is emptied even when some entries failed to parse, so a second restore
           // finds nothing.
-          content.SetParameter(trigger, "");
+          content.SetParameter(saved_param, "");
         }
       }
 
