@@ -21,10 +21,10 @@ namespace Commands.Commands
     protected override string CommandPrompt => Localization.LocalizeString("Angular Dimension to Edit", 643);
     protected override string DialogTitle => Localization.LocalizeString("Edit Angular Dimension", 644);
 
-    internal override AnnotationViewModel AnnotationViewModel(RhinoDoc doc, AngularDimensionObject[] ay)
+    internal override AnnotationViewModel AnnotationViewModel(RhinoDoc doc, AngularDimensionObject[] objects)
     {
       // The view model gets a one-element array, so edits apply to the single picked dimension.
-      return new AngularDimensionViewModel(0U, doc , ay, Cep.CurrentEditPart);
+      return new AngularDimensionViewModel(0U, doc , objects, Cep.CurrentEditPart);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ namespace Commands.Commands
     
     protected abstract string DialogTitle { get; }
 
-    internal abstract AnnotationViewModel AnnotationViewModel(RhinoDoc doc, TObject[] ay);
+    internal abstract AnnotationViewModel AnnotationViewModel(RhinoDoc doc, TObject[] objects);
 
     internal abstract AnnotationPanel AnnotationPanel { get; }
 

@@ -21,10 +21,10 @@ namespace Commands.Commands
 
     protected override string CommandPrompt { get { return Rhino.UI.Localization.LocalizeString("Linear Dimension to Edit", 8); } }
     protected override string DialogTitle { get { return Rhino.UI.Localization.LocalizeString("Edit Linear Dimension",642); } }
-    internal override AnnotationViewModel AnnotationViewModel(RhinoDoc doc, LinearDimensionObject[] ay)
+    internal override AnnotationViewModel AnnotationViewModel(RhinoDoc doc, LinearDimensionObject[] objects)
     {
       // EditOne sets the view model to edit a single existing dimension.
-      return new LinearDimensionViewModel(0, doc, ay, ViewEditCreate.EditOne);
+      return new LinearDimensionViewModel(0, doc, objects, ViewEditCreate.EditOne);
     }
     /// <summary>
     /// false sets up the panel for editing rather than creating.

@@ -21,10 +21,10 @@ namespace Commands.Commands
     protected override string CommandPrompt => Localization.LocalizeString("Ordinate Dimension to Edit", 645);
     protected override string DialogTitle => Localization.LocalizeString("Edit Ordinate Dimension", 704);
 
-    internal override Rhino.UI.ViewModels.AnnotationViewModel AnnotationViewModel(RhinoDoc doc, OrdinateDimensionObject[] ay)
+    internal override Rhino.UI.ViewModels.AnnotationViewModel AnnotationViewModel(RhinoDoc doc, OrdinateDimensionObject[] objects)
     {
       // The view model gets a one-element array, so edits apply to the single picked dimension.
-      return new OrdinateDimensionViewModel(0U, doc, ay, Cep.CurrentEditPart);
+      return new OrdinateDimensionViewModel(0U, doc, objects, Cep.CurrentEditPart);
     }
 
     /// <summary>

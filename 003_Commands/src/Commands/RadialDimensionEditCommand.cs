@@ -21,10 +21,10 @@ namespace Commands.Commands
     protected override string CommandPrompt => Localization.LocalizeString("Radial Dimension to Edit", 705);
     protected override string DialogTitle => Localization.LocalizeString("Edit Radial Dimension", 706);
 
-    internal override AnnotationViewModel AnnotationViewModel(RhinoDoc doc, RadialDimensionObject[] ay)
+    internal override AnnotationViewModel AnnotationViewModel(RhinoDoc doc, RadialDimensionObject[] objects)
     {
       // The view model gets a one-element array, so edits apply to the single picked dimension.
-      return new RadialDimensionViewModel(0U, doc, ay, Cep.CurrentEditPart);
+      return new RadialDimensionViewModel(0U, doc, objects, Cep.CurrentEditPart);
     }
 
     /// <summary>
