@@ -219,7 +219,7 @@ namespace RDK.Panels.Render
       if (null == controller)
         return;
 
-      var writer = controller.PostEffectsReader;
+      var reader = controller.PostEffectsReader;
       int x = 0, y = 0;
       var render_frame = controller.RenderingReader;
       // The render frame is preferred when one is open; the viewport is used only otherwise. If
@@ -229,7 +229,7 @@ namespace RDK.Panels.Render
         if (!UnsafeNativeMethods.Rdk_RenderFrame_PickPointOnImage(render_frame.RhinoDocumentId(), UnsafeNativeMethods.RdkRendering_PickTypes.POINT_COLOR, ref x, ref y))
           return;
       }
-      else if (null != writer)
+      else if (null != reader)
       {
         if (!UnsafeNativeMethods.Rdk_Viewport_PickPointOnImage(UnsafeNativeMethods.RdkRendering_PickTypes.POINT_COLOR, ref x, ref y))
           return;
@@ -238,8 +238,8 @@ namespace RDK.Panels.Render
       // The colour stays default unless the reader returns one for the picked pixel.
       var color = new Rhino.Display.Color4f();
       var got_it = false;
-      if (null != writer)
-        got_it = writer.GetColor(x, y, false, ref color);
+      if (null != reader)
+        got_it = reader.GetColor(x, y, false, ref color);
 
       if (got_it)
       {
@@ -278,7 +278,7 @@ namespace RDK.Panels.Render
       if (null == controller)
         return false;
 
-      var writer = controller.PostEffectsReader;
+      var reader = controller.PostEffectsReader;
       int x = 0, y = 0;
       var render_frame = controller.RenderingReader;
       if (null != render_frame)
@@ -286,7 +286,7 @@ namespace RDK.Panels.Render
         if (!UnsafeNativeMethods.Rdk_RenderFrame_PickPointOnImage(render_frame.RhinoDocumentId(), UnsafeNativeMethods.RdkRendering_PickTypes.POINT_DEPTH, ref x, ref y))
           return false;
       }
-      else if (null != writer)
+      else if (null != reader)
       {
         if (!UnsafeNativeMethods.Rdk_Viewport_PickPointOnImage(UnsafeNativeMethods.RdkRendering_PickTypes.POINT_DEPTH, ref x, ref y))
           return false;
@@ -295,8 +295,8 @@ namespace RDK.Panels.Render
       var dist = 0.0f;
       var rc = false;
       var got_it = false;
-      if (null != writer)
-        got_it = writer.GetDepth(x, y, ref dist);
+      if (null != reader)
+        got_it = reader.GetDepth(x, y, ref dist);
 
       if (got_it)
       {
@@ -344,7 +344,7 @@ namespace RDK.Panels.Render
       if (null == controller)
         return;
 
-      var writer = controller.PostEffectsReader;
+      var reader = controller.PostEffectsReader;
       int l = 0, t = 0, r = 0, b = 0, w = 0, h = 0;
       var render_frame = controller.RenderingReader;
       if (null != render_frame)
@@ -360,7 +360,7 @@ namespace RDK.Panels.Render
           h = wnd_size.Height;
         }
       }
-      else if (null != writer)
+      else if (null != reader)
       {
         if (!UnsafeNativeMethods.Rdk_Viewport_PickRectangleOnImage(ref l, ref t, ref r, ref b, ref w, ref h))
           return;
@@ -443,9 +443,9 @@ namespace RDK.Panels.Render
       if (null == controller)
         return;
 
-      var begin = controller.PostEffectsReader;
-      if (null == begin) return;
-      begin.DisplayHelp(PepId());
+      var reader = controller.PostEffectsReader;
+      if (null == reader) return;
+      reader.DisplayHelp(PepId());
     }
 
     // All our own functions ===========
