@@ -276,11 +276,11 @@ namespace RDK.Panels.Render
 
         private void OnPreviewClick(object sender, EventArgs e)
         {
-            var writer = m_view_model.Reader;
-            if (writer == null)
+            var reader = m_view_model.Reader;
+            if (reader == null)
                 return;
 
-            writer.DisplayPreview();
+            reader.DisplayPreview();
         }
 
         private void OnKeyDown(object sender, KeyEventArgs e)
@@ -293,10 +293,10 @@ namespace RDK.Panels.Render
 
         private void OnHelpClick(object sender, EventArgs e)
         {
-            var writer = m_view_model.Reader;
-            if (writer == null)
+            var reader = m_view_model.Reader;
+            if (reader == null)
                 return;
-            writer.DisplayHelp("depth_of_field");
+            reader.DisplayHelp("depth_of_field");
         }
 
         private void OnBnClickedPickFocalDistance(object sender, EventArgs e)
