@@ -102,10 +102,10 @@ namespace RDK.Panels.DecalsPropertiesPage
         {
             using (NewUndoHelper(Localization.LocalizeString("Decal deleted", 736)))
             {
-                var reader = DecalWriter;
+                var writer = DecalWriter;
                 using (var arr = new InternalRhinoObjectArray(aObjects))
                 {
-                    reader.DeleteDecal(arr.NonConstPointer(), crc);
+                    writer.DeleteDecal(arr.NonConstPointer(), crc);
                     Commit(ProviderIds.Decals);
                 }
             }
@@ -115,10 +115,10 @@ namespace RDK.Panels.DecalsPropertiesPage
         {
             using (NewUndoHelper(Localization.LocalizeString("Decal duplicated", 2212)))
             {
-                var reader = DecalWriter;
+                var writer = DecalWriter;
                 using (var arr = new InternalRhinoObjectArray(aObjects))
                 {
-                    reader.DuplicateDecal(arr.NonConstPointer(), crc);
+                    writer.DuplicateDecal(arr.NonConstPointer(), crc);
                     Commit(ProviderIds.Decals);
                 }
             }
@@ -132,8 +132,8 @@ namespace RDK.Panels.DecalsPropertiesPage
             using (NewUndoHelper(Localization.LocalizeString("Decal added", 737)))
             using (var arr = new InternalRhinoObjectArray(aObjects))
             {
-                var reader = DecalWriter;
-                reader.MoveDecal(arr.NonConstPointer(), crc_from, _crc_to);
+                var writer = DecalWriter;
+                writer.MoveDecal(arr.NonConstPointer(), crc_from, _crc_to);
                 Commit(ProviderIds.Decals);
             }
         }
@@ -143,8 +143,8 @@ namespace RDK.Panels.DecalsPropertiesPage
             using (NewUndoHelper(Localization.LocalizeString("Decal added", 737)))
             using (var arr = new InternalRhinoObjectArray(aObjects))
             {
-                var reader = DecalWriter;
-                reader.AddDecal(arr.NonConstPointer());
+                var writer = DecalWriter;
+                writer.AddDecal(arr.NonConstPointer());
                 Commit(ProviderIds.Decals);
             }
         }

@@ -283,8 +283,8 @@ namespace RDK.Panels.Libraries
     /// </summary>
     public bool SetSizePercentage(int percent)
     {
-      var reader = LibrariesWriter;
-      bool rc = reader.SetSizePercentage(percent);
+      var writer = LibrariesWriter;
+      bool rc = writer.SetSizePercentage(percent);
       Commit(DataSource.ProviderIds.Libraries);
       return rc;
     }
