@@ -428,11 +428,11 @@ namespace RDK.Controls.NewContentControlUI
 
       public void InternalThumbDataElementViewModelPropertyChanged( object sender, PropertyChangedEventArgs e)
       {
-          var reader = RenderContentLookupWriter;
+          var lookup = RenderContentLookupWriter;
           var data = (InternalThumbData)sender;
           string text = data.Name;
           Guid id = data.Id;
-          var content = reader.LookUpContent(id);
+          var content = lookup.LookUpContent(id);
           // Only a change of Selected to true takes effect. Deselecting a thumb does nothing, and
           // any other property change is ignored after the lookup.
           if ((e.PropertyName.CompareTo("Selected") == 0) && (data.Selected))
@@ -443,11 +443,11 @@ namespace RDK.Controls.NewContentControlUI
 
       public void DropDownInternalThumbDataElementViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
       {
-          var reader = RenderContentLookupWriter;
+          var lookup = RenderContentLookupWriter;
           var data = (InternalThumbData)sender;
           string text = data.Name;
           Guid id = data.Id;
-          var content = reader.LookUpContent(id);
+          var content = lookup.LookUpContent(id);
           if ((e.PropertyName.CompareTo("Selected") == 0) && (data.Selected))
           {
               SelectContent(content);
