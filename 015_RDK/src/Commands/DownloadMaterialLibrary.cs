@@ -29,7 +29,7 @@ namespace RDK.Commands
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var overdrive = true;
+      var overwrite = true;
       bCancel = false;
       iCount = 0;
       DownloadFailed = false;
@@ -38,7 +38,7 @@ namespace RDK.Commands
       RhinoApp.EscapeKeyPressed += new EventHandler(EscPressed);
       using (var go = new GetOption())
       {
-        var tgl = new OptionToggle(overdrive, Localization.LocalizeCommandOptionValue("No", 413), Localization.LocalizeCommandOptionValue("Yes", 538));
+        var tgl = new OptionToggle(overwrite, Localization.LocalizeCommandOptionValue("No", 413), Localization.LocalizeCommandOptionValue("Yes", 538));
         go.SetCommandPrompt(Localization.LocalizeString("Downloading library textures", 1700));
         go.AcceptString(true);
         go.AcceptNothing(true);
@@ -60,7 +60,7 @@ namespace RDK.Commands
               break;
           }
         }
-        overdrive = tgl.CurrentValue;
+        overwrite = tgl.CurrentValue;
 
         var path = "";
         using (var strPath = new StringWrapper(path))
@@ -73,7 +73,7 @@ namespace RDK.Commands
 
           // The walk stops at the first content file that reports a failed download. The dialog
           // then takes over, and iCount is not reported.
-          ProcessMaterialLibraryPath(sPath, overdrive);
+          ProcessMaterialLibraryPath(sPath, overwrite);
           if (DownloadFailed)
           {
             var dlg = new DownloadMaterialLibraryDialog();
