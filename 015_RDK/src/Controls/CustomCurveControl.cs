@@ -233,23 +233,23 @@ namespace RDK.Controls
       if (this.ViewModel == null)
         return;
 
-      CustomCurve block = this.ViewModel.CustomCurveReader;
-      if (block != null)
+      CustomCurve curve = this.ViewModel.CustomCurveReader;
+      if (curve != null)
       {
         // All drawing data is rebuilt from the reader together so the painted grid, points and
         // rulers describe the same state.
-        m_draw_grid_lines = block.GetDrawGridLines(GraphColor);
-        m_draw_points_enabled = block.GetDrawPoints(CustomCurve.CurveState.Enabled);
-        m_draw_segments_enabled = block.GetDrawSegments(CustomCurve.CurveState.Enabled);
-        m_draw_points_disabled = block.GetDrawPoints(CustomCurve.CurveState.Disabled);
-        m_draw_segments_disabled = block.GetDrawSegments(CustomCurve.CurveState.Disabled);
-        m_draw_ruler_numbers = block.GetDrawRulerNumbers(GraphColor, GraphColor, new Size(16, 16));
+        m_draw_grid_lines = curve.GetDrawGridLines(GraphColor);
+        m_draw_points_enabled = curve.GetDrawPoints(CustomCurve.CurveState.Enabled);
+        m_draw_segments_enabled = curve.GetDrawSegments(CustomCurve.CurveState.Enabled);
+        m_draw_points_disabled = curve.GetDrawPoints(CustomCurve.CurveState.Disabled);
+        m_draw_segments_disabled = curve.GetDrawSegments(CustomCurve.CurveState.Disabled);
+        m_draw_ruler_numbers = curve.GetDrawRulerNumbers(GraphColor, GraphColor, new Size(16, 16));
 
-        m_inner_rect = block.GetInnerRect();
+        m_inner_rect = curve.GetInnerRect();
 
-        m_min_max_pixel_rect = block.GetMinMaxPixelRect();  // holds the pixel extents of the points
+        m_min_max_pixel_rect = curve.GetMinMaxPixelRect();  // holds the pixel extents of the points
 
-        m_size = block.GetSize();
+        m_size = curve.GetSize();
         Invalidate();
       }
     }
