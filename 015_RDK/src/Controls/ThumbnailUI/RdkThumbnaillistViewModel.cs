@@ -1818,11 +1818,11 @@ namespace RDK.Controls.ThumbnailUI
         if (data_id.Equals(uuid))
           return data;
 
-        using (RenderContentCollection issues = new RenderContentCollection())
+        using (RenderContentCollection instances = new RenderContentCollection())
         {
-          if (data.Content.GetUnderlyingInstances(issues))
+          if (data.Content.GetUnderlyingInstances(instances))
           {
-            foreach (RenderContent c in issues)
+            foreach (RenderContent c in instances)
             {
               data_id = c.Id;
               if (data_id.Equals(uuid))
@@ -1846,11 +1846,11 @@ namespace RDK.Controls.ThumbnailUI
       if (node_id.Equals(uuid))
         return node;
 
-      using (RenderContentCollection issues = new RenderContentCollection())
+      using (RenderContentCollection instances = new RenderContentCollection())
       {
-        if (node.Content.GetUnderlyingInstances(issues))
+        if (node.Content.GetUnderlyingInstances(instances))
         {
-          foreach (RenderContent c in issues)
+          foreach (RenderContent c in instances)
           {
             node_id = c.Id;
             if (node_id.Equals(uuid))
