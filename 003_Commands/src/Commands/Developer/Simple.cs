@@ -447,11 +447,11 @@ namespace Commands.Commands.Developer
 
         hash = material.RenderHash;
 
-        var device = obj.Object();
+        var rhinoObject = obj.Object();
         // Assigns the new material to the picked object. CommitChanges is required for the change
         // to reach the document.
-        device.RenderMaterial = material;
-        device.CommitChanges();
+        rhinoObject.RenderMaterial = material;
+        rhinoObject.CommitChanges();
         return Result.Success;
       }
       return Result.Failure;
