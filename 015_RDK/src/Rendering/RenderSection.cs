@@ -64,7 +64,7 @@ namespace RDK.Rendering
         {
           // The returned list names the sections to keep. A section whose type GUID or fixed key
           // appears in it stays visible, and any other is hidden.
-          var hidden = basic_render.GetRenderSettingsSections();
+          var visible_sections = basic_render.GetRenderSettingsSections();
           var key = Guid.Empty;
           // Each known section type also has a fixed key, checked next to its type GUID.
           if(this is RdkRenderingCurrentRendererSection)
@@ -84,7 +84,7 @@ namespace RDK.Rendering
 
           var section_guid = this.GetType().GUID;
 
-          return hidden.Contains(section_guid) || hidden.Contains(key) ? false : true;
+          return visible_sections.Contains(section_guid) || visible_sections.Contains(key) ? false : true;
         }
         return false;
       }
