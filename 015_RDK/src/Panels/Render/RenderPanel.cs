@@ -479,7 +479,7 @@ namespace RDK.Panels.Render
 
 		Point WindowToImageOffset(float zoom)
 		{
-			Point pts = new Point();
+			Point offset = new Point();
 			int szWidth = (int)(zoom * m_szImage.Width);
 			int szHeight = (int)(zoom * m_szImage.Height);
 
@@ -488,14 +488,14 @@ namespace RDK.Panels.Render
 			//
 			//  This function returns bmp offset relative to background window origin [0, 0] .
 			//
-			pts.X = (int)Math.Round((src_size.Width - szWidth) / 2.0);
-			pts.Y = (int)Math.Round((src_size.Height - szHeight) / 2.0);
+			offset.X = (int)Math.Round((src_size.Width - szWidth) / 2.0);
+			offset.Y = (int)Math.Round((src_size.Height - szHeight) / 2.0);
 			// When the image is wider or taller than the viewport, it is not centred on that axis.
 			// The offset then comes from the scroll position.
-			if (szWidth >= src_size.Width) pts.X = -m_image_scroll.ScrollPosition.X;
-			if (szHeight >= src_size.Height) pts.Y = -m_image_scroll.ScrollPosition.Y;
+			if (szWidth >= src_size.Width) offset.X = -m_image_scroll.ScrollPosition.X;
+			if (szHeight >= src_size.Height) offset.Y = -m_image_scroll.ScrollPosition.Y;
 
-			return pts;
+			return offset;
 		}
 
 		void ZoomFactorMouseWheel(object sender, MouseEventArgs mouse)
