@@ -615,18 +615,18 @@ namespace Commands.UI.AnnotationStyles
         m_delete_styles.Clear();
       }
 
-      var calls = new List<StyleViewModel>();
+      var newStyles = new List<StyleViewModel>();
       bool needsRedraw = false;
       // New styles are written after existing ones, so existing styles are saved before any style
       // that was added.
       foreach (var style in AnnotationStyles)
       {
         if (style.IsNewStyle)
-          calls.Add(style);
+          newStyles.Add(style);
         else if (CallUpdateStyle(style))
           needsRedraw = true;
       }
-      foreach (var style in calls)
+      foreach (var style in newStyles)
       {
         if (CallUpdateStyle(style))
           needsRedraw = true;
