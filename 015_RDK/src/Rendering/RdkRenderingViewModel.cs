@@ -188,8 +188,8 @@ namespace RDK.Rendering
 
     public static bool GetSetting()
     {
-      var plugin = RdkUtilities.PersistentSettings();
-      var render_presets = plugin.AddChild("RenderPresets");
+      var settings = RdkUtilities.PersistentSettings();
+      var render_presets = settings.AddChild("RenderPresets");
       // This is true when the setting is missing.
       return render_presets.GetBool("presets", true); //Default to true if not found.
     }
