@@ -976,10 +976,10 @@ namespace Commands.Commands.Make2DCommand
       {
         foreach (var namedView in doc.Views)
         {
-          var vpPoints = namedView.ActiveViewport;
-          if (vpPoints != null)
+          var viewport = namedView.ActiveViewport;
+          if (viewport != null)
           {
-            var vpDir = vpPoints.CameraDirection;
+            var vpDir = viewport.CameraDirection;
             vpDir.Unitize();
             var topRight = new Vector3d(1, 1, -1);
             topRight.Unitize();
