@@ -34,18 +34,18 @@ namespace Commands.Commands.TestCommands
 
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            var bakeCommand = SelectionSetItem;
-            if (bakeCommand == null)
+            var namedSelection = SelectionSetItem;
+            if (namedSelection == null)
                 return Result.Cancel;
 
             // Redraw is held off during selection so the views update once at the end.
             doc.Views.RedrawEnabled = false;
 
-            if (bakeCommand.Grips.GripList.Any())
+            if (namedSelection.Grips.GripList.Any())
             {
                 // Distinct works on the grip entries, so an object id can still come up more than
                 // once.
-                var uniqueIds = bakeCommand.Grips.GripList.ToList().Distinct().Select(i => i.Id);
+                var uniqueIds = namedSelection.Grips.GripList.ToList().Distinct().Select(i => i.Id);
                 SelectObjectsFromGuids(doc.RuntimeSerialNumber, uniqueIds);
             }
 
