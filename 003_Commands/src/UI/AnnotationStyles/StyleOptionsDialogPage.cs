@@ -30,11 +30,11 @@ namespace Commands.UI.AnnotationStyles
         return 1;
       }
       model = (native_page as StyleOptionsDialogPage)?.DataContext as StyleViewModel;
-      var is_annotation_style_page = model?.Id ?? Guid.Empty;
+      var model_id = model?.Id ?? Guid.Empty;
       // A page whose model is missing or has an empty Id never matches.
-      if (!(is_annotation_style_page != Guid.Empty))
+      if (!(model_id != Guid.Empty))
         return 0;
-      if (!(is_annotation_style_page == annotationStyleIdtimeId))
+      if (!(model_id == annotationStyleIdtimeId))
         return 0;
       return 1;
     }
