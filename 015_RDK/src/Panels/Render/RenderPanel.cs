@@ -112,12 +112,12 @@ namespace RDK.Panels.Render
 			m_image_view = new DrawableImageViewWithRectPicking();
 
 			//Init window title, dialog window title from the view model.
-			var first_channel = ViewModel.RenderingReader;
-			if (first_channel != null)
+			var rendering = ViewModel.RenderingReader;
+			if (rendering != null)
 			{
-				Title = first_channel.Caption();
-				m_session_id = UnsafeNativeMethods.RdkRenderSession_Id(first_channel.Session());
-				m_doc_serial = UnsafeNativeMethods.RdkRenderSession_RhinoDocSerialNumber(first_channel.Session());
+				Title = rendering.Caption();
+				m_session_id = UnsafeNativeMethods.RdkRenderSession_Id(rendering.Session());
+				m_doc_serial = UnsafeNativeMethods.RdkRenderSession_RhinoDocSerialNumber(rendering.Session());
 			}
 
 			RenderWindow = new Rhino.Render.RenderWindow(m_session_id);
@@ -148,7 +148,7 @@ namespace RDK.Panels.Render
 			m_tabs = new RenderPanelTabControl(PostEffectsPanel.HostedIn.RenderWindow, ViewModel);
 			// The side pane shows only when the engine asks for it and there is at least one post
 			// effect page to show.
-			m_tabs.Tabs.Visible = first_channel != null && first_channel.MainSidePaneVisible && m_tabs.Tabs.Pages.Count > 0;
+			m_tabs.Tabs.Visible = rendering != null && rendering.MainSidePaneVisible && m_tabs.Tabs.Pages.Count > 0;
 
 			// Progress controls
 			m_pep_progress = new ProgressBar
@@ -434,11 +434,11 @@ namespace RDK.Panels.Render
 			if (ViewModel == null)
 				return IntPtr.Zero;
 
-			var first_channel = ViewModel.RenderingReader;
-			if (first_channel == null)
+			var rendering = ViewModel.RenderingReader;
+			if (rendering == null)
 				return IntPtr.Zero;
 
-			return first_channel.Session();
+			return rendering.Session();
 		}
 
 		public Rhino.Render.RenderWindow RenderWindow { get; private set; }
@@ -1712,16 +1712,16 @@ namespace RDK.Panels.Render
 			if (ViewModel == null)
 				return;
 
-			var first_channel = ViewModel.RenderingReader;
-			if (first_channel == null)
+			var rendering = ViewModel.RenderingReader;
+			if (rendering == null)
 				return;
 
 			foreach (var toolBar in m_tool_bars)
 			{
-				toolBar.Visible = first_channel.IsToolbarVisible;
+				toolBar.Visible = rendering.IsToolbarVisible;
 			}
 
-			bool main_side_pane_visible = first_channel.MainSidePaneVisible && m_tabs.Tabs.Pages.Count > 0;
+			bool main_side_pane_visible = rendering.MainSidePaneVisible && m_tabs.Tabs.Pages.Count > 0;
 			if (m_main_side_pane_visible != main_side_pane_visible)
 			{
 				m_main_side_pane_visible = main_side_pane_visible;
