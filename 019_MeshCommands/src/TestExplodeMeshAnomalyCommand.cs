@@ -19,14 +19,14 @@ namespace MeshCommands
     /// </summary>
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      OptionToggle explode = new OptionToggle(false, "No", "Yes");
+      OptionToggle filterLongTiny = new OptionToggle(false, "No", "Yes");
       OptionDouble farvalue = new OptionDouble(1e6);
       ObjRef refObj;
       using (var go = new GetObject())
       {
         go.GeometryFilter = Rhino.DocObjects.ObjectType.Mesh;
         go.AddOptionDouble("FilterFarAway", ref farvalue);
-        go.AddOptionToggle("FilterLongTiny", ref explode);
+        go.AddOptionToggle("FilterLongTiny", ref filterLongTiny);
 
         GetResult rc;
         do
@@ -40,7 +40,7 @@ namespace MeshCommands
         if (refObj == null)
           return Result.Failure;
       }
-      var filterResults = explode.CurrentValue;
+      var filterResults = filterLongTiny.CurrentValue;
       // Abs makes a negative entry give the same symmetric box.
       var farAwayValue = Math.Abs(farvalue.CurrentValue);
 
