@@ -158,11 +158,11 @@ namespace Commands.Commands
         return;
 
       int ntc = m_mesh.TopologyEdges.Count;
-      int cntfc1, cntfc2;
-      int p_neg_s, p_pos_e;
+      int face2_vertex_j, face2_vertex_i;
+      int face1_vertex_j, face1_vertex_i;
       // These values are not reset per edge, so a face that lacks one end vertex keeps the value
       // found for an earlier edge.
-      cntfc1 = cntfc2 = p_neg_s = p_pos_e = -1;
+      face2_vertex_j = face2_vertex_i = face1_vertex_j = face1_vertex_i = -1;
       for (int ei = 0; ei < ntc; ei++)
       {
         int[] fi = m_mesh.TopologyEdges.GetConnectedFaces(ei);
@@ -187,22 +187,22 @@ namespace Commands.Commands
         for (int i = 0; 4 > i; i++)
         {
           if (ip.I == m_mesh.TopologyVertices.TopologyVertexIndex(fc1[i]))
-            p_pos_e = fc1[i];
+            face1_vertex_i = fc1[i];
           else if (ip.J == m_mesh.TopologyVertices.TopologyVertexIndex(fc1[i]))
-            p_neg_s = fc1[i];
+            face1_vertex_j = fc1[i];
         }
 
         for (int i = 0; i < 4; i++)
         {
           if (ip.I == m_mesh.TopologyVertices.TopologyVertexIndex(fc2[i]))
-            cntfc2 = fc2[i];
+            face2_vertex_i = fc2[i];
           else if (ip.J == m_mesh.TopologyVertices.TopologyVertexIndex(fc2[i]))
-            cntfc1 = fc2[i];
+            face2_vertex_j = fc2[i];
         }
 
         // Unwelded only when neither face uses any of the other face's mesh vertices at the edge
         // ends.
-        if ((p_pos_e != cntfc2) && (p_neg_s != cntfc1) && (p_neg_s != cntfc2) && (p_pos_e != cntfc1))
+        if ((face1_vertex_i != face2_vertex_i) && (face1_vertex_j != face2_vertex_j) && (face1_vertex_j != face2_vertex_i) && (face1_vertex_i != face2_vertex_j))
         {
           m_index_array.Add(ei);
         }
