@@ -34,9 +34,9 @@ namespace Commands.Commands
       // stored as 0 so that positions keep matching the selection order while ObjectAt finds
       // nothing there.
       m_obj_ids = new List<uint>(orefs.Count);
-      foreach (var where in orefs)
+      foreach (var oref in orefs)
       {
-        var rhinoObj = where.Object();
+        var rhinoObj = oref.Object();
         if (rhinoObj == null)
         {
           continue;
