@@ -431,11 +431,11 @@ namespace Commands.Commands.TestCommands
         {
           var l2 = mesh2d_edges[i];
           var l3 = mesh3d_edges[i];
-          double lpat = l2.Length;
-          double lslt = l3.Length;
+          double length_2d = l2.Length;
+          double length_3d = l3.Length;
           // The percent is relative to the 3-D length. A 10 edge flattened to 10.5 gives -5,
           // counted as compression.
-          double r = 100.0 * (lslt - lpat) / lslt;
+          double r = 100.0 * (length_3d - length_2d) / length_3d;
           // Changes under 0.01% are ignored by the statistics. Markers use a larger threshold of
           // 0.1%.
           if (System.Math.Abs(r) >= 0.01)
