@@ -76,28 +76,28 @@ namespace RDK.Commands
 
         void InitializeLayout()
         {
-            var ota = new TableLayout();
-            ota.Spacing = new Size(5, 5);
+            var buttons_layout = new TableLayout();
+            buttons_layout.Spacing = new Size(5, 5);
             if (Rhino.Runtime.HostUtils.RunningOnWindows)
-                ota.Rows.Add(new TableRow(new TableCell(null, true), DefaultButton, AbortButton));
+                buttons_layout.Rows.Add(new TableRow(new TableCell(null, true), DefaultButton, AbortButton));
             else
-                ota.Rows.Add(new TableRow(new TableCell(null, true), AbortButton, DefaultButton));
+                buttons_layout.Rows.Add(new TableRow(new TableCell(null, true), AbortButton, DefaultButton));
 
-            var otb = new TableLayout();
-            otb.Spacing = new Size(5, 5);
+            var message_layout = new TableLayout();
+            message_layout.Spacing = new Size(5, 5);
       
             // Only the message row scales vertically, so extra height goes to it while the link
             // box, button and label keep their size.
-            otb.Rows.Add(new TableRow(m_textArea) { ScaleHeight = true });
-            otb.Rows.Add(new TableRow(m_link_tb) { ScaleHeight = false });
-            otb.Rows.Add(new TableRow(m_copy_link_btn) { ScaleHeight = false });
-            otb.Rows.Add(new TableRow(m_link_copied_lb) { ScaleHeight = false });
+            message_layout.Rows.Add(new TableRow(m_textArea) { ScaleHeight = true });
+            message_layout.Rows.Add(new TableRow(m_link_tb) { ScaleHeight = false });
+            message_layout.Rows.Add(new TableRow(m_copy_link_btn) { ScaleHeight = false });
+            message_layout.Rows.Add(new TableRow(m_link_copied_lb) { ScaleHeight = false });
 
             var content = new TableLayout()
             {
                 Padding = new Padding(10),
                 Spacing = new Size(5, 5),
-                Rows = { new TableRow { ScaleHeight = true, Cells = { otb } }, ota }
+                Rows = { new TableRow { ScaleHeight = true, Cells = { message_layout } }, buttons_layout }
             };
 
             Content = content;

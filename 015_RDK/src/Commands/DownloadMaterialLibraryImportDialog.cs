@@ -57,21 +57,21 @@ namespace RDK.Commands
 
         void InitializeLayout()
         {
-            var ota = new TableLayout();
-            ota.Spacing = new Size(5, 5);
-            ota.Rows.Add(new TableRow(new TableCell(null, true), AbortButton, DefaultButton, m_browse_btn));
+            var buttons_layout = new TableLayout();
+            buttons_layout.Spacing = new Size(5, 5);
+            buttons_layout.Rows.Add(new TableRow(new TableCell(null, true), AbortButton, DefaultButton, m_browse_btn));
       
-            var otb = new TableLayout();
-            otb.Spacing = new Size(10, 10);
-            otb.Rows.Add(new TableRow(m_textArea));
-            otb.Rows.Add(new TableRow(m_progress_lb));
-            otb.Rows.Add(null);
+            var message_layout = new TableLayout();
+            message_layout.Spacing = new Size(10, 10);
+            message_layout.Rows.Add(new TableRow(m_textArea));
+            message_layout.Rows.Add(new TableRow(m_progress_lb));
+            message_layout.Rows.Add(null);
 
             var content = new TableLayout()
             {
                 Padding = new Padding(10),
                 Spacing = new Size(5, 5),
-                Rows = { new TableRow { ScaleHeight = true, Cells = { otb } }, ota }
+                Rows = { new TableRow { ScaleHeight = true, Cells = { message_layout } }, buttons_layout }
             };
 
             Content = content;
