@@ -508,9 +508,9 @@ namespace RDK.Controls.Thumbnaillist
               {
                 if (item.Rect.X > m_padding.Rectangle.X)
                 {
-                  var recittem = item.Rect;
-                  recittem.Offset(-20, 0);
-                  item.Rect = recittem;
+                  var item_rect = item.Rect;
+                  item_rect.Offset(-20, 0);
+                  item.Rect = item_rect;
                 }
               }
             }
@@ -527,9 +527,9 @@ namespace RDK.Controls.Thumbnaillist
               // stays marked as moved.
               if (m_AddButton.Rect.X - 20 > 0)
               {
-                var recitadd = m_AddButton.Rect;
-                recitadd.Offset(-20, 0);
-                m_AddButton.Rect = recitadd;
+                var add_rect = m_AddButton.Rect;
+                add_rect.Offset(-20, 0);
+                m_AddButton.Rect = add_rect;
                 m_bAddButtonMoved = false;
               }
             }
@@ -679,9 +679,9 @@ namespace RDK.Controls.Thumbnaillist
                     {
                       if (!m_bAddButtonMoved)
                       {
-                        Rectangle recitadd = m_AddButton.Rect;
-                        recitadd.Offset(padding_width, 0);
-                        m_AddButton.Rect = recitadd;
+                        Rectangle add_rect = m_AddButton.Rect;
+                        add_rect.Offset(padding_width, 0);
+                        m_AddButton.Rect = add_rect;
                         m_bAddButtonMoved = true;
                       }
                     }
@@ -725,9 +725,9 @@ namespace RDK.Controls.Thumbnaillist
                     {
                       if (!m_bAddButtonMoved)
                       {
-                        Rectangle recitadd = m_AddButton.Rect;
-                        recitadd.Offset(padding_width, 0);
-                        m_AddButton.Rect = recitadd;
+                        Rectangle add_rect = m_AddButton.Rect;
+                        add_rect.Offset(padding_width, 0);
+                        m_AddButton.Rect = add_rect;
                         m_bAddButtonMoved = true;
                       }
                     }
@@ -837,9 +837,9 @@ namespace RDK.Controls.Thumbnaillist
               {
                 if (m_AddButton != null)
                 {
-                  Rectangle recitadd = m_AddButton.Rect;
-                  recitadd.Offset(0, padding_height);
-                  m_AddButton.Rect = recitadd;
+                  Rectangle add_rect = m_AddButton.Rect;
+                  add_rect.Offset(0, padding_height);
+                  m_AddButton.Rect = add_rect;
                 }
               }
             }
@@ -869,9 +869,9 @@ namespace RDK.Controls.Thumbnaillist
               {
                 if (m_AddButton != null)
                 {
-                  Rectangle recitadd = m_AddButton.Rect;
-                  recitadd.Offset(0, padding_height);
-                  m_AddButton.Rect = recitadd;
+                  Rectangle add_rect = m_AddButton.Rect;
+                  add_rect.Offset(0, padding_height);
+                  m_AddButton.Rect = add_rect;
                 }
               }
             }
