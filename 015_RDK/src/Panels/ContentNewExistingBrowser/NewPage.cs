@@ -545,8 +545,8 @@ namespace RDK.Panels.ContentNewExistingBrowser
 
     private void ItemMouseUp(object sender, MouseEventArgs e)
     {
-      Item ims = sender as Item;
-      if (ims != null)
+      Item clicked = sender as Item;
+      if (clicked != null)
       {
         // With multiple selection allowed, Ctrl or Shift adds the clicked item to the selection.
         // Otherwise the other items are cleared first. Only one modifier key alone counts;
@@ -561,8 +561,8 @@ namespace RDK.Panels.ContentNewExistingBrowser
               im.Selected = false;
           }
         }
-        m_content_description_lb.Text = ims.TypeDescription;
-        ims.Selected = true;
+        m_content_description_lb.Text = clicked.TypeDescription;
+        clicked.Selected = true;
         // Marked handled so the list's own MouseUp handler, which clears every selection, does not
         // undo this click.
         e.Handled = true;
