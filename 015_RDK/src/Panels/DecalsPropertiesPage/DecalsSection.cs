@@ -1746,34 +1746,34 @@ namespace RDK.Panels.DecalsPropertiesPage
       // -1 is the "no mapping" value returned when no item is selected.
       m = (DecalMapping)(-1);
 
-      var spci = m_decal_list.SelectedItem;
+      var selected_item = m_decal_list.SelectedItem;
 
-      if (spci == null)
+      if (selected_item == null)
         return false;
 
-      m = spci.Mapping;
+      m = selected_item.Mapping;
 
       return true;
     }
 
     void SetDecalCRC(int crc)
     {
-      var spci = m_decal_list.SelectedItem;
+      var selected_item = m_decal_list.SelectedItem;
 
-      if (spci != null)
-        spci.CRC = crc;
+      if (selected_item != null)
+        selected_item.CRC = crc;
     }
 
     int SelectedDecalCRC()
     {
-      var spci = m_decal_list.SelectedItem;
+      var selected_item = m_decal_list.SelectedItem;
 
       // NilDecalCRC is the value meaning "no decal selected"; TransferViewModelDataToControls
       // checks for it.
-      if (spci == null)
+      if (selected_item == null)
         return NilDecalCRC;
 
-      return spci.CRC;
+      return selected_item.CRC;
     }
 
     bool MoveUpEnabled
@@ -1849,10 +1849,10 @@ namespace RDK.Panels.DecalsPropertiesPage
 
       if (m_decal_list.Count > 0)
       {
-        var spci = m_decal_list.SelectedItem;
-        if (spci != null)
+        var selected_item = m_decal_list.SelectedItem;
+        if (selected_item != null)
         {
-          var rc = RenderContent.FromId(m_doc, spci.TextureID);
+          var rc = RenderContent.FromId(m_doc, selected_item.TextureID);
           if (rc != null)
           {
             // A child texture is shown through its top-level parent, because the content control
