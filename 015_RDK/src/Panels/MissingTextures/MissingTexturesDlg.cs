@@ -637,12 +637,12 @@ namespace RDK.Panels.MissingTextures
             var realFilesChosen = 0;
 
             var realFileTypeDifferent = false;
-            foreach (var currentson in allItems)
+            foreach (var itemPath in allItems)
             {
                 // Only the file name is kept, so every reference is looked for directly inside the
                 // chosen folder. For example, "C:\old\maps\wood.png" with folder "E:\new" is tried
                 // as "E:\new\wood.png".
-                var fileName = Path.GetFileName(currentson);
+                var fileName = Path.GetFileName(itemPath);
                 var fullPath = Path.Combine(folder_open.Directory, fileName);
                 // The |= keeps the flag set once any file needed a different extension, so the
                 // message below is shown at most once.
@@ -653,8 +653,8 @@ namespace RDK.Panels.MissingTextures
 
                 // A reference that already points at the found path needs no replacement. It still
                 // counts as found below.
-                if (currentson != fullPath)
-                    UnsafeNativeMethods.Rdk_Doc_ReplaceTexture(m_doc_id, currentson, fullPath);
+                if (itemPath != fullPath)
+                    UnsafeNativeMethods.Rdk_Doc_ReplaceTexture(m_doc_id, itemPath, fullPath);
 
                 realFilesChosen++;
             }
