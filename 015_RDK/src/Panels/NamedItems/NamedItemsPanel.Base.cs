@@ -235,9 +235,9 @@ namespace RDK.Panels.NamedItems
     /// </summary>
     private void EnableDisableDragDrop()
     {
-      var named_item = DataForRead;
+      var named_items = DataForRead;
 
-      var allow_d_and_d = (null != named_item && named_item.AllowDragAndDrop);
+      var allow_d_and_d = (null != named_items && named_items.AllowDragAndDrop);
 
       EnableDisableDragDrop(m_tree, allow_d_and_d);
       EnableDisableDragDrop(m_thumbs, allow_d_and_d);
