@@ -60,7 +60,7 @@ namespace RDK.UiDynamicAccess
             m_holder = holder;
             m_con_ptr = con;
             m_vm = vm;
-            UiDynamicAccess.UIDynamicAccess.m_a.Add(this);
+            UiDynamicAccess.UIDynamicAccess.m_aware_uis.Add(this);
 
             // If the default renderer is already loaded, its sections are added at once instead of
             // waiting for a load notification.
@@ -231,7 +231,7 @@ namespace RDK.UiDynamicAccess
         }
         void Dispose(bool bDisposing)
         {
-            UiDynamicAccess.UIDynamicAccess.m_a.Remove(this);
+            UiDynamicAccess.UIDynamicAccess.m_aware_uis.Remove(this);
         }
         #endregion
     }

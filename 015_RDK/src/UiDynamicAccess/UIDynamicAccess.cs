@@ -9,7 +9,7 @@ namespace RDK.UiDynamicAccess
   {
     List<Panels.UVEditor.UVEditor> m_uv_editor_list;
     List<Panels.UVEditor.MappingMeshEditorUtility> m_mesh_editor_utility_list;
-    public static List<CustomSectionAwareUI> m_a = new List<CustomSectionAwareUI>();
+    public static List<CustomSectionAwareUI> m_aware_uis = new List<CustomSectionAwareUI>();
     static Panels.OpenActionsDlg.OpenActionsDlg.OpenActionChoice g_openactionchoice = Panels.OpenActionsDlg.OpenActionsDlg.OpenActionChoice.Open;
 
     public override bool ShowUnpackEmbeddedFilesDialog(ref string sFolderOut)
@@ -714,7 +714,7 @@ namespace RDK.UiDynamicAccess
       var pi = Rhino.PlugIns.PlugIn.GetLoadedPlugIn(uuidPlugIn) as Rhino.PlugIns.RenderPlugIn;
       if (null != pi)
       {
-        foreach (var csui in m_a)
+        foreach (var csui in m_aware_uis)
         {
           csui.OnPlugInLoaded(pi);
         }
