@@ -1877,10 +1877,10 @@ namespace RDK.Panels.NamedItems
       for (int i = 0; i < nContextCount; i++)
       {
         var cmd = context_array.At(i);
-        var has_selection = cmd.NeedsSelection;
+        var needs_selection = cmd.NeedsSelection;
         if (HostUtils.RunningOnWindows)
         {
-          if (!has_selection || have_selection)
+          if (!needs_selection || have_selection)
           {
             AddCmdToMenu(menu.Items, cmd, selection);
           }
