@@ -1077,16 +1077,16 @@ namespace RDK.Panels.ContentEditor
     // Return the orientation of the layout
     private Orientation GetLayout()
     {
-      ContentEditorSettings.Layouts isHorizontal = m_thumbnail_list.Layout();
+      ContentEditorSettings.Layouts layout = m_thumbnail_list.Layout();
       // Any layout value other than Vert or Horz is treated as vertical.
       Orientation orientation = Orientation.Vertical; // Breadcrumb and thumbnails are vertical
 
-      if (isHorizontal == ContentEditorSettings.Layouts.Vert)
+      if (layout == ContentEditorSettings.Layouts.Vert)
       {
         orientation = Orientation.Vertical;
       }
 
-      if (isHorizontal == ContentEditorSettings.Layouts.Horz)
+      if (layout == ContentEditorSettings.Layouts.Horz)
       {
         orientation = Orientation.Horizontal;
       }
