@@ -1751,8 +1751,8 @@ namespace RDK.Panels.ObjectManager
         var rename_command_id = UnsafeNativeMethods.RhinoObjectManagerNode_GetCommandId(UnsafeNativeMethods.ObjectManager_Node_CommandIds.Rename);
         if ( m_command_id != rename_command_id )
         {
-          var is_notes_command_id = UnsafeNativeMethods.RhinoObjectManagerNode_GetCommandId(UnsafeNativeMethods.ObjectManager_Node_CommandIds.UserText);
-          var is_notes = is_notes_command_id == m_command_id;
+          var notes_command_id = UnsafeNativeMethods.RhinoObjectManagerNode_GetCommandId(UnsafeNativeMethods.ObjectManager_Node_CommandIds.UserText);
+          var is_notes = notes_command_id == m_command_id;
 
           if ( is_notes )
           {
