@@ -300,10 +300,10 @@ namespace Commands.Commands
     {
       Rhino.Commands.Result rc = Rhino.Commands.Result.Success;
 
-      bool bOption1 = (CommandMode.Border == Mode);
+      bool border_only = (CommandMode.Border == Mode);
       // Select and collapse modes do not offer the border and copy options.
       bool both_filter = ((CommandMode.SelectFaces == Mode) || (CommandMode.Collapse == Mode));
-      bool bOption2 = (CommandMode.CopyFaces == Mode);
+      bool make_copy = (CommandMode.CopyFaces == Mode);
       Rhino.Input.Custom.GetOption go = new Rhino.Input.Custom.GetOption();
       go.AcceptNothing(true);
       go.AcceptNumber(true, false);
@@ -324,14 +324,14 @@ namespace Commands.Commands
         int extract_border_opt_index = -1;
         int extract_copy_opt_index = -1;
 
-        Rhino.Input.Custom.OptionToggle bORDER = new Rhino.Input.Custom.OptionToggle(bOption1, Localization.LocalizeCommandOptionValue("No", 662), Localization.LocalizeCommandOptionValue("Yes", 663));
-        Rhino.Input.Custom.OptionToggle cOPY = new Rhino.Input.Custom.OptionToggle(bOption2, Localization.LocalizeCommandOptionValue("No", 664), Localization.LocalizeCommandOptionValue("Yes", 665));
+        Rhino.Input.Custom.OptionToggle border_only_toggle = new Rhino.Input.Custom.OptionToggle(border_only, Localization.LocalizeCommandOptionValue("No", 662), Localization.LocalizeCommandOptionValue("Yes", 663));
+        Rhino.Input.Custom.OptionToggle make_copy_toggle = new Rhino.Input.Custom.OptionToggle(make_copy, Localization.LocalizeCommandOptionValue("No", 664), Localization.LocalizeCommandOptionValue("Yes", 665));
         if (false == both_filter)
         {
-          extract_border_opt_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("BorderOnly", 370), ref bORDER);
+          extract_border_opt_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("BorderOnly", 370), ref border_only_toggle);
           // MakeCopy is hidden while BorderOnly is on, because the two outputs exclude each other.
-          if (!bOption1)
-            extract_copy_opt_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("MakeCopy", 371), ref cOPY);
+          if (!border_only)
+            extract_copy_opt_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("MakeCopy", 371), ref make_copy_toggle);
         }
 
         Rhino.Input.GetResult res = go.Get();
@@ -350,14 +350,14 @@ namespace Commands.Commands
 
           else if (extract_border_opt_index == go.Option().Index)
           {
-            bOption1 = bORDER.CurrentValue;
+            border_only = border_only_toggle.CurrentValue;
             // Turning either toggle off falls back to plain extraction.
-            Mode = bOption1 ? CommandMode.Border : CommandMode.Extract;
+            Mode = border_only ? CommandMode.Border : CommandMode.Extract;
           }
           else if (extract_copy_opt_index == go.Option().Index)
           {
-            bOption2 = cOPY.CurrentValue;
-            Mode = bOption2 ? CommandMode.CopyFaces : CommandMode.Extract;
+            make_copy = make_copy_toggle.CurrentValue;
+            Mode = make_copy ? CommandMode.CopyFaces : CommandMode.Extract;
           }
 
           // Every option pass copies both values back, which triggers UpdateView through
