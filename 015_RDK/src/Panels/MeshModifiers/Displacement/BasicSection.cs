@@ -676,7 +676,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
       m_white_point_stepper.Enabled = m_parameters.IsEnabledWhitePoint();
 
       // Get data from the parameters
-      int value2 = m_parameters.GetInitialQuality();
+      int initial_quality = m_parameters.GetInitialQuality();
       if (m_parameters.IsVariesInitialQuality())
       {
         // An index of -1 leaves the drop-down blank, which is how a mixed selection is shown.
@@ -684,7 +684,7 @@ namespace RDK.Panels.MeshModifiers.Displacement
       }
       else
       {
-        m_initial_quality_dd.SelectedKey = Convert.ToString( value2 );
+        m_initial_quality_dd.SelectedKey = Convert.ToString( initial_quality );
       }
       m_initial_quality_dd.Enabled = m_parameters.IsEnabledInitialQuality();
 
