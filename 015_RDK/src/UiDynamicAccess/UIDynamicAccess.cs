@@ -9,7 +9,7 @@ namespace RDK.UiDynamicAccess
   {
     List<Panels.UVEditor.UVEditor> m_uv_editor_list;
     List<Panels.UVEditor.MappingMeshEditorUtility> m_mesh_editor_utility_list;
-    public static List<CustomSectionAwareUI> m_a = new List<CustomSectionAwareUI>();
+    public static List<CustomSectionAwareUI> m_aware_uis = new List<CustomSectionAwareUI>();
     static Panels.OpenActionsDlg.OpenActionsDlg.OpenActionChoice g_openactionchoice = Panels.OpenActionsDlg.OpenActionsDlg.OpenActionChoice.Open;
 
     public override bool ShowUnpackEmbeddedFilesDialog(ref string sFolderOut)
@@ -405,26 +405,26 @@ namespace RDK.UiDynamicAccess
         // duplicate.
         if (!FindUVEditor(doc_serial))
         {
-          var ddd = new Panels.UVEditor.UVEditor(doc_serial) { Owner = Rhino.UI.RhinoEtoApp.MainWindow};
+          var uv_editor = new Panels.UVEditor.UVEditor(doc_serial) { Owner = Rhino.UI.RhinoEtoApp.MainWindow};
           var doc = Rhino.RhinoDoc.FromRuntimeSerialNumber(doc_serial);
-          ddd.Show(doc);
-          m_uv_editor_list.Add(ddd);
+          uv_editor.Show(doc);
+          m_uv_editor_list.Add(uv_editor);
         }
         else
         {
-          var ddd = GetUVEditor(doc_serial);
-          ddd.Show();
+          var uv_editor = GetUVEditor(doc_serial);
+          uv_editor.Show();
         }
       }
       else
       {
         if (FindUVEditor(doc_serial))
         {
-          var ddd = GetUVEditor(doc_serial);
+          var uv_editor = GetUVEditor(doc_serial);
           // Close is skipped when the editor is already closing, presumably to avoid closing it
           // twice. The entry is removed from the list either way.
-          if (!ddd.IsClosing)
-            ddd.Close();
+          if (!uv_editor.IsClosing)
+            uv_editor.Close();
           RemoveUVEditor(doc_serial);
         }
       }
@@ -714,7 +714,7 @@ namespace RDK.UiDynamicAccess
       var pi = Rhino.PlugIns.PlugIn.GetLoadedPlugIn(uuidPlugIn) as Rhino.PlugIns.RenderPlugIn;
       if (null != pi)
       {
-        foreach (var csui in m_a)
+        foreach (var csui in m_aware_uis)
         {
           csui.OnPlugInLoaded(pi);
         }
