@@ -60,8 +60,8 @@ namespace ValidationClient.ViewModels
       // remain available there.
       try_another_email.Click += (sender, args) => { Controller.Push(new BeginLicenseDiscovery(UiModel)); };
 
-      var forgot_too = Assets.Rhino.Eto.Icons.TryGet(ResourceIds.LicenseDiscovery_sendemailPng);
-      var forgot_email = new Button { Text = Localization.LocalizeString("Forgot validation email...", 596), Image = forgot_too };
+      var forgot_email_icon = Assets.Rhino.Eto.Icons.TryGet(ResourceIds.LicenseDiscovery_sendemailPng);
+      var forgot_email = new Button { Text = Localization.LocalizeString("Forgot validation email...", 596), Image = forgot_email_icon };
       forgot_email.Click += (sender, args) => { Controller.Push(new DiscoveryForgotEmail(UiModel)); };
 
       var buttons = new TableLayout
