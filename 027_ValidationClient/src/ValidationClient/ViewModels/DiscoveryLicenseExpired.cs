@@ -68,12 +68,12 @@ namespace ValidationClient.ViewModels
             Icon enterAnotherLicenseIcon = Icons.TryGet(ResourceIds.LicenseDiscovery_enterAnotherKey2xPng, new Size(24, 24));
 
             // Enter a New License
-            Button licenseSelectMyGeoModelBtn = new Button()
+            Button enterAnotherLicenseBtn = new Button()
             {
                 Text = Localization.LocalizeString("Enter another license key", 546),
                 Image = enterAnotherLicenseIcon
             };
-            licenseSelectMyGeoModelBtn.Click += (sender, args) =>
+            enterAnotherLicenseBtn.Click += (sender, args) =>
             {
                 // Pushes onto the wizard stack, so Back returns to this screen.
                 Controller.Push(new DiscoveryEnterLicenseKey(UiModel));
@@ -130,7 +130,7 @@ namespace ValidationClient.ViewModels
             TableLayout gridLayout = new TableLayout { Spacing = new Size(8, 8), Padding = new Padding(40,20) };
 
             gridLayout.Rows.Add(new TableRow(
-                new TableCell(licenseSelectMyGeoModelBtn)));
+                new TableCell(enterAnotherLicenseBtn)));
             gridLayout.Rows.Add(new TableRow(
                 new TableCell(runWithoutSavingBtn)));
 
