@@ -53,11 +53,11 @@ namespace ValidationClient.ViewModels
             UiModel.Result = LicenseUiModelResult.ZooManualDetect;
 
             string email = UiModel?.License?.Data?.RegisteredEmail;
-            var student_domain = String.Empty;
+            var email_domain = String.Empty;
             if (!String.IsNullOrEmpty(email)) {
                 // MailAddress throws FormatException for a malformed address, and nothing here
                 // catches it.
-                student_domain = new MailAddress(email).Host;
+                email_domain = new MailAddress(email).Host;
             }
 
             var image = new ImageView
@@ -65,7 +65,7 @@ namespace ValidationClient.ViewModels
                 Image = Icons.TryGet(ResourceIds.LicenseDiscovery_zooPng, new Eto.Drawing.Size(64, 64))
             };
 
-            string message = String.Format(Localization.LocalizeString("A LAN Zoo server is running in the {0} domain.", 541), student_domain);
+            string message = String.Format(Localization.LocalizeString("A LAN Zoo server is running in the {0} domain.", 541), email_domain);
             var label = new Label
             {
                 Text = message,
