@@ -163,12 +163,12 @@ namespace ValidationClient.UI.ViewModels
       {
         if (!string.IsNullOrEmpty(LinkText))
         {
-          var panel = new WrappingLinkLabel { Text = LinkText };
-          panel.Click += (sender, e) =>
+          var label = new WrappingLinkLabel { Text = LinkText };
+          label.Click += (sender, e) =>
           {
             OnLinkClicked();
           };
-          return panel;
+          return label;
         }
       }
       return null;
