@@ -132,23 +132,23 @@ namespace ValidationClient.ViewModels
             };
             privacy_policy_link_label.Click += OnPrivacyPolicyClicked;
 
-            var download_form_layout = new TableLayout
+            var agreement_form_layout = new TableLayout
             {
                 Spacing = new Size(8, 10),
                 Padding = new Padding(60, 20, 0, 0),
             };
-            download_form_layout.Rows.Add(
+            agreement_form_layout.Rows.Add(
                 new TableRow(
                     new TableCell(i_agree_checkbox, false)
 
                 )
             );
-            download_form_layout.Rows.Add(
+            agreement_form_layout.Rows.Add(
                 new TableRow(
                     new TableCell(eula_link_label, false)
                 )
             );
-            download_form_layout.Rows.Add(
+            agreement_form_layout.Rows.Add(
                 new TableRow(
                     new TableCell(privacy_policy_link_label, false)
                 )
@@ -164,7 +164,7 @@ namespace ValidationClient.ViewModels
             content.Rows.Add(new TableRow(
                 new TableCell(email_top_middle_form_layout, false)));
             content.Rows.Add(new TableRow(
-                new TableCell(download_form_layout, false)));
+                new TableCell(agreement_form_layout, false)));
             content.Rows.Add(new TableRow(
                 new TableCell(new Label(), false)){ ScaleHeight = true });
 
