@@ -37,17 +37,17 @@ namespace ValidationClient.UI
 
       Message = new Label();
 
-      Control mainButton, cancelButton;
+      Control leftButton, rightButton;
       // On Mac the visual order of the buttons is swapped.
       if (Application.Instance.Platform.IsMac)
       {
-        mainButton = CancelButton;
-        cancelButton = ConfirmButton;
+        leftButton = CancelButton;
+        rightButton = ConfirmButton;
       }
       else
       {
-        mainButton = ConfirmButton;
-        cancelButton = CancelButton;
+        leftButton = ConfirmButton;
+        rightButton = CancelButton;
       }
 
       Content = new StackLayout
@@ -65,7 +65,7 @@ namespace ValidationClient.UI
           {
             Orientation = Orientation.Horizontal,
             HorizontalContentAlignment = HorizontalAlignment.Right,
-            Items = { mainButton, cancelButton }
+            Items = { leftButton, rightButton }
           }
         }
       };
