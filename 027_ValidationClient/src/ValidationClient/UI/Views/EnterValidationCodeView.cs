@@ -24,7 +24,7 @@ namespace ValidationClient.UI.Views
       };
       orRestartTheValidationWizardAutomatically.Click += onGetValidationCodeAutomatically;
 
-      var validateButton = new WrappingLinkLabel
+      var validateLink = new WrappingLinkLabel
       {
         Text = "https://www.product.example/validate"
       };
@@ -33,7 +33,7 @@ namespace ValidationClient.UI.Views
       // Two way, so a code already in the model shows up and edits go straight back to it.
       codeTextBox.TextBinding.BindDataContext((EnterValidationCode r) => r.UiModel.License.Data.ValidationCode, (r, val) => r.UiModel.License.Data.ValidationCode = val, mode: DualBindingMode.TwoWay);
 
-      validateButton.Click += (object sender, System.EventArgs e) => Application.Instance.Open(validateButton.Text);
+      validateLink.Click += (object sender, System.EventArgs e) => Application.Instance.Open(validateLink.Text);
 
       var inputBox = new TableLayout
       {
