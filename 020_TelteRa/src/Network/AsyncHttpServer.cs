@@ -673,8 +673,8 @@ namespace TelteRa.Network
                   {
                     // This HttpClient uses the default handler, so the probe goes through the
                     // system proxy without stored credentials.
-                    var idprovidersRequest = client.GetAsync(uriBuilder.Uri, cancelToken).GetAwaiter().GetResult();
-                    if (idprovidersRequest.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
+                    var probeResponse = client.GetAsync(uriBuilder.Uri, cancelToken).GetAwaiter().GetResult();
+                    if (probeResponse.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                     {
                       credentials = _TryGetProxyCredentialsAsync(cancelToken, proxyUri, true, credentials).GetAwaiter().GetResult();
                       if (credentials != null)
