@@ -136,21 +136,21 @@ namespace TelteRa.RhinoAccounts
           ret = new RhinoAccountsServerException(obj["error_description"].ToString());
         else
           ret = new RhinoAccountsServerException();
-        foreach (var key in obj)
+        foreach (var errorPair in obj)
         {
-          if (key.Value != null)
+          if (errorPair.Value != null)
           {
-            var valueType = key.Value.GetType();
+            var valueType = errorPair.Value.GetType();
             // Values that cannot be serialized are stored as text so the exception itself stays
             // serializable.
             if (valueType.IsSerializable)
-              ret.Data[key.Key] = key.Value;
+              ret.Data[errorPair.Key] = errorPair.Value;
             else
-              ret.Data[key.Key] = key.Value.ToString();
+              ret.Data[errorPair.Key] = errorPair.Value.ToString();
           }
           else
           {
-            ret.Data[key.Key] = null;
+            ret.Data[errorPair.Key] = null;
           }
         }
       }
