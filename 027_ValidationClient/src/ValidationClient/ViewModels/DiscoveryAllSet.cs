@@ -727,7 +727,7 @@ namespace ValidationClient.ViewModels
 
         public override Eto.Forms.Control GetMainContent()
         {
-            var email_icon = new ImageView()
+            var error_icon = new ImageView()
             {
                 Image =
 #pragma warning disable CS0618 // Type or member is obsolete
@@ -735,40 +735,40 @@ namespace ValidationClient.ViewModels
 #pragma warning restore CS0618 // Type or member is obsolete
             };
 
-            var check_your_email_label_text = Localization.LocalizeString("The server returned an error.", 534);
-            check_your_email_label_text += "\n" + Localization.LocalizeString("Contact sales@fabrikam.example for license questions.", 535);
+            var error_label_text = Localization.LocalizeString("The server returned an error.", 534);
+            error_label_text += "\n" + Localization.LocalizeString("Contact sales@fabrikam.example for license questions.", 535);
             // The status line is added whenever a discovery status exists, even one with no data;
             // in that case the line holds only a space.
             if (UiModel?.LicenseDiscoveryStatus != null)
             {
-                check_your_email_label_text += $"\n\n{UiModel?.LicenseDiscoveryStatus?.Data?.Status} {UiModel?.LicenseDiscoveryStatus?.Data?.Message}";
+                error_label_text += $"\n\n{UiModel?.LicenseDiscoveryStatus?.Data?.Status} {UiModel?.LicenseDiscoveryStatus?.Data?.Message}";
             }
 
             if (!string.IsNullOrEmpty(UiModel?.ErrorMessage))
             {
                 // This line also starts with the discovery status code, so when both parts apply
                 // the status code appears twice.
-                check_your_email_label_text += $"\n\n{UiModel?.LicenseDiscoveryStatus?.Data?.Status} {UiModel?.ErrorMessage}";
+                error_label_text += $"\n\n{UiModel?.LicenseDiscoveryStatus?.Data?.Status} {UiModel?.ErrorMessage}";
             }
 
-            var check_your_email_label = new Label
+            var error_label = new Label
             {
                 Wrap = WrapMode.Word,
                 Font = Rhino.UI.Fonts.HeadingFont.ToEto(),
-                Text = check_your_email_label_text ?? "",
+                Text = error_label_text ?? "",
                 VerticalAlignment = VerticalAlignment.Center,
                 TextAlignment = TextAlignment.Center
             };
 
-            var email_top_form_layout = new TableLayout
+            var error_top_form_layout = new TableLayout
             {
                 Spacing = new Size(8, 8),
                 Padding = new Padding(40, 50, 0, 10),
             };
-            email_top_form_layout.Rows.Add(
+            error_top_form_layout.Rows.Add(
                 new TableRow(
-                    new TableCell(email_icon, false),
-                    new TableCell(check_your_email_label, true)
+                    new TableCell(error_icon, false),
+                    new TableCell(error_label, true)
                 )
                 { ScaleHeight = true }
             );
@@ -778,7 +778,7 @@ namespace ValidationClient.ViewModels
                 Spacing = new Size(8, 8),
             };
             content.Rows.Add(new TableRow(
-                new TableCell(email_top_form_layout, false)));
+                new TableCell(error_top_form_layout, false)));
             
             TextArea stackTraceView = new TextArea();
             // With a stack trace, the text area takes the spare height; without one, an empty
