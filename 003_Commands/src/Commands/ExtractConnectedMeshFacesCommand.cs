@@ -523,11 +523,11 @@ namespace Commands.Commands
 
                         if (Vector3f.Unset != norm1 && Vector3f.Unset != norm2)
                         {
-                            // Despite the name this is the angle in radians, from the normalised
+                            // The angle in radians, from the normalised
                             // dot product; perpendicular normals give pi/2, which becomes 90
                             // degrees.
-                            var cos = Math.Acos((norm1 * norm2) / (norm1.Length * norm2.Length));
-                            AngleBetweenDegrees = 180.0 * cos / Math.PI;
+                            var angle = Math.Acos((norm1 * norm2) / (norm1.Length * norm2.Length));
+                            AngleBetweenDegrees = 180.0 * angle / Math.PI;
                             rc = Result.Success;
                         }
                     }
