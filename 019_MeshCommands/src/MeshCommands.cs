@@ -149,16 +149,16 @@ namespace MeshCommands
             test_file.Notes.Notes = sb.ToString();
             test_file.Notes.IsVisible = true;
 
-            // Despite the variable name, both files go to the desktop and overwrite any earlier
+            // Both files go to the desktop and overwrite any earlier
             // report of the same name.
-            string mydocs = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-            test_file.Write(Path.Combine(mydocs, "MeshSplitReport.3dm"), new File3dmWriteOptions());
+            string desktop = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+            test_file.Write(Path.Combine(desktop, "MeshSplitReport.3dm"), new File3dmWriteOptions());
 
             // capture current view to image.
             var current_view = doc.Views.ActiveView;
             // Captures the active view at 800 by 600 regardless of the window size.
             var bitmap = current_view.CaptureToBitmap(new Size(800, 600));
-            bitmap.Save(Path.Combine(mydocs, "MeshSplitReport.jpg"));
+            bitmap.Save(Path.Combine(desktop, "MeshSplitReport.jpg"));
 
 
             // The issue-link path applies only to this licence organization; everyone else gets
