@@ -315,10 +315,10 @@ namespace Commands.Commands
       {
         go.ClearCommandOptions();
 
-        // less_than_index drives the "larger than" option and therefore the lower bound, despite
-        // its name.
-        int less_than_index = go.AddOption(Localization.LocalizeCommandOptionName("SelectFacesLargerThan", 348), GreaterThanFaceArea.ToString(CultureInfo.InvariantCulture));
-        int greater_than_index = go.AddOption(Localization.LocalizeCommandOptionName("SelectFacesSmallerThan", 349), LessThanFaceArea.ToString(CultureInfo.InvariantCulture));
+        // larger_than_index drives the "larger than" option and therefore the lower bound,
+        // GreaterThanFaceArea.
+        int larger_than_index = go.AddOption(Localization.LocalizeCommandOptionName("SelectFacesLargerThan", 348), GreaterThanFaceArea.ToString(CultureInfo.InvariantCulture));
+        int smaller_than_index = go.AddOption(Localization.LocalizeCommandOptionName("SelectFacesSmallerThan", 349), LessThanFaceArea.ToString(CultureInfo.InvariantCulture));
         int from_face_index = go.AddOption(Localization.LocalizeCommandOptionName("SetRangeFromFace", 350));
         int border_only_index = -1;
         int make_copy_index = -1;
@@ -340,9 +340,9 @@ namespace Commands.Commands
         {
           if (GetResult.Option == get_rc && null != go.Option())
           {
-            if (less_than_index == go.Option().Index)
+            if (larger_than_index == go.Option().Index)
               GetFaceArea(true, 0);
-            else if (greater_than_index == go.Option().Index)
+            else if (smaller_than_index == go.Option().Index)
               GetFaceArea(true, 1);
             else if (from_face_index == go.Option().Index)
               GetFaceArea(false, 2);
