@@ -127,14 +127,14 @@ namespace Commands.Commands
 
       // The names are crossed. GreaterThanFaceArea is the lower bound and LessThanFaceArea is the
       // upper bound.
-      double area_or_less = GreaterThanFaceArea;
-      double area_or_greater = LessThanFaceArea;
+      double lower_bound = GreaterThanFaceArea;
+      double upper_bound = LessThanFaceArea;
 
       for (i = 0; i < count; i++)
       {
         double current_area = GetFaceArea(m_mesh, i);
 
-        if (current_area <= area_or_greater && current_area >= area_or_less)
+        if (current_area <= upper_bound && current_area >= lower_bound)
           m_index_array.Add(i);
       }
     }
