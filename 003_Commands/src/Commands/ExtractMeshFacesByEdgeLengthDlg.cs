@@ -302,7 +302,7 @@ namespace Commands.Commands
 
       bool border_only = (CommandMode.Border == Mode);
       // Select and collapse modes do not offer the border and copy options.
-      bool both_filter = ((CommandMode.SelectFaces == Mode) || (CommandMode.Collapse == Mode));
+      bool no_options = ((CommandMode.SelectFaces == Mode) || (CommandMode.Collapse == Mode));
       bool make_copy = (CommandMode.CopyFaces == Mode);
       Rhino.Input.Custom.GetOption go = new Rhino.Input.Custom.GetOption();
       go.AcceptNothing(true);
@@ -326,7 +326,7 @@ namespace Commands.Commands
 
         Rhino.Input.Custom.OptionToggle border_only_toggle = new Rhino.Input.Custom.OptionToggle(border_only, Localization.LocalizeCommandOptionValue("No", 662), Localization.LocalizeCommandOptionValue("Yes", 663));
         Rhino.Input.Custom.OptionToggle make_copy_toggle = new Rhino.Input.Custom.OptionToggle(make_copy, Localization.LocalizeCommandOptionValue("No", 664), Localization.LocalizeCommandOptionValue("Yes", 665));
-        if (false == both_filter)
+        if (false == no_options)
         {
           extract_border_opt_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("BorderOnly", 370), ref border_only_toggle);
           // MakeCopy is hidden while BorderOnly is on, because the two outputs exclude each other.
