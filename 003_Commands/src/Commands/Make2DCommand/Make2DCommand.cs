@@ -1024,11 +1024,11 @@ namespace Commands.Commands.Make2DCommand
       RhinoViewport vport = null;
       foreach (var namedView in doc.Views)
       {
-        var vportPoints = namedView.ActiveViewport;
-        if (vportPoints != null && vportPoints.IsParallelProjection)
+        var activeViewport = namedView.ActiveViewport;
+        if (activeViewport != null && activeViewport.IsParallelProjection)
         {
           // Get all parallel views in the same direction
-          if (vportPoints.CameraDirection.IsParallelTo(inDir) == 1)
+          if (activeViewport.CameraDirection.IsParallelTo(inDir) == 1)
             viewportList.Add(namedView.ActiveViewport);
         }
       }
