@@ -88,11 +88,11 @@ namespace Commands.Commands.Make2DCommand
         var clippingPlaneArray = doc.Objects.GetObjectsByType<ClippingPlaneObject>(enumeratorSettings).ToArray();
         // True only when the document holds at least one clipping plane, including hidden or
         // locked ones, so the dialog can enable clipping-plane options.
-        bool test = clippingPlaneArray.Length == 0 ? false : true;
+        bool isClippingPlanes = clippingPlaneArray.Length == 0 ? false : true;
         var dlg = new Make2DHelper(doc, objrefs, clippingPlaneArray, outputModel, currentRectpline, isParallelProjection);
         // Scripted runs read options from the command line and interactive runs show the dialog;
         // both edit outputModel by reference, so later steps see the chosen options.
-        var rc = mode == RunMode.Scripted ? RunScript(ref outputModel) : RunInteractive(ref outputModel, true ? test : false);
+        var rc = mode == RunMode.Scripted ? RunScript(ref outputModel) : RunInteractive(ref outputModel, true ? isClippingPlanes : false);
         if (Result.Success != rc)
           return rc;
 
