@@ -89,8 +89,8 @@ namespace MeshCommands
       {
         // A factor of 1.05 about the center enlarges each side by 5%, so a box spanning 0..10
         // becomes -0.25..10.25. Cutters meshed against it then reach past the objects being split.
-        var amend = Transform.Scale(cutBox.Center, 1.05);
-        cutBox.Transform(amend);
+        var enlarge = Transform.Scale(cutBox.Center, 1.05);
+        cutBox.Transform(enlarge);
       }
       var meshes1 = new List<Mesh>();
       for(int i = 0; i < go1.ObjectCount; i++)
