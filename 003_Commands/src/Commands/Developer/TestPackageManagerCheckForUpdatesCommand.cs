@@ -38,13 +38,13 @@ namespace Commands.Commands.Developer
 
       try
       {
-        var client = new ProductHeaderValue("rhino_update");
+        var header = new ProductHeaderValue("rhino_update");
         // Sources is a semicolon-separated list; one repository is created per entry.
         var sources = ApplicationSettings.PackageManagerSettings.Sources.Split(';');
         var repos = new List<IPackageRepository>();
         foreach (var source in sources)
         {
-          repos.Add(PackageRepositoryFactory.Create(source, client));
+          repos.Add(PackageRepositoryFactory.Create(source, header));
         }
         var yak = new YakClient(repos.ToArray());
         // List() reports the packages installed in this folder.
