@@ -97,12 +97,12 @@ namespace Commands.Commands
             if (crv != null) onCurve = crv.PointAt(t);
 
             // get point render geometry belongs to
-            uint hash = objOfGeometryToLabel.SelectionViewDetailSerialNumber();
+            uint detailSerialNumber = objOfGeometryToLabel.SelectionViewDetailSerialNumber();
             // A serial number of zero means the curve was not picked through a detail, so the
             // detail id stays empty.
-            if (0 < hash)
+            if (0 < detailSerialNumber)
             {
-              RhinoObject detailRef = doc.Objects.Find(hash);
+              RhinoObject detailRef = doc.Objects.Find(detailSerialNumber);
               detailViewId = detailRef == null ? Guid.Empty : detailRef.Id;
             }
 
