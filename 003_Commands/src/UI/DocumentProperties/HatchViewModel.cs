@@ -517,8 +517,8 @@ namespace Commands.UI.DocumentProperties
         if (newHatches == null)
         {
           string rhino = Localization.LocalizeString("Rhino", 1802); ;
-          string dis = Localization.LocalizeString("Hatch patterns", 1829);
-          string title = $"{rhino} {RhinoApp.Version.Major} {dis}";
+          string hatchPatterns = Localization.LocalizeString("Hatch patterns", 1829);
+          string title = $"{rhino} {RhinoApp.Version.Major} {hatchPatterns}";
 
           string strA = Localization.LocalizeString("No hatch patterns found in \"{0}\"", 1859);
           string msg = String.Format(strA, dialog.FileName);
