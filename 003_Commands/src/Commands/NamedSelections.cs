@@ -212,7 +212,7 @@ namespace Commands.Commands
     private void PanelVisibilitySetter()
     {
       var currentState = Panels.IsPanelVisible(NamedSelectionsPanel.PanelId, true);
-      var view = new List<LocalizeStringPair>
+      var visibilityChoices = new List<LocalizeStringPair>
       {
         Localization.LocalizeCommandOptionValue("Yes", 1213),
         Localization.LocalizeCommandOptionValue("No", 1214),
@@ -223,7 +223,7 @@ namespace Commands.Commands
       var currentAsInt = currentState ? 0 : 1;
       var getString = new GetOption();
       getString.SetCommandPrompt(Localization.LocalizeString("Choose named selections option", 1944));
-      getString.AddOptionList(Localization.LocalizeCommandOptionName("TabVisible", 1212), view, currentAsInt);
+      getString.AddOptionList(Localization.LocalizeCommandOptionName("TabVisible", 1212), visibilityChoices, currentAsInt);
 
       var res = getString.Get();
 
