@@ -1089,7 +1089,7 @@ namespace Commands.Commands
 
         Label table_label = new Label { Text = Localization.LocalizeString("Starting polygon count:", 154) };
         Label face_count_label = new Label { Text = m_face_count.ToString("N0") };
-        TableLayout stoo = new TableLayout()
+        TableLayout face_count_layout = new TableLayout()
         {
           Spacing = new Eto.Drawing.Size(5, 5),
           Rows =
@@ -1232,7 +1232,7 @@ namespace Commands.Commands
           Spacing = new Eto.Drawing.Size(5, 5),
           Rows =
           {
-            stoo,
+            face_count_layout,
             entrylayout,
             outer_layout,
           }
