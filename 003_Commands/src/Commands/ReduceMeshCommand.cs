@@ -381,8 +381,8 @@ namespace Commands.Commands
       go.AcceptNothing(true);
       go.AcceptString(false);
 
-      bool done = true;
-      while (done)
+      bool keep_going = true;
+      while (keep_going)
       {
         GetResult get_rc = go.Get();
 
@@ -391,7 +391,7 @@ namespace Commands.Commands
 
         if (get_rc == GetResult.Nothing)
         {
-          done = false;
+          keep_going = false;
           break;
         }
 
@@ -447,8 +447,8 @@ namespace Commands.Commands
         int val_brush = -1;
         go.GeometryFilter = ObjectType.MeshVertex;
 
-        bool done = true;
-        while (done)
+        bool keep_going = true;
+        while (keep_going)
         {
           GetResult rc = go.GetMultiple(0, 0);
           if (rc == GetResult.Cancel)
@@ -467,7 +467,7 @@ namespace Commands.Commands
             }
           }
           else
-            done = false;
+            keep_going = false;
         }
 
         if (0 < go.ObjectCount)
@@ -647,8 +647,8 @@ namespace Commands.Commands
         go.AcceptNothing(true);
         go.AcceptString(false);
 
-        bool exit = true;
-        while (exit)
+        bool keep_going = true;
+        while (keep_going)
         {
           GetResult get_rc = go.Get();
 
@@ -658,7 +658,7 @@ namespace Commands.Commands
           if (get_rc == GetResult.Nothing)
           {
             rc = false;
-            exit = false;
+            keep_going = false;
             break;
           }
 
@@ -675,7 +675,7 @@ namespace Commands.Commands
             {
               planarOnly = true;
               rc = false;
-              exit = false;
+              keep_going = false;
               break;
             }
 
@@ -686,7 +686,7 @@ namespace Commands.Commands
               // rather than a crash.
               faceReducePercentage = 100 - FractionToPercent(newFaceCount.CurrentValue, originalTotalFaceCount);
               reducePercentage.CurrentValue = faceReducePercentage;
-              exit = false;
+              keep_going = false;
               break;
             }
 
@@ -703,14 +703,14 @@ namespace Commands.Commands
               }
               faceReducePercentage = reducePercentage.CurrentValue;
               newFaceCount.CurrentValue = reduceto_n_faces;
-              exit = false;
+              keep_going = false;
               break;
             }
 
             if (accuracy_option == i)
             {
               accuracy = accuracyOption.CurrentValue;
-              exit = false;
+              keep_going = false;
               break;
             }
 
@@ -719,7 +719,7 @@ namespace Commands.Commands
               if (!AskForLockingOptions(doc, objectSelection, lockedComponents))
                 return false;
 
-              exit = false;
+              keep_going = false;
               break;
             }
 
