@@ -135,7 +135,7 @@ namespace Commands.UI
             }))
         }
       };
-      var transform = new TableLayout
+      var tbl_content = new TableLayout
       {
         Padding = new Padding(10),
         Spacing = new Size(5, 5),
@@ -153,7 +153,7 @@ namespace Commands.UI
       Content = new Scrollable
       {
         Border = BorderType.None,
-        Content = transform,
+        Content = tbl_content,
         ExpandContentHeight = true
       };
     }
