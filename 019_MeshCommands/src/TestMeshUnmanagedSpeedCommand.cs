@@ -220,8 +220,8 @@ namespace MeshCommands
 
     private unsafe static void MoveNormals(Mesh mesh, Random random, Vector3f* vs)
     {
-      var mvl = mesh.Normals;
-      Vector3f* end = vs + mvl.Count;
+      var normals = mesh.Normals;
+      Vector3f* end = vs + normals.Count;
       for (Vector3f* pt = vs; pt < end; pt++)
       {
         *pt = *pt + (Vector3f)GetNextRandomPoint(random, 0.01f);
