@@ -16,7 +16,7 @@ namespace Commands.UI.AnnotationStyles
     /// macOS there are no per-style pages, so a match on the styles page selects that style
     /// instead.
     /// </summary>
-    static int IsAnnotationStylePageHook(IntPtr rhinoPagePointer, Guid annotationStyleIdtimeId)
+    static int IsAnnotationStylePageHook(IntPtr rhinoPagePointer, Guid annotationStyleId)
     {
       var native_page = RhinoPageInterop.StackedDialogPageFromUnmanagedPointer(rhinoPagePointer);
       StyleViewModel model;
@@ -26,7 +26,7 @@ namespace Commands.UI.AnnotationStyles
         var style_names_page = native_page as StylesOptionsDialogPage;
         if (style_names_page == null)
           return 0;
-        style_names_page.MacPropertiesForStyleId(annotationStyleIdtimeId);
+        style_names_page.MacPropertiesForStyleId(annotationStyleId);
         return 1;
       }
       model = (native_page as StyleOptionsDialogPage)?.DataContext as StyleViewModel;
@@ -34,12 +34,12 @@ namespace Commands.UI.AnnotationStyles
       // A page whose model is missing or has an empty Id never matches.
       if (!(model_id != Guid.Empty))
         return 0;
-      if (!(model_id == annotationStyleIdtimeId))
+      if (!(model_id == annotationStyleId))
         return 0;
       return 1;
     }
 
-    internal delegate int IsAnnotationStylePageDelegate(IntPtr rhinoPagePointer, Guid runannotationStyleIdtimeId);
+    internal delegate int IsAnnotationStylePageDelegate(IntPtr rhinoPagePointer, Guid annotationStyleId);
 
     // This callback informs us if we're dealing with a style-specific page
     internal static IsAnnotationStylePageDelegate g_is_annotation_style_page = IsAnnotationStylePageHook;
