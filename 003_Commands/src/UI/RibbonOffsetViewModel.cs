@@ -577,7 +577,7 @@ namespace Commands.UI
       Point3d startOtherSide = Point3d.Unset;
       Point3d endOtherSide = Point3d.Unset;
       Curve crvcrossSectionCurve1 = null;
-      Curve[] curvesAdded;
+      Curve[] offsetcurves;
       for (int i = 0; i <= index; i++)
       {
         // Defaults for the current cross section; the i == index branch reassigns the same values
@@ -614,12 +614,12 @@ namespace Commands.UI
           inputcurve = inputcurves[0];
         else if (inputcurves.Length > 1)
           inputcurve = inputcurves[1];
-        curvesAdded = OffsetCurve.Split(new[] { outparam0, outparam1 });
+        offsetcurves = OffsetCurve.Split(new[] { outparam0, outparam1 });
         Curve offsetcurve = null;
-        if (curvesAdded.FirstOrDefault()?.GetLength() < curvesAdded.LastOrDefault()?.GetLength())
-          offsetcurve = curvesAdded[0];
-        else if (curvesAdded.Length > 1)
-          offsetcurve = curvesAdded[1];
+        if (offsetcurves.FirstOrDefault()?.GetLength() < offsetcurves.LastOrDefault()?.GetLength())
+          offsetcurve = offsetcurves[0];
+        else if (offsetcurves.Length > 1)
+          offsetcurve = offsetcurves[1];
         // we already stored the cross sections in a list, simply reuse them. Simply ribbon each part
 
         if (offsetcurve == null || inputcurve == null)
