@@ -70,8 +70,8 @@ namespace Commands.UI.AnnotationStyles
       {
         if (size_set)
           return;
-        var width = MIN_PREVIEW_HEIGHT * StyleViewModel.PreviewHeightScale;
-        var height = Math.Max(width, name_and_scale_panel.Height);
+        var preview_height = MIN_PREVIEW_HEIGHT * StyleViewModel.PreviewHeightScale;
+        var height = Math.Max(preview_height, name_and_scale_panel.Height);
         var size = new Size((int)(height / StyleViewModel.PreviewHeightScale), (int)height);
         if (preview_panel.Size == size)
           return;
