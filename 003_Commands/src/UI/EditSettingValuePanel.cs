@@ -392,7 +392,7 @@ namespace Commands.UI
       }
     }
 
-    private void tl(object sender, EventArgs e)
+    private void UpdateParentWindowTitle(object sender, EventArgs e)
     {
       if (this.ParentWindow != null)
       {
