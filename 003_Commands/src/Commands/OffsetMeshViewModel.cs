@@ -640,8 +640,8 @@ namespace Commands.Commands
       Point3d secondPoint = Point3d.Unset;
       var rc = Rhino.Commands.Result.Success;
       var res = GetResult.Option;
-      var yesno = Localization.LocalizeCommandOptionName("Yes", 294);
-      var noyes = Localization.LocalizeCommandOptionValue("No", 424);
+      var yes = Localization.LocalizeCommandOptionName("Yes", 294);
+      var no = Localization.LocalizeCommandOptionValue("No", 424);
       while (res == GetResult.Option || res == GetResult.Point || res == GetResult.Number)
       {
         OptionToggle offsetBothSidesOption = null,
@@ -715,8 +715,8 @@ namespace Commands.Commands
           {
             offsetDirectionMethodIndex = gp.AddOptionList(Localization.LocalizeCommandOptionName("DirectionMethod", 1938), list, DirectionMethod);
 
-            cancelOrAverageNormals = new OptionToggle(AverageNormals, noyes, yesno);
-            offsetVecLengthOption = new OptionToggle(UseVectorLength, noyes, yesno);
+            cancelOrAverageNormals = new OptionToggle(AverageNormals, no, yes);
+            offsetVecLengthOption = new OptionToggle(UseVectorLength, no, yes);
 
             if (DirectionMethod == 0)
             {
@@ -733,19 +733,19 @@ namespace Commands.Commands
               flipAllIndex = gp.AddOption(Localization.LocalizeString("FlipAll", 1929));
             }
 
-            offsetDeleteInputOption = new OptionToggle(DeleteInput, noyes, yesno);
+            offsetDeleteInputOption = new OptionToggle(DeleteInput, no, yes);
             deleteInputIndex = gp.AddOptionToggle(Localization.LocalizeCommandOptionName("DeleteInput", 298), ref offsetDeleteInputOption);
 
-            offsetSolidOption = new OptionToggle(Solid, noyes, yesno);
+            offsetSolidOption = new OptionToggle(Solid, no, yes);
             solidOptionIndex = gp.AddOptionToggle(Localization.LocalizeCommandOptionName("Solid", 299), ref offsetSolidOption);
 
-            offsetBothSidesOption = new OptionToggle(BothSides, noyes, yesno);
+            offsetBothSidesOption = new OptionToggle(BothSides, no, yes);
             bothSidesOptionIndex = gp.AddOptionToggle(Localization.LocalizeCommandOptionName("BothSides", 300), ref offsetBothSidesOption);
 
-            offsetAllowDisjointOption = new OptionToggle(AllowDisjoint, noyes, yesno);
+            offsetAllowDisjointOption = new OptionToggle(AllowDisjoint, no, yes);
             allowDisjointOptionIndex = gp.AddOptionToggle(Localization.LocalizeCommandOptionName("AllowDisjoint", 1939), ref offsetAllowDisjointOption);
 
-            realtimeViewOption = new OptionToggle(RealtimePreview, noyes, yesno);
+            realtimeViewOption = new OptionToggle(RealtimePreview, no, yes);
             offsetRealtimeViewOptionIndex = gp.AddOptionToggle(Localization.LocalizeCommandOptionName("DynamicPreview", 1940), ref realtimeViewOption);
           }
         }
