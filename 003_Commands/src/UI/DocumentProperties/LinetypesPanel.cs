@@ -254,12 +254,12 @@ namespace Commands.UI.DocumentProperties
       // line.
       var split = li.Pattern.Split(',').ToList();
       var count = split.Count;
-      int test = Convert.ToInt16(bounds.X + offsetToPreventClip);
+      int xpos = Convert.ToInt16(bounds.X + offsetToPreventClip);
 
       if (count <= 1)
       {
         graphics.DrawLine(new Pen(color, (int)hairlineThickness),
-          new PointF(test, heightMid),
+          new PointF(xpos, heightMid),
           new PointF(end, heightMid));
       
         return;
@@ -268,11 +268,11 @@ namespace Commands.UI.DocumentProperties
 
       // The outer loop repeats the pattern until the right edge is reached, capped at 250 repeats
       // so tiny segments cannot loop indefinitely.
-      for (i = 0; i < 250 && test < end; i++)
+      for (i = 0; i < 250 && xpos < end; i++)
       {
-        for (int j = 0; test < end && j < count; j++)
+        for (int j = 0; xpos < end && j < count; j++)
         {
-          if (test >= end) break;
+          if (xpos >= end) break;
           var strDouble = split[j].Trim();
           // Parsed with en-US rules so a comma is always the separator and a period the decimal
           // point, whatever the user's locale; entries that fail to parse are skipped without
@@ -303,10 +303,10 @@ namespace Commands.UI.DocumentProperties
             // the cursor.
             if (j % 2 == 0)
               graphics.DrawLine(new Pen(color, (int)hairlineThickness),
-                new PointF(test, heightMid),
-                new PointF(test + pixel, heightMid));
+                new PointF(xpos, heightMid),
+                new PointF(xpos + pixel, heightMid));
 
-            test += pixel;
+            xpos += pixel;
           }
         }
       }
