@@ -799,7 +799,7 @@ namespace Commands.Commands.Make2DCommand
         // Option lists and toggles are rebuilt each pass so their current values come from the
         // model, which has just been updated.
         var layout_list = go.AddOptionList(Localization.LocalizeCommandOptionName("Layout", 787), layout_options, (int)layout);
-        var model_list = go.AddOptionList(Localization.LocalizeCommandOptionName("Properties", 808), output_options, (int)output);
+        var output_list = go.AddOptionList(Localization.LocalizeCommandOptionName("Properties", 808), output_options, (int)output);
 
         var hidden_toggle = new OptionToggle(model.CreateHidden, Localization.LocalizeCommandOptionValue("No", 797), Localization.LocalizeCommandOptionValue("Yes", 798));
         int hidden_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("CreateHiddenLines", 784), ref hidden_toggle);
@@ -810,8 +810,8 @@ namespace Commands.Commands.Make2DCommand
         var sihlouette_toggle = new OptionToggle(model.CreateSceneSilhouette, Localization.LocalizeCommandOptionValue("No", 828), Localization.LocalizeCommandOptionValue("Yes", 829));
         int silhouette_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("CreateSceneSilhouette", 825), ref sihlouette_toggle);
 
-        var curvature_toggle = new OptionToggle(model.CreateClippingPlaneIntersections, Localization.LocalizeCommandOptionValue("No", 830), Localization.LocalizeCommandOptionValue("Yes", 831));
-        int curvature_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("CreateClippingPlaneIntersections", 809), ref curvature_toggle);
+        var clipping_toggle = new OptionToggle(model.CreateClippingPlaneIntersections, Localization.LocalizeCommandOptionValue("No", 830), Localization.LocalizeCommandOptionValue("Yes", 831));
+        int clipping_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("CreateClippingPlaneIntersections", 809), ref clipping_toggle);
         
         var rect_toggle = new OptionToggle(model.ShowViewRectangle, Localization.LocalizeCommandOptionValue("No", 799), Localization.LocalizeCommandOptionValue("Yes", 800));
         int rect_index = go.AddOptionToggle(Localization.LocalizeCommandOptionName("ShowViewRectangle", 785), ref rect_toggle);
@@ -834,7 +834,7 @@ namespace Commands.Commands.Make2DCommand
             model.LayoutStyle = (LayoutStyle)go.Option().CurrentListOptionIndex;
             layout = model.LayoutStyle;
           }
-          else if (model_list == go.Option().Index)
+          else if (output_list == go.Option().Index)
           {
             model.OutputProperties = (OutputProperties)go.Option().CurrentListOptionIndex;
             output = model.OutputProperties;
@@ -855,9 +855,9 @@ namespace Commands.Commands.Make2DCommand
           {
             model.CreateSceneSilhouette = sihlouette_toggle.CurrentValue;
           }
-          else if (curvature_index == go.Option().Index)
+          else if (clipping_index == go.Option().Index)
           {
-            model.CreateClippingPlaneIntersections = curvature_toggle.CurrentValue;
+            model.CreateClippingPlaneIntersections = clipping_toggle.CurrentValue;
           }
           else if (group_index == go.Option().Index)
           {
