@@ -419,7 +419,7 @@ namespace Commands.Commands
         int uOptJoinResultsIndex = -1;
         // The toggle is true for unwelded (ExtractBy 0); the first label is the false value, so
         // "Unwelded" shows while it is selected.
-        OptionToggle areaOption = new OptionToggle(ExtractBy == 0,
+        OptionToggle extractByOption = new OptionToggle(ExtractBy == 0,
           Localization.LocalizeCommandOptionValue("BreakAngle", 390),
           Localization.LocalizeCommandOptionValue("Unwelded", 391));
         OptionToggle joinOption = new OptionToggle(JoinResults,
@@ -427,8 +427,8 @@ namespace Commands.Commands
 
         go.ClearCommandOptions();
         int opExtractBy = m_b_select_only
-          ? go.AddOptionToggle(Localization.LocalizeCommandOptionName("SelectBy", 232), ref areaOption)
-          : go.AddOptionToggle(Localization.LocalizeCommandOptionName("ExtractBy", 231), ref areaOption);
+          ? go.AddOptionToggle(Localization.LocalizeCommandOptionName("SelectBy", 232), ref extractByOption)
+          : go.AddOptionToggle(Localization.LocalizeCommandOptionName("ExtractBy", 231), ref extractByOption);
         // Angle options appear only for break-angle mode; otherwise their indices stay -1 and
         // never match.
         if (ExtractBy != 0)
@@ -460,7 +460,7 @@ namespace Commands.Commands
             }
             else if (opExtractBy == go.Option().Index)
             {
-              ExtractBy = (areaOption.CurrentValue) ? 0 : 1;
+              ExtractBy = (extractByOption.CurrentValue) ? 0 : 1;
             }
             else if (uOptJoinResultsIndex == go.Option().Index)
             {
