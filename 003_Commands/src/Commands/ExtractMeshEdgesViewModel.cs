@@ -414,8 +414,8 @@ namespace Commands.Commands
       // Options are rebuilt every pass so their labels show the current values.
       while (Result.Success == rc)
       {
-        int uOptDouble1Index = -1;
-        int uOptDouble2Index = -1;
+        int uOptGreaterThanAngleIndex = -1;
+        int uOptLessThanAngleIndex = -1;
         int uOptJoinResultsIndex = -1;
         // The toggle is true for unwelded (ExtractBy 0); the first label is the false value, so
         // "Unwelded" shows while it is selected.
@@ -433,9 +433,9 @@ namespace Commands.Commands
         // never match.
         if (ExtractBy != 0)
         {
-          uOptDouble1Index = go.AddOption(Localization.LocalizeCommandOptionName("GreaterThanAngle", 233),
+          uOptGreaterThanAngleIndex = go.AddOption(Localization.LocalizeCommandOptionName("GreaterThanAngle", 233),
             GreaterThanAngleDegrees.ToString(CultureInfo.InvariantCulture));
-          uOptDouble2Index = go.AddOption(Localization.LocalizeCommandOptionName("LessThanAngle", 234),
+          uOptLessThanAngleIndex = go.AddOption(Localization.LocalizeCommandOptionName("LessThanAngle", 234),
             LessThanAngleDegrees.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -450,11 +450,11 @@ namespace Commands.Commands
         {
           if (GetResult.Option == res && null != go.Option())
           {
-            if (uOptDouble1Index == go.Option().Index)
+            if (uOptGreaterThanAngleIndex == go.Option().Index)
             {
               GetAngleBetweenFaceNormalsForEdge(true);
             }
-            else if (uOptDouble2Index == go.Option().Index)
+            else if (uOptLessThanAngleIndex == go.Option().Index)
             {
               GetAngleBetweenFaceNormalsForEdge(false);
             }
