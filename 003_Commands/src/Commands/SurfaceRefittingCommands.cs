@@ -33,10 +33,10 @@ namespace Commands.Commands
             brepEdge = null;
 
             //get Option
-            var gOpIngOptionBegin = new OptionInteger(nExtraKnotsPerSpan);
+            var gOpIntExtraKnotsPerSpan = new OptionInteger(nExtraKnotsPerSpan);
             // This value never gets an option on the prompt, so it goes back to the caller
             // unchanged.
-            var gOpDouOriginalPos = new OptionDouble(knotExtrema);
+            var gOpDouKnotExtrema = new OptionDouble(knotExtrema);
             var gOpBoolDeleteInput = new OptionToggle(bDeleteInput, LocalizeCommandOptionValue("No", 2129),
                 LocalizeCommandOptionValue("Yes", 2130));
             var gOpBoolCurrentLayer = new OptionToggle(bCurrentLayer, LocalizeCommandOptionValue("No", 2138),
@@ -52,7 +52,7 @@ namespace Commands.Commands
                 go.SetCommandPrompt(LocalizeString("Select a trimmed surface edge", 2049));
                 go.GeometryFilter = ObjectType.EdgeFilter;
                 go.GeometryAttributeFilter = GeometryAttributeFilter.TrimmingBoundaryEdge;
-                go.AddOptionInteger(LocalizeCommandOptionName("ExtraKnotsPerSpan", 2118), ref gOpIngOptionBegin,
+                go.AddOptionInteger(LocalizeCommandOptionName("ExtraKnotsPerSpan", 2118), ref gOpIntExtraKnotsPerSpan,
                     LocalizeString("Extra knots per span", 2050));
                 go.AddOptionToggle(LocalizeCommandOptionName("DeleteInput", 2119), ref gOpBoolDeleteInput);
                 go.AddOptionToggle(LocalizeCommandOptionName("CurrentLayer", 2137), ref gOpBoolCurrentLayer);
@@ -81,8 +81,8 @@ namespace Commands.Commands
             // caller's values as they were.
             bDeleteInput = gOpBoolDeleteInput.CurrentValue;
             bCurrentLayer = gOpBoolCurrentLayer.CurrentValue;
-            knotExtrema = gOpDouOriginalPos.CurrentValue;
-            nExtraKnotsPerSpan = gOpIngOptionBegin.CurrentValue;
+            knotExtrema = gOpDouKnotExtrema.CurrentValue;
+            nExtraKnotsPerSpan = gOpIntExtraKnotsPerSpan.CurrentValue;
             return Result.Success;
         }
 
@@ -101,7 +101,7 @@ namespace Commands.Commands
             const double knotExtremaDefault = -1.0;
 
             //get Option
-            var gOpIngOptionBegin = new OptionInteger(nExtraKnotsPerSpan);
+            var gOpIntExtraKnotsPerSpan = new OptionInteger(nExtraKnotsPerSpan);
             var gOpBooBezier = new OptionToggle(bBezier, LocalizeCommandOptionValue("Off", 2131),
                 LocalizeCommandOptionValue("On", 2132));
             const bool pullToSurface = false;
@@ -111,7 +111,7 @@ namespace Commands.Commands
             bMeetCurve = false;
             var gOpBooMeetCurve = new OptionToggle(bMeetCurve, LocalizeCommandOptionValue("Off", 2135),
                 LocalizeCommandOptionValue("On", 2136));
-            var gOpDouOriginalPos = new OptionDouble(knotExtrema);
+            var gOpDouKnotExtrema = new OptionDouble(knotExtrema);
 
             while (true)
             {
@@ -119,7 +119,7 @@ namespace Commands.Commands
                 go.SubObjectSelect = true;
                 go.SetCommandPrompt(LocalizeString("Select a surface", 2104));
                 go.GeometryFilter = ObjectType.Surface;
-                go.AddOptionInteger(LocalizeCommandOptionName("ExtraKnotsPerSpan", 2120), ref gOpIngOptionBegin,
+                go.AddOptionInteger(LocalizeCommandOptionName("ExtraKnotsPerSpan", 2120), ref gOpIntExtraKnotsPerSpan,
                     LocalizeString("Extra knots per span", 2105));
                 go.AddOptionToggle(LocalizeCommandOptionName("BezierOutput", 2121), ref gOpBooBezier);
                 go.AddOptionToggle(LocalizeCommandOptionName("Mode", 2122), ref gOpBooPullToSurface);
@@ -154,7 +154,7 @@ namespace Commands.Commands
                 go.EnablePreSelect(true, true);
                 go.SetCommandPrompt(LocalizeString("Select a curve", 2106));
                 go.GeometryFilter = ObjectType.Curve;
-                go.AddOptionInteger(LocalizeCommandOptionName("ExtraKnotsPerSpan", 2124), ref gOpIngOptionBegin,
+                go.AddOptionInteger(LocalizeCommandOptionName("ExtraKnotsPerSpan", 2124), ref gOpIntExtraKnotsPerSpan,
                     LocalizeString("Extra Knots Per Span", 2107));
                 go.AddOptionToggle(LocalizeCommandOptionName("BezierOutput", 2125), ref gOpBooBezier);
                 go.AddOptionToggle(LocalizeCommandOptionName("Mode", 2126), ref gOpBooPullToSurface);
@@ -192,7 +192,7 @@ namespace Commands.Commands
             }
 
             knotExtrema = knotExtremaDefault;
-            nExtraKnotsPerSpan = gOpIngOptionBegin.CurrentValue;
+            nExtraKnotsPerSpan = gOpIntExtraKnotsPerSpan.CurrentValue;
             bBezier = gOpBooBezier.CurrentValue;
             return Result.Success;
         }
