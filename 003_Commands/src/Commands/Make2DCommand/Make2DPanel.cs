@@ -15,9 +15,9 @@ namespace Commands.Commands.Make2DCommand
     {
       // Section headers are localized through this assembly's string table.
       LabelSeparator viewLabel = new LabelSeparator {Text = Localization.LocalizeString("View", g_assembly, 708) };
-      LabelSeparator outputLabel = new LabelSeparator {Text = Localization.LocalizeString("Projection", g_assembly, 814) };
+      LabelSeparator projectionLabel = new LabelSeparator {Text = Localization.LocalizeString("Projection", g_assembly, 814) };
       LabelSeparator optionsLabel = new LabelSeparator{Text = Localization.LocalizeString("Options", g_assembly, 815) };
-      LabelSeparator outputTypeLabel = new LabelSeparator{Text = Localization.LocalizeString("Layer name", g_assembly, 816) };
+      LabelSeparator layerNameLabel = new LabelSeparator{Text = Localization.LocalizeString("Layer name", g_assembly, 816) };
 
       DropDown views = new DropDown();
       // The view list and selected index both bind to the data context, which must be a
@@ -103,7 +103,7 @@ namespace Commands.Commands.Make2DCommand
         {
           new StackLayoutItem(viewLabel, HorizontalAlignment.Stretch), 
           new StackLayoutItem(previewAndViewsTable, HorizontalAlignment.Stretch),          
-          new StackLayoutItem(outputLabel, HorizontalAlignment.Stretch),
+          new StackLayoutItem(projectionLabel, HorizontalAlignment.Stretch),
           new TableLayout()
           {
             Rows = { new TableRow {Cells = { layoutBtn, preview } } }
@@ -119,7 +119,7 @@ namespace Commands.Commands.Make2DCommand
               showTangents, createHidden, createScene, createClipPlane, createRect, createGrouped, registerWithPrevious
             }
           },
-          new StackLayoutItem(outputTypeLabel, HorizontalAlignment.Stretch), 
+          new StackLayoutItem(layerNameLabel, HorizontalAlignment.Stretch), 
           new StackLayoutItem(layerNameTable, HorizontalAlignment.Stretch)
 
         }
