@@ -370,7 +370,7 @@ namespace Commands.UI
 
 
       // This label shows the text "=" between the On Paper and In Model rows.
-      var em_dash_label = new Label { Text = Localization.LocalizeString("=", 1609), VerticalAlignment = VerticalAlignment.Center };
+      var equals_label = new Label { Text = Localization.LocalizeString("=", 1609), VerticalAlignment = VerticalAlignment.Center };
 
       var in_model_label = new Label { Text = Localization.LocalizeString("In Model", 1610), VerticalAlignment = VerticalAlignment.Center };
 
@@ -382,7 +382,7 @@ namespace Commands.UI
       model_unit_dd.SelectedIndexBinding.BindDataContext((PrintOptionsViewModel m) => m.ModelUnitSystemSelectedIndex);
 
       var scale_calc_tbl = new TableLayout { Spacing = new Size(0, 0), Padding = new Padding(20, 0, 0, 0) };
-      scale_calc_tbl.Rows.Add(new TableRow(new TableCell(em_dash_label)));
+      scale_calc_tbl.Rows.Add(new TableRow(new TableCell(equals_label)));
 
 
       var title_second_tbl = new TableLayout { Spacing = new Size(10, 10) };
