@@ -325,8 +325,8 @@ namespace Commands.Commands.LayerStateManager
       if (null == vm)
         return null;
 
-      var label = new FancyCheckBox { Text = vm.CurrentLabel };
-      label.BindDataContext(c => c.Checked, (LayerStateViewModel m) => m.CurrentChecked);
+      var current = new FancyCheckBox { Text = vm.CurrentLabel };
+      current.BindDataContext(c => c.Checked, (LayerStateViewModel m) => m.CurrentChecked);
 
       var visible = new FancyCheckBox { Text = vm.VisibleLabel };
       visible.BindDataContext(c => c.Checked, (LayerStateViewModel m) => m.VisibleChecked);
@@ -351,19 +351,19 @@ namespace Commands.Commands.LayerStateManager
 
       // Each checkbox gets all the others in its group as siblings, so a new checkbox has to be
       // added to every SetSiblings list here.
-      label.SetSiblings(visible, locked, color, linetype, printcolor, printwidth, material);
-      visible.SetSiblings(label, locked, color, linetype, printcolor, printwidth, material);
-      locked.SetSiblings(label, visible, color, linetype, printcolor, printwidth, material);
-      color.SetSiblings(label, visible, locked, linetype, printcolor, printwidth, material);
-      linetype.SetSiblings(label, visible, locked, color, printcolor, printwidth, material);
-      printcolor.SetSiblings(label, visible, locked, color, linetype, printwidth, material);
-      printwidth.SetSiblings(label, visible, locked, color, linetype, printcolor, material);
-      material.SetSiblings(label, visible, locked, color, linetype, printcolor, printwidth);
+      current.SetSiblings(visible, locked, color, linetype, printcolor, printwidth, material);
+      visible.SetSiblings(current, locked, color, linetype, printcolor, printwidth, material);
+      locked.SetSiblings(current, visible, color, linetype, printcolor, printwidth, material);
+      color.SetSiblings(current, visible, locked, linetype, printcolor, printwidth, material);
+      linetype.SetSiblings(current, visible, locked, color, printcolor, printwidth, material);
+      printcolor.SetSiblings(current, visible, locked, color, linetype, printwidth, material);
+      printwidth.SetSiblings(current, visible, locked, color, linetype, printcolor, material);
+      material.SetSiblings(current, visible, locked, color, linetype, printcolor, printwidth);
 
       // add padding between the two columns------------------------------.
       // widen the label----------------------------------------.          |
       // |                                                      V          V
-      var leftColumn = new Panel { Content = label, MinimumSize = new Size(120, 0) };
+      var leftColumn = new Panel { Content = current, MinimumSize = new Size(120, 0) };
       var layoutWidth = new TableLayout { Padding = new Padding(15, 0, 0, 0), Spacing = new Size(4, 4) };
       {
         // Two columns of four rows: the left column is current, visible, locked, colour; the right
