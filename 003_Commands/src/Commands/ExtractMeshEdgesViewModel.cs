@@ -414,12 +414,12 @@ namespace Commands.Commands
       // Options are rebuilt every pass so their labels show the current values.
       while (Result.Success == rc)
       {
-        int uOptDouble1Index = -1;
-        int uOptDouble2Index = -1;
+        int uOptGreaterThanAngleIndex = -1;
+        int uOptLessThanAngleIndex = -1;
         int uOptJoinResultsIndex = -1;
         // The toggle is true for unwelded (ExtractBy 0); the first label is the false value, so
         // "Unwelded" shows while it is selected.
-        OptionToggle areaOption = new OptionToggle(ExtractBy == 0,
+        OptionToggle extractByOption = new OptionToggle(ExtractBy == 0,
           Localization.LocalizeCommandOptionValue("BreakAngle", 390),
           Localization.LocalizeCommandOptionValue("Unwelded", 391));
         OptionToggle joinOption = new OptionToggle(JoinResults,
@@ -427,15 +427,15 @@ namespace Commands.Commands
 
         go.ClearCommandOptions();
         int opExtractBy = m_b_select_only
-          ? go.AddOptionToggle(Localization.LocalizeCommandOptionName("SelectBy", 232), ref areaOption)
-          : go.AddOptionToggle(Localization.LocalizeCommandOptionName("ExtractBy", 231), ref areaOption);
+          ? go.AddOptionToggle(Localization.LocalizeCommandOptionName("SelectBy", 232), ref extractByOption)
+          : go.AddOptionToggle(Localization.LocalizeCommandOptionName("ExtractBy", 231), ref extractByOption);
         // Angle options appear only for break-angle mode; otherwise their indices stay -1 and
         // never match.
         if (ExtractBy != 0)
         {
-          uOptDouble1Index = go.AddOption(Localization.LocalizeCommandOptionName("GreaterThanAngle", 233),
+          uOptGreaterThanAngleIndex = go.AddOption(Localization.LocalizeCommandOptionName("GreaterThanAngle", 233),
             GreaterThanAngleDegrees.ToString(CultureInfo.InvariantCulture));
-          uOptDouble2Index = go.AddOption(Localization.LocalizeCommandOptionName("LessThanAngle", 234),
+          uOptLessThanAngleIndex = go.AddOption(Localization.LocalizeCommandOptionName("LessThanAngle", 234),
             LessThanAngleDegrees.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -450,17 +450,17 @@ namespace Commands.Commands
         {
           if (GetResult.Option == res && null != go.Option())
           {
-            if (uOptDouble1Index == go.Option().Index)
+            if (uOptGreaterThanAngleIndex == go.Option().Index)
             {
               GetAngleBetweenFaceNormalsForEdge(true);
             }
-            else if (uOptDouble2Index == go.Option().Index)
+            else if (uOptLessThanAngleIndex == go.Option().Index)
             {
               GetAngleBetweenFaceNormalsForEdge(false);
             }
             else if (opExtractBy == go.Option().Index)
             {
-              ExtractBy = (areaOption.CurrentValue) ? 0 : 1;
+              ExtractBy = (extractByOption.CurrentValue) ? 0 : 1;
             }
             else if (uOptJoinResultsIndex == go.Option().Index)
             {
