@@ -1382,13 +1382,13 @@ namespace Toolbars
                     m_DragAndDropContextMenuClick.iDropIndex = nodeDestGroup == info.Node ? 0 : info.Node.Index;
                     // Copy is the starting value. Within one group, no modifier gives a move (a
                     // reorder), and a modifier turns it into a copy. Across groups, no modifier
-                    // gives a copy, and bCtrl turns it into a move.
+                    // gives a copy, and bShift turns it into a move.
                     m_DragAndDropContextMenuClick.bCopy = true;
                     m_DragAndDropContextMenuClick.nodeDestGroup = nodeDestGroup;
                     m_DragAndDropContextMenuClick.tbgDest = tbgDest;
                     // the group and index being moved from and to get the default drag/drop behavior
-                    bool bCtrl = (e.KeyState & (1 << 2)) == (1 << 2);
-                    bool bShift = (e.KeyState & (1 << 3)) == (1 << 3);
+                    bool bShift = (e.KeyState & (1 << 2)) == (1 << 2);
+                    bool bCtrl = (e.KeyState & (1 << 3)) == (1 << 3);
                     // A right-button drag never acts on drop. It shows contextMenuStripDragDrop at
                     // the drop point, and the user's choice is applied there.
                     if (data.m_Button == MouseButtons.Right)
@@ -1399,7 +1399,7 @@ namespace Toolbars
                     else if (m_DragAndDropContextMenuClick.tbgSrc == tbgDest)
                       m_DragAndDropContextMenuClick.bCopy = bShift || bCtrl;
                     else
-                      if (bCtrl) m_DragAndDropContextMenuClick.bCopy = false;
+                      if (bShift) m_DragAndDropContextMenuClick.bCopy = false;
 
                     if (!bPopupContextMenu)
                     {
