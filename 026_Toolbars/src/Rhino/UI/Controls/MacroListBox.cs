@@ -114,11 +114,11 @@ namespace Rhino.UI.Controls
         m_KeySearchString += string_to_add;
 
       // find the string and select it
-      int foo = FindString(m_KeySearchString);
+      int index = FindString(m_KeySearchString);
       // FindString returns -1 when no item starts with the prefix; the selection then stays where
       // it was.
-      if (foo >= 0)
-        this.SelectedIndex = foo;
+      if (index >= 0)
+        this.SelectedIndex = index;
     }
 
     /// <summary>
@@ -146,9 +146,9 @@ namespace Rhino.UI.Controls
         m_KeySearchString += string_to_add ;
 
       // find the string and select it
-      int foo = FindString(m_KeySearchString);
-      if (foo >= 0)
-        this.SelectedIndex = foo;
+      int index = FindString(m_KeySearchString);
+      if (index >= 0)
+        this.SelectedIndex = index;
 
       // don't allow Draco to see the key
       return true;
