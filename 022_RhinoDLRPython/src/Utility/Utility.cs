@@ -140,12 +140,12 @@ namespace Utility
 
     public static void ClearAllMruRecords()
     {
-      string empty = System.IO.Path.Combine(ConfigDirectory(), "mrurecords.txt");
-      if (System.IO.File.Exists(empty))
+      string path = System.IO.Path.Combine(ConfigDirectory(), "mrurecords.txt");
+      if (System.IO.File.Exists(path))
       {
         try
         {
-          System.IO.File.Delete(empty);
+          System.IO.File.Delete(path);
         }
         catch (System.Exception ex)
         {
@@ -239,14 +239,14 @@ namespace Utility
 
       try
       {
-        string empty = ConfigDirectory();
-        if (!System.IO.Directory.Exists(empty))
-          System.IO.Directory.CreateDirectory(empty);
-        empty = System.IO.Path.Combine(empty, "mrurecords.txt");
+        string path = ConfigDirectory();
+        if (!System.IO.Directory.Exists(path))
+          System.IO.Directory.CreateDirectory(path);
+        path = System.IO.Path.Combine(path, "mrurecords.txt");
         string[] lines = new string[records.Count];
         for (int i = 0; i < records.Count; i++)
           lines[i] = records[i].FullName;
-        System.IO.File.WriteAllLines(empty, lines);
+        System.IO.File.WriteAllLines(path, lines);
       }
       catch (System.Exception ex)
       {
