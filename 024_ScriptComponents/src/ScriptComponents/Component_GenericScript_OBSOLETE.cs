@@ -684,17 +684,17 @@ namespace ScriptComponents
 
       source = RemoveTemplateTags(source);
 
-      SaveFileDialog ofd = new SaveFileDialog();
-      ofd.Title = SourceCodeDialogTitle;
-      ofd.Filter = SourceCodeFileFilter;
-      if (ofd.ShowDialog(Instances.DocumentEditor) == DialogResult.OK)
+      SaveFileDialog dlg = new SaveFileDialog();
+      dlg.Title = SourceCodeDialogTitle;
+      dlg.Filter = SourceCodeFileFilter;
+      if (dlg.ShowDialog(Instances.DocumentEditor) == DialogResult.OK)
       {
         try
         {
-          StreamWriter sw = new StreamWriter(ofd.FileName);
+          StreamWriter sw = new StreamWriter(dlg.FileName);
           sw.Write(source);
           sw.Close();
-          Rhino.RhinoApp.WriteLine(SourceCodeProductName + " code written to: " + ofd.FileName);
+          Rhino.RhinoApp.WriteLine(SourceCodeProductName + " code written to: " + dlg.FileName);
         }
         catch
         {
