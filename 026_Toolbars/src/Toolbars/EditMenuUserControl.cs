@@ -1176,12 +1176,12 @@ namespace Toolbars
         EditMenuItem item = SelectedItem;
         if (null != item && null != item.MenuItem)
         {
-          string items = textBoxSubMenu.Text.Trim();
-          if (!String.IsNullOrEmpty(items))
+          string menu_item_text = textBoxSubMenu.Text.Trim();
+          if (!String.IsNullOrEmpty(menu_item_text))
           {
             IsModified = true;
-            item.MenuItem.TextString = items;
-            item.MenuItem.SubMenu.TextString = items;
+            item.MenuItem.TextString = menu_item_text;
+            item.MenuItem.SubMenu.TextString = menu_item_text;
             item.Update();
             textBoxSubMenu.SelectAll();
           }
