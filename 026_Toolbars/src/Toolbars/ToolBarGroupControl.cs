@@ -1075,10 +1075,10 @@ namespace Toolbars
             {
               // Across files the toolbar is imported into the target file. The new group item
               // records its source file and item ids.
-              var id_mouse_down_on_tool_bar = childTabSource.ToolBar();
-              if (null != id_mouse_down_on_tool_bar)
+              var mouse_down_on_tool_bar = childTabSource.ToolBar();
+              if (null != mouse_down_on_tool_bar)
               {
-                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(id_mouse_down_on_tool_bar);
+                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(mouse_down_on_tool_bar);
                 if (null != new_tool_bar)
                 {
                   var index_insert = m_DragTrackingIndex;
@@ -1087,8 +1087,8 @@ namespace Toolbars
                   using (var tbgiImported = new ToolBarGroupItem())
                   {
                     tbgiImported.CreateID();
-                    tbgiImported.m_ImportedFromFile = id_mouse_down_on_tool_bar.File.ID;
-                    tbgiImported.m_ImportedFromItem = id_mouse_down_on_tool_bar.ID;
+                    tbgiImported.m_ImportedFromFile = mouse_down_on_tool_bar.File.ID;
+                    tbgiImported.m_ImportedFromItem = mouse_down_on_tool_bar.ID;
                     tbgiImported.Text.CopyFrom(new_tool_bar.Text);
                     tbgiImported.ToolBarID = new_tool_bar.ID;
                     index_insert = tbgc.EmbeddedToolBarGroup.AddItemAtIndex(tbgiImported, index_insert);
@@ -1162,16 +1162,16 @@ namespace Toolbars
             }
             else if (idMouseDownOnItem.FileId != tbgc.EmbeddedToolBarGroup.File.ID)
             {
-              var id_mouse_down_on_tool_bar = childTabSource.ToolBar();
-              if (null != id_mouse_down_on_tool_bar)
+              var mouse_down_on_tool_bar = childTabSource.ToolBar();
+              if (null != mouse_down_on_tool_bar)
               {
-                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(id_mouse_down_on_tool_bar);
+                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(mouse_down_on_tool_bar);
                 if (null != new_tool_bar)
                 {
                   var tbgiImported = new ToolBarGroupItem();
                   tbgiImported.CreateID();
-                  tbgiImported.m_ImportedFromFile = id_mouse_down_on_tool_bar.File.ID;
-                  tbgiImported.m_ImportedFromItem = id_mouse_down_on_tool_bar.ID;
+                  tbgiImported.m_ImportedFromFile = mouse_down_on_tool_bar.File.ID;
+                  tbgiImported.m_ImportedFromItem = mouse_down_on_tool_bar.ID;
                   tbgiImported.Text.CopyFrom(new_tool_bar.Text);
                   tbgiImported.ToolBarID = new_tool_bar.ID;
                   var index_insert = m_DragTrackingIndex;
