@@ -1002,11 +1002,11 @@ namespace Toolbars
                     ToolBar itb = ToolBarFromImportID(rfDest.ToolBars, tb.ID);
                     if (null != itb)
                     {
-                      ToolBarGroupItem needed = new ToolBarGroupItem();
-                      needed.Text.CopyFrom(item.Text);   // new text
-                      needed.ToolBarID = itb.ID;
-                      needed.CreateID();
-                      int newIndex = g.AddItem(needed);
+                      ToolBarGroupItem newItem = new ToolBarGroupItem();
+                      newItem.Text.CopyFrom(item.Text);   // new text
+                      newItem.ToolBarID = itb.ID;
+                      newItem.CreateID();
+                      int newIndex = g.AddItem(newItem);
                       // The item at index 0 becomes the active one.
                       if (newIndex == 0)
                         g.ActiveGroupItem = g.ItemFrom(newIndex).ID; // first item is active
