@@ -239,11 +239,11 @@ namespace Toolbars
         // Find the copy of toolBar imported into the group's file. If there is one, membership is
         // tested by the copy's ID; otherwise by toolBar's own ID.
         var index = Group.File.ToolBars.IndexOfImportedItem(toolBar.File.ID, toolBar.ID);
-        var tb_index = Group.File.ToolBars.ItemFrom(index);
+        var import_toolbar = Group.File.ToolBars.ItemFrom(index);
 
-        if (tb_index != null)
+        if (import_toolbar != null)
         {
-          group_item = Group.ItemFromToolBar(tb_index.ID);
+          group_item = Group.ItemFromToolBar(import_toolbar.ID);
         }
         else
         {
