@@ -258,10 +258,10 @@ namespace Toolbars // Name is historical, Toolbar/Rui is now broader than toolba
               tbCopy.BitmapId = Guid.Empty;
               if ( Guid.Empty != tbSrcTmp.BitmapId && !bmDict.ContainsKey(tbSrcTmp.BitmapId) )
               {
-                BitmapCollections.CollectionImageSize sizeEnum = BitmapCollections.CollectionImageSize.Small;
+                BitmapCollections.CollectionImageSize sizeSmall = BitmapCollections.CollectionImageSize.Small;
                 BitmapCollections.CollectionImageSize sizeMedium = BitmapCollections.CollectionImageSize.Medium;
                 BitmapCollections.CollectionImageSize sizeLarge = BitmapCollections.CollectionImageSize.Large;
-                var bmSmall = fileSrc.Bitmaps.CachedExtractedBitmap(sizeEnum, tbSrcTmp.BitmapId);
+                var bmSmall = fileSrc.Bitmaps.CachedExtractedBitmap(sizeSmall, tbSrcTmp.BitmapId);
                 var bmMedium = fileSrc.Bitmaps.CachedExtractedBitmap(sizeMedium, tbSrcTmp.BitmapId);
                 var bmLarge = fileSrc.Bitmaps.CachedExtractedBitmap(sizeLarge, tbSrcTmp.BitmapId);
                 if ( null != bmSmall && null != bmMedium && null != bmLarge )
@@ -372,15 +372,15 @@ namespace Toolbars // Name is historical, Toolbar/Rui is now broader than toolba
         dictMacros.Add(m.ID, Guid.Empty);
         if ( Guid.Empty != m.BitmapId && !dictBitmaps.ContainsKey(m.BitmapId) )
         {
-          BitmapCollections.CollectionImageSize sizeEnum = BitmapCollections.CollectionImageSize.Small;
+          BitmapCollections.CollectionImageSize sizeSmall = BitmapCollections.CollectionImageSize.Small;
           BitmapCollections.CollectionImageSize sizeMedium = BitmapCollections.CollectionImageSize.Medium;
           BitmapCollections.CollectionImageSize sizeLarge = BitmapCollections.CollectionImageSize.Large;
-          var bmBaby = fileSrc.Bitmaps.CachedExtractedBitmap(sizeEnum, m.BitmapId);
-          var bmBooger = fileSrc.Bitmaps.CachedExtractedBitmap(sizeMedium, m.BitmapId);
+          var bmSmall = fileSrc.Bitmaps.CachedExtractedBitmap(sizeSmall, m.BitmapId);
+          var bmMedium = fileSrc.Bitmaps.CachedExtractedBitmap(sizeMedium, m.BitmapId);
           var bmLarge = fileSrc.Bitmaps.CachedExtractedBitmap(sizeLarge, m.BitmapId);
-          if ( null != bmBaby && null != bmBooger && null != bmLarge )
+          if ( null != bmSmall && null != bmMedium && null != bmLarge )
           {
-            dictBitmaps.Add(m.BitmapId, Bitmaps.AddItem(bmBaby, bmBooger, bmLarge));
+            dictBitmaps.Add(m.BitmapId, Bitmaps.AddItem(bmSmall, bmMedium, bmLarge));
           }
         }
       }
