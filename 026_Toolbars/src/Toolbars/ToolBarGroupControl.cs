@@ -3974,12 +3974,12 @@ namespace Toolbars
       if (null != m_TextBox)
       {
         var s = m_TextBox.TextString;
-        var buttons = m_TextBox.DialogResult;
+        var dialog_result = m_TextBox.DialogResult;
 
         m_TextBox.Dispose();
         m_TextBox = null;
 
-        if (!string.IsNullOrEmpty(s) && DialogResult.OK == buttons && i >= 0)
+        if (!string.IsNullOrEmpty(s) && DialogResult.OK == dialog_result && i >= 0)
         {
           var group_item = (null == EmbeddedToolBarGroup) ? null : ItemFromIndex(i);
           if (null != group_item && string.Compare(s, group_item.DisplayString, false) != 0)
