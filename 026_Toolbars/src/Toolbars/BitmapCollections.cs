@@ -265,10 +265,10 @@ namespace Toolbars {
       return rc;
     }
 
-    public static Size BitmapSize(CollectionImageSize bitmap) {
-      if (bitmap == CollectionImageSize.Large)
+    public static Size BitmapSize(CollectionImageSize size) {
+      if (size == CollectionImageSize.Large)
         return BitmapCollection.LargeBitmapSize;
-      else if (bitmap == CollectionImageSize.Small)
+      else if (size == CollectionImageSize.Small)
         return BitmapCollection.SmallBitmapSize;
       return BitmapCollection.NormalBitmapSize;
     }
