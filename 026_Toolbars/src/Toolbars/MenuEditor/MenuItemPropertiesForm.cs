@@ -283,11 +283,11 @@ namespace Toolbars.MenuEditor
         if (System.Guid.Empty == macro.BitmapId)
           macro.BitmapId = File.Bitmaps.AddBlankItem();
 
-        int theID = File.Macros.AddItem(macro);
+        int index = File.Macros.AddItem(macro);
         // AddItem returns an index, and the stored macro is read back through it. The item is
         // filled from the stored macro, not from the disposed local.
         macro.Dispose();
-        Macro newMacro = File.Macros.ItemFrom(theID);
+        Macro newMacro = File.Macros.ItemFrom(index);
         m_EditMenuItem.MacroLibraryID = Guid.Empty;
         m_EditMenuItem.MacroID = newMacro == null ? System.Guid.Empty : newMacro.ID;
         m_EditMenuItem.MenuItemTextString = newMacro == null ? String.Empty : newMacro.MenuTextString;
