@@ -910,8 +910,8 @@ namespace Toolbars.MenuEditor
 
         foreach (Menu m in listMenus)
         {
-          int possibleMenuID = RuiFile.Menus.AddItem(m);
-          Menu addedMenu = RuiFile.Menus.ItemFrom(possibleMenuID);
+          int menuIndex = RuiFile.Menus.AddItem(m);
+          Menu addedMenu = RuiFile.Menus.ItemFrom(menuIndex);
           if (null != addedMenu)
             addedMenu.CreateMenu();
         }
