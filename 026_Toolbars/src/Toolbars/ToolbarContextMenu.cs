@@ -157,22 +157,22 @@ namespace Toolbars
         if (tb != null)
         {
           ToolBarItem tbi = new ToolBarItem();
-          // A negative token means the item was not added; otherwise an empty item is placed first
+          // A negative index means the item was not added; otherwise an empty item is placed first
           // and deleted again unless the editor returns OK.
-          int new_token = tb.AddItem(tbi);
-          if (new_token >= 0)
+          int new_index = tb.AddItem(tbi);
+          if (new_index >= 0)
           {
 
-            ToolBarItem new_tbi = tb.ItemFrom(new_token);
+            ToolBarItem new_tbi = tb.ItemFrom(new_index);
             if (new_tbi != null && DialogResult.OK == ButtonEditor.Edit(null, new_tbi))
             {
               m_group_control.SizeToContent(true);
             }
             else
-              tb.DeleteItem(new_token);
+              tb.DeleteItem(new_index);
           }
           // The local item is disposed in every case; the toolbar works from the one fetched by
-          // token.
+          // index.
           tbi.Dispose();
         }
       }
