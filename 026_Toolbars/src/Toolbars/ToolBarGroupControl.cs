@@ -806,13 +806,13 @@ namespace Toolbars
 
         if (null != item && item.DisplayAsMenu)
         {
-          var tbg = item.ToolBar();
-          if (null != tbg)
+          var tb = item.ToolBar();
+          if (null != tb)
           {
             m_bMenuOpened = false;
             MenuHeader.ShowMenuHeader(this, item, RectangleToScreen(m_items[index].m_r));
             ToolBarAndGroupMenu.MainMenu.Menu.Opened += MenuOpened;
-            ToolBarAndGroupMenu.MainMenu.DisplayToolBarControlMenu(true, this, m_tool_bar_control, tbg, null, RectangleToScreen(m_items[index].m_r), 0);
+            ToolBarAndGroupMenu.MainMenu.DisplayToolBarControlMenu(true, this, m_tool_bar_control, tb, null, RectangleToScreen(m_items[index].m_r), 0);
             m_bMenuShown = m_bMenuOpened;
             if(!m_bMenuOpened)
             {
