@@ -325,12 +325,12 @@ namespace Rhino.UI.Controls
 					this.Focus();
 					this.Select();
 
-					ToolBarControl tb = this.ToolBarControl;
-					if (tb != null)
+					ToolBarControl tbc = this.ToolBarControl;
+					if (tbc != null)
 					{
-						tb.Focus();
-						tb.Select();
-						tb.Capture = true;
+						tbc.Focus();
+						tbc.Select();
+						tbc.Capture = true;
 					}
 				}
 			}
@@ -348,19 +348,19 @@ namespace Rhino.UI.Controls
 			if (groupPopUp != null && groupPopUp.m_PopUp.Visible)
 				groupPopUp.m_PopUp.Close();
 
-			Toolbars.ToolBarControl tb = this.m_PoppedUpFromControl as Toolbars.ToolBarControl;
-			if (tb != null)
+			Toolbars.ToolBarControl tbc = this.m_PoppedUpFromControl as Toolbars.ToolBarControl;
+			if (tbc != null)
 			{
 				//zero the sticky that cascaded the toolbar now we're done
-				Toolbars.ToolBarItem item = (tb.EmbeddedToolBar == null ? null : tb.EmbeddedToolBar.ItemFrom(tb.m_iCascadeToolBarPoppedUp));
+				Toolbars.ToolBarItem item = (tbc.EmbeddedToolBar == null ? null : tbc.EmbeddedToolBar.ItemFrom(tbc.m_iCascadeToolBarPoppedUp));
 				if (item != null)
 				{
 					item.State = System.Windows.Forms.VisualStyles.PushButtonState.Normal;
-					tb.Refresh();
+					tbc.Refresh();
 				}
 				// -1 marks that no cascade item is popped up from this toolbar control any more;
 				// it is reset even when no item was found.
-				tb.m_iCascadeToolBarPoppedUp = -1;
+				tbc.m_iCascadeToolBarPoppedUp = -1;
 	}
 		}
 
