@@ -291,35 +291,35 @@ namespace Toolbars {
     /// Returns null only for an enum value outside the three defined sizes, which is why the
     /// callers below check for null.
     /// </summary>
-    internal BitmapCollection GetBitmapCollection(CollectionImageSize bmp) {
-      return bmp == CollectionImageSize.Small ? m_small_collection
-        : bmp == CollectionImageSize.Large ? m_large_collection
-        : bmp == CollectionImageSize.Medium ? m_medium_collection
+    internal BitmapCollection GetBitmapCollection(CollectionImageSize size) {
+      return size == CollectionImageSize.Small ? m_small_collection
+        : size == CollectionImageSize.Large ? m_large_collection
+        : size == CollectionImageSize.Medium ? m_medium_collection
         : (BitmapCollection)null;
     }
 
     #region Legacy command support
 
-    internal bool ExportToPngFile(CollectionImageSize bmp, string sFileName) {
-      var pCollection = GetBitmapCollection(bmp);
+    internal bool ExportToPngFile(CollectionImageSize size, string sFileName) {
+      var pCollection = GetBitmapCollection(size);
       return pCollection != null && pCollection.ExportToPngFile(sFileName);
     }
 
-    public bool Exists(CollectionImageSize bmp, Guid guid) {
-      var collection = GetBitmapCollection(bmp);
+    public bool Exists(CollectionImageSize size, Guid guid) {
+      var collection = GetBitmapCollection(size);
       return (collection != null && collection.Exists(guid));
     }
 
-    public Bitmap CachedExtractedBitmap(CollectionImageSize bmp, Guid guid) {
-      var collection = GetBitmapCollection(bmp);
+    public Bitmap CachedExtractedBitmap(CollectionImageSize size, Guid guid) {
+      var collection = GetBitmapCollection(size);
       if (collection == null) {
         return null;
       }
       return collection.CachedExtractedBitmap(guid);
     }
 
-    public Bitmap ExtractBitmap(CollectionImageSize bmp, Guid guid) {
-      var collection = GetBitmapCollection(bmp);
+    public Bitmap ExtractBitmap(CollectionImageSize size, Guid guid) {
+      var collection = GetBitmapCollection(size);
       if (collection == null) {
         return null;
       }
