@@ -476,7 +476,7 @@ namespace RhinoDLR_Python
         Directory.CreateDirectory(SettingsDirectory);
 
       string lib_dir = Path.Combine(LibDirectory(), "rhinoscript");
-      string ghpythonlib_temp = Path.Combine(LibDirectory(), "ghpythonlib");
+      string ghpythonlib_dir = Path.Combine(LibDirectory(), "ghpythonlib");
       var ghpy_fpath = Path.Combine(SettingsDirectory, "ghpy_version.txt");
       // The ghpy version marker is removed whenever the library is rewritten.
       if (File.Exists(ghpy_fpath))
@@ -489,12 +489,12 @@ namespace RhinoDLR_Python
       {
         Directory.Delete(lib_dir, true);
       }
-      if (Directory.Exists(ghpythonlib_temp))
+      if (Directory.Exists(ghpythonlib_dir))
       {
-        Directory.Delete(ghpythonlib_temp, true);
+        Directory.Delete(ghpythonlib_dir, true);
       }
       Directory.CreateDirectory(lib_dir);
-      Directory.CreateDirectory(ghpythonlib_temp);
+      Directory.CreateDirectory(ghpythonlib_dir);
 
       DirectoryInfo samples_dir_info = null;
 
