@@ -131,10 +131,10 @@ namespace RhinoDLR_Python
         if (attrname.Contains("<") || attrname.Contains(">") || attrname.StartsWith("__"))
           continue;
 
-        var mi = key.Value as IronPython.Runtime.PythonFunction;
-        if (mi is not null)
+        var func = key.Value as IronPython.Runtime.PythonFunction;
+        if (func is not null)
         {
-          BuildFunction(mi, item);
+          BuildFunction(func, item);
           item_count++;
         }
         else if (isscriptcontext)
