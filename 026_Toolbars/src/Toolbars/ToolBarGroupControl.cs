@@ -806,13 +806,13 @@ namespace Toolbars
 
         if (null != item && item.DisplayAsMenu)
         {
-          var tbg = item.ToolBar();
-          if (null != tbg)
+          var tb = item.ToolBar();
+          if (null != tb)
           {
             m_bMenuOpened = false;
             MenuHeader.ShowMenuHeader(this, item, RectangleToScreen(m_items[index].m_r));
             ToolBarAndGroupMenu.MainMenu.Menu.Opened += MenuOpened;
-            ToolBarAndGroupMenu.MainMenu.DisplayToolBarControlMenu(true, this, m_tool_bar_control, tbg, null, RectangleToScreen(m_items[index].m_r), 0);
+            ToolBarAndGroupMenu.MainMenu.DisplayToolBarControlMenu(true, this, m_tool_bar_control, tb, null, RectangleToScreen(m_items[index].m_r), 0);
             m_bMenuShown = m_bMenuOpened;
             if(!m_bMenuOpened)
             {
@@ -1075,10 +1075,10 @@ namespace Toolbars
             {
               // Across files the toolbar is imported into the target file. The new group item
               // records its source file and item ids.
-              var id_mouse_down_on_tool_bar = childTabSource.ToolBar();
-              if (null != id_mouse_down_on_tool_bar)
+              var mouse_down_on_tool_bar = childTabSource.ToolBar();
+              if (null != mouse_down_on_tool_bar)
               {
-                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(id_mouse_down_on_tool_bar);
+                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(mouse_down_on_tool_bar);
                 if (null != new_tool_bar)
                 {
                   var index_insert = m_DragTrackingIndex;
@@ -1087,8 +1087,8 @@ namespace Toolbars
                   using (var tbgiImported = new ToolBarGroupItem())
                   {
                     tbgiImported.CreateID();
-                    tbgiImported.m_ImportedFromFile = id_mouse_down_on_tool_bar.File.ID;
-                    tbgiImported.m_ImportedFromItem = id_mouse_down_on_tool_bar.ID;
+                    tbgiImported.m_ImportedFromFile = mouse_down_on_tool_bar.File.ID;
+                    tbgiImported.m_ImportedFromItem = mouse_down_on_tool_bar.ID;
                     tbgiImported.Text.CopyFrom(new_tool_bar.Text);
                     tbgiImported.ToolBarID = new_tool_bar.ID;
                     index_insert = tbgc.EmbeddedToolBarGroup.AddItemAtIndex(tbgiImported, index_insert);
@@ -1162,16 +1162,16 @@ namespace Toolbars
             }
             else if (idMouseDownOnItem.FileId != tbgc.EmbeddedToolBarGroup.File.ID)
             {
-              var id_mouse_down_on_tool_bar = childTabSource.ToolBar();
-              if (null != id_mouse_down_on_tool_bar)
+              var mouse_down_on_tool_bar = childTabSource.ToolBar();
+              if (null != mouse_down_on_tool_bar)
               {
-                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(id_mouse_down_on_tool_bar);
+                var new_tool_bar = tbgc.EmbeddedToolBarGroup.File.ImportToolBarFromOtherFile(mouse_down_on_tool_bar);
                 if (null != new_tool_bar)
                 {
                   var tbgiImported = new ToolBarGroupItem();
                   tbgiImported.CreateID();
-                  tbgiImported.m_ImportedFromFile = id_mouse_down_on_tool_bar.File.ID;
-                  tbgiImported.m_ImportedFromItem = id_mouse_down_on_tool_bar.ID;
+                  tbgiImported.m_ImportedFromFile = mouse_down_on_tool_bar.File.ID;
+                  tbgiImported.m_ImportedFromItem = mouse_down_on_tool_bar.ID;
                   tbgiImported.Text.CopyFrom(new_tool_bar.Text);
                   tbgiImported.ToolBarID = new_tool_bar.ID;
                   var index_insert = m_DragTrackingIndex;
@@ -3974,12 +3974,12 @@ namespace Toolbars
       if (null != m_TextBox)
       {
         var s = m_TextBox.TextString;
-        var buttons = m_TextBox.DialogResult;
+        var dialog_result = m_TextBox.DialogResult;
 
         m_TextBox.Dispose();
         m_TextBox = null;
 
-        if (!string.IsNullOrEmpty(s) && DialogResult.OK == buttons && i >= 0)
+        if (!string.IsNullOrEmpty(s) && DialogResult.OK == dialog_result && i >= 0)
         {
           var group_item = (null == EmbeddedToolBarGroup) ? null : ItemFromIndex(i);
           if (null != group_item && string.Compare(s, group_item.DisplayString, false) != 0)
