@@ -108,7 +108,7 @@ namespace CurveComponents
 		/// </summary>
 		private static Eto.Drawing.Bitmap ResizeBmp(Eto.Drawing.Image bmp)
 		{
-			var destRect = new Rectangle(bmp.Size);
+			var sourceRect = new Rectangle(bmp.Size);
 			var destImage = new Eto.Drawing.Bitmap(64, 64, PixelFormat.Format24bppRgb);
 
 			var graphics = new Eto.Drawing.Graphics(destImage)
@@ -117,7 +117,7 @@ namespace CurveComponents
 				PixelOffsetMode = PixelOffsetMode.Half,
 				AntiAlias = true,
 			};
-			graphics.DrawImage(bmp, destRect, new Rectangle(destImage.Size));
+			graphics.DrawImage(bmp, sourceRect, new Rectangle(destImage.Size));
 			// Disposing the graphics ends drawing on destImage before it is returned.
 			graphics.Dispose();
 			return destImage;
