@@ -22,7 +22,7 @@ namespace CurveComponents
         public System.Windows.Forms.DialogResult Result = System.Windows.Forms.DialogResult.Cancel;
         private readonly ListViewDialog m_lvd = new ListViewDialog();
         private readonly TextArea m_urls_text_box = new TextArea();
-        private readonly NumericStepper m_digital_scroller;
+        private readonly NumericStepper m_cycle_delay_stepper;
         private readonly CheckBox m_chk_randomize_order;
         private readonly CheckBox m_chk_use_local_images;
         private readonly CheckBox m_chk_use_remote_images;
@@ -42,7 +42,7 @@ namespace CurveComponents
             };
 
             // Cycle delay in whole seconds, limited to 1..9999 with a default of 20.
-            m_digital_scroller = new NumericStepper()
+            m_cycle_delay_stepper = new NumericStepper()
             {
                 DecimalPlaces = 0,
                 MinValue = 1,
@@ -66,7 +66,7 @@ namespace CurveComponents
                         },
                         new TableCell()
                         {
-                            Control = m_digital_scroller
+                            Control = m_cycle_delay_stepper
                         },
                         new TableCell()
                         {
@@ -209,8 +209,8 @@ namespace CurveComponents
         {
             // The stepper holds a double; with zero decimal places it converts to the whole number
             // shown.
-            get => System.Convert.ToInt32(m_digital_scroller.Value);
-            set => m_digital_scroller.Value = value;
+            get => System.Convert.ToInt32(m_cycle_delay_stepper.Value);
+            set => m_cycle_delay_stepper.Value = value;
         }
 
         public bool RandomizeOrder
