@@ -88,14 +88,14 @@ namespace GrasshopperPlugin
       if (e.Name.StartsWith(genericTarget, StringComparison.OrdinalIgnoreCase))
         try
         {
-          var asmfile = IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-          var path = IO.Path.Combine(asmfile, genericTarget + ".dll");
+          var asmFolder = IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+          var path = IO.Path.Combine(asmFolder, genericTarget + ".dll");
           // When the dll is not beside this plug-in, the first match in any subfolder is used and
           // the user is told which path was picked.
           if (!IO.File.Exists(path))
           {
             // expected location doesn't exist. we'll try looking in the subfolders instead.
-            var alternatives = IO.Directory.GetFiles(asmfile, $"{genericTarget}.dll", IO.SearchOption.AllDirectories);
+            var alternatives = IO.Directory.GetFiles(asmFolder, $"{genericTarget}.dll", IO.SearchOption.AllDirectories);
             if (alternatives.Length > 0)
             {
               path = alternatives[0];
