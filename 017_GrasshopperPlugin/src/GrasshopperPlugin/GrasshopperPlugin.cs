@@ -232,7 +232,7 @@ namespace GrasshopperPlugin
       if (docs == null)
         return;
 
-      var template_file = false;
+      var any_available = false;
       // Any open document that is still available keeps the editor window visible; with none, it
       // is hidden.
       if (docs.Length != 0)
@@ -240,13 +240,13 @@ namespace GrasshopperPlugin
         foreach (var d in docs)
           if (d.IsAvailable)
           {
-            template_file = true;
+            any_available = true;
             break;
           }
 
         if (Instances.DocumentEditor == null)
           return;
-        if (!template_file)
+        if (!any_available)
           Instances.DocumentEditor.Visible = false;
       }
 
