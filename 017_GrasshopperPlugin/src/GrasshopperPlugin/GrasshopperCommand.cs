@@ -256,9 +256,9 @@ namespace GrasshopperPlugin
       var file = dialog.FileName;
       if (!System.IO.File.Exists(file))
         return Result.Failure;
-      var gp = "Comma separated list of object names to bake";
+      var prompt = "Comma separated list of object names to bake";
       var names = string.Empty;
-      if (RhinoGet.GetString(gp, false, ref names) != Result.Success)
+      if (RhinoGet.GetString(prompt, false, ref names) != Result.Success)
         return Result.Cancel;
       // Empty entries are dropped and each name is trimmed, so "a, ,b" yields "a", " " trimmed to
       // "", and "b"; only blank-only entries survive as empty strings.
