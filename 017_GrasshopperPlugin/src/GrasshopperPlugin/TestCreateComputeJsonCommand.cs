@@ -37,13 +37,13 @@ namespace GrasshopperPlugin
         json.AppendLine("  \"input\": [");
         // Becomes true once an entry is written. It puts the comma before every later entry, so
         // the array never gets a trailing comma.
-        bool first = false;
+        bool written = false;
         foreach (var p in contextParams)
         {
-          if (first)
+          if (written)
             json.AppendLine(",");
           WriteComponentJson(p as IGH_DocumentObject, json);
-          first = true;
+          written = true;
         }
 
         // Entries end without a newline, so the last one needs its line closed here.
