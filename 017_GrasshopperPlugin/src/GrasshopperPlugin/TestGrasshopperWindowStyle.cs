@@ -26,11 +26,11 @@ namespace GrasshopperPlugin
     {
       // Flips the stored flag. It defaults to false, so the first run turns the app-window style
       // on.
-      bool windowIsLowerZOrder = Instances.Settings.GetValue("DocumentEditor:AppWindow", false);
-      windowIsLowerZOrder = !windowIsLowerZOrder;
-      Instances.Settings.SetValue("DocumentEditor:AppWindow", windowIsLowerZOrder);
+      bool showAsAppWindow = Instances.Settings.GetValue("DocumentEditor:AppWindow", false);
+      showAsAppWindow = !showAsAppWindow;
+      Instances.Settings.SetValue("DocumentEditor:AppWindow", showAsAppWindow);
 
-      RhinoApp.WriteLine($"Show grasshopper window as separate app window = {windowIsLowerZOrder}");
+      RhinoApp.WriteLine($"Show grasshopper window as separate app window = {showAsAppWindow}");
 
       // The setting is saved even when no editor exists. The live window is only restyled when one
       // is open.
@@ -42,7 +42,7 @@ namespace GrasshopperPlugin
         long windowStyle = windowStyleRaw.ToInt64();
         // 0x00040000 is WS_EX_APPWINDOW. Only this bit is set or cleared and all other extended
         // style bits are kept.
-        if (windowIsLowerZOrder)
+        if (showAsAppWindow)
           windowStyle = windowStyle | 0x00040000L;
         else
           windowStyle = windowStyle & ~0x00040000L;
