@@ -184,14 +184,14 @@ namespace ContextualComponents
         }
       }
 
-      var atomic = false;
+      var written = false;
       foreach(var v in values)
       {
-        if (atomic)
+        if (written)
           sb.AppendLine(",");
         // Booleans are written as quoted strings such as "True", not as JSON literals.
         sb.Append(w + string.Format("  \"{0}\"", v));
-        atomic = true;
+        written = true;
       }
       
       sb.AppendLine();

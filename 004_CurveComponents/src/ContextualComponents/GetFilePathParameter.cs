@@ -145,13 +145,13 @@ namespace ContextualComponents
         }
       }
 
-      var atomic = false;
+      var written = false;
       foreach (var v in values)
       {
-        if (atomic)
+        if (written)
           sb.AppendLine(",");
         sb.Append(w + "  " + Newtonsoft.Json.JsonConvert.ToString(v));
-        atomic = true;
+        written = true;
       }
 
       sb.AppendLine();

@@ -317,13 +317,13 @@ namespace ContextualComponents
         }
       }
 
-      var atomic = false;
+      var written = false;
       foreach(var v in values)
       {
-        if (atomic)
+        if (written)
           sb.AppendLine(",");
         sb.Append(w + string.Format("  {0}", v));
-        atomic = true;
+        written = true;
       }
       
       sb.AppendLine();

@@ -344,10 +344,10 @@ namespace ContextualComponents
 
             // After the first item this flag is true, so every later object is preceded by a
             // comma.
-            var first = false;
+            var written = false;
             foreach (var pt in lines)
             {
-                if (first)
+                if (written)
                     sb.AppendLine(",");
 
                 // The doubled braces are escaped literal braces in String.Format. Numbers use the
@@ -356,7 +356,7 @@ namespace ContextualComponents
                     "  {{\"from\": [{0},{1},{2}], \"to\": [{3},{4},{5}]}}",
                     pt.FromX, pt.FromY, pt.FromZ, pt.ToX, pt.ToY, pt.ToZ
                 ));
-                first = true;
+                written = true;
             }
 
             sb.AppendLine();

@@ -320,19 +320,19 @@ namespace ContextualComponents
                     vdt.Add(vd);
                 }
             }
-            // The name is misleading: the flag becomes true after the first item, so commas go
-            // before every item except the first.
-            bool first_item = false;
+            // The flag becomes true after the first item, so commas go before every item except
+            // the first.
+            bool written = false;
             foreach (double value in vdt)
             {
-                if (first_item)
+                if (written)
                 {
                     sb.AppendLine(",");
                 }
                 // Values use invariant culture formatting, so the decimal separator is always a point.
                 sb.Append(JsonOutput + "" + "  " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                first_item = true;
+                written = true;
             }
 
             sb.AppendLine();

@@ -256,16 +256,16 @@ namespace ContextualComponents
 
             // After the first item this flag is true, so every later item is preceded by a comma.
             // Two points give "[\n  [0,0,0],\n  [1,2,3]\n]".
-            var first = false;
+            var written = false;
             foreach(var pt in points)
             {
-                if (first)
+                if (written)
                     sb.AppendLine(",");
 
                 // Numbers are formatted with the invariant culture, so the decimal separator is
                 // always a period and the array syntax stays intact.
                 sb.Append(pad + String.Format(System.Globalization.CultureInfo.InvariantCulture, "  [{0},{1},{2}]", pt.X, pt.Y, pt.Z));
-                first = true;
+                written = true;
             }
 
             sb.AppendLine();

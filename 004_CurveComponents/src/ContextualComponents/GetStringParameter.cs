@@ -193,14 +193,14 @@ namespace ContextualComponents
         }
       }
 
-      var atomic = false;
+      var written = false;
       foreach(var v in values)
       {
-        if (atomic)
+        if (written)
           sb.AppendLine(",");
         // Strings are written between quotes with JSON escaping.
         sb.Append(w + "  " + Newtonsoft.Json.JsonConvert.ToString(v));
-        atomic = true;
+        written = true;
       }
       
       sb.AppendLine();
