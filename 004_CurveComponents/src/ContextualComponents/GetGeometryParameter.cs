@@ -332,10 +332,10 @@ namespace ContextualComponents
         public override string VolatileDataToJsonArray(int padding)
         {
             // The geometry JSON is always an empty array; only the closing bracket is indented.
-            string JsonOutput = "".PadRight(padding);
+            string pad = "".PadRight(padding);
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.AppendLine("[");
-            sb.AppendLine(JsonOutput + "]");
+            sb.AppendLine(pad + "]");
             return sb.ToString();
         }
 

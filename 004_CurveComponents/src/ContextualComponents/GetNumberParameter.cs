@@ -308,7 +308,7 @@ namespace ContextualComponents
         //This function uses the input data to build and return a JSON string representing the data.
         public override string VolatileDataToJsonArray(int padding)
         {
-            string JsonOutput = "".PadRight(padding);
+            string pad = "".PadRight(padding);
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.AppendLine("[");
@@ -330,13 +330,13 @@ namespace ContextualComponents
                     sb.AppendLine(",");
                 }
                 // Values use invariant culture formatting, so the decimal separator is always a point.
-                sb.Append(JsonOutput + "" + "  " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                sb.Append(pad + "" + "  " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                 written = true;
             }
 
             sb.AppendLine();
-            sb.AppendLine(JsonOutput + "]");
+            sb.AppendLine(pad + "]");
             return sb.ToString();
         }
 
