@@ -338,14 +338,14 @@ namespace ContextualComponents
             {
                 // The true argument makes AllData skip null items. Values that do not cast to Line
                 // are dropped.
-                if (val.CastTo(out Line pt))
-                    lines.Add(pt);
+                if (val.CastTo(out Line line))
+                    lines.Add(line);
             }
 
             // After the first item this flag is true, so every later object is preceded by a
             // comma.
             var written = false;
-            foreach (var pt in lines)
+            foreach (var line in lines)
             {
                 if (written)
                     sb.AppendLine(",");
@@ -354,7 +354,7 @@ namespace ContextualComponents
                 // invariant culture, so the decimal separator is always a period.
                 sb.Append(pad + String.Format(System.Globalization.CultureInfo.InvariantCulture,
                     "  {{\"from\": [{0},{1},{2}], \"to\": [{3},{4},{5}]}}",
-                    pt.FromX, pt.FromY, pt.FromZ, pt.ToX, pt.ToY, pt.ToZ
+                    line.FromX, line.FromY, line.FromZ, line.ToX, line.ToY, line.ToZ
                 ));
                 written = true;
             }
