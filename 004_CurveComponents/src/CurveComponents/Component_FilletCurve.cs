@@ -99,7 +99,7 @@ namespace CurveComponents
                     tdist = Math.Min(Math.Abs(t - t0), Math.Abs(t - t1));
                 }
             }
-            double pt;
+            double t2Fillet;
             while(true)
             {
                 Curve crv1 = crv;
@@ -144,7 +144,7 @@ namespace CurveComponents
                 domain = crv.Domain;
                 double t1Base = domain.Max;
                 Plane filletPlane;
-                if (!Curve.GetFilletPoints(crv, crv, r, t0Base, t1Base, out t1, out pt, out filletPlane))
+                if (!Curve.GetFilletPoints(crv, crv, r, t0Base, t1Base, out t1, out t2Fillet, out filletPlane))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
@@ -153,15 +153,15 @@ namespace CurveComponents
 
                 // GetFilletPoints may return the two points in either order; Trim needs the lower
                 // parameter first.
-                if (pt < t1)
+                if (t2Fillet < t1)
                 {
                     double swap = t1;
-                    t1 = pt;
-                    pt = swap;
+                    t1 = t2Fillet;
+                    t2Fillet = swap;
                 }
                 // The kept piece runs between the fillet points, and the arc starts at its end
                 // tangent and closes back to its start.
-                Curve curve1 = crv.Trim(t1, pt);
+                Curve curve1 = crv.Trim(t1, t2Fillet);
                 Arc v10 = new Arc(curve1.PointAtEnd, curve1.TangentAtEnd, curve1.PointAtStart);
                 Curve[] curveArray1 = Curve.JoinCurves(new Curve[]
                 {
@@ -197,7 +197,7 @@ namespace CurveComponents
                 domain = curve2.Domain;
                 double t1Base = domain.Min;
                 Plane filletPlane;
-                if (!Curve.GetFilletPoints(curve1, curve2, r, t0Base, t1Base, out t1, out pt, out filletPlane))
+                if (!Curve.GetFilletPoints(curve1, curve2, r, t0Base, t1Base, out t1, out t2Fillet, out filletPlane))
                 {
                     DA.SetData(0, crv);
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Fillet failed");
@@ -207,7 +207,7 @@ namespace CurveComponents
                 // Trimming to the fillet points cuts away the sharp corner; the arc then bridges
                 // the gap, tangent to the first piece.
                 curve1 = curve1.Trim(curve1.Domain.Min, t1);
-                curve2 = curve2.Trim(pt, curve2.Domain.Max);
+                curve2 = curve2.Trim(t2Fillet, curve2.Domain.Max);
                 Arc arc = new Arc(curve1.PointAtEnd, curve1.TangentAtEnd, curve2.PointAtStart);
                 Curve[] curveArray1 = Curve.JoinCurves(new Curve[]
                 {
