@@ -162,11 +162,11 @@ namespace CurveComponents
                 // The kept piece runs between the fillet points, and the arc starts at its end
                 // tangent and closes back to its start.
                 Curve curve1 = crv.Trim(t1, t2Fillet);
-                Arc v10 = new Arc(curve1.PointAtEnd, curve1.TangentAtEnd, curve1.PointAtStart);
+                Arc arc = new Arc(curve1.PointAtEnd, curve1.TangentAtEnd, curve1.PointAtStart);
                 Curve[] curveArray1 = Curve.JoinCurves(new Curve[]
                 {
                   curve1,
-                  new ArcCurve(v10)
+                  new ArcCurve(arc)
                 }, GH_Component.DocumentTolerance());
                 if (curveArray1 == null)
                 {
