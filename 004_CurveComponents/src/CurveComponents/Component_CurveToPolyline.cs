@@ -82,16 +82,16 @@ namespace CurveComponents
             // min.
             if (maxe < mine) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Maximum edge length must be larger than minimum edge length"); return; }
 
-            int layoutMode = 0;
-            int minSegCount = 0;
-            double includeParPoints = 0.0;
-            double parametricTol = 0.0;
-            bool showInvisible = true;
+            int mainSegmentCount = 0;
+            int subSegmentCount = 0;
+            double maxChordLengthRatio = 0.0;
+            double maxAspectRatio = 0.0;
+            bool keepStartPoint = true;
 
             // The fixed arguments are passed in RhinoCommon's positional order, so changing the
             // signature means changing the argument order too.
-            PolylineCurve pline = crv.ToPolyline(layoutMode, minSegCount, tangl, includeParPoints, 
-                                                    parametricTol, tdist, mine, maxe, showInvisible);
+            PolylineCurve pline = crv.ToPolyline(mainSegmentCount, subSegmentCount, tangl, maxChordLengthRatio, 
+                                                    maxAspectRatio, tdist, mine, maxe, keepStartPoint);
 
             // Failure still sets both outputs, with an empty polyline and a count of 0.
             if (pline == null) { DA.SetData(0, null); DA.SetData(1, 0); return; }
