@@ -248,11 +248,11 @@ namespace MathComponents.TimeComponents
                 result = ClockHand.Hour;
             }
 
-            var minDist = MinuteHand.DistanceTo(point, true);
+            var minuteDist = MinuteHand.DistanceTo(point, true);
 
-            if (minDist < dist)
+            if (minuteDist < dist)
             {
-                dist = minDist;
+                dist = minuteDist;
                 result = ClockHand.Minute;
             }
 
