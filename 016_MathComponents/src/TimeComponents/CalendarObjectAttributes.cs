@@ -97,12 +97,12 @@ namespace MathComponents.TimeComponents
 		/// </summary>
 		private RectangleF YearFrame(int year)
 		{
-			RectangleF rectangleF = this.YearReticle;
+			RectangleF frame = this.YearReticle;
 			// The checked multiply throws on overflow. The loop that calls this keeps year at or
 			// below 6000, so year*40 stays far below int.MaxValue.
-			rectangleF.X += (float)checked(year * ReticleWidth);
-			rectangleF.X -= Convert.ToSingle(decimal.Multiply(this.YearParameter, new decimal(40L)));
-			return rectangleF;
+			frame.X += (float)checked(year * ReticleWidth);
+			frame.X -= Convert.ToSingle(decimal.Multiply(this.YearParameter, new decimal(40L)));
+			return frame;
 		}
 
 		/// <summary>
@@ -110,10 +110,10 @@ namespace MathComponents.TimeComponents
 		/// </summary>
 		private RectangleF MonthFrame(int month)
 		{
-			RectangleF rectangleF = this.MonthReticle;
-			rectangleF.X += (float)checked(month * ReticleWidth);
-			rectangleF.X -= Convert.ToSingle(decimal.Multiply(this.MonthParameter, new decimal(40L)));
-			return rectangleF;
+			RectangleF frame = this.MonthReticle;
+			frame.X += (float)checked(month * ReticleWidth);
+			frame.X -= Convert.ToSingle(decimal.Multiply(this.MonthParameter, new decimal(40L)));
+			return frame;
 		}
 
 		public CalendarObjectAttributes(CalendarObject owner)
