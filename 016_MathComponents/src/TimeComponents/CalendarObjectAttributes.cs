@@ -101,7 +101,7 @@ namespace MathComponents.TimeComponents
 			// The checked multiply throws on overflow. The loop that calls this keeps year at or
 			// below 6000, so year*40 stays far below int.MaxValue.
 			frame.X += (float)checked(year * ReticleWidth);
-			frame.X -= Convert.ToSingle(decimal.Multiply(this.YearParameter, new decimal(40L)));
+			frame.X -= Convert.ToSingle(decimal.Multiply(this.YearParameter, new decimal(ReticleWidth)));
 			return frame;
 		}
 
@@ -112,7 +112,7 @@ namespace MathComponents.TimeComponents
 		{
 			RectangleF frame = this.MonthReticle;
 			frame.X += (float)checked(month * ReticleWidth);
-			frame.X -= Convert.ToSingle(decimal.Multiply(this.MonthParameter, new decimal(40L)));
+			frame.X -= Convert.ToSingle(decimal.Multiply(this.MonthParameter, new decimal(ReticleWidth)));
 			return frame;
 		}
 
