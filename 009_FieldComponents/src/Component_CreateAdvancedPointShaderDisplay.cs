@@ -57,7 +57,7 @@ namespace FieldComponents
             double rot = 0.0;
             System.Drawing.Color fill = System.Drawing.Color.Empty;
             System.Drawing.Color edge = System.Drawing.Color.Empty;
-            bool local = false;
+            bool adjust = false;
             double width = 0.0;
 
             // Any missing input ends this iteration with no output and no message.
@@ -68,7 +68,7 @@ namespace FieldComponents
             if (!DA.GetData(4, ref fill)) return;
             if (!DA.GetData(5, ref edge)) return;
             if (!DA.GetData(6, ref width)) return;
-            if (!DA.GetData(7, ref local)) return;
+            if (!DA.GetData(7, ref adjust)) return;
 
             // A zero or negative primary size also produces no output, silently.
             if (size1 <= 0) return;
@@ -91,7 +91,7 @@ namespace FieldComponents
             // when drawing. Sizes, width and rotation are narrowed to float.
             var p = new SymbolDisplay
             {
-                WorldSpace = local,
+                WorldSpace = adjust,
                 Style = symbol,
                 PrimaryRadius = (float)size1,
                 SecondaryRadius = (float)size2,
