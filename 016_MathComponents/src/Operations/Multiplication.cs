@@ -350,48 +350,48 @@ namespace MathComponents.Operations
             // Each channel is normalised to 0..1, so the products stay within 0..1 and scale back
             // to 0..255. For example, 128 and 255 give round(255·(128/255)·1) = 128.
             var Ar = a.Value.R / 255.0;
-            var Ag = a.Value.B / 255.0;
-            var Ab = a.Value.G / 255.0;
+            var Ab = a.Value.B / 255.0;
+            var Ag = a.Value.G / 255.0;
             var Aa = a.Value.A / 255.0;
 
             var Br = b.Value.R / 255.0;
-            var Bg = b.Value.B / 255.0;
-            var Bb = b.Value.G / 255.0;
+            var Bb = b.Value.B / 255.0;
+            var Bg = b.Value.G / 255.0;
             var Ba = b.Value.A / 255.0;
 
             // Convert.ToInt32 rounds half to even, so a value of 127.5 becomes 128.
             var Cr = Convert.ToInt32(255.0 * (Ar * Br));
-            var Cg = Convert.ToInt32(255.0 * (Ag * Bg));
             var Cb = Convert.ToInt32(255.0 * (Ab * Bb));
+            var Cg = Convert.ToInt32(255.0 * (Ag * Bg));
             var Ca = Convert.ToInt32(255.0 * (Aa * Ba));
 
-            return ColourFromARGB(Ca, Cr, Cb, Cg);
+            return ColourFromARGB(Ca, Cr, Cg, Cb);
         }
 
         public static GH_Colour ColourNumber(GH_Colour a, GH_Number b)
         {
             // Alpha is carried over unchanged. Only the three colour channels are scaled.
             double Cr = a.Value.R * b.Value;
-            double Cg = a.Value.B * b.Value;
-            double Cb = a.Value.G * b.Value;
+            double Cb = a.Value.B * b.Value;
+            double Cg = a.Value.G * b.Value;
 
             // Convert.ToInt32 throws OverflowException if a scaled channel is outside the int
             // range or is NaN.
             int vr = Convert.ToInt32(Cr);
-            int vg = Convert.ToInt32(Cg);
             int vb = Convert.ToInt32(Cb);
+            int vg = Convert.ToInt32(Cg);
 
-            return ColourFromARGB(a.Value.A, vr, vb, vg);
+            return ColourFromARGB(a.Value.A, vr, vg, vb);
         }
 
         public static GH_Colour ColourInteger(GH_Colour a, GH_Integer b)
         {
             // checked makes a product beyond the int range throw instead of wrapping around.
             int Cr = checked(a.Value.R * b.Value);
-            int Cg = checked(a.Value.B * b.Value);
-            int Cb = checked(a.Value.G * b.Value);
+            int Cb = checked(a.Value.B * b.Value);
+            int Cg = checked(a.Value.G * b.Value);
 
-            return ColourFromARGB(a.Value.A, Cr, Cb, Cg);
+            return ColourFromARGB(a.Value.A, Cr, Cg, Cb);
         }
     }
 }
