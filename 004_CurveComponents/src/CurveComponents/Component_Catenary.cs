@@ -182,9 +182,9 @@ namespace CurveComponents
           0.1 * DocumentTolerance());
         if (cat == null)
         {
-          Polyline cm = SimpleChain(A, B, G, length);
-          cm.Transform(xform4);
-          return cm;
+          Polyline xchain = SimpleChain(A, B, G, length);
+          xchain.Transform(xform4);
+          return xchain;
         }
 
         Point3d[] pts = new Point3d[numOfPoints];
