@@ -101,8 +101,8 @@ namespace MathComponents.TimeComponents
         {
             // Each entry is checked when it matches the current calendar; the Tag set below is
             // what Menu_CalendarClicked reads, so a new entry needs both a menu item and a Tag.
-            ToolStripMenuItem BToggle = Menu_AppendItem(menu, "Gregorian", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Gregorian);
-            ToolStripMenuItem BInputMulti = Menu_AppendItem(menu, "Julian", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Julian);
+            ToolStripMenuItem JGreg = Menu_AppendItem(menu, "Gregorian", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Gregorian);
+            ToolStripMenuItem JJulian = Menu_AppendItem(menu, "Julian", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Julian);
             ToolStripMenuItem JHebrew = Menu_AppendItem(menu, "Hebrew", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Hebrew);
             ToolStripMenuItem JPers = Menu_AppendItem(menu, "Persian", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Persian);
             ToolStripMenuItem JUmAl = Menu_AppendItem(menu, "Um Al Qura", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.UmAlQura);
@@ -115,8 +115,8 @@ namespace MathComponents.TimeComponents
             ToolStripMenuItem JKorLuna = Menu_AppendItem(menu, "Korean (LS)", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.KoreanLunisolar);
             ToolStripMenuItem JTaiSolar = Menu_AppendItem(menu, "Taiwan", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.Taiwan);
             ToolStripMenuItem JTaiLuna = Menu_AppendItem(menu, "Taiwan (LS)", new EventHandler(Menu_CalendarClicked), true, LocalCalendar == Calendar.TaiwanLunisolar);
-            BToggle.Tag = Calendar.Gregorian;
-            BInputMulti.Tag = Calendar.Julian;
+            JGreg.Tag = Calendar.Gregorian;
+            JJulian.Tag = Calendar.Julian;
             JHebrew.Tag = Calendar.Hebrew;
             JPers.Tag = Calendar.Persian;
             JUmAl.Tag = Calendar.UmAlQura;
@@ -129,8 +129,8 @@ namespace MathComponents.TimeComponents
             JKorLuna.Tag = Calendar.KoreanLunisolar;
             JTaiSolar.Tag = Calendar.Taiwan;
             JTaiLuna.Tag = Calendar.TaiwanLunisolar;
-            BToggle.ToolTipText = ("Standard western Gregorian calendar.");
-            BInputMulti.ToolTipText = "Julian calendar as defined in 45 B.C." + System.Environment.NewLine + ("Julian is similar to Gregorian, but has a less accurate leap-year algorithm.");
+            JGreg.ToolTipText = ("Standard western Gregorian calendar.");
+            JJulian.ToolTipText = "Julian calendar as defined in 45 B.C." + System.Environment.NewLine + ("Julian is similar to Gregorian, but has a less accurate leap-year algorithm.");
             JHebrew.ToolTipText = ("Standard jewish calendar.");
             JPers.ToolTipText = ("Persian adaptation of the Hijri calendar.");
             JUmAl.ToolTipText = ("Saudi adaptation of the Hijri calendar.");
