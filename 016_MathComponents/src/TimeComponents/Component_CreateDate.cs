@@ -227,24 +227,24 @@ namespace MathComponents.TimeComponents
                     break;
                 }
             }
-            var BT1 = Menu_AppendItem(menu, "Set Current Date", Menu_DateClicked, BToggleDate);
-            var BT2 = Menu_AppendItem(menu, "Set Current Time", Menu_TimeClicked, BToggleTime);
+            var BTDate = Menu_AppendItem(menu, "Set Current Date", Menu_DateClicked, BToggleDate);
+            var BTTime = Menu_AppendItem(menu, "Set Current Time", Menu_TimeClicked, BToggleTime);
             if (BToggleTime == true)
             {
-                BT2.ToolTipText = "Set the input values to reflect the current time (hours, minutes, seconds)";
+                BTTime.ToolTipText = "Set the input values to reflect the current time (hours, minutes, seconds)";
             }
             else
             {
-                BT2.ToolTipText = "This feature only works if the inputs are not connected to anything else";
+                BTTime.ToolTipText = "This feature only works if the inputs are not connected to anything else";
             }
             if ((BToggleDate == true))
             {
-                BT1.ToolTipText = "Set the input values to reflect the current date (years, months, days)";
+                BTDate.ToolTipText = "Set the input values to reflect the current date (years, months, days)";
                 return;
             }
             else
             {
-                BT1.ToolTipText = "This feature only works if the inputs are not connected to anything else";
+                BTDate.ToolTipText = "This feature only works if the inputs are not connected to anything else";
             }
         }
 
