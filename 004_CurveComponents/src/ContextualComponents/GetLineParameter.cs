@@ -122,9 +122,9 @@ namespace ContextualComponents
         public override bool Read(GH_IReader reader)
         {
 
-            bool ctx = true;
-            reader.TryGetBoolean("Realtime", ref ctx);
-            Realtime = ctx;
+            bool realtime = true;
+            reader.TryGetBoolean("Realtime", ref realtime);
+            Realtime = realtime;
 
             return base.Read(reader);
         }

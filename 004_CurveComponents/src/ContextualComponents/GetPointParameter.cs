@@ -95,11 +95,11 @@ namespace ContextualComponents
         public override bool Read(GH_IReader reader)
         {
 
-            bool ctx = true;
-            // When the key is absent, ctx keeps its default of true, so documents saved without it
+            bool realtime = true;
+            // When the key is absent, realtime keeps its default of true, so documents saved without it
             // load with Realtime on.
-            reader.TryGetBoolean("Realtime", ref ctx);
-            Realtime = ctx;
+            reader.TryGetBoolean("Realtime", ref realtime);
+            Realtime = realtime;
 
             return base.Read(reader);
         }
