@@ -37,11 +37,11 @@ namespace LinearXForms
     {
       Point3d pt = Point3d.Unset;
       Curve cu = null;
-      bool pt_tm = true;
+      bool mirrorTangent = true;
 
       if (!DA.GetData(0, ref pt)) { return; }
       if (!DA.GetData(1, ref cu)) { return; }
-      if (!DA.GetData(2, ref pt_tm)) { return; }
+      if (!DA.GetData(2, ref mirrorTangent)) { return; }
       if (!pt.IsValid) { return; }
       if (!cu.IsValid) { return; }
 
@@ -54,7 +54,7 @@ namespace LinearXForms
 
       Point3d cp = cu.PointAt(t);
 
-      if (pt_tm) 
+      if (mirrorTangent) 
       {
         // The infinite tangent line makes the mirror continue past the curve ends, where the
         // closest point would otherwise stick to an endpoint.
