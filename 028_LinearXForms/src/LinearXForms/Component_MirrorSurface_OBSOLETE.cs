@@ -38,11 +38,11 @@ namespace LinearXForms
     {
       Point3d pt = Point3d.Unset;
       Brep bp = null;
-      bool pf = true;
+      bool frame = true;
 
       if (!DA.GetData(0, ref pt)) { return; }
       if (!DA.GetData(1, ref bp)) { return; }
-      if (!DA.GetData(2, ref pf)) { return; }
+      if (!DA.GetData(2, ref frame)) { return; }
       if (!pt.IsValid) { return; }
       // Checked after all reads, so a failed read exits before IsValid is reached.
       if (!bp.IsValid) { return; }
@@ -56,7 +56,7 @@ namespace LinearXForms
         return;
       }
 
-      if (pf)
+      if (frame)
       {
         // Only face 0 is used. For multi-face Breps the frame may come from a face other than the
         // one holding cp.
