@@ -96,8 +96,8 @@ namespace ContextualComponents
         {
 
             bool realtime = true;
-            // When the key is absent, realtime keeps its default of true, so documents saved without it
-            // load with Realtime on.
+            // When the key is absent, realtime keeps its default of true, so documents saved without
+            // it load with Realtime on.
             reader.TryGetBoolean("Realtime", ref realtime);
             Realtime = realtime;
 
