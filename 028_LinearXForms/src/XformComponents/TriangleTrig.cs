@@ -50,20 +50,20 @@ namespace XformComponents
         var a = new Point(draw.Right - 50, draw.Top);
         var b = new Point(draw.Left, draw.Bottom - 30);
         var c = new Point(draw.Right, draw.Bottom);
-        // Each edge label sits at the midpoint of the side opposite its corner: ab is the midpoint
+        // Each edge label sits at the midpoint of the side opposite its corner: midA is the midpoint
         // of b and c, which is the edge opposite a.
-        var ab = new Point((b.X + c.X) / 2, (b.Y + c.Y) / 2);
-        var bc = new Point((a.X + c.X) / 2, (a.Y + c.Y) / 2);
-        var ca = new Point((a.X + b.X) / 2, (a.Y + b.Y) / 2);
+        var midA = new Point((b.X + c.X) / 2, (b.Y + c.Y) / 2);
+        var midB = new Point((a.X + c.X) / 2, (a.Y + c.Y) / 2);
+        var midC = new Point((a.X + b.X) / 2, (a.Y + b.Y) / 2);
         const int radius = 14;
-        var abElbow = new Rectangle(ab, new Size(radius, radius));
-        var bcElbow = new Rectangle(bc, new Size(radius, radius));
-        var caElbow = new Rectangle(ca, new Size(radius, radius));
+        var discA = new Rectangle(midA, new Size(radius, radius));
+        var discB = new Rectangle(midB, new Size(radius, radius));
+        var discC = new Rectangle(midC, new Size(radius, radius));
         // Shifts each 14 pixel disc by half its size, so it is centred on the midpoint rather than
         // having its corner there.
-        abElbow.Offset(-radius / 2, -radius / 2);
-        bcElbow.Offset(-radius / 2, -radius / 2);
-        caElbow.Offset(-radius / 2, -radius / 2);
+        discA.Offset(-radius / 2, -radius / 2);
+        discB.Offset(-radius / 2, -radius / 2);
+        discC.Offset(-radius / 2, -radius / 2);
         var alpha = new Point(a.X - 1, a.Y + 20);
         var beta = new Point(b.X + 20, b.Y - 5);
         var gamma = new Point(c.X - 20, c.Y - 16);
@@ -86,22 +86,22 @@ namespace XformComponents
         graphics.DrawArc(Pens.Black, acorner, 60, 80);
         graphics.DrawArc(Pens.Black, bcorner, 320, 55);
         graphics.DrawArc(Pens.Black, ccorner, 198, 40);
-        graphics.FillEllipse(Brushes.Black, abElbow);
-        graphics.FillEllipse(Brushes.Black, bcElbow);
-        graphics.FillEllipse(Brushes.Black, caElbow);
+        graphics.FillEllipse(Brushes.Black, discA);
+        graphics.FillEllipse(Brushes.Black, discB);
+        graphics.FillEllipse(Brushes.Black, discC);
         // At exactly 1:1 zoom the labels are moved down one pixel to line up with the white discs.
         if (canvas.Viewport.Zoom == 1.0f)
         {
-          ab.Offset(0, 1);
-          bc.Offset(0, 1);
-          ca.Offset(0, 1);
+          midA.Offset(0, 1);
+          midB.Offset(0, 1);
+          midC.Offset(0, 1);
           alpha.Offset(0, 1);
           beta.Offset(0, 1);
           gamma.Offset(0, 1);
         }
-        GH_GraphicsUtil.RenderCenteredText(graphics, "A", GH_FontServer.ConsoleAdjusted, Color.White, ab);
-        GH_GraphicsUtil.RenderCenteredText(graphics, "B", GH_FontServer.ConsoleAdjusted, Color.White, bc);
-        GH_GraphicsUtil.RenderCenteredText(graphics, "C", GH_FontServer.ConsoleAdjusted, Color.White, ca);
+        GH_GraphicsUtil.RenderCenteredText(graphics, "A", GH_FontServer.ConsoleAdjusted, Color.White, midA);
+        GH_GraphicsUtil.RenderCenteredText(graphics, "B", GH_FontServer.ConsoleAdjusted, Color.White, midB);
+        GH_GraphicsUtil.RenderCenteredText(graphics, "C", GH_FontServer.ConsoleAdjusted, Color.White, midC);
         GH_GraphicsUtil.RenderCenteredText(graphics, "α", GH_FontServer.ConsoleAdjusted, Color.Black, alpha);
         GH_GraphicsUtil.RenderCenteredText(graphics, "β", GH_FontServer.ConsoleAdjusted, Color.Black, beta);
         GH_GraphicsUtil.RenderCenteredText(graphics, "γ", GH_FontServer.ConsoleAdjusted, Color.Black, gamma);
