@@ -42,14 +42,14 @@ namespace XformComponents
             base.RenderComponentCapsule(canvas, graphics, true, false, false, true, true, true);
 
             // Fill inner rectangle in white
-            Rectangle m_outerBounds = GH_Convert.ToRectangle(m_innerBounds);
-            graphics.FillRectangle(Brushes.White, m_outerBounds);
+            Rectangle renderRect = GH_Convert.ToRectangle(m_innerBounds);
+            graphics.FillRectangle(Brushes.White, renderRect);
 
             // Paint the lines
             if (GH_Canvas.ZoomFadeLow > 0)
             {
                 // Compute drawing coordinates
-                Rectangle rec = m_outerBounds;
+                Rectangle rec = renderRect;
                 // A 10 pixel margin keeps the triangle inside the white panel.
                 rec.Inflate(-10, -10);
                 // The right angle is at p1 in the lower right, with edge P along the bottom, Q on
@@ -113,7 +113,7 @@ namespace XformComponents
                 GH_GraphicsUtil.RenderCenteredText(graphics, "β", GH_FontServer.ConsoleAdjusted, Color.Black, tB);
 
                 // Draw drop shadow
-                GH_GraphicsUtil.ShadowRectangle(graphics, m_outerBounds, 10, 50);
+                GH_GraphicsUtil.ShadowRectangle(graphics, renderRect, 10, 50);
             }
 
             // Draw the white overlay
@@ -122,12 +122,12 @@ namespace XformComponents
                 // At low zoom the faded diagram is covered by white, with opacity rising as
                 // ZoomFadeLow falls.
                 Brush brush = new SolidBrush(Color.FromArgb(255 - GH_Canvas.ZoomFadeLow, Color.White));
-                graphics.FillRectangle(brush, m_outerBounds);
+                graphics.FillRectangle(brush, renderRect);
                 brush.Dispose();
             }
 
             // Draw edge last
-            graphics.DrawRectangle(Pens.Black, m_outerBounds);
+            graphics.DrawRectangle(Pens.Black, renderRect);
         }
     }
 }
