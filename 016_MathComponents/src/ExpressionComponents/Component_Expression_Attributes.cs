@@ -95,18 +95,18 @@ namespace MathComponents.ExpressionComponents
                     if (visible)
                     {
                         graphics.SmoothingMode = Drawing2D.SmoothingMode.HighQuality;
-                        var awesomePalette = GH_Palette.Normal;
+                        var palette = GH_Palette.Normal;
                         // Message levels other than Warning and Error keep the Normal palette.
                         switch (Owner.RuntimeMessageLevel)
                         {
                             case GH_RuntimeMessageLevel.Warning:
-                                awesomePalette = GH_Palette.Warning;
+                                palette = GH_Palette.Warning;
                                 break;
                             case GH_RuntimeMessageLevel.Error:
-                                awesomePalette = GH_Palette.Error;
+                                palette = GH_Palette.Error;
                                 break;
                         }
-                        var capsule = GH_Capsule.CreateCapsule(Bounds, awesomePalette);
+                        var capsule = GH_Capsule.CreateCapsule(Bounds, palette);
                         foreach (var param in Owner.Params.Input)
                             capsule.AddInputGrip(param.Attributes.InputGrip.Y);
                         // A component with no inputs is drawn with a jagged left edge.
