@@ -34,9 +34,9 @@ namespace FieldComponents
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            var doco = new Parameter_SymbolDisplayProperties();
+            var displayParam = new Parameter_SymbolDisplayProperties();
             pManager.AddPointParameter("Location", "P", "Symbol location", GH_ParamAccess.item);
-            pManager.AddParameter(doco, "Display", "D", doco.Description, GH_ParamAccess.item);
+            pManager.AddParameter(displayParam, "Display", "D", displayParam.Description, GH_ParamAccess.item);
         }
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         { }
