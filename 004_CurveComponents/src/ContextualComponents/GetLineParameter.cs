@@ -122,9 +122,9 @@ namespace ContextualComponents
         public override bool Read(GH_IReader reader)
         {
 
-            bool ctx = true;
-            reader.TryGetBoolean("Realtime", ref ctx);
-            Realtime = ctx;
+            bool realtime = true;
+            reader.TryGetBoolean("Realtime", ref realtime);
+            Realtime = realtime;
 
             return base.Read(reader);
         }
@@ -338,25 +338,25 @@ namespace ContextualComponents
             {
                 // The true argument makes AllData skip null items. Values that do not cast to Line
                 // are dropped.
-                if (val.CastTo(out Line pt))
-                    lines.Add(pt);
+                if (val.CastTo(out Line line))
+                    lines.Add(line);
             }
 
             // After the first item this flag is true, so every later object is preceded by a
             // comma.
-            var first = false;
-            foreach (var pt in lines)
+            var written = false;
+            foreach (var line in lines)
             {
-                if (first)
+                if (written)
                     sb.AppendLine(",");
 
                 // The doubled braces are escaped literal braces in String.Format. Numbers use the
                 // invariant culture, so the decimal separator is always a period.
                 sb.Append(pad + String.Format(System.Globalization.CultureInfo.InvariantCulture,
                     "  {{\"from\": [{0},{1},{2}], \"to\": [{3},{4},{5}]}}",
-                    pt.FromX, pt.FromY, pt.FromZ, pt.ToX, pt.ToY, pt.ToZ
+                    line.FromX, line.FromY, line.FromZ, line.ToX, line.ToY, line.ToZ
                 ));
-                first = true;
+                written = true;
             }
 
             sb.AppendLine();

@@ -308,7 +308,7 @@ namespace ContextualComponents
         //This function uses the input data to build and return a JSON string representing the data.
         public override string VolatileDataToJsonArray(int padding)
         {
-            string JsonOutput = "".PadRight(padding);
+            string pad = "".PadRight(padding);
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.AppendLine("[");
@@ -320,23 +320,23 @@ namespace ContextualComponents
                     vdt.Add(vd);
                 }
             }
-            // The name is misleading: the flag becomes true after the first item, so commas go
-            // before every item except the first.
-            bool first_item = false;
+            // The flag becomes true after the first item, so commas go before every item except
+            // the first.
+            bool written = false;
             foreach (double value in vdt)
             {
-                if (first_item)
+                if (written)
                 {
                     sb.AppendLine(",");
                 }
                 // Values use invariant culture formatting, so the decimal separator is always a point.
-                sb.Append(JsonOutput + "" + "  " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                sb.Append(pad + "" + "  " + value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
-                first_item = true;
+                written = true;
             }
 
             sb.AppendLine();
-            sb.AppendLine(JsonOutput + "]");
+            sb.AppendLine(pad + "]");
             return sb.ToString();
         }
 

@@ -95,11 +95,11 @@ namespace ContextualComponents
         public override bool Read(GH_IReader reader)
         {
 
-            bool ctx = true;
-            // When the key is absent, ctx keeps its default of true, so documents saved without it
-            // load with Realtime on.
-            reader.TryGetBoolean("Realtime", ref ctx);
-            Realtime = ctx;
+            bool realtime = true;
+            // When the key is absent, realtime keeps its default of true, so documents saved without
+            // it load with Realtime on.
+            reader.TryGetBoolean("Realtime", ref realtime);
+            Realtime = realtime;
 
             return base.Read(reader);
         }
@@ -256,16 +256,16 @@ namespace ContextualComponents
 
             // After the first item this flag is true, so every later item is preceded by a comma.
             // Two points give "[\n  [0,0,0],\n  [1,2,3]\n]".
-            var first = false;
+            var written = false;
             foreach(var pt in points)
             {
-                if (first)
+                if (written)
                     sb.AppendLine(",");
 
                 // Numbers are formatted with the invariant culture, so the decimal separator is
                 // always a period and the array syntax stays intact.
                 sb.Append(pad + String.Format(System.Globalization.CultureInfo.InvariantCulture, "  [{0},{1},{2}]", pt.X, pt.Y, pt.Z));
-                first = true;
+                written = true;
             }
 
             sb.AppendLine();

@@ -88,14 +88,14 @@ namespace GrasshopperPlugin
       if (e.Name.StartsWith(genericTarget, StringComparison.OrdinalIgnoreCase))
         try
         {
-          var asmfile = IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-          var path = IO.Path.Combine(asmfile, genericTarget + ".dll");
+          var asmFolder = IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+          var path = IO.Path.Combine(asmFolder, genericTarget + ".dll");
           // When the dll is not beside this plug-in, the first match in any subfolder is used and
           // the user is told which path was picked.
           if (!IO.File.Exists(path))
           {
             // expected location doesn't exist. we'll try looking in the subfolders instead.
-            var alternatives = IO.Directory.GetFiles(asmfile, $"{genericTarget}.dll", IO.SearchOption.AllDirectories);
+            var alternatives = IO.Directory.GetFiles(asmFolder, $"{genericTarget}.dll", IO.SearchOption.AllDirectories);
             if (alternatives.Length > 0)
             {
               path = alternatives[0];
@@ -232,7 +232,7 @@ namespace GrasshopperPlugin
       if (docs == null)
         return;
 
-      var template_file = false;
+      var any_available = false;
       // Any open document that is still available keeps the editor window visible; with none, it
       // is hidden.
       if (docs.Length != 0)
@@ -240,13 +240,13 @@ namespace GrasshopperPlugin
         foreach (var d in docs)
           if (d.IsAvailable)
           {
-            template_file = true;
+            any_available = true;
             break;
           }
 
         if (Instances.DocumentEditor == null)
           return;
-        if (!template_file)
+        if (!any_available)
           Instances.DocumentEditor.Visible = false;
       }
 
