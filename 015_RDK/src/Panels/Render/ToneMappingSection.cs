@@ -33,10 +33,10 @@ namespace RDK.Panels.Render
             /// </summary>
             public override int[] GetHistogram(int width, int height, float fMin, float fMax, uint graph, bool bPhotometric, bool bUseAlpha, bool bLogarithmic)
             {
-                var et = m_view_model.RenderingReader;
-                if(et==null)
+                var rendering = m_view_model.RenderingReader;
+                if(rendering==null)
                     return new int[0];
-                return et.GetHistogram(width, height, fMin, fMax);
+                return rendering.GetHistogram(width, height, fMin, fMax);
             }
         }
         #endregion Histogram Control
@@ -432,11 +432,11 @@ namespace RDK.Panels.Render
  
             // The rendering is disposed once the luminance range has been read. The lowest and
             // highest luminance become the new black and white points.
-            using (Rhino.Render.Rendering et = m_view_model.RenderingReader)
+            using (Rhino.Render.Rendering rendering = m_view_model.RenderingReader)
             {
-                if (et == null)
+                if (rendering == null)
                     return;
-                et.GetMinMaxLuminance(ref flo, ref fhi);
+                rendering.GetMinMaxLuminance(ref flo, ref fhi);
             }
 
             var trm = m_view_model.ToneMappingWriter;
