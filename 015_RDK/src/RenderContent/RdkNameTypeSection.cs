@@ -490,8 +490,8 @@ namespace RDK.RenderContent
       bool bOnItem = true;
       MenuTaskOriginFactory originFactory = GetTaskOriginFactory(bOnItem);
       UICommandOrigin rootOrigin = originFactory.NewButtonTaskOrigin(m_kind, false);
-      MenuTaskCollection origins = new MenuTaskCollection();
-      origins.Build(rootOrigin, bOnItem);
+      MenuTaskCollection tasks = new MenuTaskCollection();
+      tasks.Build(rootOrigin, bOnItem);
       InstanceIdArray supported_task_ids = new InstanceIdArray();
       TaskTypeListBuilder taskTypesMenuBuilder = new TaskTypeListBuilder(supported_task_ids, this.m_kind);
       taskTypesMenuBuilder.Build(ViewModel.RenderContentCollection);
