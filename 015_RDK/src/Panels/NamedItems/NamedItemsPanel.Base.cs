@@ -863,10 +863,10 @@ namespace RDK.Panels.NamedItems
         return;
       named_items.Renaming = false;
 
-      var groups = named_items.GetSelection();
-      if (groups.Length == 0)
+      var sel_names = named_items.GetSelection();
+      if (sel_names.Length == 0)
         return;
-      var name = groups[0];
+      var name = sel_names[0];
       if (null == name)
         return;
 
