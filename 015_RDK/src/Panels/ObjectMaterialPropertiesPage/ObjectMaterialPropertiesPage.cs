@@ -172,9 +172,9 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
         return Result.Failure;
       }
 
-      using (var sns = new InternalRhinoObjectArray(m_objects))
+      using (var rhino_objects = new InternalRhinoObjectArray(m_objects))
       {
-        var rhino_objects_ptr = sns.NonConstPointer();
+        var rhino_objects_ptr = rhino_objects.NonConstPointer();
         var result = UnsafeNativeMethods.RdkScriptObjectMaterialProperties(rhino_objects_ptr);
         return (Result)result;
       }
@@ -185,16 +185,16 @@ namespace RDK.Panels.ObjectMaterialPropertiesPage
       {
         if (IsRenderObject(obj))
         {
-          var asmt = obj.IsSelected(true);
-          if (asmt == 1)
+          var selected = obj.IsSelected(true);
+          if (selected == 1)
           {
             return true;
           }
-          if (asmt == 2)
+          if (selected == 2)
           {
             return true;
           }
-          if (asmt == 3)
+          if (selected == 3)
           {
             // Sub-objects are selected; only breps and extrusions count.
             if (obj.ObjectType == ObjectType.Brep)
