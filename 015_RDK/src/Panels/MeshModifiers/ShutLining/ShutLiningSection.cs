@@ -341,11 +341,11 @@ namespace RDK.Panels.MeshModifiers.ShutLining
       // one object's curves.
       if (!m_parameters.VariesCurves())
       {
-        Rhino.Runtime.InteropWrappers.SimpleArrayGuid aug = new Rhino.Runtime.InteropWrappers.SimpleArrayGuid();
-        m_parameters.GetCurves(aug, false);
-        for (int i = 0; i < aug.Count; i++)
+        Rhino.Runtime.InteropWrappers.SimpleArrayGuid cutter_ids = new Rhino.Runtime.InteropWrappers.SimpleArrayGuid();
+        m_parameters.GetCurves(cutter_ids, false);
+        for (int i = 0; i < cutter_ids.Count; i++)
         {
-          Guid cutter_id = aug[i];
+          Guid cutter_id = cutter_ids[i];
           bool enabled = false;
           bool pull = false;
           bool is_bump = false;
