@@ -33,7 +33,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
     private RadioButton m_picture_rb = null;
     private RadioButton m_wallpaper_rb = null;
     private RadioButton m_material_rb = null;
-    private RadioButton m_texture_rb = null;
+    private RadioButton m_environment_rb = null;
     private RadioButton m_texture_palette_rb = null;
     /// <summary>
     /// These are readonly and set only in the constructor. Together they decide whether Picture and
@@ -91,7 +91,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
       m_material_rb = new RadioButton { Text = Rhino.UI.Localization.LocalizeString("Material", 1053) };
       // This button is labelled Environment, and its handler and the switch map it to
       // ImageDropChoice.Environment.
-      m_texture_rb = new RadioButton { Text = Rhino.UI.Localization.LocalizeString("Environment", 1058) };
+      m_environment_rb = new RadioButton { Text = Rhino.UI.Localization.LocalizeString("Environment", 1058) };
       // This button maps to ImageDropChoice.Texture.
       m_texture_palette_rb = new RadioButton { Text = Rhino.UI.Localization.LocalizeString("Texture Palette", 1055) };
 
@@ -119,7 +119,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
         ));
 
       main_actions_tl.Rows.Add(new TableRow(
-        m_texture_rb,
+        m_environment_rb,
         null
         ));
 
@@ -192,7 +192,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
         m_picture_rb.CheckedChanged += OnPictureChanged;
         m_wallpaper_rb.CheckedChanged += OnWallpaperChanged;
         m_material_rb.CheckedChanged += OnMaterialChanged;
-        m_texture_rb.CheckedChanged += OnTextureChanged;
+        m_environment_rb.CheckedChanged += OnEnvironmentChanged;
         m_texture_palette_rb.CheckedChanged += OnTexturePaletteChanged;
 
         m_hook = true;
@@ -209,7 +209,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
         m_picture_rb.CheckedChanged -= OnPictureChanged;
         m_wallpaper_rb.CheckedChanged -= OnWallpaperChanged;
         m_material_rb.CheckedChanged -= OnMaterialChanged;
-        m_texture_rb.CheckedChanged -= OnTextureChanged;
+        m_environment_rb.CheckedChanged -= OnEnvironmentChanged;
         m_texture_palette_rb.CheckedChanged -= OnTexturePaletteChanged;
 
         m_hook = false;
@@ -230,7 +230,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
       {
         m_wallpaper_rb.Checked = false;
         m_material_rb.Checked = false;
-        m_texture_rb.Checked = false;
+        m_environment_rb.Checked = false;
         m_texture_palette_rb.Checked = false;
 
         m_choice = ImageDropChoice.PictureFrame;
@@ -247,7 +247,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
       {
         m_picture_rb.Checked = false;
         m_material_rb.Checked = false;
-        m_texture_rb.Checked = false;
+        m_environment_rb.Checked = false;
         m_texture_palette_rb.Checked = false;
 
         m_choice = ImageDropChoice.Wallpaper;
@@ -264,7 +264,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
       {
         m_picture_rb.Checked = false;
         m_wallpaper_rb.Checked = false;
-        m_texture_rb.Checked = false;
+        m_environment_rb.Checked = false;
         m_texture_palette_rb.Checked = false;
 
         m_choice = ImageDropChoice.Material;
@@ -274,13 +274,13 @@ namespace RDK.Panels.ImageDragOptionsDlg
     }
 
     /// <summary>
-    /// Despite the handler name, checking this button selects Environment.
+    /// Checking this button selects Environment.
     /// </summary>
-    private void OnTextureChanged(object sender, EventArgs e)
+    private void OnEnvironmentChanged(object sender, EventArgs e)
     {
       UnRegisterControlEvents();
 
-      if (m_texture_rb.Checked)
+      if (m_environment_rb.Checked)
       {
         m_picture_rb.Checked = false;
         m_wallpaper_rb.Checked = false;
@@ -302,7 +302,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
         m_picture_rb.Checked = false;
         m_wallpaper_rb.Checked = false;
         m_material_rb.Checked = false;
-        m_texture_rb.Checked = false;
+        m_environment_rb.Checked = false;
 
         m_choice = ImageDropChoice.Texture;
       }
@@ -348,7 +348,7 @@ namespace RDK.Panels.ImageDragOptionsDlg
           m_material_rb.Checked = true;
           break;
         case ImageDropChoice.Environment:
-          m_texture_rb.Checked = true;
+          m_environment_rb.Checked = true;
           break;
         case ImageDropChoice.Texture:
           m_texture_palette_rb.Checked = true;
