@@ -1010,12 +1010,12 @@ namespace RDK.Panels.LibsFileExp
 
       if (e.Item is TreeGridItem node_item)
       {
-        // Despite the names, old_path is built from the edited cell text, so it is the target path
+        // new_path is built from the edited cell text, so it is the target path
         // of the rename.
         var old_parent = Path.GetDirectoryName(node_item.FullPath);
-        var old_name = node_item.Name;
-        var old_path = Path.Combine(old_parent, old_name);
-        if (rename.Execute(node_item.FullPath, old_path))
+        var new_name = node_item.Name;
+        var new_path = Path.Combine(old_parent, new_name);
+        if (rename.Execute(node_item.FullPath, new_path))
         {
           RebuildTreeGrid();
 
@@ -1027,10 +1027,10 @@ namespace RDK.Panels.LibsFileExp
             }
             if (thumb_fd.FullPath == node_item.FullPath)
             {
-              thumb_fd.Name = old_name;
-              thumb_fd.FullPath = old_path;
-              thumb.Title = old_name;
-              RebuildParentPath(old_path);
+              thumb_fd.Name = new_name;
+              thumb_fd.FullPath = new_path;
+              thumb.Title = new_name;
+              RebuildParentPath(new_path);
               break;
             }
           }
