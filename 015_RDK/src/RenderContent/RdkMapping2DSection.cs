@@ -1138,11 +1138,11 @@ namespace RDK.RenderContent
         {
             // We unregister the controls here because otherwise changing the one value would change both.
             UnRegisterControlEvents();
-            // Despite its name, from_value is the partner's LockedValue and to_from_value is the
+            // Here locked_value is the partner's LockedValue and from_locked_value is the
             // edited slider's LockedValue. The partner is scaled so the pair keeps the ratio it
             // had at lock time. Example: locked at 2 and 4, dragging the first slider to 3 gives 3
             // / 2 * 4 = 6.
-            var from_value = to.LockedValue;
+            var locked_value = to.LockedValue;
             double new_value = 0.0;
             // A null Value1 means the selection holds differing values, and there is nothing to
             // scale from.
@@ -1151,20 +1151,20 @@ namespace RDK.RenderContent
                 var new_value1 = (double)from.Value1.Value;
                 // If the partner's locked value is exactly zero, a ratio would pin it at zero
                 // forever, so the change is applied as a plain difference instead.
-                if (0.0d != from_value)
+                if (0.0d != locked_value)
                 {
-                    var to_from_value = from.LockedValue;
+                    var from_locked_value = from.LockedValue;
                     // If the edited slider was locked at (near) zero, dividing by it would blow
                     // up. The partner then moves by the same delta. Example: locked at 0 and 4,
                     // moving the first slider to 0.5 gives 4 + 0.5 - 0 = 4.5.
-                    if (Math.Abs(to_from_value) < 1e-12)
+                    if (Math.Abs(from_locked_value) < 1e-12)
                     {
                         new_value1 = to.LockedValue + from.Value1.Value - from.LockedValue;
                     }
 
                     else
                     {
-                        new_value1 = from.Value1.Value / to_from_value * from_value;
+                        new_value1 = from.Value1.Value / from_locked_value * locked_value;
                     }
                 }
 
