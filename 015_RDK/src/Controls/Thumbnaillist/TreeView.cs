@@ -759,10 +759,9 @@ namespace RDK.Controls.Thumbnaillist
         m_tree.Expanded += ItemExpanded;
         m_tree.SelectedRowsChanged += TreeViewSelectionChanged;
         m_tree.CellDoubleClick += TreeDoubleClick;
-        // The right-click handler is attached to MouseUp even though its name says MouseDown.
-        m_tree.MouseUp += OnMouseDownTree;
+        m_tree.MouseUp += OnMouseUpTree;
 
-        m_tree.KeyDown += OnKeyUpTree;
+        m_tree.KeyDown += OnKeyDownTree;
         m_tree.SizeChanged += OnTreeSizeChanged;
 
         m_tree_listeners_hook = true;
@@ -777,9 +776,9 @@ namespace RDK.Controls.Thumbnaillist
         m_tree.Expanded -= ItemExpanded;
         m_tree.SelectedRowsChanged -= TreeViewSelectionChanged;
         m_tree.CellDoubleClick -= TreeDoubleClick;
-        m_tree.MouseUp -= OnMouseDownTree;
+        m_tree.MouseUp -= OnMouseUpTree;
 
-        m_tree.KeyDown -= OnKeyUpTree;
+        m_tree.KeyDown -= OnKeyDownTree;
         m_tree.SizeChanged -= OnTreeSizeChanged;
         m_tree_listeners_hook = false;
       }
@@ -1000,7 +999,7 @@ namespace RDK.Controls.Thumbnaillist
       }
     }
 
-    void OnKeyUpTree(object sender, KeyEventArgs e)
+    void OnKeyDownTree(object sender, KeyEventArgs e)
     {
       // Delete Key
       if ((e.Key == Keys.Delete) && !m_tree.IsEditing)
@@ -1137,7 +1136,7 @@ namespace RDK.Controls.Thumbnaillist
     /// On an item, the check applies only to columns after the first, and the item is selected
     /// first if it is not already selected.
     /// </summary>
-    private void OnMouseDownTree(object sender, MouseEventArgs e)
+    private void OnMouseUpTree(object sender, MouseEventArgs e)
     {
       if (e.Buttons == MouseButtons.Alternate)
       {
