@@ -463,10 +463,10 @@ namespace RDK.Controls
           }
           else
           {
-            int contender = i + 1; // insert after
-            if (contender >= ThumbList.Count)
-              contender = -1;
-            ret.m_insert_before_index = contender;
+            int insert_before_index = i + 1; // insert after
+            if (insert_before_index >= ThumbList.Count)
+              insert_before_index = -1;
+            ret.m_insert_before_index = insert_before_index;
           }          
           return ret;
         }
