@@ -142,9 +142,9 @@ namespace RDK.Panels.Render
         var effects = controller.PostEffectsReader;
         if (effects != null)
         {
-          var star_v = new Rhino.Render.Variant();
-          if (effects.GetParameter(PepId(), item, ref star_v))
-            v = (float)star_v.ToDouble(null);
+          var value = new Rhino.Render.Variant();
+          if (effects.GetParameter(PepId(), item, ref value))
+            v = (float)value.ToDouble(null);
         }
       }
       return v;
