@@ -246,14 +246,14 @@ namespace RDK.Controls
       Pen pen = new Pen(color_normal, 1);
       g.DrawEllipse(pen, dial_rect);
 
-      float whack_size = dial_rect.Size.Width / 8.0f;
+      float tick_size = dial_rect.Size.Width / 8.0f;
 
-      g.DrawLine(color_normal, dial_rect.Center.X - whack_size, dial_rect.Center.Y, dial_rect.Center.X + whack_size, dial_rect.Center.Y);
-      g.DrawLine(color_normal, dial_rect.Center.X, dial_rect.Center.Y - whack_size, dial_rect.Center.X, dial_rect.Center.Y + whack_size);
-      g.DrawLine(color_normal, dial_rect.Left, dial_rect.Center.Y, dial_rect.Left + whack_size, dial_rect.Center.Y);
-      g.DrawLine(color_normal, dial_rect.Right, dial_rect.Center.Y, dial_rect.Right - whack_size, dial_rect.Center.Y);
-      g.DrawLine(color_normal, dial_rect.Center.X, dial_rect.Top, dial_rect.Center.X, dial_rect.Top + whack_size);
-      g.DrawLine(color_normal, dial_rect.Center.X, dial_rect.Bottom, dial_rect.Center.X, dial_rect.Bottom - whack_size);
+      g.DrawLine(color_normal, dial_rect.Center.X - tick_size, dial_rect.Center.Y, dial_rect.Center.X + tick_size, dial_rect.Center.Y);
+      g.DrawLine(color_normal, dial_rect.Center.X, dial_rect.Center.Y - tick_size, dial_rect.Center.X, dial_rect.Center.Y + tick_size);
+      g.DrawLine(color_normal, dial_rect.Left, dial_rect.Center.Y, dial_rect.Left + tick_size, dial_rect.Center.Y);
+      g.DrawLine(color_normal, dial_rect.Right, dial_rect.Center.Y, dial_rect.Right - tick_size, dial_rect.Center.Y);
+      g.DrawLine(color_normal, dial_rect.Center.X, dial_rect.Top, dial_rect.Center.X, dial_rect.Top + tick_size);
+      g.DrawLine(color_normal, dial_rect.Center.X, dial_rect.Bottom, dial_rect.Center.X, dial_rect.Bottom - tick_size);
 
       // When disabled, only the circle and cross are drawn: no letters, needle or sun.
       if (!Enabled)
