@@ -269,10 +269,10 @@ namespace RDK.AnimationTools
       if (index < 0)
         return;
       City r = City.CityAt(Convert.ToInt32(m_list_cities.Items[index].Key));
-      double d1 = r.Longitude;
-      double d2 = r.Latitude;
-      Latitude = d2;
-      Longitude = d1;
+      double longitude = r.Longitude;
+      double latitude = r.Latitude;
+      Latitude = latitude;
+      Longitude = longitude;
 
       // Scrolls the map before DisplayData moves its marker to the new city.
       m_map_world.AutoScroll();
@@ -303,22 +303,21 @@ namespace RDK.AnimationTools
 
     void OnMapLocationChanged(object sender, EventArgs e)
     {
-      double d1 = m_map_world.Longitude;
-      double d2 = m_map_world.Latitude;
-      Latitude = d2;
-      Longitude = d1;
+      double longitude = m_map_world.Longitude;
+      double latitude = m_map_world.Latitude;
+      Latitude = latitude;
+      Longitude = longitude;
       DisplayData();
     }
 
     void OnHereButtonClicked(object sender, EventArgs e)
     {
-      double d1, d2;
-      // Sun.Here gives latitude first, then longitude, the opposite order from the city handlers'
-      // d1 and d2.
-      Rhino.Render.Sun.Here(out d1, out d2);
+      double latitude, longitude;
+      // Sun.Here gives latitude first, then longitude.
+      Rhino.Render.Sun.Here(out latitude, out longitude);
 
-      Latitude = d1;
-      Longitude = d2;
+      Latitude = latitude;
+      Longitude = longitude;
       DisplayData();
       m_map_world.AutoScroll();
     }
@@ -334,23 +333,23 @@ namespace RDK.AnimationTools
       // city in sorted order. An empty result leaves the location unchanged.
       if (m_list_cities.Items.Count > 0)
       {
-        double d1, d2;
+        double longitude, latitude;
 
         if (m_filter_city.Length == 0)
         {
           City nearest = Rhino.Render.City.FindNearest(m_map_world.Latitude, m_map_world.Longitude);
-          d1 = nearest.Longitude;
-          d2 = nearest.Latitude;
+          longitude = nearest.Longitude;
+          latitude = nearest.Latitude;
         }
         else
         {
           City c = Rhino.Render.City.CityAt(Convert.ToInt32(m_list_cities.Items[0].Key));
-          d1 = c.Longitude;
-          d2 = c.Latitude;
+          longitude = c.Longitude;
+          latitude = c.Latitude;
         }
 
-        Latitude = d2;
-        Longitude = d1;
+        Latitude = latitude;
+        Longitude = longitude;
         DisplayData();
       }
     }
