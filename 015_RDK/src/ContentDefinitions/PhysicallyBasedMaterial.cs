@@ -438,20 +438,20 @@ namespace RDK.ContentDefinitions
     {
       base.ConvertUnits(from, to);
 
-      if (Fields.TryGetValue(ParameterNames.PhysicallyBased.SubsurfaceScatteringRadius, out double d1))
+      if (Fields.TryGetValue(ParameterNames.PhysicallyBased.SubsurfaceScatteringRadius, out double scattering_radius))
       {
-        d1 *= RhinoMath.UnitScale(from, to);
-        Fields.Set(ParameterNames.PhysicallyBased.SubsurfaceScatteringRadius, d1);
+        scattering_radius *= RhinoMath.UnitScale(from, to);
+        Fields.Set(ParameterNames.PhysicallyBased.SubsurfaceScatteringRadius, scattering_radius);
       }
       
       // The scattering radius slot amount is scaled as a length along with the field value.
-      var d2 = ChildSlotAmount(ChildSlotNames.PhysicallyBased.SubsurfaceScatteringRadius);
-      d2 *= RhinoMath.UnitScale(from, to);
-      SetChildSlotAmount(ChildSlotNames.PhysicallyBased.SubsurfaceScatteringRadius, d2, Rhino.Render.RenderContent.ChangeContexts.Program);
+      var scattering_radius_amount = ChildSlotAmount(ChildSlotNames.PhysicallyBased.SubsurfaceScatteringRadius);
+      scattering_radius_amount *= RhinoMath.UnitScale(from, to);
+      SetChildSlotAmount(ChildSlotNames.PhysicallyBased.SubsurfaceScatteringRadius, scattering_radius_amount, Rhino.Render.RenderContent.ChangeContexts.Program);
 
-      var d3 = ChildSlotAmount(ChildSlotNames.PhysicallyBased.Displacement);
-      d3 *= RhinoMath.UnitScale(from, to);
-      SetChildSlotAmount(ChildSlotNames.PhysicallyBased.Displacement, d3, Rhino.Render.RenderContent.ChangeContexts.Program);
+      var displacement_amount = ChildSlotAmount(ChildSlotNames.PhysicallyBased.Displacement);
+      displacement_amount *= RhinoMath.UnitScale(from, to);
+      SetChildSlotAmount(ChildSlotNames.PhysicallyBased.Displacement, displacement_amount, Rhino.Render.RenderContent.ChangeContexts.Program);
     }
 
     protected override void OnMakeCopy(ref Rhino.Render.RenderContent newContent)
