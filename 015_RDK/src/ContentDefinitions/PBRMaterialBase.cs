@@ -95,15 +95,15 @@ namespace RDK.ContentDefinitions
                     // Enabled follows the slot's on flag. Only the first blend value is replaced,
                     // and the rest are written back unchanged.
                     texture.Enabled = ChildSlotOn(internal_name);
-                    texture.GetAlphaBlendValues(out var na, out var nb, out var rgba, out var red, out var grn);
+                    texture.GetAlphaBlendValues(out var constant, out var a0, out var a1, out var a2, out var a3);
                     // The slot amount is a percentage. For example, 50 with a multiplier of 2.0
                     // gives 0.5 * 2.0 = 1.0.
-                    na = ChildSlotAmount(internal_name) / 100.0;
+                    constant = ChildSlotAmount(internal_name) / 100.0;
 
                     // If we need to multiply the value by some ratio then do so
-                    na *= multiplier;
+                    constant *= multiplier;
 
-                    texture.SetAlphaBlendValues(na, nb, rgba, red, grn);
+                    texture.SetAlphaBlendValues(constant, a0, a1, a2, a3);
 
                     simulatedMaterial.SetTexture(texture, tt);
                 }
