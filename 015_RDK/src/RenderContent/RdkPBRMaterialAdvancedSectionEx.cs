@@ -751,7 +751,7 @@ namespace RDK.RenderContent
 
       if (rcc != null)
       {
-        bool is_true = true;
+        bool visible = true;
         CustomGroupBoxEx cg;
 
         foreach (Rhino.Render.RenderContent rc in rcc)
@@ -765,7 +765,7 @@ namespace RDK.RenderContent
           if (basecolor_rc == null && metallic_rc == null && roughness_rc == null
             && ViewModel.ShowBasicMetalRoughUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
@@ -774,20 +774,20 @@ namespace RDK.RenderContent
         cg = new CustomGroupBoxEx(UIParamGroup.BasicMetalRough);
         if (m_groupboxes.TryGetValue(UIParamGroup.BasicMetalRough, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
           // EnableUIGroup runs only when the view model holds an explicit Show...UI value that
           // differs from the computed visibility. A null flag leaves the enabled state as it is.
-          if (ViewModel.ShowBasicMetalRoughUI != null && ViewModel.ShowBasicMetalRoughUI != is_true)
+          if (ViewModel.ShowBasicMetalRoughUI != null && ViewModel.ShowBasicMetalRoughUI != visible)
           {
-            EnableUIGroup(UIParamGroup.BasicMetalRough, is_true);
+            EnableUIGroup(UIParamGroup.BasicMetalRough, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent subsurface_rc = rc.FindChild(ParameterNames.PhysicallyBased.Subsurface);
@@ -797,25 +797,25 @@ namespace RDK.RenderContent
           if (subsurface_rc == null && scattering_color_rc == null && scattering_radius_rc == null
             && ViewModel.ShowSubsurfaceUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Subsurface);
         if (m_groupboxes.TryGetValue(UIParamGroup.Subsurface, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowSubsurfaceUI != null && ViewModel.ShowSubsurfaceUI != is_true)
+          if (ViewModel.ShowSubsurfaceUI != null && ViewModel.ShowSubsurfaceUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Subsurface, is_true);
+            EnableUIGroup(UIParamGroup.Subsurface, visible);
           }
         }
         
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent spec_rc = rc.FindChild(ParameterNames.PhysicallyBased.Specular);
@@ -824,25 +824,25 @@ namespace RDK.RenderContent
           if (spec_rc == null && spect_rc == null
             && ViewModel.ShowSpecularityUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Specularity);
         if (m_groupboxes.TryGetValue(UIParamGroup.Specularity, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowSpecularityUI != null && ViewModel.ShowSpecularityUI != is_true)
+          if (ViewModel.ShowSpecularityUI != null && ViewModel.ShowSpecularityUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Specularity, is_true);
+            EnableUIGroup(UIParamGroup.Specularity, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent aniso_rc = rc.FindChild(ParameterNames.PhysicallyBased.Anisotropic);
@@ -851,25 +851,25 @@ namespace RDK.RenderContent
           if (aniso_rc == null && rot_rc == null
             && ViewModel.ShowAnisotropyUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Anisotropy);
         if (m_groupboxes.TryGetValue(UIParamGroup.Anisotropy, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowAnisotropyUI != null && ViewModel.ShowAnisotropyUI != is_true)
+          if (ViewModel.ShowAnisotropyUI != null && ViewModel.ShowAnisotropyUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Anisotropy, is_true);
+            EnableUIGroup(UIParamGroup.Anisotropy, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent clear_rc = rc.FindChild(ParameterNames.PhysicallyBased.Clearcoat);
@@ -879,25 +879,25 @@ namespace RDK.RenderContent
           if (clear_rc == null && rough_rc == null && bump_rc == null
             && ViewModel.ShowClearcoatUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Clearcoat);
         if (m_groupboxes.TryGetValue(UIParamGroup.Clearcoat, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowClearcoatUI != null && ViewModel.ShowClearcoatUI != is_true)
+          if (ViewModel.ShowClearcoatUI != null && ViewModel.ShowClearcoatUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Clearcoat, is_true);
+            EnableUIGroup(UIParamGroup.Clearcoat, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent opacity_rc = rc.FindChild(ParameterNames.PhysicallyBased.Opacity);
@@ -908,50 +908,50 @@ namespace RDK.RenderContent
           if (opacity_rc == null && iorOp_rc == null && roughOp_rc == null && alphaOp_rc == null
             && ViewModel.ShowOpacityUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Opacity);
         if (m_groupboxes.TryGetValue(UIParamGroup.Opacity, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowOpacityUI != null && ViewModel.ShowOpacityUI != is_true)
+          if (ViewModel.ShowOpacityUI != null && ViewModel.ShowOpacityUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Opacity, is_true);
+            EnableUIGroup(UIParamGroup.Opacity, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent emis_rc = rc.FindChild(ParameterNames.PhysicallyBased.Emission);
 
           if (emis_rc == null && ViewModel.ShowEmissionUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Emission);
         if (m_groupboxes.TryGetValue(UIParamGroup.Emission, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowEmissionUI != null && ViewModel.ShowEmissionUI != is_true)
+          if (ViewModel.ShowEmissionUI != null && ViewModel.ShowEmissionUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Emission, is_true);
+            EnableUIGroup(UIParamGroup.Emission, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent sheen_rc = rc.FindChild(ParameterNames.PhysicallyBased.Sheen);
@@ -960,50 +960,50 @@ namespace RDK.RenderContent
           if (sheen_rc == null && sheent_rc == null
             && ViewModel.ShowSheenUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.Sheen);
         if (m_groupboxes.TryGetValue(UIParamGroup.Sheen, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowSheenUI != null && ViewModel.ShowSheenUI != is_true)
+          if (ViewModel.ShowSheenUI != null && ViewModel.ShowSheenUI != visible)
           {
-            EnableUIGroup(UIParamGroup.Sheen, is_true);
+            EnableUIGroup(UIParamGroup.Sheen, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent ambientOcclu_rc = rc.FindChild(ParameterNames.PhysicallyBased.AmbientOcclusion);
 
           if (ambientOcclu_rc == null && ViewModel.ShowAmbientOcclusionUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.AmbientOcclusion);
         if (m_groupboxes.TryGetValue(UIParamGroup.AmbientOcclusion, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowAmbientOcclusionUI != null && ViewModel.ShowAmbientOcclusionUI != is_true)
+          if (ViewModel.ShowAmbientOcclusionUI != null && ViewModel.ShowAmbientOcclusionUI != visible)
           {
-            EnableUIGroup(UIParamGroup.AmbientOcclusion, is_true);
+            EnableUIGroup(UIParamGroup.AmbientOcclusion, visible);
           }
         }
 
-        is_true = true;
+        visible = true;
         foreach (Rhino.Render.RenderContent rc in rcc)
         {
           Rhino.Render.RenderContent displ_rc = rc.FindChild(ParameterNames.PhysicallyBased.Displacement);
@@ -1012,21 +1012,21 @@ namespace RDK.RenderContent
           if (displ_rc == null && bump_rc == null
             && ViewModel.ShowBumpDisplacementUI != true)
           {
-            is_true = false;
+            visible = false;
             break;
           }
         }
         cg = new CustomGroupBoxEx(UIParamGroup.BumpDisplacement);
         if (m_groupboxes.TryGetValue(UIParamGroup.BumpDisplacement, out cg))
         {
-          if (cg.Visible != is_true)
+          if (cg.Visible != visible)
           {
-            cg.Visible = is_true;
+            cg.Visible = visible;
           }
 
-          if (ViewModel.ShowBumpDisplacementUI != null && ViewModel.ShowBumpDisplacementUI != is_true)
+          if (ViewModel.ShowBumpDisplacementUI != null && ViewModel.ShowBumpDisplacementUI != visible)
           {
-            EnableUIGroup(UIParamGroup.BumpDisplacement, is_true);
+            EnableUIGroup(UIParamGroup.BumpDisplacement, visible);
           }
         }
         // Handlers are hooked again only inside the rcc != null branch. When the collection is
