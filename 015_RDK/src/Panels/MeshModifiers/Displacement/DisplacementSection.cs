@@ -143,10 +143,10 @@ namespace RDK.Panels.MeshModifiers.Displacement
         public void CopyData(Rhino.RhinoDoc doc)
         {
             DisplacementDynamicAccess rdm_display_access = new DisplacementDynamicAccess();
-            var db = rdm_display_access.DisplacementParameters(doc.RuntimeSerialNumber);
-            if (db != null)
+            var rdm_display = rdm_display_access.DisplacementParameters(doc.RuntimeSerialNumber);
+            if (rdm_display != null)
             {
-                m_data_copy = new DisplacementParameters(db);
+                m_data_copy = new DisplacementParameters(rdm_display);
             }
         }
 
