@@ -140,9 +140,9 @@ namespace RDK.Panels.MeshModifiers.EdgeSoftening
       // views.
       m_doc = doc;
 
-      DisplacementDynamicAccess rdk = new DisplacementDynamicAccess();
+      DisplacementDynamicAccess access = new DisplacementDynamicAccess();
 
-      m_parameters =  rdk.EdgeSofteningParameters(doc.RuntimeSerialNumber);
+      m_parameters =  access.EdgeSofteningParameters(doc.RuntimeSerialNumber);
 
       // The warning is refreshed before the null check, so it still updates when no parameters
       // come back. With null parameters the controls keep their previous contents.
