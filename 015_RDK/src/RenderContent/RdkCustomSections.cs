@@ -287,20 +287,20 @@ namespace RDK.RenderContent
       m_bump_scale_lb = new Label() { Text = Localization.LocalizeString("Scale:", 906), TextAlignment = TextAlignment.Left, VerticalAlignment = VerticalAlignment.Center };
       m_bump_type_lb = new Label() { Text = Localization.LocalizeString("Bump texture:", 907), TextAlignment = TextAlignment.Left, VerticalAlignment = VerticalAlignment.Center };
 
-      var tt = new ColorList(Localization.LocalizeString("Metal colors", 1454));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Aluminium", 1458), new Color(0.882352948f, 0.8784314f, 0.8784314f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Brass", 1459), new Color(0.9529412f, 0.8196079f, 0.5647059f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Bronze", 1460), new Color(0.7921569f, 0.5372549f, 0.431372553f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Chrome", 1461), new Color(0.9490196f, 0.945098042f, 0.945098042f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Copper", 1462), new Color(0.9529412f, 0.6392157f, 0.454901963f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Gold", 1463), new Color(0.9529412f, 0.8156863f, 0.5647059f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Gold (Yellow)", 1464), new Color(0.9764706f, 0.9098039f, 0.6745098f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Platinum", 1465), new Color(0.713725507f, 0.7215686f, 0.6980392f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Silver", 1466), new Color(0.8078431f, 0.8117647f, 0.7960784f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Stainless steel", 1467), new Color(0.823529422f, 0.823529422f, 0.8313726f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Steel", 1468), new Color(0.7019608f, 0.7098039f, 0.7254902f, 1.0f)));
-      tt.Add(new ColorListEntry(Localization.LocalizeString("Titanium", 1469), new Color(0.6588235f, 0.654901981f, 0.647058845f, 1.0f)));
-      m_color_picker = new ColorButton() { ColorList = tt, AllowDrop = true };
+      var metal_list = new ColorList(Localization.LocalizeString("Metal colors", 1454));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Aluminium", 1458), new Color(0.882352948f, 0.8784314f, 0.8784314f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Brass", 1459), new Color(0.9529412f, 0.8196079f, 0.5647059f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Bronze", 1460), new Color(0.7921569f, 0.5372549f, 0.431372553f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Chrome", 1461), new Color(0.9490196f, 0.945098042f, 0.945098042f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Copper", 1462), new Color(0.9529412f, 0.6392157f, 0.454901963f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Gold", 1463), new Color(0.9529412f, 0.8156863f, 0.5647059f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Gold (Yellow)", 1464), new Color(0.9764706f, 0.9098039f, 0.6745098f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Platinum", 1465), new Color(0.713725507f, 0.7215686f, 0.6980392f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Silver", 1466), new Color(0.8078431f, 0.8117647f, 0.7960784f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Stainless steel", 1467), new Color(0.823529422f, 0.823529422f, 0.8313726f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Steel", 1468), new Color(0.7019608f, 0.7098039f, 0.7254902f, 1.0f)));
+      metal_list.Add(new ColorListEntry(Localization.LocalizeString("Titanium", 1469), new Color(0.6588235f, 0.654901981f, 0.647058845f, 1.0f)));
+      m_color_picker = new ColorButton() { ColorList = metal_list, AllowDrop = true };
 
       m_bump_type_dd = new DropDown();
       // The second argument is the key kept in the view model; the label is localized but the key
