@@ -196,10 +196,10 @@ namespace RDK.Controls
           g.FillRectangle(Colors.LightGrey, rect_arrow);
         g.DrawRectangle(borderColor, rect_arrow);
 
-        Pen im = new Pen(RdkUtilities.TextColor(), 1);
+        Pen arrow_pen = new Pen(RdkUtilities.TextColor(), 1);
 
-        g.DrawLine(im, arrow_start_x, lowerY-2, leftUpperArrowX, upperY); // left-side "less than" line
-        g.DrawLine(im, arrow_start_x, lowerY-2, rightUpperArrowX, upperY); // right-side "less than" line
+        g.DrawLine(arrow_pen, arrow_start_x, lowerY-2, leftUpperArrowX, upperY); // left-side "less than" line
+        g.DrawLine(arrow_pen, arrow_start_x, lowerY-2, rightUpperArrowX, upperY); // right-side "less than" line
       }
 
       // draw image, if any
