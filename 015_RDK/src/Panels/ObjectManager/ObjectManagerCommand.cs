@@ -37,10 +37,10 @@ namespace RDK.Panels.ObjectManager
 
             // The default list index follows current visibility: 0 selects "Yes" when the panel is
             // already shown, 1 selects "No" when it is hidden.
-            int showVisible = bVisible ? 0 : 1;
+            int visibleIndex = bVisible ? 0 : 1;
             var go = new GetOption();
             go.SetCommandPrompt(Localization.LocalizeString("Choose block definitions option", 536));
-            go.AddOptionList(Localization.LocalizeCommandOptionName("Visible", 1822), visiblePairs, showVisible);
+            go.AddOptionList(Localization.LocalizeCommandOptionName("Visible", 1822), visiblePairs, visibleIndex);
 
             var gr = go.Get();
 
@@ -51,8 +51,8 @@ namespace RDK.Panels.ObjectManager
                     return Result.Failure;
                 // Indexes match the order of visiblePairs: 0 Yes, 1 No, 2 Toggle. Reordering that
                 // list changes which action each choice runs.
-                showVisible = option.CurrentListOptionIndex;
-                if (0 == showVisible)
+                visibleIndex = option.CurrentListOptionIndex;
+                if (0 == visibleIndex)
                 {
                     // Yes and No act only when the panel's state differs from the choice, so
                     // choosing the current state leaves the panel as it is and still returns
@@ -62,7 +62,7 @@ namespace RDK.Panels.ObjectManager
                         Rhino.UI.Panels.OpenPanel(typeof(ObjectManagerBlocksPanel).GUID);
                     }
                 }
-                else if (1 == showVisible)
+                else if (1 == visibleIndex)
                 {
                     if (bVisible)
                     {
