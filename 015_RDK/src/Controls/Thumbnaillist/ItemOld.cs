@@ -845,15 +845,15 @@ namespace RDK.Controls.Thumbnaillist
 
 
 
-          TableLayout test2 = new TableLayout();
-          test2.Rows.Add(null);
+          TableLayout name_table = new TableLayout();
+          name_table.Rows.Add(null);
           
-          var test3 = new TableRow(new TableCell(m_name_text,true));
-          test2.Rows.Add(test3);
-          test2.Rows.Add(null);
+          var name_row = new TableRow(new TableCell(m_name_text,true));
+          name_table.Rows.Add(name_row);
+          name_table.Rows.Add(null);
 
-          var test4 = new TableRow(new TableCell(test2,true));
-          m_name_layout.Rows.Add(test4);
+          var name_table_row = new TableRow(new TableCell(name_table,true));
+          m_name_layout.Rows.Add(name_table_row);
 
 
 
