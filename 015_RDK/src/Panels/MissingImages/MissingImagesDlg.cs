@@ -884,14 +884,14 @@ namespace RDK.Panels.MissingImages
       }
 
       var dlg = new OpenFileDialog();
-      var f1 = new string[] { ".bmp", ".jpg", ".jpe", ".jpeg", ".png", ".tif", ".tiff", ".tga", ".dds", ".hdr", ".exr" };
-      dlg.Filters.Add(new FileFilter("All supported image files", f1));
+      var all_extensions = new string[] { ".bmp", ".jpg", ".jpe", ".jpeg", ".png", ".tif", ".tiff", ".tga", ".dds", ".hdr", ".exr" };
+      dlg.Filters.Add(new FileFilter("All supported image files", all_extensions));
       dlg.Filters.Add(new FileFilter("Windows Bitmap", ".bmp"));
-      var f2 = new string[] { ".jpg", ".jpe", ".jpeg" };
-      dlg.Filters.Add(new FileFilter("JPEG - JFIF Compliant", f2));
+      var jpg_extensions = new string[] { ".jpg", ".jpe", ".jpeg" };
+      dlg.Filters.Add(new FileFilter("JPEG - JFIF Compliant", jpg_extensions));
       dlg.Filters.Add(new FileFilter("Portable Network Graphics", ".png"));
-      var f3 = new string[] { ".tif", ".tiff" };
-      dlg.Filters.Add(new FileFilter("Tagged Image File Format", f3));
+      var tif_extensions = new string[] { ".tif", ".tiff" };
+      dlg.Filters.Add(new FileFilter("Tagged Image File Format", tif_extensions));
       dlg.Filters.Add(new FileFilter("Truevision Targa", ".tga"));
       dlg.Filters.Add(new FileFilter("DDS files", ".dds"));
       dlg.Filters.Add(new FileFilter("HDRi files", ".hdr"));
