@@ -397,33 +397,33 @@ namespace RDK.RenderContent
       {
         FileName = fn
       };
-      FileFilter ff = new FileFilter
+      FileFilter all_filter = new FileFilter
       {
         Name = Localization.LocalizeString("All supported formats", 1278),
         Extensions = new string[] { ".hdr", ".hdri", ".exr" }
       };
-      FileFilter ff2 = new FileFilter
+      FileFilter hdr_filter = new FileFilter
       {
         Name = Localization.LocalizeString("HDRi files (*.hdri, *.hdri)", 1279),
         Extensions = new string[] { ".hdr", ".hdri" }
       };
-      FileFilter ff3 = new FileFilter
+      FileFilter exr_filter = new FileFilter
       {
         Name = Localization.LocalizeString("OpenEXR files (*.exr)", 1280),
         Extensions = new string[] { ".exr" }
       };
-      FileFilter ff4 = new FileFilter
+      FileFilter all_files_filter = new FileFilter
       {
         Name = Localization.LocalizeString("All files (*.*)", 1281),
         Extensions = new string[] { ".*" }
       };
 
-      ofd.Filters.Add(ff);
-      ofd.Filters.Add(ff2);
-      ofd.Filters.Add(ff3);
-      ofd.Filters.Add(ff4);
+      ofd.Filters.Add(all_filter);
+      ofd.Filters.Add(hdr_filter);
+      ofd.Filters.Add(exr_filter);
+      ofd.Filters.Add(all_files_filter);
 
-      ofd.CurrentFilter = ff;
+      ofd.CurrentFilter = all_filter;
 
       // An existing file opens the dialog in that file's folder. Otherwise the dialog opens in the
       // libraries custom path, or the libraries root folder when no custom path is set. If both
