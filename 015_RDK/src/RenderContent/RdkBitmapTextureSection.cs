@@ -522,7 +522,7 @@ namespace RDK.RenderContent
 
             var dialog = new OpenFileDialog() {FileName = path};
 
-            var filter = new FileFilter
+            var all_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("All supported formats", 1221),
                 Extensions = new[]
@@ -535,57 +535,57 @@ namespace RDK.RenderContent
                     }
             };
 
-            dialog.Filters.Add(filter);
+            dialog.Filters.Add(all_filter);
 
-            var filter2 = new FileFilter
+            var bmp_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("Windows Bitmap (*.bmp)", 1222),
                 Extensions = new[] {".bmp"}
             };
-            dialog.Filters.Add(filter2);
+            dialog.Filters.Add(bmp_filter);
 
-            var filter3 = new FileFilter
+            var jpg_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("JPEG - JFIF Compliant (*.jpg, *.jpeg, *.jpe)", 1223),
                 Extensions = new[] {".jpg", ".jpeg", ".jpe"}
             };
 
-            dialog.Filters.Add(filter3);
+            dialog.Filters.Add(jpg_filter);
 
-            var filter4 = new FileFilter
+            var png_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("Portable Network Graphics (*.png)", 1224),
                 Extensions = new[] {".png"}
             };
 
-            dialog.Filters.Add(filter4);
+            dialog.Filters.Add(png_filter);
 
-            var filter5 = new FileFilter
+            var tif_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("Tagged Image File Format (*.tif, *.tiff)", 1225),
                 Extensions = new[] {".tif", ".tiff"}
             };
 
-            dialog.Filters.Add(filter5);
+            dialog.Filters.Add(tif_filter);
 
-            var filter6 = new FileFilter
+            var tga_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("Truevision Targa (*.tga)", 1226),
                 Extensions = new[] {".tga"}
             };
-            dialog.Filters.Add(filter6);
+            dialog.Filters.Add(tga_filter);
 
-            var filter7 = new FileFilter
+            var dds_filter = new FileFilter
             {
                 Name = Localization.LocalizeString("DDS files (*.dds)", 1227),
                 Extensions = new[] {".dds"}
             };
-            dialog.Filters.Add(filter7);
+            dialog.Filters.Add(dds_filter);
 
-            var filter8 = new FileFilter() { Name = Localization.LocalizeString("All files (*.*)", 1228), Extensions = new[]{".*"}};
-            dialog.Filters.Add(filter8);
+            var all_files_filter = new FileFilter() { Name = Localization.LocalizeString("All files (*.*)", 1228), Extensions = new[]{".*"}};
+            dialog.Filters.Add(all_files_filter);
 
-            dialog.CurrentFilter = filter;
+            dialog.CurrentFilter = all_filter;
 
             // An existing file opens the dialog in its own folder. Otherwise the custom library
             // path is used, or the library root when that is null, and an empty string leaves the
