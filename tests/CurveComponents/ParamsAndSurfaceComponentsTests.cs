@@ -26,6 +26,8 @@ namespace Tests.CurveComponents
       Assert.Contains("Error: Object reference not set to an instance of an object\nError: The angles array must contain one value per polyline segment.",
         HostSession.Run($"Solve \"Extrude Angled\" \"P={square};{square}\" \"A=1;1;1;1|1;1;1\""));
       Assert.Contains("Error: Polyline must be closed", HostSession.Run("Solve \"Extrude Angled\" P=polyline(0,0,0;4,0,0;4,4,0) \"A=1;1\""));
+      // A triangle finds its plane and, like the square, gets as far as the side faces.
+      Assert.Contains("Error: Object reference not set to an instance of an object", HostSession.Run("Solve \"Extrude Angled\" P=polyline(0,0,0;4,0,0;0,4,0;0,0,0) \"A=1;1;1\""));
     }
   }
 }

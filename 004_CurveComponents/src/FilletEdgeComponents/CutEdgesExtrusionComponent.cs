@@ -239,8 +239,8 @@ namespace FilletEdgeComponents
 
         /// <summary>
         /// x points from vertex 0 to the first vertex that differs from it. y sums the vectors to
-        /// the vertices after the one following it; for a square, x = p1 - p0 and y = p3 - p0. The
-        /// Plane constructor only uses y to pick the side.
+        /// the vertices after that one; for a square, x = p1 - p0 and y = (p2 - p0) + (p3 - p0).
+        /// The Plane constructor only uses y to pick the side.
         /// </summary>
         private static Plane PolylinePlane(Polyline polyline)
         {
@@ -258,7 +258,6 @@ namespace FilletEdgeComponents
                 throw new ArgumentException("No non-zero x-axis direction could be found on this polyline.");
 
             Vector3d y = Vector3d.Zero;
-            i++;
             for (; i < polyline.SegmentCount; i++)
             {
                 y += polyline[i] - polyline[0];
