@@ -58,6 +58,15 @@ namespace Tests.MathComponents
     }
 
     [Fact]
+    public void MatchTextIgnoringCaseKeepsTheRegexClassEscapes()
+    {
+      // \d and \w stay digit and word classes when the case is ignored.
+      var output = HostSession.Run("Solve \"Match Text\" T=123 R=^\\d+$ C=false", "Solve \"Match Text\" T=abc R=^\\w+$ C=false");
+      Assert.Contains("Match (M) {0}: 1 item(s)\n  True\n", output);
+      Assert.DoesNotContain("False", output);
+    }
+
+    [Fact]
     public void TreeBranchTakesABranchByPathAndRejectsAMissingPath()
     {
       var output = HostSession.Run("Solve \"Tree Branch\" T=a;b|c;d P={1}", "Solve \"Tree Branch\" T=a;b|c;d P={5}");

@@ -67,13 +67,13 @@ namespace MathComponents.StringComponents
                     if (regex == null) regex = string.Empty;
                     if (wildcard == null) wildcard = string.Empty;
 
-                    // Case-insensitive mode uppercases the text and both patterns invariantly, so
-                    // the binary comparisons below ignore case.
+                    // Case-insensitive mode uppercases the text and the wildcard invariantly, so
+                    // the binary comparisons below ignore case; the regex keeps its escapes and
+                    // ignores case through IgnoreCase.
                     if (!cs)
                     {
                         text = text.ToUpperInvariant();
                         wildcard = wildcard.ToUpperInvariant();
-                        regex = regex.ToUpperInvariant();
                     }
 
                     if (!string.IsNullOrEmpty(wildcard))
