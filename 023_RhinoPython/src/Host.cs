@@ -336,10 +336,9 @@ namespace RhinoPython
       finally
       {
         m_bEscapePressed = false;
+        // Restore the current directory.
+        Directory.SetCurrentDirectory(current_working_directory);
       }
-
-      // Restore the current directory.
-      Directory.SetCurrentDirectory(current_working_directory);
 
       return true;
     }

@@ -76,6 +76,17 @@ namespace Tests.Python
     }
 
     [Fact]
+    public void ScriptFileThatRaisesLeavesTheWorkingDirectoryAsItWas()
+    {
+      var script = Path.Combine(HostSession.Folder(), "Raises.py");
+      File.WriteAllText(script, "raise Exception('boom')\n");
+      HostSession.Run("New");
+      var before = Directory.GetCurrentDirectory();
+      Assert.ThrowsAny<Exception>(() => Rhino.Runtime.PythonScript.Create().ExecuteFile(script));
+      Assert.Equal(before, Directory.GetCurrentDirectory());
+    }
+
+    [Fact]
     public void EditorWindowIsBuiltHeadless()
     {
       var output = HostSession.Run("EditPythonScript");
