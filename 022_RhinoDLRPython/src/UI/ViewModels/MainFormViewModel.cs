@@ -264,9 +264,6 @@ namespace UI.ViewModels
         if (string.IsNullOrWhiteSpace(path))
           path = ScriptEditor.Model.ScriptDocument.TempScriptPath;
         scope.ExecuteFile(path);
-        // Only reached on success; if the script throws, the debugging hook set above stays in
-        // place.
-        if (breakFunc != null) Debugger.Instance.SetupDebugging(null);
       }
       catch (IronPython.Runtime.Exceptions.SystemExitException)
       {
@@ -284,6 +281,8 @@ namespace UI.ViewModels
       }
       finally
       {
+        // The debugging hook set above is removed however the script ends.
+        if (breakFunc != null) Debugger.Instance.SetupDebugging(null);
         // OnEndScript *must* be called if you want to see /nogui output to a file
         Host.OnEndScript();
       }
