@@ -409,12 +409,15 @@ namespace Toolbars
     private void comboBoxFiles_SelectedIndexChanged(object sender, EventArgs e)
     {
       // Initialize gets null when the selected item is not an RuiFile, and an "Empty" entry is put
-      // at index 0. The handler then runs, so when writes are on, the combo's resulting selection
-      // is written to the selected node.
+      // at index 0. The handler then runs with writes off, so browsing another file's macros leaves
+      // the selected node's macro as it is.
       m_file = comboBoxFiles.SelectedItem as RuiFile;
+      bool bEnabled = m_bEnableComboBoxCnaged;
+      m_bEnableComboBoxCnaged = false;
       comboBoxMacros.Initialize(null == m_file ? null : m_file.Macros, false, Guid.Empty, Guid.Empty);
       comboBoxMacros.Items.Insert(0, Rhino.UI.Localization.LocalizeString("Empty",2));
       comboBoxMacros_SelectedIndexChanged(comboBoxMacros, e);
+      m_bEnableComboBoxCnaged = bEnabled;
     }
 
     private void buttonLog_Click(object sender, EventArgs e)
