@@ -3,6 +3,7 @@ using Eto.Forms;
 using Rhino.Render.UICommands;
 using Rhino.UI;
 using Rhino.Render;
+using RDK.DataSources;
 
 namespace RDK.Panels.NewContentTypeBrowser
 {
@@ -61,9 +62,30 @@ namespace RDK.Panels.NewContentTypeBrowser
     protected override void OnExecuted(EventArgs e)
     {
       base.OnExecuted(e);
-      // The "choose" task also accepts the dialog, like pressing the default button.
+      // The "choose" task accepts the dialog, like pressing the default button, instead of running.
       if (m_task_uuid == RdkUUIDs.uuidTaskChoose)
+      {
         m_ctb.Close(true);
+        return;
+      }
+
+      // Only the task id is kept, so the task list is rebuilt from a fresh origin at run time.
+      using (var pOrigin = m_ctb.GetTaskOriginFactory(m_bOnItem, m_control))
+      {
+        using (var pTasks = new MenuTaskCollection())
+        {
+          using (var origin = pOrigin.Origin())
+          {
+            pTasks.Build(origin, m_bOnItem);
+            using (var task = pTasks.Find(m_task_uuid))
+            {
+              // The task may not be in the rebuilt list, in which case nothing runs.
+              if (null == task) return;
+              task.UserExecute(origin);
+            }
+          }
+        }
+      }
     }
   }
 }
