@@ -975,8 +975,8 @@ namespace RDK.RenderContent
       }
       else
       {
-        m_preview.SetContent(ViewModel.Child);
         m_hidden = false;
+        m_preview.SetContent(ViewModel.Child);
       }
     }
 
@@ -1006,8 +1006,8 @@ namespace RDK.RenderContent
         }
         else
         {
-          m_preview.SetContent(ViewModel.Child,clear:clear);
           m_hidden = false;
+          m_preview.SetContent(ViewModel.Child,clear:clear);
         }
       }
     }
