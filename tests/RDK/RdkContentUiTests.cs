@@ -157,6 +157,14 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void MarbleSectionWritesTheBlurTypedToTheTexturesBlur()
+    {
+      var output = HostSession.Run("New", "RenderContents New MarbleTexture MA1", "Native AddUISections ui:MA1", "Type Blur 0.3",
+        "RenderContents Get MA1 blur");
+      Assert.Contains("blur = 0.3\n", output.Replace("\r", ""));
+    }
+
+    [Fact]
     public void FactorySectionShowsTheContentsType()
     {
       var output = HostSession.Run("New",

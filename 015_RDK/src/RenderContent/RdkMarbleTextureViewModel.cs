@@ -179,7 +179,7 @@ namespace RDK.RenderContent
                 // new values, and later ones keep their old values.
                 Size = GetValue<Double>("size", false, "", true);
                 VeinWidth = GetValue<Double>("vein-width", false, "", true);
-                Blur = GetValue<Double>("blue", false, "", true);
+                Blur = GetValue<Double>("blur", false, "", true);
                 Noise = GetValue<Double>("noise", false, "", true);
 
             }
@@ -257,7 +257,7 @@ namespace RDK.RenderContent
                     if (content.TypeId == m_type_id)
                     {
                         if (Blur.HasValue)
-                            content.SetParameter("blue", Blur.Value);
+                            content.SetParameter("blur", Blur.Value);
                     }
                     
                     content = iter.Next();
