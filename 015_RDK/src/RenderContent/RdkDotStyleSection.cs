@@ -281,11 +281,9 @@ namespace RDK.RenderContent
       // instead of picking one.
       if (!ViewModel.FallOfType.HasValue)
       {
-        // This handler is detached and reattached even though UnRegisterControlEvents already ran,
-        // so clearing the selection to -1 never writes a fall-off type back to the view model.
-        m_fall_of_type_dd.SelectedIndexChanged -= OnSamplerTypeSelectedIndexChanged;
+        // UnRegisterControlEvents has detached the handler, so clearing the selection to -1 never
+        // writes a fall-off type back to the view model.
         m_fall_of_type_dd.SelectedIndex = -1;
-        m_fall_of_type_dd.SelectedIndexChanged += OnSamplerTypeSelectedIndexChanged;
       }
       else
         m_fall_of_type_dd.SelectedIndex = ViewModel.FallOfType.Value;
