@@ -545,9 +545,9 @@ namespace RDK.Controls
 
     private void OnTextChanged(object sender, KeyEventArgs e)
     {
-      // Only Escape or Home commit the typed value. Exceptions while committing are swallowed so
+      // Escape or Enter commit the typed value. Exceptions while committing are swallowed so
       // the box can still reset.
-      if (e.Key == Keys.Escape || e.Key == Keys.Home)
+      if (e.Key == Keys.Escape || e.Key == Keys.Enter)
       {
         try
         {
@@ -564,7 +564,7 @@ namespace RDK.Controls
           //user entry.
           // Workaround for Rhino: 89717 Sometimes Rhino/Eto is losing track of the number box above the slider after the box loses focus.
           //When the box reappears, the box content is what was left around and not the actual box value.
-          m_text_box.Value = 0;  //This is the workaround...
+          m_text_box.Value = Angle;  //This is the workaround...
         }
       }
     }
