@@ -578,21 +578,21 @@ namespace RDK.Panels.LayerMaterialDlg
     }
     protected override void OnClosing(CancelEventArgs e)
     {
-      // The view model is disposed before the back end, which was created from the view model's
-      // pointer. The handlers are detached first, so no notification reaches a disposed model.
+      // The back end, which was created from the view model's pointer, is disposed before the view
+      // model. The handlers are detached first, so no notification reaches a disposed model.
       base.OnClosing(e);
       UnHookViewModel();
-
-      if (m_view_model != null)
-      {
-        m_view_model.Dispose();
-        m_view_model = null; // so dangling pointer is not used.
-      }
 
       if (m_back_end != null)
       {
         m_back_end.Dispose();
         m_back_end = null;
+      }
+
+      if (m_view_model != null)
+      {
+        m_view_model.Dispose();
+        m_view_model = null; // so dangling pointer is not used.
       }
     }
   }
