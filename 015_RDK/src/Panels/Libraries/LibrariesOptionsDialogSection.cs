@@ -630,8 +630,8 @@ namespace RDK.Panels.Libraries
           FolderElement fe = new FolderElement { Name = token };
           m_grid_collection.Add(fe);
         }
-        m_folder_grid.ReloadData();
       }
+      m_folder_grid.ReloadData();
 
       EnableDisableControls();
       UpdateEditBoxColors();
