@@ -697,8 +697,8 @@ namespace RDK.Panels.LibrariesDlg
                     FolderElement fe = new FolderElement { Name = path };
                     m_grid_collection.Add(fe);
                 }
-                m_folder_grid.ReloadData();
             }
+            m_folder_grid.ReloadData();
             // The button states are refreshed even when there are no stored paths, because Clear
             // may have removed the selected row.
             EnableDisableControls();
