@@ -67,8 +67,8 @@ namespace RDK.Panels.LibsFileExp
     }
 
     /// <summary>
-    /// Each call builds a new layout and subscribes the handlers again, so calling it twice makes
-    /// every click raise ItemClicked twice.
+    /// Each call builds a new layout; the handlers are detached before they are subscribed again,
+    /// so every click raises ItemClicked once however often it runs.
     /// </summary>
     public void CreateLayout()
     {
@@ -80,6 +80,8 @@ namespace RDK.Panels.LibsFileExp
       if (HasChildren) row.Cells.Add(new TableCell(m_item_button, false));
 
       m_layout.Rows.Add(row);
+      m_text.ItemClicked -= OnItemClicked;
+      m_item_button.ArrowButtonClicked -= OnItemClicked;
       m_text.ItemClicked += OnItemClicked;
       m_item_button.ArrowButtonClicked += OnItemClicked;
 
