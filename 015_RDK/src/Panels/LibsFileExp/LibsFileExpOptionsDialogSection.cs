@@ -636,9 +636,9 @@ namespace RDK.Panels.LibsFileExp
           var el = new FolderElement { Name = cust };
           m_grid_collection.Add(el);
         }
-
-        m_folder_grid.ReloadData();
       }
+
+      m_folder_grid.ReloadData();
 
       // Only UseDefaultLocation is stored, so the custom-location radio is always derived as its
       // opposite. This keeps exactly one of the pair checked after loading.
