@@ -373,6 +373,27 @@ namespace Commands.ViewModels
     public bool ReadNamedSelectionsBool { get; set; }
 
     /// <summary>
+    /// Binds only the types SaveSelections writes, so ArchiveBytes can name no other type to create.
+    /// </summary>
+    private class NamedSelectionsBinder : System.Runtime.Serialization.SerializationBinder
+    {
+      private static readonly Type[] g_types =
+      {
+        typeof(List<NamedSelection>), typeof(NamedSelection), typeof(List<NsStandardObject>), typeof(NsStandardObject),
+        typeof(List<NsSubObject>), typeof(NsSubObject), typeof(NsGrips), typeof(List<NsGridChildObject>),
+        typeof(NsGridChildObject), typeof(Guid), typeof(ObjectType), typeof(ComponentIndexType), typeof(GripType)
+      };
+
+      public override Type BindToType(string assemblyName, string typeName)
+      {
+        var type = Type.GetType(typeName + ", " + assemblyName, name => g_types.Select(t => t.Assembly).FirstOrDefault(a => a.GetName().Name == name.Name), null);
+        if (!g_types.Contains(type))
+          throw new System.Runtime.Serialization.SerializationException(typeName);
+        return type;
+      }
+    }
+
+    /// <summary>
     /// Deserialize ArchiveBytes to read Named Selections object array.
     /// </summary>
     public void ReadSavedNamedSelectionArray()
@@ -382,7 +403,7 @@ namespace Commands.ViewModels
 
       if (ArchiveBytes != null && ArchiveBytes.Any())
       {
-        var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new NamedSelectionsBinder() };
         var ms = new MemoryStream(ArchiveBytes);
         var list = formatter.Deserialize(ms);
         var ns_list = list as List<NamedSelection>;
