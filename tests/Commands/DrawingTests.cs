@@ -64,6 +64,24 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void ACaptureSizedInMillimetresTakes25Point4ToTheInch()
+    {
+      var folder = HostSession.Folder();
+      var sized = Path.Combine(folder, "sized.png");
+      var output = HostSession.Run("New",
+        "ViewCaptureToFile", "Select Viewport", "Select millimeters", "Press OK", Path.Combine(folder, "viewport.png"),
+        "ViewCaptureToFile", "Look", "Press Cancel",
+        "-ViewCaptureToFile", "Unit=millimeters", "Width=254", "Height=127", sized, "",
+        // Back to the viewport's size in pixels: the next test finds the capture settings as the host starts with them.
+        "ViewCaptureToFile", "Select Viewport", "Select pixels", "Press OK", Path.Combine(folder, "pixels.png"),
+        "New");
+      // The 1000 pixel viewport at 72 dpi is 13.89 inches: 352.78 mm.
+      Assert.Contains("Size:\n352.7777778\nx\n352.7777778\n(millimeters) of 4\n", HostSession.Rounded(output));
+      // 254 x 127 mm at 72 dpi: 10 x 5 inches, 720 x 360 pixels (the PNG header's width and height).
+      Assert.Equal(new byte[] { 0, 0, 2, 0xD0, 0, 0, 1, 0x68 }, File.ReadAllBytes(sized).Skip(16).Take(8).ToArray());
+    }
+
+    [Fact]
     public void NamedViewsRenderToOneImageEachAndAFlythroughRecordsItsFrames()
     {
       var folder = HostSession.Folder();

@@ -84,17 +84,17 @@ namespace Commands.Commands.ViewCaptureCommand
               break;
             case SizeUnit.Millimeters:
               if (!(model.Dpi > 0)) break;
-              // Physical size comes from pixels divided by dots per inch, then multiplied by 25
-              // for millimeters. For example, 1000 px at 100 dpi gives 10 in, and 10 × 25 gives
-              // 250 mm.
-              model.Height = 25.0 * (view.MainViewport.Size.Height / model.Dpi);
-              model.Width = 25.0 * (view.MainViewport.Size.Width / model.Dpi);
+              // Physical size comes from pixels divided by dots per inch, then multiplied by 25.4
+              // for millimeters. For example, 1000 px at 100 dpi gives 10 in, and 10 × 25.4 gives
+              // 254 mm.
+              model.Height = 25.4 * (view.MainViewport.Size.Height / model.Dpi);
+              model.Width = 25.4 * (view.MainViewport.Size.Width / model.Dpi);
               break;
             case SizeUnit.Centimeters:
               if (!(model.Dpi > 0)) break;
-              // Centimeters use a factor of 2.5, so 1000 px at 100 dpi gives 25 cm.
-              model.Height = 2.5 * (view.MainViewport.Size.Height / model.Dpi);
-              model.Width = 2.5 * (view.MainViewport.Size.Width / model.Dpi);
+              // Centimeters use a factor of 2.54, so 1000 px at 100 dpi gives 25.4 cm.
+              model.Height = 2.54 * (view.MainViewport.Size.Height / model.Dpi);
+              model.Width = 2.54 * (view.MainViewport.Size.Width / model.Dpi);
               break;
           }
         }

@@ -695,15 +695,15 @@ namespace Commands.Commands.ViewCaptureCommand
             case SizeUnit.Millimeters:
               if (Dpi > 0)
               {
-                m_height = 25 * (m_height / Dpi);
-                m_width = 25 * (m_width / Dpi);
+                m_height = 25.4 * (m_height / Dpi);
+                m_width = 25.4 * (m_width / Dpi);
               }
               break;
             case SizeUnit.Centimeters:
               if (Dpi > 0)
               {
-                m_height = 2.5 * (m_height / Dpi);
-                m_width = 2.5 * (m_width / Dpi);
+                m_height = 2.54 * (m_height / Dpi);
+                m_width = 2.54 * (m_width / Dpi);
               }
               break;
             default:
@@ -723,15 +723,15 @@ namespace Commands.Commands.ViewCaptureCommand
             case SizeUnit.Millimeters:
               if (Dpi > 0)
               {
-                m_height = 25 * m_height;
-                m_width = 25 * m_width;
+                m_height = 25.4 * m_height;
+                m_width = 25.4 * m_width;
               }
               break;
             case SizeUnit.Centimeters:
               if (Dpi > 0)
               {
-                m_height = 2.5 * m_height;
-                m_width = 2.5 * m_width;
+                m_height = 2.54 * m_height;
+                m_width = 2.54 * m_width;
               }
               break;
             default:
@@ -744,15 +744,15 @@ namespace Commands.Commands.ViewCaptureCommand
             case SizeUnit.Pixels:
               if (Dpi > 0)
               {
-                m_height = (int)((m_height * Dpi) / 25);
-                m_width = (int)((m_width * Dpi) / 25);
+                m_height = (int)((m_height * Dpi) / 25.4);
+                m_width = (int)((m_width * Dpi) / 25.4);
               }
               break;
             case SizeUnit.Inches:
               if (Dpi > 0)
               {
-                m_height = m_height / 25;
-                m_width = m_width / 25;
+                m_height = m_height / 25.4;
+                m_width = m_width / 25.4;
               }
               break;
             case SizeUnit.Centimeters:
@@ -772,15 +772,15 @@ namespace Commands.Commands.ViewCaptureCommand
             case SizeUnit.Pixels:
               if (Dpi > 0)
               {
-                m_height = (int)((m_height * Dpi) / 2.5);
-                m_width = (int)((m_width * Dpi) / 2.5);
+                m_height = (int)((m_height * Dpi) / 2.54);
+                m_width = (int)((m_width * Dpi) / 2.54);
               }
               break;
             case SizeUnit.Inches:
               if (Dpi > 0)
               {
-                m_height = m_height / 2.5;
-                m_width = m_width / 2.5;
+                m_height = m_height / 2.54;
+                m_width = m_width / 2.54;
               }
               break;
             case SizeUnit.Millimeters:
@@ -892,15 +892,15 @@ namespace Commands.Commands.ViewCaptureCommand
         case SizeUnit.Millimeters:
           if (Dpi > 0)
           {
-            res.Height = (int)((m_height * Dpi) / 25);
-            res.Width = (int)((m_width * Dpi) / 25);
+            res.Height = (int)((m_height * Dpi) / 25.4);
+            res.Width = (int)((m_width * Dpi) / 25.4);
           }
           break;
         case SizeUnit.Centimeters:
           if (Dpi > 0)
           {
-            res.Height = (int)((m_height * Dpi) / 2.5);
-            res.Width = (int)((m_width * Dpi) / 2.5);
+            res.Height = (int)((m_height * Dpi) / 2.54);
+            res.Width = (int)((m_width * Dpi) / 2.54);
           }
           break;
         default:
