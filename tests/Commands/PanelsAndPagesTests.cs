@@ -136,6 +136,17 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void TheAngularRoundOffOfAnAnnotationStyleLeavesTheAlternateLengthsOwn()
+    {
+      var output = HostSession.Run("New", "TestAddDimStyle", "Pages \"Annotation Styles\"", "Select \"Default 01\"",
+        "Press \"Angular units\"", "Type \"Round off:\" 0.5", "Press \"Length units\"", "Look", "Press \"Angular units\"", "Look",
+        "Press Cancel");
+      // The alternate units' round-off (the second on the length units tab) keeps its 0; the angular one shows the 0.5 typed.
+      Assert.Contains("Linear resolution:\n(0.01) of 9\nRound off:\n0\nPrefix:\nText:  [\n", output);
+      Assert.Contains("Angular resolution:\n(0.01) of 7\nRound off:\n0.5\nZero suppression:\n", output);
+    }
+
+    [Fact]
     public void LinetypesAndHatchPatternsAreImportedFromFilesIntoTheirPages()
     {
       var folder = HostSession.Folder();

@@ -200,6 +200,8 @@ namespace Rhino.DocObjects
 
     public double AlternateRoundoff { get; set; }
 
+    public double AngleRoundoff { get; set; }
+
     public string Prefix { get; set; } = "";
 
     public string Suffix { get; set; } = "";

@@ -49,7 +49,7 @@ namespace Commands.UI.AnnotationStyles
 
       m_ang_round_label = NewEditControlLabel(Rhino.UI.Localization.LocalizeString("Round off:", this, 1004));
       m_ang_round_edit = NewNumericStepper(3, 0.1, 0.0);
-      m_ang_round_edit.ValueBinding.BindDataContext((StyleViewModel m) => m.AltLengthRoundOff);
+      m_ang_round_edit.ValueBinding.BindDataContext((StyleViewModel m) => m.AngleRoundOff);
       var ang_round_row = new Eto.Forms.TableRow(m_ang_round_label, m_ang_round_edit, null);
 
       m_ang_zero_label = NewEditControlLabel(Rhino.UI.Localization.LocalizeString("Zero suppression:", this, 1005));

@@ -2358,6 +2358,19 @@ namespace Commands.UI.AnnotationStyles
       }
     }
 
+    public double AngleRoundOff
+    {
+      get => DimensionStyleGet?.AngleRoundoff ?? 0;
+      set
+      {
+        if (!IsSafeToModify || value.Equals(DimensionStyleGet.AngleRoundoff))
+          return;
+
+        DimensionStyleSet.AngleRoundoff = value;
+        StyleModified(true);
+      }
+    }
+
     public DimensionStyle.ZeroSuppression AngleZeroSuppress
     {
       get => DimensionStyleGet?.AngleZeroSuppress ?? DimensionStyle.ZeroSuppression.None;
