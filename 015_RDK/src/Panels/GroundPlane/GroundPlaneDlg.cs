@@ -156,16 +156,16 @@ namespace RDK.Panels.GroundPlane
         m_ground_plane_view.UnHookViewModel();
       }
 
-      if (m_ground_plane_view != null && m_ground_plane_view.ViewModel != null)
-      {
-        m_ground_plane_view.ViewModel.Dispose();
-        m_ground_plane_view.Dispose();
-      }
-
       if (m_back_end != null)
       {
         m_back_end.Dispose();
         m_back_end = null;
+      }
+
+      if (m_ground_plane_view != null && m_ground_plane_view.ViewModel != null)
+      {
+        m_ground_plane_view.ViewModel.Dispose();
+        m_ground_plane_view.Dispose();
       }
     }
 
