@@ -197,16 +197,16 @@ namespace RDK.Panels.GroundPlane
         m_ground_plane_view.UnHookViewModel();
       }
 
-      // The view model is disposed before the back end; both are created per InitializeDialog, so
-      // a dialog instance cannot be shown again after it closes.
-      if (m_ground_plane_view != null && m_ground_plane_view.ViewModel != null)
-      {
-        m_ground_plane_view.ViewModel.Dispose();
-      }
-
+      // The back end is disposed before the view model whose pointer it was built on; both are
+      // created per InitializeDialog, so a dialog instance cannot be shown again after it closes.
       if (m_groundplane_backend != null)
       {
         m_groundplane_backend.Dispose();
+      }
+
+      if (m_ground_plane_view != null && m_ground_plane_view.ViewModel != null)
+      {
+        m_ground_plane_view.ViewModel.Dispose();
       }
     }
 
