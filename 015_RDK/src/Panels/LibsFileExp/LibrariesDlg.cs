@@ -2586,13 +2586,17 @@ namespace RDK.Panels.LibsFileExp
       if (m_view_model != null)
       {
         UnHookViewModel();
-        m_view_model.Dispose();
       }
 
       if(m_back_end != null)
       {
         m_back_end.Dispose();
         m_back_end = null;
+      }
+
+      if (m_view_model != null)
+      {
+        m_view_model.Dispose();
       }
     }
 
