@@ -1510,7 +1510,7 @@ namespace RDK.Panels.Libraries
 
     /// <summary>
     /// Can run more than once (document close, panel close, Dispose). The content is detached
-    /// first, then the view model and the back end are released.
+    /// first, then the view model is unhooked, the back end released and the view model after it.
     /// </summary>
     void DisposeEditor()
     {
@@ -1522,13 +1522,17 @@ namespace RDK.Panels.Libraries
       if (m_view_model != null)
       {
         UnHookViewModel();
-        m_view_model.Dispose();
       }
 
       if (m_back_end != null)
       {
         m_back_end.Dispose();
         m_back_end = null;
+      }
+
+      if (m_view_model != null)
+      {
+        m_view_model.Dispose();
       }
     }
     
