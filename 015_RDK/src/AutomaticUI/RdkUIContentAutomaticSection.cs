@@ -162,16 +162,16 @@ namespace RDK.AutomaticUI
           controlset?.Dispose();
         }
 
-        if (SunViewModel != null)
-        {
-          SunViewModel.Dispose();
-          SunViewModel = null;
-        }
-
         if (BackEnd != null)
         {
           BackEnd.Dispose();
           BackEnd = null;
+        }
+
+        if (SunViewModel != null)
+        {
+          SunViewModel.Dispose();
+          SunViewModel = null;
         }
         base.Dispose(disposing);
       }
