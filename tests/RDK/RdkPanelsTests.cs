@@ -342,6 +342,30 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void FileExplorerOpensOnAFolderTwoLevelsBelowTheRoot()
+    {
+      // A folder in the temp folder's top folder, e.g. /tmp/<name>: its path climbs to the root.
+      var temp = Path.GetTempPath();
+      var folder = Path.Combine(Path.GetPathRoot(temp), temp.Split(Path.DirectorySeparatorChar)[1], Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, "Steel.rmtl"), "");
+      Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", "1");
+      string output;
+      try
+      {
+        output = HostSession.RunInOwnProcess("New", "Pages \"File Explorer\"", "Press \"Custom folder\"", "Type #2 " + folder, "Press OK",
+          "Panels \"File Explorer\"", "Look");
+      }
+      finally
+      {
+        Environment.SetEnvironmentVariable("RHINO_ETO_FILE_EXPLORER", null);
+        Directory.Delete(folder, true);
+      }
+      Assert.DoesNotContain("Panels: Failure", output);
+      Assert.Contains("  Steel\n  1 item(s)\n", output);
+    }
+
+    [Fact]
     public void ContentEditorsListTheDocumentsContentsAndAddOneOfATypeOfTheirKind()
     {
       var output = HostSession.Run("New", "RenderContents New PhysicallyBasedMaterial Gold", "RenderContents New PhysicallyBasedMaterial Silver",

@@ -33,7 +33,7 @@ namespace RDK.DataSources
     public bool IsHidden() => (File.GetAttributes(m_path) & FileAttributes.Hidden) != 0 || Name().StartsWith(".") || (m_shows != null && !IsFolder() && !m_shows(m_path));
 
     /// <summary>The folder holding this one; null at the root.</summary>
-    public FileObject Parent() => Path.GetDirectoryName(m_path.TrimEnd(Path.DirectorySeparatorChar)) is string parent && parent.Length > 0 ? new FileObject(parent, m_shows) : null;
+    public FileObject Parent() => Path.GetDirectoryName(m_path.Length > 1 ? m_path.TrimEnd(Path.DirectorySeparatorChar) : m_path) is string parent && parent.Length > 0 ? new FileObject(parent, m_shows) : null;
 
     public System.Drawing.Bitmap GetImage() => null;
 
