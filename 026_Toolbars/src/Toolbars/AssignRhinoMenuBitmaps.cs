@@ -409,14 +409,14 @@ namespace Toolbars
     private void comboBoxFiles_SelectedIndexChanged(object sender, EventArgs e)
     {
       // Initialize gets null when the selected item is not an RuiFile, and an "Empty" entry is put
-      // at index 0. The handler then runs with writes off, so browsing another file's macros leaves
-      // the selected node's macro as it is.
+      // at index 0. Writes stay off while the combo then follows the selected node, as on a tree
+      // selection, so browsing another file's macros leaves the selected node's macro as it is.
       m_file = comboBoxFiles.SelectedItem as RuiFile;
       bool bEnabled = m_bEnableComboBoxCnaged;
       m_bEnableComboBoxCnaged = false;
       comboBoxMacros.Initialize(null == m_file ? null : m_file.Macros, false, Guid.Empty, Guid.Empty);
       comboBoxMacros.Items.Insert(0, Rhino.UI.Localization.LocalizeString("Empty",2));
-      comboBoxMacros_SelectedIndexChanged(comboBoxMacros, e);
+      treeViewMenus_AfterSelect(treeViewMenus, null);
       m_bEnableComboBoxCnaged = bEnabled;
     }
 
