@@ -75,6 +75,32 @@ namespace EtoHeadless
         }
     }
 
+    /// <summary>Held by the user-interface thread (the host's command line) while it runs, and by an action another thread
+    /// hands to it: that action waits until the thread waits (HeadlessPlatform.Wait), as a platform's message loop takes it
+    /// up only then (after five seconds it runs anyway: a thread that waits for it is not left hanging).</summary>
+    internal static readonly object UserInterfaceWork = new object();
+
+    /// <summary>The calling thread is the user-interface thread from now on (the host's command line starts).</summary>
+    public static void EnterUserInterface() => System.Threading.Monitor.Enter(UserInterfaceWork);
+
+    /// <summary>The user-interface thread's work ends (the host's command line ends).</summary>
+    public static void ExitUserInterface() => System.Threading.Monitor.Exit(UserInterfaceWork);
+
+    /// <summary>The user-interface thread waits (for the user's line, for work it started): meanwhile what other threads
+    /// hand to it runs.</summary>
+    public static void Wait(Action wait)
+    {
+      var held = 0;
+      for (; System.Threading.Monitor.IsEntered(UserInterfaceWork); held++)
+        System.Threading.Monitor.Exit(UserInterfaceWork);
+      try { wait(); }
+      finally
+      {
+        for (; held > 0; held--)
+          System.Threading.Monitor.Enter(UserInterfaceWork);
+      }
+    }
+
     /// <summary>Starts the Eto application on this platform, once.</summary>
     public static void Start()
     {
@@ -86,9 +112,6 @@ namespace EtoHeadless
   public class HandlerProxy : DispatchProxy
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
-
-    /// <summary>Held while an action handed to the user-interface thread runs.</summary>
-    static readonly object UserInterfaceWork = new object();
 
     /// <summary>A grid's rows: its data store's items; a tree grid's, those it shows (the expanded ones' children after each).</summary>
     IEnumerable<object> Rows()
@@ -113,12 +136,17 @@ namespace EtoHeadless
     protected override object Invoke(MethodInfo method, object[] args)
     {
       var name = method.Name;
-      // The application runs what is handed to its user-interface thread at once, on the caller's thread; one at a time, as
-      // that one thread would (two searches' list updates don't interleave).
+      // The application runs what is handed to its user-interface thread on the caller's thread, once that thread waits; one
+      // at a time, as that one thread would (two searches' list updates don't interleave, nor with a dialog being built).
       if ((name == "Invoke" || name == "AsyncInvoke") && args.Length == 1 && args[0] is Action action && method.DeclaringType == typeof(Eto.Forms.Application.IHandler))
       {
-        lock (UserInterfaceWork)
-          action();
+        var taken = System.Threading.Monitor.TryEnter(HeadlessPlatform.UserInterfaceWork, 5000);
+        try { action(); }
+        finally
+        {
+          if (taken)
+            System.Threading.Monitor.Exit(HeadlessPlatform.UserInterfaceWork);
+        }
         return null;
       }
       // A modal dialog, once loaded as a platform loads a window it shows, stays up while its own code closes it (work it
@@ -133,7 +161,7 @@ namespace EtoHeadless
           LoadComplete(dialog);
           ((Eto.Forms.Control.ICallback)((ICallbackSource)dialog).Callback).OnShown(dialog, EventArgs.Empty);
         }
-        m_closed.Wait(TimeSpan.FromSeconds(2));
+        HeadlessPlatform.Wait(() => m_closed.Wait(TimeSpan.FromSeconds(2)));
         if (!m_closed.IsSet && dialog != null)
           HeadlessPlatform.ModalLoop?.Invoke(dialog, () => m_closed.IsSet);
         m_closed.Set();

@@ -176,7 +176,7 @@ namespace Host
       /// started on the thread pool: the pool takes up its queue in order, so once it has taken up a mark queued now,
       /// that work runs while more of its threads work than before the click (work waiting on a timer holds no thread:
       /// RunClick lets a short timer elapse first). So a user sees their result before the next click.</summary>
-      public void WaitForHandlers(int? busyBefore = null)
+      public void WaitForHandlers(int? busyBefore = null) => EtoHeadless.HeadlessPlatform.Wait(() =>
       {
         var clock = System.Diagnostics.Stopwatch.StartNew();
         if (busyBefore != null)
@@ -187,7 +187,7 @@ namespace Host
         }
         while ((System.Threading.Volatile.Read(ref m_operations) > 0 || PoolThreadsWorking() > busyBefore) && clock.ElapsedMilliseconds < 2000)
           System.Threading.Thread.Sleep(10);
-      }
+      });
 
       static int PoolThreadsWorking()
       {
@@ -207,8 +207,11 @@ namespace Host
         {
           var started = Timers().Where(t => !before.ContainsKey(t.Key) && t.Value < System.Diagnostics.Stopwatch.GetTimestamp() + TimeSpan.TicksPerSecond).ToList();
           var clock = System.Diagnostics.Stopwatch.StartNew();
-          while (started.Any(t => Timers().TryGetValue(t.Key, out var due) && due == t.Value) && clock.ElapsedMilliseconds < 2000)
-            System.Threading.Thread.Sleep(10);
+          EtoHeadless.HeadlessPlatform.Wait(() =>
+          {
+            while (started.Any(t => Timers().TryGetValue(t.Key, out var due) && due == t.Value) && clock.ElapsedMilliseconds < 2000)
+              System.Threading.Thread.Sleep(10);
+          });
           WaitForHandlers(busy);
         }
       }
@@ -237,17 +240,22 @@ namespace Host
       RhinoApp.Out = output;
       HostCommands.ExitRequested = false;
       System.Threading.SynchronizationContext.SetSynchronizationContext(UserInterfaceContext);
-      while (!HostCommands.ExitRequested)
+      EtoHeadless.HeadlessPlatform.EnterUserInterface();
+      try
       {
-        UserInterfaceContext.WaitForHandlers();
-        RhinoApp.OnIdle();
-        output.Write("Command: ");
-        var line = reader.ReadLine();
-        if (line == null)
-          break;
-        output.WriteLine(line);
-        Execute(line);
+        while (!HostCommands.ExitRequested)
+        {
+          UserInterfaceContext.WaitForHandlers();
+          RhinoApp.OnIdle();
+          output.Write("Command: ");
+          var line = reader.ReadLine();
+          if (line == null)
+            break;
+          output.WriteLine(line);
+          Execute(line);
+        }
       }
+      finally { EtoHeadless.HeadlessPlatform.ExitUserInterface(); }
     }
 
     /// <summary>

@@ -33,7 +33,9 @@ namespace Host
         if (m_back == null)
           try { EtoHeadless.HeadlessPlatform.Idle(); }
           catch (Exception e) { RhinoApp.WriteLine($"A timer's event failed: {e.GetType().FullName}: {e.Message}"); }
-        var line = m_back ?? m_input.ReadLine();
+        var line = m_back;
+        if (line == null)
+          EtoHeadless.HeadlessPlatform.Wait(() => line = m_input.ReadLine());
         m_back = null;
         return line;
       }
