@@ -1,3 +1,10 @@
+using System.Linq;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Parameters;
+using Grasshopper.Kernel.Types;
+using Rhino.Geometry;
 using Xunit;
 
 namespace Tests.LinearXForms
@@ -11,6 +18,25 @@ namespace Tests.LinearXForms
       // (1,1,1) is the middle of the 2×2×2 reference: it lands in the middle of the 4×2×6 target.
       Assert.Contains("Geometry (G) {0}: 1 item(s)\n  2,1,3\n", HostSession.Run("Solve \"Box Morph\" G=1,1,1 R=box(0,0,0;2,2,2) T=box(0,0,0;4,2,6)"));
       Assert.Contains("Error: Cannot morph from a degenerate box", HostSession.Run("Solve \"Box Morph\" G=1,1,1 R=box(0,0,0;2,2,0) T=box(0,0,0;4,2,6)"));
+    }
+
+    [Fact]
+    public void TwistedBoxWiredIntoAMeshGivesSixFlatSidesFacingOut()
+    {
+      HostSession.Run();
+      var twisted = Instances.ComponentServer.FindObjectsByName("Twisted Box").Select(p => p.CreateInstance()).OfType<IGH_Component>().First().Params.Output[0];
+      twisted.AddVolatileData(new GH_Path(0), -1, new GH_Box(new Box(new BoundingBox(0, 0, 0, 1, 1, 1))));
+      var mesh = new Param_Mesh();
+      mesh.Sources.Add(twisted);
+      mesh.CollectData();
+      var m = mesh.VolatileData.get_Branch(0).Cast<GH_Mesh>().Single().Value;
+      Assert.Equal(6, m.Faces.Count);
+      foreach (var f in m.Faces)
+      {
+        // A side's diagonals cross: their cross product is twice its outward normal (a crossed quad's are parallel).
+        Point3d a = m.Vertices[f.A], b = m.Vertices[f.B], c = m.Vertices[f.C], d = m.Vertices[f.D];
+        Assert.Equal(1.0, Vector3d.CrossProduct(c - a, d - b) * (0.5 * (a + c) - new Point3d(0.5, 0.5, 0.5)));
+      }
     }
 
     [Fact]

@@ -297,30 +297,30 @@ namespace SquishyXMorphs
       {
         Mesh rc = new Mesh();
 
-        rc.Vertices.Add(m_value[0]);
+        rc.Vertices.Add(m_value[3]);
         rc.Vertices.Add(m_value[2]);
         rc.Vertices.Add(m_value[1]);
-        rc.Vertices.Add(m_value[3]);
-
         rc.Vertices.Add(m_value[0]);
+
+        rc.Vertices.Add(m_value[1]);
         rc.Vertices.Add(m_value[5]);
         rc.Vertices.Add(m_value[4]);
-        rc.Vertices.Add(m_value[1]);
+        rc.Vertices.Add(m_value[0]);
 
-        rc.Vertices.Add(m_value[1]);
+        rc.Vertices.Add(m_value[2]);
         rc.Vertices.Add(m_value[6]);
         rc.Vertices.Add(m_value[5]);
-        rc.Vertices.Add(m_value[2]);
+        rc.Vertices.Add(m_value[1]);
 
-        rc.Vertices.Add(m_value[2]);
+        rc.Vertices.Add(m_value[3]);
         rc.Vertices.Add(m_value[7]);
         rc.Vertices.Add(m_value[6]);
-        rc.Vertices.Add(m_value[3]);
+        rc.Vertices.Add(m_value[2]);
 
-        rc.Vertices.Add(m_value[3]);
+        rc.Vertices.Add(m_value[0]);
         rc.Vertices.Add(m_value[4]);
         rc.Vertices.Add(m_value[7]);
-        rc.Vertices.Add(m_value[0]);
+        rc.Vertices.Add(m_value[3]);
 
         rc.Vertices.Add(m_value[4]);
         rc.Vertices.Add(m_value[5]);
