@@ -54,10 +54,10 @@ namespace ZooClient
       }
       catch(Exception ex)
       {
-        // The Throw helpers always throw, so the Dispose below never runs on this path. The fields
-        // assigned before the failure stay in place.
-        ThrowCreationException(ex);
+        // The Throw helpers always throw, so the fields assigned before the failure are released
+        // first.
         Dispose();
+        ThrowCreationException(ex);
       }
       return rc;
     }
@@ -87,23 +87,23 @@ namespace ZooClient
         }
         catch(FaultException ex)
         {
-          ThrowFaultException(ex);
           Dispose();
+          ThrowFaultException(ex);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch(TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return null;
@@ -127,23 +127,23 @@ namespace ZooClient
         {
           // Passing the product title lets a NoLicenseAvailable fault name the product in its
           // message.
-          ThrowFaultException(ex, productTitle);
           Dispose();
+          ThrowFaultException(ex, productTitle);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch (TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return null;
@@ -159,23 +159,23 @@ namespace ZooClient
         }
         catch (FaultException ex)
         {
-          ThrowFaultException(ex);
           Dispose();
+          ThrowFaultException(ex);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch (TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return false;
@@ -195,23 +195,23 @@ namespace ZooClient
         }
         catch (FaultException ex)
         {
-          ThrowFaultException(ex);
           Dispose();
+          ThrowFaultException(ex);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch (TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return null;
@@ -231,23 +231,23 @@ namespace ZooClient
         }
         catch (FaultException ex)
         {
-          ThrowFaultException(ex);
           Dispose();
+          ThrowFaultException(ex);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch (TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return null;
@@ -263,23 +263,23 @@ namespace ZooClient
         }
         catch (FaultException ex)
         {
-          ThrowFaultException(ex);
           Dispose();
+          ThrowFaultException(ex);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch (TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return false;
@@ -295,23 +295,23 @@ namespace ZooClient
         }
         catch (FaultException ex)
         {
-          ThrowFaultException(ex);
           Dispose();
+          ThrowFaultException(ex);
         }
         catch (CommunicationException ex)
         {
-          ThrowCommunicationException(ex);
           Dispose();
+          ThrowCommunicationException(ex);
         }
         catch (TimeoutException ex)
         {
-          ThrowTimeoutException(ex);
           Dispose();
+          ThrowTimeoutException(ex);
         }
         catch (System.Exception ex)
         {
-          ThrowGeneralException(ex);
           Dispose();
+          ThrowGeneralException(ex);
         }
       }
       return false;
