@@ -1091,9 +1091,9 @@ namespace Toolbars
               // identity with the original tree.
               for (int i = 0; i < g_menus.Count; i++)
               {
+                g_menus[i].CreateID();
                 foreach (MenuItem submenuitem in g_menus[i])
                 {
-                  g_menus[i].CreateID();
                   submenuitem.CreateID();
                   if (submenuitem.SubMenu != null)
                     g_menus.Add(submenuitem.SubMenu);
