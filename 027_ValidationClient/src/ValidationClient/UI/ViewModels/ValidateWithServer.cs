@@ -32,6 +32,7 @@ namespace ValidationClient.UI.ViewModels
     {
       string url = UiModel.ValidationUrl;
       string postdata = Registration.GetPostData(UiModel);
+      HttpStatusCode? errorStatus = null;
       try
       {
         using (var m_client = Proxy.CreateHttpClient())
@@ -47,6 +48,10 @@ namespace ValidationClient.UI.ViewModels
           m_client.DefaultRequestHeaders.Add("x-response-format", "application/json");
           var post = await m_client.PostAsync(url, content);
           string serverReply = await post.Content.ReadAsStringAsync();
+          // The client throws nothing on an error status: kept so that an error reply that is no
+          // validation response is mapped by its status in the catch block.
+          if (!post.IsSuccessStatusCode)
+            errorStatus = post.StatusCode;
 
           // An empty reply body matches none of the branches, so no step is pushed and the dialog
           // stays on this progress page.
@@ -217,33 +222,34 @@ namespace ValidationClient.UI.ViewModels
         Application.Instance.AsyncInvoke(()=>
         {
           UiModel.InitialErrorMessage = ex.GetType() + ": " + ex.Message;
-          var step = HandleWebException(ex);
+          var step = HandleWebException(ex, errorStatus);
           Controller.Push(step);
         });
       }
     }
 
     /// <summary>
-    /// Maps a request failure to a step. Anything other than an HTTP protocol error with a
-    /// response, apart from proxy-auth 407, is reported as the server being unreachable.
+    /// Maps a request failure to a step. Anything other than an HTTP error status (the server's
+    /// reply, or a protocol error with a response), apart from proxy-auth 407, is reported as the
+    /// server being unreachable.
     /// </summary>
-    BaseValidationStep HandleWebException(Exception exception)
+    BaseValidationStep HandleWebException(Exception exception, HttpStatusCode? errorStatus)
     {
       UiModel.InitialErrorMessage = exception.GetType() + ": " + exception.Message;
 
       WebException webEx = exception as WebException;
-      if (webEx == null)
+      if (webEx == null && errorStatus == null)
       {
         return new ServerNotFoundStep(UiModel);
       }
 
-      if (webEx.Status == WebExceptionStatus.ProtocolError)
+      if (errorStatus != null || webEx.Status == WebExceptionStatus.ProtocolError)
       {
-        var resp = webEx.Response as HttpWebResponse;
+        var resp = webEx?.Response as HttpWebResponse;
 
-        if (resp != null)
+        if (resp != null || errorStatus != null)
         {
-          var statusCode = resp.StatusCode;
+          var statusCode = errorStatus ?? resp.StatusCode;
           if (statusCode == HttpStatusCode.ProxyAuthenticationRequired)
           {
             return new ServerNotFoundStep(UiModel);
@@ -259,7 +265,7 @@ namespace ValidationClient.UI.ViewModels
             UiModel.InitialErrorMessage = "";
           // The validation URL is appended so the error details show which endpoint failed.
           UiModel.InitialErrorMessage = UiModel.InitialErrorMessage + " " + UiModel.ValidationUrl;
-          return new ErrorStep(UiModel, Localization.LocalizeString("The validation server encountered an error while generating your validation code.", 55), UiModel.InitialErrorMessage, (int)resp.StatusCode, ErrorStep.DefaultSupportContact);
+          return new ErrorStep(UiModel, Localization.LocalizeString("The validation server encountered an error while generating your validation code.", 55), UiModel.InitialErrorMessage, (int)statusCode, ErrorStep.DefaultSupportContact);
         }
       }
       else if (webEx.Status == WebExceptionStatus.NameResolutionFailure)
