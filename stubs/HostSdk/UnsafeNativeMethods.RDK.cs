@@ -889,6 +889,8 @@ internal static partial class UnsafeNativeMethods
 
   public static IntPtr UiMenuTaskUpdate_New(IntPtr cppPointer) => default;
 
+  public static void UiMenuTaskUpdate_Delete(IntPtr cppPointer) { }
+
   public static bool Rdk_Globals_RhRdkDibIcon(uint arg0, int width, int height, IntPtr dib) => default;
 
   public static IntPtr CRhinoDib_New() => default;

@@ -209,7 +209,7 @@ namespace RDK.DataSources
         {
             if (CppPointer != IntPtr.Zero)
             {
-                UnsafeNativeMethods.UiMenuTaskUpdate_New(CppPointer);
+                UnsafeNativeMethods.UiMenuTaskUpdate_Delete(CppPointer);
                 CppPointer = IntPtr.Zero;
             }
         }
