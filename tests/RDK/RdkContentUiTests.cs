@@ -113,6 +113,15 @@ namespace Tests.RDK
     }
 
     [Fact]
+    public void SaveImageSizeDialogsAlphaCheckBoxSwitchesTheDepthHanded()
+    {
+      var output = HostSession.Run("Native PromptForSaveImageSizeParams 24 800 600", "Press \"Include alpha channel\"", "Press Apply",
+        "Native PromptForSaveImageSizeParams 32 640 480", "Press \"Include alpha channel\"", "Press Apply").Replace("\r", "");
+      Assert.Contains("depthOut = 32\nwidthOut = 800\n", output);
+      Assert.Contains("depthOut = 24\nwidthOut = 640\n", output);
+    }
+
+    [Fact]
     public void PbrDetailedSectionsEditTheMaterialsFields()
     {
       var output = HostSession.Run("New",

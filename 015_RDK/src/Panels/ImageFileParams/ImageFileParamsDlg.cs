@@ -267,12 +267,9 @@ namespace RDK.Panels.ImageFileParams
         }
       };
 
-      // At 24 bits the alpha checkbox is disabled, so the depth cannot be switched to 32 from
-      // here.
-      if(m_depth == 24)
-      {
-        m_include_alpha_cb.Enabled = false;
-      }
+      // The alpha checkbox starts checked at 32 bits, so it shows the depth handed in and can
+      // switch it either way.
+      m_include_alpha_cb.Checked = m_depth == 32;
       m_width_stepper.Value = m_width;
       m_heigth_stepper.Value = m_height;
     }
