@@ -146,16 +146,17 @@ namespace RDK.Panels.Render
 
     /// <summary>
     /// Order matters: the session is set to the pre state and its id is read from m_renderer before
-    /// the renderer starts. m_renderer is then cleared so a second call cannot start it again.
+    /// the renderer starts. m_renderer is then cleared so a second call cannot start it again nor
+    /// lose the session id.
     /// </summary>
     public bool StartRendering()
     {
       IntPtr pSession = m_panel.Session();
       UnsafeNativeMethods.RdkRenderSession_SetState(pSession, UnsafeNativeMethods.RdkRenderSession_Status.kRdkRenderStatePre);
-      m_session_id = UnsafeNativeMethods.CRhRdkSdkRender_RenderSessionId(m_renderer);
 
       if (IntPtr.Zero != m_renderer)
       {
+        m_session_id = UnsafeNativeMethods.CRhRdkSdkRender_RenderSessionId(m_renderer);
         UnsafeNativeMethods.Rdk_SdkRender_StartRendering(m_renderer);
         m_renderer = IntPtr.Zero;
       }
