@@ -38,10 +38,9 @@ namespace RDK.RenderContent
     public override LocalizeStringPair Caption { get { return new LocalizeStringPair("Details", Localization.LocalizeString("Details", 2071)); } }
 
     /// <summary>
-    /// Fixed height in pixels; unlike the display attribute section it is not measured from the
-    /// table, so adding rows here needs this number raised too.
+    /// Height follows the laid-out rows plus the table padding on both top and bottom.
     /// </summary>
-    public override int SectionHeight { get { return 70; } }
+    public override int SectionHeight { get { return Content.Height + 2 * m_table_padding_int_value; } }
 
     /// <summary>
     /// Pairs this section with RdkDetailsViewModel through that class's Guid attribute; changing
