@@ -187,16 +187,22 @@ namespace Commands.Commands.MoveUvn
             m_increment = SliderScale;
 
             m_draw = new MoveUvnDraw(this);
-            // These are static document events. Handlers stay attached until the finalizer runs,
+            // These are static document events. Handlers stay attached until the document closes,
             // so the events keep this instance alive until then.
             RhinoDoc.ReplaceRhinoObject += OnReplaceRhinoObject;
             RhinoDoc.SelectObjects += OnSelectionChange;
             RhinoDoc.DeselectObjects += OnSelectionChange;
             RhinoDoc.DeselectAllObjects += OnDeselectAll;
+            RhinoDoc.CloseDocument += OnCloseDocument;
         }
         
-        ~MoveUvnViewModel()
+        private void OnCloseDocument(object sender, DocumentEventArgs args)
         {
+            if (args.DocumentSerialNumber != DocumentRuntimeSerialNumber)
+            {
+                return;
+            }
+            RhinoDoc.CloseDocument -= OnCloseDocument;
             RhinoDoc.ReplaceRhinoObject -= OnReplaceRhinoObject;
             RhinoDoc.SelectObjects -= OnSelectionChange;
             RhinoDoc.DeselectObjects -= OnSelectionChange;
