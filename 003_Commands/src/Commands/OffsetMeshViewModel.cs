@@ -515,7 +515,7 @@ namespace Commands.Commands
 
     /// <summary>
     /// Asks for a base point and a second point. With bGetDistance it returns their distance along
-    /// the current direction; otherwise it returns the vector from the second point to the base
+    /// the current direction; otherwise it returns the vector from the base point to the second
     /// point. A typed number returns at once as the distance.
     /// </summary>
     private Rhino.Commands.Result GetOffsetValues(out double distance, out Vector3d direction, bool bGetDistance = true)
@@ -610,9 +610,9 @@ namespace Commands.Commands
         }
         else
         {
-          // This vector points from the second point back to the base point, the reverse of the
-          // vector Gp_MouseMove tracks.
-          direction = basePoint - secondPoint;
+          // This vector points from the base point to the second point, as the vector
+          // Gp_MouseMove tracks.
+          direction = secondPoint - basePoint;
         }
         return Rhino.Commands.Result.Success;
       }
