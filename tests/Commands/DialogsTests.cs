@@ -86,5 +86,23 @@ namespace Tests.Commands
       Assert.Contains("Unable to compute the hidden line drawing.", output);
       Assert.Contains("[New Layout]\nName:\nText: Page 1\n", output);
     }
+    [Fact]
+    public void ThePrintDialogsMarginsFollowTheirUnitToCentimetersAndMillimeters()
+    {
+      HostSession.Run("New");
+      var settings = Rhino.PlugIns.PlugIn.Find(Rhino.PlugIns.PlugIn.IdFromName("Commands")).CommandSettings("TestPrintDialog");
+      // A top margin of one inch, as a print dialog saved it.
+      settings.SetDouble("TopValue", 1);
+      try
+      {
+        var output = HostSession.Run("TestPrintDialog", "Select centimeters", "Look", "Select millimeters", "Look", "Press Cancel");
+        Assert.Contains("Top\n2.54\n(centimeters) of 4\n", output);
+        Assert.Contains("Top\n25.4\n(millimeters) of 4\n", output);
+      }
+      finally
+      {
+        settings.DeleteItem("TopValue");
+      }
+    }
   }
 }

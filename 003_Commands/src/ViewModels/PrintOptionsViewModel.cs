@@ -1038,7 +1038,8 @@ namespace Commands.ViewModels
       }
 
       RhinoApp.WriteLine($"New: {MarginUnits}");
-
+      UpdateMarginUnits();
+      m_current_unit = MarginUnits;
     }
 
     /// <summary>
