@@ -320,15 +320,14 @@ namespace Commands.Commands
     public bool Flip0
     {
       get { return m_b_flip0; }
-      // Changing a flip does not clear the existing rail, so it only takes effect after a new
-      // input curve or ClearRails.
-      set { if (value == m_b_flip0) return; m_b_flip0 = value; }
+      // Changing a flip clears the existing rail and surfaces, so they are rebuilt with it.
+      set { if (value == m_b_flip0) return; m_b_flip0 = value; m_loft.Rail0 = null; ResetSurfaces(); }
     }
 
     public bool Flip1
     {
       get { return m_b_flip1; }
-      set { if (value == m_b_flip1) return; m_b_flip1 = value; }
+      set { if (value == m_b_flip1) return; m_b_flip1 = value; m_loft.Rail1 = null; ResetSurfaces(); }
     }
 
 
