@@ -82,6 +82,16 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void ACaptureTypedIntoAMissingFolderLandsBesideTheDocumentWithItsOwnExtension()
+    {
+      var folder = HostSession.Folder();
+      HostSession.Run("New", "SaveAs " + Path.Combine(folder, "doc.hostdoc"),
+        "-ViewCaptureToFile", Path.Combine(folder, "nosuch", "shot.png"), "", "New");
+      // The prefix and a timestamp go before the typed name, which keeps its one extension.
+      Assert.Single(Directory.GetFiles(folder, "ViewCapture*shot.png").Where(f => f.EndsWith("shot.png")));
+    }
+
+    [Fact]
     public void NamedViewsRenderToOneImageEachAndAFlythroughRecordsItsFrames()
     {
       var folder = HostSession.Folder();

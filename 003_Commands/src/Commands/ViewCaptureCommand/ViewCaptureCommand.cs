@@ -67,7 +67,7 @@ namespace Commands.Commands.ViewCaptureCommand
       {
         // Set once per command instance, so only the first scripted run copies the viewport size
         // into the model; later scripted runs keep the size the script last set, unless the
-        // resolution source is Custom.
+        // resolution source is Viewport.
         if (mode == RunMode.Scripted)
           scripted_res_set = true;
 
@@ -586,7 +586,7 @@ namespace Commands.Commands.ViewCaptureCommand
           {
             folder = Path.GetDirectoryName(folder);
           }
-          fileName = model.Filename + DateTime.Now.ToString("yyyyMMdd_HHmmss") + Path.GetFileName(fileName) + "." + extension;
+          fileName = model.Filename + DateTime.Now.ToString("yyyyMMdd_HHmmss") + Path.GetFileName(fileName);
           fileName = Path.Combine(folder, fileName);
           break;
         }
