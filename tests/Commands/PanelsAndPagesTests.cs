@@ -136,6 +136,13 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void AnAnnotationStylePickedFromTheCurrentStyleListBecomesCurrent()
+    {
+      var output = HostSession.Run("New", "TestAddDimStyle", "-Pages", "Annotation Styles", "CurrentStyle", "CurrentStyle=Default", "");
+      Assert.Contains("CurrentStyle=Default\nAnnotation options ( CurrentStyle=Default ModelSpaceScaling=", output);
+    }
+
+    [Fact]
     public void TheAngularRoundOffOfAnAnnotationStyleLeavesTheAlternateLengthsOwn()
     {
       var output = HostSession.Run("New", "TestAddDimStyle", "Pages \"Annotation Styles\"", "Select \"Default 01\"",

@@ -69,7 +69,7 @@ namespace Commands.UI.AnnotationStyles
           cur_index = i;
         i++;
       }
-      go.AddOptionList(new LocalizeStringPair("CurrentStyle", Localization.LocalizeString("CurrentStyle", 1761)), list, cur_index);
+      int list_idx = go.AddOptionList(new LocalizeStringPair("CurrentStyle", Localization.LocalizeString("CurrentStyle", 1761)), list, cur_index);
 
       go.SetCommandPromptDefault(doc.DimStyles.Current?.Name ?? "");
       go.SetCommandPrompt(Localization.LocalizeString("Current style ", 1261));
@@ -84,6 +84,9 @@ namespace Commands.UI.AnnotationStyles
         case GetResult.Option:
           if (go.Option() != null)
             go_style_lookup.TryGetValue(go.Option().Index, out ds);
+          // The CurrentStyle list is one option: its pick is the style at the chosen place in the list.
+          if (go.Option()?.Index == list_idx)
+            ds = AnnotationStyles.ElementAtOrDefault(go.Option().CurrentListOptionIndex);
           break;
       }
 
