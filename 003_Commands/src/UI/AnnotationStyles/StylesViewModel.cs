@@ -100,7 +100,7 @@ namespace Commands.UI.AnnotationStyles
       if (ds != null && !ds.IsCurrentStyle)
       {
         var ds_current = doc.DimStyles.FindId(ds.Id);
-        if (!doc.DimStyles.SetCurrent(ds_current.Index, false))
+        if (null == ds_current || !doc.DimStyles.SetCurrent(ds_current.Index, false))
         {
           rc = Result.Failure;
         }
