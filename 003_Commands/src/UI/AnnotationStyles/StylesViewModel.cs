@@ -538,6 +538,10 @@ namespace Commands.UI.AnnotationStyles
                     orderby item.Name
                     select item;
 
+      // View models of styles gone from the table meanwhile are dropped; new styles not yet applied stay.
+      foreach (var vm in AnnotationStyles.Where(item => !item.IsNewStyle && ordered.All(style => style.Id != item.Id)).ToList())
+        AnnotationStyles.Remove(vm);
+
       foreach (DimensionStyle style in ordered)
       {
         // Reuses existing view models so bindings and selection survive a refresh.
