@@ -707,7 +707,11 @@ namespace Commands.UI.AnnotationStyles
           break;
         case Rhino.DocObjects.Tables.DimStyleTableEventType.Undeleted:
           if (m_active)
-          Current?.OnDimensionStyleTableEvent(sender, dimStyleTableEventArgs);
+          {
+            // A style restored (e.g. by undoing its deletion) is listed again.
+            FindOrAddAnnotationStyle(dimStyleTableEventArgs.NewState);
+            Current?.OnDimensionStyleTableEvent(sender, dimStyleTableEventArgs);
+          }
           else
             m_dirty = true;
           break;
