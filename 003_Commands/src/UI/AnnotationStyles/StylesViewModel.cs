@@ -299,15 +299,23 @@ namespace Commands.UI.AnnotationStyles
       }
 
       // Replacements are copied only after every answer is in, so a cancel partway leaves all
-      // styles as they were.
+      // styles as they were. Live mode writes them at once; staged mode waits for OnApply.
       foreach (var kvp in existing)
       {
         var existingStyle = kvp.Key.DimensionStyleSet;
         existingStyle?.CopyFrom(kvp.Value);
+        if (UpdateOnSelectionChange)
+          kvp.Key.UpdateStyleTable();
       }
 
       foreach (var style in notexisting)
       {
+        // In live mode the table's Added event creates the view model, so it is not added here.
+        if (UpdateOnSelectionChange)
+        {
+          Document.DimStyles.Add(style, false);
+          continue;
+        }
         var nsvm = AddAnnotationStyle(style);
         if (nsvm != null)
           NewStyleCreated?.Invoke(nsvm, EventArgs.Empty);
