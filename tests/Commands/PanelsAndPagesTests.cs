@@ -136,6 +136,14 @@ namespace Tests.Commands
     }
 
     [Fact]
+    public void TheCurrentAnnotationStyleDeletedInItsPageIsGoneOnceApplied()
+    {
+      var output = HostSession.Run("New", "TestAddDimStyle", "Pages \"Annotation Styles\"", "Select \"Default 01\"", "Press -", "Press Yes",
+        "Press OK", "-Pages", "Annotation Styles", "CurrentStyle", "", "");
+      Assert.Contains("Current style  <Default> ( Default CurrentStyle=Default ): \n", output);
+    }
+
+    [Fact]
     public void AnAnnotationStylePickedFromTheCurrentStyleListBecomesCurrent()
     {
       var output = HostSession.Run("New", "TestAddDimStyle", "-Pages", "Annotation Styles", "CurrentStyle", "CurrentStyle=Default", "");

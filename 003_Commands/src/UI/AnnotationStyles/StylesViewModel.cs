@@ -622,6 +622,11 @@ namespace Commands.UI.AnnotationStyles
 
     public void OnApply()
     {
+      // The document refuses to delete its current style, so a current style already in the table
+      // is made current before the deletions.
+      if (Current?.IsNewStyle == false && Current.DimensionStyleGet != null)
+        Document?.DimStyles.SetCurrent(Current.DimensionStyleGet.Index, false);
+
       // Staged deletions run before updates so deleted styles are not written back.
       lock (m_lock_delete_styles_list)
       {
