@@ -69,7 +69,7 @@ namespace Commands.UI.AnnotationStyles
           cur_index = i;
         i++;
       }
-      go.AddOptionList(new LocalizeStringPair("CurrentStyle", Localization.LocalizeString("CurrentStyle", 1761)), list, cur_index);
+      int list_idx = go.AddOptionList(new LocalizeStringPair("CurrentStyle", Localization.LocalizeString("CurrentStyle", 1761)), list, cur_index);
 
       go.SetCommandPromptDefault(doc.DimStyles.Current?.Name ?? "");
       go.SetCommandPrompt(Localization.LocalizeString("Current style ", 1261));
@@ -84,6 +84,9 @@ namespace Commands.UI.AnnotationStyles
         case GetResult.Option:
           if (go.Option() != null)
             go_style_lookup.TryGetValue(go.Option().Index, out ds);
+          // The CurrentStyle list is one option: its pick is the style at the chosen place in the list.
+          if (go.Option()?.Index == list_idx)
+            ds = AnnotationStyles.ElementAtOrDefault(go.Option().CurrentListOptionIndex);
           break;
       }
 
@@ -97,7 +100,7 @@ namespace Commands.UI.AnnotationStyles
       if (ds != null && !ds.IsCurrentStyle)
       {
         var ds_current = doc.DimStyles.FindId(ds.Id);
-        if (!doc.DimStyles.SetCurrent(ds_current.Index, false))
+        if (null == ds_current || !doc.DimStyles.SetCurrent(ds_current.Index, false))
         {
           rc = Result.Failure;
         }
@@ -296,15 +299,23 @@ namespace Commands.UI.AnnotationStyles
       }
 
       // Replacements are copied only after every answer is in, so a cancel partway leaves all
-      // styles as they were.
+      // styles as they were. Live mode writes them at once; staged mode waits for OnApply.
       foreach (var kvp in existing)
       {
         var existingStyle = kvp.Key.DimensionStyleSet;
         existingStyle?.CopyFrom(kvp.Value);
+        if (UpdateOnSelectionChange)
+          kvp.Key.UpdateStyleTable();
       }
 
       foreach (var style in notexisting)
       {
+        // In live mode the table's Added event creates the view model, so it is not added here.
+        if (UpdateOnSelectionChange)
+        {
+          Document.DimStyles.Add(style, false);
+          continue;
+        }
         var nsvm = AddAnnotationStyle(style);
         if (nsvm != null)
           NewStyleCreated?.Invoke(nsvm, EventArgs.Empty);
@@ -535,6 +546,10 @@ namespace Commands.UI.AnnotationStyles
                     orderby item.Name
                     select item;
 
+      // View models of styles gone from the table meanwhile are dropped; new styles not yet applied stay.
+      foreach (var vm in AnnotationStyles.Where(item => !item.IsNewStyle && ordered.All(style => style.Id != item.Id)).ToList())
+        AnnotationStyles.Remove(vm);
+
       foreach (DimensionStyle style in ordered)
       {
         // Reuses existing view models so bindings and selection survive a refresh.
@@ -607,6 +622,11 @@ namespace Commands.UI.AnnotationStyles
 
     public void OnApply()
     {
+      // The document refuses to delete its current style, so a current style already in the table
+      // is made current before the deletions.
+      if (Current?.IsNewStyle == false && Current.DimensionStyleGet != null)
+        Document?.DimStyles.SetCurrent(Current.DimensionStyleGet.Index, false);
+
       // Staged deletions run before updates so deleted styles are not written back.
       lock (m_lock_delete_styles_list)
       {
@@ -700,7 +720,11 @@ namespace Commands.UI.AnnotationStyles
           break;
         case Rhino.DocObjects.Tables.DimStyleTableEventType.Undeleted:
           if (m_active)
-          Current?.OnDimensionStyleTableEvent(sender, dimStyleTableEventArgs);
+          {
+            // A style restored (e.g. by undoing its deletion) is listed again.
+            FindOrAddAnnotationStyle(dimStyleTableEventArgs.NewState);
+            Current?.OnDimensionStyleTableEvent(sender, dimStyleTableEventArgs);
+          }
           else
             m_dirty = true;
           break;
