@@ -86,6 +86,7 @@ namespace Tests.Commands
       Assert.Contains("Unable to compute the hidden line drawing.", output);
       Assert.Contains("[New Layout]\nName:\nText: Page 1\n", output);
     }
+
     [Fact]
     public void ThePrintDialogsMarginsFollowTheirUnitToCentimetersAndMillimeters()
     {
